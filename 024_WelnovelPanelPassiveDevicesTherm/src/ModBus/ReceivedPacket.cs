@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+
+namespace Welnovel.Panel.PassiveDevices.ThermoHygrometerVympel.ModBus
+{
+    public class ReceivedPacket
+    {
+        public ReceivedPacket(byte[] source)
+        {
+            // Shorter input leaves every header field at zero, which never matches a real function
+            // id and so ends up as ErrorNotExpectedResponse.
+            if (source.Length < 3)
+            {
+                return;
+            }
+            DeviceId = source[0];
+            FuncId = source[1];
+            ByteCount = source[2];
+        }
+
+        public byte DeviceId { get; private set; }
+        public byte FuncId { get; private set; }
+        public byte ByteCount { get; private set; }
+    }
+
+    public class BytesReceivedPacket : ReceivedPacket
+    {
+        public BytesReceivedPacket(byte[] source)
+            : base(source)
+        {
+            if (source.Length < 4)
+            {
+                return;
+            }
+            // Skip(2) keeps the byte count, so Data starts with the count byte followed by the
+            // payload and the trailing CRC bytes.
+            Data = source.Skip(2).ToArray();
+        }
+
+        public byte[] Data { get; private set; }
+    }
+
+    public class RegistersReceivedPacket : ReceivedPacket
+    {
+        public RegistersReceivedPacket(byte[] source)
+            : base(source)
+        {
+            if (source.Length < 4)
+            {
+                return;
+            }
+            var data = new System.Collections.Generic.List<ushort>();
+            // The loop runs from index 3 to Length/2 and reads overlapping pairs, one byte apart,
+            // in machine byte order.
+            for (int i = 3; i < source.Length / 2; i++)
+            {
+                data.Add(BitConverter.ToUInt16(source, i));
+            }
+            Data = data.ToArray();
+        }
+
+        public ushort[] Data { get; private set; }
+    }
+}

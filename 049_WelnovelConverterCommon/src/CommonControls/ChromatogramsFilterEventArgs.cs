@@ -1,0 +1,11 @@
+using System;
+using Welnovel.Converter.CommonTypes;
+
+namespace Welnovel.Converter.Common.CommonControls
+{
+    /// <summary>
+    /// Handler signature for chromatogram filter events.
+    /// </summary>
+    public delegate void ChromatogramsFilterEventHandler(
+        object sender, ChromatogramsFilterEventArgs e);
+}

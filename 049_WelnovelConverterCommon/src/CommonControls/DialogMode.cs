@@ -1,0 +1,12 @@
+namespace Welnovel.Converter.Common.CommonControls
+{
+    /// <summary>
+    /// Which dialog the chooser controls are serving.
+    /// </summary>
+    public enum DialogMode
+    {
+        DmConverter,
+        DmOpenManager,
+        DmSaveManager
+    }
+}

@@ -1,0 +1,35 @@
+namespace Welnovel.Msd.Tuner.Converters
+{
+    using System;
+    using System.Globalization;
+    using System.Windows.Data;
+    using System.Windows.Markup;
+
+    [ValueConversion(typeof(object), typeof(bool))]
+    class SelectedToBooleanConverter : MarkupExtension, IValueConverter
+    {
+        /// <summary>
+        /// One shared instance is returned for every use in XAML.
+        /// </summary>
+        private static readonly Lazy<SelectedToBooleanConverter> Instance = new Lazy<SelectedToBooleanConverter>();
+
+        object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Reference comparison, so equal but separately boxed values such as two boxed enums
+            // compare false.
+            return value == parameter;
+        }
+
+        object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Gives the parameter when checked; unchecked gives null, which clears the bound
+            // source.
+            return System.Convert.ToBoolean(value) ? parameter : null;
+        }
+
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return Instance.Value;
+        }
+    }
+}

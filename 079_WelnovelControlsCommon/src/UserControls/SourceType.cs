@@ -1,0 +1,11 @@
+namespace Welnovel.Controls.Common.UserControls
+{
+    /// <summary>
+    /// Selects root-based or relative source.
+    /// </summary>
+    public enum SourceType
+    {
+        Root,
+        Relative
+    }
+}

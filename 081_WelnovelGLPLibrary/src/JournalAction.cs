@@ -1,0 +1,45 @@
+namespace Welnovel.GLPLibrary
+{
+  /// <summary>
+  /// Тип действия над файлом в журнале
+  /// </summary>
+  public enum JournalAction
+  {
+    /// <summary>
+    /// Действие
+    /// </summary>
+    None,
+    /// <summary>
+    /// Создание файла
+    /// </summary>
+    Created,
+    /// <summary>
+    /// Удаление файла
+    /// </summary>
+    Removed,
+    /// <summary>
+    /// Изменение файла
+    /// </summary>
+    Changed,
+    /// <summary>
+    /// Старт
+    /// </summary>
+    Start,
+    /// <summary>
+    /// Стоп
+    /// </summary>
+    Stop,
+    /// <summary>
+    /// Ошибка
+    /// </summary>
+    Error,
+    /// <summary>
+    /// Пользователь вошёл
+    /// </summary>
+    Login,
+    /// <summary>
+    /// Пользователь вышел
+    /// </summary>
+    Logout
+  }
+}

@@ -1,0 +1,18 @@
+namespace Welnovel.Chromatogram.Checkup.Process
+{
+	using System.ComponentModel;
+	using Helpers = Welnovel.Chromatogram.Checkup.Process.Helpers;
+
+    /// <summary>
+    /// Display names come from resources through the converter, so renaming a member needs a
+    /// matching resource entry.
+    /// </summary>
+    [TypeConverter(typeof(Helpers.ResourceEnumConverter))]
+    public enum InjectionType
+    {
+        Manual,
+        AS2M,
+        AS2M3D,
+        WelnovelFL1092
+    }
+}

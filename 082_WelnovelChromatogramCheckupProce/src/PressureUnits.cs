@@ -1,0 +1,15 @@
+namespace Welnovel.Chromatogram.Checkup.Process
+{
+	using System.ComponentModel;
+	using Helpers = Welnovel.Chromatogram.Checkup.Process.Helpers;
+
+    /// <summary>
+    /// Only two units are supported; the view pressures are expressed in whichever is selected.
+    /// </summary>
+    [TypeConverter(typeof(Helpers.ResourceEnumConverter))]
+    public enum PressureUnits
+    {
+        KPa,
+        mmHg
+    }
+}

@@ -1,0 +1,18 @@
+namespace Welnovel.PeripheryPlugin.Common
+{
+    public enum ASType
+    {
+        Undefined = 0,
+        AS2M,
+        /// <summary>
+        /// Values are set explicitly and have gaps, so the numbers matter; do not renumber.
+        /// </summary>
+        AS3D = 4,
+        AS2M18,
+        AS3DHS = 10,
+        AS3DU,
+        ASSPME = 12,
+        TDS = 20,
+        AS2M24 = 129
+    }
+}

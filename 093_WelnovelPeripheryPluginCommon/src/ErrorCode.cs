@@ -1,0 +1,9 @@
+namespace Welnovel.PeripheryPlugin.Common 
+{
+    public enum ErrorCode
+    {
+        None = 0,
+        VialMissing,
+        FatalError
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+
+namespace Welnovel.PeripheryPlugin.Common
+{
+    /// <summary>
+    /// Типы стадий.
+    /// </summary>
+    [Flags]
+    public enum StageType
+    {
+        /// <summary>
+        /// Общие параметры
+        /// </summary>
+        Common = 0x01,
+
+        /// <summary>
+        /// Подготовка
+        /// </summary>
+        Prepare = 0x02,
+
+        /// <summary>
+        /// Анализ
+        /// </summary>
+        Analysis = 0x04,
+
+        /// <summary>
+        /// Отбор части раствора для последующего анализа
+        /// </summary>
+        Sampling = 0x08,
+
+        /// <summary>
+        /// Способ пробоподготовки.
+        /// </summary>
+        SamplePreparation = 0x10
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Welnovel.Cryptography
+{
+    internal interface ISignable
+    {
+        byte[] Buffer { get; }
+    }
+}

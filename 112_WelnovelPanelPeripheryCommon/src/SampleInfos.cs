@@ -1,0 +1,13 @@
+using System;
+using System.Collections.ObjectModel;
+
+namespace Welnovel.Panel.Periphery.Common
+{
+    /// <summary>
+    /// Serializable list of samples with change notification.
+    /// </summary>
+    [Serializable]
+    public class SampleInfos : ObservableCollection<SampleInfo>
+    {
+    }
+}

@@ -1,0 +1,31 @@
+using Welnovel.Common.CadrWrapper;
+
+namespace Welnovel.Panel.Periphery.TDS.Classes
+{
+    /// <summary>
+    /// Frame layout for cleaning. It uses the clean trap temperature and blowdown rate fields.
+    /// </summary>
+    public class TDSCleanCadr :Cadr
+    {
+        public TDSCleanCadr()
+        {
+            // Fields declared with k10 are sent in tenths.
+            const int k10 = 10;
+
+            Add(new FixedAnsiStringParameter(MethodParamId.MethodName, TDSCompiler.NameLength));
+            Add(new ByteIntParameter(MethodParamId.VialNumber));
+            Add(new ByteIntParameter(MethodParamId.VialNumberReserv));
+            Add(new UIntParameter(MethodParamId.VialId));
+            Add(new ShortEnumParameter<MethodType>(MethodParamId.CadrType));
+            Add(new ShortDoubleParameter(MethodParamId.CleanTrapTemp, k10));
+            Add(new ShortDoubleParameter(MethodParamId.CleanBlowdownRate, k10));
+            Add(new FloatParameter(MethodParamId.CleanTime));
+            Add(new ShortDoubleParameter(MethodParamId.CraneTemp, k10));
+            Add(new ShortDoubleParameter(MethodParamId.LineTemp, k10));
+            Add(new ShortDoubleParameter(MethodParamId.Impermeability, k10));
+            Add(new ByteEnumParameter<TDSGasesBlowdown>(MethodParamId.GasBlowdownType));
+            // Must stay last so that WorkArray covers every field added above.
+            CreateWorkArray();
+        }
+    }
+}

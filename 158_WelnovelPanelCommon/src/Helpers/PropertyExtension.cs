@@ -1,0 +1,61 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+
+namespace Welnovel.Panel.Common.Helpers
+{
+    public static class PropertyExtension
+    {
+        public static bool IsAllProperties(this PropertyChangedEventArgs args)
+        {
+            return string.IsNullOrEmpty(args.PropertyName);
+        }
+
+        [Conditional("DEBUG")]
+        [DebuggerStepThrough]
+        private static void CheckProperty(this object obj, string property)
+        {
+            if (string.IsNullOrEmpty(property) || property == "Item[]")
+            {
+                return;
+            }
+            if (TypeDescriptor.GetProperties(obj)[property] == null)
+            {
+                throw new ArgumentException(string.Format("Invalid property name {0} of {1}", property, obj));
+            }
+        }
+
+        internal static void RaiseEx(this PropertyChangedEventHandler handler, INotifyPropertyChanged sender, object oldValue, object newValue, string property = null)
+        {
+#if DEBUG
+            CheckProperty(sender, property);
+#endif
+            if (handler == null)
+            {
+                return;
+            }
+            handler(sender, new PropertyChangedEventArgsEx(property, oldValue, newValue));
+        }
+
+        public static void Raise(this PropertyChangedEventHandler handler, INotifyPropertyChanged sender, params string[] properties)
+        {
+            if (handler == null)
+            {
+                return;
+            }
+            if (properties == null || properties.Length == 0)
+            {
+                properties = new string[1];
+            }
+            foreach (var property in properties)
+            {
+#if DEBUG
+                CheckProperty(sender, property);
+#endif
+                {
+                    handler(sender, new PropertyChangedEventArgs(property));
+                }
+            }
+        }
+    }
+}

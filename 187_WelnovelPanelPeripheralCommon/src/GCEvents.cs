@@ -1,0 +1,8 @@
+namespace Welnovel.Panel.Peripheral.Common
+{
+    public enum GCEvents
+    {
+        StartAnalysis,
+        StopAnalysis
+    }
+}

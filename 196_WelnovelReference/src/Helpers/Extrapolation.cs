@@ -1,0 +1,4 @@
+namespace Welnovel.Reference.Helpers
+{
+  public enum Extrapolation { Line, Const };
+}

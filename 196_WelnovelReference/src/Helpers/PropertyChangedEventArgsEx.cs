@@ -1,0 +1,17 @@
+using System.ComponentModel;
+
+namespace Welnovel.Reference.Helpers
+{
+  public class PropertyChangedEventArgsEx : PropertyChangedEventArgs
+  {
+    public object OldValue { get; private set;  }
+
+    public object NewValue { get; private set; }
+
+    public PropertyChangedEventArgsEx(string property, object oldValue, object newValue) : base(property)
+    {
+      OldValue = oldValue;
+      NewValue = newValue;
+    }
+  }
+}

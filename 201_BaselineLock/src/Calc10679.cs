@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using Welnovel.Analytic3.SourceProcess;
+using BaselineLock.Properties;
+using Welnovel.Chromatogram.Model;
+using Welnovel.Chromatogram.Recognition.Process;
+using System.Threading.Tasks;
+
+namespace BaselineLock
+{
+    [PluginExport("Rennodex.Chromatogram.BaselineLock")]
+    public class Calc10679 : BaseProcess, IPluginInfo, IPluginMetadata
+    {
+
+        #region - IPluginInfo -
+        PluginUse IPluginInfo.Use
+        {
+            get
+            {
+                return PluginUse.Calc;
+            }
+        }
+
+        public Calc10679() : base(Resources.ProcessName)
+        {
+            Order = -50;
+            Icon = Resources.Plugin_Icon;
+            Group = Resources.ProcessGroup;
+        }
+        #endregion
+
+        protected override void Run(PluginData data, Extras settings, ILog log, Action checkChancel)
+        {
+            var detectorName = GetValue<string>(settings, "Channel", Resources.DetectorDefault);
+
+            var channel = GetChannel(data, detectorName);
+            if (channel == null)
+            {
+                log.Error(string.Format(Resources.ErrorDetectorNotFound, detectorName), null);
+                return;
+            }
+
+            var baselineStart = GetValue<double>(settings, "BaselineStart", 0);
+            var baselineEnd = GetValue<double>(settings, "BaselineEnd", 0);
+            if (baselineStart >= baselineEnd)
+            {
+                log.Error(Resources.ErrorIncorrectBaselineEnd, null);
+            }
+            var point = GetPoint(channel, baselineStart, baselineEnd);
+
+            // The flag stays false while recognition rebuilds the peaks. It is set to true only
+            // after every boundary has been overwritten.
+            channel.IsPeakPointsEdited = false;
+
+            IProcessPlugin recognitionProcess = new RecognitionProcess();
+            recognitionProcess.Run(data, settings, log, new ParallelOptions());
+            // Peaks without Points are left untouched. Both ends of every other peak get the same
+            // level, which may be NaN.
+            foreach (Peak item in channel.Peaks.Where(p => p.Points != null))
+            {
+                item.Points.Begin.Response = point;
+                item.Points.End.Response = point;
+            }
+            channel.IsPeakPointsEdited = true;
+        }
+
+        /// <summary>
+        /// Returns the lowest sample value between times x1 and x2, or NaN when the channel has no
+        /// sample data.
+        /// </summary>
+        private static double GetPoint(Channel channel, double x1, double x2) 
+        {
+            if (channel == null || channel.Samples == null || channel.Samples.Data == null)
+            {
+                return double.NaN;
+            }
+
+            // Time is scaled by Frequency and 60 and truncated to a sample index; for example, x1
+            // = 2.5 with Frequency 10 gives index 1500.
+            var p1 = (int)(x1 * channel.Samples.Frequency * 60);
+            var p2 = (int)(x2 * channel.Samples.Frequency * 60);
+            // A start index outside the data falls back to the first sample.
+            if (p1 < 0 || p1 >= channel.Samples.Data.Count)
+            {
+                p1 = 0;
+            }
+            // The end index is clamped to the last sample. If it ends up below p1, the loop does
+            // not run and Data[p1] is returned.
+            if (p2 > channel.Samples.Data.Count - 1)
+            {
+                p2 = channel.Samples.Data.Count - 1;
+            }
+
+            var point = channel.Samples.Data[p1];
+            for (int i = p1; i <= p2; i++)
+            {
+                if (channel.Samples.Data[i] < point)
+                {
+                    point = channel.Samples.Data[i];
+                }
+            }
+            return point;
+        }
+
+        /// <summary>
+        /// These keys must match the ones Run reads through GetValue.
+        /// </summary>
+        public override void Init(PluginData data, Extras settings)
+        {
+            SetDescription(settings, Resources.Description);
+            AddValue<double>(settings, "BaselineStart", Resources.BaselineStart);
+            AddValue<double>(settings, "BaselineEnd", Resources.BaselineEnd);
+            AddValue<string>(settings, "Channel", Resources.Detector, Resources.DetectorDefault);
+        }
+    }
+}

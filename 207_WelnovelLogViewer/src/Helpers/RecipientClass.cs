@@ -1,0 +1,13 @@
+namespace Welnovel.LogViewer.Helpers
+{
+    /// <summary>
+    /// Numeric values are fixed explicitly.
+    /// </summary>
+    public enum RecipientClass
+    {
+        Orig = 0,
+        To = 1,
+        Cc = 2,
+        Bcc = 3,
+    }
+}

@@ -1,0 +1,9 @@
+using PassivePeripheryCommon;
+
+namespace SamplingValve
+{
+	/// <summary>
+	/// Adds nothing to the base type; serialized under this type name by GetState and SetState.
+	/// </summary>
+	public class SamplingValveSettings : PassivePeripherySettings{}
+}

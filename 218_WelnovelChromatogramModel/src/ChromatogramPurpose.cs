@@ -1,0 +1,14 @@
+using System.ComponentModel;
+using Welnovel.Chromatogram.Model.Helpers;
+
+namespace Welnovel.Chromatogram.Model
+{
+    [TypeConverter(typeof(ResourceEnumConverter))]
+    public enum ChromatogramPurpose
+    {
+        Analysis,
+        Calibration,
+        ReferenceMixture,
+        Baseline,
+    }
+}

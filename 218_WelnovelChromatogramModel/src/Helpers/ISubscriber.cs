@@ -1,0 +1,7 @@
+namespace Welnovel.Chromatogram.Model.Helpers
+{
+    public interface ISubscriber<in TMessage>
+    {
+        void HandleMessage(TMessage message);
+    }
+}

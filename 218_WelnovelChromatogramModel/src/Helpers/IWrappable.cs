@@ -1,0 +1,7 @@
+namespace Welnovel.Chromatogram.Model.Helpers
+{
+    public interface IWrappable<out T>
+    {
+        T Wrapped { get; }
+    }
+}

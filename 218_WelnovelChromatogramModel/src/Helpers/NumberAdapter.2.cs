@@ -1,0 +1,14 @@
+namespace Welnovel.Chromatogram.Model.Helpers
+{
+    public enum NumberAdapterTable
+    {
+        Components,
+        Results
+    }
+
+    public interface INumberAdapter
+    {
+        double Value { get; set; }
+        void Refresh();
+    }
+}

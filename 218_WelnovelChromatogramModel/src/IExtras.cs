@@ -1,0 +1,7 @@
+namespace Welnovel.Chromatogram.Model
+{
+    public interface IExtras
+    {
+        Extras Extras { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Welnovel.Chromatogram.Model
+{
+    public interface IIdItem
+    {
+        String Id { get; }
+    }
+}

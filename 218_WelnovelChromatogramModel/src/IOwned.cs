@@ -1,0 +1,7 @@
+namespace Welnovel.Chromatogram.Model
+{
+    public interface IOwned
+    {
+        object Owner { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.ComponentModel.Composition;
+
+namespace Welnovel.Chromatogram.Model
+{
+    public interface IPluginMetadata
+    {
+        string Id { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Welnovel.Chromatogram.Model
+{
+    public interface IProjectSettings
+    {
+        bool PeakSearchUseExtendedSettings { get; }
+    }
+}

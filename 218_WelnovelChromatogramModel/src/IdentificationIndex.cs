@@ -1,0 +1,12 @@
+using System.ComponentModel;
+using Welnovel.Chromatogram.Model.Helpers;
+
+namespace Welnovel.Chromatogram.Model
+{
+    [TypeConverter(typeof(ResourceEnumConverter))]
+    public enum IdentificationIndex
+    {
+        Logarithmic,
+        Linear,
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel;
+using Welnovel.Chromatogram.Model.Helpers;
+
+namespace Welnovel.Chromatogram.Model
+{
+    [TypeConverter(typeof(ResourceEnumConverter))]
+    public enum IdentificationWindow
+    {
+        ExactRetention,
+        MaxHeight,
+        MaxArea
+    }
+}

@@ -1,0 +1,13 @@
+namespace Welnovel.Panel.Scheduler.Model
+{
+    /// <summary>
+    /// Lifecycle state of a scheduler event.
+    /// </summary>
+    public enum SchedulerEventStatus
+    {
+        Waiting,
+        Processing,
+        Finished,
+        Disabled
+    }
+}

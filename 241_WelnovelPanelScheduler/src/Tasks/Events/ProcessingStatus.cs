@@ -1,0 +1,12 @@
+namespace Welnovel.Panel.Scheduler.Tasks.Events
+{
+    /// <summary>
+    /// Outcome of processing an item.
+    /// </summary>
+    public enum ProcessingStatus
+    {
+        Succided,
+        Error,
+        Failed
+    }
+}

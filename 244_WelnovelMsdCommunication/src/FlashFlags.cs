@@ -1,0 +1,16 @@
+namespace Welnovel.Msd.Communication
+{
+    using System;
+
+    /// <summary>
+    /// Represents configuration flags of instrument.
+    /// </summary>
+    [Flags]
+    public enum FlashFlags : byte
+    {
+        /// <summary>
+        /// Represents that multiplier has limit 3000V.
+        /// </summary>
+        Multiplier3000V = 0x01
+    }
+}

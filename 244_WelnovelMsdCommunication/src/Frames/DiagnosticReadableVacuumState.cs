@@ -1,0 +1,20 @@
+namespace Welnovel.Msd.Communication.Frames
+{
+    using System;
+
+    [Flags]
+    public enum DiagnosticReadableVacuumState : byte
+    {
+        /// <summary>
+        /// Initialization waits on VacOk before RF and configuration.
+        /// </summary>
+        VacOk = 0x01,
+        FpOk = 0x02,
+        PumpOk = 0x04,
+        PumpEn = 0x08,
+        PumpRdy = 0x10,
+        PumpOn = 0x20,
+        IgVacOk = 0x40,
+        IgOn = 0x80,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Welnovel.Msd.Communication.Frames
+{
+    public enum DirectInputError : byte
+    {
+        /// <summary>
+        /// Zero means no error.
+        /// </summary>
+        None = 0,
+        NoMethod,
+        OpenCircuit,
+        ShortCircuit,
+    }
+}

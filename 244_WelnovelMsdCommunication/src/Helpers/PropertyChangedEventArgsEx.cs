@@ -1,0 +1,19 @@
+using System.ComponentModel;
+
+namespace Welnovel.Msd.Communication.Helpers
+{
+    /// <summary>
+    /// Property-change arguments that also carry the old and new values.
+    /// </summary>
+    public class PropertyChangedEventArgsEx : PropertyChangedEventArgs
+    {
+        public object OldValue { get; private set; }
+        public object NewValue { get; private set; }
+
+        public PropertyChangedEventArgsEx(string property, object oldValue, object newValue) : base(property)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
+{
+    public partial class Graph
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using Welnovel.Analytic31.UserControls.Classes;
+
+namespace Welnovel.Analytic31.UserControls.Controls.SubViews
+{
+    /// <summary>
+    /// Interaction logic for LeftAndRight.xaml
+    /// </summary>
+    public partial class LeftAndRight
+    {
+        /// <summary>
+        /// A layout view with no logic of its own; its structure is defined in XAML.
+        /// </summary>
+        public LeftAndRight()
+        {
+            InitializeComponent();
+        }
+
+    }
+}

@@ -1,0 +1,18 @@
+using Welnovel.Analytic31.UserControls.Classes;
+
+namespace Welnovel.Analytic31.UserControls.Controls.SubViews
+{
+    /// <summary>
+    /// Interaction logic for UpAndDown.xaml
+    /// </summary>
+    public partial class UpAndDown
+    {
+        /// <summary>
+        /// A layout view with no logic of its own; its structure is defined in XAML.
+        /// </summary>
+        public UpAndDown()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+namespace Welnovel.Panel.Periphery.ASCommon {
+    /// <summary>
+    /// Растворители в кассете AS3DHS.
+    /// </summary>
+    public enum ASSolventVials {
+        /// <summary>
+        /// Пробирка с растворителем A.
+        /// </summary>
+        A = 253,
+        /// <summary>
+        /// Пробирка с растворителем B.
+        /// </summary>
+        B = 252,
+        /// <summary>
+        /// Пробирка с растворителем C.
+        /// </summary>
+        C = 251,
+        /// <summary>
+        /// Пробирка с растворителем D.
+        /// </summary>
+        D = 250
+    }
+}

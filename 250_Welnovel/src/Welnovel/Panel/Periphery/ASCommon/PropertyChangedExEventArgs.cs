@@ -1,0 +1,6 @@
+namespace Welnovel.Panel.Periphery.ASCommon {
+    /// <summary>
+    /// Делегат обработкчика события изменения свойств c девиантным классом аргументов.
+    /// </summary>
+    public delegate void PropertyChangedExEventHandler(object sender, PropertyChangedExEventArgs e);
+}

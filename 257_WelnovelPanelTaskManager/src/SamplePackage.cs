@@ -1,0 +1,9 @@
+using Welnovel.Panel.Analysing;
+
+namespace Welnovel.Panel.TaskManager
+{
+	public class SamplePackage : IAnalysisPackage
+	{
+		public IAnalysisSampleInfo SampleInfo { get; set; }
+	}
+}

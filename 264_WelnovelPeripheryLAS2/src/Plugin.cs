@@ -1,0 +1,124 @@
+using System.Net;
+using Welnovel.Analytic31.CommonClasses;
+using Welnovel.Panel.Common;
+using Welnovel.Panel.Peripheral.Common;
+using Welnovel.Panel.Plugin.Common;
+using Welnovel.Periphery.LAS2.Properties;
+using Welnovel.PeripheryPlugin.Common;
+using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
+using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData;
+
+namespace Welnovel.Periphery.LAS2
+{
+	public class Plugin : IDirectConnectedPlugin
+	{
+		#region Fields
+
+		public const string ID = "Welnovel.Periphery.LAS";
+		internal DataManager dataManager;
+
+		#endregion
+
+		#region Constructors
+
+		public Plugin()
+		{
+			PeripheryLog.Init();
+			StaticLog.LogInfo(ID);
+			dataManager = new DataManager(null, byDefault: true);
+		}
+		#endregion
+
+
+		#region Implementation of IDirectConnectedPluginPlugin
+
+		public string Id { get { return ID; } }
+
+		public bool CheckSupport(byte[] data)
+		{
+			// Parses the buffer into the shared data manager, so the model read below reflects
+			// this data.
+			dataManager.CommandProcessor.Processing.ParseDataFromBuffer(data);
+
+			StaticLog.LogInfo(
+				"CheckSupport cadr='{0}' ({1})",
+				Utils.ToHexShort(data),
+				ID
+			);
+
+			// The device is recognised only when the parsed device type equals the LAS model.
+			bool result =
+				(
+					(AutomationSystemModel)
+					dataManager.CommandProcessor.Processing.AutoSamplerModel.Initialization.DeviceType
+				) == AutomationSystemModel.LAS;
+
+			StaticLog.LogInfo(
+				"CheckSupport result ='{0}' ({1})",
+				result,
+				ID
+			);
+
+			return result ? true : false;
+		}
+
+		public static readonly string PluginName = Resources.PluginName;
+
+		public string Name
+		{
+			get { return PluginName; }
+		}
+
+		public string Icon
+		{
+			get { return Resources.Icon; }
+		}
+
+		#endregion
+
+		#region Implementation of IPeripheralPlugin
+
+		public IPeripheralDevice GetPeripheralDevice(IPeripheralCommunication communication, string deviceId)
+		{
+			StaticLog.LogInfo("GetPeripheralDevice comminucation='{0}' deviceId='{1}' ('{2}')",
+				communication, deviceId, ID
+			);
+
+			var device = new LASDevice(communication, deviceId, Name, dataManager);
+
+			return device;
+		}
+
+		public IPeripheralSettings GetPeripheralSettings(IPeripheralDevice device)
+		{
+			StaticLog.LogInfo("GetPeripheralSettings device='{0}' ('{1}')", device, ID);
+
+			var lasSettings = new LASSettings(device);
+
+			return lasSettings;
+		}
+
+		public string DefaultConnectionParameters
+		{
+			get
+			{
+				// The address and port are packed into a serialized parameters string used as the
+				// default connection.
+				return new ConnectionParameters
+				{
+					Address = (uint)IPAddress.Parse("10.10.10.150").Address,
+					Port = 4242
+				}.
+				Serialize();
+			}
+		}
+
+		#endregion
+
+		#region Implementation of IDevicePlugin
+
+		public string PluginSvg { get; set; }
+
+		#endregion
+	}
+}

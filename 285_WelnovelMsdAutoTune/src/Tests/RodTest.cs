@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+using Welnovel.Msd.AutoTune.Properties;
+using Welnovel.Msd.Communication;
+using Welnovel.Msd.Communication.Connections;
+using Welnovel.Msd.Communication.Frames;
+using Welnovel.Msd.Communication.Scanning;
+using Welnovel.Msd.Communication.Web;
+
+using Math = System.Math;
+using Size = Welnovel.Msd.Communication.Helpers.Size;
+
+namespace Welnovel.Msd.AutoTune.Tests
+{
+    /// <summary>
+    /// Checks the two rod-pair readbacks against a nominal 50 V magnitude, keeping the sign of each
+    /// reading.
+    /// </summary>
+    public class RodTest : QueueItem
+    {
+        public override string Name { get { return Resources.RodTest; } }
+        private readonly ReadOnlyCollection<TestTableRow> _result;
+        public IList<TestTableRow> Result { get { return _result; } }
+        public RodTest() { _result = Array.AsReadOnly(new[] { new TestTableRow(Resources.RodTest_PairA, 1), new TestTableRow(Resources.RodTest_PairB, 1), new TestTableRow(Resources.RodTest_Average, 1), new TestTableRow(Resources.RodTest_PolarityChange, 1), }); }
+        private static void Run1(TypedConnection msd, Action checkCancellation, IList<TestTableRow> result)
+        {
+            // The first diagnostic frame after subscribing is dropped, so only frames received
+            // during the wait are averaged.
+            var skip = true;
+            double rodA = 0, rodB = 0;
+            int countRodA = 0, countRodB = 0;
+            Action<DiagnosticReadable> action = diagnostic =>
+            {
+                if (skip) { skip = false; return; }
+                rodA += diagnostic.Voltages.RodARb;
+                rodB += diagnostic.Voltages.RodBRb;
+                ++countRodA;
+                ++countRodB;
+            };
+            // The handler is always unsubscribed, even when the wait is cancelled by an exception.
+            try
+            {
+                msd.DiagnosticReaded += action;
+                MsdExtension.Wait(checkCancellation, 4 * 1000);
+            }
+            finally { msd.DiagnosticReaded -= action; }
+
+            // If no frames arrived, both counts are zero and the averages become NaN.
+            rodA /= countRodA;
+            rodB /= countRodB;
+            // Magnitudes are averaged, so pairs of opposite polarity do not cancel. Example: +49
+            // and -51 average 50.
+            var average = (Math.Abs(rodA) + Math.Abs(rodB)) / 2.0;
+            result[0].Cell.SetDeltaValue(rodA, Math.Sign(rodA) * 50.0, 2.5);
+            result[1].Cell.SetDeltaValue(rodB, Math.Sign(rodB) * 50.0, 2.5);
+            result[2].Cell.SetDeltaValue(average, Math.Sign(average) * 50.0, 2.5);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Welnovel.Periphery.Plugin.Common.Binary;
+
+namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers
+{
+    /// <summary>
+    /// Класс инициализации автосемплера 
+    /// </summary>
+    public interface ILasInitialization
+    {
+        /// <summary>
+        ///  DeviceType
+        /// </summary>
+        int DeviceType { get; set;}
+        /// <summary>
+        ///  DeviceSoftVersion
+        /// </summary>
+        int DeviceSoftVersion{ get; set;}
+        /// <summary>
+        ///  DeviceBoardVersion
+        /// </summary>
+        int DeviceBoardVersion{ get; set;}
+    }
+}

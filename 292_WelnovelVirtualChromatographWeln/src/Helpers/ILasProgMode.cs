@@ -1,0 +1,19 @@
+#region
+
+using Welnovel.Periphery.Plugin.Common.Binary;
+
+#endregion
+
+namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers
+{
+    /// <summary>
+    ///     Класс режима работы автосемплера с пользовательским программированием
+    /// </summary>
+    public interface ILasProgMode : IMode
+    {
+        /// <summary>
+        ///     Команды режима
+        /// </summary>
+        AsModeCommands Commands { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+
+namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData
+{
+    /// <summary>
+    /// Autosampler user modes class.
+    /// </summary>
+    public class LASUserModes : ObservableCollection<LasProgMode>
+    {
+    }
+}
