@@ -12,7 +12,7 @@ namespace Welnovel.UI.Chart {
 	/// </summary>
 	public class ChannelWrapper: NotifyPropertyChanged, IChannelWrapper {
 		private readonly Channel _channel;
-		Channel IChannelWrapper.Channel {
+		public Channel Channel {
 			get { return _channel; }
 		}
 		internal readonly Dictionary<Peak, PeakLabel> PeakLabels = new Dictionary<Peak, PeakLabel>();
@@ -179,7 +179,7 @@ namespace Welnovel.UI.Chart {
 				samples.Data[index1] :
 				Line.X2Y(timeMark, samples.Data[index1], samples.IndexToTime(index2), samples.Data[index2], time);
 		}
-		public static void FixPeakPoints(this Peak peak, ChannelWrapper channel) {
+		public static void FixPeakPoints(this Peak peak, ChannelWrapper channel = null) {
 			if(peak==null) return;
 			var point = peak.Points;
 			if(point==null) return;

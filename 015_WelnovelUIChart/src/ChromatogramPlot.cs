@@ -10,6 +10,7 @@ using System.Windows.Media;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.UI.Chart.Helpers;
+using LineSegment = Welnovel.UI.Chart.Helpers.LineSegment;
 
 namespace Welnovel.UI.Chart {
 [DesignTimeVisible(true)]

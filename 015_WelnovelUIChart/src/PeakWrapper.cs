@@ -81,7 +81,7 @@ namespace Welnovel.UI.Chart
                 // Points with a zero or negative response or quantity are dropped here, so the
                 // later ratio and Log10 steps never divide by zero or take the log of a
                 // non-positive value.
-                var points = _peak.ParallelPeaks(_channel, _package, ChromatogramPurpose.Calibration)
+                var points = PeakTuple.ParallelPeaks(_peak, _channel, _package, ChromatogramPurpose.Calibration)
                     .Select(
                         tuple =>
                         new

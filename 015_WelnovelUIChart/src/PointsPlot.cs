@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.UI.Chart.Helpers;
+using LineSegment = Welnovel.UI.Chart.Helpers.LineSegment;
 
 namespace Welnovel.UI.Chart
 {

@@ -157,7 +157,7 @@ namespace Welnovel.UI.Chart
 			return 0 <= point && point <= Size;
 		}
 
-		public ViewHelper (Func<double> size, bool inverse)
+		public ViewHelper (Func<double> size, bool inverse = false)
 		{
 			View = null;
 			_size = size;

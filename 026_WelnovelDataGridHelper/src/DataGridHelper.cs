@@ -16,7 +16,7 @@ namespace Welnovel.DataGridHelper
         /// <summary>
         /// Attaches a DataGridResults object to the grid. The default is null.
         /// </summary>
-        public static void SetResults(DataGrid element, DataGridResults value)
+        public static void SetResults(this DataGrid element, DataGridResults value)
         {
             element.SetValue(ResultsProperty, value);
         }
@@ -44,7 +44,7 @@ namespace Welnovel.DataGridHelper
         /// </summary>
         /// <param name="column"></param>
         /// <param name="value"></param>
-        public static void SetResultType(DataGridColumn column, DataGridResultType value)
+        public static void SetResultType(this DataGridColumn column, DataGridResultType value)
         {
             column.SetValue(ResultTypeProperty, value);
         }
@@ -54,7 +54,7 @@ namespace Welnovel.DataGridHelper
         /// </summary>
         /// <param name="column">DataGridColumn</param>
         /// <returns></returns>
-        public static DataGridResultType GetResultType(DataGridColumn column)
+        public static DataGridResultType GetResultType(this DataGridColumn column)
         {
             return (DataGridResultType)column.GetValue(ResultTypeProperty);
         }
@@ -72,7 +72,7 @@ namespace Welnovel.DataGridHelper
         /// </summary>
         /// <param name="column"></param>
         /// <param name="value"></param>
-        public static void SetResultHandler(DataGridColumn column, ResultHandler value)
+        public static void SetResultHandler(this DataGridColumn column, ResultHandler value)
         {
             column.SetValue(ResultHandlerProperty, value);
         }
@@ -100,10 +100,8 @@ namespace Welnovel.DataGridHelper
         /// </summary>
         /// <param name="column"></param>
         /// <param name="value"></param>
-        public static void SetFilter(DataGridColumn column, Func<FilterDelegate> value)
+        public static void SetFilter(DataGridColumn column, FilterDelegate value)
         {
-            // This setter stores a Func<FilterDelegate>, while the property and GetFilter are
-            // typed as FilterDelegate.
             column.SetValue(FilterProperty, value);
         }
 

@@ -25,7 +25,7 @@ namespace Welnovel.DataGridHelper
         /// </summary>
         /// <param name="element">DataGridColumn</param>
         /// <returns></returns>
-        public static bool GetContainsNumbers(DataGridColumn element)
+        public static bool GetContainsNumbers(this DataGridColumn element)
         {
             return (bool)element.GetValue(ContainsNumbersProperty);
         }

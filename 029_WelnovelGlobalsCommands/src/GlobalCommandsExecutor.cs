@@ -9,6 +9,11 @@ namespace Welnovel.Globals.Commands {
         private const int ServerPort = 2108;
         private const int ReceiveTimeOut = 150; //ms
 
+        /// <summary>
+        /// Where the queries go: the broadcast address, or one server's address.
+        /// </summary>
+        public static IPAddress ServerAddress = IPAddress.Broadcast;
+
         public static IPEndPoint[] GetOccupyedConnection(IPAddress ip) {
             // A reply is four IPv4 address bytes then a four-byte port in machine byte order; a
             // port of 8080 on little-endian reads 90 1F 00 00. Replies shorter than 8 bytes or
@@ -43,7 +48,7 @@ namespace Welnovel.Globals.Commands {
         /// </summary>
         private static byte[][] GetResponse(System.Reflection.MethodBase method,byte[] bytes) {
             List<byte[]> result = new List<byte[]>();
-            UdpMessageSender.SendMessage(IPAddress.Broadcast, ServerPort,
+            UdpMessageSender.SendMessage(ServerAddress, ServerPort,
                                          (System.Text.Encoding.UTF8.GetBytes(method.Name + "#")).
                                              Concat(bytes).ToArray(),
                                          (point, recBytes) => {

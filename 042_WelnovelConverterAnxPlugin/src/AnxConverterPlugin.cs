@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.IO;
@@ -64,6 +65,11 @@ namespace Welnovel.Converter.AnxPlugin
             var res = new AnxChromatogram();
             res.FromNative(chromatogramPath, null);
             return res;
+        }
+
+        public IEnumerable<ChromatogramBase> GetChromatogramsByPath(string projectPath, IList<string> chromatograms, ProgressEventHandler progress)
+        {
+            return chromatograms.Select(chromatogram => GetChromatogramByPath(projectPath, chromatogram)).ToList();
         }
 
         public ChromatogramBase GetChromatogramInstance()

@@ -45,7 +45,7 @@ namespace Welnovel.Controls.Common
 
       ApplyStyle(false, false, element);
 
-      ApplyBinding(element, DataContextProperty);
+      ApplyBinding(element, FrameworkElement.DataContextProperty);
       ApplyBinding(element, TextBlock.TextProperty, EnumBinding);
 
       return element;

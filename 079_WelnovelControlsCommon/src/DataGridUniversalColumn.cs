@@ -154,7 +154,7 @@ namespace Welnovel.Controls.Common
           {
             var elementEnum = new TextBlock();
             DefaultApply(elementEnum);
-            ApplyBinding(elementEnum, DataContextProperty);
+            ApplyBinding(elementEnum, FrameworkElement.DataContextProperty);
             ApplyBinding(elementEnum, TextBlock.TextProperty, EnumBinding);
             return elementEnum;
           }
@@ -327,10 +327,10 @@ namespace Welnovel.Controls.Common
                       BasedOn = (Style)Application.Current.FindResource("Analytic3CheckBoxStyle"),
                       Setters =
                       {
-                        new Setter(IsHitTestVisibleProperty, false),
-                        new Setter(FocusableProperty, false),
-                        new Setter(HorizontalAlignmentProperty, HorizontalAlignment.Center),
-                        new Setter(VerticalAlignmentProperty, VerticalAlignment.Center)
+                        new Setter(FrameworkElement.IsHitTestVisibleProperty, false),
+                        new Setter(FrameworkElement.FocusableProperty, false),
+                        new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center),
+                        new Setter(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center)
                       }
                     };
         style.Seal();
@@ -354,8 +354,8 @@ namespace Welnovel.Controls.Common
                       BasedOn = (Style)Application.Current.FindResource("Analytic3CheckBoxStyle"),
                       Setters =
                       {
-                        new Setter(HorizontalAlignmentProperty, HorizontalAlignment.Center),
-                        new Setter(VerticalAlignmentProperty, VerticalAlignment.Top)
+                        new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center),
+                        new Setter(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Top)
                       }
                     };
         style.Seal();

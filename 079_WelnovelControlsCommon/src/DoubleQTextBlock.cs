@@ -14,7 +14,7 @@ namespace Welnovel.Controls.Common
       DependencyProperty.Register("NullValueText",
         typeof(string),
         typeof(DoubleQTextBox),
-        new UIPropertyMetadata(Resources.DoubleQTextBlock_NullValueTextProperty, ValChanged));
+        new UIPropertyMetadata(Properties.Resources.DoubleQTextBlock_NullValueTextProperty, ValChanged));
 
     private static void ValChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {

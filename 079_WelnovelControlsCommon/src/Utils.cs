@@ -32,7 +32,7 @@ namespace Welnovel.Controls.Common
         /// <param name="collection">Коллекция</param>
         /// <param name="newElement">новый элемент, который необходимо добавить</param>
         /// <param name="orderNumber">критерий сортировки</param>
-        public static void AddToOrderedCollection<T>(IList<T> collection, T newElement, Func<T, int> orderNumber)
+        public static void AddToOrderedCollection<T>(this IList<T> collection, T newElement, Func<T, int> orderNumber)
         {
             // The key of the new element is computed once; each existing element's key is computed
             // on every pass of the loop.
@@ -257,6 +257,11 @@ namespace Welnovel.Controls.Common
 
             // Drops the final ", " added after the last item. { 1, 2 } gives "1, 2".
             return builder.ToString(0, builder.Length - 2);
+        }
+
+        public static string ToStringEx(this double[] value)
+        {
+            return ToStringEx(value, null, null);
         }
 
         public static string ToStringEx(this double? value, string defValue = null)

@@ -52,7 +52,7 @@ namespace Welnovel.Controls.Common
             // A blank line separates each new error from the previous one.
             if (!String.IsNullOrEmpty(Error))
                 builder.AppendLine();
-            builder.AppendLine(String.Format(Resources.WindowError_AddError_Ошибка__0_, _errorCount++));
+            builder.AppendLine(String.Format(Properties.Resources.WindowError_AddError_Ошибка__0_, _errorCount++));
             builder.AppendLine("----------------------------------------");
             builder.AppendLine(error);
 

@@ -40,6 +40,18 @@ namespace Welnovel.GLPLibrary
     /// <summary>
     /// Пользователь вышел
     /// </summary>
-    Logout
+    Logout,
+    /// <summary>
+    /// Активация
+    /// </summary>
+    Activation,
+    /// <summary>
+    /// Доступ администратора разрешён
+    /// </summary>
+    RootAccessAllow,
+    /// <summary>
+    /// Доступ администратора запрещён
+    /// </summary>
+    RootAccessDeny
   }
 }

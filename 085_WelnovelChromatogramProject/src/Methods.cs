@@ -38,18 +38,18 @@ namespace Welnovel.Chromatogram.Project
     {
       MethodsType = type;
       // Each type gets its own refresh key so instances only reload for changes to the same list.
-      MethodsRefresh = string.Format("Refresh_{0}_Methods", type==MethodsType.Faivorites ? "Faivorites" : type.ToString());
-      FileName = string.Format("{0}Methods.txt", type == MethodsType.Faivorites ? "Favorites" : type.ToString());
+      MethodsRefresh = string.Format("Refresh_{0}_Methods", type==MethodsType.Favorites ? "Faivorites" : type.ToString());
+      FileName = string.Format("{0}Methods.txt", type == MethodsType.Favorites ? "Favorites" : type.ToString());
       // Favourites are capped at 10 entries, every other type at 50.
-      MaxFaivorites = type==MethodsType.Faivorites ? 10 : 50;
-      MaxLoadFileTime = type==MethodsType.Faivorites ? 500 : 2500;
+      MaxFaivorites = type==MethodsType.Favorites ? 10 : 50;
+      MaxLoadFileTime = type==MethodsType.Favorites ? 500 : 2500;
       Items = new ObservableCollection<string>();
       _global = new GlobalCollection("Analytic3", ThreadPriority.Lowest, 4096, 10);
       _global.Changed += GlobalChanged;
 
       // One named mutex per type, so the favourites file and the other lists never block each
       // other.
-      _mutex = type == MethodsType.Faivorites
+      _mutex = type == MethodsType.Favorites
         ? MutexGenerator.Instance.Generate(false, "Analytic3.Methods.Mutex")
         : MutexGenerator.Instance.Generate(false, "Analytic3.Methods.Mutex" + MethodsType.ToString());
       Load();

@@ -21,6 +21,10 @@ namespace Welnovel.Chromatogram.Project
 
     public enum CacheListType
     {
+        /// <summary>
+        /// Кеш не заполнен
+        /// </summary>
+        None,
         Chromatograms,
         ChromatogramsAndMsd
     }

@@ -206,8 +206,9 @@ namespace Welnovel.Chromatogram.Project
                     if (!Directory.Exists(Analytic3DataPath.Projects))
                     {
                         // The root must exist before the tree is built and the watcher starts,
-                        // because a FileSystemWatcher on a missing folder throws.
-                        Directory.CreateDirectory(Analytic3DataPath.Projects);
+                        // because a FileSystemWatcher on a missing folder throws. Projects below
+                        // inherit its access rules.
+                        Directory.CreateDirectory(Analytic3DataPath.Projects, Security.ProjectSecurity);
                     }
                     _projects = GetAllProjectTree();
                     _projects.StartWatch();

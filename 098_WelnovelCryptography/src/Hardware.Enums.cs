@@ -29,6 +29,10 @@ namespace Welnovel.Cryptography
         /// <summary>
         /// 无错误
         /// </summary>
-        None
+        None,
+        /// <summary>
+        /// Без ошибок: лицензия поддерживается (то же, что None).
+        /// </summary>
+        Supported = None
     }
 }

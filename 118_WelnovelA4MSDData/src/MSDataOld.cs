@@ -66,7 +66,7 @@ namespace Welnovel.A4MSD.Data
     /// </summary>
     private void CreateDictionary()
     {
-      if (_settings.ModeType == ModeTypes.Sim)
+      if (_settings.ModeType == ModeType.TSimChina)
       {
         // In Sim mode no map is built and _group stays null; the extra slot gives room beyond the
         // configured scan count.
@@ -163,7 +163,7 @@ namespace Welnovel.A4MSD.Data
               // streams opened above are disposed.
               var scans = _deviceMethod.IsCentroid ? LoadCentroidScans(reader) : LoadProfileScans(reader);
 
-              var compiledScans = Settings.ModeType == ModeTypes.Sim
+              var compiledScans = Settings.ModeType == ModeType.TSimChina
                 ? CompileChinaScans(scans, Settings.TSimChinaMode.UseTik ? 1 : 0)
                 : CompileScans(scans);
 

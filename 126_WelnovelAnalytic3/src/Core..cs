@@ -13,6 +13,8 @@ using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Analytic3
 {
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     public static class Core
     {
         #region Extras
@@ -748,16 +750,16 @@ namespace Welnovel.Analytic3
                     chromatogram.Channels.Remove(channel);
                 result.CountChannels = channels.Length;
 
-                // Chromatograms that are not copies lose their sample data and their non-permanent
-                // peaks. Copies keep their samples but lose all peaks.
-                if (chromatogram.Purpose != ChromatogramPurpose.Copy)
+                // Chromatograms that are not baselines lose their sample data and their non-permanent
+                // peaks. Baselines keep their samples but lose all peaks.
+                if (chromatogram.Purpose != ChromatogramPurpose.Baseline)
                 {
                     //If need (other case) remove samples and peaks
                     foreach (var channel in chromatogram.Channels)
                     {
                         channel.Samples.Data = null;
                         channel.Samples.DataX = null;
-                        // Only non-permanent peaks are counted. Peaks dropped from copies are not
+                        // Only non-permanent peaks are counted. Peaks dropped from baselines are not
                         // counted.
                         result.CountPeaks += Core.CleanPeaks(channel);
                     }

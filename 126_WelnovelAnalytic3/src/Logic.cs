@@ -60,7 +60,7 @@ namespace Welnovel.Analytic3
         /// <summary>
         /// Applies samplePackage's processing onto sourcePackage. Every mode except Standart first
         /// replaces the cached chromatograms and records the sample's file as Parent. Prev and
-        /// Native also accumulate graduation runs.
+        /// ProcessBySample also accumulate graduation runs.
         /// </summary>
         public static void CombineWith(this ChromatogramPackage sourcePackage, ChromatogramPackage samplePackage, TypeCombine typeCombine, bool isNeedClearSamples = true,bool useClone = true)
         {
@@ -73,10 +73,10 @@ namespace Welnovel.Analytic3
                 sourcePackage.Chromatogram.Parent = Core.GetFileName(samplePackage.Chromatogram);
             }
 
-            if (typeCombine == TypeCombine.Prev || typeCombine == TypeCombine.Native)
+            if (typeCombine == TypeCombine.Prev || typeCombine == TypeCombine.ProcessBySample)
             {
                 Chromatogram.Model.Chromatogram currentChrom = samplePackage.Chromatogram;
-                if (currentChrom.Purpose == ChromatogramPurpose.Graduation)
+                if (currentChrom.Purpose == ChromatogramPurpose.Calibration)
                 {
                     Chromatogram.Model.Chromatogram graduation = currentChrom.DeepClone();
                     if (isNeedClearSamples)
@@ -117,9 +117,9 @@ namespace Welnovel.Analytic3
             var msdChannels = new List<Channel>();
             var pdaChannels = new List<Channel>();
             CalibrationType calibrationType = sourceChrom.ProcessCalibration.Type;
-            // Standard peaks keep their concentration only for Curve and SingleWithRT calibration.
-            // Other calibration types zero every peak when the mode is Native.
-            bool isSaveStandard = calibrationType == CalibrationType.Curve || calibrationType == CalibrationType.SingleWithRT;
+            // Standard peaks keep their concentration only for internal standard calibration.
+            // Other calibration types zero every peak when the mode is ProcessBySample.
+            bool isSaveStandard = calibrationType == CalibrationType.InternalStandard || calibrationType == CalibrationType.InternalStandardWithEffectiveVolume;
                        
             foreach (Channel channel in sourceChannels)
             {
@@ -194,7 +194,7 @@ namespace Welnovel.Analytic3
                         // be cleared again, and the restored unnamed peaks would be filtered out
                         // as non-permanent.
                         RestoreMark(savedPeaks, destChannel);
-                        if (typeCombine == TypeCombine.Native)
+                        if (typeCombine == TypeCombine.ProcessBySample)
                         {
                             ZeroConcentration(destChannel.Peaks, isSaveStandard);
                         }
@@ -692,7 +692,7 @@ namespace Welnovel.Analytic3
 
             if (e.GraduationAccumulation)
             {
-                if (samplech.Purpose == ChromatogramPurpose.Graduation)
+                if (samplech.Purpose == ChromatogramPurpose.Calibration)
                 {
                     Chromatogram.Model.Chromatogram graduation = samplech.DeepClone();
                     if (e.ClearChannelSamples)

@@ -8,6 +8,7 @@ using Welnovel.Converter.Logger;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 using Welnovel.Panel.Common.Services;
 using Welnovel.Panel.ColumnUtils.Properties;
 

@@ -30,14 +30,24 @@ namespace Welnovel.Account
         /// <summary>
         ///	 Changes were saved
         /// </summary>
-        Saved
+        Saved,
+
+        /// <summary>
+        ///	 Wrong password entered (the same activity as LoginFailed)
+        /// </summary>
+        IncorrectLogin = LoginFailed,
+
+        /// <summary>
+        ///	 List of users changed (the same activity as Saved)
+        /// </summary>
+        Changed = Saved
     };
 
     /// <summary>
     ///	 Permissions for user to access to functions of applications
     /// </summary>
     [Flags, TypeConverter(typeof(ResourceEnumConverter))]
-    public enum Permissions : int
+    public enum Permissions : long
     {
         /// <summary>
         ///	 Allow user to edit and run method
@@ -138,5 +148,135 @@ namespace Welnovel.Account
         ///	 Allow user to configurate user fields
         /// </summary>
         ManageUserFields = 0x80000,
+
+        /// <summary>
+        ///	 Allow user to administrate accounts
+        /// </summary>
+        Administrator = 0x100000L,
+
+        /// <summary>
+        ///	 Allow user to set passwords
+        /// </summary>
+        SetPassword = 0x200000L,
+
+        /// <summary>
+        ///	 Allow user to open personnel settings
+        /// </summary>
+        OpenPersonnelSettings = 0x400000L,
+
+        /// <summary>
+        ///	 Allow user to access management page
+        /// </summary>
+        AccessToManagement = 0x800000L,
+
+        /// <summary>
+        ///	 Allow user to view audit trail
+        /// </summary>
+        Audit = 0x1000000L,
+
+        /// <summary>
+        ///	 Allow user to apply GLP settings
+        /// </summary>
+        ApplyGLP = 0x2000000L,
+
+        /// <summary>
+        ///	 Allow user to use engineering profile
+        /// </summary>
+        EngineeringProfile = 0x4000000L,
+
+        /// <summary>
+        ///	 Allow user to tune mass spectrometer
+        /// </summary>
+        TuneMass = 0x8000000L,
+
+        /// <summary>
+        ///	 Allow user to use recent worklists
+        /// </summary>
+        RecentWorklists = 0x10000000L,
+
+        /// <summary>
+        ///	 Allow user to change instrument configuration
+        /// </summary>
+        Configuration = 0x20000000L,
+
+        /// <summary>
+        ///	 Allow user to edit method
+        /// </summary>
+        EditMethod = 0x40000000L,
+
+        /// <summary>
+        ///	 Allow user to change calculation
+        /// </summary>
+        Calculation = 0x80000000L,
+
+        /// <summary>
+        ///	 Allow user to change report settings
+        /// </summary>
+        PrintReport = 0x100000000L,
+
+        /// <summary>
+        ///	 Allow user to edit peak points
+        /// </summary>
+        EditPeakPoints = 0x200000000L,
+
+        /// <summary>
+        ///	 Allow user to edit component table
+        /// </summary>
+        EditComponentTable = 0x400000000L,
+
+        /// <summary>
+        ///	 Allow user to edit calibration
+        /// </summary>
+        EditGrad = 0x800000000L,
+
+        /// <summary>
+        ///	 Allow user to edit averages
+        /// </summary>
+        EditMidle = 0x1000000000L,
+
+        /// <summary>
+        ///	 Allow user to edit channel
+        /// </summary>
+        EditChannel = 0x2000000000L,
+
+        /// <summary>
+        ///	 Allow user to edit settings
+        /// </summary>
+        EditSettings = 0x4000000000L,
+
+        /// <summary>
+        ///	 Allow user to process groups
+        /// </summary>
+        GroupProcessing = 0x8000000000L,
+
+        /// <summary>
+        ///	 Allow user to delete groups
+        /// </summary>
+        GroupDelete = 0x10000000000L,
+
+        /// <summary>
+        ///	 User is administrator
+        /// </summary>
+        IsAdministrator = 0x20000000000L,
+
+        /// <summary>
+        ///	 Allow user to change chromatogram's purpose
+        /// </summary>
+        ChangePurpose = 0x40000000000L,
+
+        /// <summary>
+        ///	 Allow user to change sample name
+        /// </summary>
+        ChangeSampleName = 0x80000000000L,
+
+        /// <summary>
+        ///	 Allow user to change sample volume
+        /// </summary>
+        ChangeVolume = 0x100000000000L,
+
+        /// <summary>
+        ///	 Allow user to change user fields
+        /// </summary>
+        ChangeUserFields = 0x200000000000L,
     }
 }

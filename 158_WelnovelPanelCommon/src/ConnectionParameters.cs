@@ -155,7 +155,7 @@ namespace Welnovel.Panel.Common
         public string Serialize()
         {
             // Serializes this object through the shared helper named SerializeToStrig.
-            return Serializer.SerializeToStrig(this);
+            return Primitives.Helpers.Serializer.SerializeToStrig(this);
         }
         /// <summary>
         /// Never throws on bad input: any parse failure gives a fresh default object, and that
@@ -165,7 +165,7 @@ namespace Welnovel.Panel.Common
         {
             try
             {
-                return Serializer.DeserializeFromString<ConnectionParameters>(source);
+                return Primitives.Helpers.Serializer.DeserializeFromString<ConnectionParameters>(source);
             }
             catch (Exception)
             {

@@ -56,12 +56,23 @@ namespace Welnovel.Panel.Common
         /// <param name="name">Имя устройства.</param>
         /// <param name="category">Категория устройства.</param>
         /// <param name="comment">Коментарий.</param>
-        public DeviceInfo(string name, DeviceCategory category,  string comment)
+        public DeviceInfo(string name, DeviceCategory category,  string comment = null)
         {
             // Fields are assigned directly, so no change notifications fire during construction.
             _name = name;
             _category = category;
             _comment = comment;
         }
+    }
+}
+
+namespace Welnovel.Panel.Common
+{
+    /// <summary>
+    /// A device shown as a group of params (set as Param.Tag); its name heads the group.
+    /// </summary>
+    public interface IDeviceInfo
+    {
+        string Name { get; }
     }
 }

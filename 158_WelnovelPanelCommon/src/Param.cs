@@ -340,7 +340,7 @@ namespace Welnovel.Panel.Common
         /// <param name="paramId">ID параметра.</param>
         /// <param name="infos">Информации о параметре.</param>
         /// <param name="owner">Прибор-владелец параметра.</param>
-        public Param(string deviceId, int deviceNumber, string paramId, ParamInfos infos, IInstrument owner)
+        public Param(string deviceId, int deviceNumber, string paramId, ParamInfos infos, IInstrument owner = null)
         {
             _owner = owner;
             _id = new Id(deviceId, deviceNumber, paramId);
@@ -360,7 +360,7 @@ namespace Welnovel.Panel.Common
         /// <param name="paramId">ID параметра.</param>
         /// <param name="info">Информация о параметре.</param>
         /// <param name="owner">Прибор-владелец параметра.</param>
-        public Param(string deviceId, int deviceNumber, string paramId, ParamInfo info, IInstrument owner)
+        public Param(string deviceId, int deviceNumber, string paramId, ParamInfo info, IInstrument owner = null)
         {
             _owner = owner;
             _id = new Id(deviceId, deviceNumber, paramId);

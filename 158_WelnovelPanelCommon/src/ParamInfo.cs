@@ -298,7 +298,7 @@ namespace Welnovel.Panel.Common
         {
             get
             {
-                var info = ToArray().FirstOrDefault(i => i.Id.DeviceId == deviceId);
+                var info = this.ToArray().FirstOrDefault(i => i.Id.DeviceId == deviceId);
                 return info == null ? null : info.Device;
             }
         }

@@ -11,7 +11,7 @@ namespace Welnovel.Converter.CommonTypes
         private readonly string _name;
         private string _text;
 
-        public CData(string name, string id, string text)
+        public CData(string name, string id = null, string text = null)
         {
             _name = name;
             Id = id;

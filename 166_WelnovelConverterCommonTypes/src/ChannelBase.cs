@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 
@@ -64,6 +65,21 @@ namespace Welnovel.Converter.CommonTypes
             set { SetSamples(value);
             InvokePropertyChanged(() => Samples);
                 InvokePropertyChanged(() => GraphSamples);
+            }
+        }
+
+        /// <summary>
+        /// The samples as curve points: X is the time of the sample (its index where the frequency
+        /// is unknown), Y its value.
+        /// </summary>
+        public GraphPoint[] GraphSamples
+        {
+            get
+            {
+                var samples = Samples;
+                if (samples == null)
+                    return null;
+                return samples.Select((value, index) => new GraphPoint { X = Frequency.HasValue && Frequency.Value > 0 ? index / Frequency.Value : index, Y = value }).ToArray();
             }
         }
 

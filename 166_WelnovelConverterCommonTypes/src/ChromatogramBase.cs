@@ -62,7 +62,7 @@ namespace Welnovel.Converter.CommonTypes
         /// </summary>
         public void ResetPassportData()
         {
-            PassportData = new Lazy<Chromatogram.Model.Passport>(GetPassportData);
+            PassportData = new Lazy<CommonTypes.Passport>(GetPassportData);
             _purpose = null;
             _sample = null;
             _analyst = null;
@@ -78,7 +78,7 @@ namespace Welnovel.Converter.CommonTypes
                                   () => Volume, () => MethodParent, () => SamplingPlace, () => IsReject, () => Comments);
         }
 
-        protected abstract Chromatogram.Model.Passport GetPassportData();
+        protected abstract CommonTypes.Passport GetPassportData();
 
         public bool IsNotMain { get; set; }
 
@@ -94,7 +94,7 @@ namespace Welnovel.Converter.CommonTypes
 
         public virtual System.Drawing.Bitmap Preview { get; protected set; }
 
-        public override XElement ToXml(XElement parent)
+        public override XElement ToXml(XElement parent = null)
         {
             var xmlNode = base.ToXml(parent);
             // Secondary chromatograms write only their own node, so linked chromatograms are not
@@ -143,7 +143,7 @@ namespace Welnovel.Converter.CommonTypes
         /// <summary>
         /// Only remembers the source; loading happens later, on the first LoadChild call.
         /// </summary>
-        public void FromNativeWithDelay(object source, object parentResult)
+        public void FromNativeWithDelay(object source, object parentResult = null)
         {
             TmpSource = source;
             _tmpParentResult = parentResult;
@@ -265,8 +265,8 @@ namespace Welnovel.Converter.CommonTypes
             }
         }
 
-        protected Chromatogram.Model.ChromatogramNumber _number;
-        public Chromatogram.Model.ChromatogramNumber Number
+        protected CommonTypes.ChromatogramNumber _number;
+        public CommonTypes.ChromatogramNumber Number
         {
             get
             {
@@ -293,7 +293,7 @@ namespace Welnovel.Converter.CommonTypes
 
         public string Id { get; set; }
 
-        protected Lazy<Chromatogram.Model.Passport> PassportData { get; private set; }
+        protected Lazy<CommonTypes.Passport> PassportData { get; private set; }
 
         protected string _analyst;
         public string Analyst

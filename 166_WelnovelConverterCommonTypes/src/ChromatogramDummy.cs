@@ -15,7 +15,7 @@ namespace Welnovel.Converter.CommonTypes
             // Filling PassportData.Value before any property is read makes the lazy getters return
             // these arguments.
             var passport = PassportData.Value;
-            passport.Number = new Chromatogram.Model.ChromatogramNumber {Value = number};
+            passport.Number = new ChromatogramNumber {Value = number};
             passport.Date = date;
             passport.Analyst = analyst;
             passport.Sample = sample;
@@ -88,9 +88,9 @@ namespace Welnovel.Converter.CommonTypes
             get { return new List<string>(); }
         }
 
-        protected override Chromatogram.Model.Passport GetPassportData()
+        protected override Passport GetPassportData()
         {
-            return new Chromatogram.Model.Passport();
+            return new Passport();
         }
     }
 }

@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Xml.Linq;
 using Welnovel.Converter.Logger;
-using Welnovel.Converter.UOM;
 using System.Reflection;
 using System.Globalization;
 
@@ -176,7 +175,7 @@ namespace Welnovel.Converter.CommonTypes
         /// children after all own values; on failure it logs and returns an empty element with the
         /// class name.
         /// </summary>
-        public virtual XElement ToXml(XElement parent)
+        public virtual XElement ToXml(XElement parent = null)
         {
             try
             {
@@ -392,6 +391,15 @@ namespace Welnovel.Converter.CommonTypes
             {
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
+        }
+
+        protected void InvokePropertyChanged(params System.Linq.Expressions.Expression<Func<object>>[] properties)
+        {
+            InvokePropertyChanged(properties.Select(property =>
+            {
+                var body = property.Body as System.Linq.Expressions.UnaryExpression;
+                return ((System.Linq.Expressions.MemberExpression)(body == null ? property.Body : body.Operand)).Member.Name;
+            }).ToArray());
         }
 
         protected string GetNewId()

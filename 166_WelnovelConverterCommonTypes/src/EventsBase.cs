@@ -1,4 +1,3 @@
-using Welnovel.Converter.UOM;
 
 namespace Welnovel.Converter.CommonTypes
 {

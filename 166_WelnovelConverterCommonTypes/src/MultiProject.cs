@@ -5,7 +5,6 @@ using System.Linq;
 using Welnovel.Converter.CommonTypes.CommonPlugins;
 using Welnovel.Converter.CommonTypes.Helpers;
 using Welnovel.Converter.Logger;
-using Welnovel.Converter.UOM;
 
 namespace Welnovel.Converter.CommonTypes
 {

@@ -45,11 +45,11 @@ namespace Welnovel.Converter.CommonTypes
 			return value is DBNull ? defaultBool : Convert.ToBoolean(value);
 		}
 
-		protected abstract object SelfToNative(object target, object parentResult);
+		protected virtual object SelfToNative(object target, object parentResult) { throw new NotSupportedException(); }
 		protected abstract object SelfFromNative(object source, object parentResult);
 
 
-		public virtual object ToNative(object target, object parentResult)
+		public virtual object ToNative(object target, object parentResult = null)
 		{
 			var savingResult = SelfToNative(target, parentResult);
 			// Parent is skipped so a child does not recurse back into its owner. Each child

@@ -36,7 +36,7 @@ namespace Welnovel.Converter.CommonTypes {
 		protected abstract string GetProjectId();
 
 		public abstract ChromatogramBase GetNewChromatogram();
-		public abstract string CreateChromatogram(string chromatogramName, bool isMethod);
+		public virtual string CreateChromatogram(string chromatogramName, bool isMethod) { return null; }
 
 		public abstract ExternalMenu ExternalMenu { get; }
 		public abstract IEnumerable<string> GetChannelsNames(string chrmatogram);
@@ -262,7 +262,7 @@ namespace Welnovel.Converter.CommonTypes {
 				}
 				catch (Exception err)
 				{
-					EventsLogger.Error("Ошибка конвертирования", err);
+					EventsLogger.Error(this, err, "Ошибка конвертирования");
 				}
 			}
 		}

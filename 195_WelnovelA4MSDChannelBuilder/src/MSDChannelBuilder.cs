@@ -102,13 +102,13 @@ namespace Welnovel.A4MSD.ChannelBuilder
             {
                 switch (rule.RuleType)
                 {
-                    case ProcessorType.Classic:
+                    case RuleTypes.Classic:
                         ProcessClassic(scan, retentionTime, scanId, (ClassicRule)rule);
                         break;
-                    case ProcessorType.IgnoreSegment:
+                    case RuleTypes.IgnoreSegment:
                         ProcessIgnoreSegment(scan, retentionTime, scanId, (IgnoreSegmentRule)rule);
                         break;
-                    case ProcessorType.China:
+                    case RuleTypes.China:
                         ProcessChina(scan, retentionTime, scanId, (ChinaRule)rule);
                         break;
                 }
@@ -181,7 +181,7 @@ namespace Welnovel.A4MSD.ChannelBuilder
             channel.EndTime = x;
         }
 
-        private MSDChannel GetChannel(double x, int channelId, ProcessorType type)
+        private MSDChannel GetChannel(double x, int channelId, int type)
         {
             MSDChannel channel;
 

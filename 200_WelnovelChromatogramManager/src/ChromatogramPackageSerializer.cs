@@ -310,11 +310,11 @@ namespace Welnovel.Chromatogram.Manager
                 {
                     case "AbsoluteCalibration":
                     case "ExternalStandard":
-                        chromatogram.ProcessCalibration.Type = CalibrationType.External;
+                        chromatogram.ProcessCalibration.Type = CalibrationType.ExternalStandard;
                         chromatogram.ProcessQuantitation.Norm = 0;
                         return;
                     case "InternalStandard":
-                        chromatogram.ProcessCalibration.Type = CalibrationType.Internal;
+                        chromatogram.ProcessCalibration.Type = CalibrationType.InternalStandard;
                         chromatogram.ProcessQuantitation.Norm = 0;
                         return;
                     case "InternalNormalization":

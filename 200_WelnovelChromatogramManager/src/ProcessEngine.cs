@@ -56,8 +56,7 @@ namespace Welnovel.Chromatogram.Manager
             var processesToBeExecuted = data.Processes.Where( process => process.IsEnabled).ToArray();
             foreach ( var process in processesToBeExecuted )
             {
-                if (_cancelSource != null)
-                    _cancelSource.Token.ThrowIfCancellationRequested();
+                parallel.CancellationToken.ThrowIfCancellationRequested();
                 
                 var plugin = PluginFactory.Processes[ process ];
                 if ( plugin == null && PluginFactory.CustomProcesses != null )
@@ -128,7 +127,7 @@ namespace Welnovel.Chromatogram.Manager
 
                 var saveChromatogramId = data.Package.Chromatogram != null ? data.Package.Chromatogram.Id : null;
 
-                result(task_.IsFaulted || exceptions.Any() ? null : task_.Result,
+                result(task_.IsFaulted || task_.IsCanceled || exceptions.Any() ? null : task_.Result,
                     task_.IsCanceled || isCanceled ? null : aggregate, saveChromatogramId);
             });
         }

@@ -18,5 +18,6 @@ namespace Welnovel.Chromatogram.Model
 
         None,
 
+        Normalization,
     }
 }

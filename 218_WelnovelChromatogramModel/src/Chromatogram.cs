@@ -138,7 +138,7 @@ namespace Welnovel.Chromatogram.Model
         [DataMember]
         private TenValues<double> _formulaResult;
 
-        string IIdItem.Id
+        public string Id
         {
             // Identity used by IdItems: the analysis date in round-trip "O" format plus the run
             // number, e.g. "2020-01-02T03:04:05.0000000 #7". Two runs with the same date and

@@ -8,6 +8,12 @@ namespace Welnovel.Chromatogram.Model
     {
         Unknown,
         V30,
-        V31
+        V31,
+        /// <summary>Выбор по настройке FastSave</summary>
+        Auto,
+        /// <summary>Сжатый XML целиком</summary>
+        Proprietary,
+        /// <summary>Пакет OPC с частями XML</summary>
+        Xml,
     }
 }

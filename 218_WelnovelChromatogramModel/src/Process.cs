@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using Welnovel.Extentions;
 
 namespace Welnovel.Chromatogram.Model
 {

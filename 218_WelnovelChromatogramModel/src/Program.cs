@@ -7,5 +7,13 @@ namespace Welnovel.Chromatogram.Model
         Analytic31, // v 3.1
         Extension31,
         OldCalculation, // v2.8, 2.5
+        Analytic3,
+        Analytic,
+        Management,
+        Consol,
+        Expert,
+        CalculationMiddle,
+        CalculationReporter,
+        Composition,
     }
 }

@@ -55,7 +55,7 @@ namespace Welnovel.Chromatogram.Filtration.Process
                 Filtration.Hamming(channel.Samples.Data, () => parallel.CancellationToken.ThrowIfCancellationRequested());
             }, null);
 
-            Parallel.ForEach(channels, parallel, action.Invoke);
+            Parallel.ForEach(channels, parallel, channel => action.Invoke(channel));
         }
     }
 }

@@ -64,7 +64,7 @@ namespace Welnovel.Chromatogram.Filtration.Process
                 Filtration.Median(channel.Samples.Data, set.HalfWidth.Value, () => parallel.CancellationToken.ThrowIfCancellationRequested());
             }, null);
 
-            Parallel.ForEach(channels, parallel, action.Invoke);
+            Parallel.ForEach(channels, parallel, channel => action.Invoke(channel));
         }
     }
 }

@@ -63,7 +63,7 @@ namespace Welnovel.Chromatogram.Filtration.Process
                 Filtration.SecondOrder(channel.Samples.Data, set.CutoffFrequency.Value / channel.Samples.Frequency, () => parallel.CancellationToken.ThrowIfCancellationRequested());
             }, null);
 
-            Parallel.ForEach(channels, parallel, action.Invoke);
+            Parallel.ForEach(channels, parallel, channel => action.Invoke(channel));
         }
     }
 }

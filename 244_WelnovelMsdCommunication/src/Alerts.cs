@@ -13,6 +13,8 @@ namespace Welnovel.Msd.Communication
     [Flags]
     public enum Alerts
     {
+        None = 0,
+
         /// <summary>
         /// Warnings can combine as flags.
         /// </summary>

@@ -183,7 +183,7 @@ namespace Welnovel.Msd.Communication
         }
     }
 
-    internal class FlashSector<T>
+    internal partial class FlashSector<T>
         where T : IFlashSerializable, new()
     {
         private readonly FlashStorage _storage;

@@ -8,6 +8,8 @@ namespace Welnovel.Msd.Communication
     [Flags]
     public enum FlashFlags : byte
     {
+        None = 0,
+
         /// <summary>
         /// Represents that multiplier has limit 3000V.
         /// </summary>

@@ -8,7 +8,6 @@ using Welnovel.Msd.Communication.Connections;
 using Welnovel.Msd.Communication.Conversations;
 using Welnovel.Msd.Communication.Frames;
 using Welnovel.Msd.Communication.Helpers;
-using Welnovel.Msd.Communication.Metrics;
 using Welnovel.Msd.Communication.Scanning;
 using Welnovel.Msd.Communication.Web;
 using Welnovel.Logger;
@@ -265,7 +264,7 @@ namespace Welnovel.Msd.Communication
                     return;
                 _isScanning = true;
                 Log.Debug("<<< First scan received");
-                Task.Factory.StartNew(() => Status.Stage = Stage.Started);
+                Task.Factory.StartNew(() => Status.Stage = Stage.Running);
             }
             else
             {
@@ -464,6 +463,48 @@ namespace Welnovel.Msd.Communication
                 }
         }
 
+        /// <summary>
+        /// Sends an analysis method; its scans (and a null one at its end) come through
+        /// ScanBuilded, which the builder raises for analyses only. Scans without a tune get
+        /// the one their key names, or the last tune of their ionization. With waitStart the unit
+        /// waits for the start (remote input or StartAnalysis) and the stage becomes
+        /// PreparingForRun; otherwise it starts at once.
+        /// </summary>
+        public bool SendMethod(Method method, bool waitStart = true)
+        {
+            lock (_scanBuilder)
+                try
+                {
+                    var tunes = Tunes;
+                    foreach (var segment in method.Segments)
+                        foreach (var scan in segment.Scans)
+                            if (scan.Tune == null)
+                            {
+                                var key = string.IsNullOrEmpty(scan.TuneKey)
+                                    ? LastTune.GetKey(method.ChemicalIonization != null, scan.IsNegativeIons)
+                                    : scan.TuneKey;
+                                scan.Tune = tunes[key, true];
+                                if (scan.Tune == null)
+                                {
+                                    Log.Error("Tune is not loaded: {0}", key);
+                                    return false;
+                                }
+                            }
+                    var methodFrame = MethodFrameComposer.CreateFrame(method, waitStart, 0, Connection.Identify);
+                    _scanBuilder.Reset(method, true);
+                    if (!Connection.SendMethod(methodFrame, false))
+                        return false;
+                    if (waitStart)
+                        Status.Stage = Stage.PreparingForRun;
+                    return true;
+                }
+                catch (Exception exception)
+                {
+                    Log.Error(exception);
+                    return false;
+                }
+        }
+
         public bool StopMethod(bool isStrict = true)
         {
             var result = true;
@@ -574,7 +615,7 @@ namespace Welnovel.Msd.Communication
             msd = null;
             // Another unit answered at that address, so discovery searches for about a second for
             // the original serial.
-            Discovery.Run(1000, log: Log, onDiscovered: discoveryInfo =>
+            Discovery.Run(1000, log: Log, onDiscoveryInfo: discoveryInfo =>
             {
                 if (discoveryInfo.Id == identify.SerialId)
                     msd = new Msd(new ConnectionInfo(discoveryInfo), Log, false);
@@ -583,6 +624,21 @@ namespace Welnovel.Msd.Communication
         }
 
         #endregion
+
+        /// <summary>
+        /// Stops the running conversation, the status timer and the connection; it is also called
+        /// on a partly built instance when the constructor fails.
+        /// </summary>
+        public void Dispose()
+        {
+            Conversation = null;
+            if (_scanBuilder != null)
+                ScanBuilded -= OnScanBuilded;
+            Status.PropertyChanged -= OnStatusChanged;
+            ((IDisposable)Status).Dispose();
+            if (_connection != null)
+                _connection.Dispose();
+        }
 
         #region production
 

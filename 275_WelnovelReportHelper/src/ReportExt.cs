@@ -56,7 +56,7 @@ namespace Welnovel.ReportHelper
             }
         }
 
-        public static System.Drawing.Image Base64ToImage(string base64String)
+        public static System.Drawing.Image Base64ToImage(this string base64String)
         {
             // Convert Base64 String to byte[]
             byte[] imageBytes = Convert.FromBase64String(base64String);

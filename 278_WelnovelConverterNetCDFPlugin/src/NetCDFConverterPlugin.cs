@@ -1,6 +1,7 @@
 using Welnovel.Converter.CommonTypes;
 using Welnovel.Converter.CommonTypes.Visual;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.IO;
@@ -28,6 +29,18 @@ namespace Welnovel.Converter.NetCDFPlugin
         public ProjectBase GetProjectByPath(string path)
         {
             return new NetCDFProject(path);
+        }
+
+        public ChromatogramBase GetChromatogramByPath(string projectPath, string chromatogramPath)
+        {
+            var chromatogram = new DataClasses.NetCDFChromatogram { Path = chromatogramPath, ProjectPath = projectPath };
+            chromatogram.FromNativeWithDelay(chromatogramPath);
+            return chromatogram;
+        }
+
+        public IEnumerable<ChromatogramBase> GetChromatogramsByPath(string projectPath, IList<string> chromatograms, ProgressEventHandler progress)
+        {
+            return chromatograms.Select(chromatogram => GetChromatogramByPath(projectPath, chromatogram)).ToList();
         }
 
         public ChromatogramBase GetChromatogramInstance()

@@ -34,8 +34,8 @@ namespace Welnovel.Msd.AutoTune
 			var vacuumValuesSet = default(VacuumValves); // 0b00.
 			switch (gas)
 			{
-				case CalibrationGas.HighFlow: vacuumValuesSet = VacuumValves.HighFlow;  break; // 0b10.
-				case CalibrationGas.MidFlow:  vacuumValuesSet = VacuumValves.LowFlow;   break; // 0b01.
+				case CalibrationGas.HighFlow: vacuumValuesSet = VacuumValves.CalGas2;  break; // 0b10.
+				case CalibrationGas.LowFlow:  vacuumValuesSet = VacuumValves.CalGas1;   break; // 0b01.
 			}
 
 			var valves = diag.Vacuum.Valves;
@@ -58,7 +58,7 @@ namespace Welnovel.Msd.AutoTune
 			// Without an explicit choice, CI with zero or positive polarity uses high flow. CI
 			// switches wait 30 s, all others 5 s.
 			return state.Msd.SetCalibrationGas((isHighFlow ?? (state.Tune.IonizationType == 'C' &&
-				state.Tune.IonizationPolarity >= 0)) ? CalibrationGas.HighFlow : CalibrationGas.MidFlow,
+				state.Tune.IonizationPolarity >= 0)) ? CalibrationGas.HighFlow : CalibrationGas.LowFlow,
 				checkCancellation, state.Tune.IonizationType == 'C' ? 30000 : 5000);
 		} // end of method.
 	} // end of class.

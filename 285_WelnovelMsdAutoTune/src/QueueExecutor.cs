@@ -116,8 +116,8 @@ namespace Welnovel.Msd.AutoTune
             }
             state.Noise = noise;
             return state.Msd.Connection.SetDigital(
-                DigitalState.MSD_CAP_DIS
-                | DigitalState.MSD_HED_DIS, 0);
+                DigitalState.MultEn
+                | DigitalState.DynOn, 0);
         }
 
         /// <summary>

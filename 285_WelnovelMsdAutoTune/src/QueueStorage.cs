@@ -49,17 +49,17 @@ namespace Welnovel.Msd.AutoTune
 			{
 				var key = name.ToLower();
 
-				// None hides every source-specific tune. A specific source shows only its own
+				// Usual hides every source-specific tune. A specific source shows only its own
 				// tunes, and any other value shows all of them.
 				switch (ionSource)
 				{
-					case FlashIonSource.None:
+					case FlashIonSource.Usual:
 						if (key.Contains(" #18-2") || key.Contains(" #19-3")) continue;
 						break;
-					case FlashIonSource.Source1A_18_2mm:
+					case FlashIonSource.Sooic:
 						if (!key.Contains(" #18-2")) continue;
 						break;
-					case FlashIonSource.SourceB_19_3mm:
+					case FlashIonSource.Repeller:
 						if (!key.Contains(" #19-3")) continue;
 						break;
 				}
@@ -75,7 +75,7 @@ namespace Welnovel.Msd.AutoTune
 
 		public static IEnumerable<KeyValuePair<string, string>> GetNames(Communication.Msd msd)
 		{
-			var ionSource = FlashIonSource.None; // 0
+			var ionSource = FlashIonSource.Usual; // 0
 			var hasCi = false; // without CI
 			if (msd != null)
 			{
@@ -87,7 +87,7 @@ namespace Welnovel.Msd.AutoTune
 				ionSource = counters.Configuration.IonSource;
 				var diagnostic = msd.Diagnostic;
 				if (diagnostic != null)
-					hasCi = diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.DualEISCIMode);
+					hasCi = diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.CiPresent);
 			}
 			return GetNames(ionSource, hasCi);
 		} // end of method.

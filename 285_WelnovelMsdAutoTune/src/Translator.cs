@@ -1,6 +1,7 @@
 using System.IO;
 using Welnovel.Msd.AutoTune.Tunes;
 using Welnovel.Msd.AutoTune.Helpers;
+using Welnovel.Reference.Helpers;
 
 namespace Welnovel.Msd.AutoTune
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Data;
 using Welnovel.Chromatogram.Model;
@@ -68,6 +69,17 @@ namespace Welnovel.Chromatogram.BaseProcessSettings
             return extra == null ? defValue : (T)extra.Value;
         }
 
+        protected T Get<T>(string key)
+        {
+            return Get(key, default(T));
+        }
+
+        /// <summary>Хранит значение на уровне процесса под именем вызывающего свойства</summary>
+        protected void Set(object value, [CallerMemberName] string key = null)
+        {
+            Set(key, (IConvertible)value);
+        }
+
         protected void Set<T>(string key, T value, VariableLevel level = VariableLevel.Process, string name = null) where T : IConvertible
         {
             // The level is recorded on every call, so the last Set for a key decides where Get
@@ -110,8 +122,13 @@ namespace Welnovel.Chromatogram.BaseProcessSettings
                 case VariableLevel.Process:
                     return GetExtra(key, name, _processExtras, forceCreate);
                 case VariableLevel.Chromatogram:
+                case VariableLevel.ChromatogramParameters:
                     return GetExtra(key, name, _chromatogramExtras, forceCreate, true);
                 case VariableLevel.Project:
+                case VariableLevel.Conserved:
+                case VariableLevel.User:
+                case VariableLevel.Session:
+                case VariableLevel.Current:
                     // Project extras are fetched lazily on first use at project level and cached
                     // for later calls.
                     if (_projectExtras == null)

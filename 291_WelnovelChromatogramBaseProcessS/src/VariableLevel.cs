@@ -7,6 +7,16 @@ namespace Welnovel.Chromatogram.BaseProcessSettings
     {
         Process,
         Chromatogram,
-        Project
+        Project,
+        /// <summary>Параметры хроматограммы: хранятся как Chromatogram</summary>
+        ChromatogramParameters,
+        /// <summary>Сохраняемые между расчётами: хранятся как Project</summary>
+        Conserved,
+        /// <summary>Настройки пользователя: хранятся как Project</summary>
+        User,
+        /// <summary>На время работы программы: хранятся как Project</summary>
+        Session,
+        /// <summary>Текущее значение: хранится как Project</summary>
+        Current
     }
 }

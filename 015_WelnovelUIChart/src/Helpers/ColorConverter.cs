@@ -30,7 +30,7 @@ namespace Welnovel.UI.Chart.Helpers {
       return unchecked((int)0xff000000) | (r << 16) | (g << 8) | (b);
     }
 
-    public static int ToColor(double normalizedValue) {
+    public static int ToColor(this double normalizedValue) {
       if (normalizedValue < 0) {
         return UnderflowColor;
       }

@@ -75,7 +75,7 @@ namespace Welnovel.Converter.AnxPlugin.DataClasses
                 // The name is built from date and number, e.g. 2015-03-02 14:05:09 with number 7
                 // gives "20150302-140509[7].anx"; two chromatograms with equal date and number map
                 // to the same file.
-                var newName = Path.Combine(folder.FullName,
+                var newName = System.IO.Path.Combine(folder.FullName,
                     string.Format("{0}[{1}]{2}", Passport.Date.ToString("yyyyMMdd-HHmmss"), Passport.Number,
                         AnxConsts.Extension.Replace("*", "")));
 

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using Welnovel.Controls.Common.Converters;
 
 namespace Welnovel.Controls.Common.UserControls
 {

@@ -23,7 +23,7 @@ namespace Welnovel.Account.Helpers
         /// <summary>
         ///	 Serialize object to XML file with pre-opened file stream
         /// </summary>
-        public static void SerializeToXml(object obj, Stream stream)
+        public static void SerializeToXml(this object obj, Stream stream)
         {
             new XmlSerializer(obj.GetType()).Serialize(stream, obj);
         }
@@ -40,7 +40,7 @@ namespace Welnovel.Account.Helpers
         /// <summary>
         ///	 Deserialize object from XML file with pre-opened file stream
         /// </summary>
-        public static T DeserializeFromXml<T>(Stream stream)
+        public static T DeserializeFromXml<T>(this Stream stream)
         {
             using (XmlReader xmlReader = XmlReader.Create(stream, new XmlReaderSettings { CheckCharacters = false }))
                 return (T)new XmlSerializer(typeof(T)).Deserialize(xmlReader);

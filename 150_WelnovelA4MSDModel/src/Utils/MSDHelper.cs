@@ -9,7 +9,7 @@ namespace Welnovel.A4MSD.Model.Utils {
 	public static class MSDHelper {
 		public const double FI = 1.618;
 
-		public static uint GetScanId( IScanDescription desc ) {
+		public static uint GetScanId( this IScanDescription desc ) {
 			return GetScanId( (uint)desc.NumSegment, (uint)desc.NumScanInGroup );
 		}
 

@@ -54,7 +54,7 @@ namespace Welnovel.A4MSD.Model.Utils {
 			return result;
 		}
 
-		public static DeviceMethod ToDeviceMethod( A4MSDSettings settings ) {
+		public static DeviceMethod ToDeviceMethod( this A4MSDSettings settings ) {
 			// With double.MaxValue as the chromatograph time, analysis length type 1 gives an
 			// unbounded analysis time.
 			return ToDeviceMethod( settings, double.MaxValue, false, null );

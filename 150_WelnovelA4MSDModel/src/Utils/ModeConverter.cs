@@ -19,7 +19,7 @@ namespace Welnovel.A4MSD.Model.Utils {
         /// Преобразовать к нормальному виду классических сегментов
         /// Основной метод
         /// </summary>
-        public static Segment[] GetClassicSegments(A4MSDSettings settings, double analysisTime = double.MaxValue, Func<ScanConvertParam, double> scanLengthConverter = null) {
+        public static Segment[] GetClassicSegments(this A4MSDSettings settings, double analysisTime = double.MaxValue, Func<ScanConvertParam, double> scanLengthConverter = null) {
             // Modes 1 and 2 both use the classic settings; only mode 3 uses the China variant with
             // tuning scans and scan length fitting.
             switch (settings.ModeType) {

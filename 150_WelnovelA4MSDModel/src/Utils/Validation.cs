@@ -146,25 +146,25 @@ namespace Welnovel.A4MSD.Model.Utils
 
 		public static void MakeValidGasReagent(A4MSDSettings settings)
 		{
-			if (settings.IonizationType == IonMode.IonNcis)
+			if (settings.IonizationType == IonizationType.CI)
 			{
 				Action<double, double> func = (min, max) => settings.GasReagentFlow = MakeInRange(settings.GasReagentFlow, min, max);
 
 				switch (settings.GasReagentType)
 				{
-					case GasReagentType.Methane:
+					case GasReagentType.Methan:
 						func(0.05, 3);
 						break;
 
-					case GasReagentType.IsoButane:
+					case GasReagentType.IsoButan:
 						func(0.05, 4.7);
 						break;
 
-					case GasReagentType.WaterVapor:
+					case GasReagentType.CO2:
 						func(0.05, 3);
 						break;
 
-					case GasReagentType.No:
+					case GasReagentType.Not:
 						// With no reagent gas the flow is forced to zero.
 						func(0, 0);
 						break;
@@ -202,7 +202,7 @@ namespace Welnovel.A4MSD.Model.Utils
 			{
 				foreach (var item in tikMode.Tik)
 				{
-					item.Type = ScanType.Line;
+					item.Type = ScanType.Range;
 				}
 			}
 		}

@@ -44,7 +44,7 @@ namespace Welnovel.Panel.Common.Helpers
       try
       {
         if (File.Exists(path))
-          _innerStorage = Serializer.DeserializeFromFile<SerializableDictionary<string, string>>(path);
+          _innerStorage = Primitives.Helpers.Serializer.DeserializeFromFile<SerializableDictionary<string, string>>(path);
       }
       catch (Exception ex)
       {
@@ -57,7 +57,7 @@ namespace Welnovel.Panel.Common.Helpers
       var path = GetFileName();
       try
       {
-        Serializer.SerializeToFile(_innerStorage, path);
+        Primitives.Helpers.Serializer.SerializeToFile(_innerStorage, path);
       }
       catch (Exception ex)
       {

@@ -37,7 +37,7 @@ namespace Welnovel.Panel.Common.Helpers
         /// Like IsValueEquals, but floating-point values within epsilon count as equal, and
         /// integral, bool and enum values are compared by their int value.
         /// </summary>
-        public static bool IsValueEqualsEx(this Param sourceParam, Param otherParam, Func<Param, object> valueGetter, double epsilon)
+        public static bool IsValueEqualsEx(this Param sourceParam, Param otherParam, Func<Param, object> valueGetter, double epsilon = double.Epsilon)
         {
             var sourceValue = valueGetter(sourceParam);
             var otherValue = valueGetter(otherParam);

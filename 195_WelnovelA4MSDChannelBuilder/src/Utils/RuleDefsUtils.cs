@@ -7,7 +7,6 @@ using Welnovel.A4MSD.Model.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Welnovel.A4MSD.Model.RT_Lib;
 
 namespace Welnovel.A4MSD.ChannelBuilder.Utils
 {
@@ -27,7 +26,7 @@ namespace Welnovel.A4MSD.ChannelBuilder.Utils
         {
             // Only TSim mode gets segment and target rules. Every other mode falls back to a
             // single full-range classic rule.
-            if (settings.ModeType == DeviceMethodEnum.TSim)
+            if (settings.ModeType == ModeType.TSim)
                 return new RulesDefinition
                 {
                     IgnoreSegments = settings.TSimChinaMode.DefaultIgnoreSegmentDef(),

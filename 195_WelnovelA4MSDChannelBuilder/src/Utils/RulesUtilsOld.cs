@@ -147,7 +147,7 @@ namespace Welnovel.A4MSD.ChannelBuilder.Utils
         private static ChinaRuleDef[] SetupScanInds(ChinaRuleDef[] chinaRules, A4MSDSettings settings,
                                                     DeviceMethod deviceMethod)
         {
-            if (settings.ModeType == ModeTypeEnum.TSim_China)
+            if (settings.ModeType == ModeType.TSimChina)
             {
                 var mode = settings.TSimChinaMode;
                 foreach (var rule in chinaRules)

@@ -19,7 +19,7 @@ namespace Welnovel.Reference.Helpers
       }
     }
 
-    public static void SerializeToXml(object obj, Stream stream)
+    public static void SerializeToXml(this object obj, Stream stream)
     {
       var serializer = new XmlSerializer(obj.GetType());
       serializer.Serialize(stream, obj);
@@ -35,7 +35,7 @@ namespace Welnovel.Reference.Helpers
     }
 
     [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope", Justification = "XmlReader will be disposed by the using statement...")]
-    public static T DeserializeFromXml<T>(Stream stream)
+    public static T DeserializeFromXml<T>(this Stream stream)
     {
       var settings = new XmlReaderSettings { CheckCharacters = false };
       using (var reader = XmlReader.Create(stream, settings))

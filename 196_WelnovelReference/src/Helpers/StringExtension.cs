@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace Welnovel.Reference.Helpers
 {
@@ -49,6 +51,30 @@ namespace Welnovel.Reference.Helpers
         return null;
       }
       return dateTime;
+    }
+
+    /// <summary>
+    /// The form in which names are compared: trimmed and upper-cased, so "co2 " and "CO2" are synonyms.
+    /// </summary>
+    public static string ToSynonym(this string value)
+    {
+      return (value.TrimEx() ?? string.Empty).ToUpperInvariant();
+    }
+
+    public static bool IsContains(this IEnumerable<string> values, string value)
+    {
+      var synonym = value.ToSynonym();
+      return values.Any(v => v.ToSynonym() == synonym);
+    }
+
+    public static IEnumerable<string> Duplicates(this IEnumerable<string> values)
+    {
+      return values.GroupBy(v => v).Where(g => g.Skip(1).Any()).Select(g => g.Key);
+    }
+
+    public static string ToSeparated(this IEnumerable<string> values, string separator = ", ")
+    {
+      return string.Join(separator, values);
     }
   }
 }

@@ -4,7 +4,6 @@ namespace Welnovel.Chromatogram.Model.Helpers
 
   using System;
 
-  using Welnovel.Aids;
   #endregion
 
   /// <summary>
@@ -14,6 +13,15 @@ namespace Welnovel.Chromatogram.Model.Helpers
   {
     Components,
     Results,
+  }
+
+  /// <summary>
+  ///   Числовое значение, которое можно читать, менять и обновлять.
+  /// </summary>
+  public interface INumberAdapter
+  {
+    double Value { get; set; }
+    void Refresh();
   }
 
   /// <summary>

@@ -7,7 +7,6 @@ namespace Welnovel.Chromatogram.Model.Helpers
   using System.Collections.ObjectModel;
   using System.Linq;
 
-  using Welnovel.Aids;
 
   #endregion
 
@@ -139,11 +138,11 @@ namespace Welnovel.Chromatogram.Model.Helpers
         return null;
 
       // For Kovac indices time is log10 of time past the dead time; otherwise time is used as is.
-      var logTime = new Func<double, double>(t => chromatogram.ProcessIdentification.Index == IndexType.Kovac
+      var logTime = new Func<double, double>(t => chromatogram.ProcessIdentification.Index == IdentificationIndex.Logarithmic
                                                     ? Math.Log10(t - chromatogram.ProcessIdentification.DeadTime)
                                                     : t);
 
-      var powTime = new Func<double, double>(t => chromatogram.ProcessIdentification.Index == IndexType.Kovac
+      var powTime = new Func<double, double>(t => chromatogram.ProcessIdentification.Index == IdentificationIndex.Logarithmic
                                                     ? Math.Pow(10, t) + chromatogram.ProcessIdentification.DeadTime
                                                     : t);
 

@@ -272,7 +272,7 @@ namespace Welnovel.Msd.Communication.Connections
 		/// In strict mode a reply must already be readable before querying; if none is, null is
 		/// returned without sending.
 		/// </summary>
-		public DiagnosticReadable QueryDiagnostic(Boolean isStrict)
+		public DiagnosticReadable QueryDiagnostic(Boolean isStrict = false)
 		{
 			if (isStrict)
 			{
@@ -304,7 +304,7 @@ namespace Welnovel.Msd.Communication.Connections
 		/// <summary>
 		/// Strict mode waits for an end-of-scan frame as the acknowledgement.
 		/// </summary>
-		internal Boolean SendMethod(MethodWritable method, Boolean isStrict, Int32 millisecondsTimeout = 0)
+		internal Boolean SendMethod(MethodWritable method, Boolean isStrict = true, Int32 millisecondsTimeout = 0)
 		{
 			return isStrict
 				? _connection.WriteQuery<EndScanSpecReadable>(method, _readableFrames.EndScanSpec, millisecondsTimeout) != null
@@ -347,7 +347,7 @@ namespace Welnovel.Msd.Communication.Connections
 		/// A null configuration resends the current one, fetched from the device when the cache is
 		/// stale. On failure the cache is invalidated so the next read queries again.
 		/// </summary>
-		public Boolean SendConfiguration(ConfigurationWritable configuration, Boolean save)
+		public Boolean SendConfiguration(ConfigurationWritable configuration = null, Boolean save = false)
 		{
 			if (configuration == null)
 			{

@@ -13,6 +13,7 @@ namespace Welnovel.Msd.Communication.Frames
     [Flags]
     public enum AlarmsState : ushort
     {
+        None = 0,
         /// <summary>
         /// Bits 6, 7 and 14 have no alarm assigned.
         /// </summary>

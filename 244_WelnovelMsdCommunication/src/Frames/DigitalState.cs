@@ -8,6 +8,7 @@ namespace Welnovel.Msd.Communication.Frames
     [Flags]
     public enum DigitalState : ushort
     {
+        None = 0,
         /// <summary>
         /// Bits 6 and 7 have no name here.
         /// </summary>

@@ -19,7 +19,7 @@ namespace Welnovel.Msd.Communication.Helpers
             return TimeSpan.FromDays(DaysPerYear * value);
         }
 
-        public static TimeSpan FromMonths(double value)
+        public static TimeSpan FromMonths(this double value)
         {
             return TimeSpan.FromDays(DaysPerMonth * value);
         }

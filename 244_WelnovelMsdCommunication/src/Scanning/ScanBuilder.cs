@@ -74,7 +74,7 @@ namespace Welnovel.Msd.Communication.Scanning
         private void Add2(bool add)
         {
             MsdAppConfig msdAppConfig = this.MsdAppConfig;
-            if ((msdAppConfig != null) && (msdAppConfig.Spike3DFilterOp != Spike3DFilterOp.Off))
+            if ((msdAppConfig != null) && (msdAppConfig.Spike3DFilterOp != Spike3DFilterOp.None))
             {
                 // The spike filter may hold scans back and call CalcAndNotify later for each
                 // released scan, possibly several at once.
@@ -187,7 +187,7 @@ namespace Welnovel.Msd.Communication.Scanning
             }
         }
 
-        public void Reset(Method method, bool isScanBuildedEventEnabled)
+        public void Reset(Method method, bool isScanBuildedEventEnabled = false)
         {
             lock (_scan)
             {

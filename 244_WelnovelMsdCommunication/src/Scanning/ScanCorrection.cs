@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using Welnovel.Msd.Communication.Frames;
 using Welnovel.Msd.Communication.Helpers;
 using System.Diagnostics;
-using Welnovel.Msd.Communication.Metrics;
 
 namespace Welnovel.Msd.Communication.Scanning
 {

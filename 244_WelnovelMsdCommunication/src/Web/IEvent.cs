@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Welnovel.Msd.Communication.Helpers;
-using Welnovel.Msd.Communication.Metrics;
 using Welnovel.Msd.Communication.Scanning;
 
 namespace Welnovel.Msd.Communication.Web

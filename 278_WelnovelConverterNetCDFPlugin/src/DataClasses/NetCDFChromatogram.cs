@@ -5,7 +5,6 @@ using System.IO;
 using Welnovel.Converter.CommonTypes;
 using Welnovel.Converter.CommonTypes.Dummmies;
 using Welnovel.Converter.CommonTypes.Helpers;
-using Welnovel.Converter.CommonTypes.Interfaces;
 using Welnovel.Converter.Logger;
 using Welnovel.Converter.NetCDFPlugin.Helpers;
 
@@ -219,7 +218,7 @@ namespace Welnovel.Converter.NetCDFPlugin.DataClasses
                         Path.GetDateTime(File.GetLastWriteTime(Path)) : Andi.ParseAsDateTime(injDateTimeStr);
 
                     //типа вермя жизни паспорта в БД :)
-                    _passport.Specific.SamplingDate = _passport.Date;
+                    ((NetCDFPassportSpecific)_passport.Specific).SamplingDate = _passport.Date;
 
                     _passport.Number = 0;//"Номер пробы"
                     _passport.Purpose = 0; //"Цель анализа"

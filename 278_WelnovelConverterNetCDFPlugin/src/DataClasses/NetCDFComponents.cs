@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Welnovel.Converter.CommonTypes;
-using Welnovel.Converter.HelperClasses;
 
 namespace Welnovel.Converter.NetCDFPlugin.DataClasses
 {

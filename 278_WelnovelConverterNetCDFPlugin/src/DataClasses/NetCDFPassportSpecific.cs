@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Welnovel.Converter.CommonTypes;
-using Welnovel.Converter.NetCDFPlugin.Converters;
 
 namespace Welnovel.Converter.NetCDFPlugin.DataClasses
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using Welnovel.Converter.CommonTypes;
-using Welnovel.Converter.HelperClasses;
 using Welnovel.Converter.NetCDFPlugin.Helpers;
 
 namespace Welnovel.Converter.NetCDFPlugin.DataClasses

@@ -38,6 +38,10 @@ namespace Welnovel.Converter.NetCDFPlugin.Helpers
 
         protected void Check(int errorCode)
         {
+            if (errorCode != Result.NOERR)
+            {
+                throw new NetCdfException(errorCode);
+            }
         }
 
         /// <summary>

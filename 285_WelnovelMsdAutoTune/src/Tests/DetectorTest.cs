@@ -41,7 +41,7 @@ namespace Welnovel.Msd.AutoTune.Tests
         /// </summary>
         private static void TestMultiplier(TypedConnection msd, double target, TestTableCell result, Action checkCancellation)
         {
-            if (!msd.SetDac(DacChannel.MultV, target)) return;
+            if (!msd.SetDac(DacChannel.Multiplier, target)) return;
             MsdExtension.Wait(checkCancellation, 1000);
             var diagnostic = msd.QueryDiagnostic();
             if (null == diagnostic) return;
@@ -65,7 +65,7 @@ namespace Welnovel.Msd.AutoTune.Tests
         /// </summary>
         private static void TestBender(TypedConnection msd, double target, TestTableCell result, Action checkCancellation)
         {
-            if (!msd.SetDac(DacChannel.BendV, target)) return;
+            if (!msd.SetDac(DacChannel.Bender, target)) return;
             MsdExtension.Wait(checkCancellation, 1000);
             var diagnostic = msd.QueryDiagnostic();
             if (null == diagnostic) return;

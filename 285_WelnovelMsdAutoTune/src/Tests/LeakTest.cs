@@ -50,16 +50,16 @@ namespace Welnovel.Msd.AutoTune.Tests
 
             // All digital outputs are switched off before gas is applied; a failure here aborts
             // the test with false.
-            if (!state.Msd.Connection.SetDigital(DigitalState.Low | DigitalState.HighNegative | DigitalState.HighPositive | DigitalState.High, DigitalState.Off)) return false;
+            if (!state.Msd.Connection.SetDigital(DigitalState.MultEn | DigitalState.DynOn | DigitalState.RfPwrEn, DigitalState.None)) return false;
             // Gas goes to standby first, so the baseline scan at masses 31 to 33 sees the gas
             // present.
-            state.Msd.SetCalibrationGas(CalibrationGas.Standby, checkCancellation, 15000);
+            state.Msd.SetCalibrationGas(CalibrationGas.LowFlow, checkCancellation, 15000);
             var valueOn = Scan(state, method);
             Result[0].Cell.SetValue(valueOn);
             web.UpdateTable(0, true, TestTableRowExtension.WebTableCells(Result[0]));
 
             // The longer 45 s wait gives the gas time to clear before the "off" scan.
-            state.Msd.SetCalibrationGas(CalibrationGas.Off, checkCancellation, 45000);
+            state.Msd.SetCalibrationGas(CalibrationGas.None, checkCancellation, 45000);
             var valueOff = Scan(state, method);
             Result[1].Cell.SetValue(valueOff);
             web.UpdateTable(0, true, TestTableRowExtension.WebTableCells(Result[1]));

@@ -19,12 +19,12 @@ namespace Welnovel.Msd.AutoTune.Tests
 			// channels and their order cannot change after construction.
 			_result = Array.AsReadOnly<LensVoltage>(new[]
 			{
-				new LensVoltage(LensChannel.Dynode, 1.0, 130),
-				new LensVoltage(LensChannel.One, -130, 129.75),
-				new LensVoltage(LensChannel.Two, -130, 129.75),
-				new LensVoltage(LensChannel.Three, -130, 129.75),
-				new LensVoltage(LensChannel.Four, -130, 129.75),
-				new LensVoltage(LensChannel.Five, 0.0, -130)
+				new LensVoltage(LensChannel.ElecLens, 1.0, 130),
+				new LensVoltage(LensChannel.Lens1, -130, 129.75),
+				new LensVoltage(LensChannel.Lens2Gate, -130, 129.75),
+				new LensVoltage(LensChannel.Lens3, -130, 129.75),
+				new LensVoltage(LensChannel.PrefOffset, -130, 129.75),
+				new LensVoltage(LensChannel.ElEnergy, 0.0, -130)
 			});
 		}
 	}

@@ -10,7 +10,6 @@ using Welnovel.Msd.Communication.Scanning;
 using Welnovel.Msd.Communication.Web;
 
 using Math = System.Math;
-using Size = Welnovel.Msd.Communication.Helpers.Size;
 
 namespace Welnovel.Msd.AutoTune.Tests
 {

@@ -57,16 +57,16 @@ namespace Welnovel.Msd.AutoTune.Tunes
         /// </summary>
         private static void CheckGenerator(Communication.Msd msd)
         {
-            if (msd.Alarms.HasFlag(AlarmsState.NoSync))
+            if (msd.Alarms.HasFlag(AlarmsState.RfGenAlarm))
             {
-                msd.ClearAlarms(AlarmsState.NoSync);
-                msd.Connection.SetDigital(DigitalState.ExternalSyncOut, DigitalState.None);
+                msd.ClearAlarms(AlarmsState.RfGenAlarm);
+                msd.Connection.SetDigital(DigitalState.RfPwrEn, DigitalState.None);
             }
             else
             {
                 var diagnostic = msd.Diagnostic;
-                if (diagnostic != null && !diagnostic.DigitalInOuts.HasFlag(DigitalState.ExternalSyncOut))
-                    msd.Connection.SetDigital(DigitalState.ExternalSyncOut, DigitalState.None);
+                if (diagnostic != null && !diagnostic.DigitalInOuts.HasFlag(DigitalState.RfPwrEn))
+                    msd.Connection.SetDigital(DigitalState.RfPwrEn, DigitalState.None);
             }
         }
 

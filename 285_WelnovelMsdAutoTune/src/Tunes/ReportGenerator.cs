@@ -170,14 +170,14 @@ namespace Welnovel.Msd.AutoTune.Tunes
                 case "DeepVacuum": {
                         // The ion gauge reading is shown only when the vacuum state reports deep
                         // vacuum; otherwise the field stays empty.
-                        if (!_msd.Diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.DeepVacuum))
+                        if (!_msd.Diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.IgVacOk))
                             return string.Empty;
 
                         return _msd.Diagnostic.Voltages.IgOutFb.ToString(fragment.Value);
                     }
 
                 case "CathodeNumber": {
-                        if (!_msd.Connection.Configuration.Params.HasFlag(ConfigurationParams.CathodeSelect))
+                        if (!_msd.Connection.Configuration.Params.HasFlag(ConfigurationParams.Fil2))
                             return "1";
 
                         return "2";
@@ -199,7 +199,7 @@ namespace Welnovel.Msd.AutoTune.Tunes
                     }
 
                 case "RodsPolarity": {
-                        if (!_msd.Connection.Configuration.Params.HasFlag(ConfigurationParams.PolarityReversal))
+                        if (!_msd.Connection.Configuration.Params.HasFlag(ConfigurationParams.RodInv))
                             return "+";
 
                         return "-";

@@ -4,7 +4,6 @@ using System.Linq;
 using Welnovel.Msd.AutoTune.Tests;
 using Welnovel.Msd.AutoTune.Properties;
 using Welnovel.Msd.Communication.Scanning;
-using Welnovel.Msd.Communication.Device;
 using Welnovel.Msd.Communication.Web;
 
 namespace Welnovel.Msd.AutoTune.Tunes

@@ -4,7 +4,6 @@ namespace Welnovel.Msd.AutoTune.Tunes
     using Welnovel.Msd.Communication.Helpers;
     using Welnovel.Msd.Communication.Frames;
     using Welnovel.Msd.Communication.Scanning;
-    using Welnovel.Msd.Communication.Scanning.Reducers;
     using System.Collections.Generic;
     using System.Xml.Serialization;
     using System.Collections.ObjectModel;

@@ -2,7 +2,6 @@ using Welnovel.Msd.AutoTune.Helpers;
 using Welnovel.Msd.AutoTune.Properties;
 using Welnovel.Msd.Communication.Frames;
 using Welnovel.Msd.Communication.Helpers;
-using Welnovel.Msd.Communication.Msd;
 using Welnovel.Msd.Communication.Scanning;
 using Welnovel.Msd.Communication.Web;
 using System;

@@ -1,0 +1,97 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Welnovel.Converter.Logger;
+
+namespace Welnovel.Converter.CommonTypes.CommonPlugins
+{
+    /// <summary>
+    /// Catalog of the converter plugins: every [Export(typeof(IConverterPlugin))] in the
+    /// assemblies of the program folder, composed once through MEF.
+    /// </summary>
+    public class PluginsManager
+    {
+        private static readonly Lazy<PluginsManager> _instance = new Lazy<PluginsManager>(() => new PluginsManager());
+
+        public static PluginsManager Instance { get { return _instance.Value; } }
+
+        [ImportMany(typeof(IConverterPlugin))]
+        private IConverterPlugin[] _plugins = new IConverterPlugin[0];
+
+        private PluginsManager()
+        {
+            try
+            {
+                var catalog = new AggregateCatalog();
+                foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                {
+                    // An assembly that cannot be loaded, or types of it that cannot, hold no
+                    // plugin for this catalog.
+                    try
+                    {
+                        Type[] types;
+                        try
+                        {
+                            types = Assembly.LoadFrom(file).GetTypes();
+                        }
+                        catch (ReflectionTypeLoadException e)
+                        {
+                            types = e.Types.Where(type => type != null).ToArray();
+                        }
+                        catalog.Catalogs.Add(new TypeCatalog(types));
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                using (var container = new CompositionContainer(catalog))
+                    container.SatisfyImportsOnce(this);
+            }
+            catch (Exception e)
+            {
+                EventsLogger.Error(this, e, "{5E0A6C1B-3E55-4F5B-9E4C-2B9A8E0C7D11}");
+            }
+        }
+
+        public IConverterPlugin[] Plugins { get { return _plugins; } }
+
+        public IConverterPlugin GetPluginById(string id)
+        {
+            return Plugins.FirstOrDefault(plugin => plugin.Id == id);
+        }
+
+        public IConverterPlugin GetPluginById(int projectTypeId)
+        {
+            return Plugins.FirstOrDefault(plugin => plugin.ProjectTypeId == projectTypeId);
+        }
+
+        /// <summary>
+        /// Takes ".anx" as well as "*.anx", ignoring case.
+        /// </summary>
+        public IConverterPlugin GetPluginByExtension(string extension)
+        {
+            return Plugins.FirstOrDefault(plugin => plugin.Extension.Any(e =>
+                string.Equals(e, extension, StringComparison.InvariantCultureIgnoreCase) ||
+                string.Equals(e, "*" + extension, StringComparison.InvariantCultureIgnoreCase)));
+        }
+
+        /// <summary>
+        /// A file opens through the plugin of its extension; a folder through the first folder
+        /// plugin that finds its files there.
+        /// </summary>
+        public ProjectBase GetProjectByPath(string path)
+        {
+            if (File.Exists(path))
+            {
+                var plugin = GetPluginByExtension(Path.GetExtension(path));
+                return plugin == null ? null : plugin.GetProjectByPath(path);
+            }
+            return Plugins.OfType<IFolderPlugin>()
+                .Select(plugin => plugin.GetFolderProject(path))
+                .FirstOrDefault(project => project != null);
+        }
+    }
+}

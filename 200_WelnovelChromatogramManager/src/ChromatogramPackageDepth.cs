@@ -1,0 +1,18 @@
+using System;
+
+namespace Welnovel.Chromatogram.Manager
+{
+    /// <summary>Части пакета хроматограмм, которые сохраняются или читаются</summary>
+    [Flags]
+    public enum ChromatogramPackageDepth
+    {
+        MainChromatogram = 1,
+        ExtraChromatograms = 2,
+        Log = 4,
+        ChanneslProperties = 8,
+        Peaks = 16,
+        Markers = 32,
+        Samples = 64,
+        FullPackage = MainChromatogram | ExtraChromatograms | Log | ChanneslProperties | Peaks | Markers | Samples,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Welnovel.ReportHelper
+{
+    /// <summary>
+    /// A picture of a subsection, kept as base64 PNG; Width and Height are the size it is shown at.
+    /// </summary>
+    public class ReportImage
+    {
+        public string Name { get; set; }
+        public string Base64 { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+    }
+}

@@ -1,0 +1,132 @@
+namespace Welnovel.ReportHelper
+{
+    /// <summary>
+    /// Layout of a subsection's table. The HTML output draws KeyValueTable and MethodTable as simple tables
+    /// and BaseTable and NoBorderTable as base tables; the other layouts are kept for the data export and
+    /// the sheets.
+    /// </summary>
+    public enum TableStyle
+    {
+        /// <summary>
+        /// |a|mV|
+        /// </summary>
+        KeyValueTable,
+
+        /// <summary>
+        /// |2,3|4,3|2,3|
+        /// |a1|b1|a3|b3|
+        /// </summary>
+        MethodTable,
+
+        /// <summary>
+        /// |1,2|3,3|4,5|
+        /// |a2|b1|a3|b3|c3|d3|
+        /// </summary>
+        BaseTable,
+
+        NoBorderTable,
+        Aligned,
+        AllBorders,
+        AnalysisResultsTable,
+        Areas,
+        BoldBoth,
+        BoldHeaders,
+        BorderBottom,
+        Bordered,
+        BorderedHeader,
+        Borders,
+        Borders2Column,
+        Calculation,
+        Calibration,
+        Chart,
+        ChromatogramPoints,
+        Classical,
+        ColorLine,
+        Combine,
+        CommonTables,
+        CompactNoBackGroundColumns,
+        Default,
+        DefaultWithSecondHeaderRow,
+        DefaultWithoutHeaderRow,
+        Double,
+        Doubling,
+        Empty,
+        FirstColumnAsHeader,
+        FourColumns,
+        Free,
+        Full,
+        FullTableCross,
+        G2Gradation,
+        Gost,
+        Gost2,
+        Gradient,
+        Gray,
+        GrayMultiColumn2,
+        GridWithHeader,
+        Header2,
+        HeaderRow,
+        Horizontal,
+        Indefinite,
+        Indented,
+        Indented_WithHeader,
+        Italic,
+        Item2Vertical,
+        Light1,
+        Light1HeaderZebra,
+        ListStyle,
+        LongSideTitle,
+        Main,
+        Material,
+        MergedHeaders,
+        NameAndValue,
+        NoBorder,
+        NoBorders,
+        NoHeader,
+        NoHeaderVertical,
+        NoHorizontalAndVerticalLines,
+        NonBorder,
+        None,
+        NotBordered,
+        NumberedColumns,
+        OverColumnHeader,
+        PageWidth,
+        PageWidthWithLeftColumn,
+        PeakName,
+        Plain,
+        ReportCompRecFormat,
+        ReportFormat,
+        ReportNoHeaders,
+        ReportTable,
+        SecondColAlignLeft,
+        Short,
+        Simple,
+        SimpleAlternateRow,
+        SimpleTop,
+        SingleRow,
+        Standard,
+        Standart,
+        StripHorizontal,
+        StripedColumns,
+        Style2,
+        Style3,
+        SubSection,
+        Table,
+        Table1_Borders,
+        Table1_NoBorders,
+        TableIndicators,
+        TableNoMergedCells1Row,
+        TableSimple2,
+        Text,
+        TextTable,
+        Thin,
+        Unformatted,
+        ValueLeftNames,
+        Vertical,
+        VerticalTable,
+        VerticallyWithNumber,
+        WidthPropto,
+        WithNumberRow,
+        Without,
+        WithoutBorder,
+    }
+}
