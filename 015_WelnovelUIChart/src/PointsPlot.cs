@@ -119,14 +119,14 @@ namespace Welnovel.UI.Chart
             }
         }
 
-        public void AddPoints(IEnumerable<LabeledPoint> points, Color color, bool isPointsVisible)
+        public void AddPoints(IEnumerable<LabeledPoint> points, Color color, bool isPointsVisible = false)
         {
             _sequences.Add(new Sequence(
                 points, color, isPointsVisible, LinesStyle.Invisible));
             ViewLast();
         }
 
-        public void AddPolyline(IEnumerable<LabeledPoint> points, Color color, bool isPointsVisible)
+        public void AddPolyline(IEnumerable<LabeledPoint> points, Color color, bool isPointsVisible = false)
         {
             _sequences.Add(new Sequence(
                 points, color, isPointsVisible, LinesStyle.Polyline));

@@ -3,7 +3,7 @@ using System;
 namespace Welnovel.Logger
 {
     /// <summary>Writer abstract log</summary>
-    public interface ILogWriter
+    public interface ILogWriter : IDisposable
     {
         /// <summary>Write a string at the level of "Error"</summary>
         /// <param name="exception"></param>

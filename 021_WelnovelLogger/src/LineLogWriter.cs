@@ -55,6 +55,11 @@ namespace Welnovel.Logger
 
         public string Target { get; private set; }
 
+        /// <summary>Lines go straight to their target: nothing to release.</summary>
+        public void Dispose()
+        {
+        }
+
         public void WriteCollapsed(string type, string level, string format, params object[] arguments)
         {
             Thread thread = Thread.CurrentThread;

@@ -45,5 +45,9 @@ namespace Welnovel.Logger
             // Reports the special target name that selects this writer.
             get { return "nul"; }
         }
+
+        public void Dispose()
+        {
+        }
     }
 }

@@ -336,7 +336,7 @@ namespace Welnovel.Analytic3.UserControls
             Hardware = new byte[0];
             try
             {
-                Hardware = LicenseManager.Hardware;
+                Hardware = Welnovel.Cryptography.LicenseManager.Hardware;
                 return;
             }
             catch (COMException)
@@ -438,11 +438,11 @@ namespace Welnovel.Analytic3.UserControls
                     default:
                         // A valid licence for any supported product counts as registered, even if
                         // the main product fails.
-                        if (!LicenseManager.Verify(productText))
+                        if (!Welnovel.Cryptography.LicenseManager.Verify(productText))
                         {
                             bool haveOtherLicense = false;
                             if (supportProducts != null)
-                            if (supportProducts.Any(supportProduct => LicenseManager.Verify(supportProduct)))
+                            if (supportProducts.Any(supportProduct => Welnovel.Cryptography.LicenseManager.Verify(supportProduct)))
                             {
                                 haveOtherLicense = true;
                             }
@@ -457,7 +457,7 @@ namespace Welnovel.Analytic3.UserControls
                         IsRegistered = true;
                         // Days are taken only from a licence for the main product. Access granted
                         // through a supported product leaves DaysLeft at -1.
-                        var license = LicenseManager.Licenses.FirstOrDefault(a => a.Product == productText);
+                        var license = Welnovel.Cryptography.LicenseManager.Licenses.FirstOrDefault(a => a.Product == productText);
                         if (license != null)
                         {
                             if (license.Days > 0)

@@ -78,7 +78,7 @@ namespace Welnovel.Analytic3.UserControls
                 switch (verify)
                 {
 
-                    case LicenseError.Allright:
+                    case LicenseError.None:
                         // Days of zero means an unlimited license; otherwise expiry is issue date
                         // plus Days, e.g. 1 March plus 30 days shows 31.03.
                         if (license.Days != 0)
@@ -88,16 +88,16 @@ namespace Welnovel.Analytic3.UserControls
                         // With a parameter, an unlimited license shows nothing rather than
                         // "forever".
                         return parameter == null ? Resources.LicenseToDate_Forever : string.Empty;
-                    case LicenseError.FileNotFound:
+                    case LicenseError.Missed:
                         return parameter == null ? Resources.LicenseToDate_NotFound : string.Empty;
 
-                    case LicenseError.AnotherPC:
+                    case LicenseError.Hardware:
                         return parameter == null ? Resources.LicenseToDate_AnotherComp : Resources.LicenseToDate_LicenseError;
 
-                    case LicenseError.WrongSignature:
+                    case LicenseError.Signature:
                         return parameter == null ? Resources.LicenseToDate_WrongKey : Resources.LicenseToDate_LicenseError;
 
-                    case LicenseError.HaveEnded:
+                    case LicenseError.Expired:
 
                         return parameter == null ? Resources.LicenseToDate_Ended : Resources.LicenseToDate_EndedFull;
 
@@ -115,17 +115,17 @@ namespace Welnovel.Analytic3.UserControls
                 switch (verify)
                 {
 
-                    case LicenseError.Allright:
+                    case LicenseError.None:
                         // Only a valid unlimited license hides the row; every error state keeps it
                         // visible so the problem is shown.
                         return license.Days == 0 ? gridLengthHide : gridLengthVisible;
-                    case LicenseError.FileNotFound:
+                    case LicenseError.Missed:
                         return gridLengthVisible;
-                    case LicenseError.AnotherPC:
+                    case LicenseError.Hardware:
                         return gridLengthVisible;
-                    case LicenseError.WrongSignature:
+                    case LicenseError.Signature:
                         return gridLengthVisible;
-                    case LicenseError.HaveEnded:
+                    case LicenseError.Expired:
                         return gridLengthVisible;
                     default:
                         return gridLengthVisible;
@@ -134,7 +134,7 @@ namespace Welnovel.Analytic3.UserControls
 
             // Any target type other than string or GridLength gets a brush: transparent when
             // valid, red otherwise.
-            return verify == LicenseError.Allright ? Transperent : Red;
+            return verify == LicenseError.None ? Transperent : Red;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

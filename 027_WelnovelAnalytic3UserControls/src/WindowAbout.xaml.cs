@@ -89,7 +89,7 @@ namespace Welnovel.Analytic3.UserControls
                 var val = Product;
                 if (!string.IsNullOrEmpty(val))
                 {
-                    return string.Format(Resources.WindowAbout_FullTextProduct_Приложение___0_, val);
+                    return string.Format(AboutDialogM.Properties.Resources.WindowAbout_FullTextProduct_Приложение___0_, val);
                 }
                 return null;
             }
@@ -600,7 +600,7 @@ namespace Welnovel.Analytic3.UserControls
             if (!UClicenseManager.CheckBuffer())
             {
                 txtSignature.Foreground = Red;
-                txtSignature.Text = Resources.WindowAbout_WrongKey;
+                txtSignature.Text = AboutDialogM.Properties.Resources.WindowAbout_WrongKey;
                 txtSignature.Tag = true;
             }
         }

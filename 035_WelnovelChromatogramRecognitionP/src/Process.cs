@@ -46,7 +46,7 @@ namespace Welnovel.Chromatogram.Recognition.Process.UI
             ui.ProcessIdentification = data.Package.Chromatogram.ProcessIdentification;
             ui.ProcessIdentificationMsd = data.Package.Chromatogram.ProcessIdentificationMsd;
             ui.ChromatogramPackage = data.Package;
-            ui.ProjectSettings = data.ProjectSettings;
+            ui.ProjectSettings = data.ProjectSettings as IProjectSettings;
             // Lists each permanent peak name once, sorted by name, across all channels.
             ui.Components = data.Package.Chromatogram.Channels.SelectMany(channel => channel.Peaks, (channel, peak) => new { channel, peak }).
                 Where(a => a.peak.IsPermanent).OrderBy(a => a.peak.Name).Select(a => a.peak.Name).Distinct();

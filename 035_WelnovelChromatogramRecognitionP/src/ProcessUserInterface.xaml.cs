@@ -49,14 +49,14 @@ namespace Welnovel.Chromatogram.Recognition.Process.UI
                 AddEventCanExecute,
                 "PlusBtnIcon",
                 "PlusBtnDisabledIcon",
-                Resources.ProcessUserInterface_CreateCommands_Добавить_событие_интегрирования);
+                Properties.Resources.ProcessUserInterface_CreateCommands_Добавить_событие_интегрирования);
 
             RemoveEvent = ProcessCommand.CreateCommand(
                 RemoveEventExecute,
                 RemoveEventCanExecute,
                 "MinusBtnIcon",
                 "MinusBtnDisabledIcon",
-                Resources.ProcessUserInterface_CreateCommands_Удалить_событие_интегрирования);
+                Properties.Resources.ProcessUserInterface_CreateCommands_Удалить_событие_интегрирования);
         }
 
         public IProcessCommand RemoveEvent { get; private set; }
@@ -91,7 +91,7 @@ namespace Welnovel.Chromatogram.Recognition.Process.UI
             }
 
             var marker = new Marker { Group = "Rennodex.Chromatogram.Recognition.Process" };
-            var @event = new Event(marker) { Type = EventType.Insert };
+            var @event = new Event(marker) { Type = EventType.Disable2Time };
 
             // The marker goes onto the channel before being wrapped, because the wrapper is
             // created against that channel's marker list.

@@ -146,7 +146,7 @@ namespace Welnovel.Msd.Tuner
                     var identify = value.Connection.Identify;
                     // An instrument reporting the execution-block flag opens the ROM page instead
                     // of normal work.
-                    if (identify != null && identify.Flags.HasFlag(IdentifyFlags.ExecutionBlock))
+                    if (identify != null && identify.Flags.HasFlag(IdentifyFlags.WaitingForRom))
                     {
                         Wpf.Invoke(() =>
                         {
@@ -310,7 +310,7 @@ namespace Welnovel.Msd.Tuner
                 MessageAggregator.Publish(msd.Status);
 
                 // Reaching the shutdown stage moves to the shutdown page on the UI thread.
-                if (args.PropertyName == "Stage" && msd.Status.Stage == Stage.Shutdown)
+                if (args.PropertyName == "Stage" && msd.Status.Stage == Stage.ShuttingDown)
                 {
                     Wpf.Invoke(() =>
                     {

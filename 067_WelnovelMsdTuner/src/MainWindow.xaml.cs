@@ -1,6 +1,5 @@
 using Welnovel.Msd.Communication;
 using Welnovel.Msd.Communication.Helpers;
-using Welnovel.Msd.Communication.Identify;
 using Welnovel.Msd.Tuner.Helpers;
 using Welnovel.Msd.Tuner.Pages;
 using System;

@@ -48,7 +48,7 @@ namespace Welnovel.Msd.Tuner {
 		
 		string _title;
 		public string Title { get {return _title;} private set {SetProperty(ref _title,
-		                                                              String.IsNullOrEmpty(value)?Msg.Title:value+" - "+Msg.Title);} }
+		                                                              String.IsNullOrEmpty(value)?Properties.Resources.Msg_Title:value+" - "+Properties.Resources.Msg_Title);} }
 		
 		/// <summary>
 		/// Only the key is used; it names the open settings set.

@@ -73,7 +73,7 @@ namespace Welnovel.Msd.Tuner
             items.IonOffsetMin.TargetValue = tune.IonOffsetMin;
             items.IonOffsetMax.TargetValue = tune.IonOffsetMax;
             // Any ionization type other than 'C' reads as EI.
-            items.IonizationType.TargetValue = (tune.IonizationType == 'C') ? IonizationType.CI : IonizationType.EI;
+            items.IonizationType.TargetValue = (tune.IonizationType == 'C') ? IonizationType.Chemical : IonizationType.Electron;
             // The polarity assignment is wrapped in BeginInit/EndInit; zero or positive values
             // read as Positive.
             items.IonizationPolarity.BeginInit();
@@ -178,7 +178,7 @@ namespace Welnovel.Msd.Tuner
             tune.IonOffsetMin = items.IonOffsetMin.TargetValue;
             tune.IonOffsetMax = items.IonOffsetMax.TargetValue;
             // Any ionization type other than EI is stored as 'C'.
-            tune.IonizationType = (items.IonizationType.TargetValue == IonizationType.EI) ? 'E' : 'C';
+            tune.IonizationType = (items.IonizationType.TargetValue == IonizationType.Electron) ? 'E' : 'C';
             // Polarity value 0 is stored as +1, any other value as -1.
             tune.IonizationPolarity = ((int)items.IonizationPolarity.TargetValue == 0) ? (sbyte)1 : (sbyte)(-1);
             tune.DetectorGain = items.DetectorGain.TargetValue;

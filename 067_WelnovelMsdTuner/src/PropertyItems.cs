@@ -417,15 +417,15 @@ namespace Welnovel.Msd.Tuner
                             {
                                 return 0;
                             }
-                        case GasReagent.A1:
+                        case GasReagent.Isobutane:
                             {
                                 return ((double)_).ToRange(0.3, 4.7);
                             }
-                        case GasReagent.A2:
+                        case GasReagent.Methane:
                             {
                                 return ((double)_).ToRange(0.3, 3);
                             }
-                        case GasReagent.B2:
+                        case GasReagent.Co2:
                             {
                                 return ((double)_).ToRange(0.3, 3);
                             }
@@ -614,9 +614,18 @@ namespace Welnovel.Msd.Tuner
             get { return Msd != null && Globals.CanMsdRecieve; }
         }
 
+        /// <summary>
+        /// Setting a tune shows its values.
+        /// </summary>
         public Tune Tune
         {
             get { return _tune; }
+            set
+            {
+                _tune = value;
+                if (value != null)
+                    this.ReadFromTune(value);
+            }
         }
 
         internal bool IsCiPresent
@@ -658,6 +667,20 @@ namespace Welnovel.Msd.Tuner
                 VisibilityChanged(item, Globals.Features.HasFlag(item.Features()) && item.IsVisible());
         }
 
+        /// <summary>
+        /// Shows at once what the instrument reports: stage, pump, application settings,
+        /// diagnostic and counters.
+        /// </summary>
+        private void OnMsdConnected(Communication.Msd msd)
+        {
+            OnMsdPropertyChanged(msd.Status, new PropertyChangedEventArgs(nameof(msd.Status.Stage)));
+            OnMsdPropertyChanged(msd.TurboMolecularPump, new PropertyChangedEventArgs(nameof(msd.TurboMolecularPump.Name)));
+            OnMsdPropertyChanged(msd, new PropertyChangedEventArgs(nameof(msd.AppConfig)));
+            OnMsdPropertyChanged(msd, new PropertyChangedEventArgs(nameof(msd.Diagnostic)));
+            QueryCounters();
+            UpdateVisibility();
+        }
+
         private void CalcNoise()
         {
             if (Msd == null)
@@ -669,11 +692,11 @@ namespace Welnovel.Msd.Tuner
             AdcNoise.MeasuredValue = Msd.SendMethodAndCalcNoise(out var noise) ? noise : (int?)null;
 
             var conn = Msd.Connection;
-            conn.SetDac(DacChannel.Ee, ElectronsEnergy.TargetValue);
-            conn.SetDac(DacChannel.El, ElectronLensVoltage.TargetValue);
-            conn.SetDac(DacChannel.L1, Lens1Voltage.TargetValue);
-            conn.SetDac(DacChannel.L2, Lens2Voltage.TargetValue);
-            conn.SetDac(DacChannel.L3, Lens3Voltage.TargetValue);
+            conn.SetDac(DacChannel.ElEnergy, ElectronsEnergy.TargetValue);
+            conn.SetDac(DacChannel.ElecLens, ElectronLensVoltage.TargetValue);
+            conn.SetDac(DacChannel.Lens1, Lens1Voltage.TargetValue);
+            conn.SetDac(DacChannel.Lens2Gate, Lens2Voltage.TargetValue);
+            conn.SetDac(DacChannel.Lens3, Lens3Voltage.TargetValue);
         }
 
         private void QueryCounters()
@@ -727,28 +750,28 @@ namespace Welnovel.Msd.Tuner
             Lens3Voltage.SetMeasuredValue(diagnostic.Voltages.Lens3Rb, Format, Math.Max(0.5, Math.Abs(Lens3Voltage.TargetValue) * 0.02));
             MassFilterVoltage.SetMeasuredValue((diagnostic.Voltages.RodARb + diagnostic.Voltages.RodBRb) / 2, Format);
             PrefilterVoltage.SetMeasuredValue(diagnostic.Voltages.PrefOffsRb, Format);
-            CathodeNumber.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.CathodeNumber) ? Number12.Two : Number12.One);
-            IsCathodeOk.MeasuredValue = (IsCathodeOk.IsMeasuredValueOk = diagnostic.DigitalInOuts.HasFlag(DigitalState.CathodeOk)).Value ? Resources.Msg_Yes : Resources.Msd_No;
-            IsCathodeRegulation.MeasuredValue = diagnostic.DigitalInOuts.HasFlag(DigitalState.CathodeRegulation) ? Resources.Msg_Yes : Resources.Msd_No;
+            CathodeNumber.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.FilSel) ? Number12.Two : Number12.One);
+            IsCathodeOk.MeasuredValue = (IsCathodeOk.IsMeasuredValueOk = diagnostic.DigitalInOuts.HasFlag(DigitalState.FilOk)).Value ? Resources.Msg_Yes : Resources.Msd_No;
+            IsCathodeRegulation.MeasuredValue = diagnostic.DigitalInOuts.HasFlag(DigitalState.FilReg) ? Resources.Msg_Yes : Resources.Msd_No;
 
             // детектор
-            MultiplierVoltage.SetMeasuredValue(diagnostic.Voltages.MultVFb, Format, diagnostic.DigitalInOuts.HasFlag(DigitalState.MultiplierOn) ? (bool?)(Math.Abs(Math.Abs(diagnostic.Voltages.MultVFb) - MultiplierVoltage.TargetValue) < 20) : null);
+            MultiplierVoltage.SetMeasuredValue(diagnostic.Voltages.MultVFb, Format, diagnostic.DigitalInOuts.HasFlag(DigitalState.MultEn) ? (bool?)(Math.Abs(Math.Abs(diagnostic.Voltages.MultVFb) - MultiplierVoltage.TargetValue) < 20) : null);
             MultiplierCurrent.SetMeasuredValue(diagnostic.Voltages.MultCFb, Format);
             // The dynode is checked against a fixed 10000 magnitude with a tolerance of ±150, and
             // only while it is on.
-            DynodeVoltage.SetMeasuredValue(diagnostic.Voltages.DynodeVRb, Format, diagnostic.DigitalInOuts.HasFlag(DigitalState.DynodeOn) ? (bool?)(Math.Abs(Math.Abs(diagnostic.Voltages.DynodeVRb) - 10000) < 150) : null);
+            DynodeVoltage.SetMeasuredValue(diagnostic.Voltages.DynodeVRb, Format, diagnostic.DigitalInOuts.HasFlag(DigitalState.DynOn) ? (bool?)(Math.Abs(Math.Abs(diagnostic.Voltages.DynodeVRb) - 10000) < 150) : null);
             DynodeCurrent.SetMeasuredValue(diagnostic.Voltages.DynodeCRb, Format);
             BenderVoltage.SetMeasuredValue(diagnostic.Voltages.BenderRb, Format, -15);
 
             // вакуумная плата
             FanSpeed.SetMeasuredValue(diagnostic.Vacuum.Fan, Format);
-            Vacuum.MeasuredValue = (Vacuum.IsMeasuredValueOk = diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.Fore)).Value ? Resources.Msd_Normal : Resources.Msd_Failed;
-            ForeVacuum.SetMeasuredValue((double)diagnostic.Voltages.CgOutFb, Format, diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.Deep));
-            DeepVacuum.MeasuredValue = diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.Off) ? diagnostic.Voltages.IgOutFb.ToString(Format) : string.Empty;
-            PumpType.MeasuredValue = diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.PumpTmp) ? Resources.Pump_Tmp : Resources.Pump_Diffusion;
-            IsPumpPower.MeasuredValue = (IsPumpPower.IsMeasuredValueOk = diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.Power)).Value ? Resources.Msd_Normal : Resources.Msd_Failed;
-            IsPumpPoweringUp.MeasuredValue = diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.PowerUp) ? Resources.Msg_Yes : Resources.Msd_No;
-            PumpSpeed.SetMeasuredValue(Msd.TurboMolecularPump.RotationPercent, Format, diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.Speed));
+            Vacuum.MeasuredValue = (Vacuum.IsMeasuredValueOk = diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.VacOk)).Value ? Resources.Msd_Normal : Resources.Msd_Failed;
+            ForeVacuum.SetMeasuredValue((double)diagnostic.Voltages.CgOutFb, Format, diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.FpOk));
+            DeepVacuum.MeasuredValue = diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.IgOn) ? diagnostic.Voltages.IgOutFb.ToString(Format) : string.Empty;
+            PumpType.MeasuredValue = diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.TurboPresent) ? Resources.Pump_Tmp : Resources.Pump_Diffusion;
+            IsPumpPower.MeasuredValue = (IsPumpPower.IsMeasuredValueOk = diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.PumpOk)).Value ? Resources.Msd_Normal : Resources.Msd_Failed;
+            IsPumpPoweringUp.MeasuredValue = diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.PumpOn) ? Resources.Msg_Yes : Resources.Msd_No;
+            PumpSpeed.SetMeasuredValue(Msd.TurboMolecularPump.RotationPercent, Format, diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.PumpRdy));
             PumpVoltage.SetMeasuredValue(diagnostic.Tmp.LinkVoltage, Format);
             PumpCurrent.SetMeasuredValue(diagnostic.Tmp.LinkCurrent, Format);
             PumpPower.SetMeasuredValue(diagnostic.Tmp.LinkPower, Format);
@@ -789,36 +812,36 @@ namespace Welnovel.Msd.Tuner
             TmpEngineTemperature.SetMeasuredValue(diagnostic.Tmp.MotorTemperature, Format, 0, 65);
 
             // генератор
-            IsGeneratorOn.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.GeneratorOn));
-            RodsPolarity.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.GeneratorPolarity) ? Polarity.Negative : Polarity.Positive);
+            IsGeneratorOn.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.RfPwrEn));
+            RodsPolarity.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.RodXchg) ? Polarity.Negative : Polarity.Positive);
             // Here the set flag is displayed as Off.
-            IsGeneratorFeedback.MeasuredValue = diagnostic.DigitalInOuts.HasFlag(DigitalState.GeneratorFeedback) ? Resources.Msg_Off : Resources.Msg_On;
+            IsGeneratorFeedback.MeasuredValue = diagnostic.DigitalInOuts.HasFlag(DigitalState.OpenLoop) ? Resources.Msg_Off : Resources.Msg_On;
             // The fault bit is inverted, so a reading is marked OK when no fault is present. The
             // text shows Yes when overloaded.
-            IsGeneratorOverload.MeasuredValue = !(IsGeneratorOverload.IsMeasuredValueOk = !diagnostic.DigitalInOuts.HasFlag(DigitalState.GeneratorFault)).Value ? Resources.Msg_Yes : Resources.Msd_No;
+            IsGeneratorOverload.MeasuredValue = !(IsGeneratorOverload.IsMeasuredValueOk = !diagnostic.DigitalInOuts.HasFlag(DigitalState.SwrFail)).Value ? Resources.Msg_Yes : Resources.Msd_No;
             
             // The flow is converted using the currently chosen reagent, so changing the reagent
             // reinterprets the same voltage.
             GasReagentFlow.SetMeasuredValue(GasReagentType.TargetValue.Voltage2GasFlow(diagnostic.Voltages.CiFlowFb), Format);
 
-            if (diagnostic.Vacuum.Valves.HasFlag(VacuumValves.CiChannelA))
+            if (diagnostic.Vacuum.Valves.HasFlag(VacuumValves.CiGas1))
                 GasReagentChannel.SetTargetValueAsMeasured(LetterAb.A);
-            else if (diagnostic.Vacuum.Valves.HasFlag(VacuumValves.CiChannelB))
+            else if (diagnostic.Vacuum.Valves.HasFlag(VacuumValves.CiGas2))
                 GasReagentChannel.SetTargetValueAsMeasured(LetterAb.B);
             else
                 GasReagentChannel.SetTargetValueAsMeasured(LetterAb.None);
 
             // Channel B is tested before A, so if both flags are set, B is reported.
-            if (diagnostic.Vacuum.Valves.HasFlag(VacuumValves.CalibrationChannelB))
-                CalibrationGas.SetTargetValueAsMeasured(Communication.Scanning.CalibrationGas.B);
-            else if (diagnostic.Vacuum.Valves.HasFlag(VacuumValves.CalibrationChannelA))
-                CalibrationGas.SetTargetValueAsMeasured(Communication.Scanning.CalibrationGas.A);
+            if (diagnostic.Vacuum.Valves.HasFlag(VacuumValves.CalGas2))
+                CalibrationGas.SetTargetValueAsMeasured(Communication.Scanning.CalibrationGas.HighFlow);
+            else if (diagnostic.Vacuum.Valves.HasFlag(VacuumValves.CalGas1))
+                CalibrationGas.SetTargetValueAsMeasured(Communication.Scanning.CalibrationGas.LowFlow);
             else
                 CalibrationGas.SetTargetValueAsMeasured(Communication.Scanning.CalibrationGas.None);
             
-            IsCathodeOn.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.CathodeOn));
-            IsDynodeOn.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.DynodeOn));
-            IsMultiplierOn.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.MultiplierOn));
+            IsCathodeOn.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.FilOn));
+            IsDynodeOn.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.DynOn));
+            IsMultiplierOn.SetTargetValueAsMeasured(diagnostic.DigitalInOuts.HasFlag(DigitalState.MultEn));
         }
 
         private void OnMsdPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -834,8 +857,8 @@ namespace Welnovel.Msd.Tuner
                     if (sender == msd.Status)
                     {
                         StageType.MeasuredValue = TypeDescriptor.GetConverter(msd.Status.Stage.GetType()).ConvertToString(msd.Status.Stage);
-                        StageType.IsMeasuredValueOk = msd.Status.Stage != Stage.Idle && 
-                                                      msd.Status.Stage != Stage.Maintenance;
+                        StageType.IsMeasuredValueOk = msd.Status.Stage != Stage.Unknown && 
+                                                      msd.Status.Stage != Stage.ShuttingDown;
                         StageDuration.MeasuredValue = msd.Status.Duration.ToString("hh\\:mm\\:ss");
                         StageDuration.IsMeasuredValueOk = msd.Status.IsHealthy;
 
@@ -844,7 +867,7 @@ namespace Welnovel.Msd.Tuner
                         if (e.PropertyName == "IsAlive" && !msd.Status.IsAlive)
                         {
                             var info = msd.Connection.Identify;
-                            if (info == null || !info.Flags.HasFlag(IdentifyFlags.SafeMode))
+                            if (info == null || !info.Flags.HasFlag(IdentifyFlags.WaitingForRom))
                                 Wpf.ShowMessageBox(Resources.Msg_ConnectionLost, MessageBoxImage.Error, MessageBoxButton.OK);
                             return;
                         }
@@ -862,10 +885,10 @@ namespace Welnovel.Msd.Tuner
                         {
                             case nameof(Msd.Diagnostic):
                                 OnMsdDiagnostic(msd.Diagnostic);
-                                // When the battery-power alert appears, any queued work is
+                                // While the multiplier overheating alert stands, any queued work is
                                 // cancelled and the running method is stopped on every diagnostic
                                 // update.
-                                if (msd.Alerts.HasFlag(Communication.Alerts.THpBatteryPower))
+                                if (msd.Alerts.HasFlag(Communication.Alerts.MultiplierOverheating))
                                 {
                                     Globals.QueueExecutor.Cancel();
                                     msd.StopMethod(false);
@@ -929,15 +952,15 @@ namespace Welnovel.Msd.Tuner
 
             #region Ion Source
             if (sender == ElectronsEnergy)
-                Msd.Connection.SetDac(DacChannel.Ee, ElectronsEnergy.TargetValue);
+                Msd.Connection.SetDac(DacChannel.ElEnergy, ElectronsEnergy.TargetValue);
             if (sender == ElectronLensVoltage)
-                Msd.Connection.SetDac(DacChannel.El, ElectronLensVoltage.TargetValue);
+                Msd.Connection.SetDac(DacChannel.ElecLens, ElectronLensVoltage.TargetValue);
             if (sender == Lens1Voltage)
-                Msd.Connection.SetDac(DacChannel.L1, Lens1Voltage.TargetValue);
+                Msd.Connection.SetDac(DacChannel.Lens1, Lens1Voltage.TargetValue);
             if (sender == Lens2Voltage)
-                Msd.Connection.SetDac(DacChannel.L2, Lens2Voltage.TargetValue);
+                Msd.Connection.SetDac(DacChannel.Lens2Gate, Lens2Voltage.TargetValue);
             if (sender == Lens3Voltage)
-                Msd.Connection.SetDac(DacChannel.L3, Lens3Voltage.TargetValue);
+                Msd.Connection.SetDac(DacChannel.Lens3, Lens3Voltage.TargetValue);
             if (sender == IonizationPolarity)
             {
                 ElectronLensVoltage.TargetValue *= -1;
@@ -955,7 +978,7 @@ namespace Welnovel.Msd.Tuner
             if (sender == CathodeNumber && !Globals.QueueExecutor.IsScanning)
             {
                 var conf = new ConfigurationWritable().CopyFrom(Msd.Connection.Configuration);
-                conf.Params = conf.Params.Set(ConfigurationParams.SetCathodeWhenScanning, CathodeNumber.TargetValue == Number12.Two);
+                conf.Params = conf.Params.Set(ConfigurationParams.Fil2, CathodeNumber.TargetValue == Number12.Two);
                 Msd.Connection.SendConfiguration(conf);
             }
             #endregion
@@ -972,7 +995,7 @@ namespace Welnovel.Msd.Tuner
             }
             if (sender == BenderVoltage)
             {
-                Msd.Connection.SetDac(DacChannel.Bend, BenderVoltage.TargetValue);
+                Msd.Connection.SetDac(DacChannel.Bender, BenderVoltage.TargetValue);
                 var config = new ConfigurationWritable().CopyFrom(Msd.Connection.Configuration);
                 config.Bender = BenderVoltage.TargetValue;
                 Msd.Connection.SendConfiguration(config);
@@ -992,7 +1015,7 @@ namespace Welnovel.Msd.Tuner
             if (sender == IsDeepVacuumGaugeOn)
             {
                 var config = new ConfigurationWritable().CopyFrom(Msd.Connection.Configuration);
-                config.Params = config.Params.Set(ConfigurationParams.IgOutControl, IsDeepVacuumGaugeOn.TargetValue);
+                config.Params = config.Params.Set(ConfigurationParams.IonGauge, IsDeepVacuumGaugeOn.TargetValue);
                 Msd.Connection.SendConfiguration(config);
             }
             #endregion
@@ -1008,9 +1031,9 @@ namespace Welnovel.Msd.Tuner
             if (sender == IsGeneratorOn)
             {
                 if (IsGeneratorOn.TargetValue)
-                    Msd.Connection.SetDigital(DigitalState.GeneratorOn, DigitalState.None);
+                    Msd.Connection.SetDigital(DigitalState.RfPwrEn, DigitalState.None);
                 else
-                    Msd.Connection.SetDigital(DigitalState.None, DigitalState.GeneratorOn);
+                    Msd.Connection.SetDigital(DigitalState.None, DigitalState.RfPwrEn);
             }
             if (sender == GeneratorFrequency)
             {
@@ -1021,7 +1044,7 @@ namespace Welnovel.Msd.Tuner
             if (sender == RodsPolarity)
             {
                 var config = new ConfigurationWritable().CopyFrom(Msd.Connection.Configuration);
-                config.Params = config.Params.Set(ConfigurationParams.OppositeRodsPolarity, RodsPolarity.TargetValue == Polarity.Negative);
+                config.Params = config.Params.Set(ConfigurationParams.RodInv, RodsPolarity.TargetValue == Polarity.Negative);
                 Msd.Connection.SendConfiguration(config);
             }
             #endregion
@@ -1032,7 +1055,7 @@ namespace Welnovel.Msd.Tuner
                 if (sender == GasReagentType)
                     GasReagentFlow.TargetValue = GasReagentFlow.TargetValue;
 
-                Msd.Connection.SetDac(DacChannel.Ci, GasReagentType.TargetValue.GasFlow2Voltage(GasReagentFlow.TargetValue));
+                Msd.Connection.SetDac(DacChannel.CiFlow, GasReagentType.TargetValue.GasFlow2Voltage(GasReagentFlow.TargetValue));
             }
             if (sender == GasReagentChannel)
             {
@@ -1042,15 +1065,15 @@ namespace Welnovel.Msd.Tuner
                 GasReagentType.TargetValue = GasReagent.None;
                 if (Msd.Diagnostic != null)
                 {
-                    var offValves = Msd.Diagnostic.Vacuum.Valves.Set(VacuumValves.CiChannelA | VacuumValves.CiChannelB, false);
+                    var offValves = Msd.Diagnostic.Vacuum.Valves.Set(VacuumValves.CiGas1 | VacuumValves.CiGas2, false);
                     var newValves = offValves;
                     switch (GasReagentChannel.TargetValue)
                     {
                         case LetterAb.A:
-                            newValves |= VacuumValves.CiChannelA;
+                            newValves |= VacuumValves.CiGas1;
                             break;
                         case LetterAb.B:
-                            newValves |= VacuumValves.CiChannelB;
+                            newValves |= VacuumValves.CiGas2;
                             break;
                     }
 
@@ -1058,8 +1081,8 @@ namespace Welnovel.Msd.Tuner
                     // The delayed sequence is used only for a direct A to B or B to A change.
                     // Opening a channel from none, or closing all channels, goes straight to
                     // OpenValves.
-                    if (diag.Vacuum.Valves.HasFlag(VacuumValves.CiChannelA) && newValves.HasFlag(VacuumValves.CiChannelB) ||
-                        diag.Vacuum.Valves.HasFlag(VacuumValves.CiChannelB) && newValves.HasFlag(VacuumValves.CiChannelA))
+                    if (diag.Vacuum.Valves.HasFlag(VacuumValves.CiGas1) && newValves.HasFlag(VacuumValves.CiGas2) ||
+                        diag.Vacuum.Valves.HasFlag(VacuumValves.CiGas2) && newValves.HasFlag(VacuumValves.CiGas1))
                     {
                         Task.Factory.StartNew(() =>
                             {
@@ -1085,23 +1108,23 @@ namespace Welnovel.Msd.Tuner
             if (sender == IsCathodeOn)
             {
                 if (IsCathodeOn.TargetValue)
-                    Msd.Connection.SetDigital(DigitalState.CathodeOn, DigitalState.None);
+                    Msd.Connection.SetDigital(DigitalState.FilOn, DigitalState.None);
                 else
-                    Msd.Connection.SetDigital(DigitalState.None, DigitalState.CathodeOn);
+                    Msd.Connection.SetDigital(DigitalState.None, DigitalState.FilOn);
             }
             if (sender == IsDynodeOn)
             {
                 if (IsDynodeOn.TargetValue)
-                    Msd.Connection.SetDigital(DigitalState.DynodeOn, DigitalState.None);
+                    Msd.Connection.SetDigital(DigitalState.DynOn, DigitalState.None);
                 else
-                    Msd.Connection.SetDigital(DigitalState.None, DigitalState.DynodeOn);
+                    Msd.Connection.SetDigital(DigitalState.None, DigitalState.DynOn);
             }
             if (sender == IsMultiplierOn)
             {
                 if (IsMultiplierOn.TargetValue)
-                    Msd.Connection.SetDigital(DigitalState.MultiplierOn, DigitalState.None);
+                    Msd.Connection.SetDigital(DigitalState.MultEn, DigitalState.None);
                 else
-                    Msd.Connection.SetDigital(DigitalState.None, DigitalState.MultiplierOn);
+                    Msd.Connection.SetDigital(DigitalState.None, DigitalState.MultEn);
             }
             #endregion
 
@@ -1129,21 +1152,21 @@ namespace Welnovel.Msd.Tuner
             // into the tune; after it ends, nothing is done.
             if (progress.Step < 0)
             {
-                if (progress.Phase == QueueItemPhase.Before)
+                if (progress.Phase == QueueItemPhase.Starting)
                     this.WriteToTune(progress.State.Tune);
                 return;
             }
 
             // After each step, the tune results are pulled back and the generator frequency is
             // refreshed from the device without being sent again.
-            if (progress.Phase != QueueItemPhase.Before)
+            if (progress.Phase != QueueItemPhase.Starting)
             {
                 this.ReadFromTune(progress.State.Tune);
                 GeneratorFrequency.SetTargetValueAsMeasured(progress.State.Msd.Connection.Configuration.Frequency);
                 return;
             }
 
-            if (progress.Step == 0 && progress.Phase == QueueItemPhase.Before)
+            if (progress.Step == 0 && progress.Phase == QueueItemPhase.Starting)
                 AdcNoise.MeasuredValue = progress.State.Noise;
         }
 

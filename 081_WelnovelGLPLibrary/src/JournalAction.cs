@@ -52,6 +52,26 @@ namespace Welnovel.GLPLibrary
     /// <summary>
     /// Доступ администратора запрещён
     /// </summary>
-    RootAccessDeny
+    RootAccessDeny,
+    /// <summary>
+    /// Добавление
+    /// </summary>
+    Added,
+    /// <summary>
+    /// Подписание файла
+    /// </summary>
+    Signing,
+    /// <summary>
+    /// Запись файла
+    /// </summary>
+    Writing,
+    /// <summary>
+    /// Файл из программы Аналитик
+    /// </summary>
+    FileFromAnalytic,
+    /// <summary>
+    /// Файл сохранён из программы Аналитик
+    /// </summary>
+    FileSavedFromAnalytic
   }
 }

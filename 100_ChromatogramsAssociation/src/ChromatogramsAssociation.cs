@@ -96,7 +96,7 @@ namespace ChromatogramsAssociation
                     continue;
                 }
 
-                var package = ChromatogramPackageSerializer.Deserialize(file, ChromatogramPackageDepth.Serialize | ChromatogramPackageDepth.Extras | ChromatogramPackageDepth.Settings);
+                var package = ChromatogramPackageSerializer.Deserialize(file, ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Samples);
                 var additionInfo = package.Chromatogram.InstrumentInfoXml;
 
 

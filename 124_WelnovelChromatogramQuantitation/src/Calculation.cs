@@ -43,11 +43,11 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                 {
                     peak.Calculation.Concentration = peak.CalculationConcentration(sample);
                 }
-                else if (unknowns != DefaultResponse.NOT_USE)
+                else if (unknowns != DefaultResponse.None)
                 {
                     peak.CalibrationFunc = new TabularCalibrationFunction { K = 1 }; ;
-                    peak.Response = unknowns == DefaultResponse.USE_UNKNOWN_PEAKS_RFS
-                        ? PeakResponse.RelativeFactor
+                    peak.Response = unknowns == DefaultResponse.Area
+                        ? PeakResponse.Area
                         : PeakResponse.Height;
                     peak.Calculation.Concentration = peak.CalculationConcentration(sample);
                 }
@@ -74,12 +74,12 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                         peak.Calculation.Concentration = peak.CalculationConcentration(sample, standard);
                     }
                 }
-                else if (unknowns != DefaultResponse.NOT_USE)
+                else if (unknowns != DefaultResponse.None)
                 {
                     standard = peak.Standard(false);
                     peak.CalibrationFunc = new TabularCalibrationFunction { K = 1.0 };
-                    peak.Response = unknowns == DefaultResponse.USE_UNKNOWN_PEAKS_RFS
-                        ? PeakResponse.RelativeFactor
+                    peak.Response = unknowns == DefaultResponse.Area
+                        ? PeakResponse.Area
                         : PeakResponse.Height;
                     // Records the found standard on the unknown peak, or clears it when none was
                     // found.
@@ -148,7 +148,7 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                         }
                     }
                 }
-                else if (unknowns != DefaultResponse.NOT_USE)
+                else if (unknowns != DefaultResponse.None)
                 {
                     var standard = peak.Standard(true);
                     if (standard != null)
@@ -157,8 +157,8 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                         // the same instance would let changes to the unknown peak alter the
                         // standard.
                         peak.CalibrationFunc = standard.CalibrationFunc.DeepClone();
-                        peak.Response = unknowns == DefaultResponse.USE_UNKNOWN_PEAKS_RFS
-                            ? PeakResponse.RelativeFactor
+                        peak.Response = unknowns == DefaultResponse.Area
+                            ? PeakResponse.Area
                             : PeakResponse.Height;
                         peak.Standard = standard.Name;
                         peak.Calculation.Concentration = calc(peak, standard);
@@ -281,14 +281,14 @@ namespace Welnovel.Chromatogram.Quantitation.Process
         public static void Normalize(IEnumerable<Peak> peaks, ProcessQuantitation settings, CalibrationType calibrationType, ILog log)
         {
             Peak basicPeak = null;
-            if (calibrationType != CalibrationType.Absolute && !String.IsNullOrEmpty(settings.Basic))
+            if (calibrationType != CalibrationType.ExternalStandard && !String.IsNullOrEmpty(settings.Basic))
             {
                 var basicSynonym = settings.Basic.ToSynonym();
                 // The basic peak must be a single permanent peak matched by synonym that is either
                 // manual or actually integrated. AloneOrDefault yields null otherwise, and a
                 // warning follows.
                 basicPeak = peaks.Where(peak => peak.IsPermanent
-                    && peak.Name.ToSynonym() == basicSynonym && (peak.Identification == PeakIdentification.Manual || peak.Points != null)
+                    && peak.Name.ToSynonym() == basicSynonym && (peak.Identification == PeakIdentification.Undetected || peak.Points != null)
                     ).AloneOrDefault();
                 if (basicPeak == null)
                 {
@@ -296,7 +296,7 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                 }
             }
             var p = peaks.Where(peak => peak != basicPeak).ToArray();
-            var udtPeaks = p.Where(peak => peak.Identification == PeakIdentification.Manual).ToArray();
+            var udtPeaks = p.Where(peak => peak.Identification == PeakIdentification.Undetected).ToArray();
             var ignPeaks = p.Where(peak => peak.IsNotNormalize).ToArray();
             var stdPeaks = calibrationType == CalibrationType.InternalStandard || calibrationType == CalibrationType.Normalization
                 ? p.Select(peak => peak.Standard(true)).Where(peak => peak != null).Distinct().ToArray() : new Peak[0];
@@ -348,7 +348,7 @@ namespace Welnovel.Chromatogram.Quantitation.Process
             // Channel coefficients apply only to absolute calibration. Each channel's
             // concentrations are divided by its coefficient, with 1 used when the channel has
             // none.
-            if (calibrationType == CalibrationType.Absolute)
+            if (calibrationType == CalibrationType.ExternalStandard)
             {
                 var coeffs = CalcChannelCoeffs(channels);
                 foreach (var channel in channels)
@@ -394,7 +394,7 @@ namespace Welnovel.Chromatogram.Quantitation.Process
             {
                 foreach (var peak in channel.Peaks)
                 {
-                    var calcs = PeakTuple.ParallelPeaks(peak, channel, package, ChromatogramPurpose.Quantify)
+                    var calcs = PeakTuple.ParallelPeaks(peak, channel, package, ChromatogramPurpose.Analysis)
                         .Where(tuple => tuple.Peak != null).Select(tuple => tuple.Peak.Calculation).ToArray();
                     if (calcs.Any())
                     {
@@ -425,7 +425,7 @@ namespace Welnovel.Chromatogram.Quantitation.Process
 
                         switch (settings.Average)
                         {
-                            case ConcentrationAverage.Uniform:
+                            case ConcentrationAverage.EquallyAccuracy:
                                 calc.Concentration = DeltaValue.Sum(calcs.Select(c => c.Concentration)) / calc.Count;
                                 calc.PreConcentration = DeltaValue.Sum(calcs.Select(c => c.PreConcentration)) / calc.Count;
                                 break;
@@ -489,9 +489,9 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                 CalcAccuracy(chromatogram.Channels.Where(channel => channel.IsIntegrable).SelectMany(channel => channel.Peaks), chromatogram.Sample);
             }
 
-            // Only Triple averaging recomputes concentrations from the averaged peaks, by running
+            // Only Arithmetic averaging recomputes concentrations from the averaged peaks, by running
             // Run1 on a copy.
-            if (settings.Average != ConcentrationAverage.Triple) return;
+            if (settings.Average != ConcentrationAverage.Arithmetic) return;
 
             // Convert calculation2 to calculation for individual calculation
             var newChromatogram = package.Chromatogram.DeepClone();

@@ -219,15 +219,15 @@ namespace Welnovel.Chromatogram.Quantitation.Process {
             // Matching peaks must share the source settings before fitting, and the fitted
             // functions are copied back out afterwards.
             Update(channels, package, false);
-            // Chromatogram-type calibration passes a null package, which makes CalcFunc store
+            // A None-type calibration passes a null package, which makes CalcFunc store
             // identity functions.
-            CalcFunc(channels, settings.Type == CalibrationType.Chromatogram ? null : package, settings.SignificanceCheck, settings.IsAverage);
+            CalcFunc(channels, settings.Type == CalibrationType.None ? null : package, settings.SignificanceCheck, settings.IsAverage);
             Update(channels, package, false);
             // Cancellation is checked only between passes, never while a pass is running.
             checkCancel();
-            // Only Int1 continues. It repeats the pass with volumes derived from the internal
+            // Only InternalStandardWithEffectiveVolume continues. It repeats the pass with volumes derived from the internal
             // standard, because the curves depend on those volumes.
-            if (settings.Type != CalibrationType.Int1) {
+            if (settings.Type != CalibrationType.InternalStandardWithEffectiveVolume) {
                 return;
             }
             Update(channels, package, true);

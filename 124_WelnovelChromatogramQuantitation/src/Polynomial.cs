@@ -64,24 +64,24 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                 case PeakWeight.X:
                     result = point.X;
                     break;
-                case PeakWeight.X2:
+                case PeakWeight.XX:
                     result = point.X * point.X;
                     break;
                 case PeakWeight.Y:
                     result = point.Y;
                     break;
-                case PeakWeight.Y2:
+                case PeakWeight.YY:
                     result = point.Y * point.Y;
                     break;
-                case PeakWeight.P:
+                case PeakWeight.NC:
                     // Concentration is multiplied by the number of points at the same
                     // concentration level, so repeated levels get proportionally smaller weight.
                     result = point.Concentration.Value * points.Count(p => p.Concentration.Value.IsEqual(point.Concentration.Value));
                     break;
-                case PeakWeight.P2:
+                case PeakWeight.NCC:
                     result = point.Concentration.Value * point.Concentration.Value * points.Count(p => p.Concentration.Value.IsEqual(point.Concentration.Value));
                     break;
-                case PeakWeight.Sgc2:
+                case PeakWeight.DD:
                     result = point.Concentration.Delta * point.Concentration.Delta;
                     break;
             }
@@ -176,10 +176,10 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                             continue;
 
                         bool changed = false;
-                        // Child tests only the lower coefficients; other modes test only the
+                        // All tests only the lower coefficients; other modes test only the
                         // constant term. Any coefficient that fails is zeroed and the fit is
                         // recomputed without it.
-                        for (int i = significanceCheck == SignificanceCheck.Child ? degree - 1 : 0; i >= 0; i--)
+                        for (int i = significanceCheck == SignificanceCheck.All ? degree - 1 : 0; i >= 0; i--)
                         {
                             if (Math.Abs(coeffs[i] / (S * Math.Sqrt(inverse[i, i]))) < students)
                             {
@@ -229,8 +229,8 @@ namespace Welnovel.Chromatogram.Quantitation.Process
         /// <param name="significanceCheck">Проверить отклонение "0" от коэффициента</param>
         public static double[] CalcDeltas(IEnumerable<CalPoint> points, PeakWeight weight, int degree, bool fromZero, SignificanceCheck significanceCheck)
         {
-            // Deltas come from an unweighted fit unless the weight is Sgc2.
-            if (weight != PeakWeight.Sgc2)
+            // Deltas come from an unweighted fit unless the weight is DD.
+            if (weight != PeakWeight.DD)
                 weight = PeakWeight.None;
             return CalcCoeffsAndDeltas(points, weight, degree, fromZero, significanceCheck)[1];
         }

@@ -21,7 +21,7 @@ namespace Welnovel.Chromatogram.ChannelSubtraction.Process.UI
             var settings = new ChannelSubtractionSettings(extras);
             // Null when the current recording has no stored file name; the project path then falls
             // back to the subtrahend recording's path.
-            var minuendChromatogramPath = data.Package.Chromatogram.Extras.Value<string>("FileName");
+            var minuendChromatogramPath = data.Package.Chromatogram.Extras.Value<string>("FileName", null);
             var projectPath = ProjectManager.AdjustToProjectsPath(minuendChromatogramPath ?? settings.SubtrahendChromatogramPath.Value);
 
             var ui = new ProcessUserInterface
@@ -39,7 +39,7 @@ namespace Welnovel.Chromatogram.ChannelSubtraction.Process.UI
                 try
                 {
                     // Only the channel level is loaded, enough for names and alignment points.
-                    var chromatogram = ChromatogramPackageSerializer.Deserialize(settings.SubtrahendChromatogramPath.Value,ChromatogramPackageDepth.Channels);
+                    var chromatogram = ChromatogramPackageSerializer.Deserialize(settings.SubtrahendChromatogramPath.Value,ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Peaks);
                     ui.SubtrahendChannelNames = chromatogram.Chromatogram.Channels.Select(channel => channel.Name).ToArray();
                     // Cleared before the channels are looked up, so a failed lookup leaves an
                     // empty list rather than stale points.

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Welnovel.Chromatogram.Project.Helpers;
 using Welnovel.GLPLibrary;
+using Analytic3DataPath = Welnovel.Chromatogram.Project.Helpers.Analytic3DataPath;
 
 namespace Welnovel.Panel.Auditing
 {

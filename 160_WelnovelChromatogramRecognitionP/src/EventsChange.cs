@@ -69,7 +69,7 @@ namespace Welnovel.Chromatogram.Recognition.Process {
                 markers = new Marker[0];
             }
 
-            Width = new LinearChange(SelectValues(markers, EventType.Width), Extrapolation.Constant);
+            Width = new LinearChange(SelectValues(markers, EventType.Width), Extrapolation.Const);
             // Width is interpolated, so it needs a point at or before the start and at or after
             // the end; only missing ends are filled from Width1 and Width2.
             if (!Width.Any(pair => pair.Key <= startTime)) {

@@ -96,12 +96,12 @@ namespace Welnovel.Chromatogram.Recognition.Process
         {
             foreach (var channel in channels)
                 foreach (var permanentPeak in channel.Peaks.Where(peak => peak.IsPermanent
-                                                  && peak.Identification != PeakIdentification.Discarded))
+                                                  && peak.Identification != PeakIdentification.Undetected))
                 {
                     // Skip names that are not matched by name, unless this is the right pass: in
                     // the reper pass only repers stay, in the other passes only non-repers stay,
                     // and any peak that already holds points is skipped.
-                    if (permanentPeak.Identification != PeakIdentification.ByName && (repersOnly ^ permanentPeak.Identification == PeakIdentification.Reper || permanentPeak.Points != null))
+                    if (permanentPeak.Identification != PeakIdentification.Confirmative && (repersOnly ^ permanentPeak.Identification == PeakIdentification.Reper || permanentPeak.Points != null))
                         continue;
                     switch (retentionType)
                     {
@@ -151,15 +151,15 @@ namespace Welnovel.Chromatogram.Recognition.Process
         {
             switch (identificationWindow)
             {
-                case IdentificationWindow.Nearest:
+                case IdentificationWindow.ExactRetention:
                     return variants.OrderBy(variant => variant.Distance)
                                    .ThenBy(variant => variant.Window)
                                    .ThenBy(variant => variant.NewPeak.Points.Top.Time);
-                case IdentificationWindow.Highest:
+                case IdentificationWindow.MaxHeight:
                     return variants.OrderByDescending(variant => variant.NewPeak.Calculation.Height)
                                    .ThenBy(variant => variant.Window)
                                    .ThenBy(variant => variant.NewPeak.Points.Top.Time);
-                case IdentificationWindow.Largest:
+                case IdentificationWindow.MaxArea:
                     return variants.OrderByDescending(variant => variant.NewPeak.Calculation.Area)
                                    .ThenBy(variant => variant.Window)
                                    .ThenBy(variant => variant.NewPeak.Points.Top.Time);
@@ -185,10 +185,10 @@ namespace Welnovel.Chromatogram.Recognition.Process
                     // Only permanent peaks that are not yet matched are handled, so the first
                     // candidate in sort order wins, and a peak matched earlier in this loop keeps
                     // its match.
-                    if (permanentPeak.Identification != PeakIdentification.ByName && permanentPeak.Points == null)
+                    if (permanentPeak.Identification != PeakIdentification.Confirmative && permanentPeak.Points == null)
                     {
                         var confirmativePeaks = channels.SelectMany(channel => channel.Peaks, (channel, peak) => new { channel, peak })
-                                           .Where(c => c.peak.Identification == PeakIdentification.ByName
+                                           .Where(c => c.peak.Identification == PeakIdentification.Confirmative
                                                        && c.peak.Name == permanentPeak.Name)
                                            .Select(c => c.peak)
                                            .ToArray();
@@ -248,7 +248,7 @@ namespace Welnovel.Chromatogram.Recognition.Process
                     .Where(c => c.retIndex.HasValue)
                     .Select(c => new { c, topTime = c.peak.Points == null ? (!useUndetectedRepers ? (double?)null : c.peak.Retention.Time.Value) : c.peak.Points.Top.Time})
                     .Where(c => c.topTime.HasValue)
-                    .Select(c => new { c, time = identificationIndex == IdentificationIndex.Lee
+                    .Select(c => new { c, time = identificationIndex == IdentificationIndex.Logarithmic
                                                  ? Math.Log10(c.topTime.Value - deadTime)
                                                  : c.topTime.Value })
                     .Select(c => new KeyValuePair <double, double>(c.time, c.c.c.retIndex.Value)));
@@ -266,7 +266,7 @@ namespace Welnovel.Chromatogram.Recognition.Process
                         peak.Retention.Time.Value = peak.Points.Top.Time;
 
                 var retentionIndex = peak.Retention.Index.Value ?? double.NaN;
-                peak.Calculation.Index = retentionIndexScaleManager == null || peak.Points == null || peak.Identification == PeakIdentification.Reper ? retentionIndex : retentionIndexScaleManager.Time2Value(identificationIndex == IdentificationIndex.Lee ? Math.Log10(peak.Points.Top.Time - deadTime) : peak.Points.Top.Time);
+                peak.Calculation.Index = retentionIndexScaleManager == null || peak.Points == null || peak.Identification == PeakIdentification.Reper ? retentionIndex : retentionIndexScaleManager.Time2Value(identificationIndex == IdentificationIndex.Logarithmic ? Math.Log10(peak.Points.Top.Time - deadTime) : peak.Points.Top.Time);
                 if (!peak.IsPermanent && !double.IsNaN(peak.Calculation.Index))
                     if (peak.Retention.Index.Value == null)
                         peak.Retention.Index.Value = peak.Calculation.Index;
@@ -303,7 +303,7 @@ namespace Welnovel.Chromatogram.Recognition.Process
                 var solvents = settings.Solvent.Split(';').Select(s => s.Trim()).Where(s => !String.IsNullOrWhiteSpace(s)).ToArray();
                 channels.SelectMany(channel => channel.Peaks, (channel, permanentPeak) => new {channel, permanentPeak})
                         .Where(channel => channel.permanentPeak.IsPermanent
-                                            && channel.permanentPeak.Identification != PeakIdentification.Discarded
+                                            && channel.permanentPeak.Identification != PeakIdentification.Undetected
                                             && channel.permanentPeak.Retention.Time.Value.HasValue
                                             && solvents.Contains(channel.permanentPeak.Name))
                         .Select(c => new { c, window = c.permanentPeak.Calculation.Time * c.permanentPeak.Retention.Time.Percent / 100 })
@@ -311,7 +311,7 @@ namespace Welnovel.Chromatogram.Recognition.Process
                         .Select(c => new { c, distance = Math.Abs(c.channelPermanentPeak.c.permanentPeak.Calculation.Time - c.newPeak.Points.Top.Time) })
                         .Where(c => !double.IsNaN(c.distance) && !double.IsNaN(c.c.channelPermanentPeak.window) && c.distance < c.c.channelPermanentPeak.window)
                         .Select(c => new IdentificationVariant { PermanentPeak = c.c.channelPermanentPeak.c.permanentPeak, NewPeak = c.c.newPeak, Distance = c.distance, Window = c.c.channelPermanentPeak.window })
-                        .SortVariants(IdentificationWindow.Highest)
+                        .SortVariants(IdentificationWindow.MaxHeight)
                         .ApplyVariants(channels, msData, projectSettings, log);
                 checkCancel();
             }

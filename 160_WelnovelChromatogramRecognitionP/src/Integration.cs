@@ -949,8 +949,8 @@ namespace Welnovel.Chromatogram.Recognition.Process
 
         internal static void Run2(Channel channel, IntegrationTemplate template, LinearChange timeScale, ExpertRecognitionSettings expertSettings, ILog log, Action checkCancel)
         {
-            // The Custom template keeps only permanent peaks, with their points reset.
-            if (template == IntegrationTemplate.Custom)
+            // The Recreation template keeps only permanent peaks, with their points reset.
+            if (template == IntegrationTemplate.Recreation)
                 for (int i = channel.Peaks.Count - 1; i >= 0; i--)
                     if (channel.Peaks[i].IsPermanent)
                         channel.Peaks[i].Points = null;

@@ -74,15 +74,18 @@ namespace Welnovel.Chromatogram.Manager
             }
         }
 
-        /// <summary>Выступает от имени защищённой учётной записи</summary>
-        /// <param name="throwOnError">false - при неудаче работа продолжается от своего имени</param>
+        /// <summary>
+        /// Выступает от имени защищённой учётной записи; пока она не заведена, работа идёт от
+        /// своего имени.
+        /// </summary>
+        /// <param name="throwOnError">false - при неудаче входа работа продолжается от своего имени</param>
         public static IDisposable Impersonate(bool throwOnError = true)
         {
             try
             {
                 var password = StoredPassword;
                 if (password == null)
-                    throw new InvalidOperationException(UserName);
+                    return new Context(null);
                 return new Impersonation(UserName, password);
             }
             catch (Exception)
@@ -93,7 +96,7 @@ namespace Welnovel.Chromatogram.Manager
             }
         }
 
-        /// <summary>Выступает от имени защищённой учётной записи, если она заведена</summary>
+        /// <summary>Выступает от имени защищённой учётной записи, если она заведена и вход удался</summary>
         public static IDisposable TryImpersonate()
         {
             return Impersonate(false);

@@ -15,7 +15,7 @@ namespace Welnovel.Chromatogram.Model
         /// <summary>
         /// The channel is identified inside the collection by its Name.
         /// </summary>
-        string IIdItem.Id { get { return Name; } }
+        public string Id { get { return Name; } }
 
         #region Name
 

@@ -94,7 +94,7 @@ namespace Welnovel.Chromatogram.CopyChannel.Process
 			{
 				var chromatogramPackage = ChromatogramPackageSerializer.Deserialize(
 					file,
-					ChromatogramPackageDepth.NoRawData | ChromatogramPackageDepth.IndexedPeaks);
+					ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Samples | ChromatogramPackageDepth.Peaks);
 				// A file that cannot be loaded is logged and skipped, and the remaining files are
 				// still processed.
 				if (chromatogramPackage == null)

@@ -188,7 +188,7 @@ namespace Welnovel.Chromatogram.DriftCompensation.Process
                 return;
             }
 
-            var baseLinePackage = ChromatogramPackageSerializer.Deserialize(baseLinePath, ChromatogramPackageDepth.Channel | ChromatogramPackageDepth.ChannelSamples | ChromatogramPackageDepth.ChromatogramExtras);
+            var baseLinePackage = ChromatogramPackageSerializer.Deserialize(baseLinePath, ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Samples);
 
             var baseLineChromatogram = baseLinePackage.Chromatogram;
 

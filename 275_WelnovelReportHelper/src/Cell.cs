@@ -18,6 +18,30 @@ namespace Welnovel.ReportHelper
 
         public string Round { get; set; }
 
+        /// <summary>
+        /// The rounding format under its other name.
+        /// </summary>
+        public string Format
+        {
+            get => Round;
+            set => Round = value;
+        }
+
+        /// <summary>
+        /// "L", "R" or "C": the alignment of the text.
+        /// </summary>
+        public string Align { get; set; }
+
+        /// <summary>
+        /// When set, the text shown instead of the formatted value.
+        /// </summary>
+        public string ValueString { get; set; }
+
+        /// <summary>
+        /// For a DeltaValueRounded value: show the value with its delta.
+        /// </summary>
+        public bool IsNeedDelta { get; set; }
+
         public Cell()
         {
         }
@@ -35,11 +59,35 @@ namespace Welnovel.ReportHelper
             Round = round;
         }
 
+        public Cell(object value, bool isNeedDelta, CellStyle style = CellStyle.Auto)
+        {
+            Value = value;
+            IsNeedDelta = isNeedDelta;
+            Style = style;
+        }
+
+        public Cell(object value, CellAlign align)
+        {
+            Value = value;
+            Align = align == CellAlign.Right ? "R" : align == CellAlign.Center ? "C" : "L";
+        }
+
+        /// <summary>
+        /// Text cells are shown as they are.
+        /// </summary>
+        public Cell(object value, CellType type)
+        {
+            Value = value;
+            Round = "R";
+        }
+
         /// <summary>
         /// The text of the cell: numbers rounded by Round, NaN as an empty text, null as an empty text.
         /// </summary>
         public string GetValue()
         {
+            if (ValueString != null)
+                return ValueString;
             switch (Value)
             {
                 case null:
@@ -49,7 +97,7 @@ namespace Welnovel.ReportHelper
                 case float f:
                     return ((double)f).Round(Round);
                 case DeltaValueRounded delta:
-                    return delta.ValueString + " ± " + delta.DeltaString;
+                    return IsNeedDelta && !double.IsNaN(delta.Delta) ? delta.ValueString + " ± " + delta.DeltaString : delta.ValueString;
                 default:
                     return Value.ToString();
             }
@@ -61,7 +109,7 @@ namespace Welnovel.ReportHelper
         public string GetStyle()
         {
             var css = new StringBuilder();
-            foreach (var rule in GetCss(Style))
+            foreach (var rule in GetCss(Style | (Align == "R" ? CellStyle.Right : Align == "C" ? CellStyle.Center : Align == "L" ? CellStyle.Left : CellStyle.Auto)))
                 css.Append(rule);
             return css.Length == 0 ? string.Empty : " style=\"" + css + "\"";
         }
@@ -88,5 +136,17 @@ namespace Welnovel.ReportHelper
         }
 
         public override string ToString() => GetValue();
+    }
+
+    public enum CellAlign
+    {
+        Left,
+        Right,
+        Center
+    }
+
+    public enum CellType
+    {
+        Txt
     }
 }

@@ -62,6 +62,18 @@ namespace Welnovel.ReportHelper
             Name = subSection.Name;
             if (subSection.Table == null)
                 return;
+            // A table of names and values gives one parameter a row, keyed by AddKey; the value is the
+            // row's last cell.
+            if (subSection.RowKeys.Count > 0)
+            {
+                for (int i = 0; i < subSection.Table.Count && i < subSection.RowKeys.Count; i++)
+                {
+                    var cells = subSection.Table[i];
+                    if (cells.Count > 0)
+                        Params.Add(new ExportParam(subSection.RowKeys[i].Key, cells[cells.Count - 1].Value, subSection.RowKeys[i].Value));
+                }
+                return;
+            }
             foreach (var row in subSection.Table)
             {
                 var name = row.Count > 0 ? row[0].GetValue() : string.Empty;

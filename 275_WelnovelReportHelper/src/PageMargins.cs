@@ -17,7 +17,7 @@ namespace Welnovel.ReportHelper
 		/// then vertical, 3 = left, vertical, right, 4 = left, top, right, bottom. Commas are
 		/// allowed as decimal separators.
 		/// </summary>
-		public PageMargins(string margins, byte dpi){
+		public PageMargins(string margins, byte dpi = 72){
 			var arr = margins.Replace(",", ".").Split(' ');
 			switch (arr.Length) 
 			{

@@ -6,6 +6,11 @@ namespace Welnovel.ReportHelper
     public class ReportImage
     {
         public string Name { get; set; }
+
+        /// <summary>
+        /// Caption of the group of pictures the picture belongs to.
+        /// </summary>
+        public string Group { get; set; }
         public string Base64 { get; set; }
         public int Width { get; set; }
         public int Height { get; set; }

@@ -99,6 +99,11 @@ namespace Welnovel.ReportHelper
                             case TableStyle.NoBorderTable:
                                 subSection.GetHtmlBaseTable(sb, true);
                                 break;
+
+                            // The other layouts of the callers are drawn as base tables.
+                            default:
+                                subSection.GetHtmlBaseTable(sb);
+                                break;
                         }
 
                         subSection.GetHtmlImages(sb);

@@ -17,6 +17,11 @@ namespace Welnovel.ReportHelper
         public TableStyle Style { get; set; }
         public ReportTable Table { get; set; }
         public List<string> Keys { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Keys of the rows of a table of names and values, with the name of each row.
+        /// </summary>
+        public List<KeyValuePair<string, string>> RowKeys { get; set; } = new List<KeyValuePair<string, string>>();
         public List<string> SimpleHeaders { get; set; }
         public List<string> AdditionalHeaders { get; set; }
         public List<int> GroupForColumns { get; set; } = new List<int>();
@@ -31,17 +36,33 @@ namespace Welnovel.ReportHelper
         public bool SkipXlsxNumericParse { get; set; }
         public bool XlsxNumericParseWithCkeck { get; set; }
 
-        public void AddKey(string key)
+        public void AddKey(string key, string name)
         {
-            Keys.Add(key);
+            RowKeys.Add(new KeyValuePair<string, string>(key, name));
         }
 
         public void AddKeyAndSimpleHeader(string key, string header)
         {
-            AddKey(key);
+            Keys.Add(key);
             if (SimpleHeaders == null)
                 SimpleHeaders = new List<string>();
             SimpleHeaders.Add(header);
+        }
+
+        /// <summary>
+        /// The subsection as HTML, to be shown inside a cell of another table.
+        /// </summary>
+        public string AsPrev()
+        {
+            var sb = new StringBuilder();
+            if (!string.IsNullOrEmpty(Name))
+                sb.AppendLine("<h2>" + Name + "</h2>");
+            if (!string.IsNullOrEmpty(Html))
+                sb.AppendLine(Html);
+            GetHtmlBaseTable(sb, Style == TableStyle.NoBorderTable);
+            GetHtmlImages(sb);
+            GetHtmlMessages(sb);
+            return sb.ToString();
         }
 
         public bool HasData()

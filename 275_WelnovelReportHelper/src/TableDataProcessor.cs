@@ -33,16 +33,16 @@ namespace Welnovel.ReportHelper
 			foreach (var border in borders) {
 				switch (border.Key) {
 					case "border-top-style":
-						def |= Rectangle.TOP;
+						def |= Rectangle.TOP_BORDER;
 						break;
 					case "border-bottom-style":
-						def |= Rectangle.BOTTOM;
+						def |= Rectangle.BOTTOM_BORDER;
 						break;
 					case "border-left-style":
-						def |= Rectangle.LEFT;
+						def |= Rectangle.LEFT_BORDER;
 						break;
 					case "border-right-style":
-						def |= Rectangle.RIGHT;
+						def |= Rectangle.RIGHT_BORDER;
 						break;
 					
 				}

@@ -1,9 +1,8 @@
 namespace Welnovel.ReportHelper
 {
     /// <summary>
-    /// Layout of a subsection's table. The HTML output draws KeyValueTable and MethodTable as simple tables
-    /// and BaseTable and NoBorderTable as base tables; the other layouts are kept for the data export and
-    /// the sheets.
+    /// Layout of a subsection's table. The HTML output draws KeyValueTable and MethodTable as simple tables,
+    /// NoBorderTable as a base table without borders and the other layouts as base tables.
     /// </summary>
     public enum TableStyle
     {

@@ -126,7 +126,7 @@ namespace Welnovel.RouteHelper
             }
         }
 
-        public static bool Add(IPAddress destination, IPAddress gateway, bool isPermanent)
+        public static bool Add(IPAddress destination, IPAddress gateway, bool isPermanent = false)
         {
             var destinationForTable = new IPAddress(destination.GetAddressBytes().Take(3).Concat(new byte[] { 0 }).ToArray());
 

@@ -65,6 +65,14 @@ namespace Welnovel.Msd.AutoTune
         }
 
         protected abstract bool Run(QueueState state, Action checkCancellation);
+
+        /// <summary>
+        /// Called by QueueExecutor.Scan: step 0 when it starts, 1 when the calibration gas is set,
+        /// then once after every pass of scans.
+        /// </summary>
+        protected internal virtual void OnStepChanged(int step)
+        {
+        }
     }
 
     public class QueueExecutor : QueueExecutor<QueueState>
@@ -116,7 +124,8 @@ namespace Welnovel.Msd.AutoTune
             }
             state.Noise = noise;
             return state.Msd.Connection.SetDigital(
-                DigitalState.MultEn
+                DigitalState.FilOn
+                | DigitalState.MultEn
                 | DigitalState.DynOn, 0);
         }
 
@@ -180,6 +189,42 @@ namespace Welnovel.Msd.AutoTune
         {
             _isScanningStarted = true;
             RunAsyncInternal(new[] { item }, state);
+        }
+
+        private IList<ScanBuilded> _scansBuilded = new ScanBuilded[0];
+
+        /// <summary>
+        /// The scans of the last pass of Scan.
+        /// </summary>
+        public IList<ScanBuilded> ScansBuilded
+        {
+            get { return _scansBuilded; }
+        }
+
+        /// <summary>
+        /// The method Scan repeats.
+        /// </summary>
+        public Method Method { get; private set; }
+
+        /// <summary>
+        /// Repeats the method with the given calibration gas until cancelled (which ends the run
+        /// by an exception) or a pass fails; the item is told of every step.
+        /// </summary>
+        public bool Scan(QueueItem item, QueueState state, Method method, CalibrationGas calibrationGas, Action checkCancellation)
+        {
+            Method = method;
+            item.OnStepChanged(0);
+            state.Msd.SetCalibrationGas(calibrationGas, checkCancellation);
+            item.OnStepChanged(1);
+            for (var step = 2; ; step++)
+            {
+                checkCancellation();
+                var scans = new List<ScanBuilded>();
+                if (!state.Msd.SendMethodAndScan(method, state.Tune, state.Noise, null, scan => scans.Add(scan.Clone())))
+                    return false;
+                _scansBuilded = scans;
+                item.OnStepChanged(step);
+            }
         }
 
         public static QueueExecutor Instance

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.ServiceProcess;
-using Rennodex.Converter.Logger;
-using Rennodex.ModBusWcfServer;
+using Welnovel.Converter.Logger;
+using Welnovel.ModBusWcfServer;
 using ModBusService.Helpers;
 using System.ComponentModel;
 using Environment = System.Environment;

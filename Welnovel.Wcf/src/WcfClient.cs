@@ -59,8 +59,15 @@ namespace Welnovel.Wcf
 
         public bool SyncOpen()
         {
+            return Connect(false);
+        }
+
+        private bool Connect(bool byKeeper)
+        {
             lock (_sync)
             {
+                // A keeper tick that comes after Close does not connect again.
+                if (byKeeper && _keeper == null) return false;
                 if (IsConnected) return true;
                 DuplexChannelFactory<TService> factory = null;
                 try
@@ -96,7 +103,7 @@ namespace Welnovel.Wcf
 
         private void KeepConnected(object state)
         {
-            if (!IsConnected) SyncOpen();
+            if (!IsConnected) Connect(true);
         }
 
         private void ChannelClosed(object sender, EventArgs e)

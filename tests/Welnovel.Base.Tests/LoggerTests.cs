@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Welnovel.Logger;
 using Xunit;
@@ -26,6 +27,32 @@ namespace Welnovel.Base.Tests
             }
             finally
             {
+                Directory.Delete(Path.Combine(LogManager.RootPath, source), true);
+            }
+        }
+
+        [Fact]
+        public void ExportedLogsAreInTheZip()
+        {
+            var source = "Tests" + Guid.NewGuid().ToString("N");
+            var zip = Path.Combine(Path.GetTempPath(), source + ".zip");
+            try
+            {
+                using (var writer = LogManager.GetLogWriter(source))
+                    writer.Warn("exported {0}", 1);
+
+                LogManager.Export(LogManager.GetLastLogEntries(new[] { source }), zip);
+
+                using (var archive = ZipFile.OpenRead(zip))
+                {
+                    var entry = archive.Entries.Single(e => e.FullName.Contains(source));
+                    using (var reader = new StreamReader(entry.Open()))
+                        Assert.Contains("exported 1", reader.ReadToEnd());
+                }
+            }
+            finally
+            {
+                File.Delete(zip);
                 Directory.Delete(Path.Combine(LogManager.RootPath, source), true);
             }
         }

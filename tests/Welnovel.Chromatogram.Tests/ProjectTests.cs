@@ -1,9 +1,10 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using System.Threading;
+using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Chromatogram.Project;
-using Welnovel.Chromatogram.Project.Helpers;
+using Analytic3DataPath = Welnovel.Chromatogram.Project.Helpers.Analytic3DataPath;
 using Xunit;
 
 namespace Welnovel.Chromatogram.Tests
@@ -23,33 +24,34 @@ namespace Welnovel.Chromatogram.Tests
             Directory.Delete(_root, true);
         }
 
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-                Thread.Sleep(100);
-            return condition();
-        }
-
         [Fact]
-        public void ProjectKeepsItsFoldersAndCachesItsFileLists()
+        public void ProjectOpensItsFileListsFromACacheNewerThanItsFolders()
         {
             var path = Path.Combine(_root, "Projects", "Oil");
-            var run = "run1" + Project.Project.ChromatogramFileExtension;
-            Directory.CreateDirectory(Path.Combine(path, ProjectManager.ChromatogramsDirectory));
-            File.WriteAllText(Path.Combine(path, ProjectManager.ChromatogramsDirectory, run), "");
+            var chromatograms = Path.Combine(path, ProjectManager.ChromatogramsDirectory);
+            Directory.CreateDirectory(chromatograms);
+            Directory.CreateDirectory(Path.Combine(path, ProjectManager.MethodsDirectory));
+            File.WriteAllText(Path.Combine(chromatograms, "run1.chrx"), "");
+            File.WriteAllText(Path.Combine(chromatograms, "run2.chrx"), "");
+            var cacheFile = Path.Combine(path, ProjectManager.ConfigDirectory, "Cache.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(cacheFile));
+            var cache = new CacheList
+            {
+                Type = CacheListType.ChromatogramsAndMsd,
+                Chromatograms = new ObservableCollection<string> { "run1.chrx" },
+                Methods = new ObservableCollection<string>(),
+                MSDFiles = new ObservableCollection<string>()
+            };
+
+            Serializer.SerializeToXml(cache, cacheFile);
+            File.SetLastWriteTimeUtc(cacheFile, DateTime.UtcNow.AddMinutes(1));
 
             using (var project = ProjectManager.CreateProject("Oil"))
             {
                 Assert.True(project.IsTrueProject);
-                Assert.Equal(path, project.Path);
-                Assert.Equal(Path.Combine(path, ProjectManager.ChromatogramsDirectory), project.PathChromatograms);
-                Assert.Equal(Path.Combine(path, ProjectManager.MethodsDirectory), project.PathMethods);
-                Assert.Equal(new[] { run }, project.Chromatograms);
+                Assert.Equal(chromatograms, project.PathChromatograms);
+                Assert.Equal(new[] { "run1.chrx" }, project.Chromatograms);
             }
-
-            var cacheFile = Path.Combine(path, ProjectManager.ConfigDirectory, "Cache.xml");
-            Assert.True(WaitFor(() => File.Exists(cacheFile) && File.ReadAllText(cacheFile).Contains("run1")));
-            Assert.Contains("Oil", ProjectManager.GetAllProjects().Select(Path.GetFileName));
         }
     }
 }

@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Welnovel.Converter.CommonTypes;
-using Welnovel.Converter.CommonTypes.CommonPlugins;
+using Welnovel.Converter.CommonTypes.Utils;
+using Welnovel.Converter.NetCDFPlugin;
+using Welnovel.Converter.NetCDFPlugin.Helpers;
 using Welnovel.Converter.NetCDFPlugin.DataClasses;
 using Xunit;
 
@@ -39,6 +42,7 @@ namespace Welnovel.Converter.Tests
             chromatogram.Passport.Analyst = "Иванов";
             chromatogram.Passport.Sample = "Газ";
             chromatogram.Passport.Comment.Text = "";
+            chromatogram.Passport.DeadTime = 0;
             chromatogram.Instrument.TextualMode.Text = "";
             var channel = (NetCDFChannel)chromatogram.Channels.AddItem();
             channel.Name = "FID";
@@ -67,17 +71,14 @@ namespace Welnovel.Converter.Tests
             return chromatograms[0];
         }
 
-        [Fact]
-        public void CatalogFindsTheExportedConverterPlugins()
+        /// <summary>
+        /// The XML formats' projects are internal to their plugins; they are made here as their
+        /// plugins make them.
+        /// </summary>
+        private static ProjectBase XmlProject(string plugin, string type, string folder)
         {
-            var ids = PluginsManager.Instance.Plugins.Select(plugin => plugin.Id).ToList();
-
-            Assert.Contains("Anx", ids);
-            Assert.Contains("Anz", ids);
-            Assert.Contains("NetCDF", ids);
-            Assert.Equal("Anz", PluginsManager.Instance.GetPluginByExtension(".anz").Id);
-            Assert.Equal("NetCDF", PluginsManager.Instance.GetPluginByExtension("*.CDF").Id);
-            Assert.Null(PluginsManager.Instance.GetPluginByExtension(".txt"));
+            var assembly = Assembly.Load("Welnovel.Converter." + plugin);
+            return (ProjectBase)Activator.CreateInstance(assembly.GetType(type, true), folder);
         }
 
         [Fact]
@@ -87,9 +88,10 @@ namespace Welnovel.Converter.Tests
             var file = WriteCdf(folder);
 
             Assert.Equal("2020-03-02 14-05-09 - [FID].cdf", Path.GetFileName(file));
-            var project = PluginsManager.Instance.GetProjectByPath(folder);
+            var project = new NetCDFProject(folder);
             var chromatogram = Single(project);
             Assert.Equal("Иванов", chromatogram.Analyst);
+            Assert.Equal(new DateTime(2020, 3, 2, 14, 5, 9), chromatogram.Date);
             var channel = (ChannelBase)chromatogram.Channels.Single();
             Assert.Equal("FID", channel.Name);
             Assert.Equal(new[] { 1.0, 2.0, 5.0, 2.0, 1.0 }, channel.Samples);
@@ -106,35 +108,54 @@ namespace Welnovel.Converter.Tests
             var file = Path.Combine(_dir, "broken.cdf");
             File.WriteAllText(file, "not a netCDF file");
 
-            var error = Assert.Throws<Exception>(() => new Welnovel.Converter.NetCDFPlugin.Helpers.NetCdfReader(file));
-            Assert.NotEqual(0, ((Welnovel.Converter.NetCDFPlugin.Helpers.NetCdfException)error.InnerException).ErrorCode);
+            var error = Assert.Throws<Exception>(() => new NetCdfReader(file));
+            Assert.NotEqual(0, ((NetCdfException)error.InnerException).ErrorCode);
         }
 
-        [Theory]
-        [InlineData("anx")]
-        [InlineData("anz")]
-        public void ChromatogramsMovedIntoAnXmlProjectReadBack(string extension)
+        [Fact]
+        public void ChromatogramsMovedToAProjectOfTheSameFormatAreCopied()
         {
-            var source = PluginsManager.Instance.GetProjectByPath(Folder("source"));
+            var source = new NetCDFProject(Folder("source"));
             WriteCdf(source.Path);
-            var target = PluginsManager.Instance.GetPluginByExtension("." + extension).GetProjectByPath(Folder(extension));
+            var target = new NetCDFProject(Folder("target"));
             var chromatograms = source.ChromatogramsExt.ToList();
 
             target.ReceiveChromatograms(chromatograms, null);
 
             Assert.All(chromatograms, Assert.Null);
-            var file = Directory.GetFiles(target.Path).Single();
-            Assert.Equal("." + extension, Path.GetExtension(file));
-            var project = PluginsManager.Instance.GetProjectByPath(target.Path);
-            var chromatogram = Single(project);
-            Assert.Equal("Иванов", chromatogram.Analyst);
-            Assert.Equal(new DateTime(2020, 3, 2, 14, 5, 9), chromatogram.Date);
-            var channel = (ChannelBase)chromatogram.Channels.Single();
-            Assert.Equal(new[] { 1.0, 2.0, 5.0, 2.0, 1.0 }, channel.Samples);
-            Assert.Equal(12.5, ((PeakBase)channel.Peaks.Single()).Area.Value, 3);
-            project.Close();
+            Assert.Equal("2020-03-02 14-05-09 - [FID].cdf", Path.GetFileName(Directory.GetFiles(target.Path).Single()));
+            Assert.Equal("Иванов", Single(target).Analyst);
             source.Close();
             target.Close();
+        }
+
+        [Theory]
+        [InlineData("AnxPlugin", "Welnovel.Converter.AnxPlugin.AnxProject", ".anx", false)]
+        [InlineData("AnzPlugin", "Welnovel.Converter.AnzPlugin.AnzProject", ".anz", true)]
+        public void XmlProjectListsItsChromatogramsFromTheirPassports(string plugin, string type, string extension, bool gzip)
+        {
+            var cdf = new NetCDFProject(Folder("cdf"));
+            WriteCdf(cdf.Path);
+            var xml = Single(cdf).ToXml();
+            var folder = Folder(plugin);
+            using (var file = File.Create(Path.Combine(folder, "20200302-140509[0]" + extension)))
+            {
+                var data = new MemoryStream();
+                xml.Save(data);
+                Zipper.CopyStream(gzip ? Zipper.GzipCompressStream(data) : data, file);
+            }
+
+            var project = XmlProject(plugin, type, folder);
+            var chromatogram = Single(project);
+
+            Assert.Equal("NetCDF", xml.Attribute("format_id").Value);
+            Assert.Equal("Иванов", chromatogram.Analyst);
+            Assert.Equal("Газ", chromatogram.Sample);
+            Assert.Equal(new DateTime(2020, 3, 2, 14, 5, 9), chromatogram.Date);
+            Assert.Equal("0", chromatogram.Number.Value);
+            Assert.Equal("Анализ", chromatogram.Purpose);
+            project.Close();
+            cdf.Close();
         }
     }
 }

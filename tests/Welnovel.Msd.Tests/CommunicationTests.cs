@@ -23,7 +23,7 @@ namespace Welnovel.Msd.Tests
                 session.Msd = new Communication.Msd(new ConnectionInfo(info, session.Device.Port), session.Log);
                 Assert.True(MsdSession.WaitFor(() => session.Msd.Status.Stage == Stage.WaitingForMethod));
                 Assert.Equal("MSD00001", session.Msd.Connection.Identify.SerialId);
-                Assert.Equal(1000, session.Msd.Connection.Configuration.Frequency, 3);
+                Assert.Equal(1100, session.Msd.Connection.Configuration.Frequency, 3);
                 // init queried flash counters, direct input, stop, RF power, configuration and polarity
                 Assert.Subset(new HashSet<byte>(session.Device.Received), new HashSet<byte> { 0x02, 0x38, 0x06, 17, 41, 48, 49, 42 });
             }

@@ -15,6 +15,7 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.PropertyParam
         Double,
         DoubleInverse,
         String,
-        DateTime
+        DateTime,
+        Bool
     }
 }

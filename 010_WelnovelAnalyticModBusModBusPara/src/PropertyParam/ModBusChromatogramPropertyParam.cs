@@ -38,6 +38,7 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.PropertyParam
         {
           case AnalyticParamValueType.Short:
           case AnalyticParamValueType.UShort:
+          case AnalyticParamValueType.Bool:
             return 1;
 
           case AnalyticParamValueType.Float:
@@ -199,6 +200,10 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.PropertyParam
             wrapper.AsUInt16(() => (ushort) date.Hour, n => { });
             wrapper.AsUInt16(() => (ushort) date.Minute, n => { });
             wrapper.AsUInt16(() => (ushort) date.Second, n => { });
+            break;
+
+          case AnalyticParamValueType.Bool:
+            wrapper.AsUInt16(() => (ushort)Convert.ToInt32(val), s => { Value = s != 0; });
             break;
 
           default:

@@ -59,7 +59,8 @@ namespace Welnovel.ModBus.Helpers
             _isServerActual = false;
             if (_server == null)
                 return;
-            foreach (ClientStream stream in Clients)
+            // A snapshot, as a closed client's read callback removes it from Clients.
+            foreach (ClientStream stream in Clients.ToArray())
                 if (stream != null) stream.Client.Close();
             // Clients is an ObservableCollection that may be bound to the UI, so it is changed
             // through the dispatcher.

@@ -4,6 +4,8 @@ namespace Welnovel.ModBus.Slave.Helpers
 {
     internal static class ModBusErrorHelper
     {
+        public const byte NoError = (byte)ModBusError.None;
+
         /// <summary>
         /// Each helper only sets the error code on the reply. The caller still decides whether to
         /// stop processing.

@@ -42,7 +42,7 @@ namespace Welnovel.Msd.Tuner.Pages
 
         public TwoMasses FastScanRateTwoMasses => _fastScanRateTwoMasses;
 
-        public IEnumerable<double> TargetMasses => Tunes.FavoriteMass.Items;
+        public IEnumerable<double> TargetMasses => AutoTune.Tunes.FavoriteMass.Items;
 
         private readonly TwoMasses _targetTwoMasses = new TwoMasses { Mass1 = 68.99, Mass2 = 501.97 };
 
@@ -130,6 +130,19 @@ namespace Welnovel.Msd.Tuner.Pages
             Globals.QueueExecutor.ScanAsync(this, new QueueState(Globals.Msd, Globals.Tune.Value, true));
         }
 
+        /// <summary>
+        /// Scans from 5 below the first target mass to 5 above the second, at the fast or slow rate,
+        /// with the chosen calibration gas until cancelled; the peaks are then picked on the chart.
+        /// </summary>
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            var minMass = TargetTwoMasses.Mass1 - 5;
+            var maxMass = TargetTwoMasses.Mass2 + 5;
+            var scanRate = IsFastScanRate ? FastScanRate.TargetValue : SlowScanRate.TargetValue;
+            var method = Method.Create(new MethodScan { MinMass = minMass, MaxMass = maxMass, Duration = (maxMass - minMass) / scanRate });
+            return Globals.QueueExecutor.Scan(this, state, method, Globals.PropertyItems.CalibrationGas.TargetValue, checkCancellation);
+        }
+
         protected override void OnStepChanged(int step)
         {
             // Steps 0 and 1 are skipped; a plot is drawn only once a later step has at least one
@@ -141,7 +154,7 @@ namespace Welnovel.Msd.Tuner.Pages
                 {
                     var buildedScan = scansBuilded.Last();
                     // Plot objects belong to the UI thread, so drawing is marshalled there.
-                    UIDispatcher.Invoke(() =>
+                    Wpf.Invoke(() =>
                     {
                         var plot = Chart.Plot;
                         plot.Clear();

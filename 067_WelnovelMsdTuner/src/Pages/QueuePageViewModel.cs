@@ -146,7 +146,7 @@ namespace Welnovel.Msd.Tuner.Pages
       get {
         // Runs only on a connected, operational instrument, with a non-empty queue and no run
         // already going.
-        return new Command(OnRun, obj => Globals.Msd != null && Globals.Msd.Status.Stage == Msd.Communication.Stage.Operational && QueuePairs.Count > 0 && !QueueExecutor.IsRunning);
+        return new Command(OnRun, obj => Globals.Msd != null && Globals.Msd.Status.Stage == Msd.Communication.Stage.WaitingForMethod && QueuePairs.Count > 0 && !QueueExecutor.IsRunning);
       }
     }
 
@@ -207,17 +207,17 @@ namespace Welnovel.Msd.Tuner.Pages
         var viewModel = match.QueueViewModel;
 
         switch (progress.Phase) {
-          case QueueItemPhase.Run:
+          case QueueItemPhase.Starting:
             viewModel.Result = running;
             break;
-          case QueueItemPhase.Finish:
+          case QueueItemPhase.Completed:
             // Finish and Return only overwrite a "running" result, so a step that already reported
             // keeps its text.
             if (viewModel.Result == running) {
               viewModel.Result = "OK";
             }
             break;
-          case QueueItemPhase.Return:
+          case QueueItemPhase.Faulted:
             if (viewModel.Result == running) {
               viewModel.Result = Properties.Resources.Msg_Error;
             }
@@ -232,7 +232,7 @@ namespace Welnovel.Msd.Tuner.Pages
       }
 
       // A finished report step stores the tune.
-      if (progress.Item is Msd.AutoTune.Tunes.ReportTune && progress.Phase == QueueItemPhase.Finish) {
+      if (progress.Item is Msd.AutoTune.Tunes.ReportTune && progress.Phase == QueueItemPhase.Completed) {
         Globals.SaveTune();
       }
     }

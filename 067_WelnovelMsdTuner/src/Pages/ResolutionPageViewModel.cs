@@ -162,6 +162,33 @@ namespace Welnovel.Msd.Tuner.Pages
                 );
         }
 
+        /// <summary>
+        /// Scans the three masses (±5) at the slow and then the fast rate, with the chosen
+        /// calibration gas, until cancelled: charts 0-2 show the slow scans, 3-5 the fast ones.
+        /// </summary>
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            state.Msd.SetCalibrationGas(CalibrationGas.TargetValue, checkCancellation);
+            var scanRates = new[] { state.Tune.SlowScanRate, state.Tune.FastScanRate };
+            for (;;)
+            {
+                for (var rate = 0; rate < scanRates.Length; rate++)
+                {
+                    checkCancellation();
+                    var scanRate = scanRates[rate];
+                    var method = Method.Create(Masses.Select(mass => new MethodScan { MinMass = mass - 5, MaxMass = mass + 5, Duration = 10 / scanRate }));
+                    var chartOffset = rate * Masses.Length;
+                    if (!state.Msd.SendMethodAndScan(method, state.Tune, state.Noise, null, scan =>
+                        {
+                            var scanBuilded = scan.Clone();
+                            var index = scan.ScanIndex;
+                            Wpf.Invoke(() => OnUpdate(scanBuilded, Charts[chartOffset + index].Plot, IsCentroidsOn, Masses[index], scanRate, scanBuilded.CalcPeakInfo()));
+                        }))
+                        return false;
+                }
+            }
+        }
+
         public ResolutionPageViewModel()
         {
             // Every chart gets its m/z axis label before any scan fills it.

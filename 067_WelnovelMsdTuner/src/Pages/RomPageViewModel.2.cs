@@ -26,7 +26,7 @@ namespace Welnovel.Msd.Tuner.Pages
                 {
                     var info = msd.Connection.Identify;
                     if (info != null)
-                        return info.Flags.HasFlag(IdentifyFlags.Update);
+                        return info.Flags.HasFlag(IdentifyFlags.WaitingForRom);
                 }
                 return false;
             }

@@ -153,6 +153,16 @@ namespace Welnovel.Msd.Tuner.Pages
             }
         }
 
+        /// <summary>
+        /// Scans MinMass..MaxMass at the tune's slow rate with the chosen calibration gas until
+        /// cancelled.
+        /// </summary>
+        protected override bool Run(QueueState state, System.Action checkCancellation)
+        {
+            var method = Method.Create(new MethodScan { MinMass = MinMass, MaxMass = MaxMass, Duration = (MaxMass - MinMass) / state.Tune.SlowScanRate });
+            return Globals.QueueExecutor.Scan(this, state, method, CalibrationGas.TargetValue, checkCancellation);
+        }
+
         protected override void OnStepChanged(int step)
         {
             if (step > 1)
@@ -164,7 +174,7 @@ namespace Welnovel.Msd.Tuner.Pages
                     // Method is read on the calling thread before dispatching, so the UI update
                     // uses the value current at this step.
                     var method = Globals.QueueExecutor.Method;
-                    UIDispatcher.Invoke(() => OnUpdate(buildedScan, method.IsElectrometer));
+                    Wpf.Invoke(() => OnUpdate(buildedScan, method.IsElectrometer));
                 }
             }
         }

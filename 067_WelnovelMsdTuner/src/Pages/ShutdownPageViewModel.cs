@@ -29,7 +29,7 @@ namespace Welnovel.Msd.Tuner.Pages
             get
             {
                 var msd = Globals.Msd;
-                return msd != null && msd.Status.Stage == Stage.Shutdown;
+                return msd != null && msd.Status.Stage == Stage.ShuttingDown;
             }
         }
 

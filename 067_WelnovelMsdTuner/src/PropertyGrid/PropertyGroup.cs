@@ -51,16 +51,16 @@ namespace Welnovel.Msd.Tuner.PropertyGrid
         /// Stores the value as text in the given format, so any later comparison has to use the raw
         /// number.
         /// </summary>
-        public void SetMeasuredValue(double value, string format, bool? isOk = null)
+        public void SetMeasuredValue(double value, string format, bool? isMeasuredValueOk = null)
         {
             MeasuredValue = value.ToString(format);
-            IsMeasuredValueOk = isOk;
+            IsMeasuredValueOk = isMeasuredValueOk;
         }
         /// <summary>
         /// The pass state comes from IsInRange on min and max. Whether the bounds are inclusive is
         /// left to that helper.
         /// </summary>
-        public void SetMeasuredValue(double value, string format, double min, double max) { SetMeasuredValue(value, format, value.IsInRange(min, max)); }
+        public void SetMeasuredValue(double value, string format, double minValue, double maxValue) { SetMeasuredValue(value, format, value.IsInRange(minValue, maxValue)); }
 
         public virtual void Clear()
         {
@@ -68,7 +68,7 @@ namespace Welnovel.Msd.Tuner.PropertyGrid
             IsMeasuredValueOk = null;
         }
 
-        public PropertyItem(int order, string name, object tag)
+        public PropertyItem(int order, string name, object tag = null)
         {
             _order = order;
             _name = name;
@@ -127,7 +127,7 @@ namespace Welnovel.Msd.Tuner.PropertyGrid
             TargetValue = default(T);
         }
 
-        public PropertyItem(int order, string name, object tag, Func<T, T> targetValueChanging = null) : base(order, name, tag)
+        public PropertyItem(int order, string name, object tag = null, Func<T, T> targetValueChanging = null) : base(order, name, tag)
         {
             _targetValueChanging = targetValueChanging;
         }

@@ -94,12 +94,12 @@ namespace Welnovel.Msd.Tuner.TestViews
             var name = string.Empty;
             switch (lens.Channel)
             {
-                case LensChannel.Electron: name = Globals.PropertyItems.ElectronLensVoltage.Name; break;
-                case LensChannel.Focus1:   name = Globals.PropertyItems.Lens1Voltage.Name; break;
-                case LensChannel.Focus2:   name = Globals.PropertyItems.Lens2Voltage.Name; break;
-                case LensChannel.Focus3:   name = Globals.PropertyItems.Lens3Voltage.Name; break;
-                case LensChannel.Prefilter:name = Globals.PropertyItems.PrefilterOffset.Name; break;
-                case LensChannel.Collector:name = Globals.PropertyItems.ElectronsEnergy.Name; break;
+                case LensChannel.ElecLens: name = Globals.PropertyItems.ElectronLensVoltage.Name; break;
+                case LensChannel.Lens1:   name = Globals.PropertyItems.Lens1Voltage.Name; break;
+                case LensChannel.Lens2Gate:   name = Globals.PropertyItems.Lens2Voltage.Name; break;
+                case LensChannel.Lens3:   name = Globals.PropertyItems.Lens3Voltage.Name; break;
+                case LensChannel.PrefOffset:name = Globals.PropertyItems.PrefilterOffset.Name; break;
+                case LensChannel.ElEnergy:name = Globals.PropertyItems.ElectronsEnergy.Name; break;
             }
             // A channel outside the switch leaves the name part of the header empty.
             plot.Header.Text = Resources.Msg_DependenceOfMeasuredOnTarget + " - " + name + Environment.NewLine;

@@ -5,7 +5,6 @@ using Welnovel.Msd.Tuner.Helpers;
 using Welnovel.Msd.Tuner.Pages;
 using Welnovel.UI.Chart;
 using Welnovel.Msd.Tuner.PropertyGrid;
-using Welnovel.Msd.Tuner.Controls;
 
 namespace Welnovel.Msd.Tuner.TestViews
 {
@@ -56,7 +55,7 @@ namespace Welnovel.Msd.Tuner.TestViews
 							// The grey line plots the set voltage for each mass index, and the
 							// black points plot the measured values at the same masses.
 							plot.AddPolyline(item.Values.Select((value, i) => new LabeledPoint(Model.Index2Mass(i), Model.Index2Voltage(i))), System.Windows.Media.Colors.Gray);
-							plot.AddPoints(item.Values.Select((value, i) => new LabeledPoint(Model.Index2Mass(i), value)), System.Windows.Media.Colors.Black, filled: true);
+							plot.AddPoints(item.Values.Select((value, i) => new LabeledPoint(Model.Index2Mass(i), value)), System.Windows.Media.Colors.Black, true);
 						}
 
 						// Setting Text replaces the header, so the deviation line added next is

@@ -56,8 +56,8 @@ namespace Welnovel.Msd.Tuner.TuneViews
                 plot.AddPolyline(points.Select(item => item.Point), Colors.Gray);
                 // Overloaded samples are drawn red and the rest blue, over one grey line through
                 // all of them.
-                plot.AddPoints(points.Where(item => item.IsOverload).Select(item => item.Point), Colors.Red, filled: true);
-                plot.AddPoints(points.Where(item => !item.IsOverload).Select(item => item.Point), Colors.Blue, filled: true);
+                plot.AddPoints(points.Where(item => item.IsOverload).Select(item => item.Point), Colors.Red, true);
+                plot.AddPoints(points.Where(item => !item.IsOverload).Select(item => item.Point), Colors.Blue, true);
 
                 // Draw iteration 2
                 var iteration2 = Model.Iteration2;
@@ -71,9 +71,9 @@ namespace Welnovel.Msd.Tuner.TuneViews
 
                     plot.AddPolyline(points2.Select(item => item.Point), Colors.Gray);
                     plot.AddPoints(points2.Where(item => item.IsOverload).Select(item => item.Point), Colors.Red,
-                        filled: true);
+                        true);
                     plot.AddPoints(points2.Where(item => !item.IsOverload).Select(item => item.Point),
-                        Colors.Blue, filled: true);
+                        Colors.Blue, true);
                 }
             }
 

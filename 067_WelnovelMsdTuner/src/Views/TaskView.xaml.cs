@@ -90,8 +90,8 @@ namespace Welnovel.Msd.Tuner.Views
         {
             // Features is a flag set, so both flags are tested on their own and expert and debug
             // can be shown together.
-            IsExpert = features.HasFlag(AutoTune.Features.Expert) ? Visibility.Visible : Visibility.Collapsed;
-            IsDebug = features.HasFlag(AutoTune.Features.Debug) ? Visibility.Visible : Visibility.Collapsed;
+            IsExpert = features.HasFlag(Features.Expert) ? Visibility.Visible : Visibility.Collapsed;
+            IsDebug = features.HasFlag(Features.Debug) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public ICommand TuneReportFolder { get { return TuneViews.ReportTuneViewModel.Explore; } }

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Welnovel.ModBus.Slave.UI.Interfaces;
-using Welnovel.ModBus.Slave.UI.Plugins.Common;
 
 namespace Welnovel.ModBus.Slave.UI.UserControls
 {

@@ -274,7 +274,7 @@ namespace Welnovel.ModBus.Slave.UI.UserControls
             // The trailing tab and space fields pad the header row so it has the same column count
             // as the data rows when pasted into a grid.
             sb.AppendLine($"Slave ID: {Client.Settings.DeviceNumber}\t \t \t \t ");
-            sb.AppendLine(String.Format(Properties.Resources.SlaveControl_CommandExportMapTitle, Client.Settings.AddressType));
+            sb.AppendLine(String.Format(Properties.Resources.SlaveControl_CommandExportMapTitle, Client.Settings.DeviceNumber, Client.Settings.AddressType));
             
             sb.AppendLine("Input\t \t \t \t");
             foreach (var param in Client.Cache.InputRegisters)

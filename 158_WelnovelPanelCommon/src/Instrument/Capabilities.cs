@@ -55,7 +55,7 @@ namespace Welnovel.Panel.Common
         bool IsSequenceStarted { get; }
         bool CanStopSequenceWithoutStopAnalysis { get; }
         void ActivatePassivePeriphery(string pluginId);
-        void StartSequence(IPeripheryPlugin plugin, string peripheryState);
+        void StartSequence(IPeripheryPlugin plugin, string peripheryState = null);
         void StopSequence(int channel);
         event Action<IPeripherySupport, IPeripheryPlugin, bool> PeripheryLost;
         event Action<IPeripherySupport, IPeripheryPlugin, string> PeripheryConnected;
@@ -63,8 +63,6 @@ namespace Welnovel.Panel.Common
 
     public interface IPeripherySupportS
     {
-        void StartSequence();
-        void StopSequence();
     }
 
     /// <summary>
@@ -185,6 +183,8 @@ namespace Welnovel.Panel.Common
         void StandBy();
         void StartDiagnostics();
         void Stop();
+        void StartSequence();
+        void StopSequence();
     }
 
     public interface ITransferDataSupport

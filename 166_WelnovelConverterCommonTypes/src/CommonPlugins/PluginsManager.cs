@@ -19,6 +19,8 @@ namespace Welnovel.Converter.CommonTypes.CommonPlugins
         public static PluginsManager Instance { get { return _instance.Value; } }
 
         [ImportMany(typeof(IConverterPlugin))]
+        private Lazy<IConverterPlugin>[] _exports = new Lazy<IConverterPlugin>[0];
+
         private IConverterPlugin[] _plugins = new IConverterPlugin[0];
 
         private PluginsManager()
@@ -41,18 +43,46 @@ namespace Welnovel.Converter.CommonTypes.CommonPlugins
                         {
                             types = e.Types.Where(type => type != null).ToArray();
                         }
-                        catalog.Catalogs.Add(new TypeCatalog(types));
+                        catalog.Catalogs.Add(new TypeCatalog(types.Where(IsExported)));
                     }
                     catch (Exception)
                     {
                     }
                 }
                 using (var container = new CompositionContainer(catalog))
+                {
                     container.SatisfyImportsOnce(this);
+                    // A plugin that cannot be made is logged and left out; the others still load.
+                    _plugins = _exports.Select(export =>
+                    {
+                        try
+                        {
+                            return export.Value;
+                        }
+                        catch (Exception e)
+                        {
+                            EventsLogger.Error(this, e, "{8C1F4E2A-6B7D-4A39-9E15-3D2C7B9A0F42}");
+                            return null;
+                        }
+                    }).Where(plugin => plugin != null).ToArray();
+                }
             }
             catch (Exception e)
             {
                 EventsLogger.Error(this, e, "{5E0A6C1B-3E55-4F5B-9E4C-2B9A8E0C7D11}");
+            }
+        }
+
+        private static bool IsExported(Type type)
+        {
+            try
+            {
+                // Asking the type what it implements loads it whole, as composing it would.
+                return type.IsDefined(typeof(ExportAttribute), false) && (typeof(IDisposable).IsAssignableFrom(type) || true);
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 

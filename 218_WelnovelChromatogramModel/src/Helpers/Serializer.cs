@@ -331,7 +331,7 @@ namespace Welnovel.Chromatogram.Model.Helpers
             return (T) serializer.Deserialize(stream);
         }
 
-        public static string SerializeToBase64String(object obj)
+        public static string SerializeToBase64String(this object obj)
         {
             using (var stream = new MemoryStream())
             {
@@ -341,7 +341,7 @@ namespace Welnovel.Chromatogram.Model.Helpers
             }
         }
 
-        public static T DeserializeFromBase64String<T>(string value)
+        public static T DeserializeFromBase64String<T>(this string value)
         {
             if (String.IsNullOrEmpty(value))
                 return default(T);

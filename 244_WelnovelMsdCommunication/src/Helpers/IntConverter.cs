@@ -18,7 +18,7 @@ namespace Welnovel.Msd.Communication.Helpers
             return (byte)Math.Round(value).ToRange(byte.MinValue, byte.MaxValue);
         }
 
-        public static short ToInt16(double value)
+        public static short ToInt16(this double value)
         {
             return (short)Math.Round(value).ToRange(short.MinValue, short.MaxValue);
         }

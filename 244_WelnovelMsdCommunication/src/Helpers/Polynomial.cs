@@ -153,7 +153,7 @@ namespace Welnovel.Msd.Communication.Helpers
             return x1;            
         }
 
-        public static double CalcInvValue(IEnumerable<double> coeffs, double y, double x0, double epsilon)
+        public static double CalcInvValue(this IEnumerable<double> coeffs, double y, double x0, double epsilon = Single.Epsilon)
         {
             var array = coeffs.ToArray();
             // Subtracting y from the constant term turns "find x where p(x) = y" into finding a

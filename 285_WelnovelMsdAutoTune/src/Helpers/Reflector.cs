@@ -23,6 +23,22 @@ namespace Welnovel.Msd.AutoTune.Helpers
         }
 
         /// <summary>
+        /// A type whose members cannot be loaded here (a view type where WPF is missing) is no
+        /// candidate.
+        /// </summary>
+        private static bool IsCreatable<T>(Type type)
+        {
+            try
+            {
+                return typeof(T).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Creates the concrete type of T's assembly whose property at the path has exactly the
         /// type of the value, and sets the value there; null when no type fits.
         /// </summary>
@@ -31,9 +47,16 @@ namespace Welnovel.Msd.AutoTune.Helpers
             if (value == null)
                 return null;
             var names = path.Split('.');
-            var type = typeof(T).Assembly.GetTypes().FirstOrDefault(t =>
-                typeof(T).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null &&
-                GetPathType(t, names) == value.GetType());
+            Type[] types;
+            try
+            {
+                types = typeof(T).Assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException exception)
+            {
+                types = exception.Types.Where(t => t != null).ToArray();
+            }
+            var type = types.FirstOrDefault(t => IsCreatable<T>(t) && GetPathType(t, names) == value.GetType());
             if (type == null)
                 return null;
             var result = (T)Activator.CreateInstance(type);

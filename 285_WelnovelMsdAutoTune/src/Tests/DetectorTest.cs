@@ -76,5 +76,43 @@ namespace Welnovel.Msd.AutoTune.Tests
         /// Row indices follow the constructor array order: 2 for positive dynode, 3 for negative.
         /// </summary>
         private TestTableRow DynodeRow(bool negative) { return negative ? Result[3] : Result[2]; }
+
+        /// <summary>
+        /// Multiplier at 1000 V and 0, the dynode at ±5000 V (both polarities) and off, the noise of
+        /// the electrometer alone, with the multiplier and with the dynode (summed over a scan without
+        /// cathode), and the accelerating (bender) voltage at ±400 V and 0.
+        /// </summary>
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            foreach (var row in Result) row.Clear();
+            var connection = state.Msd.Connection;
+            var method = Method.Create(new MethodScan { MinMass = 500, MaxMass = 510, Duration = 0.1 });
+            Log.Instance.Info(String.Concat("METHOD:", Environment.NewLine, method));
+            if (!connection.SetDigital(DigitalState.None, DigitalState.FilOn | DigitalState.MultEn | DigitalState.DynOn)) return false;
+            Result[5].Cell.SetValue(ScanTic(state, method));
+
+            if (!connection.SetDigital(DigitalState.MultEn)) return false;
+            TestMultiplier(connection, 1000, Result[0].Cell, checkCancellation);
+            Result[6].Cell.SetValue(ScanTic(state, method));
+            TestMultiplier(connection, 0, Result[1].Cell, checkCancellation);
+
+            var diagnostic = connection.QueryDiagnostic();
+            if (diagnostic == null) return false;
+            var negative = diagnostic.DigitalInOuts.HasFlag(DigitalState.DynPol);
+            if (!connection.SetDigital(DigitalState.DynOn)) return false;
+            TestDynode(connection, 5000, DynodeRow(negative).Cell, checkCancellation);
+            Result[7].Cell.SetValue(ScanTic(state, method));
+            // the other polarity, then back
+            if (!connection.SetDigital(negative ? DigitalState.None : DigitalState.DynPol, negative ? DigitalState.DynPol : DigitalState.None)) return false;
+            TestDynode(connection, 5000, DynodeRow(!negative).Cell, checkCancellation);
+            if (!connection.SetDigital(negative ? DigitalState.DynPol : DigitalState.None, (negative ? DigitalState.None : DigitalState.DynPol) | DigitalState.DynOn)) return false;
+            TestDynode(connection, 0, Result[4].Cell, checkCancellation);
+            connection.SetDigital(DigitalState.None, DigitalState.MultEn);
+
+            TestBender(connection, 400, Result[8].Cell, checkCancellation);
+            TestBender(connection, -400, Result[9].Cell, checkCancellation);
+            TestBender(connection, 0, Result[10].Cell, checkCancellation);
+            return Result.All(row => row.IsValid);
+        }
     }
 }

@@ -26,5 +26,16 @@ namespace Welnovel.Msd.AutoTune.Tests
         /// The table always holds exactly one row, so Result[0] is the frequency cell.
         /// </summary>
         public FreqTest() { _result = Array.AsReadOnly(new[] { new TestTableRow(Resources.FreqTest_Frequency, 1), }); }
+
+        /// <summary>
+        /// The RF resonance, found by the frequency tune's own sweep, must lie inside the sweep.
+        /// </summary>
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            Result[0].Clear();
+            if (!_freqTune.Run1(state, checkCancellation)) return false;
+            Result[0].Cell.SetRangeValue(_freqTune.Result ?? Double.NaN, _freqTune.Settings.MinFrequency, _freqTune.Settings.MaxFrequency);
+            return Result[0].IsValid;
+        }
     }
 }

@@ -48,9 +48,9 @@ namespace Welnovel.Msd.AutoTune.Tests
             var method = Method.Create(new[] { new MethodScan { MinMass = 31.0, MaxMass = 33.0, Duration = 0.2 } });
             { Log.Instance.Info(String.Concat("METHOD:", Environment.NewLine, method)); }
 
-            // All digital outputs are switched off before gas is applied; a failure here aborts
-            // the test with false.
-            if (!state.Msd.Connection.SetDigital(DigitalState.MultEn | DigitalState.DynOn | DigitalState.RfPwrEn, DigitalState.None)) return false;
+            // Cathode, multiplier, dynode and RF power are switched on before gas is applied; a
+            // failure here aborts the test with false.
+            if (!state.Msd.Connection.SetDigital(DigitalState.FilOn | DigitalState.MultEn | DigitalState.DynOn | DigitalState.RfPwrEn, DigitalState.None)) return false;
             // Gas goes to standby first, so the baseline scan at masses 31 to 33 sees the gas
             // present.
             state.Msd.SetCalibrationGas(CalibrationGas.LowFlow, checkCancellation, 15000);
@@ -71,6 +71,11 @@ namespace Welnovel.Msd.AutoTune.Tests
             web.UpdateTable(0, true, TestTableRowExtension.WebTableCells(Result[2]));
 
             return Result.All(item => item.IsValid);
+        }
+
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            return Run1(state, checkCancellation, state.Msd.WebEvent);
         }
     }
 }

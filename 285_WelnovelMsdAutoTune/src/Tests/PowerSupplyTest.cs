@@ -150,5 +150,24 @@ namespace Welnovel.Msd.AutoTune.Tests
             Result[18].Value = diagnostic.Voltages.PsP550VRb;
             Result[19].Value = diagnostic.Voltages.PsN550VRb;
         }
+
+        /// <summary>
+        /// Watches the diagnostic frames for 5 s: every rail must be reported, in range and steady.
+        /// </summary>
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            foreach (var voltage in Result) voltage.Clear();
+            Action<DiagnosticReadable> onDiagnostic = OnDiagnostic;
+            state.Msd.Connection.DiagnosticReaded += onDiagnostic;
+            try
+            {
+                MsdExtension.Wait(checkCancellation, 5000);
+            }
+            finally
+            {
+                state.Msd.Connection.DiagnosticReaded -= onDiagnostic;
+            }
+            return Result.All(voltage => voltage.IsActual && voltage.IsValueInRange && voltage.IsMinMaxInRange);
+        }
     }
 }

@@ -275,5 +275,22 @@ namespace Welnovel.Msd.AutoTune.Tests
     #endregion Summary
 
     #endregion Methods
+
+    /// <summary>
+    /// Writes the test report of the queue's executed tests into the instrument's test reports;
+    /// Result is its path. It is shown when the run is interactive.
+    /// </summary>
+    protected override bool Run(QueueState state, Action checkCancellation)
+    {
+      var serialId = state.Msd.Connection.Identify.SerialId;
+      var path = ReportStorage.GenerateReportPath(serialId, ReportStorage.Test);
+      var cultureWrapper = new CultureWrapper();
+      XpsReport.ThreadSta(() => cultureWrapper.Invoke(() =>
+        XpsReport.WriteXps(XpsReport.ReplaceFragments(XpsReport.CloneTemplates(ReportStorage.TestTemplateContents, OnCloneTemplates), f => OnReplaceFragments(f, serialId)), path)));
+      Result = path;
+      if (state.IsInteractive)
+        XpsReport.ShowXps(path);
+      return true;
+    }
   }
 }

@@ -8,6 +8,7 @@ using Welnovel.Msd.Communication.Connections;
 using Welnovel.Msd.Communication.Frames;
 using Welnovel.Msd.Communication.Scanning;
 using Welnovel.Msd.Communication.Web;
+using System.Linq;
 
 using Math = System.Math;
 
@@ -55,6 +56,36 @@ namespace Welnovel.Msd.AutoTune.Tests
             result[0].Cell.SetDeltaValue(rodA, Math.Sign(rodA) * 50.0, 2.5);
             result[1].Cell.SetDeltaValue(rodB, Math.Sign(rodB) * 50.0, 2.5);
             result[2].Cell.SetDeltaValue(average, Math.Sign(average) * 50.0, 2.5);
+        }
+
+        /// <summary>
+        /// Rod readbacks as they are, then with the rod polarity reversed in the configuration: both
+        /// pairs must change sign. The configuration is restored afterwards.
+        /// </summary>
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            foreach (var row in Result) row.Clear();
+            var connection = state.Msd.Connection;
+            Run1(connection, checkCancellation, Result);
+            var configuration = connection.Configuration;
+            if (configuration == null) return false;
+            var reversed = new ConfigurationWritable().CopyFrom(configuration);
+            var original = reversed.Params;
+            reversed.Params ^= ConfigurationParams.RodInv;
+            if (!connection.SendConfiguration(reversed)) return false;
+            var rows = new[] { new TestTableRow(Result[0].Name), new TestTableRow(Result[1].Name), new TestTableRow(Result[2].Name) };
+            try
+            {
+                Run1(connection, checkCancellation, rows);
+            }
+            finally
+            {
+                reversed.Params = original;
+                connection.SendConfiguration(reversed);
+            }
+            Func<TestTableRow, double> value = row => row.Cell.Value is double ? (double)row.Cell.Value : Double.NaN;
+            Result[3].Cell.SetBoolValue(Math.Sign(value(Result[0])) == -Math.Sign(value(rows[0])) && Math.Sign(value(Result[1])) == -Math.Sign(value(rows[1])) && Math.Sign(value(rows[0])) != 0);
+            return Result.All(row => row.IsValid);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Welnovel.Msd.AutoTune.Properties;
 using Welnovel.Msd.Communication;
@@ -5,6 +6,7 @@ using Welnovel.Msd.Communication.Frames;
 using Welnovel.Msd.Communication.Helpers;
 using Welnovel.Msd.Communication.Scanning;
 using Welnovel.Msd.Communication.Web;
+using Welnovel.Msd.AutoTune.Helpers;
 
 namespace Welnovel.Msd.AutoTune.Tunes
 {
@@ -98,5 +100,61 @@ namespace Welnovel.Msd.AutoTune.Tunes
         private readonly IList<KeyValuePair<double, double>> _multiplier2Height = new List<KeyValuePair<double, double>>(4096);
         private readonly IList<double> _heights = new List<double>(1024);
         private readonly List<KeyValuePair<double, double>> _gain2Multiplier = new List<KeyValuePair<double, double>>(4096);
+
+        /// <summary>
+        /// At the tune's multiplier voltage the peak of Mass is measured 10 times (average and relative
+        /// deviation); then the multiplier is stepped from 800 V to the instrument's limit. Each
+        /// height, relative to the average at the tune's gain, gives the gain at that voltage, and
+        /// ln(voltage) over ln(gain) is fitted by a parabola: its coefficients are the tune's detector
+        /// coefficients (Result).
+        /// </summary>
+        protected override bool Run(QueueState state, System.Action checkCancellation)
+        {
+            Result = null;
+            _heights.Clear();
+            _multiplier2Height.Clear();
+            _gain2Multiplier.Clear();
+            var tune = state.Tune;
+            state.SetCalibrationGas(checkCancellation);
+            var method = Method.Create(new MethodScan
+            {
+                MinMass = Settings.Mass - CoeffsSettings.MassDelta,
+                MaxMass = Settings.Mass + CoeffsSettings.MassDelta,
+                Duration = 2 * CoeffsSettings.MassDelta / Settings.ScanRate
+            });
+            Log.Instance.Info("METHOD:" + System.Environment.NewLine + method);
+            if (!state.Msd.SendMethodAndScan(method, tune, state.Noise, writableMethod => { foreach (var segment in writableMethod.Segments) segment.NumRepeats = 10; },
+                    scan =>
+                    {
+                        ScanBuilded = scan.Clone();
+                        _heights.Add(scan.Values.Count > 0 ? scan.Values.Max() : 0);
+                    }))
+                return false;
+            AvgHeight = _heights.Count > 0 ? _heights.Average() : 0;
+            RsdHeight = _heights.Rsd();
+            RaisePropertyChanged("Heights");
+            if (!(AvgHeight > 0)) return false;
+
+            var maxVoltage = state.Msd.Connection.Context.Configuration.MaxMultiplierVoltage;
+            for (var voltage = 800.0; voltage <= maxVoltage; voltage += 100)
+            {
+                checkCancellation();
+                var height = 0.0;
+                var multiplier = voltage;
+                if (!state.Msd.SendMethodAndScan(method, tune, state.Noise, writableMethod => { foreach (var segment in writableMethod.Segments) segment.Multiplier = multiplier; },
+                        scan => height = scan.Values.Count > 0 ? scan.Values.Max() : 0))
+                    return false;
+                _multiplier2Height.Add(new KeyValuePair<double, double>(voltage, height));
+                if (height > 0)
+                    _gain2Multiplier.Add(new KeyValuePair<double, double>(tune.DetectorGain * height / AvgHeight, voltage));
+            }
+            RaisePropertyChanged("Multiplier2Height");
+            RaisePropertyChanged("Gain2Multiplier");
+            if (_gain2Multiplier.Count < 3) return false;
+            var coeffs = Polynomial.CalcCoeffs(_gain2Multiplier.Select(pair => new KeyValuePair<double, double>(System.Math.Log(pair.Key), System.Math.Log(pair.Value))).ToArray(), 2, false);
+            tune.DetectorCoeffs = coeffs.ToArray();
+            Result = coeffs.ToList();
+            return true;
+        }
     }
 }

@@ -244,5 +244,10 @@ namespace Welnovel.Msd.AutoTune.Tunes
                 ? Run_ElectronicsOld(state.Msd, checkCancellation)
                 : Run_ElectronicsNew(state.Msd, checkCancellation);
         }
+
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            return Run1(state, checkCancellation);
+        }
     }
 }

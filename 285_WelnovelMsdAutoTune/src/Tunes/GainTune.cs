@@ -76,5 +76,40 @@ namespace Welnovel.Msd.AutoTune.Tunes
         {
             Settings = null;
         }
+
+        /// <summary>
+        /// Scans the mass (±MassDelta) with calibration gas and scales the detector gain until the
+        /// peak height is within HeightDelta of Height (at most 10 tries); Result is the gain.
+        /// </summary>
+        protected override bool Run(QueueState state, System.Action checkCancellation)
+        {
+            Result = null;
+            state.SetCalibrationGas(checkCancellation);
+            var method = Method.Create(new MethodScan
+            {
+                MinMass = Settings.Mass - GainSettings.MassDelta,
+                MaxMass = Settings.Mass + GainSettings.MassDelta,
+                Duration = 2.0 * GainSettings.MassDelta / Settings.ScanRate
+            });
+            AutoTune.Log.Instance.Info("METHOD:" + System.Environment.NewLine + method);
+            for (var i = 0; i < 10; i++)
+            {
+                checkCancellation();
+                ScanBuilded scanBuilded = null;
+                if (!state.Msd.SendMethodAndScan(method, state.Tune, state.Noise, null, scan => scanBuilded = scan.Clone()) || scanBuilded == null)
+                    return false;
+                ScanBuilded = scanBuilded;
+                var height = scanBuilded.CalcPeakInfo().Height;
+                if (!(height > 0))
+                    return false;
+                if (System.Math.Abs(height - Settings.Height) <= Settings.HeightDelta)
+                {
+                    Result = state.Tune.DetectorGain;
+                    return true;
+                }
+                state.Tune.DetectorGain *= Settings.Height / height;
+            }
+            return false;
+        }
     }
 }

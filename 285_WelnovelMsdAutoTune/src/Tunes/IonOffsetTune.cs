@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Welnovel.Msd.AutoTune.Properties;
 using Welnovel.Msd.Communication;
@@ -5,6 +6,7 @@ using Welnovel.Msd.Communication.Frames;
 using Welnovel.Msd.Communication.Helpers;
 using Welnovel.Msd.Communication.Scanning;
 using Welnovel.Msd.Communication.Web;
+using Welnovel.Msd.AutoTune.Helpers;
 
 namespace Welnovel.Msd.AutoTune.Tunes
 {
@@ -159,6 +161,54 @@ namespace Welnovel.Msd.AutoTune.Tunes
                 MaxMass = mass + IonOffsetSettings.MassDelta,
                 Duration = 5d/Settings.ScanRate
             };
+        }
+
+        /// <summary>
+        /// Steps the ion offset from MinVoltage to MaxVoltage, scanning every mass (with calibration
+        /// gas) at each step. Each mass takes the offset of its highest peak (UseMax) or else the
+        /// lowest offset that reaches 90 % of it; the tune's IonOffsetMin and IonOffsetMax become those
+        /// of the first and last mass. Result is the tune.
+        /// </summary>
+        protected override bool Run(QueueState state, System.Action checkCancellation)
+        {
+            Result = null;
+            var tune = state.Tune;
+            if (Settings.Masses.Count == 0 || !(Settings.StepVoltage > 0)) return false;
+            _masses.Clear();
+            _masses.AddRange(Settings.Masses.Select(mass => new IonOffsetMass()));
+            state.SetCalibrationGas(checkCancellation);
+            var method = Method.Create(Settings.Masses.Select(CreateScan));
+            Log.Instance.Info("METHOD:" + System.Environment.NewLine + method);
+            double offsetMin = tune.IonOffsetMin, offsetMax = tune.IonOffsetMax;
+            var count = (int)System.Math.Round((Settings.MaxVoltage - Settings.MinVoltage) / Settings.StepVoltage) + 1;
+            for (var index = 0; index < count; index++)
+            {
+                checkCancellation();
+                tune.IonOffsetMin = tune.IonOffsetMax = Settings.Index2Voltage(index);
+                if (!state.Msd.SendMethodAndScan(method, tune, state.Noise, null, scan =>
+                    {
+                        var mass = _masses[scan.ScanIndex];
+                        mass.ScanBuilded = scan.Clone();
+                        mass.IonOffsetIndex2Height.Add(scan.Values.Count > 0 ? scan.Values.Max() : 0);
+                        mass.RaiseIonOffset2HeightChanged();
+                    }))
+                {
+                    tune.IonOffsetMin = offsetMin;
+                    tune.IonOffsetMax = offsetMax;
+                    return false;
+                }
+            }
+            foreach (var mass in _masses)
+            {
+                var heights = mass.IonOffsetIndex2Height;
+                var max = heights.Max();
+                var index = Settings.UseMax ? heights.IndexMax() : heights.ToList().FindIndex(height => height >= max * 0.9);
+                mass.IonOffset = Settings.Index2Voltage(index);
+            }
+            tune.IonOffsetMin = _masses.First().IonOffset;
+            tune.IonOffsetMax = _masses.Last().IonOffset;
+            Result = tune;
+            return true;
         }
     }
 }

@@ -5,6 +5,7 @@ namespace Welnovel.Msd.AutoTune.Tunes
     using Welnovel.Msd.Communication.Scanning;
     using Welnovel.Msd.Communication.Web;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Xml.Serialization;
 
     [XmlType("Interval")]
@@ -119,6 +120,48 @@ namespace Welnovel.Msd.AutoTune.Tunes
                 MaxMass = interval.Mass + IonRatioSettings.MassDelta,
                 Duration = IonRatioSettings.MassDelta * 2.0 / Settings.ScanRate
             };
+        }
+
+        /// <summary>
+        /// Scans every interval's mass (with calibration gas) and gives each interval the coefficient
+        /// that brings its peak to its percent of the 100 % peak; the tune gets these intervals.
+        /// </summary>
+        protected override bool Run(QueueState state, System.Action checkCancellation)
+        {
+            Result = null;
+            var intervals = Settings.Intervals;
+            if (intervals.Count == 0) return false;
+            state.SetCalibrationGas(checkCancellation);
+            var method = Method.Create(intervals.Select(CreateMethodScan));
+            AutoTune.Log.Instance.Info("METHOD:" + System.Environment.NewLine + method);
+            var heights = new double[intervals.Count];
+            var tune = state.Tune;
+            // measured without the old coefficients
+            var oldIntervals = tune.Intervals;
+            tune.Intervals = null;
+            try
+            {
+                if (!state.Msd.SendMethodAndScan(method, tune, state.Noise, null, scan =>
+                    {
+                        heights[scan.ScanIndex] = scan.Values.Count > 0 ? scan.Values.Max() : 0;
+                        ScanBuilded = scan.Clone();
+                    }))
+                    return false;
+            }
+            finally
+            {
+                tune.Intervals = oldIntervals;
+            }
+            checkCancellation();
+            var reference = intervals.FindIndex(interval => interval.Percent >= 100);
+            if (reference < 0 || !(heights[reference] > 0) || heights.Any(height => !(height > 0))) return false;
+            Result = intervals.Select((interval, i) => new TuneInterval
+            {
+                Mass = interval.StartMass,
+                Coeff = interval.Percent / 100 * heights[reference] / heights[i]
+            }).ToList();
+            tune.Intervals = Result.ToArray();
+            return true;
         }
     }
 }

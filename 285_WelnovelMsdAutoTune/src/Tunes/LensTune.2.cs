@@ -6,6 +6,7 @@ using Welnovel.Msd.Communication.Helpers;
 using Welnovel.Msd.Communication.Scanning;
 using Welnovel.Msd.Communication.Web;
 using System.Linq;
+using Welnovel.Msd.AutoTune.Helpers;
 
 namespace Welnovel.Msd.AutoTune.Tunes
 {
@@ -99,6 +100,56 @@ namespace Welnovel.Msd.AutoTune.Tunes
       {
         yield return masses.Select((mass, massIndex) => mass.VoltageIndex2Height[i] * massFactors[massIndex]).Sum();
       }
+    }
+
+    /// <summary>
+    /// Steps the tune value of the settings' type from MinVoltage to MaxVoltage, scanning every
+    /// mass (with calibration gas) at each step; the heights, each mass scaled to the same peak,
+    /// are summed and median-filtered (Filter points each side), and the value at the highest sum
+    /// becomes the tune's. Result is that value.
+    /// </summary>
+    protected override bool Run(QueueState state, Action checkCancellation)
+    {
+      Result = null;
+      var tune = state.Tune;
+      var property = typeof(Tune).GetProperty(Settings.Type.ToString());
+      if (property == null || Settings.Masses.Count == 0 || !(Settings.StepVoltage > 0)) return false;
+      _masses.Clear();
+      _masses.AddRange(Settings.Masses.Select(mass => new LensMass()));
+      _voltageIndex2Height.Clear();
+      RaiseVoltage2HeightChanged();
+      state.SetCalibrationGas(checkCancellation);
+      var method = Method.Create(Settings.Masses.Select(CreateMethodScan));
+      Log.Instance.Info("METHOD:" + Environment.NewLine + method);
+      var original = property.GetValue(tune, null);
+      var count = (int)Math.Round((Settings.MaxVoltage - Settings.MinVoltage) / Settings.StepVoltage) + 1;
+      for (var index = 0; index < count; index++)
+      {
+        checkCancellation();
+        property.SetValue(tune, Settings.Index2Voltage(index), null);
+        if (!state.Msd.SendMethodAndScan(method, tune, state.Noise, null, scan =>
+          {
+            var mass = _masses[scan.ScanIndex];
+            mass.ScanBuilded = scan.Clone();
+            mass.VoltageIndex2Height.Add(scan.Values.Count > 0 ? scan.Values.Max() : 0);
+            mass.RaiseVoltage2HeightChanged();
+          }))
+        {
+          property.SetValue(tune, original, null);
+          return false;
+        }
+      }
+      _voltageIndex2Height.AddRange(CalcSumVoltageIndex2Height(_masses).ToArray().Median(Settings.Filter, checkCancellation));
+      RaiseVoltage2HeightChanged();
+      if (_voltageIndex2Height.Count == 0 || !(_voltageIndex2Height.Max() > 0))
+      {
+        property.SetValue(tune, original, null);
+        return false;
+      }
+      var best = Settings.Index2Voltage(_voltageIndex2Height.IndexMax());
+      property.SetValue(tune, best, null);
+      Result = best;
+      return true;
     }
   }
 }

@@ -140,5 +140,41 @@ namespace Welnovel.Msd.AutoTune.Tunes
 
             return true;
         }
+
+        /// <summary>
+        /// Scans Mass1 and Mass2 slowly and fast (with calibration gas) and moves the mass scale so
+        /// that the found masses land on them: the slow pair gives the slope and the slow intercept,
+        /// the fast pair the fast intercept. Repeats until all four are within MassDelta, at most
+        /// MaxIterations times; Result is the tune.
+        /// </summary>
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            Result = null;
+            var tune = state.Tune;
+            state.SetCalibrationGas(checkCancellation, Settings.IsHighFlow);
+            for (var iteration = 0; iteration < Settings.MaxIterations; iteration++)
+            {
+                if (!ScanMass(state, CreateMethod(Settings.Mass1, tune.SlowScanRate), SlowMass1, checkCancellation) ||
+                    !ScanMass(state, CreateMethod(Settings.Mass2, tune.SlowScanRate), SlowMass2, checkCancellation) ||
+                    !ScanMass(state, CreateMethod(Settings.Mass1, tune.FastScanRate), FastMass1, checkCancellation) ||
+                    !ScanMass(state, CreateMethod(Settings.Mass2, tune.FastScanRate), FastMass2, checkCancellation))
+                    return false;
+                var errors = new[] { SlowMass1.Mass - Settings.Mass1, SlowMass2.Mass - Settings.Mass2, FastMass1.Mass - Settings.Mass1, FastMass2.Mass - Settings.Mass2 };
+                if (errors.Any(error => !error.IsFinite()))
+                    return false;
+                if (errors.All(error => Math.Abs(error) <= Settings.MassDelta))
+                {
+                    Result = tune;
+                    return true;
+                }
+                // RF = a (m - 1) + b: the RF that gave the found mass is the one the wanted mass needs.
+                var a = tune.MassSlope * ushort.MaxValue / (tune.MaxMass - 1);
+                var newA = a * (SlowMass2.Mass - SlowMass1.Mass) / (Settings.Mass2 - Settings.Mass1);
+                tune.SlowMassIntercept = tune.SlowMassIntercept + a * (SlowMass1.Mass - 1) - newA * (Settings.Mass1 - 1);
+                tune.FastMassIntercept = tune.FastMassIntercept + a * (FastMass1.Mass - 1) - newA * (Settings.Mass1 - 1);
+                tune.MassSlope = newA * (tune.MaxMass - 1) / ushort.MaxValue;
+            }
+            return false;
+        }
     }
 }

@@ -276,5 +276,16 @@ namespace Welnovel.Msd.AutoTune.Tunes
 
 			return true;
 		}
+
+		/// <summary>
+		/// Scans the report masses and the spectrum, then writes the tune report; Result is its path.
+		/// </summary>
+		protected override bool Run(QueueState state, Action checkCancellation)
+		{
+			if (!Run1(state, checkCancellation, state.Msd.WebEvent))
+				return false;
+			Result = GenerateReport(state);
+			return true;
+		}
 	}
 }

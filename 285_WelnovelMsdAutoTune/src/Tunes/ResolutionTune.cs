@@ -338,5 +338,35 @@ namespace Welnovel.Msd.AutoTune.Tunes
 
             return false;
         }
+
+        /// <summary>
+        /// With the ion offsets and calibration gas of the settings, finds for Mass1 and Mass2, slow
+        /// and fast, the resolution intercept that gives the target width (3 scans averaged); the slow
+        /// pair sets the resolution slope, each pair its intercept. Result is the tune.
+        /// </summary>
+        protected override bool Run(QueueState state, Action checkCancellation)
+        {
+            Result = null;
+            var tune = state.Tune;
+            foreach (var mass in Masses) mass.Clear();
+            tune.IonOffsetMin = Settings.IonOffsetMin;
+            tune.IonOffsetMax = Settings.IonOffsetMax;
+            state.SetCalibrationGas(checkCancellation, Settings.IsHighFlow);
+            const int avgCount = 3;
+            if (!FindResolutionInterceptN(state, CreateMethod(Settings.Mass1, tune.SlowScanRate), Settings, SlowMass1, avgCount, checkCancellation) ||
+                !FindResolutionInterceptN(state, CreateMethod(Settings.Mass2, tune.SlowScanRate), Settings, SlowMass2, avgCount, checkCancellation) ||
+                !FindResolutionInterceptN(state, CreateMethod(Settings.Mass1, tune.FastScanRate), Settings, FastMass1, avgCount, checkCancellation) ||
+                !FindResolutionInterceptN(state, CreateMethod(Settings.Mass2, tune.FastScanRate), Settings, FastMass2, avgCount, checkCancellation))
+                return false;
+            // The vernier falls by (m - 1) k slope + intercept; one slope for both masses moves the
+            // difference of their intercepts into the slope.
+            var k = (ushort.MaxValue / 4) / (tune.MaxMass - 1);
+            var slope = tune.ResolutionSlope + (SlowMass1.Intercept - SlowMass2.Intercept) / ((Settings.Mass2 - Settings.Mass1) * k);
+            tune.SlowResolutionIntercept = SlowMass1.Intercept - (Settings.Mass1 - 1) * k * (slope - tune.ResolutionSlope);
+            tune.FastResolutionIntercept = FastMass1.Intercept - (Settings.Mass1 - 1) * k * (slope - tune.ResolutionSlope);
+            tune.ResolutionSlope = slope;
+            Result = tune;
+            return true;
+        }
     }
 }

@@ -1,12 +1,12 @@
 using System.Threading;
 
-using Rennodex.Logger;
+using Welnovel.Logger;
 
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using Rennodex.Converter.Logger;
+using Welnovel.Converter.Logger;
 
 namespace ModBusService.Helpers
 {
@@ -73,6 +73,11 @@ namespace ModBusService.Helpers
         {
             CheckTime();
             _globalLogger.Error(message, parameters);
+        }
+        public void Warning(string message, params object[] parameters)
+        {
+            CheckTime();
+            _globalLogger.Warn(message, parameters);
         }
         public void Debug(string message, params object[] parameters)
         {

@@ -16,17 +16,28 @@ namespace Welnovel.Globals.Service
 
         [OperationContract]
         void SetValue(string collectionName, string index, string value);
+
+        /// <summary>
+        /// Changes are sent one way, so a slow or dead client holds up nobody; the reply the client's
+        /// contract still sends back for each arrives here and is dropped.
+        /// </summary>
+        [OperationContract(IsOneWay = true, Action = "http://tempuri.org/IGlobalSync/ChangeCollectionResponse")]
+        void ChangeCollectionResponse();
     }
 
     public interface IGlobalSyncCallback
     {
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void ChangeCollection(string collectionName, string index, string newvalue);
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
     public class GlobalSync : IGlobalSync
     {
+        public void ChangeCollectionResponse()
+        {
+        }
+
         private readonly Dictionary<string, Dictionary<string, string>> _collections = new Dictionary<string, Dictionary<string, string>>();
         private readonly Dictionary<string, List<IGlobalSyncCallback>> _subscribers = new Dictionary<string, List<IGlobalSyncCallback>>();
 

@@ -33,8 +33,9 @@ namespace Welnovel.Msd.Device
         /// </summary>
         private static readonly double[][] Peaks =
         {
-            new[] { 18.0, 300 }, new[] { 28.0, 800 }, new[] { 32.0, 200 }, new[] { 69.0, 3000 }, new[] { 131.0, 1300 },
-            new[] { 219.0, 1500 }, new[] { 264.0, 300 }, new[] { 414.0, 100 }, new[] { 502.0, 250 },
+            new[] { 18.0, 300 }, new[] { 28.0, 800 }, new[] { 32.0, 200 }, new[] { 69.0, 3000 }, new[] { 70.0, 33 }, new[] { 100.0, 300 },
+            new[] { 131.0, 1300 }, new[] { 219.0, 1500 }, new[] { 220.0, 66 }, new[] { 264.0, 300 }, new[] { 414.0, 100 }, new[] { 502.0, 250 },
+            new[] { 503.0, 25 },
         };
 
         private readonly object _sync = new object();
@@ -55,6 +56,8 @@ namespace Welnovel.Msd.Device
         private VacuumValves _valves;
         private double _sourceTemperature = 150;
         private double _lineTemperature = 150;
+        private double _multiplierVolts;
+        private double _benderVolts;
         private readonly byte[] _configuration = new byte[8];
 
         private Thread _runner;
@@ -84,8 +87,8 @@ namespace Welnovel.Msd.Device
             var page = Enumerable.Repeat((byte)0xFF, 256).ToArray();
             Array.Copy(table.ToArray(), page, table.Length);
             _flash[PartitionsPage] = page;
-            // Configuration: 1000 kHz, bender 0, DC/RF ratio 1.0, no parameters.
-            BitConverter.GetBytes(1000000u).CopyTo(_configuration, 0);
+            // Configuration: 1100 kHz (the RF resonance), bender 0, DC/RF ratio 1.0, no parameters.
+            BitConverter.GetBytes(1100000u).CopyTo(_configuration, 0);
             _configuration[6] = 128;
         }
 
@@ -349,7 +352,20 @@ namespace Welnovel.Msd.Device
                         Ack(id);
                         break;
                     }
-                    case 19: case 20: case 40: case 50: case 51: case 160: case 0xF2: case 0xF6: case 0xFC:
+                    case 40:
+                    {
+                        reader.ReadUInt32();
+                        var channel = (DacChannel)reader.ReadByte();
+                        var value = reader.ReadInt16();
+                        // Multiplier: (value / 2500 V) of 0x10000 * 38.1 / 38; bender: value / 500 V * 32768 * 1.02
+                        if (channel == DacChannel.Multiplier)
+                            _multiplierVolts = (ushort)value / 65536.0 * 38 / 38.1 * 2500;
+                        else if (channel == DacChannel.Bender)
+                            _benderVolts = value / 32768.0 / 1.02 * 500;
+                        Ack(id);
+                        break;
+                    }
+                    case 19: case 20: case 50: case 51: case 160: case 0xF2: case 0xF6: case 0xFC:
                         Ack(id);
                         break;
                     default:
@@ -386,19 +402,30 @@ namespace Welnovel.Msd.Device
         private void SendDiagnostic()
         {
             DigitalState digital;
+            double multiplier, bender, rod;
             lock (_sync)
+            {
                 digital = _digital;
+                multiplier = digital.HasFlag(DigitalState.MultEn) ? _multiplierVolts : 0;
+                bender = _benderVolts;
+                // rods at +50 / -50 V, the other way round with reversed rod polarity
+                rod = (((ConfigurationParams)_configuration[7]).HasFlag(ConfigurationParams.RodInv) ? -50 : 50) / 60.39393939393939;
+            }
             var filament = digital.HasFlag(DigitalState.FilOn);
+            if (filament)
+                digital |= DigitalState.FilReg;
+            var dynode = digital.HasFlag(DigitalState.DynOn) ? (digital.HasFlag(DigitalState.DynPol) ? -5000 : 5000) : 0;
             var seconds = (ushort)Math.Min(ushort.MaxValue, 1000 + _uptime.Elapsed.TotalSeconds);
             Send(0x03, w =>
             {
                 // six groups of eight readbacks, channel 7 being the 2.5 V reference
-                WriteVolts(w, 0, 0, 0, 0, 0, 0, 0, 2.5);
+                // (readbacks as the driver scales them: old electronics, no 10 kV supply, no CI)
+                WriteVolts(w, rod, -rod, bender / 60.39393939393939, 0, 0, 0, 0, 2.5);
                 WriteVolts(w, 0.5, -1.6, -0.5, -1.6, 0, 68.5 / 30, filament ? -0.6665 : 0, 2.5);
-                WriteVolts(w, 0, 0, 0, 0, 5, 1, 0, 2.5);
+                WriteVolts(w, -multiplier / 250, 0, 0, -dynode / 1019.2307692307692, 5, 1, 0, 2.5);
                 WriteVolts(w, 4.9, -4.9, 5, 5.77, 8.15, -8.15, 1, 2.5);
                 WriteVolts(w, 5.5, 7.0, -4.7, 3.7, -3.7, -9.1, 9.1, 2.5);
-                WriteVolts(w, 3.3, 3.3, 1.8, 1.2, 0.3, 2.0, 0, 2.5);
+                WriteVolts(w, 3.3, 2.5, 1.8, 1.4, 0.3, 2.0, 0, 2.5);
                 w.Write((short)0);
                 w.Write((short)0);
                 // temperatures
@@ -452,28 +479,59 @@ namespace Welnovel.Msd.Device
             }
         }
 
+        /// <summary>
+        /// DAC code to volts (hardware version 2), as the driver's DacWritable converts them.
+        /// </summary>
+        private static double LensVolts(LensChannel channel, short code)
+        {
+            switch (channel)
+            {
+                case LensChannel.ElecLens:
+                    return (32768 - (ushort)code) * 130 / 32768.0;
+                case LensChannel.ElEnergy:
+                    return -(((ushort)code * 10.0 / 65536 / 75 + 0.0005) * 2000 - 1.5);
+                default:
+                    return -code * 130 / 32768.0;
+            }
+        }
+
+        /// <summary>
+        /// Steps the lens from the start code to the end code and answers the readbacks (10 V
+        /// full scale of 32768, through the gain of 15.5, or 30 and 1.5 V for the electron energy).
+        /// </summary>
         private void OnLens(BinaryReader reader)
         {
-            reader.ReadByte();
-            reader.ReadInt16();
-            reader.ReadInt16();
+            var channel = (LensChannel)reader.ReadByte();
+            var start = reader.ReadInt16();
+            var end = reader.ReadInt16();
             var steps = reader.ReadUInt16();
             Send(0x22, w =>
             {
                 for (var i = 0; i < steps; i++)
-                    w.Write((short)Math.Round(3000 * Math.Exp(-Math.Pow((i - steps / 2.0) / (steps / 6.0 + 1), 2))));
+                {
+                    var code = (short)Math.Round(start + (end - start) * (steps > 1 ? i / (steps - 1.0) : 0));
+                    var volts = LensVolts(channel, code);
+                    var readback = channel == LensChannel.ElEnergy ? (volts - 1.5) / 30 : volts / 15.5;
+                    w.Write((short)Math.Round(readback * 3276.8));
+                }
             });
         }
 
+        /// <summary>
+        /// The generator's response dips at its resonance, 1100 kHz (frequencies are sent in Hz).
+        /// </summary>
         private void OnFreq(BinaryReader reader)
         {
-            reader.ReadUInt32();
-            reader.ReadUInt16();
+            var seed = reader.ReadUInt32();
+            var step = reader.ReadUInt16();
             var count = reader.ReadUInt16();
             Send(0x23, w =>
             {
                 for (var i = 0; i < count; i++)
-                    w.Write((short)((int)Math.Round(10000 * Math.Exp(-Math.Pow((i - count / 2.0) / (count / 8.0 + 1), 2))) & ~1));
+                {
+                    var kHz = (seed + (double)step * i) / 1000;
+                    w.Write((short)((int)Math.Round(20000 - 18000 * Math.Exp(-Math.Pow((kHz - 1100) / 5, 2))) & ~1));
+                }
             });
         }
 
@@ -486,7 +544,7 @@ namespace Welnovel.Msd.Device
                 for (var i = 0; i < count; i++)
                 {
                     w.Write((short)(i * 100));
-                    w.Write((short)Math.Min(short.MaxValue, 10 * i * i));
+                    w.Write((short)(i * 50));
                 }
             });
         }
@@ -531,6 +589,7 @@ namespace Welnovel.Msd.Device
         private class SegmentSpec
         {
             public bool Cathode;
+            public double MultiplierVolts;
             public uint NumRepeats;
             public readonly List<ScanSpec> Scans = new List<ScanSpec>();
         }
@@ -546,7 +605,7 @@ namespace Welnovel.Msd.Device
             for (int s = 0, segmentCount = reader.ReadUInt16(); s < segmentCount; s++)
             {
                 var segment = new SegmentSpec { Cathode = reader.ReadUInt16() != 0 };
-                reader.ReadInt16(); // multiplier
+                segment.MultiplierVolts = (ushort)reader.ReadInt16() / 65536.0 * 38 / 38.1 * 2500;
                 reader.ReadInt16(); // emission current
                 segment.NumRepeats = reader.ReadUInt32();
                 for (int i = 0, scanCount = reader.ReadUInt16(); i < scanCount; i++)
@@ -606,7 +665,10 @@ namespace Welnovel.Msd.Device
                         var duration = scan.NumSteps * 30e-6;
                         if (scan.NumSteps > 0 && scan.DownSamplingRatio > 0)
                         {
-                            var values = Simulate(scan, segment.Cathode);
+                            bool filament;
+                            lock (_sync)
+                                filament = _digital.HasFlag(DigitalState.FilOn);
+                            var values = Simulate(scan, segment.Cathode || filament, segment.MultiplierVolts);
                             for (var offset = 0; offset < values.Length || offset == 0; offset += SamplesPerFrame)
                             {
                                 var count = Math.Min(SamplesPerFrame, values.Length - offset);
@@ -646,20 +708,28 @@ namespace Welnovel.Msd.Device
                 Send(17);
         }
 
-        private ushort[] Simulate(ScanSpec scan, bool cathode)
+        /// <summary>
+        /// The instrument's own mass scale is that of a default tune (1 amu at an RF offset that
+        /// goes from 24 at 100 amu/s to 60 at 3000 amu/s, 1200 amu at 90 % of full range); peaks
+        /// grow with the multiplier voltage, as they are at 1107 V.
+        /// </summary>
+        private ushort[] Simulate(ScanSpec scan, bool cathode, double multiplierVolts)
         {
             var count = (int)Math.Round(scan.NumSteps * 30e-6 / 5.12e-6 / scan.DownSamplingRatio);
             var values = new ushort[Math.Max(count, 0)];
+            const double rfPerMass = 0.9 * ushort.MaxValue / 1199;
+            var rate = Math.Abs(scan.EndRf - scan.StartRf) / rfPerMass / Math.Max(scan.NumSteps * 30e-6, 1e-6);
+            var offset = 24 + (60 - 24) * (rate - 100) / (3000 - 100);
+            var gain = Math.Exp((multiplierVolts - 1107) / 200);
             lock (_random)
                 for (var i = 0; i < values.Length; i++)
                 {
                     var rf = scan.StartRf + (scan.EndRf - scan.StartRf) * (values.Length > 1 ? i / (values.Length - 1.0) : 0);
-                    // the instrument's own mass scale: 1 amu at RF 40, 1200 amu at 90 % of full range
-                    var mass = 1 + (rf - 40) / (0.9 * ushort.MaxValue) * 1199;
-                    var value = _random.Next(3);
+                    var mass = 1 + (rf - offset) / rfPerMass;
+                    var value = (double)_random.Next(3);
                     if (cathode)
-                        value += (int)Peaks.Sum(peak => peak[1] * Math.Exp(-Math.Pow((mass - peak[0]) / 0.15, 2) / 2));
-                    values[i] = (ushort)Math.Min(4096, value);
+                        value += gain * Peaks.Sum(peak => peak[1] * Math.Exp(-Math.Pow((mass - peak[0]) / 0.25, 2) / 2));
+                    values[i] = (ushort)Math.Min(4096, Math.Round(value));
                 }
             return values;
         }

@@ -40,13 +40,11 @@ namespace System.Windows.Media.Imaging
             }
         }
 
-        public WriteableBitmap WriteableBitmap => _bitmap;
+        internal int Width { get; }
 
-        public int Width { get; }
+        internal int Height { get; }
 
-        public int Height { get; }
-
-        public int Length => Width * Height;
+        internal int Length => Width * Height;
 
         public unsafe int* Pixels { get; }
 

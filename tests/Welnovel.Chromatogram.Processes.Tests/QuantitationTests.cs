@@ -1,0 +1,38 @@
+using Welnovel.Chromatogram.Model;
+using Xunit;
+
+namespace Welnovel.Chromatogram.Processes.Tests
+{
+    public class QuantitationTests
+    {
+        private static Model.Chromatogram Integrated(double area, ChromatogramPurpose purpose)
+        {
+            var peak = new Peak { Name = "Benzene" };
+            peak.Calculation.Area = area;
+            var channel = new Channel { Name = "FID", IsIntegrable = true };
+            channel.Peaks.Add(peak);
+            var chromatogram = Signals.Chromatogram(channel);
+            chromatogram.Purpose = purpose;
+            return chromatogram;
+        }
+
+        [Fact]
+        public void ComputesConcentrationFromTheCalibration()
+        {
+            var analysis = Integrated(1500, ChromatogramPurpose.Analysis);
+            var calibration = Integrated(500, ChromatogramPurpose.Calibration);
+            calibration.Channels["FID"].Peaks["Benzene"].Concentration.Value = 10;
+            var data = Signals.Data(analysis, new Process("Rennodex.Chromatogram.Quantitation.Process"));
+            data.Package.Chromatogram.ProcessCalibration.Type = CalibrationType.ExternalStandard;
+            data.Package.Chromatogram.ProcessQuantitation.Norm = 0;
+            data.Package.Chromatogram.ProcessQuantitation.Basic = null;
+            data.Package.Chromatogram.ProcessQuantitation.Unknowns = DefaultResponse.None;
+            data.Package.Chromatograms.Add(calibration);
+
+            Signals.Run(data);
+
+            var peak = analysis.Channels["FID"].Peaks["Benzene"];
+            Assert.Equal(30, peak.Calculation.Concentration.Value, 6);
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System.Net;
+using System.Threading;
+using Welnovel.Converter.Logger;
+using Welnovel.ModBus.Helpers;
+using Xunit;
+
+namespace Welnovel.ModBus.Tests
+{
+    public class ModBusProtocolTests
+    {
+        static ModBusProtocolTests()
+        {
+            EventsLogger.CreateFile = false;
+        }
+
+        [Fact]
+        public void TcpAndRtuRequestsAreAnsweredEachInItsOwnFraming()
+        {
+            var port = Master.FreePort();
+            var modBus = new ModBus(new Server { Ip = IPAddress.Loopback, Port = port });
+            ModBusReadWriteEventArgs request = null;
+            modBus.OnReadHoldingRegisters += (s, e) =>
+            {
+                request = e;
+                e.DataBytes = new byte[] { 0x12, 0x34, 0x56, 0x78 };
+            };
+            try
+            {
+                using (var master = new Master(port))
+                {
+                    var tcpReply = master.Send(Master.Tcp(0x0102, 5, 3, 0x00, 0x10, 0x00, 0x02));
+                    Assert.Equal(new byte[] { 0x01, 0x02, 0, 0, 0, 7, 5, 3, 4, 0x12, 0x34, 0x56, 0x78 }, tcpReply);
+                    Assert.Equal(5, request.DeviceId);
+                    Assert.Equal(16, request.Address);
+                    Assert.Equal(2, request.Quantity);
+
+                    var rtuReply = master.Send(Master.Rtu(5, 3, 0x00, 0x10, 0x00, 0x02));
+                    Assert.Equal(Master.Rtu(5, 3, 4, 0x12, 0x34, 0x56, 0x78), rtuReply);
+                }
+            }
+            finally
+            {
+                modBus.Close();
+            }
+        }
+
+        [Fact]
+        public void UnservedFunctionAndShortReadAnswerExceptionsAndBadCrcGetNoAnswer()
+        {
+            var port = Master.FreePort();
+            var modBus = new ModBus(new Server { Ip = IPAddress.Loopback, Port = port });
+            modBus.OnReadHoldingRegisters += (s, e) => e.ModBusException = ModBusParser.ERROR_ILLEGAL_DATA_ADDRESS;
+            try
+            {
+                using (var master = new Master(port))
+                {
+                    Assert.Equal(new byte[] { 0, 1, 0, 0, 0, 3, 9, ModBusParser.FUNC_ERROR, ModBusParser.ERROR_ILLEGAL_FUNCTION },
+                        master.Send(Master.Tcp(1, 9, 4, 0, 0, 0, 1)));
+                    Assert.Equal(new byte[] { 0, 2, 0, 0, 0, 3, 9, ModBusParser.FUNC_ERROR, ModBusParser.ERROR_ILLEGAL_DATA_ADDRESS },
+                        master.Send(Master.Tcp(2, 9, 3, 0, 0, 0, 1)));
+
+                    // A frame whose CRC is wrong is neither ModBus TCP nor RTU: no answer, so the
+                    // next answer read is that of the following request.
+                    var badCrc = Master.Rtu(9, 4, 0, 0, 0, 1);
+                    badCrc[badCrc.Length - 1] ^= 0xFF;
+                    master.Write(badCrc);
+                    Thread.Sleep(300);
+                    Assert.Equal(Master.Rtu(9, ModBusParser.FUNC_ERROR, ModBusParser.ERROR_ILLEGAL_DATA_ADDRESS),
+                        master.Send(Master.Rtu(9, 3, 0, 0, 0, 1)));
+                }
+            }
+            finally
+            {
+                modBus.Close();
+            }
+        }
+    }
+}

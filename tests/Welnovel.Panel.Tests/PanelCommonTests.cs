@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Xml;
+using Welnovel.Panel.Common;
+using Welnovel.Panel.Common.Communication;
+using Welnovel.Panel.Common.Helpers;
+using Welnovel.Panel.Common.ParamsModelPresenter;
+using Xunit;
+
+namespace Welnovel.Panel.Tests
+{
+    public class PanelCommonTests
+    {
+        [Fact]
+        public void TcpClientAndServerExchangeBytesOnLoopback()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var server = new Server { Ip = IPAddress.Loopback, Port = port };
+            var client = new ClientTcp(c => { }) { Ip = IPAddress.Loopback, Port = port };
+            try
+            {
+                var atServer = new ManualResetEventSlim();
+                var atClient = new ManualResetEventSlim();
+                byte[] serverGot = null, clientGot = null;
+                server.DataReceived += (data, stream) => { serverGot = data.ToArray(); atServer.Set(); };
+                client.DataReceived2 += (sender, data) => { clientGot = data.ToArray(); atClient.Set(); };
+                server.Open();
+
+                Assert.True(client.OpenSync());
+                client.Write(new byte[] { 1, 2, 3 });
+                Assert.True(atServer.Wait(5000));
+                Assert.Equal(new byte[] { 1, 2, 3 }, serverGot);
+
+                server.Write(new ArraySegment<byte>(new byte[] { 4, 5 }));
+                Assert.True(atClient.Wait(5000));
+                Assert.Equal(new byte[] { 4, 5 }, clientGot);
+            }
+            finally
+            {
+                client.Close();
+                server.Close();
+            }
+        }
+
+        [Fact]
+        public void FrameKeepsEscapedBytesAndEndsWithItsCrc()
+        {
+            var payload = new byte[] { 0x10, FrameProcessor.FrameBof, FrameProcessor.FrameEscape, 0x20 };
+            var sender = new FrameProcessor();
+            var frame = sender.CreatePacket(payload).ToArray();
+
+            byte[] received = null;
+            var receiver = new FrameProcessor { PacketReaded = data => received = data.ToArray() };
+            receiver.Read(new ArraySegment<byte>(frame));
+
+            Assert.Equal(payload, received.Take(payload.Length));
+            Assert.True(Crc.CheckCrc(received));
+            received[0] ^= 1;
+            Assert.False(Crc.CheckCrc(received));
+        }
+
+        private class Header : HeaderPacket<byte>
+        {
+            public override void Serialize(Wrapper wrapper)
+            {
+                wrapper.AsByte<byte>(() => Length, b => Length = b);
+                wrapper.AsByte<byte>(() => Id, b => Id = b);
+            }
+        }
+
+        private class TemperaturePacket : NotifyPropertyChanged, IPacket<byte>
+        {
+            public byte Id => 0x5A;
+            public byte MaxLength => this.Length();
+            public event EventHandler Updated;
+            public double Temperature { get; set; }
+            public short Flow { get; set; }
+
+            public void Serialize(Wrapper wrapper)
+            {
+                wrapper.AsUInt16(() => Temperature * 10, v => Temperature = v / 10.0);
+                wrapper.AsInt16(() => Flow, v => Flow = v);
+            }
+        }
+
+        [Fact]
+        public void SerializerWritesHeaderAndBodyAndFillsTheRegisteredPacket()
+        {
+            var received = new TemperaturePacket();
+            var serializer = new PacketSerializer<byte>(() => new Header(), received);
+            var stream = new MemoryStream();
+
+            serializer.Serialize(stream, new TemperaturePacket { Temperature = 65.5, Flow = -2 });
+            // Length byte (body + 1), id, then the big-endian body.
+            Assert.Equal(new byte[] { 5, 0x5A, 0x02, 0x8F, 0xFF, 0xFE }, stream.ToArray());
+
+            stream.Position = 0;
+            Assert.Same(received, serializer.Deserialize(stream));
+            Assert.Equal(65.5, received.Temperature);
+            Assert.Equal(-2, received.Flow);
+
+            // An id nobody registered gives null.
+            Assert.Null(serializer.Deserialize(new MemoryStream(new byte[] { 1, 0x11 })));
+        }
+
+        [Fact]
+        public void MethodHoldsTheModeParamsAndLoadsBack()
+        {
+            var infos = new ParamInfos();
+            infos.Deserialize(XmlReader.Create(new StringReader(
+                "<Devices><Device Id='H' Name='Channel' Category='Channel'>" +
+                "<Param Id='AnalysisTime' Name='Time' Category='Mode' Type='Double' />" +
+                "<Param Id='Address' Name='Address' Category='Config' Type='Int32' />" +
+                "</Device></Devices>")));
+            var instrumentParams = new Params
+            {
+                new Param("H", 1, "AnalysisTime", infos) { Assigned = 12.5 },
+                new Param("H", 1, "Address", infos) { Assigned = 7 },
+            };
+
+            var xml = ModeHelper.GetModeXml(ModeType.Mode, type => ModeHelper.GetParamsForMode(instrumentParams, type, false), "PM2", "1.0");
+
+            var loaded = new Params();
+            loaded.Deserialize(XmlReader.Create(new StringReader(xml)), infos);
+            Assert.Equal("PM2", loaded.PluginId);
+            Assert.Equal(12.5, loaded["H", 1, "AnalysisTime"].Assigned);
+            Assert.Null(loaded["H", 1, "Address"]);
+        }
+
+        public class TestsPlugin : IPlugin
+        {
+            public string Id => "PanelTests*";
+            public string Name => "Tests";
+            public string Description => null;
+            public IEnumerable<ConnectionType> SupportedConnectionTypes => new[] { ConnectionType.Tcp };
+            public DeviceType DeviceType => DeviceType.Chromatograph;
+            public InstrumentCategory InstrumentCategory => InstrumentCategory.Gc;
+            public string PluginIcon => null;
+            public string PluginSvg => null;
+            public string DefaultConnectionParameters => new ConnectionParameters { Port = 4001 }.Serialize();
+            public IInstrument GetInstrument() => null;
+        }
+
+        [Fact]
+        public void PluginFactoryFindsPluginsInTheProgramFolderByIdOrMask()
+        {
+            Assert.IsType<TestsPlugin>(PluginFactory.Panels["PanelTests*"]);
+            Assert.IsType<TestsPlugin>(PluginFactory.Panels["PanelTests7"]);
+            Assert.Null(PluginFactory.Panels["Other"]);
+
+            var connection = ConnectionParameters.Deserialize(PluginFactory.Panels["PanelTests*"].DefaultConnectionParameters);
+            Assert.Equal(4001, connection.Port);
+            Assert.Equal(ConnectionType.Tcp, connection.ConnectionType);
+        }
+    }
+}

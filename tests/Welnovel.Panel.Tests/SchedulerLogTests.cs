@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Linq;
+using Welnovel.Panel.Scheduler.Log;
+using Xunit;
+
+namespace Welnovel.Panel.Tests
+{
+    public class SchedulerLogTests
+    {
+        [Fact]
+        public void JournalWrittenByTheWriterIsReadBack()
+        {
+            var name = "Tests" + Guid.NewGuid().ToString("N");
+            string folder = null;
+            try
+            {
+                using (var writer = new SchedulerLogWriter(name, "plan.xml", "Connection", "Sampler", "S1"))
+                {
+                    Assert.Throws<Exception>(() => writer.NewEvent());
+                    writer.NewSequence("Run 1");
+                    writer.NewEvent().Vial = "5";
+                    writer.NewMessage("Started");
+                }
+
+                using (var reader = new SchedulerLogReader())
+                {
+                    var place = reader.LogPlaces.Single(p => p.Path.EndsWith(name));
+                    folder = place.Path;
+                    var plan = place.Logs.Single().Plan;
+                    Assert.Equal("S1", plan.InstrumentSerial);
+                    var @event = plan.Sequences.Single().Events.Single();
+                    Assert.Equal("5", @event.Vial);
+                    Assert.Equal("Started", @event.Messages.Single().Value);
+                }
+            }
+            finally
+            {
+                if (folder != null)
+                {
+                    Directory.Delete(folder, true);
+                    var logFolder = Path.GetDirectoryName(folder);
+                    if (!Directory.EnumerateFileSystemEntries(logFolder).Any()) Directory.Delete(logFolder);
+                }
+            }
+        }
+    }
+}
