@@ -18,7 +18,7 @@ namespace Welnovel.Analytic31.CommonClasses.UI
 
         private Color _labelColor = Colors.Blue;
 
-        private SpectrLabels _spectrLabels = SpectrLabels.AboveSpectr;
+        private SpectrLabels _spectrLabels = SpectrLabels.Always;
 
         private double _percentValue = 50;
 
@@ -242,7 +242,7 @@ namespace Welnovel.Analytic31.CommonClasses.UI
 
         /// <summary>
         /// Accepts only a boxed int naming a defined member; anything else, including a failed
-        /// cast, becomes AboveSpectr.
+        /// cast, becomes Always.
         /// </summary>
         private void SetSpectrLabels(object a)
         {
@@ -253,16 +253,16 @@ namespace Welnovel.Analytic31.CommonClasses.UI
                 var spectrLabels = (SpectrLabels) ((int)a);
                 SpectrLabels = Enum.GetValues(typeof (SpectrLabels)).Cast<SpectrLabels>().Contains(spectrLabels)
                     ? spectrLabels
-                    : SpectrLabels.AboveSpectr;
+                    : SpectrLabels.Always;
             }
             catch (Exception)
             {
-                SpectrLabels = SpectrLabels.AboveSpectr;
+                SpectrLabels = SpectrLabels.Always;
             }
         }
 
         /// <summary>
-        /// Same rule as SetSpectrLabels; an invalid or wrongly typed value becomes SpectrAxis.Left.
+        /// Same rule as SetSpectrLabels; an invalid or wrongly typed value becomes SpectrAxis.Units.
         /// </summary>
         private void SetAxisType(object a)
         {
@@ -271,11 +271,11 @@ namespace Welnovel.Analytic31.CommonClasses.UI
                 var spectrAxis = (SpectrAxis) ((int) a);
                 AxisType = Enum.GetValues(typeof (SpectrAxis)).Cast<SpectrAxis>().Contains(spectrAxis)
                     ? spectrAxis
-                    : SpectrAxis.Left;
+                    : SpectrAxis.Units;
             }
             catch (Exception)
             {
-                AxisType = SpectrAxis.Left;
+                AxisType = SpectrAxis.Units;
             }
         }
         #endregion

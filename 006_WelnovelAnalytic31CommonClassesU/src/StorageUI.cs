@@ -215,7 +215,7 @@ namespace Welnovel.Analytic31.CommonClasses.UI
                     var passportField =
                         new PassportField(null)
                         {
-                            FieldType = PassportFieldType.Regular
+                            FieldType = PassportFieldType.UserField
                         }.SetValueType(PassportValueType.String);
                     // Keys are handled in order, so "value" must come after "type"; before it, the
                     // value is read as a String.
@@ -279,7 +279,7 @@ namespace Welnovel.Analytic31.CommonClasses.UI
                                     passportField.DefaultValue = values[1].ToDouble() > 0.0;
                                     break;
                                 case PassportValueType.String:
-                                case PassportValueType.LongString:
+                                case PassportValueType.StoredString:
                                 default:
                                     passportField.DefaultValue = values[1];
                                     break;

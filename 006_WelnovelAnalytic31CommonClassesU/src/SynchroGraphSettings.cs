@@ -20,8 +20,8 @@ namespace Welnovel.Analytic31.CommonClasses.UI
             // These assignments run after the base field initializers and override the base
             // defaults, for example the black line color instead of magenta.
             SpectrLineColor = Colors.Black;
-            AxisType = SpectrAxis.Right;
-            SpectrLabels = SpectrLabels.AboveSpectr;
+            AxisType = SpectrAxis.Percent;
+            SpectrLabels = SpectrLabels.Always;
         }
 
         /// <summary>

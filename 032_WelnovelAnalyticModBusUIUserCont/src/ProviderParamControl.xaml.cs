@@ -18,6 +18,17 @@ namespace Welnovel.Analytic.ModBus.UI.UserControls
         public ProviderParamControl()
         {
             InitializeComponent();
+            CbProviders.ItemsSource = ModBusProviderParam.AvailableProviders;
+        }
+
+        /// <summary>
+        /// The settings editor of the chosen provider (Providers.ProvidersUiPluginManager), bound
+        /// to the parameter.
+        /// </summary>
+        private void ProviderSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var param = DataContext as ModBusProviderParam;
+            CcProvider.Content = param == null ? null : Providers.ProvidersUiPluginManager.GetPlugin(CbProviders.SelectedValue as string)?.GetControl();
         }
 
         #endregion

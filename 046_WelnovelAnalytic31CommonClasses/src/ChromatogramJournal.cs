@@ -10,6 +10,8 @@ using Welnovel.Analytic31.CommonClasses.Properties;
 
 namespace Welnovel.Analytic31.CommonClasses
 {
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     public class ChromatogramJournal : IWeakEventListener
     {
         public const String SpecialValue = "\0";
@@ -353,7 +355,7 @@ namespace Welnovel.Analytic31.CommonClasses
             // because the owner itself was only changed, not added or removed.
             if (!IsType(obj))
             {
-                operation = LogOperation.None;
+                operation = LogOperation.Update;
                 // When no owner of an entry type is found, the object itself is used, so the entry
                 // name falls back to its type name and gets the "#" prefix from Translate.
                 obj = (obj as IOwned).FindOwner(EntryTypes) ?? obj;
@@ -410,7 +412,7 @@ namespace Welnovel.Analytic31.CommonClasses
             // For an added or removed peak the owning channel name is recorded, with SpecialValue
             // as the old value marking that there was none.
             if(type == typeof(Peak))
-                if (operation == LogOperation.Affected || operation == LogOperation.Removed)
+                if (operation == LogOperation.Insert || operation == LogOperation.Delete)
                 {
                     var channel = (obj as IOwned).FindOwner<Channel>();
                     if (channel.IsNotNull())
@@ -422,7 +424,7 @@ namespace Welnovel.Analytic31.CommonClasses
                                                });
                 }
             if (type == typeof (Marker))
-                if (operation == LogOperation.Affected || operation == LogOperation.Removed)
+                if (operation == LogOperation.Insert || operation == LogOperation.Delete)
                 {
                     AddProcessInfo(result, obj);
                     var m = obj as Marker;
@@ -448,7 +450,7 @@ namespace Welnovel.Analytic31.CommonClasses
             // An Extra added to a collection is logged again as a Value change with SpecialValue
             // as the old value, so the new value appears in the journal. The original object and
             // operation are used because obj and operation were replaced above.
-            if (operation0 == LogOperation.Affected && obj0 is Extra)
+            if (operation0 == LogOperation.Insert && obj0 is Extra)
                 AddToJournal(obj0, new PropertyChangedEventArgsEx("Value", SpecialValue, ((Extra)obj0).Value));
 
             return result;
@@ -478,11 +480,11 @@ namespace Welnovel.Analytic31.CommonClasses
                 if (!_isGLPActive())
                     return false;
 
-                var operation = LogOperation.None;
+                var operation = LogOperation.Update;
                 switch (arg.Action)
                 {
-                    case NotifyCollectionChangedAction.Add: operation = LogOperation.Affected; break;
-                    case NotifyCollectionChangedAction.Remove: operation = LogOperation.Removed; break;
+                    case NotifyCollectionChangedAction.Add: operation = LogOperation.Insert; break;
+                    case NotifyCollectionChangedAction.Remove: operation = LogOperation.Delete; break;
                 }
                 // Replace, Move and Reset keep the None operation; items from a Replace are then
                 // logged once as new items and once as old items, both as None.
@@ -552,7 +554,7 @@ namespace Welnovel.Analytic31.CommonClasses
                 var newValue = ConvertToString(arg.NewValue);
 
 
-                var result = AddEntry(sender, LogOperation.None);
+                var result = AddEntry(sender, LogOperation.Update);
 
                 if (result == null)
                     return false;
@@ -665,7 +667,7 @@ namespace Welnovel.Analytic31.CommonClasses
                                      DateTime = DateTime.Now,
                                      Name = message,
                                      User = GetActiveUser(),
-                                     Operation = LogOperation.Message
+                                     Operation = LogOperation.Execute
                                  };
                 logEntries.Add(result);
                 if(!String.IsNullOrEmpty(info))

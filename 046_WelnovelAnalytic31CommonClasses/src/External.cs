@@ -9,6 +9,7 @@ using Microsoft.Win32;
 
 namespace Welnovel.Analytic31.CommonClasses
 {
+    using Process = System.Diagnostics.Process;
     public static class External
     {
         /// <summary>

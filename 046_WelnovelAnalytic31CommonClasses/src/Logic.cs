@@ -119,7 +119,7 @@ namespace Welnovel.Analytic31.CommonClasses
 
             // For graduation accumulation a sample-purpose source is cloned into the destination
             // collection, optionally with its channel data emptied.
-            if (e.GraduationAccumulation && sampleChrom.Purpose == ChromatogramPurpose.Sample)
+            if (e.GraduationAccumulation && sampleChrom.Purpose == ChromatogramPurpose.Analysis)
             {
                 var chrom = Serializer.DeepClone(sampleChrom);
                 if(e.ClearChannelSamples)
@@ -158,8 +158,8 @@ namespace Welnovel.Analytic31.CommonClasses
             // standard peaks are kept, and for any other type, or when SaveStandartConcentration
             // is off, every copied concentration is zeroed.
             bool isStandartCalibration = e.SaveStandartConcentration &&
-                                         (sample.ProcessCalibration.Type == CalibrationType.ABS
-                                          || sample.ProcessCalibration.Type == CalibrationType.REL);
+                                         (sample.ProcessCalibration.Type == CalibrationType.ExternalStandard
+                                          || sample.ProcessCalibration.Type == CalibrationType.InternalStandard);
             // Копирование информации о Компонентах
             if (e.CopyComponents || e.CopyProcess)
             {

@@ -7,6 +7,8 @@ using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Analytic31.CommonClasses
 {
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     public static class ModelExtension
     {
         public const Double DefPDAValue = Double.NaN;
@@ -167,7 +169,7 @@ namespace Welnovel.Analytic31.CommonClasses
                 // Outside calibration records, sample data is dropped and only user-made peaks are
                 // removed. In calibration records every channel loses all its peaks, and those
                 // peaks are not added to CountPeaks.
-                if (chromatogram.Purpose != ChromatogramPurpose.CalibrateRecord)
+                if (chromatogram.Purpose != ChromatogramPurpose.Calibration)
                 {
                     foreach (var channel in chromatogram.Channels)
                     {
@@ -1139,10 +1141,10 @@ namespace Welnovel.Analytic31.CommonClasses
 
         public static PeakTuple[] GetGraduation(this Peak peak)
         {
-            return GetParallelPeaks(peak, ChromatogramPurpose.Graduation);
+            return GetParallelPeaks(peak, ChromatogramPurpose.Calibration);
         }
 
-        /// <param name="purpose">Цель. Если ChromatogramPurpose.None - для любой цели</param>
+        /// <param name="purpose">Цель</param>
         public static PeakTuple[] GetParallelPeaks(this Peak peak, ChromatogramPurpose purpose, Channel chan = null, ChromatogramPackage pack = null)
         {
             // Only permanent peaks have parallel peaks; a null or non-permanent peak yields an
@@ -1150,25 +1152,21 @@ namespace Welnovel.Analytic31.CommonClasses
             if (peak == null || !peak.IsPermanent)
                 return new PeakTuple[0];
 
-            // None is widened to every purpose flag, so ParallelPeaks matches runs of any purpose.
-            if (purpose == ChromatogramPurpose.None)
-                purpose = ~ChromatogramPurpose.None;
-
             // Explicit channel and package arguments take precedence over looking up the owners in
             // the model tree.
             var channel = chan ?? peak.FindOwner<Channel>();
             var package = pack ?? peak.FindOwner<ChromatogramPackage>();
             if (package == null || channel == null)
                 return new PeakTuple[0];
-            // For any purpose but Graduation, real peaks sort before fake ones and newer analyses
+            // For any purpose but Calibration, real peaks sort before fake ones and newer analyses
             // come first, and then the fake entries are passed to Utils.RemoveFake.
-            if (purpose != ChromatogramPurpose.Graduation)
+            if (purpose != ChromatogramPurpose.Calibration)
                 return Utils.RemoveFake(PeakTuple.ParallelPeaks(peak, channel, package, purpose).
                     OrderBy(a => ModelExtension.GetIsFake(a.Peak)).
                     ThenByDescending(a => a.Chromatogram.AnalyseDate).
                     ToArray());
 
-            // For Graduation the package's own chromatogram comes first, then tuples that have a
+            // For Calibration the package's own chromatogram comes first, then tuples that have a
             // peak, then the newest analyses. False sorts before true in OrderBy, which is why
             // each key is written as a negated condition.
             return PeakTuple.ParallelPeaks(peak, channel, package, purpose).

@@ -25,7 +25,7 @@ namespace Welnovel.Analytic31.CommonClasses
         /// <param name="y">Параметр y</param>
         /// <param name="z">Параметр z</param>
         /// <returns>Истину вычислений если все прошло успешно</returns>
-        public static bool Calc(string expression, out double value, double x = 0, double y = 0, double z = 0)
+        public static bool Calc(this string expression, out double value, double x = 0, double y = 0, double z = 0)
         {
             value = double.NaN;
             try
@@ -49,7 +49,7 @@ namespace Welnovel.Analytic31.CommonClasses
         /// <param name="args">Данные для вычислений</param>
         /// <param name="value">Полученное значение</param>
         /// <returns>Истину вычислений если все прошло успешно</returns>
-        public static bool Calc(OpnArgs args, out Double value)
+        public static bool Calc(this OpnArgs args, out Double value)
         {
             value = double.NaN;
             try

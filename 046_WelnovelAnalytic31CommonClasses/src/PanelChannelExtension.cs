@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using Welnovel.A4MSD.SearchResult.Model;
-using Welnovel.Analytic31.Adapter;
-using Welnovel.Analytic31.Adapter.Utils;
 using Welnovel.Analytic31.CommonClasses.Connection;
 using Welnovel.Analytic31.CommonClasses.PDA;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Spectrum;
 
 namespace Welnovel.Analytic31.CommonClasses
 {
@@ -78,51 +74,5 @@ namespace Welnovel.Analytic31.CommonClasses
 			ch.SetFixChannelWidths(wlws.ToArray());
 			panelChannel.Init(ch, params3D.DataType);
 		}
-	}
-
-	/// <summary>
-	/// Класс параметров для создания 3D
-	/// </summary>
-	public class Params3D
-	{
-		/// <summary>
-		/// Параметр 3D - время сканирования в минутах
-		/// </summary>
-		public double StartTime { get; set; }
-		/// <summary>
-		/// Параметр 3D - первый сканированный отчет
-		/// </summary>
-		public double StartScan { get; set; }
-		/// <summary>
-		/// Параметр 3D - последний сканированный отчет
-		/// </summary>
-		public double EndScan { get; set; }
-		/// <summary>
-		/// Параметр 3D - количество каналов - сканов на одном отчете
-		/// </summary>
-		public int CountPerScan { get; set; }
-		/// <summary>
-		/// Параметр 3D - тип данных канала
-		/// </summary>
-		public DataType DataType { get; set; }
-		/// <summary>
-		/// Параметр 3D - информация по каналам (спектрам)
-		/// </summary>
-		public FixChannel[] FixChannels { get; set; }
-	}
-
-	/// <summary>
-	/// Класс параметров канала (спектра)
-	/// </summary>
-	public class FixChannel
-	{
-		/// <summary>
-		/// Параметр 3D - длина волны (X - центр волны, nm)
-		/// </summary>
-		public double WaveLength { get; set; }
-		/// <summary>
-		/// Параметр 3D - ширина волны (width - диапазон волны, nm)
-		/// </summary>
-		public double ChannelWidth { get; set; }
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using Welnovel.Analytic31.CommonClasses.Connection;
 
 namespace Welnovel.Analytic31.CommonClasses
 {

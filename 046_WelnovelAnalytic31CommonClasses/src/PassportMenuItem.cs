@@ -71,7 +71,7 @@ namespace Welnovel.Analytic31.CommonClasses
             var fields = new List<PassportFieldSE>();
             foreach (var passportField in property)
             {
-                fields.Add(passportField.ToPassportFieldSE());
+                fields.Add(CommonClasses.PassportFields.ToPassportFieldSE(passportField));
             }
             return fields.ToArray();
         }

@@ -33,7 +33,7 @@ namespace Welnovel.Analytic31.CommonClasses
             var list = new List<PassportField>();
             foreach (var field in fields)
             {
-                list.Add(field.ToPassportField());
+                list.Add(CommonClasses.PassportFields.ToPassportField(field));
             }
             return list;
         }

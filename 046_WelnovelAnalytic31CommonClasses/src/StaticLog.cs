@@ -130,7 +130,7 @@ namespace Welnovel.Analytic31.CommonClasses
         /// <summary>
         /// Logs the specified exception.
         /// </summary>
-        public static void Log(Exception ex, bool isProcessing = false)
+        public static void Log(this Exception ex, bool isProcessing = false)
         {
             // Processes exception
             ProcessException(ex);

@@ -22,6 +22,9 @@ using Microsoft.Win32;
 
 namespace Welnovel.Analytic31.CommonClasses
 {
+    using Process = System.Diagnostics.Process;
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     /// <summary>
     /// Statoc class with utility routiness
     /// </summary>
@@ -124,9 +127,17 @@ namespace Welnovel.Analytic31.CommonClasses
             return sb.ToString();
         }
 
-        public static bool IsTrueEnum<T>(int value)
+        public static bool IsTrueEnum<T>(this int value)
         {
             return (System.Enum.GetValues(typeof(T)).Cast<Int32>().Contains(value));
+        }
+
+        /// <summary>
+        /// Applies func to a value that is not null; a null value gives the result's default.
+        /// </summary>
+        public static TResult Yield<T, TResult>(this T value, Func<T, TResult> func) where T : class
+        {
+            return value == null ? default(TResult) : func(value);
         }
 
         public static T GetTrueEnumValue<T>(int value, T defValue)
@@ -422,7 +433,7 @@ namespace Welnovel.Analytic31.CommonClasses
         /// <summary>
         /// A method to compare real numbers
         /// </summary>
-        public static bool IsSame(double val1, double val2, double epsilon = double.Epsilon)
+        public static bool IsSame(this double val1, double val2, double epsilon = double.Epsilon)
         {
             return Math.Abs(val1 - val2) < epsilon;
         }
@@ -478,7 +489,7 @@ namespace Welnovel.Analytic31.CommonClasses
         }
 
         [Localizable(false)]
-        public static bool IsSame(string val1, string val2)
+        public static bool IsSame(this string val1, string val2)
         {
             return string.Equals(val1, val2, StringComparison.InvariantCultureIgnoreCase);
         }
@@ -667,7 +678,7 @@ namespace Welnovel.Analytic31.CommonClasses
             return new SpeedMeter();
         }
 
-        public static Mutex CreateFileMutex(string fileName, bool noMutexGenerator = false)
+        public static Mutex CreateFileMutex(this string fileName, bool noMutexGenerator = false)
         {
             if (noMutexGenerator)
             {
@@ -1156,7 +1167,7 @@ using Welnovel.Analytic31.CommonClasses;
                 {
                     continue;
                 }
-                var peak = new Peak { Identification = PeakIdentification.FullWhite, Name = peakChannel.PeakName };
+                var peak = new Peak { Identification = PeakIdentification.Undetected, Name = peakChannel.PeakName };
                 peak.SetIsFake(true);
                 c.Peaks.Add(peak);
             }

@@ -1,5 +1,4 @@
 using System;
-using nistmsclp;
 
 namespace Welnovel.Analytic31.NIST.Classes
 {

@@ -13,6 +13,8 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Chromatogram.Model;
 using NISTMSCL;
 using Graphics = System.Drawing.Graphics;
+using BasePropertyChanged = Welnovel.Analytic31.CommonClasses.BasePropertyChanged;
+using Process = System.Diagnostics.Process;
 
 namespace Welnovel.Analytic31.NIST.Classes
 {

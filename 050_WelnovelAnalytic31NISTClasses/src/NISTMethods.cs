@@ -1,11 +1,8 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Diagnostics.Contracts;
-using Welnovel.Analytic31.A4MSD.SearchResult;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Chromatogram.Model.Data;
 using Welnovel.Chromatogram.Model.Helpers;
-using nistmsclp;
 using System.Runtime.InteropServices;
 
 namespace Welnovel.Analytic31.NIST.Classes

@@ -12,7 +12,6 @@ using Welnovel.Analytic31.CommonClasses.PDA;
 using Welnovel.Analytic31.WorkThreads;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.DataElements;
 using Welnovel.Chromatogram.Project;
 
 namespace Welnovel.Analytic31.FileDataAcces
@@ -99,7 +98,7 @@ namespace Welnovel.Analytic31.FileDataAcces
                 OnBeforeLoad();
 
                 // Plain DataProviderArgs carry no load options, so they load the full package.
-                var depth = args is DataProviderArgsEx ? OptionsToDepth(((DataProviderArgsEx)args).LoadOptions) : ChromatogramPackageDepth.Full;
+                var depth = args is DataProviderArgsEx ? OptionsToDepth(((DataProviderArgsEx)args).LoadOptions) : ChromatogramPackageDepth.FullPackage;
                 // A new load cancels one still running; the cancelled run reports through the
                 // abort callback with IsAborted set.
                 if (_loader.IsRunning)
@@ -155,7 +154,7 @@ namespace Welnovel.Analytic31.FileDataAcces
 
         public FinishedDataProviderArgs Load(String providerInfo, DataProviderArgs args)
         {
-            var depth = args is DataProviderArgsEx ? OptionsToDepth(((DataProviderArgsEx)args).LoadOptions) : ChromatogramPackageDepth.Full;
+            var depth = args is DataProviderArgsEx ? OptionsToDepth(((DataProviderArgsEx)args).LoadOptions) : ChromatogramPackageDepth.FullPackage;
             var param = new ThreadParam
                             {
                                 Name = providerInfo,
@@ -184,22 +183,19 @@ namespace Welnovel.Analytic31.FileDataAcces
         {
             switch (options)
             {
-                case LoadOptions.LoadWithoutData:
-                    return ChromatogramPackageDepth.WithoutData;
-                case LoadOptions.LoadWithoutDetectorData:
-                    return ChromatogramPackageDepth.WithoutDetectorData;
-                case LoadOptions.LoadWithoutTics:
-                    return ChromatogramPackageDepth.WithoutTics;
-                case LoadOptions.LoadWithoutComplexData:
-                    return ChromatogramPackageDepth.WithoutPolymers;
-                case LoadOptions.LoadMSData:
-                    // MS loading is combined with WithoutData, so mass data comes without the
-                    // regular data.
-                    return ChromatogramPackageDepth.MS | ChromatogramPackageDepth.WithoutData;
-                case LoadOptions.Empty:
-                    return ChromatogramPackageDepth.AnalyticMetaDataOnly;
+                case LoadOptions.MainChromatogram:
+                case LoadOptions.MainChromatogramWithMarker:
+                    return ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties |
+                           ChromatogramPackageDepth.Peaks | ChromatogramPackageDepth.Markers | ChromatogramPackageDepth.Samples;
+                case LoadOptions.MainChromatogramForCache:
+                    // The cache keeps the main chromatogram without its data.
+                    return ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties |
+                           ChromatogramPackageDepth.Peaks;
+                case LoadOptions.MainChromatogramForPassport:
+                case LoadOptions.Passport:
+                    return ChromatogramPackageDepth.MainChromatogram;
                 default:
-                    return ChromatogramPackageDepth.Full;
+                    return ChromatogramPackageDepth.FullPackage;
             }
         }
 
@@ -288,8 +284,8 @@ namespace Welnovel.Analytic31.FileDataAcces
                 var chromatogramPackage = FileDataUtils.Load(param.Name, param.Depth, param.NoMutexGenerator);
                 info.ChromatogramPackage = chromatogramPackage;
                 // Mass spectra, polymer data, detector channels and search results are read only
-                // when the depth includes the Complex flag.
-                if(param.Depth.HasFlag(ChromatogramPackageDepth.Complex))
+                // with the full package.
+                if(param.Depth == ChromatogramPackageDepth.FullPackage)
                 {
                     var fileName = FileDataUtils.GetFileNameFromProviderInfo(param.Name);
                     info.MSDData = LoadMSDData(fileName);
@@ -419,7 +415,7 @@ namespace Welnovel.Analytic31.FileDataAcces
                     var lastWriteTime = File.GetLastWriteTimeUtc(fileName);
                     if (chromatogram.GetLastAccesTime() < lastWriteTime)
                     {
-                        var diskPackage = FileDataUtils.Load(fileName, ChromatogramPackageDepth.Tics);
+                        var diskPackage = FileDataUtils.Load(fileName, ChromatogramPackageDepth.FullPackage);
                         if (diskPackage != null)
                         {
                             // A disk copy whose purpose differs no longer fits this slot, so the

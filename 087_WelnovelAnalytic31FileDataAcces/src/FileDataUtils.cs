@@ -74,7 +74,7 @@ namespace Welnovel.Analytic31.FileDataAcces
                     ChromatogramPackageSerializer.Serialize(
                         chromatogramPackage,
                         memoryStream,
-                        format == DataFormat.Empty ? chromatogramPackage.Format : format);
+                        format == DataFormat.Unknown ? chromatogramPackage.Format : format);
 
                     if (createNew)
                     {
@@ -287,7 +287,7 @@ namespace Welnovel.Analytic31.FileDataAcces
             return Path.ChangeExtension(fileName, CHRX);
         }
 
-        public static ChromatogramPackage Load(string name, ChromatogramPackageDepth depth = ChromatogramPackageDepth.Stream,
+        public static ChromatogramPackage Load(string name, ChromatogramPackageDepth depth = ChromatogramPackageDepth.FullPackage,
             bool noMutexGenerator = false)
         {
             MemoryStream ms = new MemoryStream();
@@ -306,9 +306,9 @@ namespace Welnovel.Analytic31.FileDataAcces
             {
             }
 
-            // Reading only properties takes the side stream and not the file data; the result
-            // holds just the fields copied in ToChromatogramPackage.
-            if (depth == ChromatogramPackageDepth.Properties)
+            // Reading only the main chromatogram takes the properties side stream and not the file
+            // data; the result holds just the fields copied in ToChromatogramPackage.
+            if (depth == ChromatogramPackageDepth.MainChromatogram)
             {
                 try
                 {
@@ -323,7 +323,7 @@ namespace Welnovel.Analytic31.FileDataAcces
             {
                 try
                 {
-                    var pack = ChromatogramPackageSerializer.Deserialize(fileName, ChromatogramPackageDepth.Stream);
+                    var pack = ChromatogramPackageSerializer.Deserialize(fileName, ChromatogramPackageDepth.FullPackage);
                     pack.Chromatogram.SetLastAccesTime(File.GetLastWriteTimeUtc(fileName));
                     SetupProviderInfo(pack, fileName);
                     return pack;

@@ -28,7 +28,7 @@ namespace Welnovel.Analytic31.FileDataAcces
 		private Project _project;
 		private const string CMethods = "Methods";
 		private int _number = 1;
-		private MethodOrder _methodOrder = MethodOrder.AscendingByName;
+		private MethodOrder _methodOrder = MethodOrder.ByName;
 		private readonly List<string> _standarts = new List<string>();
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace Welnovel.Analytic31.FileDataAcces
 		{
 			_project = ProjectManager.CreateProject(path);
 			INotifyCollectionChanged notifyCollectionChanged = _project.Methods as INotifyCollectionChanged;
-			_favoriteMethods = new Methods(MethodsType.TrackedByConfig);
+			_favoriteMethods = new Methods(MethodsType.Favorites);
 			_favoriteMethods.Changed += UpdateMethods;
 			UpdateMethods();
 			if (notifyCollectionChanged != null)
@@ -223,6 +223,14 @@ namespace Welnovel.Analytic31.FileDataAcces
 		public string GetProjectName(string name)
 		{
 			return ProjectManager.GetShortProjectName(ProjectManager.GetProjectPath(FileDataUtils.GetFileNameFromProviderInfo(name)));
+		}
+
+		/// <summary>
+		/// Opening a project creates its folder when it is missing.
+		/// </summary>
+		public bool Create(string name)
+		{
+			return Open(name, null);
 		}
 
 		/// <summary>
@@ -411,7 +419,7 @@ namespace Welnovel.Analytic31.FileDataAcces
 					{
 						FileSystem.CreateHiddenDirectory(standartsPath);
 					}
-					string item = FileDataUtils.Save(package, Path.Combine(StandartsPath, text), DataFormat.Mthx, false, false);
+					string item = FileDataUtils.Save(package, Path.Combine(StandartsPath, text), DataFormat.Auto, false, false);
 					if (!Standarts.Contains(item))
 					{
 						Standarts.Add(item);
@@ -567,9 +575,9 @@ namespace Welnovel.Analytic31.FileDataAcces
 			{
 				switch (MethodOrder)
 				{
-					case MethodOrder.AscendingByName:
+					case MethodOrder.ByName:
 						return _project.Methods.OrderBy((string fileName) => fileName).ToList();
-					case MethodOrder.DescendingByDate:
+					case MethodOrder.ByWriteDate:
 						return _project.Methods.OrderByDescending(delegate(string fileName)
 						{
 							try
@@ -582,7 +590,7 @@ namespace Welnovel.Analytic31.FileDataAcces
 								return default(DateTime);
 							}
 						}).ToList();
-					case MethodOrder.DescendingByCreationDate:
+					case MethodOrder.ByCreateDate:
 						return _project.Methods.OrderByDescending(delegate(string fileName)
 						{
 							try
@@ -677,7 +685,7 @@ namespace Welnovel.Analytic31.FileDataAcces
 			OpenedDelegate opened = Opened;
 			if (opened != null)
 			{
-				opened(this, new ProjectOpenedEventArgs(name, Id, ProjectStorageType.File, param, isSame));
+				opened(this, new ProjectOpenedEventArgs(name, Id, ProjectStorageType.OriginalFoldersAndFiles, param, isSame));
 			}
 		}
 

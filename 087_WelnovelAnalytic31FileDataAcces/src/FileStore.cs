@@ -80,9 +80,9 @@ namespace Welnovel.Analytic31.FileDataAcces
 					// deleted afterwards when it differs from the path actually saved.
 					fileName = DalreLia.BuildNewMethodNameFromFilePath(fileName);
 					Welnovel.Chromatogram.Model.Chromatogram chromatogram = null;
-					// A copy of a method-purpose run is taken before its flags change, and that
+					// A copy of a calibration run is taken before its flags change, and that
 					// copy is added back to the package collection.
-					if (package.Chromatogram.Purpose == ChromatogramPurpose.Method)
+					if (package.Chromatogram.Purpose == ChromatogramPurpose.Calibration)
 					{
 						chromatogram = Serializer.DeepClone(package.Chromatogram);
 					}
@@ -93,11 +93,11 @@ namespace Welnovel.Analytic31.FileDataAcces
 						package.Chromatogram.Number *= 1000;
 						package.Chromatogram.IsMethod = true;
 					}
-					if (package.Chromatogram.Purpose == ChromatogramPurpose.Method)
+					if (package.Chromatogram.Purpose == ChromatogramPurpose.Calibration)
 					{
 						package.AddToCollection(chromatogram, true);
 					}
-					package.Chromatogram.Purpose = ChromatogramPurpose.RamToy;
+					package.Chromatogram.Purpose = ChromatogramPurpose.Analysis;
 				}
 				package.Chromatogram.AnalyseDate = package.Chromatogram.AnalyseDate.AddTicks(1L);
 				DataProvider.Save(package, null, new SaveParam(fileName));

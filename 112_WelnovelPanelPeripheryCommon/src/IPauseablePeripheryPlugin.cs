@@ -8,4 +8,11 @@ namespace Welnovel.Panel.Periphery.Common
         void Pause();
         void Resume();
     }
+
+    /// <summary>
+    /// A plug-in that runs no sequence of its own: the instrument starts the analyses.
+    /// </summary>
+    public interface IPassivePeripheryPlugin : IPeripheryPlugin
+    {
+    }
 }

@@ -6,6 +6,13 @@ using Welnovel.Panel.Common.Primitives;
 namespace Welnovel.Panel.Periphery.Common
 {
     /// <summary>
+    /// Everything the host hands to a plug-in in Init: the manager, instrument and log roles.
+    /// </summary>
+    public interface IPeripheryPluginMaster : IPeripheryPluginMasterManager, IPeripheryPluginMasterInstrument, IPeripheryPluginMasterLog
+    {
+    }
+
+    /// <summary>
     /// Host services for sending methods and raw data to the device.
     /// </summary>
     public interface IPeripheryPluginMasterInstrument

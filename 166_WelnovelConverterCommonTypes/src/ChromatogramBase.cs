@@ -149,7 +149,7 @@ namespace Welnovel.Converter.CommonTypes
             _tmpParentResult = parentResult;
         }
 
-        public override object FromNative(object source, object parentResult)
+        public override object FromNative(object source, object parentResult = null)
         {
             TmpSource = source;
             _tmpParentResult = parentResult;

@@ -36,7 +36,7 @@ namespace Welnovel.Converter.CommonTypes
 		{
 			return value is DBNull ? defaultDouble : Convert.ToDouble(value);
 		}
-		protected DateTime ObjToDateTime (object value, DateTime defaultTime)
+		protected DateTime ObjToDateTime (object value, DateTime defaultTime = default(DateTime))
 		{
 			return value is DBNull ? defaultTime : Convert.ToDateTime(value);
 		}
@@ -67,7 +67,7 @@ namespace Welnovel.Converter.CommonTypes
 			return savingResult;
 		}
 
-		public virtual object FromNative(object source, object parentResult)
+		public virtual object FromNative(object source, object parentResult = null)
 		{
 			// The lock covers the whole load so SelfLoadingResult is not overwritten by a
 			// concurrent load on the same instance.

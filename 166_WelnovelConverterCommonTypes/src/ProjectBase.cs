@@ -289,7 +289,7 @@ namespace Welnovel.Converter.CommonTypes {
 			 
 			Action action = () => OnFirstInitCompleted.Invoke(project, new EventArgs());
 			// Handlers run on the GUI thread. The worker thread blocks until they finish.
-			GuiDispatcher.Dispatcher.Invoke(action, DispatcherPriority.Normal);
+			GuiDispatcher.Invoke(action, DispatcherPriority.Normal);
 		}
 
 		#endregion

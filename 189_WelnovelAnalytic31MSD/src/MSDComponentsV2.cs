@@ -8,7 +8,6 @@ using Welnovel.A4MSD.Data;
 using Welnovel.A4MSD.Model.Classes.Modes;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Extensions;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Chromatogram.Recognition.Process;
 
@@ -50,7 +49,7 @@ namespace Welnovel.Analytic31.MSD {
         /// </summary>
         public static Peak[] GetSupportPeaks(Peak peak, IMSData msData, RulesDefinition rulesDefinition, OnlinePeakFindSettings onlinePeakFindSettings) {
             var resultEmpty = new Peak[0];
-            if (peak == null || msData == null || msData.Settings.ModeType != MassSpectrumDetectorMode.SCAN || !peak.IsPermanent ||
+            if (peak == null || msData == null || msData.Settings.ModeType != Welnovel.A4MSD.Model.Classes.ModeType.Classic || !peak.IsPermanent ||
                 onlinePeakFindSettings == null || rulesDefinition == null) {
                 return resultEmpty;
             }
@@ -117,7 +116,7 @@ namespace Welnovel.Analytic31.MSD {
             var userPeak = MSDComponentsCommon.GetUserSupportPeak(component, mass);
             if (userPeak != null)
                 return userPeak;
-            if (settings.PeakFindType == OnlinePeakFindType.AreaNoise) {
+            if (settings.PeakFindType == OnlinePeakFindType.Process) {
                 return FindSupportPeak(chromatogram, channel, component, mass, adds);
             }
             return MSDComponentsV1.FindSupportPeak(mass, time, channel.Samples.Data, i => channel.Samples.IndexToTime(i, false), channel.Samples.Frequency, settings);
@@ -130,7 +129,7 @@ namespace Welnovel.Analytic31.MSD {
         /// </summary>
         private static Peak FindSupportPeak(Chromatogram.Model.Chromatogram chromatogram, Channel channel, Peak component, double mass, ProcessAdds adds) {
             var findDataChannel = ToChannel(channel, component);
-            findDataChannel.SetOwner(chromatogram);
+            ((IOwned2)findDataChannel).SetOwner(chromatogram);
             var processIntegrationMsd = chromatogram.ProcessIntegrationMsd;
             var processIdentificationMsd = chromatogram.ProcessIdentificationMsd;
             // The temporary run follows the same event enable state as the main integration.

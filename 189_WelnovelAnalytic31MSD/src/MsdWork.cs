@@ -25,6 +25,7 @@ using Channel = Welnovel.Chromatogram.Model.Channel;
 using Peak = Welnovel.Chromatogram.Model.Peak;
 using Samples = Welnovel.Chromatogram.Model.Samples;
 using Triangle = Welnovel.A4MSD.SearchResult.Common.Triangle;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.MSD
 {
@@ -313,7 +314,7 @@ namespace Welnovel.Analytic31.MSD
         public static void CopyChannelData(MSDChannel msdChannel, Channel channel, Boolean addPeak)
         {
             channel.IsPermanent = false;
-            channel.IsCustomPeakFind = msdChannel.RuleType == MSDRuleType.UseUserPeak;
+            channel.IsCustomPeakFind = msdChannel.RuleType == RuleTypes.China;
             channel.Samples.StartTime = msdChannel.StartTime;
             channel.Samples.Data = msdChannel.Y;
             channel.DetectorType = "MSD";
@@ -860,7 +861,7 @@ namespace Welnovel.Analytic31.MSD
                 var triangleSettings = settings.TriangleSettings;
                 // In prepare mode, only the scan number and time are recorded. No spectrum is
                 // built.
-                if (triangleSettings.UseImprovedSpectr && triangleSettings.ImprovedSpectrType == ImprovedSpectrType.AverageSpectrPrepare)
+                if (triangleSettings.UseImprovedSpectr && triangleSettings.ImprovedSpectrType == ImprovedSpectrType.Clear)
                 {
                     FillInfo(triangles, msdData, cancel, progress);
                     return;
@@ -871,7 +872,7 @@ namespace Welnovel.Analytic31.MSD
                     FillTrianglesSpectr(triangles, msdData, cancel, progress);
                     return;
                 }
-                if (triangleSettings.UseImprovedSpectr && triangleSettings.ImprovedSpectrType == ImprovedSpectrType.Average)
+                if (triangleSettings.UseImprovedSpectr && triangleSettings.ImprovedSpectrType == ImprovedSpectrType.Substraction)
                 {
                     // создаем массив маркеров
                     var rangeMarkers = new List<SpectrRangeMarker>();

@@ -120,7 +120,7 @@ namespace Welnovel.Chromatogram.Model
     /// </summary>
     public class ExtraWrapper<T> : Item
     {
-        private readonly PropertyChangedWeakEventListener _listener;
+        private readonly PropertyChangedEventHandler _listener;
         private readonly Extras _extras;
         private readonly Extra _extra;
 
@@ -148,22 +148,25 @@ namespace Welnovel.Chromatogram.Model
             // or recreated on every access. Before attaching, the listener is removed so that no
             // more than one subscription exists for each entry.
             var extra = _extras.Item(_extra);
-            // PropertyChangedEventManager holds listeners weakly, so the wrapper does not keep the
-            // extra alive.
-            PropertyChangedEventManager.RemoveListener(extra, _listener, "Value");
-            PropertyChangedEventManager.AddListener(extra, _listener, "Value");
+            // The listener holds the wrapper weakly, so the extra does not keep the wrapper alive.
+            extra.PropertyChanged -= _listener;
+            extra.PropertyChanged += _listener;
             return (extra);
         }
 
-        private class PropertyChangedWeakEventListener : IWeakEventListener
+        /// <summary>
+        /// Re-raises the extra's Value changes (and changes of all its properties) as the
+        /// wrapper's own while the wrapper is alive.
+        /// </summary>
+        private static PropertyChangedEventHandler CreateListener(ExtraWrapper<T> parent)
         {
-            internal ExtraWrapper<T> Parent;
-
-            bool IWeakEventListener.ReceiveWeakEvent(Type managerType, object sender, EventArgs e)
+            var weakParent = new WeakReference(parent);
+            return (sender, e) =>
             {
-                Parent.RaisePropertyChanged("Value");
-                return (true); /* always handled */
-            }
+                var target = weakParent.Target as ExtraWrapper<T>;
+                if (target != null && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "Value"))
+                    target.RaisePropertyChanged("Value");
+            };
         }
 
         public bool Remove()
@@ -174,7 +177,7 @@ namespace Welnovel.Chromatogram.Model
         public ExtraWrapper(Extras extras, Extra extra)
         {
             // The listener has to exist before Init runs, because Init subscribes it.
-            _listener = new PropertyChangedWeakEventListener { Parent = this };
+            _listener = CreateListener(this);
             _extras = extras;
             _extra = extra;
             Init();

@@ -79,7 +79,7 @@ namespace Welnovel.Analytic31.PipePanelConnection
         {
             Channel = channel;
             this.RecordData = (RecordData<double>)Channel.Samples.Data;
-            base.Initialize(_panelChannel.FileName, DataType.Float8);
+            base.Initialize(_panelChannel.FileName, DataType.DoubleDouble);
         }
 
         public void Init(FixChannel3D channel3D, DataType dataType)

@@ -174,17 +174,17 @@ namespace Welnovel.Analytic31.PipePanelConnection
             switch (stage)
             {
 
-                case GCStage.stgNull: return ConnectionPanelStage.stgNull;
-                case GCStage.stgPreparing: return ConnectionPanelStage.stgPreparing;
-                case GCStage.stgFiring: return ConnectionPanelStage.stgFiring;
-                case GCStage.stgWaiting: return ConnectionPanelStage.stgWaiting;
-                case GCStage.stgReady: return ConnectionPanelStage.stgReady;
-                case GCStage.stgAnalysis: return ConnectionPanelStage.stgAnalysis;
-                case GCStage.stgBlowing: return ConnectionPanelStage.stgBlowing;
-                case GCStage.stgCooling: return ConnectionPanelStage.stgCooling;
-                case GCStage.stgSleeping: return ConnectionPanelStage.stgSleeping;
-                case GCStage.stgEconomy: return ConnectionPanelStage.stgEconomy;
-                case GCStage.stgWaitingForBlowing: return ConnectionPanelStage.stgWaitingForBlowing;
+                case GCStage.stgNull: return ConnectionPanelStage.Null;
+                case GCStage.stgPreparing: return ConnectionPanelStage.Preparation;
+                case GCStage.stgFiring: return ConnectionPanelStage.Firing;
+                case GCStage.stgWaiting: return ConnectionPanelStage.Waiting;
+                case GCStage.stgReady: return ConnectionPanelStage.Ready;
+                case GCStage.stgAnalysis: return ConnectionPanelStage.Analysis;
+                case GCStage.stgBlowing: return ConnectionPanelStage.Blowing;
+                case GCStage.stgCooling: return ConnectionPanelStage.Cooling;
+                case GCStage.stgSleeping: return ConnectionPanelStage.Sleeping;
+                case GCStage.stgEconomy: return ConnectionPanelStage.Economy;
+                case GCStage.stgWaitingForBlowing: return ConnectionPanelStage.BlowingPreparation;
 
                 default:
                     // A new GCStage value that is not listed here becomes this unknown marker, not
@@ -306,6 +306,14 @@ namespace Welnovel.Analytic31.PipePanelConnection
             return Enumerable.Empty<IPanelChannel>(); ;
         }
 
+        /// <summary>
+        /// The pipe carries no 3D channels (Get3DChannels is empty), so there are no 3D parameters.
+        /// </summary>
+        protected override Params3D GetParams3D(IPanelChannel panelChannel)
+        {
+            return null;
+        }
+
         public override void ShowDevice()
         {
             try
@@ -390,6 +398,14 @@ namespace Welnovel.Analytic31.PipePanelConnection
                 // On failure, returns MSD info with no file name, not an exception.
                 return new MSDInfo((string)null);
             }
+        }
+
+        /// <summary>
+        /// The pipe protocol has no scan count command; MSD scans come only through the MSD file.
+        /// </summary>
+        public override int GetMsdScanCount()
+        {
+            return 0;
         }
 
         protected override PassportInfo GetPassportInfo()

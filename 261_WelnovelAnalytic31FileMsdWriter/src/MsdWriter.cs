@@ -34,7 +34,7 @@ namespace Welnovel.Analytic31.FileMsdWriter
 						return;
 
 					_chromatogram = chromatogram;
-					_msdFileName = StoreUtils.MSDataUtils.GetMsdFileName(fileName);
+					_msdFileName = Welnovel.A4MSD.Data.StoreUtils.MSDataUtils.GetMsdFileName(fileName);
 
 					_recordProcess = new MSRecordProcess(msdInfo.MSDFileName, _msdFileName);
 					IMSData sourceData = _recordProcess.GetMSData();

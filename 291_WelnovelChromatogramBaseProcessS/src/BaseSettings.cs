@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Windows;
-using System.Windows.Data;
 using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Chromatogram.BaseProcessSettings
@@ -199,21 +197,22 @@ namespace Welnovel.Chromatogram.BaseProcessSettings
     }
 
     /// <summary>
-    /// Mirrors an Extra's Value through a one-way binding and reports changes under the Extra's
-    /// key, so the settings object re-raises them with that key as the property name.
+    /// Mirrors an Extra's Value changes and reports them under the Extra's key, so the settings
+    /// object re-raises them with that key as the property name. The Extra holds the proxy weakly.
     /// </summary>
-    class ProxyObject : DependencyObject, INotifyPropertyChanged
+    class ProxyObject : INotifyPropertyChanged
     {
-        public static readonly DependencyProperty ValueProperty =
-        DependencyProperty.Register("Value", typeof(object), typeof(ProxyObject),
-            new PropertyMetadata(null, ValueChanged));
-
         private readonly string _key;
 
-        private static void ValueChanged(DependencyObject d,
-           DependencyPropertyChangedEventArgs e)
+        private static PropertyChangedEventHandler CreateListener(ProxyObject proxy)
         {
-            ((ProxyObject)d).RaisePropertyChanged();
+            var weakProxy = new WeakReference(proxy);
+            return (sender, e) =>
+            {
+                var target = weakProxy.Target as ProxyObject;
+                if (target != null && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "Value"))
+                    target.RaisePropertyChanged();
+            };
         }
 
         private void RaisePropertyChanged()
@@ -224,11 +223,7 @@ namespace Welnovel.Chromatogram.BaseProcessSettings
         internal ProxyObject(Extra extra)
         {
             _key = extra.Key;
-            BindingOperations.SetBinding(this, ValueProperty, new Binding("Value")
-            {
-                Mode = BindingMode.OneWay,
-                Source = extra
-            });
+            extra.PropertyChanged += CreateListener(this);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -73,7 +73,7 @@ namespace Welnovel.Analytic31.WcfPanelConnection
             // The cast assumes the sample storage is RecordData of double. Other storage throws
             // InvalidCastException.
             RecordData      = (RecordData<double>) Channel.Samples.Data;
-            Initialize(_panelChannel.FileName, DataType.Double);
+            Initialize(_panelChannel.FileName, DataType.DoubleDouble);
         }
 
         public void Init(FixChannel3D channel3D, DataType dataType)

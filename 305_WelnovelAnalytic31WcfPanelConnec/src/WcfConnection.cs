@@ -8,10 +8,13 @@ using Welnovel.Analytic31.CommonClasses.Properties;
 using Welnovel.Analytic31.WcfPanelConnection.Panel2;
 using Welnovel.Chromatogram.Model;
 using Connection = Welnovel.Analytic31.CommonClasses.Connection;
+using PanelCommand = Welnovel.Panel.IPC.PanelCommand;
 
 
 namespace Welnovel.Analytic31.WcfPanelConnection
 {
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     /// <summary>
     /// Client side of the panel's named-pipe service and the callback target for its notifications.
     /// A snapshot pushed by the panel is cached so that channel and scan-count reads can skip a
@@ -227,7 +230,7 @@ namespace Welnovel.Analytic31.WcfPanelConnection
                     return;
                 }
 
-                client.ProcessCommandEx( (int)PanelCommand.CloseWork, 0 );
+                client.ProcessCommandEx( (int)PanelCommand.ReleaseAnalytic, 0 );
             }
             catch ( Exception e )
             {
@@ -242,7 +245,7 @@ namespace Welnovel.Analytic31.WcfPanelConnection
                 PanelClient client = Client;
                 if ( client == null )
                     return;
-                client.ProcessCommandEx( (int) PanelCommand.NotifyCalcExecuted, 0 );
+                client.ProcessCommandEx( (int) PanelCommand.CalculationComplete, 0 );
             }
             catch ( Exception e )
             {
@@ -347,8 +350,8 @@ namespace Welnovel.Analytic31.WcfPanelConnection
             result.StartScan = baseParamSource.StartScan;
             result.EndScan = baseParamSource.EndScan;
             result.CountPerScan = baseParamSource.CountPerScan;
-            // Single-format channels map to Float and every other format maps to Int.
-            result.DataType = panelChannel1.DataFormat == ChannelDataFormat.Single ? DataType.Float : DataType.Int;
+            // Single-format channels hold floats and every other format holds doubles.
+            result.DataType = panelChannel1.DataFormat == ChannelDataFormat.Single ? DataType.FloatFloat : DataType.DoubleFloat;
             var fixChannels = baseParamSource.FixChannels;
             var resultFixChannels = new List<Connection.FixChannel>();
             // No fix channels gives an empty array, never null.
@@ -429,7 +432,7 @@ namespace Welnovel.Analytic31.WcfPanelConnection
             {
                 Log("Error", "Этап панели пустой");
                 // An out-of-range stage marks a missing panel state without throwing.
-                Stage = (PanelStage) 123456;
+                Stage = (Connection.PanelStage) 123456;
                 StageTime = 0;
             }
             else

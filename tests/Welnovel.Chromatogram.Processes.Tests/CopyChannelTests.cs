@@ -47,5 +47,23 @@ namespace Welnovel.Chromatogram.Processes.Tests
             Assert.Equal(source.Channels["TCD"].Samples.Data.ToArray(), copy.Samples.Data.ToArray());
             Assert.Equal(2, data.Package.Chromatogram.Channels.Count);
         }
+
+        [Fact]
+        public void WithoutChosenChromatogramsNothingIsCopied()
+        {
+            var process = new Process(CopyChannelProcess.Id);
+            var data = Signals.Data(Signals.Chromatogram(Signals.Channel("FID")), process);
+            // The choice is kept for the session, so an earlier choice is cleared first.
+            new CopyChannelProcessSettings(CopyChannelProcess.Id, data, process.Extras)
+            {
+                SelectedChromatograms = new string[0].ToList(),
+                ChannelList = new[] { "FID" }.ToList()
+            };
+
+            Signals.Run(data);
+
+            Assert.Equal("FID", data.Package.Chromatogram.Channels.Single().Name);
+            Assert.Contains(ProcessEngine.Instance.Messages, m => m.Type == MessageType.Info);
+        }
     }
 }

@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
+using Xunit;
+
+// The process engine, its messages and the data root are shared by the whole program.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Welnovel.Chromatogram.Processes.Tests
 {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using FirebirdSql.Data.FirebirdClient;
+using Welnovel.Converter.Analytic2Plugin;
 using Welnovel.Converter.CommonTypes;
 using Welnovel.Converter.CommonTypes.Utils;
 using Welnovel.Converter.NetCDFPlugin;
@@ -72,13 +74,13 @@ namespace Welnovel.Converter.Tests
         }
 
         /// <summary>
-        /// The XML formats' projects are internal to their plugins; they are made here as their
+        /// The formats. projects are internal to their plugins; they are made here as their
         /// plugins make them.
         /// </summary>
-        private static ProjectBase XmlProject(string plugin, string type, string folder)
+        private static ProjectBase PluginProject(string plugin, string type, string path)
         {
             var assembly = Assembly.Load("Welnovel.Converter." + plugin);
-            return (ProjectBase)Activator.CreateInstance(assembly.GetType(type, true), folder);
+            return (ProjectBase)Activator.CreateInstance(assembly.GetType(type, true), path);
         }
 
         [Fact]
@@ -142,10 +144,11 @@ namespace Welnovel.Converter.Tests
             {
                 var data = new MemoryStream();
                 xml.Save(data);
+                data.Position = 0;
                 Zipper.CopyStream(gzip ? Zipper.GzipCompressStream(data) : data, file);
             }
 
-            var project = XmlProject(plugin, type, folder);
+            var project = PluginProject(plugin, type, folder);
             var chromatogram = Single(project);
 
             Assert.Equal("NetCDF", xml.Attribute("format_id").Value);
@@ -156,6 +159,46 @@ namespace Welnovel.Converter.Tests
             Assert.Equal("Анализ", chromatogram.Purpose);
             project.Close();
             cdf.Close();
+        }
+
+        /// <summary>
+        /// Needs the Firebird server on this machine with the code's login (SYSDBA/masterkey). The
+        /// database lies in the temporary folder, where the server may create it.
+        /// </summary>
+        [Fact]
+        public void ChromatogramsMovedIntoAnAnalytic2DatabaseReadBack()
+        {
+            var cdf = new NetCDFProject(Folder("cdf"));
+            WriteCdf(cdf.Path);
+            var database = Path.Combine(Path.GetTempPath(), "ConverterTests" + Guid.NewGuid().ToString("N") + ".ANP");
+            IbProvider.CreateDataBase(database);
+            try
+            {
+                var target = PluginProject("Analytic2Plugin", "Welnovel.Converter.Analytic2Plugin.Analytic2Project", database);
+                var chromatograms = cdf.ChromatogramsExt.ToList();
+
+                target.ReceiveChromatograms(chromatograms, null);
+                target.Close();
+
+                Assert.All(chromatograms, Assert.Null);
+                var project = PluginProject("Analytic2Plugin", "Welnovel.Converter.Analytic2Plugin.Analytic2Project", database);
+                var chromatogram = Single(project);
+                Assert.Equal("Иванов", chromatogram.Analyst);
+                Assert.Equal("Газ", chromatogram.Sample);
+                Assert.Equal(new DateTime(2020, 3, 2, 14, 5, 9), chromatogram.Date);
+                var channel = (ChannelBase)chromatogram.Channels.Single();
+                Assert.Equal("FID", channel.Name);
+                Assert.Equal(new[] { 1.0, 2.0, 5.0, 2.0, 1.0 }, channel.Samples);
+                Assert.Equal(12.5, ((PeakBase)channel.Peaks.Single()).Area.Value, 3);
+                Assert.Equal("Метан", ((ComponentBase)chromatogram.Components.Single()).Name);
+                project.Close();
+            }
+            finally
+            {
+                FbConnection.ClearAllPools();
+                File.Delete(database);
+                cdf.Close();
+            }
         }
     }
 }

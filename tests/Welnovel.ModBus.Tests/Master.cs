@@ -72,6 +72,12 @@ namespace Welnovel.ModBus.Tests
             return BitConverter.ToDouble(bytes, 0);
         }
 
+        public static byte[] Registers(double value)
+        {
+            var bytes = BitConverter.GetBytes(value);
+            return Enumerable.Range(0, 8).Select(i => bytes[i ^ 1]).ToArray();
+        }
+
         public void Dispose()
         {
             _client.Close();

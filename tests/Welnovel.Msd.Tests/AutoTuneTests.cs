@@ -12,8 +12,17 @@ using Xunit;
 
 namespace Welnovel.Msd.Tests
 {
-    public class AutoTuneTests
+    public class AutoTuneTests : System.IDisposable
     {
+        // the auto-tune's own log, written by the queue runs
+        private readonly bool _hadAutoTuneLog = Directory.Exists(Path.Combine(Welnovel.Logger.LogManager.RootPath, "MSD AutoTune"));
+
+        public void Dispose()
+        {
+            if (!_hadAutoTuneLog)
+                MsdSession.DeleteLog("MSD AutoTune");
+        }
+
         [Fact]
         public void HardwareTestsPassOnAHealthyInstrument()
         {

@@ -103,5 +103,26 @@ namespace Welnovel.Msd.Tests
                 Assert.Equal(Stage.ShuttingDown, msd.Status.Stage);
             }
         }
+    
+        [Fact]
+        public void TunerStartFindsTheNamedTuneOfTheInstrument()
+        {
+            using (var session = new MsdSession())
+            {
+                var msd = session.Msd;
+                var saved = new Tune { DetectorGain = 123456 };
+                var key = msd.Tunes.Save(saved);
+                var other = new Tune { DetectorGain = 1 };
+                other.SetIonizationPolarity(-1);
+                msd.Tunes.Save(other);
+
+                // /tune=<file name> and the last tune of a kind, as the tuner's start looks them up
+                Assert.Equal(123456, msd.Tunes[key, true].DetectorGain);
+                Assert.Equal(123456, msd.Tunes[LastTune.PositiveElectronIonizationKey, false].DetectorGain);
+                Assert.Equal(1, msd.Tunes["<E->", false].DetectorGain);
+                Assert.Null(msd.Tunes["missing", true]);
+                Assert.True(System.IO.File.Exists(System.IO.Path.Combine(session.DataRoot, "Instruments", "MSD", "MSD00001", key + ".xml")));
+            }
+        }
     }
 }

@@ -42,19 +42,29 @@ namespace Welnovel.Msd.Tests
             return true;
         }
 
+        public static void DeleteLog(string source)
+        {
+            var path = Path.Combine(LogManager.RootPath, source);
+            for (var i = 0; i < 3 && Directory.Exists(path); i++)
+                try
+                {
+                    Directory.Delete(path, true);
+                }
+                catch (IOException)
+                {
+                    Thread.Sleep(100);
+                }
+        }
+
         public void Dispose()
         {
             Msd?.Dispose();
             Device.Dispose();
             Analytic3DataPath.TmpRoot = null;
+            // late frames of the closed session may still be logged for a moment
+            Thread.Sleep(300);
             ((IDisposable)Log).Dispose();
-            try
-            {
-                Directory.Delete(Path.Combine(LogManager.RootPath, LogSource), true);
-            }
-            catch (IOException)
-            {
-            }
+            DeleteLog(LogSource);
             if (Directory.Exists(DataRoot))
                 Directory.Delete(DataRoot, true);
         }

@@ -14,6 +14,11 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.ProviderParam
     /// </summary>
     public class ModBusProviderParam : ModBusParam
     {
+        /// <summary>
+        /// One of each provider kind of this assembly, to choose from.
+        /// </summary>
+        public static IProvider[] AvailableProviders => Providers.Value;
+
         private static readonly Lazy<IProvider[]> Providers = new Lazy<IProvider[]>(() => typeof(IProvider).Assembly.GetTypes()
             .Where(t => typeof(IProvider).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)
             .Select(t => (IProvider)Activator.CreateInstance(t))

@@ -118,7 +118,7 @@ namespace Welnovel.A4MSD.ChannelBuilder.UI.Classes
             {
                 MainRanges = RangeUtils.Tik(),
                 AdditionRanges = RangeUtils.Tik(),
-                RangeOperation = RangeOps.None
+                RangeOperation = RangeOperations.None
             };
 
             return result;
@@ -225,9 +225,9 @@ namespace Welnovel.A4MSD.ChannelBuilder.UI.Classes
         static ChannelBuilderUIHelper()
         {
             // Ordered pairs of operation value and display text for the operation combo box.
-            OperationValues = MSDComboBoxValue.Create(RangeOps.None, Resources.RangeOperations_None,
-                        RangeOps.Add, Resources.RangeOperations_Add,
-                        RangeOps.Sub, Resources.RangeOperations_Sub);
+            OperationValues = MSDComboBoxValue.Create(RangeOperations.None, Resources.RangeOperations_None,
+                        RangeOperations.Add, Resources.RangeOperations_Add,
+                        RangeOperations.Sub, Resources.RangeOperations_Sub);
         }
     }
 

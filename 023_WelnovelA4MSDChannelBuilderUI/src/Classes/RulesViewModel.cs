@@ -13,7 +13,7 @@ namespace Welnovel.A4MSD.ChannelBuilder.UI.Classes
             Rules = rules;
             
             // The classic list starts with a Tik rule on reset only in calibration mode.
-            Classic = new ClassicRulesViewModel<ClassicRuleDef>(a => rules.ClassicRules = a, () => rules.ClassicRules, settings.ModeType == (int)MSDMode.Calibration);
+            Classic = new ClassicRulesViewModel<ClassicRuleDef>(a => rules.ClassicRules = a, () => rules.ClassicRules, settings.ModeType == (int)ModeType.Classic);
             // Ignore-segment rules default to a Tik rule only in calibration copy mode with Tik
             // enabled and non-empty.
             IgnoreSegment = new ClassicRulesViewModel<IgnoreSegmentRuleDef>(a => rules.IgnoreSegments = a, ()=> rules.IgnoreSegments, GetDefaultTikForIgnoreSegments(settings));
@@ -21,7 +21,7 @@ namespace Welnovel.A4MSD.ChannelBuilder.UI.Classes
             China = new ChinaRulesViewModel(rules, settings);
             // The per-compound grid shows in calibration copy mode or whenever rules already
             // exist, so existing rules stay editable in other modes.
-            HaveChina = settings.ModeType == (int) MSDMode.CalibrationCopy ||
+            HaveChina = settings.ModeType == (int) ModeType.TSimChina ||
                         China.Rules.Any();
         }
 
@@ -53,7 +53,7 @@ namespace Welnovel.A4MSD.ChannelBuilder.UI.Classes
         {
             // The cast to BaseTikMode throws if TSimChinaMode is of another type; it is only
             // reached in calibration copy mode.
-            return settings.ModeType == (int) MSDMode.CalibrationCopy && ((BaseTikMode)settings.TSimChinaMode).UseTik && ((BaseTikMode)settings.TSimChinaMode).Tik.Any();
+            return settings.ModeType == (int) ModeType.TSimChina && ((BaseTikMode)settings.TSimChinaMode).UseTik && ((BaseTikMode)settings.TSimChinaMode).Tik.Any();
         }
 
         public ClassicRulesViewModel<ClassicRuleDef> Classic

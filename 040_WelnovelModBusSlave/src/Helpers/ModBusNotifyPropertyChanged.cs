@@ -34,7 +34,7 @@ namespace Welnovel.ModBus.Slave.Helpers
         /// <param name="properties">Зависимые свойства</param>
         /// <returns>Если true - значения различны и выполнено событие</returns>
         protected bool SetProperty<T>(ref T value, T newValue,
-            string property = null, params string[] properties)
+            [System.Runtime.CompilerServices.CallerMemberName] string property = null, params string[] properties)
         {
             // Equal values change nothing and raise no event, and the method returns false.
             if (Equals(value, newValue)) return false;

@@ -45,7 +45,7 @@ namespace Welnovel.Analytic31.CommonClasses.CalcMiddle
             }
             // Purposes are forced to Analytic for the whole calculation and restored afterwards,
             // so an exception in between leaves them changed.
-            Utils.SetAllPurpose(pack, ChromatogramPurpose.Analytic);
+            Utils.SetAllPurpose(pack, ChromatogramPurpose.Analysis);
             // Throws if no process has been assigned yet.
             CalcMiddleProcess(pack);
             if (settings != null)
@@ -196,7 +196,7 @@ namespace Welnovel.Analytic31.CommonClasses.CalcMiddle
             {
                 yield return new ClassicPeak { 
                     Peak = itemCachePeak,
-                    PeaksTuple = itemCachePeak.Peak.GetParallelPeaks(ChromatogramPurpose.Analytic, itemCachePeak.Channel, package)
+                    PeaksTuple = itemCachePeak.Peak.GetParallelPeaks(ChromatogramPurpose.Analysis, itemCachePeak.Channel, package)
                 };
             }
         }

@@ -1,11 +1,7 @@
 using System;
 using System.IO.MemoryMappedFiles;
-using Welnovel.A4MSD.SearchResult.Model;
-using Welnovel.A4MSD.SearchResult.Model.Strategy;
-using Welnovel.Analytic31.Adapter.Utils;
 using Welnovel.Analytic31.CommonClasses.PDA;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Spectrum;
 using Channel = Welnovel.Chromatogram.Model.Channel;
 
 namespace Welnovel.Analytic31.CommonClasses.Connection

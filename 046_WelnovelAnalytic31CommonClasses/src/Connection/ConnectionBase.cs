@@ -5,10 +5,8 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
-using Welnovel.Analytic31.CommonClasses.Logging;
 using Welnovel.Analytic31.CommonClasses.PDA;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Extensions;
 
 namespace Welnovel.Analytic31.CommonClasses.Connection
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Periphery.Common.Helpers;
 
 namespace Welnovel.Panel.Periphery.Common.Helpers

@@ -41,7 +41,7 @@ namespace Welnovel.A4MSD.Model.Utils {
 			return GoldenRatio( func, a, b, eps, max );
 		}
 
-		public static int GetPolarityType( int ionizationType, int polarityType ) {
+		public static int GetPolarityType( this int ionizationType, int polarityType ) {
 			return polarityType;
 		}
 
@@ -55,7 +55,7 @@ namespace Welnovel.A4MSD.Model.Utils {
 			}
 		}
 
-		public static ScanConvertParam ToScanConvertParam( ElementaryScan elScan, bool isSim ) {
+		public static ScanConvertParam ToScanConvertParam( this ElementaryScan elScan, bool isSim ) {
 			ScanConvertParam sp = new ScanConvertParam();
 			sp.ScanLength = elScan.ScanLength;
 			SetupMinMaxMass( elScan, sp, isSim );

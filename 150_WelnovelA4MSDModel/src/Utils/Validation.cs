@@ -60,7 +60,7 @@ namespace Welnovel.A4MSD.Model.Utils
 		/// <param name="isFastScan">быстрый ли скан</param>
 		/// <param name="scanType">тип скана (может быть 1 в случае селективного сканирования)</param>
 		/// <param name="scans">список сканов</param>
-		public static void MakeValid(bool isFastScan, int scanType, params ElementaryScan[] scans)
+		public static void MakeValid(this bool isFastScan, int scanType, params ElementaryScan[] scans)
 		{
 			// Upper limit of the clamp applied to ScanLength; the lower limit is derived per scan
 			// below.
@@ -100,7 +100,7 @@ namespace Welnovel.A4MSD.Model.Utils
 		/// <summary>
 		/// Проверка файлов настроек
 		/// </summary>
-		public static void MakeValidSettings(int ionizationType, MSConfig config, params BaseSetupScan[] scans)
+		public static void MakeValidSettings(this int ionizationType, MSConfig config, params BaseSetupScan[] scans)
 		{
 			foreach (var setScans in scans)
 			{
@@ -191,7 +191,7 @@ namespace Welnovel.A4MSD.Model.Utils
 			}
 		}
 
-		public static void MakeValidUseTik(BaseTikMode tikMode)
+		public static void MakeValidUseTik(this BaseTikMode tikMode)
 		{
 			// Ion-current scanning is switched off when there are no entries to scan.
 			if (tikMode.UseTik && (tikMode.Tik == null || !tikMode.Tik.Any()))

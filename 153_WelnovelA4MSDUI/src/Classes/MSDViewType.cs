@@ -7,6 +7,7 @@ namespace Welnovel.A4MSD.UI.Classes
   {
     Config,
     Mode,
-    DirectInput
+    DirectInput,
+    RuleBuilding
   }
 }

@@ -9,6 +9,7 @@ using Welnovel.Controls.Common;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 namespace Welnovel.A4MSD.UI.Classes
@@ -128,7 +129,7 @@ namespace Welnovel.A4MSD.UI.Classes
         /// Trims to newSize, or pads with copies of the last scan; e.g. 2 scans sized to 4 adds two
         /// copies of the second. An empty input with newSize above 0 throws at Last.
         /// </summary>
-        public static ElementaryScan[] MakeSize(IEnumerable<ElementaryScan> en, int newSize)
+        public static ElementaryScan[] MakeSize(this IEnumerable<ElementaryScan> en, int newSize)
         {
 			var lst = en.ToList();
             if(lst.Count > newSize)
@@ -153,7 +154,7 @@ namespace Welnovel.A4MSD.UI.Classes
         /// Splits on '-', so "50-300" gives 50 and 300, each clamped to 1..1200; a reversed range
         /// stays reversed.
         /// </summary>
-        public static double[] GetRangeMasses(string value)
+        public static double[] GetRangeMasses(this string value)
         {
             if(string.IsNullOrEmpty(value))
                 return new double[] {};
@@ -165,7 +166,7 @@ namespace Welnovel.A4MSD.UI.Classes
         /// Separated by spaces or semicolons; empty parts and unparsable parts are dropped, and
         /// duplicates collapse.
         /// </summary>
-        public static double[] GetSimMasses(string value)
+        public static double[] GetSimMasses(this string value)
         {
             if (string.IsNullOrEmpty(value))
                 return new double[] { };
@@ -178,16 +179,16 @@ namespace Welnovel.A4MSD.UI.Classes
         /// Unparsable strings (NaN) are dropped before clamping, so junk input is not turned into a
         /// limit value.
         /// </summary>
-        public static double[] GetDoubleValues(IEnumerable<string> vals, double min, double max, bool distinct)
+        public static double[] GetDoubleValues(this IEnumerable<string> vals, double min, double max = double.PositiveInfinity, bool distinct = true)
         {
-            var values = vals.Select(a => a.ToDouble(double.NaN)).Where(a => !double.IsNaN(a)).Select(a => a.MakeInRange(min, max));
+            var values = vals.Select(a => a.ToDouble(double.NaN)).Where(a => !double.IsNaN(a)).Select(a => Model.Utils.Validation.MakeInRange(a, min, max));
             if(distinct)
                 values = values.Distinct();
 
             return values.ToArray();
         }
 
-        public static string GetSimString<T>(IEnumerable<T> scans, Func<T, double> selector, int max = int.MaxValue)
+        public static string GetSimString<T>(this IEnumerable<T> scans, Func<T, double> selector, int max = int.MaxValue)
         {
             // Invariant culture keeps '.' as the decimal point, so the text parses back the same
             // way.
@@ -198,7 +199,7 @@ namespace Welnovel.A4MSD.UI.Classes
         /// Reads only the first scan, printing Mass and MassOrSimWidth as "start - end"; an empty
         /// input throws.
         /// </summary>
-        public static string GetRangeString(IEnumerable<ElementaryScan> scans)
+        public static string GetRangeString(this IEnumerable<ElementaryScan> scans)
         {
             var es = scans.First();
             return string.Format(CultureInfo.InvariantCulture, "{0} - {1}", es.Mass, es.MassOrSimWidth);
@@ -207,12 +208,12 @@ namespace Welnovel.A4MSD.UI.Classes
         /// <summary>
         /// Matches by reference, not Equals, so an equal but separate object gives defIndex.
         /// </summary>
-        public static int IndexOf<T>(IEnumerable<T> collection, T item, int defIndex = -1)
+        public static int IndexOf<T>(this IEnumerable<T> collection, T item, int defIndex = -1)
         {
             return IndexOf(collection, item, colItem => ReferenceEquals(colItem, item), defIndex);
         }
 
-        public static int IndexOf<TCol, TItem>(IEnumerable<TCol> collection, TItem item, Func<TCol, bool> isSearched, int defIndex = -1)
+        public static int IndexOf<TCol, TItem>(this IEnumerable<TCol> collection, TItem item, Func<TCol, bool> isSearched, int defIndex = -1)
         {
             int i = 0;
             foreach (var colItem in collection)
@@ -239,7 +240,7 @@ namespace Welnovel.A4MSD.UI.Classes
             };
         }
 
-        public static IEnumerable<T> AddToCollection<T>(IEnumerable<T> collection, params T[] items)
+        public static IEnumerable<T> AddToCollection<T>(this IEnumerable<T> collection, params T[] items)
         {
             foreach (var t in collection)
                 yield return t;
@@ -250,7 +251,7 @@ namespace Welnovel.A4MSD.UI.Classes
         /// <summary>
         /// Removes by reference identity and is lazy; it is evaluated again on each enumeration.
         /// </summary>
-        public static IEnumerable<T> RemoveFromCollection<T>(IEnumerable<T> collection, params T[] items)
+        public static IEnumerable<T> RemoveFromCollection<T>(this IEnumerable<T> collection, params T[] items)
         {
             return collection.Where(colItem => !items.Any(a => ReferenceEquals(a, colItem)));
         }
@@ -258,7 +259,7 @@ namespace Welnovel.A4MSD.UI.Classes
         /// <summary>
         /// An out-of-range index falls back to the last element, or default for an empty array.
         /// </summary>
-        public static T Select<T>(T[] ar, int indexToSelect)
+        public static T Select<T>(this T[] ar, int indexToSelect)
         {
             return indexToSelect.InArrayRange(ar.Length) ? ar[indexToSelect] : ar.LastOrDefault();
         }

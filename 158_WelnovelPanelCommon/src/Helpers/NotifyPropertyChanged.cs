@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.Xml.Serialization;
 
 namespace Welnovel.Panel.Common.Helpers
@@ -44,6 +45,19 @@ namespace Welnovel.Panel.Common.Helpers
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// The property is named by an expression, as in SetProperty(ref _index, value, () => Index).
+        /// </summary>
+        protected bool SetProperty<T>(ref T value, T newValue, Expression<Func<T>> property, params string[] properties)
+        {
+            return SetProperty(ref value, newValue, ((MemberExpression)property.Body).Member.Name, properties);
+        }
+
+        protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
+        {
+            RaisePropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace Welnovel.Chromatogram.Manager.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    public class Resources {
 
         private static global::System.Resources.ResourceManager resourceMan;
 
@@ -19,7 +19,7 @@ namespace Welnovel.Chromatogram.Manager.Properties {
         internal Resources() {
         }
 
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Welnovel.Chromatogram.Manager.Properties.Resources", typeof(Resources).Assembly);
@@ -29,7 +29,7 @@ namespace Welnovel.Chromatogram.Manager.Properties {
             }
         }
 
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -41,7 +41,7 @@ namespace Welnovel.Chromatogram.Manager.Properties {
         /// <summary>
         ///   Ищет локализованную строку, похожую на «Очередь обработки».
         /// </summary>
-        internal static string Msg_ProcessQueue {
+        public static string Msg_ProcessQueue {
             get {
                 return ResourceManager.GetString("Msg_ProcessQueue", resourceCulture);
             }
@@ -50,7 +50,7 @@ namespace Welnovel.Chromatogram.Manager.Properties {
         /// <summary>
         ///   Ищет локализованную строку, похожую на «Процесс {0} не найден».
         /// </summary>
-        internal static string Msg_ProcessIsNotFound {
+        public static string Msg_ProcessIsNotFound {
             get {
                 return ResourceManager.GetString("Msg_ProcessIsNotFound", resourceCulture);
             }
@@ -59,7 +59,7 @@ namespace Welnovel.Chromatogram.Manager.Properties {
         /// <summary>
         ///   Ищет локализованную строку, похожую на «Операция отменена».
         /// </summary>
-        internal static string Msg_OperationCanceled {
+        public static string Msg_OperationCanceled {
             get {
                 return ResourceManager.GetString("Msg_OperationCanceled", resourceCulture);
             }

@@ -318,7 +318,7 @@ namespace Welnovel.Msd.Communication.Connections
 				: _connection.Write(_writableFrames.StopMethod);
 		}
 
-		public Boolean StartAnalysis(Boolean isStrict)
+		public Boolean StartAnalysis(Boolean isStrict = false)
 		{
 			return isStrict
 				? _connection.WriteCommand(_writableFrames.SoftStart, _readableFrames.ElectData)

@@ -122,11 +122,16 @@ namespace Welnovel.Converter.NetCDFPlugin.Helpers
         }
 
         [DllImport(Library, CharSet = CharSet.Ansi, EntryPoint = "nc_put_att_text")]
-        private static extern int nc_put_att_text_native(int ncid, int varid, string name, UIntPtr length, string value);
+        private static extern int nc_put_att_text_native(int ncid, int varid, string name, UIntPtr length, byte[] value);
 
+        /// <summary>
+        /// The text goes in the ANSI code page (Encoding.Default), as strings are marshalled back,
+        /// so the stored length is that of its bytes.
+        /// </summary>
         public static int nc_put_att_text(int ncid, int varid, string name, int length, string value)
         {
-            return nc_put_att_text_native(ncid, varid, name, (UIntPtr)(uint)length, value);
+            var bytes = Encoding.Default.GetBytes(value.Substring(0, length));
+            return nc_put_att_text_native(ncid, varid, name, (UIntPtr)(uint)bytes.Length, bytes);
         }
 
         [DllImport(Library, CharSet = CharSet.Ansi)]
@@ -135,8 +140,21 @@ namespace Welnovel.Converter.NetCDFPlugin.Helpers
         [DllImport(Library, CharSet = CharSet.Ansi)]
         public static extern int nc_get_att_float(int ncid, int varid, string name, float[] values);
 
-        [DllImport(Library, CharSet = CharSet.Ansi)]
-        public static extern int nc_get_att_text(int ncid, int varid, string name, StringBuilder value);
+        [DllImport(Library, CharSet = CharSet.Ansi, EntryPoint = "nc_get_att_text")]
+        private static extern int nc_get_att_text_native(int ncid, int varid, string name, byte[] value);
+
+        /// <summary>
+        /// Reads the text into a buffer of the builder's capacity and appends it up to its first
+        /// zero byte, decoded as it was written.
+        /// </summary>
+        public static int nc_get_att_text(int ncid, int varid, string name, StringBuilder value)
+        {
+            var bytes = new byte[value.Capacity];
+            var result = nc_get_att_text_native(ncid, varid, name, bytes);
+            var end = Array.IndexOf(bytes, (byte)0);
+            value.Append(Encoding.Default.GetString(bytes, 0, end < 0 ? bytes.Length : end));
+            return result;
+        }
 
         [DllImport(Library)]
         public static extern int nc_put_var_int(int ncid, int varid, byte[] values);

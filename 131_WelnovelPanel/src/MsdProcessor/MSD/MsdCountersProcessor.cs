@@ -55,7 +55,7 @@ namespace Welnovel.Panel.MsdProcessor.MSD
         {
             // No query is made during OperationStart or Vent. The previously read values stay in
             // place.
-            if (_msd.Status.Stage == Stage.OperationStart || _msd.Status.Stage == Stage.Vent)
+            if (_msd.Status.Stage == Stage.Initializing || _msd.Status.Stage == Stage.ShuttingDown)
             {
                 return;
             }

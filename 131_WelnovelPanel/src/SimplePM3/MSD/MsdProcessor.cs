@@ -370,7 +370,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
 
             // A depumping device has to be re-initialised before it will accept a method; the wait
             // below then holds off until initialisation is complete.
-            if (_msd.Status.Stage == Stage.Depumping)
+            if (_msd.Status.Stage == Stage.ShuttingDown)
             {
                 PanelThreadHelper.QueueUserWorkItem(() => _msd.Initialize());
             }
@@ -384,10 +384,10 @@ namespace Welnovel.Panel.SimplePM3.MSD
                     // initializing, error and depumping stages and no multiplier or dynode alarm
                     // is pending; gives up when the link drops, in which case no method is sent.
                     if (!WaitHelper.Wait(() => _msd != null &&
-                                       _msd.Status.Stage != Stage.Idle &&
+                                       _msd.Status.Stage != Stage.Unknown &&
                                        _msd.Status.Stage != Stage.Initializing &&
                                        _msd.Status.Stage != Stage.Error &&
-                                       _msd.Status.Stage != Stage.Depumping &&
+                                       _msd.Status.Stage != Stage.ShuttingDown &&
                                        _multiplierOverheating == false, 1000,
                     () => IsConnected == false))
                     {
@@ -465,22 +465,22 @@ namespace Welnovel.Panel.SimplePM3.MSD
         {
             switch (phase)
             {
-                case QueueItemPhase.Done:
-                case QueueItemPhase.Skipped:
+                case QueueItemPhase.Starting:
+                    break;
+                case QueueItemPhase.Completed:
                 case QueueItemPhase.Faulted:
                     if (phase == QueueItemPhase.Faulted)
                         _isTuneFaulted = true;
                     // Only the marker number Int32.MaxValue releases the waiting RunMethod worker;
-                    // per-item Done, Skipped or Faulted phases only record a fault and keep it
-                    // waiting.
+                    // per-item Completed or Faulted phases only record a fault and keep it waiting.
                     if (number == Int32.MaxValue)
                     {
                         _tune.Set();
                     }
                     break;
                 default:
-                    // Any phase outside the three terminal ones is rejected, so handlers must only
-                    // be subscribed where the queue reports these phases.
+                    // Any other phase is rejected, so handlers must only be subscribed where the
+                    // queue reports these phases.
                     throw new ArgumentOutOfRangeException("phase", phase, null);
             }
         }
@@ -565,21 +565,21 @@ namespace Welnovel.Panel.SimplePM3.MSD
                         return InstrumentStage.Error;
                     switch (msd.Status.Stage)
                     {
-                        case Stage.Idle:
+                        case Stage.Unknown:
                         case Stage.Initializing:
-                        case Stage.Ting:
+                        case Stage.WaitingForMethod:
                             return InstrumentStage.NotReady;
 
-                        case Stage.Active:
+                        case Stage.WaitingForRun:
                             return InstrumentStage.Warm;
 
-                        case Stage.Analysing:
+                        case Stage.Running:
                             return InstrumentStage.Run;
 
                         case Stage.Error:
                             return InstrumentStage.Error;
 
-                        case Stage.Depumping:
+                        case Stage.ShuttingDown:
                             return InstrumentStage.NotReady;
 
                         default:
@@ -785,7 +785,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
                 // cannot create the config or diagnostic params twice.
                 lock (this)
                 {
-                    if (msd.Alerts.HasFlag(Alerts.Multiplier_Overheating))
+                    if (msd.Alerts.HasFlag(Alerts.MultiplierOverheating))
                     {
                         // This flag blocks RunMethod's wait until the operator dismisses the
                         // message; it is shared with the dynode overcurrent alarm, so dismissing
@@ -807,7 +807,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
                             _multiplierOverheating = false;
                         });
                     }
-                    if (msd.Alerts.HasFlag(Alerts.Dynode_Overcurrent))
+                    if (msd.Alerts.HasFlag(Alerts.DynodeOvercurrent))
                     {
                         _multiplierOverheating = true;
                         try
@@ -835,7 +835,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
                 // A start input seen while the stage goes from Analysing to Error is reported as
                 // an external start; _lastStage must be updated after this test to keep the
                 // transition detectable.
-                if (msd.Diagnostic.DigitalInOuts.HasFlag(DigitalState.Start) && _lastStage == Stage.Analysing && msd.Status.Stage == Stage.Error)
+                if (msd.Diagnostic.DigitalInOuts.HasFlag(DigitalState.RemStart) && _lastStage == Stage.Running && msd.Status.Stage == Stage.Error)
                 {
                     RaiseExternalStart();
                 }
@@ -846,14 +846,14 @@ namespace Welnovel.Panel.SimplePM3.MSD
                 {
                     UpdateAlarmParam("Initializing");
                 }
-                if (msd.Status.Stage == Stage.Depumping)
+                if (msd.Status.Stage == Stage.ShuttingDown)
                 {
                     // The depumping duration is shown as hh:mm:ss with two-digit fields, e.g. 1 h
                     // 5 min 9 s gives "01:05:09"; days are not shown.
                     UpdateAlarmParam("ShuttingDown", String.Format("{0:00}:{1:00}:{2:00}", msd.Status.Duration.Hours, msd.Status.Duration.Minutes, msd.Status.Duration.Seconds));
                 }
                 UpdateFixedParams();
-                IsVaccumInterLockPresent = diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.BypassV3);
+                IsVaccumInterLockPresent = diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.VacLkPresent);
                 // When valve V3 closes after the interlock had it open, the method is resent; the
                 // started flag is updated afterwards so the resend fires once per closing.
                 if (IsVacuumInterlockStarted && !diagnostic.Vacuum.Valves.HasFlag(VacuumValves.V3))
@@ -863,7 +863,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
                 {
                     if (_msd == null)
                         return;
-                    _msdConfig.ChemicalIonisationPresent = _msd.Diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.CiValve);
+                    _msdConfig.ChemicalIonisationPresent = _msd.Diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.CiPresent);
                 });
                 // Every set flag of Alerts, including the two handled above, is raised as an alarm
                 // param named after the flag.
@@ -1077,7 +1077,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
             {
                 if (IsMsdHasMethod(status.Stage))
                     return _msdSettings.IonSourceTemp;
-                if (status.Stage == Stage.Depumping)
+                if (status.Stage == Stage.ShuttingDown)
                     return 0;
                 return null;
             };
@@ -1085,7 +1085,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
             // is more than 2 degrees off the set point, e.g. 252 against 250 is fine, 252.5 is
             // not.
             sourceTemp.WrongGetter = () =>
-                (status.Stage == Stage.Depumping && diagnostic.Temperatures.SrcTemp > ShutDownMaxTemp) ||
+                (status.Stage == Stage.ShuttingDown && diagnostic.Temperatures.SrcTemp > ShutDownMaxTemp) ||
                 (IsMsdHasMethod(status.Stage) && Math.Abs(diagnostic.Temperatures.SrcTemp - _msdSettings.IonSourceTemp) > TemperatureTolerance);
             _diagnosticFixedParams.Add(sourceTemp);
             var transferline = CreateParam("TransferlineTemperature");
@@ -1093,11 +1093,11 @@ namespace Welnovel.Panel.SimplePM3.MSD
             transferline.ControlledGetter = () =>
             {
                 if (IsMsdHasMethod(status.Stage)) return _msdSettings.TransferLineTemp;
-                if (status.Stage == Stage.Depumping) return 0;
+                if (status.Stage == Stage.ShuttingDown) return 0;
                 return null;
             };
             transferline.WrongGetter = () =>
-                (status.Stage == Stage.Depumping && diagnostic.Temperatures.LinTemp > ShutDownMaxTemp) ||
+                (status.Stage == Stage.ShuttingDown && diagnostic.Temperatures.LinTemp > ShutDownMaxTemp) ||
                 (IsMsdHasMethod(status.Stage) && Math.Abs(diagnostic.Temperatures.LinTemp - _msdSettings.TransferLineTemp) > TemperatureTolerance);
             _diagnosticFixedParams.Add(transferline);
             var hps = CreateParam("HighPressureSensorEnabled");
@@ -1107,14 +1107,14 @@ namespace Welnovel.Panel.SimplePM3.MSD
             pumpRotation.MeasuredGetter = () => tmp.RotationPercent;
             pumpRotation.ControlledGetter = () =>
             {
-                if (status.Stage == Stage.Depumping)
+                if (status.Stage == Stage.ShuttingDown)
                     return 0;
                 return null;
             };
             // Wrong when depumping with rotation above 1 %, or in any other stage with rotation
             // below 80 %, which also flags a pump still spinning up.
-            pumpRotation.WrongGetter = () => (status.Stage == Stage.Depumping && Math.Abs(tmp.RotationPercent) > 1) ||
-                                          (Math.Abs(tmp.RotationPercent) < 80 && status.Stage != Stage.Depumping);
+            pumpRotation.WrongGetter = () => (status.Stage == Stage.ShuttingDown && Math.Abs(tmp.RotationPercent) > 1) ||
+                                          (Math.Abs(tmp.RotationPercent) < 80 && status.Stage != Stage.ShuttingDown);
             _diagnosticFixedParams.Add(pumpRotation);
             var pumpName = CreateParam("PumpName");
             pumpName.MeasuredGetter = () => tmp.Name;
@@ -1127,11 +1127,11 @@ namespace Welnovel.Panel.SimplePM3.MSD
             // configured.
             diffusion.WrongGetter = () => !diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.DlHeaterOvertemp) &&
                                          (diagnostic.Vacuum.State.HasFlag(DiagnosticReadableVacuumState.DlAutotune) &&
-                                         !diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.TurboPumpPresent));
+                                         !diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.TurboPresent));
             _diagnosticFixedParams.Add(diffusion);
             var ciPresent = CreateParam("CiPresent");
             ciPresent.MeasuredGetter = () =>
-                diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.CiValve) &&
+                diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.CiPresent) &&
                 _msdSettings.GasReagentType != 0 &&
                 _msdSettings.IonizationType == IonizationType.Chemical;
             _diagnosticFixedParams.Add(ciPresent);
@@ -1139,7 +1139,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
             ciFlow.MeasuredGetter = () => ((GasReagent)_msdSettings.GasReagentType).Voltage2GasFlow(diagnostic.Voltages.CiFlowFb);
             _diagnosticFixedParams.Add(ciFlow);
             var turboPump = CreateParam("TurboPumpPresent");
-            turboPump.MeasuredGetter = () => diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.TurboPumpPresent) ? 1 : 0;
+            turboPump.MeasuredGetter = () => diagnostic.Vacuum.Config.HasFlag(DiagnosticReadableVacuumConfig.TurboPresent) ? 1 : 0;
             _diagnosticFixedParams.Add(turboPump);
         }
 
@@ -1211,8 +1211,8 @@ namespace Welnovel.Panel.SimplePM3.MSD
         {
             switch (stage)
             {
-                case Stage.Active:
-                case Stage.Analysing:
+                case Stage.WaitingForRun:
+                case Stage.Running:
                 case Stage.Error:
                     return true;
 
@@ -1313,7 +1313,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
             get
             {
                 // With no device or no diagnostic yet, cathode one is reported as active.
-                return _msd == null || _msd.Diagnostic == null || !_msd.Diagnostic.DigitalInOuts.HasFlag(DigitalState.FilamentSelect);
+                return _msd == null || _msd.Diagnostic == null || !_msd.Diagnostic.DigitalInOuts.HasFlag(DigitalState.FilSel);
             }
             set
             {
@@ -1321,22 +1321,22 @@ namespace Welnovel.Panel.SimplePM3.MSD
                 {
                     // A running method is stopped before the filament switch is sent and restarted
                     // after, so the change never applies mid-acquisition.
-                    var canFix = _msd.Status.Stage == Stage.Analysing || _msd.Status.Stage == Stage.Active;
+                    var canFix = _msd.Status.Stage == Stage.Running || _msd.Status.Stage == Stage.WaitingForRun;
                     if (canFix)
                     {
                         _msd.StopMethod();
                     }
                     var conf = new ConfigurationWritable()
                         .CopyFrom(_msd.Connection.Configuration);
-                    // Clearing FilamentSwitch selects cathode one and setting it selects cathode
-                    // two, matching the getter reading FilamentSelect.
+                    // Clearing Fil2 selects cathode one and setting it selects cathode
+                    // two, matching the getter reading FilSel.
                     if (value == false)
                     {
-                        conf.Params |= ConfigurationParams.FilamentSwitch;
+                        conf.Params |= ConfigurationParams.Fil2;
                     }
                     else
                     {
-                        conf.Params &= ~ConfigurationParams.FilamentSwitch;
+                        conf.Params &= ~ConfigurationParams.Fil2;
                     }
                     _msd.Connection.SendConfiguration(conf, true);
                     if (canFix)

@@ -126,7 +126,7 @@ namespace Welnovel.A4MSD.UI.UserControls.SubView
                 double[] userValue = config.ShowParams(new double[] {width, count});
                 if (userValue == null)
                 {
-                    config.ShowMessage(Resources.TSimChinaView_ButtonGenerateFromFileClick_Создание_режима_прервано);
+                    config.ShowMessage(Properties.Resources.TSimChinaView_ButtonGenerateFromFileClick_Создание_режима_прервано);
                     return;
                 }
                 width = (double)userValue[0];
@@ -136,13 +136,13 @@ namespace Welnovel.A4MSD.UI.UserControls.SubView
 
                 if (width <= 0)
                 {
-                    config.ShowMessage(string.Format(Resources.TSimChinaView_ButtonGenerateFromFileClick_Плохая_ширина_окна__0_, width));
+                    config.ShowMessage(string.Format(Properties.Resources.TSimChinaView_ButtonGenerateFromFileClick_Плохая_ширина_окна__0_, width));
                     return;
                 }
 
                 if (count < 1)
                 {
-                    config.ShowMessage(string.Format(Resources.TSimChinaView_ButtonGenerateFromFileClick_Плохое_количество_ионов__0_, count));
+                    config.ShowMessage(string.Format(Properties.Resources.TSimChinaView_ButtonGenerateFromFileClick_Плохое_количество_ионов__0_, count));
                     return;
                 }
 
@@ -155,7 +155,7 @@ namespace Welnovel.A4MSD.UI.UserControls.SubView
                 // falls back to ions from its measured spectrum.
                 if (!Nist.Instance.SetupSearch())
                 {
-                    config.ShowMessage(Resources.TSimChinaView_ButtonGenerateFromFileClick_Нист_не_настроен__Поиск_в_библиотеке_выполняться_не_будет_);
+                    config.ShowMessage(Properties.Resources.TSimChinaView_ButtonGenerateFromFileClick_Нист_не_настроен__Поиск_в_библиотеке_выполняться_не_будет_);
                 }
                 BuildMethod(result, TSimChinaViewModel, width, count);
             }

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Welnovel.A4MSD.Model.Classes.Modes;
 using Welnovel.A4MSD.Model.Classes;
 using Welnovel.A4MSD.Model.Utils;
-using Welnovel.MSD.Common.Controls;
 
 namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 {
@@ -110,9 +109,9 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
         {
             var setup = new SetupScan();
             // New scan copies the type of the last scan; an empty list starts with a range scan.
-            setup.Type = _.Scans.Any() ? _.Scans.Last().Type : SetupScan.RangeType;
+            setup.Type = _.Scans.Any() ? _.Scans.Last().Type : ScanType.Range;
             setup.PolarityType = 1;
-            if (setup.Type == SetupScan.RangeType)
+            if (setup.Type == ScanType.Range)
                 setup.ElementaryScans = CreateDefaultRangeScan();
             else
                 setup.ElementaryScans = new[]
@@ -226,7 +225,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
         {
             get
             {
-                if (_.Type == SetupScan.RangeType)
+                if (_.Type == ScanType.Range)
                     return GetMasses();
                 // Only the first three SIM masses are shown; "..." marks that more exist.
                 return _.ElementaryScans.GetSimString(a => a.Mass, 3) + (_.ElementaryScans.Length > 3 ? "..." : "");
@@ -257,7 +256,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
             var array = _.ElementaryScans;
             if (array == null)
                 return null;
-            if (_.Type != SetupScan.RangeType)
+            if (_.Type != ScanType.Range)
                 return array.GetSimString(a => a.Mass);
             return array.GetRangeString();
         }
@@ -279,10 +278,10 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                         scan.Mass = Math.Min(rMasses[0], rMasses[1]);
                         scan.MassOrSimWidth = Math.Max(rMasses[0], rMasses[1]);
                         scan.ScanLength = 0.1;
-                        if (Type == SetupScan.RangeType)
+                        if (Type == ScanType.Range)
                             scan.ScanLength = _.ElementaryScans[0].ScanLength;
                         else
-                            _.Type = SetupScan.RangeType;
+                            _.Type = ScanType.Range;
                     }
                     else
                     {
@@ -290,7 +289,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                         scan.Mass = rMasses[0];
                         scan.MassOrSimWidth = 1;
                         scan.ScanLength = 0.1;
-                        if (Type == SetupScan.SimType)
+                        if (Type == ScanType.Sim)
                         {
                             // If already SIM, width and length of the first element are kept;
                             // otherwise defaults 1 and 0.1 apply.
@@ -298,7 +297,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                             scan.ScanLength = _.ElementaryScans[0].ScanLength;
                         }
                         else
-                            _.Type = SetupScan.SimType;
+                            _.Type = ScanType.Sim;
                     }
                     ApplyScans(scan);
                 }
@@ -314,7 +313,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                     var array = _.ElementaryScans.MakeSize(simMasses.Length);
                     // Existing SIM elements keep width and length; converting from range resets
                     // them to 1 and 0.1.
-                    if (Type == SetupScan.SimType)
+                    if (Type == ScanType.Sim)
                         for (var i = 0; i < array.Length; i++)
                             array[i].Mass = simMasses[i];
                     else
@@ -324,7 +323,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                             array[i].MassOrSimWidth = 1;
                             array[i].ScanLength = 0.1;
                         }
-                    _.Type = SetupScan.SimType;
+                    _.Type = ScanType.Sim;
                     ApplyScans(array);
                 }
             }
@@ -373,7 +372,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
         {
             get
             {
-                var isSim = _.Type == SetupScan.SimType;
+                var isSim = _.Type == ScanType.Sim;
                 return _.ElementaryScans
                     .Select(elScan => elScan.ToScanConvertParam(isSim))
                     .GetSimString(a => (a.MaxMass - a.MinMass) / a.ScanLength);

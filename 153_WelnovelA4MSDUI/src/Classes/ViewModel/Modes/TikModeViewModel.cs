@@ -34,7 +34,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                                        new SetupScan
                                            {
                                                PolarityType = 1,
-                                               Type = SetupScan.RangeType,
+                                               Type = ScanType.Range,
                                                ElementaryScans = ScansViewModel.CreateDefaultRangeScan()
                                            }
                                    });
