@@ -9,7 +9,6 @@ namespace Welnovel.Analytic31.FileDataWriter
     using Welnovel.Analytic31.CommonClasses;
     using Welnovel.Analytic31.CommonClasses.Connection;
     using Welnovel.Analytic31.CommonClasses.PDA;
-    using Welnovel.Analytic31.CommonClasses.Storage;
     using Welnovel.Analytic31.DataAccesHub;
     using Welnovel.Analytic31.DataProcess;
     using Welnovel.Chromatogram.Model;
@@ -198,9 +197,9 @@ namespace Welnovel.Analytic31.FileDataWriter
             SubscribeDataProvider(_dataStore.DataProvider, true);
 
             // При смене проекта загружается самая свежая версия файла настроек
-            ProjectStorage.Load(_dataStore.ProjectProvider.GetConfigFileName());
+            Storage.ProjectStorage.Load(_dataStore.ProjectProvider.GetConfigFileName(_dataStore.ProjectProvider.Name));
 
-            ProjectSettings = new ProjectSettings(ProjectStorage);
+            ProjectSettings = new ProjectSettings(Storage.ProjectStorage);
 
             CallOnProjectChanged();
         }
@@ -348,14 +347,14 @@ namespace Welnovel.Analytic31.FileDataWriter
             // Any other setting leaves the finished chromatogram unsaved here.
             switch (ProjectSettings.ConnectionSettings.ActionEndAnalyse)
             {
-                case ActionEndAnalyse.SaveResult:
+                case ActionEndAnalyse.None:
                     AsyncSave(RecordPackage, GetAddData());
                     OnCheckPreview();
                     break;
-                case ActionEndAnalyse.CalcAutomaticResult:
+                case ActionEndAnalyse.ExecuteCalculation:
                     ExecuteCalculation(GetSavePackageParam(true));
                     break;
-                case ActionEndAnalyse.CalcReportResult:
+                case ActionEndAnalyse.ExecuteReport:
                     // isReport is true, so reports are printed whatever the calibration form says.
                     ExecuteCalculation(GetSavePackageParam(true), null, true);
                     break;

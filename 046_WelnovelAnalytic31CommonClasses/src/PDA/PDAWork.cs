@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Welnovel.Analytic31.CommonClasses.Connection;
+using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Analytic31.CommonClasses.PDA
 {
@@ -8,6 +11,47 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
     /// </summary>
     public static class PDAWork
     {
+        /// <summary>
+        /// Before a record: the chromatogram's PDA channels start empty, on the time scale of the
+        /// first 3D channel.
+        /// </summary>
+        public static void PrepareRecordBuildPDAChannels(Welnovel.Chromatogram.Model.Chromatogram chromatogram, List<FixChannel3D> channels3D)
+        {
+            if (channels3D == null || !channels3D.Any())
+            {
+                return;
+            }
+            var channel3D = channels3D.First();
+            foreach (var channel in chromatogram.Channels.Where(a => a.IsPDAChannel()))
+            {
+                channel.Samples.StartTime = channel3D.StartTime;
+                channel.Samples.Frequency = channel3D.Frequency;
+                channel.Samples.Data = new List<double>();
+            }
+        }
+
+        /// <summary>
+        /// While recording: each PDA channel gets the scans added to the 3D channel since the last
+        /// call, as the mean over its wave band (less the mean over its suppression band, if set).
+        /// </summary>
+        public static void RecordBuildPDAChannels(Welnovel.Chromatogram.Model.Chromatogram chromatogram, List<FixChannel3D> channels3D)
+        {
+            var channel3D = channels3D.First();
+            foreach (var channel in chromatogram.Channels.Where(a => a.IsPDAChannel()))
+            {
+                var data = channel.Samples.Data;
+                var suppresionValue = channel.GetPDASuppresionValue();
+                if (double.IsNaN(suppresionValue))
+                {
+                    channel3D.FillScanData(channel.GetPDAValue(), channel.GetPDAWidth(), data);
+                }
+                else
+                {
+                    channel3D.FillScanDataEx(channel.GetPDAValue(), channel.GetPDAWidth(), suppresionValue, channel.GetPDASuppresionWidth(), data);
+                }
+            }
+        }
+
         public static void SaveToStream(FixChannel3D channel, Stream stream)
         {
             var writer = new BinaryWriter(stream);

@@ -62,5 +62,9 @@ namespace Welnovel.Panel.ModBus.ModBusParams
         Running = 0x01,
         Connected = 0x02,
         ReadyToWork = 0x04,
+        // The states the connection status register reports (ModBusInstrumentConnectionStatusParam).
+        OffConnect = Running,
+        OffSession = Running | Connected,
+        OnSession = Running | Connected | ReadyToWork,
     }
 }

@@ -85,7 +85,7 @@ namespace Welnovel.Panel.ModBus.ModBusParams
                     default: throw new ArgumentOutOfRangeException("paramType", paramType, null);
                 }
 
-                var values = param.GetValues(func);
+                var values = param.GetValues<object>(func);
                 // Pads with default values or empty strings, or cuts the list, to exactly count
                 // items.
                 return values.AdjustLength(count, param.Info.Type);
