@@ -3,12 +3,6 @@ using Welnovel.Chromatogram.Model.Helpers;
 
 namespace Welnovel.Chromatogram.CdfConverter.Process
 {
-    public enum EditorMode
-    {
-        Check,
-        Script
-    }
-
     [System.Serializable]
     public class NamePart : NotifyPropertyChanged
     {

@@ -32,7 +32,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process
 					ChromatogramExtras = chromatogram.Extras;
           // Name parts are stored as a serialized string; when nothing has been saved, the empty
           // collection is filled with the defaults.
-          NameParts = Serializer.Deserialize<NameParts>(NamePartsStr);
+          NameParts = Helpers.Serializer.Deserialize<NameParts>(NamePartsStr);
           if(string.IsNullOrEmpty(Script)) Script = ScriptManager.DefaultScript;
           if (NameParts.Items.Count == 0) NameParts.Init();
           // An empty folder is normalised through the setter, which stores the project folder in
@@ -73,7 +73,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process
         {
           #region Что если нет активных полей
 
-          NamePartsStr = Serializer.Serialize(NameParts);
+          NamePartsStr = Helpers.Serializer.Serialize(NameParts);
 
           RaisePropertyChanged("PreviewName");
           // Serialization and the preview refresh happen for every change; the reactivation rule

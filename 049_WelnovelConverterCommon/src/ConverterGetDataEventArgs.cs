@@ -1,5 +1,4 @@
 using System;
-using Welnovel.Converter.Common.ConverterObjects.Agents;
 
 namespace Welnovel.Converter.Common
 {

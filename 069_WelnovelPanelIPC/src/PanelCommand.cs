@@ -9,5 +9,6 @@ namespace Welnovel.Panel.IPC
         Close = 1,
         Disconnect = 2,
         CalculationComplete = 3,
+        ReleaseAnalytic = 4,
     }
 }

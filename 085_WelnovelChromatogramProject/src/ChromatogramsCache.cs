@@ -191,12 +191,19 @@ namespace Welnovel.Chromatogram.Project
         private void TimerProc(object state)
         {
             // Runs on the UI thread only when forceGui was set and a WPF Application exists.
-            // Otherwise it runs on the timer's thread-pool thread.
-            var ui = !_forceGui ? null : System.Windows.Application.Current;
-            if(ui == null)
+            // Otherwise it runs on the timer's thread-pool thread. The WPF lookup stands in its
+            // own method, so a run without forceGui needs no WPF assembly.
+            if (!_forceGui || !InvokeInGui())
                 _execute.Invoke(Obj);
-            else
-                ui.Dispatcher.Invoke((Action)(() => _execute.Invoke(Obj)));
+        }
+
+        private bool InvokeInGui()
+        {
+            var ui = System.Windows.Application.Current;
+            if (ui == null)
+                return false;
+            ui.Dispatcher.Invoke((Action)(() => _execute.Invoke(Obj)));
+            return true;
         }
 
         object Obj { get; set; }

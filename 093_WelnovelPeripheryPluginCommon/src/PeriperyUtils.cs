@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Welnovel.Analytic31.CommonClasses;
+using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Peripheral.Common;
 using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 

@@ -170,7 +170,7 @@ namespace Welnovel.PeripheryPlugin.Common
         {
             while (condition())
             {
-                if (IsStoped || Error != ErrorCode.NoError)
+                if (IsStoped || Error != ErrorCode.None)
                 {
                     break;
                 }

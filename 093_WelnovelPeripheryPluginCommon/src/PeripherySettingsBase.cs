@@ -59,7 +59,7 @@ namespace Welnovel.PeripheryPlugin.Common
         public int StartChannel
         {
             get { return _startChannel; }
-            set { SetProperty(ref _startChannel, value, () => StartChannel); }
+            set { SetProperty(ref _startChannel, value, nameof(StartChannel)); }
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Welnovel.PeripheryPlugin.Common
 
         public void SetupVolume(double value)
         {
-            SetProperty(ref _volume, value, () => Volume);
+            SetProperty(ref _volume, value, nameof(Volume));
         }
 
         private double _volume;

@@ -48,7 +48,7 @@ namespace Welnovel.PeripheryPlugin.Common
             }
             set
             {
-                SetProperty(ref _title, value, () => Title);
+                SetProperty(ref _title, value, nameof(Title));
             }
         }
 

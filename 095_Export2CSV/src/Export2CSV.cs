@@ -56,7 +56,7 @@ namespace Export2CSV
 
             // Averaging is switched on when the package holds more than one sample-analysis
             // chromatogram, that is when parallel runs exist.
-            _isAverage = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.SampleAnalysis).ToList().Count > 1;
+            _isAverage = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.Analysis).ToList().Count > 1;
 
             var instrumentId = set.InstrumentIdCsv;
             
@@ -117,7 +117,7 @@ namespace Export2CSV
 	        // The file is opened only if it exists after the write.
 	        if (set.IsOpenFileCsv && File.Exists(fname))
 	        {
-                Process.Start(fname);
+                System.Diagnostics.Process.Start(fname);
 	        }
 
 	        var lims_folder = set.LimsFolderCsv;

@@ -337,7 +337,7 @@ namespace Welnovel.Converter.ChromatogramOpener
                 string outFile;
                 if (!CdfToMsdConverter.Convert(sourceChromatogram, targetFolder, out outFile))
                 {
-                    CdfToChromatogramConverter.Convert(sourceChromatogram, targetFolder, ref outFile);
+                    CdfToChromatogramConverter.Convert(sourceChromatogram, targetFolder, out outFile);
                 }
                 return outFile;
             }

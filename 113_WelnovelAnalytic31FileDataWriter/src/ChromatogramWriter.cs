@@ -344,7 +344,6 @@ namespace Welnovel.Analytic31.FileDataWriter
                 chromatogram.SetEndTime(DateTime.Now);
             }
 
-            // Any other setting leaves the finished chromatogram unsaved here.
             switch (ProjectSettings.ConnectionSettings.ActionEndAnalyse)
             {
                 case ActionEndAnalyse.None:
@@ -555,7 +554,7 @@ namespace Welnovel.Analytic31.FileDataWriter
                 else
                 {
                     DataProcessing.ProcessBySample(plannerPackage.ChromatogramPackage, recordPackage,
-                        ProcessBySampleSettings.ProcessByPlanner);
+                        Storage.ProcessBySampleSettings.ProcessByPlanner);
                 }
             }
                 // Если выбран метод, то метод берем из проекта
@@ -563,7 +562,7 @@ namespace Welnovel.Analytic31.FileDataWriter
             {
                 StaticLog.LogWriter("Обработка по-методу");
                 DataProcessing.ProcessBySample(Method, recordPackage,
-                    ProcessBySampleSettings.ProcessByMethod);
+                    Storage.ProcessBySampleSettings.ProcessByMethod);
             }
             else
             {

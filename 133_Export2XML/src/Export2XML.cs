@@ -10,6 +10,7 @@ using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Manager.Helpers;
 using Export2XML.Properties;
 using File = System.IO.File;
+using Process = System.Diagnostics.Process;
 
 namespace Export2XML
 {
@@ -152,7 +153,7 @@ namespace Export2XML
                 {
                     Directory.CreateDirectory(folder);
                 }
-                cgram.SerializeToXml(fileName);
+                Serializer.SerializeToXml(cgram, fileName);
             }
             catch
             {
@@ -167,7 +168,7 @@ namespace Export2XML
                         {
                             Directory.CreateDirectory(folder);
                         }
-                        cgram.SerializeToXml(fileName);
+                        Serializer.SerializeToXml(cgram, fileName);
                     }
                 }
                 catch

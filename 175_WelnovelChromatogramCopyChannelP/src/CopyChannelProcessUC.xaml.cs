@@ -92,7 +92,7 @@ namespace Welnovel.Chromatogram.CopyChannel.Process.UI
                     return;
 
                 _package = ChromatogramPackageSerializer.Deserialize(chrom,
-                    ChromatogramPackageDepth.Chromatogram | ChromatogramPackageDepth.Channels | ChromatogramPackageDepth.ChannelData);
+                    ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Samples);
                 var package = _package;
 
                 if (package == null)

@@ -19,6 +19,7 @@ using Welnovel.UI.Chart;
 using Welnovel.UI.Chart.Helpers;
 using Welnovel.Analytic3.SourceProcess;
 using System.Diagnostics;
+using Process = System.Diagnostics.Process;
 
 namespace Export2HTML
 {
@@ -248,9 +249,9 @@ namespace Export2HTML
                     return Properties.Resources.PurposeAnalysis;
                 case ChromatogramPurpose.Calibration:
                     return Properties.Resources.PurposeCalibration;
-                case ChromatogramPurpose.ControlSample:
+                case ChromatogramPurpose.ReferenceMixture:
                     return Properties.Resources.PurposeControlSample;
-                case ChromatogramPurpose.Blank:
+                case ChromatogramPurpose.Baseline:
                     return Properties.Resources.PurposeBlank;
                 default:
                     return Properties.Resources.PurposeAnalysis;

@@ -29,7 +29,7 @@ namespace Welnovel.Periphery.Autostart
                 if (st == null)
                     return new PeripheralStageExecutionResult
                     {
-                        Result = PeripheralExecutionResult.Error
+                        Result = PeripheralExecutionResult.EquipmentFailure
                     };
 
                 switch (st.Settings.InternalSettings.WorkMode)
@@ -37,12 +37,12 @@ namespace Welnovel.Periphery.Autostart
                     case WorkMode.Autostart:
                     {
                         RaiseOnMessage(Properties.Resources.Device_Execute_Старт);
-                        // A false reply from the master becomes an Exception result with a
-                        // message, not an Error.
+                        // A false reply from the master becomes an equipment failure with a
+                        // message.
                         var res = Communication.Master.StartAnalysis(st.Settings.StartChannel, this);
                         return new PeripheralStageExecutionResult
                         {
-                            Result = res ? PeripheralExecutionResult.OK : PeripheralExecutionResult.Exception,
+                            Result = res ? PeripheralExecutionResult.Success : PeripheralExecutionResult.EquipmentFailure,
                             Message = res ? "" : "No response to start"
                         };
                     }
@@ -69,7 +69,7 @@ namespace Welnovel.Periphery.Autostart
                             }
                             : new PeripheralStageExecutionResult
                             {
-                                Result = PeripheralExecutionResult.OK
+                                Result = PeripheralExecutionResult.Success
                             };
                     default:
                         // Reached only for a WorkMode value outside the two declared members, such

@@ -26,7 +26,7 @@ namespace Welnovel.Chromatogram.Model
             // Without a dispatcher the action also runs inline.
             var dispatcher = Dispatcher;
             if (dispatcher == null) procedure();
-            else dispatcher.Invoke(procedure);
+            else dispatcher.Invoke((Delegate)procedure);
         }
     }
 }

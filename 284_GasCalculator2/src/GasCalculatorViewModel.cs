@@ -5,6 +5,7 @@ using System.Windows.Input;
 using GasCalculator2.Helpers;
 using GasCalculator2.Model;
 using GasCalculator2.Properties;
+using Welnovel.Analytic31.CommonClasses;
 
 namespace GasCalculator2
 {

@@ -1,9 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Welnovel.Analytic31.CommonClasses;
+using Welnovel.Analytic31.CommonClasses.PDA;
 using Welnovel.Analytic31.DataAccesHub;
 using Welnovel.Analytic31.FileDataAcces;
-using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
 using Xunit;
 
@@ -16,15 +17,11 @@ namespace Welnovel.Analytic31.Tests
 
         public DataStoreTests()
         {
+            Engine.Init();
             // As the Analytic start does for /datapath: the data root points at a folder of the test.
             Welnovel.Chromatogram.Project.Helpers.Analytic3DataPath.TmpRoot = _root;
             Welnovel.Chromatogram.Model.Helpers.Analytic3DataPath.TmpRoot = _root;
             _project = Path.Combine(_root, "Projects", "Test");
-            // As the Analytic start does: files are locked through the named mutex generator.
-            if (Utils.FileMutexDelegate == null)
-            {
-                Utils.FileMutexDelegate = MutexGenerator.Instance.Generate;
-            }
         }
 
         [Fact]
@@ -49,6 +46,26 @@ namespace Welnovel.Analytic31.Tests
             Assert.Null(loaded.Exception);
             Assert.Equal("Проба 1", loaded.ChromatogramPackage.Chromatogram.Name);
             Assert.Equal("loop", loaded.ChromatogramPackage.Chromatogram.Comment);
+        }
+
+        [Fact]
+        public void PdaChannelsAreSavedBesideTheChromatogramAndComeBackWithTheFullLoad()
+        {
+            var store = DataHub.CreateStore(FileDataUtils.GetProviderString(_project));
+            var package = new ChromatogramPackage();
+            package.Chromatogram.Provider = Consts.NeedToSave;
+            var saved = store.AddToProjectSync(package);
+            var pda = new FixChannel3D { Name = "ДМД", Frequency = 2, StartScan = 200, EndScan = 400, CountPerScan = 3, Data = new List<float> { 1, 2, 3, 4, 5, 6 } };
+            pda.SetFixChannels(new[] { 254.0 });
+
+            store.DataProvider.SavePDAChannels(saved.Name, new List<FixChannel3D> { pda });
+            var loaded = store.DataProvider.Load(saved.Name, new DataProviderArgs(this));
+
+            var channel = Assert.Single(loaded.Channels3D);
+            Assert.Equal("ДМД", channel.Name);
+            Assert.Equal(new float[] { 1, 2, 3, 4, 5, 6 }, channel.Data);
+            Assert.Equal(3, channel.CountPerScan);
+            Assert.Equal(new float[] { 254 }, channel.FixChannels);
         }
 
         [Fact]

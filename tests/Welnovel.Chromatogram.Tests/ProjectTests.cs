@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Chromatogram.Project;
 using Analytic3DataPath = Welnovel.Chromatogram.Project.Helpers.Analytic3DataPath;
@@ -52,6 +53,35 @@ namespace Welnovel.Chromatogram.Tests
                 Assert.Equal(chromatograms, project.PathChromatograms);
                 Assert.Equal(new[] { "run1.chrx" }, project.Chromatograms);
             }
+        }
+
+        [Fact]
+        public void ProjectWithoutValidCacheScansItsFoldersAndWritesTheCache()
+        {
+            var path = Path.Combine(_root, "Projects", "Gas");
+            var chromatograms = Path.Combine(path, ProjectManager.ChromatogramsDirectory);
+            Directory.CreateDirectory(chromatograms);
+            File.WriteAllText(Path.Combine(chromatograms, "run1.chrx"), "");
+            var cacheFile = Path.Combine(path, ProjectManager.ConfigDirectory, "Cache.xml");
+
+            using (var project = ProjectManager.CreateProject("Gas"))
+            {
+                Assert.Equal(new[] { "run1.chrx" }, project.Chromatograms);
+                for (var i = 0; i < 50 && !ReadShared(cacheFile).Contains("run1.chrx"); i++)
+                    Thread.Sleep(100);
+            }
+
+            var cache = Serializer.DeserializeFromXml<CacheList>(cacheFile);
+            Assert.Equal(CacheListType.ChromatogramsAndMsd, cache.Type);
+            Assert.Equal(new[] { "run1.chrx" }, cache.Chromatograms);
+        }
+
+        private static string ReadShared(string fileName)
+        {
+            if (!File.Exists(fileName))
+                return string.Empty;
+            using (var reader = new StreamReader(new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd();
         }
     }
 }

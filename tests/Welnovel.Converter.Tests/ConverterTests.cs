@@ -4,8 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using FirebirdSql.Data.FirebirdClient;
+using Welnovel.Chromatogram.CdfConverter.Process.Chromatogram;
+using Welnovel.Chromatogram.Manager;
 using Welnovel.Converter.Analytic2Plugin;
+using Welnovel.Converter.Analytic2Plugin.DataClasses;
 using Welnovel.Converter.CommonTypes;
+using Opener = Welnovel.Converter.ChromatogramOpener.ChromatogramOpener;
 using Welnovel.Converter.CommonTypes.Utils;
 using Welnovel.Converter.NetCDFPlugin;
 using Welnovel.Converter.NetCDFPlugin.Helpers;
@@ -182,16 +186,22 @@ namespace Welnovel.Converter.Tests
 
                 Assert.All(chromatograms, Assert.Null);
                 var project = PluginProject("Analytic2Plugin", "Welnovel.Converter.Analytic2Plugin.Analytic2Project", database);
-                var chromatogram = Single(project);
-                Assert.Equal("Иванов", chromatogram.Analyst);
-                Assert.Equal("Газ", chromatogram.Sample);
-                Assert.Equal(new DateTime(2020, 3, 2, 14, 5, 9), chromatogram.Date);
+                var listed = Single(project);
+                Assert.Equal("Иванов", listed.Analyst);
+                Assert.Equal("Газ", listed.Sample);
+                Assert.Equal(new DateTime(2020, 3, 2, 14, 5, 9), listed.Date);
+                project.Close();
+
+                // Opened on its own connection, as the plugin opens one chromatogram: the project's
+                // connection is also used by its polling thread.
+                var chromatogram = (ChromatogramBase)Activator.CreateInstance(typeof(IbProvider).Assembly.GetType("Welnovel.Converter.Analytic2Plugin.DataClasses.Analytic2Chromatogram", true), true);
+                chromatogram.FromNative(new Analytic2ProjectDataPack(listed.Path, new IbProvider(database)));
                 var channel = (ChannelBase)chromatogram.Channels.Single();
                 Assert.Equal("FID", channel.Name);
                 Assert.Equal(new[] { 1.0, 2.0, 5.0, 2.0, 1.0 }, channel.Samples);
                 Assert.Equal(12.5, ((PeakBase)channel.Peaks.Single()).Area.Value, 3);
                 Assert.Equal("Метан", ((ComponentBase)chromatogram.Components.Single()).Name);
-                project.Close();
+                chromatogram.Close();
             }
             finally
             {
@@ -199,6 +209,31 @@ namespace Welnovel.Converter.Tests
                 File.Delete(database);
                 cdf.Close();
             }
+        }
+
+        [Fact]
+        public void ForeignCdfOpensAsAnalyticChromatogramAndExportsBack()
+        {
+            var cdf = WriteCdf(Folder("cdf"));
+            var analytic = Folder("analytic");
+
+            var chrx = Opener.Convert(cdf, analytic, Opener.ConvertionType.Chrx);
+
+            Assert.Equal(".chrx", Path.GetExtension(chrx));
+            var chromatogram = ChromatogramPackageSerializer.Deserialize(chrx).Chromatogram;
+            Assert.Equal("Иванов", chromatogram.User);
+            Assert.Equal("Газ", chromatogram.Sample.Name);
+            var channel = chromatogram.Channels.Single();
+            Assert.Equal("FID", channel.Name);
+
+            var export = Path.Combine(Folder("export"), "run.cdf");
+            ChromatorgamToCdfConverter.Convert(chromatogram, export);
+
+            var project = new NetCDFProject(Path.GetDirectoryName(export));
+            var exported = Single(project);
+            Assert.Equal("Иванов", exported.Analyst);
+            Assert.Equal(new[] { 1.0, 2.0, 5.0, 2.0, 1.0 }, ((ChannelBase)exported.Channels.Single()).Samples);
+            project.Close();
         }
     }
 }

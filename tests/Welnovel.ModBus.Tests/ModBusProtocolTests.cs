@@ -34,8 +34,10 @@ namespace Welnovel.ModBus.Tests
                     Assert.Equal(16, request.Address);
                     Assert.Equal(2, request.Quantity);
 
-                    var rtuReply = master.Send(Master.Rtu(5, 3, 0x00, 0x10, 0x00, 0x02));
-                    Assert.Equal(Master.Rtu(5, 3, 4, 0x12, 0x34, 0x56, 0x78), rtuReply);
+                    // A standard RTU frame: device 1, read one register at 0, CRC 84 0A.
+                    var rtuReply = master.Send(new byte[] { 1, 3, 0, 0, 0, 1, 0x84, 0x0A });
+                    Assert.Equal(Master.Rtu(1, 3, 4, 0x12, 0x34, 0x56, 0x78), rtuReply);
+                    Assert.Equal(1, request.DeviceId);
                 }
             }
             finally

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using Welnovel.Chromatogram.CdfConverter.Process.Properties;
 using Welnovel.Chromatogram.Manager;
+using Welnovel.Converter.NetCDFPlugin.Helpers;
 using ChromatogramModel = Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Chromatogram.CdfConverter.Process.Chromatogram

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Welnovel.Chromatogram.Manager;
+using Welnovel.Converter.NetCDFPlugin.Helpers;
 using ChromatogramModel = Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Chromatogram.CdfConverter.Process.Chromatogram

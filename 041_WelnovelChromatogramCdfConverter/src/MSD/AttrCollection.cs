@@ -48,7 +48,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
           AddAttribute(name, val.Length+1, val.ToCharArray());
         }
 
-        public void AddIntAttribute(string name, int length, int[] arVal)
+        public void AddIntAttribute(string name, int length, params int[] arVal)
         {
             AddAttribute(name, length, arVal, 4);
         }
@@ -59,7 +59,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
         }
 
 
-        public void AddDoubleAttribute(string name, int length, double[] arVal)
+        public void AddDoubleAttribute(string name, int length, params double[] arVal)
         {
             AddAttribute(name, length, arVal, 6);
         }

@@ -13,6 +13,14 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
 				return (T) Convert.ChangeType(attr.Value, typeof (T));
 			}
 
+			/// <summary>
+			/// A missing attribute gives an empty array.
+			/// </summary>
+			public static T[] GetValue<T>(this Attr attr)
+			{
+				return attr.GetValue(new T[0]);
+			}
+
 			public static T[] GetValue<T>(this Attr attr, T[] defaultValue)
 			{
 				if (Equals(attr, null)) return defaultValue;

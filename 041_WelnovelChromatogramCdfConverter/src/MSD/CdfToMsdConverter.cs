@@ -308,9 +308,9 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
             ChromatogramPackage package = new ChromatogramPackage();
             package.Chromatogram.AnalyseDate = date;
             package.Chromatogram.Comment = string.Format(Properties.Resources.Comment, Properties.Resources.Process_Name, Assembly.GetAssembly(typeof(CdfToMsdConverter)).GetName().Version);
-            var t = MsdWork.MergeChannels(builder, package.Chromatogram);
+            MsdWork.MergeChannels(builder, package.Chromatogram);
 
-            ChromatogramPackageSerializer.Serialize(package, chromatogram, DataFormat.Binary, ChromatogramPackageDepth.Analytic, System.IO.Packaging.CompressionOption.Normal);
+            ChromatogramPackageSerializer.Serialize(package, chromatogram, DataFormat.Proprietary, ChromatogramPackageDepth.FullPackage, System.IO.Packaging.CompressionOption.Normal);
 
             return true;
         }

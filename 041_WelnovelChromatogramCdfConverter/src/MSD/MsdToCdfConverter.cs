@@ -6,6 +6,7 @@ using System.Linq;
 using Welnovel.A4MSD.Data;
 using Welnovel.A4MSD.Data.Scans;
 using Welnovel.A4MSD.Model.Classes;
+using Welnovel.A4MSD.Model.Classes.Modes;
 using Welnovel.A4MSD.Model.Utils;
 
 using Welnovel.Chromatogram.Manager;
@@ -160,7 +161,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
                 //** Comm Attributes
 
                 var gAttrs = new AttrCollection();
-                Version nc_Version = NetCDF3Helper.GetVersion();
+                string nc_Version = NetCDF3Helper.GetVersion();
                 gAttrs.AddStringAttribute("dataset_completeness", "C1+C2");
                 gAttrs.AddStringAttribute("ms_template_revision", "1.0.1");
                 gAttrs.AddStringAttribute("administrative_comments", 1, "");

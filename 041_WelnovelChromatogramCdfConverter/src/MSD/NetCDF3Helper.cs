@@ -5,6 +5,8 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
     using System.Runtime.InteropServices;
     using System.Text;
     using Welnovel.Data.NetCDF;
+    using Welnovel.Chromatogram.CdfConverter.NetCDF4;
+    using Welnovel.Chromatogram.CdfConverter.Process.NetCDF3;
 
     /// <summary>
     /// Class NetCDF3Helper.

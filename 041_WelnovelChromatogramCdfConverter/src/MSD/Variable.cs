@@ -138,6 +138,14 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
         /// <param name="variable"></param>
         /// <param name="defaultValue"></param>
         /// <returns></returns>
+        /// <summary>
+        ///     A missing variable gives an empty array.
+        /// </summary>
+        public static T[] GetValue<T>(this Variable variable)
+        {
+            return variable.GetValue(new T[0]);
+        }
+
         public static T[] GetValue<T>(this Variable variable, T[] defaultValue)
         {
             if (Equals(variable,null))

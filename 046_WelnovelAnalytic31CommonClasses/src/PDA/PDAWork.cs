@@ -107,6 +107,67 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
             return channel;
         }
 
+        /// <summary>
+        /// A chromatogram channel of the 3D channel at one wave (the mean over the band of the
+        /// given width); an existing channel passed in is filled instead of a new one.
+        /// </summary>
+        public static Channel CreatePDAChannel(FixChannel3D channel3D, double wave, double width, Channel channel = null)
+        {
+            return CreatePDAChannelEx(channel3D, wave, width, double.NaN, double.NaN, channel);
+        }
+
+        /// <summary>
+        /// As CreatePDAChannel, less the mean over the suppression band; a NaN suppression wave
+        /// gives the plain channel.
+        /// </summary>
+        public static Channel CreatePDAChannelEx(FixChannel3D channel3D, double wave, double width,
+            double suppresionWave, double suppresionWidth, Channel channel = null)
+        {
+            channel = channel ?? new Channel();
+            var data = new List<double>();
+            if (double.IsNaN(suppresionWave))
+            {
+                channel3D.FillScanData(wave, width, data);
+                channel.Name = string.Format("{0} {1:0.#}", channel3D.Name, wave);
+            }
+            else
+            {
+                channel3D.FillScanDataEx(wave, width, suppresionWave, suppresionWidth, data);
+                channel.Name = string.Format("{0} {1:0.#}-{2:0.#}", channel3D.Name, wave, suppresionWave);
+            }
+            channel.DetectorType = "PDA";
+            channel.IsIntegrable = true;
+            channel.SetPDAValue(wave);
+            channel.SetPDAWidth(width);
+            channel.SetPDASuppresionValue(suppresionWave);
+            channel.SetPDASuppresionWidth(suppresionWidth);
+            channel.Samples.StartTime = channel3D.StartTime;
+            channel.Samples.Frequency = channel3D.Frequency;
+            channel.Samples.Data = data;
+            return channel;
+        }
+
+        /// <summary>
+        /// Copies the name, PDA settings and points of one PDA channel into another.
+        /// </summary>
+        public static void CopyPDAChannel(Channel source, Channel destination)
+        {
+            if (ReferenceEquals(source, destination))
+            {
+                return;
+            }
+            destination.Name = source.Name;
+            destination.DetectorType = source.DetectorType;
+            destination.IsIntegrable = source.IsIntegrable;
+            destination.SetPDAValue(source.GetPDAValue());
+            destination.SetPDAWidth(source.GetPDAWidth());
+            destination.SetPDASuppresionValue(source.GetPDASuppresionValue());
+            destination.SetPDASuppresionWidth(source.GetPDASuppresionWidth());
+            destination.Samples.StartTime = source.Samples.StartTime;
+            destination.Samples.Frequency = source.Samples.Frequency;
+            destination.Samples.Data = source.Samples.Data;
+        }
+
         private static void WriteArray(BinaryWriter writer, float[] values)
         {
             writer.Write(values == null ? -1 : values.Length);

@@ -8,4 +8,20 @@ namespace Welnovel.Converter.Common.CommonControls
     /// </summary>
     public delegate void ChromatogramsFilterEventHandler(
         object sender, ChromatogramsFilterEventArgs e);
+
+    /// <summary>
+    /// Asks whether one chromatogram is shown; it is unless a handler sets Accepted to false.
+    /// </summary>
+    public class ChromatogramsFilterEventArgs : EventArgs
+    {
+        public ChromatogramsFilterEventArgs(ChromatogramBase chromatogram)
+        {
+            Chromatogram = chromatogram;
+            Accepted = true;
+        }
+
+        public ChromatogramBase Chromatogram { get; private set; }
+
+        public bool Accepted { get; set; }
+    }
 }

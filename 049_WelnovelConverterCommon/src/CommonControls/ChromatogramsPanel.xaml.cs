@@ -429,23 +429,23 @@ namespace Welnovel.Converter.Common.CommonControls
 					// Filter keys are localized column header texts, matching the combo box Tag
 					// bound to the header content. The "All" value lets every record pass for that
 					// column.
-					if (filter.Key == Resources.DialogWindow_GrdChromatograms_SampleColumn)
+					if (filter.Key == Properties.Resources.DialogWindow_GrdChromatograms_SampleColumn)
 					{
-						if (filter.Value != Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Sample != filter.Value)
+						if (filter.Value != Properties.Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Sample != filter.Value)
 						{
 							result = false;
 						}
 					}
-					else if (filter.Key == Resources.DialogWindow_GrdChromatograms_AnalystColumn)
+					else if (filter.Key == Properties.Resources.DialogWindow_GrdChromatograms_AnalystColumn)
 					{
-						if (filter.Value != Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Analyst != filter.Value)
+						if (filter.Value != Properties.Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Analyst != filter.Value)
 						{
 							result = false;
 						}
 					}
-					else if (filter.Key == Resources.DialogWindow_GrdChromatograms_PurposeColumn)
+					else if (filter.Key == Properties.Resources.DialogWindow_GrdChromatograms_PurposeColumn)
 					{
-						if (filter.Value != Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Purpose != filter.Value)
+						if (filter.Value != Properties.Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Purpose != filter.Value)
 						{
 							result = false;
 						}
@@ -649,7 +649,7 @@ namespace Welnovel.Converter.Common.CommonControls
 
 		private void DeleteCommandExecute(object obj)
 		{
-			if (MessageBox.Show(Resources.DialogWindow_DeleteCommandExecute_DeleteChromatograms, Resources.DialogWindow_DeleteCommandExecute_DeletingChromatograms,
+			if (MessageBox.Show(Properties.Resources.DialogWindow_DeleteCommandExecute_DeleteChromatograms, Properties.Resources.DialogWindow_DeleteCommandExecute_DeletingChromatograms,
 							  MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) != MessageBoxResult.Yes)
 		    {
 		        return;

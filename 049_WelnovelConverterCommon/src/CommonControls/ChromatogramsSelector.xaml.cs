@@ -18,7 +18,6 @@ using System.Windows.Threading;
 using Welnovel.Converter.CommonTypes;
 using Welnovel.Converter.CommonTypes.CommonPlugins;
 using Welnovel.Converter.CommonTypes.Helpers;
-using Welnovel.Converter.CommonTypes.Logging;
 using Welnovel.Converter.CommonTypes.Visual;
 using Welnovel.Converter.Common.CommonControls.Grouping;
 using Welnovel.Converter.Common.Helpers;

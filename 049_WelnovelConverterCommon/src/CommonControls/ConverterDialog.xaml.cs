@@ -62,7 +62,7 @@ namespace Welnovel.Converter.Common.CommonControls
         private void CreateProjectCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute =
-                CommonPlugins.PluginsManager.Instance.Plugins.Any(pl => pl.ProjectTypeId == FolderProjectTypeId);
+                CommonTypes.CommonPlugins.PluginsManager.Instance.Plugins.Any(pl => pl.ProjectTypeId == FolderProjectTypeId);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Welnovel.Converter.Common.CommonControls
         /// </summary>
         private void CreateProjectExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            var referenceProject = CommonPlugins.PluginsManager.Instance.Plugins
+            var referenceProject = CommonTypes.CommonPlugins.PluginsManager.Instance.Plugins
                 .FirstOrDefault(pl => pl.ProjectTypeId == FolderProjectTypeId) as IBasicProjectPlugin;
             if (referenceProject == null) {
                 return;
@@ -98,7 +98,7 @@ namespace Welnovel.Converter.Common.CommonControls
             try {
 
                 var referenceProject =
-                    CommonPlugins.PluginsManager.Instance.Plugins.FirstOrDefault(
+                    CommonTypes.CommonPlugins.PluginsManager.Instance.Plugins.FirstOrDefault(
                                                                                     pl =>
                                                                                     pl.ProjectTypeId ==
                                                                                     FolderProjectTypeId) as

@@ -21,7 +21,7 @@ namespace Welnovel.Converter.Common.CommonControls
         /// </summary>
         private static ProjectBase _result;
 
-        public static ProjectBase Execute(IList source)
+        public static ProjectBase Execute(IList source = null)
         {
             var dlg = new DialogSend();
             dlg.ShowDialog();
@@ -72,7 +72,7 @@ namespace Welnovel.Converter.Common.CommonControls
                 mapiWrapper.Attach(file);
             }
 
-            mapiWrapper.Send(Resources.DialogSend_ChromatogramForChack, "", true);
+            mapiWrapper.Send(Properties.Resources.DialogSend_ChromatogramForChack, "", true);
 
             // Files are deleted only after Send returns, so the attachments still exist while they
             // are read.

@@ -620,7 +620,7 @@ namespace Welnovel.Converter.Common.CommonControls
         /// </summary>
         private void DeleteCommandExecute(object obj)
         {
-            if (MessageBox.Show(Resources.DialogWindow_DeleteCommandExecute_DeleteChromatograms, Resources.DialogWindow_DeleteCommandExecute_DeletingChromatograms, 
+            if (MessageBox.Show(Properties.Resources.DialogWindow_DeleteCommandExecute_DeleteChromatograms, Properties.Resources.DialogWindow_DeleteCommandExecute_DeletingChromatograms, 
                 MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) !=MessageBoxResult.Yes)
                 return;
 
@@ -703,8 +703,8 @@ namespace Welnovel.Converter.Common.CommonControls
 
         private void DeleteProjectCommandExecute(object obj)
         {
-            if (MessageBox.Show(string.Format(Resources.DialogWindow_DeleteProjectCommandExecute_DeleteProject, _project.Path),
-            Resources.DialogWindow_DeleteProjectCommandExecute_ProjectDeleting, 
+            if (MessageBox.Show(string.Format(Properties.Resources.DialogWindow_DeleteProjectCommandExecute_DeleteProject, _project.Path),
+            Properties.Resources.DialogWindow_DeleteProjectCommandExecute_ProjectDeleting, 
                 MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) != MessageBoxResult.Yes)
                 return;
             // The project is closed before the parent manager deletes it by path. The presenter's
@@ -801,19 +801,19 @@ namespace Welnovel.Converter.Common.CommonControls
             {
                 foreach (var filter in _filters)
                 {
-                    if (filter.Key == Resources.DialogWindow_GrdChromatograms_SampleColumn)
+                    if (filter.Key == Properties.Resources.DialogWindow_GrdChromatograms_SampleColumn)
                     {
-                        if (filter.Value != Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Sample != filter.Value)
+                        if (filter.Value != Properties.Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Sample != filter.Value)
                             availableFilter = false;
                     }
-                    else if (filter.Key == Resources.DialogWindow_GrdChromatograms_AnalystColumn)
+                    else if (filter.Key == Properties.Resources.DialogWindow_GrdChromatograms_AnalystColumn)
                     {
-                        if (filter.Value != Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Analyst != filter.Value)
+                        if (filter.Value != Properties.Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Analyst != filter.Value)
                             availableFilter = false;
                     }
-                    else if (filter.Key == Resources.DialogWindow_GrdChromatograms_PurposeColumn)
+                    else if (filter.Key == Properties.Resources.DialogWindow_GrdChromatograms_PurposeColumn)
                     {
-                        if (filter.Value != Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Purpose != filter.Value)
+                        if (filter.Value != Properties.Resources.DialogWindow_CollectionViewSourceFilter_All && chromatogram.Purpose != filter.Value)
                             availableFilter = false;
                     }
                     else if (filter.Key == "Method")

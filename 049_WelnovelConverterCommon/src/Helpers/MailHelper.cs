@@ -5,6 +5,7 @@ using Welnovel.Chromatogram.Manager.Helpers;
 using System.IO.Packaging;
 using System.Linq;
 using Welnovel.Converter.Common.Properties;
+using Welnovel.Chromatogram.Manager.Helpers;
 using Welnovel.Converter.Common.Utils;
 
 namespace Welnovel.Converter.Common.Helpers

@@ -11,8 +11,9 @@ using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Manager.Helpers;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
+using Process = System.Diagnostics.Process;
 
-namespace Export2XML
+namespace Export2TXTAgilent
 {
     [PluginExport("Rennodex.Chromatogram.Export2TXTAgilent")]
     public class Export2Xml : BaseProcess

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using Welnovel.Logger.Enums;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Periphery.FirmwareLoader.Services;
 

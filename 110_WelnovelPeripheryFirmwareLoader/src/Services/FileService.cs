@@ -69,7 +69,7 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
 
             firmware.Data = BytesReadHelper.ReadBytes(stream, firmware.DataSize);
             firmware.Crc = (uint)BytesReadHelper.ReadInt(stream);
-            // The CRC is checked over the stream from offset 4, so it excludes the magic key.
+            // The CRC covers the whole stream but its last 4 bytes, the stored CRC itself.
             if (firmware.Crc != CrcHelper.GetRcr32(stream, 4))
             {
                 _logService.WriteLog("Error", Resource.FirmwareLoader_ОшибкаCRC);
@@ -148,8 +148,7 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
             }
             var bytes = firmware.ToBytes();
             stream.Write(bytes, 0, bytes.Length);
-            // The CRC is taken over what was just written from offset 4, matching the check in
-            // CheckSave.
+            // The CRC is taken over everything just written, which is what CheckSave checks.
             stream.Write(BitConverter.GetBytes(CrcHelper.GetRcr32(stream, 0)), 0, 4);
             stream.Close();
             _logService.WriteLog("Info", string.Format(Resource.FirmwareLoader_ПрошивкаСохранена,filePath));

@@ -5,7 +5,9 @@ using System.Linq;
 namespace Welnovel.Panel.Common.Helpers
 {
     /// <summary>
-    /// CRC-16 of FrameProcessor frames (polynomial 0xA001, start 0xFFFF), appended low byte first.
+    /// CRC-16 of the C0 ... C1 frames (FrameProcessor, periphery connections): CRC-16/X-25, reflected
+    /// polynomial 0x8408, start 0xFFFF, result inverted, appended low byte first. The periphery probe
+    /// C0 01 F1 E1 C1 is the byte 01 with its CRC 0xE1F1.
     /// </summary>
     public static class Crc
     {
@@ -16,9 +18,9 @@ namespace Welnovel.Panel.Common.Helpers
             {
                 crc ^= b;
                 for (var bit = 0; bit < 8; bit++)
-                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
+                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0x8408) : (ushort)(crc >> 1);
             }
-            return crc;
+            return (ushort)~crc;
         }
 
         /// <summary>

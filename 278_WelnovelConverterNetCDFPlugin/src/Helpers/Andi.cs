@@ -8,7 +8,7 @@ namespace Welnovel.Converter.NetCDFPlugin.Helpers
     /// ANDI names for dimensions, attributes and variables, plus helpers that set up a NetCDF file
     /// for writing.
     /// </summary>
-    static class Andi
+    public static class Andi
     {
         //Dimensions
         public const string String2 = "_2_byte_string";

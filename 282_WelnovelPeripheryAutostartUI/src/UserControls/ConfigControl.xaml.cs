@@ -33,7 +33,7 @@ namespace Welnovel.Periphery.Autostart.UI.UserControls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.Maximized; }
+            get { return VisibilityType.Always; }
         }
 
         public IEnumerable<IPluginCommand> Commands

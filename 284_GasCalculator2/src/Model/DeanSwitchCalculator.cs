@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using GasCalculator2.Helpers;
+using Welnovel.Analytic31.CommonClasses;
 
 namespace GasCalculator2.Model
 {

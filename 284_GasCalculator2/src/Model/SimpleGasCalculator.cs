@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GasCalculator2.Helpers;
+using Welnovel.Analytic31.CommonClasses;
 
 namespace GasCalculator2.Model
 {

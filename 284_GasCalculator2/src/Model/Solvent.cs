@@ -1,5 +1,6 @@
 using System;
 using GasCalculator2.Helpers;
+using Welnovel.Analytic31.CommonClasses;
 
 namespace GasCalculator2.Model
 {

@@ -1,0 +1,44 @@
+using System.Threading;
+using Welnovel.Analytic31.WorkThreads;
+using Xunit;
+
+namespace Welnovel.Analytic31.Tests
+{
+    public class WorkThreadsTests
+    {
+        [Fact]
+        public void TaskRunsTheActionAndThenItsCompletionWithTheParameter()
+        {
+            var task = new SingleTask("test");
+            var completed = new ManualResetEvent(false);
+            object ranWith = null, completedWith = null;
+
+            task.Run("job", p => ranWith = p, p => { completedWith = p; completed.Set(); });
+
+            Assert.True(completed.WaitOne(5000));
+            Assert.Equal("job", ranWith);
+            Assert.Equal("job", completedWith);
+        }
+
+        [Fact]
+        public void TaskPastItsTimeOutIsReportedAbortedAndNeverCompleted()
+        {
+            var task = new SingleTask("timeout");
+            var release = new ManualResetEvent(false);
+            var aborted = new ManualResetEvent(false);
+            var completed = false;
+            bool? byTimeOut = null;
+            object abortedWith = null;
+
+            task.Run("job", p => release.WaitOne(5000), p => completed = true,
+                (sender, param, timeOut) => { byTimeOut = timeOut; abortedWith = param; aborted.Set(); }, 100);
+
+            Assert.True(aborted.WaitOne(5000));
+            Assert.True(byTimeOut);
+            Assert.Equal("job", abortedWith);
+            release.Set();
+            SpinWait.SpinUntil(() => !task.IsRunning, 5000);
+            Assert.False(completed);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using Export2ExcelStream;
+using OfficeOpenXml;
+using Welnovel.Chromatogram.Model;
+using Welnovel.Chromatogram.Model.Helpers;
+using Xunit;
+
+namespace Welnovel.Exports.Tests
+{
+    public class ReportExportTests : Exports
+    {
+        /// <summary>
+        /// The HTML export class draws its PNG charts with WPF controls, so Mono cannot load it; the settings
+        /// under it, which install the report template into the data root on first use, load no WPF type.
+        /// </summary>
+        [Fact]
+        public void HtmlSettingsInstallTheShippedTemplate()
+        {
+            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = Processed() } };
+            var settings = new Export2HTML.Export2HTMLSettings(Export2HTML.Export2HTML.id, data, new Extras());
+
+            var shipped = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Templates", "Export2HTML", "Template.html"));
+            Assert.Equal(Path.Combine(Analytic3DataPath.Templates, "Export2HTML\\Template.html"), settings.TemplateHtml);
+            Assert.Equal(shipped, File.ReadAllText(settings.TemplateHtml));
+            Assert.Contains("[Peaks]", shipped);
+            Assert.Contains("[Chromatogram]", shipped);
+        }
+
+        [Fact]
+        public void ExcelStreamAddsOneRowPerAnalysisAndKeepsMinMaxAverage()
+        {
+            var parameters = Serializer.SerializeToBase64String(new ObservableCollection<ExportParam>
+            {
+                new ExportParam { Type = Export2ExcelStream.Export2ExcelStream.ParamSampleName, Header = "Sample", Value = "" },
+                new ExportParam { Type = Export2ExcelStream.Export2ExcelStream.ParamPeakConc, Header = "CH4", Value = "CH4|FID" },
+            });
+            foreach (var run in new[] { Tuple.Create(0, 2.5), Tuple.Create(1, 3.5), Tuple.Create(1, 1.5) })
+            {
+                var chromatogram = Processed(run.Item2);
+                chromatogram.AnalyseDate = AnalyseDate.AddHours(run.Item1);
+                Run(chromatogram, Export2ExcelStream.Export2ExcelStream.id, Set("ExportParams", parameters));
+            }
+
+            // The file name comes from the default pattern under the reports folder.
+            using (var package = new ExcelPackage(new FileInfo(Path.Combine(Analytic3DataPath.Reports, "MyData.xlsx"))))
+            {
+                var sheet = package.Workbook.Worksheets["Data"];
+                Assert.Equal("Sample", sheet.Cells[2, 2].Value);
+                Assert.Equal("CH4", sheet.Cells[2, 3].Value);
+                // The re-run of the second analysis rewrote its row instead of adding one.
+                Assert.Equal(9, sheet.Dimension.End.Row);
+                Assert.Equal(AnalyseDate, DateTime.FromOADate((double)sheet.Cells[8, 1].Value));
+                Assert.Equal("Air", sheet.Cells[8, 2].Value);
+                Assert.Equal(2.5, sheet.Cells[8, 3].Value);
+                Assert.Equal(1.5, sheet.Cells[9, 3].Value);
+                // Minimum with its date, maximum with its date, average.
+                Assert.Equal(1.5, sheet.Cells[3, 3].Value);
+                Assert.Equal(AnalyseDate.AddHours(1), DateTime.FromOADate((double)sheet.Cells[4, 3].Value));
+                Assert.Equal(2.5, sheet.Cells[5, 3].Value);
+                Assert.Equal(2.0, sheet.Cells[7, 3].Value);
+            }
+        }
+    }
+}
