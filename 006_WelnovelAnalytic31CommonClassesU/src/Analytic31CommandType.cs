@@ -44,7 +44,43 @@ namespace Welnovel.Analytic31.CommonClasses.UI
         /// <summary>
         /// Поиск масс-спектров с указанными параметрами.
         /// </summary>
-        SpectrManualSearch
+        SpectrManualSearch,
+        Button,
+        CacheOpen,
+        Calculate,
+        CanExecuteRequery,
+        ChangeSettings,
+        Command,
+        Common,
+        CopyData,
+        Default,
+        Edit,
+        ExportForEdit,
+        File,
+        FitChromatogramInWindow,
+        GraphAndChannelSetup,
+        Identification,
+        MenuSetup,
+        OpenAnalyze,
+        OpenSetupWindow,
+        Operation,
+        Property,
+        RemoveTrace,
+        Settings,
+        SettingsSelectedTriangleType,
+        ShowFullSetup,
+        ShowSettingsWindow,
+        ShowSetupWindow,
+        SpectrSettings,
+        Standart,
+        SwitchLevels,
+        SwitchWindow,
+        Tab,
+        TableSetup,
+        Test,
+        Tool,
+        UserDependable,
+        ViewAll
     }
 
 }

@@ -53,19 +53,19 @@ namespace Welnovel.Analytic31.MDL
             var loadedResult = LoadChromatograms(param, Settings.GroupsInfo);
             // At least seven spiked runs are required because the Student table starts at seven;
             // fewer leaves the result with only Error set and Components null.
-            if (loadedResult == null || loadedResult.Chromatograms.Count(a => a.Purpose != ChromatogramPurpose.Blank) < 7)
+            if (loadedResult == null || loadedResult.Chromatograms.Count(a => a.Purpose != ChromatogramPurpose.Baseline) < 7)
             {
                 result.Error = Properties.Resources.MDLExtension_Calculate_The_number_of_spiked_chromatograms_must_be_at_least_7;
                 return;
             }
             var components = new List<MDLComponent>();
             result.Components = components;
-            var spikeChroms = loadedResult.Chromatograms.Where(a => a.Purpose != ChromatogramPurpose.Blank).ToArray();
+            var spikeChroms = loadedResult.Chromatograms.Where(a => a.Purpose != ChromatogramPurpose.Baseline).ToArray();
             foreach (var chromatogram in spikeChroms)
                 foreach (var peak in chromatogram.AllPeaks(true))
                     GetComponent(components, peak).AddInfo(peak, chromatogram);
 
-            var blankChroms = loadedResult.Chromatograms.Where(a => a.Purpose == ChromatogramPurpose.Blank).ToArray();
+            var blankChroms = loadedResult.Chromatograms.Where(a => a.Purpose == ChromatogramPurpose.Baseline).ToArray();
             foreach (var chromatogram in blankChroms)
                 foreach (var peak in chromatogram.AllPeaks(true))
                     GetComponent(components, peak).AddBlankInfo(peak, chromatogram);

@@ -57,7 +57,7 @@ namespace Welnovel.Analytic31.CalculationMiddle
             {
                 return null;
             }
-            var result = LoadChromatograms(param, ((SelectionInfo)settings).GroupsInfo, LoadOptions.Component);
+            var result = LoadChromatograms(param, ((SelectionInfo)settings).GroupsInfo, LoadOptions.Full);
             State = Resources.CalcMiddle_Calculate_Загрузка_завершена;
             if (param.NeedAbort)
                 return null;

@@ -21,7 +21,7 @@ namespace Welnovel.Analytic31.CalculationMiddle
         /// </summary>
         public CalculationMiddleSettings()
         {
-            Init(v => Resources.CalculationMiddleSettings_CalculationMiddleSettings_Выберите_хроматограммы_для_расчёта, (int) LoadOptions.Component);
+            Init(v => Resources.CalculationMiddleSettings_CalculationMiddleSettings_Выберите_хроматограммы_для_расчёта, (int) LoadOptions.Full);
 
             CalcMiddleSettings = new CalcMiddleSettings();
         }

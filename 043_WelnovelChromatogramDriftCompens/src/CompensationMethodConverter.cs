@@ -8,15 +8,15 @@ namespace Welnovel.Chromatogram.DriftCompensation.Process.UI
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {           
-            // True only for Average; any other method or a non-method value, including null, shows
+            // True only for SimDist; any other method or a non-method value, including null, shows
             // unchecked.
-            return value is DriftCompensationMethod && (DriftCompensationMethod)value == DriftCompensationMethod.Average;
+            return value is DriftCompensationMethod && (DriftCompensationMethod)value == DriftCompensationMethod.SimDist;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only a boxed true maps to Average; false, null or any other value maps to BaseLine.
-            return true.Equals(value) ? DriftCompensationMethod.Average : DriftCompensationMethod.BaseLine;
+            // Only a boxed true maps to SimDist; false, null or any other value maps to Default.
+            return true.Equals(value) ? DriftCompensationMethod.SimDist : DriftCompensationMethod.Default;
         }
     }
 }

@@ -107,7 +107,7 @@ namespace Welnovel.Analytic31.CommonClasses
         /// </summary>
         public static string Version { get; set; }
 
-        public static string ToHex(byte[] ar)
+        public static string ToHex(this byte[] ar)
         {
             if (ar == null)
             {
@@ -133,6 +133,14 @@ namespace Welnovel.Analytic31.CommonClasses
         }
 
         /// <summary>
+        /// Replaces every occurrence once (no rescan); null or empty text comes back as it is.
+        /// </summary>
+        public static string ReplaceEx(this string source, string oldValue, string newValue)
+        {
+            return string.IsNullOrEmpty(source) ? source : source.Replace(oldValue, newValue);
+        }
+
+        /// <summary>
         /// Applies func to a value that is not null; a null value gives the result's default.
         /// </summary>
         public static TResult Yield<T, TResult>(this T value, Func<T, TResult> func) where T : class
@@ -150,7 +158,7 @@ namespace Welnovel.Analytic31.CommonClasses
             return defValue;
         }
 
-        public static string ToHexShort(byte[] ar)
+        public static string ToHexShort(this byte[] ar)
         {
             if (ar == null)
             {
@@ -1751,7 +1759,7 @@ using Welnovel.Analytic31.CommonClasses;
             return match.Success;
         }
 
-        public static Regex MaskToRegex(string pattern)
+        public static Regex MaskToRegex(this string pattern)
         {
             return MaskToRegex(pattern.ToLower(), RegexOptions.CultureInvariant);
         }
@@ -1838,7 +1846,7 @@ using Welnovel.Analytic31.CommonClasses;
             return value.Substring(FilePrefix.Length);
         }
 
-        public static string Prefix(string value)
+        public static string Prefix(this string value)
         {
             return string.IsNullOrEmpty(value) || value.StartsWith(FilePrefix)
                        ? value
@@ -2005,7 +2013,7 @@ using Welnovel.Analytic31.CommonClasses;
             }
             return sb.Length <= 1 ? String.Empty : sb.ToString(0, sb.Length - 1);
         }
-        public static IEnumerable<string> StringToValues(string value)
+        public static IEnumerable<string> StringToValues(this string value)
         {
             if (String.IsNullOrEmpty(value))
             {

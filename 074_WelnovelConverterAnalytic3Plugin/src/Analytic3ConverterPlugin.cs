@@ -211,7 +211,7 @@ namespace Welnovel.Converter.Analytic3Plugin
       var analytic3 = chromatogram as Analytic3Chromatogram;
       //Если обьект исходно был Analytic3, то отдаем Native
       if (analytic3 != null)
-        return ChromatogramPackageSerializer.Deserialize(analytic3.Path, saveCalibrationChromatograms || saveCalculationChromatograms ? ChromatogramPackageDepth.Full : ChromatogramPackageDepth.Base);
+        return ChromatogramPackageSerializer.Deserialize(analytic3.Path, saveCalibrationChromatograms || saveCalculationChromatograms ? ChromatogramPackageDepth.FullPackage : (ChromatogramPackageDepth.FullPackage & ~ChromatogramPackageDepth.ExtraChromatograms));
 
       //Еcли обьект другого типа
       if (!saveCalibrationChromatograms)

@@ -385,7 +385,7 @@ namespace Welnovel.Converter.Analytic3Plugin
         public override IEnumerable<string> GetChannelsNames(string chrmatogram)
         {
             var results=new List<string>();
-            var package = ChromatogramPackageSerializer.Deserialize(chrmatogram, ChromatogramPackageDepth.LoadFileHeader | ChromatogramPackageDepth.LoadChannels);
+            var package = ChromatogramPackageSerializer.Deserialize(chrmatogram, ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Samples);
             if (package == null) return results;
             results.AddRange(package.Chromatogram.Channels.Where(ch =>ch.IsIntegrable).Select(ch => ch.Name));
             return results;
@@ -396,8 +396,8 @@ namespace Welnovel.Converter.Analytic3Plugin
             var fileName = (string) obj;
             if (!File.Exists(fileName)) return;
             var selectedChromatograms=Chromatograms.Where(chromatogram=>chromatogram.IsSelected);
-            const ChromatogramPackageDepth depth = ChromatogramPackageDepth.LoadFileHeader | ChromatogramPackageDepth.LoadChannels |
-                ChromatogramPackageDepth.LoadPeaks | ChromatogramPackageDepth.LoadMarkers;
+            const ChromatogramPackageDepth depth = ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Samples |
+                ChromatogramPackageDepth.Peaks | ChromatogramPackageDepth.Markers;
             var sourcePackage = ChromatogramPackageSerializer.Deserialize(fileName, depth);
             var sourceFull = sourcePackage.Chromatogram;
             foreach (var selectedChromatogram in selectedChromatograms)

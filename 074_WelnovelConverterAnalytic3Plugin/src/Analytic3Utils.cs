@@ -16,7 +16,18 @@ namespace Welnovel.Converter.Analytic3Plugin
     /// Статические члены класса позволяют выполнять действия системного характера по работе с данными, передаваемыми в качестве параметров.
     /// </remarks>
     /// </summary>
-    internal class Analytic3Utils
+    internal static class Analytic3Utils
     {
+        /// <summary>
+        /// The path itself when no file stands there, else the first free "name (n).ext" beside it.
+        /// </summary>
+        public static string ToUniqueFileName(this string path)
+        {
+            var result = path;
+            for (var i = 1; System.IO.File.Exists(result); i++)
+                result = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(path) ?? "",
+                    string.Format("{0} ({1}){2}", System.IO.Path.GetFileNameWithoutExtension(path), i, System.IO.Path.GetExtension(path)));
+            return result;
+        }
     }
 }

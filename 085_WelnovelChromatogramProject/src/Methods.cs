@@ -241,7 +241,16 @@ namespace Welnovel.Chromatogram.Project
 
       handler = GuiChanged;
       if (handler != null)
-        Application.Current.Dispatcher.Invoke(handler);
+        InvokeInGui(handler);
+    }
+
+    /// <summary>
+    /// Runs the handler on the WPF application's thread; kept apart so that without GUI handlers
+    /// no WPF assembly is needed.
+    /// </summary>
+    private static void InvokeInGui(Action handler)
+    {
+      Application.Current.Dispatcher.Invoke((Delegate)handler);
     }
 
     public event PropertyChangedEventHandler PropertyChanged;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Analytic31.CustomProcessBase

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Welnovel.Panel.Peripheral.Common.UI;
-using Welnovel.Periphery.Common;
 using Welnovel.PeripheryPlugin.Common.Properties;
 using Welnovel.Periphery.ASCommon;
 

@@ -178,36 +178,36 @@ namespace Welnovel.PeripheryPlugin.Common.UI
           
         private void Mark(ControlInfo info, ParameterInfoStates state, string toolTip)
         {
-            // The state is stored so that TryCorrect only acts on controls marked NotValid.
+            // The state is stored so that TryCorrect only acts on controls marked Error.
             info.State = state;
             switch (state)
             {
                 case ParameterInfoStates.Unknown:
-                // Hide is drawn like Unknown and stays visible; only LockedHide collapses the
-                // control.
-                case ParameterInfoStates.Hide:
+                // Visible is drawn like Unknown; only Hidden collapses the control.
+                case ParameterInfoStates.Visible:
                     Mark(info, Brushes.Black, toolTip, false, true);
                     break;
 
-                case ParameterInfoStates.NotValid:
+                case ParameterInfoStates.Error:
                     Mark(info, Brushes.Red, toolTip, false, true);
                     break;
 
-                case ParameterInfoStates.Valid:
+                case ParameterInfoStates.Normal:
                     Mark(info, Brushes.Green, toolTip, false, true);
                     break;
 
-                case ParameterInfoStates.Warning:
+                case ParameterInfoStates.Maximum:
+                case ParameterInfoStates.Minimum:
                     Mark(info, Brushes.Blue, toolTip, false, true);
                     break;
 
-                case ParameterInfoStates.LockedNotValid:
-                    // LockedNotValid disables input controls; labels cannot be disabled and only
-                    // turn grey.
+                case ParameterInfoStates.ReadOnly:
+                    // ReadOnly disables input controls; labels cannot be disabled and only turn
+                    // grey.
                     Mark(info, Brushes.DarkGray, toolTip, true, true);
                     break;
 
-                case ParameterInfoStates.LockedHide:
+                case ParameterInfoStates.Hidden:
                     Mark(info, Brushes.DarkGray, toolTip, false, false);
                     break;
             }
@@ -313,8 +313,8 @@ namespace Welnovel.PeripheryPlugin.Common.UI
             var parameterInfo = tb.Tag as ControlInfo;
             if (parameterInfo == null)
                 return;
-            // Only NotValid triggers correction; Warning and locked states are left as they are.
-            if (parameterInfo.State == ParameterInfoStates.NotValid)
+            // Only Error triggers correction; range and read-only states are left as they are.
+            if (parameterInfo.State == ParameterInfoStates.Error)
                 Correct(parameterInfo);
         }
 

@@ -46,6 +46,6 @@ namespace Welnovel.PeripheryPlugin.Common.UI
             return new PluginCommand(executed, canExecute, hint) { Icon = icon, DisabledIcon = disabledIcon };
         }
 
-        string IPluginCommand.Name { set { Name = value; } }
+        string IPluginCommand.Name { get { return Name; } set { Name = value; } }
     }
 }

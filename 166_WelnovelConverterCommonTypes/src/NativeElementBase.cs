@@ -49,7 +49,7 @@ namespace Welnovel.Converter.CommonTypes
 		protected abstract object SelfFromNative(object source, object parentResult);
 
 
-		public virtual object ToNative(object target, object parentResult = null)
+		public virtual object ToNative(object target = null, object parentResult = null)
 		{
 			var savingResult = SelfToNative(target, parentResult);
 			// Parent is skipped so a child does not recurse back into its owner. Each child

@@ -12,6 +12,22 @@ namespace Welnovel.Analytic31.Calculation
         /// <summary>
         /// Тип, для которого нет редактора настроек.
         /// </summary>
-        NoSettingsEditor
+        NoSettingsEditor,
+        // The kinds the extensions' settings name (SettingsType of each BaseSettings).
+        Base,
+        Common,
+        Calculation,
+        Calibration,
+        Chromatogram,
+        GroupsWithoutChannels,
+        ForProjectGroups,
+        AnalysisWithCharacteristic,
+        Additionally,
+        Plainer,
+        Int,
+        /// <summary>
+        /// Settings shown but not edited; saved without an editor (CalculationView.SaveNoEditorSettings).
+        /// </summary>
+        ReadOnly
     }
 }

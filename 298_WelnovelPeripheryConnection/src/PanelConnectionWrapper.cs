@@ -1,4 +1,5 @@
 using System;
+using Welnovel.Panel.Common.Helpers;
 
 namespace Welnovel.Periphery.Connection
 {

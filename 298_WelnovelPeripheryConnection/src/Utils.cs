@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Welnovel.Panel.Common.Helpers;
 
 namespace Welnovel.Periphery.Connection
 {

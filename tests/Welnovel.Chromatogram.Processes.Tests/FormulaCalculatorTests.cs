@@ -6,7 +6,7 @@ namespace Welnovel.Chromatogram.Processes.Tests
 {
     public class FormulaCalculatorTests
     {
-        [Fact(Skip = "046 Utils cannot initialise without an entry assembly (request to a31core)")]
+        [Fact]
         public void ComputesTheUserFormulasOfTheChromatogram()
         {
             var chromatogram = Signals.Chromatogram(Signals.Channel("FID"));

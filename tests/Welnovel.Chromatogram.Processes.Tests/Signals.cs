@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
-using Xunit;
-
-// The process engine, its messages and the data root are shared by the whole program.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Welnovel.Chromatogram.Processes.Tests
 {
@@ -64,6 +62,22 @@ namespace Welnovel.Chromatogram.Processes.Tests
             foreach (var channel in channels)
                 chromatogram.Channels.Add(channel);
             return chromatogram;
+        }
+
+        /// <summary>
+        /// The process plugins (*.Process.dll) of the program folder, handed to the engine as the
+        /// Analytic 3.1 start does (the tests run in the test host's domain, whose base folder is not
+        /// the program folder).
+        /// </summary>
+        static Signals()
+        {
+            var folder = Path.GetDirectoryName(typeof(Signals).Assembly.Location);
+            var plugins = Directory.GetFiles(folder, "*.Process.dll")
+                .SelectMany(file => Assembly.LoadFrom(file).GetTypes())
+                .Where(type => typeof(IProcessPlugin).IsAssignableFrom(type) && !type.IsAbstract)
+                .Select(type => (IProcessPlugin)Activator.CreateInstance(type))
+                .ToArray();
+            PluginFactory.Processes.ReInitPlugins(Array.AsReadOnly(plugins), Array.AsReadOnly(new string[0]));
         }
 
         /// <summary>Runs the queue as the program does and fails on any error the processes logged.</summary>

@@ -6,6 +6,8 @@ using System.Reflection;
 using FirebirdSql.Data.FirebirdClient;
 using Welnovel.Chromatogram.CdfConverter.Process.Chromatogram;
 using Welnovel.Chromatogram.Manager;
+using Welnovel.Chromatogram.Project;
+using Welnovel.Chromatogram.Project.Helpers;
 using Welnovel.Converter.Analytic2Plugin;
 using Welnovel.Converter.Analytic2Plugin.DataClasses;
 using Welnovel.Converter.CommonTypes;
@@ -190,6 +192,9 @@ namespace Welnovel.Converter.Tests
                 Assert.Equal("Иванов", listed.Analyst);
                 Assert.Equal("Газ", listed.Sample);
                 Assert.Equal(new DateTime(2020, 3, 2, 14, 5, 9), listed.Date);
+                // The project's polling thread queries once after loading and then sleeps 5 s;
+                // closing waits for that pause, as Close does not stop a query in flight.
+                System.Threading.Thread.Sleep(1000);
                 project.Close();
 
                 // Opened on its own connection, as the plugin opens one chromatogram: the project's
@@ -234,6 +239,34 @@ namespace Welnovel.Converter.Tests
             Assert.Equal("Иванов", exported.Analyst);
             Assert.Equal(new[] { 1.0, 2.0, 5.0, 2.0, 1.0 }, ((ChannelBase)exported.Channels.Single()).Samples);
             project.Close();
+        }
+
+        [Fact]
+        public void ChromatogramsMovedIntoAnAnalytic3ProjectReadBack()
+        {
+            var cdf = new NetCDFProject(Folder("cdf"));
+            WriteCdf(cdf.Path);
+            Analytic3DataPath.TmpRoot = Folder("Analytic 3");
+            string folder;
+            using (var created = ProjectManager.CreateProject("Test"))
+                folder = created.Path;
+            var target = PluginProject("Analytic3Plugin", "Welnovel.Converter.Analytic3Plugin.Analytic3Project", folder);
+            var chromatograms = cdf.ChromatogramsExt.ToList();
+
+            target.ReceiveChromatograms(chromatograms, null);
+            target.Close();
+
+            Assert.All(chromatograms, Assert.Null);
+            var project = PluginProject("Analytic3Plugin", "Welnovel.Converter.Analytic3Plugin.Analytic3Project", folder);
+            var chromatogram = Single(project);
+            Assert.Equal("Иванов", chromatogram.Analyst);
+            Assert.Equal("Газ", chromatogram.Sample);
+            var channel = (ChannelBase)chromatogram.Channels.Single();
+            Assert.Equal("FID", channel.Name);
+            Assert.Equal(new[] { 1.0, 2.0, 5.0, 2.0, 1.0 }, channel.Samples);
+            project.Close();
+            cdf.Close();
+            Analytic3DataPath.TmpRoot = null;
         }
     }
 }

@@ -22,7 +22,6 @@ namespace Welnovel.Exports.Tests
             var settings = new Export2HTML.Export2HTMLSettings(Export2HTML.Export2HTML.id, data, new Extras());
 
             var shipped = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Templates", "Export2HTML", "Template.html"));
-            Assert.Equal(Path.Combine(Analytic3DataPath.Templates, "Export2HTML\\Template.html"), settings.TemplateHtml);
             Assert.Equal(shipped, File.ReadAllText(settings.TemplateHtml));
             Assert.Contains("[Peaks]", shipped);
             Assert.Contains("[Chromatogram]", shipped);

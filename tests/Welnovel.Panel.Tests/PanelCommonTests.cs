@@ -43,6 +43,10 @@ namespace Welnovel.Panel.Tests
                 server.Write(new ArraySegment<byte>(new byte[] { 4, 5 }));
                 Assert.True(atClient.Wait(5000));
                 Assert.Equal(new byte[] { 4, 5 }, clientGot);
+
+                // A client that hangs up is dropped by the server.
+                client.Close();
+                Assert.True(SpinWait.SpinUntil(() => server.Clients.Count == 0, 5000));
             }
             finally
             {
@@ -66,6 +70,9 @@ namespace Welnovel.Panel.Tests
             Assert.True(Crc.CheckCrc(received));
             received[0] ^= 1;
             Assert.False(Crc.CheckCrc(received));
+
+            // The periphery probe the scheduler sends (241 DirectPeripheralManager).
+            Assert.Equal(new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 }, sender.CreatePacket(new byte[] { 1 }).ToArray());
         }
 
         private class Header : HeaderPacket<byte>

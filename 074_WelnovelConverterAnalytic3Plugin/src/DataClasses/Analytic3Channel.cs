@@ -42,7 +42,7 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                 var root = GetRoot(this);
                 if (!(root is Analytic3Chromatogram)) throw new Exception("Root must be Analytic3Chromatogram.");
                 var dictionaries = ((Analytic3Chromatogram)root).SavingDictionaries;
-                var chromatogram = (Chromatogram)parentResult;
+                var chromatogram = (Welnovel.Chromatogram.Model.Chromatogram)parentResult;
                 Channel nativeChannel = null;
                 // The saving dictionary is keyed by DetectorIdRef, so elements that share a
                 // detector id all write into one native channel, and only the first creates and

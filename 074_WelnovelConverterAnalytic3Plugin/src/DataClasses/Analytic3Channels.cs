@@ -58,7 +58,7 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
         {
             // Each native channel of the parent chromatogram becomes one source, and each source
             // produces one Analytic3Channel.
-            return ((Chromatogram)parentResult).Channels;
+            return ((Welnovel.Chromatogram.Model.Chromatogram)parentResult).Channels;
         }
 
         #endregion

@@ -16,6 +16,7 @@ using Welnovel.Converter.CommonTypes;
 using Welnovel.Converter.CommonTypes.Helpers;
 using Welnovel.Converter.Logger;
 using Welnovel.Converter.Analytic3Plugin.Properties;
+using Model = Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Converter.Analytic3Plugin.DataClasses
 {
@@ -65,7 +66,7 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
         {
             while (true)
             {
-                var newFileName = Path.Combine(path, date.ToString("yyyy-MM-dd HH-mm-ss")) + extension;
+                var newFileName = System.IO.Path.Combine(path, date.ToString("yyyy-MM-dd HH-mm-ss")) + extension;
                 if (!File.Exists(newFileName))
                 {
                     return newFileName;
@@ -174,7 +175,7 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                         // A simple record loads only the main level of the package; otherwise the
                         // whole package, including its auxiliary records, is read.
                         _chromatogramPackage = IsSimple
-                                                   ? ChromatogramPackageSerializer.Deserialize(Path, ChromatogramPackageDepth.Main)
+                                                   ? ChromatogramPackageSerializer.Deserialize(Path, ChromatogramPackageDepth.MainChromatogram)
                                                    : ChromatogramPackageSerializer.Deserialize(Path);
                     }
                     catch (Exception ex)

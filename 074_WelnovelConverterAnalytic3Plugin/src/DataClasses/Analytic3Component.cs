@@ -117,8 +117,8 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
 
             // Under external or internal calibration, a named standard replaces whatever function
             // was chosen above with a tabular one.
-            if (chromatogram.ProcessCalibration.Type == CalibrationType.External ||
-                chromatogram.ProcessCalibration.Type == CalibrationType.Internal)
+            if (chromatogram.ProcessCalibration.Type == CalibrationType.ExternalStandard ||
+                chromatogram.ProcessCalibration.Type == CalibrationType.InternalStandard)
             {
                 if (!String.IsNullOrEmpty(StandardName))
                 {
@@ -147,7 +147,7 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
             if (String.IsNullOrEmpty(DetectorIdRef))
             {
                 peak.Calculation.Concentration.Value = Concentration ?? 0;
-                peak.Identification = PeakIdentification.Unidentified;
+                peak.Identification = PeakIdentification.Usual;
             }
 
             return res;

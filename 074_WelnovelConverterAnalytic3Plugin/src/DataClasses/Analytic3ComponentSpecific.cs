@@ -25,16 +25,16 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
 
                 switch (IdentifyType)
                 {
-                    // Native Unidentified is written to the model as Identified.
-                    case (int) Value.Unidentified: parentPeak.Identification = PeakIdentification.Identified; break;
-                    case (int) Value.NotFount : parentPeak.Identification = PeakIdentification.NotFount; break;
-                    case (int) Value.Undef : parentPeak.Identification = PeakIdentification.Unidentified; break;
+                    // Native Unidentified is written to the model as Usual.
+                    case (int) Value.Unidentified: parentPeak.Identification = PeakIdentification.Usual; break;
+                    case (int) Value.NotFount : parentPeak.Identification = PeakIdentification.Undetected; break;
+                    case (int) Value.Undef : parentPeak.Identification = PeakIdentification.Usual; break;
                     // The main component also names the chromatogram's basic quantitation peak.
                     case (int) Value.Main:
-                        parentPeak.Identification = PeakIdentification.Identified;
+                        parentPeak.Identification = PeakIdentification.Usual;
                         ((Chromatogram.Model.Chromatogram)parentResultArray[0]).ProcessQuantitation.Basic = parentPeak.Name;
                         break;
-                    case (int)Value.ByStandard: parentPeak.Identification = PeakIdentification.ByStandard; break;
+                    case (int)Value.ByStandard: parentPeak.Identification = PeakIdentification.Reper; break;
                 }
                 
                 // A missing limit becomes an infinity, with a negative maximum and a positive

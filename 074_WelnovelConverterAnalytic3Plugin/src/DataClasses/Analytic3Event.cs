@@ -3,6 +3,7 @@ using Welnovel.Converter.CommonTypes;
 using Welnovel.Converter.Logger;
 using System.Linq;
 using System;
+using Welnovel.Chromatogram.Recognition.Process;
 
 namespace Welnovel.Converter.Analytic3Plugin.DataClasses
 {

@@ -60,21 +60,21 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                             // Absolute and area methods both map to average calibration.
                             case ProcessesCalculationMethod.ABS:
                             case ProcessesCalculationMethod.AREA:
-                            chromatogram.ProcessCalibration.Type = CalibrationType.Average;
+                            chromatogram.ProcessCalibration.Type = CalibrationType.ExternalStandard;
                             break;
                             case ProcessesCalculationMethod.INTERNAL_STANDART:
-                            chromatogram.ProcessCalibration.Type = CalibrationType.Internal;
+                            chromatogram.ProcessCalibration.Type = CalibrationType.InternalStandard;
                             break;
                             case ProcessesCalculationMethod.BKP:
-                            chromatogram.ProcessCalibration.Type = CalibrationType.Peakpurity;
+                            chromatogram.ProcessCalibration.Type = CalibrationType.Normalization;
                             break;
                             case ProcessesCalculationMethod.PRESS_ZERO:
-                            chromatogram.ProcessQuantitation.Unknowns = DefaultResponse.Pressure;
-                            chromatogram.ProcessCalibration.Type = CalibrationType.Peakpurity;
+                            chromatogram.ProcessQuantitation.Unknowns = DefaultResponse.Area;
+                            chromatogram.ProcessCalibration.Type = CalibrationType.Normalization;
                             break;
                             case ProcessesCalculationMethod.HEIGHT_ZERO:
-                            chromatogram.ProcessQuantitation.Unknowns = DefaultResponse.Heights;
-                            chromatogram.ProcessCalibration.Type = CalibrationType.Peakpurity;
+                            chromatogram.ProcessQuantitation.Unknowns = DefaultResponse.Height;
+                            chromatogram.ProcessCalibration.Type = CalibrationType.Normalization;
                             break;
                             // An unlisted method aborts the whole fill, and the catch block hands
                             // back the parent result.
@@ -82,7 +82,7 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                             throw new ArgumentOutOfRangeException();
                     }
                     //unknowns
-                    chromatogram.ProcessQuantitation.Unknowns = qp.All ? DefaultResponse.Pressure : DefaultResponse.Undefined;
+                    chromatogram.ProcessQuantitation.Unknowns = qp.All ? DefaultResponse.Area : DefaultResponse.None;
                     chromatogram.ProcessQuantitation.Norm = qp.Norm;
 
                     //integration

@@ -7,11 +7,13 @@ namespace Welnovel.Periphery.FirmwareLoader.Helpers
     {
         public static string Format(string value)
         {
+            // A value of separators only (an unset field read back from a .prg is all zero bytes)
+            // comes out empty.
+            while (value.Length > 0 && !Regex.IsMatch(value.First().ToString().ToUpper(), "[0-9|A-F]"))
+                value = new string(value.Skip(1).ToArray());
+
             if (value.Length == 0)
                 return value;
-
-            while (!Regex.IsMatch(value.First().ToString().ToUpper(), "[0-9|A-F]"))
-                value = new string(value.Skip(1).ToArray());
 
             while (!Regex.IsMatch(value.Last().ToString().ToUpper(), "[0-9|A-F]"))
                 value = new string(value.Remove(value.Length - 1).ToArray());

@@ -77,8 +77,12 @@ namespace Welnovel.Converter.CommonTypes.CommonPlugins
         {
             try
             {
-                // Asking the type what it implements loads it whole, as composing it would.
-                return type.IsDefined(typeof(ExportAttribute), false) && (typeof(IDisposable).IsAssignableFrom(type) || true);
+                if (!type.IsDefined(typeof(ExportAttribute), false))
+                    return false;
+                // Composing asks the part whether it is IDisposable, which loads the type whole; a
+                // type that cannot be loaded here throws now instead of failing the whole catalog.
+                typeof(IDisposable).IsAssignableFrom(type);
+                return true;
             }
             catch (Exception)
             {

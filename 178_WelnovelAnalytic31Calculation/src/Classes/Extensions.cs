@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using Storage = Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Analytic31.Calculation.Classes
@@ -28,7 +28,7 @@ namespace Welnovel.Analytic31.Calculation.Classes
             // The registered getter and setter capture the local variable. Storage can therefore
             // replace the instance, and the returned value is whatever extras holds once
             // registration returns.
-            UniversalStorage.RegisterExtras(CalcMiddleId + "_reportExtras", () => extras, a => {extras = a;}, null);
+            Storage.UniversalStorage.RegisterExtras(CalcMiddleId + "_reportExtras", () => extras, a => {extras = a;}, null);
             return extras;
         }
 
@@ -40,7 +40,7 @@ namespace Welnovel.Analytic31.Calculation.Classes
             // cache miss, or when the cache is off, plugins are scanned from the folder and
             // IsCache is reset to false.
             IsCache = true;
-            var useCache = GlobalSettings.UseCache;
+            var useCache = Storage.GlobalSettings.UseCache;
             if (useCache)
             {
                 StaticLog.LogInfo("Использование кэша для загрузки расширений.");

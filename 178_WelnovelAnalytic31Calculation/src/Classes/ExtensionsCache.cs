@@ -49,7 +49,7 @@ namespace Welnovel.Analytic31.Calculation.Classes
 
                 ExtensionCache[] list = null;
 
-                if (!Utils.GetAccess(fName, () => { list = fName.DeserializeFromCompressedJSON<ExtensionCache[]>(); }))
+                if (!Utils.GetAccess(fName, () => { list = Serializer.DeserializeFromCompressedJSON<ExtensionCache[]>(fName); }))
                 {
                     StaticLog.LogError("Неудалось получить доступ к файлу кэша '{0}'", fName);
                     return null;
@@ -241,7 +241,7 @@ namespace Welnovel.Analytic31.Calculation.Classes
 
                 var fName = SavedExtensionInfoFileName;
 
-                if (Utils.GetAccess(fName, () => { list.SerializeToCompressedJSON(fName); }))
+                if (Utils.GetAccess(fName, () => { Serializer.SerializeToCompressedJSON(list, fName); }))
                 {
                     StaticLog.LogInfo("Файл кэша сохранён {0}", fName);
                     return;

@@ -15,7 +15,7 @@ namespace Welnovel.Chromatogram.DriftCompensation.Process.Helpers
     static public class BaseLineHelper
     {
         /// <summary>
-        /// Picks the newest Checkup run analysed strictly before this chromatogram, in the project
+        /// Picks the newest Baseline run analysed strictly before this chromatogram, in the project
         /// that holds its FileName extra; returns null only when FileName is empty.
         /// </summary>
         static public string GetLatestBaseLine(this ChromatogramPackage package)
@@ -38,11 +38,11 @@ namespace Welnovel.Chromatogram.DriftCompensation.Process.Helpers
                                      } 
                           into parm
                           where parm.prop != null &&
-                                parm.prop.Purpose == ChromatogramPurpose.Checkup &&
+                                parm.prop.Purpose == ChromatogramPurpose.Baseline &&
                                 parm.prop.AnalyseDate < package.Chromatogram.AnalyseDate
                           orderby parm.prop.AnalyseDate
                           select parm.chromatogram).LastOrDefault();
-            // With no earlier checkup run this still returns the chromatogram folder path itself,
+            // With no earlier baseline run this still returns the chromatogram folder path itself,
             // not null, so callers must check that a file exists.
             return Path.Combine(project.PathChromatograms, result ?? string.Empty);
         }

@@ -24,7 +24,7 @@ namespace Welnovel.Chromatogram.DriftCompensation.Process.Helpers
         /// <summary>
         /// 将Prefix文件前缀去掉.
         /// </summary>
-        static public string UnPrefix(string value)
+        static public string UnPrefix(this string value)
         {
             // Null and empty pass through unchanged.
             if (string.IsNullOrEmpty(value))

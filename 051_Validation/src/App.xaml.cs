@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Validation
+{
+    public partial class App : Application
+    {
+    }
+}
