@@ -149,7 +149,7 @@ namespace Welnovel.Analytic31.CustomProcessBase
 
 		protected void InitPassportFields(string key, string name, object defaultValue)
 		{
-			ProjectSettings.PassportFields.InitPassportField(key, name, defaultValue);
+			Storage.ProjectSettings.PassportFields.InitPassportField(key, name, defaultValue);
 		}
 
 		protected T GetPassportValue<T>(PluginData data, string key, T defaultValue)

@@ -25,6 +25,14 @@ namespace Welnovel.Analytic31.Calculation
             get { return IdCalculation; }
         }
 
+        /// <summary>
+        /// Registers the stored properties of these settings in the storage under SettingsId.
+        /// </summary>
+        public void RegisterIn(UniversalStorage storage)
+        {
+            storage.RegisterObject(this, SettingsId);
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         protected void OnPropertyChanged(string propertyName)

@@ -95,7 +95,7 @@ namespace Welnovel.Analytic31.Search
             bool isEnd = false;
             NoMutexGenerator = true;
 
-            var sm = Utils.CreateSpeedMeter();
+            var sm = CommonClasses.Utils.CreateSpeedMeter();
             sm.Start();
             // This worker flushes matches and refreshes progress about every 100 ms, and once more
             // after isEnd is set, so no match found in the last interval is lost.
@@ -145,10 +145,10 @@ namespace Welnovel.Analytic31.Search
                     sm.Pass();
 
                     string string_id = dataStore.ProjectProvider.ConvertToDataProviderString(currentChrom, false);
-                    // When the engine needs fields beyond the header, the chromatogram is loaded
-                    // completely but without data.
+                    // When the engine needs fields beyond the passport, the chromatogram is loaded
+                    // completely, otherwise only its passport.
                     ChromatogramPackageEx package = LoadChromatogram(dataStore, string_id,
-                        engine.FullLoad ? LoadOptions.CompleteWithoutData : LoadOptions.OnlyHeader, -1, -1);
+                        engine.FullLoad ? LoadOptions.Full : LoadOptions.Passport, -1, -1);
 
                     // A chromatogram that fails to load is skipped and does not count as a match.
                     if ((package != null) && (package.Package != null))
