@@ -1024,7 +1024,7 @@ using Welnovel.Analytic31.CommonClasses;
 
         public static CompilerParameters CreateDefaultCompilerParameters()
         {
-            return new CompilerParameters
+            var parameters = new CompilerParameters
             {
                 GenerateExecutable = false,
                 GenerateInMemory = true,
@@ -1035,6 +1035,14 @@ using Welnovel.Analytic31.CommonClasses;
                     @"WPF\\PresentationCore.dll", Path.Combine(Paths.ExePath, @"Welnovel.Chromatogram.Model.dll"), Path.Combine(Paths.ExePath, @"Welnovel.Analytic31.CommonClasses.dll")
                 }
             };
+            // Mono's compiler finds WindowsBase beside it and has no PresentationCore.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                parameters.ReferencedAssemblies.Remove(@"WPF\\WindowsBase.dll");
+                parameters.ReferencedAssemblies.Remove(@"WPF\\PresentationCore.dll");
+                parameters.ReferencedAssemblies.Add("WindowsBase.dll");
+            }
+            return parameters;
         }
 
         #endregion

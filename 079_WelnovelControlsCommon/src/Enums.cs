@@ -14,10 +14,11 @@ namespace Welnovel.Controls.Common
     /// </summary>
     public static class Enums
     {
-        private static UniversalEnumConverter _converter;
+        // Held as object: a field of a WPF type would stop this class loading where WPF is absent (Mono).
+        private static object _converter;
         public static UniversalEnumConverter Converter
         {
-            get { return _converter ?? (_converter = new UniversalEnumConverter()); }
+            get { return (UniversalEnumConverter)(_converter ?? (_converter = new UniversalEnumConverter())); }
         }
 
         private static List<ResourceManager> _resourceManagers = new List<ResourceManager>();

@@ -2,18 +2,10 @@ using System;
 using System.Collections.Generic;
 using Welnovel.MoxaManagement;
 using Welnovel.Panel.Common;
-using Welnovel.Panel.Common.Cjs;
 using Welnovel.Panel.Common.Helpers;
-using Welnovel.Panel.Common.Params;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.CommonPM3;
-using Welnovel.Panel.CommonPM3.CjsPM3.Pm3Devices;
-using Welnovel.Panel.CommonPM3.CjsPM3.Pm3Devices.Gc4;
-using Welnovel.Panel.CommonPM3.CjsPM3.Pm3Devices.Gc4.CommandExecutor;
-using Welnovel.Panel.CommonPM3.CjsPM3.Pm3PortCommands;
-using Welnovel.Panel.CommonPM3.CjsPM3.Pm3Serialisation.ConfigurationArea;
-using Welnovel.Panel.CommonPM3.CjsPM3.Pm3Serialisation.MemorizationData.Pm3;
-using Welnovel.Panel.CommonPM3.CjsPM3.Pm3Serialisation.MemorizationData.Pm3.Gc4;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Plugin.Common;
 using Welnovel.Panel.SimplePM3.Helpers;
@@ -101,7 +93,6 @@ namespace Welnovel.Panel.SimplePM3
         static readonly string As3MOldId = PeripheryPlugin.PrefixN + "_AS3M";
         static readonly string As2PId = PeripheryPlugin.Prefix + "AS2P";
         static readonly string As2MId = PeripheryPlugin.Prefix + "AS2M";
-        static readonly string As2MOldId = PeripheryPlugin.PrefixN + "_AS2M";
         static readonly string APouId = PeripheryPlugin.Prefix + "APOU";
         static readonly string Ag3Id = PeripheryPlugin.Prefix + "AG3";
 
@@ -164,25 +155,6 @@ namespace Welnovel.Panel.SimplePM3
 
 
         /// <summary>
-        /// Only a 5-character string that parses as an integer is rewritten, as uppercase hex
-        /// padded to 5 digits. For example, "12345" becomes "03039". Any other input comes back
-        /// unchanged.
-        /// </summary>
-        public static string CorrectSerial(string sSerial)
-        {
-            if (sSerial.Length != 5)
-            {
-                return sSerial;
-            }
-
-            long iValue;
-
-            var result = Int64.TryParse(sSerial, out iValue);
-
-            return !result ? sSerial : iValue.ToString("X5");
-        }
-
-        /// <summary>
         /// Polling stays off while the valve rotates. OnValveRotateStopped turns it back on.
         /// </summary>
         private void OnValveRotateStarted()
@@ -195,6 +167,26 @@ namespace Welnovel.Panel.SimplePM3
         {
             RebootableSyncHelper.PollingActive = true;
             FireOnValveRotateStopped(false);
+        }
+
+        /// <summary> Device type the instrument reported (Pm3Mini or another), read by InitializeUid. </summary>
+        private DeviceType _realDeviceType;
+
+        /// <summary> Start channel an As02 autosampler serves, read by GetPid. </summary>
+        private int _startChannel;
+
+        public event EventHandler ValveRotateStarted;
+
+        public event Action<object, bool> ValveRotateStopped;
+
+        private void FireOnValveRotateStarted()
+        {
+            ValveRotateStarted?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void FireOnValveRotateStopped(bool isError)
+        {
+            ValveRotateStopped?.Invoke(this, isError);
         }
     }
 }

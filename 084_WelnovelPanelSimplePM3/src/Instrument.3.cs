@@ -1,27 +1,21 @@
-using Welnovel.ChromatographTypes;
-using Welnovel.Converter.Exceptions;
 using Welnovel.Converter.Logger;
 using Welnovel.MoxaManagement;
 using Welnovel.Panel.Common;
-using Welnovel.Panel.Common.Exceptions;
 using Welnovel.Panel.Common.Helpers;
-using Welnovel.Panel.Common.InstrumentLicensing;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.CommonPM3;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
+using Param = Welnovel.Panel.Common.Param;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Plugin.Common;
 using Welnovel.Panel.SimplePM3.Helpers;
-using StatisticsLogger;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using Welnovel.Converter.Logger.Data;
-using Welnovel.Panel.Common.Plugin;
 using Welnovel.RouteHelper;
-using Welnovel.Utils;
 using static Welnovel.Panel.Common.Helpers.ParamValueHelper;
 
 namespace Welnovel.Panel.SimplePM3
@@ -202,7 +196,7 @@ namespace Welnovel.Panel.SimplePM3
                     break;
 
                 case "CustomInstrumentMessage":
-                    var serverMessage = GetValue<string>(param, p => p.Measured);
+                    var serverMessage = ParamValueHelper.GetValue<string>(param, p => p.Measured);
                     // Messages that contain "[WARN]" are logged as errors with the tag removed.
                     if (serverMessage.Contains("[WARN]"))
                     {
@@ -232,7 +226,7 @@ namespace Welnovel.Panel.SimplePM3
                     break;
 
                 case "ErrorPossLowPress":
-                    var paramNames = Params.ToArray().Where(p => p.Wrong).Select(p => $"{p.Info.Device.Name}-{p.Id.DeviceNumber}-{p.Info.Name} {GetValue<double>(p, p1 => p1.Measured):F2} <> {GetValue<double>(p, p1 => p1.Controlled):F2}");
+                    var paramNames = Params.ToArray().Where(p => p.Wrong).Select(p => $"{p.Info.Device.Name}-{p.Id.DeviceNumber}-{p.Info.Name} {ParamValueHelper.GetValue<double>(p, p1 => p1.Measured):F2} <> {ParamValueHelper.GetValue<double>(p, p1 => p1.Controlled):F2}");
                     PanelLog.InfoMessage(Properties.Resources.Instrument_WrongParameters, string.Join("\r\n", paramNames));
                     break;
 
@@ -301,7 +295,7 @@ namespace Welnovel.Panel.SimplePM3
 
                     case "Stage":
                         var oldStage = Stage[paramIdDeviceNumber - 1];
-                        var newStage = (InstrumentStage)GetValue<int>(param, p => p.Measured);
+                        var newStage = (InstrumentStage)ParamValueHelper.GetValue<int>(param, p => p.Measured);
                         Stage[paramIdDeviceNumber - 1] = newStage;
                         RaisePropertyChanged(nameof(Stage));
                         // The event is raised only on a real change, although the stored stage and
@@ -331,7 +325,7 @@ namespace Welnovel.Panel.SimplePM3
                 case ParamType.Measured:
                     if (param.Id.ParamId == "S" && param.Counter > 0 && param.PreviousCounter > 0 && param.Counter != param.PreviousCounter)
                     {
-                        var currentSamples = GetValues<double>(new Param(param) { Measured = value }, p => p.Measured).ToArray();
+                        var currentSamples = ParamValueHelper.GetValues<double>(new Param(param) { Measured = value }, p => p.Measured).ToArray();
                         // Each measured "S" block should advance the counter by exactly its sample
                         // count. For example, with a previous counter of 100, 10 new samples and a
                         // header counter of 115, the expected value is 110, so 5 samples are
@@ -339,8 +333,8 @@ namespace Welnovel.Panel.SimplePM3
                         var previousRealCounter = param.PreviousCounter + currentSamples.Length;
                         if (previousRealCounter != param.Counter)
                         {
-                            EventsLogger.Error(this, new Exception($"{param.Id.DeviceId}{param.Id.DeviceNumber}{param.Id.ParamId} Wrong counter real={previousRealCounter}, counter={param.Counter}"));
-                            var previousSamples = GetValues<double>(param, p => p.Measured).ToArray();
+                            EventsLogger.Error(this, new Exception($"{param.Id.DeviceId}{param.Id.DeviceNumber}{param.Id.ParamId} Wrong counter real={previousRealCounter}, counter={param.Counter}"), "");
+                            var previousSamples = ParamValueHelper.GetValues<double>(param, p => p.Measured).ToArray();
                             var fakeSamples = GetFakeSamples(param.Counter - previousRealCounter, previousSamples, currentSamples);
                             if (fakeSamples.Length != 0)
                             {
@@ -581,13 +575,13 @@ namespace Welnovel.Panel.SimplePM3
                 new AccurateTimer(
                     () =>
                     {
-                        if (!double.IsNaN(GetValue<double>(rrgParam, p => p.Measured)))
+                        if (!double.IsNaN(ParamValueHelper.GetValue<double>(rrgParam, p => p.Measured)))
                         {
                             // The flow reading is divided by 60 on each one-second tick, which
                             // turns a per-minute flow into the volume of one second. For example,
                             // 30 ml/min adds 0.5 ml per tick. NaN readings add nothing, but the
                             // title is still refreshed.
-                            _crioVolumeEx += GetValue<double>(rrgParam, p => p.Measured) / 60.0;
+                            _crioVolumeEx += ParamValueHelper.GetValue<double>(rrgParam, p => p.Measured) / 60.0;
                         }
 
                         ProgressHelperEx.Percents = _crioVolumeEx / _crioVolume * 100;

@@ -6,18 +6,15 @@ using System.Resources;
 using System.Timers;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Communication;
-using Welnovel.Panel.Common.Editors;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.CommonPM3;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
+using Param = Welnovel.Panel.Common.Param;
 using Welnovel.Panel.CommonPM3.Helpers;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.SimplePM3.Properties;
-using Welnovel.Panel.SimplePM3.Setup;
-using Welnovel.Panel.SimplePM3.StartSettings;
-using ErrorEventArgs=Welnovel.Panel.Common.ErrorEventArgs;
-using TemporaryInstrument=Welnovel.Panel.Common.TemporaryInstrument;
 using Welnovel.Converter.Logger;
 
 namespace Welnovel.Panel.SimplePM3
@@ -227,7 +224,7 @@ namespace Welnovel.Panel.SimplePM3
 
                 if (IsSequenceStarted && _connection.IsConnected)
                 {
-                    PanelThreadHelper.QueueUserWorkItem(() => PeripheryProcessor.Plugins.ToArray().ProcessAll(p => p.Inform(ChromEvent.Stopped, channel), exception => { }));
+                    PanelThreadHelper.QueueUserWorkItem(() => PeripheryProcessor.Plugins.ToArray().ProcessAll(p => p.Inform(ChromEvent.StopAnalyse, channel), exception => { }));
                 }
             }
             finally
@@ -256,7 +253,7 @@ namespace Welnovel.Panel.SimplePM3
             if (IsSequenceStarted)
             {
                 PanelThreadHelper.QueueUserWorkItem(() => PeripheryProcessor.Plugins.ToArray()
-                    .ProcessAll(p => p.Inform(ChromEvent.Started, channel), exception => { }));
+                    .ProcessAll(p => p.Inform(ChromEvent.StartAnalyse, channel), exception => { }));
             }
 
             RaiseStarted(channel);
@@ -475,7 +472,7 @@ namespace Welnovel.Panel.SimplePM3
                                             // Copies the loop variable into a local for the queued
                                             // closure.
                                             byte[] data1 = data;
-                                            PanelThreadHelper.QueueUserWorkItem(() => periplugin.Inform(data1));
+                                            PanelThreadHelper.QueueUserWorkItem(() => periplugin.DataFromPerihery(data1));
 
                                             if (string.IsNullOrEmpty(periplugin.Name) || String.Equals(param.Info.Device.Name, periplugin.Name))
                                             {
@@ -508,7 +505,7 @@ namespace Welnovel.Panel.SimplePM3
                                     IPeripheryPlugin plgn = PeripheryProcessor[param];
                                     if (plgn != null)
                                     {
-                                        PanelThreadHelper.QueueUserWorkItem(() => plgn.Inform(data));
+                                        PanelThreadHelper.QueueUserWorkItem(() => plgn.DataFromPerihery(data));
                                     }
                                 }
                             }

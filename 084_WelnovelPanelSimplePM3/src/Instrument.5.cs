@@ -7,10 +7,9 @@ using System.Linq;
 using System.Xml;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Communication;
-using Welnovel.Panel.Common.Net;
 using Welnovel.Panel.Common.Primitives;
-using Welnovel.Panel.Common.Updater;
 using Welnovel.Panel.CommonPM3;
+using Param = Welnovel.Panel.Common.Param;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.SimplePM3;
 using Welnovel.Panel.SimplePM3.Properties;
@@ -19,7 +18,6 @@ using Welnovel.RouteHelper;
 using Welnovel.UsrManagement;
 using Welnovel.Converter.Logger;
 using System.Diagnostics;
-using Welnovel.Panel.Common.Stream;
 
 namespace Welnovel.Panel.SimplePM3
 {

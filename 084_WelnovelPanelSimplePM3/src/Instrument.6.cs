@@ -11,6 +11,7 @@ using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.CommonPM3;
+using Serializer = Welnovel.Panel.Common.Serializer;
 using Welnovel.Panel.CommonPM3.Helpers;
 using Welnovel.Panel.Plugin.Common;
 using Welnovel.Panel.SimplePM3.Helpers;
@@ -18,7 +19,6 @@ using Welnovel.Converter.Logger;
 using ParamType = Welnovel.Panel.CommonPM3.ParamType;
 using ParamInfo = Welnovel.Panel.Common.ParamInfo;
 using Param = Welnovel.Panel.Common.Param;
-using Welnovel.Panel.SimplePM3.Types;
 
 namespace Welnovel.Panel.SimplePM3
 {
@@ -141,7 +141,7 @@ namespace Welnovel.Panel.SimplePM3
         /// entry, its info depends on the current value of another parameter, the ref param. The
         /// caller's parameter info is then kept in step whenever that value changes.
         /// </summary>
-        private ParamInfo GetInfo(string deviceId, int deviceNumber, string paramId, Panel.Common.Params @params, ParamInfos paramInfos, RefParamInfos refParamInfos, Func<string, int, string, ParamInfo, Panel.Common.Param> factory, bool isDeserializing)
+        private ParamInfo GetInfo(string deviceId, int deviceNumber, string paramId, Panel.Common.Params @params, ParamInfos paramInfos, RefParamInfos refParamInfos, Func<string, int, string, ParamInfo, Panel.Common.Param> factory, bool isDeserializing = false)
         {
             var id = new Id(deviceId, paramId);
             var result = paramInfos[id];

@@ -10,25 +10,16 @@ using System.Xml.Linq;
 using Welnovel.Converter.Logger;
 using Welnovel.MoxaManagement;
 using Welnovel.Panel.Common;
-using Welnovel.Panel.Common.Collections;
 using Welnovel.Panel.Common.Communication;
-using Welnovel.Panel.Common.Enums;
-using Welnovel.Panel.Common.Exceptions;
 using Welnovel.Panel.Common.Helpers;
-using Welnovel.Panel.Common.MalinaUpdating;
-using Welnovel.Panel.Common.MalinaUpdating.Task.XChangeData;
 using Welnovel.Panel.Common.Primitives;
-using Welnovel.Panel.Common.Primitives.Collections;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.CommonPM3;
-using Welnovel.Panel.CommonPM3.Collections;
-using Welnovel.Panel.CommonPM3.PortManagment;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
+using Param = Welnovel.Panel.Common.Param;
 using Welnovel.Panel.Periphery.Common;
-using Welnovel.Panel.Periphery.Common.Exceptions;
 using Welnovel.Panel.Periphery.Common.Helpers;
 using Welnovel.Panel.Plugin.Common;
-using Welnovel.Panel.SimplePM3.Controls;
-using Welnovel.Panel.SimplePM3.Controls.DeviceControls;
 using Welnovel.Panel.SimplePM3.Helpers;
 using Welnovel.Panel.SimplePM3.Properties;
 
@@ -437,7 +428,7 @@ namespace Welnovel.Panel.SimplePM3
 
 		public event Action<IPeripherySupport, IPeripheryPlugin, bool> PeripheryLost;
 
-		internal void RaisePeripheryLost(IPeripheryPlugin plugin, bool change)
+		internal void RaisePeripheryLost(IPeripheryPlugin plugin, bool change = false)
 		{
 		    if (PeripheryLost == null) return;
 			PeripheryLost(this, plugin, change);

@@ -14,6 +14,8 @@ namespace Welnovel.Panel.SimplePM3
     using Welnovel.Panel.Common.Primitives;
     using Welnovel.Panel.Common.Primitives.Helpers;
     using Welnovel.Panel.CommonPM3;
+using Param = Welnovel.Panel.Common.Param;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
     using Welnovel.Panel.Periphery.Common;
     using Welnovel.Panel.Plugin.Common;
     using Welnovel.Panel.SimplePM3.Helpers;
@@ -376,6 +378,34 @@ namespace Welnovel.Panel.SimplePM3
 
         }
 
+        /// <summary>
+        /// PM3.1 firmware: the image chosen by the user is kept in _pm31FirmwareBuffer and the
+        /// device is told to start programming (PRGPC = 0). The device then asks for it sector by
+        /// sector (PRGS) and reports the end (PRGFN).
+        /// </summary>
+        private bool UploadPm31(string targetDeviceId, int targetDeviceNumber, IFirmwareService service)
+        {
+            if (_pm31Uploading)
+            {
+                service.MessageService.ShowMessage(Resources.Instrument_UploadAlreadyProcessing, Ph.P());
+                return false;
+            }
+            IsFirmwarePreparing = true;
+            var fileName = service.FileService.GetFileName(@"PM3", Resources.Instrument_UploadPm3);
+            IsFirmwarePreparing = false;
+            if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
+            {
+                service.MessageService.ShowMessage(Resources.Instrument_Upload_FileNotSelected, Ph.P());
+                return false;
+            }
+            _pm31FirmwareBuffer = File.ReadAllBytes(fileName);
+            _pm31Uploading = true;
+            _autoProgress = false;
+            WriteParams(new ParamBundle(new Param(targetDeviceId, targetDeviceNumber, @"PRGPC", (ParamInfo)null, this) { Measured = 0 }));
+            service.MessageService.ShowMessage(Resources.Instrument_UploadStarted, Ph.P());
+            return true;
+        }
+
         private bool UploadPm3(string targetDeviceId, int targetDeviceNumber, byte[] firmware, IFirmwareService service)
         {
             if (IsUploading)
@@ -452,7 +482,7 @@ namespace Welnovel.Panel.SimplePM3
                 {
                     // Other targets are told to start programming by writing PRGPC = 0 to that
                     // device and number.
-                    WriteParams(new ParamBundle(new Param(targetDeviceId, targetDeviceNumber, @"PRGPC", null, this) { Measured = 0 }));
+                    WriteParams(new ParamBundle(new Param(targetDeviceId, targetDeviceNumber, @"PRGPC", (ParamInfo)null, this) { Measured = 0 }));
                 }
 
                 WaitFirmwareFinish(progressEvent, s => service.MessageService.ShowMessage(s, Ph.P()));

@@ -9,10 +9,9 @@ using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Communication;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
-using Welnovel.Panel.Common.Primitives.UIService;
-using Welnovel.Panel.Common.Printing;
-using Welnovel.Panel.Common.Serial;
 using Welnovel.Panel.CommonPM3;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
+using Param = Welnovel.Panel.Common.Param;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.SimplePM3.Helpers;
 using Welnovel.Panel.Updater;
@@ -20,9 +19,6 @@ using Welnovel.RouteHelper;
 using System.Collections.ObjectModel;
 using Welnovel.Converter.Logger;
 using Welnovel.UsrManagement;
-using ConnectionState = Welnovel.Panel.Common.ConnectionState;
-using Welnovel.Panel.Common.Printing.PrintSystem;
-using Welnovel.Panel.Common.Printing.Printers;
 
 
 namespace Welnovel.Panel.SimplePM3

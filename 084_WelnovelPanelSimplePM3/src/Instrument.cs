@@ -18,19 +18,14 @@ using Welnovel.MoxaManagement;
 
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Communication;
-using Welnovel.Panel.Common.Enums;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.CommonPM3;
-using Welnovel.Panel.CommonPM3.Enums;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 using Welnovel.Panel.CommonPM3.Helpers;
-using Welnovel.Panel.CommonPM3.Primitives;
 using Welnovel.Panel.Periphery.Common;
-using Welnovel.Panel.Plugin.Common.Helpers;
 using Welnovel.Panel.SimplePM3.Helpers;
-using Welnovel.Panel.SimplePM3.PM31.Firmware;
-using Welnovel.Panel.SimplePM3.Primitives;
 using Welnovel.Panel.SimplePM3.Properties;
 using Welnovel.Panel.Updater;
 using Welnovel.UsrManagement;
@@ -68,6 +63,8 @@ namespace Welnovel.Panel.SimplePM3
 		private const string TdsDeviceId = "TDSA";
 		private const string FLRDeviceId = "FLR";
 		private const string CLDDeviceId = "CLD";
+		/// <summary> Tag of the log entry for a command that GetOrCreateParam could not take as a PM3 param. </summary>
+		private const string NotPm3QName = " {NotPm3QName}";
 		private const string AutosamplerDeviceId = "AS";
 		private const string AutosamplerDDeviceId = "ASD";
 		private const string AutosamplerTdsDeviceId = "TDS";
@@ -639,7 +636,7 @@ namespace Welnovel.Panel.SimplePM3
 						PanelThreadHelper.QueueUserWorkItem(() =>
 						{
 							EnumerableHelper.ProcessAll(PeripheryProcessor.Plugins.ToArray(),
-								p => p.Inform(ChromEvent.ConnectionLost, 0),
+								p => p.Inform(ChromEvent.Disconnected, 0),
 								exception => { });
 						});
 					}

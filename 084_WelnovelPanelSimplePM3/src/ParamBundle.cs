@@ -1,5 +1,6 @@
 using Welnovel.Panel.Common;
 using Welnovel.Panel.CommonPM3;
+using Param = Welnovel.Panel.Common.Param;
 
 namespace Welnovel.Panel.SimplePM3
 {
@@ -8,10 +9,10 @@ namespace Welnovel.Panel.SimplePM3
     /// </summary>
     internal class ParamBundle
     {
-        public ParamBundle(Param param, ParamType paramType)
+        public ParamBundle(Param param, ParamType type = ParamType.Measured)
         {
             Param = param;
-            ParamType = paramType;
+            ParamType = type;
         }
 
         public Param Param { get; private set; }

@@ -14,7 +14,6 @@ using Welnovel.A4MSD.Data.StoreUtils;
 using Welnovel.Analytic31.Calculation;
 using Welnovel.Analytic31.Calculation.Classes;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.FileDataAcces;
@@ -154,7 +153,7 @@ namespace Welnovel.Analytic31.GroupProcessing
               // taken from the sample.
               CycleDest(param, store, settings.GroupsInfo[0], LoadOptions.IgnoreCalculationOptions, 
                 (p, providerString, packageEx) => AddResult(packageEx, providerString, sb, () => 
-                  ProcessBy(p, store, providerString, sampleEx, packageEx, ProcessBySampleSettings.ProcessByMethod)));
+                  ProcessBy(p, store, providerString, sampleEx, packageEx, Storage.ProcessBySampleSettings.ProcessByMethod)));
               break;
             
               #endregion

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using Welnovel.Analytic31.Calculation;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.UniversalStorage;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 

@@ -79,7 +79,8 @@ namespace Welnovel.Panel.Common
         Signal = 1L << 42,
         Temperature = 1L << 43,
         VisibleAlways = 1L << 44,
-        Function = 1L << 45
+        Function = 1L << 45,
+        ModeConfiguration = 1L << 46
     }
 
     /// <summary>

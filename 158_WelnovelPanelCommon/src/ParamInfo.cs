@@ -100,6 +100,15 @@ namespace Welnovel.Panel.Common
 
 
         /// <summary>
+        /// A copy of the description of the same kind (RangeInfo, EnumInfo...), so a param can stop
+        /// sharing its info with others.
+        /// </summary>
+        public ParamInfo Clone()
+        {
+            return (ParamInfo)MemberwiseClone();
+        }
+
+        /// <summary>
         /// Value equality by reflection over every public read-write property of the runtime type,
         /// so a subtype's extra properties take part. Id and Device are read-only and are not
         /// compared, so two parameters with different ids can be equal.

@@ -10,7 +10,6 @@ using Welnovel.Analytic31.CalculationMiddle;
 using Welnovel.Analytic31.Calculation;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.CalcMiddle;
-using Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls;
 using Welnovel.Chromatogram.Model;
@@ -89,7 +88,7 @@ namespace Welnovel.Analytic31.CalculationMiddle.UI
 
             // The grouping mode is persisted under this key. The setter goes through IsGroup, so a
             // restored value also switches visibility and reloads the data.
-            UniversalStorage.Register("#CalculationMiddle_IsGroup", () => IsGroup, a => IsGroup = (bool)a);
+            Storage.UniversalStorage.Register("#CalculationMiddle_IsGroup", () => IsGroup, a => IsGroup = (bool)a);
 
             // Visibility is applied once here because IsGroup starts false without passing through
             // its setter.

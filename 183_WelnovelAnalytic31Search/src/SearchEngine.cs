@@ -102,7 +102,7 @@ namespace Welnovel.Analytic31.Search
 
             // The regex is built once and shared by all loop threads.
             Regex regEx = patt.MaskToRegex();
-            _funcs.Add(a => source(a).IsSatisfies(regEx));
+            _funcs.Add(a => Utils.IsSatisfies(source(a), regEx));
         }
 
         private void Add(Func<Chromatogram.Model.Chromatogram, IEnumerable<string>> source, Func<string> pattern)
@@ -118,7 +118,7 @@ namespace Welnovel.Analytic31.Search
             Regex regEx = patt.MaskToRegex();
             // A list criterion such as peak or channel names matches when at least one name
             // matches.
-            _funcs.Add(a => source(a).Any(b => b.IsSatisfies(regEx)));
+            _funcs.Add(a => source(a).Any(b => Utils.IsSatisfies(b, regEx)));
         }
         
         /// <summary>

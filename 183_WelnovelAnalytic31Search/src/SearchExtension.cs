@@ -96,7 +96,7 @@ namespace Welnovel.Analytic31.Search
             NoMutexGenerator = true;
 
             var sm = CommonClasses.Utils.CreateSpeedMeter();
-            sm.Start();
+            sm.Start(1000);
             // This worker flushes matches and refreshes progress about every 100 ms, and once more
             // after isEnd is set, so no match found in the last interval is lost.
             reporter.DoWork += (sender, args) =>
@@ -142,7 +142,7 @@ namespace Welnovel.Analytic31.Search
                     }
                     
                     Interlocked.Increment(ref i);
-                    sm.Pass();
+                    sm.Pass(1);
 
                     string string_id = dataStore.ProjectProvider.ConvertToDataProviderString(currentChrom, false);
                     // When the engine needs fields beyond the passport, the chromatogram is loaded

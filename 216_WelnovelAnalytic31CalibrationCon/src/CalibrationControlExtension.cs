@@ -15,7 +15,7 @@ namespace Welnovel.Analytic31.CalibrationControl
     /// <summary>
     /// Расширение для настройки градуировочных зависимостей
     /// </summary>
-    [ExtensionAttr(ExtensionType.Calculation)]
+    [ExtensionAttr(ExtensionType.Grad)]
     public class CalibrationControlExtension : DefaultCalculation, IExtendedExtension
     {
         /// <summary>
@@ -152,7 +152,7 @@ namespace Welnovel.Analytic31.CalibrationControl
             var controlType = settingsCalibrationControl.ControlTypeEnum;
             double ControlNormative = settingsCalibrationControl.ControlNormative;
 
-            LoadedResult loadedResult = LoadChromatograms(param, settings.GroupsInfo, LoadOptions.None);
+            LoadedResult loadedResult = LoadChromatograms(param, settings.GroupsInfo, LoadOptions.Full);
             if (param.NeedAbort)
             {
                 result.PlanResult = ResultErrorCalcNeedAbort;
@@ -197,7 +197,7 @@ namespace Welnovel.Analytic31.CalibrationControl
             result.PlanResult = consoleResult;
             // Only a failed check is reported to the scheduler; Success returns here without
             // messages.
-            if (consoleResult != ConsoleResult.Fail)
+            if (consoleResult != ConsoleResult.BadChroms)
                 return result;
 
             // Every loaded chromatogram is flagged as bad, not only the one whose peak failed.
@@ -231,7 +231,7 @@ namespace Welnovel.Analytic31.CalibrationControl
             // Starts as Fail, so a chromatogram with no integrable channel, no permanent peak with
             // points, or (for RSD and R2) no polynomial calibration function reports Fail rather
             // than Success.
-            var consoleResult = ConsoleResult.Fail;
+            var consoleResult = ConsoleResult.BadChroms;
 
             foreach (var channel in chromatogram.Channels.Where(c => c.IsIntegrable))
             {
@@ -247,7 +247,7 @@ namespace Welnovel.Analytic31.CalibrationControl
                                 continue;
                             // RSD passes when it is at or below the normative; e.g. with normative
                             // 5, an RSD of 5.0 passes and 5.1 fails.
-                            consoleResult = func.Statistics.RelativeStandardDeviation > controlNormative ? ConsoleResult.Fail : ConsoleResult.Success;
+                            consoleResult = func.Statistics.RelativeStandardDeviation > controlNormative ? ConsoleResult.BadChroms : ConsoleResult.Ok;
                             break;
                         case ControlType.R2:
                             if (func == null)
@@ -255,18 +255,18 @@ namespace Welnovel.Analytic31.CalibrationControl
                             // R² is compared the other way: it passes when at or above the
                             // normative, so with the default normative of 1 only a perfect fit
                             // passes.
-                            consoleResult = func.Statistics.Determination < controlNormative ? ConsoleResult.Fail : ConsoleResult.Success;
+                            consoleResult = func.Statistics.Determination < controlNormative ? ConsoleResult.BadChroms : ConsoleResult.Ok;
                             break;
                         case ControlType.Accuracy:
                             // Accuracy is read from the peak calculation, not from the calibration
                             // function, so peaks without a polynomial function are still checked
                             // here.
-                            consoleResult = peak.Calculation.CalibrationAccuracyPercent > controlNormative ? ConsoleResult.Fail : ConsoleResult.Success;
+                            consoleResult = peak.Calculation.CalibrationAccuracyPercent > controlNormative ? ConsoleResult.BadChroms : ConsoleResult.Ok;
                             break;
                     }
                     // The first peak that does not pass ends the scan, so the result is Fail as
                     // soon as any one peak fails; Success needs every checked peak to pass.
-                    if (consoleResult != ConsoleResult.Success)
+                    if (consoleResult != ConsoleResult.Ok)
                         return consoleResult;
                 }
             }
@@ -275,7 +275,7 @@ namespace Welnovel.Analytic31.CalibrationControl
 
         private static string GetMessage(ConsoleResult result, ControlType controlType, double controlNormative)
         {
-            var str1 = result == ConsoleResult.Success ? Resources.CalibrationControlExtension_Calculate_Градуировка_приемлема : Resources.CalibrationControlExtension_Calculate_Градуировка_неприемлема;
+            var str1 = result == ConsoleResult.Ok ? Resources.CalibrationControlExtension_Calculate_Градуировка_приемлема : Resources.CalibrationControlExtension_Calculate_Градуировка_неприемлема;
             var str2 = string.Empty;
             switch (controlType)
             {

@@ -7,6 +7,7 @@ using Welnovel.Analytic31.CalibrationControl.Properties;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using Welnovel.Controls.Common.UserControls;
+using ReportTemplate = Welnovel.Chromatogram.Model.ReportTemplate;
 
 namespace Welnovel.Analytic31.CalibrationControl
 {

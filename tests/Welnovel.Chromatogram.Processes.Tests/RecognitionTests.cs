@@ -27,5 +27,20 @@ namespace Welnovel.Chromatogram.Processes.Tests
             }
             Assert.Same(named, found[1]);
         }
+
+        [Fact]
+        public void IntegrationSettingsInTheProcessExtrasOverrideTheChromatogramOnes()
+        {
+            // The editor's "suggest" run passes its own integration settings this way.
+            var channel = Signals.Channel("FID");
+            var process = new Process("Rennodex.Chromatogram.Recognition.Process");
+            process.Extras.Item(new Extra { Key = typeof(ProcessIntegration).ToString() }).Value =
+                new ProcessIntegration { MinArea = 1.5 * Signals.Area(Signals.Peaks[0]) };
+
+            Signals.Run(Signals.Data(Signals.Chromatogram(channel), process));
+
+            var found = channel.Peaks.Where(p => p.Points != null).ToArray();
+            Assert.Equal(6.0, found.Single().Points.Top.Time, 2);
+        }
     }
 }

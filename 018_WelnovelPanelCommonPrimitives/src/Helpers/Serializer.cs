@@ -205,7 +205,7 @@ namespace Welnovel.Panel.Common.Primitives.Helpers
         /// <summary>
         ///     Десериализация из массив
         /// </summary>
-        public static T DeserializeFromByteArray<T>(byte[] source)
+        public static T DeserializeFromByteArray<T>(this byte[] source)
         {
             using (var memoryStream = new MemoryStream(source))
                 return DeserializeFromStream<T>(memoryStream);

@@ -8,7 +8,6 @@ using Welnovel.MoxaManagement;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Communication;
 using Welnovel.Panel.Common.Helpers;
-using Welnovel.Panel.Common.Helpers.Serializable;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.SimplePM3.Properties;
 using Welnovel.RouteHelper;
@@ -61,7 +60,7 @@ namespace Welnovel.Panel.SimplePM3.Helpers
                 {
                     return;
                 }
-                if (messages && Route.Ping(client.Ip) != PingReturnCode.Ok)
+                if (messages && Route.Ping(client.Ip) != System.Net.NetworkInformation.IPStatus.Success)
                 {
                     MessageHelper.PopupMessage(Resources.Instrument_UnreachableSubnet, Ph.P(client.Ip), 0xFFFF0000u);
                 }
@@ -103,7 +102,7 @@ namespace Welnovel.Panel.SimplePM3.Helpers
                 }
             }
 
-            if (messages && Route.Ping(client.Ip) != PingReturnCode.Ok)
+            if (messages && Route.Ping(client.Ip) != System.Net.NetworkInformation.IPStatus.Success)
             {
                 MessageHelper.PopupMessage(Resources.Instrument_UnreachableSubnet, Ph.P(client.Ip),
                     0xFFFF0000u);

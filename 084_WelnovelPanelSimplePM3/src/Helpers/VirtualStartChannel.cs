@@ -9,6 +9,7 @@ using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.CommonPM3;
+using Param = Welnovel.Panel.Common.Param;
 using Welnovel.Panel.CommonPM3.Helpers;
 
 namespace Welnovel.Panel.SimplePM3.Helpers

@@ -12,7 +12,7 @@ namespace Welnovel.Panel.Common.Communication
     /// </summary>
     public static class UdpMessageSender
     {
-        public static bool SendMessage(IPAddress address, int port, byte[] message, Action<IPEndPoint, byte[]> dataReceived)
+        public static bool SendMessage(IPAddress address, int port, byte[] message, Action<IPEndPoint, byte[]> dataReceived = null)
         {
             try
             {

@@ -47,7 +47,7 @@ namespace Welnovel.Panel.Common.Helpers
 
     public interface IPopupMessageService
     {
-        void ShowMessage(string message, string[] messageParams, uint color);
+        void ShowMessage(string message, string[] messageParams, uint color = 0xFFFF0000);
     }
 
     public interface IFileNameService

@@ -41,6 +41,11 @@ namespace Welnovel.Panel.Common.Helpers
 			return _messages.Edit(editorTitle, items);
 		}
 
+		public static bool Edit(string editorTitle, params IEditableItem[] items)
+		{
+			return Edit(editorTitle, (IEnumerable<IEditableItem>)items);
+		}
+
 
 		public static void ShowMessage(string message, string[] messageParams, Action onOk = null)
 		{

@@ -101,5 +101,7 @@ namespace Welnovel.Panel.Common
     /// </summary>
     public interface IInstrumentUnits
     {
+        string Pressure { get; }
+        string Vacuum { get; }
     }
 }

@@ -38,7 +38,7 @@ namespace Welnovel.Panel.Common
         void StopMsd();
         void FinishSave();
         InstrumentStage InstrumentStage { get; }
-        double SessionTime { get; }
+        double SessionTime { get; set; }
         double MsdSessionTime { get; }
         bool IsSessionTimeSame { get; }
         bool IsDirectInput { get; }

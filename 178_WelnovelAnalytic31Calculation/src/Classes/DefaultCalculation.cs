@@ -82,7 +82,8 @@ namespace Welnovel.Analytic31.Calculation.Classes
         }
 
         /// <summary>
-        /// Percent done; a negative value means the length of the step is not known.
+        /// Percent done; above 100 the length of the step is not known (the progress bar runs
+        /// indeterminate, ProgressToBool).
         /// </summary>
         public double Progress
         {
@@ -182,7 +183,7 @@ namespace Welnovel.Analytic31.Calculation.Classes
 
         protected void SetInfinityProgress()
         {
-            Progress = -1;
+            Progress = 101;
         }
 
         protected void ClearEvents()
@@ -266,8 +267,8 @@ namespace Welnovel.Analytic31.Calculation.Classes
         }
 
         /// <summary>
-        /// Loads the chromatograms of every group, each group from the store its first chromatogram
-        /// names.
+        /// Loads the chromatograms of every group, each group from the store of its project (the
+        /// selector sets it), or else of its first chromatogram.
         /// </summary>
         protected LoadedResult LoadChromatograms(CalculationObject param, IEnumerable<GroupChromatogramInfo> groups, LoadOptions options = default(LoadOptions))
         {
@@ -279,7 +280,7 @@ namespace Welnovel.Analytic31.Calculation.Classes
                 var first = group.Chromatograms.FirstOrDefault();
                 if (first == null)
                     continue;
-                AddChromatograms(result, param, Common.CreateStore(first), group, options);
+                AddChromatograms(result, param, Common.CreateStore(string.IsNullOrEmpty(group.Project) ? first : group.Project), group, options);
             }
             return result;
         }

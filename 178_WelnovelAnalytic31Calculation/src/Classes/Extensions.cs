@@ -197,7 +197,7 @@ namespace Welnovel.Analytic31.Calculation.Classes
             return icon;
         }
 
-        public static bool IsCalcInView(ICalculation calculation)
+        public static bool IsCalcInView(this ICalculation calculation)
         {
             if (calculation == null)
             {

@@ -3,7 +3,7 @@ namespace Welnovel.Analytic31.Search.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    public class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -12,7 +12,7 @@ namespace Welnovel.Analytic31.Search.Properties {
         internal Resources() {
         }
         
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     resourceMan = new global::System.Resources.ResourceManager("Welnovel.Analytic31.Search.Properties.Resources", typeof(Resources).Assembly);
@@ -21,7 +21,7 @@ namespace Welnovel.Analytic31.Search.Properties {
             }
         }
         
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get { return resourceCulture; }
             set { resourceCulture = value; }
         }
@@ -29,7 +29,7 @@ namespace Welnovel.Analytic31.Search.Properties {
         /// <summary>
         ///   Ищет локализованную строку, похожую на "Расширенный поиск".
         /// </summary>
-        internal static string SearchExtension_Name_Расширенный_поиск {
+        public static string SearchExtension_Name_Расширенный_поиск {
             get {
                 return ResourceManager.GetString("SearchExtension_Name_Расширенный_поиск", resourceCulture);
             }
@@ -38,7 +38,7 @@ namespace Welnovel.Analytic31.Search.Properties {
         /// <summary>
         ///   Ищет локализованную строку, похожую на "ExtensionIcon.png".
         /// </summary>
-        internal static string ExtensionIcon {
+        public static string ExtensionIcon {
             get {
                 return ResourceManager.GetString("ExtensionIcon", resourceCulture);
             }

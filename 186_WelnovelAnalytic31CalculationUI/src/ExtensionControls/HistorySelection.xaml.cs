@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Xml.Serialization;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 
@@ -46,7 +45,7 @@ namespace Welnovel.Analytic31.Calculation.UI.ExtensionControls
                 // Registration happens on every data context change that carries settings.
                 // _blockSelect then keeps the programmatic selection from pushing chromatograms
                 // back to the selector.
-                UniversalStorage.Register(Prefix + settings.IdCalculation, SaveToString, 
+                Storage.UniversalStorage.Register(Prefix + settings.IdCalculation, SaveToString, 
                     args => LoadFromString(args as string), null);
                 _blockSelect = true;
                 var historyItem = Model.Find(settings);
@@ -65,7 +64,7 @@ namespace Welnovel.Analytic31.Calculation.UI.ExtensionControls
         {
             if (baseSettings == null) return;
             Model.AddSettings(baseSettings);
-            UniversalStorage.UpdateStoreStartWith(Prefix);
+            Storage.UniversalStorage.UpdateStoreStartWith(Prefix);
         }
 
         private string SaveToString()

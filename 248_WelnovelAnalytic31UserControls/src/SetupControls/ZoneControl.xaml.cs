@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Welnovel.Analytic31.UserControls.Classes.UserControlClasses;
+using static Welnovel.Analytic31.UserControls.Classes.UserControlClasses;
 
 namespace Welnovel.Analytic31.UserControls.SetupControls
 {

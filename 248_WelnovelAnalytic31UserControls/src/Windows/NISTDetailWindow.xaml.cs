@@ -1,6 +1,6 @@
 namespace Welnovel.Analytic31.UserControls.Windows
 {
-    using Classes.UserControlClasses;
+    using static Welnovel.Analytic31.UserControls.Classes.UserControlClasses;
     using CommonClasses;
     using CommonClasses.UI;
     using Controls.DownControls.MSDQuality;

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using System.ComponentModel;
 
 namespace Welnovel.Analytic31.UserControls.Windows

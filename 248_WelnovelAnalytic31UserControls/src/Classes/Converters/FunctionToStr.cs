@@ -7,7 +7,7 @@ using Welnovel.Controls.Common;
 using System.Windows.Data;
 using Welnovel.Chromatogram.Model.Helpers;
 
-namespace Welnovel.Analytic31.UserControls.Classes.Converters
+namespace Welnovel.Analytic31.UserControls.Classes
 {
     /// <summary>
     /// One shared instance holds per-call state (_format, _commonMode), so calls must not overlap.

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.CalcMiddle;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls;

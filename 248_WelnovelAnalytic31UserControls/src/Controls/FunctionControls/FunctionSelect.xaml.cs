@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.UserControls.Classes.Converters;
+using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;

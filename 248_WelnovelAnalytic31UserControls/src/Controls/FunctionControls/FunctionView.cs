@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
-using Welnovel.Analytic31.UserControls.Classes.Converters;
+using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using System.Windows.Controls;

@@ -9,7 +9,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.ComponentModel;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubControls;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;

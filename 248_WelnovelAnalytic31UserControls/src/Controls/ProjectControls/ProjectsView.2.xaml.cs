@@ -12,7 +12,7 @@ using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Analytic31.UserControls.Windows;
 using Welnovel.Chromatogram.Project;
 using DataGridColumn = Welnovel.Analytic31.CommonClasses.DataGridColumn;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.UserControls.Classes;
 
 namespace Welnovel.Analytic31.UserControls.Controls.ProjectControls

@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Classes.Converters;
+using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Properties;
 
 namespace Welnovel.Analytic31.UserControls.SetupControls.Table

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Classes.Converters;
+using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Chromatogram.Model;
 

@@ -8,7 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.UniversalStorage;
+using static Welnovel.Analytic31.CommonClasses.UniversalStorage;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Properties;
 using E = Welnovel.Analytic31.CommonClasses.UniversalStorage.E;

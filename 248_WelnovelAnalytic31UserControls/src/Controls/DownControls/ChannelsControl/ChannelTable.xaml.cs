@@ -10,10 +10,10 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ChannelsControl
     using System.Windows.Data;
     using System.Windows.Input;
     using Welnovel.Analytic31.CommonClasses;
-    using Welnovel.Analytic31.CommonClasses.Storage;
+    using static Welnovel.Analytic31.CommonClasses.Storage;
     using Welnovel.Analytic31.CommonClasses.UI;
     using Welnovel.Analytic31.UserControls.Classes;
-    using Welnovel.Analytic31.UserControls.Classes.Converters;
+    using Welnovel.Analytic31.UserControls.Classes;
     using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
     using Welnovel.Chromatogram.Model;
 

@@ -17,7 +17,7 @@ using System.Windows.Media;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Classes.Converters;
+using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Controls.Common;

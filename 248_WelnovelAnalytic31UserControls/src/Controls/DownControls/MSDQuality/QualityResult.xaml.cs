@@ -17,7 +17,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.MSDQuality
     using GraphsControls;
     using Properties;
     using SpecialControls.SettingsWindowControls;
-    using CommonClasses.Storage;
+    using static Welnovel.Analytic31.CommonClasses.Storage;
 
     public partial class QualityResult : UserControl, INotifyPropertyChanged, IAnalytic31ViewControl
     {

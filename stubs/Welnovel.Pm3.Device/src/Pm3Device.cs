@@ -1,0 +1,232 @@
+// Stand-in for the PM3 chromatograph that Welnovel.Panel.SimplePM3 drives. It takes one TCP session of
+// C0 ... C1 frames (158 FrameProcessor: 7D escaping, CRC16) carrying CommonPM3 commands, and answers
+// as the driver's code reads them: on N1 ReSendData it reports its identity, clock, activation state
+// (C1 Defence = 1 with an EndDate already past), the start channel's stage and method time, then
+// N1 CF (configuration applied); it streams the stage time (H1 CST) and the detector signal (D1 S);
+// H1 Start/Stop switch the stage and are reported as H1 Started/Stopped; H1 RunMethod is confirmed;
+// assigned values are kept and reported back as measured. Every activation code (C1 Code) is refused.
+// Optionally it answers discovery ("Hello, Mozg!") on a UDP port.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Welnovel.Panel.Common.Helpers;
+using Welnovel.Panel.CommonPM3;
+
+namespace Welnovel.Pm3.Device
+{
+    public class Pm3Device : IDisposable
+    {
+        // Welnovel.Panel.Common.Primitives.InstrumentStage, which the driver reads as a number:
+        // Preparation = 1, Ready = 4. The PM3 stays Ready while it analyses; the stage time restarts at
+        // a start, and a stage other than Ready ends the analysis (Instrument.CheckStart/CheckStop).
+        public const int StagePreparation = 1;
+        public const int StageReady = 4;
+
+        private readonly object _writeLock = new object();
+        private readonly CommandSerializer _serializer = new CommandSerializer();
+        private readonly FrameProcessor _reader = new FrameProcessor();
+        private readonly FrameProcessor _writer = new FrameProcessor();
+        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        private TcpListener _listener;
+        private UdpClient _udp;
+        private TcpClient _client;
+        private Stream _stream;
+        private Timer _timer;
+        private volatile bool _disposed;
+        private int _stage = StageReady;
+        private DateTime _stageStart = DateTime.Now.AddMinutes(-1);
+        private bool _running;
+        private double _signalPhase;
+
+        public string SerialNumber { get; set; } = "PM3-00001";
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+        public int DiscoveryPort => _udp == null ? 0 : ((IPEndPoint)_udp.Client.LocalEndPoint).Port;
+
+        /// <summary> Commands received, for the log. </summary>
+        public List<Command> Received { get; } = new List<Command>();
+
+        public void Start(IPAddress address, int port, int discoveryPort = -1)
+        {
+            _reader.PacketReaded = OnFrame;
+            _listener = new TcpListener(address, port);
+            _listener.Start();
+            new Thread(AcceptLoop) { IsBackground = true, Name = "PM3 stand-in" }.Start();
+            if (discoveryPort >= 0)
+            {
+                _udp = new UdpClient(new IPEndPoint(address, discoveryPort));
+                _udp.BeginReceive(OnDiscovery, null);
+            }
+            _timer = new Timer(_ => Tick(), null, 200, 200);
+        }
+
+        private void AcceptLoop()
+        {
+            while (!_disposed)
+            {
+                TcpClient client;
+                try { client = _listener.AcceptTcpClient(); }
+                catch { return; }
+                lock (_writeLock)
+                {
+                    _client?.Close();
+                    _client = client;
+                    _stream = client.GetStream();
+                }
+                var buffer = new byte[4096];
+                try
+                {
+                    int read;
+                    while ((read = client.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+                        _reader.Read(new ArraySegment<byte>(buffer, 0, read));
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        private void OnDiscovery(IAsyncResult ar)
+        {
+            try
+            {
+                var remote = new IPEndPoint(IPAddress.Any, 0);
+                var data = _udp.EndReceive(ar, ref remote);
+                if (Encoding.ASCII.GetString(data) == "Hello, Mozg!")
+                {
+                    // The searcher drops the leading C0 and the last three bytes (CRC and C1).
+                    var payload = Serialize(Measured("C", 1, "SerialNumber", SerialNumber), Measured("C", 1, "IPAddr", "127.0.0.1"));
+                    var frame = payload.Length == 0 ? payload : new byte[] { 0xC0 }.Concat(payload).Concat(new byte[] { 0, 0, 0xC1 }).ToArray();
+                    _udp.Send(frame, frame.Length, remote);
+                }
+                _udp.BeginReceive(OnDiscovery, null);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void OnFrame(ArraySegment<byte> frame)
+        {
+            var commands = _serializer.ReadCommands(frame.Array.Skip(frame.Offset).Take(frame.Count - 2)).ToList();
+            lock (Received) Received.AddRange(commands);
+            foreach (var command in commands)
+                Process(command);
+        }
+
+        private void Process(Command command)
+        {
+            var key = command.Device.Id + command.Device.Number + command.Param.Id;
+            switch (key)
+            {
+                case "N1ReSendData":
+                    SendAll();
+                    return;
+                case "C1Code":
+                    // The stand-in accepts no activation code: the write is answered as wrong and
+                    // the activation state stays as it was.
+                    Send(new Command { Device = command.Device, Param = new Param { Id = "Code", Type = ParamType.Write }, Data = new Data { Item = 1 } });
+                    return;
+                case "H1Start":
+                    _running = true;
+                    SetStage(StageReady);
+                    Send(Measured("H", 1, "Started", 1));
+                    return;
+                case "H1Stop":
+                    _running = false;
+                    SetStage(StagePreparation);
+                    Send(Measured("H", 1, "Stopped", 1));
+                    return;
+                case "H1RunMethod":
+                    Send(Measured("H", 1, "RunMethod", command.Data.Item ?? 1));
+                    return;
+            }
+            if (command.Data.Item == null || command.Param.Type == ParamType.Measured) return;
+            _values[key] = command.Data.Item;
+            Send(new Command { Device = command.Device, Param = new Param { Id = command.Param.Id, Type = ParamType.Measured }, Data = new Data { Item = command.Data.Item } });
+        }
+
+        private void SendAll()
+        {
+            Send(Description("C", 1, "SerialNumber", SerialNumber),
+                 Description("C", 1, "Model", 0),
+                 Measured("C", 1, "ChanCount", 1),
+                 Description("C", 1, "CurrentDate", DateTime.Now.ToString("dd/MM/yy").Replace('.', '/').Replace('-', '/')),
+                 Description("C", 1, "CurrentTime", DateTime.Now.ToString("HH:mm")),
+                 Description("C", 1, "Defence", 1),
+                 Description("C", 1, "EndDate", DateTime.Now.AddDays(-30).ToString("dd/MM/yy").Replace('.', '/').Replace('-', '/')),
+                 Measured("H", 1, "Stage", _stage),
+                 Measured("H", 1, "CST", (DateTime.Now - _stageStart).TotalMinutes),
+                 Measured("H", 1, "AnalysisTime", _values.TryGetValue("H1AnalysisTime", out var time) ? time : 10.0),
+                 Measured("T", 1, "Temp", _values.TryGetValue("T1Temp", out var temp) ? temp : 40.0),
+                 Measured("D", 1, "S", new[] { 0.0 }),
+                 Measured("N", 1, "CF", 1));
+        }
+
+        private void SetStage(int stage)
+        {
+            _stage = stage;
+            _stageStart = DateTime.Now;
+            Send(Measured("H", 1, "Stage", stage), Measured("H", 1, "CST", 0.0));
+        }
+
+        private void Tick()
+        {
+            if (_stream == null) return;
+            var samples = Enumerable.Range(0, 2).Select(i => Math.Sin(_signalPhase += 0.1) * 10.0 + (_running ? 100.0 : 0.0)).ToArray();
+            Send(Measured("H", 1, "CST", (DateTime.Now - _stageStart).TotalMinutes), Measured("D", 1, "S", samples));
+        }
+
+        private static Command Measured(string deviceId, int number, string paramId, object value) => Make(deviceId, number, paramId, ParamType.Measured, value);
+
+        private static Command Description(string deviceId, int number, string paramId, object value) => Make(deviceId, number, paramId, ParamType.Description, value);
+
+        private static Command Make(string deviceId, int number, string paramId, ParamType type, object value)
+        {
+            return new Command { Device = new Welnovel.Panel.CommonPM3.Device { Id = deviceId, Number = number }, Param = new Param { Id = paramId, Type = type }, Data = new Data { Item = value } };
+        }
+
+        private byte[] Serialize(params Command[] commands)
+        {
+            var payload = new MemoryStream();
+            foreach (var command in commands) _serializer.WriteCommand(command, payload);
+            return payload.ToArray();
+        }
+
+        private void Send(params Command[] commands)
+        {
+            lock (_writeLock)
+            {
+                if (_stream == null) return;
+                var packet = _writer.CreatePacket(Serialize(commands));
+                try
+                {
+                    _stream.Write(packet.Array, packet.Offset, packet.Count);
+                }
+                catch (Exception)
+                {
+                    _stream = null;
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            _disposed = true;
+            _timer?.Dispose();
+            _listener?.Stop();
+            _udp?.Close();
+            lock (_writeLock)
+            {
+                _client?.Close();
+                _stream = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// Runs the PM3 stand-in: Welnovel.Pm3.Device.exe [/ip=127.0.0.1] [/port=2010] [/discovery=2011]
+using System;
+using System.Linq;
+using System.Net;
+
+namespace Welnovel.Pm3.Device
+{
+    public static class Program
+    {
+        private static string GetValue(string[] args, string key, string defaultValue)
+        {
+            var prefix = "/" + key + "=";
+            return args.Where(arg => arg.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)).Select(arg => arg.Substring(prefix.Length)).LastOrDefault() ?? defaultValue;
+        }
+
+        public static void Main(string[] args)
+        {
+            using (var device = new Pm3Device())
+            {
+                device.Start(IPAddress.Parse(GetValue(args, "ip", "127.0.0.1")), int.Parse(GetValue(args, "port", "2010")), int.Parse(GetValue(args, "discovery", "2011")));
+                Console.WriteLine("PM3 stand-in {0} on {1}:{2}, discovery on UDP {3}. Press Enter to stop.", device.SerialNumber, GetValue(args, "ip", "127.0.0.1"), device.Port, device.DiscoveryPort);
+                Console.ReadLine();
+            }
+        }
+    }
+}

@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Welnovel.Panel.Common;
+using Welnovel.Panel.Common.Helpers;
+using Welnovel.Panel.CommonPM3;
+using Welnovel.Panel.CommonPM3.Helpers;
+using Welnovel.Pm3.Device;
+using Xunit;
+
+namespace Welnovel.Panel.Drivers.Tests
+{
+    public class Pm3Tests
+    {
+        private static uint Loopback => BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0);
+
+        private static void WaitFor(Func<bool> condition, string what, int milliseconds = 15000)
+        {
+            var end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition() && DateTime.Now < end) Thread.Sleep(50);
+            Assert.True(condition(), what);
+        }
+
+        /// <summary>Connects the PM3 driver the Panel finds by id to a stand-in on a free loopback port.</summary>
+        private static IInstrument2 Connect(Pm3Device device)
+        {
+            device.Start(IPAddress.Loopback, 0);
+            var instrument = (IInstrument2)PluginFactory.Panels["PM3"].GetInstrument();
+            instrument.Connect(new ConnectionParameters { ConnectionType = ConnectionType.Tcp, Address = Loopback, Port = device.Port, PluginId = "PM3" }.Serialize());
+            return instrument;
+        }
+
+        [Fact]
+        public void CommandsSurviveFramingWithEscapedBytes()
+        {
+            var command = new Command { Device = { Id = "D", Number = 1 }, Param = { Id = "S", Type = ParamType.Measured }, Data = { Item = new[] { 1.5, -2.0 } } };
+            var text = new Command { Device = { Id = "C", Number = 1 }, Param = { Id = "Code", Type = ParamType.NonEmptyParam }, Data = { Item = "\u00C0\u00C1}" } };
+            var payload = new MemoryStream();
+            var writer = new ParamWriter();
+            writer.WriteCommand(command, payload);
+            writer.WriteCommand(text, payload);
+
+            var sender = new FrameProcessor();
+            var packet = sender.CreatePacket(payload.ToArray());
+            var frame = packet.Array.Skip(packet.Offset).Take(packet.Count).ToArray();
+            Assert.Equal(0xC0, frame[0]);
+            Assert.Equal(0xC1, frame[frame.Length - 1]);
+            Assert.DoesNotContain((byte)0xC1, frame.Skip(1).Take(frame.Length - 2));
+
+            byte[] received = null;
+            var reader = new FrameProcessor { PacketReaded = segment => received = segment.Array.Skip(segment.Offset).Take(segment.Count - 2).ToArray() };
+            reader.Read(new ArraySegment<byte>(frame));
+            var commands = new CommandSerializer().ReadCommands(received).ToList();
+
+            Assert.Equal(2, commands.Count);
+            Assert.Equal(new object[] { 1.5, -2.0 }, commands[0].Data.Items);
+            Assert.Equal(DataType.DoubleArray, commands[0].Data.Type);
+            Assert.Equal("\u00C0\u00C1}", commands[1].Data.Item);
+            Assert.Equal(ParamType.NonEmptyParam, commands[1].Param.Type);
+        }
+
+        [Fact]
+        public void WriterSendsTheValueTheTypeNames()
+        {
+            var param = new Welnovel.Panel.Common.Param("H", 2, "Start", new ParamInfos(), null) { Measured = 5, Assigned = 7, Controlled = 9 };
+            var writer = new ParamWriter();
+            Assert.Equal(5, writer.ToCommand(param, ParamType.Measured).Data.Item);
+            Assert.Equal(9, writer.ToCommand(param, ParamType.Controlled).Data.Item);
+            Assert.Equal(7, writer.ToCommand(param, ParamType.UncachedFlashChange).Data.Item);
+            var command = writer.ToCommand(new Welnovel.Panel.Common.Param("H", 2, "Start", new ParamInfos(), null) { Measured = 5 }, ParamType.Assigned);
+            Assert.Equal(5, command.Data.Item);
+            Assert.Equal("H", command.Device.Id);
+            Assert.Equal(2, command.Device.Number);
+        }
+
+        [Fact]
+        public void ConnectsLoadsParamsRunsAnalysisAndReadsTheDetector()
+        {
+            using (var device = new Pm3Device())
+            {
+                var instrument = Connect(device);
+                try
+                {
+                    var loaded = new ManualResetEvent(false);
+                    instrument.AllParametersLoaded += i => loaded.Set();
+                    WaitFor(() => instrument.IsAllParamsLoaded || loaded.WaitOne(0), "step 1");
+                    Assert.True(instrument.IsConnected);
+                    Assert.Equal("PM3-00001", instrument.SerialNumber);
+
+                    var signal = instrument.Params["D", 1, "S"];
+                    Assert.NotNull(signal);
+                    Assert.True(signal.Info.Integrable);
+
+                    int started = 0, stopped = 0;
+                    instrument.Started += (sender, args) => started = args.StartChannel;
+                    instrument.Stopped += (sender, args) => stopped = args.StartChannel;
+                    instrument.Start(1);
+                    WaitFor(() => started == 1 && instrument.IsOnAnalysis(1), "step 2 " + started + instrument.IsOnAnalysis(1) + string.Join(" | ", device.Received.ToArray().Select(c => c.ToString())) + string.Join(",", instrument.Params.ToArray().Select(p => p.Id.DeviceId + p.Id.DeviceNumber + p.Id.ParamId + "=" + p.Measured + "/" + p.Assigned)));
+                    WaitFor(() => ParamValueHelper.GetValues<double>(instrument.Params["D", 1, "S"], p => p.Measured).Any(v => v > 50), "step 3");
+
+                    var events = instrument.RunMethod(1);
+                    Assert.True(events[1].WaitOne(10000));
+
+                    instrument.Stop(1);
+                    WaitFor(() => stopped == 1 && !instrument.IsOnAnalysis(1), "step 4");
+                    Assert.Contains(device.Received.ToArray(), c => c.Device.Id == "H" && c.Param.Id == "Start");
+                }
+                finally
+                {
+                    instrument.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void ExpiredActivationAsksForAPasswordAndTheInstrumentRefusesIt()
+        {
+            using (var device = new Pm3Device())
+            {
+                var instrument = Connect(device);
+                try
+                {
+                    var trial = (ITrialSupport)instrument;
+                    var required = 0;
+                    trial.PasswordRequired += support => Interlocked.Increment(ref required);
+                    WaitFor(() => required == 1, "step 5");
+
+                    trial.SendPassword("12345678");
+                    WaitFor(() => device.Received.ToArray().Any(c => c.Param.Id == "Code"), "step 6");
+                    WaitFor(() => instrument.Params["C", 1, "Code"]?.Wrong == true, "step 7");
+                    Assert.Equal(1, instrument.Params["C", 1, "Defence"].Assigned);
+                }
+                finally
+                {
+                    instrument.Disconnect();
+                }
+            }
+        }
+    }
+}
