@@ -53,7 +53,7 @@ namespace Welnovel.Panel.ModeConverter
                 }
 
                 var package = ChromatogramPackageSerializer.Deserialize(method,
-                    ChromatogramPackageDepth.All);
+                    ChromatogramPackageDepth.FullPackage);
                 var extra = package.Chromatogram.Extras.Item(IsConvertedExtra);
 
                 // Already converted: return before the backup, so an existing .bak file is never

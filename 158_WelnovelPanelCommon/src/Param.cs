@@ -109,6 +109,7 @@ namespace Welnovel.Panel.Common
         /// Родительский прибор.
         /// </summary>
         [XmlIgnore]
+        [System.ComponentModel.Browsable(false)]
         public IInstrument Owner
         {
             get { return _owner; }

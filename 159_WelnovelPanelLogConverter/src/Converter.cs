@@ -11,6 +11,7 @@ using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Communication;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Plugin.Common;
+using PluginFactory = Welnovel.Panel.Common.PluginFactory;
 
 namespace Welnovel.Panel.LogConverter
 {
@@ -96,7 +97,7 @@ namespace Welnovel.Panel.LogConverter
                 // Uses the params snapshot taken by the timer, because the instrument is
                 // disconnected by this point.
                 AdjustFrequency(_package.Chromatogram, _cachedParams, duration);
-                ChromatogramPackageSerializer.Serialize(_package, filename + ".chrx", DataFormat.StringFloat, ChromatogramPackageDepth.EventParameters | ChromatogramPackageDepth.DataReference | ChromatogramPackageDepth.Annotation, CompressionOption.Normal);
+                ChromatogramPackageSerializer.Serialize(_package, filename + ".chrx", DataFormat.Xml, ChromatogramPackageDepth.FullPackage, CompressionOption.Normal);
                 return true;
             }
             catch (Exception exception)

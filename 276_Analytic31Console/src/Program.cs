@@ -9,7 +9,7 @@ using Welnovel.Analytic.ModBus;
 using Welnovel.Analytic31.Calculation.Classes;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.Connection;
-using Welnovel.Analytic31.CommonClasses.Storage;
+//using Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.FileDataWriter;
 using Welnovel.Analytic31.FileMsdWriter;
@@ -18,7 +18,7 @@ using Welnovel.Analytic31.WcfPanelConnection;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Quantitation.Process;
-using Welnovel.Chromatogram.SmartReport.Process;
+//using Welnovel.Chromatogram.SmartReport.Process;
 using Welnovel.CommonSettingsLibrary;
 using Welnovel.Globals.GlobalCollection;
 

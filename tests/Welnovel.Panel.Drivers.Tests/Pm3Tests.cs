@@ -85,7 +85,7 @@ namespace Welnovel.Panel.Drivers.Tests
                 {
                     var loaded = new ManualResetEvent(false);
                     instrument.AllParametersLoaded += i => loaded.Set();
-                    WaitFor(() => instrument.IsAllParamsLoaded || loaded.WaitOne(0), "step 1");
+                    WaitFor(() => instrument.IsAllParamsLoaded || loaded.WaitOne(0), "all params loaded");
                     Assert.True(instrument.IsConnected);
                     Assert.Equal("PM3-00001", instrument.SerialNumber);
 
@@ -97,15 +97,39 @@ namespace Welnovel.Panel.Drivers.Tests
                     instrument.Started += (sender, args) => started = args.StartChannel;
                     instrument.Stopped += (sender, args) => stopped = args.StartChannel;
                     instrument.Start(1);
-                    WaitFor(() => started == 1 && instrument.IsOnAnalysis(1), "step 2 " + started + instrument.IsOnAnalysis(1) + string.Join(" | ", device.Received.ToArray().Select(c => c.ToString())) + string.Join(",", instrument.Params.ToArray().Select(p => p.Id.DeviceId + p.Id.DeviceNumber + p.Id.ParamId + "=" + p.Measured + "/" + p.Assigned)));
-                    WaitFor(() => ParamValueHelper.GetValues<double>(instrument.Params["D", 1, "S"], p => p.Measured).Any(v => v > 50), "step 3");
+                    WaitFor(() => started == 1 && instrument.IsOnAnalysis(1), "started");
+                    WaitFor(() => ParamValueHelper.GetValues<double>(instrument.Params["D", 1, "S"], p => p.Measured).Any(v => v > 50), "detector signal");
 
                     var events = instrument.RunMethod(1);
                     Assert.True(events[1].WaitOne(10000));
 
                     instrument.Stop(1);
-                    WaitFor(() => stopped == 1 && !instrument.IsOnAnalysis(1), "step 4");
+                    WaitFor(() => stopped == 1 && !instrument.IsOnAnalysis(1), "stopped");
                     Assert.Contains(device.Received.ToArray(), c => c.Device.Id == "H" && c.Param.Id == "Start");
+                }
+                finally
+                {
+                    instrument.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void MethodIsReadAndWrittenAsXml()
+        {
+            using (var device = new Pm3Device())
+            {
+                var instrument = Connect(device);
+                try
+                {
+                    WaitFor(() => instrument.IsAllParamsLoaded, "all params loaded");
+                    var xml = instrument.GetModeXml(ModeType.Method);
+                    Assert.Contains("<Param Id=\"Temp\" Value=\"40\" />", xml);
+
+                    instrument.SetModeXml(ModeType.Method, xml.Replace("Value=\"40\"", "Value=\"55\""));
+                    WaitFor(() => device.Received.ToArray().Any(c => c.Device.Id == "T" && c.Param.Id == "Temp" && Equals(c.Data.Item, 55.0)), "method sent");
+                    WaitFor(() => Equals(instrument.Params["T", 1, "Temp"].Assigned, 55.0), "method applied");
+                    Assert.Contains("<Param Id=\"Temp\" Value=\"55\" />", instrument.GetModeXml(ModeType.Method));
                 }
                 finally
                 {
@@ -125,11 +149,11 @@ namespace Welnovel.Panel.Drivers.Tests
                     var trial = (ITrialSupport)instrument;
                     var required = 0;
                     trial.PasswordRequired += support => Interlocked.Increment(ref required);
-                    WaitFor(() => required == 1, "step 5");
+                    WaitFor(() => required == 1, "password asked");
 
                     trial.SendPassword("12345678");
-                    WaitFor(() => device.Received.ToArray().Any(c => c.Param.Id == "Code"), "step 6");
-                    WaitFor(() => instrument.Params["C", 1, "Code"]?.Wrong == true, "step 7");
+                    WaitFor(() => device.Received.ToArray().Any(c => c.Param.Id == "Code"), "code sent");
+                    WaitFor(() => instrument.Params["C", 1, "Code"]?.Wrong == true, "code refused");
                     Assert.Equal(1, instrument.Params["C", 1, "Defence"].Assigned);
                 }
                 finally

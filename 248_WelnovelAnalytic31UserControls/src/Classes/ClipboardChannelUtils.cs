@@ -10,6 +10,7 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 #pragma warning disable 1591
 namespace Welnovel.Analytic31.UserControls.Classes

@@ -18,6 +18,7 @@ using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using Welnovel.DataGridHelper;
 using Orientation = System.Windows.Controls.Orientation;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.UserControls.Classes
 {

@@ -17,6 +17,7 @@ using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Controls.Common;
+using Utils = Welnovel.Controls.Common.Utils;
 
 namespace Welnovel.Analytic31.UserControls.Classes
 {

@@ -26,6 +26,7 @@ using System.Windows.Shapes;
 using Brushes = System.Windows.Media.Brushes;
 using Clipboard = System.Windows.Clipboard;
 using UserControl = System.Windows.Controls.UserControl;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.UserControls.Classes {
 	public static class UserControlClasses {

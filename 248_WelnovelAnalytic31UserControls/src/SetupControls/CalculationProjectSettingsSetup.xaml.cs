@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.UI.Chart.Measure.Cursor;
 
 namespace Welnovel.Analytic31.UserControls.SetupControls
 {

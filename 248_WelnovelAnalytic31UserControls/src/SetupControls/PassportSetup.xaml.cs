@@ -13,6 +13,7 @@ using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Analytic31.UserControls.SpecialControls.Menu;
+using Common = Welnovel.Analytic31.CommonClasses.Common;
 
 namespace Welnovel.Analytic31.UserControls.SetupControls
 {
@@ -525,7 +526,7 @@ namespace Welnovel.Analytic31.UserControls.SetupControls
     /// Picks an editor control for DefaultValue by value type. Types with no editor fall back to a
     /// read-only TextBlock.
     /// </summary>
-    public class ValueTypeEditorConverter : Controls.Common.ValueConverter
+    public class ValueTypeEditorConverter : Welnovel.Controls.Common.ValueConverter
     {
         /// <summary>
         /// One Binding shared by every editor this converter makes; each editor binds DefaultValue

@@ -19,6 +19,8 @@ using Welnovel.Analytic31.UserControls.SpecialControls.SettingsWindowControls;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Controls.Common;
 using Welnovel.DataGridHelper;
+using Common = Welnovel.Analytic31.CommonClasses.Common;
+using Converters = Welnovel.Analytic31.UserControls.Classes.Converters;
 
 namespace Welnovel.Analytic31.UserControls.SpecialControls
 {

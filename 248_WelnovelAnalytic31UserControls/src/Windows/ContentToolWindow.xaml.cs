@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using Welnovel.Common.Controls;
+using Welnovel.Controls.Common;
 using Welnovel.Analytic31.UserControls.SpecialControls;
 using Welnovel.Analytic31.CommonClasses;
 

@@ -20,6 +20,7 @@ namespace Welnovel.Analytic31.UserControls.Windows
     using System.Windows.Media;
     using Documents = System.Windows.Documents;
     using FontFamily = System.Windows.Media.FontFamily;
+    using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
     public partial class NISTDetailWindow : IDisposable
     {

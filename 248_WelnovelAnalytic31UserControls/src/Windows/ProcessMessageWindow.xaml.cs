@@ -2,7 +2,6 @@ namespace Welnovel.Analytic31.UserControls.Windows
 {
     using static Welnovel.Analytic31.UserControls.Classes.UserControlClasses;
     using Chromatogram.Model;
-    using Controls.Common.Undo;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows;

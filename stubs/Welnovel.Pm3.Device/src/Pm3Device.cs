@@ -4,7 +4,7 @@
 // (C1 Defence = 1 with an EndDate already past), the start channel's stage and method time, then
 // N1 CF (configuration applied); it streams the stage time (H1 CST) and the detector signal (D1 S);
 // H1 Start/Stop switch the stage and are reported as H1 Started/Stopped; H1 RunMethod is confirmed;
-// assigned values are kept and reported back as measured. Every activation code (C1 Code) is refused.
+// values written are kept and reported back as the assigned (set) value. Every activation code (C1 Code) is refused.
 // Optionally it answers discovery ("Hello, Mozg!") on a UDP port.
 using System;
 using System.Collections.Generic;
@@ -149,7 +149,7 @@ namespace Welnovel.Pm3.Device
             }
             if (command.Data.Item == null || command.Param.Type == ParamType.Measured) return;
             _values[key] = command.Data.Item;
-            Send(new Command { Device = command.Device, Param = new Param { Id = command.Param.Id, Type = ParamType.Measured }, Data = new Data { Item = command.Data.Item } });
+            Send(new Command { Device = command.Device, Param = new Param { Id = command.Param.Id, Type = ParamType.Description }, Data = new Data { Item = command.Data.Item } });
         }
 
         private void SendAll()
@@ -163,8 +163,8 @@ namespace Welnovel.Pm3.Device
                  Description("C", 1, "EndDate", DateTime.Now.AddDays(-30).ToString("dd/MM/yy").Replace('.', '/').Replace('-', '/')),
                  Measured("H", 1, "Stage", _stage),
                  Measured("H", 1, "CST", (DateTime.Now - _stageStart).TotalMinutes),
-                 Measured("H", 1, "AnalysisTime", _values.TryGetValue("H1AnalysisTime", out var time) ? time : 10.0),
-                 Measured("T", 1, "Temp", _values.TryGetValue("T1Temp", out var temp) ? temp : 40.0),
+                 Description("H", 1, "AnalysisTime", _values.TryGetValue("H1AnalysisTime", out var time) ? time : 10.0),
+                 Description("T", 1, "Temp", _values.TryGetValue("T1Temp", out var temp) ? temp : 40.0),
                  Measured("D", 1, "S", new[] { 0.0 }),
                  Measured("N", 1, "CF", 1));
         }

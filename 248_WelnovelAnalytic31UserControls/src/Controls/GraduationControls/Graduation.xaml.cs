@@ -20,6 +20,7 @@ using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Controls.Common;
 using Welnovel.Controls.Common.DigitControls;
 using MenuItem = System.Windows.Controls.MenuItem;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls
 {

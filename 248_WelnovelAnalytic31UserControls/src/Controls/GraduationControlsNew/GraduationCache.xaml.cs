@@ -11,7 +11,6 @@ using System.Globalization;
 
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Controls.CalibratingSubControls;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Chromatogram.Model;
 

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Linq;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Controls.CalibratingSubControls;
 
 using System.Globalization;
 

@@ -28,6 +28,8 @@ using Point = System.Windows.Point;
 namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
 {
     using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+    using Utils = Welnovel.Analytic31.CommonClasses.Utils;
+    using Gui = Welnovel.Analytic31.UserControls.Classes.Gui;
 
     /// <summary>
     /// Контрол графика хроматограммы.

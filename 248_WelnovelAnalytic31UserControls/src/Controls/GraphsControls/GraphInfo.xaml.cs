@@ -2,8 +2,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Welnovel.Analytic31.UserControls.Controls.GraphsControls.ContextMenu;
-using Welnovel.Analytic31.UserControls.Controls.GraphsControls.PlotExtras;
 using Welnovel.Analytic31.UserControls.SpecialControls.Menu;
 using Welnovel.Controls.Common;
 

@@ -29,6 +29,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
     using Panel = System.Windows.Controls.Panel;
     using UserControl = System.Windows.Controls.UserControl;
     using Utils = Welnovel.Analytic31.CommonClasses.Utils;
+    using Common = Welnovel.Analytic31.UserControls.Classes.Common;
+    using Converters = Welnovel.Analytic31.UserControls.Classes.Converters;
 
     /// <summary>
     /// Interaction logic for Spectr.xaml

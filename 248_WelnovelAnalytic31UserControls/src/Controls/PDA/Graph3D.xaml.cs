@@ -15,11 +15,12 @@ using Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
-using Welnovel.Common.Controls.Classes;
+using Welnovel.Controls.Common;
 using Welnovel.Controls.Common;
 using Welnovel.UI.Chart;
 using StackPanel = System.Windows.Controls.StackPanel;
 using Point = System.Windows.Point;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.UserControls.Controls.PDA
 {

@@ -3,7 +3,7 @@ using System.Windows;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Common.Controls;
+using Welnovel.Controls.Common;
 using Welnovel.Analytic31.CommonClasses.UI.Properties;
 using Welnovel.DataGridHelper;
 using Welnovel.UI.Chart;

@@ -1,7 +1,6 @@
 using System.Windows.Media;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.CommonClasses.UI.Converters;
 using Welnovel.Analytic31.CommonClasses.UI.Properties;
 using Welnovel.Analytic31.UserControls.Classes;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.CommonClasses.UI.Controls;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Analytic31.UserControls.SpecialControls;
 using Welnovel.Chromatogram.Project;

@@ -6,12 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.UserControls.SpecialControls.Grid;
-using Welnovel.Analytic31.UserControls.SpecialWindows;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Analytic31.UserControls.Windows;
 using Welnovel.Chromatogram.Project;
-using DataGridColumn = Welnovel.Analytic31.CommonClasses.DataGridColumn;
 using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.UserControls.Classes;
 

@@ -9,13 +9,13 @@ using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Controls.DownControls;
 using Welnovel.Analytic31.UserControls.SpecialControls.Menu;
-using Welnovel.Analytic31.UserControls.ViewModels;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using Brushes = System.Windows.Media.Brushes;
 using Control = System.Windows.Controls.Control;
 using MenuItem = System.Windows.Controls.MenuItem;
 using UserControl = System.Windows.Controls.UserControl;
+using Common = Welnovel.Analytic31.CommonClasses.Common;
 
 namespace Welnovel.Analytic31.UserControls.Controls.UpMenuControls
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Classes;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Controls.Common;
 using Welnovel.DataGridHelper;

@@ -4,11 +4,7 @@ using System.Xml.Serialization;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Controls.Common;
-using Welnovel.Controls.MaterialLibrary;
-using Welnovel.DataGridHelper.Core;
 using Welnovel.A4MSD.SearchResult.Settings;
-using Welnovel.A4MSD.SearchResult.Core.Services;
-using Welnovel.Chromatogram.Converters;
 
 namespace Welnovel.Analytic31.UserControls.SpecialControls.DataGrid
 {

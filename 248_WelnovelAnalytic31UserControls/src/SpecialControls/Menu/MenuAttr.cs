@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Controls.Common;
+using Converters = Welnovel.Analytic31.UserControls.Classes.Converters;
 
 namespace Welnovel.Analytic31.UserControls.SpecialControls.Menu
 {

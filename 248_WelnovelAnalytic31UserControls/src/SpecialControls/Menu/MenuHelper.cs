@@ -11,6 +11,7 @@ using System.Windows.Media;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
+using Common = Welnovel.Analytic31.CommonClasses.Common;
 
 namespace Welnovel.Analytic31.UserControls.SpecialControls.Menu
 {

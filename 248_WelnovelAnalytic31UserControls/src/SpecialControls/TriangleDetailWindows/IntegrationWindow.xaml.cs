@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Welnovel.A4MSD.SearchResult.Settings;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.SettingsExtension;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.SettingsExtension;
 using Welnovel.Controls.Common;
 
 namespace Welnovel.Analytic31.UserControls.SpecialControls.TriangleDetailWindows

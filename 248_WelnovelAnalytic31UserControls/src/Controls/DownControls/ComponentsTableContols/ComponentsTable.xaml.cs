@@ -23,6 +23,7 @@ using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Controls.Common;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Clipboard = System.Windows.Clipboard;
+using Common = Welnovel.Analytic31.CommonClasses.Common;
 
 namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ComponentsTableContols
 {

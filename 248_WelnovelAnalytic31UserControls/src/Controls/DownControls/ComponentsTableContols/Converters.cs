@@ -8,6 +8,7 @@ using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Controls.Common;
 using CultureInfo = System.Globalization.CultureInfo;
 using Peak = Welnovel.Chromatogram.Model.Peak;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ComponentsTableContols {
 

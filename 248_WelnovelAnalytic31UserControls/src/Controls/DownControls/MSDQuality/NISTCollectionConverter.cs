@@ -4,6 +4,7 @@ using Welnovel.A4MSD.SearchResult.Common;
 using Welnovel.Controls.Common;
 using System.Globalization;
 using Welnovel.Analytic31.CommonClasses;
+using BasePropertyChanged = Welnovel.Analytic31.CommonClasses.BasePropertyChanged;
 
 namespace Welnovel.Analytic31.UserControls.Controls.DownControls.MSDQuality
 {

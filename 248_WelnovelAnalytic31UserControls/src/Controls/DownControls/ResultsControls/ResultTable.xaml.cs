@@ -12,6 +12,7 @@ using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using Welnovel.DataGridHelper;
 using Utils = Welnovel.Analytic31.CommonClasses.Utils;
+using Common = Welnovel.Analytic31.CommonClasses.Common;
 
 namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
 {

@@ -1,6 +1,6 @@
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Annotations;
+using JetBrains.Annotations;
 using Welnovel.Chromatogram.Model.Helpers;
 
 namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubControls

@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Welnovel.UI.Chart;
-using EventCommandBinding = Welnovel.Analytic31.UserControls.Classes.EventCommandBinding;
 
 namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls.Setup
 {

@@ -2,9 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.ChromatogramProviders;
-using Welnovel.Analytic31.CommonClasses.Localization;
-using Welnovel.Analytic31.UserControls.ViewModels;
 using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Analytic31.UserControls.Controls.UpMenuControls.SubControls
