@@ -43,6 +43,9 @@ using Welnovel.Chromatogram.SmartReport.Process.Form;
 using Welnovel.Common.Controls;
 using Welnovel.ModBus.Slave;
 using Welnovel.Analytic31.WorkThreads;
+using Welnovel.Analytic31.Calculation.Classes;
+using Welnovel.Chromatogram.Manager;
+using Welnovel.CommonSettingsLibrary;
 using System.ServiceModel.Channels;
 using Welnovel.Chromatogram.Model.Interfaces;
 using Welnovel.Analytic31.CommonClasses.Managers;
@@ -68,6 +71,41 @@ namespace Welnovel.Analytic31.ViewModel {
                         IDisposable {
 
         #region public Analytic31View(IDataStore dataStore)
+
+        private readonly IDataStore _dataStore;
+
+        /// <summary>
+        /// The main view over one data store (the program's start makes it with DataHub's default
+        /// store). It sets the engine hooks the console start (276) sets too, then builds the
+        /// controls and commands, loads the processing plugins and calculation extensions, and
+        /// connects to the Panel when the command line asks for it.
+        /// </summary>
+        public Analytic31View(IDataStore dataStore)
+        {
+            _dataStore = dataStore;
+
+            Extensions.CreateReportPluginDelegate = () => new Welnovel.Chromatogram.SmartReport.Process.Process();
+            PluginHelper.SupportPeaksDelegate = MSDComponentsV2.GetSupportPeaks;
+            Utils.FileMutexDelegate = MutexGenerator.Instance.Generate;
+            CSLUtils.FileMutexDelegate = MutexGenerator.Instance.Generate;
+            Utils.ImpersonateDelegate = SecureUser.TryImpersonate;
+            Welnovel.Analytic31.CommonClasses.CalcMiddle.MiddleCalc.CalcMiddleProcess = pack => Calculation.PostRun(pack, Log.Null, () => { });
+            Logic.SetupReportsTemplateDelegate = AddReportTemplates;
+
+            InitUserView();
+            InitGLP();
+            CreateControls();
+            CreateCommands();
+            CreateCalcMiddleCommands();
+            CreateGraduationCommands();
+            CreateProgramming();
+            InitMsdWork();
+            SubscribeToSpectrClasses();
+            LoadProcesses();
+            LoadExtensions();
+            InitSpecialMenuItems();
+            CreateConnection();
+        }
 
         #region IWeakEventListener Members
 

@@ -50,7 +50,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
             var chromatogramsList = calcChromatograms.SelectMany(chromatogram => chromatogram.Peaks, (chromatogram, peak) => new { chromatogram, peak }).Where(b => b.peak.Chromatogram == b.chromatogram && b.peak.Name == leadingPeak.Name && b.peak.Channel.Name == leadingPeak.Channel.Name)
                 .OrderBy(b => b.chromatogram.Chromatogram.AnalyseDate).Select(b => new
                     {
-                        y = PeakExtension.Response(b.peak.Peak, b.peak.Peak.Response),
+                        y = Model.PeakExtension.Response(b.peak.Peak, b.peak.Peak.Response),
                         stringType = b.peak.Peak.Response,
                         x = b.chromatogram.Chromatogram.AnalyseDate.ToString("dd.MM.yyyy HH:mm:ss"),
                         chromatogramNumber = b.chromatogram.Chromatogram.Number,
@@ -778,11 +778,11 @@ namespace Welnovel.Chromatogram.Checkup.Process
             list.AddRange(chromatograms
                               .Select(ch => ch.Replace("/", @"\"))
                               .Where(ch => File.Exists(ch) && !string.Equals(mainChromatogramPath, ch, StringComparison.InvariantCultureIgnoreCase))
-                              .Select(ch => ChromatogramPackageSerializer.Deserialize(ch, ChromatogramPackageDepth.headerChromatogramNoiseChromatogramOnly).Chromatogram));
+                              .Select(ch => ChromatogramPackageSerializer.Deserialize(ch, ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Peaks | ChromatogramPackageDepth.Samples).Chromatogram));
 
-            // Rejected and clipboard chromatograms are dropped. The query is deferred, so callers
-            // materialise it with ToList.
-            return from chromatogram in list where !chromatogram.IsReject select new ChromatogramWrapper(chromatogram, baseLine) into ch where ch.Chromatogram.Purpose != ChromatogramPurpose.ClipBoard select ch;
+            // Rejected chromatograms are dropped (the model's ChromatogramPurpose has no clipboard
+            // purpose). The query is deferred, so callers materialise it with ToList.
+            return from chromatogram in list where !chromatogram.IsReject select new ChromatogramWrapper(chromatogram, baseLine);
         }
         #endregion
     }

@@ -10,7 +10,7 @@ using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Chromatogram.Checkup.Process
 {
-	public class CheckupProcess : IProcessPlugin, IPluginUserField
+	public class CheckupProcess : IProcessPlugin, IPluginInit, IPluginUserField
 	{
 		#region PluginManager
 		public const string ID = "Rennodex.Chromatogram.Checkup.Process";
@@ -43,15 +43,15 @@ namespace Welnovel.Chromatogram.Checkup.Process
 			var chromatogramWrapper = new ChromatogramWrapper(
 				string.IsNullOrEmpty(settings.BaseLineChromatogram) || !File.Exists(settings.BaseLineChromatogram) ?
 				data.Package.Chromatogram :
-				ChromatogramPackageSerializer.Deserialize(settings.BaseLineChromatogram, ChromatogramPackageDepth.IGNORE).Chromatogram);
+				ChromatogramPackageSerializer.Deserialize(settings.BaseLineChromatogram, ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Samples).Chromatogram);
 
 			// Must run before the noise calculation, so the baseline channels are processed with
 			// the current chromatogram's channel modifications.
 			MergeChannelsModification(chromatogramWrapper, new ChromatogramWrapper(data.Package.Chromatogram));
 
-			// Noise is needed only for limit calculation. With LimitMetod.NONE it is skipped, and
+			// Noise is needed only for limit calculation. With CalcLimitsMode.NotCalc it is skipped, and
 			// any existing noise values are left untouched.
-			if (settings.CalcLimitsMode != LimitMetod.NONE)
+			if (settings.CalcLimitsMode != CalcLimitsMode.NotCalc)
 			{
 				// Noise is computed on the baseline chromatogram (or the open one when there is no
 				// baseline), but with settings read for the open chromatogram.

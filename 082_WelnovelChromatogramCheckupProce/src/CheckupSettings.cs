@@ -6,9 +6,9 @@ using System.Reflection;
 using Welnovel.Chromatogram.Checkup.Process.Helpers;
 using Welnovel.Chromatogram.Checkup.Process.Properties;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Instruments;
+
 using Welnovel.Reference.Helpers;
-using Welnovel.Instruments.Helpers;
+
 
 namespace Welnovel.Chromatogram.Checkup.Process
 {
@@ -549,7 +549,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
 		public bool IsInjectedWithAutosampler
         {
             // Any injection type other than syringe counts as autosampler.
-            get { return InjectionType != InjectionType.Syringe; }
+            get { return InjectionType != InjectionType.Manual; }
         }
 
         /// <summary>

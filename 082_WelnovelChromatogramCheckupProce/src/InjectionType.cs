@@ -1,7 +1,6 @@
 namespace Welnovel.Chromatogram.Checkup.Process
 {
 	using System.ComponentModel;
-	using Helpers = Welnovel.Chromatogram.Checkup.Process.Helpers;
 
     /// <summary>
     /// Display names come from resources through the converter, so renaming a member needs a

@@ -1,7 +1,6 @@
 namespace Welnovel.Chromatogram.Checkup.Process
 {
 	using System.ComponentModel;
-	using Helpers = Welnovel.Chromatogram.Checkup.Process.Helpers;
 
     /// <summary>
     /// Display names are resolved from resources by member name, so each member needs a resource

@@ -85,14 +85,14 @@ namespace Welnovel.Chromatogram.Checkup.Process
             // The baseline is loaded once and shared by all runs; without a usable baseline each
             // run serves as its own noise chromatogram.
             var baseLinePackage = !string.IsNullOrEmpty(baseLine) && File.Exists(baseLine)
-                                      ? ChromatogramPackageSerializer.Deserialize(baseLine, ChromatogramPackageDepth.Full)
+                                      ? ChromatogramPackageSerializer.Deserialize(baseLine, ChromatogramPackageDepth.FullPackage)
                                       : null;
 
             foreach (var path in chromatografiPaths)
             {
-                var chromatogramOnlyPackage = ChromatogramPackageSerializer.Deserialize(path, ChromatogramPackageDepth.ChromatogramOnly);
+                var chromatogramOnlyPackage = ChromatogramPackageSerializer.Deserialize(path, ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Peaks | ChromatogramPackageDepth.Samples);
                 // Runs marked as noise are not measured themselves.
-                if (chromatogramOnlyPackage.Chromatogram.Purpose == ChromatogramPurpose.Noise) continue;
+                if (chromatogramOnlyPackage.Chromatogram.Purpose == ChromatogramPurpose.Baseline) continue;
                 res.Add(new ChromatogramWrapper(chromatogramOnlyPackage.Chromatogram,
                     baseLinePackage == null ? chromatogramOnlyPackage.Chromatogram : baseLinePackage.Chromatogram));
             }

@@ -60,7 +60,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
     /// One shared template instance lets Clear remove exactly the object Init added.
     /// </summary>
     private static readonly ReportTemplate ReportTemplate =
-      new ReportTemplate(Resources.CheckupPlugin_Name, new[] {Resources.NewCheckup, });
+      new ReportTemplate(Resources.CheckupPlugin_Name, Resources.NewCheckup);
 
     bool IPluginUserField.IsFieldUsing(string key)
     {

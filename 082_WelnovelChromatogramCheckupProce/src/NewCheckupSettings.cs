@@ -15,7 +15,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
     /// Holds the checkup settings as serialized strings in the process step's extras and writes
     /// them back after edits.
     /// </summary>
-    public class NewCheckupSettings: NotifyPropertyChanged
+    public class NewCheckupSettings: Welnovel.Reference.Helpers.NotifyPropertyChanged
     {
         private readonly Extras _processExtras;
 
@@ -69,9 +69,9 @@ namespace Welnovel.Chromatogram.Checkup.Process
             // Each change restarts a one-shot 100 ms timer, so a burst of edits leads to one
             // serialization after the last edit. The write runs on a timer thread.
             var commonTimer = new Timer(state => CommonSettingsStr = ToStringSerializer.Serialize(_commonSettings));
-            new ChangeTracker(_commonSettings).Changed += (sender, args) => commonTimer.Change(100, 0);
+            new Welnovel.Reference.Helpers.ChangeTracker(_commonSettings).Changed += (sender, args) => commonTimer.Change(100, 0);
             var detectorsTimer = new Timer(state => DetectorsSettingsStr = ToStringSerializer.Serialize(_detectorsSettings));
-            new ChangeTracker(_detectorsSettings).Changed += (sender, args) => detectorsTimer.Change(100, 0);
+            new Welnovel.Reference.Helpers.ChangeTracker(_detectorsSettings).Changed += (sender, args) => detectorsTimer.Change(100, 0);
         }
 
         public CommonSettings CommonSettings

@@ -42,7 +42,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
 		/// In-place sliding median of width 2*halfWidth+1. The first and last halfWidth samples
 		/// keep their values; with halfWidth 1, samples {1,9,2,3} become {1,2,3,3}.
 		/// </summary>
-		public static void Median(double[] samples, int halfWidth)
+		public static void Median(double[] samples, int halfWidth = 1)
 		{
 			if (halfWidth <= 0 || samples.Length == 0)
 				return;

@@ -9,7 +9,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
 	/// Computes detector noise only when a chromatogram is opened (PluginUse.OPENING). It registers
 	/// no report template.
 	/// </summary>
-	public class NoiseProcess : IProcessPlugin
+	public class NoiseProcess : IProcessPlugin, IPluginInit
 	{
 		#region PluginManager
 		public const string ID = "Rennodex.Chromatogram.Noise.Process";

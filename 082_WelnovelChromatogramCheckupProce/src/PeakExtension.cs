@@ -1,5 +1,4 @@
 using System;
-using Welnovel.Chromatogram.Model.Peaks;
 
 namespace Welnovel.Chromatogram.Checkup.Process
 {

@@ -1,7 +1,6 @@
 namespace Welnovel.Chromatogram.Checkup.Process
 {
 	using System.ComponentModel;
-	using Helpers = Welnovel.Chromatogram.Checkup.Process.Helpers;
 
     /// <summary>
     /// Only two units are supported; the view pressures are expressed in whichever is selected.

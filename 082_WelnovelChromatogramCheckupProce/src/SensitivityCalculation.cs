@@ -318,7 +318,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
             chroms.Insert(0, mainChrom);
 
             var ret = chroms
-                .Where(chromatogram => (chromatogram.Purpose == ChromatogramPurpose.Standard || ((settings.CalcCalibrationChromatograms && chromatogram.Purpose == ChromatogramPurpose.Calibration) || chromatogram == mainChrom))
+                .Where(chromatogram => (chromatogram.Purpose == ChromatogramPurpose.ReferenceMixture || ((settings.CalcCalibrationChromatograms && chromatogram.Purpose == ChromatogramPurpose.Calibration) || chromatogram == mainChrom))
                     && !chromatogram.IsReject)
                 .Select(chromatogram => new ChromatogramWrapper(chromatogram, noise ?? chromatogram));
             // Returned lazily; Run materialises it once with ToList, so wrappers are created a

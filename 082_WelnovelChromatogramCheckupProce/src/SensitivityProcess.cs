@@ -9,7 +9,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
 	/// Computes analysis sensitivity for every use case (PluginUse.ALL) and registers its report
 	/// template.
 	/// </summary>
-	public class SensitivityProcess : IProcessPlugin
+	public class SensitivityProcess : IProcessPlugin, IPluginInit
 	{
 		#region PluginManager
 		public const string ID = "Rennodex.Chromatogram.Sensitivity.Process";

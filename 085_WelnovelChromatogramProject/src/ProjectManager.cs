@@ -501,6 +501,17 @@ namespace Welnovel.Chromatogram.Project
             return dirName;
         }
 
+        /// <summary>
+        /// Имя нового проекта (короткое, подпроекты через "\") допустимо, если в нём нет
+        /// недопустимых для папки символов и такого проекта ещё нет.
+        /// </summary>
+        public static bool IsNewProjectNameValid(string fullName)
+        {
+            return !string.IsNullOrEmpty(fullName)
+                && fullName.IndexOfAny(InvalidDirectoryChars) < 0
+                && !Directory.Exists(GetFullProjectName(fullName));
+        }
+
         static char[] _invalidDirectoryChars;
 
         public static char[] InvalidDirectoryChars

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 
 using Welnovel.Panel.Common.Helpers;
-using Welnovel.Panel.Common.Json;
 using Welnovel.Panel.Common.ParamsModelPresenter;
 
 namespace Welnovel.Panel.PM2

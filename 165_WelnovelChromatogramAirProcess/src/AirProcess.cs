@@ -6,7 +6,7 @@ using Welnovel.Chromatogram.Model;
 namespace Welnovel.Chromatogram.Air.Process
 {
     [PluginExport(Id)]
-    public class AirProcess : IProcessPlugin
+    public class AirProcess : IProcessPlugin, IPluginInit
     {
         public const string Id = "Rennodex.Chromatogram.Air.Process";
 

@@ -10,5 +10,9 @@ namespace Welnovel.Chromatogram.Model
         Calibration,
         ReferenceMixture,
         Baseline,
+        /// <summary>
+        /// Любая цель (отрицательное значение: GetChromatograms возвращает все хроматограммы)
+        /// </summary>
+        All = -1,
     }
 }

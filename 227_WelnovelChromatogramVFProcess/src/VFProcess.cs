@@ -166,7 +166,7 @@ namespace Welnovel.Chromatogram.VF.Process
 
               // Only true projects leave the project folder; other results are copied and stay in
               // place.
-              if (fileInfo.Props.Purpose == ChromatogramPurpose.TrueProject)
+              if (fileInfo.Props.Purpose == ChromatogramPurpose.Analysis)
                 File.Move(fileInfo.Name, newFilename);
               else
                 File.Copy(fileInfo.Name, newFilename, true);
@@ -178,7 +178,7 @@ namespace Welnovel.Chromatogram.VF.Process
                 using (var tmpStream = new MemoryStream()) {
                   // Create new package in **memory**
                   using (var package = System.IO.Packaging.Package.Open(tmpStream, FileMode.Create)) {
-                    ChromatogramPackageSerializer.Serialize(chromatogramPackage, package, ChromatogramPackageDepth.TrueProject, CompressionOption.Normal);
+                    ChromatogramPackageSerializer.Serialize(chromatogramPackage, package, ChromatogramPackageDepth.FullPackage, CompressionOption.Normal);
                   }
 
                   // Persist new package to file

@@ -233,6 +233,9 @@ namespace Welnovel.Analytic31
       workaround.Visible = true;
 
       UserControlSettings.Init(CommandLine.CommandLineParser, Storage.UniversalStorage);
+      // The startup project hands the libraries its data stores and extensions.
+      CommonClasses.Common.StoreDelegate = Welnovel.Analytic31.DataAccesHub.DataHub.CreateStore;
+      CommonClasses.Common.ExtensionDelegate = Welnovel.Analytic31.Calculation.Classes.Extensions.GetExtension;
       
 
       // The user-model id is set only when a log suffix is given; a failure here is logged and

@@ -45,6 +45,8 @@ namespace Welnovel.Analytic31
 
 
       var viewManager = Classes.Analytic31.ViewManager;
+      // The main layout (248 MainView) shows the active view's controls.
+      DataContext = viewManager.ActiveView;
 
       StaticLog.LogDebug("Вид создался");
 

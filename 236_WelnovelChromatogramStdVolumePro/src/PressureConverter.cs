@@ -28,7 +28,7 @@ namespace Welnovel.Chromatogram.StdVolume.Process.UI
             var value = (double)values[0];
 
             // Если в кПа
-            if (unit == PressureUnit.Atm)
+            if (unit == PressureUnit.kPa)
             {
                 return value.ToString();
             }
@@ -48,7 +48,7 @@ namespace Welnovel.Chromatogram.StdVolume.Process.UI
             var result = System.Convert.ToDouble(value);
 
             // Если в кПа
-            if (unit == PressureUnit.Atm)
+            if (unit == PressureUnit.kPa)
             {
                 return new object[] { result };
             }

@@ -89,7 +89,7 @@ namespace Welnovel.Chromatogram.Clean.Process
                             if (Analytic3.Logic.IsChromatogram(fileName))
                             {
                                 var properties = ChromatogramPackageSerializer.Properties(fileName);
-                                if (properties == null || properties.Purpose == ChromatogramPurpose.SelectPeaksForCalibration)
+                                if (properties == null || properties.Purpose == ChromatogramPurpose.Calibration)
                                     continue;
                             }
                             // The second argument is the write date as yyyy-MM-dd, e.g.

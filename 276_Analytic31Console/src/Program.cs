@@ -9,7 +9,7 @@ using Welnovel.Analytic.ModBus;
 using Welnovel.Analytic31.Calculation.Classes;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.Connection;
-//using Welnovel.Analytic31.CommonClasses.Storage;
+using Welnovel.Analytic31.DataAccesHub;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.FileDataWriter;
 using Welnovel.Analytic31.FileMsdWriter;
@@ -18,7 +18,7 @@ using Welnovel.Analytic31.WcfPanelConnection;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Quantitation.Process;
-//using Welnovel.Chromatogram.SmartReport.Process;
+using Welnovel.Chromatogram.SmartReport.Process;
 using Welnovel.CommonSettingsLibrary;
 using Welnovel.Globals.GlobalCollection;
 
@@ -31,7 +31,7 @@ namespace Analytic31Console
 
         /// <summary>
         /// Maps a returned object to an exit code. A ConsoleResult passes through, an int is cast,
-        /// and anything else, including null, counts as Success.
+        /// and anything else, including null, counts as Ok.
         /// </summary>
         static ConsoleResult ToConsoleResult(object value)
         {
@@ -41,29 +41,29 @@ namespace Analytic31Console
             if (value is int) {
                 return (ConsoleResult)(int)value;
             }
-            return ConsoleResult.Success;
+            return ConsoleResult.Ok;
         }
 
         /// <summary>
         /// An empty parameter and a missing file give their own codes. Every other load failure
-        /// collapses into OtherError.
+        /// collapses into FileCorrupted.
         /// </summary>
         static ConsoleResult Parse(string param, out ConsoleParam consoleParam)
         {
             consoleParam = null;
             if (String.IsNullOrEmpty(param)) {
-                return ConsoleResult.InvalidExtensionParam;
+                return ConsoleResult.FileNotDefined;
             }
 
             try {
                 consoleParam = Planner.LoadExtensionParamFile(param);
-                return ConsoleResult.Success;
+                return ConsoleResult.Ok;
             }
             catch (FileNotFoundException) {
-                return ConsoleResult.ExtensionParamFileNotFound;
+                return ConsoleResult.FileNotFound;
             }
             catch (Exception) {
-                return ConsoleResult.OtherError;
+                return ConsoleResult.FileCorrupted;
             }
         }
 
@@ -99,12 +99,14 @@ namespace Analytic31Console
             // handed out as a delegate below.
             var unusedGenerator = MutexGenerator.Instance;
             Utils.IsConsole = true;
-            Extensions.CreateReportPluginDelegate = () => new Process();
+            Extensions.CreateReportPluginDelegate = () => new Welnovel.Chromatogram.SmartReport.Process.Process();
             BaseAsyncCalculation.PreRunProcess = MSDComponentsV2.PreRun;
             PluginHelper.SupportPeaksDelegate = MSDComponentsV2.GetSupportPeaks;
             Utils.FileMutexDelegate = MutexGenerator.Instance.Generate;
             CSLUtils.FileMutexDelegate = MutexGenerator.Instance.Generate;
             Utils.ImpersonateDelegate = SecureUser.TryImpersonate;
+            // Calculations open the store of the chromatograms they are given.
+            Common.StoreDelegate = DataHub.CreateStore;
             // Middle calculations reuse the post-run step with a null log and an empty completion
             // callback.
             Welnovel.Analytic31.CommonClasses.CalcMiddle.MiddleCalc.CalcMiddleProcess = pack => Calculation.PostRun(pack, Log.Null, () => { });
@@ -123,14 +125,14 @@ namespace Analytic31Console
             if (CommandLine.ShowPlanerExtension) {
                 Console.WriteLine(@"Вывод информации о расширениях для планировщика");
                 ShowPlanerExtensionInfo();
-                return ConsoleResult.Success;
+                return ConsoleResult.Ok;
             }
 
             //создаём файл-описание расширений для планировщика
             if (CommandLine.BuildPlannerExtensionInfo) {
                 Console.WriteLine(@"Создание файла-описания расширений, которые могут работать с планировщиком");
                 BuildPlannerExtensionInfo();
-                return ConsoleResult.Success;
+                return ConsoleResult.Ok;
             }
 
             // Extension execution returns before settings, logger and plugins are set up here, so
@@ -142,13 +144,13 @@ namespace Analytic31Console
                 return ExecuteCalculation(param);
             }
 
-            UniversalStorage.Load(Paths.GlobalSettingsAnalytic31FileName);
+            Storage.UniversalStorage.Load(Paths.GlobalSettingsAnalytic31FileName);
             DataProcessing.IsSmartReportDelegate = () => UseSmartReport;
             Logic.SetupReportsTemplateDelegate = AddReportTemplates;
             // The default is set before the storage registration, which is given both a getter and
             // a setter for this flag.
             UseSmartReport = true;
-            UniversalStorage.Register(String.Concat(@"Analytic31View", @"UseSmartReport"), () => UseSmartReport, a => UseSmartReport = (bool)a, null);
+            Storage.UniversalStorage.Register(String.Concat(@"Analytic31View", @"UseSmartReport"), () => UseSmartReport, a => UseSmartReport = (bool)a, null);
 
             Logger = new Analytic31ConsoleLog();
             // Events flagged IsProcessing are not echoed. Errors show in red and panel warnings in
@@ -183,16 +185,16 @@ namespace Analytic31Console
 
             ModBus modBus;
 
-            // Without WCF mode the tool only prints the intro and still exits with Success.
+            // Without WCF mode the tool only prints the intro and still exits with Ok.
             if (!CommandLine.IsWCF) {
                 //ошибка - консольный аналитик работает только с панелью
                 Intro();
 
-                return ConsoleResult.Success;
+                return ConsoleResult.Ok;
             }
             else {
                 //консольный аналитик в режиме взаимодействия с панелью управления
-                if (GlobalSettings.UseCache) {
+                if (Storage.GlobalSettings.UseCache) {
                     StaticLog.LogInfo(@"Использование кэша для загрузки плагинов");
                     // A failed cache load falls back to a full plugin load.
                     if (!PluginsCache.LoadCache()) {
@@ -209,10 +211,14 @@ namespace Analytic31Console
                 PluginFactory.Edits.ReInitPlugins(PluginsCache.Edits.AsReadOnly(), PluginsCache.EditErrors.AsReadOnly());
 
                 ProcessesUtils.Init(PluginFactory.Processes, null, () => new PluginData { ReportTemplatesPath = Utils.GetReportTemplatesPath(@"Analytic31"), Program = Welnovel.Chromatogram.Model.Program.Consol }, Enumerable.Empty<string>());
+                // User processes, as Analytic does: a chromatogram that lists a process missing
+                // from the plugins is looked up among them.
+                CustomProgramming.InitInstance(Paths.Analytic31UserProcessPath);
+                PluginFactory.CustomProcesses = CustomProgramming.Instance.Processes;
 
                 Connection = new WcfConnection();
                 var connection = Connection;
-                // Both failure branches exit with Success. On a version mismatch the tool waits
+                // Both failure branches exit with Ok. On a version mismatch the tool waits
                 // for a key so the message stays on screen.
                 if (!connection.Connect(CommandLine.WcfSessionId)) {
                     if (connection.CurVersion != null) {
@@ -222,7 +228,7 @@ namespace Analytic31Console
                     else {
                         StaticLog.LogError(@"Ошибка подключения к панели '{0}'", CommandLine.WcfSessionId);
                     }
-                    return ConsoleResult.Success;
+                    return ConsoleResult.Ok;
                 }
 
                 StaticLog.LogInfo(@"Подключились");
@@ -249,7 +255,7 @@ namespace Analytic31Console
                 }
             }
 
-            return ConsoleResult.Success;
+            return ConsoleResult.Ok;
         }
 
         public static ProjectSettings ProjectSettings { get; private set; }

@@ -6,7 +6,7 @@ using Welnovel.Chromatogram.StdVolume.Process.Properties;
 namespace Welnovel.Chromatogram.StdVolume.Process
 {
 	[PluginExport(ID)]
-	public class StdVolumeProcess : IProcessPlugin
+	public class StdVolumeProcess : IProcessPlugin, IPluginInit, IPluginUserField
 	{
 		/// <summary>
 		/// This ID also serves as the group for every setting stored in extras, so changing it

@@ -39,7 +39,7 @@ namespace Welnovel.Panel.Drivers.Tests
             {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true, WorkingDirectory = folder
             };
-            using (var process = Process.Start(start))
+            using (var process = System.Diagnostics.Process.Start(start))
             {
                 var output = process.StandardOutput.ReadToEnd();
                 Assert.True(process.WaitForExit(60000));

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
@@ -24,9 +25,9 @@ namespace Welnovel.Panel.Drivers.Tests
         }
 
         /// <summary>Connects the PM3 driver the Panel finds by id to a stand-in on a free loopback port.</summary>
-        private static IInstrument2 Connect(Pm3Device device)
+        private static IInstrument2 Connect(Pm3Device device, int auxPort = -1)
         {
-            device.Start(IPAddress.Loopback, 0);
+            device.Start(IPAddress.Loopback, 0, -1, auxPort);
             var instrument = (IInstrument2)PluginFactory.Panels["PM3"].GetInstrument();
             instrument.Connect(new ConnectionParameters { ConnectionType = ConnectionType.Tcp, Address = Loopback, Port = device.Port, PluginId = "PM3" }.Serialize());
             return instrument;
@@ -134,6 +135,40 @@ namespace Welnovel.Panel.Drivers.Tests
                 finally
                 {
                     instrument.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void PeripheryBytesAreTunnelledThroughTheInstrument()
+        {
+            using (var device = new Pm3Device())
+            {
+                var instrument = (IPeripheralSupport)Connect(device, 0);
+                using (var periphery = new TcpClient())
+                {
+                    try
+                    {
+                        WaitFor(() => instrument.IsAllParamsLoaded, "all params loaded");
+                        byte[] received = null;
+                        Welnovel.Panel.Common.Param port = null;
+                        instrument.PeripheralDataReceived += (sender, param, data) => { port = param; received = data; };
+                        periphery.Connect(IPAddress.Loopback, device.AuxPort);
+                        periphery.GetStream().Write(new byte[] { 0x02, 0x7D, 0xC0 }, 0, 3);
+                        WaitFor(() => received != null, "periphery data received");
+                        Assert.Equal(new byte[] { 0x02, 0x7D, 0xC0 }, received);
+                        Assert.Equal("AS", port.Id.DeviceId);
+
+                        instrument.SendDataToPeripheral(port, new byte[] { 0x05, 0xC1 });
+                        var buffer = new byte[2];
+                        periphery.ReceiveTimeout = 10000;
+                        Assert.Equal(2, periphery.GetStream().Read(buffer, 0, 2));
+                        Assert.Equal(new byte[] { 0x05, 0xC1 }, buffer);
+                    }
+                    finally
+                    {
+                        instrument.Disconnect();
+                    }
                 }
             }
         }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Data.SQLite;
+using Microsoft.Data.Sqlite;
 using System.Globalization;
 
 namespace Welnovel.Chromatogram.Energy.Process.Helpers
@@ -13,7 +13,7 @@ namespace Welnovel.Chromatogram.Energy.Process.Helpers
         /// <summary>
         /// Подключение к базе
         /// </summary>
-        private SQLiteConnection _connection;
+        private SqliteConnection _connection;
 
         /// <summary>
         /// Строка подключения к базе
@@ -22,9 +22,8 @@ namespace Welnovel.Chromatogram.Energy.Process.Helpers
         /// <returns>строка подключения</returns>
         public string ConnectionString(string fileName)
         {
-            // Version=3 selects the SQLite 3 file format. The file name is inserted into the
-            // string without escaping.
-            return $@"Data Source={fileName}; Version=3;";
+            // The file name is inserted into the string without escaping.
+            return $@"Data Source={fileName};";
         }
 
         /// <summary>
@@ -35,9 +34,7 @@ namespace Welnovel.Chromatogram.Energy.Process.Helpers
         {
             try
             {
-                // The second argument, parseViaFramework, makes the connection string parse with
-                // the .NET connection-string builder.
-                _connection = new SQLiteConnection(ConnectionString(fileName), true);
+                _connection = new SqliteConnection(ConnectionString(fileName));
                 _connection.Open();
                 return true;
             }
@@ -75,7 +72,7 @@ namespace Welnovel.Chromatogram.Energy.Process.Helpers
         /// </summary>
         /// <param name="commandText">строка запроса</param>
         /// <returns></returns>
-        public SQLiteDataReader GetReader(string commandText)
+        public SqliteDataReader GetReader(string commandText)
         {
             // Open must succeed first, because _connection is null before it. The command is not
             // disposed, and the caller must dispose the returned reader.
@@ -138,10 +135,11 @@ namespace Welnovel.Chromatogram.Energy.Process.Helpers
         {
             // Every call gets its own transaction, so a multi-statement command text is committed
             // or lost as a whole.
-            using (var command = new SQLiteCommand(_connection))
+            using (var command = _connection.CreateCommand())
             {
                 using (var transaction = _connection.BeginTransaction())
                 {
+                    command.Transaction = transaction;
                     command.CommandText = commandText;
                     command.ExecuteNonQuery();
                     // If ExecuteNonQuery throws, Commit is skipped and disposing the transaction
@@ -157,6 +155,39 @@ namespace Welnovel.Chromatogram.Energy.Process.Helpers
         /// <param name="query">запрос</param>
         /// <param name="value">имя столбца</param>
         /// <returns></returns>
+        /// <summary>
+        /// Runs one statement whose values are given as parameters (@name), in its own transaction
+        /// like NonExecuteQuery.
+        /// </summary>
+        public void NonExecuteQuery(string commandText, IDictionary<string, object> parameters)
+        {
+            using (var command = _connection.CreateCommand())
+            {
+                using (var transaction = _connection.BeginTransaction())
+                {
+                    command.Transaction = transaction;
+                    command.CommandText = commandText;
+                    foreach (var parameter in parameters)
+                        command.Parameters.AddWithValue(parameter.Key, parameter.Value ?? System.DBNull.Value);
+                    command.ExecuteNonQuery();
+                    transaction.Commit();
+                }
+            }
+        }
+
+        /// <summary>The first column of the first row of a query with parameters (@name); null when there is no row.</summary>
+        public object GetValue(string query, IDictionary<string, object> parameters)
+        {
+            using (var command = _connection.CreateCommand())
+            {
+                command.CommandText = query;
+                foreach (var parameter in parameters)
+                    command.Parameters.AddWithValue(parameter.Key, parameter.Value ?? System.DBNull.Value);
+                var value = command.ExecuteScalar();
+                return value == System.DBNull.Value ? null : value;
+            }
+        }
+
         public ObservableCollection<int> GetIdCollection(string query, string value)
         {
             var result = new ObservableCollection<int>();

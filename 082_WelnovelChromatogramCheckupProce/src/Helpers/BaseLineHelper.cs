@@ -33,7 +33,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.Helpers
             var latest =
                 project.EnumerableChromatograms.Select(
                     chromatogram => new { chromatogram, prop = ChromatogramPackageSerializer.Properties(Path.Combine(project.Path, chromatogram))}).Where(
-                        b => b.prop != null && b.prop.Purpose == Model.ChromatogramPurpose.PostAnalysis).OrderBy(b => b.prop.AnalyseDate).Select(b => b.chromatogram).LastOrDefault();
+                        b => b.prop != null && b.prop.Purpose == Model.ChromatogramPurpose.Baseline).OrderBy(b => b.prop.AnalyseDate).Select(b => b.chromatogram).LastOrDefault();
 
             // When no post-analysis run exists, this returns the project path itself rather than
             // null, so callers should check for that case.

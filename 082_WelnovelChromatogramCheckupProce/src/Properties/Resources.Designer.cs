@@ -264,6 +264,12 @@ namespace Welnovel.Chromatogram.Checkup.Process.Properties {
             }
         }
         
+        public static string CheckupSetting_Document {
+            get {
+                return ResourceManager.GetString("CheckupSetting_Document", resourceCulture);
+            }
+        }
+        
         public static string CheckupSettings_AmbientPressureFromDetector {
             get {
                 return ResourceManager.GetString("CheckupSettings_AmbientPressureFromDetector", resourceCulture);

@@ -1,5 +1,4 @@
 using System;
-using Welnovel.Panel.Common.Protocol1.PM;
 
 namespace Welnovel.Panel.PM2.Helpers
 {

@@ -1,6 +1,5 @@
 using System.IO;
 using Welnovel.Panel.Common.ParamsModelPresenter;
-using Welnovel.Panel.PM2.Helpers.Commands;
 
 namespace Welnovel.Panel.PM2.Helpers
 {

@@ -2,7 +2,6 @@
 
 using System.Threading;
 using Welnovel.Panel.Common;
-using Welnovel.Panel.Common.ApplicationModel;
 using Welnovel.Panel.Common.Communication;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.ParamsModelPresenter;

@@ -11,7 +11,7 @@ namespace Welnovel.Panel.PM2.Model
     /// Autosampler on one channel: owns its own data packet, but shares the instrument's config
     /// packet and edits only its own Starts entry.
     /// </summary>
-    internal class Autosampler : NotifyPropertyChanged, INamedDevice<byte>, IConfigDevice
+    internal class As : NotifyPropertyChanged, INamedDevice<byte>, IConfigDevice
     {
         private const string Id = "AS";
 
@@ -26,7 +26,7 @@ namespace Welnovel.Panel.PM2.Model
         private byte[] _data;
         private int _start;
 
-        public Autosampler(IInstrument instrument, byte channel, ConfigPacket configPacket)
+        public As(IInstrument instrument, byte channel, ConfigPacket configPacket)
         {
             _instrument = instrument;
             _channel = channel;
@@ -125,7 +125,7 @@ namespace Welnovel.Panel.PM2.Model
 
         #endregion
 
-        public event Action<Autosampler> DataReceived;
+        public event Action<As> DataReceived;
 
         protected virtual void RaiseDataReceived()
         {

@@ -7,7 +7,6 @@ using Welnovel.Converter.Logger;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.ParamsModelPresenter;
-using Welnovel.Panel.PM2.Enums;
 using Welnovel.Panel.PM2.Helpers;
 
 #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.ParamsModelPresenter;
-using Welnovel.Panel.PM2.Packets;
 using Welnovel.Panel.Common.Helpers;
 
 namespace Welnovel.Panel.PM2.Model
@@ -10,7 +9,7 @@ namespace Welnovel.Panel.PM2.Model
     /// <summary>
     /// Methanizer heater model; its heater is entry 7 of the power packet.
     /// </summary>
-    internal class Methanizer : NotifyPropertyChanged, INamedDevice<byte>
+    internal class Methanizer : NotifyPropertyChanged, INamedDevice<byte>, IModeDevice<byte>
     {
         private readonly IInstrument _instrument;
         private readonly TapsStatePacket _tapsStatePacket;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 using Welnovel.Panel.Common.ParamsModelPresenter;
 using Welnovel.Panel.Periphery.Common;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.ParamsModelPresenter;
-using Welnovel.Panel.PM2.Packets;
 
 namespace Welnovel.Panel.PM2.Model
 {

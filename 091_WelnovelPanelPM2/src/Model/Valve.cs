@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.ParamsModelPresenter;
-using Welnovel.Panel.Common.Primitives.Converters;
-using Welnovel.Panel.Common.Protocol1.PM.Packets.Outgoing;
 using Welnovel.Panel.PM2.Helpers;
 
 namespace Welnovel.Panel.PM2.Model

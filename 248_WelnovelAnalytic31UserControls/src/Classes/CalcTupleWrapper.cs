@@ -93,8 +93,8 @@ namespace Welnovel.Analytic31.UserControls.Classes
                                                            {
                                                                BindingPath = path,
                                                                BindingPath2 = path,
-                                                               CompareType = ConditionCompareType.Equal,
-                                                               ValueType = ConditionValueType.Value
+                                                               CompareType = ConditionCompareType.Eq,
+                                                               ValueType = ConditionValueType.Digit
                                                            });
         }
 

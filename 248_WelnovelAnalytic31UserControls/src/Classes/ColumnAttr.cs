@@ -49,7 +49,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
             string id = column.SortMemberPath;
             if (!string.IsNullOrEmpty(id))
                 return id;
-            var binding = Common.GetValue(column, "Binding") as Binding;
+            var binding = CommonClasses.Common.GetValue(column, "Binding") as Binding;
             if (binding == null)
                 throw new Analytic31Exception(string.Format(Resources.ColumnAttr_GetId_Невозможно_вычислить_идентификатор_колонки___0____Нужно_задать_свойство_SortMemberPath_или_Binding_, column.Header));
             return binding.Path.Path;

@@ -167,23 +167,23 @@ namespace Welnovel.Analytic31.UserControls.Classes
                 CreateSubItem(root, Resources.ColumnHandler_CreateMenuItem_Знаки_после_запятой,
                     () =>
                     {
-                        format.RoundWay = RoundWayType.Digits;
+                        format.RoundWay = RoundWayType.DigitsAfterComma;
                         RefreshResults();
-                    }, format.RoundWay == RoundWayType.Digits);
+                    }, format.RoundWay == RoundWayType.DigitsAfterComma);
                 CreateSubItem(root, Resources.ColumnHandler_CreateMenuItem_Значащих_знаков,
                     () =>
                     {
-                        format.RoundWay = RoundWayType.Signif;
+                        format.RoundWay = RoundWayType.SignDigits;
                         RefreshResults();
-                    }, format.RoundWay == RoundWayType.Signif);
+                    }, format.RoundWay == RoundWayType.SignDigits);
                 if (format.HaveErrorRoundWay)
                 {
                     CreateSubItem(root, Resources.ColumnHandler_CreateMenuItem_По_погрешности,
                         () =>
                         {
-                            format.RoundWay = RoundWayType.Error;
+                            format.RoundWay = RoundWayType.ErrorRound;
                             RefreshResults();
-                        }, format.RoundWay == RoundWayType.Error);
+                        }, format.RoundWay == RoundWayType.ErrorRound);
                     CreateSubItem(root, Resources.ColumnHandler_CreateMenuItem_Показывать_погрешность,
                         () =>
                         {
@@ -888,7 +888,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         {
             // The column's Binding member may hold a Binding or a MultiBinding. For a
             // MultiBinding, the first plain Binding is used.
-            var value = Common.GetValue(column, "Binding");
+            var value = CommonClasses.Common.GetValue(column, "Binding");
             if (value == null)
             {
                 return null;

@@ -37,7 +37,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 		/// </summary>
 		private static readonly Dictionary<string, List<DataGridColumn>> DicKeyLink = new Dictionary<string, List<DataGridColumn>>();
 
-		public static void SetKey(DataGridColumn element, string value)
+		public static void SetKey(this DataGridColumn element, string value)
 		{
 			element.SetValue(KeyProperty, value);
 		}
@@ -97,7 +97,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 				new PropertyMetadata(default(string))
 			 );
 
-		public static void SetName(DataGridColumn element, string value)
+		public static void SetName(this DataGridColumn element, string value)
 		{
 			element.SetValue(NameProperty, value);
 		}
@@ -151,7 +151,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 				new PropertyMetadata(default(string))
 			 );
 
-		public static void SetDefaultName(DataGridColumn element, string value)
+		public static void SetDefaultName(this DataGridColumn element, string value)
 		{
 			element.SetValue(DefaultNameProperty, value);
 		}
@@ -267,7 +267,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 				new PropertyMetadata(true)
 			 );
 
-		public static void SetDefaultVisible(DataGridColumn element, bool value)
+		public static void SetDefaultVisible(this DataGridColumn element, bool value)
 		{
 			element.SetValue(DefaultVisibleProperty, value);
 		}
@@ -312,7 +312,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 			element.SetValue(ColumnHandlerProperty, value);
 		}
 
-		public static ColumnHandler GetColumnHandler(DataGridColumn element)
+		public static ColumnHandler GetColumnHandler(this DataGridColumn element)
 		{
 			return (ColumnHandler) element.GetValue(ColumnHandlerProperty);
 		}
@@ -329,7 +329,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 				new PropertyMetadata(default(string))
 			 );
 
-		public static void SetDataGrid(DataGridColumn element, DataGrid value)
+		public static void SetDataGrid(this DataGridColumn element, DataGrid value)
 		{
 			element.SetValue(DataGridProperty, value);
 		}

@@ -101,7 +101,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 			if (channel.GetIsClipboard())
 				Group = ChannelGroup.Clipboard;            
 			else
-				Group = channel.IsIntegrable ? ChannelGroup.Analysis : ChannelGroup.NotAnalysis;
+				Group = channel.IsIntegrable ? ChannelGroup.Detector : ChannelGroup.Diagnostics;
 		}
 
 		public Channel Channel { get; private set; }

@@ -123,7 +123,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
                         AddToList(paths, expr.BindingPath);
                         // Only reference comparisons read a second path; plain value comparisons
                         // ignore BindingPath2.
-                        if (expr.ValueType == ConditionValueType.ReferenceToValue)
+                        if (expr.ValueType == ConditionValueType.Reference)
                             AddToList(paths, expr.BindingPath2);
                     }
                 }

@@ -17,6 +17,7 @@ using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Controls.Common;
+using Welnovel.A4MSD.UI.Classes;
 using Utils = Welnovel.Controls.Common.Utils;
 
 namespace Welnovel.Analytic31.UserControls.Classes
@@ -81,7 +82,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Объект <see cref="ColumnHandler" />
         /// </returns>
-        public static ColumnHandler[] GetAllColumnHandlers(DataGrid dataGrid)
+        public static ColumnHandler[] GetAllColumnHandlers(this DataGrid dataGrid)
         {
             return dataGrid.Columns
                 .Select(ColumnHandlerProps.GetColumnHandler)
@@ -190,7 +191,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Описание FirstSortProperty.
         /// </returns>
-        public static IEnumerable<SortDescription> GetFirstSort(DataGrid element)
+        public static IEnumerable<SortDescription> GetFirstSort(this DataGrid element)
         {
             return (IEnumerable<SortDescription>)element.GetValue(FirstSortProperty);
         }
@@ -218,7 +219,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Описание LastSortProperty.
         /// </returns>
-        public static IEnumerable<SortDescription> GetLastSort(DataGrid element)
+        public static IEnumerable<SortDescription> GetLastSort(this DataGrid element)
         {
             return (IEnumerable<SortDescription>)element.GetValue(LastSortProperty);
         }
@@ -267,7 +268,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <param name="value">
         /// Значение свойства.
         /// </param>
-        public static void SetProfilesList(DataGrid element, List<string> value)
+        public static void SetProfilesList(this DataGrid element, List<string> value)
         {
             element.SetValue(ProfilesListProperty, value);
         }
@@ -281,7 +282,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Описание объекта ProfilesListProperty.
         /// </returns>
-        public static List<string> GetProfilesList(DataGrid element)
+        public static List<string> GetProfilesList(this DataGrid element)
         {
             // This returns a new empty list when the property is unset. AddToProfileList depends
             // on this, and writes the list back so that the first added profile is stored on the
@@ -289,7 +290,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
             return (List<string>)element.GetValue(ProfilesListProperty) ?? new List<string>();
         }
 
-        public static void AddToProfileList(DataGrid dataGrid, string profileId)
+        public static void AddToProfileList(this DataGrid dataGrid, string profileId)
         {
             List<string> list = GetProfilesList(dataGrid);
 
@@ -312,7 +313,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <param name="value">
         /// Значение свойства.
         /// </param>
-        public static void SetActiveProfile(DataGrid element, string value)
+        public static void SetActiveProfile(this DataGrid element, string value)
         {
             element.SetValue(ActiveProfileProperty, value);
         }
@@ -326,7 +327,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Описание объекта ActiveProfileProperty.
         /// </returns>
-        public static string GetActiveProfile(DataGrid element)
+        public static string GetActiveProfile(this DataGrid element)
         {
             return (string)element.GetValue(ActiveProfileProperty);
         }
@@ -375,7 +376,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <param name="value">
         /// Значение свойства.
         /// </param>
-        public static void SetId(DataGrid element, string value)
+        public static void SetId(this DataGrid element, string value)
         {
             element.SetValue(IdProperty, value);
         }
@@ -389,7 +390,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Описание объекта IdProperty.
         /// </returns>
-        public static string GetId(DataGrid element)
+        public static string GetId(this DataGrid element)
         {
             var result = element.GetValue(IdProperty);
 
@@ -438,7 +439,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Описание объекта HaveResultProperty.
         /// </returns>
-        public static bool GetHaveResult(DataGrid element)
+        public static bool GetHaveResult(this DataGrid element)
         {
             return (bool)element.GetValue(HaveResultProperty);
         }
@@ -466,7 +467,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <param name="value">
         /// Значение свойства.
         /// </param>
-        public static void SetStorage(DataGrid element, StorageType value)
+        public static void SetStorage(this DataGrid element, StorageType value)
         {
             element.SetValue(StorageProperty, value);
         }
@@ -480,7 +481,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Описание объекта StoragePropertyProperty.
         /// </returns>
-        public static StorageType GetStorage(DataGrid element)
+        public static StorageType GetStorage(this DataGrid element)
         {
             return (StorageType)element.GetValue(StorageProperty);
         }
@@ -497,7 +498,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         public static UniversalStorage GetStorageObject(DataGrid element)
         {
             // Any storage type other than Universal falls back to project storage.
-            return GetStorage(element) == StorageType.Universal ? Storage.UniversalStorage : Storage.ProjectStorage;
+            return GetStorage(element) == StorageType.Global ? Storage.UniversalStorage : Storage.ProjectStorage;
         }
         #endregion // Storage
 
@@ -522,7 +523,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <param name="value">
         /// Значение свойства.
         /// </param>
-        public static void SetIsInit(DataGrid element, bool value)
+        public static void SetIsInit(this DataGrid element, bool value)
         {
             element.SetValue(IsInitProperty, value);
         }
@@ -536,7 +537,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Описание объекта IsInitProperty.
         /// </returns>
-        public static bool GetIsInit(DataGrid element)
+        public static bool GetIsInit(this DataGrid element)
         {
             return (bool)element.GetValue(IsInitProperty);
         }
@@ -564,7 +565,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <param name="value">
         /// Значение свойства.
         /// </param>
-        public static void SetName(DataGrid element, string value)
+        public static void SetName(this DataGrid element, string value)
         {
             element.SetValue(NameProperty, value);
         }
@@ -606,7 +607,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <param name="value">
         /// Значение свойства.
         /// </param>
-        public static void SetStorePath(DataGrid dataGrid, string value)
+        public static void SetStorePath(this DataGrid dataGrid, string value)
         {
             dataGrid.SetValue(StorePathProperty, value);
         }
@@ -736,7 +737,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 
         private static void StoreSelection(DataGrid dataGrid, object item, string storePath)
         {
-            object value = Common.GetValue(item, storePath);
+            object value = CommonClasses.Common.GetValue(item, storePath);
 
             if (value == null)
             {
@@ -779,7 +780,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
             // when they are the same type, for example 5 (int) against 5L does not match.
             foreach (object item in items)
             {
-                object value = Common.GetValue(item, storePath);
+                object value = CommonClasses.Common.GetValue(item, storePath);
 
                 if (value != null && value.Equals(oldSelection))
                 {
@@ -1265,7 +1266,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
             }
         }
 
-        public static ContextMenu CreateDefaultDataGridContextMenu(DataGrid dataGrid, DataGridColumn column, params object[] commands)
+        public static ContextMenu CreateDefaultDataGridContextMenu(this DataGrid dataGrid, DataGridColumn column, params object[] commands)
         {
             CallOnCreateDefaultDataGridContextMenu();
             ContextMenu result = UserControlClasses.CreateContextMenu();
@@ -1380,7 +1381,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// <returns>
         /// Команда для вызова окна конфигурации грида.
         /// </returns>
-        public static CommandWithParam GetSetupCommand(DataGrid dataGrid)
+        public static CommandWithParam GetSetupCommand(this DataGrid dataGrid)
         {
             var result = new CommandWithParam(
                 Analytic31Commands.GetCommand(Analytic31CommandType.TableSetup),

@@ -565,7 +565,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 			DataGridHelper.DataGridResultType gridResultType;
 			// An unparsable or missing result type becomes Empty.
 			columnHandler.ResultType = Enum.TryParse(ResultType, true, out gridResultType) ? gridResultType 
-                                                                                           : DataGridHelper.DataGridResultType.Empty;
+                                                                                           : DataGridHelper.DataGridResultType.None;
 			// The user name is restored only for columns that allow renaming.
 			if (columnHandler.CanChangeName)
 				columnHandler.UserName = UserName;

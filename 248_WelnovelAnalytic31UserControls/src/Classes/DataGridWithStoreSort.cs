@@ -76,7 +76,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
             res = res.Substring(0, res.Length - 1) + "|";
 
             res = _sortDescriptions.Select(sortDescription => _dataGrid.Columns.FirstOrDefault(dataGridColumn => sortDescription.PropertyName == dataGridColumn.SortMemberPath))
-                                 .Where(clm => !Common.IsNull(clm))
+                                 .Where(clm => !CommonClasses.Common.IsNull(clm))
                                  .Select(clm => _dataGrid.Columns.IndexOf(clm))
                                  .Aggregate(res, (current, i) => current + i + ";");
 
@@ -274,7 +274,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// </summary>
         public void Sort(object value)
         {
-            if (Common.IsNull(_dataGrid))
+            if (CommonClasses.Common.IsNull(_dataGrid))
             {
                 return;
             }
@@ -299,7 +299,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
             _dataGrid.CancelEdit();
             _dataGrid.CancelEdit();
 
-            if (Common.IsNull(_sortColumns))
+            if (CommonClasses.Common.IsNull(_sortColumns))
             {
                 foreach (DataGridColumn column in _dataGrid.Columns)
                 {
@@ -320,7 +320,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
             }
 
             var view = CollectionViewSource.GetDefaultView(_dataGrid.ItemsSource);
-            if (Common.IsNull(view))
+            if (CommonClasses.Common.IsNull(view))
             {
                 return;
             }
@@ -359,7 +359,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 
         private int ToInt(ListSortDirection? source)
         {
-            if (Common.IsNull(source))
+            if (CommonClasses.Common.IsNull(source))
             {
                 return 0;
             }
@@ -394,7 +394,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         private int[] GetSortColumns(out int count)
         {
             count = 0;
-            if (Common.IsNull(_dataGrid))
+            if (CommonClasses.Common.IsNull(_dataGrid))
             {
                 return null;
             }
@@ -418,13 +418,13 @@ namespace Welnovel.Analytic31.UserControls.Classes
         {
             var rs = new List<SortDescription>();
 
-            if (Common.IsNull(_dataGrid))
+            if (CommonClasses.Common.IsNull(_dataGrid))
             {
                 return rs;
             }
 
             var view = CollectionViewSource.GetDefaultView(_dataGrid.ItemsSource);
-            if (Common.IsNull(view) || Common.IsNull(_sortColumns))
+            if (CommonClasses.Common.IsNull(view) || CommonClasses.Common.IsNull(_sortColumns))
             {
                 return rs;
             }
@@ -449,7 +449,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
                 DataGridColumn clm =
                     _dataGrid.Columns.FirstOrDefault(
                         dataGridColumn => sortDescription.PropertyName == dataGridColumn.SortMemberPath);
-                if (!Common.IsNull(clm) && exists.Contains(clm))
+                if (!CommonClasses.Common.IsNull(clm) && exists.Contains(clm))
                 {
                     rs.Add(clm == column ? ToSortDescription(column) : sortDescription);
                 }

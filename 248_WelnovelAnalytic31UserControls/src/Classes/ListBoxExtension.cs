@@ -31,7 +31,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         #region Setters/Getters
 
         /// <summary/>
-        public static void SetStorePath(ListBox element, string value)
+        public static void SetStorePath(this ListBox element, string value)
         {
             element.SetValue(StorePathProperty, value);
         }
@@ -100,7 +100,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
                 if (first == null)
                     first = o;
 
-                var value = Common.GetValue(o, storePath);
+                var value = CommonClasses.Common.GetValue(o, storePath);
 
                 // Items are matched by the value at StorePath using Equals, which works across new
                 // object instances.
@@ -124,7 +124,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 
         private static void StoreSelection(ListBox list, object item, string storePath)
         {
-            var srcValue = Common.GetValue(item, storePath);
+            var srcValue = CommonClasses.Common.GetValue(item, storePath);
 
             if (srcValue == null)
                 return;

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
+using Welnovel.A4MSD.UI.Classes;
 
 
 namespace Welnovel.Analytic31.UserControls.Classes

@@ -180,7 +180,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 		{
 			IProcessPlugin process = ProcessesUtils.FindProcess(processId);
 			// An unknown id gives the default brush instead of null.
-			return process != null ? process.Icon.ConvertToBrush() : GuiUtils.DefaultProcessBrush;
+			return process != null ? GuiUtils.ConvertToBrush(process.Icon) : GuiUtils.DefaultProcessBrush;
 		}
 
 		/// <summary>

@@ -114,7 +114,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 			else
 				pointsPlot.SetPicture(null);
 			pointsPlot.UpdateLayout();
-			_bitmap = pointsPlot.RenderAsBitmap().ToBitmap();
+			_bitmap = GuiUtils.ToBitmap(pointsPlot.RenderAsBitmap());
 			// Source data is released after rendering; the cached bitmap is all that is needed
 			// from then on.
 			_x = null;

@@ -55,7 +55,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 			spectr.UpdateLayout();
 			// The result is a new bitmap every call; nothing is cached here, unlike
 			// RenderPointsPlot.
-			return spectr.RenderAsBitmap().ToBitmap();
+			return GuiUtils.ToBitmap(spectr.RenderAsBitmap());
 		}
 	}
 }

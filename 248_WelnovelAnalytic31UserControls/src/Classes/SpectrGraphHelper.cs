@@ -50,14 +50,14 @@ namespace Welnovel.Analytic31.UserControls.Classes
 				string label = string.Empty;
 				switch (set.SpectrLabels)
 				{
-					case SpectrLabels.On:
+					case SpectrLabels.Always:
 						label = string.Format("{0}", x[i]);
 						break;
 					case SpectrLabels.Percent:
 						if (y[i] > maxHeightPercent)
 							label = string.Format("{0}", x[i]);
 						break;
-					case SpectrLabels.Unit:
+					case SpectrLabels.Units:
 						if (y[i] > maxHeightUnit)
 							label = string.Format("{0}", x[i]);
 						break;

@@ -23,6 +23,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
+using Welnovel.A4MSD.UI.Classes;
 using Brushes = System.Windows.Media.Brushes;
 using Clipboard = System.Windows.Clipboard;
 using UserControl = System.Windows.Controls.UserControl;
@@ -340,7 +341,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 			BindingOperations.SetBinding(d, FrameworkElement.MaxHeightProperty, (Binding) GetSizeBinding((double)e.NewValue));
 		}
 
-		public static void SetMaxHeight(UIElement element, double value) {
+		public static void SetMaxHeight(this UIElement element, double value) {
 			element.SetValue(MaxHeightProperty, value);
 		}
 
@@ -675,7 +676,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 			};
 		}
 
-		public static TextBlock CreateTextBlock(string text, ControlType type = ControlType.MenuItem) {
+		public static TextBlock CreateTextBlock(this string text, ControlType type = ControlType.MenuItem) {
 			var textBlock = new TextBlock {
 				Text = text,
 			};
@@ -761,7 +762,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 			return sp;
 		}
 
-		public static System.Windows.Controls.ContextMenu CreateContextMenu(ContextMenu root, params object[] args) {
+		public static System.Windows.Controls.ContextMenu CreateContextMenu(this ContextMenu root, params object[] args) {
 			// With no root menu, a new one is created with the current GUI font size. The result
 			// is the given or new menu, with items appended.
 			var menu = root ?? CreateContextMenu();
@@ -775,7 +776,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 			return menu;
 		}
 
-		public static void CreateMenuItems(IList col, params object[] args) {
+		public static void CreateMenuItems(this IList col, params object[] args) {
 			if(args == null) {
 				return;
 			}
@@ -930,7 +931,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 			}
 		}
 
-		public static void SetupMenuItem(System.Windows.Controls.MenuItem menuItem) {
+		public static void SetupMenuItem(this System.Windows.Controls.MenuItem menuItem) {
 			var menuItemCopy = menuItem;
 			menuItemCopy.ClipToBounds = true;
 			var command = menuItemCopy.Command as IAnalytic31Command;
@@ -983,7 +984,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 			}
 		}
 
-		public static Rectangle ApplyBinding16(Rectangle rectangle) {
+		public static Rectangle ApplyBinding16(this Rectangle rectangle) {
 			BindingOperations.SetBinding(rectangle, Rectangle.WidthProperty, Binding16);
 			BindingOperations.SetBinding(rectangle, Rectangle.HeightProperty, Binding16);
 			return rectangle;
@@ -1101,7 +1102,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 			_windowError = null;
 			// When the user picked Close in the error window, the registered CloseAction runs
 			// first and then the application closes.
-			if (window.Action == WindowErrorAction.Close) {
+			if (window.Action == WindowErrorAction.CloseProgram) {
 				OnCloseAction();
 				Welnovel.Analytic31.CommonClasses.UI.GuiUtils.Close();
 			}
@@ -1260,7 +1261,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 				var ind = index++;
 				ColumnAttr.Correct(column, ind.ToString(CultureInfo.InvariantCulture));
 			}
-			dataGrid.SetStorage(StorageType.UniversalStorage);
+			dataGrid.SetStorage(StorageType.Global);
 			dataGrid.SetName(name);
 			dataGrid.SetId(id);
 		}

@@ -597,11 +597,29 @@ namespace Welnovel.Analytic31.UserControls.Properties {
         }
 
         /// <summary>
+        ///   Ищет локализованную строку, похожую на Все.
+        /// </summary>
+        public static string DataGridExtension_CreateDefaultDataGridContextMenu_Все {
+            get {
+                return ResourceManager.GetString("DataGridExtension_CreateDefaultDataGridContextMenu_Все", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Ищет локализованную строку, похожую на Настройка таблицы.
         /// </summary>
         public static string DataGridExtension_CreateDefaultDataGridContextMenu_Настройка_таблицы {
             get {
                 return ResourceManager.GetString("DataGridExtension_CreateDefaultDataGridContextMenu_Настройка_таблицы", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Показать скрытые колонки.
+        /// </summary>
+        public static string DataGridExtension_CreateDefaultDataGridContextMenu_Показать_скрытые_колонки {
+            get {
+                return ResourceManager.GetString("DataGridExtension_CreateDefaultDataGridContextMenu_Показать_скрытые_колонки", resourceCulture);
             }
         }
 
@@ -3212,6 +3230,15 @@ namespace Welnovel.Analytic31.UserControls.Properties {
         public static string Spectr_CreateCommands_Экспортировать_данные_в_txt_файл {
             get {
                 return ResourceManager.GetString("Spectr_CreateCommands_Экспортировать_данные_в_txt_файл", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Текстовые файлы.
+        /// </summary>
+        public static string Spectr_ExportToTxtExecuted_Текстовые_файлы {
+            get {
+                return ResourceManager.GetString("Spectr_ExportToTxtExecuted_Текстовые_файлы", resourceCulture);
             }
         }
 

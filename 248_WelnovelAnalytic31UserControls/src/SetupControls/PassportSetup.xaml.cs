@@ -106,7 +106,7 @@ namespace Welnovel.Analytic31.UserControls.SetupControls
                 AddToList(sProj, items);
             }
 
-            var pField = GlobalSettings.PluginFields.GetRoot().GetMenuItems();
+            var pField = Storage.GlobalSettings.PluginFields.GetRoot().GetMenuItems();
             if (pField.Length > 0)
             {
                 if (items.Any())
@@ -440,7 +440,7 @@ namespace Welnovel.Analytic31.UserControls.SetupControls
             if (field.ValueType == PassportValueType.StoredString)
             {
                 ProjectStorage.Register(field.StoredStringStoragePath,
-                    () => StoredValues.ValuesToString(),
+                    () => Utils.ValuesToString(StoredValues),
                     a => StoredValues = (a as string).StringToValues().ToList());
             }
             else StoredValues = null;
@@ -543,12 +543,12 @@ namespace Welnovel.Analytic31.UserControls.SetupControls
                     BindingOperations.SetBinding(picker, SpecialControls.DateTimePicker.DateTimeProperty, _binding);
                     return picker;
                 case PassportValueType.String:
-                    var textDateTime = new Controls.Common.SpecialTextBox();
+                    var textDateTime = new Welnovel.Controls.Common.SpecialTextBox();
                     BindingOperations.SetBinding(textDateTime, TextBox.TextProperty, _binding);
                     return textDateTime;
                 case PassportValueType.Double:
-                    var textBox = new Controls.Common.DoubleTextBox();
-                    BindingOperations.SetBinding(textBox, Controls.Common.DigitTextBox<double>.ValueProperty, _binding);
+                    var textBox = new Welnovel.Controls.Common.DoubleTextBox();
+                    BindingOperations.SetBinding(textBox, Welnovel.Controls.Common.DigitTextBox<double>.ValueProperty, _binding);
                     return textBox;
                 default:
                     var textBlock = new TextBlock();

@@ -121,12 +121,12 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
       if (messages == null) return;
 
       var textBlock = sender as TextBlock;
-      if (textBlock.IsNull()) return;
+      if (Welnovel.Analytic31.CommonClasses.Common.IsNull(textBlock)) return;
 
       var message = textBlock.Tag as Message;
-      if (message.IsNull()) return;
+      if (Welnovel.Analytic31.CommonClasses.Common.IsNull(message)) return;
 
-      if (message.Action.IsNull()) return;
+      if (Welnovel.Analytic31.CommonClasses.Common.IsNull(message.Action)) return;
       // The action runs before the removal, so a throwing action leaves the message listed.
       message.Action();
       
@@ -196,12 +196,12 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
       var nonSuggestText = Resources.MessageTo_Convert_Исправить_;
 
       var message = value as Message;
-      if (message.IsNull())
+      if (Welnovel.Analytic31.CommonClasses.Common.IsNull(message))
         return Binding.DoNothing;
 
       if (targetType == typeof (Visibility))
       {
-        return message.Action.IsNull() ? Visibility.Collapsed : Visibility.Visible;
+        return Welnovel.Analytic31.CommonClasses.Common.IsNull(message.Action) ? Visibility.Collapsed : Visibility.Visible;
       }
 
       // Only the first two parts are used, so any later '@' pieces are dropped.
@@ -210,11 +210,11 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
       if (splitValues.Length < 2)
       {
         // With no '@' the whole description is the text and the link gets the default label.
-        return parameter.IsNull() ? nonSuggestText : message.Description;
+        return Welnovel.Analytic31.CommonClasses.Common.IsNull(parameter) ? nonSuggestText : message.Description;
       }
 
       // "Peak missing@" yields the default label because the part after '@' is empty.
-      if (parameter.IsNull()) return string.IsNullOrEmpty(splitValues[1]) ? nonSuggestText : splitValues[1];
+      if (Welnovel.Analytic31.CommonClasses.Common.IsNull(parameter)) return string.IsNullOrEmpty(splitValues[1]) ? nonSuggestText : splitValues[1];
 
       return splitValues[0];
    

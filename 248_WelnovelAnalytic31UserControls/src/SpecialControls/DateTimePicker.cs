@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Welnovel.Analytic31.UserControls.SpecialControls
 {
@@ -23,6 +24,18 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
             var picker = (DateTimePicker)d;
             var value = (DateTime)e.NewValue;
             picker.SelectedDate = value == DateTime.MinValue ? (DateTime?)null : value.Date;
+        }
+
+        /// <summary>
+        /// Writes the shown date into DateTime and on to the bound source (as the digit boxes' View2Value do).
+        /// </summary>
+        public void View2Value()
+        {
+            if (SelectedDate.HasValue)
+                DateTime = SelectedDate.Value.Date + DateTime.TimeOfDay;
+            var expression = BindingOperations.GetBindingExpression(this, DateTimeProperty);
+            if (expression != null)
+                expression.UpdateSource();
         }
 
         protected override void OnSelectedDateChanged(SelectionChangedEventArgs e)

@@ -19,6 +19,7 @@ using Welnovel.Analytic31.UserControls.SpecialControls.SettingsWindowControls;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Controls.Common;
 using Welnovel.DataGridHelper;
+using Welnovel.A4MSD.UI.Classes;
 using Common = Welnovel.Analytic31.CommonClasses.Common;
 using Converters = Welnovel.Analytic31.UserControls.Classes.Converters;
 
@@ -102,12 +103,12 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
 
 					// Calculations for which IsCalcInView() is true come first, then the rest;
 					// each part is sorted by name.
-					foreach (ExtensionInfo extensionInfo in view.ExtensionInfos.OrderByDescending(a => a.Id.IsCalcInView()).ThenBy(a => a.Name))
+					foreach (ExtensionInfo extensionInfo in view.ExtensionInfos.OrderByDescending(a => Extensions.IsCalcInView(a.Id)).ThenBy(a => a.Name))
 					{
 						// A separator border goes in once, before the first extension that is not
 						// calculated in view. If every extension is calculated in view, no
 						// separator is added.
-						if (first && !extensionInfo.Id.IsCalcInView())
+						if (first && !Extensions.IsCalcInView(extensionInfo.Id))
 						{
 							first = false;
 							AddRow();
@@ -136,7 +137,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
 				case ExtensionViewType.Group:
 					// Extensions without a group go straight into the grid as rows. Each named
 					// group gets one expander row holding a stack panel of buttons.
-					foreach (KeyValuePair<string, List<ExtensionInfo>> pair in view.ExtensionInfos.Group(a => a.Group).OrderBy(a => a.Key))
+					foreach (KeyValuePair<string, List<ExtensionInfo>> pair in CommonClasses.Utils.Group(view.ExtensionInfos, a => a.Group).OrderBy(a => a.Key))
 					{
 						List<ExtensionInfo> extensionInfos = pair.Value;
 						string group = pair.Key;
@@ -293,7 +294,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
 
 		private FrameworkElement CreateRectangle(string icon)
 		{
-			var rect = icon.ConvertToRectangle(16);
+			var rect = GuiUtils.ConvertToRectangle(icon, 16);
 			BindingOperations.SetBinding(rect, WidthProperty, UserControlClasses.ButtonLeftIconSizeBinding);
 			BindingOperations.SetBinding(rect, HeightProperty, UserControlClasses.ButtonLeftIconSizeBinding);
 			return rect;
@@ -390,7 +391,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
 				}
 			};
 			menuItem.Items.Add(miAll);
-			Dictionary<string, List<ExtensionInfo>> dictionary = extensions.Group(a => a.Group);
+			Dictionary<string, List<ExtensionInfo>> dictionary = CommonClasses.Utils.Group(extensions, a => a.Group);
 			foreach (KeyValuePair<string, List<ExtensionInfo>> smallDictionary in dictionary)
 			{
 				string chGroup = smallDictionary.Key;

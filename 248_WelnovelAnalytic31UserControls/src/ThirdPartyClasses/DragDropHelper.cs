@@ -20,7 +20,7 @@ namespace Welnovel.Analytic31.UserControls.ThirdPartyClasses
             CanDo = true;
         }
 
-        public object DragItem { get; private set; }
+        public object DragItem { get; set; }
 
         public int InsertPosition { get; private set; }
 
@@ -117,7 +117,7 @@ namespace Welnovel.Analytic31.UserControls.ThirdPartyClasses
             control.RaiseEvent(args);
             if (!args.CanDo)
                 return;
-            DragDrop.DoDragDrop(control, new DataObject(DataFormat, item), DragDropEffects.Move);
+            DragDrop.DoDragDrop(control, new DataObject(DataFormat, args.DragItem), DragDropEffects.Move);
         }
 
         private static void OnDragOver(object sender, DragEventArgs e)

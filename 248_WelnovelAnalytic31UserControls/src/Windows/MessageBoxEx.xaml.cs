@@ -230,7 +230,7 @@ namespace Welnovel.Analytic31.UserControls.Windows
                     btnGroup.CancelTitle = Properties.Resources.MessageBoxEx_Show_Нет;
                     break;
             }
-            bool? result = window.ShowDialog(true);
+            bool? result = GuiUtils.ShowDialog(window, true);
             // Null means the window was closed without an answer, for example by Escape or the
             // title bar.
             if (result == null) return MessageBoxResult.None;
@@ -271,8 +271,8 @@ namespace Welnovel.Analytic31.UserControls.Windows
                 txtBlock.ActualWidth + rct.ActualWidth + 50,
                 window.btnGroup.MinumWidth);
             window.Height = Math.Max(rct.ActualHeight, txtBlock.ActualHeight) + window.rowWithButtons.ActualHeight + 65;
-            window.CenterWindow();
-            window.ActivateWindow(true);
+            GuiUtils.CenterWindow(window);
+            GuiUtils.ActivateWindow(window);
         }
 
         public static void OverrideGuiMessageBox()

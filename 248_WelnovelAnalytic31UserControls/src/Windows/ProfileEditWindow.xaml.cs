@@ -127,22 +127,22 @@ namespace Welnovel.Analytic31.UserControls.Windows
 			this.RenameProfile = Analytic31Command.CreateCommand(
 				a => RenameProfileExecute(),
 				a => RenameProfileCanExecute(),
-				Resources.ProfileEditWindow_CreateCommands_Переименовать).SetupView();
+				Properties.Resources.ProfileEditWindow_CreateCommands_Переименовать).SetupView();
 
 			this.AddProfile = Analytic31Command.CreateCommand(
 				a => AddProfileExecute(),
 				a => AddProfileCanExecute(),
-				Resources.ProfileEditWindow_CreateCommands_Добавить).SetupView();
+				Properties.Resources.ProfileEditWindow_CreateCommands_Добавить).SetupView();
 
 			this.RemoveProfile = Analytic31Command.CreateCommand(
 				a => RemoveProfileExecute(),
 				a => RemoveProfileCanExecute(),
-				Resources.ProfileEditWindow_CreateCommands_Удалить_профиль).SetupView();
+				Properties.Resources.ProfileEditWindow_CreateCommands_Удалить_профиль).SetupView();
 
 			this.RemoveAllProfiles = Analytic31Command.CreateCommand(
 				a => RemoveAllProfilesExecute(),
 				a => RemoveAllProfilesCanExecute(),
-				Resources.ProfileEditWindow_CreateCommands_Удалить_все_профили).SetupView();
+				Properties.Resources.ProfileEditWindow_CreateCommands_Удалить_все_профили).SetupView();
 		}
 
 		#region Rename

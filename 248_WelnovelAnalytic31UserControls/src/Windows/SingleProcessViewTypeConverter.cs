@@ -20,7 +20,7 @@ namespace Welnovel.Analytic31.UserControls.Windows
         /// </summary>
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return (SingleProcessViewType)value == SingleProcessViewType.Settings ? Properties.Resources.SingleProcessViewTypeConverter_Convert_Настроить_расчёт : Properties.Resources.SingleProcessViewTypeConverter_Convert_Настроить_отчёт;
+            return (SingleProcessViewType)value == SingleProcessViewType.Process ? Properties.Resources.SingleProcessViewTypeConverter_Convert_Настроить_расчёт : Properties.Resources.SingleProcessViewTypeConverter_Convert_Настроить_отчёт;
         }
     }
 }

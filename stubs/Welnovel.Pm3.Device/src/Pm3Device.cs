@@ -5,7 +5,9 @@
 // N1 CF (configuration applied); it streams the stage time (H1 CST) and the detector signal (D1 S);
 // H1 Start/Stop switch the stage and are reported as H1 Started/Stopped; H1 RunMethod is confirmed;
 // values written are kept and reported back as the assigned (set) value. Every activation code (C1 Code) is refused.
-// Optionally it answers discovery ("Hello, Mozg!") on a UDP port.
+// Optionally it answers discovery ("Hello, Mozg!") on a UDP port, and relays the periphery bytes the
+// driver tunnels through parameter AS1 C (hex text) to and from a TCP client on an AUX port, where a
+// periphery stand-in connects.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +37,8 @@ namespace Welnovel.Pm3.Device
         private TcpListener _listener;
         private UdpClient _udp;
         private TcpClient _client;
+        private TcpListener _auxListener;
+        private volatile Stream _aux;
         private Stream _stream;
         private Timer _timer;
         private volatile bool _disposed;
@@ -47,13 +51,21 @@ namespace Welnovel.Pm3.Device
 
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
+        public int AuxPort => _auxListener == null ? 0 : ((IPEndPoint)_auxListener.LocalEndpoint).Port;
+
         public int DiscoveryPort => _udp == null ? 0 : ((IPEndPoint)_udp.Client.LocalEndPoint).Port;
 
         /// <summary> Commands received, for the log. </summary>
         public List<Command> Received { get; } = new List<Command>();
 
-        public void Start(IPAddress address, int port, int discoveryPort = -1)
+        public void Start(IPAddress address, int port, int discoveryPort = -1, int auxPort = -1)
         {
+            if (auxPort >= 0)
+            {
+                _auxListener = new TcpListener(address, auxPort);
+                _auxListener.Start();
+                new Thread(AuxLoop) { IsBackground = true, Name = "PM3 stand-in AUX" }.Start();
+            }
             _reader.PacketReaded = OnFrame;
             _listener = new TcpListener(address, port);
             _listener.Start();
@@ -89,6 +101,31 @@ namespace Welnovel.Pm3.Device
                 catch (Exception)
                 {
                 }
+            }
+        }
+
+        private void AuxLoop()
+        {
+            while (!_disposed)
+            {
+                TcpClient client;
+                try { client = _auxListener.AcceptTcpClient(); }
+                catch { return; }
+                _aux = client.GetStream();
+                var buffer = new byte[4096];
+                try
+                {
+                    int read;
+                    while ((read = _aux.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        var hex = string.Concat(buffer.Take(read).Select(b => b.ToString("X2")));
+                        Send(Make("AS", 1, "C", ParamType.Binary, hex));
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                client.Close();
             }
         }
 
@@ -142,6 +179,12 @@ namespace Welnovel.Pm3.Device
                     _running = false;
                     SetStage(StagePreparation);
                     Send(Measured("H", 1, "Stopped", 1));
+                    return;
+                case "AS1C":
+                    var text = command.Data.Item as string ?? string.Empty;
+                    var bytes = Enumerable.Range(0, text.Length / 2).Select(i => Convert.ToByte(text.Substring(i * 2, 2), 16)).ToArray();
+                    try { _aux?.Write(bytes, 0, bytes.Length); }
+                    catch (Exception) { }
                     return;
                 case "H1RunMethod":
                     Send(Measured("H", 1, "RunMethod", command.Data.Item ?? 1));
@@ -221,6 +264,8 @@ namespace Welnovel.Pm3.Device
             _disposed = true;
             _timer?.Dispose();
             _listener?.Stop();
+            _auxListener?.Stop();
+            _aux?.Close();
             _udp?.Close();
             lock (_writeLock)
             {

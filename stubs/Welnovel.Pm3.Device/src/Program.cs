@@ -1,4 +1,4 @@
-// Runs the PM3 stand-in: Welnovel.Pm3.Device.exe [/ip=127.0.0.1] [/port=2010] [/discovery=2011]
+// Runs the PM3 stand-in: Welnovel.Pm3.Device.exe [/ip=127.0.0.1] [/port=2010] [/discovery=2011] [/aux=2012]
 using System;
 using System.Linq;
 using System.Net;
@@ -17,8 +17,8 @@ namespace Welnovel.Pm3.Device
         {
             using (var device = new Pm3Device())
             {
-                device.Start(IPAddress.Parse(GetValue(args, "ip", "127.0.0.1")), int.Parse(GetValue(args, "port", "2010")), int.Parse(GetValue(args, "discovery", "2011")));
-                Console.WriteLine("PM3 stand-in {0} on {1}:{2}, discovery on UDP {3}. Press Enter to stop.", device.SerialNumber, GetValue(args, "ip", "127.0.0.1"), device.Port, device.DiscoveryPort);
+                device.Start(IPAddress.Parse(GetValue(args, "ip", "127.0.0.1")), int.Parse(GetValue(args, "port", "2010")), int.Parse(GetValue(args, "discovery", "2011")), int.Parse(GetValue(args, "aux", "2012")));
+                Console.WriteLine("PM3 stand-in {0} on {1}:{2}, discovery on UDP {3}, periphery (AUX) on TCP {4}. Press Enter to stop.", device.SerialNumber, GetValue(args, "ip", "127.0.0.1"), device.Port, device.DiscoveryPort, device.AuxPort);
                 Console.ReadLine();
             }
         }

@@ -62,7 +62,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.CalcMiddleControls {
             // Recomputes averages over the whole package each time the bound package changes, then
             // repopulates the tables; the result may be null, which Refresh treats as nothing to
             // show.
-            _middleResult = MiddleCalc.CalcMiddleResult<Welnovel.Analytic31.CommonClasses.CalcMiddle.CalcMiddleResult>(_packageBind.ChromatogramPackage, ProjectSettings.CalcMiddleSettings);
+            _middleResult = MiddleCalc.CalcMiddleResult<Welnovel.Analytic31.CommonClasses.CalcMiddle.CalcMiddleResult>(_packageBind.ChromatogramPackage, Storage.ProjectSettings.CalcMiddleSettings);
             Refresh();
         }
 
@@ -264,7 +264,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.CalcMiddleControls {
 
             // Persists the component/group mode under the same prefix so it is restored with the
             // table layouts.
-            UniversalStorage.Register(Id(value, nameof(IsGroup)), () => IsGroup, a => IsGroup = (bool)a);
+            Storage.UniversalStorage.Register(Id(value, nameof(IsGroup)), () => IsGroup, a => IsGroup = (bool)a);
         }
 
         [Localizable(false)]

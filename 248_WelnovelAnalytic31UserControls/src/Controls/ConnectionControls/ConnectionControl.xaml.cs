@@ -40,7 +40,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.ConnectionControls
         /// </summary>
         private void PanelBindChanged(object obj, string name)
         {
-            _asyncRuner.AsyncExecute();
+            _asyncRuner.AsyncExecute(null);
         }
 
         /// <summary>
@@ -66,13 +66,13 @@ namespace Welnovel.Analytic31.UserControls.Controls.ConnectionControls
                         // as 01:30:30.
                         s = Common.ProxyCommonSettings.ShowFullTime 
                             ? TimeSpan.FromMinutes(_panelBind.AnalyseTime).ToString(@"hh\:mm\:ss") +" / "+ TimeSpan.FromMinutes(_panelBind.AnalyseDuration).ToString(@"hh\:mm\:ss")
-                            : string.Format(Resources.ConnectionControl_StageStr__0_F2_____1_F2_, _panelBind.AnalyseTime, _panelBind.AnalyseDuration);
+                            : string.Format(Properties.Resources.ConnectionControl_StageStr__0_F2_____1_F2_, _panelBind.AnalyseTime, _panelBind.AnalyseDuration);
                     }
                     else
                     {
                         s = Common.ProxyCommonSettings.ShowFullTime 
                             ? TimeSpan.FromMinutes(_panelBind.StageTime).ToString(@"hh\:mm\:ss")
-                            : string.Format(Resources.ConnectionControl_StageStr__0__мин_, _panelBind.StageTime);
+                            : string.Format(Properties.Resources.ConnectionControl_StageStr__0__мин_, _panelBind.StageTime);
                     }
                     // Any failure while formatting is logged and leaves the text empty rather than
                     // breaking the binding.
@@ -80,7 +80,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.ConnectionControls
                 }
                 catch (Exception ex)
                 {
-                    StaticLog.Log(ex, true);
+                    CommonClasses.StaticLog.Log(ex, true);
                     return string.Empty;
                 }
             }

@@ -102,7 +102,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControlsNew
 
                 // Only calibration runs are listed; if the active one is not a calibration run its
                 // selection has no visible item.
-                var view = new ListCollectionView(wrappers) {Filter = a => ((ChromatogramWrapper)a).Chromatogram.Purpose == ChromatogramPurpose.Graduation};
+                var view = new ListCollectionView(wrappers) {Filter = a => ((ChromatogramWrapper)a).Chromatogram.Purpose == ChromatogramPurpose.Calibration};
                 Items = view;
 
                 lstBox.SelectedItem = activeWrapper;
@@ -188,7 +188,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControlsNew
 
         private string GetHeader(int gradNumber)
         {
-            return gradNumber == 0 ? Resources.GraduationCache_GetHeader_нет : gradNumber.ToString(CultureInfo.InvariantCulture);
+            return gradNumber == 0 ? Properties.Resources.GraduationCache_GetHeader_нет : gradNumber.ToString(CultureInfo.InvariantCulture);
         }
 
         private void LstBoxPreviewKeyDown(object sender, KeyEventArgs e)

@@ -121,7 +121,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControlsNew
                 // because a listed item is never null. Without the special view there is no
                 // filter.
                 if(analyticSpecialView != null)
-                    view.Filter = a => analyticSpecialView.IsGraduationMode ? ((ChromatogramWrapper)a).Chromatogram.Purpose == ChromatogramPurpose.Graduation : analyticSpecialView.IsMiddleMode || (ChromatogramWrapper)a != null ;
+                    view.Filter = a => analyticSpecialView.IsGraduationMode ? ((ChromatogramWrapper)a).Chromatogram.Purpose == ChromatogramPurpose.Calibration : analyticSpecialView.IsMiddleMode || (ChromatogramWrapper)a != null ;
                 Items = view;
 
                 dataGrid.SelectedItem = activeWrapper;
@@ -164,7 +164,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControlsNew
 
         private string GetHeader(int gradNumber)
         {
-            return gradNumber == 0 ? Resources.GraduationCache_GetHeader_нет : gradNumber.ToString(CultureInfo.InvariantCulture);
+            return gradNumber == 0 ? Properties.Resources.GraduationCache_GetHeader_нет : gradNumber.ToString(CultureInfo.InvariantCulture);
         }
 
         void DataGridPreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)

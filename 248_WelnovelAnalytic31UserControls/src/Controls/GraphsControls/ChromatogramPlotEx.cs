@@ -395,21 +395,21 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
             switch (value)
             {
                 case AutoScaleMode.All:
-                    ViewAllFlags = ViewAllFlags.ControlPoints |
-                                   ViewAllFlags.Peaks |
+                    ViewAllFlags = ViewAllFlags.Samples |
+                                   ViewAllFlags.AllPeaks |
                                    ViewAllFlags.PermanentPeaks |
                                    ViewAllFlags.TimeLabels;
                     break;
                 case AutoScaleMode.Peaks:
-                    ViewAllFlags = ViewAllFlags.Peaks |
+                    ViewAllFlags = ViewAllFlags.AllPeaks |
                                    ViewAllFlags.PermanentPeaks;
                     break;
                 case AutoScaleMode.Components:
                     ViewAllFlags = ViewAllFlags.PermanentPeaks;
                     break;
                 default:
-                    ViewAllFlags = ViewAllFlags.ControlPoints |
-                                   ViewAllFlags.Peaks |
+                    ViewAllFlags = ViewAllFlags.Samples |
+                                   ViewAllFlags.AllPeaks |
                                    ViewAllFlags.PermanentPeaks |
                                    ViewAllFlags.TimeLabels;
                     break;
@@ -543,6 +543,11 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
         public bool IsGhostMode
         {
             get { return _isGhostMode; }
+            set
+            {
+                _isGhostMode = value;
+                InvalidateVisual();
+            }
         }
 
         private void ChromatogramPlotExRender(DrawingContext context, ViewHelper x, ViewHelper y)

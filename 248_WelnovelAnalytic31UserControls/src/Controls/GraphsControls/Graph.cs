@@ -369,7 +369,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
             var channels = _graph.Channels;
 
             if (channels != null)
-                channels.PropertyChanged += (sender, args) =>
+                ((System.ComponentModel.INotifyPropertyChanged)channels).PropertyChanged += (sender, args) =>
                 {
                     if (args.PropertyName != "Active")
                         return;
@@ -744,7 +744,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
         {
             try
             {
-                if (view.IsNull())
+                if (Welnovel.Analytic31.CommonClasses.Common.IsNull(view))
                     return;
                 _graph.ViewState = view;
             }

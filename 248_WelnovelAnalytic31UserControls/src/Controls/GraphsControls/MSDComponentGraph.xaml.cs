@@ -166,7 +166,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
             }
             catch (Exception e)
             {
-                StaticLog.Log(e, isStack: false);
+                StaticLog.Log(e);
             }
             finally
             {

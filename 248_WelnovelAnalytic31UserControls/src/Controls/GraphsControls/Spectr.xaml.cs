@@ -373,11 +373,11 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
             var set = SpectrSettings;
             switch (set.SpectrLabels)
             {
-                case SpectrLabels.All:
+                case SpectrLabels.Always:
                     return set.AxisType != SpectrAxis.RetentionTime
                                ? points.Select(a => Common.CreateLabeledPoint(a.X, a.Y / max100, a.Label))
                                : points.Select(a => Common.CreateLabeledPoint(a.X, a.Y, a.Label));
-                case SpectrLabels.PercentValue:
+                case SpectrLabels.Percent:
                     // PercentValue is a percent of Max. For example, 5 gives 0.05, so only points
                     // with Y/Max strictly above 0.05 keep their label. The rest get an empty label
                     // but are still plotted.
@@ -388,7 +388,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
                                : points.Select(a => Common.CreateLabeledPoint(a.X, a.Y, (a.Y / max) > per ? a.Label : string.Empty));
                 // UnitValue is compared with the raw Y, not with the percent-scaled value, on both
                 // axis types.
-                case SpectrLabels.UnitValue:
+                case SpectrLabels.Units:
                     return set.AxisType != SpectrAxis.RetentionTime
                                ? points.Select(
                                    a => Common.CreateLabeledPoint(a.X, a.Y / max100, a.Y > set.UnitValue ? a.Label : string.Empty))
@@ -430,7 +430,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
             // item out when profile points are disabled.
             var contextMenu = Classes.UserControlClasses.CreateContextMenu(null, new CommandWithParam(Analytic31Commands.GetCommand(Analytic31CommandType.CopyData), ViewType.ViewTypeSpectr), Analytic31Commands.GetCommand(Analytic31CommandType.ViewAll), new Separator(),
                                                                            CopyToClipboard, CopyToClipboardExcel, !DisableProfilePoints ? new MenuItem { Command = ShowHideProfile, IsCheckable = true, IsChecked = SpectrSettings.ShowProfile } : null, new Separator(),
-                                                                           new CommandWithParam(Analytic31Commands.GetCommand(Analytic31CommandType.SpectrSettings), SettingsWindowControls.SettingsIds.Spectr, Properties.Resources.Spectr_SpectrPreviewMouseUp_Настройка_спектра));
+                                                                           new CommandWithParam(Analytic31Commands.GetCommand(Analytic31CommandType.SpectrSettings), SpecialControls.SettingsWindowControls.SettingsIds.Spectr, Properties.Resources.Spectr_SpectrPreviewMouseUp_Настройка_спектра));
             _pointsPlotChart.ContextMenu = contextMenu;
             // The menu is assigned to the chart and opened directly from this handler.
             contextMenu.IsOpen = true;

@@ -715,11 +715,11 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
             CreatePDAChannel = Analytic31Command.CreateCommand(
                 a => CreatePDAChannelExecute(),
                 a => CreatePDAChannelCanExecute(), "AddChanelIcon",
-                "AddChanelDisabledIcon", Resources.Graph3D_CreateCommands_Создать_канал);
+                "AddChanelDisabledIcon", Properties.Resources.Graph3D_CreateCommands_Создать_канал);
             NormalizeColors = Analytic31Command.CreateCommand(
                 a => NormalizeColorsExecute(),
                 a => NormalizeColorsCanExecute(), "NormalizeIcon", "NormalizeDisabledIcon",
-                Resources.Graph3D_CreateCommands_Нормализовать_цвета);
+                Properties.Resources.Graph3D_CreateCommands_Нормализовать_цвета);
         }
 
         public IAnalytic31Command CreatePDAChannel { get; private set; }

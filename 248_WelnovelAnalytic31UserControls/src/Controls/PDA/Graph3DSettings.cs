@@ -68,7 +68,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
             {
                 // The stored colour may differ from the assigned one because it is passed through
                 // MakeContrastColor first; reading it back does not return the input unchanged.
-                _waveSuppressionLineColor = value.MakeContrastColor();
+                _waveSuppressionLineColor = GuiUtils.MakeContrastColor(value);
                 OnPropertyChanged(WaveSuppressionLineColorStr);
             }
         }
@@ -87,7 +87,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
             get { return _waveSuppressionColor; }
             set
             {
-                _waveSuppressionColor = value.MakeContrastColor();
+                _waveSuppressionColor = GuiUtils.MakeContrastColor(value);
                 OnPropertyChanged(WaveSuppressionColorStr);
             }
         }
@@ -106,7 +106,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
             get { return _horizontalLineColor; }
             set
             {
-                _horizontalLineColor = value.MakeContrastColor();
+                _horizontalLineColor = GuiUtils.MakeContrastColor(value);
                 OnPropertyChanged(HorizontalLineColorStr);
             }
         }
@@ -125,7 +125,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
             get { return _waveSpectrColor; }
             set
             {
-                _waveSpectrColor = value.MakeContrastColor();
+                _waveSpectrColor = GuiUtils.MakeContrastColor(value);
                 OnPropertyChanged(WaveSpectrColorStr);
             }
         }

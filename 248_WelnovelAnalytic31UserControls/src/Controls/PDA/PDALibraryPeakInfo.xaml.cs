@@ -48,10 +48,10 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
 
             // The title shows the component name, library name, retention time and top X. Peak,
             // Library and Instrument are dereferenced without null checks.
-            Title = string.Format(Resources.PDALibraryPeakInfo_OnPeakChanged_Компонент___0__Библиотека___1__Время_удерживания___2__Время_выхода___3_,
+            Title = string.Format(Properties.Resources.PDALibraryPeakInfo_OnPeakChanged_Компонент___0__Библиотека___1__Время_удерживания___2__Время_выхода___3_,
                                   peak.Name, data.Library.Name, peak.RetentionTime, peak.Top.X);
 
-            viewerBase.Items = peak.Instrument.GetModeConfigList(false);
+            viewerBase.Items = ModelExtension.GetModeConfigList(peak.Instrument, false);
         }
 
         public string Title

@@ -325,7 +325,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
                 string libName = window.InputText;
                 
                 var result = DMD.CreateNewLibrary(libName);
-                if (result == NewLibraryResult.OK)
+                if (result == NewLibraryResult.Ok)
                 {
                     // With no parameter the command only creates the library; with any parameter
                     // the current spectrum is also offered for the new library.

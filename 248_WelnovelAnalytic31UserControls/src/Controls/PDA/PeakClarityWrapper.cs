@@ -16,6 +16,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
     {
         public PeakClarityWrapper(Peak peak, FixChannel3D channel)
         {
+            Peak = peak;
             if (peak == null || channel == null)
                 return;
 
@@ -43,6 +44,29 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
             ClarityPoints = clarityPoints;
         }
 
+        public Peak Peak { get; private set; }
+
+        /// <summary>
+        /// The apex spectrum between the given wavelengths (a null bound is no limit), for the DMD
+        /// library; null when there is no spectrum in that range.
+        /// </summary>
+        public SpectrBundle GetLibrarySpectr(double? minWave, double? maxWave)
+        {
+            if (OriginalSpectrX == null || OriginalSpectrY == null)
+                return null;
+            var x = new List<double>();
+            var y = new List<double>();
+            for (var i = 0; i < OriginalSpectrX.Count && i < OriginalSpectrY.Count; i++)
+            {
+                var wave = OriginalSpectrX[i];
+                if (minWave.HasValue && wave < minWave.Value || maxWave.HasValue && wave > maxWave.Value)
+                    continue;
+                x.Add(wave);
+                y.Add(OriginalSpectrY[i]);
+            }
+            return x.Count == 0 ? null : new SpectrBundle { X = x, Y = y };
+        }
+
         public bool IsValid
         {
             get { return ClarityPoints != null && ClarityPoints.Count > 1; }
@@ -55,5 +79,15 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
         public List<Point> PeakPoints { get; private set; }
 
         public List<Point> ClarityPoints { get; private set; }
+    }
+
+    /// <summary>
+    /// A spectrum: wavelengths X and responses Y.
+    /// </summary>
+    public class SpectrBundle
+    {
+        public List<double> X { get; set; }
+
+        public List<double> Y { get; set; }
     }
 }

@@ -13,6 +13,7 @@ using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Analytic31.UserControls.Windows;
+using Welnovel.A4MSD.UI.Classes;
 
 namespace Welnovel.Analytic31.UserControls.Controls.Programming
 {
@@ -189,7 +190,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.Programming
                 return;
             }
             int column = txtCode.SelectionStart - txtCode.GetCharacterIndexFromLineIndex(line - 1) + 1;
-            CursorPosition = string.Format(Resources.ProcessEditor_UpdateCursorPosition_Строка___0_____Колонка___1_, line, column);
+            CursorPosition = string.Format(Properties.Resources.ProcessEditor_UpdateCursorPosition_Строка___0_____Колонка___1_, line, column);
         }
 
         #endregion
@@ -261,23 +262,23 @@ namespace Welnovel.Analytic31.UserControls.Controls.Programming
         {
             CreateNewProcess = Analytic31Command.CreateCommand(a => CreateNewProcessExecuted(), a => true
                 , "PlusBtnIcon", "PlusBtnDisabledIcon"
-                , Resources.ProcessEditor_CreateCommands_Создать_новый_процесс);
+                , Properties.Resources.ProcessEditor_CreateCommands_Создать_новый_процесс);
 
             DeleteProcess = Analytic31Command.CreateCommand(a => DeleteProcessExecuted(), a => SelectedProcess != null
                 , "MinusBtnIcon", "MinusBtnDisabledIcon"
-                , Resources.ProcessEditor_CreateCommands_Удалить_открытый_процесс);
+                , Properties.Resources.ProcessEditor_CreateCommands_Удалить_открытый_процесс);
 
             CompileProcess = Analytic31Command.CreateCommand(a => CompileProcessExecuted(), a => SelectedProcess != null
                 , "PluginCompileIcon", "PluginCompileDisabledIcon"
-                , Resources.ProcessEditor_CreateCommands_Компилировать);
+                , Properties.Resources.ProcessEditor_CreateCommands_Компилировать);
             OpenProcess = Analytic31Command.CreateCommand(a => OpenProcessExecuted(a as string), a => true);
             HelpProcess = Analytic31Command.CreateCommand(a => HelpProcessExecuted(), a => true
                 , "HelpIcon", "DisabledHelpIcon"
-                , Resources.ProcessEditor_CreateCommands_Справка);
+                , Properties.Resources.ProcessEditor_CreateCommands_Справка);
             InsertCode = Analytic31Command.CreateCommand(a => InsertCodeExecuted(a as string), a => SelectedProcess != null);
             Undo = Analytic31Command.CreateCommand(a => UndoExecuted(), a => SelectedProcess != null
                 , "UndoIcon", "DisabledUndoIcon"
-                , Resources.ProcessEditor_CreateCommands_Отменить_все_изменения);
+                , Properties.Resources.ProcessEditor_CreateCommands_Отменить_все_изменения);
         }
         
         /// <summary>
@@ -332,7 +333,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.Programming
             if (spi == null)
                 return;
 
-            if (GuiUtils.ShowQuestionMessageBox(string.Format(Resources.ProcessEditor_DeleteProcessExecuted_Вы_действительно_хотите_навсегда_удалить_процесс___0__, spi.Name), 0) == MessageBoxResult.Yes)
+            if (GuiUtils.ShowQuestionMessageBox(string.Format(Properties.Resources.ProcessEditor_DeleteProcessExecuted_Вы_действительно_хотите_навсегда_удалить_процесс___0__, spi.Name), 0) == MessageBoxResult.Yes)
             {
                 // Selection is cleared afterwards; the setter then writes the editor text into the
                 // deleted object only, not into the collection.
@@ -346,7 +347,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.Programming
         private void CreateNewProcessExecuted()
         {
             var itw = new InputTextWindow();
-            itw.Setup(Resources.ProcessEditor_CreateNewProcessExecuted_Создание_нового_процесса, GetNewProcessName(), Resources.ProcessEditor_CreateNewProcessExecuted_Имя_нового_процесса);
+            itw.Setup(Properties.Resources.ProcessEditor_CreateNewProcessExecuted_Создание_нового_процесса, GetNewProcessName(), Properties.Resources.ProcessEditor_CreateNewProcessExecuted_Имя_нового_процесса);
 
             itw.CheckDelegate = CheckName;
             GuiUtils.SetupWindow(itw, VisualHelper.FindVisualParent<Window>(this), true);
@@ -367,13 +368,13 @@ namespace Welnovel.Analytic31.UserControls.Controls.Programming
         {
             if (string.IsNullOrEmpty(window.InputText))
             {
-                GuiUtils.ShowErrorMessageBox(VisualHelper.FindVisualParent<Window>(this), Resources.ProcessEditor_CheckName_Нельзя_создать_безымянный_процесс, 3);
+                GuiUtils.ShowErrorMessageBox(VisualHelper.FindVisualParent<Window>(this), Properties.Resources.ProcessEditor_CheckName_Нельзя_создать_безымянный_процесс, 3);
                 return false;
             }
             var validName = Utils.MakeFileNameValid(window.InputText);
             if (Programming.GetProcessInfoById(CustomProcessInfo.GenerateId(validName)) != null)
             {
-                GuiUtils.ShowErrorMessageBox(VisualHelper.FindVisualParent<Window>(this), string.Format(Resources.ProcessEditor_CheckName_Процесс_с_именем___0_____уже_существует, validName), 3);
+                GuiUtils.ShowErrorMessageBox(VisualHelper.FindVisualParent<Window>(this), string.Format(Properties.Resources.ProcessEditor_CheckName_Процесс_с_именем___0_____уже_существует, validName), 3);
                 return false;
             }
             return true;
@@ -384,7 +385,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.Programming
         /// </summary>
         private string GetNewProcessName()
         {
-            string sourceName = Resources.ProcessEditor_GetNewProcessName_Новый_процесс;
+            string sourceName = Properties.Resources.ProcessEditor_GetNewProcessName_Новый_процесс;
             string newName = sourceName;
             int count = 1;
             while (Programming.GetProcessInfoById(CustomProcessInfo.GenerateId(newName)) != null)
@@ -419,12 +420,12 @@ namespace Welnovel.Analytic31.UserControls.Controls.Programming
                 
                 CompileErrors = null;
 
-                GuiUtils.ShowInformationMessageBox(Resources.ProcessEditor_CompileProcessExecuted_Компиляция_выполнена_успешно, 2);
+                GuiUtils.ShowInformationMessageBox(Properties.Resources.ProcessEditor_CompileProcessExecuted_Компиляция_выполнена_успешно, 2);
             }
             catch (CompileException ce)
             {
                 CompileErrors = ce.Errors;
-                GuiUtils.ShowErrorMessageBox(Resources.ProcessEditor_CompileProcessExecuted_Ошибка_компиляции, 0);
+                GuiUtils.ShowErrorMessageBox(Properties.Resources.ProcessEditor_CompileProcessExecuted_Ошибка_компиляции, 0);
                 ShowErrorInCode(ce.Errors.FirstOrDefault());
             }
             catch (Exception e)
@@ -439,13 +440,13 @@ namespace Welnovel.Analytic31.UserControls.Controls.Programming
         /// </summary>
         private void CreateSampleCode()
         {
-            Add(Resources.ProcessEditor_CreateSampleCode_Компоненты, Resources.SampleCode_Components);
-            Add(Resources.ProcessEditor_CreateSampleCode_Каналы, Resources.SampleCode_Channels);
-            Add(Resources.ProcessEditor_CreateSampleCode_Колонки, Resources.SampleCode_Columns);
-            Add(Resources.ProcessEditor_CreateSampleCode_Параметры, Resources.SampleCode_Parameters);
-            Add(Resources.ProcessEditor_CreateSampleCode_Хроматограмма, Resources.SampleCode_Chromatogram);
-            Add(Resources.ProcessEditor_CreateSampleCode_Группа_процесса, Resources.SampleCode_Group);
-            Add(Resources.ProcessEditor_CreateSampleCode_Подключение_DLL, Resources.SampleCode_Include);
+            Add(Properties.Resources.ProcessEditor_CreateSampleCode_Компоненты, Properties.Resources.SampleCode_Components);
+            Add(Properties.Resources.ProcessEditor_CreateSampleCode_Каналы, Properties.Resources.SampleCode_Channels);
+            Add(Properties.Resources.ProcessEditor_CreateSampleCode_Колонки, Properties.Resources.SampleCode_Columns);
+            Add(Properties.Resources.ProcessEditor_CreateSampleCode_Параметры, Properties.Resources.SampleCode_Parameters);
+            Add(Properties.Resources.ProcessEditor_CreateSampleCode_Хроматограмма, Properties.Resources.SampleCode_Chromatogram);
+            Add(Properties.Resources.ProcessEditor_CreateSampleCode_Группа_процесса, Properties.Resources.SampleCode_Group);
+            Add(Properties.Resources.ProcessEditor_CreateSampleCode_Подключение_DLL, Properties.Resources.SampleCode_Include);
             UserControlClasses.CreateMenuItems(buttonSample.MenuItems, _sampleCommands);
         }
 

@@ -75,8 +75,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.ProjectControls
 			ParentProjectSettings = project;
 
 			txtBlock.Text = isSubProject
-			                ? string.Format(Resources.NewProject_SelectProject_Название_подпроекта__0_, project.GetShortProjectName())
-								: Resources.NewProject_Название_проекта;
+			                ? string.Format(Properties.Resources.NewProject_SelectProject_Название_подпроекта__0_, ProjectManager.GetShortProjectName(project))
+								: Properties.Resources.NewProject_Название_проекта;
 			NewProjectName = ProjectManager.GetProjectName(ProjectManager.GetNewProjectFullPath(isSubProject ? project : null));
 
 			_parentProject = isSubProject ? project : null;
@@ -98,7 +98,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.ProjectControls
 
 			// For a sub-project this joins parent and name with a backslash, for example "A" and
 			// "B" give "A\B", before shortening.
-			var fullName = (string.IsNullOrEmpty(_parentProject) ? NewProjectName : _parentProject + "\\" + NewProjectName).GetShortProjectName();
+			var fullName = ProjectManager.GetShortProjectName(string.IsNullOrEmpty(_parentProject) ? NewProjectName : _parentProject + "\\" + NewProjectName);
 
 			if (valid) valid = !newName.Contains(@"\") && ProjectManager.IsNewProjectNameValid(fullName);
 

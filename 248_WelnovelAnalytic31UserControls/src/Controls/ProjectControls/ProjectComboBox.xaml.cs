@@ -55,7 +55,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.ProjectControls
 		public override object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			// A non-string value becomes null before the short-name lookup.
-			return (value as string).GetShortProjectName();
+			return ProjectManager.GetShortProjectName(value as string);
 		}
 	}
 }

@@ -106,7 +106,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.ProjectControls
         /// </summary>
         public void SelectOnLoaded(string chromatogramName)
         {
-            UniversalStorage.Register(ProjectWindowKey + "_lastSelected"
+            Storage.UniversalStorage.Register(ProjectWindowKey + "_lastSelected"
                                       , () => _lastSelected
                                       , a => _lastSelected = a as string
                                       , null);
@@ -127,7 +127,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.ProjectControls
 
             SubscribeProjViewer(false);
 
-            UniversalStorage.UpdateStoreStartWith(ProjectWindowKey);
+            Storage.UniversalStorage.UpdateStoreStartWith(ProjectWindowKey);
         }
 
         /// <summary>

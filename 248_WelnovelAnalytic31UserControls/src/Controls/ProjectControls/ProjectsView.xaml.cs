@@ -124,14 +124,14 @@ namespace Welnovel.Analytic31.UserControls.Controls.ProjectControls
 				a => true,
 				"CreateNewProjectIcon",
 				"CreateNewProjectDisabledIcon",
-				Resources.ProjectsView_CreateCommands_Создать_новый_проект);
+				Properties.Resources.ProjectsView_CreateCommands_Создать_новый_проект);
 
 			CreateSubProject = Analytic31Command.CreateCommand(
 				a => CreateSubProjectExecute(),
 				a => CreateSubProjectCanExecute(),
 				"CreateSubProjectIcon",
 				"CreateSubProjectDisabledIcon",
-				Resources.ProjectsView_CreateCommands_Создать_подпроект);
+				Properties.Resources.ProjectsView_CreateCommands_Создать_подпроект);
 		}
 
 		private bool CreateSubProjectCanExecute()
@@ -152,12 +152,12 @@ namespace Welnovel.Analytic31.UserControls.Controls.ProjectControls
 		private void DoCreateNewProject(bool isSubProject)
 		{
 			var w = new NewProjectWindow();
-			w.SetupWindow(Owner);
+			GuiUtils.SetupWindow(w, Owner);
 			ProjectNode project = ProjectViewer.SelectedNode;
 			// With no selected node Setup is skipped, so the dialog opens without a suggested name
 			// or parent.
 			if (project != null) w.Setup(project.FullPath, isSubProject);
-			if (w.ShowDialog(true) == true)
+			if (GuiUtils.ShowDialog(w, true) == true)
 			{
 				// The new project is created only after OK; copying settings happens afterwards,
 				// so a failed copy leaves the project in place.
@@ -175,7 +175,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.ProjectControls
 						StaticLog.Log(ex);
 						var parent = ProjectManager.GetShortProjectName(w.ParentProjectSettings);
 						var newp = ProjectManager.GetShortProjectName(newProject.FullPath);
-						GuiUtils.ShowErrorMessageBox(string.Format(Resources.ProjectsView_DoCreateNewProject_Не_удалось_скопировать_настройки_из___0___в___1__, parent, newp));
+						GuiUtils.ShowErrorMessageBox(string.Format(Properties.Resources.ProjectsView_DoCreateNewProject_Не_удалось_скопировать_настройки_из___0___в___1__, parent, newp));
 					}
 				}
 			}

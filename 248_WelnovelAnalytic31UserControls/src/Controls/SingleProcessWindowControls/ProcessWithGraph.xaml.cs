@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
+using Welnovel.Analytic31.UserControls.Classes;
 
 namespace Welnovel.Analytic31.UserControls.Controls.SingleProcessWindowControls
 {

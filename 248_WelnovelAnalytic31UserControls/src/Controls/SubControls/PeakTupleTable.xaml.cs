@@ -10,6 +10,7 @@ using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Controls.Common;
+using Welnovel.A4MSD.UI.Classes;
 
 namespace Welnovel.Analytic31.UserControls.Controls.SubControls
 {
@@ -142,7 +143,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.SubControls
         /// <summary>
         /// Returns this so setup calls can be chained.
         /// </summary>
-        public PeakTupleTable SetDataGridProps([Localizable(false)] string id, string name, StorageType storage)
+        public PeakTupleTable SetDataGridProps([Localizable(false)] string id, string name, StorageType storage = StorageType.Project)
         {
             dataGrid.SetStorage(storage);
             dataGrid.SetName(name);

@@ -10,7 +10,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.SubControls
 {
     public partial class SetupWindow : INotifyPropertyChanged
     {
-        private string _okTitle = Resources.SetupWindow_Применить;
+        private string _okTitle = Properties.Resources.SetupWindow_Применить;
         private object _setupControl;
 
         public SetupWindow()

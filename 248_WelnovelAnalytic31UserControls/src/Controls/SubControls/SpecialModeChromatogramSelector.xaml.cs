@@ -58,7 +58,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.SubControls
                 {
                     // In graduation mode only analytic chromatograms are listed; otherwise all are
                     // shown.
-                    list1.Filter = a => !special.IsGraduationMode || ((ChromatogramWrapper) a).Chromatogram.Purpose == ChromatogramPurpose.Analytic;
+                    list1.Filter = a => !special.IsGraduationMode || ((ChromatogramWrapper) a).Chromatogram.Purpose == ChromatogramPurpose.Analysis;
                 }
                 Items = list1;
                 cmbBox.SelectedItem = selectedItem;

@@ -133,7 +133,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.UpMenuControls
             {
                 var path = pass.FullPath;
                 var vt = pass.ValueType;
-                if (vt == PassportValueType.Undefined)
+                if (vt == PassportValueType.Auto)
                 {
                     // Fixed fields take their type from the record. User fields take it from the
                     // type of their default value, and that type is stored on the field so later
@@ -145,10 +145,10 @@ namespace Welnovel.Analytic31.UserControls.Controls.UpMenuControls
                     else
                     {
                         var defValue = pass.DefaultValue;
-                        if (defValue is Double) vt = PassportValueType.Float;
-                        else if (defValue is DateTime) vt = PassportValueType.Date;
+                        if (defValue is Double) vt = PassportValueType.Double;
+                        else if (defValue is DateTime) vt = PassportValueType.DateTime;
                         else
-                            vt = PassportValueType.Text;
+                            vt = PassportValueType.String;
                         pass.SetValueType(vt);
 
                     }
@@ -156,7 +156,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.UpMenuControls
                 }
                 // Hidden fields get no column, so columnPosition moves forward only for fields
                 // that are shown.
-                if (vt == PassportValueType.Hidden)
+                if (vt == PassportValueType.None)
                     continue;
                 // A 5-pixel spacer column goes between fields. For three fields the columns are 0,
                 // 2, 4, with spacers at 1 and 3.

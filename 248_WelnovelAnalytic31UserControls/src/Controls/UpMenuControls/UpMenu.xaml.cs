@@ -104,7 +104,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.UpMenuControls
         {
             var btn = new Button();
             MenuAttr.SetId(btn, process.Id);
-            MenuAttr.SetBrush(btn, process.Icon.ConvertToBrush());
+            MenuAttr.SetBrush(btn, GuiUtils.ConvertToBrush(process.Icon));
             // The group path is "<Processes>\<process group>", which nests each process under its
             // own group.
             MenuAttr.SetGroup(btn, Properties.Resources.UpMenu_CreateButton_Процессы + "\\" + process.Group);
@@ -168,7 +168,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.UpMenuControls
                 subItem.IsCheckable = true;
                 MenuAttr.SetIgnoreIconKey(subItem, true);
                 subItem.Header = UserControlClasses.GetHeaderMenuItem(viewType.ConvertToString(),
-                    MenuAttr.GetIconKey(subItem).GetBrush(true));
+                    GuiUtils.GetBrush(MenuAttr.GetIconKey(subItem), true));
                 // The item is checked only while the view's MainViewType equals this item's view
                 // type.
                 var binding = new Binding("MainViewType")

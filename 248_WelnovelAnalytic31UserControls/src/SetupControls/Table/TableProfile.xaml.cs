@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Properties;
 
 namespace Welnovel.Analytic31.UserControls.SetupControls.Table
@@ -83,7 +82,7 @@ namespace Welnovel.Analytic31.UserControls.SetupControls.Table
                 _selectedProfile = value;
                 // Selecting a profile copies its display name into the edit box, which also
                 // rechecks validity.
-                ProfileName = value == null ? null : PropfileIdToString.Convert(value.Id);
+                ProfileName = value == null ? null : Converters.PropfileIdToString.Convert(value.Id);
                 OnPropertyChanged("SelectedProfile");
             }
         }

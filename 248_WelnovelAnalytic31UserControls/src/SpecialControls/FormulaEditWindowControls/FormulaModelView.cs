@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Chromatogram.Model;
 
@@ -184,7 +183,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.FormulaEditWindowCont
                             break;
                         case CollectionItemType.Process:
                             idPart = ((IPluginMetadata)item).Id;
-                            namePart = ProcessConverter.Convert(idPart, typeof(string), null, CultureInfo.InvariantCulture) as string;
+                            namePart = Classes.Converters.ProcessConverter.Convert(idPart, typeof(string), null, CultureInfo.InvariantCulture) as string;
                             break;
                     }
                     // For example id "Peaks" and id part "P1" give item id "Peaks[P1]" and name

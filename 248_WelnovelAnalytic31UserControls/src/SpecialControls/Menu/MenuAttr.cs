@@ -141,7 +141,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.Menu
         /// <summary>
         /// Получить фон, установленный для элемента.
         /// </summary>
-        public static Brush GetBrush(UIElement element)
+        public static Brush GetBrush(this UIElement element)
         {
             return (Brush)element.GetValue(BrushProperty);
         }
@@ -505,7 +505,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.Menu
         /// </summary>
         /// <param name="element">Элемент заполнения</param>
         /// <param name="value">Значение специальности</param>
-        public static void SetSpecialMenuItem(UIElement element, SpecialMenuItem value)
+        public static void SetSpecialMenuItem(this UIElement element, SpecialMenuItem value)
         {
             element.SetValue(SpecialMenuItemProperty, value);
         }

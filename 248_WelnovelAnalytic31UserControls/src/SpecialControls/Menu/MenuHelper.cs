@@ -143,7 +143,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.Menu
             }
         }
 
-        public static string GetName(UIElement uiElement, IAnalytic31View view = null)
+        public static string GetName(this UIElement uiElement, IAnalytic31View view = null)
         {
             var result = MenuAttr.GetName(uiElement);
             if (!string.IsNullOrEmpty(result))

@@ -7,6 +7,7 @@ using System.Windows.Data;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.UserControls.Properties;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
+using Welnovel.A4MSD.UI.Classes;
 
 namespace Welnovel.Analytic31.UserControls.SpecialControls.SettingsWindowControls
 {
@@ -90,26 +91,26 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.SettingsWindowControl
             foreach (var universalStorageElement in settings.Elements)
             {
                 // Elements whose type is None get neither a label nor an editor.
-                if (Storage.GetElementType(universalStorageElement) == ElementType.None)
+                if (Storage.GetElementType(universalStorageElement) == ElementType.etUnknown)
                     continue;
 
                 var textBlock = new TextBlock {Text = universalStorageElement.Key};
                 UIElement child = null;
                 switch (Storage.GetElementType(universalStorageElement))
                 {
-                    case ElementType.Bool:
+                    case ElementType.etBool:
                         child = Create(new CheckBox(), universalStorageElement, ToggleButton.IsCheckedProperty);
                         ((CheckBox)child).Content = textBlock;
                         // A check box carries its label as content, so no separate label is added.
                         textBlock = null;
                         break;
 
-                    case ElementType.Int:
-                        child = Create(new Controls.Common.IntTextBox(), universalStorageElement, Controls.Common.IntTextBox.ValueProperty);
+                    case ElementType.etInt:
+                        child = Create(new Welnovel.Controls.Common.IntTextBox(), universalStorageElement, Welnovel.Controls.Common.IntTextBox.ValueProperty);
                         break;
 
-                    case ElementType.Double:
-                        child = Create(new Controls.Common.DoubleTextBox(), universalStorageElement, Controls.Common.DoubleTextBox.ValueProperty);
+                    case ElementType.etDouble:
+                        child = Create(new Welnovel.Controls.Common.DoubleTextBox(), universalStorageElement, Welnovel.Controls.Common.DoubleTextBox.ValueProperty);
                         break;
                 }
 

@@ -87,7 +87,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.SettingsWindowControl
             if (editControl == null ||
                 editControl is ComboBox ||          // Нет смысла искать в выпадающих списках
                 editControl is TextBox ||            // Textbox тоже нет смысла искать, там нет текста.
-                editControl is DataGrid ||
+                editControl is System.Windows.Controls.DataGrid ||
                 editControl is Shape ||             // В шейпах текста обычно не бывает
                 editControl is Popup                // Может там и есть текст, но сейчас мне не надо
                 )

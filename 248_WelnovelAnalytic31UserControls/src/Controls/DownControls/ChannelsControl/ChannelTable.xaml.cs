@@ -13,9 +13,9 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ChannelsControl
     using static Welnovel.Analytic31.CommonClasses.Storage;
     using Welnovel.Analytic31.CommonClasses.UI;
     using Welnovel.Analytic31.UserControls.Classes;
-    using Welnovel.Analytic31.UserControls.Classes;
     using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
     using Welnovel.Chromatogram.Model;
+    using Welnovel.A4MSD.UI.Classes;
 
     /// <summary>
     /// Interaction logic for ChannelTable.xaml
@@ -143,7 +143,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ChannelsControl
             {
                 var menuItem = new MenuItem
                 {
-                    Header = EnumConverter.Convert((Enum)ChannelViewGroupType),
+                    Header = Classes.Converters.EnumConverter.Convert((Enum)ChannelViewGroupType),
                     IsCheckable = true,
                     IsChecked = (ChannelViewGroupType == ViewType),
                     Command = ChangeView,

@@ -17,11 +17,11 @@ using System.Windows.Media;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Controls.Common;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
+using Welnovel.A4MSD.UI.Classes;
 using Clipboard = System.Windows.Clipboard;
 using Common = Welnovel.Analytic31.CommonClasses.Common;
 
@@ -844,7 +844,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ComponentsTable
 
             // Copying this column puts the calibration function, formatted by the column's digit
             // format, on the clipboard instead of the cell's visual content.
-            e.Content = FunctionToStr.Convert(item.ExternalItem.CalibrationFunc, handler.DigitFormat);
+            e.Content = FunctionToStr.Instance.Convert(item.ExternalItem.CalibrationFunc, handler.DigitFormat);
         }
 
         #endregion

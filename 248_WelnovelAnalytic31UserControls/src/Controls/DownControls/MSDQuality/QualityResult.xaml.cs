@@ -194,7 +194,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.MSDQuality
                                                                   RemoveSelected,
                                                                   RemoveNotSelected,
                                                                   new Separator(),
-                                                                  GlobalSettings.ShowIntegrationWindow
+                                                                  Storage.GlobalSettings.ShowIntegrationWindow
                                                                            ? Analytic31Commands.GetCommand(Analytic31CommandType.OpenAnalyze)
                                                                            : null,
                                                                   NISTSetting,

@@ -11,6 +11,7 @@ using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using Welnovel.DataGridHelper;
+using Welnovel.A4MSD.UI.Classes;
 using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 using Common = Welnovel.Analytic31.CommonClasses.Common;
 
@@ -165,7 +166,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
         CalibrationType type = chromatogram.ProcessCalibration.Type;
         // For absolute and internal calibration only peaks with a standard have a concentration;
         // other calibration types keep every row.
-        if (type == CalibrationType.Absolute || type == CalibrationType.Internal)
+        if (type == CalibrationType.ExternalStandard || type == CalibrationType.InternalStandard)
           return !string.IsNullOrEmpty((item as ResultPeak).Peak.Standard);
       }
       catch (Exception ex)
@@ -266,12 +267,12 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
           {
             case ComponentsViewType.OnlyComponents:
               // Internal standards pass even without points.
-              e.Accepted = (Common.IsNotNull((object) resultPeak.Peak.Points) || resultPeak.Peak.Identification == PeakIdentification.InternalStandard) && this.SearchFilter(resultPeak);
+              e.Accepted = (Common.IsNotNull((object) resultPeak.Peak.Points) || resultPeak.Peak.Identification == PeakIdentification.Reper) && this.SearchFilter(resultPeak);
               break;
             case ComponentsViewType.OnlyComponentsWithPoints:
               // With the && binding tighter, an internal standard passes even when it is not
               // permanent or has no points.
-              e.Accepted = resultPeak.Peak.IsPermanent && Common.IsNotNull((object) resultPeak.Peak.Points) || resultPeak.Peak.Identification == PeakIdentification.InternalStandard;
+              e.Accepted = resultPeak.Peak.IsPermanent && Common.IsNotNull((object) resultPeak.Peak.Points) || resultPeak.Peak.Identification == PeakIdentification.Reper;
               if (e.Accepted)
                 e.Accepted = this.SearchFilter(resultPeak);
               break;
@@ -371,7 +372,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
 
     private void TextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
     {
-      this.AsyncRunerSearch.AsyncExecute();
+      this.AsyncRunerSearch.AsyncExecute(null);
     }
 
     private void txtSearch_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
@@ -398,7 +399,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
       else
         this.dataGrid.Focus();
       // Refiltering after the toggle applies or removes the existing search text.
-      this.AsyncRunerSearch.AsyncExecute();
+      this.AsyncRunerSearch.AsyncExecute(null);
     }
 
     public IAnalytic31Command Search { get; private set; }

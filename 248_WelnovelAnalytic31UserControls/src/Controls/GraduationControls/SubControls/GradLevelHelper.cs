@@ -23,7 +23,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
         /// <summary>
         /// Устанавливает значение градуировочного уровня
         /// </summary>
-        public static void SetGradLevel(DataGridColumn element, int value)
+        public static void SetGradLevel(this DataGridColumn element, int value)
         {
             // Attached to a column so a template can tell which calibration level that column
             // shows; default is 0 when never set.
@@ -33,7 +33,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
         /// <summary>
         /// Возвращает текущее значение градуировочного уровня
         /// </summary>
-        public static int GetGradLevel(DataGridColumn element)
+        public static int GetGradLevel(this DataGridColumn element)
         {
             // The property is registered as int with default 0, so the cast holds for any column.
             return (int)element.GetValue(GradLevelProperty);

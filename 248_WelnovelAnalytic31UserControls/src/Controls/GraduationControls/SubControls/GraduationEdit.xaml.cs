@@ -62,7 +62,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
 		private void CreateCommands()
 		{
 			Add = Analytic31Command.CreateCommand(a => AddGraduationChromatograms(), a => AddGraduationChromatogramsCanExecute(),
-				"ElementDownIcon", "ElementDownDisabledIcon", Resources.GraduationEdit_CreateCommands_Добавить_хроматограммы_в_градуировку).SetText(Resources.GraduationEdit_CreateCommands_Добавить, false);
+				"ElementDownIcon", "ElementDownDisabledIcon", Properties.Resources.GraduationEdit_CreateCommands_Добавить_хроматограммы_в_градуировку).SetText(Properties.Resources.GraduationEdit_CreateCommands_Добавить, false);
 		}
 
 		#endregion

@@ -21,6 +21,7 @@ using Microsoft.Win32;
 using Welnovel.Controls.Common;
 using Welnovel.Analytic31.UserControls.Windows;
 using System.Windows.Data;
+using Welnovel.A4MSD.UI.Classes;
 
 namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubControls
 {
@@ -216,7 +217,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
 
         private void SetupHeader(DataGridColumn column, int i, string name)
         {
-            var s = string.Format(Resources.GraduationLevels_CreateDataGridColumn_Уровень__0_, i);
+            var s = string.Format(Properties.Resources.GraduationLevels_CreateDataGridColumn_Уровень__0_, i);
             if (!string.IsNullOrEmpty(name))
             {
                 s = string.Format("{0}{1}{2}", s,  Environment.NewLine, name);
@@ -337,7 +338,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
             }
             // Only a right click on a level column (level above 0) opens the menu; other clicks go
             // on to the grid as usual.
-            var column = (e.OriginalSource as UIElement).FindDataGridColumn();
+            var column = VisualHelper.FindDataGridColumn(e.OriginalSource as UIElement);
             if (column == null)
             {
                 return;
@@ -560,10 +561,10 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
                 var worksheet = workbook.Worksheets.FirstOrDefault() ?? workbook.Worksheets.Add("Levels");
 
                 // заголовок
-                worksheet.Cells[1, 1].Value = Resources.GraduationLevels_Название;
-                worksheet.Cells[1, 2].Value = Resources.GraduationLevels_Детектор;
-                worksheet.Cells[1, 3].Value = Resources.GraduationLevels_Время__мин;
-                worksheet.Cells[1, 4].Value = Resources.ComponentsTable_Concentration_Purity;
+                worksheet.Cells[1, 1].Value = Properties.Resources.GraduationLevels_Название;
+                worksheet.Cells[1, 2].Value = Properties.Resources.GraduationLevels_Детектор;
+                worksheet.Cells[1, 3].Value = Properties.Resources.GraduationLevels_Время__мин;
+                worksheet.Cells[1, 4].Value = Properties.Resources.ComponentsTable_Concentration_Purity;
 
                 var countRows = 2;
                 var gradLevel = 1;
@@ -585,8 +586,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
                             {
                                 // Each level takes two columns from column 5 on: level 1 uses
                                 // columns 5 and 6, level 2 uses 7 and 8, and so on.
-                                worksheet.Cells[1, countColumn].Value = string.Format("#{0} {1}", gradLevel, Resources.GraduationLevels_Концентрация);
-                                worksheet.Cells[1, countColumn + 1].Value = string.Format("#{0} {1}", gradLevel, Resources.GraduationLevels_Неопределённость);
+                                worksheet.Cells[1, countColumn].Value = string.Format("#{0} {1}", gradLevel, Properties.Resources.GraduationLevels_Концентрация);
+                                worksheet.Cells[1, countColumn + 1].Value = string.Format("#{0} {1}", gradLevel, Properties.Resources.GraduationLevels_Неопределённость);
                             }
 
                             worksheet.Cells[countRows, countColumn].Value = gLevel.Value;
@@ -609,7 +610,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
                 pack.Save();
                 pack.Dispose();
 
-                var showExeQuestion = MessageBox.Show(Resources.GraduationLevels_Экспорт_выполнен, "", MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
+                var showExeQuestion = MessageBox.Show(Properties.Resources.GraduationLevels_Экспорт_выполнен, "", MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
 
                 if (showExeQuestion != MessageBoxResult.Yes)
                 {
@@ -629,7 +630,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
             CopyGradLevel = Analytic31Command.CreateCommand(CopyGradLevelExecute,
                                                             p => true);
             RenameGradLevel = Analytic31Command.CreateCommand(RenameGradLevelExecute,
-                                                              p => true, Resources.GraduationLevels_CreateCommands_Переименовать);
+                                                              p => true, Properties.Resources.GraduationLevels_CreateCommands_Переименовать);
         }
 
         public IAnalytic31Command CopyGradLevel { get; private set; }
@@ -732,7 +733,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
 
             wnd.InputText = chromatogram.GraduationNames[index];
             GuiUtils.RegisterInStorage(wnd, Storage.UniversalStorage, "StandartSampleWindow");
-            wnd.Setup(Resources.GraduationLevels_RenameGradLevelExecute_Название_градуировочного_уровня, chromatogram.GraduationNames[index], Resources.GraduationLevels_RenameGradLevelExecute_Название_градуировочного_уровня);
+            wnd.Setup(Properties.Resources.GraduationLevels_RenameGradLevelExecute_Название_градуировочного_уровня, chromatogram.GraduationNames[index], Properties.Resources.GraduationLevels_RenameGradLevelExecute_Название_градуировочного_уровня);
 
             if (GuiUtils.ShowDialog(wnd, true) == true)
             {

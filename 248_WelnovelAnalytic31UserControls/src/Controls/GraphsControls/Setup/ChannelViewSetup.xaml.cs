@@ -113,16 +113,16 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls.Setup
 
             var tb = new TextBlock
                          {
-                             Text = Resources.ChannelViewSetup_CreateAxesX_Ось_X,
+                             Text = Properties.Resources.ChannelViewSetup_CreateAxesX_Ось_X,
                              FontWeight = FontWeights.Bold
                          };
             // The bold axis caption fills both rows of column 0, beside the caption and value
             // rows.
             Grid.SetRowSpan(tb, 2);
             grd.Children.Add(tb);
-            CreateProp(grd, axeX, Resources.ChannelViewSetup_CreateColumns_Минимум, "Minimum", 2);
-            CreateProp(grd, axeX, Resources.ChannelViewSetup_CreateColumns_Размах, "Range", 4);
-            CreateProp(grd, axeX, Resources.ChannelViewSetup_CreateColumns_Максимум, "Maximum", 6);
+            CreateProp(grd, axeX, Properties.Resources.ChannelViewSetup_CreateColumns_Минимум, "Minimum", 2);
+            CreateProp(grd, axeX, Properties.Resources.ChannelViewSetup_CreateColumns_Размах, "Range", 4);
+            CreateProp(grd, axeX, Properties.Resources.ChannelViewSetup_CreateColumns_Максимум, "Maximum", 6);
 
         }
 
@@ -154,9 +154,9 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls.Setup
                 return;
 
             //Масштаб по вертикальной оси графика
-            CreateDoubleColumn(Resources.ChannelViewSetup_CreateColumns_Минимум, "Tag.ViewY.Minimum");
-            CreateDoubleColumn(Resources.ChannelViewSetup_CreateColumns_Размах, "Tag.ViewY.Range");
-            CreateDoubleColumn(Resources.ChannelViewSetup_CreateColumns_Максимум, "Tag.ViewY.Maximum");
+            CreateDoubleColumn(Properties.Resources.ChannelViewSetup_CreateColumns_Минимум, "Tag.ViewY.Minimum");
+            CreateDoubleColumn(Properties.Resources.ChannelViewSetup_CreateColumns_Размах, "Tag.ViewY.Range");
+            CreateDoubleColumn(Properties.Resources.ChannelViewSetup_CreateColumns_Максимум, "Tag.ViewY.Maximum");
         }
 
         private void CreateDoubleColumn(string header, string path)

@@ -7,6 +7,7 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Chromatogram.Model;
+using Welnovel.A4MSD.UI.Classes;
 
 namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControls.ExtrasEditor
 {

@@ -1,3 +1,4 @@
+using Welnovel.A4MSD.UI.Classes;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -126,7 +127,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
 		{
 			{
 				// Если фокус есть на TextBox комбобокса то ничего не делать.
-				TextBox child = _comboBox.GetVisualChild<TextBox>();
+				TextBox child = VisualHelper.FindVisualChild<TextBox>(_comboBox);
 				// Without force, nothing is stored while the user is still typing; force is used
 				// for explicit saves.
 				if (child != null && !force)
@@ -156,7 +157,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
 
 		public string ValuesToString()
 		{
-			return Items.ValuesToString();
+			return Utils.ValuesToString(Items);
 		}
 
 		public void Clear()

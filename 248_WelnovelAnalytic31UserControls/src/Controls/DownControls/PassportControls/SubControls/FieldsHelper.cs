@@ -123,7 +123,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
             return element;
         }
 
-        public static UIElement CreateTextBlock(string name)
+        public static TextBlock CreateTextBlock(string name)
         {
             return new TextBlock {Text = name};
         }

@@ -112,7 +112,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
                 // For an automatic field, a fixed one takes its type from the chromatogram path.
                 // Otherwise the type is inferred from the default value (double, DateTime,
                 // anything else string) and stored on the field, so later builds skip this step.
-                if (valueType == PassportValueType.automatic)
+                if (valueType == PassportValueType.Auto)
                 {
                     if (field.IsFixed)
                     {
@@ -136,7 +136,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
                 }
 
                 // Visual fields get no row, so row numbers stay contiguous.
-                if (valueType == PassportValueType.IVisual)
+                if (valueType == PassportValueType.None)
                     continue;
 
                 // Rows are only ever added, never removed, so after a rebuild with fewer fields
@@ -208,7 +208,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
                             }
                             break;
                         }
-                    case (PassportValueType.GraduationLevel):
+                    case (PassportValueType.GradLevel):
                         {
                             // Unlike the other cases, control is assigned before AddEditor,
                             // because the size binding must be set on it first and AddEditor's
@@ -246,7 +246,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
                             break;
                         }
 
-                    case (PassportValueType.MultiLine):
+                    case (PassportValueType.Comment):
                         {
                             var textBox = (SpecialTextBox) FieldsHelper.AddEditor(items, new SpecialTextBox(), TextBox.TextProperty,
                                                          path, row, valueColumn);
@@ -259,7 +259,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
                             control = textBox;
                             break;
                         }
-                    case (PassportValueType.DoubleWithDelta):
+                    case (PassportValueType.DeltaValue):
                         {
                             // The editor binds two paths under the field, ".Value" and ".Delta".
                             // For example, a path "X" binds "X.Value" and "X.Delta".

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
+using Welnovel.A4MSD.UI.Classes;
 
 namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControls.SubControls
 {
