@@ -43,9 +43,6 @@ using Welnovel.Chromatogram.SmartReport.Process.Form;
 using Welnovel.Common.Controls;
 using Welnovel.ModBus.Slave;
 using Welnovel.Analytic31.WorkThreads;
-using Welnovel.Analytic31.Calculation.Classes;
-using Welnovel.Chromatogram.Manager;
-using Welnovel.CommonSettingsLibrary;
 using System.ServiceModel.Channels;
 using Welnovel.Chromatogram.Model.Interfaces;
 using Welnovel.Analytic31.CommonClasses.Managers;
@@ -84,13 +81,13 @@ namespace Welnovel.Analytic31.ViewModel {
         {
             _dataStore = dataStore;
 
-            Extensions.CreateReportPluginDelegate = () => new Welnovel.Chromatogram.SmartReport.Process.Process();
-            PluginHelper.SupportPeaksDelegate = MSDComponentsV2.GetSupportPeaks;
-            Utils.FileMutexDelegate = MutexGenerator.Instance.Generate;
-            CSLUtils.FileMutexDelegate = MutexGenerator.Instance.Generate;
-            Utils.ImpersonateDelegate = SecureUser.TryImpersonate;
-            Welnovel.Analytic31.CommonClasses.CalcMiddle.MiddleCalc.CalcMiddleProcess = pack => Calculation.PostRun(pack, Log.Null, () => { });
-            Logic.SetupReportsTemplateDelegate = AddReportTemplates;
+            Welnovel.Analytic31.Calculation.Classes.Extensions.CreateReportPluginDelegate = () => new Welnovel.Chromatogram.SmartReport.Process.Process();
+            Welnovel.Chromatogram.Model.PluginHelper.SupportPeaksDelegate = MSDComponentsV2.GetSupportPeaks;
+            Welnovel.Analytic31.CommonClasses.Utils.FileMutexDelegate = Welnovel.Chromatogram.Manager.MutexGenerator.Instance.Generate;
+            Welnovel.CommonSettingsLibrary.CSLUtils.FileMutexDelegate = Welnovel.Chromatogram.Manager.MutexGenerator.Instance.Generate;
+            Welnovel.Analytic31.CommonClasses.Utils.ImpersonateDelegate = Welnovel.Chromatogram.Manager.SecureUser.TryImpersonate;
+            Welnovel.Analytic31.CommonClasses.CalcMiddle.MiddleCalc.CalcMiddleProcess = pack => Welnovel.Chromatogram.Quantitation.Process.Calculation.PostRun(pack, Welnovel.Chromatogram.Model.Log.Null, () => { });
+            Welnovel.Analytic31.CommonClasses.Logic.SetupReportsTemplateDelegate = AddReportTemplates;
 
             InitUserView();
             InitGLP();

@@ -54,11 +54,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         { 
             get
             {
-                return (string)Extras[StationExtra].Value;
+                return (string)Extras.Item(StationExtra).Value;
             }
             set
             {
-                Extras[StationExtra].Value = value;
+                Extras.Item(StationExtra).Value = value;
             }
         }
 
@@ -66,11 +66,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (string)Extras[PlaceExtra].Value;
+                return (string)Extras.Item(PlaceExtra).Value;
             }
             set
             {
-                Extras[PlaceExtra].Value = value;
+                Extras.Item(PlaceExtra).Value = value;
             }
         }
 
@@ -78,11 +78,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (string)Extras[TransformerExtra].Value;
+                return (string)Extras.Item(TransformerExtra).Value;
             }
             set
             {
-                Extras[TransformerExtra].Value = value;
+                Extras.Item(TransformerExtra).Value = value;
             }
         }
 
@@ -90,11 +90,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (string)Extras[SamplingPlaceExtra].Value;
+                return (string)Extras.Item(SamplingPlaceExtra).Value;
             }
             set
             {
-                Extras[SamplingPlaceExtra].Value = value;
+                Extras.Item(SamplingPlaceExtra).Value = value;
             }
         }
 
@@ -102,11 +102,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (string)Extras[SamplingOperatorExtra].Value;
+                return (string)Extras.Item(SamplingOperatorExtra).Value;
             }
             set
             {
-                Extras[SamplingOperatorExtra].Value = value;
+                Extras.Item(SamplingOperatorExtra).Value = value;
             }
         }
 
@@ -114,11 +114,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (string)Extras[SamplingReasonExtra].Value;
+                return (string)Extras.Item(SamplingReasonExtra).Value;
             }
             set
             {
-                Extras[SamplingReasonExtra].Value = value;
+                Extras.Item(SamplingReasonExtra).Value = value;
             }
         }
 
@@ -126,11 +126,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (string)Extras[ChargeInSamplingExtra].Value;
+                return (string)Extras.Item(ChargeInSamplingExtra).Value;
             }
             set
             {
-                Extras[ChargeInSamplingExtra].Value = value;
+                Extras.Item(ChargeInSamplingExtra).Value = value;
             }
         }
 
@@ -138,11 +138,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (int)Extras[OilTemperatureExtra].Value;
+                return (int)Extras.Item(OilTemperatureExtra).Value;
             }
             set
             {
-                Extras[OilTemperatureExtra].Value = value;
+                Extras.Item(OilTemperatureExtra).Value = value;
             }
         }
 
@@ -150,11 +150,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (DateTime)Extras[AnalyseDateExtra].Value;
+                return (DateTime)Extras.Item(AnalyseDateExtra).Value;
             }
             set
             {
-                Extras[AnalyseDateExtra].Value = value;
+                Extras.Item(AnalyseDateExtra).Value = value;
             }
         }
 
@@ -162,11 +162,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (DateTime)Extras[SamplingDateExtra].Value;
+                return (DateTime)Extras.Item(SamplingDateExtra).Value;
             }
             set
             {
-                Extras[SamplingDateExtra].Value = value;
+                Extras.Item(SamplingDateExtra).Value = value;
             }
         }
 
@@ -174,11 +174,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (bool)Extras[FreeGasExtra].Value;
+                return (bool)Extras.Item(FreeGasExtra).Value;
             }
             set
             {
-                Extras[FreeGasExtra].Value = value;
+                Extras.Item(FreeGasExtra).Value = value;
             }
         }
 
@@ -186,11 +186,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (bool)Extras[EvolvedGasExtra].Value;
+                return (bool)Extras.Item(EvolvedGasExtra).Value;
             }
             set
             {
-                Extras[EvolvedGasExtra].Value = value;
+                Extras.Item(EvolvedGasExtra).Value = value;
             }
         }
 
@@ -204,11 +204,11 @@ namespace Welnovel.Chromatogram.Energy.Process
                 // Round-trips through ToString and double.Parse so an int or string stored for the
                 // key still reads as double; this uses the current culture, so a value written
                 // under a comma-decimal culture can fail to parse under another.
-                return double.Parse( Extras[AmountGasBubleExtra].Value.ToString());
+                return double.Parse( Extras.Item(AmountGasBubleExtra).Value.ToString());
             }
             set
             {
-                Extras[AmountGasBubleExtra].Value = value;
+                Extras.Item(AmountGasBubleExtra).Value = value;
                 // Raise is an extension call on the event, so it runs even when no handler is
                 // attached.
                 PropertyChanged.Raise(this, "AmountGasBuble");
@@ -219,11 +219,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return double.Parse(Extras[BiggerSizeBubleExtra].Value.ToString());
+                return double.Parse(Extras.Item(BiggerSizeBubleExtra).Value.ToString());
             }
             set
             {
-                Extras[BiggerSizeBubleExtra].Value = value;
+                Extras.Item(BiggerSizeBubleExtra).Value = value;
                 // Recomputes the bubble volume from both sizes after each size change, e.g. 1.0
                 // and 0.5 give 0.52 * 1.0 * 0.25 = 0.13; setting AmountGasBuble directly is
                 // overwritten by the next size change.
@@ -235,11 +235,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return double.Parse(Extras[LesserSizeBubleExtra].Value.ToString());
+                return double.Parse(Extras.Item(LesserSizeBubleExtra).Value.ToString());
             }
             set
             {
-                Extras[LesserSizeBubleExtra].Value = value;
+                Extras.Item(LesserSizeBubleExtra).Value = value;
                 // Must stay after the store above so LesserSizeBuble reads the new value.
                 AmountGasBuble = 0.52 * BiggerSizeBuble * Math.Pow(LesserSizeBuble, 2);
             }
@@ -249,11 +249,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return double.Parse(Extras[AmountOilExtra].Value.ToString());
+                return double.Parse(Extras.Item(AmountOilExtra).Value.ToString());
             }
             set
             {
-                Extras[AmountOilExtra].Value = value;
+                Extras.Item(AmountOilExtra).Value = value;
             }
         }
 
@@ -261,11 +261,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (string)Extras[FactorIncreaseExtra].Value;
+                return (string)Extras.Item(FactorIncreaseExtra).Value;
             }
             set
             {
-                Extras[FactorIncreaseExtra].Value = value;
+                Extras.Item(FactorIncreaseExtra).Value = value;
             }
         }
 
@@ -273,11 +273,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (string)Extras[FactorDecreaseExtra].Value;
+                return (string)Extras.Item(FactorDecreaseExtra).Value;
             }
             set
             {
-                Extras[FactorDecreaseExtra].Value = value;
+                Extras.Item(FactorDecreaseExtra).Value = value;
             }
         }
 
@@ -285,11 +285,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (ConcentrationUnit)Extras[UnitConcentrationExtra].Value;
+                return (ConcentrationUnit)Extras.Item(UnitConcentrationExtra).Value;
             }
             set
             {
-                Extras[UnitConcentrationExtra].Value = value;
+                Extras.Item(UnitConcentrationExtra).Value = value;
             }
         }
 
@@ -297,11 +297,11 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             get
             {
-                return (string)Extras[OperatorAnalysisExtra].Value;
+                return (string)Extras.Item(OperatorAnalysisExtra).Value;
             }
             set
             {
-                Extras[OperatorAnalysisExtra].Value = value;
+                Extras.Item(OperatorAnalysisExtra).Value = value;
             }
         }
 
@@ -319,30 +319,30 @@ namespace Welnovel.Chromatogram.Energy.Process
         {
             Extras = extras;
 
-            // The results are discarded; each indexer read is done only for its effect of
+            // The results are discarded; each Item call is done only for its effect of
             // registering the descriptor in the bag with its default when absent, so every key
             // below must stay listed.
             object extra;
-            extra = Extras[StationExtra];
-            extra = Extras[PlaceExtra];
-            extra = Extras[TransformerExtra];
-            extra = Extras[SamplingPlaceExtra];
-            extra = Extras[SamplingOperatorExtra];
-            extra = Extras[SamplingReasonExtra];
-            extra = Extras[ChargeInSamplingExtra];
-            extra = Extras[OilTemperatureExtra];
-            extra = Extras[AnalyseDateExtra];
-            extra = Extras[SamplingDateExtra];
-            extra = Extras[FreeGasExtra];
-            extra = Extras[EvolvedGasExtra];
-            extra = Extras[AmountGasBubleExtra];
-            extra = Extras[BiggerSizeBubleExtra];
-            extra = Extras[LesserSizeBubleExtra];
-            extra = Extras[AmountOilExtra];
-            extra = Extras[FactorIncreaseExtra];
-            extra = Extras[FactorDecreaseExtra];
-            extra = Extras[UnitConcentrationExtra];
-            extra = Extras[OperatorAnalysisExtra];
+            extra = Extras.Item(StationExtra);
+            extra = Extras.Item(PlaceExtra);
+            extra = Extras.Item(TransformerExtra);
+            extra = Extras.Item(SamplingPlaceExtra);
+            extra = Extras.Item(SamplingOperatorExtra);
+            extra = Extras.Item(SamplingReasonExtra);
+            extra = Extras.Item(ChargeInSamplingExtra);
+            extra = Extras.Item(OilTemperatureExtra);
+            extra = Extras.Item(AnalyseDateExtra);
+            extra = Extras.Item(SamplingDateExtra);
+            extra = Extras.Item(FreeGasExtra);
+            extra = Extras.Item(EvolvedGasExtra);
+            extra = Extras.Item(AmountGasBubleExtra);
+            extra = Extras.Item(BiggerSizeBubleExtra);
+            extra = Extras.Item(LesserSizeBubleExtra);
+            extra = Extras.Item(AmountOilExtra);
+            extra = Extras.Item(FactorIncreaseExtra);
+            extra = Extras.Item(FactorDecreaseExtra);
+            extra = Extras.Item(UnitConcentrationExtra);
+            extra = Extras.Item(OperatorAnalysisExtra);
         }
     }
 }

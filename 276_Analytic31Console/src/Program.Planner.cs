@@ -14,8 +14,8 @@ namespace Analytic31Console
     partial class Program
     {
         /// <summary>
-        /// The planner extensions loaded from the Extension folder, each with the types its
-        /// ExtensionAttr attributes give (Common when it has none).
+        /// The planner extensions loaded from the Extension folder (or the extensions cache), each
+        /// with the types its ExtensionAttr attributes give (Common when it has none).
         /// </summary>
         static PlannerExtension[] GetPlannerExtensions()
         {
@@ -24,7 +24,8 @@ namespace Analytic31Console
                 Name = a.Name,
                 Id = a.Id,
                 Group = a.Group,
-                Type = a.GetType().GetCustomAttributes(typeof(ExtensionAttr), true).Cast<ExtensionAttr>().Select(t => t.Type).DefaultIfEmpty(ExtensionType.Common).Aggregate((x, y) => x | y)
+                // An extension loaded from the cache carries its attributes on the instance it loads.
+                Type = (a is CacheCalculation ? ((CacheCalculation)a).Instance : a).GetType().GetCustomAttributes(typeof(ExtensionAttr), true).Cast<ExtensionAttr>().Select(t => t.Type).DefaultIfEmpty(ExtensionType.Common).Aggregate((x, y) => x | y)
             }).ToArray();
         }
 

@@ -127,7 +127,7 @@ namespace Welnovel.Analytic31.Console.Tests
         {
             Welnovel.Chromatogram.Model.Helpers.Analytic3DataPath.TmpRoot = null;
             Welnovel.Chromatogram.Project.Helpers.Analytic3DataPath.TmpRoot = null;
-            //Directory.Delete(Root, true);
+            Directory.Delete(Root, true);
         }
     }
 }

@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
+using Welnovel.Analytic31.CalibrationControl;
 using Welnovel.Analytic31.CommonClasses;
+using Welnovel.Chromatogram.Model.Helpers;
 using Xunit;
 
 namespace Welnovel.Analytic31.Console.Tests
@@ -25,13 +27,16 @@ namespace Welnovel.Analytic31.Console.Tests
         {
             using (var program = new ConsoleProgram())
             {
-                Assert.Equal(0, program.Run("/showplanerextension"));
+                // The second run loads the extensions from the cache the first one wrote.
+                foreach (var run in new[] { "folder", "cache" })
+                {
+                    Assert.Equal(0, program.Run("/showplanerextension"));
 
-                Assert.Contains("Id: " + CalibrationControl, program.Output);
-                Assert.Contains("Тип: Grad", program.Output);
-                Assert.Contains("Id: Welnovel.Analytic31.Calculation.CalculationMiddle", program.Output);
-                // MDL is no planner extension.
-                Assert.DoesNotContain("Welnovel.Analytic31.MDL", program.Output);
+                    Assert.Contains("Id: " + CalibrationControl + "\nНазвание: Контроль градуировки\nГруппа: \nТип: Grad", program.Output);
+                    Assert.Contains("Id: Welnovel.Analytic31.Calculation.CalculationMiddle", program.Output);
+                    // MDL is no planner extension.
+                    Assert.DoesNotContain("Welnovel.Analytic31.MDL", program.Output);
+                }
             }
         }
 
@@ -42,8 +47,9 @@ namespace Welnovel.Analytic31.Console.Tests
             {
                 Assert.Equal(0, program.Run("/buildplannerextensioninfo"));
 
-                Assert.True(File.Exists(Path.Combine(program.Data, "Instruments", "Planner", Planner.PlannerInfoFileName)));
-                var extensions = Planner.GetPlannerExtensionsInfo();
+                // Read as Planner.GetPlannerExtensionsInfo reads it (that one joins "Instruments\Planner"
+                // with a backslash, which only the program's MONO_IOMAP maps here).
+                var extensions = Serializer.DeserializeFromXml<PlannerExtension[]>(Path.Combine(program.Data, "Instruments", "Planner", Planner.PlannerInfoFileName));
                 var calibration = Assert.Single(extensions, a => a.Id == CalibrationControl);
                 Assert.Equal(ExtensionType.Grad, calibration.Type);
                 Assert.Equal(ExtensionType.Common, Assert.Single(extensions, a => a.Id != CalibrationControl).Type);
@@ -51,18 +57,22 @@ namespace Welnovel.Analytic31.Console.Tests
         }
 
         [Fact]
-        public void PlannerExecuteRunsTheExtensionOnTheChromatogramsOfTheParameterFile()
+        public void PlannerExecuteRunsTheExtensionWithItsPlanOnTheChromatogramsOfTheParameterFile()
         {
             using (var program = new ConsoleProgram())
             {
                 var chromatograms = program.Save("control", ConsoleProgram.Chromatogram(1, "Бензол"), ConsoleProgram.Chromatogram(2, "Бензол"));
-                var param = Planner.MakeExtensionParamFile(CalibrationControl, null, chromatograms);
+                // The plan as the planner editor saves it: the extension's settings in a storage file.
+                var plan = Path.Combine(program.Root, "R2.plan");
+                var storage = new UniversalStorage();
+                new CalibrationControlSettings { ControlTypeEnum = ControlType.R2, ControlNormative = 0.99 }.RegisterIn(storage);
+                storage.SaveToFile(plan);
+                var param = Planner.MakeExtensionParamFile(CalibrationControl, plan, chromatograms);
                 try
                 {
-                    // No calibrated peak: the calibration is not acceptable, and each chromatogram is
+                    // The runs hold no calibration: it is not acceptable, and each chromatogram is
                     // named for the scheduler.
-                    var code = program.Run("plannerexecute=" + param); File.WriteAllText("/tmp/a31trial/dbg.txt", string.Join("\n", chromatograms) + "\n" + program.Output + File.ReadAllText(param));
-                    Assert.Equal((int)ConsoleResult.BadChroms, code);
+                    Assert.Equal((int)ConsoleResult.BadChroms, program.Run("plannerexecute=" + param));
                 }
                 finally
                 {
@@ -71,6 +81,7 @@ namespace Welnovel.Analytic31.Console.Tests
 
                 var bad = program.Output.Split('\n').Where(a => a.StartsWith(PlannerMessage.cBadChrom)).Select(a => a.Substring(PlannerMessage.cBadChrom.Length).Trim());
                 Assert.Equal(chromatograms.OrderBy(a => a), bad.OrderBy(a => a));
+                Assert.Contains("R2", program.Output);
             }
         }
 
@@ -106,6 +117,37 @@ namespace Welnovel.Analytic31.Console.Tests
                 Assert.Equal(0, program.Run());
 
                 Assert.Contains("Данная версия аналитика работает только с Панелью управления", program.Output);
+            }
+        }
+
+        /// <summary>
+        /// The Panel's analysis host is reached over a duplex net.pipe channel, which Mono's WCF does
+        /// not carry: the program loads the processing plugins and the user processes, then its
+        /// connection fails as it would with no Panel running, and it ends.
+        /// </summary>
+        [Fact]
+        public void WcfModeLoadsThePluginsAndEndsWhenThePanelCannotBeReached()
+        {
+            // User processes live in the common application data folder, outside the data root.
+            var userProcess = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "Welnovel", "Analytic31", "UserProcess");
+            var cache = Path.Combine(userProcess, "CustomProcessCache.info");
+            var hadCache = File.Exists(cache);
+            using (var program = new ConsoleProgram())
+            {
+                try
+                {
+                    Assert.Equal(0, program.Run("wcfsessionid=" + System.Guid.NewGuid().ToString("N")));
+                }
+                finally
+                {
+                    if (!hadCache && File.Exists(cache))
+                    {
+                        File.Delete(cache);
+                    }
+                }
+
+                Assert.Contains("Загрузка плагинов завершена", program.Output);
+                Assert.Contains("Ошибка подключения к панели", program.Output);
             }
         }
     }

@@ -73,11 +73,27 @@ namespace Welnovel.Chromatogram.Processes.Tests
         {
             var folder = Path.GetDirectoryName(typeof(Signals).Assembly.Location);
             var plugins = Directory.GetFiles(folder, "*.Process.dll")
-                .SelectMany(file => Assembly.LoadFrom(file).GetTypes())
+                .SelectMany(file => LoadableTypes(Assembly.LoadFrom(file)))
                 .Where(type => typeof(IProcessPlugin).IsAssignableFrom(type) && !type.IsAbstract)
                 .Select(type => (IProcessPlugin)Activator.CreateInstance(type))
                 .ToArray();
             PluginFactory.Processes.ReInitPlugins(Array.AsReadOnly(plugins), Array.AsReadOnly(new string[0]));
+        }
+
+        /// <summary>
+        /// The types of a plugin assembly that load here: under Mono a process assembly that also
+        /// holds WPF converters (059 Energy) gives only its other types.
+        /// </summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException exception)
+            {
+                return exception.Types.Where(type => type != null);
+            }
         }
 
         /// <summary>Runs the queue as the program does and fails on any error the processes logged.</summary>

@@ -44,7 +44,7 @@ namespace Welnovel.Analytic31.ViewModel.Windows
     private void ButtonGroup_Click(Buttons button)
     {
       // Any button other than OK yields a false DialogResult.
-      DialogResult = button == Buttons.OK;
+      DialogResult = button == Buttons.Ok;
       Close();
     }
   }
