@@ -247,7 +247,7 @@ namespace BioliquidAlcoholReport
                 return;
             }
 
-            mixChromatogram = ChromatogramPackageSerializer.Deserialize(mixProvider, ChromatogramPackageDepth.Meta | ChromatogramPackageDepth.Curves);
+            mixChromatogram = ChromatogramPackageSerializer.Deserialize(mixProvider, ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Samples | ChromatogramPackageDepth.Peaks);
             if (mixChromatogram != null)
             {
                 foreach (Peak p in mixChromatogram.Chromatogram.Channels.Where(c => c.IsIntegrable).SelectMany(channel => channel.Peaks))

@@ -6,6 +6,7 @@ using Welnovel.Chromatogram.BaseProcessSettings;
 using System.IO;
 using Welnovel.Reference;
 using Welnovel.TemperatureFractions.Processor;
+using Extras = Welnovel.Chromatogram.Model.Extras;
 
 namespace TemperatureFractions
 {

@@ -168,15 +168,15 @@ namespace Welnovel.Chromatogram.Project
             // folder) counts as a normal folder.
             try
             {
-                // The match is case-insensitive and needs a preceding backslash, so "x.methods" is
+                // The match is case-insensitive and needs a preceding separator, so "x.methods" is
                 // not matched but "x\.METHODS" is.
                 string lower = dir.ToLower();
-                if (lower.EndsWith(@"\" + ChromatogramsDirectory)) return true;
-                if (lower.EndsWith(@"\" + MethodsDirectory)) return true;
-                if (lower.EndsWith(@"\" + CDFDirectory)) return true;
-                if (lower.EndsWith(@"\" + ConfigDirectory)) return true;
-                if (lower.EndsWith(@"\" + StandartDirectory)) return true;
-                if (lower.EndsWith(@"\" + AuditDirectory)) return true;
+                if (lower.EndsWith(Path.DirectorySeparatorChar + ChromatogramsDirectory)) return true;
+                if (lower.EndsWith(Path.DirectorySeparatorChar + MethodsDirectory)) return true;
+                if (lower.EndsWith(Path.DirectorySeparatorChar + CDFDirectory)) return true;
+                if (lower.EndsWith(Path.DirectorySeparatorChar + ConfigDirectory)) return true;
+                if (lower.EndsWith(Path.DirectorySeparatorChar + StandartDirectory)) return true;
+                if (lower.EndsWith(Path.DirectorySeparatorChar + AuditDirectory)) return true;
 
                 var di = new DirectoryInfo(dir);
                 // Hidden folders are treated as system folders, which keeps folders made by
@@ -369,11 +369,11 @@ namespace Welnovel.Chromatogram.Project
             if (!dirName.StartsWith(ProjectsPath, StringComparison.InvariantCultureIgnoreCase)) return dirName;
             // внутри проекта
             string lower = dirName.ToLower();
-            // Drops "\.chromatograms" together with its backslash: "R\P\.chromatograms" gives
+            // Drops "\.chromatograms" together with its separator: "R\P\.chromatograms" gives
             // "R\P".
-            if (lower.EndsWith(@"\" + ChromatogramsDirectory))
+            if (lower.EndsWith(Path.DirectorySeparatorChar + ChromatogramsDirectory))
                 return dirName.Substring(0, dirName.Length - ChromatogramsDirectory.Length - 1);
-            if (lower.EndsWith(@"\" + MethodsDirectory))
+            if (lower.EndsWith(Path.DirectorySeparatorChar + MethodsDirectory))
                 return dirName.Substring(0, dirName.Length - MethodsDirectory.Length - 1);
             // проект или подпроект
             return dirName;
@@ -743,8 +743,8 @@ namespace Welnovel.Chromatogram.Project
             if (!Directory.Exists(fullPath)) return false;
 
             string lower = fullPath.ToLower();
-            if (lower.EndsWith(@"\" + ProjectManager.ChromatogramsDirectory)) return false;
-            if (lower.EndsWith(@"\" + ProjectManager.MethodsDirectory)) return false;
+            if (lower.EndsWith(Path.DirectorySeparatorChar + ProjectManager.ChromatogramsDirectory)) return false;
+            if (lower.EndsWith(Path.DirectorySeparatorChar + ProjectManager.MethodsDirectory)) return false;
 
             return true;
         }

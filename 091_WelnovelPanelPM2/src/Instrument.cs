@@ -2145,7 +2145,7 @@ namespace Welnovel.Panel.PM2
 			if (IsSequenceStarted)
 			{
 				PanelThreadHelper.QueueUserWorkItem(() => PeripheryProcessor.Plugins.ToArray().ProcessAll(
-					                                                                                   p => p.Inform(ChromEvent.ConnectionLost, 0),
+					                                                                                   p => p.Inform(ChromEvent.Disconnected, 0),
 					                                                                                   exception => { }));
 			}
 			// All WaitPacket callers are woken, so their loops see the lost connection instead of
@@ -2340,7 +2340,7 @@ namespace Welnovel.Panel.PM2
 					{
 						try
 						{
-							plugin.Inform(ChromEvent.AnalysisStart, channel);
+							plugin.Inform(ChromEvent.StartAnalyse, channel);
 						}
 						catch
 						{
@@ -2392,7 +2392,7 @@ namespace Welnovel.Panel.PM2
 						{
 							try
 							{
-								plugin.Inform(ChromEvent.AnalysisStop, channel);
+								plugin.Inform(ChromEvent.StopAnalyse, channel);
 							}
 							catch
 							{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Events;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Analytic3.SourceProcess;
 using Welnovel.A4MSD.Data;
@@ -752,14 +751,14 @@ namespace Fractions
             // the run length in minutes.
             var marker1 = new Marker
             {
-                Type = EventType.ProhibitMarkup.ToString(),
+                Type = EventType.Disable2Time.ToString(),
                 Time = -1.0d,
                 Value = ProhibitMarkupLeft
             };
             channelClone.Markers.Add(marker1);
             var marker2 = new Marker
             {
-                Type = EventType.ProhibitMarkup.ToString(),
+                Type = EventType.Disable2Time.ToString(),
                 Time = ProhibitMarkupRight,
                 Value = channelClone.Samples.Data.Count() / (channelClone.Samples.Frequency * 60.0d) + 1.0d
             };
@@ -796,7 +795,7 @@ namespace Fractions
             var recognitionSettings = recognitionProcess == null ? new Extras() : recognitionProcess.Extras;
             var marker1 = new Marker
             {
-                Type = EventType.ValleyDetection.ToString(),
+                Type = EventType.Valley2Time.ToString(),
                 Time = FractionsBegin,
                 Value = FractionsEnd
             };

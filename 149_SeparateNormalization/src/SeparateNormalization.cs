@@ -38,7 +38,7 @@ namespace SeparateNormalization
             // also excluded is counted only once, as standard.
             foreach (Peak peak in channel.Peaks)
             {
-                if (peak.Identification == PeakIdentification.Standard)
+                if (peak.Identification == PeakIdentification.Reper)
                 {
                     identification += peak.Calculation.Concentration.Value; continue;
                 }
@@ -52,7 +52,7 @@ namespace SeparateNormalization
             standard = (100 - identification - not) / value;
             foreach (Peak peak in channel.Peaks)
             {
-                if (peak.Identification != PeakIdentification.Standard && !peak.IsNotNormalize)
+                if (peak.Identification != PeakIdentification.Reper && !peak.IsNotNormalize)
                 { peak.Calculation.Concentration.Value *= standard; }
             }
         }

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using Welnovel.Analytic3.SourceProcess;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Chromatogram.Model;
 
 namespace CalcExtraction
@@ -46,8 +46,8 @@ namespace CalcExtraction
 
         protected override void Run(PluginData data,Extras settings,ILog log,Action checkChancel) {
             // A missing setting is treated as Mg.
-            double dAnalys=((UnitsAnalysis)GetValue(settings,"dCalibration",UnitsAnalysis.Mg)==UnitsAnalysis.Mg) ? 1000.0 : 1.0;
-            double dCalib=((UnitsCalibration)GetValue(settings,"dAnalysis",UnitsCalibration.Mg)==UnitsCalibration.Mg) ? 1000.0 : 1.0;
+            double dAnalys=((UnitsAnalysis)GetValue(settings,"dAnalysis",UnitsAnalysis.Mg)==UnitsAnalysis.Mg) ? 1000.0 : 1.0;
+            double dCalib=((UnitsCalibration)GetValue(settings,"dCalibration",UnitsCalibration.Mg)==UnitsCalibration.Mg) ? 1000.0 : 1.0;
 
             // Factors are 1000 for Mg and 1 for Ug. With the defaults (extract 1, sample 1000,
             // both Mg) this gives 1000*(1/1000)*1000/1000 = 1. A zero SampleVolume yields infinity

@@ -20,17 +20,17 @@ namespace CalcISTDConcentration
         {
             // Each of these checks only logs an informational message and returns, so no peak is
             // changed.
-            if (string.IsNullOrEmpty(GetValue<string>(settings, "IstdName")))
+            if (string.IsNullOrEmpty(GetValue<string>(settings, "IstdName", default)))
             {
                 log.Info(Properties.Resources.IstdNameEmpty);
                 return;
             }
-            if (GetValue<double>(settings, "SolventVolume") == 0)
+            if (GetValue<double>(settings, "SolventVolume", default) == 0)
             {
                 log.Info(Properties.Resources.SolventVolumeZero);
                 return;
             }
-            if (GetValue<double>(data, "StandardMass") == 0)
+            if (GetValue<double>(data, "StandardMass", default) == 0)
             {
                 log.Info(Properties.Resources.StandardMassZero);
                 return;
@@ -43,7 +43,7 @@ namespace CalcISTDConcentration
                 if (channel.IsIntegrable == false) continue;
                 var peak =
                     channel.Peaks.FirstOrDefault(
-                        a => a.Name != null && a.Name == GetValue<string>(settings, "IstdName"));
+                        a => a.Name != null && a.Name == GetValue<string>(settings, "IstdName", default));
                 // The process stops at the first integrable channel that lacks the peak. Channels
                 // already processed keep their new values, and later channels are left untouched.
                 if (peak == null)
@@ -53,7 +53,7 @@ namespace CalcISTDConcentration
                 }
                 // Worked example: a StandardMass of 2.5 and a SolventVolume of 0.5 give a
                 // concentration of 5. The earlier zero checks keep the divisor from being zero.
-                peak.Concentration.Value = GetValue<double>(data, "StandardMass") / GetValue<double>(settings, "SolventVolume");
+                peak.Concentration.Value = GetValue<double>(data, "StandardMass", default) / GetValue<double>(settings, "SolventVolume", default);
                 peak.Concentration.Unit = Properties.Resources.ConcUnit;
 
             }

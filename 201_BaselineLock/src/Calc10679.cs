@@ -108,8 +108,8 @@ namespace BaselineLock
         public override void Init(PluginData data, Extras settings)
         {
             SetDescription(settings, Resources.Description);
-            AddValue<double>(settings, "BaselineStart", Resources.BaselineStart);
-            AddValue<double>(settings, "BaselineEnd", Resources.BaselineEnd);
+            AddValue<double>(settings, "BaselineStart", Resources.BaselineStart, default);
+            AddValue<double>(settings, "BaselineEnd", Resources.BaselineEnd, default);
             AddValue<string>(settings, "Channel", Resources.Detector, Resources.DetectorDefault);
         }
     }

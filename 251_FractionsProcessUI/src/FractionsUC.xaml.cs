@@ -232,7 +232,7 @@ namespace Fractions.Process.UI
                     var peak = chrom.Peaks.FirstOrDefault(p => p.Name == name);
                     bool exist = peak != null;
                     if (peak == null)
-                        peak = new Peak { Name = name, Identification = PeakIdentification.Permanent };
+                        peak = new Peak { Name = name, Identification = PeakIdentification.Usual };
                     if (peak.Retention == null)
                         peak.Retention = new PeakRetention { Time = new PercentValue { Percent = 5 } };
                     if (isTime)

@@ -38,6 +38,12 @@ namespace Intervals.Process.UI
         public GroupInterval SelectedGroupInterval
         {
             get { return _selectedGroupInterval; }
+            set
+            {
+                _selectedGroupInterval = value;
+                OnPropertyChanged("SelectedGroupInterval");
+                OnPropertyChanged("PeakList");
+            }
         }
 
         public List<string> PeakList

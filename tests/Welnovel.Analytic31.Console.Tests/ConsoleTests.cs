@@ -52,7 +52,8 @@ namespace Welnovel.Analytic31.Console.Tests
                 var extensions = Serializer.DeserializeFromXml<PlannerExtension[]>(Path.Combine(program.Data, "Instruments", "Planner", Planner.PlannerInfoFileName));
                 var calibration = Assert.Single(extensions, a => a.Id == CalibrationControl);
                 Assert.Equal(ExtensionType.Grad, calibration.Type);
-                Assert.Equal(ExtensionType.Common, Assert.Single(extensions, a => a.Id != CalibrationControl).Type);
+                Assert.Equal(ExtensionType.Common, Assert.Single(extensions, a => a.Id == "Welnovel.Analytic31.Calculation.CalculationMiddle").Type);
+                Assert.DoesNotContain(extensions, a => a.Id == "Welnovel.Analytic31.MDL");
             }
         }
 

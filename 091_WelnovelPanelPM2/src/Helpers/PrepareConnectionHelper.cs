@@ -45,7 +45,7 @@ namespace Welnovel.Panel.PM2.Helpers
             // Only the message variant pings and warns; the quiet variant used by the search shows
             // nothing.
             if (messages &&
-                Route.Ping(client.Ip) != Route.PingResult.Success)
+                Route.Ping(client.Ip) != System.Net.NetworkInformation.IPStatus.Success)
                 MessageHelper.PopupMessage(Resources.Instrument_UnreachableSubnet, Ph.P(client.Ip), Messages.MessageTypes.Error);
         }
     }
