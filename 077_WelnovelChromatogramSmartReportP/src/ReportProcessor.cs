@@ -19,7 +19,6 @@ using System.Xml.XPath;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Account;
 using Welnovel.Account.Helpers;
-using Welnovel.Account.Manager;
 using Welnovel.Chromatogram.FReport.Process;
 using Welnovel.Chromatogram.FReport.Process.Controls;
 using Welnovel.Chromatogram.FReport.Process.Data;
@@ -34,7 +33,6 @@ using Welnovel.Panel.InstrumentInfo;
 using FastReport;
 using FastReport.Barcode;
 using FastReport.Data;
-using FastReport.Data.ConnectionEditors;
 using FastReport.Design;
 using FastReport.Export.Csv;
 using FastReport.Export.Html;
@@ -477,7 +475,7 @@ namespace Welnovel.Chromatogram.SmartReport.Process
                 .Select(a => new
                 {
                     a.a.p.Peak,
-                    PeakTuples = PeakTuple.ParallelPeaks(a.a.p.Peak, a.a.p.Channel, data.Package, ChromatogramPurpose.Parallel)
+                    PeakTuples = PeakTuple.ParallelPeaks(a.a.p.Peak, a.a.p.Channel, data.Package, ChromatogramPurpose.Calibration)
                     .ToArray(),
                     RSD = a.s != null ? a.s.RelativeStandardDeviation : double.NaN,
                     Determination = a.s != null ? a.s.Determination : double.NaN,
@@ -786,20 +784,20 @@ namespace Welnovel.Chromatogram.SmartReport.Process
 						if (!string.IsNullOrEmpty(chromatogram.Sample.Name))
 							source = source.Replace(GetTag(tag), chromatogram.Sample.Name);
 						break;
-					case ReportFileTags.SampleSamplingPlace:
+					case ReportFileTags.SamplingPlace:
 						if (!string.IsNullOrEmpty(chromatogram.Sample.SamplingPlace))
 							source = source.Replace(GetTag(tag), chromatogram.Sample.SamplingPlace);
 						break;
-					case ReportFileTags.SampleSamplingDate:
+					case ReportFileTags.SamplingDate:
 						source = source.Replace(GetTag(tag), chromatogram.Sample.SamplingDate.ToString(FileDateFormat));
 						break;
-					case ReportFileTags.AnalyseDate:
+					case ReportFileTags.AnalysisDate:
 						source = source.Replace(GetTag(tag), chromatogram.AnalyseDate.ToString(FileDateFormat));
 						break;
 					case ReportFileTags.ReportDate:
 						source = source.Replace(GetTag(tag), DateTime.Now.ToString(FileDateFormat));
 						break;
-					case ReportFileTags.User:
+					case ReportFileTags.Analyst:
 						if (!string.IsNullOrEmpty(chromatogram.User))
 							source = source.Replace(GetTag(tag), chromatogram.User);
 						break;

@@ -6,7 +6,6 @@ using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Chromatogram.SmartReport.Process.Helpers;
 using Welnovel.Chromatogram.SmartReport.Process.Primitives;
 using Welnovel.Chromatogram.SmartReport.Process.Properties;
-using Welnovel.GLPLibrary.Helpers;
 using System.Linq;
 using Welnovel.Analytic31.CommonClasses;
 using System.IO;
@@ -201,7 +200,7 @@ namespace Welnovel.Chromatogram.SmartReport.Process
             {
                 // Parentheses are stripped after the name is made valid, so they never reach the
                 // stored folder.
-                var p = Utils.MakeDirectoryNameValid(value).Replace("(", "").Replace(")", "");
+                var p = Welnovel.Analytic31.CommonClasses.Utils.MakeDirectoryNameValid(value).Replace("(", "").Replace(")", "");
                 // A rooted path that contains the reports root, or is contained in it, is stored
                 // relative to that root; any other path is stored as given.
                 if ((Path.IsPathRooted(p) && p.IndexOf(Analytic3DataPath.Reports, StringComparison.InvariantCultureIgnoreCase) > -1) ||

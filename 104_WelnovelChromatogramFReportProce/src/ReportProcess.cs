@@ -46,12 +46,12 @@ namespace Welnovel.Chromatogram.FReport.Process
 	/// <summary>
 	/// Плагин создания отчётов
 	/// </summary>
-	public class ReportProcess : IProcessPlugin
+	public class ReportProcess : IProcessPlugin, IPluginInit, IPluginUserField
 	{
 		/// <summary>
 		/// Шаблон по-умолчанию
 		/// </summary>
-		public static readonly ReportTemplate ReportTemplate = new ReportTemplate(Resources.ReportTemplate_Name, Resources.ReportTemplate);
+		public static readonly Model.ReportTemplate ReportTemplate = new Model.ReportTemplate(Resources.ReportTemplate_Name, Resources.ReportTemplate);
 
 		/// <summary>
 		/// Идентификатор плагина
@@ -628,16 +628,16 @@ namespace Welnovel.Chromatogram.FReport.Process
 				.Select(a => new
 				{
 					Peak = a.a.p.Peak,
-					TemplatePeaks = Model.PeakTuple.ParallelPeaks(a.a.p.Peak, a.a.p.Channel, package, ChromatogramPurpose.Linearity).ToArray(),
+					TemplatePeaks = Model.PeakTuple.ParallelPeaks(a.a.p.Peak, a.a.p.Channel, package, ChromatogramPurpose.Calibration).ToArray(),
 					RelativeStdDev = a.s != null ? a.s.RelativeStandardDeviation : Double.NaN,
 					DeterminationRatio = a.s != null ? a.s.Determination : Double.NaN
 				})
 				.ToArray();
 			RegisterData(report, cpeaks, "CalibrationPeaks");
 
-			// Group sums use the current chromatogram only and leave out linearity chromatograms;
+			// Group sums use the current chromatogram only and leave out calibration (linearity) chromatograms;
 			// Expert uses Calculation, while other programs use Calculation2.
-			var groups = peaks.Where(p => p.Charomatogram == package.Chromatogram && !string.IsNullOrEmpty(p.Peak.Group) && p.Charomatogram.Purpose != ChromatogramPurpose.Linearity).Select(p => p.Peak).GroupBy(p => p.Group);
+			var groups = peaks.Where(p => p.Charomatogram == package.Chromatogram && !string.IsNullOrEmpty(p.Peak.Group) && p.Charomatogram.Purpose != ChromatogramPurpose.Calibration).Select(p => p.Peak).GroupBy(p => p.Group);
 			RegisterData(report, groups.Select(g => new
 			{
 				Name = g.Key,

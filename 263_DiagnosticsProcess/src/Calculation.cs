@@ -42,7 +42,7 @@ namespace Diagnostics.Process
 
             GlobalErrorsBus globalErrorsBus = GlobalErrorsBuses.Instance.Get(diagSettings.Channel);
             if (globalErrorsBus != null)
-                globalErrorsBus.Update(Welnovel.GlobalError.Storage.GlobalErrorOwner.Diagnostics, current =>
+                globalErrorsBus.Update(Welnovel.GlobalError.Storage.GlobalErrorOwner.Analytic, current =>
                     {
                         // Only the bits owned by this plugin's checks are cleared before the new
                         // failures are added, so other bits on the shared word are kept. Example:

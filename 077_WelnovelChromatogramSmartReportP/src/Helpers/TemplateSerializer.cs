@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using Welnovel.Analytic31.CommonClasses.Global;
 using Welnovel.Chromatogram.SmartReport.Process.Wrappers;
 using FastReport;
 

@@ -32,7 +32,7 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Helpers
             if (data.ReportTemplates.All(rt => rt.Name != name))
             {
                 // Inserting at the front makes the last template registered appear first.
-                data.ReportTemplates.Insert(0, new ReportTemplate(name, template) { DefaultSettings = defaultSettings });
+                data.ReportTemplates.Insert(0, new Welnovel.Chromatogram.Model.ReportTemplate(name, template) { DefaultSettings = defaultSettings });
             }
         }
     }

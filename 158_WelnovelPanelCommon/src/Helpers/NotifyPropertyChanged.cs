@@ -18,6 +18,11 @@ namespace Welnovel.Panel.Common.Helpers
             PropertyExtension.Raise(PropertyChanged, this, properties);
         }
 
+        protected void OnPropertyChanged(string propertyName)
+        {
+            RaisePropertyChanged(propertyName);
+        }
+
         protected void RaisePropertyChangedEx(object oldValue, object newValue, string property = null)
         {
             PropertyExtension.RaiseEx(PropertyChanged, this, oldValue, newValue, property);

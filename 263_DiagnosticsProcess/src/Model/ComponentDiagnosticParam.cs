@@ -87,48 +87,47 @@ namespace Diagnostics.Process.Model
                     return peaks.Sum(p => p.Calculation.Height);
                 case ComponentParamValueCategory.Time:
                     return peaks.Sum(p => p.Calculation.Time);
-                case ComponentParamValueCategory.UserPeakParam1:
-                    // User parameters are indexed from zero: UserPeakParam1 reads Doubles[0] and
-                    // UserPeakParam10 reads Doubles[9].
+                case ComponentParamValueCategory.Number0:
+                    // User parameters: Number0 reads Doubles[0] and Number9 reads Doubles[9].
                     return peaks.Sum(p => p.Doubles[0]);
-                case ComponentParamValueCategory.UserPeakParam2:
+                case ComponentParamValueCategory.Number1:
                     return peaks.Sum(p => p.Doubles[1]);
-                case ComponentParamValueCategory.UserPeakParam3:
+                case ComponentParamValueCategory.Number2:
                     return peaks.Sum(p => p.Doubles[2]);
-                case ComponentParamValueCategory.UserPeakParam4:
+                case ComponentParamValueCategory.Number3:
                     return peaks.Sum(p => p.Doubles[3]);
-                case ComponentParamValueCategory.UserPeakParam5:
+                case ComponentParamValueCategory.Number4:
                     return peaks.Sum(p => p.Doubles[4]);
-                case ComponentParamValueCategory.UserPeakParam6:
+                case ComponentParamValueCategory.Number5:
                     return peaks.Sum(p => p.Doubles[5]);
-                case ComponentParamValueCategory.UserPeakParam7:
+                case ComponentParamValueCategory.Number6:
                     return peaks.Sum(p => p.Doubles[6]);
-                case ComponentParamValueCategory.UserPeakParam8:
+                case ComponentParamValueCategory.Number7:
                     return peaks.Sum(p => p.Doubles[7]);
-                case ComponentParamValueCategory.UserPeakParam9:
+                case ComponentParamValueCategory.Number8:
                     return peaks.Sum(p => p.Doubles[8]);
-                case ComponentParamValueCategory.UserPeakParam10:
+                case ComponentParamValueCategory.Number9:
                     return peaks.Sum(p => p.Doubles[9]);
-                case ComponentParamValueCategory.FormulaValue1:
-                    // FormulaValue1 maps to Value0, shifting by one like the user parameters.
+                case ComponentParamValueCategory.UserFunctionResult0:
+                    // UserFunctionResult0 reads Value0, like the user parameters.
                     return peaks.Sum(p => p.FormulaResult.Value0);
-                case ComponentParamValueCategory.FormulaValue2:
+                case ComponentParamValueCategory.UserFunctionResult1:
                     return peaks.Sum(p => p.FormulaResult.Value1);
-                case ComponentParamValueCategory.FormulaValue3:
+                case ComponentParamValueCategory.UserFunctionResult2:
                     return peaks.Sum(p => p.FormulaResult.Value2);
-                case ComponentParamValueCategory.FormulaValue4:
+                case ComponentParamValueCategory.UserFunctionResult3:
                     return peaks.Sum(p => p.FormulaResult.Value3);
-                case ComponentParamValueCategory.FormulaValue5:
+                case ComponentParamValueCategory.UserFunctionResult4:
                     return peaks.Sum(p => p.FormulaResult.Value4);
-                case ComponentParamValueCategory.FormulaValue6:
+                case ComponentParamValueCategory.UserFunctionResult5:
                     return peaks.Sum(p => p.FormulaResult.Value5);
-                case ComponentParamValueCategory.FormulaValue7:
+                case ComponentParamValueCategory.UserFunctionResult6:
                     return peaks.Sum(p => p.FormulaResult.Value6);
-                case ComponentParamValueCategory.FormulaValue8:
+                case ComponentParamValueCategory.UserFunctionResult7:
                     return peaks.Sum(p => p.FormulaResult.Value7);
-                case ComponentParamValueCategory.FormulaValue9:
+                case ComponentParamValueCategory.UserFunctionResult8:
                     return peaks.Sum(p => p.FormulaResult.Value8);
-                case ComponentParamValueCategory.FormulaValue10:
+                case ComponentParamValueCategory.UserFunctionResult9:
                     return peaks.Sum(p => p.FormulaResult.Value9);
                 default:
                     // A category added to the enum without a case here throws instead of passing
