@@ -73,7 +73,7 @@ namespace CalcGas.Process.UI
             var menuItem = (MenuItem) sender;
 
             // The tag is appended at the end of the name, not at the caret, so two picks in a row
-            // give, for example, "{Number}{User}".
+            // give, for example, "%Number%%User%".
             _settings.ReportFile += menuItem.Tag.ToString();
         }
 

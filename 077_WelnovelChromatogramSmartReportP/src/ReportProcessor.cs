@@ -486,7 +486,7 @@ namespace Welnovel.Chromatogram.SmartReport.Process
 			var groups =
 				allPeaksData.Where(a => a.Charomatogram == data.Package.Chromatogram).Select(p => p.Peak)
 								.Where(p => p.Points != null ||
-											p.Identification == PeakIdentification.Gas)
+											p.Identification == PeakIdentification.Undetected)
 								.GroupBy(p => string.IsNullOrEmpty(p.Group) ? p.Name : p.Group);
 
 		    RegisterData(report, groups.Select(g => new
@@ -505,8 +505,8 @@ namespace Welnovel.Chromatogram.SmartReport.Process
 		            Norm = g.Sum(p => p.FormulaResult.Value8),
 		            Norm2 = g.Sum(p => p.FormulaResult.Value9),
 		            goodWave = g.ToArray(),
-		            isManual = data.Package.Chromatograms.Where(c => c.Purpose != ChromatogramPurpose.Alien &&
-		                                                             c.Purpose != ChromatogramPurpose.Diag).Any(),
+		            isManual = data.Package.Chromatograms.Where(c => c.Purpose != ChromatogramPurpose.ReferenceMixture &&
+		                                                             c.Purpose != ChromatogramPurpose.Baseline).Any(),
 		            ConcUnit = g.First().Concentration.Unit
 		        })
 		        .ToArray(),

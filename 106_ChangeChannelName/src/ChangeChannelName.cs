@@ -6,7 +6,7 @@ namespace ChangeChannelName
     using Welnovel.Analytic3.SourceProcess;
     using Welnovel.Chromatogram.Model;
 
-    using ChangeChannelName.Properties;
+    using global::ChangeChannelName.Properties;
 
     [PluginExport("Rennodex.Chromatogram.ChangeChannelName.Id")]
     public class ChangeChannelName : BaseProcess

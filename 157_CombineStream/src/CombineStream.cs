@@ -48,7 +48,7 @@ namespace CombineStream
 
                 // Only sample-purpose chromatograms are taken. For numbers 2, 5 and 7 the string
                 // becomes "2,5,7". With no samples it is an empty string.
-                var chromatogramNumbers = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.Sample).Select(c => c.Number);
+                var chromatogramNumbers = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.Analysis).Select(c => c.Number);
                 var chromatogramNumbersString = string.Join(",", chromatogramNumbers);
 
                 foreach (var calculationSettings in calculations)

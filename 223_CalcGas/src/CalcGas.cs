@@ -114,7 +114,7 @@ namespace CalcGas
 
       // Strips the ".chromatograms" segment, so "/P=" names the folder above the chromatogram
       // storage folder and not the storage folder itself.
-      folderPath = folderPath.Replace(@"\.chromatograms", "");
+      folderPath = folderPath.Replace(Path.DirectorySeparatorChar + ".chromatograms", "");
       //Параметры командной строки. Точно соответствует "Welnovel Gas 2". Не менять !!!!!!!!!!!!!!!!
 
       string strCalcType = "\"/C=";

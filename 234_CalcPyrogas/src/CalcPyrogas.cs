@@ -27,7 +27,7 @@ namespace CalcPyrogas
         {
             // Only chromatograms of unknown purpose are processed, so calibration and other runs
             // are left untouched.
-            if (data.Package.Chromatogram.Purpose != ChromatogramPurpose.Unknown)
+            if (data.Package.Chromatogram.Purpose != ChromatogramPurpose.Analysis)
                 return;
 
             var tcd = GetChannel(data, Properties.Resources.ChannelTcd);

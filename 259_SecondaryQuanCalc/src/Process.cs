@@ -53,7 +53,7 @@ namespace SecondaryQuanCalc
             CalibrationType calType = data.Package.Chromatogram.ProcessCalibration.Type;
             // The rerun must see the primary calibration; the original type is held in calType and
             // put back at the end.
-            data.Package.Chromatogram.ProcessCalibration.Type = CalibrationType.Primary;
+            data.Package.Chromatogram.ProcessCalibration.Type = CalibrationType.ExternalStandard;
             ((IProcessPlugin)quanCalc).Run(data, settings, log, new ParallelOptions() );
             // Matching back is by channel and peak name, so a peak renamed or dropped by the rerun
             // is skipped, and for duplicate names only the first match receives the saved values.

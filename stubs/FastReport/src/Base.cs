@@ -247,9 +247,14 @@ namespace FastReport
             }
         }
 
+        internal IList<XmlItem> OtherItems { get { return _otherItems; } }
+
+        internal virtual void BeforeWrite() { }
+
         internal XmlItem Write(XmlItem item)
         {
             item.Name = BaseName;
+            BeforeWrite();
             Serialize(new FRWriter(item));
             foreach (var other in _otherItems)
                 item.Items.Add(other);

@@ -106,10 +106,75 @@ namespace FastReport
             foreach (Base child in ChildObjects.OfType<Base>().ToList())
                 child.SetParent(null);
             Dictionary = new Dictionary();
+            OtherItems.Clear();
             IsPrepared = false;
             Read(root);
             ScriptText = root.Items.FirstOrDefault(i => i.Name == "ScriptText")?.Value ?? ScriptText;
             ReportInfo.Name = root.GetProp("ReportInfo.Name");
+            var dictionary = root.Items.FirstOrDefault(i => i.Name == "Dictionary");
+            if (dictionary == null) return;
+            foreach (var item in dictionary.Items)
+            {
+                if (item.Name == "Parameter")
+                    Parameters.Add(new Parameter(item.GetProp("Name")) { Expression = item.GetProp("Expression") });
+                else if (item.Name == "Total")
+                    Dictionary.Totals.Add(new Total { Name = item.GetProp("Name"), Expression = item.GetProp("Expression"), EvaluateCondition = item.GetProp("EvaluateCondition") });
+                else if (item.Name.EndsWith("DataSource"))
+                    Dictionary.DataSources.Add(new BusinessObjectDataSource
+                    {
+                        Name = item.GetProp("Name"),
+                        Alias = string.IsNullOrEmpty(item.GetProp("Alias")) ? item.GetProp("ReferenceName") : item.GetProp("Alias"),
+                        Enabled = item.GetProp("Enabled") != "false",
+                    });
+            }
+            foreach (var total in Dictionary.Totals.OfType<Total>())
+            {
+                var evaluator = dictionary.Items.First(i => i.Name == "Total" && i.GetProp("Name") == total.Name).GetProp("Evaluator");
+                total.Evaluator = AllObjects.OfType<DataBand>().FirstOrDefault(b => b.Name == evaluator);
+            }
+        }
+
+        /// <summary>The script and the dictionary are written back as they now stand.</summary>
+        internal override void BeforeWrite()
+        {
+            var script = OtherItems.FirstOrDefault(i => i.Name == "ScriptText");
+            if (script == null)
+            {
+                script = new XmlItem { Name = "ScriptText" };
+                OtherItems.Insert(0, script);
+            }
+            script.Value = ScriptText;
+            var dictionary = OtherItems.FirstOrDefault(i => i.Name == "Dictionary");
+            if (dictionary == null)
+            {
+                dictionary = new XmlItem { Name = "Dictionary" };
+                OtherItems.Insert(1, dictionary);
+            }
+            dictionary.Items.Clear();
+            foreach (var source in Dictionary.DataSources.OfType<DataSourceBase>())
+            {
+                var item = dictionary.Add();
+                item.Name = "BusinessObjectDataSource";
+                item.SetProp("Name", source.Name);
+                item.SetProp("ReferenceName", source.Alias);
+                if (!source.Enabled) item.SetProp("Enabled", "false");
+            }
+            foreach (var total in Dictionary.Totals.OfType<Total>())
+            {
+                var item = dictionary.Add();
+                item.Name = "Total";
+                item.SetProp("Name", total.Name);
+                if (total.Expression != null) item.SetProp("Expression", total.Expression);
+                if (total.EvaluateCondition != null) item.SetProp("EvaluateCondition", total.EvaluateCondition);
+                if (total.Evaluator != null) item.SetProp("Evaluator", total.Evaluator.Name);
+            }
+            foreach (var parameter in Parameters.OfType<Parameter>())
+            {
+                var item = dictionary.Add();
+                item.Name = "Parameter";
+                item.SetProp("Name", parameter.Name);
+                if (parameter.Expression != null) item.SetProp("Expression", parameter.Expression);
+            }
         }
 
         public void Save(Stream stream)

@@ -292,7 +292,9 @@ namespace FastReport.Utils
             Type type;
             if (_objects.TryGetValue(name, out type))
                 return type;
-            return typeof(Base).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Base).IsAssignableFrom(t) && !t.IsAbstract);
+            // Dictionary items (data sources, parameters, totals) and exports are not report objects.
+            return typeof(Base).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Base).IsAssignableFrom(t) && !t.IsAbstract
+                && t.Namespace != "FastReport.Data" && t.Namespace != null && !t.Namespace.StartsWith("FastReport.Export"));
         }
     }
 

@@ -1,0 +1,33 @@
+using System.IO;
+using System.Linq;
+using FastReport;
+using Welnovel.Chromatogram.FReport.Process;
+using Welnovel.Chromatogram.FReport.Process.Helpers;
+using Welnovel.Chromatogram.Model;
+using Xunit;
+
+namespace Welnovel.Reports.Tests
+{
+    /// <summary>
+    /// The FReport process runs its report on the WPF dispatcher (Application.Current), which Mono lacks:
+    /// here the logic under it - the template the process registers, chosen by the settings and loaded.
+    /// </summary>
+    public class FReportTests
+    {
+        [Fact]
+        public void TheSettingsChooseAndLoadTheTemplateTheProcessRegisters()
+        {
+            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = Runs.Chromatogram("Sample 42") } };
+            ((IPluginInit)new ReportProcess()).Init(data, new Extras());
+
+            var settings = new ReportSettings(new Extras(), data);
+            var template = settings.ReportManager.GetReport(settings.TemplatePath);
+            var report = new WelnovelReport<ReportSettings> { Settings = settings };
+            using (var stream = new MemoryStream(template.ReportTemplate.Template))
+                report.SmartLoad(stream);
+
+            Assert.Equal(ReportProcess.ReportTemplate.Name, settings.TemplatePath);
+            Assert.Single(report.Pages.OfType<ReportPage>().Single().AllObjects.OfType<DataBand>());
+        }
+    }
+}
