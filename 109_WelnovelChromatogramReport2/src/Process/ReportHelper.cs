@@ -106,23 +106,23 @@ namespace Welnovel.Chromatogram.Report2.Process {
 
         #region Peaks
 
-        public static System.Collections.Generic.IEnumerable<PeakWrapper> GetAllPeaks(
+        public static System.Collections.Generic.IEnumerable<PeakTuple> GetAllPeaks(
             this System.Collections.Generic.IEnumerable<Welnovel.Chromatogram.Model.Chromatogram> chromatograms) {
-            var parsedPeaks = new System.Collections.Generic.List<PeakWrapper>();
+            var parsedPeaks = new System.Collections.Generic.List<PeakTuple>();
             foreach (var ch in chromatograms) {
                 foreach (var chan in ch.Channels.Where(c => c.IsIntegrable)) {
                     foreach (var peak in chan.Peaks) {
-                        var wrap = new PeakWrapper(ch, chan, peak);
+                        var wrap = new PeakTuple { Chromatogram = ch, Channel = chan, Peak = peak };
                         parsedPeaks.Add(wrap);
                     }
                 }
             }
             // Materialised once, so repeated enumeration by filters and sorts does not rewalk the
             // chromatograms.
-            return parsedPeaks.ToArray<PeakWrapper>();
+            return parsedPeaks.ToArray<PeakTuple>();
         }
 
-        public static System.Collections.Generic.IEnumerable<PeakWrapper> SetFilter(this System.Collections.Generic.IEnumerable<PeakWrapper> allPeaks, Sections.PeaksResultFilter filter)
+        public static System.Collections.Generic.IEnumerable<PeakTuple> SetFilter(this System.Collections.Generic.IEnumerable<PeakTuple> allPeaks, Sections.PeaksResultFilter filter)
             => filter switch {
                 Sections.PeaksResultFilter.Components => allPeaks.Where(p => p.IsPermanent),
                 Sections.PeaksResultFilter.ComponentsNotZero => allPeaks.Where(p => p.IsPermanent && p.Calculation.Concentration.Value > 0),
@@ -132,7 +132,7 @@ namespace Welnovel.Chromatogram.Report2.Process {
             };
 
 
-        public static System.Collections.Generic.IEnumerable<PeakWrapper> Sort(this System.Collections.Generic.IEnumerable<PeakWrapper> allPeaks, SortingPeak sorting)
+        public static System.Collections.Generic.IEnumerable<PeakTuple> Sort(this System.Collections.Generic.IEnumerable<PeakTuple> allPeaks, SortingPeak sorting)
             => sorting switch {
                 SortingPeak.Basic => allPeaks.OrderBy(p => p.OrdinalNumber).ThenBy(p => p.Calculation.Index).ThenBy(p => p.Time),
                 SortingPeak.Detector => allPeaks.OrderBy(p => p.Detector).ThenBy(p => p.OrdinalNumber).ThenBy(p => p.Calculation.Index).ThenBy(p => p.Time),

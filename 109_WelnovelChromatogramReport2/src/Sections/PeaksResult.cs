@@ -766,7 +766,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
         /// <returns>
         /// Rsd for calculation
         /// </returns>
-        private static double CalcRsd(IEnumerable<PeakWrapper> allPeaks, string name, string id)
+        private static double CalcRsd(IEnumerable<PeakTuple> allPeaks, string name, string id)
         {
             // An id outside the four RSD ids leaves the path empty.
             string path = "";
@@ -799,7 +799,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
         /// <returns>
         /// Average for calculation
         /// </returns>
-        private static double CalcAvg(IEnumerable<PeakWrapper> allPeaks, string name, string id)
+        private static double CalcAvg(IEnumerable<PeakTuple> allPeaks, string name, string id)
         {
             string path = "";
             switch (id)
@@ -826,10 +826,10 @@ namespace Welnovel.Chromatogram.Report2.Sections
         /// <returns>
         /// Number of calibration coefficients
         /// </returns>
-        private static int GetCalibrationFactorCount(IEnumerable<PeakWrapper> allPeaks)
+        private static int GetCalibrationFactorCount(IEnumerable<PeakTuple> allPeaks)
         {
             int result = 0;
-            foreach (PeakWrapper peak in allPeaks)
+            foreach (PeakTuple peak in allPeaks)
             {
                 CalibrationFunction function = peak.CalibrationFunc;
                 if (function == null)
@@ -877,7 +877,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
         /// <returns>
         /// Calibration coefficients
         /// </returns>
-        private static double[] GetCalibrationFactors(PeakWrapper peak, int calibrationFactorsCount)
+        private static double[] GetCalibrationFactors(PeakTuple peak, int calibrationFactorsCount)
         {
             // Every slot starts as NaN, so peaks with a null, piecewise or shorter function leave
             // the rest NaN.
