@@ -1095,7 +1095,7 @@ namespace Welnovel.Panel.PassiveDevices.ThermoHygrometerVympel
                     // walks a fixed layout and throws if the reply is shorter than that layout;
                     // the catch block then logs it and the loop goes on to the next poll.
                     var res = _master.ReadInputRegisters(0, 51, out _buffer);
-                    if (res == ModBusFuncResult.AllGood)
+                    if (res == ModBusFuncResult.Ok)
                     {
                         using (var reader = new MemoryStream(_buffer))
                         {

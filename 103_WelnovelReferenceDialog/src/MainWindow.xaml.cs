@@ -576,7 +576,7 @@ namespace Welnovel.Reference.Dialog
                 if (parent != null)
                     return parent;
 
-                element = VisualTreeHelper.GetParent(element) as UIElement;
+                element = System.Windows.Media.VisualTreeHelper.GetParent(element) as UIElement;
             }
 
             return null;

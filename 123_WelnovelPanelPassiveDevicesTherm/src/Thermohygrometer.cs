@@ -220,7 +220,7 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         public string Temperature1Address
         {
             get { return GetAddressSring(_temperature1Address); }
-            set { SetProperty(ref _temperature1Address, GetAddressUshort(value), () => Temperature1Address); }
+            set { SetProperty(ref _temperature1Address, GetAddressUshort(value), "Temperature1Address"); }
         }
 
         [MeasuredParameter]
@@ -238,7 +238,7 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         public string RH1Address
         {
             get { return GetAddressSring(_rh1Address); }
-            set { SetProperty(ref _rh1Address, GetAddressUshort(value), () => RH1Address); }
+            set { SetProperty(ref _rh1Address, GetAddressUshort(value), "RH1Address"); }
         }
 
         [MeasuredParameter]
@@ -256,7 +256,7 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         public string Gpm1Address
         {
             get { return GetAddressSring(_gpm1Address); }
-            set { SetProperty(ref _gpm1Address, GetAddressUshort(value), () => Gpm1Address); }
+            set { SetProperty(ref _gpm1Address, GetAddressUshort(value), "Gpm1Address"); }
         }
 
         [MeasuredParameter]
@@ -274,7 +274,7 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         public string Ctr1Address
         {
             get { return GetAddressSring(_ctr1Address); }
-            set { SetProperty(ref _ctr1Address, GetAddressUshort(value), () => Ctr1Address); }
+            set { SetProperty(ref _ctr1Address, GetAddressUshort(value), "Ctr1Address"); }
         }
 
         [MeasuredParameter]
@@ -292,7 +292,7 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         public string Temperature2Address
         {
             get { return GetAddressSring(_temperature2Address); }
-            set { SetProperty(ref _temperature2Address, GetAddressUshort(value), () => Temperature2Address); }
+            set { SetProperty(ref _temperature2Address, GetAddressUshort(value), "Temperature2Address"); }
         }
 
         [MeasuredParameter]
@@ -310,7 +310,7 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         public string RH2Address
         {
             get { return GetAddressSring(_rh2Address); }
-            set { SetProperty(ref _rh2Address, GetAddressUshort(value), () => RH2Address); }
+            set { SetProperty(ref _rh2Address, GetAddressUshort(value), "RH2Address"); }
         }
 
         [MeasuredParameter]
@@ -328,7 +328,7 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         public string Gpm2Address
         {
             get { return GetAddressSring(_gpm2Address); }
-            set { SetProperty(ref _gpm2Address, GetAddressUshort(value), () => Gpm2Address); }
+            set { SetProperty(ref _gpm2Address, GetAddressUshort(value), "Gpm2Address"); }
         }
 
         [MeasuredParameter]
@@ -346,7 +346,7 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         public string Ctr2Address
         {
             get { return GetAddressSring(_ctr2Address); }
-            set { SetProperty(ref _ctr2Address, GetAddressUshort(value), () => Ctr2Address); }
+            set { SetProperty(ref _ctr2Address, GetAddressUshort(value), "Ctr2Address"); }
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.ServiceProcess;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Manager.Helpers;
+using GlobalLogWrapper = Welnovel.Panel.Manager.Helpers.GlobalLogWrapper;
 using Welnovel.Wcf;
 using Welnovel.Converter.Logger;
 

@@ -11,6 +11,7 @@ using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 using Welnovel.Panel.Diagnostics;
 using Welnovel.Panel.ModBus.ModBusParams;
 using Welnovel.Panel.Manager.Helpers;
@@ -19,6 +20,7 @@ using File = System.IO.File;
 
 namespace Welnovel.Panel.Manager
 {
+    using GlobalError = Welnovel.Panel.Diagnostics.GlobalError;
     /// <summary>
     /// One panel profile loaded from a .profile file: owns its Modbus slave, the slave id activity
     /// timer and the panel watchdog timer.

@@ -11,7 +11,6 @@ using Welnovel.Converter.Logger;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.ParamsModelPresenter;
-using Welnovel.Panel.Common.Plugins;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.PassiveDevices.Common;
 

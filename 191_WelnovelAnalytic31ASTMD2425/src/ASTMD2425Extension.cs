@@ -9,7 +9,6 @@ using Welnovel.A4MSD.Data.StoreUtils;
 using Welnovel.Analytic31.ASTMD2425.Properties;
 using Welnovel.Analytic31.Calculation;
 using Welnovel.Analytic31.CommonClasses;
-using CalcUtils = Welnovel.Analytic31.Calculation.CalculationUtils;
 
 namespace Welnovel.Analytic31.ASTMD2425
 {
@@ -107,7 +106,7 @@ namespace Welnovel.Analytic31.ASTMD2425
             // then throw.
             var aromChr = settings.GroupsInfo[0].Chromatograms.FirstOrDefault();
             var sttngs = (ASTMD2425Settings) settings;
-            MidScan scanArom = MSDataUtils.LoadFromFile(aromChr.UnPrefix()).GetMidScan((float)sttngs.AromaticStartTime, (float)sttngs.AromaticEndTime);
+            MidScan scanArom = MSDataUtils.LoadFromFile(Utils.UnPrefix(aromChr)).GetMidScan((float)sttngs.AromaticStartTime, (float)sttngs.AromaticEndTime);
             var sumsArom = CreateSumData(scanArom, arom.SClasses);
             var musArom = CalcMu(arom.TableK, scanArom);
             var mulArom = CalcMu(arom.TableL, scanArom);
@@ -116,7 +115,7 @@ namespace Welnovel.Analytic31.ASTMD2425
             var retArom = FillGroup(CalcComponents(arom.Components, sumsArom, kArom, lArom, sttngs.AromaticMass, true), Parser.Translate("Aromatic Fraction"));            
             //Насыщенные
             var saturateAll = Parser.Saturate;
-            var satChr = settings.GroupsInfo[1].Chromatograms.FirstOrDefault().UnPrefix();
+            var satChr = Utils.UnPrefix(settings.GroupsInfo[1].Chromatograms.FirstOrDefault());
             MidScan scanSatur = MSDataUtils.LoadFromFile(satChr).GetMidScan((float)sttngs.SaturationStartTime, (float)sttngs.SaturationEndTime);
             sumsArom = CreateSumData(scanSatur, saturateAll.SClasses);
             musArom = CalcMu(saturateAll.TableK, scanSatur);

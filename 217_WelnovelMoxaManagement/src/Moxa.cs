@@ -75,7 +75,12 @@ namespace Welnovel.MoxaManagement
         Rfc2217Mode = 20,
         TcpsvrMode = 10,
         TcpcliMode = 13,
-        UdpMode = 14
+        UdpMode = 14,
+        // names callers use: Real COM is the driver mode, TCP client is TcpcliMode; Systemonly/Idle is NPort's disabled port mode (0)
+        RealCom = DrvMode,
+        TcpClient = TcpcliMode,
+        Systemonly = 0,
+        Idle = Systemonly
     } ;
 
     /// <summary>

@@ -736,16 +736,16 @@ namespace Welnovel.Panel.PassiveDevices.Namur
                     byte[] reg;
                     // The coils are applied only on an OK result, so a failed read leaves the
                     // previous states shown.
-                    if (_master.ReadCoils(0, 15, out reg) == ModBusErrors.OK)
+                    if (_master.ReadCoils(0, 15, out reg) == ModBusFuncResult.Ok)
                     {
                         ToBinaryData(reg);
                     }
                     byte[] regData;
-                    if (_master.ReadHoldingRegisters(0, 6, out regData) == ModBusErrors.OK)
+                    if (_master.ReadHoldingRegisters(0, 6, out regData) == ModBusFuncResult.Ok)
                     {
                         using (var ms = new MemoryStream(regData))
                         {
-                            SerializeRegData(new ReaderWrapper(ms));
+                            SerializeRegData(new ReaderWrapper(ms, null));
                         }
 
                     }
@@ -753,11 +753,11 @@ namespace Welnovel.Panel.PassiveDevices.Namur
                     if (!_isConfigReaded)
                     {
                         byte[] config;
-                        if (_master.GetConfig(out config) == ModBusErrors.OK)
+                        if (_master.GetConfig(out config) == ModBusFuncResult.Ok)
                         {
                             using (var ms = new MemoryStream(config))
                             {
-                                SerializeConfig(new ReaderWrapper(ms));
+                                SerializeConfig(new ReaderWrapper(ms, null));
                                 // The flag is set only after parsing succeeds. A parse exception
                                 // leaves it false, so the read is retried.
                                 _isConfigReaded = true;
@@ -768,11 +768,11 @@ namespace Welnovel.Panel.PassiveDevices.Namur
                     if (!_isTaxReaded)
                     {
                         byte[] tax;
-                        if (_master.GetTax(out tax) == ModBusErrors.OK)
+                        if (_master.GetTax(out tax) == ModBusFuncResult.Ok)
                         {
                             using (var ms = new MemoryStream(tax))
                             {
-                                SerializeTax(new ReaderWrapper(ms));
+                                SerializeTax(new ReaderWrapper(ms, null));
                                 _isTaxReaded = true;
                             }
                         }
@@ -818,7 +818,7 @@ namespace Welnovel.Panel.PassiveDevices.Namur
                 // The writer emits a leading 0xcf byte before the seven config bytes, which is 8
                 // bytes in all. The device's config contains only the seven, so the comparison
                 // skips the first byte, while SetConfig receives the whole array.
-                SerializeConfig(new WriterWrapper(ms));
+                SerializeConfig(new WriterWrapper(ms, null));
                 byte[] arr = new byte[ms.Length];
                 ms.Position = 0;
                 ms.Read(arr, 0, arr.Length);
@@ -827,11 +827,11 @@ namespace Welnovel.Panel.PassiveDevices.Namur
                 if (!IsSequenceEquals(arr.Skip(1), config))
                 {
                     byte[] res;
-                    if (_master.SetConfig(arr, out res) == ModBusErrors.OK)
+                    if (_master.SetConfig(arr, out res) == ModBusFuncResult.Ok)
                     {
                         using (var ms1 = new MemoryStream(res))
                         {
-                            SerializeConfig(new ReaderWrapper(ms1));
+                            SerializeConfig(new ReaderWrapper(ms1, null));
                             _isConfigReaded = true;
                         }
                     }
@@ -841,18 +841,18 @@ namespace Welnovel.Panel.PassiveDevices.Namur
             using (var ms = new MemoryStream())
             {
                 // The tax block is compared whole because SerializeTax writes no prefix byte.
-                SerializeTax(new WriterWrapper(ms));
+                SerializeTax(new WriterWrapper(ms, null));
                 byte[] arr = new byte[ms.Length];
                 ms.Position = 0;
                 ms.Read(arr, 0, arr.Length);
                 if (!IsSequenceEquals(arr, tax))
                 {
                     byte[] res;
-                    if (_master.SetTax(arr, out res) == ModBusErrors.OK)
+                    if (_master.SetTax(arr, out res) == ModBusFuncResult.Ok)
                     {
                         using (var ms2 = new MemoryStream(res))
                         {
-                            SerializeTax(new ReaderWrapper(ms2));
+                            SerializeTax(new ReaderWrapper(ms2, null));
                             _isConfigReaded = true;
                         }
                     }

@@ -248,7 +248,7 @@ namespace Welnovel.Panel.Analysing
 					var stage = (int) Instrument.Stage[Session.StartChannel];
 					var result = new PanelState
 					{
-						Stage = Enum.IsDefined(typeof (PanelStage), stage) ? (PanelStage) stage : PanelStage.Program,
+						Stage = Enum.IsDefined(typeof (PanelStage), stage) ? (PanelStage) stage : PanelStage.Analysis,
 						StageTime = Instrument.Time[Session.StartChannel].TotalSeconds/60
 					};
 					if (_watchDog != null)
@@ -331,7 +331,7 @@ namespace Welnovel.Panel.Analysing
 						Session.ChannelsSettings = ChromatographChannel.ChannelsToChannelsSettings(existChVal);
 					}
 
-					Instrument.SetModeXml(modeType, str);
+					Instrument.SetModeXml((Common.ModeType) modeType, str);
 
 					var processStart = Instrument.RunMethod(Session.StartChannel + 1)[Session.StartChannel];
 					if (!processStart.WaitOne(15000))

@@ -5,7 +5,6 @@ namespace Welnovel.Panel.Analysing
     using System.Linq;
     using Welnovel.Converter.Logger;
     using Welnovel.Panel.Common;
-    using Welnovel.Panel.Common.Collect.Setup;
     using Welnovel.Panel.Common.Helpers;
     using Welnovel.Panel.Session;
 

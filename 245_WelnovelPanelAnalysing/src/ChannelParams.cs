@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
+using Welnovel.Converter.Logger;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.IPC;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 
 namespace Welnovel.Panel.Analysing
 {

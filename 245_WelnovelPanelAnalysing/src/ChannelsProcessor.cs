@@ -9,10 +9,8 @@ namespace Welnovel.Panel.Analysing
     using Welnovel.Converter.Logger;
     using Welnovel.Chromatogram.Model;
     using Welnovel.Panel.Common;
-    using Welnovel.Panel.Common.Collect.Setup;
     using Welnovel.Panel.Common.Helpers;
     using Welnovel.Panel.Session;
-    using Welnovel.Panel.Common.Collect.Setup.Exceptions;
 
     /// <summary>
     /// Данные о регистриуемых каналах

@@ -5,7 +5,7 @@ using System.IO.MemoryMappedFiles;
 using System.Linq;
 using System.Threading;
 using System.Xml.Serialization;
-using FileDataAcces.Im30x02;
+using Welnovel.Converter.Logger;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Panel.Analysing.Helpers;
@@ -14,6 +14,7 @@ using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.IPC;
 using Welnovel.Panel.Session;
+using ChannelDataFormat = Welnovel.Panel.IPC.ChannelDataFormat;
 
 namespace Welnovel.Panel.Analysing
 {

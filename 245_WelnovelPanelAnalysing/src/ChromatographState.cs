@@ -6,6 +6,7 @@ using Welnovel.Panel.Analysing.Helpers;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
+using ChannelDataFormat = Welnovel.Panel.IPC.ChannelDataFormat;
 
 namespace Welnovel.Panel.Analysing
 {
@@ -105,8 +106,8 @@ namespace Welnovel.Panel.Analysing
                         channel = channels[param.Id.ToString()] = new ChromatographChannel { Id = param.Id.ToString(), Param = param };
                     }
                     channel.Param = param;
-                    // Float params give IEEE float data; every other type is read as 32-bit LSB.
-                    channel.DataFormat = channel.Param.Info.Type == typeof(float) ? ChannelDataFormat.IEEEFloat : ChannelDataFormat.LSB32Bit;
+                    // Float params are stored as single; every other type as double.
+                    channel.DataFormat = channel.Param.Info.Type == typeof(float) ? ChannelDataFormat.Single : ChannelDataFormat.Double;
                 }
             });
         }

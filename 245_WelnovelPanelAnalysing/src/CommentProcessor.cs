@@ -17,7 +17,7 @@ namespace Welnovel.Panel.Analysing
 	{
 		private readonly Action<string> _commentSetter;
 		private readonly Dictionary<string, Param> _commentParams = new Dictionary<string, Param>();
-		private readonly Param _dummyParam = new Param("", 0, "", null, null);
+		private readonly Param _dummyParam = new Param("", 0, "", (ParamInfo) null, null);
 
 		/// <summary>
 		/// Template tokens are split on spaces and semicolons; each name starts bound to a

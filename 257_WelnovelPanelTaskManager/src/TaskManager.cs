@@ -24,6 +24,7 @@ using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Periphery.Common;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 using Welnovel.Panel.Scheduler.Log;
 using Welnovel.Panel.TaskManager.Helpers;
 using Welnovel.Panel.TaskManager.Properties;

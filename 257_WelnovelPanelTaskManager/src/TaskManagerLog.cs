@@ -5,13 +5,12 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Welnovel.Panel.Analysing.Models;
-using Welnovel.Panel.Analysing.Sample;
 using Welnovel.Panel.Auditing;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Periphery.Common;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 using Welnovel.Logger;
 using Welnovel.Panel.TaskManager.Properties;
 

@@ -7,6 +7,7 @@ using Welnovel.Panel.Analysing;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 using Welnovel.Converter.Logger;
 
 namespace Welnovel.Panel.Diagnostics
@@ -100,7 +101,7 @@ namespace Welnovel.Panel.Diagnostics
             var clearBits = GetParamsBits() | _ownBits;
             // Does its read-modify-write through a delegate, so bits owned by others on the same
             // bus stay unchanged.
-            bus.Update(GlobalErrorOwner.Коллекторами, current => (current & ~clearBits) | errorBits);
+            bus.Update(GlobalErrorOwner.Panel, current => (current & ~clearBits) | errorBits);
             _ownBits = errorBits;
         }
 
@@ -122,7 +123,7 @@ namespace Welnovel.Panel.Diagnostics
             var clearBits = GetParamsBits() | _ownBits;
             _ownBits = 0;
             if (bus != null)
-                bus.SetBits( GlobalErrorOwner.Коллекторами, clearBits );
+                bus.SetBits( GlobalErrorOwner.Panel, clearBits, false );
         }
 
         private uint _ownBits;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Welnovel.ModBus.Helpers;
 using Welnovel.Panel.PassiveDevices.Common;
 
 namespace Welnovel.Panel.PassiveDevices.Thermohygrometer.ModBus

@@ -14,7 +14,6 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Chromatogram
     using Welnovel.Converter.CommonTypes;
     using Welnovel.Converter.Logger;
     using Welnovel.Globals.GlobalCollection;
-    using Welnovel.Panel.Common.TemplatesSupport.PluginSupport;
     using ComponentBase = Welnovel.Converter.CommonTypes.ComponentBase;
 
     #endregion
@@ -71,7 +70,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Chromatogram
                     // In SamplingPlaceMatching mode a result from another sampling place leaves
                     // the previous value. In other modes it goes on, and GetLastValue yields NaN
                     // for the mismatch.
-                    if (chromatogram.Passport.Specific.SamplingPlace != ProviderSettings.SamplingPlace
+                    if (chromatogram.SamplingPlace != ProviderSettings.SamplingPlace
                         && ProviderSettings.SamplingPlace != Properties.Resources.All
                         && _providerSettings.RefreshType == RefreshType.SamplingPlaceMatching)
                         return;
@@ -118,7 +117,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Chromatogram
             // component.
             if (string.IsNullOrEmpty(ProviderSettings.Project) || string.IsNullOrEmpty(ProviderSettings.Component))
                 return Double.NaN;
-            if (chromatogram.Passport.Specific.SamplingPlace != ProviderSettings.SamplingPlace
+            if (chromatogram.SamplingPlace != ProviderSettings.SamplingPlace
                    && ProviderSettings.SamplingPlace != Properties.Resources.All)
                 return Double.NaN;
             switch (ProviderSettings.SourceType)

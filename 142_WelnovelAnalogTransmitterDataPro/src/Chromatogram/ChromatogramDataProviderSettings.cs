@@ -1,11 +1,9 @@
 namespace Welnovel.AnalogTransmitter.DataProvider.Chromatogram
 {
     using System;
-    using Welnovel.AnalogTransmitter.DataProvider.Annotations;
     using Welnovel.AnalogTransmitter.DataProvider.Helpers;
     using Welnovel.Converter.CommonTypes;
     using Welnovel.Panel.Common.Primitives;
-    using Welnovel.Panel.Common.TemplatesSupport.PluginSupport;
 
     [Serializable]
     public class ChromatogramDataProviderSettings : NotifyPropertyChanged

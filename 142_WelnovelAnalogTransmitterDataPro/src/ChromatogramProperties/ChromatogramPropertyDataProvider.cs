@@ -140,7 +140,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties
         private ChromatogramPackage GetChromatogram(string project, string chromatogramPath)
         {
             if (chromatogramPath == null) return null;
-            return ChromatogramPackageSerializer.Deserialize(chromatogramPath, ChromatogramPackageDepth.Chromatogram);
+            return ChromatogramPackageSerializer.Deserialize(chromatogramPath, ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Peaks);
         }
 
         private void ProviderSettingsChanged(object sender, PropertyChangedEventArgs e)

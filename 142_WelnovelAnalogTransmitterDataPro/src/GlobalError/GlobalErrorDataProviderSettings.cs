@@ -3,10 +3,10 @@ namespace Welnovel.AnalogTransmitter.DataProvider.GlobalError
     using System.Windows;
     using System.Windows.Controls;
     using System.Xml.Serialization;
-    using Welnovel.AnalogTransmitter.DataProvider.Annotations;
     using Welnovel.AnalogTransmitter.DataProvider.Helpers;
     using Welnovel.Converter.Common.CommonControls;
     using Welnovel.Panel.Common.Helpers;
+    using NotifyPropertyChanged = Welnovel.AnalogTransmitter.DataProvider.Helpers.NotifyPropertyChanged;
 
     /// <summary>
     /// Настройки провайдера сигнала общей авари
@@ -18,7 +18,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.GlobalError
         /// On.
         /// </summary>
         private GlobalErrorSource _source = GlobalErrorSource.Analytic;
-        private Bits _bit = Bits.b00;
+        private Bits _bit = Bits.Bit0;
         private string _analyticProject;
         private bool _isCommonResult = true;
         private ErrorSignalMeaning _errorSignalMeaning = ErrorSignalMeaning.On;

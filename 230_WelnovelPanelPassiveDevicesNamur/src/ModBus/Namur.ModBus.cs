@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Welnovel.ModBus.Helpers;
 using Welnovel.Panel.PassiveDevices.Common;
 
 namespace Welnovel.Panel.PassiveDevices.Namur.ModBus

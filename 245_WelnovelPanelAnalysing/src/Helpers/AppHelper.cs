@@ -1,4 +1,3 @@
-using Welnovel.Panel.IPC.Client;
 using Welnovel.Panel.Common.Primitives.Helpers;
 
 namespace Welnovel.Panel.Analysing.Helpers

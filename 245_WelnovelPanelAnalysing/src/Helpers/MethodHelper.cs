@@ -55,7 +55,7 @@ namespace Welnovel.Panel.Analysing.Helpers
 				{
 					try
 					{
-						package = FileDataUtils.Load(methodFileName, ChromatogramPackageDepth.Instrument | ChromatogramPackageDepth.Metadata, true);
+						package = FileDataUtils.Load(methodFileName, ChromatogramPackageDepth.MainChromatogram, true);
 					}
 					catch (FileBusyException ex)
 					{
@@ -77,7 +77,7 @@ namespace Welnovel.Panel.Analysing.Helpers
 		/// </summary>
 		public static void SavePackage(ChromatogramPackage package, string fileName)
 		{
-			ChromatogramPackageSerializer.Serialize(package, fileName, DataFormat.Binary, ChromatogramPackageDepth.Instrument | ChromatogramPackageDepth.Metadata, CompressionOption.Normal);
+			ChromatogramPackageSerializer.Serialize(package, fileName, DataFormat.Proprietary, ChromatogramPackageDepth.MainChromatogram, CompressionOption.Normal);
 		}
 
 		public static ChromatogramPackage GetChannels(this ChromatogramPackage package, out IList<string> channels)

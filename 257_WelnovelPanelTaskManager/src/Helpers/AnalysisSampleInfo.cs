@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using Welnovel.Panel.Analysing;
-using Welnovel.Panel.Analysing.Sample;
 using Welnovel.Panel.Common.Helpers;
 
 namespace Welnovel.Panel.TaskManager.Helpers
