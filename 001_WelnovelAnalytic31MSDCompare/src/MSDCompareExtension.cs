@@ -68,7 +68,7 @@ namespace Welnovel.Analytic31.MSDCompare
             var msdData = packageEx.MSDData as IMSData;
             var chromatogram = packageEx.Package.Chromatogram;
             
-            if (!reCreate && ModelExtension.GetMSDChannelBuilderArray(chromatogram).IsSame(ar))
+            if (!reCreate && CommonClasses.Utils.IsSame(ModelExtension.GetMSDChannelBuilderArray(chromatogram), ar))
             {
                 return chromatogram.Channels.Where(a => a.IsMsdChannel() && !a.GetIsClipboard()).ToList();
             }
@@ -138,11 +138,11 @@ namespace Welnovel.Analytic31.MSDCompare
             LoadedResult loadedResult;
             if (reCreate)
             {
-                loadedResult = LoadChromatograms(param, groupsInfo, LoadOptions.OnlyMsd);
+                loadedResult = LoadChromatograms(param, groupsInfo, LoadOptions.Full);
             }
             else
             {
-                loadedResult = LoadChromatograms(param, groupsInfo, LoadOptions.OnlyOne);
+                loadedResult = LoadChromatograms(param, groupsInfo, LoadOptions.Full);
             }
 
             if (loadedResult == null)

@@ -6,7 +6,6 @@ namespace Welnovel.Analytic31.MSDNoise
     using A4MSD.Data.Scans;
     using A4MSD.Model.Utils;
     using Chromatogram.Model;
-    using Chromatogram.Model.Classes;
     using CommonClasses;
     using DataProcess;
     using A4MSD.SearchResult.Common;

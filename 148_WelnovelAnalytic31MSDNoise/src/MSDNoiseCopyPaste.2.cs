@@ -8,8 +8,6 @@ namespace Welnovel.Analytic31.MSDNoise
 {
     using Welnovel.A4MSD.Data;
     using Welnovel.Analytic31.Calculation;
-    using Welnovel.Analytic31.DataProcess.Data;
-    using Welnovel.Analytic31.DataProcess.Filtering;
 
     public static class MSDNoiseCopyPaste
     {

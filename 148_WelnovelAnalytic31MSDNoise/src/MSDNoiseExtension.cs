@@ -5,7 +5,6 @@ namespace Welnovel.Analytic31.MSDNoise
     using Calculation.Classes;
     using DataProcess;
     using MSDNoise.Properties;
-    using UserControls.Classes;
     using A4MSD.Data;
     using Chromatogram.Model;
     using Chromatogram.Model.Helpers;

@@ -5,7 +5,6 @@ namespace Welnovel.Analytic31.MSDNoise
     using System.ComponentModel;
     using System.Linq;
     using Calculation;
-    using Calculation.UniversalProperty;
     using Chromatogram.Model;
     using Chromatogram.Model.Helpers;
     using CommonClasses;

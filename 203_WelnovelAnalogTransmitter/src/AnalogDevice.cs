@@ -3,11 +3,9 @@
 namespace Welnovel.AnalogTransmitter
     // ReSharper restore CheckNamespace
 {
-    using Exceptions;
 
     using Helpers;
 
-    using IO;
 
     using Panel.Common.Helpers;
     using Panel.Common.Primitives.Helpers;

@@ -3,7 +3,6 @@
 namespace Welnovel.AnalogTransmitter
 // ReSharper restore CheckNamespace
 {
-    using IO;
 
     using System;
     using System.Xml.Serialization;

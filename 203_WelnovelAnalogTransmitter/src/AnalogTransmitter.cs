@@ -2,7 +2,6 @@ namespace Welnovel.AnalogTransmitter
 {
     using Helpers;
 
-    using IO;
 
     using Panel.Common.Helpers;
     using Panel.Common.Primitives.Helpers;

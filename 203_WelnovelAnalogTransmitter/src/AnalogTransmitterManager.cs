@@ -1,10 +1,8 @@
 namespace Welnovel.AnalogTransmitter
 {
     using Helpers;
-    using IO;
 
     using Panel.Common.Helpers;
-    using Panel.Common.Primitives.ArgumentParsers;
     using Panel.Common.Primitives.Helpers;
 
     using System.ComponentModel;

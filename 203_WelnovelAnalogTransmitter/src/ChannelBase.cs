@@ -3,7 +3,6 @@ namespace Welnovel.AnalogTransmitter
     using DataProvider;
     using DataProvider.Helpers;
 
-    using IO;
 
     using Panel.Plugin.Common;
 

@@ -6,7 +6,6 @@ namespace Welnovel.AnalogTransmitter
 
     using Helpers;
 
-    using IO;
 
     using Panel.Common.Helpers;
     using Panel.Common.Primitives.Helpers;

@@ -98,9 +98,9 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             if (settings == null || param == null)
                 return null;
 
-            // Only chromatograms that already have peaks are loaded here; Calculate later reloads
-            // the same groups with LoadOptions.Normal for export.
-            var load = base.LoadChromatograms(param, ((ExportMiddleToEnergySettings)settings).GroupsInfo, CommonClasses.LoadOptions.HasPeaks);
+            // The chromatograms of the groups are loaded here; Calculate later reloads
+            // the same groups with LoadOptions.Full for export.
+            var load = base.LoadChromatograms(param, ((ExportMiddleToEnergySettings)settings).GroupsInfo, CommonClasses.LoadOptions.Full);
             base.State = Resources.ExportMiddleToEnergyExtension_PlannerCalc_Загрузка_завершена;
             
             // Abort is checked after loading, because loading is the slow step and a cancelled run
@@ -164,9 +164,9 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             bool first = true;
             foreach (var cromatogram in chromatograms)
             {
-                // Every chromatogram is marked Unknown so that GetParallelPeaks with Unknown in
+                // Every chromatogram is marked Analysis so that GetParallelPeaks with Analysis in
                 // ToReportLineClassic finds them all.
-                cromatogram.Purpose = Chromatogram.Model.ChromatogramPurpose.Unknown;
+                cromatogram.Purpose = Chromatogram.Model.ChromatogramPurpose.Analysis;
                 var chennels =
                     cromatogram.Channels.Where(
                         a => a.IsIntegrable && !a.IsMsdChannel() && !a.IsPDAChannel());
@@ -301,7 +301,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                 yield return new ClassicPeak()
                     {
                         Peak = resultPeak,
-                        PeaksTuple = resultPeak.Peak.GetParallelPeaks(Chromatogram.Model.ChromatogramPurpose.Unknown, resultPeak.Channel, package),
+                        PeaksTuple = resultPeak.Peak.GetParallelPeaks(Chromatogram.Model.ChromatogramPurpose.Analysis, resultPeak.Channel, package),
                     };
             }
         }
@@ -464,7 +464,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             // The result is a MiddleResult, not a ChromatogramPackage, so this cast gives null.
             Package = middleResult.Result as Chromatogram.Model.ChromatogramPackage;
 
-            List<Chromatogram.Model.Chromatogram> chromatograms = base.LoadChromatograms(param, ((ExportMiddleToEnergySettings)Settings).GroupsInfo, CommonClasses.LoadOptions.Normal).Chromatograms.ToList();
+            List<Chromatogram.Model.Chromatogram> chromatograms = base.LoadChromatograms(param, ((ExportMiddleToEnergySettings)Settings).GroupsInfo, CommonClasses.LoadOptions.Full).Chromatograms.ToList();
 
             var item = (MiddleResult)middleResult.Result;
 

@@ -98,10 +98,10 @@ namespace Welnovel.Panel.TaskManager
 				    };
 			        _methodStorage[keyPath] = blankMethodSet;
 					break;
-				case SampleInfoChromatogramPurpose.Template:
-				case SampleInfoChromatogramPurpose.Test:
-				case SampleInfoChromatogramPurpose.Sample:
-				case SampleInfoChromatogramPurpose.Blank:
+				case SampleInfoChromatogramPurpose.Analysis:
+				case SampleInfoChromatogramPurpose.ReferenceMixture:
+				case SampleInfoChromatogramPurpose.Baseline:
+				case SampleInfoChromatogramPurpose.Idle:
 					break;
 				default:
 					throw new ArgumentOutOfRangeException();
@@ -147,7 +147,7 @@ namespace Welnovel.Panel.TaskManager
 
 				// A GUID suffix keeps each prepared copy unique, e.g. Method_3f2a...chrx.
 				var toSave = string.Format(_schedulerFileNamePattern, Path.GetFileNameWithoutExtension(method), Guid.NewGuid().ToString("N"));
-                ChromatogramPackageSerializer.Serialize(finalMethod, toSave, DataFormat.Zip);
+                ChromatogramPackageSerializer.Serialize(finalMethod, toSave, DataFormat.Proprietary);
 
 		        // Cleared only after a calibration sample is saved, so later samples reuse this
 		        // cycle's calibration.

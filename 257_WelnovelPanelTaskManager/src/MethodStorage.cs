@@ -1,6 +1,7 @@
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 
 namespace Welnovel.Panel.TaskManager
 {

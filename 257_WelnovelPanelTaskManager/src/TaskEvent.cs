@@ -116,7 +116,7 @@ namespace Welnovel.Panel.TaskManager
 
 		public void Reset()
 		{
-			Status = IsActive ? EventStatus.Ready : EventStatus.Inactive;
+			Status = IsActive ? EventStatus.Waiting : EventStatus.Disabled;
 		}
 
 		[XmlIgnore]

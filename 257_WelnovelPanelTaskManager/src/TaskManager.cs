@@ -27,6 +27,8 @@ using Welnovel.Panel.Periphery.Common;
 using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 using Welnovel.Panel.Scheduler.Log;
 using Welnovel.Panel.TaskManager.Helpers;
+using MethodHelper = Welnovel.Panel.TaskManager.Helpers.MethodHelper;
+using Process = System.Diagnostics.Process;
 using Welnovel.Panel.TaskManager.Properties;
 using IPauseablePeripheryPlugin = Welnovel.Panel.Periphery.Common.IPauseablePeripheryPlugin;
 
@@ -537,7 +539,7 @@ namespace Welnovel.Panel.TaskManager
                 {
                 var powerSupport = _instrument as IPowerSupport;
                 if (powerSupport != null)
-                    powerSupport.SwitchOff();
+                    powerSupport.SwitchOff(false);
                 var instrumentWithDetector = _instrument as IMsdSupport;
                 if (instrumentWithDetector != null)
                     {
@@ -714,7 +716,7 @@ namespace Welnovel.Panel.TaskManager
             // picks the event at the same position as the old selection, or the first event.
             var newSelected = Events.FirstOrDefault(e => e.Name == oldSelected.Name) ?? Events.First();
             newSelected.IsSelected = true;
-            Plugin.SetState(newSelected.PluginSettings);
+            Plugin.SetState(newSelected.PluginSettings, false);
             }
         private void StoreCurrentEvent()
             {
@@ -940,13 +942,13 @@ namespace Welnovel.Panel.TaskManager
             {
             // A UV calibration sample detaches and locks every processor, so that run produces no
             // analysis through this scheduler.
-            if (Equals(sampleInfo.ChromatogramPurpose, SampleInfoChromatogramPurpose.UvCalibration))
+            if (Equals(sampleInfo.ChromatogramPurpose, SampleInfoChromatogramPurpose.Idle))
                 {
                 _analysisProcessorManager.Processors.ProcessAll(p =>
                     {
                     p.Scheduler = null;
                     p.IsLocked = true;
-                    p.ChannelsSelectionPriority = ChannelsSelectionPriority.Disabled;
+                    p.ChannelsSelectionPriority = ChannelsSelectionPriority.Session;
                     p.AnalysisPackage = null;
                     });
                 return;
@@ -963,7 +965,7 @@ namespace Welnovel.Panel.TaskManager
             _sampleInfos[startChannel] = sampleInfo;
             proc.Project = sampleInfo.Project;
             proc.IsLocked = false;
-            proc.ChannelsSelectionPriority = ChannelsSelectionPriority.Current;
+            proc.ChannelsSelectionPriority = ChannelsSelectionPriority.Scheduler;
             proc.AnalysisPackage = new SamplePackage
                 {
                     SampleInfo = ((SampleInfo)sampleInfo).ToAnalysisSampleInfo()
@@ -980,7 +982,7 @@ namespace Welnovel.Panel.TaskManager
                     {
                         p.Scheduler = null;
                         p.IsLocked = true;
-                        p.ChannelsSelectionPriority = ChannelsSelectionPriority.Disabled;
+                        p.ChannelsSelectionPriority = ChannelsSelectionPriority.Session;
                         p.AnalysisPackage = null;
                         });
                 }
@@ -992,7 +994,7 @@ namespace Welnovel.Panel.TaskManager
                     {
                     p.Scheduler = this;
                     p.IsLocked = false;
-                    p.ChannelsSelectionPriority = ChannelsSelectionPriority.Disabled;
+                    p.ChannelsSelectionPriority = ChannelsSelectionPriority.Session;
                     });
                 }
             }

@@ -130,7 +130,7 @@ namespace Welnovel.Panel.TaskManager
         {
             switch (entry.Type)
             {
-                case PeripheryLogMessageType.Debug:
+                case PeripheryLogMessageType.Info:
                     _logWriter.Value.Info(entry.Message);
                     PanelLog.InfoMessage(entry.Message);
                     break;
@@ -143,7 +143,7 @@ namespace Welnovel.Panel.TaskManager
                     TaskManagerAudit.Error(entry.Message);
                     PanelLog.InfoMessage(entry.Message);
                     break;
-                case PeripheryLogMessageType.Warn:
+                case PeripheryLogMessageType.Warning:
                     _logWriter.Value.Warn(entry.Message);
                     PanelLog.InfoMessage(entry.Message);
                     break;

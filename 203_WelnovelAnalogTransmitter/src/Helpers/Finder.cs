@@ -11,8 +11,6 @@ namespace Welnovel.AnalogTransmitter.Helpers
 {
    
 
-    public delegate void FindDeviceEventHandler(object sender, Moxa device);
-
     public class Finder
     {
         /// <summary>

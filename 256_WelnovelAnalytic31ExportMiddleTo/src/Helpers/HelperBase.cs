@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
-using System.Data.SQLite;
+using Microsoft.Data.Sqlite;
 using System.Windows;
 
 namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
@@ -496,7 +496,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
     /// </summary>
     public class LiteDbConnection
     {
-        private SQLiteConnection _connection;
+        private SqliteConnection _connection;
 
         public LiteDbConnection()
         {
@@ -550,8 +550,8 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
         public string ConnectionString(string fileName)
         {
             // The file name is placed straight into the connection string, for example "db.sqlite"
-            // gives "Data Source=db.sqlite; Version=3;".
-            string connection = $"Data Source={fileName}; Version=3;";
+            // gives "Data Source=db.sqlite;".
+            string connection = $"Data Source={fileName};";
             return connection;
         }
 
@@ -559,9 +559,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
         {
             try
             {
-                // The second argument tells the SQLite provider to parse the string as-is, without
-                // its usual connection-string pool lookup.
-                _connection = new SQLiteConnection(ConnectionString(fileName), true);
+                _connection = new SqliteConnection(ConnectionString(fileName));
                 _connection.Open();
                 return true;
             }
@@ -601,11 +599,11 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
 
 
         //Получить ридер
-        public SQLiteDataReader GetReader(string commandText)
+        public SqliteDataReader GetReader(string commandText)
         {
             // The command is not disposed here; the caller owns the returned reader and must
             // dispose it.
-            SQLiteCommand command = _connection.CreateCommand();
+            SqliteCommand command = _connection.CreateCommand();
             command.CommandText = commandText;
             return command.ExecuteReader();
         }
@@ -613,7 +611,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
         public IEnumerable<string> GetStringCollection(string query, string value)
         {
             List<string> collection = new List<string>();
-            using (SQLiteDataReader reader = GetReader(query))
+            using (SqliteDataReader reader = GetReader(query))
             {
                 while (reader.Read())
                 {
@@ -628,7 +626,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
         public IEnumerable<KeyValuePair<int, string>> GetPairCollection(string query, string keyName, string valueName)
         {
             List<KeyValuePair<int, string>> collection = new List<KeyValuePair<int, string>>();
-            using (SQLiteDataReader reader = GetReader(query))
+            using (SqliteDataReader reader = GetReader(query))
             {
                 while (reader.Read())
                 {
@@ -643,12 +641,13 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
 
         public void NonExecuteQuery(string commandText)
         {
-            using (SQLiteCommand command = new SQLiteCommand(_connection))
+            using (SqliteCommand command = _connection.CreateCommand())
             {
                 // Wraps the single command in a transaction. If it throws, the transaction is
                 // disposed without a commit and so rolled back.
                 using (var tran = _connection.BeginTransaction())
                 {
+                    command.Transaction = tran;
                     command.CommandText = commandText;
                     command.ExecuteNonQuery();
                     tran.Commit();
@@ -659,7 +658,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
         public ObservableCollection<int> GetIdCollection(string query, string value)
         {
             ObservableCollection<int> collection = new ObservableCollection<int>();
-            using (SQLiteDataReader reader = GetReader(query))
+            using (SqliteDataReader reader = GetReader(query))
             {
                 while (reader.Read())
                 {

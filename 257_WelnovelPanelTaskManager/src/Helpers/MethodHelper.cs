@@ -46,7 +46,7 @@ namespace Welnovel.Panel.TaskManager.Helpers
 
                 return ChromatogramPackageSerializer.Deserialize(
                                 methodFileName,
-                                ChromatogramPackageDepth.Method
+                                ChromatogramPackageDepth.MainChromatogram
                             );
             }
             catch (Exception e)

@@ -23,7 +23,7 @@ namespace Welnovel.Panel.TaskManager.Helpers
                 try
                 {
                     // A missing or empty file name gives an empty package without retrying.
-                    source = string.IsNullOrEmpty(fileName) || !File.Exists(fileName) ? new ChromatogramPackage() : ChromatogramPackageSerializer.Deserialize(fileName, ChromatogramPackageDepth.Method);
+                    source = string.IsNullOrEmpty(fileName) || !File.Exists(fileName) ? new ChromatogramPackage() : ChromatogramPackageSerializer.Deserialize(fileName, ChromatogramPackageDepth.MainChromatogram);
 
                     //на время работы Recorder'a пакеты хромотограмм могут быть неполными, это нормально.
                     if (source.Chromatogram.Extras.GetExtraValue("InRecord", false))

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 
 using Welnovel.AnalogTransmitter.DataProvider.Helpers;
 using Welnovel.Panel.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.AnalogTransmitter.DataProvider.Helpers.NotifyPropertyChanged;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.GlobalError.Storage;
 

@@ -3,6 +3,7 @@ using System.Xml.Serialization;
 
 using Welnovel.AnalogTransmitter.DataProvider.Helpers;
 using Welnovel.Panel.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.AnalogTransmitter.DataProvider.Helpers.NotifyPropertyChanged;
 
 namespace Welnovel.AnalogTransmitter.DigitalInputPlugins.GlobalError
 {
