@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 
 
 using Welnovel.PeripheryPlugin.Common;
@@ -223,6 +223,18 @@ namespace Welnovel.Periphery.ASCommon
         }
 
         #endregion
+
+        // The classic machine has none of these instructions of the modern one.
+        public void MoveCassete(UInt16[] positions) { throw new NotSupportedException(); }
+        public void TopWashingMoveCassete(UInt16[] positions) { throw new NotSupportedException(); }
+        public void StartTimer(Byte num, Double time) { throw new NotSupportedException(); }
+        public void WaitEndTimer(Byte num) { throw new NotSupportedException(); }
+        public void StartStopwatch(Int32 num) { throw new NotSupportedException(); }
+        public void FinishStopwatch(Int32 num) { throw new NotSupportedException(); }
+        public void SmartWait(Double time) { throw new NotSupportedException(); }
+        public void GetFreeVial() { throw new NotSupportedException(); }
+        public void MoveToLoadPosition(UInt16 position) { throw new NotSupportedException(); }
+        public void CheckVialPosition(UInt16 position) { throw new NotSupportedException(); }
 
         public void MoveCassete(UInt16 position, PositionPurpose? purpose = null)
         {

@@ -11,7 +11,6 @@ using Welnovel.Periphery.ASCommon.Properties;
 using Welnovel.PeripheryPlugin.Common;
 
 using System.Collections.ObjectModel;
-using Welnovel.Periphery.Compilers;
 
 namespace Welnovel.Periphery.ASCommon
 {

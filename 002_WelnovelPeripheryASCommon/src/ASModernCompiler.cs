@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using Welnovel.Periphery.Compilers;
 
 namespace Welnovel.Periphery.ASCommon
@@ -176,6 +176,14 @@ namespace Welnovel.Periphery.ASCommon
         {
 
         }
+
+        // The modern machine has no cassette cycle, stopwatch or state-wait instruction.
+        public void MoveCassete(ushort[] positions) { throw new NotSupportedException(); }
+        public void TopWashingMoveCassete(ushort[] positions) { throw new NotSupportedException(); }
+        public void StartStopwatch(int num) { throw new NotSupportedException(); }
+        public void FinishStopwatch(int num) { throw new NotSupportedException(); }
+        public void SmartWait(double time) { throw new NotSupportedException(); }
+        public void WaitOnNewState(double delay) { throw new NotSupportedException(); }
 
         public void MoveCassete(ushort position, PositionPurpose? purpose = default)
         {

@@ -279,13 +279,13 @@ namespace Welnovel.Periphery.ASCommon
             AddSamplingTypeRule(parameters, "SamplingType", () => parameters.SamplingType);
 
             AddLimitRule(parameters, "EvaporatorDepth",
-                         ParameterInfoStates.MaxValue, value => Utils.IsSame(value, Config.MaxEvaporatorDepth),
+                         ParameterInfoStates.Maximum, value => Utils.IsSame(value, Config.MaxEvaporatorDepth),
                          () => Config.IsInvalid,
                          () =>
                          Resources.BaseASMethod_AddDefaultLimitRules_ВНИМАНИЕ____Это_максимальное_значение_глубины);
 
             AddLimitRule(parameters, "EvaporatorDepth",
-                         ParameterInfoStates.MinValue, value => Utils.IsSame(value, Config.MinEvaporatorDepth),
+                         ParameterInfoStates.Minimum, value => Utils.IsSame(value, Config.MinEvaporatorDepth),
                          () => Config.IsInvalid,
                          () =>
                          Resources.BaseASMethod_AddDefaultLimitRules_Минимальное__безопасное__значение_глубины);
@@ -295,12 +295,12 @@ namespace Welnovel.Periphery.ASCommon
                           () => Config.MaxVialDepth,
                           () => Config.IsInvalid);
             AddLimitRule(parameters, "VialDepth",
-                         ParameterInfoStates.MaxValue, value => Utils.IsSame(value, Config.MaxVialDepth),
+                         ParameterInfoStates.Maximum, value => Utils.IsSame(value, Config.MaxVialDepth),
                          () => Config.IsInvalid,
                          () =>
                          Resources.BaseASMethod_AddDefaultLimitRules_ВНИМАНИЕ____Это_максимальное_значение_глубины);
             AddLimitRule(parameters, "VialDepth",
-                         ParameterInfoStates.MinValue, value => Utils.IsSame(value, Config.MinVialDepth),
+                         ParameterInfoStates.Minimum, value => Utils.IsSame(value, Config.MinVialDepth),
                          () => Config.IsInvalid,
                          () =>
                          Resources.BaseASMethod_AddDefaultLimitRules_Минимальное__безопасное__значение_глубины);

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows;
+using Welnovel.PeripheryPlugin.Common;
 
 namespace Welnovel.Periphery.ASCommon
 {

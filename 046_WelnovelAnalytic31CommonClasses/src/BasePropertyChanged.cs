@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
@@ -77,7 +78,7 @@ namespace Welnovel.Analytic31.CommonClasses
         }
 
         [Localizable(false)]
-        protected bool SetProperty<T>(ref T field, T value, String propertyName)
+        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] String propertyName = null)
         {
             // Returns false without notifying when the value is unchanged, so callers can use the
             // result to skip dependent work.

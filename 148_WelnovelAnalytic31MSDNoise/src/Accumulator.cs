@@ -143,7 +143,7 @@ namespace Welnovel.Analytic31.MSDNoise
             {
                 if (value is Double == false)
                 {
-                    throw new ArgumentException(LocalStrings.ArgumentTypeMismatch);
+                    throw new ArgumentException(Properties.Resources.LocalStrings_ArgumentTypeMismatch_Type_mismatch_);
                 }
 
                 Add((Double)value);
@@ -187,7 +187,7 @@ namespace Welnovel.Analytic31.MSDNoise
             // and deviation sum 8-(6-3)(6-4) = 2. That matches the pair 2, 4.
             if (_count <= 0)
             {
-                throw new InvalidOperationException(LocalStrings.InvalidOperationAccumulatorEmpty);
+                throw new InvalidOperationException(Properties.Resources.LocalStrings_InvalidOperationAccumulatorEmpty_The_operation_could_not_be_performed_because_the_accumulator_is_empty_);
             }
 
             _sum -= value;
@@ -229,7 +229,7 @@ namespace Welnovel.Analytic31.MSDNoise
             {
                 if (value is Double == false)
                 {
-                    throw new ArgumentException(LocalStrings.ArgumentTypeMismatch);
+                    throw new ArgumentException(Properties.Resources.LocalStrings_ArgumentTypeMismatch_Type_mismatch_);
                 }
 
                 Remove((Double)value);
@@ -287,7 +287,7 @@ namespace Welnovel.Analytic31.MSDNoise
             {
                 if (_count <= 0)
                 {
-                    throw new InvalidOperationException(LocalStrings.InvalidOperationAccumulatorEmpty);
+                    throw new InvalidOperationException(Properties.Resources.LocalStrings_InvalidOperationAccumulatorEmpty_The_operation_could_not_be_performed_because_the_accumulator_is_empty_);
                 }
 
                 return _mean;
@@ -305,7 +305,7 @@ namespace Welnovel.Analytic31.MSDNoise
             {
                 if (_count <= 0)
                 {
-                    throw new InvalidOperationException(LocalStrings.InvalidOperationAccumulatorEmpty);
+                    throw new InvalidOperationException(Properties.Resources.LocalStrings_InvalidOperationAccumulatorEmpty_The_operation_could_not_be_performed_because_the_accumulator_is_empty_);
                 }
 
                 // This is the mean of the squares, not the square of the mean: values 2 and 4 give
@@ -325,7 +325,7 @@ namespace Welnovel.Analytic31.MSDNoise
             {
                 if (_count <= 0)
                 {
-                    throw new InvalidOperationException(LocalStrings.InvalidOperationAccumulatorEmpty);
+                    throw new InvalidOperationException(Properties.Resources.LocalStrings_InvalidOperationAccumulatorEmpty_The_operation_could_not_be_performed_because_the_accumulator_is_empty_);
                 }
 
                 // This is sample variance with n-1 as the divisor. With one value it is 0/0, so
@@ -356,7 +356,7 @@ namespace Welnovel.Analytic31.MSDNoise
             {
                 if (_count <= 0)
                 {
-                    throw new InvalidOperationException(LocalStrings.InvalidOperationAccumulatorEmpty);
+                    throw new InvalidOperationException(Properties.Resources.LocalStrings_InvalidOperationAccumulatorEmpty_The_operation_could_not_be_performed_because_the_accumulator_is_empty_);
                 }
 
                 // The standard error is Sigma over the square root of the count; Sigma 2 with 4

@@ -3,9 +3,11 @@ namespace Welnovel.Analytic31.MSDNoise
     using System;
     using System.Linq;
     using Calculation.Classes;
+    using UserControls.Classes;
     using DataProcess;
     using MSDNoise.Properties;
     using A4MSD.Data;
+    using StoreUtils = A4MSD.Data.StoreUtils;
     using Chromatogram.Model;
     using Chromatogram.Model.Helpers;
     using CommonClasses;
@@ -132,7 +134,7 @@ namespace Welnovel.Analytic31.MSDNoise
                     }
                     else
                     {
-                        var cx = LoadChromatogram(r.Provider, LoadOptions.LoadData);
+                        var cx = LoadChromatogram(r.Provider, LoadOptions.Full);
 
                         if (cx != null)
                         {

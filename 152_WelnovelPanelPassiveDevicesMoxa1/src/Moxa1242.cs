@@ -11,6 +11,7 @@ namespace Welnovel.Panel.PassiveDevices.Moxa1242
     using Panel.Common.ParamsModelPresenter;
     using Panel.Common.Primitives.Helpers;
     using PassiveDevices.Common;
+    using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 
     /// <summary>
     /// Exposes the four analog inputs of one module as instrument parameters. Labels, visibility,
@@ -35,7 +36,7 @@ namespace Welnovel.Panel.PassiveDevices.Moxa1242
         public Moxa1242(string connectionId)
         {
             _connectionId = connectionId;
-            _moxaDevice = HybridDevice.Create(MoxaType.ioMoxa1242, 4, 4);
+            _moxaDevice = HybridDevice.Create(MoxaType.E1242, 4, 4);
 
             // Channels[0] to Channels[3] are indexed below, so this array must hold at least four
             // analog channels.
@@ -191,25 +192,25 @@ namespace Welnovel.Panel.PassiveDevices.Moxa1242
         [AllowableParameter(Alias = Channel0InputAnalogRangePropertyName)]
         public int[] Channel0AllowableRange
         {
-            get { return new[] { (int)InputAnalogRange.Range_4_20mA, (int)InputAnalogRange.Range_0_20mA, (int)InputAnalogRange.Range_0_1_55V }; }
+            get { return new[] { (int)InputAnalogRange.mA420, (int)InputAnalogRange.mA020, (int)InputAnalogRange.Unknown3 }; }
         }
 
         [AllowableParameter(Alias = Channel1InputAnalogRangePropertyName)]
         public int[] Channel1AllowableRange
         {
-            get { return new[] { (int)InputAnalogRange.Range_4_20mA, (int)InputAnalogRange.Range_0_20mA, (int)InputAnalogRange.Range_0_1_55V }; }
+            get { return new[] { (int)InputAnalogRange.mA420, (int)InputAnalogRange.mA020, (int)InputAnalogRange.Unknown3 }; }
         }
 
         [AllowableParameter(Alias = Channel2InputAnalogRangePropertyName)]
         public int[] Channel2AllowableRange
         {
-            get { return new[] { (int)InputAnalogRange.Range_4_20mA, (int)InputAnalogRange.Range_0_20mA, (int)InputAnalogRange.Range_0_1_55V }; }
+            get { return new[] { (int)InputAnalogRange.mA420, (int)InputAnalogRange.mA020, (int)InputAnalogRange.Unknown3 }; }
         }
 
         [AllowableParameter(Alias = Channel3InputAnalogRangePropertyName)]
         public int[] Channel3AllowableRange
         {
-            get { return new[] { (int)InputAnalogRange.Range_4_20mA, (int)InputAnalogRange.Range_0_20mA, (int)InputAnalogRange.Range_0_1_55V }; }
+            get { return new[] { (int)InputAnalogRange.mA420, (int)InputAnalogRange.mA020, (int)InputAnalogRange.Unknown3 }; }
         }
 
         public const string Channel0AminPropertyName = "Channel0Amin";
@@ -537,18 +538,18 @@ namespace Welnovel.Panel.PassiveDevices.Moxa1242
             switch (range)
             {
                 // A closed or unknown input always reads 0, whatever the limits.
-                case InputAnalogRange.Range_Closed:
-                case InputAnalogRange.Range_Unknown:
+                case InputAnalogRange.Closed:
+                case InputAnalogRange.Unknown0:
                     return 0;
-                case InputAnalogRange.Range_4_20mA:
+                case InputAnalogRange.mA420:
                     minI = 4;
                     maxI = 20;
                     break;
-                case InputAnalogRange.Range_0_20mA:
+                case InputAnalogRange.mA020:
                     minI = 0;
                     maxI = 20;
                     break;
-                case InputAnalogRange.Range_0_1_55V:
+                case InputAnalogRange.Unknown3:
                     minI = 4;
                     maxI = 20;
                     break;

@@ -17,7 +17,8 @@ namespace Welnovel.Panel.Manager
     /// </summary>
     internal class ProfileManager : IDisposable
     {
-        private static readonly string ProfilesFolder = Path.Combine(
+        // The "ProfilesFolder" app setting, when given, takes the place of the Panel's own folder.
+        private static readonly string ProfilesFolder = System.Configuration.ConfigurationManager.AppSettings["ProfilesFolder"] ?? Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                     "Welnovel",
                     "Welnovel.Panel.UI",

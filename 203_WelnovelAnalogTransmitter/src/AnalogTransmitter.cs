@@ -5,6 +5,7 @@ namespace Welnovel.AnalogTransmitter
 
     using Panel.Common.Helpers;
     using Panel.Common.Primitives.Helpers;
+    using MessageHelper = Welnovel.AnalogTransmitter.Helpers.MessageHelper;
 
     using System;
     using System.Collections.ObjectModel;

@@ -4,6 +4,7 @@ namespace Welnovel.AnalogTransmitter
 
     using Panel.Common.Helpers;
     using Panel.Common.Primitives.Helpers;
+    using Serializer = Welnovel.AnalogTransmitter.Helpers.Serializer;
 
     using System.ComponentModel;
     using System.IO;

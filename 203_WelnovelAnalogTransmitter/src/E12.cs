@@ -32,7 +32,7 @@ namespace Welnovel.AnalogTransmitter
         /// Counts are supplied as delegates so they are re-evaluated on each call and follow
         /// channel additions made after construction.
         /// </summary>
-        protected internal E12(Func<byte> diCountGetter, Func<byte> doCoungGetter, Func<byte> aiCountGetter, Func<byte> aoCountGetter)
+        protected internal E12(Func<byte> diCountGetter, Func<byte> doCoungGetter, Func<byte> aiCountGetter = null, Func<byte> aoCountGetter = null)
         {
             _diCountGetter = diCountGetter ?? _diCountGetter;
             _doCountGetter = doCoungGetter ?? _doCountGetter;

@@ -13,7 +13,9 @@ namespace Welnovel.AnalogTransmitter
         mA420, 
         mA020, 
         Unknown3,
-        mA420BurnOut
+        mA420BurnOut,
+        // an input switched off on the module (152 Moxa1242 reads it as 0)
+        Closed
     }
 
 }

@@ -41,14 +41,14 @@ namespace Welnovel.AnalogTransmitter
 
             // Bytes arrive high byte first, so they are reversed before BitConverter on a
             // little-endian host: bytes 0x12,0x34 give 0x1234.
-            var r = BitConverter.ToUInt16(buf.Reverse().ToArray(), 0);
+            var r = BitConverter.ToUInt16(Enumerable.Reverse(buf).ToArray(), 0);
             return r;
         }
 
         public static void WriteUShort(this Stream stream, ushort value)
         {
             var buf = BitConverter.GetBytes(value);
-            var nb = buf.Reverse().ToArray();
+            var nb = Enumerable.Reverse(buf).ToArray();
             stream.Write(nb, 0, nb.Length);
         }
 

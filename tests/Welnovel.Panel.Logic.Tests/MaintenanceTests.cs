@@ -40,6 +40,9 @@ namespace Welnovel.Panel.Logic.Tests
             finally
             {
                 File.Delete(fileName);
+                foreach (var folder in new[] { Path.GetDirectoryName(fileName), EventsLogger.GetLogFolder() })
+                    if (Directory.Exists(folder) && !Directory.EnumerateFileSystemEntries(folder).Any())
+                        Directory.Delete(folder);
             }
         }
     }

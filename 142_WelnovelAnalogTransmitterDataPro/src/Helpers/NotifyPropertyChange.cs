@@ -115,6 +115,16 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Helpers
             return true;
         }
 
+        /// <summary>
+        /// The same with the property named by a lambda (() => Name).
+        /// </summary>
+        protected bool SetProperty<T>(ref T value, T newValue, System.Linq.Expressions.Expression<Func<object>> property)
+        {
+            var body = property.Body as System.Linq.Expressions.UnaryExpression;
+            var member = (System.Linq.Expressions.MemberExpression)(body != null ? body.Operand : property.Body);
+            return SetProperty(ref value, newValue, member.Member.Name);
+        }
+
         public void BeginInit(object oldValue = null)
         {
             _isInitInProgress = true;

@@ -43,6 +43,16 @@ namespace Welnovel.AnalogTransmitter.Helpers
             return true;
         }
 
+        /// <summary>
+        /// The same with the property named by a lambda (() => Name).
+        /// </summary>
+        protected Boolean SetProperty<T>(ref T value, T newValue, System.Linq.Expressions.Expression<Func<object>> property)
+        {
+            var body = property.Body as System.Linq.Expressions.UnaryExpression;
+            var member = (System.Linq.Expressions.MemberExpression)(body != null ? body.Operand : property.Body);
+            return SetProperty(ref value, newValue, member.Member.Name);
+        }
+
         private Boolean _isInitInProgress;
 
         public void BeginInit()

@@ -73,7 +73,7 @@ namespace Welnovel.AnalogTransmitter.DigitalInputPlugins.Command
                 {
                     // A null result leaves the processor with no settings, and SetInputValue would
                     // then throw.
-                    CommandSettings = value.DeserializeFromString<CommandSettings>();
+                    CommandSettings = Welnovel.Panel.Common.Primitives.Helpers.Serializer.DeserializeFromString<CommandSettings>(value);
                 }
                 catch (Exception)
                 {

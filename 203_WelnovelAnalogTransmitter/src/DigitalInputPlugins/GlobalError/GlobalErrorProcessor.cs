@@ -19,7 +19,7 @@ namespace Welnovel.AnalogTransmitter.DigitalInputPlugins.GlobalError
         {
             GlobalErrorsBus bus = GlobalErrorsBuses.Instance.Get(channel);
             if (bus != null)
-                bus.SetBits(GlobalErrorOwner.HardwareDevice, (uint)bit, value);
+                bus.SetBits(GlobalErrorOwner.AnalogTransmitter, (uint)bit, value);
         }
 
         public static event Action NeedUpdateValue;
@@ -118,7 +118,7 @@ namespace Welnovel.AnalogTransmitter.DigitalInputPlugins.GlobalError
                 {
                     // Copies fields into the existing settings object instead of replacing it, so
                     // the UI binding and event subscription stay in place.
-                    var settings = value.DeserializeFromString<GlobalErrorSettings>();
+                    var settings = Welnovel.Panel.Common.Primitives.Helpers.Serializer.DeserializeFromString<GlobalErrorSettings>(value);
                     if (settings == null)
                         return;
                     GlobalErrorSettings.Bit = settings.Bit;
