@@ -278,13 +278,13 @@ namespace Welnovel.Periphery.ASCommon
             AddTypeWashingRule(parameters, "TypeWashing", () => parameters.TypeWashing);
             AddSamplingTypeRule(parameters, "SamplingType", () => parameters.SamplingType);
 
-            AddLimitRule(parameters, "EvaporatorDepth",
+            AddLimitRule<double>(parameters, "EvaporatorDepth",
                          ParameterInfoStates.Maximum, value => Utils.IsSame(value, Config.MaxEvaporatorDepth),
                          () => Config.IsInvalid,
                          () =>
                          Resources.BaseASMethod_AddDefaultLimitRules_ВНИМАНИЕ____Это_максимальное_значение_глубины);
 
-            AddLimitRule(parameters, "EvaporatorDepth",
+            AddLimitRule<double>(parameters, "EvaporatorDepth",
                          ParameterInfoStates.Minimum, value => Utils.IsSame(value, Config.MinEvaporatorDepth),
                          () => Config.IsInvalid,
                          () =>
@@ -294,12 +294,12 @@ namespace Welnovel.Periphery.ASCommon
                           () => Config.MinVialDepth,
                           () => Config.MaxVialDepth,
                           () => Config.IsInvalid);
-            AddLimitRule(parameters, "VialDepth",
+            AddLimitRule<double>(parameters, "VialDepth",
                          ParameterInfoStates.Maximum, value => Utils.IsSame(value, Config.MaxVialDepth),
                          () => Config.IsInvalid,
                          () =>
                          Resources.BaseASMethod_AddDefaultLimitRules_ВНИМАНИЕ____Это_максимальное_значение_глубины);
-            AddLimitRule(parameters, "VialDepth",
+            AddLimitRule<double>(parameters, "VialDepth",
                          ParameterInfoStates.Minimum, value => Utils.IsSame(value, Config.MinVialDepth),
                          () => Config.IsInvalid,
                          () =>

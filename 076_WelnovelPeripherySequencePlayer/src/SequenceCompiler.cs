@@ -199,10 +199,10 @@ namespace Welnovel.Periphery.SequencePlayer
         {
             switch (position)
             {
-                case SensorPosition.Lower:
+                case SensorPosition.TouchVial:
                     MoveCarretBySteps(0, speed);
                     break;
-                case SensorPosition.Upper:
+                case SensorPosition.Up:
                     // -1 is the upper-sensor target; PauseSmart and StoreLast treat negative
                     // positions as carriage-up.
                     MoveCarretBySteps(-1, speed);
@@ -350,14 +350,14 @@ namespace Welnovel.Periphery.SequencePlayer
         }
 
         /// <summary>
-        /// Removes SetGoal markers and, under Unload, attaches to each carriage move after a
+        /// Removes SetGoal markers and, under MoveToCycleVial, attaches to each carriage move after a
         /// cassette move a chain of fallbacks. The chain tries each other vial of the set if the
         /// vial is absent.
         /// </summary>
         public ProgramElement[] FinishProgram()
         {
             var list = new List<ProgramElement>();
-            Goal goal = Goal.None;
+            Goal goal = Goal.Unknown;
             ProgramElement last = null;
             foreach (var pg in ProgramElements.ToArray())
             {
@@ -365,7 +365,7 @@ namespace Welnovel.Periphery.SequencePlayer
                     goal = (Goal)pg.Options;
                 else
                 {
-                    if (goal == Goal.Unload && pg.Command == ASCommands.MoveCarret
+                    if (goal == Goal.MoveToCycleVial && pg.Command == ASCommands.MoveCarret
                         && last != null && last.Command == ASCommands.MoveCassete)
                     {
                         var poss = last.OriginalOptions.GetPositions().ToList();

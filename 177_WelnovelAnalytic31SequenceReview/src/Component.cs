@@ -4,7 +4,6 @@ using Welnovel.A4MSD.ChannelBuilder.BuilderClasses;
 using Welnovel.A4MSD.Data;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.CalibrationFunc;
 using Peak = Welnovel.Chromatogram.Model.Peak;
 
 namespace Welnovel.Analytic31.SequenceReview

@@ -58,7 +58,7 @@ namespace Welnovel.Analytic31.SequenceReview
             // The returned list is discarded here; the plan file is read again below when
             // IsShowSequenceDetail is set.
             LoadDataForSequence();
-            LoadedResult result = LoadChromatograms(param, Settings.GroupsInfo, LoadOptions.None);
+            LoadedResult result = LoadChromatograms(param, Settings.GroupsInfo, LoadOptions.Full);
 
             // With IsShowSequenceDetail set, the runs named in the saved plan replace the chosen
             // runs entirely; the result of LoadChromatograms then only feeds the other branch.
@@ -99,8 +99,8 @@ namespace Welnovel.Analytic31.SequenceReview
                     ChromatogramPackage package = ChromatogramPackageSerializer
                         .Deserialize(
                             fileName,
-                            ChromatogramPackageDepth.Chromatogram | ChromatogramPackageDepth.Pointers |
-                            ChromatogramPackageDepth.OpticalData);
+                            ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties |
+                            ChromatogramPackageDepth.Peaks | ChromatogramPackageDepth.Samples);
 
                     string providerString = package.Chromatogram.Provider;
                     // The provider string is both the store selector and the key to its data, so
@@ -189,7 +189,7 @@ namespace Welnovel.Analytic31.SequenceReview
                                 RetTime = time,
                                 Height = peak.Calculation.Height,
                                 Area = peak.Calculation.Area,
-                                Function = PluginHelper.Convert(peak.CalibrationFunc),
+                                Function = (string)PluginHelper.Convert(peak.CalibrationFunc),
                                 Concentration = peak.Calculation.Concentration.Value,
                                 Unit = peak.Concentration.Unit,
                                 Asymmetry = peak.Calculation.Asymmetry,

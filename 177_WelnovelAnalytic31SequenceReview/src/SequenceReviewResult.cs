@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Welnovel.Analytic31.Calculation.Classes;
+using Welnovel.Analytic31.CommonClasses;
 
 namespace Welnovel.Analytic31.SequenceReview
 {

@@ -73,7 +73,7 @@ namespace Welnovel.Analytic31.SequenceReview
 
         public override SettingsType SettingsType
         {
-            get { return SettingsType.ТипыХроматограмм; }
+            get { return SettingsType.Chromatogram; }
         }
 
         public override string IdCalculation

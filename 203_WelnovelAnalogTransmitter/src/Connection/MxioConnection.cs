@@ -58,6 +58,12 @@ namespace Welnovel.AnalogTransmitter.Connection
             }
         }
 
+        /// <summary>
+        /// Modbus/TCP port of the module, 502 unless set otherwise (a module stand-in on loopback).
+        /// </summary>
+        [XmlIgnore]
+        public ushort Port { get; set; } = 502;
+
         public string Password
         {
             get { return _password; }
@@ -123,8 +129,8 @@ namespace Welnovel.AnalogTransmitter.Connection
                 if (IsConnected) Close();
                 if (Ip == null) return;
                 byte[] byteIP = Encoding.UTF8.GetBytes(Ip.ToString());
-                // Port 502 with a 1000 ms timeout; the address and password go in as UTF-8 bytes.
-                LastResult = MOXA_CSharp_MXIO.MXIO_CS.MXEIO_E1K_Connect(byteIP, 502, 1000, _connectionHandles, Encoding.UTF8.GetBytes(Password));
+                // Port (502) with a 1000 ms timeout; the address and password go in as UTF-8 bytes.
+                LastResult = MOXA_CSharp_MXIO.MXIO_CS.MXEIO_E1K_Connect(byteIP, Port, 1000, _connectionHandles, Encoding.UTF8.GetBytes(Password));
 
                 if (IsConnected)
                 {
