@@ -15,7 +15,9 @@ namespace Welnovel.Analytic31.CommonClasses
     {
         Info,
         Warning,
-        Error
+        Error,
+        Stopped,
+        Pending
     }
 
     public enum ChromatogramType

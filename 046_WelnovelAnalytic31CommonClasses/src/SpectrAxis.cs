@@ -10,6 +10,8 @@ namespace Welnovel.Analytic31.CommonClasses
         [Description("Масса")]
         Units,
         [Description("Процент интенсивности")]
-        Percent
+        Percent,
+        [Description("Время удерживания")]
+        RetentionTime
     }
 }

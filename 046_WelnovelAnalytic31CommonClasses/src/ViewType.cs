@@ -39,6 +39,8 @@ namespace Welnovel.Analytic31.CommonClasses
         [Description("Отчет")]
         Report,
         [Description("Расширение")]
-        Extensions
+        Extensions,
+        [Description("Выбранные каналы")]
+        SelectedChannels
     }
 }

@@ -56,8 +56,8 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 
         public VisibilityType VisibilityType
         {
-            // Always reports Hidden, whatever the config holds.
-            get { return VisibilityType.Hidden; }
+            // Always reports OnlyInAdminMode (hidden unless in admin mode), whatever the config holds.
+            get { return VisibilityType.OnlyInAdminMode; }
         } 
         #endregion ITabControl
 

@@ -112,7 +112,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
                 if (!(readOnly.Any() || (p.CanRead && p.CanWrite)) || !MethodHelper.GetBrowsable(p) || valueDescriptions.Any())
                     continue;
                 var valueType = MethodHelper.GetValueType(p);
-                if (valueType == ValueType.None)
+                if (valueType == ValueType.vNone)
                     continue;
                 var bind = new Binding(p.Name) { Source = stage };
                 FrameworkElement control;
@@ -127,12 +127,12 @@ namespace Welnovel.PeripheryPlugin.Common.UI
                 else
                     switch (valueType)
                     {
-                        case ValueType.Bool:
+                        case ValueType.vBool:
                             control = new CheckBox { HorizontalAlignment = HorizontalAlignment.Center };
                             control.SetBinding(ToggleButton.IsCheckedProperty, bind);
                             break;
 
-                        case ValueType.Enum:
+                        case ValueType.vEnum:
                             control = new Welnovel.Controls.Common.EnumComboBox();
                             var style = new Style(typeof(ComboBox));
                             style.BasedOn = Application.Current.TryFindResource("baseCombo") as Style;
@@ -145,7 +145,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
                             control.SetBinding(Selector.SelectedValueProperty, bind);
                             break;
 
-                        case ValueType.Int:
+                        case ValueType.vInt:
                             control = new Welnovel.Controls.Common.IntTextBox();
                             var style2 = new Style(typeof(TextBox));
                             style2.BasedOn = Application.Current.TryFindResource("baseTextBoxStyle") as Style;
@@ -153,7 +153,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
                             control.SetBinding(Welnovel.Controls.Common.DigitTextBox<int>.ValueProperty, bind);
                             break;
 
-                        case ValueType.IntList:
+                        case ValueType.vArray:
                             var valuesPropName = p.Name + "Values";
                             // An int list without a "<Name>Values" source is skipped entirely,
                             // with no label either.
@@ -169,7 +169,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
                             control.SetBinding(Welnovel.Controls.Common.UserControls.MultiSelectComboBox.SelectedValueProperty, bind2);
                             break;
 
-                        case ValueType.Double:
+                        case ValueType.vDouble:
                             control = new Welnovel.Controls.Common.DoubleTextBox();
                             var style1 = new Style(typeof(TextBox));
                             style1.BasedOn = Application.Current.TryFindResource("baseTextBoxStyle") as Style;

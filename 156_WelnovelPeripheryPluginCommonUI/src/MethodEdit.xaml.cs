@@ -13,7 +13,6 @@ using Welnovel.Controls.Common.DigitControls;
 using Welnovel.Panel.Peripheral.Common.UI;
 using Welnovel.Periphery.ASCommon;
 using MessageBox = System.Windows.MessageBox;
-using Properties = Welnovel.PeripheryPlugin.Common.UI.Properties.Resources;
 
 namespace Welnovel.PeripheryPlugin.Common.UI
 {
@@ -34,12 +33,12 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 			string defExt = ".mtd";
 
 			_saveFileDialog.DefaultExt = defExt;
-			_saveFileDialog.Filter = Properties.FilterFilesByExtension;
-			_saveFileDialog.Title = Properties.MethodEdit_CreateCommands_Сохранить;
+			_saveFileDialog.Filter = Properties.Resources.FilterFilesByExtension;
+			_saveFileDialog.Title = Properties.Resources.MethodEdit_CreateCommands_Сохранить;
 
 			_openFileDialog.DefaultExt = defExt;
-			_openFileDialog.Filter = Properties.FilterFilesByExtension;
-			_openFileDialog.Title = Properties.MethodEdit_CreateCommands_Загрузить;
+			_openFileDialog.Filter = Properties.Resources.FilterFilesByExtension;
+			_openFileDialog.Title = Properties.Resources.MethodEdit_CreateCommands_Загрузить;
 		}
 
 		public static readonly DependencyProperty MethodStorageProperty = DependencyProperty.Register(
@@ -75,7 +74,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 				obj => MethodStorage != null,
 				"AddInstrSmallIcon",
 				"AddInstrSmallDisabledIcon",
-				Properties.MethodEdit_CreateCommands_Добавить
+				Properties.Resources.MethodEdit_CreateCommands_Добавить
 				);
 
 			Remove = PluginCommand.CreatePluginCommand(
@@ -83,7 +82,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 				obj => MethodStorage != null,
 				"DeleteRowSmallIcon",
 				"DeleteRowSmallDisabledIcon",
-				Properties.MethodEdit_CreateCommands_Удалить
+				Properties.Resources.MethodEdit_CreateCommands_Удалить
 				);
 
 			Refresh = PluginCommand.CreatePluginCommand(
@@ -91,7 +90,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 				obj => MethodStorage != null,
 				"PanelRefreshIcon",
 				"PanelRefreshDisabledIcon",
-				Properties.MethodEdit_CreateCommands_Обновить
+				Properties.Resources.MethodEdit_CreateCommands_Обновить
 				);
 
 			Copy = PluginCommand.CreatePluginCommand(
@@ -99,7 +98,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 				obj => MethodStorage != null,
 				"PanelCopyIcon",
 				"PanelCopyDisabledIcon",
-				Properties.MethodEdit_CreateCommands_Копировать
+				Properties.Resources.MethodEdit_CreateCommands_Копировать
 				);
 
 			Paste = PluginCommand.CreatePluginCommand(
@@ -107,7 +106,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 				obj => MethodStorage != null,
 				"PanelPasteIcon",
 				"PanelPasteDisabledIcon",
-				Properties.MethodEdit_CreateCommands_Вставить
+				Properties.Resources.MethodEdit_CreateCommands_Вставить
 				);
 
 			Save = PluginCommand.CreatePluginCommand(
@@ -115,7 +114,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 				obj => MethodStorage != null,
 				"SaveRegimeIcon",
 				"SaveRegimeIcon",
-				Properties.MethodEdit_CreateCommands_Сохранить
+				Properties.Resources.MethodEdit_CreateCommands_Сохранить
 				);
 
 			Load = PluginCommand.CreatePluginCommand(
@@ -123,7 +122,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 				obj => MethodStorage != null,
 				"OpenRegimeIcon",
 				"OpenRegimeIcon",
-				Properties.MethodEdit_CreateCommands_Загрузить
+				Properties.Resources.MethodEdit_CreateCommands_Загрузить
 				);
 		}
 
@@ -407,7 +406,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 			set { SetValue(TabNameProperty, value); }
 		}
 
-		public VisibilityType VisibilityType { get { return VisibilityType.Empty; } }
+		public VisibilityType VisibilityType { get { return VisibilityType.Always; } }
 
 		public List<IPluginCommand> ExtCommands
 		{

@@ -78,7 +78,7 @@ namespace Welnovel.Analytic31.UserControls
 
         public static readonly DependencyProperty StageProperty =
             DependencyProperty.Register("Stage", typeof (Welnovel.Analytic31.CommonClasses.Connection.PanelStage), typeof (PanelBind),
-                                        new PropertyMetadata( Analytic31.CommonClasses.Connection.PanelStage.Idle, StageChanged));
+                                        new PropertyMetadata( Analytic31.CommonClasses.Connection.PanelStage.Null, StageChanged));
 
         private static void StageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -184,7 +184,7 @@ namespace Welnovel.Analytic31.UserControls
             {
                 System.Windows.Data.BindingOperations.ClearAllBindings(this);
                 this.InRecord = false;
-                this.Stage = CommonClasses.Connection.PanelStage.Idle;
+                this.Stage = CommonClasses.Connection.PanelStage.Null;
                 // StageTime is reset to NaN rather than its 0.0 default, while AnalyseTime and
                 // AnalyseDuration keep their last values.
                 this.StageTime = double.NaN;

@@ -528,7 +528,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                      + "(AnalysPassportTableKey, TransformerKey, SamplingDate, SamplingPlace, SamplingOperatorKey, SamplingReasonKey, ChargeInSampling, OilTemperatureInSampling, AnalysDate, AnalysOperatorKey, ChromName, H2, CH4, C2H2, C2H4, C2H6, CO, CO2, O2, N2, H2O, Ионол, Volume, CC, DD, VOil, VGas, DOil, DGas, DChrom, Buble, FreeGas, FactorIncreaseKey,FactorDecreaseKey, IsVerified, OperatorAnalysisKey)"
                      + " VALUES("
                      + "'" + (GetLastId("AnalysPassportTable", "AnalysPassportTableKey")+1).ToString() + "',"
-                     + "'" + GetIdTransformer("TransformerPassportTable.TransformerKey", settings).ToString() + "',"
+                     + "'" + GetIdTransformer("TransformerKey", settings).ToString() + "',"
                      + "'" + EscapeSql(analyse.SamplingDate) + "',"
                      + "'" + (string.IsNullOrEmpty(analyse.SamplingPlace) ? "-" : EscapeSql(analyse.SamplingPlace)) + "',"
                      + "'" + CheckAvailabilitySamplingOperator(analyse.SamplingOperator) + "',"
@@ -581,7 +581,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             {
                 string stringQuery =
                     ("UPDATE AnalysPassportTable SET " +
-                     "TransformerKey=" + GetIdTransformer("TransformerPassportTable.TransformerKey", settings) + " " +
+                     "TransformerKey=" + GetIdTransformer("TransformerKey", settings) + " " +
                      ", SamplingDate='" + EscapeSql(analyse.SamplingDate) + "'" +
                      ", SamplingPlace='" + EscapeSql(analyse.SamplingPlace) + "'" +
                      ", SamplingOperatorKey=" + CheckAvailabilitySamplingOperator(analyse.SamplingOperator) + "" +
@@ -752,7 +752,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             processInfo.UseShellExecute = false;
             // The transformer lookup must run before Close, because it queries through the
             // still-open connection.
-            int transformerKey = GetIdTransformer("TransformerPassportTable.TransformerKey", settings);
+            int transformerKey = GetIdTransformer("TransformerKey", settings);
             processInfo.Arguments = (transformerKey.ToString(CultureInfo.InvariantCulture));
             // The database is released before the diagnostics application starts, so that the
             // application can open the same SQLite file.

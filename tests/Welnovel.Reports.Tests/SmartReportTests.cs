@@ -20,7 +20,7 @@ namespace Welnovel.Reports.Tests
             var chromatogram = Runs.Chromatogram("Sample 42");
             var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
             TemplatesRegistrator.RegisterTemplates(data);
-            data.ReportTemplates.Add(new ReportTemplate(Resources.Process_Standard, Resources.MasterMainPage) { DefaultSettings = Resources.DefaultSettings });
+            data.ReportTemplates.Add(new Welnovel.Chromatogram.Model.ReportTemplate(Resources.Process_Standard, Resources.MasterMainPage) { DefaultSettings = Resources.DefaultSettings });
             var settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, new TemplatesManager(data.ReportTemplates, data.ReportTemplatesPath));
 
             using (var manager = new ReportSettingsManager(settings))

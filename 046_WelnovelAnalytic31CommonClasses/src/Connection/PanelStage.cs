@@ -21,6 +21,11 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
         Analysis,
         FatalError,
         Sleeping,
+        InternalStandby,
+        InternalStandbyDiagnostics,
+        Diagnostics,
+        WaitAnalysPreparation,
+        NotAvailable,
         UnknownNull = 123456
     }
 }

@@ -109,13 +109,14 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer.ModBus
         protected abstract bool PacketFull(object sender, byte[] data);
 
         /// <summary>
-        /// Packet layout: device id, function, address high byte first, then the CRC of those bytes
-        /// in BitConverter (low-first) order. For example, address 0x0218 becomes 0x02 0x18.
+        /// Packet layout: device id, function, address and count high byte first, then the CRC of
+        /// those bytes in BitConverter (low-first) order. For example, address 0x0218 becomes 0x02 0x18.
         /// </summary>
         protected static byte[] ConstructData(byte deviceId, byte funcId, ushort address, ushort count)
         {
             var packet = new List<byte> { deviceId, funcId };
             packet.AddRange(BitConverter.GetBytes(address).Reverse());
+            packet.AddRange(BitConverter.GetBytes(count).Reverse());
 
             return packet.Concat(BitConverter.GetBytes(Crc.CalcCrc(packet))).ToArray();
         }

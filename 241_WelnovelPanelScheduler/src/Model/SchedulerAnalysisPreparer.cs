@@ -108,7 +108,7 @@ namespace Welnovel.Panel.Scheduler.Model
                 // Samples that share a project map to the same processor. In that case the later
                 // package and method file replace the earlier ones.
                 var processor = _analysisProcessorManager[sampleInfo.Project, startChannel - 1];
-                processor.ChannelsSelectionPriority = ChannelsSelectionPriority.Half;
+                processor.ChannelsSelectionPriority = ChannelsSelectionPriority.Scheduler;
 
                 PrepareMethod(processor, sampleInfo, task, false);
                 var package = new AnalysisPackage { AnalysisTask = task, SampleInfo = sampleInfo };

@@ -143,7 +143,7 @@ namespace Welnovel.Panel.Scheduler.Model
             // walked. An error from one device is logged and the other devices are still told
             // about the stop.
             ConnectedDevices.ToArray().ProcessAll(
-                d => d.Key.InformEvent(GCEvents.StopCromatogram, e.StartChannel),
+                d => d.Key.InformEvent(GCEvents.StopAnalysis, e.StartChannel),
                 exception => EventsLogger.Error(this, exception, "{06DE7FF2-F273-4B81-9C2F-4464100F8FBC}"));
             // While a schedule is running, the cached sample info is kept so the running task can
             // still use it. Otherwise it is cleared for this channel.
@@ -158,7 +158,7 @@ namespace Welnovel.Panel.Scheduler.Model
         {
             EventsLogger.Debug(this, "InstrumentStarted+");
             ConnectedDevices.ToArray().ProcessAll(
-                d => d.Key.InformEvent(GCEvents.StartChromatogram, e.StartChannel),
+                d => d.Key.InformEvent(GCEvents.StartAnalysis, e.StartChannel),
                 exception => EventsLogger.Error(this, exception, "{E6C24DEF-2A34-40C2-A801-7CE686847288}"));
             EventsLogger.Debug(this, "InstrumentStarted-");
         }

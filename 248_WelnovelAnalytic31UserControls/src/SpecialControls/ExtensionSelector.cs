@@ -184,7 +184,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
 				// Hiding or showing the extension that is currently selected switches the view
 				// back to overlapping channels.
 				if (view != null && view.SelectedExtensionId == ((ExtensionInfo) sender).Id)
-					view.ViewType = ViewType.OverlappingChannels;
+					view.ViewType = ViewType.Channels;
 			}
 		}
 

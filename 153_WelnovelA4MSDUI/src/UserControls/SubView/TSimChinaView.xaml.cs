@@ -13,6 +13,7 @@ using Welnovel.A4MSD.UI.Classes;
 using Welnovel.A4MSD.UI.Classes.ViewModel.Modes;
 using Welnovel.A4MSD.UI.Properties;
 using Welnovel.Analytic31.CommonClasses;
+using Welnovel.Analytic31.FileDataAcces;
 using Welnovel.Analytic31.NIST;
 using Welnovel.Controls.Common;
 using Welnovel.MSD.ComponentsLib;
@@ -110,7 +111,7 @@ namespace Welnovel.A4MSD.UI.UserControls.SubView
 
             if (!string.IsNullOrEmpty(fileName))
             {
-                MSDSearchResult result = FileDataUtilsLight.LoadMSDSearchResult(fileName);
+                MSDSearchResult result = FileDataUtils.LoadMSDSearchResult(fileName);
                 if (result == null || !result.Triangles.Any())
                 {
                     config.ShowMessage("Нет результатов поиска");

@@ -594,7 +594,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 								vialNumber,
 								string.Format(result.Message ?? "-", result.MessageParams));
 							break;
-						case PeripheralExecutionResult.AnalysisMissed:
+						case PeripheralExecutionResult.AnalysisMissing:
 							message = string.Format(
 								Resources.StageAnalysisMissed,
 								syncPoint.Name,
@@ -602,14 +602,14 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 								string.Format(result.Message ?? "-", result.MessageParams));
 							TroublesCount++;
 							break;
-						case PeripheralExecutionResult.MissedCycleStep:
+						case PeripheralExecutionResult.NoAnalysis:
 							message = string.Format(
 								Resources.StageAnalysisMissed,
 								syncPoint.Name,
 								vialNumber,
 								string.Format(result.Message ?? "-", result.MessageParams));
 							break;
-						case PeripheralExecutionResult.Failed:
+						case PeripheralExecutionResult.EquipmentFailure:
 							message = string.Format(
 								Resources.StageEquipmentFailure,
 								syncPoint.Name,
@@ -620,14 +620,14 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 							scheduler.Scheduler.Engine.Stop();
 							PanelThreadHelper.BeginInvoke(() => MessageHelper.ShowMessage(message, Ph.P()));
 							break;
-						case PeripheralExecutionResult.Interrupted:
+						case PeripheralExecutionResult.Stopped:
 							message = string.Format(
 								Resources.StageInterrupted,
 								syncPoint.Name,
 								vialNumber,
 								string.Format(result.Message ?? "-", result.MessageParams));
 							break;
-						case PeripheralExecutionResult.RestartRequired:
+						case PeripheralExecutionResult.NeedRestart:
 							{
 								// A restart request restarts cycle step 0. If a stop is pending
 								// afterwards, the log reports it as interrupted instead.
@@ -658,11 +658,11 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 						// outcomes are logged as normal entries.
 						scheduler.Log.NewMessage(
 							message,
-							result.Result == PeripheralExecutionResult.Failed || result.Result == PeripheralExecutionResult.AnalysisMissed || result.Result == PeripheralExecutionResult.RestartRequired,
+							result.Result == PeripheralExecutionResult.EquipmentFailure || result.Result == PeripheralExecutionResult.AnalysisMissing || result.Result == PeripheralExecutionResult.NeedRestart,
 							String.Format("{0} {1} - {2}", Resources.Scheduler, PeripheralDevice.Name, (PeripheralDevice.Communication.Channel == null ? null : PeripheralDevice.Communication.Channel.Name)));
 					}
 
-					if (result.Result == PeripheralExecutionResult.MissedCycleStep)
+					if (result.Result == PeripheralExecutionResult.NoAnalysis)
 					{
 						return null;
 					}

@@ -87,23 +87,21 @@ namespace Welnovel.Analytic31.UserControls.Controls.ConnectionControls
             }
             switch ((PanelStage)value)
             {
-                // Unknown is drawn the same as InternalStandby; only stages not listed here fall
+                // UnknownNull is drawn the same as InternalStandby; only stages not listed here fall
                 // to the bright unknown brush.
-                case PanelStage.Unknown:
+                case PanelStage.UnknownNull:
                 case PanelStage.InternalStandby:
                     return _blue;
                 case PanelStage.InternalStandbyDiagnostics:
                     return _darkblue;
-                case PanelStage.Standby:
-                case PanelStage.StandbyOk:
+                case PanelStage.Ready:
                     return _green;
                 case PanelStage.Diagnostics:
                 case PanelStage.Preparation:
                 case PanelStage.WaitAnalysPreparation:
                     return _yellow;
-                case PanelStage.Fault:
+                case PanelStage.FatalError:
                 case PanelStage.NotAvailable:
-                case PanelStage.Error:
                     return _red;
                 default:
                     return _unknown;

@@ -428,7 +428,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
             // The menu is built anew on each click, so the profile item's check mark reflects the
             // current ShowProfile value. Passing null instead of a MenuItem leaves the profile
             // item out when profile points are disabled.
-            var contextMenu = Classes.UserControlClasses.CreateContextMenu(null, new CommandWithParam(Analytic31Commands.GetCommand(Analytic31CommandType.CopyData), ViewType.ViewTypeSpectr), Analytic31Commands.GetCommand(Analytic31CommandType.ViewAll), new Separator(),
+            var contextMenu = Classes.UserControlClasses.CreateContextMenu(null, new CommandWithParam(Analytic31Commands.GetCommand(Analytic31CommandType.CopyData), ViewType.MSDSpectr), Analytic31Commands.GetCommand(Analytic31CommandType.ViewAll), new Separator(),
                                                                            CopyToClipboard, CopyToClipboardExcel, !DisableProfilePoints ? new MenuItem { Command = ShowHideProfile, IsCheckable = true, IsChecked = SpectrSettings.ShowProfile } : null, new Separator(),
                                                                            new CommandWithParam(Analytic31Commands.GetCommand(Analytic31CommandType.SpectrSettings), SpecialControls.SettingsWindowControls.SettingsIds.Spectr, Properties.Resources.Spectr_SpectrPreviewMouseUp_Настройка_спектра));
             _pointsPlotChart.ContextMenu = contextMenu;

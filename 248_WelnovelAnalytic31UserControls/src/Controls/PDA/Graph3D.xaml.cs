@@ -67,7 +67,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
             _selectedPeakBind.Changed += SelectedPeakBindChanged;
             _selectedPeaksBind.Changed += SelectedPeaksBindChanged;
             DataContextChanged += Graph3DDataContextChanged;
-            resultTable.SetDataGridProps("#PDAResultTable", null, StorageType.SingleRecord);
+            resultTable.SetDataGridProps("#PDAResultTable", null, StorageType.Project);
 
             // Binds to the iso plot's MarkerY in both directions, so the spectrum marker and the
             // wavelength axis of the colour map move together.

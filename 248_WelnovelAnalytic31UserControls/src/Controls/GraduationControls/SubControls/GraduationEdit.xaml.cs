@@ -112,7 +112,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
 			// whole chain.
 			dataProvider.Loaded += DataProviderLoaded;
 			//Добавляем хроматограммы на вход
-			var args = new GraduationDataProviderArgs(this, LoadOptions.Children | LoadOptions.File, package);
+			var args = new GraduationDataProviderArgs(this, LoadOptions.Full, package);
 			foreach (IChromatogramInfo item in selectedItems)
 				args.NeedToLoad.Add(item.Id);
 			// With no selected items no load starts, so Loaded never fires and IsLoading stays

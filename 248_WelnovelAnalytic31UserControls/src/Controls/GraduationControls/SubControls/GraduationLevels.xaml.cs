@@ -652,7 +652,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
 
                 if (ds == null) return;
 
-                var r = ds.DataProvider.Load(pars.StandartSample, new DataProviderArgsEx(this, LoadOptions.OnlyExperiment));
+                var r = ds.DataProvider.Load(pars.StandartSample, new DataProviderArgsEx(this, LoadOptions.MainChromatogram));
 
                 if (r.IsSuccessful)
                 {

@@ -45,7 +45,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls.Setup
             // SetDataGridProps then runs last, once all three value columns exist.
             CreateAxesX();
             CreateColumns();
-            SetDataGridProps("#ChannelViewSetup", "Настройка отображения каналов", StorageType.Disk);
+            SetDataGridProps("#ChannelViewSetup", "Настройка отображения каналов", StorageType.Global);
         }
 
         /// <summary>

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
-using Acme.Analytic31.CommonClasses;
-using Acme.PeripheryPlugin.Common;
-using Acme.Periphery.Connection;
-using Acme.Panel.Peripheral.Common;
-using Acme.PeripheryPlugin.Common.ImportCadr;
+using Welnovel.Analytic31.CommonClasses;
+using Welnovel.PeripheryPlugin.Common;
+using Welnovel.Periphery.Connection;
+using Welnovel.Panel.Peripheral.Common;
+using Utils = Welnovel.Periphery.Connection.Utils;
 
-namespace Acme.Periphery.ASService
+namespace Welnovel.Periphery.ASService
 {
     /// <summary>
     /// Service screen model for one device type: it keeps the sensor, position and checksum
@@ -247,7 +247,7 @@ namespace Acme.Periphery.ASService
             int minz = ram - (byte) cadr.GetValue(RealZId.MinZ);
             int maxz = ram + (byte) cadr.GetValue(RealZId.MaxZ);
             posParam.RealZ = String.Format("{0}≤{1}≤{2}", minz, z, maxz);
-            posParam.RealZError = !Utils.InRange(z, minz, maxz);
+            posParam.RealZError = !Analytic31.CommonClasses.Utils.InRange(z, minz, maxz);
         }
 
         private void UpdateXYZParam(ServiceXYZCadr cadr)
@@ -328,7 +328,7 @@ namespace Acme.Periphery.ASService
             int minz = ram - (byte)cadr.GetValue(RealZ24Id.MinZ);
             int maxz = ram + (byte)cadr.GetValue(RealZ24Id.MaxZ);
             z24param.RealZ = String.Format("{0}≤{1}≤{2}", minz, z, maxz);
-            z24param.RealZError = !Utils.InRange(z, minz, maxz);
+            z24param.RealZError = !Analytic31.CommonClasses.Utils.InRange(z, minz, maxz);
         }
 
         public void Send(Cadr cadr)

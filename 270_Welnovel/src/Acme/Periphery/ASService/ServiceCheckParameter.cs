@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using Acme.Analytic31.CommonClasses;
-using Acme.PeripheryPlugin.Common;
+using Welnovel.Analytic31.CommonClasses;
+using Welnovel.PeripheryPlugin.Common;
 
-namespace Acme.Periphery.ASService
+namespace Welnovel.Periphery.ASService
 {
     /// <summary>
     /// One door or axis sensor row. It passes once the sensor has been seen both open and closed

@@ -1,4 +1,4 @@
-namespace Acme.Periphery.ASService
+﻿namespace Welnovel.Periphery.ASService
 {
     public enum ClapanTest
     {
@@ -13,7 +13,24 @@ namespace Acme.Periphery.ASService
     {
         Dag3D,
         DagCassete,
-        Dag24
+        Dag24,
+
+        // Names the plugins pass for their devices: each is the service kind above it works as.
+        AS3D = Dag3D,
+        AS3DU = Dag3D,
+        PnvAs2Manager = Dag3D,
+        PowerOn = Dag3D,
+        Hs = Dag3D,
+        ASHS = Dag3D,
+        O2010 = Dag3D,
+        ASAN = Dag3D,
+        Пробоподготовка = Dag3D,
+        AS2M = DagCassete,
+        As2M18 = DagCassete,
+        SB2M1 = DagCassete,
+        Analytic3M = DagCassete,
+        AS2M24 = Dag24,
+        As24 = Dag24
     }
 
     public enum EngineTest

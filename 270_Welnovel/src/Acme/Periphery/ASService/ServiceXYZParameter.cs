@@ -1,7 +1,7 @@
-using Acme.Analytic31.CommonClasses;
-using Acme.PeripheryPlugin.Common;
+using Welnovel.Analytic31.CommonClasses;
+using Welnovel.PeripheryPlugin.Common;
 
-namespace Acme.Periphery.ASService
+namespace Welnovel.Periphery.ASService
 {
     /// <summary>
     /// One calibration row for a PosType, holding the X, Y and Z values and the checksum from RAM

@@ -1,7 +1,7 @@
-using Acme.Analytic31.CommonClasses;
-using Acme.PeripheryPlugin.Common;
+using Welnovel.Analytic31.CommonClasses;
+using Welnovel.PeripheryPlugin.Common;
 
-namespace Acme.Periphery.ASService
+namespace Welnovel.Periphery.ASService
 {
     /// <summary>
     /// One Dag24 calibration row, holding the RAM and EEPROM heights for a Pos24Type and the last

@@ -1,0 +1,71 @@
+// Stand-in for a USR serial-to-Ethernet module: a UDP endpoint on 127.0.0.1 (free port) that answers
+// a search packet (Id 0x01) with its search response and a read-configuration packet (Id 0x03) with
+// its configuration block, using the packet layouts of Welnovel.UsrManagement.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Welnovel.Panel.Common.ParamsModelPresenter;
+using Welnovel.UsrManagement;
+
+namespace UsrModule
+{
+    public class UsrModuleDevice : IDisposable
+    {
+        private readonly UdpClient _udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+
+        public string Name = "USR-TCP232";
+        public IPAddress IpAddress = IPAddress.Parse("127.0.0.1");
+        public ushort Port = 20108;
+        public byte[] Mac = { 0xD8, 0xB0, 0x4C, 0x01, 0x02, 0x03 };
+
+        public string Log = "";
+        public UsrModuleDevice()
+        {
+            _udp.BeginReceive(Received, null);
+        }
+
+        public IPEndPoint EndPoint { get { return (IPEndPoint)_udp.Client.LocalEndPoint; } }
+
+        private void Received(IAsyncResult ar)
+        {
+            var from = new IPEndPoint(IPAddress.Any, 0);
+            byte[] data;
+            try
+            {
+                data = _udp.EndReceive(ar, ref from);
+                _udp.BeginReceive(Received, null);
+            }
+            catch (ObjectDisposedException) { return; }
+            catch (SocketException) { return; }
+
+            Log += BitConverter.ToString(data) + " ; ";
+            using (var ms = new MemoryStream())
+            {
+                if (data.Length > 2 && data[2] == 0x01)
+                {
+                    var response = new SearchResponsePacket { IpAddress = IpAddress, MacAddress = Mac, Name = Name };
+                    new PacketSerializer<byte>(() => new UsrHeaderPacket()).Serialize(ms, response);
+                }
+                else if (data.Length > 2 && data[2] == ReadConfigurationPacket.ID)
+                {
+                    var config = new ConfigPacket
+                    {
+                        ucSequenceNum = 0, ucVersion = 0x10, ulStaticIP = IpAddress, ulGatewayIP = IPAddress.Any,
+                        ulSubnetMask = IPAddress.Any, ulTelnetIPAddr = IPAddress.Any, ucModName = Name, username = "admin",
+                        password = "admin", ucUserMAC = Mac, ucReserved = new byte[8], usTelnetLocalPort = Port, uiTelnetURL = ""
+                    };
+                    config.Serialize(new WriterWrapper(ms, "", 0));
+                }
+                else return;
+                var reply = ms.ToArray();
+                _udp.Send(reply, reply.Length, from);
+            }
+        }
+
+        public void Dispose()
+        {
+            _udp.Close();
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Welnovel.Periphery.SequencePlayer;
+using Xunit;
+
+namespace Welnovel.Autosamplers.Tests
+{
+    public class SequencePlayerTests
+    {
+        // 076: a method compiled into sequence elements is played to the device one element each
+        // time the device reports itself free, in order, and the player ends in Done.
+        [Fact]
+        public void PlayerSendsTheCompiledSequenceInOrderWhenTheDeviceIsFree()
+        {
+            var compiler = new SequenceCompiler(null);
+            compiler.StartSequence();
+            compiler.SetStage(2);
+            compiler.MoveCassete((ushort)5);
+            compiler.MoveCarretBySteps(100, 3);
+            compiler.WaitTime(1.5);
+            compiler.Finish();
+            var program = compiler.FinishProgram();
+
+            Assert.Equal(new[] { ASCommands.MoveCassete, ASCommands.MoveCarret, ASCommands.Wait, ASCommands.MoveCassete },
+                program.Select(p => p.Command).ToArray());
+            Assert.Equal(1500L, program[2].Options);
+
+            var sent = new List<SeqObject>();
+            var free = 0;
+            var player = new Player();
+            // The device is free only every other poll, as a busy sampler would report.
+            player.Init(o => { lock (sent) sent.Add(o); }, () => Interlocked.Increment(ref free) % 2 == 0);
+            player.Enqueue(program);
+            player.Play();
+
+            Assert.True(SpinWait.SpinUntil(() => player.State == PlayerState.Done, 10000));
+            lock (sent)
+                Assert.Equal(program, sent.Cast<ProgramElement>().ToArray());
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Threading;
+using IoLogikE1200;
+using Welnovel.AnalogTransmitter;
+using Xunit;
+
+namespace Welnovel.Passive.Tests
+{
+    public class AnalogTransmitterTests
+    {
+        [Fact]
+        public void OutputChannelDrivesTheModuleOutputFromTheProviderValue()
+        {
+            using (var module = new IoLogikDevice())
+            {
+                var e1241 = new E1241 { IpAddressAsString = "127.0.0.1", Port = (ushort)module.Port, Password = "" };
+                try
+                {
+                    e1241.Open();
+                    for (int i = 0; i < 50 && !e1241.IsConnected; i++) Thread.Sleep(100);
+                    Assert.True(e1241.IsConnected);
+
+                    var channel = new OutputChannel { Number = 2, ScaleMin = 0, ScaleMax = 100, IsChannelActive = true, E1241 = e1241 };
+
+                    // 50 of 0..100 is half of the 12-bit output span
+                    channel.SetLastValue(50);
+
+                    Assert.Equal(2047, module.HoldingRegisters[2]);
+                    Assert.Equal(2047, e1241.GetValue(2));
+                }
+                finally
+                {
+                    e1241.Close();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Linq;
+using System.Threading;
+using UsrModule;
+using Welnovel.UsrManagement;
+using Xunit;
+
+namespace Welnovel.Passive.Tests
+{
+    public class UsrManagementTests
+    {
+        [Fact]
+        public void RefreshFindsTheModuleAndReadsItsConfiguration()
+        {
+            var searchEndPoint = UsrProcessor.SearchEndPoint;
+            using (var module = new UsrModuleDevice())
+            {
+                UsrProcessor.SearchEndPoint = module.EndPoint;
+                try
+                {
+                    UsrManager.Instance.Refresh();
+                    for (int i = 0; i < 50 && UsrManager.Instance.Count == 0; i++) Thread.Sleep(100);
+
+                    Thread.Sleep(300); Assert.True(UsrManager.Instance.Count == 1, module.Log + string.Join(";", UsrManager.Instance.Select(u => u == null ? "null" : u.Name + "|" + u.IpAddress + "|" + u.MacAddress)));
+                    var usr = UsrManager.Instance.Single();
+                    Assert.Equal("USR-TCP232", usr.Name);
+                    Assert.Equal("127.0.0.1", usr.IpAddress.ToString());
+                    Assert.Equal(20108, usr.Port);
+                    Assert.Equal("D8B04C123", usr.MacAddress);
+                }
+                finally
+                {
+                    UsrProcessor.SearchEndPoint = searchEndPoint;
+                }
+            }
+        }
+    }
+}
