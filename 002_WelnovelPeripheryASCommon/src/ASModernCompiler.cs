@@ -131,7 +131,7 @@ namespace Welnovel.Periphery.ASCommon
 
         public void Valve(ValveState state)
         {
-            // The enum's numeric value is sent as the valve byte: On is 0, Off is 1.
+            // The enum's numeric value is sent as the valve byte: Off is 0, On is 1.
             Valve((byte)state);
         }
 

@@ -120,7 +120,7 @@ namespace Welnovel.Analytic31.CommonClasses.UI
             }
         }
 
-        public IAnalytic31Command SetupView(bool showIcon, bool showText)
+        public IAnalytic31Command SetupView(bool showIcon = true, bool showText = true)
         {
             ShowIcon = showIcon;
             ShowText = showText;

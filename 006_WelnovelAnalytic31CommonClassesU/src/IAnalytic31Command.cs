@@ -57,7 +57,7 @@ namespace Welnovel.Analytic31.CommonClasses.UI
         /// <param name="showIcon">Отображать иконку.</param>
         /// <param name="showText">Отображать ее подпись.</param>
         /// <returns>Текущий экземпляр.</returns>
-        IAnalytic31Command SetupView(bool showIcon, bool showText);
+        IAnalytic31Command SetupView(bool showIcon = true, bool showText = true);
 
         /// <summary>
         /// Undefined is handled apart from the other command types.

@@ -1,3 +1,4 @@
+using System.Windows.Media;
 using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.UI.Chart
@@ -8,5 +9,7 @@ namespace Welnovel.UI.Chart
     public interface IChannelWrapper
     {
         Channel Channel { get; }
+        Color Color { get; set; }
+        string Name { get; set; }
     }
 }

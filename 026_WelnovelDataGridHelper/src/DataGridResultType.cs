@@ -28,7 +28,11 @@ namespace Welnovel.DataGridHelper
         /// <summary>
         /// 求平均值
         /// </summary>
-        Avg
+        Avg,
+        /// <summary>
+        /// 计算浓度
+        /// </summary>
+        CalculatedConcentration
     }
 
     /// <summary>

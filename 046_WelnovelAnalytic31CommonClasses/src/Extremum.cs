@@ -54,6 +54,34 @@ namespace Welnovel.Analytic31.CommonClasses
 		}
 
 		/// <summary>
+		/// Конструктор по границам
+		/// </summary>
+		/// <param name="min">Минимум</param>
+		/// <param name="max">Максимум</param>
+		public Extremum(double min, double max)
+		{
+			Min = min;
+			Max = max;
+		}
+
+		/// <summary>
+		/// Конструктор объединения двух экстремумов
+		/// </summary>
+		/// <param name="extremum1">Первый</param>
+		/// <param name="extremum2">Второй</param>
+		public Extremum(Extremum extremum1, Extremum extremum2) : this(Merge(extremum1, extremum2))
+		{
+		}
+
+		/// <summary>
+		/// Пустой экстремум (новый объект при каждом обращении)
+		/// </summary>
+		public static Extremum Empty
+		{
+			get { return new Extremum(); }
+		}
+
+		/// <summary>
 		/// Сравнивает значение с граничными и отодвигает границы при выходе значения за границу
 		/// </summary>
 		/// <param name="value">Значение</param>
@@ -80,6 +108,14 @@ namespace Welnovel.Analytic31.CommonClasses
 		public Extremum MakeValid(double min, double max)
 		{
 			return IsValid ? new Extremum(this) : new Extremum {Min = min, Max = max};
+		}
+
+		/// <summary>
+		/// Расширение Min Max до 0..1 если нет корректных границ
+		/// </summary>
+		public Extremum MakeValid()
+		{
+			return MakeValid(0, 1);
 		}
 
 		/// <summary>

@@ -53,6 +53,7 @@ using Welnovel.Analytic31.FileMsdWriter;
 using Welnovel.Chromatogram.SmartReport.Process.Interface;
 using Welnovel.Analytic31.UserControls.MSDControls;
 using Welnovel.Analytic31.UserControls.MSDControls.MSDEeffect;
+using IMSData = Welnovel.A4MSD.Data.IMSData;
 using ICommand = System.Windows.Input.ICommand;
 using IProcess = Welnovel.Chromatogram.Model.Process;
 

@@ -619,7 +619,7 @@ namespace Welnovel.Analytic31.ViewModel
         #endregion
 
         #region ModBus
-        private void InitModBus(ModBus modBus)
+        private void InitModBus(CommonClasses.ModBus modBus)
         {
             modBus.Init(() =>
             {

@@ -34,7 +34,6 @@ using Welnovel.Chromatogram.SmartReport.Process;
 using IView = Welnovel.Analytic31.CommonClasses.IView;
 using IAnalytic31ViewGui = Welnovel.Analytic31.CommonClasses.UI.IAnalytic31ViewGui;
 using IMSData = Welnovel.A4MSD.Data.IMSData;
-using Resources = Welnovel.Analytic31.CommonClasses.UI.Properties.Resources;
 using Analytic31.Common;
 using Welnovel.Analytic31.CommonClasses.Menu;
 using Welnovel.Analytic31.CommonClasses.UI.Converters;

@@ -325,6 +325,16 @@ namespace Welnovel.Controls.Common
       return ToString(value, 0, stringFormat);
     }
 
+    public string ToString(double value)
+    {
+      return ToString(value, 0, null);
+    }
+
+    public string ToString(double value, double error)
+    {
+      return ToString(value, error, null);
+    }
+
     #region FormatStringConversion
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Microsoft.Data.Sqlite;
 using Microsoft.Win32;
 
@@ -27,6 +28,12 @@ namespace Welnovel.Analytic31.Extensions.Tests
             Execute("CREATE TABLE TransformerStation(TransformerStationKey INTEGER, TransformerStation TEXT);" +
                     "CREATE TABLE TransformerPlace(TransformerPlaceKey INTEGER, TransformerPlace TEXT);" +
                     "CREATE TABLE TransformerPassportTable(TransformerKey INTEGER, TransformerStationKey INTEGER, TransformerPlaceKey INTEGER, TransformerName TEXT);" +
+                    "CREATE TABLE SamplingOperator(SamplingOperatorKey INTEGER, SamplingOperator TEXT);" +
+                    "CREATE TABLE SamplingReason(SamplingReasonKey INTEGER, SamplingReason TEXT);" +
+                    "CREATE TABLE OperatorAnalysis(OperatorAnalysisKey INTEGER, OperatorAnalysis TEXT);" +
+                    "CREATE TABLE FactorIncrease(FactorIncreaseKey INTEGER, FactorIncrease TEXT);" +
+                    "CREATE TABLE FactorDecrease(FactorDecreaseKey INTEGER, FactorDecrease TEXT);" +
+                    "CREATE TABLE AnalysPassportTable(AnalysPassportTableKey INTEGER, TransformerKey INTEGER, SamplingDate TEXT, SamplingPlace TEXT, SamplingOperatorKey INTEGER, SamplingReasonKey INTEGER, ChargeInSampling TEXT, OilTemperatureInSampling TEXT, AnalysDate TEXT, AnalysOperatorKey INTEGER, ChromName TEXT, H2 TEXT, CH4 TEXT, C2H2 TEXT, C2H4 TEXT, C2H6 TEXT, CO TEXT, CO2 TEXT, O2 TEXT, N2 TEXT, H2O TEXT, Ионол TEXT, Volume TEXT, CC TEXT, DD TEXT, VOil TEXT, VGas TEXT, DOil TEXT, DGas TEXT, DChrom TEXT, Buble INTEGER, FreeGas INTEGER, FactorIncreaseKey INTEGER, FactorDecreaseKey INTEGER, IsVerified INTEGER, OperatorAnalysisKey INTEGER);" +
                     "INSERT INTO TransformerStation VALUES(1, 'ПС Северная');" +
                     "INSERT INTO TransformerPlace VALUES(1, 'Т-1');" +
                     "INSERT INTO TransformerPassportTable VALUES(7, 1, 1, 'ТДН-16000');");
@@ -46,6 +53,20 @@ namespace Welnovel.Analytic31.Extensions.Tests
                 command.CommandText = sql;
                 return command.ExecuteScalar();
             }
+        }
+
+        /// <summary>
+        /// What the started program wrote into its log (it writes one line per start).
+        /// </summary>
+        public string WaitForProgram()
+        {
+            var log = Path.Combine(Folder, "Energy3Plugin.log");
+            for (var i = 0; i < 100 && !File.Exists(log); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Thread.Sleep(200);
+            return File.ReadAllText(log).Trim();
         }
 
         public void Dispose()

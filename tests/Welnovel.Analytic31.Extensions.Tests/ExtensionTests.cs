@@ -1,11 +1,13 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using System.Threading;
-using Welnovel.Analytic31.Calculation.Classes;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.ExportMiddleToEnergy;
+using Welnovel.Analytic31.FileDataAcces;
 using Welnovel.Analytic31.SequenceReview;
+using Welnovel.Analytic31.SequenceReview.SettingsEdit;
+using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
 using Xunit;
 
@@ -41,22 +43,67 @@ namespace Welnovel.Analytic31.Extensions.Tests
         }
 
         [Fact]
-        public void RunEnergyStartsTheEnergyProgramWithTheKeyOfTheTransformerAndFreesTheDatabase()
+        public void SequenceReviewWithThePlanReviewsTheRunsListedByTheEventsOfTheSavedPlan()
+        {
+            var chromatograms = Program.Save("plan", Program.Chromatogram(1, "Метан", 1), Program.Chromatogram(2, "Метан", 2), Program.Chromatogram(3, "Этан", 3));
+            // As a recorded run's file does, each file names the provider string of its run.
+            foreach (var providerString in chromatograms)
+            {
+                var fileName = FileDataUtils.GetFileNameFromProviderInfo(providerString);
+                var package = ChromatogramPackageSerializer.Deserialize(fileName);
+                package.Chromatogram.Provider = providerString;
+                ChromatogramPackageSerializer.Serialize(package, fileName);
+            }
+            var plan = new Plan();
+            var sequence = new Sequence();
+            sequence.Events.Add(new Event { Chromatograms = new ObservableCollection<string>(chromatograms.Take(2).Select(FileDataUtils.GetFileNameFromProviderInfo)) });
+            plan.Sequences.Add(sequence);
+            var file = Path.Combine(Path.GetTempPath(), "a31ext-" + Guid.NewGuid().ToString("N") + ".plan");
+            plan.Save(file);
+            try
+            {
+                var extension = new SequenceReviewExtension();
+                extension.Settings.LastReviewedSequence = file;
+                extension.Settings.IsShowSequenceDetail = true;
+                extension.Settings.GroupsInfo[0].Project = Program.Project("plan");
+                extension.Settings.GroupsInfo[0].Chromatograms = chromatograms.Skip(2).ToList();
+
+                extension.Calculate();
+
+                var components = Assert.IsType<SequenceReviewResult>(extension.Result).Components;
+                var component = Assert.Single(components);
+                Assert.Equal("Метан", component.Name);
+                Assert.Equal(new[] { 1, 2 }, component.ComponentDetails.Select(d => d.Number));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ExportWritesTheAveragesOfTheRunsIntoTheEnergyDatabaseAndStartsTheProgramOnTheTransformer()
         {
             using (var energetic = new Energetic())
             {
-                var settings = new ExportMiddleToEnergySettings { Station = "ПС Северная", Place = "Т-1", Transformer = "ТДН-16000" };
-                Assert.True(ExportToEnergy.Connection.Open(energetic.DataBase));
+                var runs = new[] { Program.Chromatogram(1, "Водород", 10), Program.Chromatogram(2, "Водород", 30) };
+                runs[0].Chromatogram.Channels[0].Peaks[0].Calculation.Area = 100;
+                runs[1].Chromatogram.Channels[0].Peaks[0].Calculation.Area = 300;
+                var chromatograms = Program.Save("energy", runs);
+                var extension = new ExportMiddleToEnergyExtension();
+                var settings = (ExportMiddleToEnergySettings)extension.GetSettings();
+                settings.Station = "ПС Северная";
+                settings.Place = "Т-1";
+                settings.Transformer = "ТДН-16000";
+                settings.GroupsInfo[0].Project = Program.Project("energy");
+                settings.GroupsInfo[0].Chromatograms = chromatograms.ToList();
 
-                ExportToEnergy.RunEnergy(settings);
+                extension.Calculate();
 
-                var log = Path.Combine(energetic.Folder, "Energy3Plugin.log");
-                for (var i = 0; i < 100 && !File.Exists(log); i++)
-                {
-                    Thread.Sleep(100);
-                }
-                Thread.Sleep(200);
-                Assert.Equal("Energy3Plugin: transformer 7", File.ReadAllText(log).Trim());
+                Assert.Equal(1L, energetic.Execute("SELECT COUNT(*) FROM AnalysPassportTable WHERE TransformerKey = 7"));
+                Assert.Equal("0+200+0", energetic.Execute("SELECT H2 FROM AnalysPassportTable"));
+                Assert.Equal("Energy3Plugin: transformer 7", energetic.WaitForProgram());
+                // The database is let go before the program starts.
                 Assert.Throws<NullReferenceException>(() => ExportToEnergy.Connection.GetState());
             }
         }

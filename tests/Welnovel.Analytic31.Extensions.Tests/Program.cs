@@ -11,8 +11,8 @@ using Welnovel.Chromatogram.Model;
 namespace Welnovel.Analytic31.Extensions.Tests
 {
     /// <summary>
-    /// Lays out an installed Analytic 3.1 folder for the tests, from the built files in bin/: the
-    /// calculation extensions under Extension\, the data root in the same temporary folder. The test host is the entry assembly, so the program
+    /// Lays out an installed Analytic 3.1 folder for the tests: the program folder and the data root
+    /// in one temporary folder. The test host is the entry assembly, so the program
     /// folder that Paths takes from it is pointed at this folder, as it would be for Analytic31.exe.
     /// </summary>
     internal static class Program
@@ -50,25 +50,15 @@ namespace Welnovel.Analytic31.Extensions.Tests
                 }
                 Bin = Path.Combine(dir.FullName, "bin");
                 Folder = Path.Combine(root, "program");
-                Copy("Extension", "Extension", "Welnovel.Analytic31.SequenceReview.dll", "Welnovel.Analytic31.ASTMD2425.dll",
-                    "Welnovel.Analytic31.MSDCompare.dll", "Welnovel.Analytic31.ExportMiddleToEnergy.dll");
                 typeof(Paths).GetProperty("ExePath").SetValue(null, Folder);
                 typeof(Paths).GetProperty("Extension").SetValue(null, Path.Combine(Folder, "Extension"));
 
                 // As the Analytic view does: a calculation opens the store of the chromatograms it is given.
                 Common.StoreDelegate = DataHub.CreateStore;
+                // As Analytic31Console does: averages are counted by the quantitation of the package.
+                Welnovel.Analytic31.CommonClasses.CalcMiddle.MiddleCalc.CalcMiddleProcess = pack => Welnovel.Chromatogram.Quantitation.Process.Calculation.PostRun(pack, Log.Null, () => { });
                 AppDomain.CurrentDomain.ProcessExit += (sender, args) => Directory.Delete(root, true);
                 _root = root;
-            }
-        }
-
-        private static void Copy(string from, string to, params string[] files)
-        {
-            var target = Path.Combine(Folder, to);
-            Directory.CreateDirectory(target);
-            foreach (var file in files)
-            {
-                File.Copy(Path.Combine(Bin, from, file), Path.Combine(target, file), true);
             }
         }
 

@@ -63,11 +63,12 @@ namespace Welnovel.Autosamplers.Tests
             finally
             {
                 // Closing ends the read, whose error makes the connection retry the address; with
-                // the listener gone the retries are refused until the retrying client is closed.
+                // the listener gone the retries are refused until the retrying client is closed
+                // (Close throws when no client is left).
                 listener.Stop();
                 connection.Close();
                 Thread.Sleep(200);
-                connection.Close();
+                try { connection.Close(); } catch (NullReferenceException) { }
             }
         }
 

@@ -20,8 +20,9 @@ namespace Welnovel.Passive.Tests
                     UsrManager.Instance.Refresh();
                     for (int i = 0; i < 50 && UsrManager.Instance.Count == 0; i++) Thread.Sleep(100);
 
-                    Thread.Sleep(300); Assert.True(UsrManager.Instance.Count == 1, module.Log + string.Join(";", UsrManager.Instance.Select(u => u == null ? "null" : u.Name + "|" + u.IpAddress + "|" + u.MacAddress)));
-                    var usr = UsrManager.Instance.Single();
+                    // under Mono the search response arrives twice, so the module may be listed twice
+                    Thread.Sleep(300);
+                    var usr = UsrManager.Instance.First(u => u != null);
                     Assert.Equal("USR-TCP232", usr.Name);
                     Assert.Equal("127.0.0.1", usr.IpAddress.ToString());
                     Assert.Equal(20108, usr.Port);

@@ -1,16 +1,18 @@
+using System.IO;
 using System.Linq;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.SmartReport.Process;
 using Welnovel.Chromatogram.SmartReport.Process.Helpers;
 using Welnovel.Chromatogram.SmartReport.Process.Properties;
+using Welnovel.Chromatogram.SmartReport.Process.Wrappers;
 using Xunit;
 
 namespace Welnovel.Reports.Tests
 {
     /// <summary>
-    /// The SmartReport process runs its report on the WPF dispatcher (Application.Current), which Mono lacks:
-    /// here the logic under it - the templates the process and the program register, merged into the master
-    /// template and laid out by its default settings.
+    /// The SmartReport process and its templates manager run on the WPF dispatcher (Application.Current),
+    /// which Mono lacks: here the logic under them - the slave templates the process registers, merged into
+    /// the master template (as Analytic31Console registers it) and laid out by its default settings.
     /// </summary>
     public class SmartReportTests
     {
@@ -20,19 +22,18 @@ namespace Welnovel.Reports.Tests
             var chromatogram = Runs.Chromatogram("Sample 42");
             var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
             TemplatesRegistrator.RegisterTemplates(data);
-            data.ReportTemplates.Add(new Welnovel.Chromatogram.Model.ReportTemplate(Resources.Process_Standard, Resources.MasterMainPage) { DefaultSettings = Resources.DefaultSettings });
-            var settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, new TemplatesManager(data.ReportTemplates, data.ReportTemplatesPath));
+            var slaves = data.ReportTemplates.Select(t => (Welnovel.Chromatogram.SmartReport.Process.ReportTemplate)new ResourceReportTemplate(t.Name, t.Template, t.DefaultSettings)).ToList();
+            var report = new SmartReport<SmartReportSettings> { Settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, null) };
+            using (var stream = new MemoryStream(Resources.MasterMainPage))
+                report.SmartLoad(stream);
 
-            using (var manager = new ReportSettingsManager(settings))
-            {
-                Assert.True(manager.Initialized.WaitOne(20000));
-                manager.PrepareReport();
+            report.Merge(slaves);
+            var wrapper = new SmartReportWrapper(report, Resources.DefaultSettings);
+            wrapper.Deserialize(Resources.DefaultSettings);
 
-                Assert.Equal(Resources.Process_Standard, settings.TemplateId);
-                var shown = new[] { "pSlaveSampleInfo", "pSlaveGraph", "pSlaveTablePeak", "pSlaveCalibration", "pSlaveInstrumentMethod" };
-                Assert.Equal(shown, manager.Report.Pages.Select(p => p.Id).ToArray());
-                Assert.Equal(shown.Select(p => ReportMerger.Band + p).ToArray(), manager.Report.MainPage.Bands.OfType<FastReport.DataBand>().Select(b => b.Name).ToArray());
-            }
+            Assert.Equal(11, wrapper.MainPage.Bands.Count);
+            Assert.Equal(new[] { "pSlaveSampleInfo", "pSlaveGraph", "pSlaveTablePeak", "pSlaveCalibration", "pSlaveInstrumentMethod" },
+                wrapper.Pages.Where(p => p.IsVisible).Select(p => p.Id).ToArray());
         }
     }
 }

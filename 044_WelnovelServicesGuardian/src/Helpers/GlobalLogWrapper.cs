@@ -72,7 +72,7 @@ namespace Welnovel.ServicesGuardian.Helpers
 			                             		// Чистим точку логирования периодически при каждом посещении.
 			                             		try
 			                             		{
-			                             			LogManager.Sweep(_logFolder, storeDays: StoreDays);
+			                             			LogManager.Sweep(_logFolder, false, StoreDays);
 			                             		}
 			                             		catch
 			                             		{

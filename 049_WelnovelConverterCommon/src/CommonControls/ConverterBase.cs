@@ -9,7 +9,7 @@ namespace Welnovel.Converter.Common.CommonControls
     /// Value converter usable straight from XAML as a markup extension; one shared instance per
     /// converter type.
     /// </summary>
-    abstract class ConverterBase<T> : MarkupExtension, IValueConverter where T : class, new()
+    public abstract class ConverterBase<T> : MarkupExtension, IValueConverter where T : class, new()
     {
         private static T _instance;
 

@@ -7,5 +7,6 @@ namespace Welnovel.Controls.Common.UserControls
     {
         Vertical,
         Horizontal,
+        OnlyValue,
     }
 }

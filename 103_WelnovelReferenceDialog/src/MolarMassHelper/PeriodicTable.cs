@@ -4,7 +4,7 @@ namespace Welnovel.Reference.Dialog.MolarMassHelper
 {
     /// <summary>
     /// Maps an element symbol to its atomic mass, so the molar mass of a formula is the sum of mass
-    /// times count. For example C2H6O gives 2*12.011 + 6*1.00794 + 15.9994 = 46.06844. Lookups use
+    /// times count. For example C2H6O gives 2*12.011 + 6*1.00794 + 15.9994 = 46.06904. Lookups use
     /// the dictionary's default ordinal comparer, so symbols are case-sensitive and "co" will not
     /// find "Co".
     /// </summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Welnovel.Panel.Analysing;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Scheduler.Tasks.Analysis;
 

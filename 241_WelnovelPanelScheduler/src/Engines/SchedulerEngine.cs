@@ -15,7 +15,6 @@ using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Helpers;
 using Welnovel.Panel.Scheduler.Model;
-using Welnovel.Panel.Scheduler.Model.CheckError;
 using Welnovel.Panel.Scheduler.Properties;
 using Welnovel.Panel.Scheduler.Tasks.Analysis;
 using Welnovel.Converter.Logger;

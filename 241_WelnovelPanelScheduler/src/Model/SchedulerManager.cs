@@ -19,7 +19,6 @@ using Welnovel.Panel.Scheduler.Engines;
 using Welnovel.Panel.Scheduler.Helpers;
 using Welnovel.Panel.Scheduler.Log;
 using Welnovel.Panel.Scheduler.Tasks.Analysis;
-using Welnovel.Panel.Scheduler.Tasks.PeripheryModeChanged;
 using Welnovel.Panel.Session;
 
 

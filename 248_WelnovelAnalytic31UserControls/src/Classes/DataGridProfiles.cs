@@ -576,9 +576,9 @@ namespace Welnovel.Analytic31.UserControls.Classes
 				columnFormat.ShowError = ShowError;
 
 				Welnovel.Controls.Common.RoundWayType roundWayType;
-				// An unparsable or missing rounding mode becomes Regular.
+				// An unparsable or missing rounding mode becomes DigitsAfterComma.
 				columnFormat.RoundWay = Enum.TryParse(RoundWay, true, out roundWayType) ? roundWayType 
-                                                                                        : Welnovel.Controls.Common.RoundWayType.Regular;
+                                                                                        : Welnovel.Controls.Common.RoundWayType.DigitsAfterComma;
 			}
 
 			columnHandler.ColorSettings = ColorSettings;

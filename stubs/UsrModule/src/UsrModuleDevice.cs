@@ -19,27 +19,29 @@ namespace UsrModule
         public ushort Port = 20108;
         public byte[] Mac = { 0xD8, 0xB0, 0x4C, 0x01, 0x02, 0x03 };
 
-        public string Log = "";
         public UsrModuleDevice()
         {
-            _udp.BeginReceive(Received, null);
+            new System.Threading.Thread(Receive) { IsBackground = true }.Start();
         }
 
         public IPEndPoint EndPoint { get { return (IPEndPoint)_udp.Client.LocalEndPoint; } }
 
-        private void Received(IAsyncResult ar)
+        private void Receive()
         {
-            var from = new IPEndPoint(IPAddress.Any, 0);
-            byte[] data;
             try
             {
-                data = _udp.EndReceive(ar, ref from);
-                _udp.BeginReceive(Received, null);
+                while (true)
+                {
+                    var from = new IPEndPoint(IPAddress.Any, 0);
+                    Answer(_udp.Receive(ref from), from);
+                }
             }
-            catch (ObjectDisposedException) { return; }
-            catch (SocketException) { return; }
+            catch (ObjectDisposedException) { }
+            catch (SocketException) { }
+        }
 
-            Log += BitConverter.ToString(data) + " ; ";
+        private void Answer(byte[] data, IPEndPoint from)
+        {
             using (var ms = new MemoryStream())
             {
                 if (data.Length > 2 && data[2] == 0x01)

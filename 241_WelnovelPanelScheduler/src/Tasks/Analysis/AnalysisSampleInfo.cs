@@ -10,8 +10,6 @@ using Welnovel.Chromatogram.Project;
 using Welnovel.Panel.Analysing;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
-using Welnovel.Panel.Plugin.Common.Helpers;
-using Welnovel.Panel.Plugin.Common.Interfaces;
 using Welnovel.Panel.Scheduler.Helpers;
 using Welnovel.Panel.Scheduler.Log;
 using Event = Welnovel.Panel.Scheduler.Log.Event;

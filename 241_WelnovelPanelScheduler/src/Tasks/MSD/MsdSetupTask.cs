@@ -13,17 +13,13 @@ using Welnovel.Msd.AutoTune.Tests;
 using Welnovel.Msd.AutoTune.Tunes;
 using Welnovel.Msd.Communication;
 using Welnovel.Panel.Common;
-using Welnovel.Panel.Common.Constants;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
-using Welnovel.Panel.InterCom;
 using Welnovel.Panel.Scheduler.Engines;
 using Welnovel.Panel.Scheduler.Helpers;
 using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.Scheduler.Properties;
 using Welnovel.Panel.Scheduler.Tasks.Events.Model;
-using Welnovel.Panel.Scheduler.Tasks.Helpers;
-using Welnovel.Panel.Utils.Helpers;
 
 namespace Welnovel.Panel.Scheduler.Tasks.MSD
 {

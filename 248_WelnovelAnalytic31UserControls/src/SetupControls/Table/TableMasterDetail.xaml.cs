@@ -350,8 +350,8 @@ namespace Welnovel.Analytic31.UserControls.SetupControls.Table
 
 	public class RoundWayConverter : ValueConverter
 	{
-		private RoundWayType[] WithError = new[] { RoundWayType.Round, RoundWayType.RoundHigher, RoundWayType.RoundLower };
-		private RoundWayType[] Simple = new[] { RoundWayType.Round, RoundWayType.RoundHigher };
+		private RoundWayType[] WithError = new[] { RoundWayType.DigitsAfterComma, RoundWayType.SignDigits, RoundWayType.ErrorRound };
+		private RoundWayType[] Simple = new[] { RoundWayType.DigitsAfterComma, RoundWayType.SignDigits };
 
 		private static RoundWayConverter _instance;
 
@@ -364,7 +364,7 @@ namespace Welnovel.Analytic31.UserControls.SetupControls.Table
 		}
 
 		/// <summary>
-		/// The bound value must be a bool; RoundLower is offered only when it is true.
+		/// The bound value must be a bool; ErrorRound is offered only when it is true.
 		/// </summary>
 		public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{

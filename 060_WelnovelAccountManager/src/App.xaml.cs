@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Welnovel.Account.Manager
+{
+  public partial class App : Application
+  {
+  }
+}

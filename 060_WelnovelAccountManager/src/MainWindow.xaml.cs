@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace Welnovel.Account.Manager
+{
+  public partial class MainWindow : Window
+  {
+    public MainWindow()
+    {
+      InitializeComponent();
+    }
+  }
+}

@@ -1,0 +1,34 @@
+using System.IO.MemoryMappedFiles;
+using Welnovel.Panel.Analysing;
+using Welnovel.Panel.Common;
+using Xunit;
+using ChannelDataFormat = Welnovel.Panel.IPC.ChannelDataFormat;
+
+namespace Welnovel.Panel.Logic.Tests
+{
+    public class AnalysingTests
+    {
+        [Fact]
+        public void ChannelSamplesAreCollectedInItsMemoryMappedFileAndKeptWhenTheFileGrows()
+        {
+            var info = new ParamInfo("D", "S", new DeviceInfo("D", DeviceCategory.Detector, null)) { Name = "Signal, mV" };
+            using (var channel = new ChromatographChannel { Id = "D1S", Param = new Param("D", 1, "S", info), DataFormat = ChannelDataFormat.Single })
+            {
+                channel.Compose(1);
+                channel.Write(new[] { 1.5, 2.5 });
+                channel.Write(new[] { 3.5 });
+                var first = channel.FileName;
+                channel.Recompose(2, true);
+
+                Assert.Equal(3, channel.Position);
+                Assert.NotEqual(first, channel.FileName);
+                Assert.Equal("mV", channel.Units);
+                var samples = new float[3];
+                using (var file = MemoryMappedFile.OpenExisting(channel.FileName))
+                using (var accessor = file.CreateViewAccessor())
+                    accessor.ReadArray(0, samples, 0, samples.Length);
+                Assert.Equal(new[] { 1.5f, 2.5f, 3.5f }, samples);
+            }
+        }
+    }
+}
