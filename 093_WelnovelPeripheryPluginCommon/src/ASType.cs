@@ -1,9 +1,11 @@
-namespace Welnovel.PeripheryPlugin.Common
+﻿namespace Welnovel.PeripheryPlugin.Common
 {
     public enum ASType
     {
         Undefined = 0,
         AS2M,
+        ASHigh = 2,
+        ASLow_2 = 3,
         /// <summary>
         /// Values are set explicitly and have gaps, so the numbers matter; do not renumber.
         /// </summary>
@@ -12,6 +14,7 @@ namespace Welnovel.PeripheryPlugin.Common
         AS3DHS = 10,
         AS3DU,
         ASSPME = 12,
+        CapperDecapper = 13,
         TDS = 20,
         AS2M24 = 129
     }

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 
 namespace Welnovel.PeripheryPlugin.Common
 {
@@ -31,6 +31,26 @@ namespace Welnovel.PeripheryPlugin.Common
         /// <summary>
         /// Способ пробоподготовки.
         /// </summary>
-        SamplePreparation = 0x10
+        SamplePreparation = 0x10,
+
+        /// <summary>
+        /// Промывка (air, sample, solvent and top washing stages).
+        /// </summary>
+        Host = 0x20,
+
+        /// <summary>
+        /// Общие параметры метода (CommonParameters).
+        /// </summary>
+        Dynamic = 0x40,
+
+        /// <summary>
+        /// Ввод пробы.
+        /// </summary>
+        Injection = 0x80,
+
+        /// <summary>
+        /// Стадия с номером виалы.
+        /// </summary>
+        VialNumber = 0x100
     }
 }

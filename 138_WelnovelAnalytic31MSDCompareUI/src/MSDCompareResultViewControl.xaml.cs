@@ -49,7 +49,7 @@ namespace Welnovel.Analytic31.MSDCompare.UI
             _backgroundWorkerEx = new BackgroundWorkerEx
             {
                 IsBackground = true,
-                ThreadStarted = Language.SetupThreadCulture,
+                ThreadStarted = CommonClasses.Language.SetupThreadCulture,
                 DoWork = BackgroundSpectr
             };
         }

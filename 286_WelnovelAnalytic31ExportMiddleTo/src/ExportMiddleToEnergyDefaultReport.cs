@@ -2,7 +2,6 @@
 
 using Welnovel.Analytic31.Calculation.Classes;
 using Welnovel.Analytic31.Calculation;
-using Welnovel.Analytic31.UserControls.Controls.DialogControls;
 
 #endregion
 
