@@ -123,6 +123,23 @@ namespace Welnovel.Analytic31.MSDNoise.SettingsEdit
         }
 
 
+	    /// <summary>
+	    /// Рисует канал шума и спектр результата; без успешного результата графики очищаются
+	    /// </summary>
+	    private void RenderGraphs()
+	    {
+	        var result = ISQResult;
+	        var ok = result != null && result.IsSuccesfull;
+	        Welnovel.Chromatogram.Model.Chromatogram chromatogram = null;
+	        if (ok)
+	        {
+	            chromatogram = new Welnovel.Chromatogram.Model.Chromatogram();
+	            chromatogram.Channels.Add(MSDNoiseCalculation.ToChannel(result));
+	        }
+	        graphSignal.Render(chromatogram);
+	        graphSpectr.SetSpectrum(ok && result.Spectr != null ? result.Spectr.ToSpectrResult(result.IsCentroid) : null);
+	    }
+
 	    private void ResetData()
         {
 			// MSDData notifications may arrive off the UI thread, so clearing the result and
@@ -166,7 +183,7 @@ namespace Welnovel.Analytic31.MSDNoise.SettingsEdit
 		private void CreateCommands()
 		{
 			Calculate = Analytic31Command.CreateCommand(a => CalculteExecute(),
-			                                    a => CalculateCanExecute(), "Расcчитать", LogMessageType.Info);
+			                                    a => CalculateCanExecute(), "Расcчитать", LogMessageType.Undefined);
 		}
 
 		public IAnalytic31Command Calculate { get; set; }
