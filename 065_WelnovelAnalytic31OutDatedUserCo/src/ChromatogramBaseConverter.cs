@@ -34,7 +34,7 @@ namespace Welnovel.Analytic31.OutDatedUserControls
 				var providerPath = value as string;
 				// Null or empty paths yield DoNothing, leaving the target unchanged.
 				return !String.IsNullOrEmpty(providerPath)
-							? providerPath.UnPrefix() : Binding.DoNothing;
+							? Welnovel.Analytic31.CommonClasses.Utils.UnPrefix(providerPath) : Binding.DoNothing;
 			}
 			return Binding.DoNothing;
 		}

@@ -11,7 +11,6 @@ using System.Windows.Shapes;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Service;
 using Welnovel.Analytic31.FileDataAcces;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Project;
@@ -26,7 +25,7 @@ namespace Welnovel.Analytic31.OutDatedUserControls {
 		public ProjectViewer() {
 			InitializeComponent();
 			SelectedItems = new List<IChromatogramInfo>();
-			FilterValue = Welnovel.Analytic31.CommonClasses.Utils.ToString(ChromatogramPurpose.Sample);
+			FilterValue = Welnovel.Analytic31.CommonClasses.Utils.ToString(ChromatogramPurpose.Analysis);
 			// SelectedItems follows the selector's chromatograms through this converter, so each
 			// selection change assigns a new list and raises SelectedItemsChanged.
 			BindingOperations.SetBinding(this, SelectedItemsProperty, new Binding("Chromatograms") {
@@ -200,7 +199,7 @@ namespace Welnovel.Analytic31.OutDatedUserControls {
 		private void SelectorExternalFilter(object sender, ChromatogramsFilterEventArgs e) {
 			// Only calibration mode filters; an empty FilterValue accepts every chromatogram. The
 			// constructor sets it to the sample purpose.
-			if (ProjectViewerTemplate == ProjectViewerTemplate.Calibrate) {
+			if (ProjectViewerTemplate == ProjectViewerTemplate.Graduation) {
 				e.Accepted = String.IsNullOrEmpty(FilterValue) || e.Chromatogram.Purpose == FilterValue;
 			} else e.Accepted = true;
 		}

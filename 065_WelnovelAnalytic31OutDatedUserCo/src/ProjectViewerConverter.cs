@@ -21,14 +21,14 @@ namespace Welnovel.Analytic31.OutDatedUserControls
 			var pVT = (ProjectViewerTemplate)value;
 			var param = parameter == null ? string.Empty : parameter.ToString();
 			if (targetType == typeof(Visibility)) {
-				if (pVT == ProjectViewerTemplate.Calibrate) {
+				if (pVT == ProjectViewerTemplate.Graduation) {
 					if (param == "ProjectTypeVisibility" ||
 						param == "ColumnFileVisibility" ||
 						param == "ProjectVisibility" || param == "ColumnPurposeVisibility") return Visibility.Collapsed;
 					return Binding.DoNothing;
 				}
 			} else if (targetType == typeof(DataGridSelectionMode)) {
-				if (pVT == ProjectViewerTemplate.Calibrate) {
+				if (pVT == ProjectViewerTemplate.Graduation) {
 					return DataGridSelectionMode.Extended;
 				}
 				return Binding.DoNothing;

@@ -159,7 +159,7 @@ namespace Welnovel.Analytic31.OutDatedUserControls
 				return _chromatogramsSelector.ProjectPath.Prefix();
 			}
 			set {
-				_chromatogramsSelector.ProjectPath = value.UnPrefix();
+				_chromatogramsSelector.ProjectPath = Utils.UnPrefix(value);
 			}
 		}
 

@@ -116,7 +116,7 @@ namespace Welnovel.Analytic31.GroupProcessing
         // those types must not pass it to LoadChromatogram or SaveChromatogram.
         if (settings.Type != GroupProcessingType.Export && settings.Type != GroupProcessingType.Import)
         {
-          store = Common.CreateStore(GetLastChromatogramString(settings));
+          store = Welnovel.Analytic31.CommonClasses.Common.CreateStore(GetLastChromatogramString(settings));
         }
 
         // The progress is set to an undefined state while the sample loads; the loops below
@@ -266,7 +266,7 @@ namespace Welnovel.Analytic31.GroupProcessing
                     Margin = new Thickness(10),
                     HorizontalAlignment = HorizontalAlignment.Left
                   };
-                button.SetWidth(200);
+                UserControlClasses.SetWidth(button, 200);
                 button.Click += (sender, args) =>
                   {
                     // The archive is opened by the path from the settings, since DoExport returns
@@ -1117,7 +1117,7 @@ namespace Welnovel.Analytic31.GroupProcessing
       {
         // From here AppendFormat treats the built text as a format string, so a brace in a copied
         // value throws a FormatException.
-        sb.AppendFormat(BuildString(Resources.GroupProcess_SetPassportField_Назначение, copyParam.Purpose.ConvertToString(), ref comma));
+        sb.AppendFormat(BuildString(Resources.GroupProcess_SetPassportField_Назначение, Welnovel.Controls.Common.Enums.ConvertToString(copyParam.Purpose), ref comma));
       }
       if (copyParam.CopySampleName)
       {
@@ -1160,7 +1160,7 @@ namespace Welnovel.Analytic31.GroupProcessing
       pluginData.Package = packageEx.Package;
       pluginData.MSDData = packageEx.MSDData;
       pluginData.IsLastInGroup = packageEx.IsLastInGroup;
-      DataProcessing.ExecuteCalc(this, pluginData, projectSettings);
+      DataProcessing.ExecuteCalc(this, pluginData, projectSettings, false);
 
       // Every error message in Messages is logged as an event after each calculation.
       foreach (var message in Messages)

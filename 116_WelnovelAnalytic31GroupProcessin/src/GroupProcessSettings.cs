@@ -127,7 +127,7 @@ namespace Welnovel.Analytic31.GroupProcessing {
             // Stale keys are trimmed before saving so only levels of current chromatograms are
             // stored.
             ClearDicGradLevels(GradLevels);
-            return Serializer.SerializeToBase64String(_dicGradLevels.Select(a => new E(a.Key, a.Value)).ToList());
+            return Serializer.SerializeToBase64String(_dicGradLevels.Select(a => new UniversalStorage.E(a.Key, a.Value)).ToList());
         }
         /// <summary>
         /// Replaces the dictionary, so GradLevel objects built earlier still point at the old one
@@ -141,7 +141,7 @@ namespace Welnovel.Analytic31.GroupProcessing {
                     return;
                 }
 
-                var e = Serializer.DeserializeFromBase64String<List<E>>(value);
+                var e = Serializer.DeserializeFromBase64String<List<UniversalStorage.E>>(value);
                 foreach (var e1 in e) {
                     // A repeated key keeps its last value.
                     _dicGradLevels[e1.K] = (int)e1.V;

@@ -10,9 +10,9 @@ namespace Welnovel.Analytic31.GroupProcessing {
         public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType) {
             string str = string.Empty;
             // The resource key is the enum type name and value, such as
-            // GroupProcessingType_Export, looked up in the Calculation resources.
+            // GroupProcessingType_Export, looked up in this assembly's resources.
             if (value is Enum && destinationType == typeof(string)) {
-                str = Calculation.Properties.Resources.ResourceManager.GetString(string.Format("{0}_{1}", value.GetType().Name, value), culture);
+                str = Properties.Resources.ResourceManager.GetString(string.Format("{0}_{1}", value.GetType().Name, value), culture);
             }
             // A missing or empty resource falls back to the standard enum text.
             if (!string.IsNullOrEmpty(str)) {

@@ -57,10 +57,10 @@ namespace Welnovel.Analytic31.CalculationMiddle.UI
 
             // The string keys tie each table to its stored layout, so changing one loses users'
             // saved column settings.
-            resultTable.SetDataGridProps("#CalculationMiddleResultTable").ClearSelectedItemBinding();
+            resultTable.SetDataGridProps("#CalculationMiddleResultTable", null, StorageType.Project).ClearSelectedItemBinding();
             HideColumns(resultTable);
 
-            peakTupleTable.SetDataGridProps("#CalculationMiddlePeakTupleTable")
+            peakTupleTable.SetDataGridProps("#CalculationMiddlePeakTupleTable", null)
                           .PermanentHideColumns(
                               "Peak.IsReject",
                               "Peak.Calculation.Volume",
@@ -71,7 +71,7 @@ namespace Welnovel.Analytic31.CalculationMiddle.UI
             // In the group master, the per-peak identity columns below are permanently hidden and
             // only group-level values remain.
             groupMaster.IsShowGroup = true;
-            groupMaster.SetDataGridProps("#CalculationMiddleGroupMaster");
+            groupMaster.SetDataGridProps("#CalculationMiddleGroupMaster", null, StorageType.Project);
             groupMaster.PermanentHideColumns(
                 "Peak.Name",
                 "Peak.Points.Top.Time",
@@ -83,7 +83,7 @@ namespace Welnovel.Analytic31.CalculationMiddle.UI
 
             HideColumns(groupMaster);
 
-            groupDetail.SetDataGridProps("#CalculationMiddleGroupDetail");
+            groupDetail.SetDataGridProps("#CalculationMiddleGroupDetail", null, StorageType.Project);
             groupDetail.PermanentHideColumns("Calculation.Amplitude");
 
             // The grouping mode is persisted under this key. The setter goes through IsGroup, so a
@@ -350,7 +350,7 @@ namespace Welnovel.Analytic31.CalculationMiddle.UI
                 }
 
             ea.Open(chrom.GetProviderString());
-            ea.ViewType = ViewType.Calibrations;
+            ea.ViewType = ViewType.Grad;
             }
         }
     }

@@ -30,7 +30,7 @@ namespace Welnovel.Analytic31.CalibrationControl.UI
 			// Amount columns are hidden for good, leaving the calibration statistics columns added
 			// below.
 			ResultTable
-				.SetDataGridProps("#CalibrationControlResultTable", null, StorageType.Settings)
+				.SetDataGridProps("#CalibrationControlResultTable", null, StorageType.Global)
 				.PermanentHideColumns(
 					"Calculation.Concentration.Value",
 					"Calculation.Area",
@@ -38,7 +38,7 @@ namespace Welnovel.Analytic31.CalibrationControl.UI
 					"Calculation.Amplitude",
 					"Calculation.AmplitudePercent");
 			PeakTupleTable
-				.SetDataGridProps("#CalibrationControlPeakTupleTable", null, StorageType.Settings)
+				.SetDataGridProps("#CalibrationControlPeakTupleTable", null, StorageType.Global)
 				.PermanentHideColumns(
 					"Peak.Name",
 					"Peak.Concentration",
@@ -151,7 +151,7 @@ namespace Welnovel.Analytic31.CalibrationControl.UI
 			ResultTable.SelectionChanged += SelectionChanged;
             // A null peak clears the parallel-peak table instead of leaving the previous selection
             // shown.
-            SelectedPeakTuple = resultPeak == null ? null : resultPeak.Peak.GetParallelPeaks(ChromatogramPurpose.Main, resultPeak.Channel, null);
+            SelectedPeakTuple = resultPeak == null ? null : resultPeak.Peak.GetParallelPeaks(ChromatogramPurpose.Analysis, resultPeak.Channel, null);
 		}
 
 		#region INotifyPropertyChanged

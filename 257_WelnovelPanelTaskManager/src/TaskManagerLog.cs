@@ -29,7 +29,7 @@ namespace Welnovel.Panel.TaskManager
             {
                 SetProperty(ref _type, value,
                     () => Type,
-                    () => FormattedMessage);
+                    nameof(FormattedMessage));
             }
         }
 
@@ -41,7 +41,7 @@ namespace Welnovel.Panel.TaskManager
             {
                 SetProperty(ref _message, value,
                     () => Message,
-                    () => FormattedMessage);
+                    nameof(FormattedMessage));
             }
         }
 
@@ -60,7 +60,7 @@ namespace Welnovel.Panel.TaskManager
             {
                 SetProperty(ref _time, value,
                     () => Time,
-                    () => FormattedMessage);
+                    nameof(FormattedMessage));
             }
         }
 
