@@ -14,6 +14,12 @@ namespace Welnovel.Reports.Tests
     /// </summary>
     public class FReportTests
     {
+        /// <summary>The data root must be set before the report process's static fields read it (Mono may run them when the test is compiled).</summary>
+        static FReportTests()
+        {
+            Assert.NotNull(Runs.Root);
+        }
+
         [Fact]
         public void TheSettingsChooseAndLoadTheTemplateTheProcessRegisters()
         {
