@@ -34,7 +34,13 @@ namespace Welnovel.Periphery.ASCommon
 	public enum Goal
     {
 	    Unknown,
-		MoveToCycleVial
+		MoveToCycleVial,
+        Extended,
+        Compact,
+
+        // Names of the same goals in the AS2M24 plugin.
+        SampleNeedle = Extended,
+        SlivNeedle = Compact
     }
 	
     public enum SamplingType
@@ -43,7 +49,8 @@ namespace Welnovel.Periphery.ASCommon
         Sandwich,
         SandwichWithSolvent,
         SandwichWithInternalStandart,
-        BigInjection
+        BigInjection,
+        ByHeadspace
     }
 
     public enum TypeWashing
@@ -73,12 +80,45 @@ namespace Welnovel.Periphery.ASCommon
 
     public enum SpecialVials
     {
+        None,
         A,
         B,
         C,
         D,
         E,
-        F
+        F,
+
+        // Names of the same positions in the AS2M18 plugin.
+        WashA = A,
+        WashM = B,
+        WashC = C,
+        SliwASM = D,
+
+        // Names of the positions in the AS3D plugin.
+        VialSlow = A,
+        VialFast = B,
+        VialDouble = C,
+
+        // Positions of the AS2M24 plugin.
+        First = 7,
+        Third,
+        Wash_1,
+        Wash_2,
+        Sliv_1,
+        Sliv_2,
+
+        // Positions of the AS3DU plugin; its long wash vials are the wash vials 1-4.
+        Allonge,
+        WashVial1,
+        WashVial2,
+        WashVial3,
+        WashVial4,
+        AirgapVial,
+        LongVial1 = WashVial1,
+        LongVial2 = WashVial2,
+        LongVial3 = WashVial3,
+        LongVial4 = WashVial4,
+        LongVial5 = 19
     }
 
     public enum PanelStageType
@@ -94,7 +134,11 @@ namespace Welnovel.Periphery.ASCommon
         MaxVialDepth,
         MaxEvaporatorDepth,
         TouchVial,
-        Up
+        Up,
+
+        // Names of the same positions in the AS2M24 plugin: down to the vial, and up again.
+        Wash_1 = TouchVial,
+        Wash_2 = Up
     }
 
     public enum PositionPurpose

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Panel.Peripheral.Common.UI;
 using Welnovel.PeripheryPlugin.Common.UI;
+using PluginCommand = Welnovel.PeripheryPlugin.Common.UI.PluginCommand;
 
 namespace Welnovel.Periphery.AS2M.UI
 {

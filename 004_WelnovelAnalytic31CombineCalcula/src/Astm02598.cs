@@ -2,23 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Welnovel.Analytic31.CommonHelpers.Round;
-using Welnovel.Analytic31.CommonInterfaces;
-using Welnovel.Analytic31.CommonInterfaces.Enums;
-using Welnovel.Analytic31.CommonInterfaces.Types;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
-using Welnovel.Analytic31.Combine.Reports;
-using Welnovel.Analytic31.DataProcess.Common.ProcessResults;
-using Welnovel.Analytic31.Extensions;
-using Welnovel.Analytic31.Results;
-using Welnovel.Analytic31.Round;
-using Welnovel.Analytic31.TableViewer;
-using Welnovel.Analytic31.Viewers.Report;
-using Welnovel.Base;
-using Welnovel.Calculations.Astm.D2598;
-using Welnovel.Calculations.Astm.D2598.Input;
-using Welnovel.Calculations.Astm.D2598.Output;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.ReportHelper;
@@ -27,7 +12,6 @@ using Welnovel.Reference;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
-    using ResultsLogic;
 
     static class RoundHelper
     {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.Panels.Inputs.Enums;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.ReportHelper;

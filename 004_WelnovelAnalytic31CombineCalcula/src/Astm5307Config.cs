@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Welnovel.Analytic31.Calculation.SettingsPanel;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Analytic31.DataProcess;

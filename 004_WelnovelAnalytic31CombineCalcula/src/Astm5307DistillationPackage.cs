@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Welnovel.Analytic31.Calculation.Base;
 using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Analytic31.Combine.Calculations

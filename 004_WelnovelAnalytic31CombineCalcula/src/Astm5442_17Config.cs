@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Reference.Gost;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

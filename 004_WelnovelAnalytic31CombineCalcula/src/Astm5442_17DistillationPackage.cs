@@ -1,7 +1,6 @@
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Helpers.Result;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

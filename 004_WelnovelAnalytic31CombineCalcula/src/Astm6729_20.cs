@@ -4,7 +4,6 @@ using Welnovel.Reference;
 using System.Collections.ObjectModel;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.ReportHelper;
-using Welnovel.ReportHelper.Cell;
 using System.Collections.Generic;
 
 

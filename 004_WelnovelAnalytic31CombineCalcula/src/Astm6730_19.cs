@@ -5,7 +5,6 @@ using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Reference;
 using Welnovel.ReportHelper;
-using Welnovel.Analytic31.Combine.Tables;
 using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Analytic31.Combine.Calculations

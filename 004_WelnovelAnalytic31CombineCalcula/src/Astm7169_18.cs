@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
-using Welnovel.Chromatogram.Checkup.Process.SuitabilityChecks.Repeatability;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.ReportHelper;

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Welnovel.Analytic31.Combine.General;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Reference;
-using Welnovel.Common.Helpers;
-using Welnovel.Chromatogram.Model.Utilities;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

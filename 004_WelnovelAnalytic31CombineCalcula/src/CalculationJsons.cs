@@ -10,9 +10,6 @@ using Welnovel.Reference;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Welnovel.Reference.Dialog;
-using Welnovel.Reference.Dialog.Forms;
-using Welnovel.SourceProcess.JSON;
-using Welnovel.Basic;
 using Welnovel.TemperatureFractions.Processor;
 
 namespace Welnovel.Analytic31.Combine.Calculations

@@ -151,7 +151,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                     Width         = width,
                                     Height        = height,
                                     SplitForTime  = timeSplit,
-                                    RenderMode    = renderMode,
+                                    RenderMode    = (ChartRenderMode)Enum.Parse(typeof(ChartRenderMode), renderMode.ToString()),
                                     IsSkipMaxY    = CombineBase.GetValue(settings.Calculations, _calcName, ChromatogramSkipMaxYKey, false),
                                     MinX          = CombineBase.GetValue(settings.Calculations, _calcName, ChromatogramXMinKey, double.NaN),
                                     MaxX          = CombineBase.GetValue(settings.Calculations, _calcName, ChromatogramXMaxKey, double.NaN),
@@ -233,8 +233,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                        {
                                            Name   = $"#{chromatogram.Number} {channel.Name}",
                                            Base64 = bitmap.Bitmap2Base64(),
-                                           Width  = settings.Width,
-                                           Height = settings.Height
+                                           Width  = (int)settings.Width,
+                                           Height = (int)settings.Height
                                        });
                             // The bitmap is disposed right after its Base64 copy is taken, so it
                             // must not be used after this point.
@@ -284,8 +284,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 {
                                     Name   = $"{channel.Name} ({Math.Round(begin, 2)}-{Math.Round(end, 2)} {Resources.CommonMinutesShort})",
                                     Base64 = bitmap.Bitmap2Base64(),
-                                    Width  = settings.Width,
-                                    Height = settings.Height
+                                    Width  = (int)settings.Width,
+                                    Height = (int)settings.Height
                                 });
                                 bitmap.Dispose();
                             }
@@ -352,8 +352,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 Name   = $"{channel.Name} ({Math.Round(begin, 2)}-{Math.Round(end, 2)} {Resources.CommonMinutesShort})",
                                 Group  = $"#{chromatogram.Number} {channel.Name}",
                                 Base64 = bitmap.Bitmap2Base64(),
-                                Width  = settings.Width,
-                                Height = settings.Height
+                                Width  = (int)settings.Width,
+                                Height = (int)settings.Height
                             });
                             bitmap.Dispose();
                         }
@@ -446,8 +446,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     {
                         Name   = group.Key,
                         Base64 = bitmap.Bitmap2Base64(),
-                        Width  = settings.Width,
-                        Height = settings.Height
+                        Width  = (int)settings.Width,
+                        Height = (int)settings.Height
                     });
                     bitmap.Dispose();
                 }

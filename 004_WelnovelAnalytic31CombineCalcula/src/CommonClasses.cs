@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Chromatogram.Model;
-using WelnovelChromCheckupProcess;
 using Welnovel.ReportHelper;
 
 namespace Welnovel.Analytic31.Combine.Calculations

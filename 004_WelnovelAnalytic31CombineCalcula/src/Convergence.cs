@@ -287,7 +287,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 			{
 				var fileName = Path.GetFileName(file);
 				// Each file is deserialized again only to read its number and sample name.
-				var package = ChromatogramPackageSerializer.Deserialize(file, ChromatogramPackageDepth.MsCalibrations);
+				var package = ChromatogramPackageSerializer.Deserialize(file, ChromatogramPackageDepth.MainChromatogram);
 				var number = package.Chromatogram.Number;
 				var name = package.Chromatogram.Sample.Name;
 				var cells = new Cells(number, fileName, name);
@@ -466,7 +466,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 						if (repeatability.Round == RoundSign2)
 						{
 							int sd = 0;
-							norm = normative.RoundToSignificantDigits(2, ref sd);
+							norm = normative.RoundToSignificantDigits(2, out sd);
 							ns = normative.Round(string.Format("F{0}", sd));
 							vs = range.Round(string.Format("F{0}", sd));
 							value = vs.ToDouble();

@@ -39,7 +39,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             fbScript.Parse();
             // The script runs through the connection that has not been opened yet. That connection
             // is only opened explicitly afterwards, for the insert.
-            var fbbe = new FbBatchExecution(cn, fbScript);
+            var fbbe = new FbBatchExecution(cn);
+            fbbe.AppendSqlStatements(fbScript);
             fbbe.Execute();
             //
             cn.Open();

@@ -2,23 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Era.Settings;
-using Welnovel.Analytic31.Core;
 using Welnovel.ReportHelper;
-using Welnovel.Ext.ChromPeakService;
 using Welnovel.Analytic31.Combine;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Analytic31.Dha;
-using Welnovel.Common.Types;
 using Welnovel.Controls.Common;
-using Era.Init;
-using Welnovel.Ext.Czar.Flat;
 using Welnovel.Analytic31.DataProcess;
-using Welnovel.ReportHelper.ReportClasses;
 using Welnovel.Analytic31.Combine.Base;
 using System.Diagnostics.Contracts;
-using Welnovel.UIExt;
-using Welnovel.Analytic31.Dha.Calculation;
 using Welnovel.Analytic31.Combine.Calculations;
 
 namespace Welnovel.Analytic31.Combine.Calculations

@@ -7,11 +7,7 @@ using System.Linq;
 using System.Xml.XPath;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.DataProcess;
-using Welnovel.Chromatogram.Manager.Processors;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Services;
-using Welnovel.Common;
-using Welnovel.Controls.Charts;
 using Welnovel.Controls.Common;
 using Welnovel.ReportHelper;
 

@@ -9,7 +9,6 @@ namespace Welnovel.Analytic31.Combine.Calculations
     using Welnovel.Analytic31.CommonClasses;
     using Welnovel.Reference;
     using Properties;
-    using Utils;
 
     public static partial class Dha
     {

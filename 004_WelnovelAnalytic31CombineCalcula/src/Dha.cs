@@ -6,13 +6,11 @@ using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.ReportHelper;
 using Welnovel.Reference;
-using Missing = Welnovel.ReportHelper.Missing;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Checkup.Process;
 using Welnovel.Controls.Common;
 using System.Globalization;
 using Welnovel.Analytic31.Combine.Properties;
-using Group = Welnovel.Analytic31.Combine.Base.Group;
 
 namespace Welnovel.Analytic31.Combine.Calculations {
     public static partial class Dha {

@@ -1,4 +1,3 @@
-using Welnovel.Analytic31.Combine.DataProcessors;
 using Welnovel.Chromatogram.Model;
 using System.Collections.Generic;
 

@@ -6,6 +6,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
     using System.Globalization;
     using Chromatogram.Model;
     using Base;
+    using CalculationSettings = Welnovel.Analytic31.Combine.Base.CalculationSettings;
     using CommonClasses;
     using Properties;
     using ReportHelper;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Serialization;
-using Welnovel.Analytic31.Calculation.Distillations;
 
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.DataProcess;

@@ -1,11 +1,6 @@
-using Welnovel.Analytic31.Calculation.Report;
-using Welnovel.Analytic31.CommonClasses.DistillationStandard;
 using Welnovel.Analytic31.Combine.Base;
-using Welnovel.Analytic31.Combine.Model.Report;
 using Welnovel.Analytic31.Combine.Properties;
-using Welnovel.Analytic31.DataProcess.Astm7169Sert;
 using Welnovel.Chromatogram.Model.Helpers;
-using Welnovel.Reference.Model;
 using System.Collections.Generic;
 
 namespace Welnovel.Analytic31.Combine.Calculations

@@ -1,7 +1,5 @@
-using Welnovel.Analytic31.DataProcess.Astm7169Sert;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
-using Welnovel.Reference.Model;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

@@ -4,7 +4,6 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Analytic31.DataProcess;
-using Welnovel.ChromatogramProcess;
 using Welnovel.Reference;
 using Welnovel.ReportHelper;
 

@@ -2,6 +2,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 {
     using Welnovel.Analytic31.CommonClasses;
     using Welnovel.Analytic31.Combine.Base;
+    using CalculationSettings = Welnovel.Analytic31.Combine.Base.CalculationSettings;
     using Welnovel.Analytic31.Combine.Properties;
     using Welnovel.Chromatogram.Model;
     using Welnovel.ReportHelper;
@@ -301,7 +302,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 double sumPressures = 0;
                 foreach (var chromPeak in chromPeaks)
                 {
-                    var pressure = chromPeak.Extras.GetExtraValue<double>(name);
+                    var pressure = chromPeak.Extras.GetExtraValue<double>(name, double.NaN);
                     // Vapour pressure of the mixture is the molar-fraction-weighted sum of the
                     // component pressures at that temperature.
                     sumPressures += chromPeak.ConcMolar2.Value*multi*pressure;

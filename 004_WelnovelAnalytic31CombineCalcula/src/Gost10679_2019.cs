@@ -247,20 +247,20 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             var concType = CombineBase.GetValue(settings.Calculations, _calcName, ConcType10679Const, Gost10679ConcType.Mass);
             var roundString = CombineBase.GetValue(settings.Calculations, _calcName, "CommonRounding", "F5"); // format for precision conclusion
-            var concType1 = Chromatogram.Model.ConcType.Mass;
+            var concType1 = Welnovel.Analytic31.Combine.ConcType.Mass;
             var concTypeStr = Properties.Resources.Gost10679MassNote;
             if (concType == Gost10679ConcType.Mass)
             {
                 // на основе концентрации в %масс
-                concType1 = Welnovel.Chromatogram.Model.ConcType.Mass;
+                concType1 = Welnovel.Analytic31.Combine.ConcType.Mass;
             }
             if (concType == Gost10679ConcType.Molar)
             {
                 // на основе концентрации в %об
-                concType1 = Welnovel.Chromatogram.Model.ConcType.Molar;
+                concType1 = Welnovel.Analytic31.Combine.ConcType.Molar;
                 concTypeStr = Properties.Resources.Gost10679MolarNote;
             }
-            var concLine = CombineHelper.GetConcHeader(concType1, Welnovel.Chromatogram.Model.ConcUnit.Percent);
+            var concLine = CombineHelper.GetConcHeader(concType1, Welnovel.Analytic31.Combine.ConcUnit.Percent);
 
             var report = new ReportSubSection
             {
@@ -411,19 +411,19 @@ namespace Welnovel.Analytic31.Combine.Calculations
         private static ReportSubSection CheckAccuracy(CombineData data, CombineSettings settings, List<PeakWrapper> allPeaks)
         {
             var concType = CombineBase.GetValue(settings.Calculations, _calcName, ConcType10679Const, Gost10679ConcType.Mass);
-            var concType1 = Chromatogram.Model.ConcType.Mass;
+            var concType1 = Welnovel.Analytic31.Combine.ConcType.Mass;
             if (concType == Gost10679ConcType.Mass)
             {
                 // на основе концентрации в %масс
-                concType1 = Welnovel.Chromatogram.Model.ConcType.Mass;
+                concType1 = Welnovel.Analytic31.Combine.ConcType.Mass;
             }
             if (concType == Gost10679ConcType.Molar)
             {
                 // на основе концентрации в %об
-                concType1 = Welnovel.Chromatogram.Model.ConcType.Molar;
+                concType1 = Welnovel.Analytic31.Combine.ConcType.Molar;
             }
 
-            var concLine = CombineHelper.GetConcHeader(concType1, Welnovel.Chromatogram.Model.ConcUnit.Percent);
+            var concLine = CombineHelper.GetConcHeader(concType1, Welnovel.Analytic31.Combine.ConcUnit.Percent);
             var roundFormat = CombineBase.GetRoundFormat(settings.Calculations, _calcName);
 
             var isRequired = false;
@@ -554,20 +554,20 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             var concType = CombineBase.GetValue(settings.Calculations, _calcName, ConcType10679Const, Gost10679ConcType.Mass);
             var roundString = CombineBase.GetValue(settings.Calculations, _calcName, "CommonRounding", "F5");
-            var concType1 = Chromatogram.Model.ConcType.Mass;
+            var concType1 = Welnovel.Analytic31.Combine.ConcType.Mass;
             var otherConcType = Properties.Resources.Gost10679Molars;
             if (concType == Gost10679ConcType.Mass)
             {
                 // на основе концентрации в %масс 
-                concType1 = Welnovel.Chromatogram.Model.ConcType.Mass;
+                concType1 = Welnovel.Analytic31.Combine.ConcType.Mass;
             }
             if (concType == Gost10679ConcType.Molar)
             {
                 // на основе концентрации в %об
-                concType1 = Welnovel.Chromatogram.Model.ConcType.Molar;
+                concType1 = Welnovel.Analytic31.Combine.ConcType.Molar;
                 otherConcType = Properties.Resources.Gost10679Mass;
             }
-            var concLine = CombineHelper.GetConcHeader(concType1, Welnovel.Chromatogram.Model.ConcUnit.Percent);
+            var concLine = CombineHelper.GetConcHeader(concType1, Welnovel.Analytic31.Combine.ConcUnit.Percent);
             var reportSubsection = new ReportSubSection
             {
                 Name = Properties.Resources.Gost10679NormComposition,

@@ -6,7 +6,6 @@ using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Reference;
 using Welnovel.Chromatogram.Model;
 using System.IO;
-using Welnovel.Common;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Chromatogram.Model.Helpers;
@@ -210,7 +209,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             double methanDetectionType;
             // The methane detection flag is 1 only when basic quantitation is present on the
             // chromatogram.
-            if (chromatogram.ProcessQuantitation.Basic.IsNotNullOrEmpty()) methanDetectionType = 1;
+            if (!string.IsNullOrEmpty(chromatogram.ProcessQuantitation.Basic)) methanDetectionType = 1;
             else methanDetectionType = 0;
             MethanDetectionType = (int)methanDetectionType;
             string currentReference = settings.Calculations.GetValue<string>(calcName, "CommonReference", Resources.CommonEmbedded);

@@ -5,7 +5,6 @@ using FirebirdSql.Data.Common;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.Repeatability.Gost31369_2021_2000;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Quantitation;
 using Welnovel.ReportHelper;
@@ -199,7 +198,7 @@ public class Gost27577_2000 {
                     ConcType = concType.ToString(),
                     MeteringTemperature = 20.0,
                     Pressure = 101.325,
-                    ConcUnit = concUnit==ConcUnit.Percent? Gost31369ConcUnit.Percent: Gost31369ConcUnit.PartOfOne
+                    ConcUnit = concUnit==ConcUnit.Percent? Gost31369ConcUnit.Percents: Gost31369ConcUnit.UnitFraction
                 };
 
                 Gost31369_2021ex.NormalizationInputConc(_allPeaks, settings1, true);

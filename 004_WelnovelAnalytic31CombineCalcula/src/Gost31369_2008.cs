@@ -189,7 +189,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // message is returned.
             if (!hashResult.Key)
             {
-                reportSection.SubSections?.FirstOrDefault()?.Messages.AddCellError(hashResult.Value.Value);
+                reportSection.SubSections?.FirstOrDefault()?.Messages.AddCellError(hashResult.Value.Value?.ToString());
                 return reportSection;
             }
 

@@ -5,7 +5,6 @@ using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Reference;
-using Welnovel.Reference.Helpers;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

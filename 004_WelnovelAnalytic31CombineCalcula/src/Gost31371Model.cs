@@ -170,7 +170,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     var analysedPeak = analysedPeaks.FirstOrDefault();
                     // Absent peaks get no standards, but their parameter entry stays in the group
                     // list.
-                    if (analysedPeak == null || analysedPeak.Identification == PeakIdentification.Absent) continue;
+                    if (analysedPeak == null || analysedPeak.Identification == PeakIdentification.Undetected) continue;
                     // An empty Standard field means the component is calibrated against itself.
                     string calibrationName = string.IsNullOrEmpty(analysedPeak.Standard) ? analysedPeak.Name : analysedPeak.Standard;
                     // Keeps only calibration peaks that match by reference synonym and have a

@@ -11,16 +11,9 @@ using Welnovel.Analytic31.Combine;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Analytic31.Calculation;
 using Welnovel.Reference.Helpers;
-using Welnovel.Reference.ViewModels;
 using Welnovel.Chromatogram.Checkup.Process;
 using Welnovel.Chromatogram.Quantitation.Process;
-using Welnovel.Chromatogram.CommonClasses;
-using Welnovel.Chromatogram.CommonClasses.Model;
 using Welnovel.Reference;
-using Welnovel.ReportHelper.SectionItems;
-using Welnovel.ReportHelper.Models;
-using Welnovel.ReportHelper.SubSections;
-using Welnovel.Analytic31.RegistryHelpers;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

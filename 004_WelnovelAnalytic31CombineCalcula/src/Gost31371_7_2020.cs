@@ -2,7 +2,6 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Quantitation.Process.Base;
 using Welnovel.Reference;
 using Welnovel.Reference.Dialog;
 using Welnovel.Reference.Helpers;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Welnovel.Analytic31.Calculation.Helpers;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.Combine.Base;
-using Welnovel.Analytic31.Combine.Calculations.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Chromatogram.Model;

@@ -1,12 +1,9 @@
 using Welnovel.Analytic31.Calculation;
-using Welnovel.Analytic31.Calculation.PeakCorrectors;
-using Welnovel.Analytic31.Calculation.PeakMethods;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Panel.InstrumentInfo.Models;
 using Welnovel.Reference;
 using Welnovel.Reference.Helpers;
 using Welnovel.ReportHelper;

@@ -15,7 +15,6 @@ using Welnovel.Chromatogram.Quantitation.Process;
 using Welnovel.Reference;
 using Welnovel.ReportHelper;
 using Application = System.Windows.Application;
-using CalibrationPeak = Welnovel.Analytic31.Combine.Base.CalibrationPeak;
 using Cells = Welnovel.ReportHelper.Cells;
 using ComboBox = System.Windows.Controls.ComboBox;
 

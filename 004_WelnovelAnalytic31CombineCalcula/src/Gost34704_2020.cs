@@ -63,7 +63,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (!hash.Key)
             {
                 var subSection = section.SubSections?.FirstOrDefault();
-                subSection?.Messages.AddCellError(hash.Value.Value);
+                subSection?.Messages.AddCellError(hash.Value.Value?.ToString());
                 return section;
             }
 
@@ -96,7 +96,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // missing value counts as NaN and is not counted.
             if (allPeaks.Count(p => !double.IsNaN(p.ConcVolume?.Value ?? double.NaN)) < 1)
                 allPeaks = CombineHelper.GetMolarMassVolumeConc(allPeaks, settings.Calculations, Id, _calcName);
-            DataPreparation.ReCalcConc2(allPeaks);
+            DataPreparation.ReCalcConc2(allPeaks, DataPreparation.IsAverageWithoutZero);
 
             // The solver works on the simplified composition. CO2, however, is read from the full
             // peak list because the simplification may not keep it.

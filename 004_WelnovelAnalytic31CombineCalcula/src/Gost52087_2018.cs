@@ -1,4 +1,3 @@
-using DataProcess;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Calculations;
 using Welnovel.Analytic31.Combine.Properties;

@@ -9,7 +9,6 @@ using Welnovel.Reference;
 using Welnovel.ReportHelper;
 using System.Collections.Generic;
 using System.Linq;
-using Welnovel.Analytic31.Combine.Utilities;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

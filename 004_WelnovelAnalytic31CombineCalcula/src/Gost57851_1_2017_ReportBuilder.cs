@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
-using Welnovel.Analytic31.Combine.Report;
-using Welnovel.Analytic31.Combine.UI;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
 using Welnovel.ReportHelper;

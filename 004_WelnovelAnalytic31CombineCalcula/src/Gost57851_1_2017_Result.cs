@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Welnovel.Analytic31.Combine;
 using Welnovel.Analytic31.Combine.Calculations;
-using Welnovel.Analytic31.Combine.Chromatogram;
-using Welnovel.Analytic31.DataProcess.StatAnalysis.MultiplePropertyAnalysis;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Quantitation.Process;
 using Welnovel.Reference;

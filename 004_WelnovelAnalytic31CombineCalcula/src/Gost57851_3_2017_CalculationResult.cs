@@ -4,8 +4,6 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
     using Welnovel.Chromatogram.Model;
 
-    using Welnovel.Analytic31.CommonClasses.Distillation.Calc;
-    using Welnovel.Analytic31.CommonClasses.Gost.Calc;
 
     /// <summary>
     /// Результаты хроматографического анализа ГОСТ 57851.3-2017:

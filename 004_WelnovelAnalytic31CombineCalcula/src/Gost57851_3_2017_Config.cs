@@ -5,7 +5,6 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
     using Welnovel.Analytic31.Combine.Base;
     using Welnovel.Analytic31.Combine.Properties;
-    using Welnovel.Analytic31.Combine.UI.Editor;
 
     /// <summary>
     /// gost57851_3-2017

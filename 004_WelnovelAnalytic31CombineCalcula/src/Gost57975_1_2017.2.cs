@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.Combine.Base;
-using Welnovel.Analytic31.DataProcess.Calculation;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Reference.Helpers;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using BaseSourceProcess;
 using Welnovel.Analytic31.Calculation;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.CommonClasses;

@@ -5,7 +5,6 @@ using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Extension;
 using Welnovel.ReportHelper;
 
 namespace Welnovel.Analytic31.Combine.Calculations

@@ -1,5 +1,4 @@
 using System;
-using Welnovel.Analytic31.Combine.Equipment;
 using Welnovel.Analytic31.CommonClasses;
 
 namespace Welnovel.Analytic31.Combine.Calculations

@@ -1,6 +1,5 @@
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
-using Welnovel.Analytic31.DataSource;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Reference;
 using Welnovel.Reference.Dialog;
@@ -143,7 +142,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     rs.Messages.AddCell(string.Format(Resources.MessageErrorGetInputData, inputData), CellStyle.Error, "R");
                 }
 
-                inputPeaks = DataPreparation.GetAllPeaks(data, settings);
+                inputPeaks = DataPreparation.GetAllPeaks(data, settings, ChromFilter.All);
             }
 
             #endregion
@@ -503,7 +502,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 // The correction changes only the displayed table rows, not the peaks or the sum
                 // row.
-                reportTable = CombineHelper.MaxConcCorrectionTo100(reportTable, concFormat, 2);
+                reportTable = CombineHelper.MaxConcCorrectionTo100(reportTable, concFormat, new[] { 2 });
             }
 
             var sumCell = new Cells

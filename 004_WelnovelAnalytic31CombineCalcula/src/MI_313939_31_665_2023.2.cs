@@ -8,7 +8,6 @@ using Welnovel.ReportHelper;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Reference;
-using Welnovel.Analytic31.Combine.Dialogs;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

@@ -12,11 +12,6 @@ using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.DataProcess;
-using Formula = Welnovel.Chromatogram.Model.Formula;
-using QChannel = Welnovel.Chromatogram.Quantitation.Model.Channel;
-using RChannel = Welnovel.Chromatogram.Checkup.Model.Channel;
-using D = Welnovel.Analytic31.Calculation.Documentation;
-using Welnovel.Analytic31.DataProcess.Model;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

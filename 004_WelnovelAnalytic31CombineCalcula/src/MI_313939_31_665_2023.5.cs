@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Welnovel.ReportHelper;
 using Welnovel.Chromatogram.Model;
-using Welnovel.PanelInstrumentInfo;
 using Welnovel.Analytic31.Calculation;
-using Welnovel.Analytic31.CommonClasses.Settings;
 using Welnovel.Chromatogram.Quantitation.Process;
 using Welnovel.Analytic31.Combine.Properties;
-using Welnovel.Analytic31.Calculation.StandardMethod;
 using Welnovel.Analytic31.Combine.Base;
 
 namespace Welnovel.Analytic31.Combine.Calculations

@@ -203,7 +203,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var peaks = channel.Peaks.Where(p => p.IsPermanent);
                 foreach (var peak in peaks)
                 {
-                    var peakTuplesFromCurrent = PeakTuple.ParallelPeaks(peak, channel, package, ChromatogramPurpose.MainAnalysis);
+                    var peakTuplesFromCurrent = PeakTuple.ParallelPeaks(peak, channel, package, ChromatogramPurpose.Analysis);
                     foreach (var peakTupleFromCurrent in peakTuplesFromCurrent)
                     {
                         if (peakTupleFromCurrent.Chromatogram == null ||
@@ -222,7 +222,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             p.Peak?.Name == peakTupleFromCurrent.Peak?.Name &&
                             p.Channel?.Name == peakTupleFromCurrent.Channel?.Name &&
                             p.Response.IsEqual(peakTupleFromCurrent.Response, Epsilon) &&
-                            p.CalculationQuantity.Value.IsEqual(peakTupleFromCurrent.CalculationQuantity.Value, Epsilon)) != null)
+                            p.CalibrationQuantity.Value.IsEqual(peakTupleFromCurrent.CalibrationQuantity.Value, Epsilon)) != null)
                         {
                             continue;
                         }
@@ -259,8 +259,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 if (File.Exists(provider))
                 {
                     var package = ChromatogramPackageSerializer.Deserialize(provider,
-                    ChromatogramPackageDepth.Chromatograms |
-                    ChromatogramPackageDepth.Channels |
+                    ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ExtraChromatograms |
+                    ChromatogramPackageDepth.ChanneslProperties |
                     ChromatogramPackageDepth.Peaks);
 
                     var peakTuples = GetPeakTuples(package);

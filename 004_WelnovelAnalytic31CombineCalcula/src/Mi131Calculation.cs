@@ -3,17 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Chromatogram.Checkup;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Interface.Channel;
 using Welnovel.Chromatogram.Quantitation;
-using Welnovel.Chromatogram.Quantitation.Process.Quantitative;
 using Welnovel.Controls.Common;
-using Welnovel.Data.Common;
-using Welnovel.Data.Common.Methods.Mi131;
-using Welnovel.Data.Processes.Calibration;
-using Welnovel.Data.Processes.Checking;
-using Welnovel.Data.Processes.Model;
-using Welnovel.Data.RMIS.Data.Procedure;
-using Welnovel.Formula;
 using System.Data;
 using Welnovel.ReportHelper;
 

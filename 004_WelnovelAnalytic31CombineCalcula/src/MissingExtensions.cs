@@ -1,4 +1,3 @@
-using Welnovel.Analytic31.Combine.DataProcessors;
 using System.Collections.Generic;
 using System.Linq;
 

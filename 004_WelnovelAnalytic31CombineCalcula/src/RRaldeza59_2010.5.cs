@@ -1,10 +1,5 @@
 using System.Collections.Generic;
 using Welnovel.ReportHelper;
-using Welnovel.Calculator;
-using Welnovel.Calculator.Expression;
-using Excel = Microsoft.Office.Interop.Excel;
-using Welnovel.ExcelHelper;
-using Welnovel.Data;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

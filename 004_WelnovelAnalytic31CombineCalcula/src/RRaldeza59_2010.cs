@@ -10,7 +10,6 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Reference;
 using Welnovel.Reference.Helpers;
-using Welnovel.Reference.Tables;
 using Welnovel.ReportHelper;
 
 namespace Welnovel.Analytic31.Combine.Calculations

@@ -12,12 +12,6 @@ using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.ReportHelper;
-using Analyte = Welnovel.Analytic31.Combine.Base.Analyte;
-using CbConcentration = Welnovel.Analytic31.Combine.Base.CbConcentration;
-using ChromatographicPeak = Welnovel.Analytic31.Combine.Base.ChromatographicPeak;
-using Compound = Welnovel.Analytic31.Combine.Base.Compound;
-using ExtInfo = Welnovel.Analytic31.Combine.Base.ExtInfo;
-using Level = Welnovel.Analytic31.Combine.Base.Level;
 using ReportSection = Welnovel.ReportHelper.ReportSection;
 
 namespace Welnovel.Analytic31.Combine.Calculations
@@ -346,7 +340,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         outputFile.Margins = new PageMargins(pdfSettings.Parameters.FirstOrDefault(p => p.Name == ReportPfdMargins).Value.ToString());
                         outputFile.IsPortrait = (PageOrientation)pdfSettings.Parameters.FirstOrDefault(p => p.Name == ReportPageOrientation).Value == PageOrientation.Portrait;
                     }
-                    Html2PdfConverter.СreatePdf(html, outputFile);
+                    Html2PdfConverter.СreatePdf(html, outputFile, true);
                     break;
                 case TypeCsv:
                     var csvSections = ReportSectionProcessor.ProcessSectionsToPlain(data.ReportSections, ";");

@@ -1,4 +1,3 @@
-using Welnovel.Analytic31.DataProcess.Repeatability;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

@@ -4,7 +4,6 @@ using Welnovel.Analytic31.Combine.Base;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using Welnovel.Analytic31.Combine.Calculations.ReportBuilders;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

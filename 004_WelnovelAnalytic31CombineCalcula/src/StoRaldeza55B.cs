@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Welnovel.Analytic31.Combine.Base;
-using Welnovel.Analytic31.Combine.Equipment;
 using Welnovel.Analytic31.Combine.Properties;
-using Welnovel.Analytic31.DataProcess.Repeatability;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.ReportHelper;
 

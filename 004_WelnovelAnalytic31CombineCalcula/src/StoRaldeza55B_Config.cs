@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Welnovel.Analytic31.Calculation.Calculators;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
 

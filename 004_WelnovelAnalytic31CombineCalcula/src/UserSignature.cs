@@ -10,6 +10,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
 	using Welnovel.Analytic31.CommonClasses;
 	using Welnovel.Analytic31.Combine.Base;
+	using CalculationSettings = Welnovel.Analytic31.Combine.Base.CalculationSettings;
 	using Welnovel.Analytic31.Combine.Properties;
 	using Welnovel.Chromatogram.Model;
 	using Welnovel.ReportHelper;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Quantitation.Calculation;
 using Welnovel.Reference;
 using Welnovel.Analytic31.Combine.Base;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
-using Welnovel.Analytic31.Combine.ResultForms;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Chromatogram.Model;
 using Welnovel.ReportHelper;

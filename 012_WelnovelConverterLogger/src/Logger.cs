@@ -442,6 +442,11 @@ namespace Welnovel.Converter.Logger
             }
         }
 
+        public static void Error(object owner, Exception exception)
+        {
+            Error(owner, exception, string.Empty);
+        }
+
         public static void Warning(object owner, Exception exception, string message, params object[] parameters)
         {
             try

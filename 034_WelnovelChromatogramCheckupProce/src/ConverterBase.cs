@@ -21,6 +21,9 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
 
         public abstract object Convert(object value, Type targetType, object parameter, CultureInfo culture);
 
-        public abstract object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
+        public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return Binding.DoNothing;
+        }
     }
 }

@@ -206,7 +206,7 @@ namespace AS2MOld
         public StartChannels OccupiedChannels
         {
             // The plugin takes both start channels.
-            get { return StartChannels.Channel1 | StartChannels.Channel2; }
+            get { return StartChannels.Start1 | StartChannels.Start2; }
         }
 
         public Boolean CheckSupport(String id)

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Helpers;
-using Welnovel.Panel.Plugin.Common.Helpers;
 
 namespace AS2MOld
 {

@@ -8,6 +8,7 @@ using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Periphery.Common.NotifyPropertyChanged;
 
 namespace AS2MOld
 {
@@ -28,7 +29,7 @@ namespace AS2MOld
         {
             lock (this)
             {
-                _master.LogMessage(PeripheryLogMessageType.Information, "Старт серии");
+                _master.LogMessage(PeripheryLogMessageType.Info, "Старт серии");
                 _isPaused = false;
                 _stopPending = false;
                 _settings.Analyses.All(a =>
@@ -248,7 +249,7 @@ namespace AS2MOld
             // Missing and Interrupted are logged as errors and every other status as information.
             var type = analysis.Status == AnalysisStatus.Missing || analysis.Status == AnalysisStatus.Interrupted
                 ? PeripheryLogMessageType.Error
-                : PeripheryLogMessageType.Information;
+                : PeripheryLogMessageType.Info;
             var message =
                 String.Format("{0} - {1}", vialNumber,
                               ConvertToString(analysis.Status));

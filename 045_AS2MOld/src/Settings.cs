@@ -6,7 +6,7 @@ namespace AS2MOld
     using System.Linq;
     using System.Xml.Serialization;
 
-    using AS2MOld.Analysis;
+    using static AS2MOld.Analysis;
 
     using Welnovel.Panel.Common.Primitives.Helpers;
     using Welnovel.Panel.Periphery.Common;

@@ -1,3 +1,4 @@
+using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Helpers;
 
 namespace AS2MOld

@@ -139,7 +139,7 @@ namespace Welnovel.Analytic31.CommonClasses
     /// </summary>
     public interface IDataProvider
     {
-        FinishedDataProviderArgs Load(string providerInfo, DataProviderArgs args);
+        FinishedDataProviderArgs Load(string providerInfo, DataProviderArgs args = null);
         void AsyncLoad(string providerInfo, DataProviderArgs args);
         FinishedDataProviderArgs Save(ChromatogramPackage chromatogramPackage, AddData addData, SaveParam param);
         void AsyncSave(ChromatogramPackage chromatogramPackage, AddData addData, SaveParam param);
@@ -256,7 +256,7 @@ namespace Welnovel.Analytic31.CommonClasses
         string GetConfigFileName(string projectName);
         string CorrectDataProviderString(string name);
         string CreateMethodDataProviderString(string methodName);
-        string ConvertToDataProviderString(string name, bool isMethod);
+        string ConvertToDataProviderString(string name, bool isMethod = false);
         string ConvertToNavigationString(string name);
         string ConvertToNormal(string name);
 

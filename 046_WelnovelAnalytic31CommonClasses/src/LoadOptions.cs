@@ -21,6 +21,9 @@ namespace Welnovel.Analytic31.CommonClasses
         [Description("Хроматограммы с кардиадрамм")]
         CacheChromatograms,
         [Description("Только паспорт")]
-        Passport
+        Passport,
+        // 055 Analytic31View: loads whose result replaces only the chromatograms of the package shown.
+        OnlyGraduations,
+        OnlyChromatograms
     }
 }

@@ -562,7 +562,7 @@ namespace Welnovel.Analytic31.CommonClasses
             return pluginData;
         }
 
-        public static PluginData SetupPluginData(PluginData pluginData)
+        public static PluginData SetupPluginData(this PluginData pluginData)
         {
             return SetupReportTemplates(pluginData);
         }

@@ -130,7 +130,7 @@ namespace Welnovel.Analytic31.CommonClasses
             }
         }
 
-        public static IEnumerable<PeakChannel> AllPeakChannel(this Chromatogram chromatogram, Boolean onlyComponents)
+        public static IEnumerable<PeakChannel> AllPeakChannel(this Chromatogram chromatogram, Boolean onlyComponents = false)
         {
             if (chromatogram == null)
                 yield break;

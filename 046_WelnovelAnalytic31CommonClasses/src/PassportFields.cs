@@ -423,7 +423,7 @@ namespace Welnovel.Analytic31.CommonClasses
 		/// A null addParam creates a string user field with a free "Key..." path. Otherwise it
 		/// creates a FixedDynamic field of type Auto at the given path.
 		/// </summary>
-		public PassportField CreateNew(AddUserFieldParam addParam)
+		public PassportField CreateNew(AddUserFieldParam addParam = null)
 		{
 			PassportField result;
 			if (addParam == null)

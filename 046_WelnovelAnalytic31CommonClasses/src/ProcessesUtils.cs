@@ -112,7 +112,7 @@ namespace Welnovel.Analytic31.CommonClasses
             }
             return 0;
         }
-        public static void EnsureDefaultProcess(Processes process)
+        public static void EnsureDefaultProcess(this Processes process)
         {
             foreach (var defProcess in GetDefaultQueue())
             {
@@ -124,7 +124,7 @@ namespace Welnovel.Analytic31.CommonClasses
                 }
             }
         }
-        public static void EnsureFormulaCalcProcess(IList<Process> processes)
+        public static void EnsureFormulaCalcProcess(this IList<Process> processes)
         {
             if (!processes.Any(a => IsFormulaCalcProcess(a.Id)))
             {
@@ -141,7 +141,7 @@ namespace Welnovel.Analytic31.CommonClasses
         /// Adds the smart report at the end when missing; given extras replace its existing ones,
         /// null keeps them.
         /// </summary>
-        public static void EnsureReportProcess(IList<Process> processes, Extras extras)
+        public static void EnsureReportProcess(this IList<Process> processes, Extras extras)
         {
             var reportProcess = processes.FirstOrDefault(a => IsSmartReportProcess(a.Id));
             if (reportProcess == null)

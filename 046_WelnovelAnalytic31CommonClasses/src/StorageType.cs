@@ -10,5 +10,7 @@ namespace Welnovel.Analytic31.CommonClasses
         /// </summary>
         Project,
         Global,
+        Permanent,
+        MSDSettings,
     }
 }

@@ -1841,7 +1841,7 @@ using Welnovel.Analytic31.CommonClasses;
 
         #region Prefix
 
-        public static string UnPrefix(string value)
+        public static string UnPrefix(this string value)
         {
             if (string.IsNullOrEmpty(value))
             {

@@ -41,6 +41,18 @@ namespace Welnovel.Analytic31.CommonClasses
         [Description("Расширение")]
         Extensions,
         [Description("Выбранные каналы")]
-        SelectedChannels
+        SelectedChannels,
+        // Views 055 Analytic31View names (hot keys, middle mode, spectrum export); the four flags
+        // together mark a hot key that holds no view.
+        NoView,
+        Experimental,
+        DataReportSpectr,
+        Identification,
+        NistResult,
+        FReportResult,
+        ListGraphic = 0x100,
+        Graphic = 0x200,
+        Table = 0x400,
+        Source = 0x800
     }
 }

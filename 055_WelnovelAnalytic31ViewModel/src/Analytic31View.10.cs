@@ -13,8 +13,6 @@ using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Analytic31.UserControls.Windows;
 using Welnovel.Chromatogram.Checkup.Process;
-using Welnovel.Analytic31.UserControls.SpecialControls.ControlSets;
-using Welnovel.Common;
 using Welnovel.Analytic31.Calculation.Classes;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.ViewModel.Classes;
@@ -23,8 +21,7 @@ using Welnovel.Analytic31.ViewModel.UserControls.SmartReport;
 using Welnovel.Analytic31.ViewModel.Windows;
 using Welnovel.Analytic31.WcfPanelConnection;
 using Welnovel.Chromatogram.SmartReport.Process;
-using Welnovel.UI.Chart.Control;
-using Welnovel.Analytic31.UserControls.SpecialControls.Console;
+using Process = Welnovel.Chromatogram.Model.Process;
 
 namespace Welnovel.Analytic31.ViewModel
 {
@@ -84,7 +81,7 @@ namespace Welnovel.Analytic31.ViewModel
 
           switch (removePeaksParam)
 					{
-            case RemovePeaksParam.Sample:
+            case RemovePeaksParam.All:
               foreach (var permanentPeak in
                 Serializer.DeepClone(oldPeaks.Where(a => a.IsPermanent).ToArray()))
 								{
@@ -96,7 +93,7 @@ namespace Welnovel.Analytic31.ViewModel
 								}
 								channel.IsPeakPointsEdited = false;
 								break;
-						case RemovePeaksParam.Peaks:
+						case RemovePeaksParam.Undetected:
 							// In Peaks mode the same permanent peak instances are kept with their
 							// points, and the channel is marked as point-edited.
 							foreach (var permanentPeak in oldPeaks.Where(a => a.IsPermanent).ToArray())
@@ -105,7 +102,7 @@ namespace Welnovel.Analytic31.ViewModel
 							}
 							channel.IsPeakPointsEdited = true;
 							break;
-            case RemovePeaksParam.PermenentEdit:
+            case RemovePeaksParam.NotUserCorrected:
               // PermenentEdit also keeps peaks whose points were edited by hand, even if they are
               // not permanent.
               foreach (var permanentPeak in oldPeaks.Where(a => a.IsPermanent || a.IsPointsEdited).ToArray())
@@ -199,7 +196,7 @@ namespace Welnovel.Analytic31.ViewModel
 
 				foreach (var channel in channels)
 				{
-				  NoiseCalculation.CalcChannel(new ChannelWrapper(channel), NoiseSettings, null);
+				  Chromatogram.Checkup.Process.NoiseCalculation.CalcChannel(new ChannelWrapper(channel), NoiseSettings, null);
 				}
 			}
 			catch (Exception ex)
@@ -299,7 +296,7 @@ namespace Welnovel.Analytic31.ViewModel
 			}
 
     	// The menus are refreshed after the dialog closes, whether it was confirmed or cancelled.
-    	FillTheseMenu(SpecialMenuItem.StandartSamples, SpecialMenuItem.StandartSampleComponent);
+    	FillTheseMenu(SpecialMenuItem.ApplyStandartSample, SpecialMenuItem.RemoveStandartSample);
 		}
 
 		public IAnalytic31Command ApplyStandartSample { get; private set; }
@@ -313,7 +310,7 @@ namespace Welnovel.Analytic31.ViewModel
 					return;
 
 				var data = DataProvider.Load(samName);
-				var param = Logic.CreateDefault(TypeCombine.Sample);
+				var param = Logic.CreateDefault(TypeCombine.Standart);
 				param.UseClone = false;
 				if (data.IsSuccessful)
 				{
@@ -338,7 +335,7 @@ namespace Welnovel.Analytic31.ViewModel
 		private void RemoveStandartSampleExecute(object obj)
 		{
 			ProjectProvider.RemoveStandartSample(obj as string);
-			FillTheseMenu(SpecialMenuItem.StandartSampleComponent, SpecialMenuItem.StandartSamples);
+			FillTheseMenu(SpecialMenuItem.RemoveStandartSample, SpecialMenuItem.ApplyStandartSample);
 		}
 		#endregion "Реализация команд SaveStandartSample, ApplyStandartSample, RemoveStandartSample"
 
@@ -373,7 +370,7 @@ namespace Welnovel.Analytic31.ViewModel
 			try
 			{
 				var win = new ContentToolWindow { Title = Properties.Resources.Analytic31View_CacheEditExecute_Радактор_кэша, Width = 600, Height = 400 };
-      win.Content = new UserControls.SpecialControls.CacheEdit { View = this };
+      win.Content = new Analytic31.UserControls.SpecialControls.CacheEdit { View = this };
       GuiUtils.RegisterInStorage(win, Storage.UniversalStorage, "Analytic31CaheEdit");
 
 				GuiUtils.CenterWindow(win);

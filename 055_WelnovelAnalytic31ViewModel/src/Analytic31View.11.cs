@@ -15,26 +15,18 @@ using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Controls.CalcMiddleControls;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.ChannelsControl;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.ComponentsTableContols;
-using Welnovel.Analytic31.UserControls.Controls.DownControls.LCCalibration;
-using Welnovel.Analytic31.UserControls.Controls.DownControls.LCCalibration.CalibrationModel;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.MSDQuality;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControls;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.Processing;
-using Welnovel.Analytic31.UserControls.Controls.DownControls.ProcessingSummary;
-using Welnovel.Analytic31.UserControls.Controls.DownControls.RawSignals;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls;
-using Welnovel.Analytic31.UserControls.Controls.DownControls.SummaryTable;
 using Welnovel.Analytic31.UserControls.Controls.GraduationControls;
 using Welnovel.Analytic31.UserControls.Controls.GraphsControls;
 using Welnovel.Analytic31.UserControls.Controls.LeftControlControls;
 using Welnovel.Analytic31.UserControls.Controls.PDA;
 using Welnovel.Analytic31.UserControls.Controls.SubViews;
-using Welnovel.Analytic31.ViewModel.SpecialView;
 using Welnovel.Analytic31.ViewModel.UserControls.SmartReport;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Common.Controls.Common;
 using Welnovel.Controls.Common;
-using MVVMControlBase;
 using LanguageProperies = Welnovel.Analytic31.ViewModel.Properties.Resources;
 
 namespace Welnovel.Analytic31.ViewModel
@@ -549,7 +541,7 @@ namespace Welnovel.Analytic31.ViewModel
                 state = 1;
                 break;
               }
-              lst.Add(item.ReplaceEx("\"", ""));
+              lst.Add(Welnovel.Controls.Common.Utils.ReplaceEx(item, "\"", ""));
               break;
             case 1:
               sb += " ";
@@ -607,7 +599,7 @@ namespace Welnovel.Analytic31.ViewModel
       _mediumLeftControl = new ViewControl();
       _shortLeftControl = new ShortViewControl();
 
-      _viewType = ViewType.ResultUp1Bottom;
+      _viewType = ViewType.Information;
       // While flgCreate is true, the stored view type is applied to _viewType; it is cleared at
       // the end so later storage loads do not override the view chosen at run time.
       bool flgCreate = true;
@@ -618,7 +610,7 @@ namespace Welnovel.Analytic31.ViewModel
             _viewType = (ViewType)a;
         }, null);
       // A stored value not in the allowed list falls back to the default layout.
-      if (!_allowedViewTypes.Contains(_viewType)) _viewType = ViewType.ResultUp1Bottom;
+      if (!_allowedViewTypes.Contains(_viewType)) _viewType = ViewType.Information;
 
       _processing = new Lazy<IAnalytic31ViewControl>(() => Register(new ProcessingEx()));
 

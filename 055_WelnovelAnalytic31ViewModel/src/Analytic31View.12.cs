@@ -14,7 +14,6 @@ using Welnovel.A4MSD.Data;
 using Welnovel.A4MSD.SearchResult.Common;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.CommonClasses.UI.WindowsClasses;
 using Welnovel.Analytic31.Calculation;
 using Welnovel.Analytic31.Calculation.Classes;
 using Welnovel.Analytic31.Calculation.UI;
@@ -28,63 +27,37 @@ using Welnovel.Analytic31.UserControls;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.SpecialControls;
 using Welnovel.Analytic31.UserControls.SpecialControls.Menu;
-using Welnovel.Analytic31.UserControls.SpecialControls.ScheduleFolder.Scheduling;
 using Welnovel.Analytic31.ViewModel.Classes;
 using Welnovel.Analytic31.ViewModel.Properties;
 using Welnovel.Analytic31.ViewModel.Windows;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using Microsoft.Win32;
-using Welnovel.Globals.Data.Thermostat;
 using Welnovel.A4MSD.Model;
 using Welnovel.A4MSD.SearchResult;
 using Welnovel.A4MSD.UI;
-using Welnovel.Analytic31.CommonClasses.PeakWindowClasses;
-using Welnovel.Analytic31.MSD.Database;
-using Welnovel.Analytic31.UserControls.Dialogs;
 using Welnovel.Chromatogram.Checkup.Process;
 using Welnovel.Chromatogram.Checkup.Process.UI;
 using Welnovel.UI.Chart;
 using Welnovel.UI.Chart3D;
 using System.Windows.Threading;
-using Welnovel.Analytic31.CommonClasses.Data;
-using Welnovel.Analytic31.CommonClasses.Grades;
-using Welnovel.Analytic31.MSD.Classes;
-using Welnovel.Analytic31.MSD.Search;
-using Welnovel.Analytic31.UserControls.Classes.Grades;
-using Welnovel.Analytic31.UserControls.Common;
-using Welnovel.Analytic31.UserControls.Dialogs.BlendDialog;
-using Welnovel.Analytic31.UserControls.OptionalExtension.InterfaceComponents;
-using Welnovel.Analytic31.UserControls.Plots;
-using Welnovel.Analytic31.UserControls.PlotModel3D;
-using Welnovel.Analytic31.UserControls.SpecialControls.ChangeableTextBlockControl;
-using Welnovel.Analytic31.UserControls.SpecialControls.Common.Grid;
-using Welnovel.Analytic31.UserControls.SpecialControls.GradientFolder;
-using Welnovel.Analytic31.UserControls.SpecialControls.GradientFolder.GradeProcessor;
-using Welnovel.Analytic31.UserControls.SpecialControls.Plots;
-using Welnovel.Analytic31.UserControls.SpecialControls.Project;
-using Welnovel.Analytic31.UserControls.SpecialControls.ProjectSchedule;
-using Welnovel.Analytic31.UserControls.SpecialControls.SmartReport;
-using Welnovel.Analytic31.UserControls.UTComponents;
 using Welnovel.Chromatogram.FReport.Process;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Recognition.Process;
 using Welnovel.Chromatogram.SmartReport.Process;
 using Welnovel.Chromatogram.SmartReport.Process.UI;
-using Welnovel.Converter.Chromatogram;
-using Welnovel.GLPLibrary.Classes;
 using Forms = System.Windows.Forms;
 using TextBox = System.Windows.Controls.TextBox;
 using ComboBox = System.Windows.Controls.ComboBox;
 using CommandManager = System.Windows.Input.CommandManager;
 using Common = Welnovel.Analytic31.CommonClasses.Common;
-using DataReport = Welnovel.Chromatogram.SmartReport.Process.DataReport;
 using DateTime = System.DateTime;
 using Binding = System.Windows.Data.Binding;
 using ProjectViewer = Welnovel.Analytic31.OutDatedUserControls.ProjectViewer;
 using SelectorChromatogram = Welnovel.Analytic31.OutDatedUserControls.SelectorChromatogram;
 using Range = Welnovel.A4MSD.ChannelBuilder.RangeClasses.Range;
 using RulesUtils = Welnovel.A4MSD.ChannelBuilder.Utils.RulesUtils;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.ViewModel
 {
@@ -106,7 +79,7 @@ namespace Welnovel.Analytic31.ViewModel
                 if (_graduationProjectViewerEx != null) return _graduationProjectViewerEx;
                 ProjectViewer projectViewerEx = new ProjectViewer
                 {
-                    ProjectViewerTemplate = ProjectViewerTemplate.Mulder,
+                    ProjectViewerTemplate = ProjectViewerTemplate.Graduation,
                     Tag = "Mulder",
                     FilterValue = null
                 };
@@ -173,7 +146,7 @@ namespace Welnovel.Analytic31.ViewModel
 
             SelectExtension = Analytic31Command.CreateCommand(SelectExtensionExecuted,
                 a => a != null);
-            FillTheseMenu(SpecialMenuItem.extensions);
+            FillTheseMenu(SpecialMenuItem.Extensions);
         }
 
         /// <summary>
@@ -288,7 +261,7 @@ namespace Welnovel.Analytic31.ViewModel
                 _selectedExtensionId = value;
                 if (value != null)
                 {
-                    _viewType = ViewType.Extension;
+                    _viewType = ViewType.Extensions;
                     if (!CalculationView.BlockSetupOneRun && !IsAnalyticReturn &&
                         _storedExtensionView.SelectedExtensionId == value)
                     {
@@ -485,7 +458,7 @@ namespace Welnovel.Analytic31.ViewModel
 
             if (!_haveMsdData && IsMSDViewType(ViewType))
             {
-                ViewType = ViewType.Sample;
+                ViewType = ViewType.Information;
             }
         }
 
@@ -582,7 +555,7 @@ namespace Welnovel.Analytic31.ViewModel
         private void graphEx_OnMarker(object sender, MarkerEventArgs args)
         {
             if (ViewType == ViewType.DataReportSpectr)
-                ViewType = ViewType.Chromatogram;  //что бы не показывало спектор из данных отчетов
+                ViewType = ViewType.Information;  //что бы не показывало спектор из данных отчетов
 
             var graphControl = (IAnalytic31GraphControl) sender;
             RenderSpectr(new MarkerEventArgsEx(args.NumberAdapters, graphControl.ActiveChannel,graphControl.VisibleChannels), false);

@@ -20,11 +20,9 @@ using Welnovel.Analytic31.UserControls.SpecialControls.SettingsWindowControls;
 using Welnovel.Analytic31.UserControls.Windows;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.Calculation.Classes.Params;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Globals.GlobalCollection;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Checkup;
 using Welnovel.A4MSD.ChannelBuilder;
 using Welnovel.A4MSD.Data;
 using Welnovel.Analytic31.MSD;
@@ -112,7 +110,7 @@ namespace Welnovel.Analytic31.ViewModel
             {
                 foreach (var channel1 in channels)
                 {
-                    if ((channel1 != channel) && channel1.Visible)
+                    if ((channel1 != channel) && StorageUI.ProjectSettings.GetChannelSettings(channel1, null).IsVisible)
                             yield return channel1;
                 }
             }
@@ -151,7 +149,7 @@ namespace Welnovel.Analytic31.ViewModel
             // From here on plugin requests are routed to PluginAction.
             PluginHelper.ActionDelegate = PluginAction;
             
-            FillTheseMenu(SpecialMenuItem.CleoraManipulation, SpecialMenuItem.CleoraMultFilter);
+            FillTheseMenu(SpecialMenuItem.Processes, SpecialMenuItem.Export);
 
             ColumnHandler.OnUpdateKeyLinkColumn += ColumnHandler_OnUpdateKeyLinkColumn;
         }
@@ -329,28 +327,28 @@ namespace Welnovel.Analytic31.ViewModel
                         // not the integer type.
                         if (valueObject is Enum)
                         {
-                            field.SetValueType(PassportValueType.Числовое_перечислимое);
+                            field.SetValueType(PassportValueType.Enum);
                         }
                         else if (valueObject is int)
                         {
-                            field.SetValueType(PassportValueType.Целочисленное);
+                            field.SetValueType(PassportValueType.Int);
                         }
                         else if (valueObject is double)
                         {
-                            field.SetValueType(PassportValueType.Вещественное);
+                            field.SetValueType(PassportValueType.Double);
                         }
                         else if (valueObject is DateTime)
                         {
-                            field.SetValueType(PassportValueType.Дата);
+                            field.SetValueType(PassportValueType.DateTime);
                         }
                         else
                         {
-                            field.SetValueType(PassportValueType.Строковое);
+                            field.SetValueType(PassportValueType.String);
                         }
 
                         // For string fields a non-string value, such as null or an unrecognised
                         // type, becomes a null default.
-                        field.DefaultValue = field.ValueType == PassportValueType.Строковое ? valueObject as string : valueObject;
+                        field.DefaultValue = field.ValueType == PassportValueType.String ? valueObject as string : valueObject;
 
                         break;
 
@@ -416,6 +414,8 @@ namespace Welnovel.Analytic31.ViewModel
                         return captionSettings.PeakCaption.BuildPeakCaption(peak, columnValue);
 
                     case PluginHelper.ActionType.ForcePlannerCalc:
+                    // 157 CombineStream hands its stream settings on here to the combine calculation.
+                    case PluginHelper.ActionType.FillFromCache:
                         var calcSettings = param as BaseSettings;
 
                         if (calcSettings == null)
@@ -541,7 +541,7 @@ namespace Welnovel.Analytic31.ViewModel
         {
             var projectViewer = new Welnovel.Analytic31.OutDatedUserControls.ProjectViewer()
             {
-                ProjectViewerTemplate = ProjectViewerTemplate.Old,
+                ProjectViewerTemplate = ProjectViewerTemplate.Normal,
                 Active = true,
                 DataContext = this
             };

@@ -184,21 +184,21 @@ namespace Welnovel.Analytic31.ViewModel
 			kv.CreateSettings(SettingsIds.ProcessByPrev, Properties.Resources.Analytic31View_GetSettingsModelView_Обработка_по_предыдущей, SettingsIds.MainSettings,
 				GetList(SettingsIds.ProcessByPrev, key2List), new ProcessBySampleSetup
 				{
-					TypeCombine = TypeCombine.PrevFile,
+					TypeCombine = TypeCombine.Prev,
 					Params = processBySample.ProcessByPrev
 				});
 
 			kv.CreateSettings(SettingsIds.ProcessByMethod, Properties.Resources.Analytic31View_GetSettingsModelView_Обработка_по_методу_образцу, SettingsIds.MainSettings,
 				GetList(SettingsIds.ProcessByMethod, key2List), new ProcessBySampleSetup
 				{
-					TypeCombine = TypeCombine.ByMethod,
+					TypeCombine = TypeCombine.ProcessBySample,
 					Params = processBySample.ProcessByMethod
 				});
 
 			kv.CreateSettings(SettingsIds.ProcessByPlanner, Properties.Resources.Analytic31View_GetSettingsModelView_Обработка_по_методу_планировщика, SettingsIds.MainSettings,
 				GetList(SettingsIds.ProcessByPlanner, key2List), new ProcessBySampleSetup
 				{
-					TypeCombine = TypeCombine.ByPlanner,
+					TypeCombine = TypeCombine.Planner,
 					Params = processBySample.ProcessByPlanner
 				});
 

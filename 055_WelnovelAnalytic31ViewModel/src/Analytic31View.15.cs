@@ -26,6 +26,7 @@ using Welnovel.Chromatogram.FReport.Process;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
 using Welnovel.UI.Chart;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 
 namespace Welnovel.Analytic31.ViewModel
@@ -42,7 +43,7 @@ namespace Welnovel.Analytic31.ViewModel
 
     [Localizable(false)]
     public static readonly DependencyProperty ViewScaleProperty =
-      DependencyProperty.Register("ViewScale", typeof(ViewScale), typeof(Analytic31View), new PropertyMetadata(ViewScale.Percent100, ViewScaleChanged));
+      DependencyProperty.Register("ViewScale", typeof(ViewScale), typeof(Analytic31View), new PropertyMetadata(ViewScale.Medium, ViewScaleChanged));
 
 
     private void CaptureScreen()
@@ -89,7 +90,7 @@ namespace Welnovel.Analytic31.ViewModel
     {
       try
       {
-        FinishedDataProviderArgs result = DataHub.CreateDataProvider(ident).Load(ident, new DataProviderArgsEx(this, LoadOptions.Default));
+        FinishedDataProviderArgs result = DataHub.CreateDataProvider(ident).Load(ident, new DataProviderArgsEx(this, LoadOptions.Full));
 
         ChromatogramPackage chromatogramPackage = result.ChromatogramPackage;
         if (result.IsSuccessful && chromatogramPackage != null)
@@ -135,19 +136,19 @@ namespace Welnovel.Analytic31.ViewModel
             foreach (string id in pp.Standarts.ToArray())
               CreateMenuItem(mis, pp.GetShortName(id), RemoveStandartSample, id);
             break;
-          case SpecialMenuItem.AddStandartSample:
+          case SpecialMenuItem.ApplyStandartSample:
             if (pp.IsFake)
               continue;
             foreach (string id in pp.Standarts.ToArray())
               CreateMenuItem(mis, pp.GetShortName(id), ApplyStandartSample, id);
             break;
-          case SpecialMenuItem.LoadMethod:
+          case SpecialMenuItem.OpenMethod:
             if (pp.IsFake)
               continue;
             CreateMethodMenu(mis, pp, Load);
             break;
-          case SpecialMenuItem.ChangeModeFromPanel:
-          case SpecialMenuItem.ChangeMethodFromPanel:
+          case SpecialMenuItem.ModeToPanel:
+          case SpecialMenuItem.MethodToPanel:
             ChromatogramWriter cw = ActiveConnectionWriter;
             ConnectionWrapper cw2 = ActiveConnection;
             // This is return, not continue: when there is no active connection or writer, every
@@ -157,16 +158,16 @@ namespace Welnovel.Analytic31.ViewModel
               return;
             // The same method list serves both panel commands; only ChangeMethodFromPanel adds the
             // "from current chromatogram" entry.
-            IAnalytic31Command command = types == SpecialMenuItem.ChangeModeFromPanel ? cw2.ModeToPanel : cw2.MethodToPanel;
+            IAnalytic31Command command = types == SpecialMenuItem.ModeToPanel ? cw2.ModeToPanel : cw2.MethodToPanel;
             IProjectProvider hct = cw.ProjectProvider;
-            CreateMethodMenu(mis, hct, command, types == SpecialMenuItem.ChangeMethodFromPanel);
+            CreateMethodMenu(mis, hct, command, types == SpecialMenuItem.MethodToPanel);
             break;
-          case SpecialMenuItem.LoadMethodAndProcess:
+          case SpecialMenuItem.ProcessByMethod:
             if (pp.IsFake)
               continue;
             CreateMethodMenu(mis, pp, ProcessByMethod);
             break;
-          case SpecialMenuItem.AddToFavorites:
+          case SpecialMenuItem.AddMethodToFavorites:
             if (pp.IsFake)
               continue;
             var nms = pp.Methods.ToArray();
@@ -179,7 +180,7 @@ namespace Welnovel.Analytic31.ViewModel
                 SetStarIcon(mi);
             }
             break;
-          case SpecialMenuItem.RemoveFromFavorites:
+          case SpecialMenuItem.RemoveMethodFromFavorites:
             if (pp.IsFake)
               continue;
             foreach (var nm in FavoriteMethods)
@@ -190,13 +191,13 @@ namespace Welnovel.Analytic31.ViewModel
               SetStarIcon(mi);
             }
             break;
-          case SpecialMenuItem.LoadExtension:
+          case SpecialMenuItem.Extensions:
             CreateGroupMenu(mis, ExtensionInfos, a => a.Group, a => a.Id, a => a.Name, a => a.Icon, SelectExtension);
             break;
-          case SpecialMenuItem.RunProcess:
+          case SpecialMenuItem.Processes:
             CreateGroupMenu(mis, ProcessesUtils.GetSingleProcess(), a => a.Group, a => a.Id, a => a.Name, a => a.Icon, RunProcess);
             break;
-          case SpecialMenuItem.ExportChromatogram:
+          case SpecialMenuItem.Export:
             CreateFixedPartExportMenu(mis);
             // Export processes get no group, so they all land at the top level after the fixed
             // export items.
@@ -410,7 +411,7 @@ namespace Welnovel.Analytic31.ViewModel
     {
       if (args.PropertyName == "ChrxType")
       {
-        ChromatogramPackageSerializer.FastSave = Storage.GlobalSettings.ChrxType == SaveFormatType.New;
+        ChromatogramPackageSerializer.FastSave = Storage.GlobalSettings.ChrxType == SaveFormatType.NewType;
       }
       else if (args.PropertyName == "MethodOrder")
       {

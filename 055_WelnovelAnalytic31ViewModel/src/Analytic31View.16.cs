@@ -14,24 +14,18 @@ using Welnovel.A4MSD.ChannelBuilder.BuilderClasses;
 using Welnovel.A4MSD.Data.Scans;
 using Welnovel.A4MSD.Model;
 using Welnovel.A4MSD.SearchResult;
-using Welnovel.A4MSD.SearchResult.Algorithm;
 using Welnovel.A4MSD.SearchResult.Common;
 using Welnovel.A4MSD.SearchResult.Utils;
-using Welnovel.Analytic.ModBus.DataStructures;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.Connection;
-using Welnovel.Analytic31.CommonClasses.Helpers.IO;
 using Welnovel.Analytic31.CommonClasses.PDA;
-using Welnovel.Analytic31.CommonClasses.PDA.Storage;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.FileDataWriter;
 using Welnovel.Analytic31.MSD;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Classes.UserControlClasses;
-using Welnovel.Analytic31.UserControls.GuiControls;
-using Welnovel.Analytic31.UserControls.GuiControls.MSDControls;
+using static Welnovel.Analytic31.UserControls.Classes.UserControlClasses;
 using Welnovel.Analytic31.ViewModel.Classes;
 using Welnovel.Analytic31.ViewModel.Globals;
 using Welnovel.Analytic31.ViewModel.Properties;
@@ -39,23 +33,16 @@ using Welnovel.Chromatogram.Checkup.Process;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Quantitation.Process;
 using Welnovel.Chromatogram.SmartReport.Process;
-using Welnovel.Chromatogram.SmartReport.Process.Form;
-using Welnovel.Common.Controls;
 using Welnovel.ModBus.Slave;
 using Welnovel.Analytic31.WorkThreads;
 using System.ServiceModel.Channels;
-using Welnovel.Chromatogram.Model.Interfaces;
-using Welnovel.Analytic31.CommonClasses.Managers;
-using Welnovel.Analytic31.UserControls.MSDControls.MSDPeakIonsTable;
 using Welnovel.Analytic3.UserControls;
 using System.Windows.Input;
 using Welnovel.Analytic31.FileMsdWriter;
-using Welnovel.Chromatogram.SmartReport.Process.Interface;
-using Welnovel.Analytic31.UserControls.MSDControls;
-using Welnovel.Analytic31.UserControls.MSDControls.MSDEeffect;
 using IMSData = Welnovel.A4MSD.Data.IMSData;
 using ICommand = System.Windows.Input.ICommand;
 using IProcess = Welnovel.Chromatogram.Model.Process;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.ViewModel {
     public partial class Analytic31View
@@ -81,6 +68,8 @@ namespace Welnovel.Analytic31.ViewModel {
         public Analytic31View(IDataStore dataStore)
         {
             _dataStore = dataStore;
+            // The project browser of the data store is this view's own (with chromatograms).
+            _dataStore.ProjectProvider.OverrideShowProjectDialog(showProject);
 
             Welnovel.Analytic31.Calculation.Classes.Extensions.CreateReportPluginDelegate = () => new Welnovel.Chromatogram.SmartReport.Process.Process();
             Welnovel.Chromatogram.Model.PluginHelper.SupportPeaksDelegate = MSDComponentsV2.GetSupportPeaks;
@@ -89,6 +78,7 @@ namespace Welnovel.Analytic31.ViewModel {
             Welnovel.Analytic31.CommonClasses.Utils.ImpersonateDelegate = Welnovel.Chromatogram.Manager.SecureUser.TryImpersonate;
             Welnovel.Analytic31.CommonClasses.CalcMiddle.MiddleCalc.CalcMiddleProcess = pack => Welnovel.Chromatogram.Quantitation.Process.Calculation.PostRun(pack, Welnovel.Chromatogram.Model.Log.Null, () => { });
             Welnovel.Analytic31.CommonClasses.Logic.SetupReportsTemplateDelegate = AddReportTemplates;
+            Welnovel.Analytic31.CommonClasses.Common.StoreDelegate = Welnovel.Analytic31.DataAccesHub.DataHub.CreateStore;
 
             InitUserView();
             InitGLP();
@@ -155,7 +145,7 @@ namespace Welnovel.Analytic31.ViewModel {
         private void AddToJournal(String chromatogramId, ProjectJournalAction action, String comment) {
             // The journal name comes from the data store for each chromatogram id, so entries go
             // to that chromatogram's project journal.
-            GLPLibrary.WelnovelJournal.AddToJournal(_dataStore.GetJournalName(chromatogramId), chromatogramId, action, comment);
+            GLPLibrary.WelnovelJournal.AddToJournal(_dataStore.GetJournalName(chromatogramId), chromatogramId, (GLPLibrary.JournalAction)action, comment);
         }
 
         private void OnFileLoading(object sender) {

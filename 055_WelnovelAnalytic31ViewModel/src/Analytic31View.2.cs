@@ -14,11 +14,7 @@ using System.Windows.Threading;
 using Welnovel.Analytic.ModBus;
 using Welnovel.Analytic31.Calculation;
 using Welnovel.Analytic31.Calculation.UI;
-using Welnovel.Analytic31.ChannelBuilder;
-using Welnovel.Analytic31.ChannelBuilder.UI;
-using Welnovel.Analytic31.ChannelBuilder.UI.Classes;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.AreaSearchComponent;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.DataAccesHub;
 using Welnovel.Analytic31.FileDataAcces;
@@ -35,20 +31,12 @@ using Application = System.Windows.Application;
 using Welnovel.Analytic31.NIST;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.ViewModel.Properties;
-using Welnovel.Chromatogram.Checkup.Process.Interface;
-using Welnovel.Chromatogram.Checkup.Process.Utils;
-using Welnovel.Chromatogram.Globals;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Plugin.Interface;
-using Welnovel.Chromatogram.Plugin.Processor;
-using Welnovel.Chromatogram.Plugin.Utils;
-using Welnovel.Chromatogram.X.Interface.Utils;
 using Control = System.Windows.Controls.Control;
 using Welnovel.Controls.Common;
-using Welnovel.Analytic31.CommonClasses.GUID;
-using Welnovel.Common;
-using Welnovel.Analytic31.ChannelBuilder.UI.Views;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
+using Converters = Welnovel.Analytic31.UserControls.Classes.Converters;
 
 namespace Welnovel.Analytic31.ViewModel
 {
@@ -143,10 +131,10 @@ namespace Welnovel.Analytic31.ViewModel
                 case RemovePeaksParam.All:
 					AddToJournal(Resources.Analytic31View_Journal_RemovePeaksParamAll);
 					break;
-                case RemovePeaksParam.HasNotAllDetectType:
+                case RemovePeaksParam.Undetected:
 					AddToJournal(Resources.Analytic31View_Journal_RemovePeaksParamUndetected);
 					break;
-                case RemovePeaksParam.NotUser:
+                case RemovePeaksParam.NotUserCorrected:
 					AddToJournal(Resources.Analytic31View_Journal_RemovePeaksParamNotUserCorrected);
 					break;
             }
@@ -440,7 +428,7 @@ namespace Welnovel.Analytic31.ViewModel
                         }
                         else
                         {
-                            Converter.ChromatogramOpener.ChromatogramOpener.Convert(file, activeChromatogramsProvider, Converter.ChromatogramOpener.ChromatogramOpener.ConvertionType.Import);
+                            Converter.ChromatogramOpener.ChromatogramOpener.Convert(file, activeChromatogramsProvider, Converter.ChromatogramOpener.ChromatogramOpener.ConvertionType.Chrx);
                         }
                     }
                     // Set only after every file is processed; an early return through cancellation
@@ -584,7 +572,7 @@ namespace Welnovel.Analytic31.ViewModel
                         }
                         // AIA export writes into a folder named after the chosen file, which may
                         // carry a numeric suffix if creation failed.
-                        Converter.ChromatogramOpener.ChromatogramOpener.Convert(path, destinationPath, Converter.ChromatogramOpener.ChromatogramOpener.ConvertionType.Export, MSDData);
+                        Converter.ChromatogramOpener.ChromatogramOpener.Convert(path, destinationPath, Converter.ChromatogramOpener.ChromatogramOpener.ConvertionType.Cdf, MSDData);
                         return destinationPath;
                     }
                 case ExportParam.XML:

@@ -18,7 +18,6 @@ namespace Welnovel.Analytic31.ViewModel
     using Welnovel.A4MSD.Data;
     using Welnovel.A4MSD.Model;
     using Welnovel.A4MSD.Model.Classes;
-    using Welnovel.A4MSD.Model.Classes.FReport;
     using Welnovel.A4MSD.Model.Classes.Modes;
     using Welnovel.A4MSD.Model.Utils;
     using Welnovel.A4MSD.SearchResult;
@@ -29,6 +28,7 @@ namespace Welnovel.Analytic31.ViewModel
     using Welnovel.Analytic31.MSD;
     using Welnovel.Analytic31.NIST.Classes;
     using Welnovel.Analytic31.ViewModel.Properties;
+    using Utils = Welnovel.Analytic31.CommonClasses.Utils;
     using Welnovel.Analytic31.UserControls.Windows;
     using Welnovel.Chromatogram.Model;
     using Welnovel.Chromatogram.Model.Helpers;
@@ -198,7 +198,7 @@ namespace Welnovel.Analytic31.ViewModel
                 return null;
             }
             MassFilter massFiter = msdChannelInfo.MassFilter;
-            if (massFiter.BuildType != MassFilter.BuildTypes.Classic)
+            if (massFiter.BuildType != BuildType.Classic)
             {
                 return null;
             }

@@ -10,10 +10,10 @@ using Welnovel.A4MSD.SearchResult;
 using Welnovel.A4MSD.SearchResult.Common;
 using Welnovel.Analytic.ModBus;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Common;
+using static Welnovel.Analytic31.CommonClasses.Common;
 using Welnovel.Analytic31.CommonClasses.Connection;
-using Welnovel.Analytic31.CommonClasses.CustomProgramming;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.CustomProgramming;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.FileDataWriter;
@@ -22,14 +22,10 @@ using Welnovel.Analytic31.MSD;
 using Welnovel.Analytic31.NIST;
 using Welnovel.Analytic31.UserControls;
 using Welnovel.Analytic31.UserControls.Controls.Programming;
-using Welnovel.Analytic31.UserControls.Dialogs;
-using Welnovel.Analytic31.UserControls.Panels;
 using Welnovel.Analytic31.UserControls.SetupControls;
 using Welnovel.Analytic31.UserControls.SpecialControls.Menu;
 using Welnovel.Analytic31.UserControls.Windows;
 using Welnovel.Analytic31.ViewModel.Classes;
-using Welnovel.Analytic31.ViewModel.Commands;
-using Welnovel.Analytic31.ViewModel.Interface;
 using Welnovel.Analytic31.ViewModel.Properties;
 using Welnovel.Analytic31.WcfPanelConnection;
 using Welnovel.Analytic31.WorkThreads;
@@ -39,6 +35,7 @@ using Welnovel.Chromatogram.SmartReport.Process;
 using Welnovel.Chromatogram.SmartReport.Process.UI;
 using Welnovel.ModBus.Slave.UI.UserControls;
 using Ionogram = Welnovel.Chromatogram.Model.Chromatogram;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.ViewModel
 {
@@ -331,7 +328,7 @@ namespace Welnovel.Analytic31.ViewModel
 
         private void UpdateProcessMenu()
         {
-            FillTheseMenu(new[] { SpecialMenuItem.Processing });
+            FillTheseMenu(new[] { SpecialMenuItem.Processes });
         }
 
         /// <summary>
@@ -402,7 +399,7 @@ namespace Welnovel.Analytic31.ViewModel
         /// <summary>
         /// Вывод окна прогресса цикла
         /// </summary>
-        private void ShowProgress(string progressTitle, string progressSubTitle, Action cancel = null)
+        private void ShowProgress(string progressTitle, string progressSubTitle = null, Action cancel = null)
         {
             GuiUtils.InvokeInGui(() =>
             {
@@ -582,10 +579,10 @@ namespace Welnovel.Analytic31.ViewModel
         private MSDEmulatorFile CreateEmulator()
         {
             var result = new MSDEmulatorFile();
-            UniversalStorage.Register("MSDEmulatorFileName",
+            Storage.UniversalStorage.Register("MSDEmulatorFileName",
                                       () => result.SourceFileName,
                                       a => result.SourceFileName = a as string);
-            UniversalStorage.Register("MSDEmulatorEnable",
+            Storage.UniversalStorage.Register("MSDEmulatorEnable",
                                       () => result.IsEnable,
                                       a => result.IsEnable = (bool) a);
             return result;
@@ -704,13 +701,13 @@ namespace Welnovel.Analytic31.ViewModel
             var setup = new ModBusSetup { ModBus = writer.ProjectSettings.ModBus };
             var window = new ContentToolWindow { Title = Resources.Analytic31View_ShowModBusExecute_Настройки_модбаса, Width = 800, Height = 600, Content = setup };
             GuiUtils.SetupWindow(window, null, true);
-            window.RegisterInStorage(UniversalStorage, "Analytic31ModBus");
+            window.RegisterInStorage(Storage.UniversalStorage, "Analytic31ModBus");
             GuiUtils.ShowDialog(window, true);
             // The setup control is detached and disposed after the dialog closes. Only then are
             // the edited ModBus settings copied into the view's project settings.
             window.Content = null;
             setup.Dispose();
-            ProjectSettings.SyncModBus(writer.ProjectSettings);
+            Storage.ProjectSettings.SyncModBus(writer.ProjectSettings);
         }
 
         public IAnalytic31Command ShowModBus { get; private set; }

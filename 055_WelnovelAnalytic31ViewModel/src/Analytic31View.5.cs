@@ -12,7 +12,6 @@ using Welnovel.Analytic31.Calculation;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.Connection;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.CommonClasses.UI.Gui;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.FileDataAcces;
 using Welnovel.Analytic31.FileDataWriter;
@@ -21,7 +20,6 @@ using Welnovel.Analytic31.UserControls.SpecialControls;
 using Welnovel.Analytic31.UserControls.SpecialControls.Menu;
 using Welnovel.Analytic31.ViewModel.Classes;
 using Welnovel.Analytic31.ViewModel.Globals;
-using Welnovel.Analytic31.ViewModel.Gui;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.SmartReport.Process;
 using Welnovel.Globals.GlobalCollection;
@@ -91,7 +89,7 @@ namespace Welnovel.Analytic31.ViewModel
 
         private void FillConnectionMethods()
         {
-            FillTheseMenu(SpecialMenuItem.Methods, SpecialMenuItem.NamedAnaliticalMethodOperators);
+            FillTheseMenu(SpecialMenuItem.OpenMethod, SpecialMenuItem.ProcessByMethod);
         }
 
         private void OnMSDChanged(ChromatogramWriter writer)
@@ -434,7 +432,7 @@ namespace Welnovel.Analytic31.ViewModel
             {
                 switch (args.Command)
                 {
-                    case PanelCommands.ShowPlanner:
+                    case PanelCommands.Show:
                         StaticLog.Log("Panel", "command=Show");
                         // The command is marked processed at once, and the work is queued to the
                         // GUI thread.
@@ -589,7 +587,7 @@ namespace Welnovel.Analytic31.ViewModel
             lock (_connectionSync)
             {
                 SetChromatogramPackage(package, writer.MsdWriter.GetMSDData() as IMSData, writer.Channels3D,
-                                       updateMSD: false, clearNIST: true);
+                                       false);
                 SetMSDSearchResult(writer.MsdWriter.MSDSearchResult, true);
             }
 

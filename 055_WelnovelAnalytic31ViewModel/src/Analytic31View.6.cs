@@ -16,31 +16,21 @@ using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.DataAccesHub;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.FileDataWriter;
-using Welnovel.Analytic31.MSD.Utils;
-using Welnovel.Analytic31.OutDatedUserControls.Graphs;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.Controls.LeftControlControls;
 using Welnovel.Analytic31.UserControls.SpecialControls.Menu;
 using Welnovel.Analytic31.ViewModel.Classes;
-using Welnovel.Analytic31.ViewModel.Classes.CheckTools;
 using Welnovel.Analytic31.ViewModel.Properties;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
 using Welnovel.GLPLibrary;
-using Welnovel.Globals.Common;
 #if SmartReport
 using Welnovel.Chromatogram.SmartReport.Process;
 #endif
 using IView = Welnovel.Analytic31.CommonClasses.IView;
 using IAnalytic31ViewGui = Welnovel.Analytic31.CommonClasses.UI.IAnalytic31ViewGui;
 using IMSData = Welnovel.A4MSD.Data.IMSData;
-using Analytic31.Common;
-using Welnovel.Analytic31.CommonClasses.Menu;
-using Welnovel.Analytic31.CommonClasses.UI.Converters;
 using Welnovel.Analytic31.MSD;
-using Welnovel.Analytic31.MSD.MSDWindows;
-using Welnovel.Analytic31.UserControls.SpecialControls.Menu.Presenters;
-using Welnovel.Analytic31.UserControls.SpecialControls.PredefinedMenus;
 
 
 namespace Welnovel.Analytic31.ViewModel
@@ -272,7 +262,7 @@ namespace Welnovel.Analytic31.ViewModel
          private set
          {
             _channels3D = value;
-            if (_channels3D == null && ViewType == ViewType.Settings3D && HaveChromatogramPackage)
+            if (_channels3D == null && ViewType == ViewType.PDASpectr && HaveChromatogramPackage)
                ViewType = ViewType.Table;
             else if (value != null)
             {
@@ -542,10 +532,9 @@ namespace Welnovel.Analytic31.ViewModel
                return;
             DataProcessing.CheckReport(args.ChromatogramPackage.Chromatogram);
             args.ChromatogramPackage.Chromatogram.SetInRecord(false);
-            var loadOptions = dataProviderArgsEx?.LoadOptions ?? LoadOptions.LoadChromatogramPackage;
+            var loadOptions = dataProviderArgsEx?.LoadOptions ?? LoadOptions.Full;
             switch(loadOptions)
             {
-               case LoadOptions.LoadChromatogramPackage:
                case LoadOptions.OnlyGraduations:
                   lock(LockObject)
                   {
@@ -610,7 +599,7 @@ namespace Welnovel.Analytic31.ViewModel
             SavePackage(null, false);
             GuiUtils.SetCursors(Cursors.Wait);
             _lastAsked = newParam;
-            AsyncLoad(newParam, LoadOptions.LoadChromatogramPackage);
+            AsyncLoad(newParam, LoadOptions.Full);
          }
          else
          {
@@ -691,7 +680,7 @@ namespace Welnovel.Analytic31.ViewModel
                {
                   var cLogChangeResult = CheckLogChange();
                   arg.CanMove = cLogChangeResult != LogChangeResult.Cancel;
-                  if(cLogChangeResult == LogChangeResult.NotSave)
+                  if(cLogChangeResult == LogChangeResult.DontSave)
                   {
                      var package = ChromatogramPackage;
                      if(package != null)
@@ -702,7 +691,7 @@ namespace Welnovel.Analytic31.ViewModel
                   UserMovedFromRecord();
                   GuiUtils.Refresh(LockWithActiveConnection);
                   GuiUtils.FocusCostyl();
-                  UserControls.Classes.UserControlClasses.UpdateItemsPassportWindow(PassportWindow);
+                  Analytic31.UserControls.Classes.UserControlClasses.UpdateItemsPassportWindow(PassportWindow);
                };
          }
          if(true.Equals(args.Param))
@@ -757,7 +746,7 @@ namespace Welnovel.Analytic31.ViewModel
 
       private SaveParam GetCurrentSaveParam(object param)
       {
-         var askFormat = CommonCommandParam.CalcSaveFileFormat.Equals(param);
+         var askFormat = CommonCommandParam.Force.Equals(param);
          return new SaveParam
                    {
                       SaveMSDSearchResult = IsMSDSearchResultChanged || askFormat,

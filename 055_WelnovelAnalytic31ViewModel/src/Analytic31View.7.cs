@@ -9,13 +9,14 @@ using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.ViewModel.Properties;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
+using DataFormat = Welnovel.Chromatogram.Model.DataFormat;
 
 namespace Welnovel.Analytic31.ViewModel
 {
     public partial class Analytic31View : BaseAsyncCalculation, IWeakEventListener, IAnalytic31ViewGui, IAnalytic31View,
         IView, IProjectViewer, IAnalytic31SpecialView, IDisposable
     {
-        private void SavePackage(object param, bool moveToMethod = false)
+        private void SavePackage(object param = null, bool moveToMethod = false)
         {
             lock (_packageObject)
             {
@@ -72,7 +73,7 @@ namespace Welnovel.Analytic31.ViewModel
                 // Only the Custom serializer format lets the user choose. When the package already
                 // has a different known format, Yes saves in the serializer format, No keeps the
                 // package format, and any other answer cancels.
-                if (type == DataFormat.Custom)
+                if (type == DataFormat.Proprietary)
                 {
                     if (saveParam.AskFormat && chromatogramPackage.Format != type &&
                         chromatogramPackage.Format != DataFormat.Unknown)
@@ -205,7 +206,7 @@ namespace Welnovel.Analytic31.ViewModel
 
                 // Holding either Shift key forces graduation data to be collected even when the
                 // travel mode is not Manual.
-                if (GraduationTransfer.GraduationTravelMode == GraduationTravelMode.Manual ||
+                if (GraduationTransfer.GraduationTravelMode == GraduationTravelMode.Transfer ||
                     Keyboard.IsKeyDown(Key.LeftShift) ||
                     Keyboard.IsKeyDown(Key.RightShift))
                 {

@@ -3,24 +3,19 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Calibration;
-using Welnovel.Analytic31.CommonClasses.Language;
-using Welnovel.Analytic31.CommonClasses.Log;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.Language;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.FileDataAcces;
 using Welnovel.Analytic31.FileDataWriter;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.WcfPanelConnection;
-using Welnovel.Analytic31.WcfPanelConnection.PanelData;
 using Welnovel.Analytic31.ViewModel.Properties;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using Welnovel.Converter.ChromatogramOpener;
 
-using Welnovel.Logger.Client;
-using Welnovel.Logger.Client.Loggers;
 
 namespace Welnovel.Analytic31.ViewModel
 {
@@ -35,9 +30,9 @@ namespace Welnovel.Analytic31.ViewModel
       // Registers the main view type with UniversalStorage under a fixed key; renaming the key
       // loses the stored value, and the setter casts straight to MainViewType, so a stored value
       // of another type throws.
-      UniversalStorage.Register("Analytic31View", () => MainViewType, value => MainViewType = (MainViewType)value, null);
+      Storage.UniversalStorage.Register("Analytic31View", () => MainViewType, value => MainViewType = (MainViewType)value, null);
       // The setter casts to bool, so the stored value under this key must be a boolean.
-      UniversalStorage.Register("Analytic31IsShortView", () => IsShortView, value => IsShortView = (bool)value, null);
+      Storage.UniversalStorage.Register("Analytic31IsShortView", () => IsShortView, value => IsShortView = (bool)value, null);
 
       // The older commands are created first, before the navigation and file commands below.
       CreateMsdOldCommands();
@@ -221,7 +216,7 @@ namespace Welnovel.Analytic31.ViewModel
       SetupCommandLockWithActiveConnection();
 
       // The handler is never detached, so it lives as long as GlobalSettings does.
-      GlobalSettings.PropertyChanged += (s, args) =>
+      Storage.GlobalSettings.PropertyChanged += (s, args) =>
       {
         if (args.PropertyName == "HardLock")
           SetupCommandLockWithActiveConnection();
@@ -405,11 +400,11 @@ namespace Welnovel.Analytic31.ViewModel
       // The tooltips of ShowUp and ShowDown are the string names of the views they move to; PageUp
       // and PageDown with Ctrl step between them.
       ShowUp = Analytic31Command.CreateCommand(a => ShowUpExecute(),
-        a => true, MainViewType.ChromatogramProcessing.ConvertToString(),
+        a => true, MainViewType.Up.ConvertToString(),
         Analytic31CommandType.Command).SetKeyGesture(new KeyGesture(Key.Prior, ModifierKeys.Control));
 
       ShowDown = Analytic31Command.CreateCommand(a => ShowDownExecute(),
-        a => true, MainViewType.RecognitionWindow.ConvertToString(),
+        a => true, MainViewType.Down.ConvertToString(),
         Analytic31CommandType.Command).SetKeyGesture(new KeyGesture(Key.Next, ModifierKeys.Control));
 
       ShowGroupProcessing = Analytic31Command.CreateCommand(a => ShowGroupProcessingExecute(),

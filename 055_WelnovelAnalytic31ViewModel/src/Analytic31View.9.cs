@@ -24,6 +24,7 @@ using Welnovel.Analytic3.UserControls;
 using Welnovel.Controls.Common;
 
 using UserControl = System.Windows.Controls.UserControl;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.ViewModel
 {
@@ -207,7 +208,7 @@ namespace Welnovel.Analytic31.ViewModel
             StaticLog.LogCommand("ShowMethodMenu");
             // The method menu is looked up among the special buttons and made visible before it
             // opens, so it works even when hidden. If it is not present, the command does nothing.
-            var menu = MenuAttr.SpecialButtonItems.FirstOrDefault(a => MenuAttr.GetSpecialButtonItem(a) == SpecialButtonItem.MethodItem) as ButtonMenu;
+            var menu = MenuAttr.SpecialButtonItems.FirstOrDefault(a => MenuAttr.GetSpecialButtonItem(a) == SpecialButtonItem.Method) as ButtonMenu;
             if (menu == null) return;
 
             menu.Visibility = Visibility.Visible;
@@ -223,7 +224,7 @@ namespace Welnovel.Analytic31.ViewModel
         private void ShowUpExecute()
         {
             // This toggles: LeftUp goes back to Mid, and any other state goes to LeftUp.
-            MainViewType = MainViewType == MainViewType.LeftUp ? MainViewType.Mid : MainViewType.LeftUp;
+            MainViewType = MainViewType == MainViewType.Up ? MainViewType.UpAndDown : MainViewType.Up;
         }
 
         #endregion ShowUp
@@ -235,7 +236,7 @@ namespace Welnovel.Analytic31.ViewModel
         private void ShowDownExecute()
         {
             // This toggles between LeftDown and Mid in the same way.
-            MainViewType = MainViewType == MainViewType.LeftDown ? MainViewType.Mid : MainViewType.LeftDown;
+            MainViewType = MainViewType == MainViewType.Down ? MainViewType.UpAndDown : MainViewType.Down;
         }
 
         #endregion ShowDown
@@ -253,7 +254,7 @@ namespace Welnovel.Analytic31.ViewModel
             info.IsVisible = true;
 
             SelectedExtensionId = GroupProcessingId;
-            ViewType = ViewType.GroupProcessing;
+            ViewType = ViewType.Extensions;
         }
 
         #endregion ShowGroupProcessing
@@ -420,7 +421,7 @@ namespace Welnovel.Analytic31.ViewModel
                 GuiUtils.CloseAllModalWindows();
                 ShowMessagesExecute(mes);
             }
-            else if (mes.Any(a => a.Type == MessageType.Warning))
+            else if (mes.Any(a => a.Type == MessageType.Warn))
             {
                 com.Flash(true);
             }
@@ -682,7 +683,7 @@ namespace Welnovel.Analytic31.ViewModel
         {
             try
             {
-                var panel = MenuAttr.SpecialButtonItems.FirstOrDefault(a => MenuAttr.GetSpecialButtonItem(a) == SpecialButtonItem.InfoMenuItem) as InfoPanel;
+                var panel = MenuAttr.SpecialButtonItems.FirstOrDefault(a => MenuAttr.GetSpecialButtonItem(a) == SpecialButtonItem.InfoPanel) as InfoPanel;
                 if (panel == null) return;
 
                 panel.Update();

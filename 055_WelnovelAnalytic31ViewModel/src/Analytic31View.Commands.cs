@@ -12,7 +12,6 @@ using Welnovel.A4MSD.SearchResult.Common;
 using Welnovel.A4MSD.SearchResult.Settings;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.CommonClasses.UI.Controls;
 using Welnovel.Analytic31.MSD;
 using Welnovel.Analytic31.NIST.Classes;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.MSDQuality;
@@ -22,7 +21,6 @@ using Welnovel.Chromatogram.Model.Helpers;
 using MethodInfo = Welnovel.A4MSD.Model.Utils.MethodInfo;
 using NISTFoundResult = Welnovel.Analytic31.CommonClasses.NISTFoundResult;
 using Utils = Welnovel.Analytic31.CommonClasses.Utils;
-using WindowWrapper = Welnovel.Analytic3.UserControls.WindowWrapper;
 namespace Welnovel.Analytic31.ViewModel
 {
     partial class Analytic31View
@@ -213,7 +211,7 @@ namespace Welnovel.Analytic31.ViewModel
             // The change notification must follow the add, so listeners see the new triangle.
             result.CallTrianglesChanged();
             SetMSDSearchResultWithWriter(result);
-            ViewType = ViewType.MSDQuality;
+            ViewType = ViewType.MSDQualityAnalyse;
             // The manual triangle becomes active after the view switches, so it is the one shown
             // in the quality view.
             ActiveTriangle = tr;
@@ -250,7 +248,7 @@ namespace Welnovel.Analytic31.ViewModel
         {
             // Extra commands are offered only in the spectrum view; every other view gets null,
             // not an empty list.
-            return ViewType != ViewType.Spectrum ? null : new List<object>()
+            return ViewType != ViewType.MSDSpectr ? null : new List<object>()
             {
                 ManualSearch,
                 SpectrSubtraction
@@ -750,7 +748,7 @@ namespace Welnovel.Analytic31.ViewModel
 
                     logMs = watch.ElapsedMilliseconds;
 
-                    if (triangleSettings.UseImprovedSpectr && triangleSettings.ImprovedSpectrType == ImprovedSpectrType.Traditional)
+                    if (triangleSettings.UseImprovedSpectr && triangleSettings.ImprovedSpectrType == ImprovedSpectrType.Clear)
                         GuiUtils.Invoke(() => ShowProgress(Properties.Resources.Analytic31View_BackgroundQualityAnalyse_Поиск_для_уточнения_спектра_с_использованием_традиционного_метода));
                     else
                         GuiUtils.Invoke(() => ShowProgress(Properties.Resources.Analytic31View_BackgroundQualityAnalyse_Поиск_для_уточнения_спектра_с_использованием_усложненного_метода));
@@ -769,7 +767,7 @@ namespace Welnovel.Analytic31.ViewModel
 
                 if (triangleSettings.UseImprovedSpectr)
                 {
-                    if (triangleSettings.ImprovedSpectrType == ImprovedSpectrType.New_RR)
+                    if (triangleSettings.ImprovedSpectrType == ImprovedSpectrType.Substraction)
                         GuiUtils.Invoke(() => ShowProgress(Properties.Resources.Analytic31View_BackgroundQualityAnalyse_Улучшение_разрешения_с_использованием_уменьшения_диапазона_масс));
 
                 }
@@ -825,7 +823,7 @@ namespace Welnovel.Analytic31.ViewModel
                     // The view switches to the quality view only for a non-cancelled run with at
                     // least one matched triangle; the result is still stored in every case.
                     if (!isCanceled && result != null && result.Triangles != null && result.Triangles.Any())
-                        ViewType = ViewType.MSDQuality;
+                        ViewType = ViewType.MSDQualityAnalyse;
 
                     SetMSDSearchResultWithWriter(result);
                     HideProgress();

@@ -52,7 +52,7 @@ namespace Welnovel.Analytic31.ViewModel
                 this._viewType = value;
                 // Any view other than Calculation drops the selected extension, so returning to
                 // Calculation later starts with no extension chosen.
-                if (_viewType != ViewType.Calculation)
+                if (_viewType != ViewType.Extensions)
                 {
                     _selectedExtensionId = null;
                 }
@@ -61,9 +61,9 @@ namespace Welnovel.Analytic31.ViewModel
                 // MainViewType runs SetupView itself, so setup is skipped here to avoid building
                 // the layout twice. Setting the same view again never leaves OnlyTop and just
                 // rebuilds the layout.
-                if (flg && MainViewType == MainViewType.OnlyTop)
+                if (flg && MainViewType == MainViewType.Up)
                 {
-                    MainViewType = MainViewType.BottomLeftTopRight;
+                    MainViewType = MainViewType.UpAndDown;
                     needToSetup = false;
                 }
                 if (needToSetup)
@@ -78,8 +78,8 @@ namespace Welnovel.Analytic31.ViewModel
 
         public bool IsMSDViewType(ViewType viewType)
         {
-            return viewType == ViewType.MsdComponents || viewType == ViewType.MsdQuality ||
-                   viewType == ViewType.MsdSpectr;
+            return viewType == ViewType.MSDComponents || viewType == ViewType.MSDQualityAnalyse ||
+                   viewType == ViewType.MSDSpectr;
         }
 
         /// <summary>
@@ -286,19 +286,19 @@ namespace Welnovel.Analytic31.ViewModel
         private void SetupViews()
         {
             _smallViews = Enum.GetValues(typeof(ViewType)).Cast<ViewType>().ToList();
-            _smallViews.Remove(ViewType.Mode);
+            _smallViews.Remove(ViewType.ModeAndConfig);
             _mediumViews = Enum.GetValues(typeof(ViewType)).Cast<ViewType>().ToList();
-            _mediumViews.Remove(ViewType.Method);
-            _mediumViews.Remove(ViewType.Configuration);
+            _mediumViews.Remove(ViewType.Mode);
+            _mediumViews.Remove(ViewType.Config);
             _largeViews = Enum.GetValues(typeof(ViewType)).Cast<ViewType>().ToList();
+            _largeViews.Remove(ViewType.ModeAndConfig);
             _largeViews.Remove(ViewType.Mode);
-            _largeViews.Remove(ViewType.Method);
-            _largeViews.Remove(ViewType.Configuration);
+            _largeViews.Remove(ViewType.Config);
             _moveViews = new Dictionary<ViewType, ViewType[]>
                              {
-                                 {ViewType.Configuration, new[] {ViewType.Mode, ViewType.Chart}},
-                                 {ViewType.Method, new[] {ViewType.Mode, ViewType.Chart}},
-                                 {ViewType.Mode, new[] {ViewType.Method, ViewType.Chart}}
+                                 {ViewType.Config, new[] {ViewType.ModeAndConfig, ViewType.Information}},
+                                 {ViewType.Mode, new[] {ViewType.ModeAndConfig, ViewType.Information}},
+                                 {ViewType.ModeAndConfig, new[] {ViewType.Mode, ViewType.Information}}
                              };
         }
 
@@ -470,15 +470,15 @@ namespace Welnovel.Analytic31.ViewModel
             {
                 switch (MainViewType)
                 {
-                    case MainViewType.OnlyTop:
+                    case MainViewType.Up:
                         return _upOnly.Value;
-                    case MainViewType.BottomLeftTopRight:
+                    case MainViewType.UpAndDown:
                         return _upAndDown.Value;
-                    case MainViewType.TopLeftBottomRight:
+                    case MainViewType.DownAndUp:
                         return _downAndUp.Value;
-                    case MainViewType.LeftBottomRightTop:
+                    case MainViewType.LeftAndRight:
                         return _leftAndRight.Value;
-                    case MainViewType.RightBottomLeftTop:
+                    case MainViewType.RightAndLeft:
                         return _rightAndLeft.Value;
                     default:
                         return _downOnly.Value;
@@ -494,75 +494,75 @@ namespace Welnovel.Analytic31.ViewModel
             Object mainControl = null;
             // The spectrum marker is set on the graph even when the graph is not shown, so this
             // creates the graph control on every layout setup.
-            _graph.Value.IsSpectrMarker = (ViewType == ViewType.MsdSpectr);
+            _graph.Value.IsSpectrMarker = (ViewType == ViewType.MSDSpectr);
             GuiUtils.CloseAllExtensionWindows();
             bool isExtensionView = false;
             // An unlisted ViewType leaves all slots null, so the layout becomes empty.
             switch (ViewType)
             {
-                case ViewType.Chart:
+                case ViewType.Information:
                     mainControl = SplitControl;
                     upControl = _graph.Value;
                     downControl = _modeAndConfigEx.Value;
                     break;
 
-                case ViewType.Mode:
+                case ViewType.ModeAndConfig:
                     mainControl = _upOnly.Value;
                     // Mode places the same control in both the upper and lower slots.
                     upControl = _modeAndConfig.Value;
                     downControl = _modeAndConfig.Value;
                     break;
 
-                case ViewType.Method:
+                case ViewType.Mode:
                     mainControl = _upOnly.Value;
                     upControl = _mode.Value;
                     downControl = null;
                     break;
 
-                case ViewType.Configuration:
+                case ViewType.Config:
                     mainControl = _upOnly.Value;
                     upControl = _config.Value;
                     downControl = null;
                     break;
 
-                case ViewType.Channel:
+                case ViewType.Channels:
                     mainControl = SplitControl;
                     upControl = _graph.Value;
                     downControl = _channelTable.Value;
                     break;
 
-                case ViewType.Component:
+                case ViewType.Components:
                     mainControl = SplitControl;
                     upControl = _graph.Value;
                     downControl = _components.Value;
                     break;
 
-                case ViewType.ChartTools:
+                case ViewType.Processing:
                     mainControl = SplitControl;
                     upControl = _graph.Value;
                     downControl = _processing.Value;
                     break;
 
-                case ViewType.Group:
+                case ViewType.Grad:
                     mainControl = _upAndDownAndRight.Value;
                     upControl = _graph.Value;
                     downControl = _components.Value;
                     rightControl = _grad.Value;
                     break;
 
-                case ViewType.Grad:
+                case ViewType.Result:
                     mainControl = SplitControl;
                     upControl = _graph.Value;
                     downControl = _resultTable.Value;
                     break;
 
-                case ViewType.GradMiddle:
+                case ViewType.ResultMiddle:
                     mainControl = SplitControl;
                     upControl = _graph.Value;
                     downControl = _resultMiddle.Value;
                     break;
 
-                case ViewType.MsdComponents:
+                case ViewType.MSDComponents:
                     mainControl = SplitControl;
                     upControl = _msdComponents.Value;
                     downControl = _components.Value;
@@ -571,18 +571,18 @@ namespace Welnovel.Analytic31.ViewModel
                     GuiUtils.BeginInvoke(new Action(SetupActivePeak));
                     break;
 
-                case ViewType.MsdSpectr:
+                case ViewType.MSDSpectr:
                     mainControl = SplitControl;
                     upControl = _graph.Value;
                     downControl = _msdSpectr.Value;
                     break;
 
-                case ViewType.MsdQuality:
+                case ViewType.MSDQualityAnalyse:
                     mainControl = SplitControl;
                     upControl = _graph.Value;
                     downControl = _msdQuality.Value;
                     break;
-                case ViewType.Graph3D:
+                case ViewType.PDASpectr:
                     mainControl = _upOnly.Value;
                     upControl = _graph3D.Value;
                     downControl = null;
@@ -594,7 +594,7 @@ namespace Welnovel.Analytic31.ViewModel
                     downControl = null;
                     break;
 
-                case ViewType.Calculation:
+                case ViewType.Extensions:
                     mainControl = _upOnly.Value;
                     upControl = GetCalculationHostView(SelectedExtensionId);
                     downControl = null;
@@ -630,7 +630,7 @@ namespace Welnovel.Analytic31.ViewModel
                 {
                     continue;
                 }
-                analytic31Graph.MSDMode = (ViewType == ViewType.MsdSpectr);
+                analytic31Graph.MSDMode = (ViewType == ViewType.MSDSpectr);
                 var controlFe = (UIElement) analytic31Graph;
                 controlFe.UpdateLayout();
             }
@@ -678,7 +678,7 @@ namespace Welnovel.Analytic31.ViewModel
         {
             if (IsSyncWithActiveConnection)
             {
-                ShowRecIndicator = (ViewType == ViewType.Channel);
+                ShowRecIndicator = (ViewType == ViewType.Channels);
             }
             else
             {

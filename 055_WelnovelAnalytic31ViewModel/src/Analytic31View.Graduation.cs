@@ -33,7 +33,7 @@ namespace Welnovel.Analytic31.ViewModel
 			// runs that are being removed.
 			_backgroundWorkerEx.Cancel();
 
-			var chromatogramsToRemove = obj.Cast<List<Chromatogram.Model.Chromatogram>>();
+			var chromatogramsToRemove = CommonClasses.Utils.Cast<List<Chromatogram.Model.Chromatogram>>(obj);
 
 			var graduationPackage = ChromatogramPackage;
 
@@ -62,7 +62,7 @@ namespace Welnovel.Analytic31.ViewModel
 				return package != null && package.Chromatograms.Any();
 			}
 
-			var chromatogramsToRemove = obj.Cast<List<Chromatogram.Model.Chromatogram>>();
+			var chromatogramsToRemove = CommonClasses.Utils.Cast<List<Chromatogram.Model.Chromatogram>>(obj);
 
 			return chromatogramsToRemove != null && chromatogramsToRemove.Any();
 		}
@@ -81,7 +81,7 @@ namespace Welnovel.Analytic31.ViewModel
 					return _graduationProjectViewer;
 				var projectViewer = new ProjectViewer
 				                    {
-				                    		ProjectViewerTemplate = ProjectViewerTemplate.Mulder,
+				                    		ProjectViewerTemplate = ProjectViewerTemplate.Graduation,
 				                    		Tag = "Mulder"
 				                    };
 				projectViewer.Setup(DataStore);
@@ -475,7 +475,7 @@ namespace Welnovel.Analytic31.ViewModel
 
 					foreach (var chromatogram in package.AllChromatograms)
 					{
-						chromatogram.Purpose = ChromatogramPurpose.GraduationInputData;
+						chromatogram.Purpose = ChromatogramPurpose.Calibration;
 						foreach (var channel in chromatogram.Channels.Where(a => a.IsIntegrable))
 						{
 							var gradPeaks = peakChannels.Where(a => a.Channel.Name == channel.Name).ToArray();
@@ -618,7 +618,7 @@ namespace Welnovel.Analytic31.ViewModel
 
 			var ds = new List<string>();
 			var projectProvider = ProjectProvider;
-			foreach (var chrom in package.Chromatograms.Where(a => a.Purpose == ChromatogramPurpose.GraduationInputData))
+			foreach (var chrom in package.Chromatograms.Where(a => a.Purpose == ChromatogramPurpose.Calibration))
 			{
 				string prov = projectProvider.CorrectDataProviderString(chrom.Provider);
 				if (string.IsNullOrEmpty(prov))
@@ -635,7 +635,7 @@ namespace Welnovel.Analytic31.ViewModel
 			ChromatogramPackage package2 = new ChromatogramPackage();
 			// The new package gets a main run only when the current main run is calibration input,
 			// so a non-calibration main run is not carried into calibration mode.
-			if (package.Chromatogram.Purpose == ChromatogramPurpose.GraduationInputData)
+			if (package.Chromatogram.Purpose == ChromatogramPurpose.Calibration)
 				package2.Chromatogram = ChromatogramPackageSerializer.DeepCloneMainChrom(package.Chromatogram);
 			spargs.Package = package2;
 			_backgroundWorkerEx.RunWorkerAsync(spargs);
@@ -647,7 +647,7 @@ namespace Welnovel.Analytic31.ViewModel
 				LeaveSpecialMode();
 			else
 			{
-				EnterSpecialMode(GradViewTypes, ViewType.GradTable);
+				EnterSpecialMode(GradViewTypes, ViewType.Grad);
 				SetGraduationMode();
 			}			
 		}
@@ -672,7 +672,7 @@ namespace Welnovel.Analytic31.ViewModel
 
 				ChromatogramPackage package = param.Package;
 				// Only loaded runs marked as calibration input are added to the package.
-				foreach (var chrom in param.LoadedChromatograms.Where(a => a.Purpose == ChromatogramPurpose.GraduationInputData))
+				foreach (var chrom in param.LoadedChromatograms.Where(a => a.Purpose == ChromatogramPurpose.Calibration))
 					package.AddToCollection(chrom);
 			}
 			catch (Exception x)

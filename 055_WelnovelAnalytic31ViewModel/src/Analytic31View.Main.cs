@@ -1,43 +1,26 @@
 using System.ServiceModel;
 using System.Windows;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Storage;
+using static Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.Calculation.Classes.WPF;
-using Welnovel.Analytic31.Calculation.UI.Classes;
 using Welnovel.Analytic31.DataAccesHub;
 using Welnovel.Analytic31.DataProcess;
-using Welnovel.Analytic31.MSDCommon;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Classes.ModBus;
 using Welnovel.Analytic31.UserControls.Controls.DownControls;
 using Welnovel.Analytic31.UserControls.Controls.DownControls.ChannelsControl;
-using Welnovel.Analytic31.UserControls.Controls.DownControls.ReportControl;
-using Welnovel.Analytic31.UserControls.Controls.EditControls;
 using Welnovel.Analytic31.UserControls.Controls.PDA;
-using Welnovel.Analytic31.UserControls.Controls.UpControls.GraphControl;
-using Welnovel.Analytic31.UserControls.Controls.UpControls.ModeControl;
 using Welnovel.Analytic31.UserControls.Windows;
 using Welnovel.Analytic31.ViewModel.Properties;
-using Welnovel.Analytic.ModBus.Slave;
-using Welnovel.Analytic.ModBus.Slave.Channel;
-using Welnovel.Analytic.ModBus.Slave.DataStores;
 using Welnovel.CommonSettingsLibrary;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
-using Welnovel.Chromatogram.SmartReport.Process.UI.Model;
 using Welnovel.Converter.ChromatogramOpener;
-using Welnovel.GLPLibrary.SpectrLibMatchService;
-using Welnovel.ModBus.Slave.UI.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Welnovel.Analytic31.CommonClasses.CommandPlugIn;
 using Welnovel.Analytic31.Calculation.Classes;
-using Welnovel.Analytic31.MSD.Classes;
-using Welnovel.Chromatogram.Checkup.Process.Model;
 
 namespace Welnovel.Analytic31.ViewModel
 {
@@ -60,8 +43,8 @@ namespace Welnovel.Analytic31.ViewModel
                 return _gradViewTypes ??
                        (_gradViewTypes = new[]
                                              {
-                                                 ViewType.Channel, ViewType.Component, ViewType.ChartTools,
-                                                 ViewType.Group, ViewType.Grad
+                                                 ViewType.Channels, ViewType.Components, ViewType.Processing,
+                                                 ViewType.Grad, ViewType.Result
                                              });
             }
         }
@@ -100,7 +83,7 @@ namespace Welnovel.Analytic31.ViewModel
                                 DataContext = this
                             };
             // Registers the window in storage under a fixed key.
-            GuiUtils.RegisterInStorage(window, UniversalStorage, "Analytic31ViewGraduationLevelWindow");
+            GuiUtils.RegisterInStorage(window, Storage.UniversalStorage, "Analytic31ViewGraduationLevelWindow");
             GuiUtils.ShowDialog(window, true);
             window.DataContext = null;
         }

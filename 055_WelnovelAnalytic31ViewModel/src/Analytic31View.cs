@@ -10,39 +10,29 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Xml.XPath;
 using Analytic31ConsoleView;
-using Analytic31ConsoleView.InputOutput;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.CommonClasses.UI.Settings;
 using Welnovel.Analytic31.DataAccesHub;
 using Welnovel.Analytic31.DataProcess;
-using Welnovel.Analytic31.DataProcess.RemoteConnections;
 using Welnovel.Analytic31.FileDataAcces;
 using Welnovel.Analytic31.FileDataWriter;
 using Welnovel.Analytic31.MSD;
 using Welnovel.Analytic31.NIST;
 using Welnovel.Analytic31.UserControls;
 using Welnovel.Analytic31.UserControls.Windows;
-using Welnovel.Analytic31.ViewModel.ChromatogramListView;
 using Welnovel.Analytic31.WorkThreads;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
-using Welnovel.Chromatogram.Model.Utils;
-using Welnovel.Common.AboutDialog;
 using Welnovel.Converter.ChromatogramOpener;
 using Welnovel.CommonSettingsLibrary;
 using Welnovel.Globals.GlobalCollection;
-using Welnovel.Logger.Enums;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.SmartReport.Process;
 using Welnovel.Converter.Logger;
 using Welnovel.UI.Chart3D;
 
 using Welnovel.Analytic31.CommonClasses.CalcMiddle;
-using Welnovel.Analytic31.CommonClasses.CalcMiddle.UIClasses;
 using Welnovel.Analytic31.UserControls.Controls.CalcMiddleControls;
-using Welnovel.Analytic31.ViewModel.Utils;
-using Welnovel.Chromatogram.Model.Utils.Text;
 
 using Path = System.IO.Path;
 
@@ -60,7 +50,7 @@ namespace Welnovel.Analytic31.ViewModel
                 {
                     _middleViewTypes = new Welnovel.Analytic31.CommonClasses.ViewType[]
 					{
-						Welnovel.Analytic31.CommonClasses.ViewType.Chromatogram,
+						Welnovel.Analytic31.CommonClasses.ViewType.Information,
 						Welnovel.Analytic31.CommonClasses.ViewType.Identification,
 						Welnovel.Analytic31.CommonClasses.ViewType.NistResult,
 						Welnovel.Analytic31.CommonClasses.ViewType.FReportResult
@@ -131,14 +121,14 @@ namespace Welnovel.Analytic31.ViewModel
                             chrom in loadedChromatograms)
                         {
                             chrom.Purpose =
-                                Welnovel.Chromatogram.Model.ChromatogramPurpose.Graduation;
+                                Welnovel.Chromatogram.Model.ChromatogramPurpose.Calibration;
                             if (package.Chromatogram.Purpose
                                 != Welnovel.Chromatogram.Model
-                                    .ChromatogramPurpose.Graduation
+                                    .ChromatogramPurpose.Calibration
                                 )
                             {
                                 package.Chromatogram = chrom;
-                            } //if (package.Chromatogram.Purpose != ChromatogramPurpose.Graduation) {
+                            } //if (package.Chromatogram.Purpose != ChromatogramPurpose.Calibration) {
                             else
                             {
                                 package.AddToCollection(chrom, true);
@@ -781,8 +771,8 @@ namespace Welnovel.Analytic31.ViewModel
                 // BackgroundSpecialModeFinished later sets the mode flag or leaves the mode.
                 this.EnterSpecialMode(
                     MiddleViewTypes
-                    , Welnovel.Analytic31.CommonClasses.ViewType.MiddleResult
-                    ); //EnterSpecialMode(MiddleViewTypes, ViewType.MiddleResult)
+                    , Welnovel.Analytic31.CommonClasses.ViewType.ResultMiddle
+                    ); //EnterSpecialMode(MiddleViewTypes, ViewType.ResultMiddle)
                 this._backgroundWorkerEx.RunWorkerAsync(param_
                     ); //_backgroundWorkerEx.RunWorkerAsync(param_)
             } //if(param_ != null){
@@ -939,9 +929,9 @@ namespace Welnovel.Analytic31.ViewModel
                             findString
                             , new DataProviderArgsEx(
                                 dataReadParam
-                                , LoadOptions.FullChromatogramPackage
-                                ) //new DataProviderArgsEx(dataReadParam, LoadOptions.FullChromatogramPackage)
-                            ); //DataProvider.Load(findString, new DataProviderArgsEx(dataReadParam, LoadOptions.FullChromatogramPackage))
+                                , LoadOptions.Full
+                                ) //new DataProviderArgsEx(dataReadParam, LoadOptions.Full)
+                            ); //DataProvider.Load(findString, new DataProviderArgsEx(dataReadParam, LoadOptions.Full))
                     if (loadResult.IsSuccessful)
                     {
                         loadResult.ChromatogramPackage.Chromatogram = thisChromatogram;
@@ -989,9 +979,9 @@ namespace Welnovel.Analytic31.ViewModel
                         chromString
                         , new DataProviderArgsEx(
                             dataRead
-                            , LoadOptions.FullChromatogramPackage
-                            ) //new DataProviderArgsEx(dataRead, LoadOptions.FullChromatogramPackage)
-                        ); //DataProvider.Load(chromString, new DataProviderArgsEx(dataRead, LoadOptions.FullChromatogramPackage))
+                            , LoadOptions.Full
+                            ) //new DataProviderArgsEx(dataRead, LoadOptions.Full)
+                        ); //DataProvider.Load(chromString, new DataProviderArgsEx(dataRead, LoadOptions.Full))
                 if (loadResult.IsSuccessful
                     ) //if (loadResult.IsSuccessful) {
                 {

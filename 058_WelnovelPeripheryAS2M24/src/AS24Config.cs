@@ -20,7 +20,7 @@ namespace Welnovel.Periphery.AS2M24
         public AS24Config(Syringes syringes)
             : base(syringes)
         {
-            ASType = ASType.AS24;
+            ASType = ASType.AS2M24;
             PP3 = AS24_PP3;
             PP4 = AS24_PP4;
             MaxVialNumber = 24;

@@ -84,7 +84,7 @@ namespace Welnovel.Periphery.AS2M24
                             Log("Клапан " + val);
                             break;
                         }
-                    case ASCommands.Pause:
+                    case ASCommands.Wait:
                         {
                             uint ms = (uint)el2.Options;
                             _compiler.Wait(ms);
@@ -139,7 +139,7 @@ namespace Welnovel.Periphery.AS2M24
                                 $"Ввод пробы: Глубина {steps}. Прогрев до: {op.TimeBefore}сек. Прогрев после: {op.TimeAfter}сек. Скорость ввода: {op.Speed} Гц. Аппаратный старт: {op.HardwareStart}");
                             break;
                         }
-                    case ASCommands.InMagazine:
+                    case ASCommands.MoveCasseteToLoadPosition:
                         {
                             ushort position = (ushort)el2.Options;
                             _compiler.MoveToLoadPosition(position);
@@ -410,9 +410,9 @@ namespace Welnovel.Periphery.AS2M24
             }
             if (error != AS24StateError.EmptyVial && error != AS24StateError.EmptyWash)
             {
-                return SeqenceErrors.HardwareError;
+                return SeqenceErrors.Unknown;
             }
-            return SeqenceErrors.OutOfRange;
+            return SeqenceErrors.VialAbsent;
         }
 
         public AS24StateError Error

@@ -12,7 +12,6 @@ using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Periphery.AS2M;
-using Welnovel.Periphery.AS2M.VialLoader;
 using Welnovel.Periphery.AS2M24.Properties;
 using Welnovel.Periphery.ASCommon;
 using Welnovel.Periphery.ASCommon.Helpers;
@@ -20,6 +19,7 @@ using Welnovel.Periphery.ASService;
 using Welnovel.Periphery.Connection;
 using Welnovel.Periphery.SequencePlayer;
 using Welnovel.PeripheryPlugin.Common;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 using AS24Resources = Welnovel.Periphery.AS2M24.Properties.Resources;
 using AS2Resources = Welnovel.Periphery.AS2M.Properties.Resources;
 
@@ -66,7 +66,7 @@ namespace Welnovel.Periphery.AS2M24
                 return;
             }
 
-            VersionParam = CreateParam(AS24Resources.AS24Device_CreateParams_ДАЖ_24, "Version", "Version", ParamCategory.Parameter, 1);
+            VersionParam = CreateParam(AS24Resources.AS24Device_CreateParams_ДАЖ_24, "Version", "Version", ParamCategory.Info, 1);
             VersionParam.Measured = hardConfig.VersionStr();
         }
 
@@ -85,7 +85,7 @@ namespace Welnovel.Periphery.AS2M24
                 return;
             }
             AS24Connection.ResetConfig();
-            if (Player.IsPlaying) Player.Stop();
+            if (Player.IsPlaying) Player.Stop(false);
         }
 
         public AS24ConfigCadr HardConfig => AS24Connection.Config;
@@ -457,7 +457,7 @@ namespace Welnovel.Periphery.AS2M24
             var stages = new List<Panel24Stage>();
 
             //Analysis preparation
-            var stage = new Panel24Stage(PanelStageType.AnalysisPreparation)
+            var stage = new Panel24Stage(PanelStageType.Sampling)
             {
                 IsSamplePreparation = false,
                 IsReset = true,
@@ -492,7 +492,7 @@ namespace Welnovel.Periphery.AS2M24
                         var enterProbeHardwareStart = config.HardwareStart;
                         enterProbe.HardwareStart = enterProbeHardwareStart;
                         //Analysis
-                        stage = new Panel24Stage(PanelStageType.AnalysisStart)
+                        stage = new Panel24Stage(PanelStageType.Injecting)
                         {
                             IsReset = false,
                             NeedCheckReady = true,
@@ -542,7 +542,7 @@ namespace Welnovel.Periphery.AS2M24
 
             if (Config.PrepareAnalysis)
             {
-                var stage = new Panel24Stage(PanelStageType.Purge)
+                var stage = new Panel24Stage(PanelStageType.Preparing)
                 {
                     IsSamplePreparation = false,
                     IsReset = true,
@@ -655,7 +655,7 @@ namespace Welnovel.Periphery.AS2M24
                     {
                         Message = AS24Resources.AS24Device_Execute_Прибор_не_готов_по_каналу__0_,
                         MessageParams = new[] { panelStage.StartChannel.ToString() },
-                        Result = PeripheralExecutionResult.Skiped
+                        Result = PeripheralExecutionResult.NoAnalysis
                     };
                 }
                 LogInfo2File("Execute Начало проигрывание метода... ('{0}')", Id);
@@ -663,14 +663,14 @@ namespace Welnovel.Periphery.AS2M24
 
                 // Any previous playback is stopped before the new program is queued so leftovers
                 // from an earlier stage are not sent.
-                Player.Stop();
+                Player.Stop(false);
 
                 var compiled = (CompileResult24)panelStage.SendQueue[0];
 
                 // Only the first ASC element with stage 3 or 20 is adjusted; programs without one
                 // leave the remembered value untouched.
                 var topWashingDrainVial = compiled.Elements.FirstOrDefault(e =>
-                    (e.Command == ASCommands.CMD_ASC) && (e.Stage == 3 || e.Stage == 20));
+                    (e.Command == ASCommands.MoveCassete) && (e.Stage == 3 || e.Stage == 20));
                 if (topWashingDrainVial != null)
                 {
                     if (_lastTopWashingDrainVial != 0)
@@ -748,7 +748,7 @@ namespace Welnovel.Periphery.AS2M24
                     return new PeripheralStageExecutionResult()
                     {
                         Message = error,
-                        Result = PeripheralExecutionResult.CriticalError
+                        Result = PeripheralExecutionResult.EquipmentFailure
                     };
                 }
 
@@ -760,13 +760,13 @@ namespace Welnovel.Periphery.AS2M24
                     return new PeripheralStageExecutionResult()
                     {
                         Message = AS2Resources.AS2DeviceBase_Execute_Аппаратный_старт_не_прошел,
-                        Result = PeripheralExecutionResult.Error
+                        Result = PeripheralExecutionResult.EquipmentFailure
                     };
                 }
 
                 LogInfo2File("Execute Проигрывание метода завершено. Player.State='{0}' ('{1}')", Player.State, Id);
 
-                if (Player.State == PlayerState.End &&
+                if (Player.State == PlayerState.Done &&
                     hardError == AS24StateError.None)
                 {
                     return new PeripheralStageExecutionResult
@@ -778,13 +778,13 @@ namespace Welnovel.Periphery.AS2M24
                 LogInfo2File("Execute AS24Connection.Error='{0}' ('{1}')", AS24Connection.Error, Id);
                 // An empty vial skips the sample instead of failing the sequence.
                 executeResult = AS24Connection.Error == AS24StateError.EmptyVial
-                    ? PeripheralExecutionResult.Skiped
-                    : PeripheralExecutionResult.Error;
+                    ? PeripheralExecutionResult.NoAnalysis
+                    : PeripheralExecutionResult.EquipmentFailure;
 
                 if (hardError != AS24StateError.None)
                 {
                     error = string.Format(AS24Resources.AS24Device_Execute_Ошибка__0_1, AS24DeviceHelper.ConvertToString(hardError), (int)hardError);
-                    Log(AS24Resources.AS24Device_Execute_Ошибка__0_1, executeResult == PeripheralExecutionResult.Error, (int)hardError, AS24DeviceHelper.ConvertToString(hardError));
+                    Log(AS24Resources.AS24Device_Execute_Ошибка__0_1, executeResult == PeripheralExecutionResult.EquipmentFailure, (int)hardError, AS24DeviceHelper.ConvertToString(hardError));
                 }
             }
             catch (Exception ex)
@@ -798,7 +798,7 @@ namespace Welnovel.Periphery.AS2M24
                 // The device is released only after the start stage or a skip; after the sampling
                 // stage it stays taken so the start stage follows without another sampler using
                 // it.
-                if (panelStage.IsStartStage || executeResult == PeripheralExecutionResult.Skiped)
+                if (panelStage.IsStartStage || executeResult == PeripheralExecutionResult.NoAnalysis)
                 {
                     FreeDevice();
                 }
@@ -865,7 +865,7 @@ namespace Welnovel.Periphery.AS2M24
                 if (elements == null || !elements.Any()) return;
 
                 {
-                    Player.Stop();
+                    Player.Stop(false);
 
                     SetMainDeviceState("{0}: \"{1}\"; "
                     , AS24Resources.AS24Device_Execute_Пробоподготовка, compiled.Name);
@@ -989,7 +989,7 @@ namespace Welnovel.Periphery.AS2M24
             foreach (var s in stages)
             {
                 if (!s.IsActive) continue;
-                if (s.StageType.HasFlag(StageType.In) || s.StageType.HasFlag(StageType.Out))
+                if (s.StageType.HasFlag(StageType.Host) || s.StageType.HasFlag(StageType.Sampling) || s.StageType.HasFlag(StageType.Dynamic))
                 {
                     yield return s;
                 }
@@ -1017,7 +1017,7 @@ namespace Welnovel.Periphery.AS2M24
                     continue;
                 }
 
-                if (stage.StageType.HasFlag(StageType.Out))
+                if (stage.StageType.HasFlag(StageType.Dynamic))
                 {
                     yield return stage;
                 }
@@ -1246,22 +1246,22 @@ namespace Welnovel.Periphery.AS2M24
             var param = data.Parameter;
             switch (data.Part)
             {
-                case ServicePart.Sampling:
+                case ServicePart.GetPositions:
                     ServiceModel.GetPositions(null);
                     break;
-                case ServicePart.SamplingReset:
+                case ServicePart.ResetPositions:
                     ServiceModel.ResetPositions();
                     break;
-                case ServicePart.Engine:
+                case ServicePart.Motor:
                     ServiceModel.TestEngine((EngineTest)param);
                     break;
-                case ServicePart.Sampler:
+                case ServicePart.Position:
                     if (param is PosType)
                         ServiceModel.MoveCalibrationPos((PosType)param);
                     else if (param is Pos24Type)
                         ServiceModel.MoveCalibrationPos((Pos24Type)param);
                     break;
-                case ServicePart.Clapan:
+                case ServicePart.Valve:
                     ServiceModel.TestClapan((ClapanTest)param);
                     break;
             }

@@ -9,10 +9,6 @@ namespace Welnovel.Periphery.AS2M24
 
     using Welnovel.Periphery.AS2M;
     using Welnovel.Periphery.ASCommon;
-    using Welnovel.Periphery.ASCommon.ASService;
-    using Welnovel.Periphery.ASCommon.Delegates;
-    using Welnovel.Periphery.ASCommon.SeqyuencePlayer;
-    using Welnovel.Periphery.ASCommon.Utils;
     using Welnovel.PeripheryPlugin.Common;
     using Welnovel.PeripheryPlugin.Common.Properties;
 
@@ -495,17 +491,17 @@ namespace Welnovel.Periphery.AS2M24
         {
             // FinalVolume is derived and not editable: the injection count times the sampling
             // volume, for example 3 × 2 = 6.
-            base.AddValueRule(
+            base.AddValueRule<double>(
                 this._injectionBig,
-                nameof(this._injectionBig.FinalVolume),
-                ParameterInfoStates.Disabled,
+                "FinalVolume",
+                ParameterInfoStates.ReadOnly,
                 val => this._injectionBig.CountInjection * this._sampling.Volume,
                 () => this.Config.IsInvalid);
             // Caps the sample washing sampling speed according to the stage's Volume.
             this.AddSpeedRules(this._sampleWashing);
             this.AddSolventWashingSpeedRules(this._solventWashingBefore, this._solventWashingAfter);
             this.AddSolventWashingCombinedRules(this._solventWashingBefore, this._solventWashingAfter);
-            this.AddVolumeRule(this._sampleWashing, nameof(this._sampleWashing.FillVolume));
+            this.AddVolumeRule(this._sampleWashing, "FillVolume");
             this.AddSamplingFillVolumeRule(this._sampling);
             this.AddSampleWashingCountRule(this._sampleWashing);
         }
@@ -519,7 +515,7 @@ namespace Welnovel.Periphery.AS2M24
             {
                 this.AddSpeedRule(
                     obj,
-                    nameof(Sampling.SamplingSpeed),
+                    "SamplingSpeed",
                     () => (double)Common.GetValue(obj, nameof(Sampling.Volume)));
             }
         }
@@ -612,7 +608,7 @@ namespace Welnovel.Periphery.AS2M24
         {
             this.AddMinMaxRule(
                  obj,
-                 nameof(Stage.Count),
+                 "Count",
                  () => 0,
                  () => 15,
                 () => this.Config.IsInvalid);
@@ -626,7 +622,7 @@ namespace Welnovel.Periphery.AS2M24
         {
             this.AddMinMaxRule(
                 obj,
-                nameof(Sampling.FillVolume),
+                "FillVolume",
                 () => Math.Min((double)Common.GetValue(obj, nameof(Sampling.Volume)) + 0.1 * this.Config.Syringe.MaxVolume, this.Config.Syringe.MaxVolume),
                 () => this.Config.Syringe.MaxVolume,
                 () => this.Config.IsInvalid);
@@ -643,10 +639,10 @@ namespace Welnovel.Periphery.AS2M24
                 AddVolumeRelativityRule(
                     obj,
                    new[] {
-                       nameof(Stage.Volume), nameof(AS24SolventWashing.VolumeA), nameof(AS24SolventWashing.VolumeB),
+                       "Volume", nameof(AS24SolventWashing.VolumeA), nameof(AS24SolventWashing.VolumeB),
                        nameof(AS24SolventWashing.FillVolumeA), nameof(AS24SolventWashing.FillVolumeB),
-                       nameof(Sampling.FillVolume), nameof(Sampling.StandartVolume),
-                       nameof(SamplingSandwich.VolumeDown), nameof(SamplingSandwich.VolumeMid), nameof(SamplingSandwich.VolumeUp),nameof(SamplingSandwichWithSolvent.SolventVolume) });
+                       "FillVolume", "StandartVolume",
+                       nameof(SamplingSandwich.VolumeDown), "VolumeMid", nameof(SamplingSandwich.VolumeUp),nameof(SamplingSandwichWithSolvent.SolventVolume) });
             }
         }
 
@@ -689,7 +685,7 @@ namespace Welnovel.Periphery.AS2M24
         {
             foreach (var obj in objects)
             {
-                this.AddSpeedLockRule(obj, nameof(Sampling.Speed), nameof(Sampling.SamplingSpeed));
+                this.AddSpeedLockRule(obj, nameof(Sampling.Speed), "SamplingSpeed");
             }
         }
 
@@ -795,7 +791,7 @@ namespace Welnovel.Periphery.AS2M24
         private void AddSpeedSelectionRule(object obj, string propertyName)
         {
             var property = obj.GetType().GetProperty(propertyName);
-            this.AddRule(new SpeedSelectionRule(property, obj, this.SetupSpeeds, () => this.Config.IsInvalid));
+            this.AddRule(new SpeedSelectionRule(property, obj, this.SetupSpeeds, () => this.Config.IsInvalid, null));
         }
 
         private void AddSolventVolumeRules(params object[] objects)
@@ -905,7 +901,7 @@ namespace Welnovel.Periphery.AS2M24
         {
             if (((AS24CommonParameters)this._commonParameters).SpeedSelection != SpeedSelection.Custom)
             {
-                return ParameterInfoStates.Disabled;
+                return ParameterInfoStates.ReadOnly;
             }
             return ParameterInfoStates.ReadOnly;
         }

@@ -26,11 +26,11 @@ namespace Welnovel.Periphery.AS2M24
         {
             if (IsInvalidConfig)
             {
-                return ParameterInfoStates.InvalidConfig;
+                return ParameterInfoStates.Unknown;
             }
 
             _action((SpeedSelection) GetValue());
-            return ParameterInfoStates.Enabled;
+            return ParameterInfoStates.Normal;
         }
 
         public override void Correct()
@@ -68,13 +68,13 @@ namespace Welnovel.Periphery.AS2M24
         {
             if (IsInvalidConfig)
             {
-                return ParameterInfoStates.InvalidConfig;
+                return ParameterInfoStates.Unknown;
             }
 
             // Any state other than Enabled is returned as is, without a range check.
             var state = _infoState(_obj);
 
-            if (state == ParameterInfoStates.Enabled)
+            if (state == ParameterInfoStates.Normal)
             {
                 // With auto-correction the value is clamped and reported as Enabled, never
                 // Invalid.
@@ -82,17 +82,17 @@ namespace Welnovel.Periphery.AS2M24
                 {
                     SetValue(Analytic31.CommonClasses.Utils.MakeInRange(((T) GetValue()), _min(), _max()));
 
-                    return ParameterInfoStates.Enabled;
+                    return ParameterInfoStates.Normal;
                 }
 
                 // This checks GetCheckValue, which a subclass may override. Auto-correction above
                 // clamps the raw property value.
                 if (!GetCheckValue().InRange(_min(), _max()))
                 {
-                    return ParameterInfoStates.Invalid;
+                    return ParameterInfoStates.Error;
                 }
 
-                return ParameterInfoStates.Enabled;
+                return ParameterInfoStates.Normal;
             }
 
             return state;
@@ -140,7 +140,7 @@ namespace Welnovel.Periphery.AS2M24
             // to the base.
             var value = (double) _obj.GetType().GetProperty(_propertyName).GetValue(_obj, null);
             _action?.Invoke(_obj, _propertyName, value);
-            return ParameterInfoStates.Enabled;
+            return ParameterInfoStates.Normal;
         }
     }
 }

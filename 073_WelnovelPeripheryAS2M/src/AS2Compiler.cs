@@ -122,7 +122,7 @@ namespace Welnovel.Periphery.AS2M
                 }
                 else if ((object)stage is SamplePreparationStage)
                 {
-                    this.SetCompilerStage(compiler, CompilerStages.Dilution);
+                    this.SetCompilerStage(compiler, CompilerStages.SamplePreparation);
                     this.CompileSamplePreparation(compiler, (object)stage as SamplePreparationStage);
                 }
                 else if ((object)stage is InjectionBig)
@@ -152,7 +152,7 @@ namespace Welnovel.Periphery.AS2M
                         {
                             this.CompileAirSampling(compiler, (object)stage as AirSyringeSampling, sVial);
                         };
-                        this.SetCompilerStage(compiler, CompilerStages.Pullup);
+                        this.SetCompilerStage(compiler, CompilerStages.Sampling);
                     }
                     else if ((object)stage is SamplingSandwichWithSolvent)
                     {
@@ -163,7 +163,7 @@ namespace Welnovel.Periphery.AS2M
                             // given.
                             this.CompileSamplingSandwichWithSolvent(compiler, (object)stage as SamplingSandwichWithSolvent, sVial, volume);
                         };
-                        this.SetCompilerStage(compiler, CompilerStages.SolventPullUpAndPullUp);
+                        this.SetCompilerStage(compiler, CompilerStages.SamplingSandwichWithSolvent);
                     }
                     else if ((object)stage is SamplingSandwichWithStandart)
                     {
@@ -171,7 +171,7 @@ namespace Welnovel.Periphery.AS2M
                         {
                             this.CompileSamplingSandwichWithStandart(compiler, (object)stage as SamplingSandwichWithStandart, sVial, volume);
                         };
-                        this.SetCompilerStage(compiler, CompilerStages.StandartPullUp);
+                        this.SetCompilerStage(compiler, CompilerStages.SamplingSandwichWithStandard);
                     }
                     else if ((object)stage is SamplingSandwich)
                     {
@@ -179,7 +179,7 @@ namespace Welnovel.Periphery.AS2M
                         {
                             this.CompileSamplingSandwich(compiler, (object)stage as SamplingSandwich, sVial, volume);
                         };
-                        this.SetCompilerStage(compiler, CompilerStages.SamplePullUpAndPullUp);
+                        this.SetCompilerStage(compiler, CompilerStages.SamplingSandwich);
                     }
                     else if ((object)stage is Sampling)
                     {
@@ -187,7 +187,7 @@ namespace Welnovel.Periphery.AS2M
                         {
                             this.CompileSampling(compiler, (object)stage as Sampling, sVial, volume);
                         };
-                        this.SetCompilerStage(compiler, CompilerStages.Pullup);
+                        this.SetCompilerStage(compiler, CompilerStages.Sampling);
                     }
 
                     // samplingStageWithVial is still null at this point when the stage matched
@@ -235,13 +235,13 @@ namespace Welnovel.Periphery.AS2M
                 switch (stage)
                 {
                     case CompilerStages.TopWashing:
-                        stage = CompilerStages.TopWashingAfterInjection;
+                        stage = CompilerStages.AfterTopWashing;
                         break;
                     case CompilerStages.SolventWashing:
-                        stage = CompilerStages.SolventWashingAfterInjection;
+                        stage = CompilerStages.AfterSolventWashing;
                         break;
                     case CompilerStages.AirWashing:
-                        stage = CompilerStages.AirWashingAfterInjection;
+                        stage = CompilerStages.AfterAirWashing;
                         break;
                 }
             }
@@ -258,25 +258,25 @@ namespace Welnovel.Periphery.AS2M
         {
             if (this.topWashStage != null)
             {
-                this.SetCompilerStage(compiler, CompilerStages.TopWashingAfter);
+                this.SetCompilerStage(compiler, CompilerStages.DoubleInjectionTopWashing);
                 this.topWashStage(vial);
             }
 
             if (this.solventWashStage != null)
             {
-                this.SetCompilerStage(compiler, CompilerStages.SolventWashingAfter);
+                this.SetCompilerStage(compiler, CompilerStages.DoubleInjectionSolventWashing);
                 this.solventWashStage(vial);
             }
 
             if (this.airWashStage != null)
             {
-                this.SetCompilerStage(compiler, CompilerStages.AirWashingAfter);
+                this.SetCompilerStage(compiler, CompilerStages.DoubleInjectionAirWashing);
                 this.airWashStage(vial);
             }
 
             if (this.sampleWashStage != null)
             {
-                this.SetCompilerStage(compiler, CompilerStages.SampleWashingAfter);
+                this.SetCompilerStage(compiler, CompilerStages.DoubleInjectionSampleWashing);
                 this.sampleWashStage(vial);
             }
 
@@ -320,13 +320,13 @@ namespace Welnovel.Periphery.AS2M
         {
             switch (specialVials)
             {
-                case SpecialVials.SolventVial:
+                case SpecialVials.A:
                     return 253;
 
-                case SpecialVials.TechnicalVial:
+                case SpecialVials.B:
                     return 252;
 
-                case SpecialVials.WashingVial:
+                case SpecialVials.C:
                     return 251;
             }
 
@@ -371,7 +371,7 @@ namespace Welnovel.Periphery.AS2M
                 return this.GetCycleABSCode();
             }
 
-            return this.GetVialCode(SpecialVials.WashingVial);
+            return this.GetVialCode(SpecialVials.C);
         }
 
         protected virtual ushort[] GetSlivVials()
@@ -428,13 +428,13 @@ namespace Welnovel.Periphery.AS2M
             // example, with PP7 = 25 and PP3 = 10 the ratio is 2.5, so the target is 3. If both
             // are integer types the division truncates before rounding.
             compiler.MovePistonHz((short)Math.Round((this._config.PP7 / this._config.PP3), MidpointRounding.AwayFromZero), this._config.DefPistonSpeed);
-            compiler.Valve(ValveState.ValveD);
+            compiler.Valve(ValveState.On);
 
             compiler.WaitTime(topWashing.WashingTime);
 
-            compiler.Valve(ValveState.ValveA);
+            compiler.Valve(ValveState.Off);
             moveDownAction();
-            compiler.MoveCarretBySensors(SensorPosition.Channel, this._config.DefCarretSpeed);
+            compiler.MoveCarretBySensors(SensorPosition.Up, this._config.DefCarretSpeed);
             return;
         }
 
@@ -556,7 +556,7 @@ namespace Welnovel.Periphery.AS2M
             }
 
             compiler.WaitTime(delay);
-            compiler.MoveCarretBySensors(SensorPosition.Channel, this._config.DefCarretSpeed);
+            compiler.MoveCarretBySensors(SensorPosition.Up, this._config.DefCarretSpeed);
             // The Extended goal is set before moving to waste and Compact before the piston moves.
             // The same pairing is used in TopWashingMake.
             compiler.SetGoal(Goal.Extended);
@@ -579,7 +579,7 @@ namespace Welnovel.Periphery.AS2M
                 compiler.MovePistonToDownHz(this._config.MinPistonSpeed);
             }
 
-            compiler.MoveCarretBySensors(SensorPosition.Channel, this._config.DefCarretSpeed);
+            compiler.MoveCarretBySensors(SensorPosition.Up, this._config.DefCarretSpeed);
             compiler.EndCycle(count);
             return;
         }
@@ -595,7 +595,7 @@ namespace Welnovel.Periphery.AS2M
             compiler.MoveCarretByDepth(this._commonParam.VialDepth, this._config.MaxCarretSpeed);
             compiler.MovePistonByVolume((sampling).Volume, (sampling).Speed);
             compiler.WaitTime((sampling).Delay);
-            compiler.MoveCarretBySensors(SensorPosition.Channel, this._config.DefCarretSpeed);
+            compiler.MoveCarretBySensors(SensorPosition.Up, this._config.DefCarretSpeed);
             return;
         }
 
@@ -639,7 +639,7 @@ namespace Welnovel.Periphery.AS2M
             // and is not divided.
             compiler.MovePistonByVolume(volume ?? (sampling).Volume / this.GetCountInjection(), (sampling).Speed);
             compiler.WaitTime((sampling).Delay);
-            compiler.MoveCarretBySensors(SensorPosition.Channel, this._config.DefCarretSpeed);
+            compiler.MoveCarretBySensors(SensorPosition.Up, this._config.DefCarretSpeed);
             return;
         }
 
@@ -664,7 +664,7 @@ namespace Welnovel.Periphery.AS2M
                 compiler.MoveCarretByDepth(depth, this._config.MaxCarretSpeed);
                 compiler.MovePistonByVolume(totalVolume, speed);
                 compiler.Wait(this._config.DefWaitTime);
-                compiler.MoveCarretBySensors(SensorPosition.Channel, this._config.DefCarretSpeed);
+                compiler.MoveCarretBySensors(SensorPosition.Up, this._config.DefCarretSpeed);
             }
 
             totalVolume = totalVolume + downVolume;
@@ -695,7 +695,7 @@ namespace Welnovel.Periphery.AS2M
         protected virtual void CompileSamplingSandwichWithStandart(T compiler, SamplingSandwichWithStandart sampling, ushort sampleVial, double? volume)
         {
             // The standard vial number is cast to ushort, so values above 65535 wrap.
-            this.CompileSamplingSandwich(compiler, (ushort)sampling.StandartVial, this._commonParam.VialDepth, (sampling).Speed, (sampling).VolumeUp, sampling.StandartVolume, (sampling).VolumeMid, 0d, PositionPurpose.Standart);
+            this.CompileSamplingSandwich(compiler, (ushort)sampling.StandartVial, this._commonParam.VialDepth, (sampling).Speed, (sampling).VolumeUp, sampling.StandartVolume, (sampling).VolumeMid, 0d, PositionPurpose.Standard);
             this.CompileSamplingSandwich(compiler, sampleVial, this._commonParam.VialDepth, (sampling).Speed, 0d, volume ?? (sampling).Volume, (sampling).VolumeDown, (sampling).VolumeUp + sampling.StandartVolume + (sampling).VolumeMid, PositionPurpose.Sample);
             return;
         }
@@ -721,7 +721,7 @@ namespace Welnovel.Periphery.AS2M
 
             compiler.MovePistonToDown(speed);
             compiler.WaitTime(timeAfter);
-            compiler.MoveCarretBySensors(SensorPosition.Channel, this._config.MaxCarretSpeed);
+            compiler.MoveCarretBySensors(SensorPosition.Up, this._config.MaxCarretSpeed);
             return;
         }
 
@@ -776,7 +776,7 @@ namespace Welnovel.Periphery.AS2M
 
         protected virtual void CompileSamplePreparation(T compiler, SamplePreparationStage samplePreparation)
         {
-            compiler.SetStage((int)CompilerStages.Dilution);
+            compiler.SetStage((int)CompilerStages.SamplePreparation);
             // A negative delay is treated as zero.
             double delay = System.Math.Max(samplePreparation.Delay, 0d);
             foreach (SamplePreparationPart part in samplePreparation.Parts)
@@ -843,12 +843,12 @@ namespace Welnovel.Periphery.AS2M
             compiler.MoveCarretByDepth(this._config.MaxVialDepth, this._config.DefCarretSpeed);
             compiler.MovePistonByVolumeHz(volume, this._config.DefPistonSpeed);
             compiler.WaitTime(delay);
-            compiler.MoveCarretBySensors(SensorPosition.Channel, this._config.DefCarretSpeed);
+            compiler.MoveCarretBySensors(SensorPosition.Up, this._config.DefCarretSpeed);
             ushort destVial = dest;
             compiler.MoveCassete(destVial);
             compiler.MoveCarretByDepth(this._config.MinVialDepth, this._config.DefCarretSpeed);
             compiler.MovePistonToDownHz(this._config.DefPistonSpeed);
-            compiler.MoveCarretBySensors(SensorPosition.Channel, this._config.DefCarretSpeed);
+            compiler.MoveCarretBySensors(SensorPosition.Up, this._config.DefCarretSpeed);
             return;
         }
 
@@ -867,22 +867,22 @@ namespace Welnovel.Periphery.AS2M
             {
                 case ("A"):
                     {
-                        return this.GetVialCode(SpecialVials.SolventVial);
+                        return this.GetVialCode(SpecialVials.A);
                     }
 
                 case ("B"):
                     {
-                        return this.GetVialCode(SpecialVials.TechnicalVial);
+                        return this.GetVialCode(SpecialVials.B);
                     }
 
                 case ("C"):
                     {
-                        return this.GetVialCode(SpecialVials.WashingVial);
+                        return this.GetVialCode(SpecialVials.C);
                     }
 
                 case ("D"):
                     {
-                        return this.GetVialCode(SpecialVials.AirSyringeEliminatorVial);
+                        return this.GetVialCode(SpecialVials.D);
                     }
             }
 

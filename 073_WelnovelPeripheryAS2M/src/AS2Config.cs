@@ -6,7 +6,7 @@ namespace Welnovel.Periphery.AS2M
     {
         public AS2Config(Syringes syringes) : base(syringes)
         {
-            ASType = ASType.Sb2;
+            ASType = ASType.AS2M;
 
             // Default of 14 vials until the device reports its real capacity through UpdateConfig.
             MaxVialNumber = 14;

@@ -99,7 +99,7 @@ namespace Welnovel.Periphery.AS2M
             {
                 return null;
             }
-            var stage = new PanelStage(PluginId + "_" + PanelStageType.Analyze)
+            var stage = new PanelStage(PluginId + "_" + PanelStageType.Sampling)
             {
                 IsSamplePreparation = false,
                 Name = Resources.AS2DeviceBase_GetStages_Отбор_пробы,
@@ -123,7 +123,7 @@ namespace Welnovel.Periphery.AS2M
 
         private PanelStage GetSamplePreparationStage(IPeripheralSettings settings)
         {
-            return new PanelStage(PluginId + "_" + PanelStageType.SamplePreparation)
+            return new PanelStage(PluginId + "_" + PanelStageType.SamplePreparing)
             {
                 IsSamplePreparation = true,
                 Name = Resources.AS2DeviceBase_GetStages_Пробоподготовка,
@@ -191,7 +191,7 @@ namespace Welnovel.Periphery.AS2M
                 }
                 else
                 {                    
-                    return new PeripheralStageExecutionResult() {Result = PeripheralExecutionResult.Canceled};
+                    return new PeripheralStageExecutionResult() {Result = PeripheralExecutionResult.Stopped};
                 }
             }
 
@@ -204,14 +204,14 @@ namespace Welnovel.Periphery.AS2M
                 var compileResult = panelStage.SendQueue[0] as CompileResult;                
                 if(compileResult == null)
                 {
-                    return new PeripheralStageExecutionResult() {Result = PeripheralExecutionResult.Ok};
+                    return new PeripheralStageExecutionResult() {Result = PeripheralExecutionResult.Success};
                 }
                 var ar = compileResult.Ar;
                 LogMethodToFile(ar);
             
                 if(ar == null || !ar.Any())
                 {
-                    return new PeripheralStageExecutionResult() { Result = PeripheralExecutionResult.Ok };
+                    return new PeripheralStageExecutionResult() { Result = PeripheralExecutionResult.Success };
                 }
 
                 CombinedLog(Resources.AS2DeviceBase_Execute_Log_этап_виала__0_, false, Resources.AS2DeviceBase_Execute_Log_старт, panelStage.VialNumber);
@@ -233,11 +233,11 @@ namespace Welnovel.Periphery.AS2M
                     {
                         LogError2File("Старт не прошёл");
                         var failMessage = Resources.AS2DeviceBase_Execute_Старт_не_прошёл;
-                        Log(failMessage);
+                        Log(failMessage, false);
                         return new PeripheralStageExecutionResult
                         {
                             Message = failMessage,
-                            Result = PeripheralExecutionResult.Fail,
+                            Result = PeripheralExecutionResult.EquipmentFailure,
                         };
                     }
 
@@ -246,7 +246,7 @@ namespace Welnovel.Periphery.AS2M
                     {
                         if(iBusyDevice == null)
                         {
-                            Log( Resources.AS2DeviceBase_Execute_Устройство_не_поддерживает_занятость_поэтому_спим_минуту);
+                            Log(Resources.AS2DeviceBase_Execute_Устройство_не_поддерживает_занятость_поэтому_спим_минуту, false);
                             var sw = Stopwatch.StartNew();                            
                             // Without a busy flag there is no way to see when the device finishes,
                             // so a fixed 60000 ms (one minute) stands in for the preparation time.
@@ -269,7 +269,7 @@ namespace Welnovel.Periphery.AS2M
                         UpdateDeviceState(panelStage, compileResult, Resources.AS2DeviceBase_Execute_Ожидаем_завершения_анализа);
                         // Sample preparation does not return until any analysis still running on
                         // the start channel has left the Analyze stage.
-                        WaitWhile(() => GetStage(panelStage.StartChannel) == ChannelStage.Analyze);
+                        WaitWhile(() => GetStage(panelStage.StartChannel) == ChannelStage.Analysis);
                     }
                     else
                     {                    
@@ -277,7 +277,7 @@ namespace Welnovel.Periphery.AS2M
                         UpdateDeviceState(panelStage, compileResult, Resources.AS2DeviceBase_Execute_Ожидание_старта___);
                         // Return only once the channel has reached Analyze. That is the point at
                         // which the autosampler has injected and the run is under way.
-                        WaitWhile(() => GetStage(panelStage.StartChannel) != ChannelStage.Analyze, () => {});
+                        WaitWhile(() => GetStage(panelStage.StartChannel) != ChannelStage.Analysis, () => {});
                         if(iBusyDevice != null)
                         {
                             UpdateDeviceState(panelStage, compileResult, Resources.AS2DeviceBase_Execute_Ждём_освобождения_периферии);
@@ -289,18 +289,18 @@ namespace Welnovel.Periphery.AS2M
                     // finally. That code returns Pause or Canceled depending on the scheduler.
                     switch(Error)
                     {
-                        case ErrorCode.Ok:
+                        case ErrorCode.None:
                             if(IsStoped)
                             {                                
                                 LogInfo2File("AS2DeviceBase.Execute Прервали передачу.... ('{0}')", Id);
-                                return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Canceled};
+                                return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Stopped};
                             }
                             LogInfo2File("AS2DeviceBase.Execute Дождались этапа анализ. ('{0}')", Id);
-                            return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Ok};              
-                        case ErrorCode.Pause:
-                            return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Pause};
-                        case ErrorCode.Fail:
-                            return new PeripheralStageExecutionResult {Message = ErrorStr, Result = PeripheralExecutionResult.Error};
+                            return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Success};              
+                        case ErrorCode.VialMissing:
+                            return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.NeedRestart};
+                        case ErrorCode.FatalError:
+                            return new PeripheralStageExecutionResult {Message = ErrorStr, Result = PeripheralExecutionResult.EquipmentFailure};
                     }
                 }
                 else
@@ -332,9 +332,9 @@ namespace Welnovel.Periphery.AS2M
             // the run was stopped and the stage counts as canceled.
             if(Communication.Master.Scheduler.IsBusy)
             {
-                return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Pause, Message = message};
+                return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.NeedRestart, Message = message};
             }
-            return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Canceled};
+            return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Stopped};
         }
 
         public override void ExecuteSamplePreparation(object samplePreparation)
@@ -396,7 +396,7 @@ namespace Welnovel.Periphery.AS2M
                 }
                 else
                 {
-                    Log(Resources.AS2DeviceBase_ExecuteSamplePreparation_Нет_подтверждения_метода);
+                    Log(Resources.AS2DeviceBase_ExecuteSamplePreparation_Нет_подтверждения_метода, false);
                 }
                 return;                
             }
@@ -423,7 +423,7 @@ namespace Welnovel.Periphery.AS2M
                 return null;
             }
 
-            return new CompileResult(compilator.Compile(method.Stages, Config, AsLowCompiler), method.Name);
+            return new CompileResult(compilator.Compile(method.Stages, Config, AsLowCompiler, 0, 0), method.Name);
         }
 
         /// <summary>
@@ -471,7 +471,7 @@ namespace Welnovel.Periphery.AS2M
         {
             DataToUI(new ASUIData
             {
-                Id = ASUICommand.ServiceState,
+                Id = ASUICommand.ServiceData,
                 Data = new ASUIServiceData<ServiceCheckParameter[], object>()
                 {
                     Sensors = ServiceModel.Parameters,
@@ -512,13 +512,13 @@ namespace Welnovel.Periphery.AS2M
             var param = data.Parameter;
             switch(data.Part)
             {
-                case ServicePart.Clapan:
+                case ServicePart.Valve:
                     ServiceModel.TestClapan((ClapanTest) param);
                     break;
-                case ServicePart.Engine:
+                case ServicePart.Motor:
                     ServiceModel.TestEngine((EngineTest) param);
                     break;
-                case ServicePart.PosCalibration:
+                case ServicePart.Position:
                     if(param is PosType)
                     {
                         ServiceModel.MoveCalibrationPos((PosType)param);
@@ -530,8 +530,8 @@ namespace Welnovel.Periphery.AS2M
                         break;
                     }
                     break;
-                case ServicePart.GetPos:
-                    ServiceModel.GetPositions();
+                case ServicePart.GetPositions:
+                    ServiceModel.GetPositions(null);
                     break;
                 case ServicePart.ResetPositions:
                     ServiceModel.ResetPositions();

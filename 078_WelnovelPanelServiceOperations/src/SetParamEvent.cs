@@ -50,7 +50,7 @@ namespace Welnovel.Panel.ServiceOperations
                         ParamId.DeviceId,
                         ParamId.DeviceNumber,
                         ParamId.ParameterId,
-                        null,
+                        (ParamInfo)null,
                         Instrument);
                     switch (ParamType)
                     {

@@ -4,7 +4,7 @@
     {
         Undefined = 0,
         AS2M,
-        ASHigh = 2,
+        ASHigh = AS3D,
         ASLow_2 = 3,
         /// <summary>
         /// Values are set explicitly and have gaps, so the numbers matter; do not renumber.

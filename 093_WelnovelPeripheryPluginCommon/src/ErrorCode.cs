@@ -1,9 +1,10 @@
-namespace Welnovel.PeripheryPlugin.Common 
+﻿namespace Welnovel.PeripheryPlugin.Common 
 {
     public enum ErrorCode
     {
         None = 0,
         VialMissing,
-        FatalError
+        FatalError,
+        Error
     }
 }

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -34,7 +34,7 @@ namespace Welnovel.PeripheryPlugin.Common
             return new StateParameterInfo { StageId = stateObj.Id, ParamName = propertyRule.Info.Name, State = state, ToolTip = propertyRule.ToolTip };
         }
 
-        public static bool IsEmpty(Array ar)
+        public static bool IsEmpty(this Array ar)
         {
             return ar == null || ar.Length == 0;
         }

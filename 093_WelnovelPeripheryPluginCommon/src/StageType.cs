@@ -51,6 +51,11 @@ namespace Welnovel.PeripheryPlugin.Common
         /// <summary>
         /// Стадия с номером виалы.
         /// </summary>
-        VialNumber = 0x100
+        VialNumber = 0x100,
+
+        /// <summary>
+        /// Продувка шприца.
+        /// </summary>
+        Blowdown = 0x200
     }
 }

@@ -85,9 +85,9 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                 _.SendToPlugin();
                 _.Xor(Reg.R8, Reg.R8);
             }
-            // R5 holds the event type (0..7). Each block below subtracts 1 and jumps past itself
-            // while the result is still positive, so type 1 runs the first block, type 2 the
-            // second, and so on. A type above 5 runs no block.
+            // R5 holds the event type (0..7). Each block jumps past itself while the value is still positive,
+            // then 1 is subtracted for the next, so type 0 runs the first block, type 1 the
+            // second, and so on. A type above 4 runs no block.
             _.Mov(Reg.Ax, Reg.R5);
             _.JmpCondition(JmpEnum.JG);
             tmpPlace = StoreJmpPlace();

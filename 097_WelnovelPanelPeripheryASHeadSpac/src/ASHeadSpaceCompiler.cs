@@ -4,6 +4,7 @@ using System.Text;
 using System.Linq;
 using System.ComponentModel;
 using System.IO;
+using Welnovel.Panel.Periphery.ASCommon;
 
 namespace Welnovel.Panel.Periphery.ASHeadSpace
 {

@@ -2128,7 +2128,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
 
 
 
-        public void JmpCondition(JmpEnum jmp, ushort position)
+        public void JmpCondition(JmpEnum jmp, ushort position = 0)
         {
             // The enum value itself is written as the opcode, so every JmpEnum member must equal
             // one of the conditional jump opcodes.

@@ -281,7 +281,9 @@ namespace Welnovel.Converter.ChromatogramOpener
             Anx,
             Anz,
             Cdf,
-            Unknown
+            Unknown,
+            // 055 Analytic31View's export to XML (Analytic 2.x); no converter for it is in the tree.
+            Ezchrom
         }
 
 

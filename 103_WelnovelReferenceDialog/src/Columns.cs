@@ -20,6 +20,10 @@ namespace Welnovel.Reference.Dialog
 		OctaneNumberMotor = 0x200,
 		OctaneNumber = 0x400,
 		VapourPressure = 0x800,
+		Uncertainty = 0x1000,
+		Group = 0x2000,
+		FractionsCross = 0x4000,
+		MolarMassMass = 0x8000,
 
 		/// <summary>
 		/// The default minimal set of component columns: carbon count, formula, molar mass and

@@ -23,6 +23,8 @@ using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Manager.Helpers;
 using Welnovel.Chromatogram.Model;
+using Welnovel.Controls.Common;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.GroupProcessing
 {
@@ -136,7 +138,7 @@ namespace Welnovel.Analytic31.GroupProcessing
           sample = ((SelectionInfo) settings).GroupsInfo[1].Chromatograms.First();
           State = String.Format(Resources.GroupProcess_Calculate_Загрузка_образца______0__, sample);
           // The progress arguments of -1 mark this load as outside the counted loop.
-          var sampleEx = LoadChromatogram(store, sample, LoadOptions.None, -1, -1);
+          var sampleEx = LoadChromatogram(store, sample, LoadOptions.Full, -1, -1);
           if (sampleEx == null)
           {
             throw new Exception(Resources.GroupProcess_Calculate_Не_могу_загрузить_образец);
@@ -149,9 +151,9 @@ namespace Welnovel.Analytic31.GroupProcessing
             case GroupProcessingType.ProcessBySample:
               sb.AppendLine(Resources.GroupProcess_Calculate_Обработка_хроматограмм_по_образцу_ + sample);
               sb.AppendLine();
-              // Calculation options are ignored on load because ProcessBy replaces them with those
-              // taken from the sample.
-              CycleDest(param, store, settings.GroupsInfo[0], LoadOptions.IgnoreCalculationOptions, 
+              // The destinations are loaded in full; ProcessBy replaces their calculation options
+              // with those taken from the sample.
+              CycleDest(param, store, settings.GroupsInfo[0], LoadOptions.Full, 
                 (p, providerString, packageEx) => AddResult(packageEx, providerString, sb, () => 
                   ProcessBy(p, store, providerString, sampleEx, packageEx, Storage.ProcessBySampleSettings.ProcessByMethod)));
               break;
@@ -201,12 +203,12 @@ namespace Welnovel.Analytic31.GroupProcessing
               }
 
               var method = new ChromatogramPackage();
-              var processParams = Logic.CreateDefault(TypeCombine.Method);
+              var processParams = Logic.CreateDefault(TypeCombine.ProcessBySample);
               // The sample itself is handled first with sample and packageEx the same object,
               // which makes it the method's own chromatogram; the loop then adds the others.
               AddResult(sampleEx, sampleEx.ProviderString, sb, () => CreateMethod(param, store, settings, sampleEx, sampleEx, method, processParams, sb));
 
-              CycleDest(param, store, settings.GroupsInfo[0], LoadOptions.None, 
+              CycleDest(param, store, settings.GroupsInfo[0], LoadOptions.Full, 
                 (p, providerString, packageEx) => AddResult(packageEx, providerString, sb, () => CreateMethod(p, store, settings, sampleEx, packageEx, method, processParams, sb)));
 
               SetInfinityProgress();
@@ -241,7 +243,7 @@ namespace Welnovel.Analytic31.GroupProcessing
             sb.AppendLine();
             SetPassportField(sb, passportCopy);
             sb.AppendLine(Environment.NewLine);
-            CycleDest(param, store, settings.GroupsInfo[0], LoadOptions.None, 
+            CycleDest(param, store, settings.GroupsInfo[0], LoadOptions.Full, 
               (p, providerString, packageEx) => AddResult(packageEx, providerString, sb, () => SetPassportField(p, store, providerString, packageEx, passportCopy)));
           }
             break;
@@ -421,7 +423,7 @@ namespace Welnovel.Analytic31.GroupProcessing
 
       View.Open(path);
       // The view type is set after Open so the method opens in method processing mode.
-      View.ViewType = ViewType.MethodProcessing;
+      View.ViewType = ViewType.Processing;
     }
 
     void DoImport(CalculationObject param, string projectPath, GroupProcessSettingsImport settings, StringBuilder sb)
@@ -954,7 +956,7 @@ namespace Welnovel.Analytic31.GroupProcessing
         var dest = packageEx.Package.Chromatogram;
         _maxNumber = Math.Max(dest.Number, _maxNumber);
 
-        var wantPurpose = ChromatogramPurpose.Method;
+        var wantPurpose = ChromatogramPurpose.Calibration;
 
         var needSave = false;
         if (dest.Purpose != wantPurpose)
@@ -1276,7 +1278,7 @@ namespace Welnovel.Analytic31.GroupProcessing
       sb.AppendLine();
       var pluginData = ProcessesUtils.PluginData;
 
-      CycleDest(param, store, settings.GroupsInfo[0], LoadOptions.None,
+      CycleDest(param, store, settings.GroupsInfo[0], LoadOptions.Full,
           (p, providerString, packageEx) => AddResult(packageEx, providerString, sb, () =>
             PrintReport(packageEx, store.GetProjectSettings(), settings.ReportSettings, pluginData)));
     }

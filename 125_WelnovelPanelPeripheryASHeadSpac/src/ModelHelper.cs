@@ -453,6 +453,16 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
         Sampling = 2,
         Unload = 4,
         BlowDown = 7,
+        // Earlier names of the same events, read by the compiler (097 ASHSCompiler dispatches
+        // them by value in this order) and by the plugin (108) from the device's reports.
+        NONE = BlowDown,
+        LEFT_CARRET = StartBlowDown,
+        RIGHT_CARRET = EndBlowDown,
+        SAMPLING = Sampling,
+        INJECTION = Load,
+        RETRACT = Unload,
+        Analyse = Sampling,
+        Incubation = Load,
     }
 
     public class AsyncRuner : IDisposable

@@ -8,6 +8,7 @@ namespace Welnovel.Periphery.ASHS.UI
 	using System.Windows.Controls;
 	using System.Windows.Threading;
 	using Welnovel.Periphery.ASHS.TimeLine;
+	using RangeType = Welnovel.Panel.Periphery.ASHeadSpace.RangeType;
 
 
 	public partial class HSTimeLine : UserControl, INotifyPropertyChanged

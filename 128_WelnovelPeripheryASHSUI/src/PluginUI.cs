@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using Welnovel.Controls.Common;
+using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Peripheral.Common.UI;
 using Welnovel.Panel.Plugin.Common;
 using Welnovel.Periphery.ASCommon;
@@ -67,7 +68,7 @@ namespace Welnovel.Periphery.ASHS.UI
 
 			yield return ASColumnControls.GetIntColumnControl(
 				PeripheryPlugin.Common.UI.Properties.Resources.ColumnControls_EvaporatorNumber, "EvaporatorNumber",
-				$"{Id}_EvaporatorNumber");
+				$"{Id}_EvaporatorNumber", null);
 		}
 
 		public void ShowEditor(IPeripheralSettings settings,

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using Welnovel.Analytic31.GroupProcessing.SettingsEdit.Properties;
-using Welnovel.Analytic31.UserControls.Classes.Converters;
+using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Controls.Common;
 
 namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
@@ -24,7 +24,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return string.Format("{0}: {1}", Resources.GroupProcessingSettingsTypeConverter_Convert_Параметры,
-                                 EnumConverter.Convert((Enum)value));
+                                 UserControls.Classes.Converters.EnumConverter.Convert((Enum)value));
         }
     }
 
@@ -37,14 +37,14 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
         }
 
         /// <summary>
-        /// Visible for the copy, copy-by-density and create-method types. Any non-null parameter
+        /// Visible for the process-by-sample, passport-from-sample and create-method types. Any non-null parameter
         /// inverts the result. A bool target gets a bool; every other target gets a Visibility.
         /// </summary>
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var type = (GroupProcessingType)value;
-            var visible = (type == GroupProcessingType.ChromatogramCopy) || 
-                	      (type == GroupProcessingType.ChromatogramCopyByDensity) || 
+            var visible = (type == GroupProcessingType.ProcessBySample) || 
+                	      (type == GroupProcessingType.SetupPassportFieldSample) || 
                 	       type == GroupProcessingType.CreateMethod;
             if (parameter!=null)
                 visible = !visible;
@@ -72,7 +72,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
             var type = (GroupProcessingType)value;
             if (parameter==null)
                                {
-                                if (type == GroupProcessingType.CreateMethod || type == GroupProcessingType.SmartReport)
+                                if (type == GroupProcessingType.CreateMethod || type == GroupProcessingType.Report)
                                 {
                                     return Visibility.Visible;
                                 }
@@ -108,7 +108,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
             {
                 case GroupProcessingType.CreateMethod:
                     return Resources.GroupProcessSettingsEdit_Уровни;
-                case GroupProcessingType.SmartReport:
+                case GroupProcessingType.Report:
                     return Resources.TabHeader_Convert_Отчёт;
                 default:
                     return string.Empty;
@@ -141,7 +141,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
             switch (type)
             {
                 case GroupProcessingType.CreateMethod:
-                case GroupProcessingType.SmartReport:
+                case GroupProcessingType.Report:
                     return Binding.DoNothing;
                 default:
                     return 0;

@@ -86,7 +86,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
             if (t == null) return null;
                 switch (t.Type)
                 {
-                    case GroupProcessingType.ChromatogramCopy:                    
+                    case GroupProcessingType.ProcessBySample:                    
                             if (dest)
                                 return Properties.Resources.GroupProcessSettingsEdit_GetChromText_Хроматограммы_для_обработки;
                             return Properties.Resources.GroupProcessSettingsEdit_GetChromText_Образец;
@@ -94,7 +94,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
                             if (dest)
                                 return Properties.Resources.GroupProcessSettingsEdit_GetChromText_Градуировочные_хроматограммы;
                             return Properties.Resources.GroupProcessSettingsEdit_GetChromText_Градуировочный_образец;
-                    case GroupProcessingType.ChromatogramCopyByDensity:                        
+                    case GroupProcessingType.SetupPassportFieldSample:                        
                             if (dest)
                                 return Properties.Resources.GroupProcessSettingsEdit_GetChromText_Изменяемые_хроматограммы;
                             return Properties.Resources.GroupProcessSettingsEdit_GetChromText_Источник;
@@ -102,7 +102,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
                         if (dest)
                             return Properties.Resources.GroupProcessSettingsEdit_GetChromText_Хроматограммы_для_экспорта;
                         return string.Empty;
-                    case GroupProcessingType.PassportCopy:
+                    case GroupProcessingType.SetupPassportField:
                         if (dest)
                             return Properties.Resources.GroupProcessSettingsEdit_GetChromText_Изменяемые_хроматограммы;
                         return string.Empty;
@@ -138,7 +138,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
         }
 
         /// <summary>
-        /// Acts only for ChromatogramCopyByDensity, and only with the first selected sample whose
+        /// Acts only for SetupPassportFieldSample, and only with the first selected sample whose
         /// additional info is valid; every other case leaves PassportCopy untouched.
         /// </summary>
         void CopySampleChromatogramInfo()
@@ -152,7 +152,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
             var firstInfo = chromatogramsInfo.First();
             if (!firstInfo.IsAdditionInfoValid) return;
 
-            if (settings.Type == GroupProcessingType.ChromatogramCopyByDensity)
+            if (settings.Type == GroupProcessingType.SetupPassportFieldSample)
                 passportCopy.CopyFrom(firstInfo);              
         }
 
@@ -278,11 +278,11 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
         {
             // The stored value is cast back to double on restore, so the getter must keep
             // returning a double.
-            storage.Register("columnWidth".BuildDefaultKey("Welnovel.Analytic31.Calculation.GroupProcessing"),
+            storage.Register(UniversalStorage.BuildDefaultKey("columnWidth", "Welnovel.Analytic31.Calculation.GroupProcessing"),
                              () => storedColumn.Width.ToDouble(),
                              a => { storedColumn.Width = StoreGridLength.FromDouble((double)a); });
 
-            storage.Register("columnWidthLast".BuildDefaultKey("Welnovel.Analytic31.Calculation.GroupProcessing"),
+            storage.Register(UniversalStorage.BuildDefaultKey("columnWidthLast", "Welnovel.Analytic31.Calculation.GroupProcessing"),
                              () => storedColumn.GetLastSize().Value,
                              a => { storedColumn.SetLastSize(new GridLength((double)a)); });
 
@@ -343,7 +343,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
         {
             // The Type events come from both the settings and their PassportCopy. A settings Type
             // change swaps the sub-control and captions. Either change then re-copies the sample
-            // info, so a sample picked earlier is applied to copy-by-density.
+            // info, so a sample picked earlier is applied to the passport copy from a sample.
             if (managerType == typeof(PropertyChangedEventManager))
             {
                 if (sender is GroupProcessSettings)
@@ -375,16 +375,16 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
         {
             switch(settings.Type)
             {
-                // PassportCopy and ChromatogramCopyByDensity share one PassportCopySettings
+                // SetupPassportField and SetupPassportFieldSample share one PassportCopySettings
                 // instance and differ only in IsCopyFromSample. Sub-controls are created once and
                 // reused with a new DataContext each time.
-                case GroupProcessingType.PassportCopy:
+                case GroupProcessingType.SetupPassportField:
                     var passportCopySettings = PassportCopySettings;
                     passportCopySettings.IsCopyFromSample = false;
                     passportCopySettings.DataContext = settings.PassportCopy;
                     SubControl = passportCopySettings;
                     break;
-                case GroupProcessingType.ChromatogramCopyByDensity:
+                case GroupProcessingType.SetupPassportFieldSample:
                     var passportCopySettings1 = PassportCopySettings;
                     passportCopySettings1.IsCopyFromSample = true;
                     passportCopySettings1.DataContext = settings.PassportCopy;

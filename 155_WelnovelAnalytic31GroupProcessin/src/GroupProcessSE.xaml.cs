@@ -53,7 +53,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit.NewGroupProcessing
             InitializeComponent();
             // Sample and SmartReport go first in the type list; every other enum value follows in
             // declaration order.
-            InitTypes(GroupProcessingType.Sample, GroupProcessingType.SmartReport);
+            InitTypes(GroupProcessingType.ProcessBySample, GroupProcessingType.Report);
             Source = BuilderSelectorChromatogram.CreateSelectorChromatogram();
             Dest = BuilderSelectorChromatogram.CreateSelectorChromatogram();
 
@@ -81,7 +81,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit.NewGroupProcessing
         /// <summary>
         /// Caption for the target (dest true) or source selector by processing type. Null when no
         /// settings are attached. An empty string means the type has no source caption
-        /// (PassportCopyToSample, Export).
+        /// (SetupPassportField, Export).
         /// </summary>
         private string GetChromText(bool dest)
         {
@@ -90,19 +90,19 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit.NewGroupProcessing
                 return null;
             switch (set.Type)
             {
-                case GroupProcessingType.Sample:
+                case GroupProcessingType.ProcessBySample:
                     if (!dest)
                     {
                         return Welnovel.Analytic31.GroupProcessing.SettingsEdit.Properties.Resources.GroupProcessSettingsEdit_GetChromText_Образец;
                     }
                     return Welnovel.Analytic31.GroupProcessing.SettingsEdit.Properties.Resources.GroupProcessSettingsEdit_GetChromText_Хроматограммы_для_обработки;
-                case GroupProcessingType.PassportCopyToSample:
+                case GroupProcessingType.SetupPassportField:
                     if (!dest)
                     {
                         return string.Empty;
                     }
                     return Welnovel.Analytic31.GroupProcessing.SettingsEdit.Properties.Resources.GroupProcessSettingsEdit_GetChromText_Изменяемые_хроматограммы;
-                case GroupProcessingType.PassportCopyFromSample:
+                case GroupProcessingType.SetupPassportFieldSample:
                     if (!dest)
                     {
                         return Welnovel.Analytic31.GroupProcessing.SettingsEdit.Properties.Resources.GroupProcessSettingsEdit_GetChromText_Источник;
@@ -240,7 +240,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit.NewGroupProcessing
             var type = settings.Type;
             switch (type)
             {
-                case GroupProcessingType.PassportCopyToSample:
+                case GroupProcessingType.SetupPassportField:
                     {
                         var copy = PassportCopySettings;
                         copy.IsCopyFromSample = false;
@@ -248,7 +248,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit.NewGroupProcessing
                         SubControl = copy;
                         break;
                     }
-                case GroupProcessingType.PassportCopyFromSample:
+                case GroupProcessingType.SetupPassportFieldSample:
                     {
                         var copy = PassportCopySettings;
                         copy.IsCopyFromSample = true;
@@ -366,7 +366,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit.NewGroupProcessing
 
         /// <summary>
         /// Copies passport data from the first selected source chromatogram into PassportCopy. This
-        /// happens only for PassportCopyFromSample, and only when the selection is non-empty and
+        /// happens only for SetupPassportFieldSample, and only when the selection is non-empty and
         /// its additional info is valid.
         /// </summary>
         private void CopySampleChromatogramInfo()
@@ -383,7 +383,7 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit.NewGroupProcessing
             if(!info.IsAdditionInfoValid)
                 return;
 
-            if ( set.Type == GroupProcessingType.PassportCopyFromSample )
+            if ( set.Type == GroupProcessingType.SetupPassportFieldSample )
             {
                 copy.CopyFrom(info);
             }

@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using Welnovel.Analytic31.CommonClasses.UI;
-using FileUtilits = Welnovel.Analytic31.CommonClasses.Helpers.FileUtilits;
 using Welnovel.Analytic31.GroupProcessing.SettingsEdit.Properties;
 using Welnovel.Analytic31.CommonClasses;
 
@@ -24,9 +23,9 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
 
         private void CreateCommands()
         {
-            Append = Analytic31Command.CreateCommand(AppendExecute, a => true).SetText(Resources.ImportSettings_CreateCommands_Добавить, false);
-            Remove = Analytic31Command.CreateCommand(RemoveExecute, a => lstBox.SelectedItems != null && lstBox.SelectedItems.Count > 0).SetText(Resources.ImportSettings_CreateCommands_Удалить, false);
-            RemoveAll = Analytic31Command.CreateCommand(RemoveAllExecute, a => lstBox.Items.Count > 0).SetText(Resources.ImportSettings_CreateCommands_Удалить_всё, false);
+            Append = Analytic31Command.CreateCommand(AppendExecute, a => true).SetText(Properties.Resources.ImportSettings_CreateCommands_Добавить, false);
+            Remove = Analytic31Command.CreateCommand(RemoveExecute, a => lstBox.SelectedItems != null && lstBox.SelectedItems.Count > 0).SetText(Properties.Resources.ImportSettings_CreateCommands_Удалить, false);
+            RemoveAll = Analytic31Command.CreateCommand(RemoveAllExecute, a => lstBox.Items.Count > 0).SetText(Properties.Resources.ImportSettings_CreateCommands_Удалить_всё, false);
         }
 
         public IAnalytic31Command Append { get; private set; }

@@ -15,13 +15,11 @@ namespace Welnovel.Analytic31.GroupProcessing.SettingsEdit
 
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Collapsed only for ChromatogramCopy and Recalculation. Every other type, including
-            // any added to the enum later, shows the sub-settings.
+            // Collapsed only for ProcessBySample (the copy of a sample's processing). Every other
+            // type, including any added to the enum later, shows the sub-settings.
             switch ((GroupProcessingType)value)
             {
-                case GroupProcessingType.ChromatogramCopy:
-                    return Visibility.Collapsed;
-                case GroupProcessingType.Recalculation:
+                case GroupProcessingType.ProcessBySample:
                     return Visibility.Collapsed;
                 default:
                     return Visibility.Visible;                    

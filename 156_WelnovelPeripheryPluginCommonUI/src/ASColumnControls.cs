@@ -19,7 +19,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
         /// </summary>
         private const string startPath = "PeripheralSettings.";
 
-        public static IColumnControl GetIntColumnControl(string name, string path, string id, IValueConverter converter)
+        public static IColumnControl GetIntColumnControl(string name, string path, string id, IValueConverter converter = null)
         {
             return GetColumnControl(name, path, new IntTextBlock(), FormatedTextBlock<int>.ValueProperty, new IntTextBox(), DigitTextBox<int>.ValueProperty, id, converter);
         }

@@ -265,6 +265,7 @@ namespace Welnovel.Panel.Common
         /// Служебная информация, прикрепленная к параметру.
         /// </summary>
         [XmlIgnore]
+        [System.ComponentModel.Browsable(false)]
         public object Tag
         {
             get { return _tag;}
@@ -272,6 +273,7 @@ namespace Welnovel.Panel.Common
         }
 
         [XmlIgnore]
+        [System.ComponentModel.Browsable(false)]
         public object Channel
         {
             get { return _channel; }
@@ -282,6 +284,7 @@ namespace Welnovel.Panel.Common
         /// Служебная информация, прикрепленная к параметру.
         /// </summary>
         [XmlIgnore]
+        [System.ComponentModel.Browsable(false)]
         public object Metadata
         {
             get { return _metadata; }

@@ -103,7 +103,7 @@ namespace Welnovel.Analytic31.DataProcess
         /// Returns the report process for the current mode, smart when forced or when the delegate
         /// says so, and adds it disabled if it is missing. It never removes the other kind.
         /// </summary>
-        public static Process CheckReport(this Chromatogram.Model.Chromatogram chromatogram, bool forceSmart)
+        public static Process CheckReport(this Chromatogram.Model.Chromatogram chromatogram, bool forceSmart = false)
         {
             Processes processes = chromatogram.Processes;
             string idReport = forceSmart || IsSmartReport ? "Rennodex.Chromatogram.SmartReport.Process" : "Rennodex.Chromatogram.FReport.Process";

@@ -161,6 +161,50 @@ namespace Welnovel.Analytic31.WorkThreads
             }
         }
 
+        #region | Progress shown for the work (055 Analytic31View's import) |
+
+        private string _title;
+
+        public string Title
+        {
+            get { return _title; }
+            set
+            {
+                _title = value;
+                IsProgressVisible = value != null;
+                OnPropertyChanged("Title");
+                OnPropertyChanged("IsProgressVisible");
+            }
+        }
+
+        public int Progress { get; private set; }
+
+        public string ProgressText { get; private set; }
+
+        public bool IsProgressVisible { get; private set; }
+
+        public void ReportProgress(int progress, string text)
+        {
+            Progress = progress;
+            ProgressText = text;
+            OnPropertyChanged("Progress");
+            OnPropertyChanged("ProgressText");
+        }
+
+        /// <summary>The work ended well: the progress shows it complete and is then hidden.</summary>
+        public void DoneWork()
+        {
+            ReportProgress(100, null);
+            HideProgress();
+        }
+
+        public void HideProgress()
+        {
+            Title = null;
+        }
+
+        #endregion
+
         protected void OnPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)

@@ -52,13 +52,13 @@ namespace Welnovel.Periphery.AS3D
          compiler.MoveCassete(GetSlivVial(), null);
          compiler.MoveCarretByDepth(Config.SlivVialDepth, Config.DefCarretSpeed);
          compiler.MovePistonToWashUpPosition((int)Config.DefPistonSpeed);
-         compiler.Valve(ValveState.Air);
+         compiler.Valve(ValveState.On);
          compiler.WaitTime(topWashing.WashingTime);
-         compiler.Valve(ValveState.Close);
+         compiler.Valve(ValveState.Off);
          compiler.MovePistonToDown(1);
          // The carriage is raised back to its sensors so the next stage starts from the top
          // position.
-         compiler.MoveCarretBySensors(SensorPosition.Both, _config.DefCarretSpeed);
+         compiler.MoveCarretBySensors(SensorPosition.Up, _config.DefCarretSpeed);
       }
 
       protected override void CompileUnknown(IASCompiler compiler, Stage stage, int channelStart, ushort sampleVial, ushort sampleVial2, double sampleVolume, ushort evaporatorNumber)
@@ -121,16 +121,16 @@ namespace Welnovel.Periphery.AS3D
          compiler.MoveCarretByDepth(depth, _config.MaxCarretSpeed);
          compiler.MovePistonByVolumeHz(volume, _config.DefPistonSpeed);
          compiler.WaitTime(sDelay);
-         compiler.MoveCarretBySensors(SensorPosition.Both, _config.DefCarretSpeed);
+         compiler.MoveCarretBySensors(SensorPosition.Up, _config.DefCarretSpeed);
          // The goal is switched to up before moving to the rinse vial and back to down before the
          // piston goes down; MoveToSliv and the piston moves rely on this order.
-         compiler.SetGoal(Goal.Up);
+         compiler.SetGoal(Goal.Extended);
          MoveToSliv(compiler, sliv, false);
          compiler.MoveCarretByDepth(Config.SlivVialDepth, Config.DefCarretSpeed);
-         compiler.SetGoal(Goal.Down);
+         compiler.SetGoal(Goal.Compact);
 
          CompileWashingMovingDown(compiler,volume,speedDown);
-         compiler.MoveCarretBySensors(SensorPosition.Both, _config.DefCarretSpeed);
+         compiler.MoveCarretBySensors(SensorPosition.Up, _config.DefCarretSpeed);
          compiler.EndCycle(count);
       }
 
@@ -228,7 +228,7 @@ namespace Welnovel.Periphery.AS3D
       {
          compiler.MoveCassete(vialNumber, null);
          compiler.MoveCarretByDepth(0, Config.MaxCarretSpeed);
-         compiler.MoveCarretBySensors(SensorPosition.Both, Config.DefCarretSpeed);
+         compiler.MoveCarretBySensors(SensorPosition.Up, Config.DefCarretSpeed);
       }
 
       protected virtual void CompileAS3DInjectionBig(IASCompiler compiler, AS3DInjectionBig injection, int startChannel, double sampleVolume, ushort evaporatorNumber)

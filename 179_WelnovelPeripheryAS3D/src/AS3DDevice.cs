@@ -39,7 +39,7 @@ namespace Welnovel.Periphery.AS3D
 			LogInfo2File("ChannelDataReceived data='{0}' ('{1}')", data.ToHexShort(), Id);
 
 			// Only info replies update the config; every other reply is only logged.
-			if (Check(data, DeviceNumber) == ASAnswer.AS2Info)
+			if (Check(data, DeviceNumber) == ASAnswer.Id)
 			{
 				UpdateConfigNS(data, Config);
 			}
@@ -122,7 +122,7 @@ namespace Welnovel.Periphery.AS3D
 			}
 			if (!IsStoped)
 				return base.Execute(stage);
-			return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Stoped};
+			return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Stopped};
 		}
 
 		public bool IsBusy

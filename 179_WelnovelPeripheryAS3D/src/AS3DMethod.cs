@@ -76,8 +76,8 @@ namespace Welnovel.Periphery.AS3D
 
             // FinalVolume is computed as the injection count times the sampling volume. Example: 3
             // injections of 2 give 6.
-            AddValueRule(_injectionBig, "FinalVolume",
-                ParameterInfoStates.Auto, val => _injectionBig.CountInjection * _sampling.Volume,
+            AddValueRule<double>(_injectionBig, "FinalVolume",
+                ParameterInfoStates.ReadOnly, val => _injectionBig.CountInjection * _sampling.Volume,
                 () => Config.IsInvalid, true);
         }
         
@@ -98,14 +98,14 @@ namespace Welnovel.Periphery.AS3D
             }
             else
             {
-                _topWashingBefore.IsVisible = _topWashingAfter.IsVisible = typeWashing == TypeWashing.TopWashing;
-                _solventWashingBefore.IsVisible = _solventWashingAfter.IsVisible = typeWashing == TypeWashing.SolventWashing;
+                _topWashingBefore.IsVisible = _topWashingAfter.IsVisible = typeWashing == TypeWashing.Top;
+                _solventWashingBefore.IsVisible = _solventWashingAfter.IsVisible = typeWashing == TypeWashing.FromVials;
                 _sampleWashing.IsVisible = typeWashing != TypeWashing.None;
-                _sampling.IsVisible = samplingType == SamplingType.Sampling ||
+                _sampling.IsVisible = samplingType == SamplingType.Simple ||
                                       samplingType == SamplingType.BigInjection;
-                _samplingSandwich.IsVisible = samplingType == SamplingType.SamplingSandwich;
-                _samplingSandwichWithSolvent.IsVisible = samplingType == SamplingType.SamplingSandwichWithSolvent;
-                _samplingSandwichWithStandart.IsVisible = samplingType == SamplingType.SamplingSandwichWithStandart;
+                _samplingSandwich.IsVisible = samplingType == SamplingType.Sandwich;
+                _samplingSandwichWithSolvent.IsVisible = samplingType == SamplingType.SandwichWithSolvent;
+                _samplingSandwichWithStandart.IsVisible = samplingType == SamplingType.SandwichWithInternalStandart;
                 // Exactly one injection stage is visible: large-volume, double, or single.
                 if (samplingType == SamplingType.BigInjection)
                 {

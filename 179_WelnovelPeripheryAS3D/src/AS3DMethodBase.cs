@@ -25,14 +25,14 @@ namespace Welnovel.Periphery.AS3D
 				if (propertyInfo != null)
 				{
 					AddRule(new VisibilityRule(propertyInfo, obj, SetupDoubleInjectionDependencyInfoState,
-						() => Config.IsInvalid));
+						() => Config.IsInvalid, null));
 				}
 			}
 		}
 		ParameterInfoStates SetupDoubleInjectionDependencyInfoState(object obj)
 		{
 		    return ((AS3DCommonParameters)_commonParameters).DoubleInjection?
-               ParameterInfoStates.Active : ParameterInfoStates.Disabled;
+               ParameterInfoStates.Visible : ParameterInfoStates.ReadOnly;
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Welnovel.Periphery.AS3D
         public bool CheckSupport(byte[] data)
         {
             // The device is supported only when the shared AS2 check with argument 4 answers OK.
-            var result = AS2DeviceBase<AS3DConfig, AS3DMethod, AS3DSamplePreparation>.Check(data, 4) == ASAnswer.OK;
+            var result = AS2DeviceBase<AS3DConfig, AS3DMethod, AS3DSamplePreparation>.Check(data, 4) == ASAnswer.Id;
 
             StaticLog.LogInfo("CheckSupport data='{0}' result='{1}' ('{2}')", data.ToHexShort(), result, ID);
 

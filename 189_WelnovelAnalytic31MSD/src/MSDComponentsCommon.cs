@@ -94,7 +94,7 @@ namespace Welnovel.Analytic31.MSD
 			       	};
 		}
 
-		public static void RecalcArea(Peak peak)
+		public static void RecalcArea(this Peak peak)
 		{
 			Channel channel = peak.FindOwner<Channel>();
 			if (channel != null)

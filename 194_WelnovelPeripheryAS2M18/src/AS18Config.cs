@@ -16,7 +16,7 @@ namespace Welnovel.Periphery.AS2M18
         /// </summary>
         public AS18Config(Syringes syringes) : base(syringes)
         {
-            ASType = ASType.As2M18;
+            ASType = ASType.AS2M18;
             MaxVialNumber = 18;
             CountWashVials = 2;
         }

@@ -34,7 +34,7 @@ namespace Welnovel.Periphery.AS2M18
         {
             LogInfo2File("ChannelDataReceived data='{0}' ('{1}')", Utils.ToHexShort(data), Id);
 
-            if (Check(data, DeviceNumber) == ASAnswer.State)
+            if (Check(data, DeviceNumber) == ASAnswer.Id)
             {
                 UpdateConfig(data, Config, a => { Config.CountWashVials = a; });
 
@@ -94,10 +94,10 @@ namespace Welnovel.Periphery.AS2M18
             ErrorCode errorCode = (error == AS18Error.None)
                                       ? ErrorCode.None
                                       : (isTempError
-                                             ? (error.IsFatalError() ? ErrorCode.Fatal : ErrorCode.None)
-                                             : (error.IsFatalError2() ? ErrorCode.Fatal : ErrorCode.Error));
+                                             ? (error.IsFatalError() ? ErrorCode.FatalError : ErrorCode.None)
+                                             : (error.IsFatalError2() ? ErrorCode.FatalError : ErrorCode.Error));
 
-            bool isFatal = errorCode == ErrorCode.Fatal;
+            bool isFatal = errorCode == ErrorCode.FatalError;
             Error = errorCode;
             string msg = isFatal ? Resources.AS18Device_UpdateDeviceError__фатальная : string.Empty;
             str = string.Format("({0}) ", (int)error) + str;

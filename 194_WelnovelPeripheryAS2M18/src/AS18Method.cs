@@ -63,7 +63,7 @@ namespace Welnovel.Periphery.AS2M18
                                                                                                  {
                                                                                                      return lv.TypeWashing ==
                                                                                                             TypeWashing
-                                                                                                                .Common2W &&
+                                                                                                                .FromVials &&
                                                                                                             !Config.IsSpecialEdition20;
                                                                                                  }, () => Config.IsInvalid);
         }

@@ -36,7 +36,7 @@ namespace Welnovel.Periphery.AS2M18
         /// </summary>
         public bool CheckSupport(byte[] data)
         {
-            bool result = AS2DeviceBase<AS18Config, AS18Method, AS18SamplePreparation>.Check(data, AS18Device.DeviceNumber) == ASAnswer.State;
+            bool result = AS2DeviceBase<AS18Config, AS18Method, AS18SamplePreparation>.Check(data, AS18Device.DeviceNumber) == ASAnswer.Id;
             StaticLog.LogInfo("CheckSupport data='{0}' result='{1}' ('{2}')", Utils.ToHex(data), result, ID);
             return result;
         }

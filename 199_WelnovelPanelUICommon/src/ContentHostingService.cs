@@ -64,6 +64,14 @@ namespace Welnovel.Panel.UI.Common
       return manualResetEvent;
     }
 
+    /// <summary>
+    /// Hides the host and detaches its content, as an exit of the content does.
+    /// </summary>
+    public static void Hide()
+    {
+      ContentExited();
+    }
+
     private static void ContentExited()
     {
       if (_hostControl == null)

@@ -80,5 +80,11 @@ namespace Welnovel.Periphery.ASHSAux.UI
                 methodEdit.Select(s.Method);
             }
         }
+
+        public System.Windows.UIElement GetUpControl(IPeripheralDevice device)
+        {
+            // The same vial timeline as the headspace sampler's, as HSAuxDevice is an HSDevice.
+            return new HSTimeLine { HSDevice = device as HSDevice };
+        }
     }
 }

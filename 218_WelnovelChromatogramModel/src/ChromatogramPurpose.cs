@@ -10,6 +10,10 @@ namespace Welnovel.Chromatogram.Model
         Calibration,
         ReferenceMixture,
         Baseline,
+        Sampling,
+        Verification,
+        Control,
+        CalibrationControl,
         /// <summary>
         /// Любая цель (отрицательное значение: GetChromatograms возвращает все хроматограммы)
         /// </summary>

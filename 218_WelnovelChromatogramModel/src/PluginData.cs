@@ -8,6 +8,12 @@ namespace Welnovel.Chromatogram.Model
     {
         private readonly ObservableCollection<ReportTemplate> _reportTemplates = new ObservableCollection<ReportTemplate>();
 
+        /// <summary>The list of processing plugins that failed to load, one a line, in the program folder (read by 055 Analytic31View).</summary>
+        public static string FailedPluginsFile
+        {
+            get { return System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "FailedPlugins.txt"); }
+        }
+
         /// <summary>Обрабатываемый пакет хроматограмм</summary>
         public ChromatogramPackage Package { get; set; }
 

@@ -8,7 +8,6 @@ using Welnovel.Analytic31.Classes;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
-using Welnovel.Analytic31.UserControls.Classes.UserControlClasses;
 using Welnovel.Analytic31.UserControls.Controls.FunctionControls;
 using Welnovel.Analytic31.UserControls.Windows;
 using Welnovel.Analytic31.ViewModel;
@@ -167,7 +166,7 @@ namespace Welnovel.Analytic31
         // Если у нас интерфейс отключен во время записи, то MessageBox не вызвается, а 
         // надо привязанное окно пихнуть в диалог чтобы все было красиво
         viewManager.SyncMode = true;
-        viewManager.SaveExecute(CommonCommandParam.SaveAndEject);        
+        viewManager.SaveExecute(CommonCommandParam.Close);        
       }
 
       viewManager.Dispose();
@@ -190,7 +189,7 @@ namespace Welnovel.Analytic31
       if (e.OriginalSource is ChromatogramPlot || e.OriginalSource is Axis)
         return;
 
-      if (Gui.ProcessMouseWheel(e))
+      if (UserControlClasses.Gui.ProcessMouseWheel(e))
       {        
         e.Handled = true;
         return;
@@ -310,11 +309,11 @@ namespace Welnovel.Analytic31
       {
         case Key.LeftCtrl:
         case Key.RightCtrl:
-          Gui.ShowView(value ? SpecialViews.Peaks : SpecialViews.Default);
+          UserControlClasses.Gui.ShowView(value ? SpecialViews.CtrlView : SpecialViews.None);
           break;
         case Key.LeftAlt:
         case Key.RightAlt:
-          Gui.ShowView(value ? SpecialViews.Shifts : SpecialViews.Default);
+          UserControlClasses.Gui.ShowView(value ? SpecialViews.AltView : SpecialViews.None);
           break;
       }
     }

@@ -46,7 +46,7 @@ namespace Welnovel.Periphery.ASAN.UI
       get { return Visibility; }
     }
 
-    public VisibilityType VisibilityType { get { return VisibilityType.Default; } }
+    public VisibilityType VisibilityType { get { return VisibilityType.Always; } }
 
     /// <summary>
     /// A fresh empty array on every read; this tab contributes no commands.

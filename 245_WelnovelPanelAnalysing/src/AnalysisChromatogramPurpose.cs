@@ -9,6 +9,8 @@ namespace Welnovel.Panel.Analysing
 	[TypeConverter(typeof(ResourceEnumConverter))]
 	public enum AnalysisChromatogramPurpose
 	{
-		Analysis, Calibration, ReferenceMixture, Baseline, Idle
+		Analysis, Calibration, ReferenceMixture, Baseline, Idle,
+		/// <summary>A sample with no method: the scheduler prepares no analysis for it.</summary>
+		Synthetic
 	}
 }

@@ -23,9 +23,9 @@ namespace Welnovel.Panel.Profile
         /// </summary>
         private static readonly Param[] IgnoreConfigParams =
             {
-                new Param("C", 1, "Calibration"),
-                new Param("C", 1, "CurrentTime"),
-                new Param("C", 1, "CurrentDate")
+                new Param("C", 1, "Calibration", (ParamInfo)null),
+                new Param("C", 1, "CurrentTime", (ParamInfo)null),
+                new Param("C", 1, "CurrentDate", (ParamInfo)null)
 
             };
         private readonly IInstrument2 _instrument;

@@ -392,7 +392,7 @@ namespace Welnovel.Panel.Profile
                 LastMethodHelper.Instance.LastMethod = method;
                 IList<string> channels;
                 Welnovel.Panel.TaskManager.Helpers.MethodHelper.GetChannels(
-                    Welnovel.Panel.Analysing.Helpers.MethodHelper.GetMode(Welnovel.Panel.TaskManager.Helpers.MethodHelper.GetPackage(method), ref mode),
+                    Welnovel.Panel.Analysing.Helpers.MethodHelper.GetMode(Welnovel.Panel.TaskManager.Helpers.MethodHelper.GetPackage(method), out mode),
                     out channels);
                 _instrument.SetModeXml(ModeType.Ipc, mode);
 

@@ -5,15 +5,11 @@ using Welnovel.Converter.Logger;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Communication;
 using Welnovel.Panel.Common.Helpers;
-using Welnovel.Panel.Diagnostics.Logging;
-using Welnovel.Panel.IPC.Host;
 using Welnovel.Panel.Maintenance;
 using Welnovel.Panel.Periphery.Common;
-using Welnovel.Panel.Periphery.Communication;
 using Welnovel.Panel.PassiveDevices.Common;
 using Welnovel.Panel.Scheduler;
 using Welnovel.Panel.Session;
-using ITask = Welnovel.Panel.TaskManager.Data.ITask;
 
 namespace Welnovel.Panel.Profile
 {

@@ -32,6 +32,7 @@ using Welnovel.Panel.Scheduler.Helpers;
 using System.Collections.ObjectModel;
 using Welnovel.Wcf.Annotations;
 using Param = Welnovel.Panel.Common.Param;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 
 namespace Welnovel.Panel.Profile
 {
@@ -76,7 +77,7 @@ namespace Welnovel.Panel.Profile
         private readonly object _recomposeSync = new object();
         private readonly IndexedObservableCollection<IPeripheryPlugin, TaskManager.TaskManager> _taskManagers = new IndexedObservableCollection<IPeripheryPlugin, TaskManager.TaskManager>();
         public const string GlobalErrorPropertyName = "GlobalError";
-        private GlobalError _globalError;
+        private Welnovel.Panel.Diagnostics.GlobalError _globalError;
         private AuditManager _audit;
         private AnalysisProcessorManager _analysisProcessorManager;
         private SchedulerManager _schedulerManager;
@@ -435,7 +436,7 @@ namespace Welnovel.Panel.Profile
                     ModBusEngine = new ModBusEngine(_instrument, this);
                     // The scheduler is passed as a getter because SchedulerManager is created
                     // lazily and may not exist yet.
-                    GlobalError = new GlobalError(_instrumentSettings, Instrument, () => SchedulerManager);
+                    GlobalError = new Welnovel.Panel.Diagnostics.GlobalError(_instrumentSettings, Instrument, () => SchedulerManager);
                 }
             }
         }
@@ -981,7 +982,7 @@ namespace Welnovel.Panel.Profile
         }
 
         [XmlIgnore]
-        public GlobalError GlobalError
+        public Welnovel.Panel.Diagnostics.GlobalError GlobalError
         {
             get { return _globalError; }
             set { SetProperty(ref _globalError, value, GlobalErrorPropertyName); }
@@ -1134,7 +1135,7 @@ namespace Welnovel.Panel.Profile
                 SamplingDate = passport.SamplingDate,
                 Volume = passport.SampleVolume,
                 Dilution = passport.SampleDilution,
-                Purpose = passport.Purpose
+                Purpose = (AnalysisChromatogramPurpose)passport.Purpose
             };
         }
 

@@ -19,6 +19,8 @@ using Welnovel.Panel.Scheduler.Helpers;
 using Welnovel.Panel.Scheduler.Tasks.Analysis;
 using Welnovel.Panel.Session.Helpers;
 using Welnovel.Panel.TaskManager;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 
 namespace Welnovel.Panel.Profile
 {
@@ -105,7 +107,7 @@ namespace Welnovel.Panel.Profile
                     }
                     Thread.Sleep(2000);
                 }
-            }, threadName: "ActiveProfileTimeStamp");
+            }, name: "ActiveProfileTimeStamp");
         }
 
         #endregion

@@ -300,7 +300,7 @@ namespace Welnovel.Chromatogram.DriftCompensation.Process
                 return;
             }
 
-            channel.AdditionInfo = "substraction=" + chromatogram.Provider.UnPrefix();
+            channel.AdditionInfo = "substraction=" + ChromatogramFileNameHelper.UnPrefix(chromatogram.Provider);
             ChannelHelper.SetChanged(channel);
         }
 

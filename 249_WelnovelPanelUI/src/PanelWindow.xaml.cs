@@ -256,7 +256,7 @@ namespace Welnovel.Panel.UI
                 MainControl.DataContext = null;
             }));
 
-            StoreManager.StoreSettings(this);
+            StoreManager.StoreSettings(this, ProfileManager.Instance.ActiveProfile);
 
             ServiceOperations.ServiceOperations.Instance.Save();
 

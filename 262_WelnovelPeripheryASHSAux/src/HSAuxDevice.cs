@@ -1,3 +1,4 @@
+using System.Linq;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Periphery.ASHS;
 using Welnovel.Periphery.ASHS.Properties;
@@ -52,6 +53,15 @@ namespace Welnovel.Periphery.ASHSAux
 			Config.HardwareStart = true;
 		}
 
+		protected override HSConnection InitHSConnection()
+		{
+			// Through the chromatograph: frames carry only the CRC, and a silent link is reported
+			// once instead of resetting a Moxa.
+			var connection = new HSConnection(SendData);
+			connection.OnConnectionDeadlock += ConnectionDeadlock;
+			return connection;
+		}
+
 		#endregion
 
 		protected override void OnStartAnalysis(int startChannel)
@@ -72,12 +82,12 @@ namespace Welnovel.Periphery.ASHSAux
 			// Polls every 50 ms until the planner stops, the channel starts analysing or the vial
 			// reports an emergency stop.
 			while (isPlannerStarted && !IsAnalyse(stageSettings.StartChannel) && 
-				!stageSettings.Error.Contains(HSVialError.АварийноеЗавершение))
+				!stageSettings.Error.Contains(HSVialError.StartFailed))
 				Thread.Sleep(50);
 
 			// The channel state alone decides the result, so a stopped planner or an emergency
-			// stop gives Удален.
-			stageSettings.Stage = IsAnalyse(stageSettings.StartChannel) ? HSVialStage.Отобран : HSVialStage.Удален;
+			// stop gives StartFailed.
+			stageSettings.Stage = IsAnalyse(stageSettings.StartChannel) ? HSVialStage.Started : HSVialStage.StartFailed;
 		}
 	}
 }

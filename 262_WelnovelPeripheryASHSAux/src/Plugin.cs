@@ -1,4 +1,3 @@
-using Welnovel.Analytic31.CommonClasses.QueueWorks;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Plugin.Common;
 using Welnovel.Periphery.ASHS;
@@ -23,7 +22,7 @@ namespace Welnovel.Periphery.ASHSAux
 		{
 			// The unit is supported only when the identification reply is the auto-identification
 			// answer.
-			var result = AS2DeviceBase<AS2Config, AS2Method, AS2SamplePreparation>.Check(data, (byte)Tasks.Идентификация) == ASAnswer.АвтоИдентификация;
+			var result = AS2DeviceBase<AS2Config, AS2Method, AS2SamplePreparation>.Check(data, (byte)Tasks.Идентификация) == ASAnswer.Id;
 			StaticLog.LogInfo("CheckSupport data='{0}' result='{1}' ('{2}')", data.ToHexShort(), result, ID);
 			return result;
 		}

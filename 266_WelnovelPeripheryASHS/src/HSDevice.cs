@@ -7,7 +7,6 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.PeripheryPlugin.Common;
-using Welnovel.PeripheryPlugin.Common.ConfigParams;
 using Welnovel.Periphery.ASCommon;
 using Welnovel.Periphery.ASCommon.Helpers;
 using Welnovel.Periphery.ASHS;
@@ -123,7 +122,7 @@ namespace Welnovel.Periphery.ASHS
       LogInfo2File("HSDevice.GetStages settings= '{0}' ('{1}')", settings, Id);
       return new[]
       {
-          new HSPanelStage((HSSettings)settings, PanelStageType.Application)
+          new HSPanelStage((HSSettings)settings, PanelStageType.Sampling)
       };
     }
 
@@ -137,7 +136,7 @@ namespace Welnovel.Periphery.ASHS
       {
         LogInfo2File("Execute: Некомпилируемая серия. Виала {0} ({1})", stageSettings.VialNumber, stageSettings.Id);
         ClearDeviceState();
-        return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NotCritical, Message = Resources.Error_Uncompiled_Series };
+        return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.AnalysisMissing, Message = Resources.Error_Uncompiled_Series };
       }
 
       string devId = "ASHS";
@@ -188,19 +187,19 @@ namespace Welnovel.Periphery.ASHS
         }
         if (!isPlannerStarted)
         {
-          return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Skipped };
+          return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NoAnalysis };
         }
 
         switch (stageSettings.Stage)
         {
           case HSVialStage.Unknown:
-            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Skipped };
+            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NoAnalysis };
           case HSVialStage.Loaded:
             return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Success, Message = Properties.Resources.Execute_PreStage_Result_Loaded, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } }; //"{0}:Виал{1} загружен."
           case HSVialStage.Missed: //--- Ошибка ---
-            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NotCritical, Message = Properties.Resources.Execute_PreStage_Result_Missed, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } };  //"{0}:Виала {1} пропущена"
+            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.AnalysisMissing, Message = Properties.Resources.Execute_PreStage_Result_Missed, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } };  //"{0}:Виала {1} пропущена"
           case HSVialStage.Failure:
-            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Failure, Message = Properties.Resources.Execute_PreStage_Result_Failure, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } };  //"{0}:Виала {1} не загружен"
+            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.EquipmentFailure, Message = Properties.Resources.Execute_PreStage_Result_Failure, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } };  //"{0}:Виала {1} не загружен"
         }
 
         HSConnection.Reset();
@@ -227,15 +226,15 @@ namespace Welnovel.Periphery.ASHS
         }
         else if (stageSettings.Error.Contains<HSVialError>(HSVialError.DeviceNotReady))
         {
-          return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NotCritical, Message = Properties.Resources.Execute_Stage_Result_DeviceNotReady, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } };//"{0}:Виала {1} пропущена. ГХ не готов."
+          return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.AnalysisMissing, Message = Properties.Resources.Execute_Stage_Result_DeviceNotReady, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } };//"{0}:Виала {1} пропущена. ГХ не готов."
         }
         else if (stageSettings.Stage == HSVialStage.Failure)
         {
-          return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Failure, Message = Properties.Resources.Execute_PreStage_Result_Failure, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } };//"{0}:Виала {1} не загружен"
+          return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.EquipmentFailure, Message = Properties.Resources.Execute_PreStage_Result_Failure, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } };//"{0}:Виала {1} не загружен"
         }
         else
         {
-          return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NotCritical, Message = Properties.Resources.Execute_Stage_Result_AnalysisMissing, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } }; //"{0}:Виала {1} создана вне плана анализа."
+          return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.AnalysisMissing, Message = Properties.Resources.Execute_Stage_Result_AnalysisMissing, MessageParams = new[] { devId, $"{stageSettings.VialNumber}" } }; //"{0}:Виала {1} создана вне плана анализа."
         }
       }
     }
@@ -271,7 +270,7 @@ namespace Welnovel.Periphery.ASHS
       //попоробуем передавать только диапазон последней выполняющейся серии
       DataToUI(new ASUIData()
       {
-        Id = ASUICommand.DoCurTime,
+        Id = ASUICommand.CurrentTime,
         Data = new
         {
           Time = time,
@@ -301,7 +300,7 @@ namespace Welnovel.Periphery.ASHS
             }) : null;
       DataToUI(new ASUIData()
       {
-        Id = ASUICommand.SendDiagramData,
+        Id = ASUICommand.DiagramData,
         Data = new
         {
           seriesIndex = seriesIndex,
@@ -319,7 +318,7 @@ namespace Welnovel.Periphery.ASHS
       var par0 = CreateParam(pluginName, "CommonParam_ThermostatTemp", Resources.CommonParam_ThermostatTemp, ParamCategory.Temperature, 2);//"Температура термостата"
       par0.Measured = HSConnection.HSState?.ThermostatTemp;
       par0.Controlled = Config.ThermostatTemp;
-      var par3 = CreateParam(pluginName, "ShakerParam_ShakerFrequency", Resources.ShakerParam_ShakerFrequency, ParamCategory.Shaker, 3);//"Частота встряхивания"
+      var par3 = CreateParam(pluginName, "ShakerParam_ShakerFrequency", Resources.ShakerParam_ShakerFrequency, ParamCategory.State, 3);//"Частота встряхивания"
       par3.Measured = HSConnection.HSState?.ShakerFrequency;
       CreateParams(pluginName, init, HSConnection, par1, par0, par3);
     }
@@ -343,7 +342,7 @@ namespace Welnovel.Periphery.ASHS
       LogInfo2File("HSDevice.GetPreStages settings= '{0}' ('{1}')", settings, Id);
       return new[]
       {
-          new HSPanelStage((HSSettings)settings, PanelStageType.Preparation) {IsPreStage = true}
+          new HSPanelStage((HSSettings)settings, PanelStageType.Preparing) {IsPreStage = true}
       };
     }
 
@@ -727,7 +726,7 @@ namespace Welnovel.Periphery.ASHS
         foreach (HSSettings vs in vialList)
         {
           vs.Reset();
-          list.Add(new HSPanelStage(vs, PanelStageType.Application));
+          list.Add(new HSPanelStage(vs, PanelStageType.Sampling));
         }
 
         _queueVials[seriesIndex] = list;
@@ -863,7 +862,7 @@ namespace Welnovel.Periphery.ASHS
           curPos = arr.ToList().FindIndex(c =>
           {
             var het = c as HSElement;
-            return het.Command == HSCommand.MoveIncubatorToVial && vial.VialNumber == het.Vial.VialNumber;
+            return het.Command == HSCommand.MoveIncubatorToVial && vial.VialNumber == ((IHSVial)het.Vial).VialNumber;
           });
 
           Preparer.StopAnalyse(vial.StartChannel);

@@ -102,7 +102,7 @@ namespace Welnovel.Periphery.ASHS
 
         protected Dictionary<string, Param> StateParams;
 
-        protected void CreateParams(string pluginName, HSConfigCadr init, HSConnection connection, IEnumerable<Param> _params)
+        protected void CreateParams(string pluginName, HSConfigCadr init, HSConnection connection, params Param[] _params)
         {
             // Without the init frame the version and tray options are unknown, so no params are
             // built and StateParams stays as it was.
@@ -113,7 +113,7 @@ namespace Welnovel.Periphery.ASHS
 
             StateParams = new Dictionary<string, Param>();
 
-            CreateParam(pluginName, "Version", "Version", ParamCategory.Language, 1).Measured = init.VersionStr();
+            CreateParam(pluginName, "Version", "Version", ParamCategory.Info, 1).Measured = init.VersionStr();
 
             foreach (var p in _params)
             {
@@ -259,7 +259,7 @@ namespace Welnovel.Periphery.ASHS
                 if (isPlannerStarted)
                 {
                     LogInfo2File("InitRequest: Связь восстановлена!");
-                    Log(Properties.Resources.Error_RestoredConnection);
+                    Log(Properties.Resources.Error_RestoredConnection, false);
                 }
             }
             else
@@ -398,7 +398,7 @@ namespace Welnovel.Periphery.ASHS
         {
             LogInfo2File("#ControlAnalysisState: Запуск контроля старта анализа");
             //Контроль за процессом запуска аппгамена
-            Utils.BeginInvoke(() =>
+            Analytic31.CommonClasses.Utils.BeginInvoke(() =>
             {
                 // Polls once a second for up to about 30 seconds (30000 in steps of 1000) until
                 // the channel reports that an analysis is running.
@@ -524,7 +524,7 @@ namespace Welnovel.Periphery.ASHS
                     }
                     else
                     {
-                        Log(Properties.Resources.ResourceManager.GetString("HSError_" + lastError.ToString()));
+                        Log(Properties.Resources.ResourceManager.GetString("HSError_" + lastError.ToString()), false);
                     }
                 }
             }

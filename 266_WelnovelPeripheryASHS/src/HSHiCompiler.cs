@@ -1,4 +1,5 @@
 using System;
+using RangeType = Welnovel.Panel.Periphery.ASHeadSpace.RangeType;
 using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Periphery.ASCommon;
@@ -373,7 +374,7 @@ namespace Welnovel.Periphery.ASHS {
               cache.Add(vial);
               var min             = ChDoubleInjectionTime[channel] - vial.RealIncubationTime;
               var doubleStartTime = min + vial.DelayTime;
-              if (timeOffset > doubleStartTime && vial.Stage == PanelStageType.Ready) {
+              if (timeOffset > doubleStartTime && vial.Stage == HSVialStage.Unknown) {
                 // This sets the start to exactly timeOffset, so a vial that is not yet started
                 // never begins before the offset.
                 doubleStartTime = doubleStartTime + timeOffset - doubleStartTime;
@@ -407,7 +408,7 @@ namespace Welnovel.Periphery.ASHS {
               // previous head's analysis, frees up. The start is clamped at 0.
               var doubleStartTime = Math.Max(Math.Max(ChEndTime[channel], headChannelNoEndAnalyse) - vial.RealIncubationTime, 0);
 
-              if (timeOffset > doubleStartTime && vial.Stage == PanelStageType.Ready) {
+              if (timeOffset > doubleStartTime && vial.Stage == HSVialStage.Unknown) {
                 doubleStartTime = doubleStartTime + timeOffset - doubleStartTime;
               }
               var startTime = Math.Max(thermostat.GetTimeFree(out incubatorNumber), doubleStartTime);
@@ -477,8 +478,8 @@ namespace Welnovel.Periphery.ASHS {
     /// </summary>
     /// <param name="time">стартовое время</param>
     private void SetStartTime<T0>(T0 vial, int time, HSMethod method, IEnumerable<T0> vials) where T0 : IHSVial {
-      // A vial already past the Ready stage keeps its start time; only Ready vials can be moved.
-      if (vial.Stage != PanelStageType.Ready) {
+      // A vial already past the Unknown (not yet loaded) stage keeps its start time; only such vials can be moved.
+      if (vial.Stage != HSVialStage.Unknown) {
         // препробоподготовка надо делать всегда
         time = vial.StartTime;
       }

@@ -17,9 +17,9 @@ namespace Welnovel.Periphery.ASHS {
       Settings = settings;
       // The id is built from the stage type, so two stages of the same type share one id.
       StageId = "Welnovel.Periphery.ASHS_" + stageType;
-      // Only Incubation and Injection get a localized name; any other stage type is shown under
+      // Only SamplePreparing and Injecting get a localized name; any other stage type is shown under
       // the fixed name "ASHS".
-      Name = stageType == PanelStageType.Incubation ? Resources.Stage_Sample_preparation : stageType == PanelStageType.Injection ? Resources.Stage_Sample_injection : "ASHS";
+      Name = stageType == PanelStageType.SamplePreparing ? Resources.Stage_Sample_preparation : stageType == PanelStageType.Injecting ? Resources.Stage_Sample_injection : "ASHS";
     }
 
     #region IPanelStage implementation

@@ -1,4 +1,5 @@
 using System;
+using RangeType = Welnovel.Panel.Periphery.ASHeadSpace.RangeType;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -430,9 +430,10 @@ namespace Welnovel.ReportHelper
             for (int i = 0; i < invalidChars.Length; i++)
             {
                 var ch = invalidChars[i];
-                // Backslashes are kept, and a colon is kept only when it is the second entry of
-                // the invalid-character list, so folder separators survive.
-                if (ch == '\\' || (ch == ':' && i != 1))
+                // Backslashes and the system's folder separator are kept, and a colon is kept only
+                // when it is the second entry of the invalid-character list, so folder separators
+                // survive.
+                if (ch == '\\' || ch == Path.DirectorySeparatorChar || (ch == ':' && i != 1))
                 {
                     continue;
                 }

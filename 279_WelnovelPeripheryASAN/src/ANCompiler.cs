@@ -106,16 +106,16 @@ namespace Welnovel.Periphery.ASAN
         }
 
         /// <summary>
-        /// Reports the stage in R14 and optional arguments in R5 and R6 to the plugin; a negative
+        /// Reports the stage in Rx and optional arguments in R1 and R2 to the plugin; a negative
         /// argument leaves that register unchanged.
         /// </summary>
         private void SendStage(ANRunStage stage, int add1 = -1, int add2 = -1)
         {
-            CommandBuilder.Mov(Reg.R14, (int)stage);
+            CommandBuilder.Mov(Reg.Rx, (int)stage);
             if (add1 >= 0)
-                CommandBuilder.Mov(Reg.R5, add1);
+                CommandBuilder.Mov(Reg.R1, add1);
             if (add2 >= 0)
-                CommandBuilder.Mov(Reg.R6, add2);
+                CommandBuilder.Mov(Reg.R2, add2);
             CommandBuilder.SendToPlugin();
         }
 
@@ -130,18 +130,18 @@ namespace Welnovel.Periphery.ASAN
             if (autoStart)
                 CommandBuilder.Nop();
 
-            // R1 selects the heater: 0 for the syringe, 1 for the thermostat, 10 for the needle.
-            CommandBuilder.Xor(Reg.R1, Reg.R1);
+            // Bx selects the heater: 0 for the syringe, 1 for the thermostat, 10 for the needle.
+            CommandBuilder.Xor(Reg.Bx, Reg.Bx);
 
-            CommandBuilder.Mov(Reg.R0, ToAsTemperature(syringeTemp));
+            CommandBuilder.Mov(Reg.Ax, ToAsTemperature(syringeTemp));
             CommandBuilder.SetTemp();
-            CommandBuilder.Add(Reg.R1, 1);
+            CommandBuilder.Add(Reg.Bx, 1);
 
-            CommandBuilder.Mov(Reg.R0, ToAsTemperature(thermostatTemp));
+            CommandBuilder.Mov(Reg.Ax, ToAsTemperature(thermostatTemp));
             CommandBuilder.SetTemp();
 
-            CommandBuilder.Mov(Reg.R1, 10);
-            CommandBuilder.Mov(Reg.R0, ToAsTemperature(needleTemp));
+            CommandBuilder.Mov(Reg.Bx, 10);
+            CommandBuilder.Mov(Reg.Ax, ToAsTemperature(needleTemp));
             CommandBuilder.SetTemp();
 
             if (isTempMethod)
@@ -207,17 +207,17 @@ namespace Welnovel.Periphery.ASAN
         }
 
         /// <summary>
-        /// Raises the piston to the wash position, holds the valve on Wash for Duration minutes,
-        /// then returns the valve to Sample before pushing the piston down.
+        /// Raises the piston to the wash position, holds the valve on (wash) for Duration minutes,
+        /// then turns the valve off (sample) before pushing the piston down.
         /// </summary>
         protected void CompileBlowdown(BlowdownAfter blowdown, double speed)
         {
             if (!blowdown.IsActive) 
                 return;
             MovePistonToWashUpPosition(speed);
-            Valve(ValveState.Wash);
+            Valve(ValveState.On);
             WaitTime(blowdown.Duration * MultiplierMin);
-            Valve(ValveState.Sample);
+            Valve(ValveState.Off);
             MovePistonToDownEx(speed);
         }
 
@@ -328,7 +328,7 @@ namespace Welnovel.Periphery.ASAN
 
         public void MoveToVial(int vialPos)
         {
-            CommandBuilder.Mov(Reg.R0, vialPos);
+            CommandBuilder.Mov(Reg.Ax, vialPos);
             CommandBuilder.MovVialPos();
         }
 

@@ -12,7 +12,6 @@ namespace Welnovel.Periphery.ASAN
     using Welnovel.Periphery.ASCommon;
     using Welnovel.Periphery.ASCommon.Helpers;
     using Welnovel.Periphery.ASHS;
-    using Welnovel.Periphery.Compilers;
     using Welnovel.Periphery.Connection;
     using Welnovel.PeripheryPlugin.Common;
     using Welnovel.Analytic31.CommonClasses;
@@ -225,7 +224,7 @@ namespace Welnovel.Periphery.ASAN
             if (method == null)
                 return null;
 
-            var stage = new ANPanelStage(anSettings, PanelStageType.Dummy)
+            var stage = new ANPanelStage(anSettings, PanelStageType.Sampling)
                           {
                             CompileResult = Compile(anSettings),
                             VialNumber = anSettings.VialNumber,
@@ -241,6 +240,11 @@ namespace Welnovel.Periphery.ASAN
         /// Медленный
         /// </summary>
         private PanelConnectionWrapper Wrapper => _wrapper ?? (_wrapper = CreateWrapper());
+
+        private PanelConnectionWrapper CreateWrapper()
+        {
+            return new PanelConnectionWrapper(Communication.Channel.SendData);
+        }
 
         /// <summary>
         /// Подключение авто канала
@@ -309,37 +313,37 @@ namespace Welnovel.Periphery.ASAN
                 // and is never sent to the device.
                 if (compileResult == null)
                 {
-                    return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Normal };
+                    return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Success };
                 }
 
                 panelStage.MethodName = compileResult.Name;
                 var ar = compileResult.Ar;
                 if (ar == null || !ar.Any())
                 {
-                    return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Normal };
+                    return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Success };
                 }
 
                 // A fatal error left from an earlier run blocks the stage before anything is sent.
                 // Only non-fatal errors are reset below.
-                if (Error == ErrorCode.Fatal)
+                if (Error == ErrorCode.FatalError)
                 {
-                    return new PeripheralStageExecutionResult { Message = ErrorStr, Result = PeripheralExecutionResult.Fatal };
+                    return new PeripheralStageExecutionResult { Message = ErrorStr, Result = PeripheralExecutionResult.EquipmentFailure };
                 }
 
                 // Clears a non-fatal error before waiting, so that only errors reported during
                 // this wait count at the next check.
-                Error = ErrorCode.Normal;
+                Error = ErrorCode.None;
 
                 WaitFree(panelStage);
 
-                if (Error == ErrorCode.Fatal)
+                if (Error == ErrorCode.FatalError)
                 {
-                    return new PeripheralStageExecutionResult { Message = ErrorStr, Result = PeripheralExecutionResult.Fatal };
+                    return new PeripheralStageExecutionResult { Message = ErrorStr, Result = PeripheralExecutionResult.EquipmentFailure };
                 }
 
                 // Cleared again so that the switch after the run sees only errors reported while
                 // this method ran.
-                Error = ErrorCode.Normal;
+                Error = ErrorCode.None;
                 CombinedLog(Resources.AS2DeviceBase_Execute_Log_этап_виала__0_, false, Resources.AS2DeviceBase_Execute_Log_старт, panelStage.VialNumber);
                 UpdateDeviceState(panelStage, Resources.AS2DeviceBase_Execute_Передача_метода___);
                 // The transfer succeeds only when the device answers with bytes 3, 0 (see Check).
@@ -363,7 +367,7 @@ namespace Welnovel.Periphery.ASAN
                         return new PeripheralStageExecutionResult
                         {
                             Message = mes,
-                            Result = PeripheralExecutionResult.Failed
+                            Result = PeripheralExecutionResult.EquipmentFailure
                         };
                     }
 
@@ -383,18 +387,18 @@ namespace Welnovel.Periphery.ASAN
 
                     switch (Error)
                     {
-                        case ErrorCode.Normal:
+                        case ErrorCode.None:
                             if (IsStoped)
                             {
                                 LogInfo2File("ANDevice.Execute Прервали передачу.... ('{0}')", Id);
-                                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Canceled };
+                                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Stopped };
                             }
                             LogInfo2File("ANDevice.Execute Дождались этапа анализ. ('{0}')", Id);
-                            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Normal };
-                        case ErrorCode.NeedReset:
-                            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NeedReset };
-                        case ErrorCode.Fatal:
-                            return new PeripheralStageExecutionResult { Message = ErrorStr, Result = PeripheralExecutionResult.Fatal };
+                            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Success };
+                        case ErrorCode.Error:
+                            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NeedRestart };
+                        case ErrorCode.FatalError:
+                            return new PeripheralStageExecutionResult { Message = ErrorStr, Result = PeripheralExecutionResult.EquipmentFailure };
                     }
                 }
                 else
@@ -427,9 +431,9 @@ namespace Welnovel.Periphery.ASAN
             // it is, Canceled if not.
             if (Communication.Master.Scheduler.IsBusy)
             {
-                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NeedReset, Message = r };
+                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NeedRestart, Message = r };
             }
-            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Canceled };
+            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Stopped };
         }
 
         private void WaitFree(ANPanelStage panelStage)
@@ -445,7 +449,7 @@ namespace Welnovel.Periphery.ASAN
 
         protected override void OnStart()
         {
-            this.Error = ErrorCode.Normal;
+            this.Error = ErrorCode.None;
         }
 
         protected override void OnStop()
@@ -807,13 +811,13 @@ namespace Welnovel.Periphery.ASAN
                 asErrorMessage = asErrorCode.ToString();
             }
 
-            // NO is always Normal. With the high bit set, only IsFatalError codes are fatal and
-            // the rest stay Normal. Without it, IsFatalError2 codes are fatal and all others need
-            // a reset.
+            // NoError is always None. With the high bit set, only IsFatalError codes are fatal and
+            // the rest stay None. Without it, IsFatalError2 codes are fatal and all others are
+            // Error (need a reset).
             ErrorCode status =
-              asErrorCode == AS3DUError.NO ? ErrorCode.Normal :
-              isNan ? (AS3DUHelper.IsFatalError(asErrorCode) ? ErrorCode.Fatal : ErrorCode.Normal) :
-              AS3DUHelper.IsFatalError2(asErrorCode) ? ErrorCode.Fatal : ErrorCode.NeedReset;
+              asErrorCode == AS3DUError.NoError ? ErrorCode.None :
+              isNan ? (AS3DUHelper.IsFatalError(asErrorCode) ? ErrorCode.FatalError : ErrorCode.None) :
+              AS3DUHelper.IsFatalError2(asErrorCode) ? ErrorCode.FatalError : ErrorCode.Error;
 
             if (AS3DUHelper.IsNumberError(asErrorCode))
             {
@@ -821,7 +825,7 @@ namespace Welnovel.Periphery.ASAN
                 deviceMessageFull += s;
             }
 
-            var isFatal = status == ErrorCode.Fatal;
+            var isFatal = status == ErrorCode.FatalError;
             Error = status;
 
             var fatalText = isFatal ? ASAN.Properties.Resources.ASAN_AS3DU_UpdateDeviceError__фатальная : string.Empty;
@@ -839,7 +843,7 @@ namespace Welnovel.Periphery.ASAN
         {
             // Only state values defined in ANRunStage are used. Others are ignored, so
             // _lastRunStage keeps its previous value.
-            if (Utils.IsTrueEnum<ANRunStage>(state))
+            if (Analytic31.CommonClasses.Utils.IsTrueEnum<ANRunStage>(state))
             {
                 _lastRunStage = (ANRunStage)state;
                 var subState = Enums.ConvertToString((ANRunStage)state);

@@ -124,7 +124,7 @@ namespace Welnovel.Periphery.ASAN
             AsyncExecute(() =>
             {
                 CheckAutoCorrectParameters();
-                CheckParameters();
+                CheckParameters(false);
             });
         }
 
@@ -136,7 +136,7 @@ namespace Welnovel.Periphery.ASAN
             if (propertyChangedEventArgs != null && propertyChangedEventArgs.PropertyName == "Syringe")
             {
                 CreateRules();
-                CheckParameters();
+                CheckParameters(false);
             }            
         }
     }

@@ -45,7 +45,7 @@ namespace Welnovel.Periphery.ASAN
         {
             // Support is detected by whether the firmware answers the time query as a valid
             // command, using the shared device check.
-            var result = AS2DeviceBase<AS2Config, AS2Method, AS2SamplePreparation>.Check(data, AlCommandType.AlGetTime) == ASAnswer.CommandValid;
+            var result = AS2DeviceBase<AS2Config, AS2Method, AS2SamplePreparation>.Check(data, AlCommandType.AlGetTime) == ASAnswer.Id;
             StaticLog.LogInfo(@"CheckSupport data='{0}' result='{1}' ('{2}')", data.ToHexShort(), result, ID);
             return result;
         }

@@ -14,7 +14,10 @@ namespace Welnovel.Analytic31.Combine.Base
     using Welnovel.Chromatogram.Model;
     using Welnovel.Chromatogram.Model.Helpers;
     using Welnovel.Reference;
-    using Welnovel.Reference.Helpers;
+
+
+    using Extras = Welnovel.Chromatogram.Model.Extras;
+    using Extra = Welnovel.Chromatogram.Model.Extra;
 
     /// <summary>
     /// Вспомогательные методы и расширения
@@ -165,7 +168,7 @@ namespace Welnovel.Analytic31.Combine.Base
         /// <param name="key">Ключ параметра.</param>
         /// <param name="def">Значение параметра по умолчанию (в случае если в расчете данного параметра не окажется).</param>
         /// <returns>Найденное значение по данному параметру.</returns>
-        public static T GetValue<T>(this IEnumerable<CalculationSettings> calcs, string name, string key, T def)
+        public static T GetValue<T>(this IEnumerable<CalculationSettings> calcs, string name, string key, T def = default(T))
         {
             // В коллекции нет расчетов для константного расчета.
             if (!calcs.Any())
@@ -354,7 +357,7 @@ namespace Welnovel.Analytic31.Combine.Base
                     // normalization off.
                     normalization = !((string)worksheet.Cells[6, 2].Value ?? "").ToLower().Contains("no");
                     var addrChannels = GetCellAddress(worksheet, "*channels");
-                    var purpose = calibration ? ChromatogramPurpose.Calibration : ChromatogramPurpose.Analyte;
+                    var purpose = calibration ? ChromatogramPurpose.Calibration : ChromatogramPurpose.Analysis;
                     var analyseDate = DateTime.Now;
                     // Dates are spaced five minutes apart by sheet number, so chromatogram 3 is
                     // dated now plus 15 minutes and sorts after chromatogram 2.
@@ -549,7 +552,7 @@ namespace Welnovel.Analytic31.Combine.Base
                 // back to the first channel when no channel has that name.
                 var detector = "TEST-1";
                 string std = "";
-                PeakIdentification identification = PeakIdentification.Target;
+                PeakIdentification identification = PeakIdentification.Usual;
                 for (var c = 0; c < names.Count; c++)
                 {
                     var value = worksheet.Cells[r, c + 1].Value;
@@ -605,17 +608,17 @@ namespace Welnovel.Analytic31.Combine.Base
                         case ColIdentification:
                             // Any text other than the three listed words, including "target",
                             // gives Target.
-                            identification = PeakIdentification.Target;
+                            identification = PeakIdentification.Usual;
                             switch ((string)value)
                             {
                                 case "reper":
                                     identification = PeakIdentification.Reper;
                                     break;
                                 case "undetected":
-                                    identification = PeakIdentification.NoTarget;
+                                    identification = PeakIdentification.Undetected;
                                     break;
                                 case "confirm":
-                                    identification = PeakIdentification.Confirm;
+                                    identification = PeakIdentification.Confirmative;
                                     break;
                             }
 

@@ -12,6 +12,7 @@ using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using ComponentModelLocalizableAttribute = System.ComponentModel.LocalizableAttribute;
 using Localization = Welnovel.Analytic31.ExportMiddleToEnergy.UI.Properties.Resources;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 #endregion
 
@@ -33,11 +34,11 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.UI
             // Permanent storage keys must stay unique per table, or saved column layouts would be
             // shared between tables.
             resultTable.SetDataGridProps("#ExportMiddleToEnergyResultTable",
-                storageType: StorageType.Permanent);
+                null, StorageType.Permanent);
             HideColumns(resultTable);
 
             // Parallel-peak table: columns not meaningful for averaged export are hidden for good.
-            peakTupleTable.SetDataGridProps("#ExportMiddleToEnergyPeakTupleTable", storageType: StorageType.Permanent)
+            peakTupleTable.SetDataGridProps("#ExportMiddleToEnergyPeakTupleTable", null, StorageType.Permanent)
                 .PermanentHideColumns(
                     nameof(PeakTuple.Peak) + "." + nameof(PeakTuple.Peak.IsReject),
                     nameof(PeakTuple.Peak) + "." + nameof(PeakTuple.Peak.Calculation) + "." + nameof(PeakTuple.Peak.Calculation.Volume),
@@ -49,28 +50,28 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.UI
 
             // Set before the grid properties so the master table is configured as a grouped table.
             groupMaster.IsShowGroup = true;
-            groupMaster.SetDataGridProps("#ExportMiddleToEnergyGroupMaster", storageType: StorageType.Permanent);
+            groupMaster.SetDataGridProps("#ExportMiddleToEnergyGroupMaster", null, StorageType.Permanent);
             groupMaster.PermanentHideColumns(
                 nameof(ResultPeak.Peak) + "." + nameof(ResultPeak.Peak.Name),
                 nameof(ResultPeak.Peak) + "." + nameof(ResultPeak.Peak.Points) + "." + nameof(ResultPeak.Peak.Points.Top) + "." + nameof(ResultPeak.Peak.Points.Top.Time),
                 nameof(ResultPeak.Channel) + "." + nameof(ResultPeak.Channel.Name), 
                 nameof(ResultPeak.Peak) + "." + nameof(ResultPeak.Peak.Retention) + "." + nameof(ResultPeak.Peak.Retention.Time) + "." + nameof(ResultPeak.Peak.Retention.Time.Percent),
                 nameof(ResultPeak.Peak) + "." + nameof(ResultPeak.Peak.OrdinalNumber),
-                nameof(ResultPeak.Calculation) + "." + nameof(ResultPeak.Calculation.Amplitude)
+                nameof(ResultPeak.Calculation) + "." + nameof(PeakCalculation2.Amplitude)
                 ).ClearSelectedItemBinding();
             // Hides the same Strings.Value columns as the plain table.
             HideColumns(groupMaster);
 
             // The detail table keeps name, time and channel visible, unlike the master, so
             // individual peaks of a group can be told apart.
-            groupDetail.SetDataGridProps("#ExportMiddleToEnergyGroupDetail", storageType: StorageType.Permanent);
+            groupDetail.SetDataGridProps("#ExportMiddleToEnergyGroupDetail", null, StorageType.Permanent);
             groupDetail.PermanentHideColumns(
-                nameof(ResultPeak.Calculation) + "." + nameof(ResultPeak.Calculation.Amplitude)
+                nameof(ResultPeak.Calculation) + "." + nameof(PeakCalculation2.Amplitude)
                 );
 
             // Persists the grouped or plain mode. Restoring it goes through the IsGroup setter,
             // which also updates visibility and reloads data.
-            UniversalStorage.Register(
+            Storage.UniversalStorage.Register(
                 "#ExportMiddleToEnergy_IsGroup",
                 () => IsGroup,
                 a => {IsGroup = (bool) a;},
@@ -306,7 +307,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.UI
             // The view must be opened before the view type changes, so the chromatogram view shows
             // the new source.
             view.Open(db.GetProviderString());
-            view.ViewType = ViewType.Chromatogram;
+            view.ViewType = ViewType.Information;
         }
     }
 }

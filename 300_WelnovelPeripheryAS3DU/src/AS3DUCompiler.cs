@@ -57,17 +57,17 @@ namespace Welnovel.Periphery.AS3DU
 
             if (type == typeof(AS3DUInjection))
             {
-                SetCompilerStage(compiler, CompilerStages.TransferInjection);
+                SetCompilerStage(compiler, CompilerStages.Injection);
                 CompileAS3DInjection( compiler, (AS3DInjection)stage, channelStart,sampleVolume,evaporatorNumber);
             }
             else if (type == typeof(AS3DUInjectionDouble))
             {
-                SetCompilerStage(compiler, CompilerStages.TransferInjection);
+                SetCompilerStage(compiler, CompilerStages.Injection);
                 CompileAS3DInjectionDouble(compiler, (AS3DUInjectionDouble)stage, channelStart,sampleVial2,sampleVolume,evaporatorNumber);
             }
             else if (type == typeof(AS3DUInjectionBig))
             {
-                SetCompilerStage(compiler, CompilerStages.TransferInjection);
+                SetCompilerStage(compiler, CompilerStages.Injection);
                 CompileAS3DInjectionBig(compiler, (AS3DInjectionBig)stage, channelStart, sampleVolume, evaporatorNumber);
             }
         }
@@ -79,7 +79,7 @@ namespace Welnovel.Periphery.AS3DU
         protected override void CompileAS3DInjectionDouble(IASCompiler compiler, AS3DInjectionDouble injectionDouble,
             int startChannel,ushort vialNumber2, double sampleVolume,ushort evaporatorNumber)
         {
-            SetState(compiler,  AS3DState.InjectionState );
+            SetState(compiler,  AS3DState.Injection );
 
             AS3DUInjectionDouble inj1 = injectionDouble as AS3DUInjectionDouble;
             // Delay is in minutes and timers take seconds, so both are scaled by 60; for example,
@@ -96,7 +96,7 @@ namespace Welnovel.Periphery.AS3DU
                 CompileInjection(compiler, evaporatorNumber,startChannel, true,
                     (ushort)injectionDouble.Speed, injectionDouble.TimeBefore,injectionDouble.TimeAfter ,sampleVolume);
 
-            SetState(compiler,  AS3DState.SamplingState );
+            SetState(compiler,  AS3DState.Sampling );
 
 
             // Both timers start only after the first injection, so their delays count from its
@@ -138,7 +138,7 @@ namespace Welnovel.Periphery.AS3DU
         protected override void CompileSampling(IASCompiler compiler, Sampling sampling, ushort sampleVial, 
             double? volume)
         {
-            SetState(compiler, AS3DState.SamplingState);
+            SetState(compiler, AS3DState.Sampling);
             compiler.MoveCassete(sampleVial);
             compiler.MoveCarretByDepth(_commonParam.VialDepth, Config.MaxCarretSpeed);
 
@@ -180,7 +180,7 @@ namespace Welnovel.Periphery.AS3DU
             compiler.WaitTime(sampling.Delay);
 
             //быстрый подъем-по сенсорам
-            compiler.MoveCarretBySensors(SensorPosition.ImmersedBottle, Config.DefCarretSpeed);
+            compiler.MoveCarretBySensors(SensorPosition.Up, Config.DefCarretSpeed);
         }
 
 

@@ -5,7 +5,6 @@ using System.Text;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Periphery.AS2M;
-using Welnovel.Periphery.AS2M.Methods;
 using Welnovel.Periphery.AS2M18;
 using Welnovel.Periphery.AS2M24;
 using Welnovel.Periphery.AS3D;
@@ -75,7 +74,7 @@ namespace Welnovel.Periphery.AS3DU
             // parsed as config, any other frame is classified by length alone.
             var answer = Check(data, (byte)DeviceNumber);
 
-            if (answer == ASAnswer.Config)
+            if (answer == ASAnswer.Id)
             {
                 UpdateConfig(data, Config);
             }
@@ -93,8 +92,8 @@ namespace Welnovel.Periphery.AS3DU
         {
             // A fatal error blocks every stage until the device reports otherwise; Execute does
             // not clear it here.
-            if (Error == ErrorCode.Fatal)
-                return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.Error, Message = ErrorStr};
+            if (Error == ErrorCode.FatalError)
+                return new PeripheralStageExecutionResult {Result = PeripheralExecutionResult.EquipmentFailure, Message = ErrorStr};
             
             IsStoped = false;
             var panelStageBase = CurrentStage = stage as PanelStage;
@@ -108,13 +107,13 @@ namespace Welnovel.Periphery.AS3DU
             }
 
             // Checked again because an error frame may arrive while waiting.
-            if (Error == ErrorCode.Fatal)
-                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Error, Message = ErrorStr };
+            if (Error == ErrorCode.FatalError)
+                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.EquipmentFailure, Message = ErrorStr };
 
             // Non-fatal errors from earlier runs are cleared before the stage starts.
             Error = ErrorCode.None;
 
-            return IsStoped ? new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Cancelled } : base.Execute(stage);
+            return IsStoped ? new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Stopped } : base.Execute(stage);
         }
 
         #region Properties
@@ -217,16 +216,16 @@ namespace Welnovel.Periphery.AS3DU
             string setupState;
             switch (state)
             {
-                case AS3DState.WashHamster:
+                case AS3DState.SolventWashing:
                     setupState = Resources.AS3DUDevice_SetupState_промывка_растровором;
                     break;
-                case AS3DState.WashSample:
+                case AS3DState.SampleWashing:
                     setupState = Resources.AS3DUDevice_SetupState_промывка_пробой;
                     break;
-                case AS3DState.GetSample:
+                case AS3DState.Sampling:
                     setupState = Resources.AS3DUDevice_SetupState_набор_пробы;
                     break;
-                case AS3DState.InputSample:
+                case AS3DState.Injection:
                     setupState = Resources.AS3DUDevice_SetupState_ввод_пробы;
                     break;
                 default:
@@ -272,21 +271,21 @@ namespace Welnovel.Periphery.AS3DU
             // Severity: code 0 clears the error; a warning is fatal only for errors in the fatal
             // list or with numbers 1..19 and otherwise ignored; a non-warning is fatal for those
             // plus the second list, else critical.
-            if (errorCode == AS3DUError.None)
+            if (errorCode == AS3DUError.NoError)
             {
                 errorType = ErrorCode.None;
             }
             else if (isWarning)
             {
-                errorType = errorCode.IsFatalError() ? ErrorCode.Fatal : ErrorCode.None;
+                errorType = errorCode.IsFatalError() ? ErrorCode.FatalError : ErrorCode.None;
             }
             else if (errorCode.IsFatalError2())
             {
-                errorType = ErrorCode.Fatal;
+                errorType = ErrorCode.FatalError;
             }
             else
             {
-                errorType = ErrorCode.Critical;
+                errorType = ErrorCode.Error;
             }
 
             var vialNumber = vialNumberB.ToString();
@@ -299,7 +298,7 @@ namespace Welnovel.Periphery.AS3DU
                 errorNumberStr += " [" + Resources.AS3DUDevice_UpdateDeviceError_Виала + vialNumber + "]";
             }
             
-            bool isFatal = errorType == ErrorCode.Fatal;
+            bool isFatal = errorType == ErrorCode.FatalError;
             Error = errorType;
             string warning = isFatal ? Resources.AS3DUDevice_UpdateDeviceError__фатальная : string.Empty;
             
@@ -308,7 +307,7 @@ namespace Welnovel.Periphery.AS3DU
 
             ErrorStr = isFatal ? Welnovel.Periphery.AS2M.Properties.Resources.FatalError : Welnovel.Periphery.AS2M.Properties.Resources.Error;
 
-            Log(ErrorStr, errorCode != AS3DUError.None, errorTextStr, vialNumber);
+            Log(ErrorStr, errorCode != AS3DUError.NoError, errorTextStr, vialNumber);
             
             LogError2File(errorNumberStr, warning);
         }
@@ -630,7 +629,7 @@ namespace Welnovel.Periphery.AS3DU
         {
             // The given parameters are ignored; configuration always uses the AS24 syringe
             // description.
-            return base.GetConfigParameters<AS24Syringe>();
+            return base.GetConfigParameters<AS24Syringe>(null);
         }
 
         #region Implementation of IPeripheralFirmwareRequestingDevice

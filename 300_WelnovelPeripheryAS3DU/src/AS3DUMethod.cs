@@ -130,7 +130,7 @@ namespace Welnovel.Periphery.AS3DU
 
             // FinalVolume is read-only and computed, not entered. For example, CountInjection 3
             // with a sampling Volume of 2.5 gives 7.5.
-            AddValueRule(_injectionBig, "FinalVolume", ParameterInfoStates.ReadOnly | ParameterInfoStates.Disabled,
+            AddValueRule<double>(_injectionBig, "FinalVolume", ParameterInfoStates.ReadOnly,
                        val => _injectionBig.CountInjection * _sampling.Volume,
                        () => Config.IsInvalid, true, null);
         }
@@ -158,7 +158,7 @@ namespace Welnovel.Periphery.AS3DU
         protected override void AddRules()
         {
             AddBaseRules();
-            AddValueRule(_injectionDouble, "MoveTime", ParameterInfoStates.Disabled | ParameterInfoStates.Hidden | ParameterInfoStates.ReadOnly,
+            AddValueRule<double>(_injectionDouble, "MoveTime", ParameterInfoStates.Hidden,
                 val => val,
                 () => Config.IsInvalid, false,
                 () => Resources.AS3DUInjectionDouble_MoveTime_tooltip);
@@ -171,7 +171,7 @@ namespace Welnovel.Periphery.AS3DU
             // The DoubleInjection rule depends on the sampling type not being Mix, which matches
             // Mix ignoring DoubleInjection in SetupStages.
             AddAutoCorrectMinMaxRule(as3DCommonParameters, "DoubleInjection", () => false,
-                                     () => as3DCommonParameters.SamplingType != SamplingType.Mix, () => Config.IsInvalid);
+                                     () => as3DCommonParameters.SamplingType != SamplingType.BigInjection, () => Config.IsInvalid);
 
             AddEvaporatorRules();
             AddWashVialsRules();
@@ -269,7 +269,7 @@ namespace Welnovel.Periphery.AS3DU
             {
                 // The tooltip string is formatted once when the rules are added, so the 0–60, 0–15
                 // and 0–10 ranges shown are fixed.
-                AddValueRule(stage, propertyName, ParameterInfoStates.Disabled, (T val) => val, () => Config.IsInvalid,
+                AddValueRule(stage, propertyName, ParameterInfoStates.ReadOnly, (T val) => val, () => Config.IsInvalid,
                              false,
                              () => tooltip);
             }
@@ -296,18 +296,18 @@ namespace Welnovel.Periphery.AS3DU
             // Top washing and solvent washing are mutually exclusive, while sample washing is
             // shown for any washing type except None.
             _topWashingBefore.IsVisible = _topWashingAfter.IsVisible = typeWashing == TypeWashing.Top;
-            _solventWashingBefore.IsVisible = _solventWashingAfter.IsVisible = typeWashing == TypeWashing.Solvent;
+            _solventWashingBefore.IsVisible = _solventWashingAfter.IsVisible = typeWashing == TypeWashing.FromVials;
             _sampleWashing.IsVisible = typeWashing != TypeWashing.None;
 
             // The plain sampling stage serves both None and Mix, and each sandwich variant has its
             // own stage.
-            _sampling.IsVisible = (samplingType == SamplingType.None || samplingType == SamplingType.Mix);
+            _sampling.IsVisible = (samplingType == SamplingType.Simple || samplingType == SamplingType.BigInjection);
             _samplingSandwich.IsVisible = samplingType == SamplingType.Sandwich;
             _samplingSandwichWithSolvent.IsVisible = samplingType == SamplingType.SandwichWithSolvent;
-            _samplingSandwichWithStandart.IsVisible = samplingType == SamplingType.SandwichWithStandart;
+            _samplingSandwichWithStandart.IsVisible = samplingType == SamplingType.SandwichWithInternalStandart;
 
             // Mix always uses the big injection stage, whatever the DoubleInjection setting is.
-            if (samplingType == SamplingType.Mix)
+            if (samplingType == SamplingType.BigInjection)
             {
                 _injectionBig.IsVisible = true;
                 _injection.IsVisible = _injectionDouble.IsVisible = false;

@@ -39,7 +39,7 @@ namespace Welnovel.Periphery.AS3DU
         {
             // Only an Ok answer for the As3DU equipment type counts as supported; any other answer
             // is false.
-            bool supported = AS2DeviceBase<AS3DUConfig, AS3DUMethod, AS3DUSamplePreparation>.Check(data, (byte)EquipType.As3DU) == ASAnswer.Ok;
+            bool supported = AS2DeviceBase<AS3DUConfig, AS3DUMethod, AS3DUSamplePreparation>.Check(data, (byte)ASType.AS3DU) == ASAnswer.Id;
 
             StaticLog.LogInfo("CheckSupport data='{0}' result='{1}' ('{2}')", data.ToHexShort(), supported, ID);
 

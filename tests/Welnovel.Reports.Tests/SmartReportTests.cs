@@ -35,5 +35,43 @@ namespace Welnovel.Reports.Tests
             Assert.Equal(new[] { "pSlaveSampleInfo", "pSlaveGraph", "pSlaveTablePeak", "pSlaveCalibration", "pSlaveInstrumentMethod" },
                 wrapper.Pages.Where(p => p.IsVisible).Select(p => p.Id).ToArray());
         }
+
+        /// <summary>
+        /// The template editor (070 TemplateEditor) clones a table page behind its source and hides another;
+        /// the layout it stores in the settings brings both back when the template is laid out again.
+        /// </summary>
+        [Fact]
+        public void TheEditorsClonedAndHiddenPagesComeBackFromTheStoredLayout()
+        {
+            var chromatogram = Runs.Chromatogram("Sample 42");
+            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
+            TemplatesRegistrator.RegisterTemplates(data);
+            var slaves = data.ReportTemplates.Select(t => (Welnovel.Chromatogram.SmartReport.Process.ReportTemplate)new ResourceReportTemplate(t.Name, t.Template, t.DefaultSettings)).ToList();
+            System.Func<SmartReportWrapper> layout = () =>
+            {
+                var report = new SmartReport<SmartReportSettings> { Settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, null) };
+                using (var stream = new MemoryStream(Resources.MasterMainPage))
+                    report.SmartLoad(stream);
+                report.Merge(slaves);
+                var wrapper = new SmartReportWrapper(report, Resources.DefaultSettings);
+                wrapper.Deserialize(Resources.DefaultSettings);
+                return wrapper;
+            };
+            var edited = layout();
+            var table = edited.Pages.First(p => p.Id == "pSlaveTablePeak");
+            // As ComamndCloneExecuted and CoammandHideExecuted do.
+            edited.Pages.Insert(edited.Pages.IndexOf(table) + 1, table.Clone("c1"));
+            var graph = edited.Pages.First(p => p.Id == "pSlaveGraph");
+            graph.IsVisible = false;
+            var stored = edited.Serialize();
+
+            var restored = layout();
+            restored.Deserialize(stored);
+
+            var visible = restored.Pages.Where(p => p.IsVisible).OrderBy(p => p.Order).ToArray();
+            Assert.DoesNotContain(visible, p => p.Id == "pSlaveGraph");
+            var index = System.Array.FindIndex(visible, p => p.Id == "pSlaveTablePeak" && string.IsNullOrEmpty(p.CloneId));
+            Assert.Equal("c1", visible[index + 1].CloneId);
+        }
     }
 }

@@ -28,6 +28,18 @@ namespace Welnovel.Panel.Diagnostics.UI.Controls
             error.DiagnosticParams.Remove(obj);
         }
 
+        /// <summary>
+        /// Кнопка удаления в строке параметра диагностики.
+        /// </summary>
+        private void DeleteParamClick(object sender, RoutedEventArgs e)
+        {
+            var param = ((FrameworkElement)sender).DataContext as DiagnosticParam;
+            if (param != null)
+            {
+                OnDeleteParam(param);
+            }
+        }
+
         #region Drag-Drop параметров диагностики
 
         /// <summary>

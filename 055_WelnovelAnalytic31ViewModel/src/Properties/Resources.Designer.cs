@@ -2156,5 +2156,134 @@ namespace Welnovel.Analytic31.ViewModel.Properties
                 return ResourceManager.GetString("WindowProcessSetup_Применить", resourceCulture);
             }
         }
+    
+
+        public static string Analytic31View_BackgroundBuildIntegrationTriangle_Загрузка_данных_по_интегрированию_
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundBuildIntegrationTriangle_Загрузка_данных_по_интегрированию_", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundImport_Импортирование_хроматограмм__не_удалось_
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundImport_Импортирование_хроматограмм__не_удалось_", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundImport_возникла_ошибка_
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundImport_возникла_ошибка_", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundImport_операция_была_отменена
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundImport_операция_была_отменена", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundQualityAnalyse_Зануление_зоны_другому_компоненту
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundQualityAnalyse_Зануление_зоны_другому_компоненту", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundQualityAnalyse_Поиск_для_уточнения_спектра_с_использованием_традиционного_метода
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundQualityAnalyse_Поиск_для_уточнения_спектра_с_использованием_традиционного_метода", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundQualityAnalyse_Поиск_для_уточнения_спектра_с_использованием_усложненного_метода
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundQualityAnalyse_Поиск_для_уточнения_спектра_с_использованием_усложненного_метода", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundQualityAnalyse_Работа_с_базой_NIST
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundQualityAnalyse_Работа_с_базой_NIST", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundQualityAnalyse_Создаем_список_кандидатов_из_пиков_
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundQualityAnalyse_Создаем_список_кандидатов_из_пиков_", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundQualityAnalyse_Создаем_список_кандидатов_интегрирование_ионохроматограмм_
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundQualityAnalyse_Создаем_список_кандидатов_интегрирование_ионохроматограмм_", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundQualityAnalyse_Создаем_список_кандидатов_построение_ионохроматограмм_
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundQualityAnalyse_Создаем_список_кандидатов_построение_ионохроматограмм_", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundQualityAnalyse_Улучшение_разрешения_с_использованием_уменьшения_диапазона_масс
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundQualityAnalyse_Улучшение_разрешения_с_использованием_уменьшения_диапазона_масс", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_BackgroundQualityAnalyse_Финализация
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_BackgroundQualityAnalyse_Финализация", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_Запись_градуировки__Сохранение_хроматограмм___
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_Запись_градуировки__Сохранение_хроматограмм___", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_Заполнение_таблицы_уровней_градуировки___
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_Заполнение_таблицы_уровней_градуировки___", resourceCulture);
+            }
+        }
+
+        public static string Analytic31View_Перерасчет_градуировки___
+        {
+            get
+            {
+                return ResourceManager.GetString("Analytic31View_Перерасчет_градуировки___", resourceCulture);
+            }
+        }
     }
 }

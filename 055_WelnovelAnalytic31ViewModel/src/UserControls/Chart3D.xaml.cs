@@ -6,7 +6,7 @@ using Welnovel.A4MSD.Data;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.PDA;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.CommonClasses.Utils;
+using static Welnovel.Analytic31.CommonClasses.Utils;
 using Welnovel.Analytic31.UserControls;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.UI.Chart3D;

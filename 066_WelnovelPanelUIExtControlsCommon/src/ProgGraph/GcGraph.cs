@@ -107,7 +107,7 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph
         {
             PassiveSection enter = new PassiveSection
             {
-                Name = Resources.GraphBase_Waiting,
+                Name = Properties.Resources.GraphBase_Waiting,
                 Background = OtherSectionsBrush
             };
             Sections.Clear();
@@ -118,25 +118,25 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph
                                   {
                                       ReadySection = new PassiveSection
                                                          {
-                                                             Name = Resources.GraphBase_Ready,
+                                                             Name = Properties.Resources.GraphBase_Ready,
                                                              Background = OtherSectionsBrush
                                                          },
                                       AnalysisSection = new ActiveSection
                                                             {
                                                                 Background = AnalysisSectionBrush,
-                                                                Name = Resources.GraphBase_Analysis
+                                                                Name = Properties.Resources.GraphBase_Analysis
                                                             },
                                   });
             Sections.Add(BlowingSection = new ActiveSection
                                               {
                                                   Background = BlowingSectionBrush,
-                                                  Name = Resources.GraphBase_Blowing
+                                                  Name = Properties.Resources.GraphBase_Blowing
                                               });
             Sections.AddRange(new SectionBase[]
                                   {
                                       PreparingSection = new PassiveSection
                                                              {
-                                                                 Name = Resources.GraphBase_Preparing,
+                                                                 Name = Properties.Resources.GraphBase_Preparing,
                                                                  Background = OtherSectionsBrush
                                                              },
                                       ExitSection = new PassiveSection { Background = OtherSectionsBrush }
@@ -162,7 +162,7 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph
         protected override void DrawSections(DrawingContext context)
         {
             // The label is rebuilt on every draw so it shows the current AnalysisTime.
-            AnalysisSection.Name = String.Format(Resources.GcGraph_AnalysisSectionName, AnalysisTime);
+            AnalysisSection.Name = String.Format(Properties.Resources.GcGraph_AnalysisSectionName, AnalysisTime);
             base.DrawSections(context);
             DrawPreLaunch(context);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using Welnovel.Panel.UI.ExtControls.Common.Helpers;
@@ -79,6 +80,60 @@ namespace Welnovel.Panel.UI.ExtControls.Common.UserControls
           #endregion
 
           #region properties
+
+          /// <summary>
+          /// Строки программы
+          /// </summary>
+          public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable),
+               typeof(ProgrammableParamsControl), new PropertyMetadata(null));
+
+          public IEnumerable ItemsSource
+          {
+               get
+               {
+                    return (IEnumerable)GetValue(ItemsSourceProperty);
+               }
+               set
+               {
+                    SetValue(ItemsSourceProperty, value);
+               }
+          }
+
+          /// <summary>
+          /// Надпись кнопки добавления
+          /// </summary>
+          public static readonly DependencyProperty AddButtonContentProperty = DependencyProperty.Register("AddButtonContent", typeof(object),
+               typeof(ProgrammableParamsControl), new PropertyMetadata("+"));
+
+          public object AddButtonContent
+          {
+               get
+               {
+                    return GetValue(AddButtonContentProperty);
+               }
+               set
+               {
+                    SetValue(AddButtonContentProperty, value);
+               }
+          }
+
+          /// <summary>
+          /// Надпись кнопки удаления
+          /// </summary>
+          public static readonly DependencyProperty RemoveButtonContentProperty = DependencyProperty.Register("RemoveButtonContent", typeof(object),
+               typeof(ProgrammableParamsControl), new PropertyMetadata("-"));
+
+          public object RemoveButtonContent
+          {
+               get
+               {
+                    return GetValue(RemoveButtonContentProperty);
+               }
+               set
+               {
+                    SetValue(RemoveButtonContentProperty, value);
+               }
+          }
 
           /// <summary>
           /// Collapsed by default, so the up and down buttons stay hidden until a host shows them.

@@ -19,7 +19,7 @@ namespace PassivePeripheryCommon.UserControls
         /// Read once per process, so the default title stays in the culture active when the type
         /// was first used.
         /// </summary>
-        private static readonly string ControlTitle = Resources.Sequence_ControlTitle;
+        private static readonly string ControlTitle = Properties.Resources.Sequence_ControlTitle;
 
         /// <summary>
         /// Настройки методик
@@ -75,7 +75,7 @@ namespace PassivePeripheryCommon.UserControls
             // picked up, and a missing key leaves the brush null.
             AddCommand = new PluginCommand
             {
-                Text = Resources.Sequence_AddAnalysis,
+                Text = Properties.Resources.Sequence_AddAnalysis,
                 CanExecuteHandler = AddCommandCanExecute,
                 ExecuteHandler = AddCommandExecuted,
                 Icon = TryFindResource("SequenceAddIcon") as Brush,
@@ -85,7 +85,7 @@ namespace PassivePeripheryCommon.UserControls
 
             DeleteCommand = new PluginCommand
             {
-                Text = Resources.Sequence_DeleteAnalysis,
+                Text = Properties.Resources.Sequence_DeleteAnalysis,
                 CanExecuteHandler = DeleteCommandCanExecute,
                 ExecuteHandler = DeleteCommandExecuted,
                 Icon =

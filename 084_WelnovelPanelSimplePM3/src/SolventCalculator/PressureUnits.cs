@@ -11,6 +11,8 @@ namespace Welnovel.Panel.SimplePM3.SolventCalculator
     {
         KPa = 0,
         Psi = 1,
-        Bar = 2
+        Bar = 2,
+        mBar = 3,
+        Pa = 4
     }
 }

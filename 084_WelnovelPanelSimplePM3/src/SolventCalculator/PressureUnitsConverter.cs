@@ -30,6 +30,12 @@ namespace Welnovel.Panel.SimplePM3.SolventCalculator
                 case PressureUnits.Bar:
                     pressureInKPa = pressure*100;
                     break;
+                case PressureUnits.mBar:
+                    pressureInKPa = pressure*0.1;
+                    break;
+                case PressureUnits.Pa:
+                    pressureInKPa = pressure*0.001;
+                    break;
                 default:
                     // An undefined enum value throws instead of falling back to kPa.
                     throw new ArgumentOutOfRangeException("from", @from, null);
@@ -43,6 +49,10 @@ namespace Welnovel.Panel.SimplePM3.SolventCalculator
                     return pressureInKPa/6.894757;
                 case PressureUnits.Bar:
                     return pressureInKPa/100.0;
+                case PressureUnits.mBar:
+                    return pressureInKPa*10.0;
+                case PressureUnits.Pa:
+                    return pressureInKPa*1000.0;
                 default:
                     throw new ArgumentOutOfRangeException("to", to, null);
             }

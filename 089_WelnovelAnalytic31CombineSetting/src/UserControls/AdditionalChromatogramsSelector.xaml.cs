@@ -131,7 +131,7 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit.UserControls
                 case ChromatogramSelectorFilter.Standard:
                     purpose =
                         TypeDescriptor.GetConverter(typeof (ChromatogramPurpose))
-                                      .ConvertToString(ChromatogramPurpose.Standard);
+                                      .ConvertToString(ChromatogramPurpose.ReferenceMixture);
                     break;
                 case ChromatogramSelectorFilter.CalibrationControl:
                     purpose =

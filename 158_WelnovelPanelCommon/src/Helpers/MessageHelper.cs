@@ -20,7 +20,7 @@ namespace Welnovel.Panel.Common.Helpers
 		/// Before Init, the action is confirmed at once, so code that runs early proceeds as if the
 		/// user agreed.
 		/// </summary>
-		public static void Confirm(string message, string[] messageParams, Action confirmAction, Action notConfirmAction, object editor = null, int autoAnswerTime = 0)
+		public static void Confirm(string message, string[] messageParams, Action confirmAction, Action notConfirmAction = null, object editor = null, int autoAnswerTime = 0)
 		{
 			// если еще нее произошла инициализация результат ок
 			if (_messages == null) {

@@ -51,7 +51,7 @@ namespace Welnovel.Panel.Common
 
     public interface IPeripherySupport
     {
-        IPeripheryPluginProcessor<Param> PeripheryProcessor { get; }
+        IPeripheryPluginProcessor<Param> PeripheryProcessor { get; set; }
         bool IsSequenceStarted { get; }
         bool CanStopSequenceWithoutStopAnalysis { get; }
         void ActivatePassivePeriphery(string pluginId);

@@ -3,11 +3,11 @@ using Welnovel.Panel.UI.ExtControls.Common;
 
 namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.CalibrCoeff
 {
-    public class EditorPlugin : IExtEdit, Plugin.Common.IPluginMetadata
+    public class EditorPlugin : IExtEdit, Welnovel.Panel.Plugin.Common.IPluginMetadata
     {
         private const string Id = "R_CalibrKoefExt";
 
-        string Plugin.Common.IPluginMetadata.Id
+        string Welnovel.Panel.Plugin.Common.IPluginMetadata.Id
         {
             get { return Id; }
         }

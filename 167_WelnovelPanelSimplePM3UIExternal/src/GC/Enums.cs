@@ -49,6 +49,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.GC
     {
         Rotary,
         Membrane,
-        Piston
+        Piston,
+        None
     }
 }

@@ -32,7 +32,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.GC
         /// </summary>
         public static readonly DependencyProperty ValveParamsProperty =
             DependencyProperty.Register("ValveParams", typeof(SimpleValveParams), typeof(SimpleValveControl),
-                new FrameworkPropertyMetadata(new SimpleValveParams(new Param(null, 0, null, null, null)),
+                new FrameworkPropertyMetadata(new SimpleValveParams(new Param(null, 0, null, (ParamInfo)null, null)),
                     ValveParamsChangedCallBack));
 
         /// <summary>

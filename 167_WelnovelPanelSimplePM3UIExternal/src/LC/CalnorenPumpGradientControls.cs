@@ -3,7 +3,6 @@ using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Plugin.Common;
 using Welnovel.Panel.UI.ExtControls.Common;
-using Welnovel.Panel.UI.ExtControls.Common.Converters;
 using Welnovel.Panel.UI.ExtControls.Common.UserControls;
 
 namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC

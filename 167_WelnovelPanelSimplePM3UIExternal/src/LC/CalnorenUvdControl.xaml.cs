@@ -87,9 +87,9 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
             {
                 if (!isTwoWaveMode)
                 {
-                    return string.Format(Resources.CalnorenUvdControl_GetVisualValueS, values[0].A);
+                    return string.Format(Properties.Resources.CalnorenUvdControl_GetVisualValueS, values[0].A);
                 }
-                return string.Format(Resources.CalnorenUvdControl_GetVisualValue, values[0].Time, values[0].A, values[0].B);
+                return string.Format(Properties.Resources.CalnorenUvdControl_GetVisualValue, values[0].Time, values[0].A, values[0].B);
             }
             return null;
         }

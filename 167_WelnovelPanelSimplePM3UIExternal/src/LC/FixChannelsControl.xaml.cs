@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Welnovel.Panel.Common.Primitives.Helpers;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 using Welnovel.Panel.Plugin.Common;
 using Welnovel.Panel.UI.ExtControls.Common;
 using System.Windows;

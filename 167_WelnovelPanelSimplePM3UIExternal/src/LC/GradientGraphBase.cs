@@ -48,17 +48,17 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
                         },
                     ReadySection = new PassiveSection
                         {
-                            Name = Resources.GradientGraphBase_Ready,
+                            Name = Properties.Resources.GradientGraphBase_Ready,
                             Background = DefaultSectionBrush
                         },
                     AnalysisSection = new ActiveSection
                         {
                             Background = DefaultSectionBrush,
-                            Name = Resources.GradientGraphBase_Analysis
+                            Name = Properties.Resources.GradientGraphBase_Analysis
                         },
                     PreparingSection = new PassiveSection
                         {
-                            Name = Resources.GradientGraphBase_Preparing,
+                            Name = Properties.Resources.GradientGraphBase_Preparing,
                             Background = DefaultSectionBrush
                         },
                     ExitSection = new PassiveSection

@@ -45,9 +45,9 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
 
             // Order matters: the tallest polygon goes first and each smaller one paints over it,
             // so reversing the order would hide the lower bands.
-            DrawingHelper.DrawPolygon(context, BBrush, new Pen(Brushes.White, 2), pointsC.ToArray());
-            DrawingHelper.DrawPolygon(context, CBrush, new Pen(Brushes.White, 2), pointsB.ToArray());
-            DrawingHelper.DrawPolygon(context, DBrush, new Pen(Brushes.White, 2), pointsA.ToArray());
+            DrawingHelper.DrawPolygon(context, BBrush, new Pen(Brushes.White, 2), pointsC.ToArray(), FillRule.EvenOdd);
+            DrawingHelper.DrawPolygon(context, CBrush, new Pen(Brushes.White, 2), pointsB.ToArray(), FillRule.EvenOdd);
+            DrawingHelper.DrawPolygon(context, DBrush, new Pen(Brushes.White, 2), pointsA.ToArray(), FillRule.EvenOdd);
 
             DrawLabels(context);
         }
@@ -55,7 +55,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
         private void DrawLabels(DrawingContext context)
         {
             // The result is not used anywhere below.
-            var trZero = new TextRender(this, null).GetFormattedText("A", TextAlignment.Left).SetForegroundBrush(Brushes.White);
+            new TextRender(this, null).GetFormattedText("A", TextAlignment.Left).SetForegroundBrush(Brushes.White);
 
             var a = Param.Owner.Params[Param.Id.DeviceId, Param.Id.DeviceNumber, "AName"];
             var b = Param.Owner.Params[Param.Id.DeviceId, Param.Id.DeviceNumber, "BName"];

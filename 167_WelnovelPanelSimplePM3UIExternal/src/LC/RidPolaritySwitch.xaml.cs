@@ -3,8 +3,8 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
     using System;
     using System.Windows;
     using System.Windows.Controls;
-    using Common;
-    using Plugin.Common;
+    using Welnovel.Panel.Common;
+    using Welnovel.Panel.Plugin.Common;
     using Welnovel.Panel.UI.ExtControls.Common;
 
     /// <summary>

@@ -99,8 +99,8 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
 				{
 					Time = prog[i],
 					Format = param.Info.Format,
-					Min = info?.Range?.Minimum == null ? double.MinValue : info.Range.Minimum.Value,
-					Max = info?.Range?.Maximum == null ? double.MaxValue : info.Range.Maximum.Value
+					Min = info?.Range == null ? double.MinValue : info.Range.Minimum,
+					Max = info?.Range == null ? double.MaxValue : info.Range.Maximum
 				};
 				if (prog.Length > i + 1)
 				{

@@ -99,9 +99,9 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
                 // value.
                 if (values.Length > i + 1)
                 {
-                    // Any positive stored value counts as Inject; zero and negative values count
-                    // as Load.
-                    item.Position = values[i + 1] > 0 ? ValvePosition.Inject : ValvePosition.Load;
+                    // Any positive stored value counts as PositionB (inject); zero and negative
+                    // values count as PositionA (load).
+                    item.Position = values[i + 1] > 0 ? ValvePosition.PositionB : ValvePosition.PositionA;
                 }
 
                 item.PropertyChanged += this.ParamPropertyChanged;

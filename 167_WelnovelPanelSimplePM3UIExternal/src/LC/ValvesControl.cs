@@ -7,7 +7,6 @@ using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Plugin.Common;
 using Welnovel.Panel.UI.ExtControls.Common;
 using Welnovel.Panel.UI.ExtControls.Common.UserControls;
-using Welnovel.Msd.Communication.Helpers;
 using System.Collections.ObjectModel;
 
 namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC

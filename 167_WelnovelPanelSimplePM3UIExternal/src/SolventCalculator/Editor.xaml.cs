@@ -6,6 +6,7 @@ using Welnovel.Controls.Common;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 using Welnovel.Panel.Plugin.Common;
 using Welnovel.Panel.SimplePM3.SolventCalculator;
 using Welnovel.Panel.SimplePM3.UI.Properties;
@@ -104,7 +105,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.SolventCalculator
                     return "F2";
                 case PressureUnits.Pa:
                     return "F3";
-                case PressureUnits.Kpa:
+                case PressureUnits.KPa:
                     return "F4";
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -61,7 +61,7 @@ namespace Welnovel.Analytic31.Calculation.Classes
             {
                 IsInit = true;
 
-                foreach (var type in GetTypes().Where(a=>a.IsPublic))
+                foreach (var type in GetTypes().Where(a=>a.IsPublic && Loads(a)))
                 {
                     if (_type.IsAssignableFrom(type) && !type.IsInterface)
                     {
@@ -80,6 +80,23 @@ namespace Welnovel.Analytic31.Calculation.Classes
             }
 
             return default(T);
+        }
+
+        /// <summary>
+        /// A type whose fields cannot be loaded (under Mono, one with WPF fields) fails the type check;
+        /// it is skipped so the other types of the file still serve.
+        /// </summary>
+        private bool Loads(Type type)
+        {
+            try
+            {
+                _type.IsAssignableFrom(type);
+                return true;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         public event Action<object> OnInitialized;
@@ -106,7 +123,15 @@ namespace Welnovel.Analytic31.Calculation.Classes
                 {
                     if (!_dicCache.TryGetValue(_fileName, out types))
                     {
-                        types = Assembly.LoadFrom(_fileName).GetTypes();
+                        try
+                        {
+                            types = Assembly.LoadFrom(_fileName).GetTypes();
+                        }
+                        catch (ReflectionTypeLoadException e)
+                        {
+                            // The types that did load still serve.
+                            types = e.Types.Where(t => t != null).ToArray();
+                        }
                         _dicCache[_fileName] = types;
                     }
                 }

@@ -257,6 +257,41 @@ namespace Welnovel.Analytic31.Calculation.Classes
         }
 
         /// <summary>
+        /// Saves a chromatogram back to its file in the store; a failed save is recorded as an
+        /// event.
+        /// </summary>
+        protected void SaveChromatogram(IDataStore store, string providerString, ChromatogramPackageEx dest)
+        {
+            var saved = store.DataProvider.Save(dest.Package, null, new SaveParam(providerString));
+            if (!saved.IsSuccessful || saved.Name == null)
+            {
+                AddEvent(saved.Exception ?? new Analytic31Exception(providerString), providerString);
+            }
+        }
+
+        protected void SaveChromatogram(IDataStore store, ChromatogramPackageEx packageEx)
+        {
+            SaveChromatogram(store, packageEx.ProviderString, packageEx);
+        }
+
+        /// <summary>
+        /// Saves a package as a method of the store's project under the given name and gives the
+        /// name it was saved under (null, with an event, when the save failed).
+        /// </summary>
+        protected string SaveMethod(IDataStore store, ChromatogramPackage method, string methodName)
+        {
+            var providerString = store.ProjectProvider.CreateMethodDataProviderString(methodName);
+            method.Chromatogram.IsMethod = true;
+            var saved = store.DataProvider.Save(method, null, new SaveParam(providerString));
+            if (!saved.IsSuccessful || saved.Name == null)
+            {
+                AddEvent(saved.Exception ?? new Analytic31Exception(providerString), providerString);
+                return null;
+            }
+            return saved.Name;
+        }
+
+        /// <summary>
         /// Loads the chromatograms of one group from the store, until an abort is asked for.
         /// </summary>
         protected LoadedResult LoadChromatograms(CalculationObject param, IDataStore store, GroupChromatogramInfo group, LoadOptions options)

@@ -320,32 +320,41 @@ namespace Welnovel.Analytic31.Calculation.Classes
             {
                 try
                 {
-                    // Only public types are considered. If GetTypes throws, every type in that
-                    // file is skipped and the file path is logged with the error.
-                    var types = Assembly.LoadFrom(file).GetTypes().Where(a => a.IsPublic);
+                    // Only public types are considered. Types of the file that cannot be loaded
+                    // are skipped, the ones that did load are kept.
+                    var assembly = Assembly.LoadFrom(file);
+                    IEnumerable<Type> loaded;
+                    try
+                    {
+                        loaded = assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        loaded = e.Types.Where(t => t != null);
+                    }
+                    var types = loaded.Where(a => a.IsPublic);
                     foreach (var type in types)
                     {
                         foreach (var loadType in loadTypes)
                         {
-
-                            // A type matching several entries in loadTypes is instantiated once
-                            // per match, so it produces separate instances. Abstract classes are
-                            // not filtered out here, and their CreateInstance failure is caught
-                            // below.
-                            if (loadType.IsAssignableFrom(type) && !type.IsInterface)
+                            try
                             {
-                                try
+                                // A type matching several entries in loadTypes is instantiated once
+                                // per match, so it produces separate instances. Abstract classes are
+                                // not filtered out here, and their CreateInstance failure is caught
+                                // below. A type whose fields cannot be loaded fails the check and
+                                // is skipped alone.
+                                if (loadType.IsAssignableFrom(type) && !type.IsInterface)
                                 {
                                     // This needs a public parameterless constructor. A failure
                                     // skips only this type.
                                     var ext = Activator.CreateInstance(type);
                                     plugins.Add(new LoadedInfo { Instance = ext, FileName = file });
                                 }
-                                catch (Exception ex)
-                                {
-                                    StaticLog.Log(ex, true);
-                                }
-
+                            }
+                            catch (Exception ex)
+                            {
+                                StaticLog.Log(ex, true);
                             }
                         }
                     }

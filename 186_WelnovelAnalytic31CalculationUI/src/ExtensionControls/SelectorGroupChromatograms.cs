@@ -11,7 +11,6 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Analytic31.UserControls.SpecialControls;
-using Welnovel.Chromatogram.Model.Extended;
 using Binding = System.Windows.Data.Binding;
 
 #endregion
@@ -151,7 +150,7 @@ namespace Welnovel.Analytic31.Calculation.UI.ExtensionControls
                 // _selectorNum is already incremented here, so the first group gets key
                 // idCalculation + "1", the second + "2", and so on.
                 if (!string.IsNullOrEmpty(idCalculation))
-                    (selectorChromatogram.GetDataGrid() as DataGrid).SetupChromatgramSelector(idCalculation + _selectorNum , "DataGrid " + idCalculation + _selectorNum);
+                    UserControlClasses.SetupChromatgramSelector(selectorChromatogram.GetDataGrid() as DataGrid, idCalculation + _selectorNum , "DataGrid " + idCalculation + _selectorNum);
                 
                 // Each group's buttons carry their own selector as parameter, which both commands
                 // cast to ISelectorChromatogram.

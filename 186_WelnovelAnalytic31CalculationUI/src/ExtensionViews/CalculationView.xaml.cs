@@ -27,6 +27,8 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using Welnovel.Controls.Common;
 using Welnovel.Controls.Common.UserControls;
+using Welnovel.Converter.Common.Extension;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.Calculation.UI.ExtensionViews
 {
@@ -942,7 +944,7 @@ namespace Welnovel.Analytic31.Calculation.UI.ExtensionViews
                         {
                             // An empty note is added at the end of the message list before it is
                             // shown.
-                            mess.Add(new Message(MessageType.Note, ""));
+                            mess.Add(new Message(MessageType.Info, ""));
                             var message = new ProcessMessageWindow {Messages = mess};
                             GuiUtils.SetupWindow(message, null, true);
                             GuiUtils.RegisterInStorage(message, CommonClasses.Storage.UniversalStorage, "ExtensionView" + "ProcessMessageWindow");

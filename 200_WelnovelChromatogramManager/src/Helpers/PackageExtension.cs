@@ -20,6 +20,11 @@ namespace Welnovel.Chromatogram.Manager.Helpers
             return package.GetPart(GetUri(name)).GetStream();
         }
 
+        public static Stream CreateStream(this Package package, string name)
+        {
+            return package.CreatePart(GetUri(name), System.Net.Mime.MediaTypeNames.Application.Octet).GetStream();
+        }
+
         public static void DeleteStream(this Package package, string name)
         {
             package.DeletePart(GetUri(name));

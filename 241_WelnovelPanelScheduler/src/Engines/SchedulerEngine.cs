@@ -19,6 +19,8 @@ using Welnovel.Panel.Scheduler.Properties;
 using Welnovel.Panel.Scheduler.Tasks.Analysis;
 using Welnovel.Converter.Logger;
 using Welnovel.PeripheryPlugin.Common;
+using MethodHelper = Welnovel.Panel.Analysing.Helpers.MethodHelper;
+using Process = System.Diagnostics.Process;
 
 namespace Welnovel.Panel.Scheduler.Engines
 {

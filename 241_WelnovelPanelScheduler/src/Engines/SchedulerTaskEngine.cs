@@ -237,13 +237,13 @@ namespace Welnovel.Panel.Scheduler.Engines
             }
             finally
             {
-                // Stop is checked first, so a stopped run reports Stopped even if a sync point was
-                // missed; Failed needs an explicit true from the last ProcessTask.
+                // Stop is checked first, so a stopped run reports Interrupted even if a sync point was
+                // missed; Missed needs an explicit true from the last ProcessTask.
                 this._isBusy = false;
                 this._task.CurrentSyncPoint = null;
                 this._task.Status = this._stopPending
-                                        ? SchedulerTaskStatus.Stopped
-                                        : isMissed == true ? SchedulerTaskStatus.Failed : SchedulerTaskStatus.Finished;
+                                        ? SchedulerTaskStatus.Interrupted
+                                        : isMissed == true ? SchedulerTaskStatus.Missed : SchedulerTaskStatus.Finished;
                 // Finished is set before OnFinish, so handlers that wait on it are not blocked.
                 this._finished.Set();
                 this.RaiseOnFinish(this);

@@ -200,7 +200,7 @@ namespace Welnovel.Panel.Scheduler.Model
                 return;
             // When the method itself is a calibration curve and the sample is not, the method
             // chromatogram is added as its own calibration point.
-            if (chromatogramPackage.Chromatogram.Purpose == ChromatogramPurpose.CalibrationCurve && sampleInfo.Purpose != AnalysisChromatogramPurpose.CalibrationCurve)
+            if (chromatogramPackage.Chromatogram.Purpose == ChromatogramPurpose.Calibration && sampleInfo.Purpose != AnalysisChromatogramPurpose.Calibration)
                 chromatogramPackage.Chromatograms.Add(chromatogramPackage.Chromatogram.DeepClone());
             loadedCalibration = _scheduler.Scheduler.Calibrations[task, sampleInfo];
             currentCalibration = _scheduler.Scheduler.Calibrations[sampleInfo.Project, sampleInfo.Method, task.PeripheralSettings.StartChannel];
@@ -250,7 +250,7 @@ namespace Welnovel.Panel.Scheduler.Model
             // Zeroes both calculation sets on every peak, so results from earlier runs are not
             // carried into the new run's method.
             chromatogramPackage.Chromatogram.Channels.SelectMany(ch => ch.Peaks).ProcessAll(p => { p.Calculation.Area = 0; p.Calculation.Height = 0; p.Calculation.Concentration = 0; p.Calculation.AreaPercent=0; p.Calculation.HeightPercent=0; p.Calculation2.Area = 0; p.Calculation2.Height = 0; p.Calculation2.Concentration = 0; p.Calculation2.AreaPercent = 0; p.Calculation2.HeightPercent = 0; });
-            ChromatogramPackageSerializer.Serialize(chromatogramPackage, fileName, DataFormat.Xml, ChromatogramPackageDepth.Maximum, CompressionOption.Normal);
+            ChromatogramPackageSerializer.Serialize(chromatogramPackage, fileName, DataFormat.Xml, ChromatogramPackageDepth.FullPackage, CompressionOption.Normal);
             _fileNames[processor] = fileName;
             EventsLogger.Debug(this, "Подготовка метода -");
         }

@@ -23,6 +23,8 @@ using Welnovel.Panel.Session;
 
 
 
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
+
 namespace Welnovel.Panel.Scheduler.Model
 {
 

@@ -7,7 +7,7 @@ namespace Welnovel.Panel.Profile.Helpers
 {
 	public static class MethodSorter
 	{
-		public static IEnumerable<string> Sort(IEnumerable<string> source)
+		public static IEnumerable<string> Sort(this IEnumerable<string> source)
 		{
 			var result = source.ToList();
 			// Relative names sort before rooted paths, and case-insensitively within each group.

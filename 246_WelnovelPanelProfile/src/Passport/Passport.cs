@@ -2,6 +2,7 @@ using System;
 using System.Xml.Serialization;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Periphery.Common.Helpers;
 
 namespace Welnovel.Panel.Profile.Passport

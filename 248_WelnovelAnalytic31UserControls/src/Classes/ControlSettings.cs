@@ -17,6 +17,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 		ButtonUp,
 		ButtonContext,
 		MenuItem,
+		Property,
 	}
 
 	/// <summary>
@@ -379,7 +380,8 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls
 	public enum OverlayType
 	{
 		None,
-		Classic
+		Classic,
+		ImageClickReaction
 	}
 
 	/// <summary>

@@ -16,6 +16,11 @@ namespace Welnovel.Analytic31.UserControls.Classes
             definition.Width = new GridLength(width);
         }
 
+        public static void SetHeight(this RowDefinition definition, double height)
+        {
+            definition.Height = new GridLength(height);
+        }
+
         public static void SetLimit(this RowDefinition definition, double limit)
         {
             definition.MinHeight = limit;

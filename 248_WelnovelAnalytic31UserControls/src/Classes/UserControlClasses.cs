@@ -1136,7 +1136,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 			return func == null ? null : func(val);
 		}
 
-		public static void CopyToClipboard(UIElement visual, object info) {
+		public static void CopyToClipboard(UIElement visual, object info = null) {
 			Exception lastException = null;
 			// Up to three attempts: Clipboard.SetImage throws when another process holds the
 			// clipboard open, so a failure waits 123 ms and retries. Only the last failure is

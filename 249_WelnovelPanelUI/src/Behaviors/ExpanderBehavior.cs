@@ -16,6 +16,13 @@ namespace Welnovel.Panel.UI.Behaviors
         /// <summary>
         /// AllExpanded
         /// </summary>
-        AllExpanded
+        AllExpanded,
+        // Earlier names of the same behaviours, used by the parameter grids.
+        On = OnlyOneExpanded,
+        Off = None,
+        AsGroup = OnlyOneExpanded,
+        AsGrid = AllExpanded,
+        Static = AllExpanded,
+        Default = OnlyOneExpanded
     }
 }

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Welnovel.Panel.Analysing;
 using Welnovel.Panel.Profile;
+using Welnovel.Panel.UI.Common.Helpers;
 using Welnovel.Panel.UI.Pages;
 using Welnovel.ModBus.Slave.UI.Helpers;
 

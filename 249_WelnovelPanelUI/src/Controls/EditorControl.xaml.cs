@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.UI.Common;
 
 

@@ -295,7 +295,7 @@ namespace Welnovel.Panel.UI.Controls
                             .IndexOf(category);
                         // The undefined category is never offered as a filter, even when
                         // parameters report it.
-                        if (category == DeviceCategory.НеОпределен)
+                        if (category == DeviceCategory.Unknown)
                         {
                             Items[i].Visibility = Visibility.Collapsed;
                             continue;
@@ -321,9 +321,9 @@ namespace Welnovel.Panel.UI.Controls
                     }
 
                     // выбираем элемент, который видим и лучше остальных
-                    var selectedItem = Items.OfType<DeviceFilterElement>()
+                    DeviceElement selectedItem = Items.OfType<DeviceFilterElement>()
                         .FirstOrDefault(i => (i.Visibility == Visibility.Visible) &&
-                                             (i.Category == DeviceCategory.ФлюидныйМодуль));
+                                             (i.Category == DeviceCategory.Gas));
                     if (selectedItem == null)
                     {
                         // Falls back to the first visible element, which may be an external one,

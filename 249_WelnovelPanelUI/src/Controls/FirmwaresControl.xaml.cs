@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Welnovel.Converter.Logger;
 using Welnovel.Panel.Analysing;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Profile;

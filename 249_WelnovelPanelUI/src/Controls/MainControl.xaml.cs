@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Welnovel.Panel.Analysing;
-using Welnovel.Panel.Analysing.Chart;
 using Welnovel.Panel.Analysing.Helpers;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
@@ -24,7 +23,6 @@ using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Peripheral.Common.UI;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Helpers;
-using Welnovel.Panel.Periphery.Common.UI;
 using Welnovel.Panel.Periphery.Common.Ui.Helpers;
 using Welnovel.Panel.Periphery.Processor;
 using Welnovel.Panel.Plugin.Common;
@@ -37,6 +35,7 @@ using Welnovel.Panel.Scheduler.UI.Helpers;
 using Welnovel.Panel.Session;
 using Welnovel.Panel.TaskManager;
 using Welnovel.Panel.TaskManager.Helpers;
+using SampleInfoHelper = Welnovel.Panel.TaskManager.Helpers.SampleInfoHelper;
 using Welnovel.Panel.UI.Common;
 using Welnovel.Panel.UI.Common.Controls;
 using Welnovel.Panel.UI.Common.Helpers;
@@ -508,7 +507,7 @@ namespace Welnovel.Panel.UI.Controls
         private void GetAndSendPassword(ITrialSupport instrument)
         {
             // Blocks the calling thread until the confirmation has been queued on the UI thread.
-            Dispatcher.Invoke(new Action(() => ContentHostingService.Confirm(() => instrument.SetPassword(CheatPassword.TrialServerPassword()),
+            Dispatcher.Invoke(new Action(() => ContentHostingService.Confirm(Properties.Resources.MainControl_GetAndSendPassword_Ознакомительный_период_окончен__Введите_код_активации_, () => instrument.SendPassword(CheatPassword.TrialServerPassword()),
                                                                              ContentHostingService.Hide)));
         }
 

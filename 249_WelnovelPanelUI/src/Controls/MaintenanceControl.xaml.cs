@@ -53,7 +53,7 @@ namespace Welnovel.Panel.UI.Controls
             
             // The audit entry is written before the operation is handled, whichever kind it turns
             // out to be.
-            InstrumentAudit.Changed(Resources.ResetServiceOperation, operation.Description);
+            InstrumentAudit.Changed(Properties.Resources.ResetServiceOperation, operation.Description);
 
             var signalOp = operation as SignalMaintenanceOperation;
             var eventOp = operation as EventMaintenanceOperation;

@@ -42,9 +42,9 @@ namespace Welnovel.Panel.UI.Controls
             }
             switch ((QueueItemPhase)value)
             {
-                case QueueItemPhase.Processing:
+                case QueueItemPhase.Starting:
                     return this.ProcessingBrush;
-                case QueueItemPhase.Success:
+                case QueueItemPhase.Completed:
                     return this.SuccessBrush;
                 case QueueItemPhase.Canceled:
                     // Canceled steps share the faulted brush, so an interrupted step shows the

@@ -78,7 +78,7 @@ namespace Welnovel.Panel.UI.Controls
         {
             QueueExecutor.Instance.Cancel();
             DiagnosticsItem item = Items.LastOrDefault();
-            if (item != null && item.Phase == QueueItemPhase.Processing)
+            if (item != null && item.Phase == QueueItemPhase.Starting)
             {
                 item.Phase = QueueItemPhase.Canceled;
             }

@@ -283,7 +283,7 @@ namespace Welnovel.Panel.UI.Controls {
             // With no plugin found, a text naming the lookup key is shown in place of an editor.
             // An empty version is passed when the owner is not an IInstrument2.
             var element = (extEdit == null)
-                              ? new TextBlock { Text = String.Format(Resources.PanelDataGrid_WhereIsPluginEditor, key) }
+                              ? new TextBlock { Text = String.Format(Properties.Resources.PanelDataGrid_WhereIsPluginEditor, key) }
                               : extEdit.GetEditor(param, (owner == null) ? string.Empty : owner.Version) as FrameworkElement;
             if(element != null) {
                 // Detaching before attaching keeps a single handler if a plugin hands back the

@@ -11,7 +11,7 @@ namespace Welnovel.Panel.UI.Controls
     public class RemoveDeviceDummy : ChromatographDevice
     {
         public RemoveDeviceDummy()
-            : base(new Param("", 1, "", null, null)) { }
+            : base(new Param("", 1, "", (ParamInfo)null, null)) { }
         public override string FullName
         {
             get { return Resources.RemoveDeviceDummy_RemoveAll; }
@@ -23,7 +23,7 @@ namespace Welnovel.Panel.UI.Controls
     public class AddDeviceDummy : ChromatographDevice
     {
         public AddDeviceDummy()
-            : base(new Param("", 1, "", null, null)) { }
+            : base(new Param("", 1, "", (ParamInfo)null, null)) { }
         public override string FullName
         {
             get { return Resources.AddDeviceDummy_AddAll; }

@@ -5,7 +5,6 @@ using Welnovel.Panel.UI.Common.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Welnovel.Panel.SimplePM3.UI.Helpers;
 
 namespace Welnovel.Panel.UI.Controls
 {

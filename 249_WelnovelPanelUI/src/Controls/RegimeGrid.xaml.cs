@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Welnovel.Analytic31.UserControls.Behaviour.Expander;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.UI.Behaviors;
 

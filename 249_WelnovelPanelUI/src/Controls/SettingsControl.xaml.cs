@@ -7,7 +7,6 @@ using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Profile;
 using Welnovel.UI.Chart;
 using CheckBox = System.Windows.Controls.CheckBox;
-using PrecipitantType = Welnovel.Panel.Common.PrecipitantType;
 
 namespace Welnovel.Panel.UI.Controls
 {

@@ -4,11 +4,9 @@ using System.Threading;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
-using Welnovel.Analytic31.UserControls.VirtualCollections;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Profile;
-using Welnovel.Panel.UI.Common.Collections;
 using Welnovel.UI.Chart;
 
 namespace Welnovel.Panel.UI.Controls

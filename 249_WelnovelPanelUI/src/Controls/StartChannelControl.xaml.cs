@@ -9,7 +9,6 @@ using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Profile;
-using Welnovel.Panel.UI.Common.Extensions;
 using Welnovel.Panel.UI.Properties;
 using Welnovel.CommonSettingsLibrary;
 using Welnovel.Panel.UI.Common.Helpers;
@@ -161,7 +160,7 @@ namespace Welnovel.Panel.UI.Controls
 		{
 			EventsLogger.Info(this, String.Format("Нажали на кнопку СТОП Анализа по каналу {0}", ChannelIndex));
             // Stopping runs only after the confirmation is accepted. A refusal is just logged.
-            MessageHelper.Confirm(String.Format(Resources.StartChannelControl_StopCommandConfirmation, ChannelIndex), Ph.P(), () =>
+            MessageHelper.Confirm(String.Format(Properties.Resources.StartChannelControl_StopCommandConfirmation, ChannelIndex), Ph.P(), () =>
 			{
 				EventsLogger.Info(this, "Подтверждена остановка анализа на канале {0}", ChannelIndex);
 				if (ProfileManager.Instance.ActiveProfile == null) return;
@@ -193,7 +192,7 @@ namespace Welnovel.Panel.UI.Controls
 				{
 					// A launch message is shown before the session starts and cleared with an
 					// empty message afterwards.
-					MessageHelper.PopupMessage(String.Format(Resources.LaunchingAnalytic, s.Analytic), Ph.P(), 0xFF91CCEB);
+					MessageHelper.PopupMessage(String.Format(Properties.Resources.LaunchingAnalytic, s.Analytic), Ph.P(), 0xFF91CCEB);
 					ProfileManager.Instance.ActiveProfile.StartSession(s);
 					MessageHelper.PopupMessage(String.Empty, Ph.P(), 0xFFFF0000);
 				});
@@ -214,7 +213,7 @@ namespace Welnovel.Panel.UI.Controls
 				var s = session;
 				PanelThreadHelper.QueueUserWorkItem(() =>
 				{
-					MessageHelper.PopupMessage(String.Format(Resources.LaunchingAnalytic, s.Analytic), Ph.P(), 0xFF91CCEB);
+					MessageHelper.PopupMessage(String.Format(Properties.Resources.LaunchingAnalytic, s.Analytic), Ph.P(), 0xFF91CCEB);
 					ProfileManager.Instance.ActiveProfile.StartSession(s);
 					MessageHelper.PopupMessage(String.Empty, Ph.P(), 0xFFFF0000);
 				});

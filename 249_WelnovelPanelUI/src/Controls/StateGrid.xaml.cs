@@ -11,6 +11,7 @@ using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.UI.Behaviors;
 using Welnovel.Panel.UI.Common.Helpers;
+using Serializer = Welnovel.Panel.Common.Serializer;
 
 namespace Welnovel.Panel.UI.Controls
 {

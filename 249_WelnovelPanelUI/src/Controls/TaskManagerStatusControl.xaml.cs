@@ -74,7 +74,7 @@ namespace Welnovel.Panel.UI.Controls
 			var p = ps.PeripheryProcessor.Plugins.ToArray().FirstOrDefault();
 			if (p == null || p.AnalysesCount == 0)
 				return null;
-			return string.Format(Resources.TaskManagerStatusControl_GetStatus, tm.CurrentEvent.Name,
+			return string.Format(Properties.Resources.TaskManagerStatusControl_GetStatus, tm.CurrentEvent.Name,
 				p.CurrentAnalysis + 1, p.AnalysesCount);
 		}
 

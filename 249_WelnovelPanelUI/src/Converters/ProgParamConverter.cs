@@ -102,7 +102,7 @@ namespace Welnovel.Panel.UI.Converters
                 return Binding.DoNothing;
             // A fresh collection is built per conversion, so edits to it do not flow back to the
             // parameter.
-            return new ProgParams(param.Assigned.Cast<object>().ToArray(), info);
+            return new ProgParams(((System.Collections.IEnumerable)param.Assigned).Cast<object>().ToArray(), info);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

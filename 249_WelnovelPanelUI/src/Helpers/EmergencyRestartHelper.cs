@@ -17,7 +17,6 @@ using Welnovel.Panel.Scheduler.Engines;
 using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.TaskManager;
 using Welnovel.Panel.UI.Common;
-using Welnovel.Panel.UI.Common.Properties;
 using Welnovel.Panel.UI.Properties;
 
 namespace Welnovel.Panel.UI.Helpers
@@ -103,7 +102,7 @@ namespace Welnovel.Panel.UI.Helpers
             var eventWaaitHandles = new List<ManualResetEvent>();
 
             TaskManager.TaskManager[] tasks =
-                profile.TaskManagers.Where(tm => tm.State == TaskManagerState.Run).ToArray();
+                profile.TaskManagers.Where(tm => tm.State == TaskManagerState.Working).ToArray();
             if (tasks.Length == 0)
             {
                 return null;
@@ -134,7 +133,7 @@ namespace Welnovel.Panel.UI.Helpers
             EventsLogger.Info(ClassId, "Ожидаем завершения работы планировщика. -");
             // Manager ids still in Run state are returned so they can be restarted after the new
             // process starts or on cancel.
-            return profile.TaskManagers.Where(tm => tm.State == TaskManagerState.Run).ToArray().Select(tm => tm.Id.Id)
+            return profile.TaskManagers.Where(tm => tm.State == TaskManagerState.Working).ToArray().Select(tm => tm.Id.Id)
                 .ToList();
         }
 

@@ -121,6 +121,17 @@ namespace Welnovel.Panel.UI.Helpers
 		#region Properties
 
 		/// <summary>
+		/// Применить изменения; the page showing them binds it (ConfigPageExternalControl).
+		/// </summary>
+		public static readonly RoutedUICommand Apply = new RoutedUICommand(Resources.ConfigPageEx_Apply, "Apply", typeof(GlobalCommands));
+
+		/// <summary>
+		/// Удалить конфигурацию прибора; bound by ConfigPageExternalControl.
+		/// </summary>
+		public static readonly RoutedUICommand RemoveConfig = new RoutedUICommand(Resources.ConfigPageExternalControl_CommandRemoveConfig, "RemoveConfig", typeof(GlobalCommands));
+
+
+		/// <summary>
 		/// Переход к списку подключений.
 		/// </summary>
 		public static ICommand NavigateToConnections

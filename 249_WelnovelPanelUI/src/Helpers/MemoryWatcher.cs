@@ -27,7 +27,7 @@ namespace Welnovel.Panel.UI.Helpers
         {
             // The static constructor starts the thread, so any first use of the class, including
             // the empty Init, starts watching.
-            Thread = Common.Primitives.Helpers.PanelThreadHelper.StartThread(() => Work(null), MemoryWatcherId);
+            Thread = Welnovel.Panel.Common.Primitives.Helpers.PanelThreadHelper.StartThread(() => Work(null), MemoryWatcherId);
         }
 
         public  static void Init()

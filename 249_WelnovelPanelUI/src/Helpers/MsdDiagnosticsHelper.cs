@@ -37,7 +37,7 @@ namespace Welnovel.Panel.UI.Helpers
 
                 switch (phase)
                 {
-                    case QueueItemPhase.Begin:
+                    case QueueItemPhase.Starting:
                         // int.MinValue with no queue item marks the start of a whole run: the list
                         // is cleared and shown, and no percentage is computed.
                         if (number == int.MinValue && qi==null)
@@ -66,7 +66,7 @@ namespace Welnovel.Panel.UI.Helpers
                         ic.Phase = phase;
 
                         break;
-                    case QueueItemPhase.End:
+                    case QueueItemPhase.Completed:
                         UpdateItem(number, item as QueueItem, phase);
 
                         // Only the report tune step saves the tune, makes it the flash tune and
@@ -86,7 +86,7 @@ namespace Welnovel.Panel.UI.Helpers
                         }
 
                         break;
-                    case QueueItemPhase.End2:
+                    case QueueItemPhase.Faulted:
                         UpdateItem(number, item as QueueItem, phase);
 
                         break;

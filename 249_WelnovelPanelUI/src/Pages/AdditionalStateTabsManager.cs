@@ -5,6 +5,7 @@ namespace Welnovel.Panel.UI.Pages
 	using Welnovel.Converter.Logger;
 	using Welnovel.Panel.Common.Primitives.Helpers;
 	using Welnovel.Panel.UI.Common.Helpers;
+	using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 
 	public class AdditionalStateTabsManager : NotifyPropertyChanged
 	{

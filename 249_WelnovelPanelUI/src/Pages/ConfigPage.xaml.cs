@@ -9,7 +9,6 @@ using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.ColumnUtils;
 using Welnovel.Panel.Profile;
 using Welnovel.Panel.UI.Common.Helpers;
-using Welnovel.Panel.UI.Common.Interfaces;
 using Welnovel.Panel.UI.Controls;
 using Welnovel.Panel.UI.Helpers;
 using Welnovel.Panel.UI.Properties;
@@ -52,7 +51,7 @@ namespace Welnovel.Panel.UI.Pages
             {
                 return _deleteDeviceCommand ??
                        (_deleteDeviceCommand =
-                        new SimpleCommand(Resources.ConfigPageEx_DeleteDevice, CommandDeleteDeviceExecuted, CommandDeleteDeviceCanExecute));
+                        new SimpleCommand(Properties.Resources.ConfigPageEx_DeleteDevice, CommandDeleteDeviceExecuted, CommandDeleteDeviceCanExecute));
             }
         }
 
@@ -62,7 +61,7 @@ namespace Welnovel.Panel.UI.Pages
             {
                 return _saveColumnConfigCommand ??
                        (_saveColumnConfigCommand =
-                        new SimpleCommand(Resources.SaveColumnConfig, CommandSaveColumnConfigExecute, CommandSaveColumnConfigCanExecute));
+                        new SimpleCommand(Properties.Resources.SaveColumnConfig, CommandSaveColumnConfigExecute, CommandSaveColumnConfigCanExecute));
             }
         }
 

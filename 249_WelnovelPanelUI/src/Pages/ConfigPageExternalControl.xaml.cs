@@ -126,9 +126,9 @@ namespace Welnovel.Panel.UI.Pages
             if (saveConfigSupport == null) return;
             // The audit entry is written before the save, so it is recorded even if the save
             // throws.
-            InstrumentAudit.Added(Resources.ConfigPageExternalControl_ConfigSaved);
+            InstrumentAudit.Added(Properties.Resources.ConfigPageExternalControl_ConfigSaved);
             saveConfigSupport.SaveConfigToInstrument();
-            PopupMessageService.ShowMessage(Resources.ConfigPageExternalControl_ConfigSaved);
+            PopupMessageService.ShowMessage(Properties.Resources.ConfigPageExternalControl_ConfigSaved);
         }
 
         private void CommandRemoveConfigCanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -150,11 +150,11 @@ namespace Welnovel.Panel.UI.Pages
             // CanRemove is checked again because the state may change between CanExecute and
             // Execute.
             if (instrument == null || !instrument.CanRemove) return;
-            // Removal happens only after confirmation; No is the default answer and declining does
+            // Removal happens only after confirmation; declining does
             // nothing.
             MessageHelper.Confirm(
-                Resources.ConfigPageExternalControl_CommandRemoveConfig, Ph.P(),
-                instrument.RemoveConfig, () => { }, null, MessageBoxResult.No);
+                Properties.Resources.ConfigPageExternalControl_CommandRemoveConfig, Ph.P(),
+                instrument.RemoveConfig, () => { });
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Welnovel.Panel.UI.Pages
             // A new profile starts with the id of the SimplePM3 plugin and one empty session.
             var profile = new Profile.Profile
                               {
-                                  Id = new SimplePM3.Plugin().Id,
+                                  Id = SimplePM3.Plugin.Id,
                                   IsFirstLaunch = true
                               };
             profile.Sessions.Items.Add(new Session.Session());
@@ -144,7 +144,7 @@ namespace Welnovel.Panel.UI.Pages
 
         private void CommandSaveExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            StoreManager.StoreSettings(this);
+            StoreManager.StoreSettings(this, ProfileManager.Instance.ActiveProfile);
         }
 
         private Profile.Profile GetProfile()

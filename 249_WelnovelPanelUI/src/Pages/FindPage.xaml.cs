@@ -123,10 +123,10 @@ namespace Welnovel.Panel.UI.Pages
                 return _externalControl ??
                     (_externalControl = new FindPageExternalControl
                     {
-                        CommandOk = new SimpleCommand(Resources.FindPage_Apply, CommandOkExecuted, CommandOkCanExecute, false),
-                        CommandCancel = new SimpleCommand(Resources.FindPage_Cancel, CommandCancelExecuted, CommandCancelCanExecute, false),
-                        CommandRefresh = new SimpleCommand(Resources.FindPage_Refresh, CommandRefreshExecuted, CommandRefreshCanExecute, false),
-                        CommandDeselectAll = new SimpleCommand(Resources.FindPage_UnCheck, CommmandDeselectAllExecuted, null, false)
+                        CommandOk = new SimpleCommand(Properties.Resources.FindPage_Apply, CommandOkExecuted, CommandOkCanExecute, false),
+                        CommandCancel = new SimpleCommand(Properties.Resources.FindPage_Cancel, CommandCancelExecuted, CommandCancelCanExecute, false),
+                        CommandRefresh = new SimpleCommand(Properties.Resources.FindPage_Refresh, CommandRefreshExecuted, CommandRefreshCanExecute, false),
+                        CommandDeselectAll = new SimpleCommand(Properties.Resources.FindPage_UnCheck, CommmandDeselectAllExecuted, null, false)
                     });
             }
         }

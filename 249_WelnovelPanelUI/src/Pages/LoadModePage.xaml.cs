@@ -7,13 +7,11 @@ using System.Windows.Media.Animation;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Profile;
-using Welnovel.Panel.UI.Commands;
 using Welnovel.Panel.UI.Controls;
 using Welnovel.Panel.UI.Helpers;
 using System.IO;
 using Welnovel.Converter.Logger;
 using Welnovel.Panel.Common.Primitives.Helpers;
-using Cmd = Welnovel.Panel.Common.Primitives.Commands;
 
 namespace Welnovel.Panel.UI.Pages
 {

@@ -235,7 +235,7 @@ namespace Welnovel.Panel.UI.Pages
 			var prm = e.Item as Param;
 			// Accepts only programming parameters with ProgInfo, leaving out those whose device id
 			// is "C".
-			e.Accepted = prm != null && prm.Info is ProgInfo && prm.Info.Category == DeviceCategory.Programming && prm.Id.DeviceId != "C";
+			e.Accepted = prm != null && prm.Info is ProgInfo && prm.Info.Device.Category == DeviceCategory.Programming && prm.Id.DeviceId != "C";
 		}
 
 		private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)

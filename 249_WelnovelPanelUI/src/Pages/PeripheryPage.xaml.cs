@@ -15,12 +15,12 @@ namespace Welnovel.Panel.UI.Pages
     using Welnovel.Panel.Common.Primitives;
     using Welnovel.Panel.Common.Primitives.Helpers;
     using Welnovel.Panel.Periphery.Common;
+    using Welnovel.Panel.Periphery.Common.Ui;
     using Welnovel.Panel.Periphery.Common.Ui.Helpers;
     using Welnovel.Panel.Profile;
     using Welnovel.Panel.TaskManager;
     using Welnovel.Panel.UI.Common;
     using Welnovel.Panel.UI.Common.Helpers;
-    using Welnovel.Panel.UI.Common.Helpers.Extensions;
     using Welnovel.Panel.UI.Controls;
     using Welnovel.Panel.UI.Properties;
 
@@ -404,7 +404,7 @@ namespace Welnovel.Panel.UI.Pages
             // when the page loaded is restored.
             if (Settings.Default.InformSequenceChanged && this._initialState != TaskManager.Serialize())
             {
-                ContentHostingService.Confirm(Resources.SequenceChangedSave, () => { }, () => TaskManager.Restore(_initialState), null);
+                ContentHostingService.Confirm(Properties.Resources.SequenceChangedSave, () => { }, () => TaskManager.Restore(_initialState), null);
             }
         }
         /// <summary>
@@ -422,14 +422,14 @@ namespace Welnovel.Panel.UI.Pages
                 // If no event is active, the events list is opened so the operator can enable one.
                 if (TaskManager.Events.All(e => !e.IsActive))
                 {
-                    ContentHostingService.ShowMessage(Resources.PeripheryPageEx_NoActiveSeries, null);
+                    ContentHostingService.ShowMessage(Properties.Resources.PeripheryPageEx_NoActiveSeries, null);
                     IsEventsVisible = true;
                     return;
                 }
 
                 if (!TaskManager.CanExecute())
                 {
-                    ContentHostingService.ShowMessage(Resources.PeripheryPageEx_WrongSettings, null);
+                    ContentHostingService.ShowMessage(Properties.Resources.PeripheryPageEx_WrongSettings, null);
                     return;
                 }
 
@@ -438,7 +438,7 @@ namespace Welnovel.Panel.UI.Pages
                 if (!IsAllAnalysesHasChannels(TaskManager))
                 {
                     ContentHostingService.Confirm(
-                        Resources.PeripheryPageEx_SequenceContainsAnalysesWithoutChannels, 
+                        Properties.Resources.PeripheryPageEx_SequenceContainsAnalysesWithoutChannels, 
                         StartSequence, 
                         null, 
                         null);
@@ -451,7 +451,7 @@ namespace Welnovel.Panel.UI.Pages
             // back to the snapshot and does not start.
             if (Settings.Default.InformSequenceChanged && _initialState != TaskManager.Serialize())
             {
-                ContentHostingService.Confirm(Resources.SequenceChanged, checkAndStart, () => TaskManager.Restore(_initialState), null);
+                ContentHostingService.Confirm(Properties.Resources.SequenceChanged, checkAndStart, () => TaskManager.Restore(_initialState), null);
             }
             else
             {
@@ -480,7 +480,7 @@ namespace Welnovel.Panel.UI.Pages
             if (TaskManager.Instrument.Stage.Any(s => s == InstrumentStage.LastCycleEndedWithoutAnalysisEnd))
             {
                 ContentHostingService.Confirm(
-                    Resources.PeripheryPageExternalControl_CommandStartSequencesExecuted, 
+                    Properties.Resources.PeripheryPageExternalControl_CommandStartSequencesExecuted, 
                     () =>
                         {
                             TaskManager.WaitForAnalysisFinished = true;

@@ -86,7 +86,7 @@ namespace Welnovel.Panel.UI.Pages {
             e.CanExecute = 
                 taskManager != null
                 && taskManager.Events.Count > 1
-                && !taskManager.Events.Any(ev => ev.IsSelected && ev.Status == EventStatus.InProgress);
+                && !taskManager.Events.Any(ev => ev.IsSelected && ev.Status == EventStatus.Processing);
         }
 
         private void CommandRemoveExecuted(object sender, ExecutedRoutedEventArgs e) {
@@ -97,7 +97,7 @@ namespace Welnovel.Panel.UI.Pages {
 
             // Исключить в особенности выполняющиеся задачи
             foreach (var ev in taskManager.Events
-                .Where(ev => ev.IsSelected && ev.Status != EventStatus.InProgress)
+                .Where(ev => ev.IsSelected && ev.Status != EventStatus.Processing)
                 .ToArray()) {
                 taskManager.Events.Remove(ev);
             }
@@ -145,8 +145,11 @@ namespace Welnovel.Panel.UI.Pages {
                         // The instrument stop runs on a worker thread to keep the UI responsive
                         // while the hardware stops.
                         PanelThreadHelper.QueueUserWorkItem(() => {
-                            // ReSharper disable once PossibleNullReferenceException
-                            ((IMultipleStartInstrument)taskManager.Instrument).Stop();
+                            // Every start channel in analysis is stopped (channels are numbered from 1).
+                            var instrument = (IMultipleStartInstrument)taskManager.Instrument;
+                            for (var channel = 1; channel <= instrument.StartChannelsCount; channel++)
+                                if (taskManager.Instrument.Stage[channel - 1] == InstrumentStage.AnalysisInProgress)
+                                    instrument.Stop(channel);
                         });
                     });
                 }

@@ -101,7 +101,7 @@ namespace Welnovel.Panel.UI.Pages
                 var fileName = ModeMethodSelector.MethodPath;
                 // A missing file yields an empty package, and the file is created on save.
                 ChromatogramPackage package = File.Exists(fileName) ?
-                       ChromatogramPackageSerializer.Deserialize(fileName, ChromatogramPackageDepth.Full)
+                       ChromatogramPackageSerializer.Deserialize(fileName, ChromatogramPackageDepth.FullPackage)
                             : new ChromatogramPackage();
 
                 package.Chromatogram.Provider = fileName;
@@ -209,7 +209,7 @@ namespace Welnovel.Panel.UI.Pages
                     ch.IsPermanent = true;
                 }
                 EventsLogger.Info(this, "SaveMethodToFile profile.Instrument.GetModeXml +");
-                package.Chromatogram.InstrumentXml = profile.Instrument.GetModeXml();
+                package.Chromatogram.InstrumentXml = profile.Instrument.GetModeXml(ModeType.Method);
                 EventsLogger.Info(this, "SaveMethodToFile profile.Instrument.GetModeXml -");
                 EventsLogger.Info(this, "SaveMethodToFile profile.Instrument.GetModeText +");
                 package.Chromatogram.Instrument = profile.Instrument.GetModeText;

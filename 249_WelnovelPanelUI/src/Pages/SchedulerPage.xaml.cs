@@ -77,7 +77,7 @@ namespace Welnovel.Panel.UI.Pages
 
 		#region Конструкторы
 
-		private static SchedulerPage _instance;
+		internal static SchedulerPage _instance;
 		private SchedulerPage()
 		{
 			InitializeComponent();

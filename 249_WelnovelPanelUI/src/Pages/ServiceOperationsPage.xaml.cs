@@ -15,7 +15,7 @@ namespace Welnovel.Panel.UI.Pages
     {
 	    #region Конструкторы
 
-		private static ServiceOperationsPage _instance;
+		internal static ServiceOperationsPage _instance;
 		private ServiceOperationsPage()
 		{
 			InitializeComponent();

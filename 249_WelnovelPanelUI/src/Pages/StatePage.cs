@@ -13,6 +13,7 @@ namespace Welnovel.Panel.UI.Pages
     using Welnovel.Panel.Common.Primitives.Helpers;
     using Welnovel.Panel.Profile;
     using Welnovel.Panel.UI.Common.Helpers;
+    using ChangeTracker = Welnovel.Panel.UI.Common.Helpers.ChangeTracker;
     using Welnovel.Panel.UI.Controls;
     using Welnovel.Panel.UI.Helpers;
 

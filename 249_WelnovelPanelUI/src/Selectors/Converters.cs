@@ -13,7 +13,7 @@ namespace Welnovel.Panel.UI.Selectors
     /// Ignores the bound value and returns whether the current account has Configuration
     /// permission.
     /// </summary>
-    class ConfigPremissionConverter : ConverterBase<ConfigPermissionConverter>
+    class ConfigPremissionConverter : ConverterBase<ConfigPremissionConverter>
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -124,6 +124,12 @@ namespace FastReport
         public string Tag { get; set; }
         public string BaseName { get { return GetType().Name; } }
 
+        /// <summary>The object's editor is part of the designer, which the stand-in does not have: nothing is edited.</summary>
+        public virtual bool InvokeEditor()
+        {
+            return false;
+        }
+
         [Browsable(false)]
         public Base Parent
         {

@@ -2,13 +2,12 @@ using System.Windows;
 using System.Windows.Controls;
 using Welnovel.A4MSD.Data;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Utils;
+using static Welnovel.Analytic31.CommonClasses.Utils;
 using Welnovel.Analytic31.UserControls;
 using Welnovel.Analytic31.UserControls.Classes;
 using Welnovel.Chromatogram.FReport.Process;
 using Welnovel.Chromatogram.FReport.Process.UI;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.SmartReport.Process.Model;
 using Welnovel.Chromatogram.SmartReport.Process.UI;
 
 namespace Welnovel.Analytic31.ViewModel.UserControls.SmartReport
@@ -47,7 +46,7 @@ namespace Welnovel.Analytic31.ViewModel.UserControls.SmartReport
       IAnalytic31View view = View;
       if (view == null || view.ChromatogramPackage == null)
       {
-        var tb = UserControlClasses.CreateTextBlock(Properties.Resources.SmartReport_ShowReport_Для_отображения_настроек_отчёта_сначала_откройте_хроматограмму, ControlType.QTextBlock);
+        var tb = UserControlClasses.CreateTextBlock(Properties.Resources.SmartReport_ShowReport_Для_отображения_настроек_отчёта_сначала_откройте_хроматограмму, ControlType.MenuItem);
         tb.VerticalAlignment = System.Windows.VerticalAlignment.Top;
         contentControl.Content = tb;
         return;

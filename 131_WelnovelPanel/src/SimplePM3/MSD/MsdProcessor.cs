@@ -32,6 +32,7 @@ using Welnovel.Panel.MsdProcessor.MSD;
 using Welnovel.Panel.MsdProcessor.Properties;
 using Welnovel.Panel.Plugin.Common;
 using MsdDevice = Welnovel.Msd.Communication.Msd;
+using Param = Welnovel.Panel.Common.Param;
 
 namespace Welnovel.Panel.SimplePM3.MSD
 {

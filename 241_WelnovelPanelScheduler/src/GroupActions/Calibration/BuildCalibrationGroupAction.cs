@@ -242,7 +242,7 @@ namespace Welnovel.Panel.Scheduler.GroupActions.Calibration
 			}
 			ChromatogramPackage package = MethodHelper.GetPackage(text);
 			string text2 = CreateFileName(sampleInfo);
-			ChromatogramPackageSerializer.Serialize(package, text2, DataFormat.Xml, ChromatogramPackageDepth.Hndx, CompressionOption.Normal);
+			ChromatogramPackageSerializer.Serialize(package, text2, DataFormat.Xml, ChromatogramPackageDepth.FullPackage, CompressionOption.Normal);
 			return text2;
 		}
 

@@ -147,8 +147,8 @@ namespace Welnovel.Panel.Scheduler.SingleActions.RetentionTimeLock
 			ChromatogramPackageSerializer.Serialize(
 				_methodPack,
 				_tempMethodFileName,
-				DataFormat.Default,
-				ChromatogramPackageDepth.Chromatogram | ChromatogramPackageDepth.TimeScheduleAndModeWithoutUnitConverters | ChromatogramPackageDepth.ChromatogramData,
+				DataFormat.Auto,
+				ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties,
 				System.IO.Packaging.CompressionOption.Normal);
 		}
 

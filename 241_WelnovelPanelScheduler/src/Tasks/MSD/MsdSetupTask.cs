@@ -13,6 +13,8 @@ using Welnovel.Msd.AutoTune.Tests;
 using Welnovel.Msd.AutoTune.Tunes;
 using Welnovel.Msd.Communication;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.InterCom;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Scheduler.Engines;
@@ -420,7 +422,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.MSD
                     return true;
                 }
 
-                Msd msd;
+                Welnovel.Msd.Communication.Msd msd;
 
                 // Подождем 5 секунд
                 for (int i = 5; i > 0; i--)
@@ -444,7 +446,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.MSD
                 queueExecutor.OnProgress -= OnProgress;
                 queueExecutor.OnProgress += OnProgress;
 
-                msd = msdSupport.MsdProcessor.Msd as Msd;
+                msd = msdSupport.MsdProcessor.Msd as Welnovel.Msd.Communication.Msd;
 
                 if (msd == null)
                 {
@@ -522,7 +524,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.MSD
                     }
                 }
 
-                if (errors.Length > 0 && TroubleAction == TroubleAction.StopScheduler)
+                if (errors.Length > 0 && TroubleAction == TroubleAction.StopSequence)
                 {
                     EventsLogger.Info(this, "Останавливаем планировщик");
                     // The scheduler is stopped only when an item failed and the trouble action
@@ -599,11 +601,11 @@ namespace Welnovel.Panel.Scheduler.Tasks.MSD
                     break;
 
                 default:
-                    // The default case sits above Progress, but C# matches switch labels by value,
-                    // so Progress still reaches its own case.
+                    // The default case sits above Starting, but C# matches switch labels by value,
+                    // so Starting still reaches its own case.
                     throw new ArgumentOutOfRangeException("phase", phase, null);
 
-                case QueueItemPhase.Progress:
+                case QueueItemPhase.Starting:
 
                     break;
             }

@@ -8,7 +8,7 @@ namespace Welnovel.Panel.UI.Mnemo.Devices
     /// Interaction logic for TcdDeviceControl.xaml
     /// </summary>
     [Export(typeof(IMnemoDevice))]
-    public partial class TcdDeviceControl : UserControl, IMnemoDevice
+    public partial class TcdDeviceControl : UserControl, IMnemoDevice, IMnemoDeviceControl
     {
         public TcdDeviceControl()
         {

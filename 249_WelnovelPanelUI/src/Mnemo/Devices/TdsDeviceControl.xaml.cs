@@ -8,7 +8,7 @@ namespace Welnovel.Panel.UI.Mnemo.Devices
     /// Interaction logic for TdsDeviceControl.xaml
     /// </summary>
     [Export(typeof(IMnemoDevice))]
-    public partial class TdsDeviceControl : UserControl, IMnemoDevice
+    public partial class TdsDeviceControl : UserControl, IMnemoDevice, IMnemoDeviceControl
     {
         public TdsDeviceControl()
         {

@@ -8,7 +8,7 @@ namespace Welnovel.Panel.UI.Mnemo.Devices
     /// Interaction logic for VDeviceControl.xaml
     /// </summary>
     [Export(typeof(IMnemoDevice))]
-    public partial class VDeviceControl : UserControl, IMnemoDevice
+    public partial class VDeviceControl : UserControl, IMnemoDevice, IMnemoDeviceControl
     {
         public VDeviceControl()
         {

@@ -15,6 +15,8 @@ using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
 using Welnovel.ReportHelper;
 using ConsoleResult = Welnovel.Analytic31.CommonClasses.ConsoleResult;
+using Process = System.Diagnostics.Process;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Analytic31.Combine
 {
@@ -91,7 +93,7 @@ namespace Welnovel.Analytic31.Combine
         public override PlanerResult PlannerCalc(BaseSettings settings, CalculationObject param)
         {
             // Starts as Fail, so any early return reports failure.
-            PlanerResult plannerResult = new PlanerResult {PlanResult = ConsoleResult.Fail};
+            PlanerResult plannerResult = new PlanerResult {PlanResult = ConsoleResult.Exception};
 
             var path = (Common.GetValue(settings, "SettingsPath") as string) ?? string.Empty;
             // IsStream is static and is only ever set to true here, so once a Stream.xml path has
@@ -120,11 +122,11 @@ namespace Welnovel.Analytic31.Combine
                 var info = ((SelectionInfo) Settings).GroupsInfo[0];
                 var group = info.Chromatograms.FirstOrDefault();
                 var store = Common.CreateStore(group);
-                package = AddChromatogramToPackage(LoadChromatograms(param, store, info, LoadOptions.Default).Chromatograms);
+                package = AddChromatogramToPackage(LoadChromatograms(param, store, info, LoadOptions.Full).Chromatograms);
             }
             Utils.FillComponents(package);
             foreach (var chromatogram in package.AllChromatograms)
-                chromatogram.Purpose = ChromatogramPurpose.Default;
+                chromatogram.Purpose = ChromatogramPurpose.Analysis;
             var options = Common.GetValue(settings, "Project") as string;
             // The project falls back to the first group of the settings argument, which must then
             // be a SelectionInfo or the cast throws.
@@ -263,9 +265,9 @@ namespace Welnovel.Analytic31.Combine
             // FirstOrDefault on key-value pairs gives a default pair whose Value is null, which
             // falls through to Success.
             var result = data.Results.FirstOrDefault(r => r.Key == "Gost31371_7_2020");
-            if (!(result.Value is Gost31371Result gostResult)) return ConsoleResult.Success;
+            if (!(result.Value is Gost31371Result gostResult)) return ConsoleResult.Ok;
 
-            return gostResult.IsCalibrationAcceptable ? ConsoleResult.Success : ConsoleResult.Warning;
+            return gostResult.IsCalibrationAcceptable ? ConsoleResult.Ok : ConsoleResult.BadChroms;
         }
 
         private static bool CheckLicense(CombineSettings settings)

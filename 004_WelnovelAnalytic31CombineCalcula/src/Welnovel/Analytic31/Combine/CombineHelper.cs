@@ -21,7 +21,6 @@ using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Reference;
 using Welnovel.Reference.Dialog;
-using Welnovel.Reference.Helpers;
 using Welnovel.ReportHelper;
 using OfficeOpenXml;
 using Process = System.Diagnostics.Process;
@@ -824,7 +823,7 @@ namespace Welnovel.Analytic31.Combine
                 var chromatFiles = Directory.GetFiles(tmpDir, "*.chrx");
                 foreach (var chromatFile in chromatFiles)
                 {
-                    var package = ChromatogramPackageSerializer.Deserialize(chromatFile, ChromatogramPackageDepth.WithAllAnalyseResults);
+                    var package = ChromatogramPackageSerializer.Deserialize(chromatFile, ChromatogramPackageDepth.FullPackage);
                     // Non-analysis chromatograms are named "#<number>" so they do not clash with
                     // analysis sheets of the same number. A sheet that already exists is reused.
                     var wsName = package.Chromatogram.Purpose == ChromatogramPurpose.Analysis ?
@@ -1752,7 +1751,7 @@ namespace Welnovel.Analytic31.Combine
             }
             foreach (var note in notes)
             {
-                section.Messages.AddCellError(note.Value);
+                section.Messages.AddCellError(note.Value?.ToString());
             }
 
             if((notes.Length > 0) & isConclusion) { section.Messages.AddCellError(Properties.Resources.CommonCalculationIncorrect); }

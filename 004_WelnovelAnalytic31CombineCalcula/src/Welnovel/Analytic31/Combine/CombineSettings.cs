@@ -8,8 +8,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Reflection;
 using Welnovel.Chromatogram.Model;
-using Welnovel.Chromatogram.Model.Checkup;
-using Welnovel.Chromatogram.Model.Quantitation;
 using Welnovel.Chromatogram.Quantitation.Process;
 using Welnovel.Controls.Common;
 

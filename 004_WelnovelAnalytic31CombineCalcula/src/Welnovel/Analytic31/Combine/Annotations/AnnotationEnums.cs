@@ -53,3 +53,26 @@ namespace Welnovel.Analytic31.Combine.Annotations
 		WithMembers = Itself | Members
 	}
 }
+
+namespace Welnovel.Analytic31.Combine.Annotations
+{
+	using System;
+
+	/// <summary>
+	/// Помечает метод, вызывающий событие PropertyChanged (для анализаторов кода).
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+	{
+		public NotifyPropertyChangedInvocatorAttribute()
+		{
+		}
+
+		public NotifyPropertyChangedInvocatorAttribute(string parameterName)
+		{
+			ParameterName = parameterName;
+		}
+
+		public string ParameterName { get; private set; }
+	}
+}

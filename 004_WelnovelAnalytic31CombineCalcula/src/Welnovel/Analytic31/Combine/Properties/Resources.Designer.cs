@@ -1361,5 +1361,15 @@ namespace Welnovel.Analytic31.Combine.Properties {
                 return ResourceManager.GetString("CommonCalculation", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[] (gzip-packed SQL script creating the natural-gas history database).
+        /// </summary>
+        public static byte[] StreamBaseScript {
+            get {
+                object obj = ResourceManager.GetObject("StreamBaseScript", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
     }
 }

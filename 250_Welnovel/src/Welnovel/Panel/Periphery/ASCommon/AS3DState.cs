@@ -20,6 +20,10 @@ namespace Welnovel.Panel.Periphery.ASCommon {
         /// </summary>
         Injection = 5,
         /// <summary>
+        /// Ожидание нового состояния (двойной ввод).
+        /// </summary>
+        WaitOnNewState = 6,
+        /// <summary>
         /// Цикл завершён.
         /// </summary>
         CycleComplite = 7

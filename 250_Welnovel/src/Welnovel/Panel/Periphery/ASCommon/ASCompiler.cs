@@ -202,6 +202,26 @@ namespace Welnovel.Panel.Periphery.ASCommon
             AddText("Конец цикла ({0}) Количество={1}", (byte)Command.Cycle, count);
         }
 
+        private readonly System.Collections.Generic.Stack<Tuple<long, int>> _loops = new System.Collections.Generic.Stack<Tuple<long, int>>();
+
+        public void Loop(int count)
+        {
+            // The loop body runs once before the Cycle command jumps back count - 1 times.
+            _loops.Push(Tuple.Create(CompiledStream.Position, count));
+            AddText("Цикл");
+        }
+
+        public void EndLoop()
+        {
+            var loop = _loops.Pop();
+            if (loop.Item2 > 1)
+                Cycle((byte)(loop.Item2 - 1), loop.Item1);
+        }
+
+        // The classic machine has no timers.
+        public void StartTimer(byte num, double time) { throw new NotSupportedException(); }
+        public void WaitEndTimer(byte num) { throw new NotSupportedException(); }
+
         public void StartGC(int startChannel)
         {
             _stream.WriteByte((byte)Command.GCStart);

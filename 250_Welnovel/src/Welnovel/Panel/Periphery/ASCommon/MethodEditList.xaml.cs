@@ -135,7 +135,7 @@ namespace Welnovel.Panel.Periphery.ASCommon
 
             _visibleBindingEx = new MultiBinding
                 {
-                    Converter = new BoolToVisibilityEx()
+                    Converter = new BoolToVisibility()
                 };
             _visibleBindingEx.Bindings.Add(new Binding("IsEnabled"));
             _visibleBindingEx.Bindings.Add(new Binding("IsVisible"));

@@ -1,3 +1,5 @@
+using PropertyChangedExEventArgs = Welnovel.Panel.Periphery.Common.PropertyChangedEventArgsEx;
+
 namespace Welnovel.Panel.Periphery.ASCommon {
     /// <summary>
     /// Делегат обработкчика события изменения свойств c девиантным классом аргументов.

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Collections;
 using System.Windows.Controls;
-using Welnovel.Common.Controls;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization;
 

@@ -1,0 +1,8 @@
+// Combine.Base and CommonClasses (046) both hold a CalculationSettings; the Combine files mean the
+// settings of a Combine section. The Model and Reference helper namespaces repeat some classes.
+global using CalculationSettings = Welnovel.Analytic31.Combine.Base.CalculationSettings;
+global using LinearChange = Welnovel.Chromatogram.Model.Helpers.LinearChange;
+global using Extrapolation = Welnovel.Chromatogram.Model.Helpers.Extrapolation;
+global using Extras = Welnovel.Chromatogram.Model.Extras;
+global using PeakWrapper = Welnovel.Analytic31.Combine.Base.PeakWrapper;
+global using Extra = Welnovel.Chromatogram.Model.Extra;

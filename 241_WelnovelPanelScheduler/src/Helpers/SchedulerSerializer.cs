@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+using Welnovel.Panel.Plugin.Common;
+using Welnovel.Panel.Scheduler.Model;
+
+namespace Welnovel.Panel.Scheduler.Helpers
+{
+    /// <summary>
+    /// XML-сериализация планировщика и его элементов. Задачи, групповые и одиночные действия - плагины,
+    /// поэтому их типы (из сборок, загруженных менеджерами плагинов, и из этой сборки) передаются сериализатору.
+    /// </summary>
+    public static class SchedulerSerializer
+    {
+        private static readonly ConcurrentDictionary<Type, XmlSerializer> Serializers = new ConcurrentDictionary<Type, XmlSerializer>();
+
+        private static XmlSerializer GetSerializer(Type type)
+        {
+            return Serializers.GetOrAdd(type, t => new XmlSerializer(t, GetElementTypes()));
+        }
+
+        private static Type[] GetElementTypes()
+        {
+            // Loads the plugin assemblies into the shared cache.
+            var tasks = TaskPluginManager.Instance;
+            var groupActions = GroupActionsPluginManager.Instance;
+            return AssemblyCache.Assemblies.Values.SelectMany(b => b.Types)
+                .Concat(typeof(SchedulerSerializer).Assembly.GetExportedTypes())
+                .Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition &&
+                            (typeof(SchedulerTask).IsAssignableFrom(t) ||
+                             typeof(SchedulerGroupAction).IsAssignableFrom(t) ||
+                             typeof(SchedulerSingleAction).IsAssignableFrom(t)))
+                .Distinct()
+                .ToArray();
+        }
+
+        public static string Serialize(object source)
+        {
+            var builder = new StringBuilder();
+            using (var writer = new StringWriter(builder))
+            {
+                GetSerializer(source.GetType()).Serialize(writer, source);
+            }
+            return builder.ToString();
+        }
+
+        public static void Serialize(object source, Stream stream)
+        {
+            GetSerializer(source.GetType()).Serialize(stream, source);
+        }
+
+        public static void Serialize(object source, string fileName)
+        {
+            using (var stream = File.Create(fileName))
+            {
+                Serialize(source, stream);
+            }
+        }
+
+        /// <summary>
+        /// Объект из XML-строки; пустая строка дает новый объект.
+        /// </summary>
+        public static T Deserialize<T>(string source)
+        {
+            if (string.IsNullOrEmpty(source))
+                return typeof(T).IsAbstract ? default(T) : Activator.CreateInstance<T>();
+            using (var reader = new StringReader(source))
+            {
+                return (T)GetSerializer(typeof(T)).Deserialize(reader);
+            }
+        }
+
+        /// <summary>
+        /// Объект из XML-файла.
+        /// </summary>
+        public static T DeserializeF<T>(string fileName)
+        {
+            using (var stream = File.OpenRead(fileName))
+            {
+                return (T)GetSerializer(typeof(T)).Deserialize(stream);
+            }
+        }
+    }
+}

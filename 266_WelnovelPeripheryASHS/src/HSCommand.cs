@@ -1,0 +1,33 @@
+namespace Welnovel.Periphery.ASHS
+{
+    /// <summary>
+    /// Команды последовательности парофазного дозатора (HSElement.Command); HSConnection.Send
+    /// переводит их в байт-код, Timer и WaitTimer выполняются на стороне программы.
+    /// </summary>
+    public enum HSCommand
+    {
+        MoveToVial,
+        MoveToIncubator,
+        MoveToEvaporator,
+        MoveVialToIncubator,
+        MoveIncubatorToVial,
+        MoveCarret,
+        MovePiston,
+        Valve,
+        Temperature,
+        Shaker,
+        EnterProbe,
+        Timer,
+        WaitTimer,
+        WorkflowInfo,
+        CarretByDepth,
+        MovePistonByVolume,
+        MoveBarcode,
+        MoveVialToSampler,
+        EnterVial,
+        ExitVial,
+        TimerStart,
+        MovePltAsp,
+        MoveX
+    }
+}

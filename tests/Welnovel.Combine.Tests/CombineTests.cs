@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Linq;
+using Welnovel.Analytic31.Combine;
+using Welnovel.Analytic31.Combine.Base;
+using Welnovel.Analytic31.Combine.Calculations;
+using Welnovel.Analytic31.CommonClasses;
+using Welnovel.Chromatogram.Model;
+using Welnovel.Chromatogram.Model.Helpers;
+using Xunit;
+
+namespace Welnovel.Combine.Tests
+{
+    /// <summary>A temporary data root with a project folder; removed with the report files Combine writes.</summary>
+    public sealed class CombineFolder : IDisposable
+    {
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "combine-" + Guid.NewGuid().ToString("N"));
+
+        public CombineFolder()
+        {
+            Directory.CreateDirectory(Project);
+            Analytic3DataPath.TmpRoot = Root;
+        }
+
+        public string Project => Path.Combine(Root, "Projects", "Gas");
+
+        /// <summary>A natural-gas chromatogram of the project with its calculated concentrations.</summary>
+        public Welnovel.Chromatogram.Model.Chromatogram Gas(int number, params Tuple<string, double>[] concentrations)
+        {
+            var channel = new Channel { Name = "TCD", IsIntegrable = true };
+            foreach (var c in concentrations)
+            {
+                var peak = new Peak { Name = c.Item1, Points = new PeakPoints() };
+                peak.Calculation.Area = c.Item2 * 10;
+                peak.Calculation.Concentration = new DeltaValue { Value = c.Item2, Delta = c.Item2 / 100 };
+                channel.Peaks.Add(peak);
+            }
+            var chromatogram = new Welnovel.Chromatogram.Model.Chromatogram { Name = "Gas", Number = number, Provider = Path.Combine(Project, ".chromatograms", number + ".chrx"), AnalyseDate = new DateTime(2026, 1, number) };
+            chromatogram.Channels.Add(channel);
+            return chromatogram;
+        }
+
+        public void Dispose()
+        {
+            Analytic3DataPath.TmpRoot = null;
+            if (Directory.Exists(Root)) Directory.Delete(Root, true);
+            foreach (var file in new[] { ReportEngine.TempFileHtml, Path.ChangeExtension(ReportEngine.TempFileHtml, ".xml") }.Where(File.Exists))
+                File.Delete(file);
+        }
+    }
+
+    /// <summary>
+    /// Combine settings carrying the package and the project as the host hands them on with a run
+    /// (157 CombineStream's settings add a settings file, whose loading shows WPF message boxes).
+    /// </summary>
+    public class HandedCombineSettings : CombineSettings
+    {
+        public ChromatogramPackage Package { get; set; }
+
+        public string Project { get; set; }
+    }
+
+    public class CombineTests : IClassFixture<CombineFolder>
+    {
+        private readonly CombineFolder _folder;
+
+        public CombineTests(CombineFolder folder)
+        {
+            _folder = folder;
+        }
+
+        private ChromatogramPackage Package()
+        {
+            var gas = new[] { Tuple.Create("CH4", 95.0), Tuple.Create("C2H6", 4.0), Tuple.Create("N2", 1.0) };
+            var package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, gas) };
+            package.AddChromatogram(_folder.Gas(2, gas));
+            return package;
+        }
+
+        [Fact]
+        public void HandedRunBuildsTheSectionsAndWritesTheReport()
+        {
+            var extension = new CombineExtension();
+
+            var planned = extension.PlannerCalc(new HandedCombineSettings { Project = _folder.Project, Package = Package() }, null);
+
+            var data = Assert.IsType<CombineData>(planned.Result);
+            Assert.Equal(ConsoleResult.Ok, planned.PlanResult);
+            Assert.Equal(2, data.AllPeaks.Count(p => p.Name == "CH4"));
+            Assert.Contains(data.ReportSections, s => s.Name == "CommonInfo");
+            Assert.Contains("<h1>CommonInfo</h1>", File.ReadAllText(data.ReportPath + ".html"));
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using Welnovel.Analytic31.Combine;
+using Welnovel.Analytic31.Combine.Base;
+using Welnovel.Analytic31.Combine.Calculations;
+using Welnovel.Chromatogram.Model;
+using Welnovel.Chromatogram.Model.Helpers;
+using Welnovel.Reference;
+using Welnovel.ReportHelper;
+using Xunit;
+
+namespace Welnovel.Combine.Tests
+{
+    public class StandardTests : IClassFixture<CombineFolder>
+    {
+        private readonly CombineFolder _folder;
+
+        public StandardTests(CombineFolder folder)
+        {
+            _folder = folder;
+        }
+
+        /// <summary>Writes the reference of a standard into the data root and points the section's CommonReference at it.</summary>
+        private static void Reference(CalculationSettings calculation, params Tuple<string, string, double>[] components)
+        {
+            var reference = new ReferencePackage();
+            foreach (var c in components)
+                reference.Components.Add(new Component { Names = { c.Item1, c.Item1 }, Formula = c.Item2, MolarMass = c.Item3 });
+            var dir = Path.Combine(Analytic3DataPath.References, calculation.Id);
+            Directory.CreateDirectory(dir);
+            reference.Serialize(Path.Combine(dir, "lpg.ref"));
+            calculation.Parameters.First(p => p.Name == "CommonReference").Value = "lpg.ref";
+        }
+
+        [Fact]
+        public void En589ComposesTheLiquefiedGasFromTheChromatograms()
+        {
+            var settings = new CombineSettings();
+            var en589 = En589_2008.DefaultSettings();
+            settings.Calculations.Add(en589);
+            Reference(en589, Tuple.Create("C3H8", "C3H8", 44.097), Tuple.Create("C4H10", "C4H10", 58.123));
+            var lpg = new[] { Tuple.Create("C3H8", 60.0), Tuple.Create("C4H10", 40.0) };
+            var package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, lpg) };
+            var data = DataPreparation.PreparationProcess(new CombineData(package, _folder.Project), settings);
+
+            var section = En589_2008.GetReportSection(data, settings, En589_2008.Id);
+
+            var composition = section.SubSections.First(s => s.Id == "IndComp");
+            foreach (var row in composition.Table) Console.WriteLine("DBG " + string.Join(" | ", row.Select(c => c.Value)));
+            foreach (var s in section.SubSections) Console.WriteLine("DBG sub " + s.Id + " " + s.Name + " " + string.Join(";", (s.Messages ?? new Cells()).Select(m => m.Value)));
+        }
+    }
+}
