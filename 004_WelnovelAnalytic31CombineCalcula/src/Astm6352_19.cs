@@ -7,7 +7,6 @@ using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Reference;
 using Welnovel.ReportHelper;
-using Welnovel.ReportHelper.Cell;
 using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
 
 namespace Welnovel.Analytic31.Combine.Calculations

@@ -14,6 +14,8 @@ using Welnovel.TemperatureFractions.Processor;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     public class HydrocarbonContentInGasolineFraction
     {
         public HydrocarbonContentInGasolineFraction(DhaAverageChromatogramWrapper chromatogram)

@@ -253,7 +253,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         public static bool TryParseCnName(string name, out int cn, out bool hasPlus)
         {
             // Names are mapped to their synonym before matching the Cn or Cn+ pattern.
-            var match = ParaffinRegex.Match(Reference.Helpers.SynonymExtension.ToSynonym(name));
+            var match = ParaffinRegex.Match(Reference.Helpers.StringExtension.ToSynonym(name));
             var result = int.TryParse(match.Groups["cn"].Value, out cn);
             hasPlus = match.Groups["plus"].Value.Length > 0;
 
@@ -289,7 +289,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             var peakInterval = channel.Peaks
                 .Where(item => item.Points != null && item.Strings.Value0 != "par" && (isNotFindStandard ||
-                    !string.Equals(Chromatogram.Model.Helpers.SynonymExtension.ToSynonym(item.Name), standardName, StringComparison.OrdinalIgnoreCase)))
+                    !string.Equals(Chromatogram.Model.Helpers.StringExtension.ToSynonym(item.Name), standardName, StringComparison.OrdinalIgnoreCase)))
                 .OrderBy(item => item.Points.Top.Time).ToList();
 
             if (peakInterval.Count() < 1)
@@ -446,7 +446,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var rider = peaks.FirstOrDefault(p => (p != peak &&
                                                   (p.Name != peak.Name ||
                                                   isStandardExist &&
-                                                  string.Equals(Chromatogram.Model.Helpers.SynonymExtension.ToSynonym(p.Name), standardName, StringComparison.OrdinalIgnoreCase)) &&
+                                                  string.Equals(Chromatogram.Model.Helpers.StringExtension.ToSynonym(p.Name), standardName, StringComparison.OrdinalIgnoreCase)) &&
                                                   p.Points != null &&
                                                   peakBeginTime <= p.Points.Begin.Time && p.Points.End.Time <= peakEndTime &&
                                                   p.Calculation.Area != peak.Calculation.Area));
@@ -548,7 +548,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             return !peak.IsNonMonotonic;
         }
 
-        public static LinearChange Time2Temperature(IEnumerable<DistPeak> peaks, out bool existPairs)
+        public static LinearChange Time2Temperature(this IEnumerable<DistPeak> peaks, out bool existPairs)
         {
             // Peaks marked for ribbon temperatures are included even when they fail the
             // temperature chart filter.
@@ -560,7 +560,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             return new LinearChange(pairs);
         }
 
-        public static LinearChange Time2Coefficient(IEnumerable<DistPeak> peaks, out bool existPairs, Extrapolation extrapolation = Extrapolation.Constant)
+        public static LinearChange Time2Coefficient(this IEnumerable<DistPeak> peaks, out bool existPairs, Extrapolation extrapolation = Extrapolation.Const)
         {
             // Absolute peaks are left out of the coefficient curve.
             var pairs = peaks.Where(dp => IsPeakForK1Chart(dp)).OrderBy(dp => dp.Points.Top.Time)
@@ -581,7 +581,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             return new LinearChange(pairs);
         }
 
-        public static LinearChange Temperature2MolarMass(IEnumerable<DistPeak> peaks, out bool existPairs)
+        public static LinearChange Temperature2MolarMass(this IEnumerable<DistPeak> peaks, out bool existPairs)
         {
             var pairs = peaks.Where(dp => IsPeakForMrChart(dp)).OrderBy(dp => dp.BoilingTemperature)
                 .Select(dp => new KeyValuePair<double, double>(dp.BoilingTemperature, dp.Mr));

@@ -1199,7 +1199,7 @@ namespace Welnovel.Analytic31.Combine.Calculations {
         /// <param name="key">Key for parameter value.</param>
         /// <param name="def">The default value used in case when the specified parameter is not available.</param>
         /// <returns>Parameter value or default value.</returns>
-        internal static T GetValueOrDefault<T>(IEnumerable<Parameter> parameters, string key, T def) {
+        internal static T GetValueOrDefault<T>(this IEnumerable<Parameter> parameters, string key, T def) {
             // A null parameter collection is allowed and gives def. Names are compared exactly,
             // with case mattering, and only the first parameter with a matching name is used.
             var p = parameters?.FirstOrDefault(x => x.Name == key);

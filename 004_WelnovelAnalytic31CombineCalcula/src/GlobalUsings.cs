@@ -6,3 +6,4 @@ global using Extrapolation = Welnovel.Chromatogram.Model.Helpers.Extrapolation;
 global using Extras = Welnovel.Chromatogram.Model.Extras;
 global using PeakWrapper = Welnovel.Analytic31.Combine.Base.PeakWrapper;
 global using Extra = Welnovel.Chromatogram.Model.Extra;
+global using Component = Welnovel.Reference.Component;

@@ -8,7 +8,8 @@ using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Reference;
-using Welnovel.Reference.Helpers;
+using Process = System.Diagnostics.Process;
+using TabRow = Welnovel.Reference.Helpers.TabRow;
 using OfficeOpenXml;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.ReportHelper;
@@ -134,7 +135,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             };
             if (!md5Hash.Key)
             {
-                section.SubSections?.FirstOrDefault()?.Messages.AddCellError(md5Hash.Value.Value);
+                section.SubSections?.FirstOrDefault()?.Messages.AddCellError(md5Hash.Value.Value?.ToString());
                 return section;
             }
 

@@ -184,4 +184,76 @@ namespace Welnovel.Analytic31.Combine.Calculations
 		ColumnDivideO2N2 = 0,
 		NoCorrection = 1
 	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Sto03776CalculateType
+	{
+		Grad = 0,
+		Passport = 1
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost31369CombustionTemperature
+	{
+		C0 = 0,
+		C15 = 1,
+		C20 = 2,
+		C25 = 3,
+		F60 = 4
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost31369MeasurementTemperature
+	{
+		C0 = 0,
+		C15 = 1,
+		C20 = 2,
+		F60 = 3
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Probability31369
+	{
+		P95 = 0,
+		P9545 = 1,
+		P99 = 2
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost31369CorrelationMatrix
+	{
+		Calculate = 0,
+		Single = 1
+	}
+
+	/// <summary>
+	/// Компонент газа в таблицах расчета: свойства эталона и концентрации; имена членов служат
+	/// ключами полей эталона и столбцов таблиц.
+	/// </summary>
+	public interface IComponent
+	{
+		string Component { get; }
+
+		string Formula { get; }
+
+		int CarbonAtomsNumber { get; }
+
+		double MolarMass { get; }
+
+		object Temperatures2CompressFactors { get; }
+
+		object Temperatures2SumFactors { get; }
+
+		object Temperatures2HighCombustionHeats { get; }
+
+		double MolarConc { get; }
+
+		double MassConc { get; }
+
+		double VolumeConc { get; }
+
+		double MolarConcUncert { get; }
+
+		double MolarConcUncertExt { get; }
+	}
 }

@@ -7,6 +7,7 @@ using Welnovel.Analytic31.DataProcess;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Reference;
 using Welnovel.Analytic31.Combine.Base;
+using Welnovel.Chromatogram.Model.Helpers;
 using System.IO;
 using System.Collections.ObjectModel;
 using System.Windows;

@@ -160,7 +160,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
 
                     // When the package has no chromatogram with Blank purpose, the main
                     // chromatogram is used as its own baseline.
-                    var baseLine = ChromatogramPackage.AllChromatograms.FirstOrDefault(chr => chr.Purpose == ChromatogramPurpose.Blank) ??
+                    var baseLine = ChromatogramPackage.AllChromatograms.FirstOrDefault(chr => chr.Purpose == ChromatogramPurpose.Baseline) ??
                                 ChromatogramPackage.Chromatogram;
 
                     var wrapper = new ChromatogramWrapper(ChromatogramPackage.Chromatogram, baseLine);
@@ -340,12 +340,12 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
 
                 // Only the first Blank chromatogram is named, with its analysis time formatted as
                 // yyyy-MM-dd HH-mm-ss.
-                var chromatogram = package.AllChromatograms.FirstOrDefault(ch => ch.Purpose == ChromatogramPurpose.Blank);
+                var chromatogram = package.AllChromatograms.FirstOrDefault(ch => ch.Purpose == ChromatogramPurpose.Baseline);
 
                 if (chromatogram == null)
                     return string.Empty;
 
-                return String.Format(Resources.CheckupProcessUI_NoiseChromatogramFrom, chromatogram.AnalyseDate.ToString("yyyy-MM-dd HH-mm-ss"));
+                return String.Format(Properties.Resources.CheckupProcessUI_NoiseChromatogramFrom, chromatogram.AnalyseDate.ToString("yyyy-MM-dd HH-mm-ss"));
             }
         }
 
@@ -496,7 +496,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
 
             // The leading component's name is passed, or null when none is leading. The callback
             // lets the dialog check whether the reference is embedded.
-            EditorDialog.OpenDialog(Reference.Load(Settings.ReferenceName), Process.Properties.Resources.Checkup, Process.Properties.Resources.Reference_EmbeddedReferenceNames, Application.Current.MainWindow, leading == null ? null : leading.Name,
+            EditorDialog.OpenDialog(Reference.Load(Settings.ReferenceName), Checkup.Process.Properties.Resources.Checkup, Checkup.Process.Properties.Resources.Reference_EmbeddedReferenceNames, Application.Current.MainWindow, leading == null ? null : leading.Name,
                 () => Reference.IsEmbedded(Settings.ReferenceName));
 
             // The reference may have been edited in the dialog, so the components are rebuilt to
@@ -522,7 +522,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
         {
             // Purpose is compared as the string the enum converter produces for Blank. Method
             // chromatograms and blanks are never offered for calculation.
-            e.Accepted = !e.Chromatogram.IsMethod && e.Chromatogram.Purpose != TypeDescriptor.GetConverter(typeof (ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.Blank);
+            e.Accepted = !e.Chromatogram.IsMethod && e.Chromatogram.Purpose != TypeDescriptor.GetConverter(typeof (ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.Baseline);
         }
 
         private void chromatogram_Checked(object sender, EventArgs e)
@@ -556,7 +556,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
             {
                 // The latest baseline is looked up later on the dispatcher, not during the Checked
                 // event.
-                Dispatcher.BeginInvoke(new Action(() => Settings.BaseLineChromatogram = Process.Helpers.BaseLineHelper.GetLatestBaseLine(ChromatogramPackage)));
+                Dispatcher.BeginInvoke(new Action(() => Settings.BaseLineChromatogram = Checkup.Process.Helpers.BaseLineHelper.GetLatestBaseLine(ChromatogramPackage)));
             }
             BaseLineSelector.SelectChromatogramsByPath(new[] { Settings.BaseLineChromatogram });
         }
@@ -565,7 +565,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
         {
             // Only chromatograms whose Purpose string equals the Blank name are offered as
             // baselines.
-            e.Accepted = string.Equals(e.Chromatogram.Purpose, TypeDescriptor.GetConverter(typeof (ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.Blank));
+            e.Accepted = string.Equals(e.Chromatogram.Purpose, TypeDescriptor.GetConverter(typeof (ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.Baseline));
         }
 
         #region Signal Change Calc

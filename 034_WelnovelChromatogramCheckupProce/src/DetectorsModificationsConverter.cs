@@ -33,7 +33,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
             }
 
             // The id is normalised to the DetectorType converter's string before being matched.
-            var detectorId = TypeDescriptor.GetConverter(typeof(DetectorType)).ConvertToString(Detectors.GetDetectorType(id));
+            var detectorId = TypeDescriptor.GetConverter(typeof(DetectorType)).ConvertToString(Detectors.GetDetectorType(id, null));
 
             // A detector matches on either its English or Russian id, ignoring case, while the
             // document must match exactly, including case.

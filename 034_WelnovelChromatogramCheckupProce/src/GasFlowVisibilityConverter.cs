@@ -36,8 +36,8 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
 
                     // Channel names are matched by prefix against the type-converter text of each
                     // detector type, so the match follows however DetectorType converts to string.
-                    return (leadingPeak.ChannelName.StartsWith(TypeDescriptor.GetConverter(DetectorType.NTD).ConvertToString((DetectorType.NTD)) ?? "") ||
-                        leadingPeak.ChannelName.StartsWith(TypeDescriptor.GetConverter(DetectorType.NPD).ConvertToString((DetectorType.NPD)) ?? "")) &&
+                    return (leadingPeak.ChannelName.StartsWith(TypeDescriptor.GetConverter(DetectorType.Tid).ConvertToString((DetectorType.Tid)) ?? "") ||
+                        leadingPeak.ChannelName.StartsWith(TypeDescriptor.GetConverter(DetectorType.Tid).ConvertToString((DetectorType.Tid)) ?? "")) &&
                         isAcquisition
                             ? Visibility.Visible
                             : Visibility.Collapsed;

@@ -34,7 +34,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
             }
 
             // Get Detector Type
-            var detectorId = TypeDescriptor.GetConverter(typeof(DetectorType)).ConvertToString(Helpers.Detectors.GetDetectorType(detectorName, null));
+            var detectorId = TypeDescriptor.GetConverter(typeof(DetectorType)).ConvertToString(Checkup.Process.Helpers.Detectors.GetDetectorType(detectorName, null));
 
             // Get allowed values of detector modification
             return instrument.Detectors.Where(d => string.Equals(d.IdEng, detectorId, StringComparison.InvariantCultureIgnoreCase)

@@ -15,7 +15,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
 
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var component = value as Reference.Component;
+            var component = value as Welnovel.Reference.Component;
 
             if (component == null)
             {

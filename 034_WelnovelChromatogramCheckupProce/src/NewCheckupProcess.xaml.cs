@@ -182,7 +182,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
         {
             // Method chromatograms and baseline chromatograms are excluded from calculation
             // choices; purpose is compared as the converter's string form of the enum.
-            e.Accepted = !e.Chromatogram.IsMethod && e.Chromatogram.Purpose != System.ComponentModel.TypeDescriptor.GetConverter(typeof(ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.BaseLine);
+            e.Accepted = !e.Chromatogram.IsMethod && e.Chromatogram.Purpose != System.ComponentModel.TypeDescriptor.GetConverter(typeof(ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.Baseline);
         }
 
         private void ChromatogramChecked(object sender, EventArgs e)
@@ -288,7 +288,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
         {
             // Baseline selector lists only chromatograms whose purpose string equals the BaseLine
             // enum's converted text.
-            e.Accepted = string.Equals(e.Chromatogram.Purpose, System.ComponentModel.TypeDescriptor.GetConverter(typeof(ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.BaseLine));
+            e.Accepted = string.Equals(e.Chromatogram.Purpose, System.ComponentModel.TypeDescriptor.GetConverter(typeof(ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.Baseline));
         }
 
         private static NewCheckupProcess _instance;

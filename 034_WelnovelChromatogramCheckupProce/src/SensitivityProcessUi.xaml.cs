@@ -51,7 +51,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
         /// </summary>
         private SensitivityProcessUi()
         {
-            _filterPurpose = TypeDescriptor.GetConverter(typeof(ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.BaseLine);
+            _filterPurpose = TypeDescriptor.GetConverter(typeof(ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.Baseline);
             _calibrationPurpose = TypeDescriptor.GetConverter(typeof(ChromatogramPurpose)).ConvertToString(ChromatogramPurpose.Calibration);
             InitializeComponent();
         }

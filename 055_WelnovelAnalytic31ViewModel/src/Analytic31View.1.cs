@@ -136,9 +136,9 @@ namespace Welnovel.Analytic31.ViewModel
         private Peak[] _selectedPeaks;
         private double _marker;
         private BackInfo _backInfo;
-        private Navigation _navigation;
+        private Navigation _navigation = new Navigation();
         private readonly RecentFiles _recentFiles = new RecentFiles(Prefixs.RecentFiles);
-        private IEnumerable<string> _favoriteMethods;
+        private IEnumerable<string> _favoriteMethods = Enumerable.Empty<string>();
         private bool _needRefreshPassportFields;
 
         private ConnectionWrapper _activeConnection;
@@ -276,6 +276,30 @@ namespace Welnovel.Analytic31.ViewModel
 
         #endregion
 
+        #region Subscriptions
+
+        /// <summary>
+        /// Joins the view to its data store (loads, saves, project openings, favourite methods), to the
+        /// program's storages and settings, to the user rights and to the other running copies.
+        /// </summary>
+        private void SubscribeToSources()
+        {
+            DataProvider.BeforeLoad += OnFileLoading;
+            DataProvider.BeforeSave += OnFileSaving;
+            DataProvider.Loaded += DataProviderLoaded;
+            DataProvider.Saved += DataProviderSaved;
+            ProjectProvider.Opened += ProjectProviderOpened;
+            ProjectProvider.FavoriteMethodsChanged += FavoriteMethodsChanged;
+            Storage.UniversalStorage.Saved += OnStorageSaved;
+            Storage.ProjectStorage.Saved += OnStorageSaved;
+            Storage.GlobalSettings.PropertyChanged += ChromatogramView_PropertyChanged;
+            Storage.ProjectSettings.PropertyChanged += LinearSettingsManager_PropertyChanged;
+            Classes.UserRights.Instance.UserChanged += UserRights_UserChanged;
+            _globalCommunication.Changed += GlobalCommunicationChanged;
+        }
+
+        #endregion
+
         #region Special mode
 
         /// <summary>The package of the graduation or middle mode; the view shows one of its chromatograms at a time.</summary>
@@ -286,17 +310,18 @@ namespace Welnovel.Analytic31.ViewModel
         private StoredView _storedSpecialView;
 
         /// <summary>
-        /// Remembers the view, then shows the special mode's views starting with viewType. The package
-        /// comes later, when its background load ends (SetSpecialPackage).
+        /// Remembers the view and the chromatogram shown, then shows viewType, the first of the special
+        /// mode's views. The package comes later, when its background load ends (SetSpecialPackage).
         /// </summary>
         private void EnterSpecialMode(ViewType[] viewTypes, ViewType viewType)
         {
             if (IsSpecialMode)
                 return;
+            StaticLog.LogCommand("EnterSpecialMode {0}", string.Join(", ", viewTypes));
             _storedSpecialView = new StoredView { SelectedExtensionId = SelectedExtensionId, ViewType = ViewType, IsExtensionView = IsExtensionView };
+            _lastChrom = ChromatogramName;
             IsSpecialMode = true;
-            if (viewTypes.Contains(viewType))
-                ViewType = viewType;
+            ViewType = viewType;
             OnSpecialModeChanged();
         }
 
@@ -380,9 +405,7 @@ namespace Welnovel.Analytic31.ViewModel
             var viewer = GraduationProjectViewer;
             var window = new ContentToolWindow
             {
-                Title = isCalcMiddle
-                    ? Properties.Resources.Analytic31View_CreateGraduationCommands_Расчёт_средних___
-                    : Properties.Resources.Analytic31View_CreateGraduationCommands_Добавить_хроматограммы_в_градуировку,
+                Title = Properties.Resources.Analytic31View_ChangeGraduationExecute_Выберите_хроматограммы,
                 Content = viewer,
                 Width = 800,
                 Height = 600
@@ -409,15 +432,15 @@ namespace Welnovel.Analytic31.ViewModel
         }
 
         /// <summary>
-        /// Loads the chromatograms a special-mode load asks for (by project entry or by provider string)
-        /// and hands them to its Finished on the GUI thread.
+        /// Loads the chromatograms a special-mode load asks for (the provider strings of its list or of
+        /// its picked project entries) and hands them to its Finished on the GUI thread.
         /// </summary>
         private void BackgroundSpecialModeAdd(object obj, Func<bool> cancel)
         {
             var param = (SpecialModeLoadParam)obj;
             var providers = param.ProviderList ??
                             (param.ChromatogramInfo ?? new List<IChromatogramInfo>())
-                            .Select(a => ProjectProvider.ConvertToDataProviderString(a.Id, false)).ToList();
+                            .Select(a => a.Id).ToList();
             var loaded = new List<Chromatogram.Model.Chromatogram>();
             var isSucces = true;
             var number = 0;
@@ -428,7 +451,7 @@ namespace Welnovel.Analytic31.ViewModel
                     isSucces = false;
                     break;
                 }
-                ShowProgress(Properties.Resources.Analytic31View_Analytic31View_Загрузка___, provider, _backgroundWorkerEx.Cancel);
+                ShowProgress(Properties.Resources.Analytic31View_BackgroundAddGraduation_Добавление_хроматограмм___, provider, _backgroundWorkerEx.Cancel);
                 _backgroundWorkerEx.ReportProgress(++number * 100 / providers.Count, provider);
                 var args = DataProvider.Load(provider, new DataProviderArgsEx(this, LoadOptions.Full));
                 if (args.IsSuccessful)
@@ -447,26 +470,6 @@ namespace Welnovel.Analytic31.ViewModel
         #endregion
 
         #region Navigation and files
-
-        private void MoveFirstExecute(object param)
-        {
-            Navigation.MoveFirst();
-        }
-
-        private void MovePrevExecute(object param)
-        {
-            Navigation.MovePrev();
-        }
-
-        private void MoveNextExecute(object param)
-        {
-            Navigation.MoveNext();
-        }
-
-        private void MoveLastExecute(object param)
-        {
-            Navigation.MoveLast();
-        }
 
         /// <summary>Goes back from the method shown to the chromatogram it was opened from.</summary>
         private void LeaveMethodExecute(object param)
@@ -553,6 +556,7 @@ namespace Welnovel.Analytic31.ViewModel
         private void SaveExecuteEx(object param)
         {
             SaveExecute(param);
+            SaveNoEditorSettingsExtensionSettings();
             Storage.ProjectStorage.Save();
             Storage.UniversalStorage.Save();
         }
@@ -572,6 +576,7 @@ namespace Welnovel.Analytic31.ViewModel
             if (type == ChromatogramType.Method && moveToMethod)
                 Navigation.MoveToMethod(package.Chromatogram.Provider);
             OnPropertyChanged(ChromatogramNameStr);
+            Info = string.Format(Properties.Resources.Analytic31View_SaveAsExecute_Хроматограмма_сохранена_в___0__, package.Chromatogram.Provider);
         }
 
         private void LoadExecute(object file)
@@ -668,7 +673,7 @@ namespace Welnovel.Analytic31.ViewModel
             if (package == null)
                 return;
             StaticLog.LogCommand(isReport ? "ExecuteReport" : "ExecuteCalc");
-            ShowProgress(Properties.Resources.Analytic31View_CreateCommands_Выполнить_расчёт, null, Cancel);
+            ShowProgress(Properties.Resources.Analytic31View_ExecuteCalculation_Выполнение_расчёта, null, Cancel);
             if (pluginData == null)
             {
                 DataProcessing.SetupReport(package, isReport);
@@ -705,8 +710,24 @@ namespace Welnovel.Analytic31.ViewModel
             });
         }
 
+        /// <summary>
+        /// The package processed like its sample replaces the one shown; with MSD data its MSD channels
+        /// are built again by the rules it now has.
+        /// </summary>
         protected override void ProcessBySampleComplete(ExecutedChromatogramPackageResultAsync resultAsync)
         {
+            var args = resultAsync.AttachedObject as ProcessBySampleArgs;
+            if (resultAsync.IsSucces && args != null && args.HaveMsdData)
+            {
+                var package = resultAsync.ChromatogramPackage;
+                GuiUtils.InvokeInGui(() =>
+                {
+                    ApplyPackageFromCalc(package);
+                    ShowProgress(Properties.Resources.Analytic31View_BackgroundProcessBy_Построение_МСД_каналов);
+                    ExeAction(a => MsdWork.BuildMSDChannels(package, args.MsdData, null), package);
+                });
+                return;
+            }
             CalculationComplete(resultAsync);
         }
 
@@ -720,14 +741,15 @@ namespace Welnovel.Analytic31.ViewModel
         /// <summary>Processes the chromatogram shown like the method named by the parameter.</summary>
         private void ProcessByMethodExecute(object method)
         {
-            var provider = ProjectProvider.CreateMethodDataProviderString((string)method);
-            ProcessBy(provider, Storage.ProcessBySampleSettings.ProcessByMethod);
+            AddToJournal(Properties.Resources.Analytic31View_Journal_ProcessByMethod, (string)method);
+            ProcessBy((string)method, Storage.ProcessBySampleSettings.ProcessByMethod);
         }
 
         /// <summary>Processes the chromatogram shown like the previous one of the project.</summary>
         private void ProcessByPrevExecute()
         {
             var provider = ProjectProvider.ConvertToDataProviderString(Navigation.Prev, false);
+            AddToJournal(Properties.Resources.Analytic31View_Journal_ProcessByPrev, provider);
             ProcessBy(provider, Storage.ProcessBySampleSettings.ProcessByPrev);
         }
 
@@ -747,7 +769,7 @@ namespace Welnovel.Analytic31.ViewModel
         private void BackgroundProcessBy(object obj, Func<bool> cancel)
         {
             var args = (ProcessBySampleArgs)obj;
-            ShowProgress(Properties.Resources.Analytic31View_CreateCommands_Обработать_как_предыдущую, args.SampleID, _backgroundWorkerEx.Cancel);
+            ShowProgress(string.Format(Properties.Resources.Analytic31View_BackgroundProcessBy_Загрузка_образца______0__, ProjectProvider.GetShortName(args.SampleID)), null, _backgroundWorkerEx.Cancel);
             var sample = DataProvider.Load(args.SampleID, new DataProviderArgsEx(this, LoadOptions.Full));
             if (!sample.IsSuccessful || cancel())
             {

@@ -80,10 +80,16 @@ namespace Welnovel.Analytic31.ViewModel {
             Welnovel.Analytic31.CommonClasses.Logic.SetupReportsTemplateDelegate = AddReportTemplates;
             Welnovel.Analytic31.CommonClasses.Common.StoreDelegate = Welnovel.Analytic31.DataAccesHub.DataHub.CreateStore;
 
+            SubscribeToSources();
             InitUserView();
             InitGLP();
             CreateControls();
+            SubscribeToStatic(true);
+            Welnovel.Analytic31.CommonClasses.Storage.UniversalStorage.Register(_recentFiles);
+            // How many recent files are kept (a main setting; RecentFiles itself starts with none).
+            Welnovel.Analytic31.CommonClasses.Storage.UniversalStorage.Register(Prefixs.RecentFiles + "MaxValues", get_RecentMaxValues, set_RecentMaxValues, 10);
             CreateCommands();
+            AddCustomMenu();
             CreateCalcMiddleCommands();
             CreateGraduationCommands();
             CreateProgramming();

@@ -37,14 +37,14 @@ namespace Welnovel.Analytic31.ViewModel
       // The older commands are created first, before the navigation and file commands below.
       CreateMsdOldCommands();
 
-      First = Analytic31Command.CreateCommand(MoveFirstExecute,
+      First = Analytic31Command.CreateCommand(on_firstRecordMove,
         a => !IsGraduationMode && Navigation.CanMoveFirst(),
         "BlueFRwd",
         "DarkFRwd",
         Resources.Analytic31View_CreateCommands_Перейти_к_первой_хроматограмме_в_проекте,
         Analytic31CommandType.Command).SetKeyGesture(new KeyGesture(Key.Up, ModifierKeys.Alt));
 
-      Prev = Analytic31Command.CreateCommand(MovePrevExecute,
+      Prev = Analytic31Command.CreateCommand(on_leftRecordMove,
         a => !IsGraduationMode && Navigation.CanMovePrev(),
         "BlueRwd",
         "DarkRwd",
@@ -58,14 +58,14 @@ namespace Welnovel.Analytic31.ViewModel
         "MoveFromMethodIcon",
         "MoveFromMethodDisabledIcon",
         Resources.Analytic31View_CreateCommands_Вернуться_к_хроматограмме);
-      Next = Analytic31Command.CreateCommand(MoveNextExecute,
+      Next = Analytic31Command.CreateCommand(on_rightRecordMove,
         a => !IsGraduationMode && Navigation.CanMoveNext(),
         "BlueFwd",
         "DarkFwd",
         Resources.Analytic31View_CreateCommands_Перейти_к_следующей_хроматограмме_в_проекте,
         Analytic31CommandType.Command).SetKeyGesture(new KeyGesture(Key.Right, ModifierKeys.Alt));
 
-      Last = Analytic31Command.CreateCommand(MoveLastExecute,
+      Last = Analytic31Command.CreateCommand(on_pageRightMove,
         a => !IsGraduationMode && Navigation.CanMoveLast(),
         "BlueFFwd",
         "DarkFFwd",

@@ -782,8 +782,9 @@ namespace Welnovel.Analytic31.ViewModel
         }
 
         /// <summary>
-        /// Takes the selected-channel getter only when the channel table implements IChannelTable;
-        /// this also creates the table control.
+        /// Takes the selected-channel getter only when the channel table implements IChannelTable,
+        /// and adds the noise calculation and its setup to the table's menu; this also creates the
+        /// table control.
         /// </summary>
         private void AddCustomMenu()
         {
@@ -793,6 +794,8 @@ namespace Welnovel.Analytic31.ViewModel
                 return;
             }
             _getChannel = channelTable.GetSelectedChannels;
+            channelTable.AddToContextMenu(new System.Windows.Controls.MenuItem { Header = Properties.Resources.Analytic31View_AddCustomMenu_Посчитать_шум, Command = NoiseCalculation });
+            channelTable.AddToContextMenu(new System.Windows.Controls.MenuItem { Header = Properties.Resources.Analytic31View_AddCustomMenu___настройка, Command = NoiseCalculationSetup });
         }
 
         /// <summary>

@@ -13,6 +13,11 @@ namespace Welnovel.Chromatogram.Checkup.Process
         NotCalc,
         Standard,
         VolumePercents,
-        Hplc
+        Hplc,
+        // The modes the checkup editor (034 CheckupProcessUI) names.
+        Full,
+        CheckLimits,
+        CheckDetectability,
+        Manual
     }
 }

@@ -11,6 +11,12 @@ namespace Welnovel.Chromatogram.Checkup.Process
     public enum ConcentrationUnits
     {
         mgml,
-        ob
+        ob,
+        // The units the checkup editor (034 CheckupProcessUI) names.
+        mkg,
+        Mg,
+        μkg,
+        μg_min,
+        mg_min
     }
 }

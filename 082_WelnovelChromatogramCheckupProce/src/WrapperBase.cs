@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using Welnovel.Chromatogram.Checkup.Process.Helpers;
@@ -7,12 +8,16 @@ using Welnovel.Chromatogram.Model;
 namespace Welnovel.Chromatogram.Checkup.Process
 {
     /// <summary>
-    /// Base of the checkup wrappers: values are kept in the wrapped item's extras (ExtraValue), and
-    /// Clear resets every property marked with the given clearable attribute to the attribute's value.
+    /// Base of the checkup wrappers: values are kept in the wrapped item's extras (ExtraValue), each
+    /// write is announced by PropertyChanged (the editor's component list listens), and Clear resets
+    /// every property marked with the given clearable attribute to the attribute's value.
     /// </summary>
     [Serializable]
-    public abstract class WrapperBase
+    public abstract class WrapperBase : INotifyPropertyChanged
     {
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
+
         protected T GetValue<T>(MethodBase method, Extras extras, T defaultValue, bool usePrefix = true)
         {
             return method.GetValue(extras, defaultValue, usePrefix);
@@ -26,6 +31,12 @@ namespace Welnovel.Chromatogram.Checkup.Process
         protected void Setvalue<T>(MethodBase method, Extras extras, T value, string description, bool usePrefix = true, string group = "")
         {
             method.Setvalue(extras, value, description, usePrefix, group);
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                // The setter's name without "set_" is the property's name.
+                handler(this, new PropertyChangedEventArgs(method.Name.StartsWith("set_") ? method.Name.Substring(4) : method.Name));
+            }
         }
 
         public virtual void Clear(Type clearableAttributeType)

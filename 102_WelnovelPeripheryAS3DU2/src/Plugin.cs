@@ -92,12 +92,12 @@ namespace Welnovel.Periphery.AS3DU2
         /// <returns>Признак того, что плагин способен работать с устройством.</returns>
         public bool CheckSupport(byte[] data)
         {
-            // The reply is accepted only when the check against the AS3DU_2 type code returns Ok;
-            // any other answer means the device is not supported.
+            // The reply is accepted only when it identifies the AS3DU type (11, as AS3DUConnection
+            // expects of the AS3DU-2); any other answer means the device is not supported.
             var result = AS2DeviceBase<AS3DU.AS3DUConfig, AS3DU.AS3DUMethod, AS3DUSamplePreparation>.Check(data,
                                                                                                 (byte)
-                                                                                                ASType.AS3DU_2) ==
-                         ASAnswer.Ok;
+                                                                                                ASType.AS3DU) ==
+                         ASAnswer.Id;
 
             StaticLog.LogInfo("CheckSupport data='{0}' result='{1}' ('{2}')", data.ToHexShort(), result, ID);
 

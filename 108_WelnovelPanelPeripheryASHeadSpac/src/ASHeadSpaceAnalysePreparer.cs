@@ -1,5 +1,7 @@
 namespace Welnovel.Panel.Periphery.ASHeadSpace
 {
+    using Logger = Welnovel.Panel.Periphery.ASCommon.Logger;
+
 using Welnovel.Panel.Periphery.ASCommon;
 using System;
 using System.Collections.Generic;

@@ -18,6 +18,8 @@ using Welnovel.Periphery.ASService;
 
 namespace Welnovel.Panel.Periphery.ASHeadSpace
 {
+    using Logger = Welnovel.Panel.Periphery.ASCommon.Logger;
+
 public class ASHeadSpacePlugin : ASCommonPlugin<ASModel, ASStage>
 {
     #region Fileds
@@ -143,11 +145,11 @@ public class ASHeadSpacePlugin : ASCommonPlugin<ASModel, ASStage>
     {
         try
         {
-            // Category and name are set only while the parameter is still Base, so a category
+            // Category and name are set only while the parameter has no category yet (Base), so a category
             // already assigned by the host is kept.
-            if (val.Info.Category == ParamCategory.Base)
+            if (val.Info.Category == ParamCategory.None)
             {
-                val.Info.Category = ParamCategory.Analyzer | ParamCategory.Vial;
+                val.Info.Category = ParamCategory.State;
                 val.Info.Name = name;
             }
 
@@ -339,7 +341,7 @@ public class ASHeadSpacePlugin : ASCommonPlugin<ASModel, ASStage>
                         var currentProcedure = Compiler.GetCurrentProcedure((ushort)registerArray.Bp.Value);
                         switch (currentProcedure)
                         {
-                            case Procedure.Incubation:
+                            case Procedure.MovVialToIncubator:
                                 vial = GetVial(registerArray.Ex.Value);
                                 if (vial != null)
                                 {
@@ -351,7 +353,7 @@ public class ASHeadSpacePlugin : ASCommonPlugin<ASModel, ASStage>
                                     Common.SetCurrentVial(registerArray.R5.Value, vial);
                                 }
                                 break;
-                            case Procedure.Analysis:
+                            case Procedure.MovIncubatorToEvaporator:
                                 vial = GetVial(registerArray.Ex.Value);
                                 if (vial != null)
                                 {
@@ -539,7 +541,7 @@ public class ASHeadSpacePlugin : ASCommonPlugin<ASModel, ASStage>
 
     protected override StartChannels GetStartChannels()
     {
-        StartChannels startChannels = StartChannels.None;
+        StartChannels startChannels = default(StartChannels);
         foreach (ASVial vial in _runningModel.Vials)
         {
             startChannels |= ConvertStartChannel(vial.ChannelStart);
@@ -747,7 +749,7 @@ public class ASHeadSpacePlugin : ASCommonPlugin<ASModel, ASStage>
 
             switch (chromEvent)
             {
-                case ChromEvent.Start:
+                case ChromEvent.StartAnalyse:
                     if (ModelCommon.NewCompile)
                     {
                         // CountStart counts the start events seen so far. The ticker is set to the
@@ -768,8 +770,7 @@ public class ASHeadSpacePlugin : ASCommonPlugin<ASModel, ASStage>
                     }
                     CountStart++;
                     break;
-                case ChromEvent.Stop:
-                case ChromEvent.StopBecauseReachVial:
+                case ChromEvent.StopAnalyse:
                     if (ModelCommon.NewCompile)
                     {
                         // When no vial is mapped to this channel, the vial is found by counting

@@ -53,7 +53,7 @@ namespace Welnovel.Periphery.AS2M24.UI
             get { return Properties.Resources.AS24Calibration_TabName_Калибровка; }
         }
 
-        public VisibilityType VisibilityType { get { return VisibilityType.Global; } }
+        public VisibilityType VisibilityType { get { return VisibilityType.Always; } }
         /// <summary>
         /// This tab adds no commands to the host.
         /// </summary>
@@ -120,7 +120,7 @@ namespace Welnovel.Periphery.AS2M24.UI
             set { SetValue(TabNameProperty, value); }
         }
 
-        public VisibilityType VisibilityType { get { return VisibilityType.Global; } }
+        public VisibilityType VisibilityType { get { return VisibilityType.Always; } }
         public IEnumerable<IPluginCommand> Commands
         {
             // Forwards the commands of the embedded classicConfig editor, so this tab exposes

@@ -15,6 +15,7 @@ using Welnovel.Periphery.ASService;
 using Welnovel.Periphery.ASService.UI;
 using Welnovel.PeripheryPlugin.Common;
 using Welnovel.PeripheryPlugin.Common.UI;
+using PluginCommand = Welnovel.PeripheryPlugin.Common.UI.PluginCommand;
 using Properties = Welnovel.PeripheryPlugin.Common.UI.Properties;
 
 namespace Welnovel.Periphery.AS2M24.UI

@@ -59,14 +59,14 @@ namespace AsHeadSpaceSPME {
     #region Overrides
 
     protected override void ProcessRegister(Param param, String name, Object value = null) {
-      // Cadr parameters are re-registered as Control so they appear as user-facing values under
-      // the given name.
-      if(param.Info.Category == ParamCategory.Cadr)
-        param.Info = new ParamInfo(param.Id.DeviceId, param.Id.ParamId, new DeviceInfo(param.Info.Device.Name, param.Info.Device.Category, String.Empty)
+      // Parameters the host registered with no category (Cadr) are re-registered as State (Control)
+      // so they appear as user-facing values under the given name.
+      if(param.Info.Category == ParamCategory.None)
+        param.Info = new ParamInfo(param.Id.DeviceId, param.Id.ParamId, new DeviceInfo(param.Info.Device.Name, param.Info.Device.Category, String.Empty))
                                    {
-                                     Category = ParamCategory.Control,
+                                     Category = ParamCategory.State,
                                      Name = name
-                                   });
+                                   };
       // Index 0 is bound to Measured and index 1 to Controlled, so the id arrays passed at
       // registration must keep that order.
       AllParameters.Add(new SPMEParameter(param, ((SPMEParamId[])value)[0], p => p.Measured, (p, val) => p.Measured = val));
@@ -112,7 +112,7 @@ namespace AsHeadSpaceSPME {
 
     protected override void ProcessDataFromPeriphery(byte[] data) {
       // Every frame is logged as hex along with whether it parsed.
-      Logger.Write(String.Format("SPMEData(Norm={0}) = {1}", SPMECadrParser.ParseTempCadr(data, AllParameters), data.ToHex()));
+      Logger.Write(String.Format("SPMEData(Norm={0}) = {1}", SPMECadrParser.ParseTempCadr(data, AllParameters), ASStatic.ToHex(data)));
     }
 
     protected override void ProcessPause(SPMEModel model) {

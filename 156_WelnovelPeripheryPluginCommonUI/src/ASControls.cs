@@ -102,7 +102,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
         /// </summary>
         /// <param name="element"></param>
         /// <param name="property"></param>
-        public static void ApplyConfigBindingEx(UIElement element, DependencyProperty property)
+        public static void ApplyConfigBindingEx(this UIElement element, DependencyProperty property)
         {
             BindingOperations.SetBinding(element, property, ConfigBinding);
         }
@@ -112,7 +112,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
         /// </summary>
         /// <param name="source">Источник данных</param>
         /// <param name="property">Зависимое свойство</param>
-        public static void ApplyTabNameBinding(DependencyObject source, DependencyProperty property)
+        public static void ApplyTabNameBinding(this DependencyObject source, DependencyProperty property)
         {
             BindingOperations.SetBinding(source, property, GetTabNameBinding(Resources.ASControls_GetDefaultTabControls_Конфигурация));
         }

@@ -50,8 +50,8 @@ namespace Welnovel.Chromatogram.Model
         /// <summary>Поля паспорта</summary>
         public object PassportFields { get; set; }
 
-        /// <summary>Последняя хроматограмма группы</summary>
-        public bool IsLastInGroup { get; set; }
+        /// <summary>Последняя хроматограмма группы (null: запуск не из группы)</summary>
+        public bool? IsLastInGroup { get; set; }
 
         /// <summary>Программа связана с панелью управления прибором</summary>
         public bool IsConnectedToPanel { get; set; }

@@ -932,8 +932,8 @@ namespace Welnovel.Panel.TaskManager
                     {
                     LastMethodHelper.Instance.LastMethod = Path.GetFileName(method);
                     Instrument.SetModeXml(ModeType.Method, mode);
-                    TaskManagerAudit.Start(Resources.MethodTransferredLog, method);
-                    InstrumentAudit.Start(Resources.MethodTransferredLog, method);
+                    TaskManagerAudit.Start(Resources.MethodTransferredLog, method, Instrument.SerialNumber);
+                    InstrumentAudit.Start(Resources.MethodTransferredLog, method, Instrument.SerialNumber);
                     }
                 }
             }

@@ -89,7 +89,7 @@ namespace Export2Excel
                 }
 
                 chart.Plot.UpdateLayout();
-                bitmap = chart.RenderAsBitmap(default(Point)).ToBitmap();
+                bitmap = chart.RenderAsBitmap(default(System.Windows.Point)).ToBitmap();
                 evtFinished.Set();
             });
 

@@ -210,7 +210,7 @@ namespace Export2Excel
                             countAddedRows += maxInsert;
                         }
                         //fill in insert rows by formulas
-                        for (var cols = _worksheet.Dimension.End.Column, col = 1; col <= cols; col++)
+                        for (int cols = _worksheet.Dimension.End.Column, col = 1; col <= cols; col++)
                             if ((_worksheet.Cells[changingRow, col].Formula != ""))
                                 for (var row = 0; row <= maxInsert - 1; row++)
                                     _worksheet.Cells[changingRow + row, col].FormulaR1C1 = _worksheet.Cells[changingRow, col].FormulaR1C1;
@@ -277,7 +277,7 @@ namespace Export2Excel
             if (countAddedRows <= 0)    
                 return;
             //move images and charts
-            foreach (var image in _worksheet.Drawings)
+            foreach (ExcelDrawing image in _worksheet.Drawings)
             {
                 var row = image.From.Row;
                 var col = image.From.Column;

@@ -12,7 +12,7 @@ namespace Welnovel.ReportHelper
         public string Id { get; set; }
         public string Name { get; set; }
         public List<ReportSubSection> SubSections { get; set; }
-        public Cells Messages { get; set; }
+        public Cells Messages { get; set; } = new Cells();
         public string Html { get; set; }
         public bool IsNewPdfPage { get; set; }
         public bool IsNumerableMessages { get; set; }

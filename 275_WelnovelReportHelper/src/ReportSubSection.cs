@@ -26,7 +26,7 @@ namespace Welnovel.ReportHelper
         public List<string> AdditionalHeaders { get; set; }
         public List<int> GroupForColumns { get; set; } = new List<int>();
         public List<int> Widths { get; set; }
-        public Cells Messages { get; set; }
+        public Cells Messages { get; set; } = new Cells();
         public List<ReportImage> Images { get; set; }
         public bool IsNumerableMessages { get; set; }
         public bool IsGroup { get; set; }

@@ -23,6 +23,7 @@ namespace Welnovel.Analytic31.Combine.Base
             ChromId = chromatogram.Id;
             ChromNumber = chromatogram.Number;
             ChromDate = chromatogram.AnalyseDate;
+            Volume = chromatogram.Sample?.Volume?.Value ?? double.NaN;
             Name = peak.Name;
             Group = peak.Group;
             OrdinalNumber = peak.OrdinalNumber;
@@ -65,6 +66,11 @@ namespace Welnovel.Analytic31.Combine.Base
         /// Дата анализа хроматограммы.
         /// </summary>
         public DateTime ChromDate { get; set; }
+
+        /// <summary>
+        /// Объем пробы хроматограммы.
+        /// </summary>
+        public double Volume { get; set; }
 
         public string Name { get; set; }
 

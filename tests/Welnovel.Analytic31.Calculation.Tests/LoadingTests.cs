@@ -22,6 +22,7 @@ namespace Welnovel.Analytic31.Calculation.Tests
             // Only *.Process.dll / *.UI.dll files are plugin libraries: DataProcess.dll beside them adds nothing.
             Assert.Contains(PluginsCache.Processes, a => a.GetType().Assembly.GetName().Name == "Welnovel.Chromatogram.FormulaCalculator.Process");
             Assert.Contains(PluginsCache.Processes, a => a.GetType().Assembly.GetName().Name == "Welnovel.Chromatogram.CopyChannel.Process");
+            Assert.Contains(PluginsCache.Processes, a => a.GetType().Assembly.GetName().Name == "Welnovel.Chromatogram.Checkup.Process");
             Assert.DoesNotContain(PluginsCache.Processes, a => a.GetType().Assembly.GetName().Name == "Welnovel.Analytic31.DataProcess");
 
             Assert.True(PluginsCache.LoadCache());
@@ -42,6 +43,8 @@ namespace Welnovel.Analytic31.Calculation.Tests
             Assert.Contains("Welnovel.Analytic31.RTL", ids);
             Assert.Contains("Welnovel.Analytic31.Search", ids);
             Assert.Contains("Welnovel.Analytic31.CalibrationControl", ids);
+            // A library with types that cannot load still gives the ones that did.
+            Assert.Contains("Welnovel.Analytic31.SequenceReview", ids);
             // Settings belong to their calculation by Id (the WPF settings editors do not load under Mono).
             Assert.Equal("Welnovel.Analytic31.MDL", Extensions.GetSettings("Welnovel.Analytic31.MDL").IdCalculation);
         }

@@ -56,9 +56,14 @@ namespace Welnovel.Analytic31.Calculation.Tests
                 Copy("", "", "Welnovel.Chromatogram.FormulaCalculator.Process.dll", "Welnovel.Analytic31.DataProcess.dll",
                     "Welnovel.Chromatogram.Model.dll", "Welnovel.Analytic31.CommonClasses.dll", "Welnovel.Analytic31.CustomProcessBase.dll");
                 Copy("", @"Processes/Copy", "Welnovel.Chromatogram.CopyChannel.Process.dll");
+                // A process library that also holds a WPF converter (its types that load under Mono still serve).
+                Copy("", @"Processes/Checkup", "Welnovel.Chromatogram.Checkup.Process.dll", "Welnovel.Panel.InstrumentInfo.dll",
+                    "Welnovel.Reference.dll", "Welnovel.Analytic3.ProcessCommand.dll");
                 Copy("Extension", "Extension", "Welnovel.Analytic31.CalculationMiddle.dll", "Welnovel.Analytic31.MDL.dll",
                     "Welnovel.Analytic31.MDL.SettingsEdit.dll", "Welnovel.Analytic31.RTL.dll", "Welnovel.Analytic31.Search.dll",
-                    "Welnovel.Analytic31.Search.SettingsEdit.dll", "Welnovel.Analytic31.CalibrationControl.dll");
+                    "Welnovel.Analytic31.Search.SettingsEdit.dll", "Welnovel.Analytic31.CalibrationControl.dll",
+                    // An extension whose library also holds WPF types (they do not load under Mono).
+                    "Welnovel.Analytic31.SequenceReview.dll", "Welnovel.A4MSD.Data.dll", "Welnovel.A4MSD.Model.dll", "Welnovel.A4MSD.ChannelBuilder.dll", "Welnovel.Analytic31.GroupProcessing.dll");
                 typeof(Paths).GetProperty("ExePath").SetValue(null, Folder);
                 typeof(Paths).GetProperty("Extension").SetValue(null, Path.Combine(Folder, "Extension"));
 

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using Welnovel.Chromatogram.Checkup.Process.Helpers;
 using Welnovel.Chromatogram.Checkup.Process;
 using Welnovel.Chromatogram.Model;
 using Xunit;
@@ -27,6 +31,34 @@ namespace Welnovel.Chromatogram.Processes.Tests
             Assert.True(channel.IsNoiseNormal);
             Assert.Equal(0.5, channel.NoiseNormative);
             Assert.Equal(5, channel.DriftNormative);
+        }
+
+        /// <summary>
+        /// The logic under the checkup editor (034 CheckupProcessUI): its component list is the
+        /// chromatogram's peak wrappers as a SensitiveObservableCollection, which reports an edited
+        /// component (the editor recounts its checked peaks on it); the values stay in the peaks.
+        /// </summary>
+        [Fact]
+        public void TheEditorsComponentListReportsAnEditedComponentAndKeepsItsValueInThePeak()
+        {
+            var fid = new Channel { Name = "FID", IsIntegrable = true };
+            foreach (var retention in new[] { 2.5, 1.5 })
+            {
+                var peak = new Peak { Name = "P" + retention, Points = new PeakPoints() };
+                peak.Retention.Time.Value = retention;
+                fid.Peaks.Add(peak);
+            }
+            var chromatogram = new Model.Chromatogram();
+            chromatogram.Channels.Add(fid);
+            var components = new ChromatogramWrapper(chromatogram).Peaks.OrderBy(p => p.Retention.Time.Value).ToSensitiveCollection();
+            var changes = new List<string>();
+            ((INotifyPropertyChanged)components).PropertyChanged += (sender, args) => changes.Add(args.PropertyName);
+
+            components[0].IsLeading = true;
+            components[1].IsCheckup = true;
+
+            Assert.Equal(new[] { "Instance", "Instance" }, changes);
+            Assert.True(new ChromatogramWrapper(chromatogram).Peaks.Single(p => p.Name == "P2.5").IsCheckup);
         }
     }
 }

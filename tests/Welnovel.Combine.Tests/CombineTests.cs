@@ -89,6 +89,25 @@ namespace Welnovel.Combine.Tests
             Assert.Equal(2, data.AllPeaks.Count(p => p.Name == "CH4"));
             Assert.Contains(data.ReportSections, s => s.Name == "CommonInfo");
             Assert.Contains("<h1>CommonInfo</h1>", File.ReadAllText(data.ReportPath + ".html"));
+            // The result view (289) shows the temporary HTML the report engine leaves behind.
+            Assert.Contains("<h1>CommonInfo</h1>", File.ReadAllText(ReportEngine.TempFileHtml));
+        }
+
+        [Fact]
+        public void PlannerSettingsKeepTheirSectionsAndEnumValuesAsAString()
+        {
+            var settings = new CombineSettings();
+            var en589 = En589_2008.DefaultSettings();
+            en589.Parameters.First(p => p.Name == "CommonConcType").Value = ConcType.Mass;
+            settings.Calculations.Add(en589);
+
+            var stored = settings.CalculationsAsString;
+            var restored = new CombineSettings { CalculationsAsString = stored };
+
+            var calculation = restored.Calculations.Single(c => c.Id == En589_2008.Id);
+            Assert.Equal(ConcType.Mass, calculation.Parameters.First(p => p.Name == "CommonConcType").Value);
+            Assert.Equal(101.325, calculation.Parameters.First(p => p.Name == "En589AtmPressure").Value);
+            Assert.Equal(settings.Calculations.Select(c => c.Id), restored.Calculations.Select(c => c.Id));
         }
     }
 }

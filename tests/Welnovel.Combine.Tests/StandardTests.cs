@@ -46,9 +46,30 @@ namespace Welnovel.Combine.Tests
 
             var section = En589_2008.GetReportSection(data, settings, En589_2008.Id);
 
-            var composition = section.SubSections.First(s => s.Id == "IndComp");
-            foreach (var row in composition.Table) Console.WriteLine("DBG " + string.Join(" | ", row.Select(c => c.Value)));
-            foreach (var s in section.SubSections) Console.WriteLine("DBG sub " + s.Id + " " + s.Name + " " + string.Join(";", (s.Messages ?? new Cells()).Select(m => m.Value)));
+            // Molar fractions as measured; mass fractions through the reference molar masses (60 * 44.097 : 40 * 58.123).
+            var composition = section.SubSections.First(s => s.Id == "IndComp").Table;
+            Assert.Equal(60.0, (double)composition[0][1].Value, 6);
+            Assert.Equal(53.2279, (double)composition[0][3].Value, 4);
+            Assert.Equal(46.7721, (double)composition[1][3].Value, 4);
+            Assert.Equal(100.0, (double)composition[2][1].Value, 6);
+        }
+
+        [Fact]
+        public void PaidSectionsSkipTheHistoryExportWhileTheLicenceHookIsUnset()
+        {
+            var settings = new HandedCombineSettings { Project = _folder.Project };
+            settings.Calculations.First(c => c.Id == ReportEngine.Id).Parameters.First(p => p.Name == ReportEngine.ReportSaveHistoryKey).Value = ReportSaveHistory.Yes;
+            var en589 = En589_2008.DefaultSettings();
+            settings.Calculations.Add(en589);
+            Reference(en589, Tuple.Create("C3H8", "C3H8", 44.097), Tuple.Create("C4H10", "C4H10", 58.123));
+            settings.Package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, Tuple.Create("C3H8", 60.0), Tuple.Create("C4H10", 40.0)) };
+
+            var data = (CombineData)new CombineExtension().PlannerCalc(settings, null).Result;
+
+            // En589 is a paid section: without the licence hook the report is masked and the history,
+            // although asked for, is not exported (an export here would fail on the server and add its section).
+            Assert.Contains(data.ReportSections, s => s.Id == En589_2008.Id);
+            Assert.DoesNotContain(data.ReportSections, s => s.Id == Export2NatGasHistory.Id);
         }
     }
 }

@@ -27,6 +27,24 @@ namespace Welnovel.Exports.Tests
             Assert.Contains("[Chromatogram]", shipped);
         }
 
+        /// <summary>
+        /// Export2Excel fills its template through a WPF-using executor (message boxes, chart pictures of each
+        /// channel), which Mono cannot load; the settings under it install the shipped template workbook, whose
+        /// template sheet the executor copies for each analysis.
+        /// </summary>
+        [Fact]
+        public void ExcelSettingsInstallTheShippedTemplateWorkbook()
+        {
+            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = Processed() } };
+
+            var settings = new Export2Excel.Export2ExcelSettings(Export2Excel.Export2Excel.id, data, new Extras());
+
+            using (var package = new ExcelPackage(new FileInfo(settings.TemplateXlsx)))
+            {
+                Assert.NotNull(package.Workbook.Worksheets[settings.TemplateSheetName]);
+            }
+        }
+
         [Fact]
         public void ExcelStreamAddsOneRowPerAnalysisAndKeepsMinMaxAverage()
         {

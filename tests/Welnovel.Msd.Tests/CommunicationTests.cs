@@ -25,7 +25,8 @@ namespace Welnovel.Msd.Tests
                 Assert.Equal("MSD00001", session.Msd.Connection.Identify.SerialId);
                 Assert.Equal(1100, session.Msd.Connection.Configuration.Frequency, 3);
                 // init queried flash counters, direct input, stop, RF power, configuration and polarity
-                Assert.Subset(new HashSet<byte>(session.Device.Received), new HashSet<byte> { 0x02, 0x38, 0x06, 17, 41, 48, 49, 42 });
+                lock (session.Device.Received)
+                    Assert.Subset(new HashSet<byte>(session.Device.Received), new HashSet<byte> { 0x02, 0x38, 0x06, 17, 41, 48, 49, 42 });
             }
         }
 

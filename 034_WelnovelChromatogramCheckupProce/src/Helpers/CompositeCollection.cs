@@ -20,7 +20,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI.Helpers
         /// must stay a re-enumerable sequence.
         /// </summary>
         readonly IEnumerable<IEnumerable> _subCollections;
-        public CompositeCollection(IEnumerable<IEnumerable> subCollections)
+        public CompositeCollection(params IEnumerable[] subCollections)
         {
             _subCollections = subCollections;
 

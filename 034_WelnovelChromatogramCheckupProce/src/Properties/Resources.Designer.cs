@@ -526,5 +526,197 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI.Properties {
                 return ResourceManager.GetString("YearOfIssue", resourceCulture);
             }
         }
+        
+        public static string CheckupProcess_DaviationUnitMeasurement {
+            get {
+                return ResourceManager.GetString("CheckupProcess_DaviationUnitMeasurement", resourceCulture);
+            }
+        }
+        
+        public static string CheckupProcess_UnitOfConcentration {
+            get {
+                return ResourceManager.GetString("CheckupProcess_UnitOfConcentration", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_Blank {
+            get {
+                return ResourceManager.GetString("Checkup_Blank", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_Calcs {
+            get {
+                return ResourceManager.GetString("Checkup_Calcs", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_ChromatogramsForWorkingSolution {
+            get {
+                return ResourceManager.GetString("Checkup_ChromatogramsForWorkingSolution", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_Component {
+            get {
+                return ResourceManager.GetString("Checkup_Component", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_Concentration {
+            get {
+                return ResourceManager.GetString("Checkup_Concentration", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_DocumentNo {
+            get {
+                return ResourceManager.GetString("Checkup_DocumentNo", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_ExpirationDate {
+            get {
+                return ResourceManager.GetString("Checkup_ExpirationDate", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_GasFlowOrPressure {
+            get {
+                return ResourceManager.GetString("Checkup_GasFlowOrPressure", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_GasFlowOrPressure_CorrectBounds {
+            get {
+                return ResourceManager.GetString("Checkup_GasFlowOrPressure_CorrectBounds", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_GroupFlow {
+            get {
+                return ResourceManager.GetString("Checkup_GroupFlow", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_GroupPressure {
+            get {
+                return ResourceManager.GetString("Checkup_GroupPressure", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_Instrument {
+            get {
+                return ResourceManager.GetString("Checkup_Instrument", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_LatestBlanck {
+            get {
+                return ResourceManager.GetString("Checkup_LatestBlanck", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_LeadingComponent {
+            get {
+                return ResourceManager.GetString("Checkup_LeadingComponent", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_MaxValueRF {
+            get {
+                return ResourceManager.GetString("Checkup_MaxValueRF", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_MaximalDaviation {
+            get {
+                return ResourceManager.GetString("Checkup_MaximalDaviation", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_MaximalRetentionTime {
+            get {
+                return ResourceManager.GetString("Checkup_MaximalRetentionTime", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_MaximalValueForBrackground {
+            get {
+                return ResourceManager.GetString("Checkup_MaximalValueForBrackground", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_MinValueForBrackground {
+            get {
+                return ResourceManager.GetString("Checkup_MinValueForBrackground", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_MinValueRF {
+            get {
+                return ResourceManager.GetString("Checkup_MinValueRF", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_MinimalRetentionTime {
+            get {
+                return ResourceManager.GetString("Checkup_MinimalRetentionTime", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_MolarMass {
+            get {
+                return ResourceManager.GetString("Checkup_MolarMass", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_Protocol {
+            get {
+                return ResourceManager.GetString("Checkup_Protocol", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_ReferenceSolution {
+            get {
+                return ResourceManager.GetString("Checkup_ReferenceSolution", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_ResetCalcSettings {
+            get {
+                return ResourceManager.GetString("Checkup_ResetCalcSettings", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_SD {
+            get {
+                return ResourceManager.GetString("Checkup_SD", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_SerialNo {
+            get {
+                return ResourceManager.GetString("Checkup_SerialNo", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_SignalVariationChromatogram {
+            get {
+                return ResourceManager.GetString("Checkup_SignalVariationChromatogram", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_SignalVariationInterval {
+            get {
+                return ResourceManager.GetString("Checkup_SignalVariationInterval", resourceCulture);
+            }
+        }
+        
+        public static string Checkup_YearOfIssue {
+            get {
+                return ResourceManager.GetString("Checkup_YearOfIssue", resourceCulture);
+            }
+        }
     }
 }

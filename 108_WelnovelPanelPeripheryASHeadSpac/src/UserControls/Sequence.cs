@@ -17,7 +17,9 @@ using ASCommon.Classes;
 
 namespace Welnovel.Panel.Periphery.ASHeadSpace.UserControls
 {
-    public partial class Sequence : UserControl, INotifyPropertyChanged, IChromatographInfoEx, IControl, IPluginControl
+    using Logger = Welnovel.Panel.Periphery.ASCommon.Logger;
+
+    public partial class Sequence : UserControl, INotifyPropertyChanged, IControl, IPluginControl
     {
         public const string AllTimeStr = "AllTime";
 
@@ -116,7 +118,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace.UserControls
             }
         }
 
-        #region IChromatographInfoEx Members
+        #region IControl.ChromConfigChanged (IChromatographInfoEx)
 
         /// <summary>
         /// Called when the chromatograph configuration changes, since the channel and evaporator
@@ -585,7 +587,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace.UserControls
         {
             switch (ev)
             {
-                case Welnovel.Panel.Periphery.ASCommon.ControlEvent.Started:
+                case Welnovel.Panel.Periphery.ASCommon.ControlEvent.StartSequence:
                     _isStarted = true;
                     TimeTicker.Instance.TimeChanged -= TimeTickerTimeChanged;
                     TimeTicker.Instance.TimeChanged += TimeTickerTimeChanged;
@@ -593,7 +595,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace.UserControls
                                                   ? GetAllControlTime(ASModel.TimeLine)
                                                   : GetAllControlTime(ASModel.Vials));
                     break;
-                case Welnovel.Panel.Periphery.ASCommon.ControlEvent.Stopped:
+                case Welnovel.Panel.Periphery.ASCommon.ControlEvent.StopSequence:
                     _isStarted = false;
                     TimeTicker.Instance.TimeChanged -= TimeTickerTimeChanged;
                     TimeTicker.Instance.Stop();

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Web.Script.Serialization;
-using Welnovel.Analytic31.ViewModel.Extensions;
  
 namespace Welnovel.Chromatogram.Report2.Sections
 {

@@ -2,7 +2,6 @@ using Welnovel.ReportHelper;
 using Welnovel.Chromatogram.Report2.Process;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.ViewModel.Classes;
-using Welnovel.Analytic31.ViewModel.Extensions;
 using Welnovel.Chromatogram.Manager.Helpers;
 using Welnovel.Chromatogram.Model;
 using System;

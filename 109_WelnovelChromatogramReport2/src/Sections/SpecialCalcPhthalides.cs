@@ -5,7 +5,6 @@ using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Report2.Process;
 using Welnovel.ReportHelper;
 using System.Collections.ObjectModel;
-using Welnovel.Analytic31.CommonClasses.Chromatography;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Chromatogram.BaseProcessSettings;
 using Welnovel.Chromatogram.Report2.Properties;

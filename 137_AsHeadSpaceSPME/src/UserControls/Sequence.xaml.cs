@@ -10,6 +10,7 @@ namespace AsHeadSpaceSPME.UserControls {
     using System.Windows.Input;
     using System.Windows.Media;
     using Welnovel.Controls.Common;
+    using Welnovel.Converter.Common.Extension;
     using Welnovel.Panel.Periphery.ASCommon;
     using ASCommon.Classes;
     using Welnovel.Panel.Periphery.Common;
@@ -311,7 +312,7 @@ namespace AsHeadSpaceSPME.UserControls {
             _dGrid.CancelEdit();
             _dGrid.CancelEdit();
 
-            var dataGridRow = DataGridSingleClickEditBehavior.FindVisualParent<DataGridRow>(((UIElement)sender));
+            var dataGridRow = ((UIElement)sender).FindVisualParent<DataGridRow>();
             if (dataGridRow != null) {
                 _dGrid.SelectedItems.Clear();
                 dataGridRow.IsSelected = true;

@@ -320,14 +320,35 @@ namespace Welnovel.Analytic31.Calculation.Classes
                         // Only public classes are considered, and each one is checked against both
                         // plugin interfaces, so one class could be created once per interface it
                         // implements.
-                        var allClasses = assembly.GetTypes().Where(a => a.IsPublic);
+                        // Types of the file that cannot be loaded are skipped, the ones that did
+                        // load are kept.
+                        IEnumerable<Type> loaded;
+                        try
+                        {
+                            loaded = assembly.GetTypes();
+                        }
+                        catch (System.Reflection.ReflectionTypeLoadException e)
+                        {
+                            loaded = e.Types.Where(t => t != null);
+                        }
+                        var allClasses = loaded.Where(a => a.IsPublic);
                         foreach (var allClass in allClasses)
                         {
                             // загружаем только указанные плагины
                             foreach (var loadType in loadTypes)
                             {
-                                // это плагины?
-                                if (loadType.IsAssignableFrom(allClass) && !allClass.IsInterface)
+                                // это плагины? A type whose fields cannot be loaded (under Mono, a
+                                // WPF converter beside the process) fails the check and is skipped.
+                                bool isPlugin;
+                                try
+                                {
+                                    isPlugin = loadType.IsAssignableFrom(allClass) && !allClass.IsInterface;
+                                }
+                                catch (TypeLoadException)
+                                {
+                                    isPlugin = false;
+                                }
+                                if (isPlugin)
                                 {
                                     try
                                     {

@@ -103,6 +103,47 @@ namespace Welnovel.Panel.Scheduler.UI.Helpers
         {
         }
 
+        public void AppendChannel(Channel channel)
+        {
+        }
+
+        public void CacheOpen(Chromatogram.Model.Chromatogram chromatogram)
+        {
+        }
+
+        public IDataProvider CreateDataProvider()
+        {
+            return null;
+        }
+
+        public void Open(string projectOrChromatogramName)
+        {
+        }
+
+        public void OpenOrMove(string projectOrChromatogramName)
+        {
+        }
+
+        public void ProcessIsAdded(string processId)
+        {
+        }
+
+        public void RefreshOverrideCommands()
+        {
+        }
+
+        public void SaveAsPreview(System.Drawing.Bitmap bitmap)
+        {
+        }
+
+        public void SetPackageFromExtension(ChromatogramPackage package)
+        {
+        }
+
+        public void OverrideCommands(IAnalytic31Command calc, IAnalytic31Command report)
+        {
+        }
+
         /// <summary>
         /// The viewer takes this object as DataContext, so its bindings read this object's
         /// properties. It is marked as set up before the selector grid is configured, and the

@@ -7,31 +7,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using Welnovel.Common;
-using Welnovel.Common.Extensions;
 using Welnovel.Converter.Logger;
-using Welnovel.Panel.Common.DataCollections;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives;
-using Welnovel.Panel.Common.UI.Helpers;
 using Welnovel.Panel.InterCom;
 using Welnovel.Panel.InterCom.UI;
-using Welnovel.Panel.InterCom.UI.Dialogs;
-using Welnovel.Panel.Peripheral.Common.Channel;
-using Welnovel.Panel.Peripheral.Common.UI.Controls.Channel;
-using Welnovel.Panel.Peripheral.Common.UI.Dialogs.Virtual;
-using Welnovel.Panel.Profile.PrimitivesDp;
-using Welnovel.Panel.Scheduler.Classes.Joba.PeripheralJob.Proj;
-using Welnovel.Panel.Scheduler.Classes.Joba.PeripheralJob.Proj.Chromatogram;
-using Welnovel.Panel.Scheduler.DataClasses;
-using Welnovel.Panel.Scheduler.DataClasses.ListJobaColumns;
-using Welnovel.Panel.Scheduler.Hardware.Common;
-using Welnovel.Panel.Scheduler.Hardware.UI.Common.Props;
-using Welnovel.Panel.Scheduler.Hardware.UI.Controls.Parts;
-using Welnovel.Panel.Scheduler.Hardware.UI.Controls.Parts.Pumps;
-using Welnovel.Panel.Scheduler.Hardware.UI.Dialogs;
 
-using Channel = Welnovel.Panel.Peripheral.Common.Channel.Channel;
 
 namespace Welnovel.Panel.Scheduler.UI.Helpers
 {

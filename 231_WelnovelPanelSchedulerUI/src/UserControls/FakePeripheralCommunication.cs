@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Welnovel.Panel.Common.Helpers;
-using Welnovel.Panel.Interfaces;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Model;
 

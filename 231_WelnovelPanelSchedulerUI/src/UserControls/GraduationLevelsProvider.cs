@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Welnovel.Analytic31.UserControls.WpfUtilities.Forms;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Project;
 using Welnovel.Panel.Analysing;

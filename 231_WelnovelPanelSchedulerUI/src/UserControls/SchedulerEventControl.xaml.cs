@@ -8,7 +8,6 @@ using Welnovel.Panel.Scheduler.Helpers;
 using Welnovel.Panel.Scheduler.Model;
 using System.Collections.Generic;
 using Welnovel.Panel.UI.Common.Helpers;
-using Welnovel.Panel.UI.Common.Themes;
 using Welnovel.Converter.Logger;
 
 namespace Welnovel.Panel.Scheduler.UI.UserControls

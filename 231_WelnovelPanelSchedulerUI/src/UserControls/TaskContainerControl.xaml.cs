@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Welnovel.Panel.Common.Model;
 using Welnovel.Panel.Scheduler.Helpers;
 using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.Scheduler.UI.Helpers;

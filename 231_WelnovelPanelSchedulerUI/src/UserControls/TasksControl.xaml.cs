@@ -16,7 +16,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
-using Welnovel.Analytic31.OutDatedUserControls.DownControls;
 using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
@@ -41,6 +40,8 @@ using Welnovel.Panel.Scheduler.UI.Helpers;
 using Welnovel.Panel.UI.Common.Helpers;
 using Microsoft.Win32;
 using ColumnId = Welnovel.Panel.Scheduler.UI.Helpers.ColumnId;
+using ChangeTracker = Welnovel.Panel.UI.Common.Helpers.ChangeTracker;
+using DragDropListEventArgs = Welnovel.Panel.UI.Common.Helpers.DragDropListEventArgs;
 
 namespace Welnovel.Panel.Scheduler.UI.UserControls
 {

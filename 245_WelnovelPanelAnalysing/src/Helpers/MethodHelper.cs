@@ -55,7 +55,7 @@ namespace Welnovel.Panel.Analysing.Helpers
 				{
 					try
 					{
-						package = FileDataUtils.Load(methodFileName, ChromatogramPackageDepth.MainChromatogram, true);
+						package = FileDataUtils.Load(methodFileName, ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties, true);
 					}
 					catch (FileBusyException ex)
 					{

@@ -15,7 +15,11 @@ namespace Welnovel.Msd.AutoTune.Helpers
     {
         Starting,
         Completed,
-        Faulted
+        Faulted,
+        /// <summary>
+        /// A step the user interrupted (the Panel's MSD diagnostics list marks it so).
+        /// </summary>
+        Canceled
     }
     public class QueueExecutor<TState> : NotifyPropertyChanged
     {

@@ -1,0 +1,16 @@
+namespace Welnovel.Chromatogram.Report2.Process
+{
+    /// <summary>
+    /// The editor a section parameter opens in the report settings (271's section editor).
+    /// </summary>
+    public enum ActionId
+    {
+        None,
+        SelectItem,
+        SelectSeveralItems,
+        SelectDir,
+        SelectAndEditFile,
+        AdvancedEditor,
+        RoundAndTotals
+    }
+}

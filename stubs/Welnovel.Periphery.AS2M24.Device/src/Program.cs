@@ -1,0 +1,132 @@
+// Stand-in for the ДАЖ-28 autosampler (058 Welnovel.Periphery.AS2M24), reached by the Panel through a
+// Moxa NPort in TCP server mode. It listens on loopback and answers the C0 ... C1 frames (CRC16, 7D
+// escaping: 298 Utils) as the plugin reads them: to the configuration request [1] (also the probe
+// C0 01 F1 E1 C1) it sends its configuration frame [1, 8, versions, config number, syringe, vials,
+// depths, PP4, PP3] (058 AS24ConfigCadr); every 2 s and to a ping [0] it sends its state frame [4,
+// busy bit + state, pause/ready/error, config number] (AS24StateCadr); a program [3, ...] starts with
+// SetState (Mov Ax, state), whose state it echoes, busy for a few seconds, then idle; pause [7, 1, on]
+// sets the pause flag; calibration [8, p] is accepted.
+// Start: Welnovel.Periphery.AS2M24.Device.exe [/ip=127.0.0.1] [/port=4001]
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Welnovel.Periphery.AS2M24;
+using Welnovel.Periphery.Connection;
+
+namespace Welnovel.Periphery.AS2M24.Device
+{
+    public static class Program
+    {
+        private const byte ConfigNum = 1;
+        private static readonly object Lock = new object();
+        private static NetworkStream _stream;
+        private static int _state;
+        private static bool _pause;
+        private static DateTime _busyUntil = DateTime.MinValue;
+
+        public static int Main(string[] args)
+        {
+            var listener = new TcpListener(IPAddress.Parse(GetValue(args, "ip", "127.0.0.1")), int.Parse(GetValue(args, "port", "4001")));
+            listener.Start();
+            Console.WriteLine("ДАЖ-28 stand-in on {0}. Press Enter to stop.", listener.LocalEndpoint);
+            new Thread(() => Accept(listener)) { IsBackground = true }.Start();
+            new Thread(Report) { IsBackground = true }.Start();
+            Console.ReadLine();
+            listener.Stop();
+            return 0;
+        }
+
+        private static void Accept(TcpListener listener)
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = listener.AcceptTcpClient(); }
+                catch (Exception) { return; }
+                _stream = client.GetStream();
+                var buffer = new byte[4096];
+                var pending = new byte[0];
+                try
+                {
+                    int read;
+                    while ((read = _stream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        pending = pending.Concat(buffer.Take(read)).ToArray();
+                        foreach (var frame in Utils.GetCadrs(ref pending))
+                            Process(frame);
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                client.Close();
+            }
+        }
+
+        private static void Process(byte[] frame)
+        {
+            if (frame.Length == 0)
+                return;
+            switch (frame[0])
+            {
+                case 0:
+                    SendState();
+                    break;
+                case 1:
+                    var config = new AS24ConfigCadr { Version = 1, ConfigNum = ConfigNum, SyringeVolume = 10, SyringeScaleLength = 54, NeedleLength = 51, CountSampleVials = 28, CountWashVials = 2, MaxSampleVialDepth = 30, MaxSolventVialDepth = 30, MaxEvaporatorDepth = 37, PP4 = 0.3, PP3 = 0.274 };
+                    Send(config.WorkArray);
+                    break;
+                case 3:
+                    // Mov Ax, state: opcode, register, then the state as a little-endian int.
+                    if (frame.Length > 3)
+                        _state = frame[3] & 0x7F;
+                    _busyUntil = DateTime.Now.AddSeconds(3);
+                    SendState();
+                    break;
+                case 7:
+                    _pause = frame.Length > 2 && frame[2] != 0;
+                    break;
+            }
+        }
+
+        private static void Report()
+        {
+            while (true)
+            {
+                SendState();
+                Thread.Sleep(2000);
+            }
+        }
+
+        private static void SendState()
+        {
+            var state = new AS24StateCadr();
+            state.SetState(DateTime.Now < _busyUntil, _state);
+            state.SetPauseAndError(_pause, true, AS24StateError.None);
+            state.SetValue(AS24State.ConfigNum, ConfigNum);
+            Send(state.WorkArray);
+        }
+
+        private static void Send(byte[] payload)
+        {
+            var stream = _stream;
+            if (stream == null)
+                return;
+            var frame = Utils.BuildFinalCadr(payload);
+            lock (Lock)
+            {
+                try { stream.Write(frame, 0, frame.Length); }
+                catch (Exception) { }
+            }
+        }
+
+        private static string GetValue(string[] args, string name, string defaultValue)
+        {
+            var prefix = "/" + name + "=";
+            var arg = args.FirstOrDefault(a => a.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
+            return arg == null ? defaultValue : arg.Substring(prefix.Length);
+        }
+    }
+}
