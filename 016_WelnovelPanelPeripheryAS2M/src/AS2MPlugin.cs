@@ -1,4 +1,3 @@
-using Welnovel.Common.Controls.Core.Implementation;
 using Welnovel.Controls.Common;
 using Welnovel.Panel.Periphery.ASCommon;
 using Welnovel.Panel.Periphery.AS2M.UserControls;
@@ -10,9 +9,7 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using Welnovel.Panel.Periphery.AS2M.Properties;
-using Welnovel.Panel.Periphery.ASHeadSpace.UserControls;
-using Welnovel.Panel.Periphery.ASHeadSpace;
-using ASCommon.Periphery.Common;
+using Settings = Welnovel.Panel.Periphery.AS2M.UserControls.Settings;
 using System.Runtime.CompilerServices;
 using System.Globalization;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Welnovel.Panel.Periphery.ASCommon;
-using Welnovel.Panel.Periphery.AS2M.Methods.Parameters;
 using System;
 
 namespace Welnovel.Panel.Periphery.AS2M

@@ -1,11 +1,11 @@
 namespace Welnovel.Periphery.AS2M24
 {
     /// <summary>
-    /// Поля кадра конфигурации ДАЖ-28 в порядке их следования в кадре.
+    /// Поля кадра конфигурации ДАЖ-28 в порядке их следования в кадре (Cadr не находит идентификатор 0).
     /// </summary>
     public enum AS24ConfigParams
     {
-        Id,
+        Id = 1,
         Version,
         VersionMetal,
         VersionPlate,
@@ -25,11 +25,11 @@ namespace Welnovel.Periphery.AS2M24
     }
 
     /// <summary>
-    /// Поля кадра состояния ДАЖ-28 в порядке их следования в кадре.
+    /// Поля кадра состояния ДАЖ-28 в порядке их следования в кадре (Cadr не находит идентификатор 0).
     /// </summary>
     public enum AS24State
     {
-        Id,
+        Id = 1,
         State,
         PauseReadyError,
         ConfigNum

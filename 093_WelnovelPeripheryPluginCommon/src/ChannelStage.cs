@@ -1,4 +1,4 @@
-namespace Welnovel.PeripheryPlugin.Common
+﻿namespace Welnovel.PeripheryPlugin.Common
 {  
     public enum ChannelStage
     {
@@ -16,6 +16,7 @@ namespace Welnovel.PeripheryPlugin.Common
         /// <summary>
         /// Out-of-range marker kept well away from the sequential stage values.
         /// </summary>
+        Stoped = 76,
         UnknownNull =123456     
     }   
 }

@@ -114,11 +114,11 @@ namespace Welnovel.Periphery.AS3DU2
 
             // SmartWait must follow all stopwatches, since the connection subtracts the total
             // measured so far from this delay.
-            SetCompilerStage(compiler, CompilerStages.WaitForSample);
+            SetCompilerStage(compiler, CompilerStages.Waiting);
             compiler.SmartWait(delay);
-            SetCompilerStage(compiler, CompilerStages.Sample);
+            SetCompilerStage(compiler, CompilerStages.Sampling);
             samplingStageWithVial(vialNumber2);
-            SetCompilerStage(compiler, CompilerStages.Inject);
+            SetCompilerStage(compiler, CompilerStages.Injection);
 
             // Returns the carriage to the second evaporator after sampling; this move is not
             // timed.

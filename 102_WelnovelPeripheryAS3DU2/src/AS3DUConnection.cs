@@ -76,7 +76,7 @@ namespace Welnovel.Periphery.AS3DU2
                 }
                 else if (elem != null)
                 {
-                    if (elem.Command == ASCommands.SmartWaitStart)
+                    if (elem.Command == ASCommands.StartStopwatch)
                     {
                         _stageTimeStopwatch.Restart();
                         Log("Запускаем секундомер для измерения времени выполнения команд");
@@ -84,7 +84,7 @@ namespace Welnovel.Periphery.AS3DU2
                         // advances; nothing is sent to the device for them.
                         return;
                     }
-                    if (elem.Command == ASCommands.SmartWaitFinish)
+                    if (elem.Command == ASCommands.FinishStopwatch)
                     {
                         _stageTimeStopwatch.Stop();
                         var num = (int) elem.Options;
@@ -107,7 +107,7 @@ namespace Welnovel.Periphery.AS3DU2
                     _compiler.SetState(State);
                     switch (elem.Command)
                     {
-                        case ASCommands.MoveFlaskToPosition:
+                        case ASCommands.MoveCassete:
                             var vialNumber = (ushort)elem.Options;
                             _compiler.MoveCassete(vialNumber);
                             Log("Ехать в позицию " + vialNumber);
@@ -122,7 +122,7 @@ namespace Welnovel.Periphery.AS3DU2
                             _compiler.Wait(ms);
                             Log("Ждать " + ms / 1000.0 + "сек.");
                             break;
-                        case ASCommands.SmartWaitStop:
+                        case ASCommands.SmartWait:
                             var w = (uint)elem.Options;
                             // The subtraction is done in unsigned arithmetic before Math.Max, so a
                             // measured total larger than w does not yield 0.
@@ -130,19 +130,19 @@ namespace Welnovel.Periphery.AS3DU2
                             _compiler.Wait(ww * 1000);
                             Log("SmartWait: Ждать " + ww + "сек." + " Время ожидания до коррекции = " + w + "сек.");
                             break;
-                        case ASCommands.MoveCarretBySteps:
+                        case ASCommands.MoveCarret:
                             var position = elem.GetPosition();
                             var speed = elem.GetSpeed();
                             _compiler.MoveCarretBySteps(position, (byte)speed);
                             Log("Переместить каретку в позицию " + position + " со скоростью " + speed);
                             break;
-                        case ASCommands.MovePistonHz:
+                        case ASCommands.MovePiston:
                             var dres = (short)elem.GetPosition();
                             ushort dspeed = elem.GetSpeed();
                             _compiler.MovePistonHz(dres, dspeed);
                             Log("Переместить поршень в позицию " + dres + " со скоростью " + dspeed + " Гц");
                             break;
-                        case ASCommands.MoveCarretBySensorsToDown:
+                        case ASCommands.EnterProbe:
                             var enterProcedure = (EnterProbe)elem;
                             // When the start channel is not ready and soft start is not blocked,
                             // the injection is reset and nothing is sent.
@@ -170,7 +170,7 @@ namespace Welnovel.Periphery.AS3DU2
                             _compiler.MoveCarretBySensorsToUp(9);
                             Log($"Ввод пробы: Глубина {res}. Прогрев до: {enterProcedure.TimeBefore}сек. Прогрев после: {enterProcedure.TimeAfter}сек. Скорость ввода: {enterProcedure.Speed} Гц. Аппаратный старт: {enterProcedure.HardwareStart}");
                             break;
-                        case ASCommands.MoveToEvaporator:
+                        case ASCommands.MoveCasseteToEvaporator:
                             var evNum = (byte)elem.Options;
                             _compiler.MoveToEvaporator(evNum);
                             Log(string.Format("Ехать в позицию испарителя {0}", evNum));

@@ -17,6 +17,7 @@ using Welnovel.Periphery.ASService;
 using Welnovel.Periphery.Connection;
 using Welnovel.Periphery.SequencePlayer;
 using Welnovel.PeripheryPlugin.Common;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Periphery.AS3DU2
 {
@@ -209,7 +210,7 @@ namespace Welnovel.Periphery.AS3DU2
         /// attached before any data arrives.
         /// </summary>
         public AS3DUDevice(IPeripheralCommunication communication, string deviceId, string name, IPeripheralStorage storage = null) :
-            base(communication: communication, deviceId: deviceId, name: name, storage: storage)
+            base(channel: communication, deviceId: deviceId, name: name, storage: storage)
         {
             _mainDeviceState = string.Empty;
             _subDeviceState = string.Empty;
@@ -219,7 +220,7 @@ namespace Welnovel.Periphery.AS3DU2
             // Reading the property forces CreateConnection; the value itself is not needed.
             var ignore = AS3DUConnection; 
             StaticLog.LogInfo($"\t=>\tCREATE AS3DU2Device");
-            ServiceModel = new ASServiceModel(this);
+            ServiceModel = new ASServiceModel(this, DagType.AS3DU);
         }
 
         private AS3DUConnection _as3duconnection;
@@ -231,6 +232,18 @@ namespace Welnovel.Periphery.AS3DU2
         public AS3DUConnection AS3DUConnection => _as3duconnection ?? (_as3duconnection = CreateConnection());
         private PanelConnectionWrapper _wrapper;
         private PanelConnectionWrapper Wrapper => _wrapper ?? (_wrapper = CreateWrapper());
+
+        private PanelConnectionWrapper CreateWrapper()
+        {
+            return new PanelConnectionWrapper(Communication.Channel.SendData);
+        }
+
+        private AS3DUConnection InitConnection()
+        {
+            var connection = new AS3DUConnection(Wrapper.Send, (AS3DUConfig)Config);
+            Wrapper.OnData += connection.ConnectionCheckCadr;
+            return connection;
+        }
 
         private string _lastStateCadr;
 
@@ -292,7 +305,7 @@ namespace Welnovel.Periphery.AS3DU2
             _injectionCancelled = true;
             if (!IsReady(StartChannel))
             {
-                Log(AS3DU2.Properties.Resources.Channel_0_not_ready, isError: true, StartChannel);
+                Log(AS3DU2.Properties.Resources.Channel_0_not_ready, isFatal: true, StartChannel);
             }
             Player.Stop(false);
             AS3DUConnection.Reset();
@@ -314,7 +327,7 @@ namespace Welnovel.Periphery.AS3DU2
         {
             if (!IsReady(StartChannel))
             {
-                Log(AS3DU2.Properties.Resources.Channel_0_not_ready, isError: true, StartChannel);
+                Log(AS3DU2.Properties.Resources.Channel_0_not_ready, isFatal: true, StartChannel);
                 LogError2File(AS3DU2.Properties.Resources.Channel_0_not_ready, StartChannel);
                 Player.Stop(false);
                 AS3DUConnection.Reset();
@@ -371,7 +384,7 @@ namespace Welnovel.Periphery.AS3DU2
         {
             // Stage numbers outside CompilerStages are ignored and leave the displayed state
             // unchanged.
-            if (!Utils.IsTrueEnum<CompilerStages>(stage))
+            if (!Analytic31.CommonClasses.Utils.IsTrueEnum<CompilerStages>(stage))
             {
                 return;
             }
@@ -497,7 +510,7 @@ namespace Welnovel.Periphery.AS3DU2
                 {
                     // Non-blocking errors are only logged for the current vial, and playback
                     // continues.
-                    Log(Welnovel.Periphery.ASHS.Properties.Resources.ResourceManager.GetString("HSError_" + err), isError: false, CurrentStage?.VialNumber);
+                    Log(Welnovel.Periphery.ASHS.Properties.Resources.ResourceManager.GetString("HSError_" + err), isFatal: false, CurrentStage?.VialNumber);
                 }
 
             }
@@ -538,7 +551,7 @@ namespace Welnovel.Periphery.AS3DU2
                 return;
             }
 
-            var version = CreateParam(AS3DU.Properties.Resources.Plugin_Name_Даж_3Д___У, "Version");
+            var version = CreateParam(AS3DU.Properties.Resources.Plugin_Name_Даж_3Д___У, "Version", "Version", ParamCategory.Info, 1);
             version.Measured = hardConfig.VersionStr();
         }
 
@@ -566,11 +579,11 @@ namespace Welnovel.Periphery.AS3DU2
                 Check((AS3DUSettings)set);
             }
 
-            if (Common.GetValue(settings, "Method") is BasePeripheryMethod)
+            if (Analytic31.CommonClasses.Common.GetValue(settings, "Method") is BasePeripheryMethod)
             {
                 // A stage is built only for settings whose Method is a BasePeripheryMethod;
                 // otherwise the result is null, not an empty list.
-                AS3DU2Stage stage = new AS3DU2Stage(set, PanelStageType.Method)
+                AS3DU2Stage stage = new AS3DU2Stage(set, PanelStageType.Sampling)
                 {
                     IsReset = true,
                     IsSamplePreparation = false,
@@ -693,11 +706,11 @@ namespace Welnovel.Periphery.AS3DU2
                 return new PeripheralStageExecutionResult
                 {
                     Message = ErrorStr,
-                    Result = PeripheralExecutionResult.Fail
+                    Result = PeripheralExecutionResult.EquipmentFailure
                 };
             }
 
-            Error = ErrorCode.Ok;
+            Error = ErrorCode.None;
 
 
             string exMsg = null;
@@ -709,11 +722,11 @@ namespace Welnovel.Periphery.AS3DU2
                 {
                     LogError2File($"Execute: Прибор по каналу='{panelStage.StartChannel}' не готов. ('{Id}')");
                     var text = string.Format(AS2M24.Properties.Resources.AS24Device_Execute_Прибор_не_готов_по_каналу__0_, panelStage.StartChannel);
-                    Log(AS2M24.Properties.Resources.AS24Device_Execute_Прибор_не_готов_по_каналу__0_, isError: true, panelStage.StartChannel);
+                    Log(AS2M24.Properties.Resources.AS24Device_Execute_Прибор_не_готов_по_каналу__0_, isFatal: true, panelStage.StartChannel);
                     return new PeripheralStageExecutionResult
                     {
                         Message = text,
-                        Result = PeripheralExecutionResult.Error
+                        Result = PeripheralExecutionResult.EquipmentFailure
                     };
                 }
 
@@ -733,7 +746,7 @@ namespace Welnovel.Periphery.AS3DU2
                 // to the current connection.
                 Player.Stop(false);
                 var eqSeq = (ProgramElement[])panelStage.SendQueue[0];
-                Player.Enqueue(eqSeq.Cast<SeqObject>().ToArray(), cleanExisting: true);
+                Player.Enqueue(eqSeq.Cast<SeqObject>().ToArray(), inEnd: true);
                 Player.Init(AS3DUConnection.Send, AS3DUConnection.IsFree);
 
                 if (panelStage.IsReset)
@@ -755,14 +768,14 @@ namespace Welnovel.Periphery.AS3DU2
                 if (panelStage.IsSamplePreparation)
                 {
                     SetMainDeviceState(AS2M.Properties.Resources.AS2DeviceBase_Execute_Ожидаем_завершения_анализа);
-                    WaitWhile(() => GetStage(panelStage.StartChannel) == ChannelStage.StartEventCame);
+                    WaitWhile(() => GetStage(panelStage.StartChannel) == ChannelStage.Analysis);
                 }
 
                 if (IsStoped)
                 {
                     return new PeripheralStageExecutionResult
                     {
-                        Result = PeripheralExecutionResult.Cancelled
+                        Result = PeripheralExecutionResult.Stopped
                     };
                 }
 
@@ -785,7 +798,7 @@ namespace Welnovel.Periphery.AS3DU2
                     return new PeripheralStageExecutionResult
                     {
                         Message = message,
-                        Result = PeripheralExecutionResult.Timeout
+                        Result = PeripheralExecutionResult.EquipmentFailure
                     };
                 }
 
@@ -800,15 +813,15 @@ namespace Welnovel.Periphery.AS3DU2
                     return new PeripheralStageExecutionResult
                     {
                         Message = message,
-                        Result = _isStartCalled ? PeripheralExecutionResult.Fail : PeripheralExecutionResult.Timeout
+                        Result = _isStartCalled ? PeripheralExecutionResult.EquipmentFailure : PeripheralExecutionResult.EquipmentFailure
                     };
                 }
 
                 LogInfo2File($"Execute: Проигрывание метода завершено. Player.State='{Player.State}' ('{Id}')");
 
-                if (Player.State == PlayerState.Final && connectionError == HSError.NoError)
+                if (Player.State == PlayerState.Done && connectionError == HSError.NoError)
                 {
-                    return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.OK, Message = "" };
+                    return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Success, Message = "" };
                 }
 
                 LogInfo2File($"Execute: Error='{AS3DUConnection.Error}' ('{Id}')");
@@ -817,10 +830,10 @@ namespace Welnovel.Periphery.AS3DU2
                 // Error.
                 failType =
                     (int)connectionError > 0 && (int)connectionError <= 7
-                        ? PeripheralExecutionResult.Fail
+                        ? PeripheralExecutionResult.EquipmentFailure
                         : (int)connectionError == 29
-                            ? PeripheralExecutionResult.Timeout
-                            : PeripheralExecutionResult.Error;
+                            ? PeripheralExecutionResult.EquipmentFailure
+                            : PeripheralExecutionResult.EquipmentFailure;
                 if (connectionError != HSError.NoError)
                 {
                     return new PeripheralStageExecutionResult
@@ -846,7 +859,7 @@ namespace Welnovel.Periphery.AS3DU2
                 // CurrentStage released after each stage; the device is freed only when the result
                 // type is Error.
                 ClearDeviceState();
-                if (failType == PeripheralExecutionResult.Error)
+                if (failType == PeripheralExecutionResult.EquipmentFailure)
                 {
                     FreeDevice();
                 }
@@ -918,7 +931,7 @@ namespace Welnovel.Periphery.AS3DU2
 
                 Player.Stop(false);
                 SetMainDeviceState(AS2M.Properties.Resources.SamplePreparationStage_SamplePreparationStage_Пробоподготовка);
-                Player.Enqueue(eqSeq.Cast<SeqObject>().ToArray(), cleanExisting: true);
+                Player.Enqueue(eqSeq.Cast<SeqObject>().ToArray(), inEnd: true);
                 Player.Init(AS3DUConnection.Send, AS3DUConnection.IsFree);
 
                 AS3DUConnection.Start(Player);
@@ -971,7 +984,7 @@ namespace Welnovel.Periphery.AS3DU2
 
         protected override IEnumerable<Param> GetConfigParameters<TSyringe>(Func<List<ModeConfPropertyDescription>> propInfoFunc, BaseASConfig config = null, bool isSyringe = true)
         {
-            return base.GetConfigParameters<AS24Syringe>(GetConfigAODescriptions<TSyringe>, Config, isSyringe: true);
+            return base.GetConfigParameters<AS24Syringe>(GetConfigAODescriptions<TSyringe>, Config, withSyringeDetails: true);
         }
 
         List<ModeConfPropertyDescription> GetConfigAODescriptions<TSyringe>() where TSyringe : ISyringe

@@ -725,21 +725,18 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
 
         /// <summary>
         /// Only one instance of the diagnostics application is kept: every running Energy3Plugin
-        /// process is found, the last one found is killed, and then the application is restarted
-        /// with the transformer key as its only argument.
+        /// process is found by name, the last one found is killed, and then the application is
+        /// restarted with the transformer key as its only argument.
         /// </summary>
         public static void RunEnergy(ExportMiddleToEnergySettings settings)
         {
             ProcessStartInfo processInfo = new ProcessStartInfo();
             bool startProcess = false;
             Process energyPlugin = new Process();
-            foreach (Process process in Process.GetProcesses())
+            foreach (Process process in Process.GetProcessesByName("Energy3Plugin"))
             {
-                if (process.ProcessName == "Energy3Plugin")
-                {
-                    startProcess = true;
-                    energyPlugin = process;
-                }
+                startProcess = true;
+                energyPlugin = process;
             }
             if (startProcess)
             {

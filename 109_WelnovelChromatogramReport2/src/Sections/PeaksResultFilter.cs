@@ -12,14 +12,4 @@ namespace Welnovel.Chromatogram.Report2.Sections
         Peaks,
         PeaksNotZero
     }
-
-    /// <summary>The order of the peaks in the peak table of the report.</summary>
-    [TypeConverter(typeof(ResourceEnumConverter))]
-    public enum SortingPeak
-    {
-        None,
-        Basic,
-        Name,
-        Detector
-    }
 }

@@ -10,9 +10,9 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only GlobalTime events show the calendar part; a non-enum value, null included,
+            // Only Calendar events show the calendar part; a non-enum value, null included,
             // hides it.
-            return value is SchedulerEventType && (SchedulerEventType) value == SchedulerEventType.GlobalTime
+            return value is SchedulerEventType && (SchedulerEventType) value == SchedulerEventType.Calendar
                        ? Visibility.Visible
                        : Visibility.Collapsed;
         }

@@ -18,7 +18,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             if (value == null)
                 return null;
             // A non-uint boxed value makes this cast throw.
-            var c32 = BitConverter.GetBytes((uint)value).Reverse().ToArray();
+            var c32 = Enumerable.Reverse(BitConverter.GetBytes((uint)value)).ToArray();
             return new SolidColorBrush(Color.FromArgb(c32[0], c32[1], c32[2], c32[3]));
         }
     }

@@ -12,7 +12,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
         public static FrameworkElement PrepareCommandItemElement(this FrameworkElement element)
         {
             element.Visibility = Visibility.Visible;
-            var parent = element.Parent as Panel;
+            var parent = element.Parent as System.Windows.Controls.Panel;
             if (parent == null)
                 return element;
             parent.Children.Remove(element);

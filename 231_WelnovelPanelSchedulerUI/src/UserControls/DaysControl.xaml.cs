@@ -12,7 +12,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
         /// <summary>
         /// Defaults to None, meaning no day is selected.
         /// </summary>
-        public static readonly DependencyProperty DayProperty = DependencyProperty.Register("Day", typeof(SchedulerDayOfWeek), typeof(DaysControl), new PropertyMetadata(SchedulerDayOfWeek.None));
+        public static readonly DependencyProperty DayProperty = DependencyProperty.Register("Day", typeof(SchedulerDayOfWeek), typeof(DaysControl), new PropertyMetadata(default(SchedulerDayOfWeek)));
 
         public DaysControl()
         {

@@ -171,7 +171,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
                 return;
             }
 
-            var evt = new SchedulerEvent { EventType = SchedulerEventType.TimeOfDay, TimeOfDay = DateTime.Now.TimeOfDay };
+            var evt = new SchedulerEvent { EventType = SchedulerEventType.Time, TimeOfDay = DateTime.Now.TimeOfDay };
 
             scheduler.Events.Add(evt);
 

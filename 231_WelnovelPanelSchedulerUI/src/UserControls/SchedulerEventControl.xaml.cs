@@ -332,7 +332,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
                 return;
             if (sevent.TimeOfDay < DateTime.Now.TimeOfDay)
                 return;
-            if (sevent.Status != SchedulerEventStatus.Completed)
+            if (sevent.Status != SchedulerEventStatus.Finished)
                 return;
             EventsLogger.Info(this, "Сброс календарного события по кнопке...");
             sevent.Reset();

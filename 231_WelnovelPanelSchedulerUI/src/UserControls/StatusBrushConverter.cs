@@ -16,13 +16,13 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
                 return null;
             switch ((SchedulerEventStatus)value)
             {
-                case SchedulerEventStatus.Ready:
+                case SchedulerEventStatus.Waiting:
                     return Brushes.Transparent;
-                case SchedulerEventStatus.Running:
+                case SchedulerEventStatus.Processing:
                     return Brushes.Lime;
-                case SchedulerEventStatus.Completed:
+                case SchedulerEventStatus.Finished:
                     return Brushes.PowderBlue;
-                case SchedulerEventStatus.OperationComplete:
+                case SchedulerEventStatus.Disabled:
                     return Brushes.Red;
                 default:
                     // A status value outside these four throws, so a new status needs a colour

@@ -14,7 +14,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is SchedulerTaskStatus && ((SchedulerTaskStatus)value) == SchedulerTaskStatus.Analysing)
+            if (value is SchedulerTaskStatus && ((SchedulerTaskStatus)value) == SchedulerTaskStatus.Processing)
                 return parameter != null ? Visibility.Collapsed : Visibility.Visible;
             return parameter != null ? Visibility.Visible : Visibility.Collapsed;
         }

@@ -10,14 +10,14 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            // Missing visibility type defaults to Visible; a missing manual-mode value counts as
+            // Missing visibility type defaults to OnlyInAdminMode; a missing manual-mode value counts as
             // Collapsed.
-            var visibilityType = (values[0] as VisibilityType? ?? VisibilityType.Visible);
+            var visibilityType = (values[0] as VisibilityType? ?? VisibilityType.OnlyInAdminMode);
             var isConnected = true.Equals(values[1]);
             var isManualMode = (values[2] as Visibility? ?? Visibility.Collapsed);
-            // The tab shows only in manual mode; VisibleAlways ignores the connection state,
-            // Visible needs a connection.
-            return ((visibilityType == VisibilityType.Visible && isConnected && isManualMode == Visibility.Visible) || (visibilityType == VisibilityType.VisibleAlways && isManualMode == Visibility.Visible)) ? Visibility.Visible : Visibility.Collapsed;
+            // The tab shows only in manual mode; Always ignores the connection state,
+            // OnlyInAdminMode needs a connection.
+            return ((visibilityType == VisibilityType.OnlyInAdminMode && isConnected && isManualMode == Visibility.Visible) || (visibilityType == VisibilityType.Always && isManualMode == Visibility.Visible)) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

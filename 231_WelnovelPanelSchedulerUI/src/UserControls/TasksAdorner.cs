@@ -55,7 +55,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
                 return;
             // Reversing the bytes on a little-endian machine puts the high byte first, so ColorId
             // reads as ARGB. For example, 0x11223344 gives A=0x11, R=0x22, G=0x33, B=0x44.
-            var color = BitConverter.GetBytes(action.ColorId).Reverse().ToArray();
+            var color = Enumerable.Reverse(BitConverter.GetBytes(action.ColorId)).ToArray();
             var brush = new SolidColorBrush(Color.FromArgb(color[0], color[1], color[2], color[3]));
             foreach (var task in tasksIndexes)
             {

@@ -42,6 +42,8 @@ using Microsoft.Win32;
 using ColumnId = Welnovel.Panel.Scheduler.UI.Helpers.ColumnId;
 using ChangeTracker = Welnovel.Panel.UI.Common.Helpers.ChangeTracker;
 using DragDropListEventArgs = Welnovel.Panel.UI.Common.Helpers.DragDropListEventArgs;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
+using PropertyChangedEventArgsEx = Welnovel.Panel.Common.Helpers.PropertyChangedEventArgsEx;
 
 namespace Welnovel.Panel.Scheduler.UI.UserControls
 {
@@ -261,7 +263,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
                                               GrdSequence.SelectedItems.OfType<SchedulerTask>().Where(
                                                   i =>
                                                   !(i is AnalysisTask) ||
-                                                  ((AnalysisTask) i).Status != SchedulerTaskStatus.InProcess).ToArray();
+                                                  ((AnalysisTask) i).Status != SchedulerTaskStatus.Processing).ToArray();
 
                                           var evnt = DataContext as SchedulerEvent;
                                           if (evnt == null)
@@ -678,7 +680,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
                             if (!string.IsNullOrEmpty(methodFileName) && File.Exists(methodFileName))
                             {
                                 SampleInfoHelper.LoadFromChromatogram(info, methodFileName, s => s, s => 0,
-                                                                      SampleInfoCopySettings.InstrumentMethod);
+                                                                      SampleInfoCopySettings.AnalysisTime);
                             }
                         }
                     }
@@ -748,7 +750,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             }
 
             SampleInfoHelper.LoadFromChromatogram(new AnalysisSampleInfo(), methodFileName, s => s,
-                                                  s => manager.Instrument.GetModeAnalysisTime(s, task.StartChannel), SampleInfoCopySettings.Time | SampleInfoCopySettings.Externals );
+                                                  s => manager.Instrument.GetModeAnalysisTime(s, task.StartChannel), SampleInfoCopySettings.AnalysisTime | SampleInfoCopySettings.Extras );
         }
 
         private void CopyValue(object source, object[] target, string path)
@@ -1210,7 +1212,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             var task = e.DragItem as SchedulerTask;
             var at = task as AnalysisTask;
 
-            e.CanDo = task != null && task.Status != SchedulerTaskStatus.InProcess &&
+            e.CanDo = task != null && task.Status != SchedulerTaskStatus.Processing &&
                       (at == null || at.SyncPoints.All(sp => sp.SyncLineId == null));
         }
 
@@ -2027,7 +2029,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
                     }
                     if(isInstrumentMethodColumn)
                     {
-                        CopyMethodParamsToAnalysis(task, task.SampleInfos[0], instrumentPackage, SampleInfoCopySettings.InstrumentMethod);
+                        CopyMethodParamsToAnalysis(task, task.SampleInfos[0], instrumentPackage, SampleInfoCopySettings.AnalysisTime);
                     }
                 });
         }

@@ -20,7 +20,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             }
             return value is SchedulerEventType &&
                    ((SchedulerEventType) value == SchedulerEventType.Time ||
-                    (SchedulerEventType) value == SchedulerEventType.DailyRepeat)
+                    (SchedulerEventType) value == SchedulerEventType.OnceTime)
                        ? Visibility.Visible
                        : Visibility.Collapsed;
         }

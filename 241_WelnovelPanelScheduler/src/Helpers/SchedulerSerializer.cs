@@ -74,6 +74,11 @@ namespace Welnovel.Panel.Scheduler.Helpers
             }
         }
 
+        public static T Deserialize<T>(Stream stream)
+        {
+            return (T)GetSerializer(typeof(T)).Deserialize(stream);
+        }
+
         /// <summary>
         /// Объект из XML-файла.
         /// </summary>
@@ -81,7 +86,7 @@ namespace Welnovel.Panel.Scheduler.Helpers
         {
             using (var stream = File.OpenRead(fileName))
             {
-                return (T)GetSerializer(typeof(T)).Deserialize(stream);
+                return Deserialize<T>(stream);
             }
         }
     }

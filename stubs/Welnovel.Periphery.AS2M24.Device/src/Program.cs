@@ -1,7 +1,7 @@
 // Stand-in for the ДАЖ-28 autosampler (058 Welnovel.Periphery.AS2M24), reached by the Panel through a
 // Moxa NPort in TCP server mode. It listens on loopback and answers the C0 ... C1 frames (CRC16, 7D
 // escaping: 298 Utils) as the plugin reads them: to the configuration request [1] (also the probe
-// C0 01 F1 E1 C1) it sends its configuration frame [1, 8, versions, config number, syringe, vials,
+// C0 01 F1 E1 C1) it sends its configuration frame [1, 8 (the ДАЖ-28 type), versions, config number, syringe, vials,
 // depths, PP4, PP3] (058 AS24ConfigCadr); every 2 s and to a ping [0] it sends its state frame [4,
 // busy bit + state, pause/ready/error, config number] (AS24StateCadr); a program [3, ...] starts with
 // SetState (Mov Ax, state), whose state it echoes, busy for a few seconds, then idle; pause [7, 1, on]
@@ -58,8 +58,9 @@ namespace Welnovel.Periphery.AS2M24.Device
                             Process(frame);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Console.WriteLine(ex);
                 }
                 client.Close();
             }
@@ -75,7 +76,7 @@ namespace Welnovel.Periphery.AS2M24.Device
                     SendState();
                     break;
                 case 1:
-                    var config = new AS24ConfigCadr { Version = 1, ConfigNum = ConfigNum, SyringeVolume = 10, SyringeScaleLength = 54, NeedleLength = 51, CountSampleVials = 28, CountWashVials = 2, MaxSampleVialDepth = 30, MaxSolventVialDepth = 30, MaxEvaporatorDepth = 37, PP4 = 0.3, PP3 = 0.274 };
+                    var config = new AS24ConfigCadr { Version = 8, ConfigNum = ConfigNum, SyringeVolume = 10, SyringeScaleLength = 54, NeedleLength = 51, CountSampleVials = 28, CountWashVials = 2, MaxSampleVialDepth = 30, MaxSolventVialDepth = 30, MaxEvaporatorDepth = 37, PP4 = 0.3, PP3 = 0.274 };
                     Send(config.WorkArray);
                     break;
                 case 3:

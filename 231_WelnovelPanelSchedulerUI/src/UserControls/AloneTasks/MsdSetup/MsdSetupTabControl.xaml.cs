@@ -35,7 +35,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.MsdSetup
         {
             get
             {
-                return VisibilityType.AlwaysVisible;
+                return VisibilityType.Always;
             }
         }
 

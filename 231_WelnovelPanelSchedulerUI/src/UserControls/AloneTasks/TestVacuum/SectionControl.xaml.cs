@@ -14,6 +14,7 @@ using Welnovel.Panel.UI.ExtControls.Common;
 using Welnovel.Panel.UI.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Controls.Common;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 
 namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
 {

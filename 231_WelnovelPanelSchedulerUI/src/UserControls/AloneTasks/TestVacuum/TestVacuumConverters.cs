@@ -10,8 +10,8 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Only Summary maps to true.
-            return value is TestVacuumSummarizingWorkMode && (TestVacuumSummarizingWorkMode)value == TestVacuumSummarizingWorkMode.Summary;
+            // Only Manual maps to true.
+            return value is TestVacuumSummarizingWorkMode && (TestVacuumSummarizingWorkMode)value == TestVacuumSummarizingWorkMode.Manual;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -26,7 +26,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // A null or non-enum value throws in this cast.
-            return (TestVacuumSummarizingWorkMode)value == TestVacuumSummarizingWorkMode.Auto ? Visibility.Visible : Visibility.Collapsed;
+            return (TestVacuumSummarizingWorkMode)value == TestVacuumSummarizingWorkMode.Automatic ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }

@@ -13,8 +13,8 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Only ParamType.Start maps to true; anything that is not a ParamType maps to false.
-            return value is ParamType && (ParamType)value == ParamType.Start;
+            // Only ParamType.Assigned maps to true; anything that is not a ParamType maps to false.
+            return value is ParamType && (ParamType)value == ParamType.Assigned;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

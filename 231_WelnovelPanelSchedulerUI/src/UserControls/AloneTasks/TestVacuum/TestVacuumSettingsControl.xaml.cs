@@ -10,6 +10,7 @@ using Welnovel.Panel.Scheduler.Tasks.Events;
 using Welnovel.Panel.Scheduler.Tasks.Events.Model;
 using Welnovel.Panel.Scheduler.UI.Properties;
 using Welnovel.Panel.UI.Common.Helpers;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 
 namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
 {

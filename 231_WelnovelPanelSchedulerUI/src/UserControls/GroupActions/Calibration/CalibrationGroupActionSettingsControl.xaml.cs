@@ -19,7 +19,7 @@ public partial class CalibrationGroupActionSettingsControl : UserControl, ITabCo
 {
 	public string TabName => BuildCalibrationGroupAction.ActionName;
 
-	public VisibilityType VisibilityType => VisibilityType.AllForms;
+	public VisibilityType VisibilityType => VisibilityType.Always;
 
 	public IEnumerable<IPluginCommand> Commands => null;
 
@@ -45,11 +45,11 @@ public partial class CalibrationGroupActionSettingsControl : UserControl, ITabCo
 	}
 
 	/// <summary>
-	/// Only extensions whose type includes the Calibration flag are listed.
+	/// Only extensions whose type includes the Grad (calibration) flag are listed.
 	/// </summary>
 	private void ExtensionFilter(object sender, FilterEventArgs e)
 	{
-		e.Accepted = e.Item is PlannerExtension plannerExtension && plannerExtension.Type.HasFlag(ExtensionType.Calibration);
+		e.Accepted = e.Item is PlannerExtension plannerExtension && plannerExtension.Type.HasFlag(ExtensionType.Grad);
 	}
 
 	private void EditSettingsClick(object sender, RoutedEventArgs e)

@@ -20,7 +20,7 @@ public partial class UniversalGroupActionUserControl : UserControl, ITabControl
 
 	public string TabName => UniversalGroupAction.ActionName;
 
-	public VisibilityType VisibilityType => VisibilityType.AllForms;
+	public VisibilityType VisibilityType => VisibilityType.Always;
 
 	public IEnumerable<IPluginCommand> Commands => null;
 

@@ -18,7 +18,7 @@ public partial class RetentionTimeLockSingleActionSettingsControl : UserControl,
 	/// </summary>
 	public string TabName => RetentionTimeLockAction.NAME;
 
-	public VisibilityType VisibilityType => VisibilityType.AllForms;
+	public VisibilityType VisibilityType => VisibilityType.Always;
 
 	public IEnumerable<IPluginCommand> Commands => Enumerable.Empty<IPluginCommand>();
 

@@ -1,0 +1,39 @@
+using System.Linq;
+using Welnovel.Panel.Common;
+using Welnovel.Panel.ServiceOperations;
+using Welnovel.Pm3.Device;
+using Xunit;
+
+namespace Welnovel.Panel.Logic.Tests
+{
+    public class ServiceOperationsTests
+    {
+        [Fact]
+        public void OperationSetsTheParamItsFormulaComputesFromTheVariables()
+        {
+            using (var device = new Pm3Device())
+            {
+                var instrument = (IInstrument2)PluginFactory.Panels["PM3"].GetInstrument();
+                instrument.Connect(Pm3.Start(device).Serialize());
+                try
+                {
+                    Pm3.WaitFor(() => instrument.IsAllParamsLoaded, "all params loaded");
+                    var operation = new ServiceOperation();
+                    operation.Init(instrument);
+                    var variables = new VariablesEvent();
+                    variables.Variables.Add(new Variable { Id = "x", Value = 27.5 });
+                    operation.Events.Add(variables);
+                    operation.Events.Add(new SetParamEvent { ParamId = new ParamId { DeviceId = "T", DeviceNumber = 1, ParameterId = "Temp" }, Formula = "x * 2" });
+                    operation.Start();
+
+                    Pm3.WaitFor(() => device.Received.ToArray().Any(c => c.Device.Id == "T" && c.Param.Id == "Temp" && Equals(c.Data.Item, 55.0)), "temperature sent");
+                    Pm3.WaitFor(() => !operation.IsBusy, "operation finished");
+                }
+                finally
+                {
+                    instrument.Disconnect();
+                }
+            }
+        }
+    }
+}
