@@ -170,7 +170,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // concentrations are derived from molar masses, and only then are the peaks grouped.
             allpeaks = CombineHelper.GetAllNormalizedPeaks(allpeaks);
             allpeaks = CombineHelper.GetMolarMassVolumeConc(allpeaks, settings.Calculations, Id, _calcName, "20");
-            allpeaks = DataPreparation.GetAllGruppedPeaks(allpeaks);
+            allpeaks = DataPreparation.GetAllGruppedPeaks(allpeaks, DataPreparation.IsAverageWithoutZero);
 
             section.AddSubSection(CombineHelper.CheckRefComponents(settings, Id, _calcName, allpeaks));
 

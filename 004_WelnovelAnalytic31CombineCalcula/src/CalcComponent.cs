@@ -4,6 +4,7 @@ using System.Linq;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Reference;
+using Welnovel.ReportHelper;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
@@ -314,7 +315,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     else if (_lastMethod == null)
                     {
                         _lastMethod = calibration;
-                        if (_lastMethod == CalibrationType.Relative)
+                        if (_lastMethod == CalibrationType.InternalStandard)
                         {
                             bool isAlright = FlushStandart(methodStandard);
                             if (!isAlright)
@@ -328,7 +329,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         CalibrationMethodsDiffer = true;
                         break;
                     }
-                    else if (_lastMethod == CalibrationType.Relative && LastMethodStandard != methodStandard)
+                    else if (_lastMethod == CalibrationType.InternalStandard && LastMethodStandard != methodStandard)
                     {
                         // Relative points differ only when at least one side has a named standard;
                         // two null or empty names count as equal.
@@ -344,7 +345,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 return !CalibrationMethodsDiffer;
             }
-            if (_lastMethod == CalibrationType.Relative || (_lastMethod == null))
+            if (_lastMethod == CalibrationType.InternalStandard || (_lastMethod == null))
             {
                 if (string.IsNullOrEmpty(LastMethodStandard))
                 {
@@ -353,11 +354,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 }
 
             }
-            if (_lastMethod == CalibrationType.Absolute)
+            if (_lastMethod == CalibrationType.ExternalStandard)
             {
                 IsAbsoluteCalibration = true;
             }
-            else if (_lastMethod == CalibrationType.Relative)
+            else if (_lastMethod == CalibrationType.InternalStandard)
             {
                 // Relative calibration without a named standard is treated as absolute.
                 IsAbsoluteCalibration = string.IsNullOrEmpty(LastMethodStandard);

@@ -27,7 +27,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                    from peak in channel.Peaks
                    where peak.IsPermanent &&
                        (peak.Points != null ||
-                         peak.Identification == PeakIdentification.Requirements)
+                         peak.Identification == PeakIdentification.Undetected)
                    select peak.Name + channel.Name)
                      .GroupBy(p => p)
                     .ToList()

@@ -160,7 +160,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
         }
 
-        public static List<PeakWrapper> GetAllPeaks(CombineData data, CombineSettings settings, ChromFilter filter)
+        public static List<PeakWrapper> GetAllPeaks(CombineData data, CombineSettings settings, ChromFilter filter = ChromFilter.All)
         {
             return GetAllPeaks(GetChromatograms(data.Package, filter), settings);
         }

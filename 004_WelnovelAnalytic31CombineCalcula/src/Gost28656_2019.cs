@@ -4,7 +4,6 @@ using System.Linq;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Properties;
-using Welnovel.Controls.Common;
 using Welnovel.ReportHelper;
 using Welnovel.Reference;
 

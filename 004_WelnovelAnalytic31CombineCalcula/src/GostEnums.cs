@@ -256,4 +256,25 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
 		double MolarConcUncertExt { get; }
 	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Iso6974CalculateType
+	{
+		CompositionGgp = 0,
+		RegressionMnk = 1
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Iso6974Measurements
+	{
+		Equal = 0,
+		NotEqual = 1
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Iso6974ConfidenceProbability
+	{
+		Value95 = 0,
+		Value99 = 1
+	}
 }

@@ -11,6 +11,8 @@ using System.Linq;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     public class Iso6974_2000
     {
         public const String Id = "Iso6974_2000";
@@ -65,7 +67,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             // If the hash check fails, only the error message is returned.
             if (!dllHash.Key) {
-                result.SubSections?.FirstOrDefault ()?.Messages.AddCellError (dllHash.Value.Value);
+                result.SubSections?.FirstOrDefault ()?.Messages.AddCellError (dllHash.Value.Value?.ToString());
                 return result;
             } 
 
@@ -1901,7 +1903,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         }
                         // With only basic checking selected, the statistics are blanked, and this
                         // also changes the stored values on concPeak.
-                        if (criteria == Iso6974CheckingOutliersCriteria.OnlyBasicCheckForOutliers) {
+                        if (criteria == Iso6974CheckingOutliersCriteria.None) {
                             concPeak.Fact = Double.NaN;
                             concPeak.FactRound = Double.NaN;
                             concPeak.Krit = Double.NaN;

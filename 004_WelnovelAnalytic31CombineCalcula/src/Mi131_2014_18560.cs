@@ -141,7 +141,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // message in the first subsection.
             if (!md5Hash.Key)
             {
-                rs.SubSections?.FirstOrDefault()?.Messages.AddCellError(md5Hash.Value.Value);
+                rs.SubSections?.FirstOrDefault()?.Messages.AddCellError(md5Hash.Value.Value?.ToString());
                 return rs;
             }
 

@@ -8,7 +8,7 @@ using Welnovel.Reference;namespace Welnovel.Analytic31.Combine.Calculations
         /// match when both resolve to the same reference component. Components must be set before
         /// that path is used.
         /// </summary>
-        public static bool NullableEquals(string x, string y, bool useReference)
+        public static bool NullableEquals(string x, string y, bool useReference = false)
         {
             if (x == y) return true;
             if (!useReference) return false;

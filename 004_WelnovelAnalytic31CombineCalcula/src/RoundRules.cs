@@ -9,6 +9,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Chromatogram.Model;
+using Welnovel.ReportHelper;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

@@ -57,7 +57,7 @@ namespace Welnovel.Periphery.AS3DU2.UI
             controls.Add(AS3D.UI.PluginUI.GetVialNumber2ColumnControl(this.Id + "_VialNumber2"));
             controls.Add(ASColumnControls.GetIntColumnControl(
                 CommonUIRes.ColumnControls_EvaporatorNumber,
-                nameof(AS3DUMethod.EvaporatorNumber),
+                nameof(AS3DUSettings.EvaporatorNumber),
                 Id + "_EvaporatorNumber",
                 null));
             return controls;

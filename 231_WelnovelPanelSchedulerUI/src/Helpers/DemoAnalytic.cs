@@ -5,6 +5,7 @@ using Welnovel.Analytic31.CommonClasses.PDA;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Analytic31.OutDatedUserControls;
 using Welnovel.Analytic31.UserControls.Classes;
+using Welnovel.Analytic31.ViewModel;
 using Welnovel.Chromatogram.Model;
 using System.Windows;
 namespace Welnovel.Panel.Scheduler.UI.Helpers
@@ -153,13 +154,13 @@ namespace Welnovel.Panel.Scheduler.UI.Helpers
         {
             var view = new ProjectViewer
             {
-                ProjectViewerTemplate = ProjectViewerTemplate.ChromatogramSelectorBrowser,
+                ProjectViewerTemplate = ProjectViewerTemplate.Normal,
                 Active = true,
                 DataContext = this
             };
             view.Setuped();
             view.SetIsSetuped(true);
-            view.GetDataGrid().SetupChromatgramSelector("MainChromatogramSelector", "Resources.Analytic31View_CreateProjectView_Основная_выбиралка_хроматограмм");
+            UserControlClasses.SetupChromatgramSelector(view.GetDataGrid(), "MainChromatogramSelector", "Resources.Analytic31View_CreateProjectView_Основная_выбиралка_хроматограмм");
             return view;
         }
 

@@ -1776,7 +1776,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
 
                 var wnd =
                     new Welnovel.Analytic31.UserControls.Windows.GraduationLevelWindow {DataContext = analytic,
-                        Owner = this.FindVisualParent<Window>()
+                        Owner = this.GetVisualParent<Window>()
                     };
                 GuiUtils.RegisterInStorage(wnd, Storage.UniversalStorage, "Scheduler");
                 wnd.ShowDialog();
