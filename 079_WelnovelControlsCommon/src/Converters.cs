@@ -28,5 +28,8 @@ namespace Welnovel.Controls.Common
 
         public static BoolToVisibility BoolToVisibility { get { return BoolToVisibility.Instance; } }
         public static EnableConverter EnableConverter { get { return EnableConverter.Instance; } }
+
+        private static IntToBoolConverter _intToBoolConverter;
+        public static IntToBoolConverter IntToBoolConverter { get { return _intToBoolConverter ?? (_intToBoolConverter = new IntToBoolConverter()); } }
     }
 }

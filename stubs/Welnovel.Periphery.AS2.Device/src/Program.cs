@@ -60,18 +60,18 @@ namespace Welnovel.Periphery.AS2.Device
             int read;
             try
             {
-            while ((read = _stream.Read(buffer, 0, buffer.Length)) > 0)
-            {
-                pending.AddRange(buffer.Take(read));
-                while (pending.Count > 0)
+                while ((read = _stream.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    // Method packets are 64 bytes but the last; commands are two bytes.
-                    var length = pending[0] == 0 ? Math.Min(64, pending.Count) : Math.Min(2, pending.Count);
-                    var packet = pending.Take(length).ToArray();
-                    pending.RemoveRange(0, length);
-                    Process(packet);
+                    pending.AddRange(buffer.Take(read));
+                    while (pending.Count > 0)
+                    {
+                        // Method packets are 64 bytes but the last; commands are two bytes.
+                        var length = pending[0] == 0 ? Math.Min(64, pending.Count) : Math.Min(2, pending.Count);
+                        var packet = pending.Take(length).ToArray();
+                        pending.RemoveRange(0, length);
+                        Process(packet);
+                    }
                 }
-            }
             }
             catch (Exception)
             {

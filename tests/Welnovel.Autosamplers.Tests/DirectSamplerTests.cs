@@ -1,0 +1,47 @@
+using System.Linq;
+using Welnovel.Periphery.AS2M24;
+using Welnovel.Periphery.AS3D;
+using Welnovel.Periphery.AS3DU;
+using Welnovel.Periphery.ASCommon;
+using Welnovel.Periphery.Connection;
+using Welnovel.PeripheryPlugin.Common;
+using Xunit;
+
+namespace Welnovel.Autosamplers.Tests
+{
+    public class DirectSamplerTests
+    {
+        // 058: ДАЖ-28 behind a Moxa answers the probe with a framed configuration [1, 8, ...]; its
+        // state frames [4, busy bit + state, pause/ready/error, config] give the busy flag, the
+        // state number the device echoes and the error number.
+        [Fact]
+        public void AS2M24IsFoundByItsConfigFrameAndFollowsItsStateFrames()
+        {
+            Assert.True(new Welnovel.Periphery.AS2M24.Plugin().CheckSupport(Utils.BuildFinalCadr(new byte[] { 1, 8, 1, 2, 3 })));
+            Assert.False(new Welnovel.Periphery.AS2M24.Plugin().CheckSupport(Utils.BuildFinalCadr(new byte[] { 1, 9, 1, 2, 3 })));
+
+            var state = new AS24StateCadr();
+            state.GetDataFrom(new byte[] { 4, 0x85, 0x01, 7 });
+            Assert.True(state.IsBusy);
+            Assert.Equal(5, state.State);
+            Assert.Equal(AS24StateError.EmptyVial, state.Error);
+        }
+
+        // 300: ДАЖ-3ДУ answers as device 11; its long wash vials sit right after the last sample
+        // vial (150 vials: wash vial 1 is cassette position 152).
+        [Fact]
+        public void AS3DUWashesFromTheWashVialsAfterTheSampleVials()
+        {
+            Assert.True(new Welnovel.Periphery.AS3DU.Plugin().CheckSupport(new byte[] { 1, 11, 150, 40 }));
+
+            var config = new AS3DUConfig(null);
+            var washing = new AS3DUSolventWashing { WashVials = new[] { SpecialVials.LongVial1 }, Volume = 5, Count = 1, IsChecked = true };
+            var stages = new Stage[] { new AS3DCommonParameters { TypeWashing = TypeWashing.FromVials }, washing, new AS3DUSampling(), new AS3DUInjection() };
+            var bytes = new AS3DUCompiler().Compile(stages, config, new ASLowCompiler(config, null), 1, 9);
+            var hex = string.Join(" ", bytes.Select(a => a.ToString("X2")));
+
+            Assert.Contains("01 98", hex);
+            Assert.Contains("01 09", hex);
+        }
+    }
+}
