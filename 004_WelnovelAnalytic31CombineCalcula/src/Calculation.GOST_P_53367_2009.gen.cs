@@ -17,6 +17,8 @@ using Path = System.IO.Path;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     public class Gost53367_2009
     {
         public const string Id = "Gost53367_2009";
@@ -323,7 +325,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (noiseChrom != null)
             {
                 haBlank = true;
-                noiseChrom.Purpose = ChromatogramPurpose.Blank;
+                noiseChrom.Purpose = ChromatogramPurpose.Baseline;
             }
 
             var haCalibChromatograms = false;
@@ -339,7 +341,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             foreach (var chrom in data.Package.AllChromatograms)
             {
-                chrom.Purpose = ChromatogramPurpose.Unknown;
+                chrom.Purpose = ChromatogramPurpose.Analysis;
             }
 
             var allChroms = data.Package.AllChromatograms.Union(calibChromatograms).ToList();
@@ -3381,7 +3383,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             // Uses the first sample chromatogram as the control run. First throws if none
             // qualifies.
-            var lastDrivCh = data.Package.AllChromatograms.First(c => c.Purpose == ChromatogramPurpose.Unknown | c.Purpose == ChromatogramPurpose.AccuracyControl).Number;
+            var lastDrivCh = data.Package.AllChromatograms.First(c => c.Purpose == ChromatogramPurpose.Analysis | c.Purpose == ChromatogramPurpose.Control).Number;
 
             foreach (var sW in sulfarsWrapper)
             {
@@ -3389,8 +3391,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 {
                     // && binds tighter than |, so any Unknown-purpose peak with a matching name
                     // also sets Conc regardless of its chromatogram number.
-                    if (execWr.ChromPurpose == ChromatogramPurpose.Unknown |
-                        execWr.ChromPurpose == ChromatogramPurpose.AccuracyControl
+                    if (execWr.ChromPurpose == ChromatogramPurpose.Analysis |
+                        execWr.ChromPurpose == ChromatogramPurpose.Control
                         && execWr.ChromNumber == lastDrivCh && sW.Name1 == execWr.Name)
                     {
                         sW.Conc = execWr.ConcStandard.Value;

@@ -23,6 +23,8 @@ namespace Welnovel.Analytic31.Combine.Base
             ChromId = chromatogram.Id;
             ChromNumber = chromatogram.Number;
             ChromDate = chromatogram.AnalyseDate;
+            ChromPurpose = chromatogram.Purpose;
+            Points = peak.Points;
             Volume = chromatogram.Sample?.Volume?.Value ?? double.NaN;
             Name = peak.Name;
             Group = peak.Group;
@@ -66,6 +68,16 @@ namespace Welnovel.Analytic31.Combine.Base
         /// Дата анализа хроматограммы.
         /// </summary>
         public DateTime ChromDate { get; set; }
+
+        /// <summary>
+        /// Назначение хроматограммы пика.
+        /// </summary>
+        public ChromatogramPurpose ChromPurpose { get; set; }
+
+        /// <summary>
+        /// Точки пика (начало, вершина, конец).
+        /// </summary>
+        public PeakPoints Points { get; set; }
 
         /// <summary>
         /// Объем пробы хроматограммы.
