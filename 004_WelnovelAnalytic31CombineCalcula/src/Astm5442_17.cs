@@ -6,7 +6,6 @@ using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.ReportHelper;
-using Welnovel.Reference.Helpers;
 using Welnovel.Analytic31.CommonClasses;
 using System.Collections.ObjectModel;
 

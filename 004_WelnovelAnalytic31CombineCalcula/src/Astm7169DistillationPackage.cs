@@ -43,7 +43,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// <summary>
         /// Рассчитать сумму площадей
         /// </summary>
-        public void CalculateArea(DistillationQfCoefficient qfCoefficient = null)
+        public void CalculateArea(DistillationQfCoefficient qfCoefficient = default(DistillationQfCoefficient))
         {
             Astm7169Result.Area = DistillationCommonFunctions.SumAreas(OriginalNormalizationChannel, qfCoefficient, "");
         }

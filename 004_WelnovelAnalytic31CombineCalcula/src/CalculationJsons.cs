@@ -74,11 +74,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     // Benzene and toluene are also counted in the C8–C10 sums and the total
                     // whenever their carbon number matches, so the aromatic lines are not
                     // exclusive and need not add up to the total.
-                    if (peak.Component.Names.IsContains(Resources.DhaHydrocarbonContentInGasolineFraction_Benzene))
+                    if (Welnovel.Reference.Helpers.StringExtension.IsContains(peak.Component.Names, Resources.DhaHydrocarbonContentInGasolineFraction_Benzene))
                     {
                         aromaticBenzene.Value += value;
                     }
-                    if (peak.Component.Names.IsContains(Resources.DhaHydrocarbonContentInGasolineFraction_Toluene))
+                    if (Welnovel.Reference.Helpers.StringExtension.IsContains(peak.Component.Names, Resources.DhaHydrocarbonContentInGasolineFraction_Toluene))
                     {
                         aromaticToluene.Value += value;
                     }
@@ -443,7 +443,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             // Identified peaks whose component carbon number is still 0 are left out, so a 0 is
             // never copied onto another peak.
-            var identifiesPeaks = peaks.Where(p => p.Peak.Identification == PeakIdentification.Identified && p.ComponentCn != 0).ToArray();
+            var identifiesPeaks = peaks.Where(p => p.Peak.Identification == PeakIdentification.Usual && p.ComponentCn != 0).ToArray();
             var identifiedParafines = identifiesPeaks.Where(p => GroupHelp.GetGroupName(p.ComponentGroupStr) == "Paraffins").ToArray();
             foreach (var peak in peaks.Where(p => p.ComponentCn == 0))
             {

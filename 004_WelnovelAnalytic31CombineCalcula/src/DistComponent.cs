@@ -224,7 +224,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 				var formulaInfo = this.FormulaInfo;
 				// Any atom other than nitrogen excludes the formula, so "N2" qualifies while "NO"
 				// does not.
-				bool other = System.Linq.Enumerable.Any<Base.Atom>((System.Collections.Generic.IEnumerable<Base.Atom>)formulaInfo.Atoms, a => a.Name != "N");
+				bool other = System.Linq.Enumerable.Any<global::TemperatureFractions.Atom>((System.Collections.Generic.IEnumerable<global::TemperatureFractions.Atom>)formulaInfo.Atoms, a => a.Name != "N");
 				return formulaInfo.AtomCount("N") > 0 && !other;
 			}
 		}

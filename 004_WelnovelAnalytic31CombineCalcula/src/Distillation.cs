@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using Welnovel.Analytic31.Combine.Base;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
-using Welnovel.Reference.Helpers;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
@@ -95,7 +94,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             // The curve starts empty so that the out value is assigned on every early return.
             // Callers get an empty curve, never null, when peaks are rejected.
-            ribbonMolarMassesByTemp = new LinearChange(new List<KeyValuePair<double, double>>(), Extrapolation.Points);
+            ribbonMolarMassesByTemp = new LinearChange(new List<KeyValuePair<double, double>>(), Extrapolation.Line);
             var peaks = GetDistillationPeaks(package, throwException, out checkResults);
             if(checkResults.Count() > 0 || peaks.Count() < 1)
                 return new List<DistPeak>();
@@ -113,11 +112,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // Peaks used only to build the temperature ribbon are dropped after the
             // time-to-temperature curve is made, so they contribute no slices or coefficients.
             peaks = peaks.Where(p => !p.IsOnlyForRibbonTemperatures).ToList();
-            var extrapolation = Extrapolation.Layers;
+            var extrapolation = Extrapolation.Const;
             // Molar calibration interpolates K1 between individual points, while mass calibration
             // uses the layered extrapolation.
             if (Conf.CalibrationUnits == DistillationCalibrationUnits.Molar)
-                extrapolation = Extrapolation.Points;
+                extrapolation = Extrapolation.Line;
             var ribbonCoefficients = peaks.Time2Coefficient(out isOk, extrapolation);
             if (isIdentifiedNeed && !isOk)
             {
@@ -247,7 +246,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 ComponentTemperatureFractions = componentTemperatureFractions.UpdateConcentrations().ToArray(),
                 CustomTemperatureFractions = customTemperatureFractions.UpdateConcentrations().ToArray(),
                 Groups = groups.UpdateConcentrations().ToArray(),
-                LinearChangeTemperature2Percent = new LinearChange(temperature2Percent.Select(t2p => t2p.P2T), Extrapolation.Layers),
+                LinearChangeTemperature2Percent = new LinearChange(temperature2Percent.Select(t2p => t2p.P2T), Extrapolation.Const),
                 TemperatureFractions = temperatureFractions.UpdateConcentrations().ToArray(),
                 Temperature2Percent = temperature2Percent.ToArray(),
                 DistillationByComponentInfos = distillationByComponentInfos.ToArray(),
@@ -290,7 +289,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 ComponentTemperatureFractions = componentTemperatureFractions.UpdateConcentrations().ToArray(),
                 CustomTemperatureFractions = customTemperatureFractions.UpdateConcentrations().ToArray(),
                 Groups = groups.UpdateConcentrations().ToArray(),
-                LinearChangeTemperature2Percent = new LinearChange(temperature2Percent.Select(t2p => t2p.P2T), Extrapolation.Layers),
+                LinearChangeTemperature2Percent = new LinearChange(temperature2Percent.Select(t2p => t2p.P2T), Extrapolation.Const),
                 TemperatureFractions = temperatureFractions.UpdateConcentrations().ToArray(),
                 Temperature2Percent = temperature2Percent.ToArray(),
                 DistillationByComponentInfos = distillationByComponentInfos.ToArray(),
@@ -866,7 +865,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // Insertion runs from the highest index down so that each earlier insert does not
             // shift the positions recorded for the later ones. Each paraffin clone lands right
             // after its source peak.
-            foreach (var kvp in indexes.ToArray().Reverse())
+            foreach (var kvp in Enumerable.Reverse(indexes.ToArray()))
             {
                 peaks.Insert(kvp.Key, kvp.Value);
             }
@@ -1301,7 +1300,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             if(string.IsNullOrEmpty(synonym))
                 return false;
-            return ParaffinSynonyms.IsContains(synonym);
+            return Welnovel.Reference.Helpers.StringExtension.IsContains(ParaffinSynonyms, synonym);
         }
 
         private string GetNameWithOriginalComponentName(string name)

@@ -834,7 +834,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var coefficients = new List<double>();
             foreach (var degree in degrees)
             {
-                var coeffs = Polynomial.CalcCoeffs(calPoints, PeakWeight.None, degree);
+                var coeffs = Polynomial.CalcCoeffs(calPoints, PeakWeight.None, degree, false, SignificanceCheck.None);
                 if (coeffs.Count() >= 1)
                 {
                     var curR2 = Polynomial.Determination(calPoints, coeffs);
@@ -1122,7 +1122,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                 #region Время (с) - от коэффициентов K1 (ср.кипения(°R)^(1/3)/уд.вес 15.5/15.5°С)
 
-                var me2k1 = DistillationCommonFunctions.Time2Coefficient(pkg.DistillationPeaks, out var isOkCoeff, Welnovel.Chromatogram.Model.Helpers.Extrapolation.Cubic);
+                var me2k1 = DistillationCommonFunctions.Time2Coefficient(pkg.DistillationPeaks, out var isOkCoeff, Welnovel.Chromatogram.Model.Helpers.Extrapolation.Line);
                 var ctk = GetChartPoints(me2k1, 0, maxSliceTime);
                 chTime2Coefficient.Add(ctk);
                 #endregion
@@ -2255,7 +2255,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// run temperatures. The allowed value is |K·avg + B|.
         /// </summary>
         public ReportSubSection ReportOffsRepeatability(DistillationCommonResult distillationCommonResult, IDistillationCalculationConfig calcConfig,
-            DistRepeatability[] repeatability, bool withoutName)
+            DistRepeatability[] repeatability, bool withoutName = false)
         {
             if (distillationCommonResult.DistillationBaseResults.Count < 1)
                 return null;
@@ -2608,8 +2608,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var reportImage = new ReportImage
             {
                 Base64 = ReportExt.Bitmap2Base64(tmpBitmap),
-                Width = ReportConfig.PdfPageWidthPx,
-                Height = ReportConfig.ChartHeightPx
+                Width = (int)ReportConfig.PdfPageWidthPx,
+                Height = (int)ReportConfig.ChartHeightPx
             };
             // The bitmap is disposed once it has been encoded to Base64; only the string is kept.
             tmpBitmap.Dispose();

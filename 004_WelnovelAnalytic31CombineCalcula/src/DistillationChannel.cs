@@ -15,7 +15,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// <param name="hasNormChannelName">Имеет ли лит. ст. это имя в продукте</param>
         /// <param name="isExistNormChannelFlag">Флаг, что канал нф внесен в список сущ. ли вообще какие-либо каналы нф</param>
         /// <param name="isForHydrocarbonComposition">Канал с углеводородами в принципе</param>
-        public DistillationChannel(Channel channel, int chromatogramNumber, bool hasNormChannelName, bool isExistNormChannelFlag, bool isForHydrocarbonComposition = false)
+        public DistillationChannel(Channel channel, int chromatogramNumber, bool hasNormChannelName = true, bool isExistNormChannelFlag = true, bool isForHydrocarbonComposition = false)
         {
             // Input channel data for the distillation curve calculation.
             Channel = channel;

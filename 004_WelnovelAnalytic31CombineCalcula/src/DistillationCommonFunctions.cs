@@ -454,7 +454,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             return rider;
         }
 
-        public static Tuple<double, double> WeightedAverageByProduct(IEnumerable<Tuple<double, double>> pairs)
+        public static Tuple<double, double> WeightedAverageByProduct(this IEnumerable<Tuple<double, double>> pairs)
         {
             var p = 0.0;
             var w = 0.0;
@@ -493,7 +493,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             switch (units)
             {
-                case DistillationCalibrationUnits.Fraction:
+                case DistillationCalibrationUnits.Mass:
                     return WeightedAverageByDivision(data);
                 case DistillationCalibrationUnits.Molar:
                     return WeightedAverageByProduct(data);

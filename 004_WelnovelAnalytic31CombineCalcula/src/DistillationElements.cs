@@ -239,7 +239,7 @@ Delta    = peak.Calculation.Concentration.Delta
 
 // An unidentified peak whose own calculated concentration is zero falls back to the peak-level
 // concentration, so it still carries mass into the distillation.
-if (peak.Identification == PeakIdentification.NotIdentified && NumericExtension.IsZero(conc.Value))
+if (peak.Identification == PeakIdentification.Undetected && NumericExtension.IsZero(conc.Value))
 conc = peak.Concentration;
 
 double correctingConc;
@@ -436,7 +436,7 @@ public PeakIdentification Identification { get; private set; }
 
 public bool IsDetected
 {
-get { return Identification != PeakIdentification.NotIdentified; }
+get { return Identification != PeakIdentification.Undetected; }
 }
 
 public double Area     { get; private set; }

@@ -37,7 +37,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// Area is summed from the original normalization channel, not the distillation channel,
         /// optionally corrected by the Qf coefficient.
         /// </summary>
-        public void CalculateArea(DistillationQfCoefficient qfCoefficient = null)
+        public void CalculateArea(DistillationQfCoefficient qfCoefficient = default(DistillationQfCoefficient))
         {
             En15199_2_2020Result.Area = DistillationCommonFunctions.SumAreas(OriginalNormalizationChannel, qfCoefficient);
         }

@@ -7,3 +7,4 @@ global using Extras = Welnovel.Chromatogram.Model.Extras;
 global using PeakWrapper = Welnovel.Analytic31.Combine.Base.PeakWrapper;
 global using Extra = Welnovel.Chromatogram.Model.Extra;
 global using Component = Welnovel.Reference.Component;
+global using Line = Welnovel.Chromatogram.Model.Helpers.Line;

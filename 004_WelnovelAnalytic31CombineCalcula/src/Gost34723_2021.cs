@@ -218,7 +218,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // runs.
             if (!md5.Key)
             {
-                section.SubSections?.FirstOrDefault()?.Messages.AddCellError(md5.Value.Value);
+                section.SubSections?.FirstOrDefault()?.Messages.AddCellError(md5.Value.Value?.ToString());
                 return section;
             }
             // Chromatogram number 0 forces calibration-control mode whatever the calculation
@@ -259,12 +259,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     // Calibration chromatograms are marked Check. Then every package chromatogram
                     // is reset to Unknown; CalcTryReport relies on that to find the sample
                     // chromatogram.
-                    oghChrom.Purpose = ChromatogramPurpose.Check;
+                    oghChrom.Purpose = ChromatogramPurpose.Control;
                 }
             }
             foreach (var chr in data.Package.AllChromatograms)
             {
-                chr.Purpose = ChromatogramPurpose.Unknown;
+                chr.Purpose = ChromatogramPurpose.Analysis;
             }
             // Union drops duplicates by the chromatogram type's equality. The regression uses
             // calibration and sample chromatograms together.
@@ -631,7 +631,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     });
                     List<Chromatogram> lists = new List<Chromatogram>();
                     lists.Add(zeroSignalChromLast);
-                    CombineHelper.AddSubSection(section, GetChromsFiles(data.Project, lists, Resources.Gost34723ZeroSignalChrom), settings, _calcName);
+                    CombineHelper.AddSubSection(section, GetChromsFiles(data.Project, lists, Resources.Gost34723ZeroSignalChrom), settings, _calcName, "");
                     CombineHelper.AddSubSection(section, OutputChromatograms(omrChroms, Resources.Gost34723EvaluateOmrChroms, CalcTryConst), settings, _calcName, Resources.Gost34723EvaluateOmrChroms);
                     // Rounding here comes from the settings built for the current chromatogram;
                     // the report switches to "R" itself when rounding is off.
@@ -701,7 +701,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // Any token other than C0, C15 or C25 is shown as 20 °C.
             var temperature = "20°С";
 
-            if (tempTemperature == Gost34723TemperatureToken.C0)
+            if (tempTemperature == Gost34723TemperatureToken.C00)
             {
                 temperature = "0°С";
             }
@@ -1461,13 +1461,13 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             // The first chromatogram with Unknown or ExternalStandard purpose supplies the
             // reference concentrations. First throws if there is none.
-            int calibNumber = data.Package.AllChromatograms.First(c => c.Purpose == ChromatogramPurpose.Unknown | c.Purpose == ChromatogramPurpose.ExternalStandard).Number;
+            int calibNumber = data.Package.AllChromatograms.First(c => c.Purpose == ChromatogramPurpose.Analysis | c.Purpose == ChromatogramPurpose.Calibration).Number;
 
             foreach (var sulfurWrapper in sulfarsWrapper)
             {
                 foreach (var peakWrapper in allIndividualPeaks)
                 {
-                    if ((peakWrapper.ChromPurpose == ChromatogramPurpose.Unknown | peakWrapper.ChromPurpose == ChromatogramPurpose.ExternalStandard) && peakWrapper.ChromNumber == calibNumber && sulfurWrapper.Name1 == peakWrapper.Name)
+                    if ((peakWrapper.ChromPurpose == ChromatogramPurpose.Analysis | peakWrapper.ChromPurpose == ChromatogramPurpose.Calibration) && peakWrapper.ChromNumber == calibNumber && sulfurWrapper.Name1 == peakWrapper.Name)
                     {
                         sulfurWrapper.Conc = peakWrapper.ConcStandard.Value;
                     }

@@ -277,4 +277,53 @@ namespace Welnovel.Analytic31.Combine.Calculations
 		Value95 = 0,
 		Value99 = 1
 	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost34723CalculateType
+	{
+		GradControl = 0,
+		SulfurContainingComponents = 1
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost34723TemperatureToken
+	{
+		C00 = 0,
+		C15 = 1,
+		C20 = 2,
+		C25 = 3
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost34723ConversionFactor
+	{
+		D = 0,
+		None = 1
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost31371UncertOutOfRange
+	{
+		AnnexA = 0,
+		Approximation = 1,
+		ClosestLimit = 2,
+		NaN = 3
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost31371AnalysisMethod
+	{
+		Auto = 0,
+		MethodB = 1
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost31371CompositionInCustomFormat
+	{
+		F3 = 0,
+		F4 = 1,
+		F5 = 2,
+		Gost31371 = 3,
+		None = 4
+	}
 }

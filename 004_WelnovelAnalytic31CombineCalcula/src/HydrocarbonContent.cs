@@ -12,7 +12,7 @@ namespace Welnovel.Analytic31.Combine.Calculations {
         public double Value { get; set; }
         public bool IsTotal { get; set; }
 
-        public string ValueOutput { get; set; }
+        public HydrocarbonContentItemOutputFormat ValueOutput { get; set; }
     }
 
     /// <summary>
@@ -23,5 +23,14 @@ namespace Welnovel.Analytic31.Combine.Calculations {
         public string Name { get; set; }
         public List<HydrocarbonContentItem> Items { get { return _items; } }
         private readonly List<HydrocarbonContentItem> _items = new List<HydrocarbonContentItem>();
+    }
+}
+
+namespace Welnovel.Analytic31.Combine.Calculations {
+    /// <summary>
+    /// Вывод значения строки содержания углеводородов.
+    /// </summary>
+    public enum HydrocarbonContentItemOutputFormat {
+        None
     }
 }

@@ -8,6 +8,8 @@ using Welnovel.ReportHelper;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     public class StoRaldeza55A
     {
         #region Стандартные методы расчета

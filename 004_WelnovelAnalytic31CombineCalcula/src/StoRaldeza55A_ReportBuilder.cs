@@ -1,4 +1,5 @@
 using Welnovel.ReportHelper;
+using Welnovel.Chromatogram.Model;
 using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Analytic31.Combine.Base;
 using System.Collections.Generic;

@@ -9,7 +9,9 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.UI;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.GLPLibrary;
+using Welnovel.Globals.Executor;
 using Welnovel.Logger;
+using Welnovel.RouteHelper;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 
@@ -30,6 +32,7 @@ namespace Browser
         /// </summary>
         protected void Run()
         {
+            Route.InitSystemExecutor(GlobalExecutor.Instance.Execute);
             GLPCommon.Init();
             var log = LogManager.GetLogWriter("Browser");
             StaticLog.OnLog += (sender, args) =>
@@ -123,7 +126,7 @@ namespace Browser
             {
                 GuiUtils.InvokeInGui(() =>
                                      {
-                                         GuiUtils.ActivateWindow(Current.MainWindow, false);
+                                         GuiUtils.ActivateWindow(Current.MainWindow);
                                      });
                 _gc["Show"] = string.Empty;
             }

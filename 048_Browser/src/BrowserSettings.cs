@@ -27,6 +27,7 @@ namespace Browser
 		private string _engConnections; 
 		private bool _isAuditByComputers;
 		private bool _isLibraryExpand;
+		private string _redmineHost;
 		
 		
 
@@ -43,6 +44,7 @@ namespace Browser
 		public string EngConnections { get { return _engConnections; } set { _engConnections = value; OnPropertyChanged( "EngConnections" ); } }
 		public bool IsAuditByComputers { get { return _isAuditByComputers; } set { _isAuditByComputers = value; OnPropertyChanged( "IsAuditByComputers" ); } }
 		public bool IsLibraryExpand { get { return _isLibraryExpand; } set { _isLibraryExpand = value; OnPropertyChanged("IsLibraryExpand"); } }
+		public string RedmineHost { get { return _redmineHost; } set { _redmineHost = value; OnPropertyChanged("RedmineHost"); } }
 
 
 		public event PropertyChangedEventHandler PropertyChanged;

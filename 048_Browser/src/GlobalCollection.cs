@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.IO.MemoryMappedFiles;
 using System.Threading;
 using Browser.Helpers;
+using Welnovel.Chromatogram.Model.Helpers;
 
 namespace Browser
 {

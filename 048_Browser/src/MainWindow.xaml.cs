@@ -19,7 +19,6 @@ using Browser.Helpers;
 using Browser.Properties;
 using Welnovel.Account;
 using Welnovel.Analytic31.CommonClasses;
-using Welnovel.Analytic31.CommonClasses.Storage;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.GLPLibrary;
 using Microsoft.Win32;
@@ -57,12 +56,12 @@ namespace Browser
 
             #endregion            
 
-            Language.SetupRegLanguage();
+            Welnovel.Analytic31.CommonClasses.Language.SetupRegLanguage();
 
             InitializeComponent();            
 
-            UniversalStorage.Load(Path.Combine(NavigatorHelper.PathDataBrowser, "Settings.xml"));
-            UniversalStorage.RegisterObject(BrowserSettings.Instance, "BrowserSettings");            
+            Storage.UniversalStorage.Load(Path.Combine(NavigatorHelper.PathDataBrowser, "Settings.xml"));
+            Storage.UniversalStorage.RegisterObject(BrowserSettings.Instance, "BrowserSettings");            
 
             ThreadPool.QueueUserWorkItem(w => NavigatorHelper.Instance.Preparation());
 
@@ -127,7 +126,7 @@ namespace Browser
                 var pass = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Welnovel\\Accounts", "WelnovelDataStore", null);
                 if (NavigatorHelper.Instance.IsRemoteDataStore && NavigatorHelper.CheckFolderSecure(Analytic3DataPath.Root) && pass == null)
                 {
-                    MessageBox.Show(Resources.ErrorPasswordRemoteDataStore, Resources.MessageCaptionWarning,
+                    MessageBox.Show(Properties.Resources.ErrorPasswordRemoteDataStore, Properties.Resources.MessageCaptionWarning,
                         MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
             }
@@ -342,7 +341,7 @@ namespace Browser
         {
             if (!IsAdmin())
             {
-                MessageBox.Show(Resources.MessageNotPermissionToChangeGlobal, string.Empty, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                MessageBox.Show(Properties.Resources.MessageNotPermissionToChangeGlobal, string.Empty, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
             NavigatorHelper.Restart("/admin", "runas");
@@ -578,7 +577,7 @@ namespace Browser
                     Process.Start(Path.Combine(NavigatorHelper.PathAppWelnovel, @"GCEmulator 1.0\GcEmulator.exe"), "/Close");
                 }
 
-                UniversalStorage.Save(Path.Combine(NavigatorHelper.PathDataBrowser, "Settings.xml"));
+                Storage.UniversalStorage.Save(Path.Combine(NavigatorHelper.PathDataBrowser, "Settings.xml"));
             }
             catch
             {

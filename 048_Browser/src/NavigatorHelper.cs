@@ -34,6 +34,7 @@ using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.GLPLibrary;
 using Microsoft.Win32;
+using Analytic3DataPath = Welnovel.Chromatogram.Model.Helpers.Analytic3DataPath;
 using Bitmap = System.Drawing.Bitmap;
 using Color = System.Drawing.Color;
 using Graphics = System.Drawing.Graphics;
@@ -72,7 +73,8 @@ namespace Browser
         private const int VersionStringLength = 26;
         private Graphics _graphics;
 
-        public const string RedmineHost = "http://redmine.example";
+        // The Redmine server; BrowserSettings' RedmineHost (Settings.xml) points it elsewhere.
+        public static string RedmineHost => BrowserSettings.Instance.RedmineHost ?? "http://redmine.example";
 
         public static NavigatorHelper Instance
         {
@@ -825,7 +827,7 @@ namespace Browser
             }
         }
 
-        public static Rectangle GetIcon(string resourseName, int width)
+        public static Rectangle GetIcon(string resourseName, int width = 16)
         {
             try
             {

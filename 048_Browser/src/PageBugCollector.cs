@@ -35,7 +35,8 @@ namespace Browser
         // ReSharper disable once InconsistentNaming
         private const string DistribSource = @"\\fileserver.example\Groups\g08018\На диск\";
                                                
-        private const string RedmineHost = "http://redmine.vendor.example";
+        // BrowserSettings' RedmineHost (Settings.xml) points the bug collector at another Redmine server.
+        private static string RedmineHost => BrowserSettings.Instance.RedmineHost ?? "http://redmine.vendor.example";
 
         private const string ProjectIds = "analytic3,analytic4";
         private const string OrdersPath = @"\\fileserver.example\V1\g08123\DataBase";

@@ -15,6 +15,7 @@ using Browser.Properties;
 using Welnovel.Analytic3.UserControls;
 using Welnovel.Cryptography;
 using MessagingToolkit.QRCode.Codec;
+using LicenseManager = Welnovel.Cryptography.LicenseManager;
 using Clipboard = System.Windows.Clipboard;
 using MessageBox = System.Windows.MessageBox;
 

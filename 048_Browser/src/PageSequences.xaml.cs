@@ -21,6 +21,7 @@ using Welnovel.Chromatogram.Model;
 using Welnovel.Converter.Common.CommonControls;
 using Welnovel.Panel.Scheduler.Log;
 using Welnovel.Panel.Scheduler.Log.Helpers;
+using Process = System.Diagnostics.Process;
 
 namespace Browser
 {
@@ -541,7 +542,7 @@ namespace Browser
                     // The translated package is written back over the same file it was read from.
                     ChromatogramPackageSerializer.Serialize(package,
                         path,
-                        Welnovel.Chromatogram.Model.DataFormat.Custom,
+                        Welnovel.Chromatogram.Model.DataFormat.Auto,
                         ChromatogramPackageDepth.Peaks,
                         CompressionOption.Normal);
 

@@ -1,3 +1,7 @@
-// The registers of the sampler's byte-code machine are those of 168 Welnovel.Periphery.Compilers
-// (Reg in CommandBuilder.2.cs); this compiler's builder uses them under the same name.
+// The registers of the sampler's byte-code machine and the program's debug labels are those of 168
+// Welnovel.Periphery.Compilers (Reg in CommandBuilder.2.cs, DebugInfo, DebugInfoEx, StringBuilderEx); this
+// compiler's builder uses them under the same names.
 global using Reg = Welnovel.Periphery.Compilers.Reg;
+global using DebugInfo = Welnovel.Periphery.Compilers.DebugInfo;
+global using DebugInfoEx = Welnovel.Periphery.Compilers.DebugInfoEx;
+global using StringBuilderEx = Welnovel.Periphery.Compilers.StringBuilderEx;

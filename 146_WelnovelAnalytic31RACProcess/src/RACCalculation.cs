@@ -22,6 +22,8 @@ namespace Welnovel.Analytic31.RAC.Process
 		{
 			if (msdData == null) return null;
 
+			// The sets of the storage the settings name (the built-in one when empty).
+			RACData.Instance.LoadFromFile(settings.RACStorage, false);
 			var rac = RACData.Instance.RACs.FirstOrDefault(a => a.Name == settings.RACName);
 			if (rac == null)
 			{

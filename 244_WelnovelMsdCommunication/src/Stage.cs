@@ -21,5 +21,6 @@ namespace Welnovel.Msd.Communication
         WaitingForRun,
         Running,
         ShuttingDown,
+        Error,
     }
 }

@@ -111,6 +111,14 @@ namespace Welnovel.Analytic31.Combine.Base
             }
         }
 
+        /// <summary>
+        /// Значение параметра как T; def, если значение другого типа.
+        /// </summary>
+        public T ValueAs<T>(T def)
+        {
+            return Value is T ? (T)Value : def;
+        }
+
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -55,6 +55,35 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void EveryBuiltStandardRunsOnAGasChromatogram()
+        {
+            var ids = new[] { "Gost55598_2013", "Gost34704_2020", "Gost52087_2018", "Gost31369_2008", "Gost31369_2021", "En589_2008", "En13132_2012", "Iso8973", "Iso15403", "Gost10679_2019", "Gost10679_2019_1", "Sto03776_2016", "Mvi263_12", "Astm3588_98", "Mi131_2014_18560", "Gost33012_2014b", "Iso6974_2000", "Gost53367_2009", "Gost34723_2021", "Distillation", "Astm7213_15", "Astm7213_23", "Astm7500_15", "Astm7500_24", "Astm5442_17", "Astm6352_19", "Astm6352_24", "Astm7169_18", "Astm7169_23", "En15199_2_2020", "En15199_3_2021" };
+            var settings = new HandedCombineSettings { Project = _folder.Project };
+            foreach (var id in ids)
+            {
+                settings.Calculations.Add(settings.GetCalculationSettings(id));
+            }
+            var gas = new[] { Tuple.Create("CH4", 95.0), Tuple.Create("C2H6", 3.0), Tuple.Create("C3H8", 1.0), Tuple.Create("N2", 1.0) };
+            settings.Package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, gas) };
+            settings.Package.AddChromatogram(_folder.Gas(2, gas));
+
+            var data = (CombineData)new CombineExtension().PlannerCalc(settings, null).Result;
+
+            // Each standard's section is found by its id, run in turn and written into the report; a
+            // section that threw would end the run with the error in red instead.
+            Assert.Equal(ids, data.ReportSections.Select(s => s.Name).Where(ids.Contains));
+            Assert.DoesNotContain("color:red", File.ReadAllText(ReportEngine.TempFileHtml));
+            // Paid sections run without the licence hook, so every digit of the messages is masked
+            // (Gost10679's "sum is not 100 %" note among them).
+            var messages = data.ReportSections.SelectMany(s => s.SubSections ?? new System.Collections.Generic.List<ReportSubSection>())
+                .Where(s => s.Table == null).SelectMany(s => s.Messages).Select(m => m.GetValue()).ToList();
+            Assert.Contains("GostXXXXXNormNotXXXPerc", messages);
+            Assert.All(messages, m => Assert.DoesNotMatch("[0-9]", m));
+            // The self-check of a standard whose signed library is absent refuses its section.
+            Assert.Contains("HashIncorrect", data.ReportSections.First(s => s.Name == "Gost34704_2020").SubSections.SelectMany(s => s.Messages).Select(m => m.GetValue()));
+        }
+
+        [Fact]
         public void PaidSectionsSkipTheHistoryExportWhileTheLicenceHookIsUnset()
         {
             var settings = new HandedCombineSettings { Project = _folder.Project };

@@ -35,9 +35,13 @@ namespace Welnovel.Panel.Logic.Tests
                 var end = DateTime.Now.AddSeconds(20);
                 while (!newLog().Contains("Служба запущена.") && DateTime.Now < end) Thread.Sleep(100);
                 Assert.Contains("Служба запущена.", newLog());
-                // mono-service listens for its stop signal only once OnStart has returned.
-                Thread.Sleep(2000);
+                // mono-service listens for its stop signal only once OnStart has returned: wait until
+                // the process catches SIGTERM (bit 15 of SigCgt in /proc/<pid>/status).
                 var pid = int.Parse(File.ReadAllText(Path.Combine(folder, "service.lock")).Trim());
+                Func<bool> catchesTerm = () => File.ReadAllLines("/proc/" + pid + "/status").Where(l => l.StartsWith("SigCgt:"))
+                    .Any(l => (Convert.ToUInt64(l.Substring(7).Trim(), 16) & 0x4000) != 0);
+                end = DateTime.Now.AddSeconds(20);
+                while (!catchesTerm() && DateTime.Now < end) Thread.Sleep(100);
                 // mono-service runs the service in the process named by its lock file; TERM stops it as the service control manager would.
                 Process.Start(new ProcessStartInfo("kill", "-TERM " + pid) { UseShellExecute = false }).WaitForExit();
                 end = DateTime.Now.AddSeconds(20);

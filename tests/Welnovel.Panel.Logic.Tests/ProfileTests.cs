@@ -27,6 +27,9 @@ namespace Welnovel.Panel.Logic.Tests
         public readonly Profile Profile = new Profile { Name = "Test", Id = "PM3" };
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "Profile" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>The profile as connecting saved it (later runs of the scheduler save it again).</summary>
+        public readonly Profile Saved;
+
         public ConnectedProfile()
         {
             Directory.CreateDirectory(Folder);
@@ -37,6 +40,7 @@ namespace Welnovel.Panel.Logic.Tests
             Profile.Sessions.Items.Add(new Session.Session());
             ProfileManager.Instance.Profiles.Add(Profile);
             ProfileManager.Instance.Connect(Profile);
+            Saved = Serializer.DeserializeFromFile<Profile>(Profile.FileName);
             Pm3.WaitFor(() => Profile.Instrument.IsConnected && Profile.Instrument.IsAllParamsLoaded, "instrument connected");
         }
 
@@ -90,9 +94,8 @@ namespace Welnovel.Panel.Logic.Tests
             other.Start();
             other.Join();
             Assert.False(taken);
-            var saved = Serializer.DeserializeFromFile<Profile>(profile.FileName);
-            Assert.Equal(profile.ProfileId, saved.ProfileId);
-            Assert.Equal(_connected.Device.Port, saved.Connection.Port);
+            Assert.Equal(profile.ProfileId, _connected.Saved.ProfileId);
+            Assert.Equal(_connected.Device.Port, _connected.Saved.Connection.Port);
         }
     }
 }

@@ -37,6 +37,20 @@ namespace Welnovel.Panel.Program.Tests
         }
 
         [Fact]
+        public void IsothermDesorberProgramKeepsEachStepsOwnSpeedAfterItsTime()
+        {
+            // DES IsoTherm is the one program whose speed belongs to its own step, not to the next.
+            var param = ProgramParam("DES", "IsoTherm", new List<string> { "T", "t", "v" }, 100, 5, 20, 200, 10, 30);
+            var rows = new ProgrammableParameters(param);
+
+            Assert.Equal(20, rows[0].Speed);
+            Assert.Equal(30, rows[1].Speed);
+
+            rows.SaveToParam();
+            Assert.Equal(new[] { 100d, 5, 20, 200, 10, 30 }, (IEnumerable<double>)param.Assigned);
+        }
+
+        [Fact]
         public void LcTemperatureProgramWritesEachEditBackToTheParam()
         {
             var param = ProgramParam("T", "Program", new List<string> { "t", "T" }, 0, 40, 5, 60);

@@ -17,7 +17,8 @@ namespace Welnovel.Panel.Periphery.Common.Ui.UserControls
         Channels,
         Project,
         WriteAnalysis,
-        CalibrationLevel
+        CalibrationLevel,
+        SampleNumber
     }
 
     public interface IPassportColumn

@@ -14,5 +14,7 @@ namespace Welnovel.A4MSD.Model.Classes
         public const int DirectInput = 2;
 
         public const int Custom = 3;
+
+        public const int OneScan = Chrom;
     }
 }

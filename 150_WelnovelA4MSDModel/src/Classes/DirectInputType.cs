@@ -14,5 +14,9 @@ namespace Welnovel.A4MSD.Model.Classes
         /// ячейка
         /// </summary>
         public const int Cell = 2;
+
+        public const int Batch = Cell;
+
+        public const int GcHeat = Wire;
     }
 }

@@ -18,5 +18,7 @@ namespace Welnovel.A4MSD.Model.Classes
         /// химическая
         /// </summary>
         public const int CI = 2;
+
+        public const int Chemical = CI;
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using Welnovel.Panel.SimplePM3.UI.Helpers;
+using Welnovel.Panel.UI.Common.Helpers;
 
 namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using Welnovel.Panel.SimplePM3.UI.Helpers;
+using Welnovel.Panel.UI.Common.Helpers;
 
 namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
 {

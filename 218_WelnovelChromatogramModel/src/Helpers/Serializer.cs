@@ -168,6 +168,12 @@ namespace Welnovel.Chromatogram.Model.Helpers
             return DeserializeFromXml<T>(filename, null);
         }
 
+        public static T DeserializeFromString<T>(string xml)
+        {
+            using (var reader = new StringReader(xml))
+                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+        }
+
         public static T DeserializeFromCompressedXml<T>(string fileName)
         {
             using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))

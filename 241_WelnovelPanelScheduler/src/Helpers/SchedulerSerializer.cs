@@ -3,9 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Xml;
 using System.Xml.Serialization;
-using Welnovel.Panel.Plugin.Common;
 using Welnovel.Panel.Scheduler.Model;
 
 namespace Welnovel.Panel.Scheduler.Helpers
@@ -25,35 +23,35 @@ namespace Welnovel.Panel.Scheduler.Helpers
 
         private static Type[] GetElementTypes()
         {
-            // Loads the plugin assemblies into the shared cache.
-            var tasks = TaskPluginManager.Instance;
-            var groupActions = GroupActionsPluginManager.Instance;
-            return AssemblyCache.Assemblies.Values.SelectMany(b => b.Types)
-                .Concat(typeof(SchedulerSerializer).Assembly.GetExportedTypes())
-                .Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition &&
-                            (typeof(SchedulerTask).IsAssignableFrom(t) ||
-                             typeof(SchedulerGroupAction).IsAssignableFrom(t) ||
-                             typeof(SchedulerSingleAction).IsAssignableFrom(t)))
+            // Task and group action plugins come from the plugin managers; single actions stand in this assembly.
+            return TaskPluginManager.Instance.Plugins.Select(p => p.GetType())
+                .Concat(GroupActionsPluginManager.Instance.Plugins.Select(p => p.GetType()))
+                .Concat(typeof(SchedulerSerializer).Assembly.GetExportedTypes()
+                    .Where(t => !t.IsAbstract && typeof(SchedulerSingleAction).IsAssignableFrom(t)))
                 .Distinct()
                 .ToArray();
         }
 
-        public static string Serialize(object source)
+        /// <summary>
+        /// XML объекта под типом, которым он передан, чтобы Deserialize этого типа прочитал его
+        /// (задача, переданная как SchedulerTask, пишется как SchedulerTask с xsi:type).
+        /// </summary>
+        public static string Serialize<T>(T source)
         {
             var builder = new StringBuilder();
             using (var writer = new StringWriter(builder))
             {
-                GetSerializer(source.GetType()).Serialize(writer, source);
+                GetSerializer(typeof(T)).Serialize(writer, source);
             }
             return builder.ToString();
         }
 
-        public static void Serialize(object source, Stream stream)
+        public static void Serialize<T>(T source, Stream stream)
         {
-            GetSerializer(source.GetType()).Serialize(stream, source);
+            GetSerializer(typeof(T)).Serialize(stream, source);
         }
 
-        public static void Serialize(object source, string fileName)
+        public static void Serialize<T>(T source, string fileName)
         {
             using (var stream = File.Create(fileName))
             {

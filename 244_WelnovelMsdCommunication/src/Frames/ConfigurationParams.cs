@@ -10,8 +10,9 @@ namespace Welnovel.Msd.Communication.Frames
         IonGauge = 0x04,
         ChemIonization = 0x08,
         DirectInput = 0x10,
+        ExtCryoTrapUsed = 0x20,
         /// <summary>
-        /// Bits 5 and 6 are unused.
+        /// Bit 6 is unused.
         /// </summary>
         ElectrometerDv = 0x80,
     }

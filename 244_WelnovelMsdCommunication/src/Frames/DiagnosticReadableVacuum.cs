@@ -3,7 +3,7 @@ using System.IO;
 namespace Welnovel.Msd.Communication.Frames
 {
 	/// <summary>
-	/// Six bytes; the last one is skipped.
+	/// Six bytes; the last one holds more state bits.
 	/// </summary>
 	public class DiagnosticReadableVacuum
 	{
@@ -16,7 +16,7 @@ namespace Welnovel.Msd.Communication.Frames
 			PsP12VRb = reader.ReadByte() * 0.05;
 			// Fan duty as a percentage: 255 reads 100 %.
 			Fan = (reader.ReadByte() * 100.0) / 255.0;
-			reader.ReadByte();
+			State |= (DiagnosticReadableVacuumState)(reader.ReadByte() << 8);
 		}
 		public DiagnosticReadableVacuumState State { get; private set; }
 		public DiagnosticReadableVacuumConfig Config { get; private set; }

@@ -3,7 +3,7 @@ namespace Welnovel.Msd.Communication.Frames
     using System;
 
     [Flags]
-    public enum DiagnosticReadableVacuumState : byte
+    public enum DiagnosticReadableVacuumState : ushort
     {
         /// <summary>
         /// Initialization waits on VacOk before RF and configuration.
@@ -16,5 +16,11 @@ namespace Welnovel.Msd.Communication.Frames
         PumpOn = 0x20,
         IgVacOk = 0x40,
         IgOn = 0x80,
+        /// <summary>
+        /// Bits of the frame's sixth byte.
+        /// </summary>
+        HighPresSensorEnabled = 0x100,
+        DlHeaterOvertemp = 0x200,
+        DlAutotune = 0x400,
     }
 }

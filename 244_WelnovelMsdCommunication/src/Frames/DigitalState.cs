@@ -10,7 +10,7 @@ namespace Welnovel.Msd.Communication.Frames
     {
         None = 0,
         /// <summary>
-        /// Bits 6 and 7 have no name here.
+        /// Bit 7 has no name here.
         /// </summary>
         FilOk = 0x0001,
         FilReg = 0x0002,
@@ -18,6 +18,7 @@ namespace Welnovel.Msd.Communication.Frames
         FilSel = 0x0008,
         RemStart = 0x0010,
         MsReadyOut = 0x0020,
+        LvTurboPumpSeparated = 0x0040,
         CiPsPresent = 0x0100,
         MultEn = 0x0200,
         /// <summary>

@@ -9,5 +9,7 @@ namespace Welnovel.Msd.Communication.Frames
         NoMethod,
         OpenCircuit,
         ShortCircuit,
+        NoError = None,
+        ErrorNothingIsConnected = OpenCircuit,
     }
 }

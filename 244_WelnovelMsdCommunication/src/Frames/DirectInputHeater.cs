@@ -8,5 +8,6 @@ namespace Welnovel.Msd.Communication.Frames
         MicroHeater = 0,
         Coil,
         None,
+        Batch = MicroHeater,
     }
 }

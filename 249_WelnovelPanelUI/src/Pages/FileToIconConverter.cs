@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Windows.Media.Imaging;
+using Welnovel.Converter.CommonTypes.Visual;
 using Welnovel.Panel.UI.Common.Helpers;
 using Welnovel.Panel.UI.Helpers;
 
@@ -17,7 +18,7 @@ namespace Welnovel.Panel.UI.Pages
             if (string.IsNullOrEmpty(fileName)) return null;
             try
             {
-                var icon = ShellIcon.GetSmallIcon(fileName);
+                var icon = SystemIcon.GetFileIcon(fileName, SystemIcon.IconSize.Small, false);
                 if (icon == null) return null;
                 var smallIconBitmap = icon.ToBitmap();
                 var ms = new MemoryStream();

@@ -33,6 +33,7 @@ using Welnovel.Panel.MsdProcessor.Properties;
 using Welnovel.Panel.Plugin.Common;
 using MsdDevice = Welnovel.Msd.Communication.Msd;
 using Param = Welnovel.Panel.Common.Param;
+using DirectInputTypes = Welnovel.A4MSD.Model.Classes.DirectInputType;
 
 namespace Welnovel.Panel.SimplePM3.MSD
 {

@@ -101,7 +101,7 @@ namespace Welnovel.Analytic31.SequenceReview.UI
 
             var chart = PrepareChart(new PointsChart(), width, height);
             // The spectrum is taken over 0.01 on each side of the apex time.
-            var data = MsdWork.GetSpectrPoints(peakTime - 0.01, peakTime + 0.01, msdData);
+            var data = MsdWork.GetSpectrPoints(peakTime - 0.01, peakTime + 0.01, msdData, () => false);
             double maxY = data.Points.Max(p => p.Y);
             // Only the first point at the maximum intensity gets the m/z label.
             SpectrPoint p1 = data.Points.FirstOrDefault(p => Math.Abs(p.Y - maxY) < 1e-9);
@@ -237,7 +237,7 @@ namespace Welnovel.Analytic31.SequenceReview.UI
         /// Measure and Arrange at the requested size let the chart lay out and render without being
         /// shown in a window.
         /// </summary>
-        private static T PrepareChart<T>(T chart, int width, int height) where T : UserControl
+        private static T PrepareChart<T>(T chart, int width, int height) where T : System.Windows.Controls.UserControl
         {
             chart.BorderBrush = System.Windows.Media.Brushes.Black;
             var size = new System.Windows.Size(width, height);

@@ -14,6 +14,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Welnovel.A4MSD.ChannelBuilder;
 using Welnovel.A4MSD.ChannelBuilder.BuilderClasses;
+using Welnovel.A4MSD.UI.Classes;
 using Welnovel.Analytic31.Calculation;
 using Welnovel.Analytic31.Calculation.Classes;
 using Welnovel.Analytic31.CommonClasses;
@@ -27,6 +28,7 @@ using Welnovel.Analytic31.UserControls.ThirdPartyClasses;
 using Welnovel.Chromatogram.Model;
 using Welnovel.UI.Chart;
 using Brushes = System.Drawing.Brushes;
+using Common = Welnovel.Analytic31.CommonClasses.Common;
 using Color = System.Windows.Media.Color;
 using Image = System.Windows.Controls.Image;
 
@@ -216,7 +218,7 @@ namespace Welnovel.Analytic31.SequenceReview.UI
     /// <summary>
     /// Top application control that represent result 
     /// </summary>
-    public object UpControl => new GroupProcessSelector(Extension.Result as List<ChromatogramPackageEx>);
+    public object UpControl => new GroupProcessSelector((Extension.Result as SequenceReviewResult)?.PackagesEx);
 
     /// <summary>
     /// Calculate a results and utilize them
@@ -303,7 +305,7 @@ namespace Welnovel.Analytic31.SequenceReview.UI
       // Matching columns get the suffix " 1", " 2" and so on in column order. Those at or beyond
       // the highest identification count are collapsed.
       var cols = from c in GridDetails.Columns
-                 where (string)c.Header == Resources.SequenceIntensity
+                 where (string)c.Header == Properties.Resources.SequenceIntensity
                  select c;
       var index = 0;
       foreach (var col in cols)
@@ -478,7 +480,7 @@ namespace Welnovel.Analytic31.SequenceReview.UI
             // and is owned by the detail's chromatogram. Its trace is then redrawn around the peak
             // that was found.
             var channel = GetChannel(supportChannel.MsdChannel, componentDetail.Peak);
-            channel.SetOwner(componentDetail.Chromatogram);
+            ((IOwned2)channel).SetOwner(componentDetail.Chromatogram);
             channel.Markers = componentDetail.Channel.Markers;
 
             var supportPeak = MSDComponentsV2.FindSupportPeak(bw, componentDetail.Chromatogram, channel, componentDetail.Peak, supportChannel.Mass, retTime);
@@ -668,7 +670,7 @@ namespace Welnovel.Analytic31.SequenceReview.UI
           GuiUtils.BeginInvoke(() =>
           {
             view.IsSingleChannelView = true;
-            view.ViewType = isMsdDataExist ? ViewType.Integrated : ViewType.Raw;
+            view.ViewType = isMsdDataExist ? ViewType.Processing : ViewType.Information;
             view.SelectedPeak = channel.Peaks.FirstOrDefault(p => p.Name == selectedComponent.Name);
           });
         }, false);
@@ -779,7 +781,7 @@ namespace Welnovel.Analytic31.SequenceReview.UI
       }
 
       view.IsSingleChannelView = true;
-      view.ViewType = ViewType.Integrated;
+      view.ViewType = ViewType.Processing;
     }
 
     private void GridDetailsOnPreviewMouseDown(object sender, MouseButtonEventArgs e)

@@ -12,6 +12,7 @@ using Welnovel.Panel.Scheduler.Tasks.Events.Model;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.UI.ExtControls.Common;
 using Welnovel.Panel.UI.Common.Helpers;
+using Welnovel.Panel.UI;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Controls.Common;
 using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
