@@ -126,7 +126,9 @@ namespace Welnovel.Periphery.ASCommon
         Sampling,
         SamplePreparing,
         Injecting,
-        Preparing
+        Preparing,
+        Run,
+        PreAnalytical
     }
 
     public enum SensorPosition

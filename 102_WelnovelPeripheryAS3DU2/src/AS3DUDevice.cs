@@ -1,4 +1,5 @@
 using System;
+using HSError = Welnovel.Periphery.AS3DU.AS3DUError;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -8,7 +8,8 @@ namespace Welnovel.Panel.Periphery.Common
     {
         StartAnalyse,
         StopAnalyse,
-        Disconnected
+        Disconnected,
+        AskMethod
     }
 
     public interface IPeripheryPlugin : IPluginMetadata, INotifyPropertyChanged

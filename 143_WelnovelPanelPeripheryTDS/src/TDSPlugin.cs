@@ -18,6 +18,8 @@ using Welnovel.Panel.Periphery.TDS.Classes;
 
 namespace Welnovel.Panel.Periphery.TDS
 {
+	// Inside Welnovel.* the bare name Logger binds to the namespace Welnovel.Logger; the plugin logs through ASCommon's Logger.
+	using Logger = Welnovel.Panel.Periphery.ASCommon.Logger;
 	/// <summary>
 	/// Plugin for the TDS sampler: prepares each vial's run, relays device parameters and blocks
 	/// the run thread while paused or while waiting for the instrument's method request.

@@ -43,7 +43,7 @@ namespace SamplingValve
 			    _isPaused = false;
 				_settings.Analyses.All(a =>
 				                       	{
-				                       		a.Status = AnalysisStatus.Ready;
+				                       		a.Status = AnalysisStatus.Waiting;
 				                       	});
 				CurrentAnalysis = _settings.Analyses.FirstOrDefault();
 				if (_workThread != null && _workThread.IsAlive)
@@ -110,7 +110,7 @@ namespace SamplingValve
 							CurrentAnalysis = analysis;
 							if (_isPaused)
 							{
-							    analysis.Status = AnalysisStatus.Pausing;
+							    analysis.Status = AnalysisStatus.Paused;
                                 // Polls once a second until resumed; a stop during the pause ends
                                 // the whole run.
                                 if (!WaitHelper.Wait(() => !_isPaused, 1000,  () => _stopPending))
@@ -121,7 +121,7 @@ namespace SamplingValve
                                     break;
 							}
 
-							analysis.Status = AnalysisStatus.Preparing;
+							analysis.Status = AnalysisStatus.RunMethod;
 							if (
 								!_master.PrepareAnalysis(_plugin, analysis.SampleInfo, 1, new VialInfo(), true, null))
 								return;
@@ -130,7 +130,7 @@ namespace SamplingValve
 							      !WaitHelper.Wait(() => _master.GetStage(1) == Welnovel.Panel.Common.Primitives.InstrumentStage.WaitStart,
 							                       100, () => _stopPending))
 								return;
-							analysis.Status = AnalysisStatus.Running;
+							analysis.Status = AnalysisStatus.Analysis;
 							if (
 								      !WaitHelper.Wait(() => !(_master.GetStage(1) == Welnovel.Panel.Common.Primitives.InstrumentStage.WaitStart),
 								                       100, () => _stopPending))
@@ -140,7 +140,7 @@ namespace SamplingValve
 						{
 							// Runs on every exit path, including a stop or a failed prepare, so
 							// the counter also counts aborted cycles.
-							analysis.Status = _stopPending ? AnalysisStatus.Aborted : AnalysisStatus.Finished;
+							analysis.Status = _stopPending ? AnalysisStatus.Interrupted : AnalysisStatus.Finished;
 						    i = _settings.Analyses.IndexOf(analysis) + 1;
                             CurrentAnalysisNumber++;
 						}

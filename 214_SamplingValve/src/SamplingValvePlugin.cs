@@ -9,6 +9,7 @@ using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Plugin.Common;
 using PassivePeripheryCommon;
 using PassivePeripheryCommon.UserControls;
+using NotifyPropertyChanged = Welnovel.Panel.Periphery.Common.NotifyPropertyChanged;
 
 namespace SamplingValve
 {
@@ -149,7 +150,7 @@ namespace SamplingValve
 
 		public StartChannels OccupiedChannels
 		{
-			get { return StartChannels.One; }
+			get { return StartChannels.Start1; }
 		}
 
 		public string Name

@@ -721,7 +721,7 @@ namespace Welnovel.Periphery.Pal
             });
             return new PeripheralStageExecutionResult
               {
-                Result = PeripheralExecutionResult.Failed
+                Result = PeripheralExecutionResult.EquipmentFailure
               };
           }
         }
@@ -732,7 +732,7 @@ namespace Welnovel.Periphery.Pal
       }
       return new PeripheralStageExecutionResult
         {
-          Result = PeripheralExecutionResult.NeedMore,
+          Result = PeripheralExecutionResult.Success,
           Message = stage.Status
         };
     }

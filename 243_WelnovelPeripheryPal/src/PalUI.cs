@@ -21,6 +21,6 @@ namespace Welnovel.Periphery.Pal
         /// </summary>
         public PalUICommand Id { get; set; }
 
-        public object Data { get; set; } 
+        public dynamic Data { get; set; } 
     }
 }

@@ -9,6 +9,7 @@ using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Peripheral.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Peripheral.Common.Helpers.NotifyPropertyChanged;
 using Welnovel.Panel.SimplePM3;
 using Welnovel.Periphery.TDS2.Properties;
 

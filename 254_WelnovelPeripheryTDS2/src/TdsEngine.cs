@@ -11,6 +11,7 @@ using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Peripheral.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Peripheral.Common.Helpers.NotifyPropertyChanged;
 using Welnovel.Converter.Logger;
 
 namespace Welnovel.Periphery.TDS2 {

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using Welnovel.Panel.Common.Helpers;
-using Welnovel.Panel.Common.Primitives.Converters;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Peripheral.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Peripheral.Common.Helpers.NotifyPropertyChanged;
 
 namespace Welnovel.Periphery.TDS2
 {

@@ -40,5 +40,9 @@ namespace Welnovel.Periphery.AS3DU
         ErrArmDown = 44,
         ErrSyrPosUp = 45,
         ErrSyrPosDown = 46,
+        // The state frame's 7-bit code that no error names.
+        Undefinded = 0x7F,
+        // The name of NoError in the headspace devices.
+        NONE = NoError,
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using HSError = Welnovel.Periphery.AS3DU.AS3DUError;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;

@@ -10,6 +10,13 @@ namespace Welnovel.Panel.Logic.Tests
     /// <summary>The PM3 stand-in on a free loopback port and the connection the Panel uses for it.</summary>
     internal static class Pm3
     {
+        static Pm3()
+        {
+            // The Panel's parts keep pool threads busy for long (the profile manager's watchers, waits on the
+            // instrument); with all of them in one test process the pool must not have to grow slowly.
+            ThreadPool.SetMinThreads(64, 64);
+        }
+
         public static ConnectionParameters Start(Pm3Device device)
         {
             device.Start(IPAddress.Loopback, 0, -1, -1);

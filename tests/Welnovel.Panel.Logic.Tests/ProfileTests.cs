@@ -24,7 +24,7 @@ namespace Welnovel.Panel.Logic.Tests
     public class ConnectedProfile : IDisposable
     {
         public readonly Pm3Device Device = new Pm3Device();
-        public readonly Profile Profile = new Profile { Name = "Test", Id = "PM3" };
+        public readonly Profile Profile = new Profile { Name = "Test" + Guid.NewGuid().ToString("N"), Id = "PM3" };
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "Profile" + Guid.NewGuid().ToString("N"));
 
         /// <summary>The profile as connecting saved it (later runs of the scheduler save it again).</summary>
@@ -60,6 +60,9 @@ namespace Welnovel.Panel.Logic.Tests
 
         public void Dispose()
         {
+            // The analysis host of each session (a WCF service) is closed as the profile closes it when its
+            // instrument goes.
+            Profile.AnalysisProcessorManager.Dispose();
             Profile.Instrument.Disconnect();
             ProfileManager.Instance.RemoveProfile(Profile);
             Welnovel.Chromatogram.Project.Helpers.Analytic3DataPath.TmpRoot = null;

@@ -1,10 +1,45 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Welnovel.Panel.Common;
+using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.Scheduler.Tasks.Blowing;
 using Xunit;
 
 namespace Welnovel.Panel.Logic.Tests
 {
+    /// <summary>
+    /// A sampler plugin connected straight to the Panel (found by the periphery plugin manager in this assembly):
+    /// it recognises its answer to the scheduler's probe.
+    /// </summary>
+    public class ProbedSampler : IDirectConnectedPlugin, IPeripheralDevice
+    {
+        public static readonly byte[] Answer = { 0xC0, 0x01, 0x77, 0x10, 0xC1 };
+        public string Id => "ProbedSampler";
+        public string Name => "Probed sampler";
+        public string Icon => "";
+        public string PluginSvg => "";
+        public string DefaultConnectionParameters => "";
+        public bool CheckSupport(byte[] data) => data.SequenceEqual(Answer);
+        public IPeripheralDevice GetPeripheralDevice(IPeripheralCommunication communication, string deviceId) => new ProbedSampler { Communication = communication };
+        public IPeripheralSettings GetPeripheralSettings(IPeripheralDevice device) => null;
+        public IPeripheralCommunication Communication { get; private set; }
+        public IEnumerable<IPanelStage> GetStages(IPeripheralSettings settings) => new IPanelStage[0];
+        public PeripheralStageExecutionResult Execute(IPanelStage stage) => null;
+        public void InformEvent(GCEvents ev, int startChannel) { }
+        public void Start() { }
+        public void Stop() { }
+        public void Pause() { }
+        public void Resume() { }
+        public event Action<IPeripheralDevice, bool, string> OnMessage;
+        public void Dispose() { }
+    }
+
     [Collection("ProfileManager")]
     public class SchedulerTests
     {
@@ -34,6 +69,68 @@ namespace Welnovel.Panel.Logic.Tests
             {
                 scheduler.Events[0].Tasks.Remove(task);
             }
+        }
+
+        [Fact]
+        public void DirectPeripheryManagerFindsTheSamplerThatAnswersItsProbe()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var connection = new ConnectionParameters
+            {
+                ConnectionType = ConnectionType.Tcp,
+                Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0),
+                Port = ((IPEndPoint)listener.LocalEndpoint).Port
+            };
+            var profile = _connected.Profile;
+            var manager = profile.SchedulerManager.DirectPeripheralManager;
+            var probe = new byte[5];
+            var device = Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                {
+                    var stream = client.GetStream();
+                    stream.Read(probe, 0, probe.Length);
+                    stream.Write(ProbedSampler.Answer, 0, ProbedSampler.Answer.Length);
+                    Thread.Sleep(3000);
+                }
+            });
+            profile.ExternalConnections.Add(connection);
+            try
+            {
+                manager.Connect();
+
+                Pm3.WaitFor(() => manager.Devices.Any(), "sampler found");
+                Assert.Equal(new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 }, probe);
+                Assert.Equal(manager.Devices.Single().Value.Id, connection.PluginId);
+                Assert.IsType<ProbedSampler>(manager.Devices.Single().Value);
+                Assert.True(manager.Devices.Single().Key.Communication.Channel.IsConnected);
+            }
+            finally
+            {
+                profile.ExternalConnections.Remove(connection);
+                manager.Clear();
+                device.Wait();
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void CopiedTasksAreNewIndependentTasksOfTheirOwnKind()
+        {
+            var schedulerEvent = new SchedulerEvent();
+            var task = new BlowingTask { Time = 2.5 };
+            schedulerEvent.Tasks.Add(task);
+
+            schedulerEvent.AddCloned(new SchedulerTask[] { task });
+
+            Assert.Equal(2, schedulerEvent.Tasks.Count);
+            var copy = Assert.IsType<BlowingTask>(schedulerEvent.Tasks.Last());
+            Assert.NotSame(task, copy);
+            Assert.True(copy.IsNew);
+            Assert.Equal(2.5, copy.Time);
+            copy.Time = 1;
+            Assert.Equal(2.5, task.Time);
         }
     }
 }

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Welnovel.Panel.Logic.Tests
 {
+    [Collection("ProfileManager")]
     public class ServiceOperationsTests
     {
         [Fact]

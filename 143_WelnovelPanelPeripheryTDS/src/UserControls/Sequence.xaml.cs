@@ -19,6 +19,8 @@ using Welnovel.Panel.Periphery.TDS.Classes;
 
 namespace Welnovel.Panel.Periphery.TDS.UserControls
 {
+    // Inside Welnovel.Panel.* the bare name Utils binds to the namespace Welnovel.Panel.Utils.
+    using Utils = Welnovel.Controls.Common.Utils;
     public partial class Sequence : UserControl, IControl, IPluginControl, INotifyPropertyChanged, IPausedControl
     {
         private TDSModel _model;

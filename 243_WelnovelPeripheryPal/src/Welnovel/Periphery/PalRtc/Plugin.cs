@@ -17,7 +17,7 @@ namespace Welnovel.Periphery.PalRtc
 	/// Plugin entry for the PAL autosampler: builds the connect request, checks the reply, and
 	/// hands out one device and method storage per device id.
 	/// </summary>
-	public class Plugin : IInteractiveCheckSupportPeripheralPlugin
+	public class Plugin : IInteractiveCheckSupportPeripheralPlugin, IDirectConnectedPlugin
 	{
 		public const string ID = "Welnovel.Periphery.Pal";
 
@@ -131,7 +131,7 @@ namespace Welnovel.Periphery.PalRtc
 				KeyValuePair<string, ASMethodStorage<PalMethod>> keyValuePair = array[i];
 				if (!string.IsNullOrEmpty(keyValuePair.Key))
 				{
-					_ = keyValuePair.Value;
+					keyValuePair.Value.Save();
 				}
 			}
 		}

@@ -203,6 +203,11 @@ namespace Welnovel.Panel.Periphery.ASCommon
             return string.Join(" ", data.Select(a => a.ToString("X2")));
         }
 
+        public static string ToHex(this byte value)
+        {
+            return value.ToString("X2");
+        }
+
         public static string BoolToString(this bool value)
         {
             return value ? Resources.ASStatic_BoolToString_Да : Resources.ASStatic_BoolToString_Нет;
