@@ -148,6 +148,12 @@ namespace Welnovel.Panel.MelsaNia
 
         #region IPacket メンバ
 
+        public bool IsEqualsWith(IPacket packet)
+        {
+            var p = packet as AsBasicSetupPacket;
+            return p != null && p.Autosampler == Autosampler;
+        }
+
         /// <summary>
         /// AutosamplerNumberで絞込み
         /// </summary>

@@ -227,6 +227,12 @@ namespace Welnovel.Panel.MelsaNia
 
         #region IPacket メンバ
 
+        public bool IsEqualsWith(IPacket packet)
+        {
+            var p = packet as AsMethodSetup23;
+            return p != null && p.Autosampler == Autosampler;
+        }
+
         /// <summary>
         /// AutosamplerNumberで絞込み
         /// </summary>

@@ -217,6 +217,12 @@ namespace Welnovel.Panel.MelsaNia
 
         #region IPacket メンバ
 
+        public bool IsEqualsWith(IPacket packet)
+        {
+            var p = packet as AsMethodSetup24;
+            return p != null && p.Autosampler == Autosampler;
+        }
+
         /// <summary>
         /// AutosamplerNumberで絞込み
         /// </summary>

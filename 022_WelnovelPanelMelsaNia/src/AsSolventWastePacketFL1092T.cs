@@ -91,6 +91,12 @@ namespace Welnovel.Panel.MelsaNia
 
         #region IPacket メンバ
 
+        public bool IsEqualsWith(IPacket packet)
+        {
+            var p = packet as AsSolventWastePacketFL1092T;
+            return p != null && p.Autosampler == Autosampler;
+        }
+
         /// <summary>
         /// AutosamplerNumberで絞込み
         /// </summary>

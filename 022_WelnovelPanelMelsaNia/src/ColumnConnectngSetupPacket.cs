@@ -71,6 +71,12 @@ namespace Welnovel.Panel.MelsaNia {
             set { SetProperty(ref _columnOutletPressure, value, ColumnOutletPressurePropertyName); }
         }
 
+        public bool IsEqualsWith(IPacket packet)
+        {
+            var p = packet as ColumnConnectngSetupPacket;
+            return p != null && p.Column == Column;
+        }
+
         /// <summary>
         /// The same peek-and-rewind as the other keyed packets: read the column byte, move back
         /// one, then pick the matching instance or null.

@@ -80,6 +80,12 @@ namespace Welnovel.Panel.MelsaNia {
             set { SetProperty(ref _columnId, value, ColumnIdPropertyName); }
         }
 
+        public bool IsEqualsWith(IPacket packet)
+        {
+            var p = packet as ColumnTypePacket;
+            return p != null && p.ColumnNumber == ColumnNumber;
+        }
+
         /// <summary>
         /// Reads the column number from the first body byte, then steps back one byte so Serialize
         /// sees the whole body. Returns null if no packet exists for that column.

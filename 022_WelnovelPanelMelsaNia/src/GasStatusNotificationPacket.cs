@@ -106,7 +106,7 @@ namespace Welnovel.Panel.MelsaNia
                                 var sequence = b.ToBoolArray();
                                 // Any clear split bit reads as splitless, so only these two inlet
                                 // modes can be represented.
-                                CapSplitStatus = (sequence[0] ? InletType.Split : InletType.SplitLess);
+                                CapSplitStatus = (sequence[0] ? InletType.Split : InletType.Splitless);
                                 PressureFlowProgram = sequence[1];
                             }));
                             // Target Value
@@ -173,25 +173,25 @@ namespace Welnovel.Panel.MelsaNia
         public GasChannelEx GasChannel
         {
             get { return _gasChannel; }
-            set { Set(ref _gasChannel, value, GasChannelPropertyName); }
+            set { SetProperty(ref _gasChannel, value, GasChannelPropertyName); }
         }
 
         public bool PressureFlowProgram
         {
             get { return _pressureFlowProgram; }
-            set { Set(ref _pressureFlowProgram, value, PressureFlowProgramPropertyName); }
+            set { SetProperty(ref _pressureFlowProgram, value, PressureFlowProgramPropertyName); }
         }
 
         public double TargetValue
         {
             get { return _targetValue; }
-            set { Set(ref _targetValue, value, TargetValuePropertyName); }
+            set { SetProperty(ref _targetValue, value, TargetValuePropertyName); }
         }
 
         public double ColumnPressure
         {
             get { return _columnPressure; }
-            set { Set(ref _columnPressure, value, ColumnPressurePropertyName); }
+            set { SetProperty(ref _columnPressure, value, ColumnPressurePropertyName); }
         }
 
         /// <summary>
@@ -200,73 +200,73 @@ namespace Welnovel.Panel.MelsaNia
         public double Flow
         {
             get { return _flow; }
-            set { Set(ref _flow, value, FlowPropertyName); }
+            set { SetProperty(ref _flow, value, FlowPropertyName); }
         }
 
         public double SeptumPurge
         {
             get { return _septumPurge; }
-            set { Set(ref _septumPurge, value, SeptumPurgePropertyName); }
+            set { SetProperty(ref _septumPurge, value, SeptumPurgePropertyName); }
         }
 
         public InletType CapSplitStatus
         {
             get { return _capSplitStatus; }
-            set { Set(ref _capSplitStatus, value, CapSplitStatusPropertyName); }
+            set { SetProperty(ref _capSplitStatus, value, CapSplitStatusPropertyName); }
         }
 
         public double ColumnFlow
         {
             get { return _columnFlow; }
-            set { Set(ref _columnFlow, value, ColumnFlowPropertyName); }
+            set { SetProperty(ref _columnFlow, value, ColumnFlowPropertyName); }
         }
 
         public double TotalFlow
         {
             get { return _totalFlow; }
-            set { Set(ref _totalFlow, value, TotalFlowPropertyName); }
+            set { SetProperty(ref _totalFlow, value, TotalFlowPropertyName); }
         }
 
         public double MakeupFlow
         {
             get { return _makeupFlow; }
-            set { Set(ref _makeupFlow, value, MakeupFlowPropertyName); }
+            set { SetProperty(ref _makeupFlow, value, MakeupFlowPropertyName); }
         }
 
         public double H2Flow
         {
             get { return _h2Flow; }
-            set { Set(ref _h2Flow, value, H2FlowPropertyName); }
+            set { SetProperty(ref _h2Flow, value, H2FlowPropertyName); }
         }
 
         public double Air
         {
             get { return _air; }
-            set { Set(ref _air, value, AirPropertyName); }
+            set { SetProperty(ref _air, value, AirPropertyName); }
         }
 
         public double AnalyzeColumnPressure
         {
             get { return _analyzeColumnPressure; }
-            set { Set(ref _analyzeColumnPressure, value, AnalyzeColumnPressurePropertyName); }
+            set { SetProperty(ref _analyzeColumnPressure, value, AnalyzeColumnPressurePropertyName); }
         }
 
         public double AnalyzeColumnFlow
         {
             get { return _analyzeColumnFlow; }
-            set { Set(ref _analyzeColumnFlow, value, AnalyzeColumnFlowPropertyName); }
+            set { SetProperty(ref _analyzeColumnFlow, value, AnalyzeColumnFlowPropertyName); }
         }
 
         public double PreColumnPressure
         {
             get { return _preColumnPressure; }
-            set { Set(ref _preColumnPressure, value, PreColumnPressurePropertyName); }
+            set { SetProperty(ref _preColumnPressure, value, PreColumnPressurePropertyName); }
         }
 
         public double ColumnLinearSpeed
         {
             get { return _columnLinearSpeed; }
-            set { Set(ref _columnLinearSpeed, value, ColumnLinearSpeedPropertyName); }
+            set { SetProperty(ref _columnLinearSpeed, value, ColumnLinearSpeedPropertyName); }
         }
 
         protected override byte P

@@ -49,19 +49,19 @@ namespace Welnovel.Panel.MelsaNia
         public GasChannelEx GasChannel
         {
             get { return _gasChannel; }
-            set { Set(ref _gasChannel, value, GasChannelPropertyName); }
+            set { SetProperty(ref _gasChannel, value, GasChannelPropertyName); }
         }
 
         public double TargetTotalFlow
         {
             get { return _targetTotalFlow; }
-            set { Set(ref _targetTotalFlow, value, TargetTotalFlowPropertyName); }
+            set { SetProperty(ref _targetTotalFlow, value, TargetTotalFlowPropertyName); }
         }
 
         public double CapLinearSpeed
         {
             get { return _capLinearSpeed; }
-            set { Set(ref _capLinearSpeed, value, CapLinearSpeedPropertyName); }
+            set { SetProperty(ref _capLinearSpeed, value, CapLinearSpeedPropertyName); }
         }
 
         public IPacket SelectPacket(IEnumerable<IPacket> source, Wrapper wrapper)

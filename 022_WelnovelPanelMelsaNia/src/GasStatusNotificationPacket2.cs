@@ -98,61 +98,61 @@ namespace Welnovel.Panel.MelsaNia
         public GasChannelEx GasChannel
         {
             get { return _gasChannel; }
-            set { Set(ref _gasChannel, value, GasChannelPropertyName); }
+            set { SetProperty(ref _gasChannel, value, GasChannelPropertyName); }
         }
 
         public byte ColumnPressureStatus
         {
             get { return _columnPressureStatus; }
-            set { Set(ref _columnPressureStatus, value, ColumnPressureStatusPropertyName); }
+            set { SetProperty(ref _columnPressureStatus, value, ColumnPressureStatusPropertyName); }
         }
 
         public byte TotalFlowStatus
         {
             get { return _totalFlowStatus; }
-            set { Set(ref _totalFlowStatus, value, TotalFlowStatusPropertyName); }
+            set { SetProperty(ref _totalFlowStatus, value, TotalFlowStatusPropertyName); }
         }
 
         public byte SeptumPurgeStatus
         {
             get { return _septumPurgeStatus; }
-            set { Set(ref _septumPurgeStatus, value, SeptumPurgeStatusPropertyName); }
+            set { SetProperty(ref _septumPurgeStatus, value, SeptumPurgeStatusPropertyName); }
         }
 
         public byte MakeupFlowStatus
         {
             get { return _makeupFlowStatus; }
-            set { Set(ref _makeupFlowStatus, value, MakeupFlowStatusPropertyName); }
+            set { SetProperty(ref _makeupFlowStatus, value, MakeupFlowStatusPropertyName); }
         }
 
         public byte H2FlowStatus
         {
             get { return _h2FlowStatus; }
-            set { Set(ref _h2FlowStatus, value, H2FlowStatusPropertyName); }
+            set { SetProperty(ref _h2FlowStatus, value, H2FlowStatusPropertyName); }
         }
 
         public byte AirFlowStatus
         {
             get { return _airFlowStatus; }
-            set { Set(ref _airFlowStatus, value, AirFlowStatusPropertyName); }
+            set { SetProperty(ref _airFlowStatus, value, AirFlowStatusPropertyName); }
         }
 
         public byte AnalyzeColumnPressureStatus
         {
             get { return _analyzeColumnPressureStatus; }
-            set { Set(ref _analyzeColumnPressureStatus, value, AnalyzeColumnPressureStatusPropertyName); }
+            set { SetProperty(ref _analyzeColumnPressureStatus, value, AnalyzeColumnPressureStatusPropertyName); }
         }
 
         public byte AnalyzeColumnFlowStatus
         {
             get { return _analyzeColumnFlowStatus; }
-            set { Set(ref _analyzeColumnFlowStatus, value, AnalyzeColumnFlowStatusPropertyName); }
+            set { SetProperty(ref _analyzeColumnFlowStatus, value, AnalyzeColumnFlowStatusPropertyName); }
         }
 
         public byte PreColumnPressureStatus
         {
             get { return _preColumnPressureStatus; }
-            set { Set(ref _preColumnPressureStatus, value, PreColumnPressureStatusPropertyName); }
+            set { SetProperty(ref _preColumnPressureStatus, value, PreColumnPressureStatusPropertyName); }
         }
 
         /// <summary>
@@ -162,13 +162,13 @@ namespace Welnovel.Panel.MelsaNia
         public byte PressureStatus
         {
             get { return _pressureStatus; }
-            set { Set(ref _pressureStatus, value, PressureStatusPropertyName); }
+            set { SetProperty(ref _pressureStatus, value, PressureStatusPropertyName); }
         }
 
         public byte FlowStatus
         {
             get { return _flowStatus; }
-            set { Set(ref _flowStatus, value, FlowStatusPropertyName); }
+            set { SetProperty(ref _flowStatus, value, FlowStatusPropertyName); }
         }
 
         public IPacket SelectPacket(System.Collections.Generic.IEnumerable<IPacket> source, Wrapper wrapper)

@@ -11,6 +11,13 @@ namespace Welnovel.Panel.MelsaNia {
     public class Plugin : IPlugin, IPluginSearch {
         public const string Id = "MelsaNia";
 
+        /// <summary>
+        /// The factory address of the instrument; the "MelsaNiaAddress" application setting (or this
+        /// field) points it elsewhere, e.g. at 127.0.0.1 for a stand-in.
+        /// </summary>
+        public const string DefaultAddress = "192.168.1.201";
+        public static string Address = System.Configuration.ConfigurationManager.AppSettings["MelsaNiaAddress"] ?? DefaultAddress;
+
         string IPluginMetadata.Id { get { return Id; } }
         public string Name { get { return Id; } }
         public string Description { get { return Id; } }
@@ -25,9 +32,9 @@ namespace Welnovel.Panel.MelsaNia {
         /// </summary>
         public string DefaultConnectionParameters {
             get {
-                return Serializer.SerializeToStrig(
+                return Welnovel.Panel.Common.Primitives.Helpers.Serializer.SerializeToStrig(
                     new ConnectionParameters {
-                        Address = (uint) IPAddress.Parse("192.168.1.201").Address,
+                        Address = (uint) IPAddress.Parse(Address).Address,
                         Port = 9720,
                         ConnectionType = ConnectionType.NetSocket,
                         DeviceType = DeviceType.Instrument,

@@ -148,6 +148,12 @@ namespace Welnovel.Panel.MelsaNia {
             set { SetProperty(ref _w3, value, W3PropertyName); }
         }
 
+        public bool IsEqualsWith(IPacket packet)
+        {
+            var p = packet as SolventWasteStatusNotificationPacket;
+            return p != null && p.AutoSampler == AutoSampler;
+        }
+
         /// <summary>
         /// Peeks at the autosampler byte and rewinds, so Serialize later reads the body from its
         /// start. Returns null when no registered packet matches that autosampler.

@@ -59,13 +59,13 @@ namespace Welnovel.Periphery.Pal.UI
         }
 
         /// <summary>
-        /// Fixed at InJobStart; this control never reports any other visibility type.
+        /// Fixed at Always (the framework's VisibilityType has no InJobStart); this control never reports any other visibility type.
         /// </summary>
         public VisibilityType VisibilityType
         {
             get
             {
-                return VisibilityType.InJobStart;
+                return VisibilityType.Always;
             }
         }
 

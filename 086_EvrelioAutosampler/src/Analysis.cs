@@ -5,7 +5,9 @@ using System.Xml.Serialization;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 using EvrelioAutosampler.Helpers;
+using PassivePeripheryCommon.Helpers;
 
 namespace EvrelioAutosampler
 {

@@ -9,6 +9,8 @@ using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Helpers;
 using Welnovel.VirtualChromatograph.Welratra.Autosampler;
 using EvrelioAutosampler.Properties;
+using EvrelioAutosampler.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 
 namespace EvrelioAutosampler
 {
@@ -45,7 +47,7 @@ namespace EvrelioAutosampler
             // The lock keeps two concurrent starts from each launching a work thread.
             lock (this)
             {
-                _master.LogMessage(PeripheryLogMessageType.Debug, Resources.Engine_Start);
+                _master.LogMessage(PeripheryLogMessageType.Info, Resources.Engine_Start);
                 _isPaused = false;
                 _stopPending = false;
                 // All is used only to visit every analysis; the lambda returns true so none are
@@ -298,7 +300,7 @@ namespace EvrelioAutosampler
             // Missing and Interrupted are raised as warnings; every other status is debug.
             var logMessageType = analysis.Status == AnalysisStatus.Missing || analysis.Status == AnalysisStatus.Interrupted
                                          ? PeripheryLogMessageType.Warning
-                                         : PeripheryLogMessageType.Debug;
+                                         : PeripheryLogMessageType.Info;
             var message = string.Format(Resources.Engine_Vial, vialNumber, ConvertToString(analysis.Status));
             if (logEntry == null)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Periphery.Common.Helpers;
 
 namespace EvrelioAutosampler

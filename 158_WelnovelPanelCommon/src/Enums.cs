@@ -80,7 +80,23 @@ namespace Welnovel.Panel.Common
         Temperature = 1L << 43,
         VisibleAlways = 1L << 44,
         Function = 1L << 45,
-        ModeConfiguration = 1L << 46
+        ModeConfiguration = 1L << 46,
+
+        // Categories named by the TDS2 parameter descriptions (254 Periphery.TDS2 and 221 its UI).
+        Setting = 1L << 47,
+        FlagErrorCurrent = 1L << 48,
+        FlagSetting = 1L << 49,
+        FlagConfiguration = 1L << 50,
+        ControlLimitAssigned = 1L << 51,
+        ControlAssigned = 1L << 52,
+        Read = 1L << 53,
+        Common = 1L << 54,
+        Special = 1L << 55,
+        Service = 1L << 56,
+        Plugin = 1L << 57,
+        Observe = 1L << 58,
+        Hide = 1L << 59,
+        Normal_Color_Dynamic = 1L << 60
     }
 
     /// <summary>

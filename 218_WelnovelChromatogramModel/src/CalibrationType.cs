@@ -19,5 +19,7 @@ namespace Welnovel.Chromatogram.Model
         None,
 
         Normalization,
+        AutoCalibration,
+        AutoIsotopeCalibration,
     }
 }

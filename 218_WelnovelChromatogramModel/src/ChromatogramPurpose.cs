@@ -14,6 +14,7 @@ namespace Welnovel.Chromatogram.Model
         Verification,
         Control,
         CalibrationControl,
+        Average,
         /// <summary>
         /// Любая цель (отрицательное значение: GetChromatograms возвращает все хроматограммы)
         /// </summary>

@@ -25,6 +25,34 @@ namespace Welnovel.Chromatogram.Model
         /// <summary>Градуировочная концентрация пика</summary>
         public DeltaValue CalibrationConcentration { get { return Peak.CalibrationConcentration(); } }
 
+        // Члены пика, которые отчёт Report2 (109) читает у кортежа по путям из своих настроек
+        // ("PeaksResultParam.Name", "PeaksResultParam.Calculation.Area", "PeaksResultParam.Time"...)
+        public string Name { get { return Peak.Name; } }
+        public double OrdinalNumber { get { return Peak.OrdinalNumber; } }
+        public string Group { get { return Peak.Group; } }
+        public string Standard { get { return Peak.Standard; } }
+        public PeakRetention Retention { get { return Peak.Retention; } }
+        public PeakConcentration Concentration { get { return Peak.Concentration; } }
+        public PeakCalculation Calculation { get { return Peak.Calculation; } }
+        public PeakCalculation2 Calculation2 { get { return Peak.Calculation2; } }
+        public CalibrationFunction CalibrationFunc { get { return Peak.CalibrationFunc; } }
+        public TenValues<double> Doubles { get { return Peak.Doubles; } }
+        public TenValues<double> FormulaResult { get { return Peak.FormulaResult; } }
+        public TenValues<string> Strings { get { return Peak.Strings; } }
+        public double Time { get { return Peak.Calculation.Time; } }
+        public string Detector { get { return Channel.Name; } }
+
+        /// <summary>Площадь, процент площади и концентрация группы пика в его хроматограмме; NaN для пика вне группы</summary>
+        public double GroupArea { get { return GroupSum(p => p.Calculation.Area); } }
+        public double GroupAreaPercent { get { return GroupSum(p => p.Calculation.AreaPercent); } }
+        public double GroupConc { get { return GroupSum(p => p.Calculation.Concentration.Value); } }
+
+        double GroupSum(System.Func<Peak, double> value)
+        {
+            return string.IsNullOrEmpty(Peak.Group) ? double.NaN
+                : Chromatogram.Channels.SelectMany(c => c.Peaks).Where(p => p.Group == Peak.Group).Sum(value);
+        }
+
         /// <summary>
         /// Одноимённые пики того же канала во всех хроматограммах пакета с заданной целью; для
         /// хроматограммы без такого пика Peak равен null.

@@ -30,7 +30,7 @@ namespace Welnovel.Periphery.TDS2.UI
 			// The path is resolved against each row's data context, so that object must expose
 			// PeripheralSettings with an Internal.Tube1 value; a rename breaks the binding without
 			// a compile error.
-			var bindingMainTube = new Binding($"{nameof(PeripheralSettings)}.{nameof(TdsSettings.Internal)}.{nameof(TdsSettings.Internal.Tube1)}")
+			var bindingMainTube = new Binding($"PeripheralSettings.{nameof(TdsSettings.Internal)}.{nameof(TdsSettings.Internal.Tube1)}")
 			{
 				UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
 			};
@@ -46,7 +46,7 @@ namespace Welnovel.Periphery.TDS2.UI
 			viewControlMainTube.SetBinding(IntTextBlock.ValueProperty, bindingMainTube);
 			editingControlMainTube.SetBinding(IntTextBox.ValueProperty, bindingMainTube);
 
-			var bindingReserveTube = new Binding($"{nameof(PeripheralSettings)}.{nameof(TdsSettings.Internal)}.{nameof(TdsSettings.Internal.Tube2)}")
+			var bindingReserveTube = new Binding($"PeripheralSettings.{nameof(TdsSettings.Internal)}.{nameof(TdsSettings.Internal.Tube2)}")
 			{
 				UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
 			};
@@ -63,7 +63,7 @@ namespace Welnovel.Periphery.TDS2.UI
 			var editingControlDelay = new DoubleTextBox();
 			var viewControlDelay = new DoubleTextBlock();
 
-			var bindingDelay = new Binding($"{nameof(PeripheralSettings)}.{nameof(TdsSettings.Internal)}.{nameof(TdsSettings.Internal.Delay)}")
+			var bindingDelay = new Binding($"PeripheralSettings.{nameof(TdsSettings.Internal)}.{nameof(TdsSettings.Internal.Delay)}")
 			{
 				UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged
 			};

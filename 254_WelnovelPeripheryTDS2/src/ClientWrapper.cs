@@ -29,7 +29,7 @@ namespace Welnovel.Periphery.TDS2
                 RaiseDataReceived(s);
             using (var s = new MemoryStream(data))
                 RaiseDataReceivedEx(s);
-            RaiseDataReceived(new ArraySegment<byte>(data, 0, data.Length));
+            RaiseDataReceived1(new ArraySegment<byte>(data, 0, data.Length));
         }
 
         /// <summary>

@@ -394,7 +394,7 @@ namespace Welnovel.Periphery.TDS2
             // firmware device id, e.g. "TDSAARM".
             lock (this)
             {
-                _communication.Master.AddParam(
+                ((IPeripheralMasterParamsSupport)_communication.Master).AddParam(
                     TdsDeviceId + firmware.DeviceId,
                     _communication.Master.GetDeviceNumber(_device),
                     paramType.ToString(),
@@ -476,7 +476,7 @@ namespace Welnovel.Periphery.TDS2
 
                 // Удаляем параметры
                 PanelThreadHelper.QueueUserWorkItem(() => {
-                    _params.ProcessAll(p => _communication.Master.RemoveParam(p.Value));
+                    _params.ProcessAll(p => ((IPeripheralMasterParamsSupport)_communication.Master).RemoveParam(p.Value));
                     _params.Clear();
 
                     if (_injectedParam != null)
@@ -592,7 +592,7 @@ namespace Welnovel.Periphery.TDS2
                         if (par.Info.Category.HasFlag(ParamCategory.FlagSetting)
                             || par.Info.Category.HasFlag(ParamCategory.FlagConfiguration))
                         {
-                            _params[par] = _communication.Master.AddParam(
+                            _params[par] = ((IPeripheralMasterParamsSupport)_communication.Master).AddParam(
                                 par.Id.DeviceId,
                                 _communication.Master.GetDeviceNumber(_device),
                                 par.Id.ParamId,
@@ -615,7 +615,7 @@ namespace Welnovel.Periphery.TDS2
                 {
                     // Exact match: only params whose category is FlagErrorCurrent alone clear an
                     // alarm; mixed flags do not.
-                    if ((int)par.Info.Category == (int)ParamCategory.FlagErrorCurrent)
+                    if (par.Info.Category == ParamCategory.FlagErrorCurrent)
                     {
                         RaiseOnAlarmMesaggeRemoved(par);
                     }
@@ -627,7 +627,7 @@ namespace Welnovel.Periphery.TDS2
                     }
 
                     _params.TryRemove(par, out val);
-                    _communication.Master.RemoveParam(val);
+                    ((IPeripheralMasterParamsSupport)_communication.Master).RemoveParam(val);
                 }
             }
         }
@@ -711,10 +711,10 @@ namespace Welnovel.Periphery.TDS2
         }
 
         /// <summary>
-        /// Both Idle and Ready count as idle.
+        /// Both Waiting (between cycles) and Ready count as idle.
         /// </summary>
         public bool IsIdle
-            => State.Stage == TdsInstrumentStage.Idle || State.Stage == TdsInstrumentStage.Ready;
+            => State.Stage == TdsInstrumentStage.Waiting || State.Stage == TdsInstrumentStage.Ready;
 
         public void Start()
         {

@@ -14,6 +14,7 @@ using Welnovel.Panel.SimplePM3;
 using Welnovel.Periphery.TDS2.Properties;
 
 namespace Welnovel.Periphery.TDS2 {
+    using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
     /// <summary>
     /// Bridges one sampling unit to the panel: it mirrors instrument state into bindable properties
     /// and keeps one engine per settings object, so two parallel analyses each drive their own

@@ -121,7 +121,7 @@ namespace Welnovel.Periphery.TDS2 {
     public PeripheralStageExecutionResult Execute(IPanelStage stage) {
       // The shared result starts as Ok with an empty message, and only the warning paths change
       // it.
-      var res = new PeripheralStageExecutionResult {Message = "", Result = PeripheralExecutionResult.Ok};
+      var res = new PeripheralStageExecutionResult {Message = "", Result = PeripheralExecutionResult.Success};
 
       if (stage == _samplePreparationFirst) {
         try {
@@ -142,7 +142,7 @@ namespace Welnovel.Periphery.TDS2 {
             _device.Occupied.Set();
             return new PeripheralStageExecutionResult {
               Message = Properties.Resources.MethodTransferError,
-              Result = PeripheralExecutionResult.NotOk
+              Result = PeripheralExecutionResult.EquipmentFailure
             };
           }
 
@@ -166,7 +166,7 @@ namespace Welnovel.Periphery.TDS2 {
               // The device is not marked as working, so the second stage takes the path that
               // starts the sampler itself.
               _device.DeviceIsWorking = false;
-              return new PeripheralStageExecutionResult {Message = "Отмена ввода из трубки", Result = PeripheralExecutionResult.NotOk};
+              return new PeripheralStageExecutionResult {Message = "Отмена ввода из трубки", Result = PeripheralExecutionResult.EquipmentFailure};
             }
             _device.DeviceIsWorking = true;
             EventsLogger.Info(this, "Занял устройство");
@@ -180,7 +180,7 @@ namespace Welnovel.Periphery.TDS2 {
           // The device is released here when a stop or an alarm makes the interrupted result other
           // than Ok. On the path that starts the sampler, Occupied stays reset until the second
           // stage's finally sets it.
-          if (WaitingInterruptedResult().Result != PeripheralExecutionResult.Ok) {
+          if (WaitingInterruptedResult().Result != PeripheralExecutionResult.Success) {
             _device.Occupied.Set();
             EventsLogger.Info(this, "Освободил устройство");
           }
@@ -203,7 +203,7 @@ namespace Welnovel.Periphery.TDS2 {
             // Conditioning and trap cleaning run no analysis, so the stage ends with a warning and
             // does not wait for the chromatograph.
             if (lastMode != null && (lastMode.Mode == TdsWorkMode.Conditioning || lastMode.Mode == TdsWorkMode.TrapCleaning)) {
-              res.Result = PeripheralExecutionResult.Warning;
+              res.Result = PeripheralExecutionResult.NoAnalysis;
               res.Message = "Проведение анализа не требуется. Работает режим {0}";
               res.MessageParams = new object[] {TypeDescriptor.GetConverter(typeof (TdsWorkMode)).ConvertToString(lastMode.Mode)};
               return res;
@@ -223,11 +223,11 @@ namespace Welnovel.Periphery.TDS2 {
           try {
             EventsLogger.Info(this, "Injected +=");
             _device.Instrument.Injected += OnInjected;
-            if (!StartTds()) return new PeripheralStageExecutionResult {Message = "Отмена ввода из трубки", Result = PeripheralExecutionResult.NotOk};
+            if (!StartTds()) return new PeripheralStageExecutionResult {Message = "Отмена ввода из трубки", Result = PeripheralExecutionResult.EquipmentFailure};
             _device.DeviceIsWorking = true;
             var lastMode = _device.Instrument.GetLastMode();
             if (lastMode != null && (lastMode.Mode == TdsWorkMode.Conditioning || lastMode.Mode == TdsWorkMode.TrapCleaning)) {
-              res.Result = PeripheralExecutionResult.Warning;
+              res.Result = PeripheralExecutionResult.NoAnalysis;
               res.Message = "Проведение анализа не требуется. Работает режим {0}";
               res.MessageParams = new object[] {TypeDescriptor.GetConverter(typeof (TdsWorkMode)).ConvertToString(lastMode.Mode)};
               // The sampler must get back to Waiting before the warning is returned and the gate
@@ -284,7 +284,7 @@ namespace Welnovel.Periphery.TDS2 {
     private PeripheralStageExecutionResult WaitingInterruptedResult() {
       var res = new PeripheralStageExecutionResult();
       if (_stopPending) {
-        res.Result = PeripheralExecutionResult.Terminate;
+        res.Result = PeripheralExecutionResult.Stopped;
         res.Message = Properties.Resources.InterruptedByUser;
       }
       if (_alarms.Any()) {
@@ -309,71 +309,71 @@ namespace Welnovel.Periphery.TDS2 {
         if (measured is int) {
           switch ((TdsErrorAlarms)measured) {
             case TdsErrorAlarms.Nothing:
-              return PeripheralExecutionResult.Ok;
+              return PeripheralExecutionResult.Success;
             case TdsErrorAlarms.TrapFatalError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.ValveFatalError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.TubeFatalError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.LineFatalError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.AuxFatalError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.BubblerFatalError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.VialFatalError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.ContSensorFatalError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.NoCarrierGas:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.NoBlowingGas:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.NoWasteGas:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.NoTightness:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.ValveSetupError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.ManipulatorIsInInitializingState:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.ProtectionActivated:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.TemperaturesChanged:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.GasesChanged:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.CranesChanged:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.ValvesChanged:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.CaseFanNotWork:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.TrapFanNotWork:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.SoftAndPowerModuleMismatch:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.ModuleProgrammingError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.GlobalSoftCenterError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.FilterChangeRequired:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.TrapChangeRequired:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.PowerModuleError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.ManipulatorError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.EngineSensorNotDefined:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.TemperatureSensorDisappeared:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsErrorAlarms.UnknownPowerModuleError:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
             default:
-              return PeripheralExecutionResult.FatalError;
+              return PeripheralExecutionResult.EquipmentFailure;
           }
         }
       }
@@ -383,32 +383,32 @@ namespace Welnovel.Periphery.TDS2 {
         if (measured is int) {
           switch ((TdsArmError)measured) {
             case TdsArmError.Nothing:
-              return PeripheralExecutionResult.Ok;
+              return PeripheralExecutionResult.Success;
             case TdsArmError.ReplaceGasLineRubberSeal:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsArmError.LossTubeFromGripWhileDriving:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsArmError.ThereisNoTubeInGrip:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsArmError.InterferenceInTubeMountingPosition:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsArmError.ManipulatorLiftLock:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsArmError.ErrorMovingTubeSeal:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsArmError.LockTheMovementOfTheTubeFromTheThermostat:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
             case TdsArmError.UnknownError:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
             default:
-              return PeripheralExecutionResult.NotOk;
+              return PeripheralExecutionResult.EquipmentFailure;
           }
         }
         // An ArmError alarm with a non-int value still counts as NotOk.
-        return PeripheralExecutionResult.NotOk;
+        return PeripheralExecutionResult.EquipmentFailure;
       }
       // Alarms other than these two, or an Error alarm whose value is not an int, count as fatal.
-      return PeripheralExecutionResult.FatalError;
+      return PeripheralExecutionResult.EquipmentFailure;
     }
 
     private bool RunConfig() {

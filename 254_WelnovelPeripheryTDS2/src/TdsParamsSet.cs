@@ -96,7 +96,7 @@ namespace Welnovel.Periphery.TDS2
                     // Uses a snapshot array so the filter does not run over a collection that may
                     // change while it is being enumerated.
                     Serializer.Serialize(Instrument.Params.ToArray().Where(ParamsFilter).ToArray().OrderBy(p => p.Info.OrderNumber),
-                                   w, "TDS");
+                                   w, "TDS", null);
                 }
                 return sb.ToString();
             }

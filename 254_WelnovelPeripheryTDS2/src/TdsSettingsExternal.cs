@@ -126,7 +126,7 @@ namespace Welnovel.Periphery.TDS2
         public override string ToString()
         {
             var mode = _tdsDevice.Instrument.Modes.FirstOrDefault(m => m.Id == Internal.Mode);
-            var modeText = mode == null ? string.Empty : ModeHelper.GetModeText(mode.ViewParams.ToList());
+            var modeText = mode == null ? string.Empty : ModeHelper.GetModeText(mode.ViewParams.ToList(), null, null);
             if (string.IsNullOrEmpty(modeText))
                 return string.Empty;
 

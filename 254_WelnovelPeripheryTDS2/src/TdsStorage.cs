@@ -10,6 +10,7 @@ using Welnovel.Periphery.TDS2.Properties;
 
 namespace Welnovel.Periphery.TDS2
 {
+    using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
     public static class TdsStorage
     {
         /// <summary>

@@ -12,6 +12,13 @@ namespace Welnovel.Periphery.LAS2
 {
 	public class Plugin : IDirectConnectedPlugin
 	{
+		/// <summary>
+		/// The factory address of the sampler; the "LAS2Address" and "LAS2Port" application settings
+		/// point it elsewhere, e.g. at 127.0.0.1 for a stand-in.
+		/// </summary>
+		public static string DefaultAddress = System.Configuration.ConfigurationManager.AppSettings["LAS2Address"] ?? "10.10.10.150";
+		public static int DefaultPort = int.Parse(System.Configuration.ConfigurationManager.AppSettings["LAS2Port"] ?? "4242");
+
 		#region Fields
 
 		public const string ID = "Welnovel.Periphery.LAS";
@@ -106,8 +113,8 @@ namespace Welnovel.Periphery.LAS2
 				// default connection.
 				return new ConnectionParameters
 				{
-					Address = (uint)IPAddress.Parse("10.10.10.150").Address,
-					Port = 4242
+					Address = (uint)IPAddress.Parse(DefaultAddress).Address,
+					Port = DefaultPort
 				}.
 				Serialize();
 			}

@@ -424,10 +424,10 @@ namespace Welnovel.Chromatogram.Report2.Process.UI
             if (b == null || p == null) return;
             switch (p.Action)
             {
-                case ActionId.Select:
+                case ActionId.SelectItem:
                     SelectMenu();
                     break;
-                case ActionId.SelectMulti:
+                case ActionId.SelectSeveralItems:
                     b.ContextMenu = GetMultiSelectMenu(' ');
                     if (b.ContextMenu != null) b.ContextMenu.IsOpen = true;
                     break;

@@ -25,7 +25,7 @@ namespace Welnovel.ReportHelper
 		/// <param name="html">Тело файла pdf</param>
 		/// <param name="settings">Параметры</param>
 		/// <param name="isCombine">Объединенный отчет?</param>
-		public static void СreatePdf(string html, OutputFileSettings settings, bool isCombine) {
+		public static void СreatePdf(string html, OutputFileSettings settings, bool isCombine = false) {
 			// When the external tool renders the report, the html argument is ignored; the tool
 			// reads a fixed report.html from the data folder instead.
 			if (TryRenderInWk(settings, isCombine)) {

@@ -12,7 +12,7 @@ namespace Welnovel.ReportHelper
         /// </summary>
         public string Group { get; set; }
         public string Base64 { get; set; }
-        public int Width { get; set; }
-        public int Height { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
     }
 }

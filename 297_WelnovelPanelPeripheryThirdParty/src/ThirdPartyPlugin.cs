@@ -115,7 +115,7 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
 
             // Resets every analysis so statuses left from an earlier run do not leak into this
             // one.
-            _settings.Analyses.All(a => a.Status = AnalysisStatus.NotStarted);
+            _settings.Analyses.All(a => a.Status = AnalysisStatus.Waiting);
             // NextAnalysis increments first, so starting at -1 makes it begin its search at index
             // 0.
             _current = -1;
@@ -141,7 +141,7 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
         public void StopSequence()
         {
             if (CurrentAnalysis == null) return;
-            CurrentAnalysis.Status = AnalysisStatus.Stopped;
+            CurrentAnalysis.Status = AnalysisStatus.Interrupted;
             FinishSequence();
         }
 
@@ -150,7 +150,7 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
             var currentAnalysis = CurrentAnalysis;
             switch (chromEvent)
             {
-                case ChromEvent.StartAnalysis:
+                case ChromEvent.StartAnalyse:
                     // Expected timing in IsTimeExpired is measured from this index and from the
                     // stopwatch restart that follows.
                     _lastStarted = _current;                    
@@ -159,16 +159,16 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
                     // starts a one-second check timer.
                     if (!_stopwatch.IsRunning)
                     {
-                        _settings.Analyses.All(a => a.Status = AnalysisStatus.NotStarted);
+                        _settings.Analyses.All(a => a.Status = AnalysisStatus.Waiting);
                         if (_timer != null) _timer.Dispose();
                         _timer = new Timer(CheckAnalysis);
                         _timer.Change(0, 1000);
                     }
                     _stopwatch.Restart();
                     // Throws if settings were never loaded, because CurrentAnalysis is then null.
-                    currentAnalysis.Status = AnalysisStatus.Started;   
+                    currentAnalysis.Status = AnalysisStatus.Analysis;   
                     break;
-                case ChromEvent.CopletedAnalysis:
+                case ChromEvent.StopAnalyse:
                     NextAnalysis(currentAnalysis);
                     break;
                 default:
@@ -184,7 +184,7 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
             for (var i = _lastStarted; i < _settings.Analyses.Count; i++)
             {
                 var analysis = _settings.Analyses[i];
-                if (IsTimeExpired(i) && analysis.Status == AnalysisStatus.Prepared)
+                if (IsTimeExpired(i) && analysis.Status == AnalysisStatus.WaitingStart)
                     NextAnalysis(CurrentAnalysis, true);                
             }
             // The timer stops the whole sequence once the last analysis is overdue.
@@ -199,7 +199,7 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
         {
             // The analysis that just ended is marked Missed when the timer found it overdue,
             // otherwise Completed.
-            if (currentAnalysis != null) currentAnalysis.Status = missed ? AnalysisStatus.Missed : AnalysisStatus.Completed;
+            if (currentAnalysis != null) currentAnalysis.Status = missed ? AnalysisStatus.Missing : AnalysisStatus.Finished;
             _current++;
             // Skips inactive analyses. CurrentAnalysis clamps the index to the last element, so
             // this loop cannot run out of range.
@@ -234,7 +234,7 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
         private bool IsTimeExpired(int index)
         {
             if (!_settings.CheckInterval) return false;
-            return _settings.Analyses[index].Status == AnalysisStatus.Prepared &&
+            return _settings.Analyses[index].Status == AnalysisStatus.WaitingStart &&
                 ((_stopwatch.ElapsedMilliseconds / 60000.0) - (index - _lastStarted) * _settings.Interval > _settings.IntervalTolerance);
         }
 
@@ -273,7 +273,7 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
 
         public StartChannels OccupiedChannels
         {
-            get { return StartChannels.Source; }
+            get { return StartChannels.Start1; }
         }
 
         #endregion
@@ -290,11 +290,11 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
         /// </summary>
         private bool PrepareAnalysis(Analysis analysis)
         {
-            analysis.Status = AnalysisStatus.Preparing;
+            analysis.Status = AnalysisStatus.RunMethod;
             // Asks the master to prepare the analysis with its sample info, a count of 1 and an
             // empty vial description.
             var prepareSuccess = _master.PrepareAnalysis(this, analysis.SampleInfo, 1, new VialInfo(), true);
-            analysis.Status = AnalysisStatus.Prepared;
+            analysis.Status = AnalysisStatus.WaitingStart;
             return prepareSuccess;
         }
 

@@ -48,7 +48,7 @@ namespace Welnovel.Analytic31.Console.Tests
 
         public string Data { get; }
 
-        public string Bin { get; }
+        public string Bin { get; private set; }
 
         public string Output { get; private set; }
 
@@ -58,6 +58,23 @@ namespace Welnovel.Analytic31.Console.Tests
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "values.xml"),
                 string.Format("<values>\n<value name=\"{0}\"\ntype=\"string\">{1}</value>\n</values>\n", name, value));
+        }
+
+        /// <summary>
+        /// Runs the program from a folder of links to bin/ without the named file (the program itself
+        /// is copied: Mono takes the program folder from the program's real path).
+        /// </summary>
+        public void LeaveOut(string fileName)
+        {
+            var folder = Path.Combine(Root, "bin");
+            System.Diagnostics.Process.Start(new ProcessStartInfo("cp", "-rs \"" + Bin + "/.\" \"" + folder + "\"") { UseShellExecute = false }).WaitForExit();
+            File.Delete(Path.Combine(folder, fileName));
+            foreach (var program in new[] { "Analytic31Console.exe", "Analytic31Console.exe.config" })
+            {
+                File.Delete(Path.Combine(folder, program));
+                File.Copy(Path.Combine(Bin, program), Path.Combine(folder, program));
+            }
+            Bin = folder;
         }
 
         /// <summary>

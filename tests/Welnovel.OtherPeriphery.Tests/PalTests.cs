@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
+using System.Reflection;
+using Welnovel.Periphery.ASCommon;
+using Welnovel.Periphery.Pal;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Peripheral.Common;
@@ -55,37 +57,64 @@ namespace Welnovel.OtherPeriphery.Tests
 
     public class PalTests
     {
+        private static System.Xml.XmlDocument Ask(TcpClient client, byte[] frame)
+        {
+            client.GetStream().Write(frame, 0, frame.Length);
+            var reply = new byte[8192];
+            var length = client.GetStream().Read(reply, 0, reply.Length);
+            return new PalPspCommands().ReceiveData(reply.Take(length).ToArray());
+        }
+
+        /// <summary>
+        /// The plugin's open-resource request and the frames PalCommunication sends after it, as the
+        /// plugin reads the answers (CheckSupport itself shows a MessageBox on refusal, which Mono cannot load).
+        /// </summary>
         [Fact]
-        public void PalOpensItsResourceOnThePalSystemAndKeepsTheClientId()
+        public void PalOpensItsResourceChecksReadinessRunsABatchAndAborts()
         {
             using (var system = new PalRtcSystem(IPAddress.Loopback, 0))
-            using (var client = new TcpClient("127.0.0.1", system.Port))
+            using (var client = new TcpClient("127.0.0.1", system.Port) { ReceiveTimeout = 5000 })
             {
-                var plugin = new PalPlugin();
-                var request = plugin.GetRequest("127.0.0.1:" + system.Port);
-                client.GetStream().Write(request, 0, request.Length);
-                var reply = new byte[4096];
-                client.ReceiveTimeout = 5000;
-                var length = client.GetStream().Read(reply, 0, reply.Length);
+                var psp = new PalPspCommands();
+                var opened = Ask(client, new PalPlugin().GetRequest("127.0.0.1:" + system.Port));
+                Assert.Equal("", psp.CheckPspError(opened));
+                Assert.Equal("client-1", psp.GetClientId(opened));
 
-                Assert.True(plugin.CheckSupport(reply.Take(length).ToArray()));
-                Assert.Equal("client-1", plugin.ClientId);
-                Assert.Equal(new[] { "Open" }, system.Received);
+                var modules = psp.GetModules(Ask(client, psp.CreatePspQueryModulesFrame("LiquidTool")));
+                Assert.Equal("LiquidTool1", modules.Single().Name);
+                Assert.True(psp.IsSystemReady(Ask(client, psp.CreatePspIsSystemReadyFrame())));
+                Assert.True(psp.HasScript(Ask(client, psp.CreatePspHasScriptFrame("GC-Inject"))));
+
+                var jobs = psp.CreateJobsList(new List<int> { 1, 2 }, modules.Single(), "GC-Inject");
+                var started = Ask(client, psp.CreatePspStartBatchRunFrame(jobs));
+                Assert.NotEqual("", psp.CheckStartBatchRunPerformed(started));
+                Assert.Equal(2, psp.GetBatchJobIds(started).Count);
+                Assert.Equal("Running", psp.GetStatus(Ask(client, psp.CreatePspGetStatusMessageFrame())));
+                Ask(client, psp.CreatePspAbortRunFrame());
+                Assert.Equal("Idle", psp.GetStatus(Ask(client, psp.CreatePspGetStatusMessageFrame())));
+                Assert.Equal(new[] { "Open", "QueryModules", "IsSystemReady", "HasScript", "StartBatchRun", "GetStatusMessage", "AbortRun", "GetStatusMessage" }, system.Received);
             }
         }
 
+        /// <summary>
+        /// The project's Saving event writes each device's PAL methods into the project storage.
+        /// PalDevice itself cannot be built under Mono (WindowsBase's PropertyChangedEventManager), so the
+        /// storage is put where GetPeripheralDevice puts it.
+        /// </summary>
         [Fact]
         public void PalMethodsAreWrittenIntoTheProjectWhenItIsSaved()
         {
-            var communication = new Communication();
+            var storage = new Storage();
             var plugin = new PalPlugin();
-            var device = plugin.GetPeripheralDevice(communication, "pal1");
-            Assert.NotNull(plugin.GetPeripheralSettings(device));
-            communication.ProjectStorage.Values.Clear();
+            var methods = new ASMethodStorage<PalMethod>("pal1", storage, m => { });
+            var field = typeof(PalPlugin).GetField("_methodStorage", BindingFlags.NonPublic | BindingFlags.Instance);
+            ((Dictionary<string, ASMethodStorage<PalMethod>>)field.GetValue(plugin))["pal1"] = methods;
+            typeof(PalPlugin).GetMethod("Subscribe", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugin, new object[] { storage });
+            storage.Values.Clear();
 
-            communication.ProjectStorage.Save();
+            storage.Save();
 
-            Assert.False(string.IsNullOrEmpty(communication.ProjectStorage["pal1"]));
+            Assert.False(string.IsNullOrEmpty(storage["pal1"]));
         }
     }
 }

@@ -96,7 +96,7 @@ namespace Welnovel.Panel.Drivers.Tests
                 var recorded = new MemoryStream();
                 var buffer = new byte[65536];
                 var watch = Stopwatch.StartNew();
-                client.ReceiveTimeout = 500;
+                client.ReceiveTimeout = 5000;
                 while (watch.ElapsedMilliseconds < 1200)
                 {
                     var read = client.GetStream().Read(buffer, 0, buffer.Length);

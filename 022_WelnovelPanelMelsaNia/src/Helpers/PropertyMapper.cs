@@ -1,3 +1,5 @@
+// 158 Welnovel.Panel.Common.Helpers has a PropertyMapper too (its AddMap takes the setter first); the models call this one.
+global using PropertyMapper = Welnovel.Panel.MelsaNia.Helpers.PropertyMapper;
 using System;
 using System.Collections.Generic;
 

@@ -325,6 +325,11 @@ namespace Welnovel.Panel.MelsaNia.Model
     public enum GasChannel
     {
         /// <summary>
+        /// No channel of this kind (the code 0 the detectors pass).
+        /// </summary>
+        None = 0x00,
+
+        /// <summary>
         /// 柱前口1气路
         /// </summary>
         InletColumn1 = 0x01,
@@ -385,6 +390,11 @@ namespace Welnovel.Panel.MelsaNia.Model
     /// </summary>
     public enum GasChannelEx
     {
+        /// <summary>
+        /// No channel of this kind (the code 0 the detectors pass).
+        /// </summary>
+        None = 0x00,
+
         /// <summary>
         /// 柱前口1气路
         /// </summary>

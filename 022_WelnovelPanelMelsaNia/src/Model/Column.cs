@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.MelsaNia.Helpers;
 
-using IP = Welnovel.Panel.Common.Helpers.IntervalParser;
 
 namespace Welnovel.Panel.MelsaNia.Model
 {

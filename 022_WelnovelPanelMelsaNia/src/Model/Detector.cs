@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.MelsaNia.Helpers;
-using Welnovel.Panel.MelsaNia.Resources;
 
 namespace Welnovel.Panel.MelsaNia.Model
 {
@@ -75,17 +74,17 @@ namespace Welnovel.Panel.MelsaNia.Model
             {
                 case 0x60:
                     {
-                        l = (int)GasChannelEx.FrontFlower;
+                        l = (int)GasChannelEx.Detector1;
 
                         break;
                     }
                 case 0x61:
-                    l = (int)GasChannelEx.BackFlower;
+                    l = (int)GasChannelEx.Detector2;
 
                     break;
 
                 default:
-                    l = (int)GasChannelEx.AuxFlower;
+                    l = (int)GasChannelEx.Detector3;
                     break;
             }
 
@@ -408,7 +407,7 @@ namespace Welnovel.Panel.MelsaNia.Model
                 if (SetProperty(ref _isHighVoltagesOn, value, IsHighVoltagesOnPropertyName))
                     _instrument.SendPacket(new DetectorAuxParameterSetupPacket(_detectorCode)
                     {
-                        OnOffControl = value ? Model.OnOffControl.HighVoltagesOn : Model.OnOffControl.HighVoltagesOff
+                        OnOffControl = value ? Model.OnOffControl.TurnOnHighVoltages : Model.OnOffControl.TurnOffHighVoltages
                     });
             }
         }
@@ -425,7 +424,7 @@ namespace Welnovel.Panel.MelsaNia.Model
                 if (SetProperty(ref _isCurrentOn, value, IsCurrentOnPropertyName))
                     _instrument.SendPacket(new DetectorAuxParameterSetupPacket(_detectorCode)
                     {
-                        OnOffControl = value ? Model.OnOffControl.CurrentOn : Model.OnOffControl.CurrentOff
+                        OnOffControl = value ? Model.OnOffControl.TurnOnCurrent : Model.OnOffControl.TurnOffCurrent
                     });
             }
         }
@@ -442,7 +441,7 @@ namespace Welnovel.Panel.MelsaNia.Model
                 if (SetProperty(ref _isOpticalFilterHeatingOn, value, IsOpticalFilterHeatingOnPropertyName))
                     _instrument.SendPacket(new DetectorAuxParameterSetupPacket(_detectorCode)
                     {
-                        OnOffControl = value ? Model.OnOffControl.OpticalFilterHeatingOn : Model.OnOffControl.OpticalFilterHeatingOff
+                        OnOffControl = value ? Model.OnOffControl.TurnOnOpticalHeating : Model.OnOffControl.TurnOffOpticalHeating
                     });
             }
         }

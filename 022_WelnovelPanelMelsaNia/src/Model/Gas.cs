@@ -2,6 +2,7 @@ namespace Welnovel.Panel.MelsaNia.Model
 {
     using Welnovel.Panel.Common.Helpers;
     using Welnovel.Panel.MelsaNia.Helpers;
+    using PropertyMapper = Welnovel.Panel.MelsaNia.Helpers.PropertyMapper;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.MelsaNia.Helpers;
-using Attribute = Welnovel.Panel.Common.Primitives.Attribute;
 
 namespace Welnovel.Panel.MelsaNia.Model
 {

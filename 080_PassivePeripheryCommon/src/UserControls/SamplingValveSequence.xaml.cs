@@ -13,7 +13,7 @@ namespace PassivePeripheryCommon.UserControls
     /// <summary>
     /// Последовательность анализов
     /// </summary>
-    public partial class SamplingValveSequence : INotifyPropertyChanged, IPassivePluginControl
+    public partial class SamplingValveSequence : INotifyPropertyChanged, IPassivePluginControl, IPluginControl
     {
         /// <summary>
         /// Read once per process, so the default title stays in the culture active when the type

@@ -83,7 +83,7 @@ namespace Welnovel.VirtualChromatograph.Welratra.Common
                             throw new ArgumentOutOfRangeException();
                     }
                     // If the read fails, the part keeps its previous values.
-                    if (result != ModBusFuncResult.Success)
+                    if (result != ModBusFuncResult.Ok)
                         return;
 
                     _devicePart.Serialize(new ReadWrapper(new MemoryStream(_data)));

@@ -62,7 +62,7 @@ namespace Welnovel.VirtualChromatograph.Welratra.ModBus
         protected readonly SerialPort SerialPort;
         private readonly object _syncObject = new object();
 
-        public ModBusSerialConnection(string port, SerialBaudRate baudRate = SerialBaudRate.BPS_115200)
+        public ModBusSerialConnection(string port, SerialBaudRate baudRate = SerialBaudRate.Baud115200)
         {
             // 8 data bits, no parity, one stop bit, with DTR and RTS raised once the port is open.
             SerialPort = new SerialPort(port, (int)baudRate, Parity.None, 8, StopBits.One)

@@ -11,6 +11,9 @@ namespace Welnovel.Chromatogram.Report2.Process
         SelectDir,
         SelectAndEditFile,
         AdvancedEditor,
-        RoundAndTotals
+        RoundAndTotals,
+        SelectMultiLn,
+        SelectDate,
+        TextAsync
     }
 }

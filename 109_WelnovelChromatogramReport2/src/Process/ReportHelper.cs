@@ -26,7 +26,7 @@ namespace Welnovel.Chromatogram.Report2.Process {
             return (T)paramSett.Value;
         }
 
-        public static T GetValue<T>(this SettingsSection settingsSection, string key, T def) {
+        public static T GetValue<T>(this SettingsSection settingsSection, string key, T def = default(T)) {
             var ch = settingsSection.Parameters.FirstOrDefault(p => p.Name == key);
 
             return ch != null ? (T)ch.Value : def;
@@ -124,10 +124,10 @@ namespace Welnovel.Chromatogram.Report2.Process {
 
         public static System.Collections.Generic.IEnumerable<PeakTuple> SetFilter(this System.Collections.Generic.IEnumerable<PeakTuple> allPeaks, Sections.PeaksResultFilter filter)
             => filter switch {
-                Sections.PeaksResultFilter.Components => allPeaks.Where(p => p.IsPermanent),
-                Sections.PeaksResultFilter.ComponentsNotZero => allPeaks.Where(p => p.IsPermanent && p.Calculation.Concentration.Value > 0),
-                Sections.PeaksResultFilter.Peaks => allPeaks.Where(p => p.Points != null),
-                Sections.PeaksResultFilter.PeaksNotZero => allPeaks.Where(p => p.Points != null && p.Calculation.Concentration.Value > 0),
+                Sections.PeaksResultFilter.Components => allPeaks.Where(p => p.Peak.IsPermanent),
+                Sections.PeaksResultFilter.ComponentsNotZero => allPeaks.Where(p => p.Peak.IsPermanent && p.Calculation.Concentration.Value > 0),
+                Sections.PeaksResultFilter.Peaks => allPeaks.Where(p => p.Peak.Points != null),
+                Sections.PeaksResultFilter.PeaksNotZero => allPeaks.Where(p => p.Peak.Points != null && p.Calculation.Concentration.Value > 0),
                 _ => allPeaks
             };
 

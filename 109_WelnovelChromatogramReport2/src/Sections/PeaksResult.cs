@@ -556,7 +556,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
                         }
                         else if (param.Id == ChromNumber)
                         {
-                            value = peak.ChromNumber;
+                            value = peak.Chromatogram.Number;
                         }
                         else
                         {
@@ -566,7 +566,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
                                 // the descending K headers. Slots a peak's function does not fill
                                 // stay NaN, so every row has exactly calibrationFactorCount
                                 // coefficient cells, even when peaks use different function types.
-                                var calibrationFactors = GetCalibrationFactors(peak, calibrationFactorCount).Reverse().ToArray();
+                                var calibrationFactors = Enumerable.Reverse(GetCalibrationFactors(peak, calibrationFactorCount)).ToArray();
                                 for (int iK = 0; iK < calibrationFactorCount; iK++)
                                 {
                                     cells.AddCell(calibrationFactors[iK], style, roundFormat);

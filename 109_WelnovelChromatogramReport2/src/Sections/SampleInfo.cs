@@ -251,9 +251,9 @@ namespace Welnovel.Chromatogram.Report2.Sections
 
                         string value = GetValue(parameter, chr, round);
 
-                        cells.AddCell(name, relStyle: "R");
+                        cells.AddCell(name, round: "R");
                         if (ReportExt.IsCallFromAverages)
-                            cells.AddCell(chr.Number, relStyle: "R");
+                            cells.AddCell(chr.Number, round: "R");
                         cells.AddCell(Process.ReportHelper.Break(value), CellStyle.PreserveWhiteSpace, "R");
                         
                         table.Add(cells);
@@ -291,7 +291,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
                             string extraValue = extra?.Value?.ToString() ?? "";
                     
                             if (ReportExt.IsCallFromAverages)
-                                cells.AddCell(chr.Number, relStyle: "R");
+                                cells.AddCell(chr.Number, round: "R");
                             cells.AddCell(extraValue, CellStyle.PreserveWhiteSpace, "R");
                             table.Add(cells);
                         }
@@ -343,7 +343,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
                     value = chromatogram.User;
                     break;
                 case SampleInfoEquipment:
-                    var instrument = InstrumentInfo.FromString(chromatogram.InstrumentInfoXml);
+                    var instrument = global::Welnovel.Panel.InstrumentInfo.InstrumentInfo.FromString(chromatogram.InstrumentInfoXml);
                     string model = instrument.Model;
                     string sn = instrument.SerialNumber;
                     value = parameter.Value.ToString().Replace("{Model}", model).Replace("{SN}", sn);

@@ -147,7 +147,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
             var arr = peaks.ToArray();
             foreach (var peak in arr)
             {
-                var parallels = GetParallelPeaks(peak.Peak, ChromatogramPurpose.BaseLevel);
+                var parallels = GetParallelPeaks(peak.Peak, ChromatogramPurpose.Baseline);
                 // Each parallel adds a row, so one peak can appear several times, ordered by
                 // chromatogram number.
                 foreach (var parallel in parallels.OrderBy(p => p.Chromatogram.Number))

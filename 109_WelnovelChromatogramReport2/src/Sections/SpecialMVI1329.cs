@@ -639,7 +639,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
             // contains "<component>.chrx" is taken. When the controlled component setting is
             // empty, any ".chrx" file can match.
             string filename = files.FirstOrDefault(f => f.Contains(chromNumber));
-            if (filename != null) revPackage = ChromatogramPackageSerializer.Deserialize(filename, ChromatogramPackageDepth.FULL);
+            if (filename != null) revPackage = ChromatogramPackageSerializer.Deserialize(filename, ChromatogramPackageDepth.FullPackage);
 
             // Without a reference file, the stored concentrations on the sample peaks are left as
             // they are.

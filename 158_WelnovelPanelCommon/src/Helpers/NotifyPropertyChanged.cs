@@ -60,6 +60,14 @@ namespace Welnovel.Panel.Common.Helpers
             return SetProperty(ref value, newValue, ((MemberExpression)property.Body).Member.Name, properties);
         }
 
+        /// <summary>
+        /// Also raises the properties that depend on it, as in SetProperty(ref _status, value, () => Status, () => IsBusy).
+        /// </summary>
+        protected bool SetProperty<T>(ref T value, T newValue, Expression<Func<T>> property, Expression<Func<object>> dependent)
+        {
+            return SetProperty(ref value, newValue, property, ((MemberExpression)(dependent.Body is UnaryExpression u ? u.Operand : dependent.Body)).Member.Name);
+        }
+
         protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
         {
             RaisePropertyChanged(((MemberExpression)property.Body).Member.Name);

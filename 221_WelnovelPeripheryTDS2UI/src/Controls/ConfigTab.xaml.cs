@@ -32,7 +32,7 @@ namespace Welnovel.Periphery.TDS2.UI.Controls
 
 		public VisibilityType VisibilityType
 		{
-			get => VisibilityType.PeripheralOnly;
+			get => VisibilityType.Always;
 		}
 
 		public IEnumerable<IPluginCommand> Commands

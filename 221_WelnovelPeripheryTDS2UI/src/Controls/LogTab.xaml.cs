@@ -14,6 +14,7 @@ using Welnovel.Periphery.TDS2.UI.Properties;
 
 namespace Welnovel.Periphery.TDS2.UI.Controls
 {
+    using PluginCommand = Welnovel.Periphery.TDS2.UI.Helpers.PluginCommand;
     /// <summary>
     /// Interaction logic for LogTab.xaml
     /// </summary>
@@ -28,7 +29,7 @@ namespace Welnovel.Periphery.TDS2.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.Advance; }
+            get { return VisibilityType.OnlyInAdminMode; }
         }
 
         public IEnumerable<IPluginCommand> Commands

@@ -13,6 +13,7 @@ using Welnovel.Periphery.TDS2.UI.Properties;
 
 namespace Welnovel.Periphery.TDS2.UI.Controls
 {
+    using PluginCommand = Welnovel.Periphery.TDS2.UI.Helpers.PluginCommand;
     /// <summary>
     /// Interaction logic for ModeTab.xaml
     /// </summary>
@@ -44,7 +45,7 @@ namespace Welnovel.Periphery.TDS2.UI.Controls
 
         public string TabName => Properties.Resources.TDAMode;
 
-        public VisibilityType VisibilityType => VisibilityType.Basic;
+        public VisibilityType VisibilityType => VisibilityType.Always;
 
         public IEnumerable<IPluginCommand> Commands
         {
@@ -171,12 +172,10 @@ namespace Welnovel.Periphery.TDS2.UI.Controls
                 return false;
             }
             var stage = device.Instrument.State.Stage;
-            // Applying a mode is allowed only while the instrument is in one of the running
-            // stages.
-            return stage == TdsInstrumentStage.Running ||
-                   stage == TdsInstrumentStage.RunningIRRef ||
-                   stage == TdsInstrumentStage.RunningWLRef ||
-                   stage == TdsInstrumentStage.RunningMO;
+            // Applying a mode is allowed only while the instrument is idle (Waiting or Ready, as
+            // InstrumentWrapper.IsIdle).
+            return stage == TdsInstrumentStage.Waiting ||
+                   stage == TdsInstrumentStage.Ready;
         }
 
         private void RunModeCommandExecuted(PluginCommand obj)

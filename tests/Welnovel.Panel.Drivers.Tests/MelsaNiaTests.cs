@@ -1,0 +1,74 @@
+using System;
+using System.Net;
+using System.Threading;
+using Welnovel.MelsaNia.Device;
+using Welnovel.Panel.MelsaNia.Communication;
+using Welnovel.Panel.Common;
+using Welnovel.Panel.Common.Primitives;
+using Xunit;
+
+namespace Welnovel.Panel.Drivers.Tests
+{
+    public class MelsaNiaTests
+    {
+        private static void WaitFor(Func<bool> condition, string what)
+        {
+            var end = DateTime.Now.AddSeconds(15);
+            while (!condition() && DateTime.Now < end) Thread.Sleep(50);
+            Assert.True(condition(), what);
+        }
+
+        [Fact]
+        public void FramesDoubleDleAndCarryTheByteSumCrc()
+        {
+            var payload = new byte[] { 0x72, 0x10, 0x80, 0x00, 0x03, 0x10, 0x02 };
+            var frame = new ProtocolEncoder().EncodePacket(new ArraySegment<byte>(payload));
+            var bytes = new byte[frame.Count];
+            Array.Copy(frame.Array, frame.Offset, bytes, 0, frame.Count);
+            Assert.Equal(new byte[] { 0x10, 0x02, 0x72, 0x10, 0x10, 0x80, 0xE8, 0x03, 0x10, 0x10, 0x02, 0x10, 0x03 }, bytes);
+
+            // Split after a DLE: the escape carries over into the next chunk.
+            byte[] received = null;
+            var reader = new ProtocolEncoder { PacketReaded = segment => { received = new byte[segment.Count]; Array.Copy(segment.Array, segment.Offset, received, 0, segment.Count); } };
+            reader.AddBytes(new ArraySegment<byte>(bytes, 0, 4));
+            reader.AddBytes(new ArraySegment<byte>(bytes, 4, bytes.Length - 4));
+            Assert.Equal(payload, received);
+            Assert.True(Welnovel.Panel.MelsaNia.Helpers.Crc.CheckCrc(new ArraySegment<byte>(received)));
+            received[4] = 0x04;
+            Assert.False(Welnovel.Panel.MelsaNia.Helpers.Crc.CheckCrc(new ArraySegment<byte>(received)));
+        }
+
+        [Fact]
+        public void ConnectsIdentifiesAndFollowsTheRunStatus()
+        {
+            // The factory address 192.168.1.201 is a setting; here it points at the stand-in on loopback.
+            Welnovel.Panel.MelsaNia.Plugin.Address = "127.0.0.1";
+            using (var device = new MelsaNiaDevice())
+            {
+                device.Start(IPAddress.Loopback, 0);
+                var plugin = PluginFactory.Panels["MelsaNia"];
+                var connection = ConnectionParameters.Deserialize(plugin.DefaultConnectionParameters);
+                Assert.Equal(BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0), connection.Address);
+                connection.Port = device.Port;
+                var instrument = (IInstrument2)plugin.GetInstrument();
+                try
+                {
+                    instrument.Connect(connection.Serialize());
+                    WaitFor(() => instrument.IsConnected && instrument.IsAllParamsLoaded && instrument.SerialNumber == "MN00001", "connected and identified");
+                    Assert.Equal("GC-MN", instrument.Model);
+                    Assert.Equal("1.00", instrument.Version);
+                    Assert.Equal(1, instrument.InletsCount);
+
+                    device.Status = 3;
+                    WaitFor(() => instrument.Stage[0] == InstrumentStage.Run, "running");
+                    device.Status = 4;
+                    WaitFor(() => instrument.Stage[0] == InstrumentStage.PostRun, "post run");
+                }
+                finally
+                {
+                    ((IDisposable)instrument).Dispose();
+                }
+            }
+        }
+    }
+}
