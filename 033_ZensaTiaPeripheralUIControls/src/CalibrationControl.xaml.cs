@@ -33,7 +33,7 @@ namespace ZensaTia.Peripheral.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.OnlyLocalService; }
+            get { return VisibilityType.OnlyInAdminMode; }
         }
 
         public IEnumerable<IPluginCommand> Commands { get; private set; }
@@ -85,19 +85,19 @@ namespace ZensaTia.Peripheral.UI.Controls
         {
             // Each calibration button maps to exactly one AsCalibration value; the XAML Click
             // names must match these method names.
-            this.Device.SetCalibration(AsCalibration.FrontInleterHeight);
+            this.Device.SetCalibration(AsCalibration.FrontAutosamplerInjectionHeightCalibration);
         }
 
         private void FrontTrayHeightCalibration(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.FrontTrayHeight);
+            this.Device.SetCalibration(AsCalibration.FrontAutosamplerSampleBottleHeightCalibration);
         }
 
         private void FrontReset(object sender, RoutedEventArgs e)
         {
             // Reset uses an action packet, not a calibration, with ControlValue 0x01, the same
             // value the Commands tab sends for Reset.
-            var packet = new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.FrontAs, ControlValue = 0x01 };
+            var packet = new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Front, ControlValue = 0x01 };
             this.Device.SendPacket(packet);
         }
         //===================================================================
@@ -107,17 +107,17 @@ namespace ZensaTia.Peripheral.UI.Controls
         // Back
         private void BackInletHeightCalibration(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.BackInleterHeight);
+            this.Device.SetCalibration(AsCalibration.BackAutosamplerInjectionHeightCalibration);
         }
 
         private void BackTrayHeightCalibration(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.BackTrayHeight);
+            this.Device.SetCalibration(AsCalibration.BackAutosamplerSampleBottleHeightCalibration);
         }
 
         private void BackReset(object sender, RoutedEventArgs e)
         {
-            var packet = new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.BackAs, ControlValue = 0x01 };
+            var packet = new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Back, ControlValue = 0x01 };
             this.Device.SendPacket(packet);            
         }
         //===================================================================
@@ -127,54 +127,54 @@ namespace ZensaTia.Peripheral.UI.Controls
         // Plate
         private void PlateFirst(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.PlateFirst);
+            this.Device.SetCalibration(AsCalibration.A150SampleTrayCalibrationStep1);
         }
 
         private void PlateNext(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.PlateNext);
+            this.Device.SetCalibration(AsCalibration.A150SampleTrayCalibrationStep2);
         }
 
         private void PlateThird(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.PlateThird);
+            this.Device.SetCalibration(AsCalibration.A150SampleTrayCalibrationStep3);
         }
 
         private void PlateFourth(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.PlateFourth);
+            this.Device.SetCalibration(AsCalibration.A150SampleTrayCalibrationStep4);
         }
         
         private void PlateFrontTray(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.PlateFrontTray);
+            this.Device.SetCalibration(AsCalibration.FrontAutosamplerSampleCalibration);
         }
 
         private void PlateBackTray(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.PlateBackTray);
+            this.Device.SetCalibration(AsCalibration.BackAutosamplerSampleCalibration);
         }
 
         private void PlateBarcode(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.PlateBarcode);
+            this.Device.SetCalibration(AsCalibration.BarcodeReadingCalibration);
         }
 
         private void PlateAdjustReady(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.PlateAdjustReady);
+            this.Device.SetCalibration(AsCalibration.PrepareForCalibration);
         }
 
         private void PlateAdjustReturn(object sender, RoutedEventArgs e)
         {
-            this.Device.SetCalibration(AsCalibration.PlateAdjustReturn);
+            this.Device.SetCalibration(AsCalibration.CalibrationReset);
         }
 
         private void PlateReset(object sender, RoutedEventArgs e)
         {
-            // Plate reset goes to AutoSamplerNumber.Plate with the same 0x01 reset value as the
+            // Plate reset goes to AutoSamplerNumber.SampleTray150 with the same 0x01 reset value as the
             // front and back samplers.
-            var packet = new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Plate, ControlValue = 0x01 };
+            var packet = new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.SampleTray150, ControlValue = 0x01 };
             this.Device.SendPacket(packet);     
         }
 

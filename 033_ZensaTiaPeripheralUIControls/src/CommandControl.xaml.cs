@@ -39,12 +39,12 @@ namespace ZensaTia.Peripheral.UI.Controls
         {
             // Control values used on this tab: 0x03 starts, 0x02 stops and 0x01 resets. Each
             // button pairs one of them with one AutoSamplerNumber.
-            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.SequenceAs, ControlValue = 0x03 });
+            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.SequenceControl, ControlValue = 0x03 });
         }
 
         private void SequenceStop(object sender, RoutedEventArgs e)
         {
-            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.SequenceAs, ControlValue = 0x02 });
+            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.SequenceControl, ControlValue = 0x02 });
         }
         
         //===================================================================
@@ -54,17 +54,17 @@ namespace ZensaTia.Peripheral.UI.Controls
         private void FrontStart(object sender, RoutedEventArgs e)
         {
             // Front and back send the same three values; only the AutoSampler target changes.
-            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.FrontAs, ControlValue = 0x03 });
+            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Front, ControlValue = 0x03 });
         }
 
         private void FrontStop(object sender, RoutedEventArgs e)
         {
-            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.FrontAs, ControlValue = 0x02 });
+            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Front, ControlValue = 0x02 });
         }
 
         private void FrontReset(object sender, RoutedEventArgs e)
         {
-            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.FrontAs, ControlValue = 0x01 });
+            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Front, ControlValue = 0x01 });
         }
         //===================================================================
 
@@ -72,17 +72,17 @@ namespace ZensaTia.Peripheral.UI.Controls
         // Back
         private void BackStart(object sender, RoutedEventArgs e)
         {
-            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.BackAs, ControlValue = 0x03 });
+            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Back, ControlValue = 0x03 });
         }
 
         private void BackStop(object sender, RoutedEventArgs e)
         {
-            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.BackAs, ControlValue = 0x02 });
+            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Back, ControlValue = 0x02 });
         }
 
         private void BackReset(object sender, RoutedEventArgs e)
         {
-            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.BackAs, ControlValue = 0x01 });
+            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Back, ControlValue = 0x01 });
         }
         //===================================================================
 
@@ -90,8 +90,8 @@ namespace ZensaTia.Peripheral.UI.Controls
         // Plate
         private void SamplePlateReset(object sender, RoutedEventArgs e)
         {
-            // The plate has only a reset here, sent with 0x01 to AutoSamplerNumber.Plate.
-            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.Plate, ControlValue = 0x01 });
+            // The plate has only a reset here, sent with 0x01 to AutoSamplerNumber.SampleTray150.
+            this.Device.SendPacket(new AsActionNotificationPacket() { AutoSampler = AutoSamplerNumber.SampleTray150, ControlValue = 0x01 });
         }
         //===================================================================
         #endregion
@@ -103,7 +103,7 @@ namespace ZensaTia.Peripheral.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.OnlyLocalService; }
+            get { return VisibilityType.OnlyInAdminMode; }
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace ZensaTia.Peripheral.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.OnlyLocalService; }
+            get { return VisibilityType.OnlyInAdminMode; }
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace ZensaTia.Peripheral.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.DefaultTab; }
+            get { return VisibilityType.Always; }
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace ZensaTia.Peripheral.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.DefaultTab; }
+            get { return VisibilityType.Always; }
         }
 
         public IEnumerable<IPluginCommand> Commands

@@ -20,6 +20,9 @@ using PacketSerializer = Welnovel.Panel.MelsaNia.Helpers.PacketSerializer;
 using Welnovel.Converter.Logger;
 using Welnovel.PeripheryPlugin.Common;
 using ZensaTia.Peripheral.Properties;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
+using Crc = Welnovel.Panel.MelsaNia.Helpers.Crc;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 
 namespace ZensaTia.Peripheral
 {
@@ -50,7 +53,7 @@ namespace ZensaTia.Peripheral
 			communication.Master.Storage.Saving += StorageSaving;
 
 			var packet = new AsSequenceStatusNotificationPacket();
-			_autosampler = new Autosampler(new Instrument(), AutoSamplerNumber.As1, autosamplerType, packet);
+			_autosampler = new Autosampler(new Instrument(), AutoSamplerNumber.Front, autosamplerType, packet);
 
 			// The sequence status packet instance is shared with the Autosampler and registered
 			// with the serializer so incoming frames of that type update it.
@@ -60,7 +63,7 @@ namespace ZensaTia.Peripheral
 
 			// Modes are restored from panel storage under ZENSATIA_MODES and written back in
 			// StorageSaving; a missing or unreadable entry yields an empty Modes collection.
-			Modes = (communication.Master.Storage[WelnovelModesStorageKey]).DeserializeFromString<Modes>(SamplerMode.Types) ?? new Modes();
+			Modes = Serializer.DeserializeFromString<Modes>(communication.Master.Storage[WelnovelModesStorageKey], SamplerMode.Types) ?? new Modes();
 			FillConfig();
 
 			_instrument = new PeripheryInstrumentWrapper("ZensaTia");
@@ -129,7 +132,7 @@ namespace ZensaTia.Peripheral
 				if (packet == null) return;
 				// Either alarm field, the base one or the 150 variant, raises OnAlarm; the running
 				// status below is still evaluated afterwards.
-				if (packet.AlarmStatus != AsAlarmStatus.AlarmNone || packet.AlarmStatus150 != AsAlarmStatus150.AlarmNone)
+				if (packet.AlarmStatus != AsAlarmStatus.Normal || packet.AlarmStatus150 != AsAlarmStatus150.Normal)
 				{
 					RaiseOnAlarm();
 				}
@@ -138,7 +141,7 @@ namespace ZensaTia.Peripheral
 					// On a fatal error the state text names the alarm status rather than the
 					// running status, and the method returns before the generic assignment below
 					// would overwrite it.
-					case AsRunningStatus.FatalError:
+					case AsRunningStatus.Error:
 						DeviceState = string.Format(Resources.Device_PacketReaded_Error, TypeDescriptor.GetConverter(typeof(AsAlarmStatus)).ConvertToString(packet.AlarmStatus));
 						return;
 					default:
@@ -220,13 +223,13 @@ namespace ZensaTia.Peripheral
 			currentSettings = pss?.Engine.Settings;
 			if (pss != null)
 				return pss.Engine.Execute(stage);
-			return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Pass };
+			return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Success };
 		}
 
 		public void InformEvent(GCEvents ev, int startChannel)
 		{
-			// The sequence is stopped once the GC reports injection; other events are ignored.
-			if (ev == GCEvents.EvInject)
+			// The sequence is stopped once the GC reports injection (the start of the analysis); other events are ignored.
+			if (ev == GCEvents.StartAnalysis)
 			{
 				AsSequenceStop();
 			}
@@ -253,7 +256,7 @@ namespace ZensaTia.Peripheral
 			// cases.
 			SendPacket(new AsActionNotificationPacket
 			{
-				AutoSampler = AutoSamplerNumber.PerypheryPlagin,
+				AutoSampler = AutoSamplerNumber.SequenceControl,
 				ControlValue = 0x02,
 			});
 		}
@@ -262,7 +265,7 @@ namespace ZensaTia.Peripheral
 		{
 			SendPacket(new AsActionNotificationPacket
 			{
-				AutoSampler = AutoSamplerNumber.PerypheryPlagin,
+				AutoSampler = AutoSamplerNumber.SequenceControl,
 				ControlValue = 0x03,
 			});
 		}
@@ -545,7 +548,7 @@ namespace ZensaTia.Peripheral
 				if (confParam == null)
 					continue;
 				var paramValue = CreateParam(confParam);
-				paramValue.Assigned = param.GetValue<object>();
+				paramValue.Assigned = param.GetValue<object>(null);
 				resultParams.Add(paramValue);
 			}
 

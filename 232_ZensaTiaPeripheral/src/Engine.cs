@@ -64,11 +64,10 @@ namespace ZensaTia.Peripheral
         /// </summary>
         public PeripheralStageExecutionResult Execute(IPanelStage s)
         {
-            // Ready, end of sequence and low volume all count as idle enough to begin; a stop
+            // Ready and stopped both count as idle enough to begin; a stop
             // request or any alarm ends the wait early.
             if (!WaitForSamplerStage(status =>
-                                     status == AsRunningStatus.Ready || status == AsRunningStatus.EOS ||
-                                     status == AsRunningStatus.LowVol))
+                                     status == AsRunningStatus.Ready || status == AsRunningStatus.Stop))
                 return WaitingInterruptedResult();
 
 			// The one-second pauses space out commands sent to the device; the stop and sequence
@@ -89,7 +88,7 @@ namespace ZensaTia.Peripheral
             if (!(s is SamplerStage))
                 return new PeripheralStageExecutionResult
                            {
-                               Result = PeripheralExecutionResult.Error,
+                               Result = PeripheralExecutionResult.EquipmentFailure,
                                Message = "Stage not supported"
                            };
 
@@ -189,8 +188,8 @@ namespace ZensaTia.Peripheral
         private bool IsWaitingNotNecessary()
         {
             return _stopPending ||
-                   _device.Autosampler.AlarmStatus != AsAlarmStatus.Nothing ||
-                   _device.Autosampler.AlarmStatus150 != 0;
+                   _device.Autosampler.AlarmStatus != AsAlarmStatus.Normal ||
+                   _device.Autosampler.AlarmStatus150 != AsAlarmStatus150.Normal;
         }
 
         /// <summary>
@@ -202,18 +201,18 @@ namespace ZensaTia.Peripheral
             var r = new PeripheralStageExecutionResult();
             if (_stopPending)
             {
-                r.Result = PeripheralExecutionResult.Interrupted;
+                r.Result = PeripheralExecutionResult.Stopped;
                 r.Message = Resources.Engine_WaitingInterruptedResult_UserInterrupted;
             }
-            if (_device.Autosampler.AlarmStatus != AsAlarmStatus.Nothing ||
-                _device.Autosampler.AlarmStatus150 != AsAlarmStatus150.Nothing)
+            if (_device.Autosampler.AlarmStatus != AsAlarmStatus.Normal ||
+                _device.Autosampler.AlarmStatus150 != AsAlarmStatus150.Normal)
             {
 				// A missing vial gets its own message with the vial number and resets the device
 				// before returning.
-				if (_device.Autosampler.AlarmStatus == AsAlarmStatus.VialNotFound)
+				if (_device.Autosampler.AlarmStatus == AsAlarmStatus.NoSampleBottle)
 				{
 					r.Message = string.Format(Resources.Engine_WaitingInterruptedResult_VialNotFound, _settings.VialNumber);
-					r.Result = PeripheralExecutionResult.Error;
+					r.Result = PeripheralExecutionResult.EquipmentFailure;
 					
 					Reset(null);
 					
@@ -233,64 +232,61 @@ namespace ZensaTia.Peripheral
         /// </summary>
         private PeripheralExecutionResult CheckAlarms()
         {
-            if (_device.Autosampler.AlarmStatus != AsAlarmStatus.Nothing)
+            if (_device.Autosampler.AlarmStatus != AsAlarmStatus.Normal)
             {
                 switch (_device.Autosampler.AlarmStatus)
                 {
-                    case AsAlarmStatus.Nothing:
+                    case AsAlarmStatus.Normal:
                         return PeripheralExecutionResult.Success;
-                    case AsAlarmStatus.LowLineVoltage:
-                    case AsAlarmStatus.HighLineVoltage:
-                    case AsAlarmStatus.HeatingDeviceLowLineVoltage:
-                    case AsAlarmStatus.HeatingDeviceHighLineVoltage:
-                    case AsAlarmStatus.ThermalFuse:
-                    case AsAlarmStatus.CarouselTemperatureHigh:
-                    case AsAlarmStatus.GcTimeout:
-                    case AsAlarmStatus.SystemCommunicationFailed:
-                    case AsAlarmStatus.InitializationFailed:
-                    case AsAlarmStatus.SolenoidValve1Failed:
-                    case AsAlarmStatus.Co2GasFailed:
-                    case AsAlarmStatus.CarouselRotationFailed:
-                    case AsAlarmStatus.SyringApproachFailed:
-                    case AsAlarmStatus.NeedleAlignmentFailed:
-                    case AsAlarmStatus.SyringDivergenceFailed:
-                    case AsAlarmStatus.SyringLiftingFailed:
-                    case AsAlarmStatus.CarouselRotationRetryFailed:
-                        return PeripheralExecutionResult.FatalError;
-                    case AsAlarmStatus.VialNotFound:
-                        return PeripheralExecutionResult.Error;
+                    case AsAlarmStatus.SystemBusy:
+                    case AsAlarmStatus.UnknownError:
+                    case AsAlarmStatus.SystemError:
+                    case AsAlarmStatus.CommandError:
+                    case AsAlarmStatus.DataSetupError:
+                    case AsAlarmStatus.Sequence:
+                    case AsAlarmStatus.SolventAError:
+                    case AsAlarmStatus.SolventBError:
+                    case AsAlarmStatus.WasteError:
+                    case AsAlarmStatus.InjectionMechanismError:
+                    case AsAlarmStatus.InjectionMotorError:
+                    case AsAlarmStatus.TrayMotorError:
+                    case AsAlarmStatus.NoSampleBottle:
+                    case AsAlarmStatus.NoSolventBottle:
+                    case AsAlarmStatus.NoWasteBottle:
+                    case AsAlarmStatus.OpenTheDoorInRunning:
+                    case AsAlarmStatus.InstalledError:
+                    case AsAlarmStatus.DataStoreError:
+                        return PeripheralExecutionResult.EquipmentFailure;
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
             }
-            if (_device.Autosampler.AlarmStatus150 != AsAlarmStatus150.Nothing)
+            if (_device.Autosampler.AlarmStatus150 != AsAlarmStatus150.Normal)
             {
                 switch (_device.Autosampler.AlarmStatus150)
                 {
-                    case AsAlarmStatus150.Nothing:
+                    case AsAlarmStatus150.Normal:
                         return PeripheralExecutionResult.Success;
-                    case AsAlarmStatus150.Emergency:
-                    case AsAlarmStatus150.UpcomingActuation:
-                    case AsAlarmStatus150.Uturn:
-                    case AsAlarmStatus150.LineVoltageLow:
-                    case AsAlarmStatus150.LineVoltageHigh:
-                    case AsAlarmStatus150.CarouselTemperatureHigh:
-                    case AsAlarmStatus150.AutoTimeout:
-                    case AsAlarmStatus150.SolvValve1:
-                    case AsAlarmStatus150.Co2GasDir:
-                    case AsAlarmStatus150.ComNotEstablished:
-                    case AsAlarmStatus150.InitializationError:
-                    case AsAlarmStatus150.SyringApproachError:
-                    case AsAlarmStatus150.SyringNeedlePositionError:
-                    case AsAlarmStatus150.SyringPenetratingError:
-                    case AsAlarmStatus150.SyringWithdrawError:
-                    case AsAlarmStatus150.InjectorWithdrawalFailed:
-                    case AsAlarmStatus150.SyringDetachmentError:
-                        return PeripheralExecutionResult.FatalError;
-                    case AsAlarmStatus150.ThermalFuse:
-                        return PeripheralExecutionResult.Error;
-                    case AsAlarmStatus150.VialNotFound:
-                        return PeripheralExecutionResult.Error;
+                    case AsAlarmStatus150.UnknownCommand:
+                    case AsAlarmStatus150.SystemBusy:
+                    case AsAlarmStatus150.NoSampleTray:
+                    case AsAlarmStatus150.XMotorError:
+                    case AsAlarmStatus150.YMotorError:
+                    case AsAlarmStatus150.ZMotorError:
+                    case AsAlarmStatus150.GripperMotorError:
+                    case AsAlarmStatus150.InitializeError:
+                    case AsAlarmStatus150.NoSampleBottle:
+                    case AsAlarmStatus150.DataStoreError:
+                    case AsAlarmStatus150.BarcodeReadingError:
+                    case AsAlarmStatus150.MixingMotorError:
+                    case AsAlarmStatus150.BarcodeReadingMotorError:
+                    case AsAlarmStatus150.BarcodeTurningMotorError:
+                    case AsAlarmStatus150.HeatingControlError:
+                    case AsAlarmStatus150.SampleTrayTemperatureOver100:
+                    case AsAlarmStatus150.OptionsCommunicationError:
+                    case AsAlarmStatus150.CalibrationError:
+                    case AsAlarmStatus150.BarcodeTypeError:
+                        return PeripheralExecutionResult.EquipmentFailure;
                     default:
                         throw new ArgumentOutOfRangeException();
                 }

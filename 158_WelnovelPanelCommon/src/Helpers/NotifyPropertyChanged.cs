@@ -32,7 +32,7 @@ namespace Welnovel.Panel.Common.Helpers
         /// Returns false and raises nothing when the values are Equals. During init, the field is
         /// set but notifications are suppressed.
         /// </summary>
-        protected bool SetProperty<T>(ref T value, T newValue, string property = null, params string[] properties)
+        protected bool SetProperty<T>(ref T value, T newValue, [System.Runtime.CompilerServices.CallerMemberName] string property = null, params string[] properties)
         {
             if (Equals(value, newValue))
             {
