@@ -12,6 +12,8 @@ using Xunit;
 
 namespace Welnovel.Msd.Tests
 {
+    // MSD stand-in sessions share the static data root, so they run one at a time
+    [Collection("MsdSession")]
     public class AutoTuneTests : System.IDisposable
     {
         // the auto-tune's own log, written by the queue runs

@@ -9,6 +9,8 @@ using Xunit;
 
 namespace Welnovel.Msd.Tests
 {
+    // MSD stand-in sessions share the static data root, so they run one at a time
+    [Collection("MsdSession")]
     public class CommunicationTests
     {
         [Fact]
