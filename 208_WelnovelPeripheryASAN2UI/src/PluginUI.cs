@@ -81,9 +81,9 @@ namespace Welnovel.Periphery.ASAN2.UI
       {
          // With no tabs there is nothing to preselect, so the method is left as is.
          if (controls == null) return;
-         // The direct cast throws if settings is not HSSettings; a null settings only fails when
+         // The direct cast throws if settings is not ANSettings; a null settings only fails when
          // config.Method is read.
-         var config = (HSSettings)settings;
+         var config = (ANSettings)settings;
          var method = controls.FirstOrDefault(a => a is MethodEdit) as MethodEdit;
          if (method != null)
             method.Select(config.Method);

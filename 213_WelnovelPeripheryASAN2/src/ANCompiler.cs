@@ -215,9 +215,9 @@ namespace Welnovel.Periphery.ASAN2
             if (!waterWash.IsActive || waterWash.CountWash == 0)
                 return;
 
-            // OneAndTwo runs vials 2 and 3, One runs only vial 2, Two runs only vial 3.
-            var w0 = (waterWash.WashVials == WaterWashVials.OneAndTwo) ? 3 : 2; // Первый цикл в 3 или 2
-            var w1 = (waterWash.WashVials == WaterWashVials.One) ? 2 : 3; // Последний в 2 или 3
+            // Vial23 runs vials 2 and 3, Vial2 runs only vial 2, Vial3 runs only vial 3.
+            var w0 = (waterWash.WashVials == WaterWashVials.Vial3) ? 3 : 2; // Первый цикл в 3 или 2
+            var w1 = (waterWash.WashVials == WaterWashVials.Vial2) ? 2 : 3; // Последний в 2 или 3
 
             for (var number = w0; number <= w1; number++)
             {

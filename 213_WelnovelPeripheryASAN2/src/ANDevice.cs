@@ -13,6 +13,7 @@ using Welnovel.PeripheryPlugin.Common;
 using Welnovel.Periphery.SequencePlayer;
 using Welnovel.Periphery.Connection;
 using Properties = Welnovel.Periphery.ASHS.Properties;
+using Utils = Welnovel.Analytic31.CommonClasses.Utils;
 
 namespace Welnovel.Periphery.ASAN2
 {
@@ -45,6 +46,55 @@ namespace Welnovel.Periphery.ASAN2
         /// The connection is created lazily on first use and then reused.
         /// </summary>
         public HSConnection HSConnection => _hsConnection ?? (_hsConnection = CreateConnection());
+
+        private HSConnection CreateConnection()
+        {
+            var result = InitHSConnection();
+            result.OnStartAnalyse += HSConnectionOnStartAnalyse;
+            result.OnHardwareStartAnalyse += HSConnectionOnHardwareStartAnalyse;
+            result.RawData += LogIn;
+            result.StateCadr += LogInState;
+            result.DataSend += LogOut;
+            result.OnLog += LogPlanner;
+            result.OnInitChanged += OnConfigReceived;
+            result.OnSetTemperature += OnSetTemperature;
+            return result;
+        }
+
+        /// <summary> Отбор пробы из виалы этапа: программа компилятора проигрывается через соединение. </summary>
+        public override PeripheralStageExecutionResult Execute(IPanelStage stage)
+        {
+            var panelStage = (ASANStage)stage;
+            var settings = panelStage.Settings;
+            LogInfo2File("ANDevice.Execute stage='{0}' ('{1}')", stage, Id);
+            SetRunningMethod(settings.Method, settings.VialNumber);
+            var program = CreateCompiler().CompileMethod(settings.Method, settings, Config);
+            if (program == null)
+                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.NoAnalysis };
+
+            settings.Stage = HSVialStage.Unknown;
+            lock (Player)
+            {
+                Player.Stop(false);
+                Player.WaitTrueFinish();
+                HSConnection.Start(Player);
+                Player.Init(HSConnection.Send, HSConnection.IsFree);
+                Player.Enqueue(program, true);
+                Player.Play();
+            }
+            WaitWhile(() => Player.IsPlaying);
+            HSConnection.Stop();
+            ClearDeviceState();
+
+            // Started is set when the chromatograph accepted the start (HSConnectionOnStartAnalyse).
+            if (settings.Stage == HSVialStage.Started)
+                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Success };
+            if (!isPlannerStarted)
+                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Stopped };
+            if (settings.Stage == HSVialStage.Failure)
+                return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.EquipmentFailure };
+            return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.AnalysisMissing };
+        }
 
         #region // Events
         private void OnSetTemperature()
@@ -82,7 +132,7 @@ namespace Welnovel.Periphery.ASAN2
                 thermoTemp.Controlled = Config.ThermostatTemp;
             }
 
-            var shaker = CreateParam(Welnovel.Periphery.ASAN.Properties.Resources.Plugin_Name_ДАЖ_Алкилнитритный, "ShakerParam_ShakerFrequency", Properties.Resources.ShakerParam_ShakerFrequency, ParamCategory.Rotating, 3);
+            var shaker = CreateParam(Welnovel.Periphery.ASAN.Properties.Resources.Plugin_Name_ДАЖ_Алкилнитритный, "ShakerParam_ShakerFrequency", Properties.Resources.ShakerParam_ShakerFrequency, ParamCategory.State, 3);
             {
                 shaker.Measured = HSConnection.HSState?.ShakerFrequency;
             }
@@ -209,7 +259,7 @@ namespace Welnovel.Periphery.ASAN2
                     return null;
                 });
             }
-            return new IPanelStage[] { new ASANStage(set, PanelStageType.Solution) };
+            return new IPanelStage[] { new ASANStage(set, PanelStageType.Sampling) };
         }
 
         protected override void RegisterConfig(ANConfig config)

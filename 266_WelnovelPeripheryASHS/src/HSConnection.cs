@@ -228,16 +228,22 @@ namespace Welnovel.Periphery.ASHS
                             _compiler.MoveToEvaporator(programElement.Parameter);
                             break;
                         case HSCommand.MoveVialToIncubator:
+                        case HSCommand.MoveBarcode:
                             _compiler.MoveVialToIncubator(programElement.Parameter, programElement.Parameter2);
                             break;
                         case HSCommand.MoveIncubatorToVial:
+                        case HSCommand.MoveVialToSampler:
                             _compiler.MoveIncubatorToVial(programElement.Parameter, programElement.Parameter2);
                             break;
                         case HSCommand.MoveCarret:
                             _compiler.MoveCarretBySteps(programElement.Parameter, 4);
                             break;
                         case HSCommand.MovePiston:
+                        case HSCommand.MovePistonByVolume:
                             _compiler.MovePistonHz((short)programElement.Parameter, (ushort)programElement.Parameter2);
+                            break;
+                        case HSCommand.CarretByDepth:
+                            _compiler.MoveCarretBySteps(programElement.Parameter, (byte)programElement.Parameter2);
                             break;
                         case HSCommand.Valve:
                             _compiler.Valve(programElement.Parameter);

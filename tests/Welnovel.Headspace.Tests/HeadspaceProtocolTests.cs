@@ -69,6 +69,7 @@ namespace Welnovel.Headspace.Tests
         }
     }
 
+    [Collection("HeadspaceLink")]
     public class HeadspaceProtocolTests
     {
         // 266 Plugin + HSConnection: the config request (01) is answered with the config frame

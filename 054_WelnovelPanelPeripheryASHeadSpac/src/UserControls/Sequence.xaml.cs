@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Windows.Media;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Ui.UserControls;
-using Welnovel.Panel.Periphery.Common.Ui.CustomControls;
 using Welnovel.Panel.Periphery.ASCommon;
 
 namespace Welnovel.Panel.Periphery.ASHeadSpaceClassic.UserControls
