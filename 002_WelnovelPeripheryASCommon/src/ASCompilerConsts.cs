@@ -118,7 +118,18 @@ namespace Welnovel.Periphery.ASCommon
         LongVial2 = WashVial2,
         LongVial3 = WashVial3,
         LongVial4 = WashVial4,
-        LongVial5 = 19
+        LongVial5 = 19,
+
+        // Names of the AS3DU-2 thermo aux plugin (273): no vial chosen, its six wash vials (compiled
+        // after the sample vials) and a free choice of vial (this project's own code).
+        NoVial = None,
+        UpWash = A,
+        NormalWash = B,
+        HighPolarWash = C,
+        Suppl_Wash1 = D,
+        Suppl_Wash2 = E,
+        Suppl_Wash3 = F,
+        Free = 20
     }
 
     public enum PanelStageType
@@ -128,7 +139,8 @@ namespace Welnovel.Periphery.ASCommon
         Injecting,
         Preparing,
         Run,
-        PreAnalytical
+        PreAnalytical,
+        StartForSelected
     }
 
     public enum SensorPosition

@@ -6,10 +6,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
 
 namespace Welnovel.Analytic31.Combine.Calculations 
 {
+    using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
     public class Astm7096_19
     {
         #region Const
@@ -162,13 +163,13 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     continue;
                 }
 
-                // Standards are always normalized here, with the 5 % off check on and the norm
-                // check off, whatever the sample settings say.
-                var channel = new DistillationChannel(normIdentificatorChannel, chromatogramNumber, isNorm: true, checkOff5Perc: true, checkNorm: false);
+                // A standard's channel is always the normalization channel (name and flag set), not
+                // a hydrocarbon-composition one, whatever the sample settings say.
+                var channel = new DistillationChannel(normIdentificatorChannel, chromatogramNumber, true, true, false);
                 var package = new DistillationPackage($"#{chromatogramNumber}", channel);
-                // Standards always use 100 % normalization and never force the 0.05 % off point,
-                // unlike the samples below.
-                var result = calculator.CalculateDistillation(package, forceOff005Perc: false, normPercent: 100, forceOffDC: false, out var standardMessages);
+                // Standards always use 100 % normalization and no custom fractions, unlike the
+                // samples below.
+                var result = calculator.CalculateDistillation(package, false, 100, false, out var standardMessages);
                 standardControCalcMessages.AddRange(standardMessages);
                 if (result != null)
                 {
@@ -188,11 +189,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // chromatogram stops all samples that follow it.
                 if (package != null && calculationMessages.Count < 1)
                 {
-                    // Custom temperature fractions force the 0.05 % off point; the norm percent
-                    // comes from the settings.
+                    // Custom temperature fractions are calculated when the settings list any; the
+                    // norm percent comes from the settings.
                     var result = calculator.CalculateDistillation(package,
-                        forceOff005Perc: config.CustomTemperatureFractions.Count() > 0,
-                        normPercent: config.NormPercent, forceOffDC: false, out var messages);
+                        config.CustomTemperatureFractions.Count() > 0,
+                        config.NormPercent, false, out var messages);
 
                     calculationMessages.AddRange(messages);
                     // A result that comes with any message is left out even when it is not null.

@@ -54,6 +54,18 @@ namespace Welnovel.Analytic31.Combine.Calculations
 		Info = 1
 	}
 
+	public enum Gost57851Keys
+	{
+		Empty = 0,
+		Info = 1
+	}
+
+	public enum StoRaldeza56Keys
+	{
+		Empty = 0,
+		Info = 1
+	}
+
 	[TypeConverter(typeof(ResourceEnumConverter))]
 	public enum CalibrationControlType
 	{

@@ -5,7 +5,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
     // Interfaces of the distillation, composition and repeatability calculators: the members are
     // those the calculators and report builders use through them.
 
-    public interface IFraction
+    public interface IFraction : IEditableSortData
     {
         double AvgAbsConcentration { get; }
 
@@ -30,7 +30,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         double Xmol { get; }
     }
 
-    public interface IAvgFraction
+    public interface IAvgFraction : IEnumerable<double>
     {
         string Name { get; }
 
@@ -159,6 +159,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
         IFraction CPlusFraction { get; }
 
+        double Density { get; }
+
         double MolarMass { get; }
     }
 
@@ -217,5 +219,39 @@ namespace Welnovel.Analytic31.Combine.Calculations
         double CalcWAbsoluteError(IFraction fraction);
 
         double CalcXAbsoluteError(IFraction fraction);
+    }
+
+    public interface IRepeatabilityLimitCalculator
+    {
+        double CalcRepeatabilityLimit(IAvgFraction fraction);
+
+        double CalcAcceptability(IAvgFraction fraction);
+    }
+
+    public interface IExpandedUncertaintyCalculator : IRepeatabilityLimitCalculator, IAbsoluteErrorCalculator
+    {
+    }
+
+    public interface IRepeatabilityDistillationConfig : IDistillationCalculationConfig
+    {
+        CompositionCalculationType CalculationType { get; }
+    }
+
+    public interface IRepeatabilityResult
+    {
+        IEnumerable<AverageTable<DistCommonFraction>> AverageTables { get; }
+
+        IEnumerable<string> ExceptionMessages { get; }
+
+        string NormalizationChannelId { get; }
+    }
+
+    public interface IRepeatabilityReportConfig
+    {
+        CompositionCalculationType CalculationType { get; }
+
+        DistillationComponentFractionSortingMode ComponentFractionSortingMode { get; }
+
+        string RoundFormat { get; }
     }
 }

@@ -76,7 +76,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             var detector = CombineBase.GetValue(settings.Calculations, calcName, DetectorConst, DhaDetector.NoFilter);
             dhaSettings.DetectorTypeHereVar =
-                detector == DhaDetector.TCD ? "{BFD55419-97FA-42E1-B038-476C82552E31}" : Resources.ResourceManager.GetString("DhaDetector_"+detector);
+                detector == DhaDetector.NoFilter ? "{BFD55419-97FA-42E1-B038-476C82552E31}" : Resources.ResourceManager.GetString("DhaDetector_"+detector);
             // Detection-part normalization and ASTM 7900 exclude each other, and normalization
             // wins when both are set.
             if (dhaSettings.DetectPartNormalization)

@@ -169,7 +169,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var chromatograms = ReportChroms(result);
             // Uses the same localized-or-literal check as ShowCnHydrNumber.
             bool flag = settings.Tables.Contains(Resources.CommonReportShowAll) | settings.Tables.Contains("CommonReportShowAll");
-            if (settings.ReportType == ReportType.Full)
+            if (settings.ReportType == DhaReportType.Detailed)
             {
                 if (flag)
                 {

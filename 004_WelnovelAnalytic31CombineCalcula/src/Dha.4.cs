@@ -6,6 +6,7 @@ using Welnovel.ReportHelper;
 using Welnovel.Chromatogram.Model.Helpers;
 using System.Windows.Forms;
 using Welnovel.Controls.Common;
+using NumericExtension = Welnovel.Chromatogram.Model.Helpers.NumericExtension;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

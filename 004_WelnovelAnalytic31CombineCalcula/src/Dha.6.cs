@@ -9,6 +9,7 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.DataProcess;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Controls.Common;
+using Utils = Welnovel.Controls.Common.Utils;
 using Welnovel.ReportHelper;
 
 namespace Welnovel.Analytic31.Combine.Calculations

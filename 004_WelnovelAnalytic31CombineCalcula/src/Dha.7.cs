@@ -7,7 +7,7 @@ using Welnovel.Controls.Common;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
-    public static class Dha
+    public static partial class Dha
     {
         /// <summary>
         /// Turns per-group mass, volume and molar percentages into three parallel tables: one row

@@ -5,7 +5,6 @@ namespace Welnovel.Analytic31.Combine.Calculations
     using System.Globalization;
     using System.Linq;
     using Chromatogram.Model;
-    using Controls.Common;
     using Welnovel.Analytic31.CommonClasses;
     using Welnovel.Reference;
     using Properties;

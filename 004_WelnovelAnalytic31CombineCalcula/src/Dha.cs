@@ -160,7 +160,7 @@ namespace Welnovel.Analytic31.Combine.Calculations {
             // internal standard check below. With ASTM 7900 on, each chromatogram whose peaks lack
             // the hexen standard (by name, ignoring case, or by a handbook synonym) is recorded,
             // and the whole report falls back to the error object.
-            if (chromatogramWrappers.Any(chromatogramWrapper => !CalcChromatogram(chromatogramWrapper, settingsDha, reference, barcodeMessage, false))) {
+            if (chromatogramWrappers.Any(chromatogramWrapper => !CalcChromatogram(chromatogramWrapper, settingsDha, reference, out barcodeMessage, false))) {
                 var neadHexen = new List<double>();
                 if (settingsDha.Astm7900) {
                     var hexenName = Resources.DhaHexenName;
@@ -190,7 +190,7 @@ namespace Welnovel.Analytic31.Combine.Calculations {
                 // after sorting by number, so the first wrapper always supplies the reference run.
                 // The averaging itself is built from all wrappers.
                 var averageChromatogram = new DhaAverageChromatogramWrapper(chromatogramWrappers[0].Chromatogram, reference.Components, settingsDha, chromatogramWrappers);
-                CalcChromatogram(averageChromatogram, settingsDha, reference, barcodeMessage, true);
+                CalcChromatogram(averageChromatogram, settingsDha, reference, out barcodeMessage, true);
                 var sortedAveragePeaks = averageChromatogram.Peaks.SortPeaks().ToArray();
 
                 var repeatedGroupedPeaksCount = 0;

@@ -2172,7 +2172,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// Peak and slice tables per run. Columns 0-3 and 8 are grouped so that repeated values of
         /// one peak merge in the output.
         /// </summary>
-        public IEnumerable<ReportSubSection> GetTableSectionOfPeaksInfo(DistillationCommonResult distillationCommonResult, bool isVolumeOutputUnit, bool enableAllSlices)
+        public IEnumerable<ReportSubSection> GetTableSectionOfPeaksInfo(DistillationCommonResult distillationCommonResult, bool isVolumeOutputUnit, bool enableAllSlices = false)
         {
             var round = ReportConfig.RoundFormat;
 

@@ -55,7 +55,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             });
         }
 
-        public static void DistillationHandleError(ReportSection reportSection, Action<object[]> action, params object[] args)
+        public static void DistillationHandleError(this ReportSection reportSection, Action<object[]> action, params object[] args)
         {
             DistillationHandleError<object>(reportSection, (object[] args2) =>
             {
@@ -69,7 +69,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             return DistillationHandleError(reportSection, (object[] args) => action(), null);
         }
 
-        public static TResult DistillationHandleError<TResult>(ReportSection reportSection, Func<object[], TResult> action, params object[] args)
+        public static TResult DistillationHandleError<TResult>(this ReportSection reportSection, Func<object[], TResult> action, params object[] args)
         {
             var result = default(TResult);
             try

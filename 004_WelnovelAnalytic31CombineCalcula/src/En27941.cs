@@ -9,6 +9,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace Welnovel.Analytic31.Combine.Calculations { 
+  using Chromatogram = Welnovel.Chromatogram.Model.Chromatogram;
+
   /// <summary>
   /// Расчет Углеводороды С2-С4. Методика расчёта согласно EN 27941:2009
   /// </summary>
@@ -242,7 +244,7 @@ namespace Welnovel.Analytic31.Combine.Calculations {
       var strFormat = CombineBase.GetRoundFormat(settings.Calculations, _calcName);
       var resultUnit = CombineBase.GetValue<ConcUnit>(settings.Calculations, _calcName, "CommonConcUnit", ConcUnit.Percent);
 
-      Chromatogram[] refChroms = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.Reference || c.Purpose == ChromatogramPurpose.Reference1).ToArray();
+      Chromatogram[] refChroms = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.ReferenceMixture).ToArray();
       var mass = CombineHelper.GetConcHeader(ConcType.Mass, resultUnit);
       result.AdditionalHeaders.Add(Resources.CommonComponent);
       result.AdditionalHeaders.AddRange(Enumerable.Repeat(mass, refChroms.Length));

@@ -81,7 +81,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             SortData = sameNameFracs.Fraction.SortData
                         };
                     })
-                .ToList();
+                .ToList<ICompositionCalculatorFractionData>();
         }
 
 

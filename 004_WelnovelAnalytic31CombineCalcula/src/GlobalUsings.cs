@@ -8,3 +8,6 @@ global using PeakWrapper = Welnovel.Analytic31.Combine.Base.PeakWrapper;
 global using Extra = Welnovel.Chromatogram.Model.Extra;
 global using Component = Welnovel.Reference.Component;
 global using Line = Welnovel.Chromatogram.Model.Helpers.Line;
+// The standards name the parameter-key constants of Combine.Base CombineBase also CombineConstants and CombineConst.
+global using CombineConstants = Welnovel.Analytic31.Combine.Base.CombineBase;
+global using CombineConst = Welnovel.Analytic31.Combine.Base.CombineBase;

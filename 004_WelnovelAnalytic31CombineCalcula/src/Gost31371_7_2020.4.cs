@@ -61,7 +61,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 }
                 // Peaks that were not verified are only listed in a message and get no function
                 // row. They are still checked against the level flags above first.
-                if (peak.Identification == PeakIdentification.NotVerify)
+                if (peak.Identification == PeakIdentification.Unverified)
                 {
                     listNotBetweenLod.Add(peak.Name);
                     continue;

@@ -135,7 +135,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
             // The last argument is true only when there is no B term, so methane and the refit
             // called with isNeedB get a fitted intercept in coeffs[0].
-            double[] coeffs = Polynomial.CalcCoeffs(pointList, PeakWeight.SqrtConc, 1, !isPolynomial);
+            double[] coeffs = Polynomial.CalcCoeffs(pointList, PeakWeight.SqrtConc, 1, !isPolynomial, SignificanceCheck.None);
             double coeff_B = coeffs.Length > 0 ? coeffs[0] : 0;
             // Without a slope, b stays NaN and every measured concentration below becomes NaN,
             // which the accuracy check then counts as unacceptable.

@@ -216,7 +216,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (!hashResult.Key)
             {
                 var subSections = section.SubSections;
-                subSections?.FirstOrDefault()?.Messages.AddCellError(hashResult.Value.Value);
+                subSections?.FirstOrDefault()?.Messages.AddCellError(hashResult.Value.Value?.ToString());
                 return section;
             }
 

@@ -80,7 +80,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 }
                 // An undetected component is listed in the messages, and no function row is
                 // written for it.
-                if (peak.Identification == PeakIdentification.NotFound)
+                if (peak.Identification == PeakIdentification.Undetected)
                 {
                     undetectedPeaks.Add(peak.Name);
                     continue;

@@ -212,7 +212,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // Standards need a positive reference concentration, must not be marked with
             // CommonFakeConcStandard, and must be identified. Deferred LINQ queries like this one
             // are re-evaluated on every Count and Where.
-            IEnumerable<PeakWrapper> standarts = peaks.Where(p => p.ConcStandard.Value > 0 && !CombineHelper.IsExtraExist(p.Extras, "CommonFakeConcStandard") && p.Identification != PeakIdentification.Unknown);
+            IEnumerable<PeakWrapper> standarts = peaks.Where(p => p.ConcStandard.Value > 0 && !CombineHelper.IsExtraExist(p.Extras, "CommonFakeConcStandard") && p.Identification != PeakIdentification.Unidentified);
             if (standarts.Count() < 1)
                 return null;
             var result = new ReportSubSection

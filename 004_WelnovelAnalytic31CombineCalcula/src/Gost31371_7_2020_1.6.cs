@@ -53,7 +53,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (!provider31371.IsMethaneByDifference)
             {
                 // Concentrations must be computed before the sums below read Conc2.
-                provider31371.AllPeaks.CalcMethaneByAnalysisIndividualConc();
+                Gost31371_7_2020_1ex.CalcMethaneByAnalysisIndividualConc(provider31371.AllPeaks);
                 double sumAllConc = 0.0;
                 double sumConcMethane = 0.0;
 
@@ -94,7 +94,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         bool uncertAnnexAForOutOfTable1 = false;
                         if (out1)
                         {
-                            uncert = provider31371.AllPeaks.CalcPeakUncertaintyByAppA(
+                            uncert = Gost31371_7_2020_1ex.CalcPeakUncertaintyByAppA(provider31371.AllPeaks,
                                 provider31371.AnalysedPeakIndividualParameters.IndividualParametersInGroups,
                                 isSumByGroups, group.Key, conc, n);
 
@@ -194,7 +194,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             {
                                 if (pwGroup.Extras.IsExtraExist("Gost31371_7_2020_1OutOfTable1"))
                                 {
-                                    uncert = provider31371.AllPeaks.CalcPeakUncertaintyByAppA(
+                                    uncert = Gost31371_7_2020_1ex.CalcPeakUncertaintyByAppA(provider31371.AllPeaks,
                                         provider31371.AnalysedPeakIndividualParameters.IndividualParametersInGroups,
                                         isSumByGroups, group.Key, conc, n);
                                     foreach (var pwOut1 in group)
@@ -314,7 +314,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             double c6deltaSquares = 0.0;
             double maxCh4 = 0.0;
 
-            Chromatogram chrom = data.Package.Chromatogram;
+            Welnovel.Chromatogram.Model.Chromatogram chrom = data.Package.Chromatogram;
 
             #region каждый пик
 

@@ -270,7 +270,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             result.ChromId = ((IIdItem)chromatogram).Id;
             result.ChromNumber = chromatogram.Number;
             result.ChromDate = chromatogram.AnalyseDate;
-            result.ChromPurpose = ChromatogramPurpose.Normal;
+            result.ChromPurpose = ChromatogramPurpose.Analysis;
             result.Conc = new DeltaValue { Value = conc, Delta = uncert };
             result.Conc2 = new DeltaValue { Value = conc, Delta = uncert };
             result.ConcMolar = new DeltaValue { Value = conc, Delta = uncert };

@@ -197,7 +197,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var subSections = reportSection.SubSections;
                 if (subSections == null) return reportSection;
                 var reportSubSection = subSections.FirstOrDefault();
-                reportSubSection?.Messages.AddCellError(md5.Value.Value);
+                reportSubSection?.Messages.AddCellError(md5.Value.Value?.ToString());
                 return reportSection;
             }
 

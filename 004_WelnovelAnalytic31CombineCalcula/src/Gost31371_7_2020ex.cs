@@ -15,6 +15,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
     {
         // Идентификатор расчета
         public const string Id = "Gost31371_7_2020";
+        // Имя группы C6+ в таблицах неопределенности и в отчёте
+        public const string C6PlusName = "C6+";
 
         // Сообщения об ошибках (элементами которых может быть дополнительная строка отформатированная с помощью string.Format, например, компонент)
         public const string MsgConcOutOfRange = "Gost31371_7_2020ConcOutOfRange";
@@ -1654,8 +1656,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 }
                 else
                 {
-                    var sum     = group.Where(p => p.Identification != PeakIdentification.FAKE).Sum(p => p.Conc.Value);
-                    var sumFake = group.Where(p => p.Identification == PeakIdentification.FAKE).Sum(p => p.Conc.Value);
+                    var sum     = group.Where(p => p.Identification != PeakIdentification.Fake).Sum(p => p.Conc.Value);
+                    var sumFake = group.Where(p => p.Identification == PeakIdentification.Fake).Sum(p => p.Conc.Value);
                     var sumAll  = sum + sumFake;
                     // Sums at or below 98 %, or at or above 102 %, are reported by chromatogram
                     // number.
@@ -1667,7 +1669,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                     foreach (var p in group)
                     {
-                        if (p.Identification == PeakIdentification.FAKE)
+                        if (p.Identification == PeakIdentification.Fake)
                             continue;
                         // Identified peaks are rescaled so that, together with the FAKE peaks
                         // (kept as they are), they total 100. Example: sum 97, fake 1 gives a
@@ -1692,7 +1694,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // [а) 8.12.3.5], уменьшение диапазона концентраций, особенности расчета с применением метода В, 8.12.1.4.d.2)
             var isSumByGroups = DataPreparation.IsSumByGroups; // [а) 8.12.3.5]
             // Fewer than 5 analytical or check chromatograms trigger the n < 5 notes.
-            var less5Probes   = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.Analytical || c.Purpose == ChromatogramPurpose.Check).ToArray().Length < 5; // [6.2.18], [8.12.1.4.d.2]
+            var less5Probes   = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.Analysis || c.Purpose == ChromatogramPurpose.Control).ToArray().Length < 5; // [6.2.18], [8.12.1.4.d.2]
             var mainComponent = data.Package.Chromatogram.ProcessQuantitation.Basic;
 
             // Расчет диапазона
@@ -1711,7 +1713,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     continue;
                 }
 
-                if (peak.Identification == PeakIdentification.FAKE)
+                if (peak.Identification == PeakIdentification.Fake)
                 {
                     GetPeakUncertaintyData(data, peak, double.NaN);
                     peak.Conc2 = CalcConcUncertOutTable1(provider31371, peak, isControlPeaks);

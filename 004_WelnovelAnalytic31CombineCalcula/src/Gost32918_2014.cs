@@ -528,7 +528,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var noMolarMassPeaks = string.Format(Resources.Gost32918NoMolarMass, string.Join(", ", peaksWithoutMolarMass));
                 errors.NoMolarMass = noMolarMassPeaks;
             }
-            var peakControlSupplier = calibrationChromatograms.AddChromatogramToPackage();
+            var peakControlSupplier = Welnovel.Analytic31.Combine.CombineExtension.AddChromatogramToPackage(calibrationChromatograms);
             // Inverse relation is set before Calibration.Run, so the fit is run with this setting.
             peakControlSupplier.Chromatogram.ProcessCalibration.UseInverseRelation = true;
 
@@ -824,7 +824,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var r2 = statistics?.Determination ?? double.NaN;
                 var rsd = statistics?.RelativeStandardDeviation ?? double.NaN;
                 bool isFirst = true;
-                var title = calibrationPeak.Peak.CalibrationFunc.FuncToString();
+                var title = calibrationPeak.Peak.CalibrationFunc.FuncToString(null);
                 Bitmap chart = null;
                 var chartSettings = new ChartSettings()
                 {

@@ -13,7 +13,7 @@ using System.Text.RegularExpressions;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
-    public class Gost34723_2021ex
+    public class Gost34723_2021ex_1
     {
         #region Константы
         public const string Id = "Gost34723_2021_1";
@@ -382,12 +382,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// name. The noise comes from the zero-signal chromatogram's channel with the same name as
         /// the peak's detector.
         /// </summary>
-        public static List<PeakSignalNoiseWrapper> SignalNoiseCalcFunction(List<Chromatogram.Model.Chromatogram> chromsEvaluateOMR, Chromatogram.Model.Chromatogram chromZeroSignal, CombineSettings settings, bool isCalcPeaks, ref string noConcStr, ref string noNoisestr)
+        public static List<PeakSignalNoiseWrapper_1> SignalNoiseCalcFunction(List<Chromatogram.Model.Chromatogram> chromsEvaluateOMR, Chromatogram.Model.Chromatogram chromZeroSignal, CombineSettings settings, bool isCalcPeaks, ref string noConcStr, ref string noNoisestr)
         {
             List<PeakWrapper> allIndividualPeaks = DataPreparation.GetAllPeaks(chromsEvaluateOMR, settings);
             List<string> usedPeaksFullString = new List<string>();
-            List<ChrSignalNoiseWrapper> signalNoisesWrapper = new List<ChrSignalNoiseWrapper>();
-            List<PeakSignalNoiseWrapper> result = new List<PeakSignalNoiseWrapper>();
+            List<ChrSignalNoiseWrapper_1> signalNoisesWrapper = new List<ChrSignalNoiseWrapper_1>();
+            List<PeakSignalNoiseWrapper_1> result = new List<PeakSignalNoiseWrapper_1>();
             foreach (var akp in allIndividualPeaks)
             {
                 usedPeaksFullString.Add(akp.Name);
@@ -410,7 +410,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
             foreach (var chrom in chromsEvaluateOMR)
             {
-                signalNoisesWrapper.Add(new ChrSignalNoiseWrapper
+                signalNoisesWrapper.Add(new ChrSignalNoiseWrapper_1
                 {
                     ChromId = chrom.GetId(),
                     Peaks = new List<PeakWrapper>()
@@ -432,12 +432,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (allConcAreEqualToZero)
             {
                 noConcStr = Resources.Gost34723NoConcForSN;
-                return new List<PeakSignalNoiseWrapper>();
+                return new List<PeakSignalNoiseWrapper_1>();
             }
             if (allNoiseAreEqualToZero)
             {
                 noNoisestr = Resources.Gost34723NoNoise;
-                return new List<PeakSignalNoiseWrapper>();
+                return new List<PeakSignalNoiseWrapper_1>();
             }
             foreach (var vr in signalNoisesWrapper)
             {
@@ -487,7 +487,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
             foreach (var name in usedPeaksFullString)
             {
-                result.Add(new PeakSignalNoiseWrapper
+                result.Add(new PeakSignalNoiseWrapper_1
                 {
                     Name = name,
                     SignalNoise = 0,
@@ -585,7 +585,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// exceeds 5×noise and 0 when it does not. The result counts detected components, not
         /// concentrations.
         /// </summary>
-        public static double RecalculationMercAndTotalSulfur(List<PeakObject> sulfarsWrapper, bool needMercaptan, List<Chromatogram.Model.Chromatogram> chromsZeroSignal)
+        public static double RecalculationMercAndTotalSulfur(List<PeakObject_1> sulfarsWrapper, bool needMercaptan, List<Chromatogram.Model.Chromatogram> chromsZeroSignal)
         {
             Chromatogram.Model.Chromatogram chromLast = new Chromatogram.Model.Chromatogram();
             chromLast = chromsZeroSignal.LastOrDefault();
@@ -702,7 +702,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// the tables, Rlim and sulfur contributions. Hydrogen sulfide and carbonyl sulfide always
         /// appear in the result, as artificial zero rows when absent.
         /// </summary>
-        public static List<PeakObject> SulfurContainingComponents(List<PeakWrapper> allIndividualPeaks, List<PeakWrapper> usedPeaks, List<Chromatogram.Model.Chromatogram> allChrs, GostP53367Settings settingsGost, CombineData data, Reference.ReferencePackage reference, List<GradKoeffsWrapper> gradKoeffsWrapper, bool needLinearCalc, List<string> rangeErrors)
+        public static List<PeakObject_1> SulfurContainingComponents(List<PeakWrapper> allIndividualPeaks, List<PeakWrapper> usedPeaks, List<Chromatogram.Model.Chromatogram> allChrs, GostP53367Settings_1 settingsGost, CombineData data, Reference.ReferencePackage reference, List<GradKoeffsWrapper_1> gradKoeffsWrapper, bool needLinearCalc, List<string> rangeErrors)
         {
             List<string> peaksNames = new List<string>();
             foreach (var akp in allIndividualPeaks)
@@ -710,7 +710,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 peaksNames.Add(akp.Name);
             }
             peaksNames = peaksNames.Distinct().ToList();
-            var peaksObjects2 = new List<PeakObject>();
+            var peaksObjects2 = new List<PeakObject_1>();
             if (allIndividualPeaks.Count > 0)
             {
                 // Copies each used peak's calibration function onto every peak with the same name,
@@ -726,7 +726,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     }
                 }
                 peaksObjects2 =
-                    peaksNames.Select(upf => new PeakObject()
+                    peaksNames.Select(upf => new PeakObject_1()
                     {
                         K = 0,
                         Koeffs = new List<double>(),
@@ -1084,11 +1084,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// Adds zero-valued artificial rows for the given names and returns the same list it was
         /// given.
         /// </summary>
-        public static List<PeakObject> NoPeaksCreateCollection(List<PeakObject> peaksObjects1, List<string> peaksNames)
+        public static List<PeakObject_1> NoPeaksCreateCollection(List<PeakObject_1> peaksObjects1, List<string> peaksNames)
         {
             foreach (var name in peaksNames)
             {
-                peaksObjects1.Add(new PeakObject
+                peaksObjects1.Add(new PeakObject_1
                 {
                     artificial = true,
                     Name1 = name,
@@ -1150,7 +1150,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// Pairs each peak name with the next one in order of first appearance. Channels with more
         /// peaks come first. The last name gets an empty Name2 and a NaN resolution.
         /// </summary>
-        public static List<PeakObject> CreateWrappersAndFindResolution(List<PeakWrapper> allIndividualPeaks, List<Chromatogram.Model.Channel> channelsCol)
+        public static List<PeakObject_1> CreateWrappersAndFindResolution(List<PeakWrapper> allIndividualPeaks, List<Chromatogram.Model.Channel> channelsCol)
         {
             // Sorting by chromatogram number fixes which peak of each chromatogram becomes k[0] in
             // the pairs below.
@@ -1162,10 +1162,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 channelsNames.Add(akp.Detector);
             }
             channelsNames = channelsNames.Distinct().ToList();
-            var presenceOfPeaksInEachChannel = new List<ChannelsPeaks>();
+            var presenceOfPeaksInEachChannel = new List<ChannelsPeaks_1>();
             foreach (var chn in channelsNames)
             {
-                presenceOfPeaksInEachChannel.Add(new ChannelsPeaks
+                presenceOfPeaksInEachChannel.Add(new ChannelsPeaks_1
                 {
                     Channel = chn,
                     Peaks = new List<string>(),
@@ -1204,12 +1204,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 }
             }
             peaksNames = peaksNames.Distinct().ToList();
-            var peaksObjects1 = new List<PeakObject>();
+            var peaksObjects1 = new List<PeakObject_1>();
             for (int i = 0; i < peaksNames.Count; i++)
             {
                 if (i < peaksNames.Count - 1)
                 {
-                    peaksObjects1.Add(new PeakObject
+                    peaksObjects1.Add(new PeakObject_1
                     {
                         Name1 = peaksNames[i],
                         Name2 = peaksNames[i + 1],
@@ -1219,7 +1219,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 }
                 else
                 {
-                    peaksObjects1.Add(new PeakObject
+                    peaksObjects1.Add(new PeakObject_1
                     {
                         Name1 = peaksNames[i],
                         Name2 = "",
@@ -1432,7 +1432,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// Builds the calibration report rows per component, with relative uncertainty, normative
         /// limit, acceptability, volume and area.
         /// </summary>
-        public static List<ReportPeaksWrapper> GetReportWrappers1(Reference.ReferencePackage reference, List<PeakWrapper> usedPeaksFull, List<string> usedPeaksFullString, string round, bool notRound)
+        public static List<ReportPeaksWrapper_1> GetReportWrappers1(Reference.ReferencePackage reference, List<PeakWrapper> usedPeaksFull, List<string> usedPeaksFullString, string round, bool notRound)
         {
             if (notRound)
             {
@@ -1440,11 +1440,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // character changed to 'G'.
                 round = "R";
             }
-            List<ReportPeaksWrapper> resultList = new List<ReportPeaksWrapper>();
+            List<ReportPeaksWrapper_1> resultList = new List<ReportPeaksWrapper_1>();
             foreach (string us in usedPeaksFullString)
             {
-                List<ReportPeaksWrapperInside> reportpeakInside1 = new List<ReportPeaksWrapperInside>();
-                resultList.Add(new ReportPeaksWrapper { Name = us, Values = reportpeakInside1 });
+                List<ReportPeaksWrapperInside_1> reportpeakInside1 = new List<ReportPeaksWrapperInside_1>();
+                resultList.Add(new ReportPeaksWrapper_1 { Name = us, Values = reportpeakInside1 });
             }
             foreach (var aaa in resultList)
             {
@@ -1533,7 +1533,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 uPf.Extras.First(e => e.Key == Id + UncertaintyAbs).Value)
                             : Double.NaN;
 
-                        var op = new ReportPeaksWrapperInside
+                        var op = new ReportPeaksWrapperInside_1
                         {
                             Name = aaa.Name,
                             isLinear = isLinears,
@@ -1564,7 +1564,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// stored concentration. Negative H2S values become 15. Outside the table the result is
         /// NaN.
         /// </summary>
-        private static double FindUo(PeakWrapper2Values peakWrapper2Values, Reference.ReferencePackage reference, double conc)
+        private static double FindUo(PeakWrapper2Values_1 peakWrapper2Values, Reference.ReferencePackage reference, double conc)
         {
             double up = Double.NaN;
             if (peakWrapper2Values.MetrologicalChMassConcTemp != null & peakWrapper2Values.MetrologicalChUoTemp != null)
@@ -1599,9 +1599,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// their response spread (Rkj) and the allowed limit, and records the concentration range
         /// used for the calibration.
         /// </summary>
-        public static List<PeakWrapper2> CalcRelativeDiscrepancy(List<PeakWrapper> usedPeaksFull, string currentCalcString, CombineData data, Reference.ReferencePackage reference, ref List<PeakGradRelation> gradPeaks)
+        public static List<PeakWrapper2_1> CalcRelativeDiscrepancy(List<PeakWrapper> usedPeaksFull, string currentCalcString, CombineData data, Reference.ReferencePackage reference, ref List<PeakGradRelation_1> gradPeaks)
         {
-            List<PeakWrapper2> res = new List<PeakWrapper2>();
+            List<PeakWrapper2_1> res = new List<PeakWrapper2_1>();
             List<double> tempList = new List<double>();
             List<string> usedPeaksFullString = new List<string>();
             foreach (var uPf in usedPeaksFull)
@@ -1613,10 +1613,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
             usedPeaksFullString = usedPeaksFullString.Distinct().ToList();
             foreach (var p1 in usedPeaksFullString)
             {
-                res.Add(new PeakWrapper2
+                res.Add(new PeakWrapper2_1
                 {
                     Name = p1,
-                    Values = new List<PeakWrapper2Values>(),
+                    Values = new List<PeakWrapper2Values_1>(),
                     ConcLessList = new List<string>()
                 });
             }
@@ -1637,7 +1637,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 }
                             }
                         }
-                        name.Values.Add(new PeakWrapper2Values
+                        name.Values.Add(new PeakWrapper2Values_1
                         {
                             Name = peakWrapper.Name,
                             IsLinearDetector = false,
@@ -1743,13 +1743,13 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 {
                     concMinForGrad = 1;
                 }
-                gradPeaks.Add(new PeakGradRelation
+                gradPeaks.Add(new PeakGradRelation_1
                 {
                     Name = peakWrapper2.Name,
                     Cmin = concMinForGrad,
                     Cmax = concMaxForGrad
                 });
-                foreach (PeakWrapper2Values peakWrapper2Value in peakWrapper2.Values)
+                foreach (PeakWrapper2Values_1 peakWrapper2Value in peakWrapper2.Values)
                 {
                     double relay = 0.8;
                     double minUn = FindUo(peakWrapper2Value, reference, double.NaN);
@@ -1895,7 +1895,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// lg A over lg(C·q) on mean responses per level and stores [B, K]. It also builds equation
         /// strings.
         /// </summary>
-        public static void CalcRegressionCoefficients(GostP53367Settings settingsGost, List<GradKoeffsWrapper> gradKoeffsWrapper, List<Chromatogram.Model.Chromatogram> allChroms, List<PeakWrapper> usedPeaksFull, List<PeakWrapper> usedPeaks, ref List<string> usedPeaksFullString, bool needLinearCalc)
+        public static void CalcRegressionCoefficients(GostP53367Settings_1 settingsGost, List<GradKoeffsWrapper_1> gradKoeffsWrapper, List<Chromatogram.Model.Chromatogram> allChroms, List<PeakWrapper> usedPeaksFull, List<PeakWrapper> usedPeaks, ref List<string> usedPeaksFullString, bool needLinearCalc)
         {
             foreach (var currentPeak in usedPeaksFull)
             {
@@ -2153,9 +2153,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// One wrapper per component, with one value per chromatogram. Runs without that peak get
         /// zero conc, response and volume, and an empty detector.
         /// </summary>
-        public static List<GradKoeffsWrapper> GetGradKoeffsWrapper(List<PeakWrapper> usedPeaksFull)
+        public static List<GradKoeffsWrapper_1> GetGradKoeffsWrapper(List<PeakWrapper> usedPeaksFull)
         {
-            List<GradKoeffsWrapper> result = new List<GradKoeffsWrapper>();
+            List<GradKoeffsWrapper_1> result = new List<GradKoeffsWrapper_1>();
             List<string> chromIds = new List<string>();
             List<string> peaksNames = new List<string>();
             foreach (var peak in usedPeaksFull)
@@ -2167,13 +2167,13 @@ namespace Welnovel.Analytic31.Combine.Calculations
             chromIds = chromIds.Distinct().ToList();
             foreach (var name in peaksNames)
             {
-                GradKoeffsWrapper wrapper = new GradKoeffsWrapper();
+                GradKoeffsWrapper_1 wrapper = new GradKoeffsWrapper_1();
                 wrapper.Name = name;
                 wrapper.DetectorsAreNotEqual = false;
                 wrapper.DetectorsAreAllLinear = false;
                 wrapper.Equation = new List<string>();
                 wrapper.Koeffs = new List<double>();
-                List<GradKoeffsValuesWrapper> values = new List<GradKoeffsValuesWrapper>();
+                List<GradKoeffsValuesWrapper_1> values = new List<GradKoeffsValuesWrapper_1>();
                 foreach (var chromId in chromIds)
                 {
                     string detector = "";
@@ -2191,7 +2191,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             vol = peak.Volume;
                         }
                     }
-                    values.Add(new GradKoeffsValuesWrapper
+                    values.Add(new GradKoeffsValuesWrapper_1
                     {
                         Name = wrapper.Name,
                         ChromId = chromId,

@@ -227,7 +227,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // no peaks or chromatograms are touched.
             if (!dllCheck.Key)
             {
-                sectionReport.SubSections?.FirstOrDefault()?.Messages.AddCellError(dllCheck.Value.Value);
+                sectionReport.SubSections?.FirstOrDefault()?.Messages.AddCellError(dllCheck.Value.Value?.ToString());
                 return sectionReport;
             }
 
@@ -266,7 +266,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 hasOghChromatograms = true;
                 foreach (var oghChrom in oghChromatograms)
                 {
-                    oghChrom.Purpose = ChromatogramPurpose.Oghs;
+                    oghChrom.Purpose = ChromatogramPurpose.Control;
                 }
             }
             foreach (var chrom in data.Package.AllChromatograms) 
@@ -606,7 +606,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             // Noise is only evaluated in sulfur mode, and only when noise chromatograms were
             // chosen.
-            if (CombineBase.GetValue(settings.Calculations, _calcName, CommonCalculationConst, Gost34723CalculateType_1.SulfurContainingComponents) == Gost34723CalculateType_1.SulfurContainingComponents
+            if (CombineBase.GetValue(settings.Calculations, _calcName, CommonCalculationConst, Gost34723CalculateType.SulfurContainingComponents) == Gost34723CalculateType.SulfurContainingComponents
                 && noiserChrom != null && noiserChrom.Count > 0)     //  не вычислять шум, если выбран контроль градуировочных зависимостей
             {
                 // Without a zero-signal chromatogram, noise cannot be evaluated and only a message
@@ -696,14 +696,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             // In this method the default calculation type, when the setting is missing, is
             // calibration control.
-            var currentCalcString = CombineBase.GetValue(settings.Calculations, _calcName, CommonCalculationConst, Gost34723CalculateType_1.GradControl);
+            var currentCalcString = CombineBase.GetValue(settings.Calculations, _calcName, CommonCalculationConst, Gost34723CalculateType.GradControl);
 
-            var temperatureToken = CombineBase.GetValue(settings.Calculations, _calcName, Gost34723TemperatureConst, Gost34723TemperatureToken_1.C20);
+            var temperatureToken = CombineBase.GetValue(settings.Calculations, _calcName, Gost34723TemperatureConst, Gost34723TemperatureToken.C20);
             // Only the 0, 15 and 25 tokens change the text; any other token prints as 20°С.
             var temperatureValue = "20°С";
-            if (temperatureToken == Gost34723TemperatureToken_1.C0) temperatureValue = "0°С";
-            else if (temperatureToken == Gost34723TemperatureToken_1.C15) temperatureValue = "15°С";
-            else if (temperatureToken == Gost34723TemperatureToken_1.C25) temperatureValue = "25°С";
+            if (temperatureToken == Gost34723TemperatureToken.C00) temperatureValue = "0°С";
+            else if (temperatureToken == Gost34723TemperatureToken.C15) temperatureValue = "15°С";
+            else if (temperatureToken == Gost34723TemperatureToken.C25) temperatureValue = "25°С";
 
             var gostP53367Settings = new GostP53367Settings_1
             {
@@ -717,9 +717,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 // This override runs before the mode is applied, so a forced calibration control
                 // never reads the control-sample or resolution settings.
-                currentCalcString = Gost34723CalculateType_1.GradControl;     //  для хроматограммы с номером 0 не использовать расчет серы
+                currentCalcString = Gost34723CalculateType.GradControl;     //  для хроматограммы с номером 0 не использовать расчет серы
             }
-            if (currentCalcString == Gost34723CalculateType_1.SulfurContainingComponents)
+            if (currentCalcString == Gost34723CalculateType.SulfurContainingComponents)
             {
                 gostP53367Settings.CurrentCalcString = CurrentCalcSulfur;
                 gostP53367Settings.IsNeedCalcTry = CombineBase.GetValue(settings.Calculations, _calcName ,Gost34723IsNeedCalcTryConst, true);
@@ -737,7 +737,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             gostP53367Settings.RoundD = false;
             // RoundD makes the molar recalculation use a coefficient cut to three significant
             // digits.
-            if (CombineBase.GetValue(settings.Calculations, _calcName, Gost34723RoundD, Gost34723ConversionFactor_1.None) == Gost34723ConversionFactor_1.D) gostP53367Settings.RoundD = true;
+            if (CombineBase.GetValue(settings.Calculations, _calcName, Gost34723RoundD, Gost34723ConversionFactor.None) == Gost34723ConversionFactor.D) gostP53367Settings.RoundD = true;
 
             string parameter = CombineBase.GetValue(settings.Calculations, _calcName, "CommonReportSections", "");
             // The setting may hold either the localized "show all" text or its resource key.
@@ -1351,14 +1351,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
             };
 
             // The control chromatogram is the first one tagged as analysis or control sample.
-            var controlChromatogram = data.Package.AllChromatograms.First(c => (c.Purpose == ChromatogramPurpose.Analysis) || (c.Purpose == ChromatogramPurpose.ControlSample)).Number;
+            var controlChromatogram = data.Package.AllChromatograms.First(c => (c.Purpose == ChromatogramPurpose.Analysis) || (c.Purpose == ChromatogramPurpose.Control)).Number;
             foreach (var s in sulfarsWrapper)
             {
                 foreach (var tt in allIndividualPeaks)
                 {
                     // The certified concentration of the matching peak is written into the
                     // component object, and the last match wins.
-                    if (((tt.ChromPurpose == ChromatogramPurpose.Analysis) || (tt.ChromPurpose == ChromatogramPurpose.ControlSample)) && (tt.ChromNumber == controlChromatogram) && (s.Name1 == tt.Name)) s.Conc = tt.ConcStandard.Value;
+                    if (((tt.ChromPurpose == ChromatogramPurpose.Analysis) || (tt.ChromPurpose == ChromatogramPurpose.Control)) && (tt.ChromNumber == controlChromatogram) && (s.Name1 == tt.Name)) s.Conc = tt.ConcStandard.Value;
                 }
             }
             

@@ -774,7 +774,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     var koef = component.GradCheck.CalcedKoef;
                     // After this line, Response(peak) reads area rather than amplitude. The
                     // earlier responseSums were computed before the switch.
-                    peakEx.Peak.Response = PeakResponse.NoAmplitude;
+                    peakEx.Peak.Response = PeakResponse.Area;
                     // Uncalibrated components keep the chromatogram's own concentration. Absolute
                     // components are divided by the sample volume. Relative ones are their share
                     // of responseSums, for example 2*50 / (2*50 + 1*300) = 0.25.
@@ -1515,10 +1515,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 foreach (var peak in channel.Peaks)
                 {
                     var peaks1 = peak;
-                    // Peaks set to NoAmplitude (section 4.10 does this) are switched back to
-                    // Amplitude, so height calibration measures height.
-                    if (peaks1.Response == PeakResponse.NoAmplitude)
-                        peaks1.Response = PeakResponse.Amplitude;
+                    // Peaks set to area response (section 4.10 does this) are switched back to
+                    // height, so height calibration measures height.
+                    if (peaks1.Response == PeakResponse.Area)
+                        peaks1.Response = PeakResponse.Height;
 
                     package.Chromatograms.Add(blankChromatogram);
                     foreach (var chromatogram in calibrationChromatograms)
@@ -1538,9 +1538,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // If no peak had a usable parallel peak, the calibration type is left unchanged.
             if (!isParallelPeakFound)
                 return package.Chromatogram;
-            // Linear is chosen when any component has a non-empty LastMethodStandard, and
-            // Proportional otherwise. This applies to every chromatogram in the package.
-            var type = componentMatrix.Any(p => !string.IsNullOrEmpty(p.Value.LastMethodStandard)) ? CalibrationType.Linear : CalibrationType.Proportional;
+            // The internal standard is chosen when any component has a non-empty LastMethodStandard,
+            // and the external standard (absolute) otherwise. This applies to every chromatogram in the package.
+            var type = componentMatrix.Any(p => !string.IsNullOrEmpty(p.Value.LastMethodStandard)) ? CalibrationType.InternalStandard : CalibrationType.ExternalStandard;
             
             foreach (var kvped in package.AllChromatograms)
             {

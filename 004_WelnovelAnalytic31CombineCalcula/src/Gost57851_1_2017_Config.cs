@@ -114,7 +114,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             switch (CalculationType)
             {
                 case CompositionCalculationType.ByComponentTemperatureFractions:
-                    CalculateMr = CalculateK1 = DistillationCalculationType.ByComponentTemperatureFractions;
+                    CalculateMr = CalculateK1 = DistillationCalculationType.ByFractions;
                     break;
                 case CompositionCalculationType.ByGroups:
                     CalculateK1 = DistillationCalculationType.ByGroups;

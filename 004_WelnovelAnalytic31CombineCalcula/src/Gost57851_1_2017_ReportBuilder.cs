@@ -100,7 +100,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         var mainCellStyle = sumUnnormConcentrations < 95 || sumUnnormConcentrations > 105 ? CellStyle.ErrorCell : CellStyle.Default;
                         var warnings = new Cells { new Cell(mainMessage, mainCellStyle, "R") };
                         var warningMethane = new Cells();
-                        if (ReportConfig.MethaneType == MethaneCalculationType.ByDifference)
+                        if (ReportConfig.MethaneType == DistillationMethane.ByDifferenсe)
                         {
                             warningMethane.Add(new Cell(Resources.DistillationMethane + " - " + Resources.DistillationMethane_ByDifferenсe + "."
                                         , "R"

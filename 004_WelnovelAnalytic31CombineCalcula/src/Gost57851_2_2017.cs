@@ -444,7 +444,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // The averaged condensate mass replaces the per-package DcMass and is copied to
                 // the gas package. The separated-gas composition is then computed against the same
                 // condensate mass. A gas package with no condensate runs keeps its own DcMass.
-                var volume = CombineHelper.AverageBySettings(dcPackage.Packages, changeValues: true, selector: p => p.DcMass);
+                var volume = CombineHelper.AverageBySettings(dcPackage.Packages, true, p => p.DcMass);
                 dcPackage.DcMass = volume;
                 if (dgPackage != null)
                 {

@@ -141,7 +141,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             switch (CalculationType)
             {
                 case CompositionCalculationType.ByComponentTemperatureFractions:
-                    CalculateK1 = CalculateMr = DistillationCalculationType.k2;
+                    CalculateK1 = CalculateMr = DistillationCalculationType.ByFractions;
                     break;
                 case CompositionCalculationType.ByGroups:
                     CalculateK1 = DistillationCalculationType.ByGroups;

@@ -182,15 +182,15 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         clientReportSections.Contains("DistillationReportSections_DegassedCondensateRepeatability"))
                     {
                         var addCells = new Cells();
-                        // The sum check applies only to individual response factors. Its unit word
+                        // The sum check applies only to absolute response factors. Its unit word
                         // follows the condensate calibration units: mass for Weight, molar
                         // otherwise.
-                        if (ReportConfig.DcResponseFactor == ResponseFactorType.Individual)
+                        if (ReportConfig.DcResponseFactor == DistillationResponseFactor.Absolute)
                         {
                             var repPartSum = result.DegassedCondensate.Repeatability.SumUnnormConcentrations;
                             var sumMessage = string.Format(Resources.Distillation_Repeatability_AverageMassSumCheckMessage,
                                 repPartSum.ToString(ReportConfig.RoundFormat),
-                                ReportConfig.DcCalibrationUnits == UnitsType.Weight
+                                ReportConfig.DcCalibrationUnits == DistillationCalibrationUnits.Mass
                                     ? Resources.CommonMass.ToLower()
                                     : Resources.Distillation_Repeatability_Molar, 5);
                             var sumStyle = repPartSum < 95 || repPartSum > 105 ? CellStyle.Error : CellStyle.Default;
@@ -659,7 +659,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             double tMolCount = 0;
             double tMass = 0;
 
-            var fractions = result.UnstableGasCondensate.Fractions;
+            IEnumerable<AverageCompositionFraction> fractions = result.UnstableGasCondensate.Fractions;
             // With C+ grouping on, every fraction that falls into the C+ group is replaced by the
             // single aggregated CPlus entry. The totals then count the grouped part once, through
             // CPlus.
@@ -691,7 +691,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 tMass += item.Mass;
 
                 string name = null;
-                if (ReportConfig.CalculationType == CompositionCalculationType.ByFractions)
+                if (ReportConfig.CalculationType == CompositionCalculationType.ByComponentTemperatureFractions)
                 {
                     // In fraction mode, only entries whose sort data marks them as fractions get
                     // the fraction prefix. Individual components keep their plain name.

@@ -114,7 +114,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 			var uncert = reference.GetTable(Uncertainty, null);
 			// The uncertainty row follows the calibration units, mass or mole, and only the
 			// relative row is read here.
-			var uncertStr = config.CalibrationUnits == ConfCalibrationUnits.Mass ? RelativeUncertaintyMass : RelativeUncertaintyMole;
+			var uncertStr = config.CalibrationUnits == DistillationCalibrationUnits.Mass ? RelativeUncertaintyMass : RelativeUncertaintyMole;
 			var uncertRow = uncert?.Row(uncertStr) ?? -1;
 			// Without the table or the row the reference uncertainty is 0. The value is parsed
 			// with the current culture, so a decimal separator that culture does not use makes

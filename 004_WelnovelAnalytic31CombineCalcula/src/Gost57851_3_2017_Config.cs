@@ -145,8 +145,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             switch (CalculationType)
             {
                 case CompositionCalculationType.ByComponentTemperatureFractions:
-                    CalculateK1 = DistillationCalculationType.ByComponents;
-                    CalculateMr = DistillationCalculationType.ByComponents;
+                    CalculateK1 = DistillationCalculationType.ByFractions;
+                    CalculateMr = DistillationCalculationType.ByFractions;
                     break;
                 case CompositionCalculationType.ByGroups:
                     CalculateK1 = DistillationCalculationType.ByGroups;

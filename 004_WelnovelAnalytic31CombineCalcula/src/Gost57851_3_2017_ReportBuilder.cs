@@ -81,12 +81,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
 					if (showAllSections || sectionsId.Contains("DistillationReportSections_UnstableGasCondensateRepeatability"))
 					{
 						var errors = new Cells();
-						if (ReportConfig.ResponseFactor == ConfResponseFactors.Mass)
+						if (ReportConfig.ResponseFactor == DistillationResponseFactor.Absolute)
 						{
 							var repeat = result.Repeatability;
 
 							var sum = repeat.SumUnnormConcentrations;
-							// Only a mass response factor is checked: an unnormalised sum outside
+							// Only absolute response factors are checked: an unnormalised sum outside
 							// 85 to 115 adds an error cell to the repeatability section, while a
 							// sum of exactly 85 or 115 passes.
 							if (sum < 85 || sum > 115)
@@ -94,7 +94,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 								errors.Add(new Cell(
 									string.Format(Resources.Distillation_Repeatability_AverageMassSumCheckMessage,
 										sum.ToString(ReportConfig.RoundFormat),
-										ReportConfig.CalibrationUnits == ConfCalibrationUnits.Mass
+										ReportConfig.CalibrationUnits == DistillationCalibrationUnits.Mass
 											? Resources.CommonMass.ToLower()
 											: Resources.Distillation_Repeatability_Molar, 15),
 									CellStyle.Error, "R"));

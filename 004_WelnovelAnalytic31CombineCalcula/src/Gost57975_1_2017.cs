@@ -32,10 +32,6 @@ namespace Welnovel.Analytic31.Combine.Calculations
         const double Vm = 0.0240551; // значение молярного объема при нормальных условиях
 
         const string NotSetUncert = "NotSetUncert";
-        private static readonly Dictionary<string, List<double>> ConcentrationMolarRange;
-        private static readonly List<UncertaintyData> StandardDeviationRange = null;
-        private static readonly List<UncertaintyData> Uncertainty;
-        private static readonly List<UncertaintyData> StandardUncertainty;
         static string _calcName;
 
         public static CalculationSettings DefaultSettings()

@@ -68,6 +68,22 @@ namespace Welnovel.Analytic31.Combine.Calculations
 		NoCalc = 2
 	}
 
+	/// <summary>
+	/// Правило округления погрешности для DeltaValueRounded (число значащих цифр погрешности; 0 - автоматически: одна или две).
+	/// </summary>
+	public static class UncertaintyRule
+	{
+		public const int IntegerNear = 0;
+		public const int CountValueAfterSeparator2 = 2;
+	}
+
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum RRaldeza59CalculateType
+	{
+		CompositionDetermination = 0,
+		GradControl = 1
+	}
+
 	[TypeConverter(typeof(ResourceEnumConverter))]
 	public enum Mi2024QualityControl
 	{
@@ -97,7 +113,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
 	{
 		A = 0,
 		B = 1,
-		V = 2
+		V = 2,
+		/// <summary>
+		/// Методика выбирается автоматически (в отчёте - для пика без своей методики при автоматическом выборе)
+		/// </summary>
+		Auto = 3
 	}
 
 	[TypeConverter(typeof(ResourceEnumConverter))]
@@ -315,6 +335,35 @@ namespace Welnovel.Analytic31.Combine.Calculations
 	{
 		Auto = 0,
 		MethodB = 1
+	}
+
+	/// <summary>
+	/// Методика анализа по ГОСТ 31371.7-2020 с изменением 1: А или В, либо Б.
+	/// </summary>
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost31371Amend1AnalysisMethod
+	{
+		MethodAOrV = 0,
+		MethodB = 1
+	}
+
+	/// <summary>
+	/// Примечание к настройкам расчёта: единственное значение, выводимое текстом ресурса Gost31371SettingsNote_Value.
+	/// </summary>
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost31371SettingsNote
+	{
+		Value = 0
+	}
+
+	/// <summary>
+	/// Ключи паспорта ГОСТ 32918-2014 (как DhaKeys): пусто или подсказка.
+	/// </summary>
+	[TypeConverter(typeof(ResourceEnumConverter))]
+	public enum Gost32918Keys
+	{
+		Empty = 0,
+		Hint = 1
 	}
 
 	[TypeConverter(typeof(ResourceEnumConverter))]

@@ -12,7 +12,7 @@ namespace Welnovel.Analytic31.Combine.Calculations {
         public double Value { get; set; }
         public bool IsTotal { get; set; }
 
-        public HydrocarbonContentItemOutputFormat ValueOutput { get; set; }
+        public string ValueOutput { get; set; }
     }
 
     /// <summary>
@@ -28,9 +28,9 @@ namespace Welnovel.Analytic31.Combine.Calculations {
 
 namespace Welnovel.Analytic31.Combine.Calculations {
     /// <summary>
-    /// Вывод значения строки содержания углеводородов.
+    /// Вывод значения строки содержания углеводородов (ValueOutput): None - ещё не выведено, Dha заполняет его строкой значения.
     /// </summary>
-    public enum HydrocarbonContentItemOutputFormat {
-        None
+    public static class HydrocarbonContentItemOutputFormat {
+        public const string None = "";
     }
 }

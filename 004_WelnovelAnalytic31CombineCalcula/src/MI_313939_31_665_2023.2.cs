@@ -11,9 +11,8 @@ using Welnovel.Reference;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {
-    public class MI_313939_31_665_2023
+    public partial class MI_313939_31_665_2023
 	{
-        public const string Id = "MI_313939_31_665_2023";
 
 		public static List<PeakShape> ShapesToGroups(List<PeakShape> peaksShapes, List<Chromatogram.Model.Chromatogram> calcChroms, ReferencePackage reference, List<string> less32Components, List<string> noRange10PerComponents)
 		{
@@ -366,7 +365,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 								pS.ExtendedUncertDelta = 0.01 * pS.TZDataTable45[2] * pS.MolarConc;
 							}
 						}
-						if (uncertSet == Mi2024UncertaintyOMR.NotCalculate)
+						if (uncertSet == Mi2024UncertaintyOMR.NoCalc)
 						{
 							pS.ExtendedUncertDelta = Double.NaN;
 						}

@@ -361,7 +361,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 foreach (var peak in c.Peaks.Where(p => p.IsPermanent))
                 {
-                    var peakTuples = PeakTuple.ParallelPeaks(peak, c, package, ChromatogramPurpose.Gradient);
+                    var peakTuples = PeakTuple.ParallelPeaks(peak, c, package, ChromatogramPurpose.Calibration);
                     dynamicPeakTuples.AddRange(peakTuples);
                 }
             }
@@ -382,7 +382,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 if (File.Exists(path))
                 {
                     ChromatogramPackage packadge = ChromatogramPackageSerializer.Deserialize(
-                        path, ChromatogramPackageDepth.All);
+                        path, ChromatogramPackageDepth.FullPackage);
 
                     List<PeakTuple> tuples = MiGetPeakTuples(packadge);
                     list.AddRange(tuples);

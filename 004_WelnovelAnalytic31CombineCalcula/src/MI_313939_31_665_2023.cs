@@ -69,20 +69,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         private const string ConcGradConst = "ConcGrad";
         #endregion
 
-        #region Таблицы
-        
-        private static readonly Dictionary<string, List<List<double>>> Table1;
-        
-        private static readonly Dictionary<string, List<List<double>>> Table2;
-        
-        private static readonly Dictionary<string, List<List<double>>> Table5;
-        
-        private static readonly Dictionary<string, List<List<double>>> Table8;
-
-        private static readonly Dictionary<string, List<List<double>>> Table45;
-
-        private static readonly Dictionary<string, List<List<double>>> Table60;
-        
+        #region Таблицы (заполняются в MI_313939_31_665_2023Calculations.cs)
         #endregion
 
         private static string _calcName;

@@ -23,7 +23,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// zero. For an average, K is near zero. For a piecewise function, it has no points. Any
         /// other type, or null, also returns true.
         /// </summary>
-        public static bool NeedProcessCalibrationForAnyType(CalibrationFunction func)
+        public static bool NeedProcessCalibrationForAnyType(this CalibrationFunction func)
         {
             var polyFunc = func as PolynomialCalibrationFunction;
             if (polyFunc != null)

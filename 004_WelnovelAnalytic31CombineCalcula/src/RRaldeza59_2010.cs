@@ -94,6 +94,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
         #endregion
 
         #region Локальные структуры Id
+        // These tables repeat those of RRaldeza59_2010.5.cs in an older layout (formula keys, four
+        // bounds per component, three characteristics per row); the calculation reads the layout of
+        // RRaldeza59_2010.5.cs (two bounds per range, four characteristics per row), so only that copy
+        // is built.
+#if RRALDEZA59_OLDER_TABLES
 
         /// <summary>
         /// Each component maps to four concentration bounds in molar percent.
@@ -158,6 +163,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                                                                                       {"CO2", new List<List<double>>{new List<double>{0.0003, 0.001, 0.002}, new List<double>{0.0002, 0.0005, 0.0009}}}
                                                                                                   };
 
+#endif
         #endregion
 
         /// <summary>
@@ -308,7 +314,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     var t = subSections.FirstOrDefault();
                     if (t != null)
                     {
-                        t.Messages.AddCellError(item.Value.Value);
+                        t.Messages.AddCellError(item.Value.Value?.ToString());
                     }
                 }
                 return reportSection;

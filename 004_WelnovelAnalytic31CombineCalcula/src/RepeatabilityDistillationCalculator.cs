@@ -164,11 +164,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     extDistPkg.Uid,
                     extDistPkg.PackageId,
                     extDistPkg.RibbonMolarMassesByTemp,
-                    calibration: false,
-                    normPercent: Conf.NormPercent,
-                    sumNormConc: 0,
-                    sumUnnormRelConc: sumAbsNormConc,
-                    chromatogramVolume: extDistPkg.ChromatogramVolume);
+                    false,
+                    Conf.NormPercent,
+                    0,
+                    sumAbsNormConc,
+                    extDistPkg.ChromatogramVolume);
 
                 var tempRes = new DistillationTempResult
                 {

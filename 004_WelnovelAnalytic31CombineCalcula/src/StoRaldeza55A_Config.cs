@@ -131,7 +131,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             switch (CalculationType)
             {
                 case CompositionCalculationType.ByComponentTemperatureFractions:
-                    var method = DistillationCalculationType.ByStructureGroup;
+                    var method = DistillationCalculationType.ByFractions;
                     CalculateMr = method;
                     CalculateK1 = method;
                     break;

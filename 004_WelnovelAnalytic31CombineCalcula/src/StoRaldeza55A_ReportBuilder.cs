@@ -170,15 +170,15 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     if (showAll || commonReportShowSections.Contains("DistillationReportSections_DegassedCondensateRepeatability"))
                     {
                         // Condensate rows may stay empty. The mass-sum check applies only when the
-                        // response factor is computed from summed mass fractions.
+                        // response factors are absolute (unnormalized concentrations).
                         Cells DcRows = new Cells();
-                        if (ReportConfig.DcResponseFactor == DcResponseFactor.CalculateSumMassFractions)
+                        if (ReportConfig.DcResponseFactor == DistillationResponseFactor.Absolute)
                         {
                             double massSumBy100 = result.DegassedCondensate.Repeatability.SumUnnormConcentrations;
                             string repeatabilityMessage = string.Format(
                                 Resources.Distillation_Repeatability_AverageMassSumCheckMessage,
                                 massSumBy100.ToString(ReportConfig.RoundFormat),
-                                ReportConfig.DcCalibrationUnits == CalibrationUnits.Mass ?
+                                ReportConfig.DcCalibrationUnits == DistillationCalibrationUnits.Mass ?
                                     Resources.CommonMass.ToLower() :
                                     Resources.Distillation_Repeatability_Molar,
                                 5);
@@ -631,7 +631,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             double wmass = 0;
             double molCount = 0;
             double mass = 0;
-            var fractions = result.UnstableGasCondensate.Fractions;
+            IEnumerable<AverageCompositionFraction> fractions = result.UnstableGasCondensate.Fractions;
             // With C+ grouping, fractions that fall into C+ are removed and replaced by the single
             // aggregate CPlus entry. This keeps totals from counting them twice.
             if (ReportConfig.UgcNeedCPlusGroup)

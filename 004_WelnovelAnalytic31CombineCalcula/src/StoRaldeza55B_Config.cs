@@ -10,7 +10,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
     /// <summary>
     /// Конфигурация расчета разгонки нестабильного газоконденсата
     /// </summary>
-    public class StoRaldeza55B_Config : DistillationConfigBase, IRepeatabilityDistillationConfig
+    public class StoRaldeza55B_Config : DistillationConfigBase, IRepeatabilityDistillationConfig, ICompositionCalculatorConfig
     {
         private const string StoRaldeza55BNormDetectorIdKey = "DistillationNormDetector";
         private const string StoRaldeza55BDcCalibrationCoefficientsKey = "DistillationResponseFactorDc";
@@ -61,10 +61,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // Results are grouped by calculation name.
             IsUseNameAsGroup = true;
 
-            NormDetectorId = GetValueOrDefault(CalculationSettings.Parameters, StoRaldeza55BNormDetectorIdKey, Resources.DistillationNormDetectorDefault);
+            NormDetectorId = DistillationDefaultParameters.GetValueOrDefault(CalculationSettings.Parameters, StoRaldeza55BNormDetectorIdKey, Resources.DistillationNormDetectorDefault);
 
-            ResponseFactor = GetValueOrDefault(CalculationSettings.Parameters, StoRaldeza55BDcCalibrationCoefficientsKey, DistillationResponseFactor.Relative);
-            CalibrationUnits = GetValueOrDefault(CalculationSettings.Parameters, StoRaldeza55BDcCalibrationCoefficientsDimensionKey, DistillationCalibrationUnits.Mass);
+            ResponseFactor = DistillationDefaultParameters.GetValueOrDefault(CalculationSettings.Parameters, StoRaldeza55BDcCalibrationCoefficientsKey, DistillationResponseFactor.Relative);
+            CalibrationUnits = DistillationDefaultParameters.GetValueOrDefault(CalculationSettings.Parameters, StoRaldeza55BDcCalibrationCoefficientsDimensionKey, DistillationCalibrationUnits.Mass);
 
             // The normalization channel is always checked for this method; it is not read from the
             // settings.
@@ -74,21 +74,21 @@ namespace Welnovel.Analytic31.Combine.Calculations
             CalculateGdGasFactor = false;
             GasFactor = 1;
             UgcVolume = 0;
-            ShowAbsoluteErrors = GetValueOrDefault(CalculationSettings.Parameters, StoRaldeza55BShowAbsoluteErrorsKey, true);
+            ShowAbsoluteErrors = DistillationDefaultParameters.GetValueOrDefault(CalculationSettings.Parameters, StoRaldeza55BShowAbsoluteErrorsKey, true);
 
-            CalculationType = GetValueOrDefault(CalculationSettings.Parameters, "DistillationCalculate", CompositionCalculationType.ByGroups);
+            CalculationType = DistillationDefaultParameters.GetValueOrDefault(CalculationSettings.Parameters, "DistillationCalculate", CompositionCalculationType.ByGroups);
             // The same stored value feeds both the base GroupIntoCPlus and the UGC-specific
             // property, so they always agree after construction.
-            GroupIntoCPlus = UgcGroupIntoCPlus = GetValueOrDefault(CalculationSettings.Parameters, "DistillationGroupIntoCPlusUgc", false);
+            GroupIntoCPlus = UgcGroupIntoCPlus = DistillationDefaultParameters.GetValueOrDefault(CalculationSettings.Parameters, "DistillationGroupIntoCPlusUgc", false);
             // Reads the starting carbon number for the C+ group, defaulting to 36 when the key is
             // absent.
-            GroupIntoCPlusStartFrom = UgcCPlusGroupStartingFrom = GetValueOrDefault(CalculationSettings.Parameters, "DistillationGroupIntoCPlusStartingFromUgc", 36);
+            GroupIntoCPlusStartFrom = UgcCPlusGroupStartingFrom = DistillationDefaultParameters.GetValueOrDefault(CalculationSettings.Parameters, "DistillationGroupIntoCPlusStartingFromUgc", 36);
             // Only the two composition modes are mapped; any other CalculationType value stops
             // construction with ArgumentOutOfRangeException.
             switch (CalculationType)
             {
                 case CompositionCalculationType.ByComponentTemperatureFractions:
-                    CalculateMr = CalculateK1 = DistillationCalculationType.ByComponents;
+                    CalculateMr = CalculateK1 = DistillationCalculationType.ByFractions;
                     break;
                 case CompositionCalculationType.ByGroups:
                     // In group mode K1 is computed by groups while Mr uses the paraffin-based

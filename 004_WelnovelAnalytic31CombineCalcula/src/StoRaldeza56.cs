@@ -13,6 +13,7 @@ using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Chromatogram.Quantitation.Process;
 using Welnovel.Reference.Helpers;
 using Welnovel.ReportHelper;
+using NumericExtension = Welnovel.Chromatogram.Model.Helpers.NumericExtension;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

@@ -1,5 +1,6 @@
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
+using Welnovel.Reference.Helpers;
 
 namespace Welnovel.Analytic31.Combine.Calculations
 {

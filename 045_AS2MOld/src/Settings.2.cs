@@ -7,7 +7,7 @@ namespace AS2MOld
 	/// Process-wide settings object; it is created once by the nested Singleton holder and its
 	/// members are updated in place on load rather than replaced.
 	/// </summary>
-	public sealed class Settings
+	public sealed partial class Settings
 	{
 		#region Singleton
 

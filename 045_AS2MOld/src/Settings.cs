@@ -17,7 +17,7 @@ namespace AS2MOld
     /// <summary>
     /// Параметры плагина поддержки прибора "ДАЖ-2М".
     /// </summary>
-    public class Settings : NotifyPropertyChanged, ISequence
+    public partial class Settings : NotifyPropertyChanged, ISequence
     {
         /// <summary>
         /// The "B" format gives a braced GUID string, the same form as DefaultModeId and the ids

@@ -43,12 +43,11 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux.UI
         }
 
         /// <summary>
-        /// Always reports Button, so this tab is presented through a button rather than as an
-        /// inline tab.
+        /// The configuration tab is shown always, as the other samplers' configuration tabs are.
         /// </summary>
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.Button; }
+            get { return VisibilityType.Always; }
         }
 
         /// <summary>

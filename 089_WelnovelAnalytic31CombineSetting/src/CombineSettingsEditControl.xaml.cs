@@ -190,7 +190,7 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
             // under the raw ProjectId.
             var sourceName = Path.GetFileNameWithoutExtension(Utils.UnPrefix(Source.ProjectId));
             CombineHelper.SaveSettings(Settings, sourceName, SettingsName);
-            MessageBox.Show(Resources.SettingsSaved, "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            MessageBox.Show(Properties.Resources.SettingsSaved, "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
 
         private void SettingsDeleteClick(object sender, RoutedEventArgs e)
@@ -203,7 +203,7 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
                 SizeToContent = SizeToContent.WidthAndHeight,
                 WindowStyle = WindowStyle.ToolWindow,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
-                Title = Resources.DeleteSettings
+                Title = Properties.Resources.DeleteSettings
             };
             var items = files.Select(Path.GetFileNameWithoutExtension);
             var listBox = new ListBox { SelectionMode = SelectionMode.Multiple, MinWidth = 180 };
@@ -215,7 +215,7 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
                 var listBoxItem = new ListBoxItem { Content = item, IsEnabled = item != SettingsName };
                 listBox.Items.Add(listBoxItem);
             }
-            var button = new Button { Content = Resources.DeleteSelected, Margin = new Thickness(0, 4, 0, 0) };
+            var button = new Button { Content = Properties.Resources.DeleteSelected, Margin = new Thickness(0, 4, 0, 0) };
             button.Click += (o, args) =>
             {
                 // Deletes the chosen files with no further prompt. The stored-settings list

@@ -863,11 +863,11 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
                         SelectedParameter.Value = header;
                        if (header == CombineProperties.Resources.CommonReportStandard)
                         {
-                            SelectedCalculation.ResetCalculationSettings();
+                            CombineExtension.ResetCalculationSettings(SelectedCalculation);
                         }
                         else
                         {
-                            SelectedCalculation.SelectReportStyle(header);
+                            CombineExtension.SelectReportStyle(SelectedCalculation, header);
                         }
                     });
                 menu.Items.Add(selectItem);
@@ -1213,17 +1213,18 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
                         var workbook = excelPackage.Workbook;
                         var worksheet = workbook.Worksheets["1"] ?? workbook.Worksheets.Add("1");
 
-                        // The template layout is fixed: header keys in rows 1 to 3, a "[peaks]"
-                        // marker in row 4, column names in row 5 with one example peak in row 6,
-                        // and a "[channels]" block from row 7. The import reading this file relies
-                        // on these positions.
-                        worksheet.Cells[1, 1].Value = "sample";
-                        worksheet.Cells[2, 1].Value = "volume";
-                        worksheet.Cells[3, 1].Value = "mainComponent";
-                        worksheet.Cells[4, 1].Value = "[peaks]";
-                        worksheet.Cells[7, 1].Value = "[channels]";
-                        worksheet.Cells[8, 1].Value = dtFid1;
-                        worksheet.Cells[9, 1].Value = 25;
+                        // The template layout is fixed: header keys in rows 3 to 5 (their values in
+                        // column B), a "*peaks" marker in row 6, column names in row 7 with one
+                        // example peak in row 8, and a "*channels" block from row 9. The import
+                        // (CombineBase.CreateDataFromXlsx: B3 sample, B4 volume, B5 main component)
+                        // relies on these positions.
+                        worksheet.Cells[3, 1].Value = "sample";
+                        worksheet.Cells[4, 1].Value = "volume";
+                        worksheet.Cells[5, 1].Value = "mainComponent";
+                        worksheet.Cells[6, 1].Value = "*peaks";
+                        worksheet.Cells[9, 1].Value = "*channels";
+                        worksheet.Cells[10, 1].Value = dtFid1;
+                        worksheet.Cells[11, 1].Value = 25;
 
                         var headers = new[]
                             {"number", "name", "group", "timeStd", "time", "area", "height", "conc", "uncert", "concStd", "uncertStd", "identification", "detector"};
@@ -1232,18 +1233,18 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
                             if (headers[i] == "number")
                             {
                                 // Only number, identification and detector get example values. The
-                                // other columns in row 6 are left blank.
-                                worksheet.Cells[6, i + 1].Value = 1;
+                                // other columns in row 8 are left blank.
+                                worksheet.Cells[8, i + 1].Value = 1;
                             }
                             if (headers[i] == "identification")
                             {
-                                worksheet.Cells[6, i + 1].Value = "usual";
+                                worksheet.Cells[8, i + 1].Value = "usual";
                             }
                             if (headers[i] == "detector")
                             {
-                                worksheet.Cells[6, i + 1].Value = dtFid1;
+                                worksheet.Cells[8, i + 1].Value = dtFid1;
                             }
-                            worksheet.Cells[5, i + 1].Value = headers[i];
+                            worksheet.Cells[7, i + 1].Value = headers[i];
                         }
 
                         excelPackage.Save();

@@ -39,5 +39,6 @@ Nitrogen,
 		R10D,
 		Irg10,
 		Irgd,
+		Flow,
 	}
 }

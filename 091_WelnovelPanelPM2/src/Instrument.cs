@@ -180,39 +180,39 @@ namespace Welnovel.Panel.PM2
 			// fields.
 			List<IPacket<byte>> packets = new List<IPacket<byte>>
 			                              {
-				                              _amplifierRecognitionPacket = new AmplifierRecognitionPacket(),
-				                              _statePacket = new StatePacket(),
-				                              _configPacket = new ConfigPacket(),
-				                              _heatersPacket = new HeatersPacket(),
-				                              _methodPacket = new MethodPacket(),
-				                              _errorPacket = new ErrorPacket(),
-				                              _detectorsPacket = new DetectorsPacket(),
-				                              _additionalDetectorsPacket = new AdditionalDetectorsPacket(),
-				                              _blockingPacket = new BlockingPacket(),
-				                              _ignitionPacket = new IgnitionPacket(),
-				                              _msdPacket = new MsdPacket(),
-				                              _chromatographCommandPacket = new ChromatographCommandPacket(),
-				                              _afterBlowingPacket = new AfterBlowingPacket(),
-				                              _coolingPacket = new CoolingPacket(),
-				                              _peripheryConfigPacket = new PeripheryConfigPacket(),
-				                              _valvePacket = new ValvePacket(),
-				                              _streamValvePacket = new StreamValvePacket(),
-				                              _streamValvePacketEx = new StreamValvePacketEx(),
-				                              _streamTapsMethodPacketEx = new StreamTapsMethodPacketEx(),
-				                              _powerLimitingPacket = new PowerLimitingPacket(),
-				                              _sectorsQueryPacket = new SectorsQueryPacket(),
-				                              _transmitterSectorQueryPacket = new TransmitterSectorQueryPacket(),
-				                              _protectionPacket = new ProtectionPacket(),
-				                              _confirmationPacket = new ConfirmationPacket(),
-				                              _alarmClockPacket = new AlarmClockPacket(),
-				                              _versionsPacket = new VersionsPacket1(),
-				                              _irgdCorrectionPacket = new IrgdCorrectionPacket(),
-				                              _instrumentLastConfigPacket = new InstrumentConfigPacket(),
-				                              _instrumentCurrentConfigPacket = new InstrumentCurrentConfigPacket(),
-				                              _voltageDiagnosticsPacket = new VoltageDiagnosticsPacket(),
-				                              _streamTapsMethodPacket = new StreamTapsMethodPacket(),
-				                              _streamTapsStatePacket = new StreamTapsStatePacket(),
-				                              _identifyPacket = new IdentifyPacket()
+				                              (_amplifierRecognitionPacket = new AmplifierRecognitionPacket()),
+				                              (_statePacket = new StatePacket()),
+				                              (_configPacket = new ConfigPacket()),
+				                              (_heatersPacket = new HeatersPacket()),
+				                              (_methodPacket = new MethodPacket()),
+				                              (_errorPacket = new ErrorPacket()),
+				                              (_detectorsPacket = new DetectorsPacket()),
+				                              (_additionalDetectorsPacket = new AdditionalDetectorsPacket()),
+				                              (_blockingPacket = new BlockingPacket()),
+				                              (_ignitionPacket = new IgnitionPacket()),
+				                              (_msdPacket = new MsdPacket()),
+				                              (_chromatographCommandPacket = new ChromatographCommandPacket()),
+				                              (_afterBlowingPacket = new AfterBlowingPacket()),
+				                              (_coolingPacket = new CoolingPacket()),
+				                              (_peripheryConfigPacket = new PeripheryConfigPacket()),
+				                              (_valvePacket = new ValvePacket()),
+				                              (_streamValvePacket = new StreamValvePacket()),
+				                              (_streamValvePacketEx = new StreamValvePacketEx()),
+				                              (_streamTapsMethodPacketEx = new StreamTapsMethodPacketEx()),
+				                              (_powerLimitingPacket = new PowerLimitingPacket()),
+				                              (_sectorsQueryPacket = new SectorsQueryPacket()),
+				                              (_transmitterSectorQueryPacket = new TransmitterSectorQueryPacket()),
+				                              (_protectionPacket = new ProtectionPacket()),
+				                              (_confirmationPacket = new ConfirmationPacket()),
+				                              (_alarmClockPacket = new AlarmClockPacket()),
+				                              (_versionsPacket = new VersionsPacket1()),
+				                              (_irgdCorrectionPacket = new IrgdCorrectionPacket()),
+				                              (_instrumentLastConfigPacket = new InstrumentConfigPacket()),
+				                              (_instrumentCurrentConfigPacket = new InstrumentCurrentConfigPacket()),
+				                              (_voltageDiagnosticsPacket = new VoltageDiagnosticsPacket()),
+				                              (_streamTapsMethodPacket = new StreamTapsMethodPacket()),
+				                              (_streamTapsStatePacket = new StreamTapsStatePacket()),
+				                              (_identifyPacket = new IdentifyPacket())
 			                              };
 			List<AmpSpecialInformationPacket> ampSpecialInformationPackets = new List<AmpSpecialInformationPacket>();
 			// One special-information packet is made for each amplifier detector type and each of
@@ -2692,7 +2692,7 @@ namespace Welnovel.Panel.PM2
 			if(autosamplerPlugin == null)
 				return;
 			// Passive periphery has no device. A param is made from the plugin name as its key.
-			Param param = new Param(autosamplerPlugin.Name, 1, null, null, this);
+			Param param = new Param(autosamplerPlugin.Name, 1, null, (ParamInfo)null, this);
 			PeripheryProcessor[param] = autosamplerPlugin;
 			_currentAutosampler = autosamplerPlugin;
 			RaisePeripheryConnected(autosamplerPlugin, pluginId);
@@ -2789,7 +2789,7 @@ namespace Welnovel.Panel.PM2
 						EventsLogger.Debug(this, "Cannot transfer method, param not found.");
 						return false;
 					}
-					byte[][] splittedData = method.SplitPeripheryMethod(64).ToArray();
+					byte[][] splittedData = MethodSplitter.SplitPeripheryMethod(method, 64).ToArray();
 					As autosampler = _autosamplers.FirstOrDefault(a => a.FlatParams.Contains(param));
 					if (autosampler == null)
 						return false;

@@ -87,6 +87,7 @@ namespace Welnovel.Panel.PM2
 		public bool IsK7000
 		{
 			get { return this._isK7000; }
+			set { this.SetProperty(ref this._isK7000, value, IsK7000PropertyName); }
 		}
 
 		public ushort InjectionsCount

@@ -56,6 +56,16 @@ namespace Welnovel.PeripheryPlugin.Common
         /// <summary>
         /// Продувка шприца.
         /// </summary>
-        Blowdown = 0x200
+        Blowdown = 0x200,
+
+        /// <summary>
+        /// Внутренние настройки метода (общие параметры AS3DU2ThermoAux).
+        /// </summary>
+        InnerSettings = 0x400,
+
+        /// <summary>
+        /// Подготовительная проверка (термообработка иглы AS3DU2ThermoAux).
+        /// </summary>
+        Validation = 0x800
     }
 }

@@ -84,6 +84,9 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                 case PeakWeight.DD:
                     result = point.Concentration.Delta * point.Concentration.Delta;
                     break;
+                case PeakWeight.SqrtConc:
+                    result = Math.Sqrt(point.Concentration.Value);
+                    break;
             }
             // A zero weight would divide by zero in the sums, so it falls back to 1. Unknown
             // weight values produce NaN, which is not zero, and so pass through as NaN.

@@ -1,3 +1,4 @@
+global using ActionId = Welnovel.Analytic31.Combine.Base.ActionId;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -134,6 +135,7 @@ namespace CombineStream
     }
   }
 
+#if COMBINESTREAM_OWN_ACTIONID
   /// <summary>
   /// None is 0 and the rest count up from it. Inserting or reordering members shifts the numbers of
   /// every later member.
@@ -157,6 +159,7 @@ namespace CombineStream
     ReportStyle,
     ReportFileName
   }
+#endif
 
   /// <summary>
   /// Name and Action identify a parameter, and Run matches on both.

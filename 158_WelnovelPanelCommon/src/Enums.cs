@@ -96,7 +96,10 @@ namespace Welnovel.Panel.Common
         Plugin = 1L << 57,
         Observe = 1L << 58,
         Hide = 1L << 59,
-        Normal_Color_Dynamic = 1L << 60
+        Normal_Color_Dynamic = 1L << 60,
+
+        // Process values the sampler keeps (273 AS3DU2ThermoAux: thermostat and syringe temperatures).
+        Process = 1L << 61
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 using System.Configuration;
 using LiquidAutosampler.Helpers;
 using LiquidAutosampler.Properties;
+using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers;
 
 
 namespace LiquidAutosampler

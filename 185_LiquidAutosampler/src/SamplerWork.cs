@@ -8,6 +8,7 @@ using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.L
 using LiquidAutosampler.Helpers;
 using LiquidAutosampler.Properties;
 using System;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;

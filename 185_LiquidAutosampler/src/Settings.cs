@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 using System;
 using System.Xml.Serialization;
 

@@ -16,6 +16,10 @@ namespace Welnovel.Chromatogram.Model
         CalibrationControl,
         Average,
         /// <summary>
+        /// Цель не указана (пик результата Combine, не привязанный к одному запуску)
+        /// </summary>
+        Unknown,
+        /// <summary>
         /// Любая цель (отрицательное значение: GetChromatograms возвращает все хроматограммы)
         /// </summary>
         All = -1,

@@ -9,6 +9,20 @@ namespace Welnovel.Chromatogram.Model
         Usual,
         Reper,
         Undetected,
-        Confirmative
+        Confirmative,
+        // Appended for the Combine standards (004 Gost31371, Gost54484, Gost57975, StoRaldeza56), in this project's order.
+        Target,
+        Unverified,
+        EstimatedTime,
+        Fake,
+        UnidentifiedQualifying,
+        Unidentified,
+        Methane,
+        Unnormed,
+        Isothermal,
+        Auto,
+        BadTail,
+        ByConcentration,
+        InternalStandard
     }
 }

@@ -34,6 +34,10 @@ namespace Welnovel.Chromatogram.Model
         /// <summary>
         /// 1/Погрешность^2
         /// </summary>
-        DD
+        DD,
+        /// <summary>
+        /// 1/Корень концентрации
+        /// </summary>
+        SqrtConc
     }
 }

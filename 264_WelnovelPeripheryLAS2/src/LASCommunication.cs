@@ -133,7 +133,7 @@ namespace Welnovel.Periphery.LAS2
                 // uninitialized.
                 while (!_manager.CommandProcessor.Processing.IsDeviceInitialized())
                 {
-                    _device.CommandToManager(CommandId.GetDeviceModel);
+                    _device.CommandToManager(CommandId.Init);
                     var timerGetConfig = Stopwatch.StartNew();
                     while (timerGetConfig.ElapsedMilliseconds < 5000 && !_manager.CommandProcessor.Processing.IsDeviceInitialized())
                     {
@@ -158,7 +158,7 @@ namespace Welnovel.Periphery.LAS2
             // Nothing is configured on a device that is not the expected model.
             if (!_device.IsCorrectDevice)
                 return;
-            _device.CommandToManager(CommandId.Disinfect);
+            _device.CommandToManager(CommandId.Reset);
             SetDeviceConfig();
             _device.CreateParams(_communication);
         }
@@ -175,7 +175,7 @@ namespace Welnovel.Periphery.LAS2
         /// </summary>
         private void SetDeviceConfig()
         {
-            _device.CommandToManager(CommandId.SetDeviceConfiguration);
+            _device.CommandToManager(CommandId.UpdateConfig);
         }
         #endregion
 
@@ -348,7 +348,7 @@ namespace Welnovel.Periphery.LAS2
                 // In service mode no method is run.
                 if (!_device.WorkMode)
                 {
-                    return new PeripheralStageExecutionResult { Message = Properties.Resources.AutoSampler_ServiceMode, Result = PeripheralExecutionResult.AutosoplerError };
+                    return new PeripheralStageExecutionResult { Message = Properties.Resources.AutoSampler_ServiceMode, Result = PeripheralExecutionResult.EquipmentFailure };
                 }
                 // A paused run holds here until it is resumed, or ends as interrupted if it is
                 // stopped.
@@ -381,7 +381,7 @@ namespace Welnovel.Periphery.LAS2
                         if (!string.IsNullOrEmpty(error))
                         {
                             var msg = Properties.Resources.ResourceManager.GetString(error);
-                            MessageHelper.ShowMessage(msg);
+                            MessageHelper.ShowMessage(msg, null);
                             return Result(AnalysisStatus.NoAnalysis, msg);
                         }
                         return ProgModeExecute();
@@ -437,36 +437,36 @@ namespace Welnovel.Periphery.LAS2
 
         private PeripheralStageExecutionResult Result(AnalysisStatus status, string description = null, string[] descriptionParams = null)
         {
-            var result = new PeripheralStageExecutionResult { Message = "", Result = PeripheralExecutionResult.AnalysisStatusDone };
+            var result = new PeripheralStageExecutionResult { Message = "", Result = PeripheralExecutionResult.Success };
 
             if (status == AnalysisStatus.Finished)
             {
-                result.Result = PeripheralExecutionResult.AnalysisStatusDone;
+                result.Result = PeripheralExecutionResult.Success;
                 result.Message = Properties.Resources.Result_Done;
             }
             else if (status == AnalysisStatus.Interrupted)
             {
-                result.Result = PeripheralExecutionResult.AutosoplerError;
+                result.Result = PeripheralExecutionResult.EquipmentFailure;
                 result.Message = Properties.Resources.Result_StopedByUser;
             }
             else if (status == AnalysisStatus.Error)
             {
-                result.Result = PeripheralExecutionResult.Unknown;
+                result.Result = PeripheralExecutionResult.EquipmentFailure;
                 result.Message = Properties.Resources.Result_TechnicalMalfunction;
             }
             else if (status == AnalysisStatus.Missing)
             {
-                result.Result = PeripheralExecutionResult.AnalysisStatusSkipd;
+                result.Result = PeripheralExecutionResult.AnalysisMissing;
                 result.Message = Properties.Resources.Result_AnalysisSkipped;
             }
             else if (status == AnalysisStatus.NoAnalysis)
             {
-                result.Result = PeripheralExecutionResult.AnalysisStatusNohplc;
+                result.Result = PeripheralExecutionResult.NoAnalysis;
                 result.Message = Properties.Resources.Result_NoAnalysis;
             }
             else if (status == AnalysisStatus.NotExecuted)
             {
-                result.Result = PeripheralExecutionResult.AnalysisStatusSkipd;
+                result.Result = PeripheralExecutionResult.AnalysisMissing;
                 result.Message = Properties.Resources.Result_MethodExecutingError;
             }
             if (!string.IsNullOrEmpty(description))
@@ -526,7 +526,7 @@ namespace Welnovel.Periphery.LAS2
                 else
                 {
                     EventsLogger.Info(this, "Отправляем команду на выполнение метода");
-                    _device.CommandToManager(CommandId.IsReady);//Запуск выполнения метода
+                    _device.CommandToManager(CommandId.RunMethod);//Запуск выполнения метода
 
                     EventsLogger.Info(this, "Ждем старта дозатора");
                     if (!WaitForAutosamplerStart())//Ждем когда дозатор перейдет в статус 1
@@ -537,7 +537,7 @@ namespace Welnovel.Periphery.LAS2
                         PeripheralStageExecutionResult errorStatus = null;
                         EventsLogger.Info(this, "Ждем готовности дозатора");
                         if (
-                            !WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.StageReady || IsAnyError(),
+                            !WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.Ready || IsAnyError(),
                                              100, () => !_work))
                             return Result(AnalysisStatus.Interrupted);
                         errorStatus = CheckExecutionError(vialNumber);
@@ -545,11 +545,11 @@ namespace Welnovel.Periphery.LAS2
                             return errorStatus;
 
                         EventsLogger.Info(this, "Отправляем команду ввода");
-                        _device.CommandToManager(CommandId.Inject);
+                        _device.CommandToManager(CommandId.Start);
 
                         EventsLogger.Info(this, "Ждем ввода пробы");
                         if (
-                            !WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.MethodInInjectionStage || IsAnyError(),
+                            !WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.Injected || IsAnyError(),
                                              100, () => !_work))
                             return Result(AnalysisStatus.Interrupted);
                         errorStatus = CheckExecutionError(vialNumber);
@@ -586,7 +586,7 @@ namespace Welnovel.Periphery.LAS2
             try
             {
                 EventsLogger.Info(this, "Старт выполнения программируемого метода");
-                _device.CommandToManager(CommandId.StartProgMode);//запуск выполнения программируемого метода
+                _device.CommandToManager(CommandId.RunProgMethod);//запуск выполнения программируемого метода
                 EventsLogger.Info(this, "Ждем старта дозатора");
                 if (!WaitForAutosamplerStart())//Ждем когда дозатор перейдет в статус 1
                     return Result(AnalysisStatus.Interrupted);
@@ -595,22 +595,22 @@ namespace Welnovel.Periphery.LAS2
 
                 // The result of this wait is not checked. A stop falls through to the stage checks
                 // below.
-                WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.StageReady || _model.Status.DeviceState == 0 || IsAnyError(), 100,
+                WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.Ready || _model.Status.DeviceState == 0 || IsAnyError(), 100,
                                 () => !_work);
                 result = CheckExecutionError();
                 if (result != null)
                     return result;
                 // Stage ready means the program wants an injection. A state of 0 means the program
                 // ended without one.
-                if (_model.Status.DeviceStage == (byte)MethodStage.StageReady)
+                if (_model.Status.DeviceStage == (byte)MethodStage.Ready)
                 {
                     EventsLogger.Info(this, "Режим с анализом");
 
                     EventsLogger.Info(this, "Отправляем команду ввода");
-                    _device.CommandToManager(CommandId.Inject);//команда отправить пробу
+                    _device.CommandToManager(CommandId.Start);//команда отправить пробу
 
                     EventsLogger.Info(this, "Ждем ввода пробы");
-                    if (!WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.MethodInInjectionStage || IsAnyError(), 100,
+                    if (!WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.Injected || IsAnyError(), 100,
                                          () => !_work)) return Result(AnalysisStatus.Interrupted);
                     result = CheckExecutionError();
                     if (result != null)
@@ -655,14 +655,14 @@ namespace Welnovel.Periphery.LAS2
                         return Result(AnalysisStatus.Interrupted);
                     }
                     EventsLogger.Info(this, "Отправляем команду на выполнение промывок");
-                    _device.CommandToManager(CommandId.StartWashing);
+                    _device.CommandToManager(CommandId.Washing);
 
                     EventsLogger.Info(this, "Ждем старта дозатора");
                     if (!WaitForAutosamplerStart())
                         return Result(AnalysisStatus.Interrupted);
 
                     EventsLogger.Info(this, "Ждем готовности дозатора");
-                    if (!WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.StandByStage || IsAnyError(), 100,
+                    if (!WaitHelper.Wait(() => _model.Status.DeviceStage == (byte)MethodStage.Waiting || IsAnyError(), 100,
                                          () => !_work))
                         return Result(AnalysisStatus.Interrupted);
                     PeripheralStageExecutionResult result = CheckExecutionError();
@@ -675,7 +675,7 @@ namespace Welnovel.Periphery.LAS2
                     }
                     return Result(AnalysisStatus.Finished);
                 }
-                return CheckExecutionError() ?? new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.AutosoplerError };
+                return CheckExecutionError() ?? new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.EquipmentFailure };
             }
             finally
             {
@@ -688,7 +688,7 @@ namespace Welnovel.Periphery.LAS2
             double time = Helpers.MethodHelper.CalculateWashingTime(_model);
             WaitHelper.Wait(() =>
             {
-                if (_device.GetStage(startChannel) != ChannelStage.CHANNEL_STAGE_ANALYSIS) return true;
+                if (_device.GetStage(startChannel) != ChannelStage.Analysis) return true;
                 var analysistime = _device.GetAnalysisTime(startChannel);
                 var stagetime = _device.GetStageTime(startChannel);
                 // Example: analysis 600 s, stage time 500 s, washing 120 s gives 100 < 120, so

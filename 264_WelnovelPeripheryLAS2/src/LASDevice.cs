@@ -14,6 +14,8 @@ using Welnovel.PeripheryPlugin.Common;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData;
+using MethodHelper = Welnovel.Periphery.LAS2.Helpers.MethodHelper;
+using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 using DataManager = Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.DataManager;
 
 namespace Welnovel.Periphery.LAS2
@@ -85,9 +87,9 @@ namespace Welnovel.Periphery.LAS2
                 // Only InitSet may be sent while the connected device is not reported as this
                 // sampler type, so initialization can still reach the device before the check is
                 // able to pass.
-                if (!IsCorrectDevice && id != CommandId.InitSet)
+                if (!IsCorrectDevice && id != CommandId.Init)
                 {
-                    MessageHelper.PopupMessage(Properties.Resources.Check_IncorrectDevice);
+                    MessageHelper.PopupMessage(Properties.Resources.Check_IncorrectDevice, null);
                     return;
                 }
                 LogInfo2File("LAS::CommandToManager::id => {0}", id);
@@ -101,7 +103,7 @@ namespace Welnovel.Periphery.LAS2
 
         internal void CreateParams(IPeripheralCommunication communication)
         {
-            var ver = CreateParam(Properties.Resources.PluginName, "Version", "Version", ParamCategory.Info | ParamCategory.ReadOnly, 1);
+            var ver = CreateParam(Properties.Resources.PluginName, "Version", "Version", ParamCategory.Info | ParamCategory.Read, 1);
             ver.Measured = _dataManager.CommandProcessor.Processing.VersionStr();
         }
 
@@ -275,17 +277,17 @@ namespace Welnovel.Periphery.LAS2
                     AddMode();
                     break;
 
-                case UICommand.RemoveMode:
+                case UICommand.DeleteMode:
                     dynamic removeModePar = message.Data;
                     RemoveMode(removeModePar);
                     break;
 
-                case UICommand.StartMode:
+                case UICommand.StartProgMode:
                     dynamic startModePar = message.Data;
                     StartMode(startModePar);
                     break;
 
-                case UICommand.StopMode:
+                case UICommand.StopProgMode:
                     StopMode();
                     break;
 
@@ -309,7 +311,7 @@ namespace Welnovel.Periphery.LAS2
 
                     #region CalibrationService
 
-                case UICommand.DeviceCalibration:
+                case UICommand.SamplerCommand:
                     var param = new CalibrationUiData
                     {
                         Id = message.Data.Id,
@@ -318,8 +320,8 @@ namespace Welnovel.Periphery.LAS2
                     SendCommand(param);
                     break;
 
-                case UICommand.DeviceInitialization:
-                    DataToUI(new LASUIData {Id = UICommand.DeviceInitialization, Data = LasModel.Initialization});
+                case UICommand.Init:
+                    DataToUI(new LASUIData {Id = UICommand.Init, Data = LasModel.Initialization});
                     break;
 
                     #endregion
@@ -330,16 +332,16 @@ namespace Welnovel.Periphery.LAS2
                     AddProgMode();
                     break;
 
-                case UICommand.RemoveProgMode:
+                case UICommand.DeleteProgMode:
                     dynamic removeProgModePar = message.Data;
                     RemoveProgMode(removeProgModePar);
                     break;
 
-                case UICommand.AsCommands:
-                    DataToUI(new LASUIData {Id = UICommand.AsCommands, Data = AsCommands});
+                case UICommand.ModeCommands:
+                    DataToUI(new LASUIData {Id = UICommand.ModeCommands, Data = AsCommands});
                     break;
 
-                case UICommand.ProgModeCommandHandler:
+                case UICommand.SetCommand:
                     var newData = new LasProgModeUiData
                     {
                         CommandId = message.Data.CommandId,
@@ -548,7 +550,7 @@ namespace Welnovel.Periphery.LAS2
             var program = ProgModes.FirstOrDefault(m => m.MethodId == data.MethodId);
             if (program == null) return;
 
-            if (data.Operation == LasProgModeCommand.AddingCommand)
+            if (data.Operation == LasProgModeCommand.Add)
             {
                 var newCommand = CreateModeCommand(data.CommandId, data.CommandName) as AsModeCommand;
                 if (newCommand == null) return;
@@ -569,7 +571,7 @@ namespace Welnovel.Periphery.LAS2
                 }
                 else program.Commands.Insert(indexCommand, newCommand);
             }
-            else if (data.Operation == LasProgModeCommand.DeletingCommand)
+            else if (data.Operation == LasProgModeCommand.Remove)
             {
                 // Deletion searches nested cycles as well, so commands inside a loop can be
                 // removed.
@@ -577,17 +579,17 @@ namespace Welnovel.Periphery.LAS2
                 if (newSetOfCommands != null)
                     newSetOfCommands.Remove(newSetOfCommands.FirstOrDefault(c => c.Id == data.Position.NewId));
             }
-            else if (data.Operation == LasProgModeCommand.AddingLoop)
+            else if (data.Operation == LasProgModeCommand.Insert)
             {
                 var setOfCommands = FindCommands(program.Commands, data.Position.NewId);
                 var cycleCommand = setOfCommands?.FirstOrDefault(c => c.Id == data.Position.NewId);
                 // A command is added into a loop only when the target is a CycleN command; any
                 // other target is ignored.
-                if (cycleCommand?.CommandId != AsModeCommandId.CycleN) return;
+                if (cycleCommand?.CommandId != AsModeCommandId.RepeatCommand) return;
                 var newCommand = CreateModeCommand(data.CommandId, data.CommandName) as AsModeCommand;
                 cycleCommand.ModeElements.Add(newCommand);
             }
-            else if (data.Operation == LasProgModeCommand.ProgramCommandsUpDown)
+            else if (data.Operation == LasProgModeCommand.Positioning)
             {
                 var setOfCommands = FindCommands(program.Commands, data.Position.OldId);
                 int burIndexOldId =
@@ -660,12 +662,12 @@ namespace Welnovel.Periphery.LAS2
         private void RunTest()
         {
             // Diagnostic parameters are cleared before the service test starts.
-            CommandToManager(CommandId.ClearDiagnosticParameters);
+            CommandToManager(CommandId.ResetCounters);
             var serviceData = LasModel.Service;
             if (serviceData == null) return;
             // The byte order is service mode, motor test, valve test, light test.
             byte[] array = {serviceData.ServiceMode, serviceData.MotorTest, serviceData.ValveTest, serviceData.LightTest};
-            CommandToManager(CommandId.ServiceModeStart, array);
+            CommandToManager(CommandId.RunTest, array);
         }
 
 
@@ -674,24 +676,24 @@ namespace Welnovel.Periphery.LAS2
         {
             switch (data.Id)
             {
-                case CommandId.SetTapRightPosition:
-                case CommandId.SetTapLeftPosition:
+                case CommandId.TapAPosition:
+                case CommandId.TapBPosition:
                 {
                     SetTapPosition(data.Id);
                     break;
                 }
-                case CommandId.RouterModeStandard:
-                case CommandId.RouterModeProg:
+                case CommandId.ServiceMode:
+                case CommandId.WorkMode:
                 {
                     ModeChange(data.Id);
                     break;
                 }
-                case CommandId.CalibrationCommand:
+                case CommandId.Calibration:
                 {
                     CalibrationHandler(data.Name);
                     break;
                 }
-                case CommandId.ServiceModeStart:
+                case CommandId.RunTest:
                 {
                     RunTest();
                     break;
@@ -706,17 +708,17 @@ namespace Welnovel.Periphery.LAS2
 
         private void ModeChange(CommandId commandId)
         {
-            if (commandId == CommandId.RouterModeStandard)
+            if (commandId == CommandId.ServiceMode)
             {
                 // The standard router mode sets WorkMode to false and the programmable mode sets
                 // it to true before the command is sent.
                 WorkMode = false;
-                CommandToManager(CommandId.RouterModeStandard);
+                CommandToManager(CommandId.ServiceMode);
             }
-            else if (commandId == CommandId.RouterModeProg)
+            else if (commandId == CommandId.WorkMode)
             {
                 WorkMode = true;
-                CommandToManager(CommandId.RouterModeProg);
+                CommandToManager(CommandId.WorkMode);
             }
         }
 
@@ -780,7 +782,7 @@ namespace Welnovel.Periphery.LAS2
             var calibration = LasModel.Calibration;
             // The byte order is stage, direction, step number.
             byte[] array = {calibration.CalibrationStage, calibration.MotionDirection, calibration.StepNumber};
-            CommandToManager(CommandId.CalibrationCommand, array);
+            CommandToManager(CommandId.Calibration, array);
         }
 
 
@@ -793,11 +795,11 @@ namespace Welnovel.Periphery.LAS2
         {
             if (obj is LASDiagnosticsResult)
             {
-                DataToUI(new LASUIData {Id = UICommand.DeviceDiagnosticResults, Data = LasModel.DiagnosticResults});
+                DataToUI(new LASUIData {Id = UICommand.Diagnostics, Data = LasModel.DiagnosticResults});
             }
             else if (obj is LASService)
             {
-                DataToUI(new LASUIData {Id = UICommand.DeviceServiceSendConfig, Data = LasModel.Service});
+                DataToUI(new LASUIData {Id = UICommand.Service, Data = LasModel.Service});
             }
         }
 
@@ -829,7 +831,7 @@ namespace Welnovel.Periphery.LAS2
             if (e.PropertyName == "DeviceStage" || e.PropertyName == "DeviceError")
             {
                 var status = sender as LASStatus;
-                if (status != null) DataToUI(new LASUIData { Id = UICommand.DeviceStatus, Data = status });
+                if (status != null) DataToUI(new LASUIData { Id = UICommand.Status, Data = status });
             }
         }
 
@@ -889,20 +891,20 @@ namespace Welnovel.Periphery.LAS2
 
         private IEnumerable<Param> GetParams()
         {
-            return _instrument.GetParamsByCategory(ParamCategory.Dosing | ParamCategory.Privilege)
+            return _instrument.GetParamsByCategory(ParamCategory.Mode | ParamCategory.Config)
                 .Select(param =>
                 {
                     var box = new Param(param.Id.DeviceId, 1, param.Id.ParamId, param, null);
                     object value = null;
                     // Privilege parameters are read from the configuration, and dosing parameters
                     // from the current mode, by property name equal to the parameter id.
-                    if (box.Info.Category == ParamCategory.Privilege)
+                    if (box.Info.Category == ParamCategory.Config)
                     {
                         value = _lasModel.Configuration.GetType()
                             .GetProperty(box.Id.ParamId)
                             ?.GetValue(_lasModel.Configuration, null);
                     }
-                    else if (box.Info.Category == ParamCategory.Dosing)
+                    else if (box.Info.Category == ParamCategory.Mode)
                     {
                         value = LasModel.Mode.GetType().GetProperty(box.Id.ParamId)?.GetValue(LasModel.Mode, null);
                     }

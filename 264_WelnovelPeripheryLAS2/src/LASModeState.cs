@@ -1,4 +1,5 @@
 using Welnovel.Panel.Periphery.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
 
 namespace Welnovel.Periphery.LAS2
 {

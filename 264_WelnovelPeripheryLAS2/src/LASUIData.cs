@@ -9,6 +9,6 @@ namespace Welnovel.Periphery.LAS2
 	public class LASUIData
 	{
 		public UICommand Id { get; set; }
-		public object Data { get; set; }
+		public dynamic Data { get; set; }
 	}
 }

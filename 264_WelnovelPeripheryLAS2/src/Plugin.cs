@@ -32,7 +32,7 @@ namespace Welnovel.Periphery.LAS2
 		{
 			PeripheryLog.Init();
 			StaticLog.LogInfo(ID);
-			dataManager = new DataManager(null, byDefault: true);
+			dataManager = new DataManager(null, isInternalProtocolBuilder: true);
 		}
 		#endregion
 

@@ -2,7 +2,7 @@ namespace Welnovel.Periphery.ASHS
 {
     /// <summary>
     /// Команды последовательности парофазного дозатора (HSElement.Command); HSConnection.Send
-    /// переводит их в байт-код, Timer и WaitTimer выполняются на стороне программы.
+    /// переводит их в байт-код, Timer, WaitTimer и TimerStart (ожидание таймера) выполняются на стороне программы.
     /// </summary>
     public enum HSCommand
     {

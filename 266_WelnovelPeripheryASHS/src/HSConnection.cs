@@ -204,7 +204,7 @@ namespace Welnovel.Periphery.ASHS
                     // Timer and WaitTimer run only on the host side and send nothing, so they must
                     // not consume a state number; otherwise the expected state would drift away
                     // from what the device reports.
-                    if (!programElement.Command.In(HSCommand.Timer, HSCommand.WaitTimer))
+                    if (!programElement.Command.In(HSCommand.Timer, HSCommand.WaitTimer, HSCommand.TimerStart))
                     {
                         State = GetRealASState (IncrementState (State));
                         _compiler.SetState(State);
@@ -216,6 +216,9 @@ namespace Welnovel.Periphery.ASHS
                             StartTimer(t.NumTimer, t.Timeout, t.AbsTime);
                             break;
                         case HSCommand.WaitTimer:
+                        // AS3DU-2 thermo aux (273): the first sampling waits for the incubation timer
+                        // its vial load started (TimerStart carries that timer's number).
+                        case HSCommand.TimerStart:
                             WaitTimer(programElement.Parameter);
                             break;
                         case HSCommand.MoveToVial:
@@ -229,17 +232,21 @@ namespace Welnovel.Periphery.ASHS
                             break;
                         case HSCommand.MoveVialToIncubator:
                         case HSCommand.MoveBarcode:
+                        case HSCommand.EnterVial:
                             _compiler.MoveVialToIncubator(programElement.Parameter, programElement.Parameter2);
                             break;
                         case HSCommand.MoveIncubatorToVial:
                         case HSCommand.MoveVialToSampler:
+                        case HSCommand.ExitVial:
                             _compiler.MoveIncubatorToVial(programElement.Parameter, programElement.Parameter2);
                             break;
                         case HSCommand.MoveCarret:
+                        case HSCommand.MoveX:
                             _compiler.MoveCarretBySteps(programElement.Parameter, 4);
                             break;
                         case HSCommand.MovePiston:
                         case HSCommand.MovePistonByVolume:
+                        case HSCommand.MovePltAsp:
                             _compiler.MovePistonHz((short)programElement.Parameter, (ushort)programElement.Parameter2);
                             break;
                         case HSCommand.CarretByDepth:
@@ -267,7 +274,7 @@ namespace Welnovel.Periphery.ASHS
 
                     // Host-side timer commands end here without calling Finish, so no frame is
                     // sent to the device for them.
-                    if (programElement.Command.In(HSCommand.Timer, HSCommand.WaitTimer))
+                    if (programElement.Command.In(HSCommand.Timer, HSCommand.WaitTimer, HSCommand.TimerStart))
                         return;
                 }
 

@@ -48,8 +48,8 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
       ObservableCollection<Stage> stages = ((BasePeripheryMethod) method).Stages;
       this.CompileWorkflowCheckPoint(vial, Resources.Stage_ThermostatLoading);
       this.Add(HSCommand.EnterVial, vial.VialNumber, this.GetIncubatorPosition(vial), 0);
-      // The incubation timer uses block 2; TimerStart commands below refer to the same block, so
-      // both must change together.
+      // The incubation timer uses block 2; the TimerStart commands below (wait for that timer to
+      // run out) refer to the same block, so both must change together.
       int incubatorBlock = 2;
       this.GetProgramElements().Add((HSElement) new HSTimer((object) vial, incubatorBlock, vial.IncubationTime, 0));
       // Run after every injection stage: stops the shaker and takes the vial back out of the
@@ -64,9 +64,10 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
       {
         if (stage.IsActive)
         {
-          // The incubation timer starts at the first sampling or washing stage. With an active
-          // needle thermostating stage the needle heating is emitted once, guarded by
-          // thermoLoaded; without one, TimerStart is added again for each such stage.
+          // Sampling and washing wait for the end of the incubation (TimerStart). With an active
+          // needle thermostating stage the needle heats in a free thermostat position during that
+          // wait, emitted once, guarded by thermoLoaded; without one, TimerStart is added again for
+          // each such stage.
           if (stage is SamplingBase || stage is SampleWashing)
           {
             if (((IEnumerable<Stage>) stages).FirstOrDefault<Stage>((Func<Stage, bool>) (stg =>

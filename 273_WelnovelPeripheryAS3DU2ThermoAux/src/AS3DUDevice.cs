@@ -5,7 +5,6 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Periphery.AS2M;
-using Welnovel.Periphery.AS3DU.Parsers;
 using Welnovel.Periphery.ASCommon;
 using Welnovel.Periphery.ASHS;
 using Welnovel.Periphery.Connection;
@@ -81,6 +80,61 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 		public AS3DUConnection Connection => _connection ?? (_connection = CreateConnection());
 
 		/// <summary>
+		/// The headspace connection of this device: frames carry only the CRC (the chromatograph
+		/// tunnels them), and its events are joined to this device's handlers.
+		/// </summary>
+		private AS3DUConnection CreateConnection()
+		{
+			AS3DUConnection connection = new AS3DUConnection(SendData);
+			connection.OnStartAnalyse += HSConnectionOnStartAnalyse;
+			connection.OnHardwareStartAnalyse += HSConnectionOnHardwareStartAnalyse;
+			connection.PropertyChanged += HSConnectionPropertyChanged;
+			connection.OnCheckReady += HSConnectionCheckReady;
+			connection.OnWorkflowInfo += SetDeviceInfo;
+			connection.OnConnectionDeadlock += ConnectionDeadlock;
+			connection.RawData += LogReceivedData;
+			connection.StateCadr += OnStateReceived;
+			connection.DataSend += LogSentData;
+			connection.OnLog += LogCollapsed;
+			connection.OnInitChanged += OnConfigReceived;
+			connection.OnSetTemperature += OnSetTemperature;
+			return connection;
+		}
+
+		/// <summary>
+		/// Sampling of the stage's vial: the compiled vial program is played through the connection
+		/// until its injection has started the analysis.
+		/// </summary>
+		public override PeripheralStageExecutionResult Execute(IPanelStage stage)
+		{
+			AS3DUSettings settings = ((AS3DUThermoStage)stage).Settings;
+			LogInfo2File("AS3DU2DeviceThermo.Execute stage='{0}' ('{1}')", stage, base.Id);
+			SetRunningMethod(settings.Method, settings.VialNumber);
+			_isAnalysisStarted = false;
+			settings.Stage = HSVialStage.Unknown;
+			SeqObject[] program = CreateCompiler().CompileMethod(settings.Method, settings, base.Config);
+			lock (base.Player)
+			{
+				base.Player.Stop(false);
+				base.Player.WaitTrueFinish();
+				Connection.Start(base.Player);
+				base.Player.Init(Connection.Send, Connection.IsFree);
+				base.Player.Enqueue(program, true);
+				base.Player.Play();
+			}
+			WaitWhile(() => base.Player.IsPlaying);
+			Connection.Stop();
+			base.ClearDeviceState();
+			if (_isAnalysisStarted || settings.Stage == HSVialStage.Started)
+				return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Success };
+			if (!base.isPlannerStarted)
+				return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.Stopped };
+			if (settings.Stage == HSVialStage.Failure || settings.Stage == HSVialStage.StartFailed)
+				return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.EquipmentFailure };
+			return new PeripheralStageExecutionResult { Result = PeripheralExecutionResult.AnalysisMissing };
+		}
+
+		/// <summary>
 		/// Logs the lost connection only once, while pinging was still allowed, then turns pinging
 		/// off until data arrives again.
 		/// </summary>
@@ -88,13 +142,13 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 		{
 			if (base.isPlannerStarted && Connection.AllowPing)
 			{
-				Log(Resources.Error_LostConnection, enableInfoAfterError: true);
+				Log(Resources.Error_LostConnection, true);
 			}
 			Connection.AllowPing = false;
 		}
 		private void SendData(byte[] data)
 		{
-			base.Communication.Channel.SendData(data.WrapCadrByCrc());
+			base.Communication.Channel.SendData(Welnovel.Periphery.Connection.Utils.WrapCadrByCrc(data));
 		}
 		/// <summary>
 		/// Any incoming data counts as proof of a live link and re-enables pinging before the frame
@@ -216,7 +270,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 				if (array == null)
 				{
 					LogInfo2File("ErrorVial: Компиляция виал не выполнена");
-					Log(Welnovel.Periphery.AS3DU2ThermoAux.Properties.Resources.ErrorVial_CompilingError, enableInfoAfterError: true);
+					Log(Welnovel.Periphery.AS3DU2ThermoAux.Properties.Resources.ErrorVial_CompilingError, true);
 					return;
 				}
 				// With num 0 the array stays all null and an empty sequence is queued.
@@ -231,7 +285,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 							  where seqObj != null
 							  select seqObj).ToArray();
 				}
-				base.Player.Enqueue(array2, firstWait: true);
+				base.Player.Enqueue(array2, true);
 				base.Player.Play();
 			}
 		}
@@ -256,7 +310,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 			}
 			if (list.Count == 0)
 			{
-				Log(Welnovel.Periphery.AS3DU2ThermoAux.Properties.Resources.PrepareVial_NoAvailableThermoPosition, enableInfoAfterError: true);
+				Log(Welnovel.Periphery.AS3DU2ThermoAux.Properties.Resources.PrepareVial_NoAvailableThermoPosition, true);
 				return false;
 			}
 			vial.IncubatorNumber = list.FirstOrDefault();
@@ -265,7 +319,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 			// vial still goes ahead.
 			if (list.Count == 1 && (aS3DUMethod != null) && aS3DUMethod.NeedleThermostating.IsActive)
 			{
-				Log(Welnovel.Periphery.AS3DU2ThermoAux.Properties.Resources.PrepareVial_NoAvailableNeedleThermoPosition, enableInfoAfterError: true);
+				Log(Welnovel.Periphery.AS3DU2ThermoAux.Properties.Resources.PrepareVial_NoAvailableNeedleThermoPosition, true);
 			}
 			return true;
 		}

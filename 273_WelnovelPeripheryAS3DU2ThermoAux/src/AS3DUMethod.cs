@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Welnovel.Periphery.AS3DU;
-using Welnovel.Periphery.AS3DU.Parsers;
 using Welnovel.Periphery.ASCommon;
 using Welnovel.Periphery.ASHS;
 using Welnovel.Periphery.SequencePlayer;
@@ -164,12 +163,12 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 			TypeWashing typeWashing = CommonParameters.TypeWashing;
 			SamplingType samplingType = CommonParameters.SamplingType;
 			SolventWashingBefore.IsVisible = (SolventWashingAfter.IsVisible = typeWashing == TypeWashing.FromVials);
-			SampleWashing.IsVisible = typeWashing != TypeWashing.NoWashing;
-			Sampling.IsVisible = samplingType == SamplingType.Sampling || samplingType == SamplingType.BigSampling;
-			SamplingSandwich.IsVisible = samplingType == SamplingType.SamplingSandwich;
-			SamplingSandwichWithSolvent.IsVisible = samplingType == SamplingType.SamplingSandwichWithSolvent;
-			SamplingSandwichWithStandart.IsVisible = samplingType == SamplingType.SamplingSandwichWithStandard;
-			if (samplingType == SamplingType.BigSampling)
+			SampleWashing.IsVisible = typeWashing != TypeWashing.None;
+			Sampling.IsVisible = samplingType == SamplingType.Simple || samplingType == SamplingType.BigInjection;
+			SamplingSandwich.IsVisible = samplingType == SamplingType.Sandwich;
+			SamplingSandwichWithSolvent.IsVisible = samplingType == SamplingType.SandwichWithSolvent;
+			SamplingSandwichWithStandart.IsVisible = samplingType == SamplingType.SandwichWithInternalStandart;
+			if (samplingType == SamplingType.BigInjection)
 			{
 				InjectionBig.IsVisible = true;
 				Injection.IsVisible = false;
@@ -192,7 +191,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 			{
 				CheckAutoCorrectParameters();
 				SetupStages();
-				CheckParameters();
+				CheckParameters(false);
 			});
 		}
 		/// <summary>
@@ -207,7 +206,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 			}
 			CreateRules();
 			SetupStages();
-			CheckParameters();
+			CheckParameters(true);
 		}
 	}
 }

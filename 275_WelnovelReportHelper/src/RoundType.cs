@@ -7,6 +7,11 @@ namespace Welnovel.ReportHelper
     {
         F,
         G,
-        E
+        E,
+        // The names Combine's rounding rules (004 RoundRules: GOST R 54484) use: digits after the point,
+        // significant digits, and the uncertainty rounding rule.
+        DecimalDigits = F,
+        SignDigits = G,
+        Uncert
     }
 }

@@ -17,6 +17,13 @@ namespace Welnovel.Analytic31.Combine.Base
         private bool _isActive;
         private ObservableCollection<Parameter> _parameters = new ObservableCollection<Parameter>();
 
+        // Names of the common parameters of a section (Astm2421_2021 names them by nameof on this class).
+        public const string CommonReference = CombineBase.CommonReference;
+        public const string CommonConcType = CombineBase.CommonConcType;
+        public const string CommonConcUnit = CombineBase.CommonConcUnit;
+        public const string CommonRounding = CombineBase.CommonRounding;
+        public const string CommonNewPdfPage = CombineBase.NewPdfPage;
+
         public string Id { get; set; }
 
         public bool IsEnabled { get; set; }

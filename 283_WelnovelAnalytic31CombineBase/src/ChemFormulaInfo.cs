@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Welnovel.Analytic31.Combine.Base
 {
     /// <summary>
@@ -9,6 +11,31 @@ namespace Welnovel.Analytic31.Combine.Base
         public ChemFormulaInfo(string formula)
             : base(formula)
         {
+        }
+
+        /// <summary>
+        /// Пустая формула (без атомов), до заполнения из справочника.
+        /// </summary>
+        public ChemFormulaInfo()
+            : base(string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// Пикам всех списков, которым справочник не дал формулу, - формула, разобранная из имени пика.
+        /// </summary>
+        public static void SetFormulaByName(params IEnumerable<PeakWrapper>[] peakLists)
+        {
+            foreach (var peaks in peakLists)
+            {
+                foreach (var peak in peaks)
+                {
+                    if (peak.ChemFormula == null)
+                    {
+                        peak.ChemFormula = new ChemFormulaInfo(peak.Name);
+                    }
+                }
+            }
         }
     }
 }

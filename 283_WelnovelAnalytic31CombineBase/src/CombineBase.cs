@@ -63,6 +63,23 @@ namespace Welnovel.Analytic31.Combine.Base
         /// </summary>
         public const string ReportStandard = "CommonReportStandard";
         /// <summary>
+        /// Ключ паспорта расчетов ГОСТ Р 57851 и СТО 55А (Gost57851Keys).
+        /// </summary>
+        public const string Gost57851Keys = "Gost57851Keys";
+        /// <summary>
+        /// Ключ "Справочник" для общих настроек рассчетов.
+        /// </summary>
+        public const string CommonReference = "CommonReference";
+        /// <summary>
+        /// Ключи параметров расчетов ДУА (Dha, EN 15199-4, ASTM D7900).
+        /// </summary>
+        public const string DhaDetector = "DhaDetector";
+        public const string DhaOilDensity = "DhaOilDensity";
+        public const string DhaToGroupCPlus = "DhaToGroupCPlus";
+        public const string DhaGroupPlus = "DhaGroupPlus";
+        public const string DhaOctaneNumForUnidentified = "DhaOctaneNumForUnidentified";
+        public const string DhaDetailedReportSections = "DhaDetailedReportSections";
+        /// <summary>
         /// Ключ "Файл из Excel" - путь к файлу
         /// </summary>
         public const string XlsxFile = "DataPreparationXlsxFile";

@@ -40,6 +40,7 @@ namespace Welnovel.Analytic31.Combine.Base
             NameOriginal = peak.Name;
             Standard = peak.Standard;
             Identification = peak.Identification;
+            IsReject = peak.IsReject || chromatogram.IsReject;
             Function = peak.CalibrationFunc;
             Unit = peak.Concentration.Unit;
             Detector = channel.Name;
@@ -96,6 +97,11 @@ namespace Welnovel.Analytic31.Combine.Base
         public string Standard { get; set; }
 
         public PeakIdentification Identification { get; set; }
+
+        /// <summary>
+        /// Пик или его хроматограмма отбракованы: в градуировку не входят.
+        /// </summary>
+        public bool IsReject { get; set; }
 
         public CalibrationFunction Function { get; set; }
 
@@ -190,6 +196,14 @@ namespace Welnovel.Analytic31.Combine.Base
         }
 
         /// <summary>
+        /// Число атомов элемента atomName в формуле, записанной расчетом id из эталона (0 без формулы).
+        /// </summary>
+        public int AtomCount(string id, string atomName)
+        {
+            return new ChemFormulaInfo(Formula(id)).AtomCount(atomName);
+        }
+
+        /// <summary>
         /// Молярная масса компонента, записанная расчетом id из эталона.
         /// </summary>
         public double MolarMass(string id, double def = double.NaN)
@@ -257,6 +271,14 @@ namespace Welnovel.Analytic31.Combine.Base
         private DeltaValue TemperatureValue(string key)
         {
             return new DeltaValue { Value = Extras.Value(key, double.NaN), Delta = Extras.Value(key + "Uncert", double.NaN) };
+        }
+
+        /// <summary>
+        /// Копия обёртки с теми же значениями (ссылочные члены - общие; кому нужны свои Conc, Conc2, задаёт их сам).
+        /// </summary>
+        public static PeakWrapper Clone(PeakWrapper peak)
+        {
+            return (PeakWrapper)peak.MemberwiseClone();
         }
 
         public override string ToString()

@@ -6,7 +6,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     /// <summary>
     /// 进样器初始参数
     /// </summary>
-    public class AutoSamplerConfiguration : ILasConfiguration
+    public class AutoSamplerConfiguration : ILasConfiguration, INotifyPropertyChanged
     {
         /// <summary>
         /// Hardware settings frame; every property except DeviceThinNeedleTapInletDistance raises

@@ -8,7 +8,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     /// Version frame; all three values travel as 32-bit unsigned fields even though the properties
     /// are int.
     /// </summary>
-    public class AutoSamplerInitialization : ILasInitialization
+    public class AutoSamplerInitialization : ILasInitialization, INotifyPropertyChanged
     {
         /// <summary>
         /// 设备类型

@@ -7,7 +7,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     /// <summary>
     /// 进样模式
     /// </summary>
-    public class AutoSamplerMode : ILasMode
+    public class AutoSamplerMode : ILasMode, INotifyPropertyChanged
     {
         /// <summary>
         /// 进样前清洗瓶清洗

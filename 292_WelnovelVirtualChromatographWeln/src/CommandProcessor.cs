@@ -119,7 +119,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
             SetSamplerState = state;
             SetState((int)state);
         }
-        internal void CarriageMovementCommand(int position)
+        internal void CarriageMovementCommand(int position = (int)CarriagePositionId.Home)
         {
             MoveCassete((ushort)position);
         }
@@ -167,13 +167,13 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         }
         /// <summary>
         /// The position is scaled by ten and truncated to ushort, as the needle depths are: a
-        /// volume of 12.34 is sent as 123. Register R0 holds the position and R1 the speed before
+        /// volume of 12.34 is sent as 123. Register AX holds the position and BX the speed before
         /// MovPiston reads them.
         /// </summary>
         private void SyringeMovementCommand(float position, byte speed)
         {
-            CommandBuilder.Mov(Reg.R0, (int)(ushort)((position)*10));
-            CommandBuilder.Mov(Reg.R1, speed);
+            CommandBuilder.Mov(Reg.Ax, (int)(ushort)((position)*10));
+            CommandBuilder.Mov(Reg.Bx, speed);
             CommandBuilder.MovPiston();
         }
         private void MovementToEvaporatorCommand()

@@ -78,7 +78,7 @@ namespace Welnovel.Calc.Tests
                         Id = "Welnovel.Analytic31.Combine",
                         Parameters = new ObservableCollection<CombineStream.Parameter>
                         {
-                            new CombineStream.Parameter { Name = "CommonCalibrationChromatograms", Action = CombineStream.ActionId.SelectChromatograms, Value = "" },
+                            new CombineStream.Parameter { Name = "CommonCalibrationChromatograms", Action = Welnovel.Analytic31.Combine.Base.ActionId.SelectChromatograms, Value = "" },
                             new CombineStream.Parameter { Name = "ReportOpen", Value = true },
                         },
                     },

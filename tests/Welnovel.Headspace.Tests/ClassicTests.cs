@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using Welnovel.Panel.Common;
 using Welnovel.Panel.Periphery.ASHeadSpaceClassic;
 using Welnovel.Panel.Periphery.Common;
 using Xunit;
@@ -31,5 +34,30 @@ namespace Welnovel.Headspace.Tests
             model.Vials[3].SampleInfo = new SampleInfo { SampleVolume = model.Method.SyringeParam.SyringeVolume.Value + 0.5 };
             Assert.True(model.HaveError);
         }
-    }
+    
+        // 054 HSCPlugin (the classic plugin the Panel loads from bin/Periphery): the program of an
+        // analysis names its vial, the partner of a double injection, the sample volume (µl) and
+        // the analysis interval (s); the temperature frame 0A fills each registered temperature,
+        // Measured from its TempParam value and Controlled from the set point 6 places later.
+        [Fact]
+        public void PluginCompilesTheAnalysisAndReadsTheTemperatureFrame()
+        {
+            var model = new HSCModel();
+            model.Vials[2].SampleInfo = new SampleInfo { SampleVolume = 0.5 };
+            model.Method.Parameters.DoubleInjection.Value = true;
+            Assert.Equal(new byte[] { 1, 3, 4, 0xF4, 0x01, 0x08, 0x07 }, HSCPlugin.CompileAnalysis(model, 1));
+            Assert.Null(HSCPlugin.CompileAnalysis(model, 2));
+
+            var syringe = new Param("HSC", 1, "HSCSyringeTemp", new ParamInfo("HSC", "HSCSyringeTemp", new DeviceInfo("HSC", DeviceCategory.None)));
+            var vial4 = new Param("HSC", 1, "HSCVial4Temp", new ParamInfo("HSC", "HSCVial4Temp", new DeviceInfo("HSC", DeviceCategory.None)));
+            var temperatures = new Dictionary<TempParam, Param> { { TempParam.Syringe, syringe }, { TempParam.Vial4, vial4 } };
+            var frame = new byte[] { 0x0A }.Concat(new short[] { 1195, 0, 0, 0, 0, 798, 1200, 0, 0, 0, 0, 800 }.SelectMany(BitConverter.GetBytes)).ToArray();
+            Assert.True(HSCPlugin.ParseTempCadr(frame, temperatures));
+            Assert.Equal(119.5, Convert.ToDouble(syringe.Measured), 6);
+            Assert.Equal(120.0, Convert.ToDouble(syringe.Controlled), 6);
+            Assert.Equal(79.8, Convert.ToDouble(vial4.Measured), 6);
+            Assert.Equal(80.0, Convert.ToDouble(vial4.Controlled), 6);
+            Assert.False(HSCPlugin.ParseTempCadr(new byte[] { 0x02, 1, 2 }, temperatures));
+        }
+}
 }

@@ -89,7 +89,7 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit.UserControls
                 var result =
                     Selector.Chromatograms.OrderBy(c => c.Number)
                             .Select(
-                                c => new ChromatogramIdEx { Number = c.Number.Value, File = Path.GetFileName(c.Path) })
+                                c => new ChromatogramIdEx { Number = Convert.ToInt32(c.Number.Value), File = Path.GetFileName(c.Path) })
                             .ToArray();
 
                 if (Selected != null) Selected(result);

@@ -35,7 +35,7 @@ namespace Welnovel.Panel.PM2.Helpers
                 case Pm2Stage.AnalysisStarting:
                     return InstrumentStage.InjectionPreparation;
                 case Pm2Stage.Analysis:
-                    return InstrumentStage.Injection;
+                    return InstrumentStage.Analysis;
                 case Pm2Stage.Blowing:
                     return InstrumentStage.InstrumentBlowing;
                 case Pm2Stage.Cooling:

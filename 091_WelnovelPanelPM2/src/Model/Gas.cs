@@ -159,15 +159,15 @@ namespace Welnovel.Panel.PM2.Model
         {
             _packets = new List<IPacket<byte>>
                            {
-                               _measuredPacket = new MeasuredPacket<SensorSample>(8) { Id = (byte)(GasLowerAddress+deviceNumber-1) },
-                               RegulatorPacket = new GasRegulatorPacket
+                               (_measuredPacket = new MeasuredPacket<SensorSample>(8) { Id = (byte)(GasLowerAddress+deviceNumber-1) }),
+                               (RegulatorPacket = new GasRegulatorPacket
                                                      {
                                                          RegulatorIndex = (byte) (_number - 1)
-                                                     },
-                               _programmingPacket = new GasProgrammingPacket()
+                                                     }),
+                               (_programmingPacket = new GasProgrammingPacket()
                                                         {
                                                             Regulator = (GasSensors) (_number-1)
-                                                        }
+                                                        })
                            };
             _measuredPacket.Updated += MeasuredPacketUpdated;
 

@@ -60,8 +60,8 @@ namespace Welnovel.Panel.PM2.Model
         private void MasterGasPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Only a flow-regulated master gas on a capillary column drives this channel.
-            if ((_masterGas == null) || (_masterGas.RegulatorType != RegulatorType.Flow) ||
-                (Column.Type != ColumnType.Capillary))
+            if ((_masterGas == null) || (_masterGas.RegulatorType != (int)PM2.RegulatorType.Flow) ||
+                (Column.Type != (int)ColumnType.Capillary))
                 return;
             if (e.PropertyName == ProgramPropertyName)
                 RecalcValue();
@@ -217,7 +217,7 @@ namespace Welnovel.Panel.PM2.Model
             calc.ColumnRadius = Column.Diameter / 2 / 10;
             if (Column.Thermostat != null)
                 calc.ColumnTemp = Column.Thermostat.Program[0] + 273.15;
-            var envPressure = (RegulatorPacket.Vacuum > RegulatorVacuum.Off) ? TempModule.EnvironmentPressure : 101.3;
+            var envPressure = (RegulatorPacket.Vacuum > GasVacuum.Off) ? TempModule.EnvironmentPressure : 101.3;
             // Any Pressure outside 75.975 to 126.625 replaces the ambient value with 101.3.
             if (!IsInRange(Pressure, 75.975, 126.625))
                 envPressure = 101.3;
@@ -245,17 +245,17 @@ namespace Welnovel.Panel.PM2.Model
                 return calc;
             switch ((GasMode)_masterGas.GasMode)
             {
-                case GasMode.Consumption:
+                case PM2.GasMode.Consumption:
                     calc.SetFlow(_masterGas.Program[0]);
                     break;
-                case GasMode.Pressure:
+                case PM2.GasMode.Pressure:
                     calc.SetPressure(PressureConverter.Convert(_masterGas.Program[0], PressureUnits.psuKPA,
                         PressureUnits.psuDIN));
                     break;
-                case GasMode.Speed:
+                case PM2.GasMode.Speed:
                     calc.SetSpeed(_masterGas.Program[0]);
                     break;
-                case GasMode.Flow:
+                case PM2.GasMode.Flow:
                     calc.SetFlow(_masterGas.Program[0]);
                     break;
                 default:

@@ -64,6 +64,32 @@ namespace Welnovel.Panel.Common.Helpers
 		}
 
 		/// <summary>
+		/// Message with no parameter list, or with format arguments given as objects (the PM2
+		/// driver's form): the arguments are handed on as their strings.
+		/// </summary>
+		public static void PopupMessage(string message, params object[] args)
+		{
+			PopupMessage(message, Array.ConvertAll(args ?? new object[0], a => a == null ? null : a.ToString()));
+		}
+
+		/// <summary>
+		/// Confirmation with no parameter list (the PM2 driver's form).
+		/// </summary>
+		public static void Confirm(string message, Action confirmAction, Action notConfirmAction = null)
+		{
+			Confirm(message, new string[0], confirmAction, notConfirmAction);
+		}
+
+		/// <summary>
+		/// Popup through a firmware service's message service, with no parameter list (the PM2
+		/// driver's form).
+		/// </summary>
+		public static void ShowMessage(this IPopupMessageService service, string message)
+		{
+			service.ShowMessage(message, new string[0]);
+		}
+
+		/// <summary>
 		/// Before Init, a progress callback that ignores its value is returned, so callers may
 		/// always invoke it.
 		/// </summary>

@@ -56,6 +56,19 @@ namespace Welnovel.Panel.Common.ParamsModelPresenter
 
         #endregion
 
+        /// <summary>
+        /// The device this param belongs to, as the PM2 firmware upload looks it up.
+        /// </summary>
+        public string DeviceId
+        {
+            get { return Id.DeviceId; }
+        }
+
+        public int DeviceNumber
+        {
+            get { return Id.DeviceNumber; }
+        }
+
         #region Measured
 
         public Func<object> MeasuredGetter

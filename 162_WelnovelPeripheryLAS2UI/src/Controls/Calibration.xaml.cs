@@ -6,9 +6,7 @@ using System.Windows.Input;
 
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
 using Welnovel.Panel.Periphery.Common.Ui.Helpers;
-using Welnovel.Periphery.LAS2.Property;
 using Welnovel.Panel.Peripheral.Common.UI;
-using Welnovel.Periphery.LAS2.Controls;
 using Welnovel.Periphery.LAS2.Properties;
 
 
@@ -45,7 +43,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.Main; }
+            get { return VisibilityType.Always; }
         }
 
         public System.Collections.Generic.IEnumerable<IPluginCommand> Commands
@@ -272,13 +270,13 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
                 // WorkMode is set to false when switching to work mode and true for service mode;
                 // anything reading it depends on this exact pairing.
                 device.WorkMode = false;
-                device.CommandToManager(CommandId.ChangeToWorkMode, null);
+                device.CommandToManager(CommandId.WorkMode, null);
             }
             else
             {
                 model.AutosamplerMode = Welnovel.Periphery.LAS2.Properties.Resources.AutoSampler_ServiceMode;
                 device.WorkMode = true;
-                device.CommandToManager(CommandId.ChangeToServiceMode, null);
+                device.CommandToManager(CommandId.ServiceMode, null);
             }
 
         }
@@ -296,12 +294,12 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
             // which command the next click sends.
             if ((string)Position.Content == Welnovel.Periphery.LAS2.Properties.Resources.Service_TapPosition_A)
             {
-                device.CommandToManager(CommandId.TapInletToA, null);
+                device.CommandToManager(CommandId.TapAPosition, null);
                 Position.Content = Welnovel.Periphery.LAS2.Properties.Resources.Service_TapPosition_B;
             }
             else
             {
-                device.CommandToManager(CommandId.TapInletToB, null);
+                device.CommandToManager(CommandId.TapBPosition, null);
 
                 Position.Content = Welnovel.Periphery.LAS2.Properties.Resources.Service_TapPosition_A;
             }

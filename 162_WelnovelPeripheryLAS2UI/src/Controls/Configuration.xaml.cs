@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
 using Welnovel.Panel.Periphery.Common.Ui.Helpers;
-using Welnovel.Periphery.LAS2.Property;
 using Welnovel.Panel.Peripheral.Common.UI;
 using Welnovel.Periphery.LAS2.Properties;
 
@@ -40,7 +39,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.Main; }
+            get { return VisibilityType.Always; }
         }
 
         public System.Collections.Generic.IEnumerable<IPluginCommand> Commands

@@ -35,7 +35,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.Main; }
+            get { return VisibilityType.Always; }
         }
 
         public System.Collections.Generic.IEnumerable<IPluginCommand> Commands

@@ -16,6 +16,8 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
     using Welnovel.PeripheryPlugin.Common;
     using Welnovel.Periphery.LAS2.Helpers;
     using Welnovel.Periphery.LAS2.UI.Helpers;
+    using PluginCommand = Welnovel.Periphery.LAS2.UI.Helpers.PluginCommand;
+    using MethodHelper = Welnovel.Periphery.LAS2.Helpers.MethodHelper;
     using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
     using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers;
     using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData;
@@ -266,7 +268,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
 
                       // Nesting only works when the target is a SubMode step. Any other target
                       // returns false, so the walk goes on into deeper levels.
-                      if (option == "InsertModeElement" && list[index].CommandId == AsModeCommandId.SubMode)
+                      if (option == "InsertModeElement" && list[index].CommandId == AsModeCommandId.RepeatCommand)
                       {
                           list[index].ModeElements.Add(listItem);
                           return true;
@@ -338,7 +340,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
         {
             // Start needs a free scheduler, a connected channel, a device that is not already
             // working, and the device in the AsRun stage.
-            if (SchedulerFlags.Instance.IsBusy || !Device.Communication.Channel.IsConnected || Device.Work || Device.LasModel.Status.DeviceStage != Device.Stage.AsRun)
+            if (SchedulerFlags.Instance.IsBusy || !Device.Communication.Channel.IsConnected || Device.Work || Device.LasModel.Status.DeviceStage != (int)MethodStage.Waiting)
             {
                 return false;
             }
@@ -445,7 +447,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
 
         public VisibilityType VisibilityType
         {
-            get { return VisibilityType.ProgMode; }
+            get { return VisibilityType.Always; }
         }
 
         Visibility ITabControl.Visibility
@@ -502,7 +504,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
                     var id = (AsModeCommandId)textBlock.Tag;
                     // Only one Analysis step is allowed per mode. While IsAnalysis is set,
                     // dragging Analysis from the palette does not start.
-                    if (selectedMode.IsAnalysis && id == AsModeCommandId.Analysis)
+                    if (selectedMode.IsAnalysis && id == AsModeCommandId.StartAnalysisCommand)
                     {
                         return;
                     }
@@ -668,7 +670,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
 
         private void SetModeAnalysisFlag(AsModeCommand command, LasProgMode mode, bool value)
         {
-            if (command.CommandId == AsModeCommandId.Analysis)
+            if (command.CommandId == AsModeCommandId.StartAnalysisCommand)
             {
                 mode.IsAnalysis = value;
             }

@@ -8,7 +8,6 @@ using Welnovel.Panel.Periphery.Common.Ui.Helpers;
 using Welnovel.Periphery.LAS2.UI.ColumnControl;
 using Welnovel.Periphery.LAS2.UI.ComandControls;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
-using LASCommunication;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData;
 using LasResources = Welnovel.Periphery.LAS2.Properties.Resources;
 
@@ -74,14 +73,14 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
                 return;
             }
 
-            device.CommandToManager(CommandId.ReInitialize, null);
+            device.CommandToManager(CommandId.Init, null);
 
             // The packet is mode, motor, valve and light test, in that order, taken from the model
             // as it stands.
             var service = Device?.LasModel?.Service;
             if (service != null)
             {
-                Device.CommandToManager(CommandId.RUN_SERVICE_MODE,
+                Device.CommandToManager(CommandId.RunTest,
                     new[]
                     {
                         service.ServiceMode, service.MotorTest, service.ValveTest, service.LightTest
@@ -111,7 +110,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
         {
             get
             {
-                return VisibilityType.Device;
+                return VisibilityType.OnlyInAdminMode;
             }
         }
 
@@ -213,7 +212,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
                 service.ServiceMode = 0x01;
             }
 
-            Device.CommandToManager(CommandId.RUN_SERVICE_MODE, new byte[] { service.ServiceMode, 0x00, 0x00, 0x00 });
+            Device.CommandToManager(CommandId.RunTest, new byte[] { service.ServiceMode, 0x00, 0x00, 0x00 });
         }
 
         /// <summary>
@@ -226,7 +225,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
             {
                 return false;
             }
-            return Device.LasModel.Status.DeviceState == SamplerState.ServiceMode || service.ServiceMode == 0x01;
+            return Device.LasModel.Status.DeviceState == (int)SamplerStateId.Service || service.ServiceMode == 0x01;
         }
     }
 }

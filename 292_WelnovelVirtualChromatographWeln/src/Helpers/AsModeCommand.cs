@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 using Welnovel.Panel.Periphery.Common.Helpers;
+using NotifyPropertyChanged = Welnovel.Panel.Periphery.Common.NotifyPropertyChanged;
 
 namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers
 {

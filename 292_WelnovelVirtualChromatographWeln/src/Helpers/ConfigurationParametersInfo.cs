@@ -3,13 +3,13 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     /// <summary>
     /// Параметры конфигураций
     /// </summary>
-    internal class ConfigurationParametersInfo
+    public class ConfigurationParametersInfo
     {
         /// <summary>
         /// Decimal entries accept a dot or comma and at most one fractional digit; the two delay
         /// entries accept a single digit, 1..5.
         /// </summary>
-        internal ParameterInfoStruct[] configurationParametersInfoList =
+        public ParameterInfoStruct[] configurationParametersInfoList =
         {            
             new ParameterInfoStruct("DeviceSyringeScaleLength", 0f,60f, "^\\d{1,2}[\\.\\,]??\\d??$"),
             new ParameterInfoStruct("DeviceThinNeedleTapInletDepth",0f,15f,"^\\d{1,2}[\\.\\,]??\\d??$"),

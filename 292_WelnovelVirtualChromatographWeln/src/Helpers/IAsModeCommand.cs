@@ -1,7 +1,6 @@
 #region
 
 using System.Collections.ObjectModel;
-using Welnovel.Periphery.Plugin.Common.Binary;
 
 #endregion
 

@@ -1,4 +1,3 @@
-using Welnovel.Periphery.Plugin.Common.Binary;
 
 namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers
 {

@@ -1,6 +1,5 @@
 #region
 
-using Welnovel.Periphery.Plugin.Common.Binary;
 
 #endregion
 

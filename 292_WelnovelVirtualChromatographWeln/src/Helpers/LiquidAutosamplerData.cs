@@ -1,4 +1,3 @@
-using Welnovel.Periphery.Plugin.Common.Binary;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData;
 

@@ -3,13 +3,13 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     /// <summary>
     /// Параметры режимов
     /// </summary>
-    internal class ModeParametersInfo
+    public class ModeParametersInfo
     {
         /// <summary>
         /// Each entry pairs an inclusive range with a regex for the typed text; both must hold,
         /// e.g. WashingVolume allows up to three digits, within 0..100.
         /// </summary>
-        internal ParameterInfoStruct[] modeParametersInfoList =
+        public ParameterInfoStruct[] modeParametersInfoList =
         {
             new ParameterInfoStruct("WashingVolume", 0, 100, "^\\d{1,3}$"),
             new ParameterInfoStruct("VialANumber", 1, 120, "^\\d{1,3}$"),

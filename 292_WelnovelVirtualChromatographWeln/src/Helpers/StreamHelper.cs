@@ -46,13 +46,13 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
 
             // The value is big-endian: bytes 0x12 0x34 give 0x1234. Reversing the bytes assumes a
             // little-endian host.
-            return BitConverter.ToUInt16(value.Reverse().ToArray(), 0);
+            return BitConverter.ToUInt16(Enumerable.Reverse(value).ToArray(), 0);
         }
 
         public static void WriteUShort(this Stream stream, UInt16 value)
         {
             var bytes = BitConverter.GetBytes(value);//  Get array of bytes from value from 'C' format
-            var bytes2 = bytes.Reverse().ToArray();// Convert values to byte BIG format
+            var bytes2 = Enumerable.Reverse(bytes).ToArray();// Convert values to byte BIG format
 
             stream.Write(bytes2, 0, bytes2.Length);
         }

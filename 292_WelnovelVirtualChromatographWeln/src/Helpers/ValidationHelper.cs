@@ -2,7 +2,7 @@ using System;
 
 namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers
 {
-    internal static class ValidationHelper
+    public static class ValidationHelper
     {
         /// <summary>
         /// Bounds are inclusive; value must be non-null since CompareTo is called on it.

@@ -8,7 +8,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     /// 液体自动进样器自检项
     /// </summary>
     [Serializable]
-    public class LASDiagnosticsResult: ILasDiagnosticResults
+    public class LASDiagnosticsResult: ILasDiagnosticResults, IFrame, INotifyPropertyChanged
     {
         /// <summary>
         /// Each flag holds the pass or fail result of one self-test. The field order here does not

@@ -9,7 +9,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     /// </summary>
     [Serializable]
     [DataContract]
-    public class LASInitialization : ILasInitialization
+    public class LASInitialization : ILasInitialization, IFrame, System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
         /// The event name comes from the DeviceTypeStr constant, so listeners can compare against

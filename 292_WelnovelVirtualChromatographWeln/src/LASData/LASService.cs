@@ -9,7 +9,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     /// Service class.
     /// </summary>
     [Serializable]
-    public class LASService : ILasService
+    public class LASService : ILasService, IFrame, INotifyPropertyChanged
     {
         /// <summary>
         /// Service mode field.

@@ -12,7 +12,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     /// </summary>
     [Serializable]
     [DataContract]
-    public class LASStatus : ILasStatus
+    public class LASStatus : ILasStatus, IFrame, INotifyPropertyChanged
     {
         /// <summary>
         /// Device state field.

@@ -1621,7 +1621,7 @@ namespace Welnovel.Analytic31.Combine
         /// </summary>
         public static ReportSubSection GetCalculationSettingsForReport(
             this CombineSettings settings,
-            string clacName, string[] exclude = null)
+            string clacName, params string[] exclude)
         {
             var excludeParams = new List<string>() {
                 CommonNewPdfPage,

@@ -1371,5 +1371,50 @@ namespace Welnovel.Analytic31.Combine.Properties {
                 return ((byte[])(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to StoRaldeza56DGStabilityControl.
+        /// </summary>
+        public static string StoRaldeza56DGStabilityControl {
+            get {
+                return ResourceManager.GetString("StoRaldeza56DGStabilityControl", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to StoRaldeza56DGCalibration.
+        /// </summary>
+        public static string StoRaldeza56DGCalibration {
+            get {
+                return ResourceManager.GetString("StoRaldeza56DGCalibration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to StoRaldeza56DCStabilityControl.
+        /// </summary>
+        public static string StoRaldeza56DCStabilityControl {
+            get {
+                return ResourceManager.GetString("StoRaldeza56DCStabilityControl", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to StoRaldeza56DCCalibration.
+        /// </summary>
+        public static string StoRaldeza56DCCalibration {
+            get {
+                return ResourceManager.GetString("StoRaldeza56DCCalibration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to StoRaldeza56CalibrationFunctionNotFound.
+        /// </summary>
+        public static string StoRaldeza56CalibrationFunctionNotFound {
+            get {
+                return ResourceManager.GetString("StoRaldeza56CalibrationFunctionNotFound", resourceCulture);
+            }
+        }
     }
 }

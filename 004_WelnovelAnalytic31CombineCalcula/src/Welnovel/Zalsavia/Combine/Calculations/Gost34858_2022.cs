@@ -1,12 +1,12 @@
-using Welnovel.Zalsavia.CommonClasses;
-using Welnovel.Zalsavia.Combine.Base;
+using Welnovel.Analytic31.CommonClasses;
+using Welnovel.Analytic31.Combine.Base;
 using Welnovel.ReportHelper;
-using Welnovel.Zalsavia.Combine.Properties;
+using Welnovel.Analytic31.Combine.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Welnovel.Zalsavia.Combine.Calculations
+namespace Welnovel.Analytic31.Combine.Calculations
 {
     public class Gost34858_2022
     {

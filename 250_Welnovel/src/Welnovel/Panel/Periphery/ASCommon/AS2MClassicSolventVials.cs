@@ -22,6 +22,13 @@ namespace Welnovel.Panel.Periphery.ASCommon {
         /// <summary>
         /// Циклическая промывка А-B-C.
         /// </summary>
-        CycleABC = 250
+        CycleABC = 250,
+        // Names of the later AS2M plugin (016); Waste is the drain (ASVials.Sliv), the other codes
+        // are this project's own.
+        Waste = 249,
+        Full = 248,
+        Init = 246,
+        WashingVialUpSt3 = 245,
+        WashSolventVial03 = 244
     }
 }

@@ -18,6 +18,10 @@ namespace Welnovel.Panel.Periphery.ASCommon {
         /// <summary>
         /// Пробирка с растворителем D.
         /// </summary>
-        D = 250
+        D = 250,
+        // The AS3D solvent range of the later AS2M plugin (016): Source is its lower bound, SourceB
+        // its upper bound and default (this project's choice of the present positions).
+        Source = D,
+        SourceB = B
     }
 }

@@ -247,6 +247,14 @@ namespace Welnovel.Panel.Periphery.ASCommon
         Guid = guid;
     }
 
+    /// <summary>
+    /// A stage that may be removed from the method (the washings of 016).
+    /// </summary>
+    protected void Init(string name)
+    {
+      Init(name, false);
+    }
+
     //------------------------------------------------------------------------
     protected void SetIndex(BaseParameter parameter, int index)
     {

@@ -26,6 +26,17 @@ namespace Welnovel.Panel.Periphery.ASCommon {
         /// <summary>
         /// Доп.Слив для Gilson 2M.
         /// </summary>
-        Special2MSliv = 250
+        Special2MSliv = 250,
+        // Names of the later AS2M plugin (016): the solvents A-D of its washing stage and the
+        // drain; the positions from Contramination on are this project's own codes.
+        SourceA = A,
+        SourceB = B,
+        Kat = C,
+        Anion = D,
+        Waste = Sliv,
+        Contramination = 248,
+        Init = 246,
+        WashingVialUpSt3 = 245,
+        WashSolventVial03 = 244
     }
 }
