@@ -20,7 +20,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// </summary>
         private static void GetAllAnalysisPeaks(CombineData data, bool isCalcComposition, out List<PeakWrapper> allPeaks, out List<PeakWrapper> allIndividualPeaks, out bool isExistUnknownPeaks)
         {
-            var chroms = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.Unknown);
+            var chroms = data.Package.AllChromatograms.Where(c => c.Purpose == ChromatogramPurpose.Analysis);
             isExistUnknownPeaks = false;
             allPeaks = new List<PeakWrapper>();
             allIndividualPeaks = new List<PeakWrapper>();

@@ -285,12 +285,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                 // These flags are read from the peak extras and only collected into messages here.
                 // They do not change acceptability.
-                if (peak.Extras.GetExtraValue<bool>(OutOfTable3))
+                if (peak.Extras.GetExtraValue(OutOfTable3, false))
                 {
                     noUncertDataOutOfRangePeaks.Add(peak.Name);
                 }
 
-                if (peak.Extras.GetExtraValue<bool>(RangeOutOfTable3))
+                if (peak.Extras.GetExtraValue(RangeOutOfTable3, false))
                 {
                     outOfRangePeaks.Add(peak.Name);
                 }

@@ -93,7 +93,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // Fractions that carry a default molar mass are merged into one summary fraction when
             // more than one exists. The merged row is named after the lowest known boiling start
             // and takes that temperature, e.g. "Fraction 120+".
-            var unknownFractions = allFractionParameters.Where(p => !p.DefaultMolarMass.IsZero()).ToList();
+            var unknownFractions = allFractionParameters.Where(p => !double.IsNaN(p.DefaultMolarMass)).ToList();
             if (unknownFractions.Count() > 1)
             {
                 var summaryParameters = Gost57975FractionParameters.AdditionFractions(unknownFractions);
@@ -186,7 +186,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 section.Table.Add(cells);
             }
 
-            section.Table.Add(new Cells(new Cell(Resources.CommonSum, CellStyle.Italic, CellAlign.Right),
+            section.Table.Add(new Cells(new Cell(Resources.CommonSum, CellAlign.Right) { Style = CellStyle.Italic },
                 new Cell("", CellAlign.Right), new Cell("", CellAlign.Right),
                 new Cell(sumConcVol, CellStyle.Italic, roundFormat),
                 sumConcMass.IsNaN() ? new Cell("-", CellAlign.Right)  : new Cell(sumConcMass, CellStyle.Italic, roundFormat), 

@@ -51,10 +51,10 @@ namespace Welnovel.Panel.Periphery.AS2M
 
 			// Each depth defaults to its configured maximum within the configured min-max range.
 			VialDepth = CreateParameter(Properties.Resources.AS2MParameters_VialDepth,
-				ASStatic.Config.MaxVialDepth, ASStatic.Config.MinVialDepth, ASStatic.Config.MaxVialDepth);
+				(double)ASStatic.Config.MaxVialDepth, ASStatic.Config.MinVialDepth, ASStatic.Config.MaxVialDepth);
 
 			EvaporatorDepth = CreateParameter(Properties.Resources.AS2MParameters_EvaporatorDepth,
-				ASStatic.Config.MaxEvaporatorDepth, ASStatic.Config.MinEvaporatorDepth, ASStatic.Config.MaxEvaporatorDepth);
+				(double)ASStatic.Config.MaxEvaporatorDepth, ASStatic.Config.MinEvaporatorDepth, ASStatic.Config.MaxEvaporatorDepth);
 
 			SubscribeDepth(VialDepth);
 			SubscribeDepth(EvaporatorDepth);
@@ -63,10 +63,10 @@ namespace Welnovel.Panel.Periphery.AS2M
 			Use3SlivVials = CreateParameter(Properties.Resources.AS2MParameters_Use3SlivVials, true);
 			Use4SlivVials = CreateParameter(Properties.Resources.AS2MParameters_Use4SlivVials, true);
 			// Depth limits follow later config changes through these bindings.
-			ASStatic.AddConfigBinding("MaxVialDepth", VialDepth, Parameter<int>.MaxProperty);
-			ASStatic.AddConfigBinding("MinVialDepth", VialDepth, Parameter<int>.MinProperty);
-			ASStatic.AddConfigBinding("MaxEvaporatorDepth", EvaporatorDepth, Parameter<int>.MaxProperty);
-			ASStatic.AddConfigBinding("MinEvaporatorDepth", EvaporatorDepth, Parameter<int>.MinProperty);
+			ASStatic.AddConfigBinding("MaxVialDepth", VialDepth, Parameter<double>.MaxProperty);
+			ASStatic.AddConfigBinding("MinVialDepth", VialDepth, Parameter<double>.MinProperty);
+			ASStatic.AddConfigBinding("MaxEvaporatorDepth", EvaporatorDepth, Parameter<double>.MaxProperty);
+			ASStatic.AddConfigBinding("MinEvaporatorDepth", EvaporatorDepth, Parameter<double>.MinProperty);
 			ASStatic.AddConfigBinding("Syringe", this, SyringeProperty);
 			ASTypeChanged();
 			SetupEnabled();

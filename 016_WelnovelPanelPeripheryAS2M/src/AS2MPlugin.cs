@@ -15,6 +15,8 @@ using System.Globalization;
 
 namespace Welnovel.Panel.Periphery.AS2M
 {
+    // Inside Welnovel.* the bare name Logger binds to the namespace Welnovel.Logger; the plugin logs through ASCommon's Logger.
+    using Logger = Welnovel.Panel.Periphery.ASCommon.Logger;
     /// <summary>
     /// Plugin for the AS2M family of samplers (AS2M, AS2MClassic, AS3D, AS3DU); the displayed name,
     /// settings visibility and compiler are chosen from ASStatic.Config.ASType.

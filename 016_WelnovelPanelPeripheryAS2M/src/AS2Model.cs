@@ -10,6 +10,8 @@ using Welnovel.Panel.Periphery.Common;
 
 namespace Welnovel.Panel.Periphery.AS2M
 {
+    // Inside Welnovel.* the bare name Logger binds to the namespace Welnovel.Logger; the plugin logs through ASCommon's Logger.
+    using Logger = Welnovel.Panel.Periphery.ASCommon.Logger;
     /// <summary>
     /// Vial list that keeps each vial's sample volume equal to its method's sampling volume and
     /// owns the syringe and start channel settings.
@@ -337,7 +339,7 @@ namespace Welnovel.Panel.Periphery.AS2M
             {
                 vial.MethodId = lastVial.MethodId;
                 vial.SampleInfo = ASStatic.NewSampleInfoEx(ASStatic.Host,lastVial.SampleInfo);
-                vial.SetVialNumbers(GetFreeNumber());
+                vial.SetVialNumbers(new[] { GetFreeNumber() });
                 vial.VialNumber2 = lastVial.VialNumber2;
             }
             // Syncing before Add sets the volume before the vial is seen by the list's listeners.

@@ -53,6 +53,7 @@ namespace Welnovel.Analytic31.Combine.Base
             SignalNoise = peak.Calculation.SignalNoise;
             Doubles = peak.Doubles;
             Results = peak.FormulaResult;
+            Strings = peak.Strings;
         }
 
         public Welnovel.Chromatogram.Model.Chromatogram Chromatogram { get; set; }
@@ -134,6 +135,18 @@ namespace Welnovel.Analytic31.Combine.Base
         public double RangePercent { get; set; } = double.NaN;
 
         public TenValues<double> Doubles { get; set; }
+
+        public TenValues<string> Strings { get; set; }
+
+        /// <summary>
+        /// Вид пика: обычный или суммарный.
+        /// </summary>
+        public PeakType Type { get; set; }
+
+        /// <summary>
+        /// Пик не идентифицирован (как у ГОСТ 31371: PeakIdentification.Unidentified).
+        /// </summary>
+        public bool NotIdentified => Identification == PeakIdentification.Unidentified;
 
         public double OrdinalNumber { get; set; }
 

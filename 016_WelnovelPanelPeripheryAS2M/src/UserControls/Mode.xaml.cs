@@ -20,7 +20,7 @@ namespace Welnovel.Panel.Periphery.AS2M.UserControls
     /// </summary>
     public partial class Mode : IControl, INotifyPropertyChanged, IPluginControl
     {
-        public static string DefTitle = Resources.Mode_Mode;
+        public static string DefTitle = Properties.Resources.Mode_Mode;
         private string _title = DefTitle;
         private AS2MMethod _method;
         private AS2Model _model;
@@ -227,7 +227,7 @@ namespace Welnovel.Panel.Periphery.AS2M.UserControls
             {
                 // Reset before showing the message so the warning appears once per user selection.
                 _needShowMessage = false;
-                ContentHostingService.ShowMessage(Resources.Mode_CheckSyringe);
+                ContentHostingService.ShowMessage(Properties.Resources.Mode_CheckSyringe);
             }
         }
 

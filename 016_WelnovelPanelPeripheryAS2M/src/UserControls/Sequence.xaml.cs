@@ -49,7 +49,7 @@ namespace Welnovel.Panel.Periphery.AS2M.UserControls
     /// <summary>
     /// Логика взаимодействия для Sequence.xaml
     /// </summary>
-    public partial class Sequence : INotifyPropertyChanged, IPausedControl
+    public partial class Sequence : IControl, INotifyPropertyChanged, IPausedControl
     {
         private AS2Model _model;
         private readonly DataGrid _dGrid;
@@ -236,7 +236,7 @@ namespace Welnovel.Panel.Periphery.AS2M.UserControls
 
         public FrameworkElement Control => this;
 
-        public string Title => Resources.Sequence_Analyzes;
+        public string Title => Properties.Resources.Sequence_Analyzes;
 
         public Brush TitleForeground =>
           Model == null

@@ -18,7 +18,8 @@ namespace Welnovel.Panel.Periphery.Common.Ui.UserControls
         Project,
         WriteAnalysis,
         CalibrationLevel,
-        SampleNumber
+        SampleNumber,
+        Collect
     }
 
     public interface IPassportColumn
