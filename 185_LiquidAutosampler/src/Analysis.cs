@@ -4,6 +4,7 @@ using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Helpers;
 using LiquidAutosampler.Helpers;
 using LiquidAutosampler.Properties;
+using PassivePeripheryCommon.Helpers;
 
 namespace LiquidAutosampler
 {
@@ -76,7 +77,7 @@ namespace LiquidAutosampler
         { 
             get
             {
-                return !(Status == AnalysisStatus.Ready 
+                return !(Status == AnalysisStatus.Waiting 
                     || Status == AnalysisStatus.Missing 
                     || Status == AnalysisStatus.Interrupted 
                     || Status == AnalysisStatus.Finished

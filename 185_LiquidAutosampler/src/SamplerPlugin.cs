@@ -15,6 +15,7 @@ using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.L
 using LiquidAutosampler.Controls;
 using LiquidAutosampler.Helpers;
 using LiquidAutosampler.Properties;
+using PassivePeripheryCommon.Helpers;
 
 namespace LiquidAutosampler
 {
@@ -317,7 +318,7 @@ namespace LiquidAutosampler
 
         public StartChannels OccupiedChannels
         {
-            get { return StartChannels.MainChannel; }
+            get { return StartChannels.Start1; }
         }
 
         public bool CheckSupport(string id)

@@ -171,7 +171,7 @@ namespace LiquidAutosampler
                                     if (_falseAnalyses.Contains(analysis.CurrentVial))
                                     {
                                         analysis.Status = AnalysisStatus.Missing;
-                                        LogMessage(analysis, cycleNumber, analysis.CurrentVial, PeripheryLogMessageType.Detailed);
+                                        LogMessage(analysis, cycleNumber, analysis.CurrentVial, PeripheryLogMessageType.Info);
                                         continue;
                                     }
 
@@ -229,7 +229,7 @@ namespace LiquidAutosampler
                                     analysis.Status = AnalysisStatus.RunMethod;
                                     lock (_master)
                                     {
-                                        _master.DataToPeriphery(_sampler, CommandHelper.CommandEncoder(CommandId.StartImmediately));
+                                        _master.DataToPeriphery(_sampler, CommandHelper.CommandEncoder(CommandId.RunMethod));
                                     }
 
                                     // Waits for DeviceState to leave ReadyForStartState, which
@@ -274,7 +274,7 @@ namespace LiquidAutosampler
                                             // After this, the device is expected to reach the
                                             // ready-to-analysis stage before the chromatograph is
                                             // started.
-                                            _master.DataToPeriphery(_sampler, CommandHelper.CommandEncoder(CommandId.CountDown));
+                                            _master.DataToPeriphery(_sampler, CommandHelper.CommandEncoder(CommandId.Start));
                                         }
 
                                         if (!WaitHelper.Wait(() => _sampler.OperativeAutosampler.Status.DeviceStage == ReadyToAnalysisStage ||
@@ -334,7 +334,7 @@ namespace LiquidAutosampler
                                         continue;
                                     }
 
-                                    analysis.Status = _work ? AnalysisStatus.Finished : AnalysisStatus.Unknown;
+                                    analysis.Status = _work ? AnalysisStatus.Finished : AnalysisStatus.Interrupted;
                                     LogMessage(analysis, cycleNumber, analysis.CurrentVial);
                                 }
                                 finally
@@ -352,7 +352,7 @@ namespace LiquidAutosampler
                         // becomes Finished, or Unknown after a stop.
                         if (analysis.Status != AnalysisStatus.Missing)
                         {
-                            analysis.Status = _work ? AnalysisStatus.Finished : AnalysisStatus.Unknown;
+                            analysis.Status = _work ? AnalysisStatus.Finished : AnalysisStatus.Interrupted;
                         }
                         if (!_work)
                         {
@@ -715,7 +715,7 @@ namespace LiquidAutosampler
 
             lock (_master)
             {
-                _master.DataToPeriphery(_sampler, CommandHelper.CommandEncoder(CommandId.StopImmediately));
+                _master.DataToPeriphery(_sampler, CommandHelper.CommandEncoder(CommandId.Stop));
             }
         }
     }

@@ -10,9 +10,9 @@ namespace Welnovel.Chromatogram.Manager
         ExtraChromatograms = 2,
         Log = 4,
         ChanneslProperties = 8,
-        Peaks = 16,
-        Markers = 32,
-        Samples = 64,
+        Peaks = 0x1000,
+        Markers = 0x2000,
+        Samples = 0x4000,
         FullPackage = MainChromatogram | ExtraChromatograms | Log | ChanneslProperties | Peaks | Markers | Samples,
     }
 }

@@ -616,7 +616,7 @@ namespace Welnovel.Periphery.LAS2
                     if (result != null)
                         return result;
                     EventsLogger.Info(this, "Стартуем хроматограф");
-                    _communication.Master.StartAnalysis(_settings.StartChannel, _device);//запус хроматографа
+                    _communication.Master.StartAnalysis(_settings?.StartChannel ?? 1, _device);//запус хроматографа
 
                     EventsLogger.Info(this, "Ожидаем статуса Анализа");
                     if (!WaitForInstrumentStage(s => s == InstrumentStage.CHANNEL_STAGE_ANALYSIS))

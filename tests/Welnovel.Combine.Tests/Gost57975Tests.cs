@@ -53,8 +53,7 @@ namespace Welnovel.Combine.Tests
             if (certified)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(chromatogram.Provider));
-                // The single-file format: runs in the package format load without peaks at 283's depth 0x100F (asked of 200).
-                ChromatogramPackageSerializer.Serialize(new ChromatogramPackage { Chromatogram = chromatogram }, chromatogram.Provider, DataFormat.Proprietary);
+                ChromatogramPackageSerializer.Serialize(new ChromatogramPackage { Chromatogram = chromatogram }, chromatogram.Provider, DataFormat.Xml);
             }
             return chromatogram;
         }

@@ -16,7 +16,7 @@ namespace LiquidAutosampler.Controls
         /// The label is read from the resource file once, when the type is first used, so a later
         /// change of UI culture does not change it.
         /// </summary>
-        private static readonly string ControlName = Resources.InitializationWindow;
+        private static readonly string ControlName = Properties.Resources.InitializationWindow;
 
         public Initialization()
         {

@@ -19,7 +19,7 @@ namespace LiquidAutosampler.Controls
         /// <summary>
         /// Read from the resource file once per type, like the other screens' labels.
         /// </summary>
-        private static readonly string ControlName = Resources.ModeEditorName;
+        private static readonly string ControlName = Properties.Resources.ModeEditorName;
         private readonly SaveFileDialog _saveFileDialog;
         private string _saveDirectory = "";
         private readonly OpenFileDialog _openFileDialog;
@@ -35,19 +35,19 @@ namespace LiquidAutosampler.Controls
 
             // The same brush serves as both icons, so the button looks the same when disabled.
             SaveModeCommand = new PluginCommand(
-                Resources.SaveMode,
+                Properties.Resources.SaveMode,
                 SaveModeExecuted,
                 SaveModeCanExecute,
-                Resources.SaveMode)
+                Properties.Resources.SaveMode)
             {
                 Icon = TryFindResource("SaveRegimeIcon") as Brush,
                 DisabledIcon = TryFindResource("SaveRegimeIcon") as Brush,
             };
             ReadModeCommand = new PluginCommand(
-                Resources.ReadMode,
+                Properties.Resources.ReadMode,
                 OpenModeExecuted,
                 OpenModeCanExecute,
-                Resources.ReadMode)
+                Properties.Resources.ReadMode)
             {
                 Icon = TryFindResource("OpenRegimeIcon") as Brush,
                 DisabledIcon = TryFindResource("OpenRegimeIcon") as Brush,
@@ -170,14 +170,14 @@ namespace LiquidAutosampler.Controls
         /// </summary>
         private void FileDialogConfigurator()
         {
-            _saveFileDialog.FileName = Resources.Mode;
-            _saveFileDialog.DefaultExt = Resources.DefaultFileExtension;
-            _saveFileDialog.Filter = Resources.FilterFilesByExtension;
-            _saveFileDialog.Title = Resources.SavingMethod;
+            _saveFileDialog.FileName = Properties.Resources.Mode;
+            _saveFileDialog.DefaultExt = Properties.Resources.DefaultFileExtension;
+            _saveFileDialog.Filter = Properties.Resources.FilterFilesByExtension;
+            _saveFileDialog.Title = Properties.Resources.SavingMethod;
 
-            _openFileDialog.DefaultExt = Resources.DefaultFileExtension;
-            _openFileDialog.Filter = Resources.FilterFilesByExtension;
-            _openFileDialog.Title = Resources.OpeningMethod;
+            _openFileDialog.DefaultExt = Properties.Resources.DefaultFileExtension;
+            _openFileDialog.Filter = Properties.Resources.FilterFilesByExtension;
+            _openFileDialog.Title = Properties.Resources.OpeningMethod;
         }
 
         private void SaveMode()

@@ -223,7 +223,7 @@ namespace LiquidAutosampler.Controls
             {
                 // A file that cannot be read or parsed throws here, before any analysis is
                 // changed.
-                Mode mode = ObjectToXmlSerializer.FromXmlString<Mode>(File.ReadAllText(_openFileDialog.FileName));
+                LiquidAutosampler.Mode mode = ObjectToXmlSerializer.FromXmlString<LiquidAutosampler.Mode>(File.ReadAllText(_openFileDialog.FileName));
                 var index = EdSequence.SequenceDataGrid.Items.IndexOf(EdSequence.SequenceDataGrid.SelectedCells[0].Item);
                 this.Settings.Analyses[index].AnalysisMode = mode;
                 // The row's mode name is set from the file's MethodName, so it no longer equals

@@ -71,7 +71,7 @@ namespace LiquidAutosampler.Controls
         private void RunTest()
         {
             Master.DataToPeriphery(_sampler,
-                CommandHelper.CommandEncoder(CommandId.测试电机阀灯, new[]
+                CommandHelper.CommandEncoder(CommandId.RunTest, new[]
                 {
                     Settings.Service.ServiceMode, Settings.Service.MotorTest,
                     Settings.Service.ValveTest, Settings.Service.LightTest

@@ -44,7 +44,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("AnalysesEditorName", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Режим обслуживания.
         /// </summary>
@@ -53,7 +53,277 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("AutoSampler_ServiceMode", resourceCulture);
             }
         }
-
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ручная коррекция.
+        /// </summary>
+        public static string Calibration {
+            get {
+                return ResourceManager.GetString("Calibration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Положение стекла промывочного растворителя А.
+        /// </summary>
+        public static string Calibration_SolventAPosition {
+            get {
+                return ResourceManager.GetString("Calibration_SolventAPosition", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Положение стекла промывочного растворителя С.
+        /// </summary>
+        public static string Calibration_SolventCPosition {
+            get {
+                return ResourceManager.GetString("Calibration_SolventCPosition", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на  Шаг количество.
+        /// </summary>
+        public static string Calibration_StepNumber {
+            get {
+                return ResourceManager.GetString("Calibration_StepNumber", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Положение крана.
+        /// </summary>
+        public static string Calibration_TapPosition {
+            get {
+                return ResourceManager.GetString("Calibration_TapPosition", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Позиция 1 флакона.
+        /// </summary>
+        public static string Calibration_Vial1Position {
+            get {
+                return ResourceManager.GetString("Calibration_Vial1Position", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Позиция 61 флакона.
+        /// </summary>
+        public static string Calibration_Vial61Position {
+            get {
+                return ResourceManager.GetString("Calibration_Vial61Position", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Положение промывочного порта.
+        /// </summary>
+        public static string Calibration_WashingPortPosition {
+            get {
+                return ResourceManager.GetString("Calibration_WashingPortPosition", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Отмена.
+        /// </summary>
+        public static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Детали анализов.
+        /// </summary>
+        public static string ConfigurationEditorName {
+            get {
+                return ResourceManager.GetString("ConfigurationEditorName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Доп объём.
+        /// </summary>
+        public static string Configuration_AdditionalVolume {
+            get {
+                return ResourceManager.GetString("Configuration_AdditionalVolume", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Отбор воздуха.
+        /// </summary>
+        public static string Configuration_AirSegment {
+            get {
+                return ResourceManager.GetString("Configuration_AirSegment", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Скорость каретки.
+        /// </summary>
+        public static string Configuration_CarriageSpeed {
+            get {
+                return ResourceManager.GetString("Configuration_CarriageSpeed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Формируемый объём.
+        /// </summary>
+        public static string Configuration_DozeVolume {
+            get {
+                return ResourceManager.GetString("Configuration_DozeVolume", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Объём пуста.
+        /// </summary>
+        public static string Configuration_EmptyVolume {
+            get {
+                return ResourceManager.GetString("Configuration_EmptyVolume", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Задержка ввода.
+        /// </summary>
+        public static string Configuration_InjectionDelay {
+            get {
+                return ResourceManager.GetString("Configuration_InjectionDelay", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Скорость иглы.
+        /// </summary>
+        public static string Configuration_NeedleSpeed {
+            get {
+                return ResourceManager.GetString("Configuration_NeedleSpeed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Коэффициент перелова.
+        /// </summary>
+        public static string Configuration_OverflowCoefficient {
+            get {
+                return ResourceManager.GetString("Configuration_OverflowCoefficient", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Задержка выбора.
+        /// </summary>
+        public static string Configuration_SelectionDelay {
+            get {
+                return ResourceManager.GetString("Configuration_SelectionDelay", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Скорость анализа шприца.
+        /// </summary>
+        public static string Configuration_SyringeAnalysisSpeed {
+            get {
+                return ResourceManager.GetString("Configuration_SyringeAnalysisSpeed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Длина шкалы шприца.
+        /// </summary>
+        public static string Configuration_SyringeScaleLength {
+            get {
+                return ResourceManager.GetString("Configuration_SyringeScaleLength", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Объём шприца.
+        /// </summary>
+        public static string Configuration_SyringeVolume {
+            get {
+                return ResourceManager.GetString("Configuration_SyringeVolume", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Скорость промывки шприца.
+        /// </summary>
+        public static string Configuration_SyringeWashingSpeed {
+            get {
+                return ResourceManager.GetString("Configuration_SyringeWashingSpeed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Глубина входа толстой иглы - флакон с пробой.
+        /// </summary>
+        public static string Configuration_ThickNeedleInletDepthInSampleVial {
+            get {
+                return ResourceManager.GetString("Configuration_ThickNeedleInletDepthInSampleVial", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Глубина входа толстой иглы - флакон с растворителем.
+        /// </summary>
+        public static string Configuration_ThickNeedleInletDepthInSolventVial {
+            get {
+                return ResourceManager.GetString("Configuration_ThickNeedleInletDepthInSolventVial", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Глубина входа толстой иглы - промывочный порт.
+        /// </summary>
+        public static string Configuration_ThickNeedleInletDepthInWashingPort {
+            get {
+                return ResourceManager.GetString("Configuration_ThickNeedleInletDepthInWashingPort", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Глубина входа тонкой иглы - флакон с пробой.
+        /// </summary>
+        public static string Configuration_ThinNeedleInletDepthInSampleVial {
+            get {
+                return ResourceManager.GetString("Configuration_ThinNeedleInletDepthInSampleVial", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Глубина входа тонкой иглы - флакон с растворителем.
+        /// </summary>
+        public static string Configuration_ThinNeedleInletDepthInSolventVial {
+            get {
+                return ResourceManager.GetString("Configuration_ThinNeedleInletDepthInSolventVial", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Глубина входа тонкой иглы - кран.
+        /// </summary>
+        public static string Configuration_ThinNeedleInletDepthInTap {
+            get {
+                return ResourceManager.GetString("Configuration_ThinNeedleInletDepthInTap", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Глубина входа тонкой иглы - промывочный порт.
+        /// </summary>
+        public static string Configuration_ThinNeedleInletDepthInWashingPort {
+            get {
+                return ResourceManager.GetString("Configuration_ThinNeedleInletDepthInWashingPort", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Текущий метод.
         /// </summary>
@@ -62,7 +332,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("CurrentMethod", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на .LAS2.
         /// </summary>
@@ -71,7 +341,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("DefaultFileExtension", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на *.LAS2|Автомобильный пробоотборник (*.LAS2).
         /// </summary>
@@ -80,7 +350,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("FilterFilesByExtension", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на /Welnovel.Periphery.LAS2;component/Resources/welnovel_logo-48x48.ico.
         /// </summary>
@@ -89,7 +359,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("Icon", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Инициализация.
         /// </summary>
@@ -98,7 +368,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("InitializationWindow", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Сообщения.
         /// </summary>
@@ -107,7 +377,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("LogMessage", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Режим.
         /// </summary>
@@ -116,7 +386,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("Mode", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Детали режима.
         /// </summary>
@@ -125,7 +395,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("ModeEditorName", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Открытие методики анализа.
         /// </summary>
@@ -134,7 +404,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("OpeningMethod", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Автомобильный пробоотборник.
         /// </summary>
@@ -143,7 +413,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("PluginName", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Считываю режим....
         /// </summary>
@@ -152,7 +422,16 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("ReadMode", resourceCulture);
             }
         }
-
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Сохранить.
+        /// </summary>
+        public static string Save {
+            get {
+                return ResourceManager.GetString("Save", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Сохранение режима.
         /// </summary>
@@ -161,7 +440,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("SaveMode", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Сохранение методики анализа.
         /// </summary>
@@ -170,7 +449,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("SavingMethod", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Добавить анализ.
         /// </summary>
@@ -179,7 +458,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("SequenceAddAnalysis", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Удалить анализ.
         /// </summary>
@@ -188,7 +467,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("SequenceDeleteAnalysis", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Провален.
         /// </summary>
@@ -197,7 +476,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("Test_Failed", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Успешно.
         /// </summary>
@@ -206,7 +485,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("Test_Passed", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Сервис.
         /// </summary>
@@ -215,7 +494,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("Test_Service", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Тестирования запущен.
         /// </summary>
@@ -224,7 +503,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("Test_StartTest", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Неопознанное устройство.
         /// </summary>
@@ -233,7 +512,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("UnknownDevice", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Неверный формат числа для параметра {0}.
         /// </summary>
@@ -242,7 +521,7 @@ namespace LiquidAutosampler.Properties {
                 return ResourceManager.GetString("Validation_ValueFormatError", resourceCulture);
             }
         }
-
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Значение параметра {0} выходит за допустимые пределы диапазона {1} - {2}.
         /// </summary>

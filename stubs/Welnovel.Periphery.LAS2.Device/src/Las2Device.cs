@@ -6,7 +6,7 @@
 //   01 initialization request                              -> initialization frame 01 <type> <soft> <board>
 //   03 method (compiled byte code)                         -> every SetState (Mov Ax,state; SetState) of the
 //                                                             code is reported busy and accepted, then idle
-//   06 diagnostics start                                   -> diagnostics result frame 06 (all tests passed)
+//   06 diagnostics start                                   -> diagnostics result frame 06 (every test passed)
 //   07 test (service mode, motor, valve, light)            -> service frame 07 (sensors)
 // Status frames 10 <flags: bit 0 busy, bit 1 method accepted> <state> <error> <syringe cycles> <tap cycles>
 // also go out every second (the plugin resets the link after 20 s of silence). It moves nothing and keeps
@@ -147,7 +147,12 @@ namespace Welnovel.Periphery.LAS2.Device
                     new Thread(() => Run(states)) { IsBackground = true }.Start();
                     break;
                 case DataProcessing.DiagnosticsFrameId:
-                    Send(DataProcessing.DiagnosticsFrameId, new LASDiagnosticsResult());
+                    Send(DataProcessing.DiagnosticsFrameId, new LASDiagnosticsResult
+                    {
+                        DeviceCommonTestResult = true, DevicePlusFiveVoltsTestResult = true, DevicePlusTwelveVoltsTestResult = true,
+                        DevicePlusTwentyfourVoltsTestResult = true, XAxiTestResult = true, YAxiTestResult = true,
+                        ThickIdleMoveTestResult = true, ThinIdleMoveTestResult = true, TouchSensorTestResult = true, TapPositionTestResult = true
+                    });
                     break;
                 case DataProcessing.TestFrameId:
                     Send(DataProcessing.TestFrameId, new LASService());
