@@ -417,7 +417,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
             else
             {
-                // Report types other than Full ignore the Tables selection entirely.
+                // Report types other than Detailed ignore the Tables selection entirely.
                 reportSection.AddSubSection(chromatograms);
                 var shortTable = GetDataTableShort(result, settings.Round);
                 if (shortTable != null) reportSection.AddSubSection(shortTable);

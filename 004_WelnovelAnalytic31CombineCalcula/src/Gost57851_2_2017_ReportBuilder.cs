@@ -183,7 +183,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     {
                         var addCells = new Cells();
                         // The sum check applies only to absolute response factors. Its unit word
-                        // follows the condensate calibration units: mass for Weight, molar
+                        // follows the condensate calibration units: mass for Mass, molar
                         // otherwise.
                         if (ReportConfig.DcResponseFactor == DistillationResponseFactor.Absolute)
                         {

@@ -201,7 +201,7 @@ namespace Welnovel.Periphery.ASHS
                     }
 
                     _compiler.StartSequence(true);
-                    // Timer and WaitTimer run only on the host side and send nothing, so they must
+                    // Timer, WaitTimer and TimerStart run only on the host side and send nothing, so they must
                     // not consume a state number; otherwise the expected state would drift away
                     // from what the device reports.
                     if (!programElement.Command.In(HSCommand.Timer, HSCommand.WaitTimer, HSCommand.TimerStart))

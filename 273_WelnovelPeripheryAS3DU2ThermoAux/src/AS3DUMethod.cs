@@ -152,7 +152,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 
 		/// <summary>
 		/// Visibility is left as it was while the config is invalid; exactly one of Injection and
-		/// InjectionBig is shown, and InjectionBig only for BigSampling.
+		/// InjectionBig is shown, and InjectionBig only for BigInjection.
 		/// </summary>
 		protected void SetupStages()
 		{

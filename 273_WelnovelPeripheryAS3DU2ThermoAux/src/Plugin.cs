@@ -55,7 +55,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
         /// </returns>
         public bool CheckSupport(byte[] data)
         {
-            // Only the answer Support counts; every other answer is treated as unsupported.
+            // Only the identification answer (Id) counts; every other answer is treated as unsupported.
             var result = AS2DeviceBase<AS3DU.AS3DUConfig, AS3DU.AS3DUMethod, AS3DUSamplePreparation>.Check(data, 0x0e) == ASAnswer.Id;
 
             StaticLog.LogInfo("CheckSupport data='{0}' result='{1}' ('{2}')", Utils.ToHexShort(data), result, ID);

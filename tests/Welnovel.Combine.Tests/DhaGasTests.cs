@@ -83,25 +83,6 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
-        public void TheOtherStandardsBroughtInRunOnAGasChromatogram()
-        {
-            var ids = new[] { "Astm6730_19", "Astm6733_01", "Astm5134_13", "Gost31371_7_2020_1", "Gost32507_2013a", "Gost32507_2013b", "Gost32507_35_2013b", "Gost34858_2022", "MI_313939_31_665_2023", "Gost32918_2014", "Gost54484_2011", "Gost34723_2021_1" };
-            var settings = new HandedCombineSettings { Project = _folder.Project };
-            foreach (var id in ids)
-                settings.Calculations.Add(settings.GetCalculationSettings(id));
-            var gas = new[] { Tuple.Create("CH4", 95.0), Tuple.Create("C2H6", 3.0), Tuple.Create("N2", 2.0) };
-            settings.Package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, gas) };
-            settings.Package.AddChromatogram(_folder.Gas(2, gas));
-
-            var data = (CombineData)new CombineExtension().PlannerCalc(settings, null).Result;
-
-            // Each is found by its id in the Calculations namespace and writes its section; one that
-            // threw would end the report with the error in red.
-            Assert.Equal(ids, data.ReportSections.Select(s => s.Name).Where(ids.Contains));
-            Assert.DoesNotContain("color:red", File.ReadAllText(ReportEngine.TempFileHtml));
-        }
-
-        [Fact]
         public void NaturalGasByGost31371()
         {
             var settings = new HandedCombineSettings { Project = _folder.Project };

@@ -172,9 +172,10 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
-        public void EveryDistillationAndUncertaintyStandardRunsInThePlanner()
+        public void EveryStandardBroughtInRunsInThePlanner()
         {
-            var ids = new[] { "Astm2598_16", "Astm2887_22", "Astm2887_24", "Astm7096_19", "Astm7096_25", "Astm7169_11", "Astm2421_2021", "En27941", "Astm7900_0_2018", "Astm7900_35_2018", "Astm7900_0_2025", "Astm7900_35_2025", "En15199_4_0_2015", "En15199_4_35_2015", "Gost57851_1_2017", "Gost57851_2_2017", "Gost57851_3_2017", "StoRaldeza55A", "StoRaldeza55B", "StoRaldeza56", "RRaldeza59_2010" };
+            var ids = new[] { "Astm2598_16", "Astm2887_22", "Astm2887_24", "Astm7096_19", "Astm7096_25", "Astm7169_11", "Astm2421_2021", "En27941", "Astm7900_0_2018", "Astm7900_35_2018", "Astm7900_0_2025", "Astm7900_35_2025", "En15199_4_0_2015", "En15199_4_35_2015", "Gost57851_1_2017", "Gost57851_2_2017", "Gost57851_3_2017", "StoRaldeza55A", "StoRaldeza55B", "StoRaldeza56", "RRaldeza59_2010",
+                "Astm6730_19", "Astm6733_01", "Astm5134_13", "Gost31371_7_2020_1", "Gost32507_2013a", "Gost32507_2013b", "Gost32507_35_2013b", "Gost34858_2022", "MI_313939_31_665_2023", "Gost32918_2014", "Gost54484_2011", "Gost34723_2021_1" };
             var settings = new HandedCombineSettings { Project = _folder.Project };
             foreach (var id in ids)
                 settings.Calculations.Add(settings.GetCalculationSettings(id));
@@ -184,8 +185,8 @@ namespace Welnovel.Combine.Tests
 
             var data = (CombineData)new CombineExtension().PlannerCalc(settings, null).Result;
 
-            // Each section is found by its id and written (with its own notes about what the gas runs lack);
-            // none ends in an error.
+            // Each section is found by its id in the Calculations namespace and written (with its own notes
+            // about what the gas runs lack); one that threw would end the report with the error in red.
             Assert.Equal(ids.Length, data.ReportSections.Count(s => ids.Contains(s.Name)));
             Assert.DoesNotContain("color:red", File.ReadAllText(ReportEngine.TempFileHtml));
             // The self-check of a standard whose signed library is absent refuses its section.

@@ -34,7 +34,7 @@ namespace Welnovel.Headspace.Tests
             model.Vials[3].SampleInfo = new SampleInfo { SampleVolume = model.Method.SyringeParam.SyringeVolume.Value + 0.5 };
             Assert.True(model.HaveError);
         }
-    
+
         // 054 HSCPlugin (the classic plugin the Panel loads from bin/Periphery): the program of an
         // analysis names its vial, the partner of a double injection, the sample volume (µl) and
         // the analysis interval (s); the temperature frame 0A fills each registered temperature,
@@ -59,5 +59,5 @@ namespace Welnovel.Headspace.Tests
             Assert.Equal(80.0, Convert.ToDouble(vial4.Controlled), 6);
             Assert.False(HSCPlugin.ParseTempCadr(new byte[] { 0x02, 1, 2 }, temperatures));
         }
-}
+    }
 }

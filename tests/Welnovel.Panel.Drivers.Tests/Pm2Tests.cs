@@ -8,6 +8,7 @@ using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Pm2.Device;
 using Xunit;
+using static Welnovel.Panel.Drivers.Tests.Pm3Tests;
 
 namespace Welnovel.Panel.Drivers.Tests
 {
@@ -17,15 +18,6 @@ namespace Welnovel.Panel.Drivers.Tests
         public void Dispose()
         {
             File.Delete(Path.Combine(Path.GetDirectoryName(typeof(Welnovel.Panel.PM2.Plugin).Assembly.Location), "Параметры"));
-        }
-
-        private static uint Loopback => BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0);
-
-        private static void WaitFor(Func<bool> condition, string what, int milliseconds = 15000)
-        {
-            var end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (!condition() && DateTime.Now < end) Thread.Sleep(50);
-            Assert.True(condition(), what);
         }
 
         /// <summary>Connects the PM2 driver the Panel finds by id to a stand-in on a free loopback port.</summary>

@@ -15,9 +15,9 @@ namespace Welnovel.Panel.Drivers.Tests
 {
     public class Pm3Tests
     {
-        private static uint Loopback => BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0);
+        internal static uint Loopback => BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0);
 
-        private static void WaitFor(Func<bool> condition, string what, int milliseconds = 15000)
+        internal static void WaitFor(Func<bool> condition, string what, int milliseconds = 15000)
         {
             var end = DateTime.Now.AddMilliseconds(milliseconds);
             while (!condition() && DateTime.Now < end) Thread.Sleep(50);

@@ -46,43 +46,50 @@ namespace Welnovel.Panel.PM2.Model {
             // getter on the packet field. MethodNumber, InjectionsCount and HeatingSpeed are
             // narrowed to byte on the packet side, so a value outside 0..255 wraps without any
             // error, e.g. 300 becomes 44.
-            _mapper[_modePacket].AddMap<int>(d => MethodNumber = d, () => MethodNumber, (i) => _modePacket.MethodNumber = (byte)i, () => _modePacket.MethodNumber);
-            _mapper[_modePacket].AddMap<int>(d => InjectionsCount = d, () => InjectionsCount, (i) => _modePacket.InjectionsCount = (byte)i, () => _modePacket.InjectionsCount);
-            _mapper[_modePacket].AddMap<double>(d => TapTemp = d, () => TapTemp, (d) => _modePacket.TapTemperature = d, () => _modePacket.TapTemperature);
-            _mapper[_modePacket].AddMap<double>(d => TransLineTemp = d, () => TransLineTemp, (d) => _modePacket.TransferLineTemperature = d, () => _modePacket.TransferLineTemperature);
-            _mapper[_modePacket].AddMap<TdsGasType>(d => GasType = d, () => GasType, type => _modePacket.GasType = type, () => _modePacket.GasType);
-            _mapper[_modePacket].AddMap<TdsGasType>(d => BlowingGas = d, () => BlowingGas, type => _modePacket.BlowingGasType = type, () => _modePacket.BlowingGasType);
-            _mapper[_modePacket].AddMap<bool>(d => WaitingDesorbtion = d, () => WaitingDesorbtion, b => _modePacket.WaitDesorbtion = b, () => _modePacket.WaitDesorbtion);
-            _mapper[_modePacket].AddMap<bool>(d => WaitingReady = d, () => WaitingReady, b => _modePacket.WaitForReady = b, () => _modePacket.WaitForReady);
-            _mapper[_modePacket].AddMap<double>(d => Leakless = d, () => Leakless, (d) => _modePacket.Impermeability = d, () => _modePacket.Impermeability);
-            _mapper[_modePacket].AddMap<bool>(d => Buzzer = d, () => Buzzer, b => _modePacket.Zummer = b, () => _modePacket.Zummer);
-            _mapper[_modePacket].AddMap<bool>(d => ConfigSaving = d, () => ConfigSaving, b => _modePacket.SaveConfig = b, () => _modePacket.SaveConfig);
-            _mapper[_modePacket].AddMap<double>(d => TubeTempPreparing = d, () => TubeTempPreparing, (d) => _modePacket.TubeTempPreparing = d, () => _modePacket.TubeTempPreparing);
-            _mapper[_modePacket].AddMap<double>(d => TrapTempLow = d, () => TrapTempLow, (d) => _modePacket.TrapTempLow = d, () => _modePacket.TrapTempLow);
-            _mapper[_modePacket].AddMap<double>(d => PressureGN = d, () => PressureGN, (d) => _modePacket.GasPressure = d, () => _modePacket.GasPressure);
-            _mapper[_modePacket].AddMap<int>(d => StabTime = d, () => StabTime, (i) => _modePacket.StabTime = i, () => _modePacket.StabTime);
-            _mapper[_modePacket].AddMap<double>(d => TubeTempDesorbtion = d, () => TubeTempDesorbtion, (d) => _modePacket.TubeTempDesorbtion = d, () => _modePacket.TubeTempDesorbtion);
-            _mapper[_modePacket].AddMap<double>(d => FlowDesorbtion = d, () => FlowDesorbtion, (d) => _modePacket.DesorbtionFlow = d, () => _modePacket.DesorbtionFlow);
-            _mapper[_modePacket].AddMap<int>(d => DesorbtionTime = d, () => DesorbtionTime, (i) => _modePacket.DesorbtionTime = i, () => _modePacket.DesorbtionTime);
-            _mapper[_modePacket].AddMap<double>(d => TrapTempHigh = d, () => TrapTempHigh, (d) => _modePacket.TrapTempHigh = d, () => _modePacket.TrapTempHigh);
-            _mapper[_modePacket].AddMap<int>(d => HeatingSpeed = d, () => HeatingSpeed, (i) => _modePacket.HeatingSpeed = (byte) i, () => _modePacket.HeatingSpeed);
-            _mapper[_modePacket].AddMap<int>(d => HeatingTime = d, () => HeatingTime, (i) => _modePacket.HeatingTime = i, () => _modePacket.HeatingTime);
-            _mapper[_modePacket].AddMap<double>(d => TubeTempCleaning = d, () => TubeTempCleaning, (d) => _modePacket.TubeTempCleaning = d, () => _modePacket.TubeTempCleaning);
-            _mapper[_modePacket].AddMap<double>(d => CleaningFlow = d, () => CleaningFlow, (d) => _modePacket.CleaningFlow = d, () => _modePacket.CleaningFlow);
-            _mapper[_modePacket].AddMap<int>(d => CleaningTime = d, () => CleaningTime, (i) => _modePacket.Cleaningtime = i, () => _modePacket.Cleaningtime);
-            _mapper[_modePacket].AddMap<int>(d => TDSWaitingTime = d, () => TDSWaitingTime, (i) => _modePacket.WaitingTime = i, () => _modePacket.WaitingTime);
+            _mapper[_modePacket]
+                .AddMap<int>(d => MethodNumber = d, () => MethodNumber, (i) => _modePacket.MethodNumber = (byte)i, () => _modePacket.MethodNumber)
+                .AddMap<int>(d => InjectionsCount = d, () => InjectionsCount, (i) => _modePacket.InjectionsCount = (byte)i, () => _modePacket.InjectionsCount)
+
+                .AddMap<double>(d => TapTemp = d, () => TapTemp, (d) => _modePacket.TapTemperature = d, () => _modePacket.TapTemperature)
+                .AddMap<double>(d => TransLineTemp = d, () => TransLineTemp, (d) => _modePacket.TransferLineTemperature = d, () => _modePacket.TransferLineTemperature)
+
+
+                .AddMap<TdsGasType>(d => GasType = d, () => GasType, type => _modePacket.GasType = type, () => _modePacket.GasType)
+                .AddMap<TdsGasType>(d => BlowingGas = d, () => BlowingGas, type => _modePacket.BlowingGasType = type, () => _modePacket.BlowingGasType)
+
+                .AddMap<bool>(d => WaitingDesorbtion = d, () => WaitingDesorbtion, b => _modePacket.WaitDesorbtion = b, () => _modePacket.WaitDesorbtion)
+                .AddMap<bool>(d => WaitingReady = d, () => WaitingReady, b => _modePacket.WaitForReady = b, () => _modePacket.WaitForReady)
+                .AddMap<double>(d => Leakless = d, () => Leakless, (d) => _modePacket.Impermeability = d, () => _modePacket.Impermeability)
+                .AddMap<bool>(d => Buzzer = d, () => Buzzer, b => _modePacket.Zummer = b, () => _modePacket.Zummer)
+                .AddMap<bool>(d => ConfigSaving = d, () => ConfigSaving, b => _modePacket.SaveConfig = b, () => _modePacket.SaveConfig)
+                .AddMap<double>(d => TubeTempPreparing = d, () => TubeTempPreparing, (d) => _modePacket.TubeTempPreparing = d, () => _modePacket.TubeTempPreparing)
+                .AddMap<double>(d => TrapTempLow = d, () => TrapTempLow, (d) => _modePacket.TrapTempLow = d, () => _modePacket.TrapTempLow)
+                .AddMap<double>(d => PressureGN = d, () => PressureGN, (d) => _modePacket.GasPressure = d, () => _modePacket.GasPressure)
+                .AddMap<int>(d => StabTime = d, () => StabTime, (i) => _modePacket.StabTime = i, () => _modePacket.StabTime)
+                .AddMap<double>(d => TubeTempDesorbtion = d, () => TubeTempDesorbtion, (d) => _modePacket.TubeTempDesorbtion = d, () => _modePacket.TubeTempDesorbtion)
+                .AddMap<double>(d => FlowDesorbtion = d, () => FlowDesorbtion, (d) => _modePacket.DesorbtionFlow = d, () => _modePacket.DesorbtionFlow)
+                .AddMap<int>(d => DesorbtionTime = d, () => DesorbtionTime, (i) => _modePacket.DesorbtionTime = i, () => _modePacket.DesorbtionTime)
+                .AddMap<double>(d => TrapTempHigh = d, () => TrapTempHigh, (d) => _modePacket.TrapTempHigh = d, () => _modePacket.TrapTempHigh)
+
+                .AddMap<int>(d => HeatingSpeed = d, () => HeatingSpeed, (i) => _modePacket.HeatingSpeed = (byte) i, () => _modePacket.HeatingSpeed)
+                .AddMap<int>(d => HeatingTime = d, () => HeatingTime, (i) => _modePacket.HeatingTime = i, () => _modePacket.HeatingTime)
+                .AddMap<double>(d => TubeTempCleaning = d, () => TubeTempCleaning, (d) => _modePacket.TubeTempCleaning = d, () => _modePacket.TubeTempCleaning)
+                .AddMap<double>(d => CleaningFlow = d, () => CleaningFlow, (d) => _modePacket.CleaningFlow = d, () => _modePacket.CleaningFlow)
+                .AddMap<int>(d => CleaningTime = d, () => CleaningTime, (i) => _modePacket.Cleaningtime = i, () => _modePacket.Cleaningtime)
+                .AddMap<int>(d => TDSWaitingTime = d, () => TDSWaitingTime, (i) => _modePacket.WaitingTime = i, () => _modePacket.WaitingTime);
 
             // The state packet holds live readings and Stage. The Alarm map has an empty
             // packet-side setter, so alarms only ever flow from the instrument into the model and
             // are never written back.
-            _mapper[_statePacket].AddMap<double>(d => TT = d, () => TT, (d) => _statePacket.TapTemperature = d, () => _statePacket.TapTemperature);
-            _mapper[_statePacket].AddMap<double>(d => BT = d, () => BT, (d) => _statePacket.TubeTemperature = d, () => _statePacket.TubeTemperature);
-            _mapper[_statePacket].AddMap<double>(d => RT = d, () => RT, (d) => _statePacket.TrapTemperature = d, () => _statePacket.TrapTemperature);
-            _mapper[_statePacket].AddMap<double>(d => LT = d, () => LT, (d) => _statePacket.TransferLineTemperature = d, () => _statePacket.TransferLineTemperature);
-            _mapper[_statePacket].AddMap<double>(d => FT = d, () => FT, (d) => _statePacket.BlowingFlow = d, () => _statePacket.BlowingFlow);
-            _mapper[_statePacket].AddMap<double>(d => PT = d, () => PT, (d) => _statePacket.GasPressure = d, () => _statePacket.GasPressure);
-            _mapper[_statePacket].AddMap<int>(d => Stage = d, () => Stage, (i) => _statePacket.Stage = (byte) i, () => _statePacket.Stage);
-            _mapper[_statePacket].AddMap<TdsAlarm>(d => Alarm = d,
+            _mapper[_statePacket]
+                .AddMap<double>(d => TT = d, () => TT, (d) => _statePacket.TapTemperature = d, () => _statePacket.TapTemperature)
+                .AddMap<double>(d => BT = d, () => BT, (d) => _statePacket.TubeTemperature = d, () => _statePacket.TubeTemperature)
+                .AddMap<double>(d => RT = d, () => RT, (d) => _statePacket.TrapTemperature = d, () => _statePacket.TrapTemperature)
+                .AddMap<double>(d => LT = d, () => LT, (d) => _statePacket.TransferLineTemperature = d, () => _statePacket.TransferLineTemperature)
+                .AddMap<double>(d => FT = d, () => FT, (d) => _statePacket.BlowingFlow = d, () => _statePacket.BlowingFlow)
+                .AddMap<double>(d => PT = d, () => PT, (d) => _statePacket.GasPressure = d, () => _statePacket.GasPressure)
+                .AddMap<int>(d => Stage = d, () => Stage, (i) => _statePacket.Stage = (byte) i, () => _statePacket.Stage)
+                .AddMap<TdsAlarm>(d => Alarm = d,
                     () => Alarm, (i) => { }, () => _statePacket.Alarm);
             // FlatParams is built last because it receives this fully wired instance.
             FlatParams = new FlatParams<byte>(this, _instrument);

@@ -44,11 +44,12 @@ namespace Welnovel.Panel.Common.Helpers
         /// Adding a map copies the member value to the owner at once, so the owner takes the
         /// member's current state.
         /// </summary>
-        public void AddMap<T>(Action<T> ownerSetter, Func<T> ownerGetter, Action<T> memberSetter, Func<T> memberGetter)
+        public ObjectMap AddMap<T>(Action<T> ownerSetter, Func<T> ownerGetter, Action<T> memberSetter, Func<T> memberGetter)
         {
             var map = new PropertyMap<T>(ownerSetter, ownerGetter, memberSetter, memberGetter);
             _maps.Add(map);
             map.ToOwner();
+            return this;
         }
 
         public void ToMember()
