@@ -5,6 +5,7 @@ using Welnovel.Panel.Periphery.Common.Helpers;
 using LiquidAutosampler.Helpers;
 using LiquidAutosampler.Properties;
 using PassivePeripheryCommon.Helpers;
+using ObjectToXmlSerializer = PassivePeripheryCommon.ObjectToStringSerializer;
 
 namespace LiquidAutosampler
 {

@@ -9,6 +9,7 @@ using System.Configuration;
 using LiquidAutosampler.Helpers;
 using LiquidAutosampler.Properties;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers;
+using ObjectToXmlSerializer = PassivePeripheryCommon.ObjectToStringSerializer;
 
 
 namespace LiquidAutosampler

@@ -16,6 +16,7 @@ using LiquidAutosampler.Controls;
 using LiquidAutosampler.Helpers;
 using LiquidAutosampler.Properties;
 using PassivePeripheryCommon.Helpers;
+using ObjectToXmlSerializer = PassivePeripheryCommon.ObjectToStringSerializer;
 
 namespace LiquidAutosampler
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.Panel.Periphery.Common.Helpers;
 using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChanged;
+using Calibration = Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData.LASCalibration;
 using System;
 using System.Xml.Serialization;
 

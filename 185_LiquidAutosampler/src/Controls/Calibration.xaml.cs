@@ -5,6 +5,7 @@ using System.Windows.Media;
 using LiquidAutosampler.Helpers;
 using Welnovel.Panel.Periphery.Common;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
+using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData;
 using CommandHelper = Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers.CommandHelper;
 
 namespace LiquidAutosampler.Controls
@@ -47,12 +48,14 @@ namespace LiquidAutosampler.Controls
             calibration.MotionDirection = (byte)Directions.NoDirection;
         }
 
-        private void Send(LiquidAutosampler.Calibration calibration)
+        /// <summary>The calibration frame bytes: stage, direction, step count.</summary>
+        private void Send(LASCalibration calibration)
         {
             if (Master == null) return;
             lock (Master)
             {
-                Master.DataToPeriphery(_sampler, CommandHelper.CommandEncoder(CommandId.Calibration, calibration.ToBytes()));
+                Master.DataToPeriphery(_sampler, CommandHelper.CommandEncoder(CommandId.Calibration,
+                    new[] { calibration.CalibrationStage, calibration.MotionDirection, calibration.StepNumber }));
             }
         }
 

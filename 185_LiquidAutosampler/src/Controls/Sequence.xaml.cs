@@ -14,6 +14,7 @@ using Welnovel.Panel.Periphery.Common.Ui.UserControls;
 
 using Microsoft.Win32;
 using System.IO;
+using ObjectToXmlSerializer = PassivePeripheryCommon.ObjectToStringSerializer;
 #endregion
 
 namespace LiquidAutosampler.Controls
