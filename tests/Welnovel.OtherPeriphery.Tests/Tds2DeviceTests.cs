@@ -159,6 +159,7 @@ namespace Welnovel.OtherPeriphery.Tests
         }
     }
 
+    [Collection("Tds2")]
     public class Tds2AnalysisTests
     {
         /// <summary>
@@ -255,6 +256,7 @@ namespace Welnovel.OtherPeriphery.Tests
         }
     }
 
+    [Collection("Tds2")]
     public class Tds2ServiceTests : IFirmwareService, IPopupMessageService, IFileNameService
     {
         private string _firmwareFile;
