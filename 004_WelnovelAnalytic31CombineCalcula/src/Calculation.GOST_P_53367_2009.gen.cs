@@ -3389,7 +3389,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 foreach (var execWr in allIndividualPeaks)
                 {
-                    // && binds tighter than |, so any Unknown-purpose peak with a matching name
+                    // && binds tighter than |, so any Analysis-purpose peak with a matching name
                     // also sets Conc regardless of its chromatogram number.
                     if (execWr.ChromPurpose == ChromatogramPurpose.Analysis |
                         execWr.ChromPurpose == ChromatogramPurpose.Control

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Periphery.ASCommon;
 using Welnovel.Panel.Periphery.ASHeadSpaceClassic.UserControls;

@@ -43,11 +43,6 @@ namespace Welnovel.Analytic31.ViewModel
         {
             element.SetValue(IsSetupedProperty, value);
         }
-
-        public static bool GetIsSetuped(DependencyObject element)
-        {
-            return (bool)element.GetValue(IsSetupedProperty);
-        }
     }
 
     /// <summary>

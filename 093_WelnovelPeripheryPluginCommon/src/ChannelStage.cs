@@ -1,4 +1,4 @@
-﻿namespace Welnovel.PeripheryPlugin.Common
+namespace Welnovel.PeripheryPlugin.Common
 {  
     public enum ChannelStage
     {

@@ -782,7 +782,7 @@ namespace Welnovel.Periphery.AS3DU2
 
                 var connectionError = AS3DUConnection.Error;
 
-                // Without a hardware start, a software start must have succeeded: Timeout if it
+                // Without a hardware start, a software start must have succeeded: a failure if it
                 // was never called, or if it was called and failed.
                 if (connectionError == HSError.NoError && !panelStage.IsHardwareStart && !_isStartStarted)
                 {
@@ -803,8 +803,8 @@ namespace Welnovel.Periphery.AS3DU2
                     };
                 }
 
-                // With a hardware start, the analysis-start event must have arrived; Fail if a
-                // start was called, Timeout otherwise.
+                // With a hardware start, the analysis-start event must have arrived; a failure
+                // otherwise.
                 if (connectionError == HSError.NoError && panelStage.IsHardwareStart && !_isAnalysisStarted)
                 {
                     LogError2File($"Execute: Аппаратный старт не прошёл");
@@ -814,7 +814,7 @@ namespace Welnovel.Periphery.AS3DU2
                     return new PeripheralStageExecutionResult
                     {
                         Message = message,
-                        Result = _isStartCalled ? PeripheralExecutionResult.EquipmentFailure : PeripheralExecutionResult.EquipmentFailure
+                        Result = PeripheralExecutionResult.EquipmentFailure
                     };
                 }
 
@@ -827,14 +827,8 @@ namespace Welnovel.Periphery.AS3DU2
 
                 LogInfo2File($"Execute: Error='{AS3DUConnection.Error}' ('{Id}')");
 
-                // Codes 1 to 7 map to Fail, code 29 maps to Timeout, and everything else maps to
-                // Error.
-                failType =
-                    (int)connectionError > 0 && (int)connectionError <= 7
-                        ? PeripheralExecutionResult.EquipmentFailure
-                        : (int)connectionError == 29
-                            ? PeripheralExecutionResult.EquipmentFailure
-                            : PeripheralExecutionResult.EquipmentFailure;
+                // Any other end of the program, with or without an error code, is an equipment failure.
+                failType = PeripheralExecutionResult.EquipmentFailure;
                 if (connectionError != HSError.NoError)
                 {
                     return new PeripheralStageExecutionResult
@@ -858,7 +852,7 @@ namespace Welnovel.Periphery.AS3DU2
             {
                 // Runs on every path, including normal returns, so the display is cleared and
                 // CurrentStage released after each stage; the device is freed only when the result
-                // type is Error.
+                // type is EquipmentFailure.
                 ClearDeviceState();
                 if (failType == PeripheralExecutionResult.EquipmentFailure)
                 {

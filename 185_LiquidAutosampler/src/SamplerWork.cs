@@ -349,7 +349,7 @@ namespace LiquidAutosampler
                     finally
                     {
                         // Missing is kept so skipped analyses stay visible. Any other outcome
-                        // becomes Finished, or Unknown after a stop.
+                        // becomes Finished, or Interrupted after a stop.
                         if (analysis.Status != AnalysisStatus.Missing)
                         {
                             analysis.Status = _work ? AnalysisStatus.Finished : AnalysisStatus.Interrupted;

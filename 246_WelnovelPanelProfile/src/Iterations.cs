@@ -169,12 +169,12 @@ namespace Welnovel.Panel.Profile
         /// <summary>
         /// Any read failure yields null instead of an exception.
         /// </summary>
-        private static Chromatogram.Model.Chromatogram GetChromatogram(string fileName, Chromatogram.Model.Chromatogram[] methodCache)
+        private static Chromatogram GetChromatogram(string fileName, Chromatogram[] methodCache)
         {
             try
             {
                 return methodCache.FirstOrDefault(ch => ChromatogramFileNameHelper.GetFileName(ch) == fileName) ??
-                       ChromatogramPackageSerializer.Deserialize(fileName, ChromatogramPackageDepth.MainChromatogram).Chromatogram;
+                       ChromatogramPackageSerializer.Deserialize(fileName, ChromatogramPackageDepth.Chromatogram).Chromatogram;
             }
             catch (Exception)
             {

@@ -119,8 +119,8 @@ namespace Welnovel.Periphery.TDS2 {
 
 
     public PeripheralStageExecutionResult Execute(IPanelStage stage) {
-      // The shared result starts as Ok with an empty message, and only the warning paths change
-      // it.
+      // The shared result starts as Success with an empty message, and only the no-analysis paths
+      // change it.
       var res = new PeripheralStageExecutionResult {Message = "", Result = PeripheralExecutionResult.Success};
 
       if (stage == _samplePreparationFirst) {
@@ -178,7 +178,7 @@ namespace Welnovel.Periphery.TDS2 {
           }
         } finally {
           // The device is released here when a stop or an alarm makes the interrupted result other
-          // than Ok. On the path that starts the sampler, Occupied stays reset until the second
+          // than Success. On the path that starts the sampler, Occupied stays reset until the second
           // stage's finally sets it.
           if (WaitingInterruptedResult().Result != PeripheralExecutionResult.Success) {
             _device.Occupied.Set();
@@ -200,7 +200,7 @@ namespace Welnovel.Periphery.TDS2 {
             // chromatograph entering analysis is taken instead.
             if (!WaitHelper.Wait(() => _device.Instrument.State.Stage == TdsInstrumentStage.Analysis || !_device.Communication.Channel.IsConnected && _communication.Master.GetStage(_settings.StartChannel) == (int)InstrumentStage.Analysis, 1000, IsWaitingNotNecessary)) return WaitingInterruptedResult();
             var lastMode = _device.Instrument.GetLastMode();
-            // Conditioning and trap cleaning run no analysis, so the stage ends with a warning and
+            // Conditioning and trap cleaning run no analysis, so the stage ends as NoAnalysis and
             // does not wait for the chromatograph.
             if (lastMode != null && (lastMode.Mode == TdsWorkMode.Conditioning || lastMode.Mode == TdsWorkMode.TrapCleaning)) {
               res.Result = PeripheralExecutionResult.NoAnalysis;
@@ -230,7 +230,7 @@ namespace Welnovel.Periphery.TDS2 {
               res.Result = PeripheralExecutionResult.NoAnalysis;
               res.Message = "Проведение анализа не требуется. Работает режим {0}";
               res.MessageParams = new object[] {TypeDescriptor.GetConverter(typeof (TdsWorkMode)).ConvertToString(lastMode.Mode)};
-              // The sampler must get back to Waiting before the warning is returned and the gate
+              // The sampler must get back to Waiting before NoAnalysis is returned and the gate
               // is released.
               if (!WaitForStage(TdsInstrumentStage.Waiting)) return WaitingInterruptedResult();
               return res;
@@ -249,7 +249,7 @@ namespace Welnovel.Periphery.TDS2 {
           }
         }
       } else {
-        // Stages other than this engine's two are reported as Ok without doing anything.
+        // Stages other than this engine's two are reported as Success without doing anything.
         return res;
       }
     }
@@ -404,10 +404,11 @@ namespace Welnovel.Periphery.TDS2 {
               return PeripheralExecutionResult.EquipmentFailure;
           }
         }
-        // An ArmError alarm with a non-int value still counts as NotOk.
+        // An ArmError alarm with a non-int value still counts as an equipment failure.
         return PeripheralExecutionResult.EquipmentFailure;
       }
-      // Alarms other than these two, or an Error alarm whose value is not an int, count as fatal.
+      // Alarms other than these two, or an Error alarm whose value is not an int, count as an
+      // equipment failure too.
       return PeripheralExecutionResult.EquipmentFailure;
     }
 

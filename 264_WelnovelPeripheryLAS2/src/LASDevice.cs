@@ -84,7 +84,7 @@ namespace Welnovel.Periphery.LAS2
             // mode commands from the UI and from stages are never interleaved in the manager.
             lock (_lockObj)
             {
-                // Only InitSet may be sent while the connected device is not reported as this
+                // Only Init may be sent while the connected device is not reported as this
                 // sampler type, so initialization can still reach the device before the check is
                 // able to pass.
                 if (!IsCorrectDevice && id != CommandId.Init)
@@ -583,7 +583,7 @@ namespace Welnovel.Periphery.LAS2
             {
                 var setOfCommands = FindCommands(program.Commands, data.Position.NewId);
                 var cycleCommand = setOfCommands?.FirstOrDefault(c => c.Id == data.Position.NewId);
-                // A command is added into a loop only when the target is a CycleN command; any
+                // A command is added into a loop only when the target is a RepeatCommand; any
                 // other target is ignored.
                 if (cycleCommand?.CommandId != AsModeCommandId.RepeatCommand) return;
                 var newCommand = CreateModeCommand(data.CommandId, data.CommandName) as AsModeCommand;
@@ -710,7 +710,7 @@ namespace Welnovel.Periphery.LAS2
         {
             if (commandId == CommandId.ServiceMode)
             {
-                // The standard router mode sets WorkMode to false and the programmable mode sets
+                // Service mode sets WorkMode to false and work mode sets
                 // it to true before the command is sent.
                 WorkMode = false;
                 CommandToManager(CommandId.ServiceMode);
@@ -896,7 +896,7 @@ namespace Welnovel.Periphery.LAS2
                 {
                     var box = new Param(param.Id.DeviceId, 1, param.Id.ParamId, param, null);
                     object value = null;
-                    // Privilege parameters are read from the configuration, and dosing parameters
+                    // Config parameters are read from the configuration, and mode parameters
                     // from the current mode, by property name equal to the parameter id.
                     if (box.Info.Category == ParamCategory.Config)
                     {

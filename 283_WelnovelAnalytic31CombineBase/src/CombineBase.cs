@@ -15,7 +15,6 @@ namespace Welnovel.Analytic31.Combine.Base
     using Welnovel.Chromatogram.Model.Helpers;
     using Welnovel.Reference;
 
-
     using Extras = Welnovel.Chromatogram.Model.Extras;
     using Extra = Welnovel.Chromatogram.Model.Extra;
 
@@ -624,7 +623,7 @@ namespace Welnovel.Analytic31.Combine.Base
                             break;
                         case ColIdentification:
                             // Any text other than the three listed words, including "target",
-                            // gives Target.
+                            // gives Usual.
                             identification = PeakIdentification.Usual;
                             switch ((string)value)
                             {

@@ -197,8 +197,8 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
 
         private void NextAnalysis(Analysis currentAnalysis, bool missed = false)
         {
-            // The analysis that just ended is marked Missed when the timer found it overdue,
-            // otherwise Completed.
+            // The analysis that just ended is marked Missing when the timer found it overdue,
+            // otherwise Finished.
             if (currentAnalysis != null) currentAnalysis.Status = missed ? AnalysisStatus.Missing : AnalysisStatus.Finished;
             _current++;
             // Skips inactive analyses. CurrentAnalysis clamps the index to the last element, so
@@ -227,7 +227,7 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
         }
 
         /// <summary>
-        /// An analysis counts as overdue only while it is still Prepared. Interval and tolerance
+        /// An analysis counts as overdue only while it is still WaitingStart. Interval and tolerance
         /// are in minutes. Example: Interval 1.0, tolerance 0.1, two places after the last started
         /// one: overdue once more than 2.1 minutes have passed since that start.
         /// </summary>
@@ -285,7 +285,7 @@ namespace Welnovel.Panel.Periphery.ThirdPartyPlugin
         }
 
         /// <summary>
-        /// Status goes Preparing and then Prepared whatever the master returns; the result is only
+        /// Status goes RunMethod and then WaitingStart whatever the master returns; the result is only
         /// passed back to the caller.
         /// </summary>
         private bool PrepareAnalysis(Analysis analysis)

@@ -15,7 +15,7 @@ using PalPlugin = Welnovel.Periphery.PalRtc.Plugin;
 
 namespace Welnovel.OtherPeriphery.Tests
 {
-    /// <summary>The project storage of the Panel as the PAL plugin sees it, and a channel that sends nothing.</summary>
+    /// <summary>The project storage of the Panel as the PAL plugin sees it.</summary>
     internal class Storage : IPeripheralStorage
     {
         public readonly Dictionary<string, string> Values = new Dictionary<string, string>();
@@ -27,32 +27,6 @@ namespace Welnovel.OtherPeriphery.Tests
         public event Action<IPeripheralStorage> Saving;
         public void Save() => Saving?.Invoke(this);
         public List<SerializableKeyValuePair<string, string>> Items => new List<SerializableKeyValuePair<string, string>>();
-    }
-
-    internal class Communication : IPeripheralMaster, IPeripheralCommunication, IPeripheralChannel
-    {
-        public readonly Storage ProjectStorage = new Storage();
-        public bool StartAnalysis(int startChannel, IPeripheralDevice device) => true;
-        public int GetStage(int startChannel) => 0;
-        public void StopAnalysis(int startChannel) { }
-        public int GetInletsCount() => 1;
-        public bool GetIsGcConnected() => true;
-        public int GetStartChannelsCount() => 1;
-        public double GetStageTime(int startChannel) => 0;
-        public double GetAnalysisTime(int startChannel) => 0;
-        public IPeripheralStorage Storage => ProjectStorage;
-        public IPeripheralSchedulerControl Scheduler => null;
-        public void SetSuperReady(int startChannel, int val) { }
-        public int GetDeviceNumber(IPeripheralDevice device) => 1;
-        public IPeripheralChannel Channel => this;
-        IPeripheralMaster IPeripheralCommunication.Master => this;
-        public event Action<byte[]> DataReceived { add { } remove { } }
-        public void SendData(byte[] data) { }
-        public bool IsConnected => false;
-        public string Name => "PAL";
-        public event Action<IPeripheralChannel, bool> ConnectedStateChanged { add { } remove { } }
-        public IPeripheralPlugin Owner => null;
-        public void Reset() { }
     }
 
     public class PalTests

@@ -1,23 +1,16 @@
 using System;
 using System.Net;
-using System.Threading;
 using Welnovel.MelsaNia.Device;
 using Welnovel.Panel.MelsaNia.Communication;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Primitives;
 using Xunit;
+using static Welnovel.Panel.Drivers.Tests.Pm3Tests;
 
 namespace Welnovel.Panel.Drivers.Tests
 {
     public class MelsaNiaTests
     {
-        private static void WaitFor(Func<bool> condition, string what)
-        {
-            var end = DateTime.Now.AddSeconds(15);
-            while (!condition() && DateTime.Now < end) Thread.Sleep(50);
-            Assert.True(condition(), what);
-        }
-
         [Fact]
         public void FramesDoubleDleAndCarryTheByteSumCrc()
         {
@@ -48,7 +41,7 @@ namespace Welnovel.Panel.Drivers.Tests
                 device.Start(IPAddress.Loopback, 0);
                 var plugin = PluginFactory.Panels["MelsaNia"];
                 var connection = ConnectionParameters.Deserialize(plugin.DefaultConnectionParameters);
-                Assert.Equal(BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0), connection.Address);
+                Assert.Equal(Loopback, connection.Address);
                 connection.Port = device.Port;
                 var instrument = (IInstrument2)plugin.GetInstrument();
                 try

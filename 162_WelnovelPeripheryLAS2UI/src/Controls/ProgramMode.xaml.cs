@@ -266,7 +266,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
                           return true;
                       }
 
-                      // Nesting only works when the target is a SubMode step. Any other target
+                      // Nesting only works when the target is a RepeatCommand step. Any other target
                       // returns false, so the walk goes on into deeper levels.
                       if (option == "InsertModeElement" && list[index].CommandId == AsModeCommandId.RepeatCommand)
                       {
@@ -339,7 +339,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
         private bool StartModeCanExecute(PluginCommand arg)
         {
             // Start needs a free scheduler, a connected channel, a device that is not already
-            // working, and the device in the AsRun stage.
+            // working, and the device in the Waiting stage.
             if (SchedulerFlags.Instance.IsBusy || !Device.Communication.Channel.IsConnected || Device.Work || Device.LasModel.Status.DeviceStage != (int)MethodStage.Waiting)
             {
                 return false;

@@ -8,10 +8,6 @@ namespace Welnovel.Converter.Common.Converters
     /// </summary>
     public class EnumBindingSource : MarkupExtension
     {
-        public EnumBindingSource()
-        {
-        }
-
         public EnumBindingSource(Type enumType)
         {
             EnumType = enumType;

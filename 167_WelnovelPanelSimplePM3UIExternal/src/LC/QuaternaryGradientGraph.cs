@@ -54,7 +54,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.LC
 
         private void DrawLabels(DrawingContext context)
         {
-            // The result is not used anywhere below.
+            // This text is formatted but never drawn.
             new TextRender(this, null).GetFormattedText("A", TextAlignment.Left).SetForegroundBrush(Brushes.White);
 
             var a = Param.Owner.Params[Param.Id.DeviceId, Param.Id.DeviceNumber, "AName"];

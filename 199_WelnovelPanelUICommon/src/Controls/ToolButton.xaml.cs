@@ -1,7 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+#if METRO
+using Windows.UI;
+using Windows.UI.Xaml.Media;
+#else
 using System.Windows.Media;
+#endif
 using Brush = System.Windows.Media.Brush;
 using Welnovel.Panel.UI.Common.Helpers;
 

@@ -1,6 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
+#if METRO
+using Windows.UI.Xaml.Media;
+#else
 using System.Windows.Media;
+#endif
 using Brush = System.Windows.Media.Brush;
 
 namespace Welnovel.Panel.UI.Common.Controls

@@ -2,7 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Welnovel.Panel.UI.Common.Helpers;
+#if METRO
+using Windows.UI.Xaml.Media;
+#else
 using System.Windows.Media;
+#endif
 using Brush = System.Windows.Media.Brush;
 
 namespace Welnovel.Panel.UI.Common.Controls

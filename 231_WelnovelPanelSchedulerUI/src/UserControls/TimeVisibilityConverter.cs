@@ -10,7 +10,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // With the "Days" parameter only Time events show the element; without it, DailyRepeat
+            // With the "Days" parameter only Time events show the element; without it, OnceTime
             // events show it too.
             if (parameter as string == "Days")
             {

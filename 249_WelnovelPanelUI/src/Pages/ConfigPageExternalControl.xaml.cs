@@ -150,8 +150,7 @@ namespace Welnovel.Panel.UI.Pages
             // CanRemove is checked again because the state may change between CanExecute and
             // Execute.
             if (instrument == null || !instrument.CanRemove) return;
-            // Removal happens only after confirmation; declining does
-            // nothing.
+            // Removal happens only after confirmation; declining does nothing.
             MessageHelper.Confirm(
                 Properties.Resources.ConfigPageExternalControl_CommandRemoveConfig, Ph.P(),
                 instrument.RemoveConfig, () => { });

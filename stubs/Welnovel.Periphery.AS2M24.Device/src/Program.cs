@@ -12,7 +12,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using Welnovel.Periphery.AS2M24;
 using Welnovel.Periphery.Connection;
 
 namespace Welnovel.Periphery.AS2M24.Device

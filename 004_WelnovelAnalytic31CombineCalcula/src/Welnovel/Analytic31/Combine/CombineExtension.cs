@@ -92,7 +92,7 @@ namespace Welnovel.Analytic31.Combine
 
         public override PlanerResult PlannerCalc(BaseSettings settings, CalculationObject param)
         {
-            // Starts as Fail, so any early return reports failure.
+            // Starts as Exception, so any early return reports failure.
             PlanerResult plannerResult = new PlanerResult {PlanResult = ConsoleResult.Exception};
 
             var path = (Common.GetValue(settings, "SettingsPath") as string) ?? string.Empty;

@@ -52,11 +52,6 @@ namespace Welnovel.Analytic31.Combine.Annotations
 		/// </summary>
 		WithMembers = Itself | Members
 	}
-}
-
-namespace Welnovel.Analytic31.Combine.Annotations
-{
-	using System;
 
 	/// <summary>
 	/// Помечает метод, вызывающий событие PropertyChanged (для анализаторов кода).
