@@ -10,9 +10,7 @@ namespace Welnovel.Programs.Tests
     /// <summary>
     /// Runs the built bin/Welnovel.Archiver.exe under Mono on a project of a temporary Analytic data
     /// root (Mono keeps the registry in files: Software\Welnovel\Analytic30 Data is written into a
-    /// registry folder of its own). The archiver calls bin/utils\7za.exe: Debian's p7zip-full 7za is
-    /// laid there for the run (Mono's File.Exists sees the name as written, its process start turns
-    /// the backslash into a folder separator, so both names are laid).
+    /// registry folder of its own). The archiver calls bin/utils\7za.exe, laid by 053's build.
     /// </summary>
     public class ArchiverTests
     {
@@ -36,10 +34,6 @@ namespace Welnovel.Programs.Tests
             while (!File.Exists(Path.Combine(dir.FullName, "Directory.Build.props")))
                 dir = dir.Parent;
             var bin = Path.Combine(dir.FullName, "bin");
-            var laid = new[] { Path.Combine(bin, "utils", "7za.exe"), Path.Combine(bin, @"utils\7za.exe") }.Where(p => !File.Exists(p)).ToArray();
-            Directory.CreateDirectory(Path.Combine(bin, "utils"));
-            foreach (var link in laid)
-                Process.Start("ln", "-s /usr/bin/7za \"" + link + "\"").WaitForExit();
 
             var backup = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Welnovel\Backup");
             var before = Directory.Exists(backup) ? Directory.GetFiles(backup) : new string[0];
@@ -78,8 +72,6 @@ namespace Welnovel.Programs.Tests
             }
             finally
             {
-                foreach (var link in laid)
-                    File.Delete(link);
                 Directory.Delete(root, true);
             }
         }
