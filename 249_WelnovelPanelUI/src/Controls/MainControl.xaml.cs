@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
@@ -144,6 +145,7 @@ namespace Welnovel.Panel.UI.Controls
         private void ProfileDisconnect(object sender, EventArgs e)
         {
             SchedulerPage.Instance.Reset();
+            PanelThreadHelper.BeginInvoke(FillToolbar);
 
             var profile = ProfileManager.Instance.ActiveProfile;
             if (profile == null) 
@@ -168,6 +170,8 @@ namespace Welnovel.Panel.UI.Controls
             var instrument = profile.Instrument;
             if (instrument == null)
                 return;
+
+            PanelThreadHelper.BeginInvoke(FillToolbar);
 
             // Fires at once and then every 1000 ms, giving one history sample per channel per
             // second.
@@ -349,8 +353,45 @@ namespace Welnovel.Panel.UI.Controls
                                                                                              });
                                                        });
 
+            FillToolbar();
             VersionCheck.CheckNewVersion();
         }
+        #endregion
+
+        #region Toolbar
+
+        /// <summary>
+        /// Fills the left and upper bars with a button for each toolbar control their lines name.
+        /// The periphery page gets one button per task manager of the active profile, since its
+        /// command reads the task manager from the DataContext of the button passed to it.
+        /// </summary>
+        private void FillToolbar()
+        {
+            FillBar(stackPanel, ToolbarSettingsManager.LeftBar);
+            FillBar(upPanel, ToolbarSettingsManager.UpBar);
+        }
+
+        private void FillBar(StackPanel panel, ObservableCollection<string> bar)
+        {
+            panel.Children.Clear();
+            var profile = ProfileManager.Instance.ActiveProfile;
+            foreach (var control in ToolbarSettingsManager.Arrange(ToolbarCommand.Controls, bar).OfType<ToolbarCommand>())
+            {
+                var command = control.Command;
+                var contexts = command != GlobalCommands.NavigateToPeripheryPage
+                                   ? new object[] { null }
+                                   : profile == null ? new object[0] : profile.TaskManagers.Cast<object>().ToArray();
+                foreach (var context in contexts)
+                {
+                    var button = new Button { Command = command, Content = (command as SimpleCommand)?.Text ?? control.ControlName };
+                    if (context != null)
+                        button.DataContext = context;
+                    button.CommandParameter = button;
+                    panel.Children.Add(button);
+                }
+            }
+        }
+
         #endregion
 
         #region Task Manager in use test
@@ -598,10 +639,12 @@ namespace Welnovel.Panel.UI.Controls
         private void PeripheryConnected(IPeripherySupport arg1, IPeripheryPlugin arg2, string arg3)
         {
             CommandInvalidator.Raise();
+            PanelThreadHelper.BeginInvoke(FillToolbar);
         }
 
         private void PeripheryLost(IPeripherySupport instrument, IPeripheryPlugin plugin, bool change)
         {
+                                             PanelThreadHelper.BeginInvoke(FillToolbar);
                                              if (ProfileManager.Instance.ActiveProfile == null)
                                                  return;
                                              // Periphery loss is ignored when the instrument

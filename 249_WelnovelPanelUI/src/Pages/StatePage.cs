@@ -143,6 +143,8 @@ namespace Welnovel.Panel.UI.Pages
         private StatePage()
         {
             this.InitializeComponent();
+            // The gas scheme's own panel is the main one that its devices and connectors look up.
+            MnemoPanel.Panel.IsMain = true;
         }
 
         #region IWeakEventListener Members

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -27,6 +28,23 @@ namespace Welnovel.Panel.UI.ToolbarControls
             {
                 bar.Add(name);
             }
+        }
+
+        /// <summary>
+        /// New instances of the controls that the bar's line names, in its order. While neither
+        /// bar names any control, the left bar gets those visible by default, by Index.
+        /// </summary>
+        public IToolbarControl[] Arrange(IEnumerable<IToolbarControl> controls, ObservableCollection<string> bar)
+        {
+            var all = controls.ToArray();
+            if (LeftBar.Count == 0 && UpBar.Count == 0)
+            {
+                foreach (var control in all.Where(c => c.DefaultVisibility).OrderBy(c => c.Index))
+                {
+                    LeftBar.Add(control.ControlName);
+                }
+            }
+            return bar.Select(name => all.FirstOrDefault(c => c.ControlName == name)).Where(c => c != null).Select(c => c.GetControl()).ToArray();
         }
     }
 }
