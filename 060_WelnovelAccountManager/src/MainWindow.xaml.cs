@@ -1,4 +1,5 @@
 using System.Windows;
+using Welnovel.Account.Manager.ViewModels;
 
 namespace Welnovel.Account.Manager
 {
@@ -7,6 +8,8 @@ namespace Welnovel.Account.Manager
     public MainWindow()
     {
       InitializeComponent();
+      // The view model asks for an administrator's login once the window has loaded.
+      Loaded += ((MainWindowViewModel) DataContext).OnLoaded;
     }
   }
 }

@@ -479,7 +479,17 @@ namespace Welnovel.Reference.Dialog
 
         private void ReferenceSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The reference already shown, such as a caller's package or one just saved, stays with its edits.
+            var name = CbxReferences.SelectedItem as string;
+            if (CurrentReference != null && CurrentReference.Name == name)
+                return;
 
+            // The converter reads the window from ContextProxy's DataContext: a listed name is loaded, the
+            // new-reference item gets a free name, any other name is the embedded reference.
+            ContextProxy.DataContext = this;
+            var reference = new StringToReferenceConverter().Convert(name, typeof(ReferenceWrapper), ContextProxy, System.Globalization.CultureInfo.CurrentCulture);
+            if (reference != Binding.DoNothing)
+                CurrentReference = (ReferenceWrapper) reference;
         }
 
         private static MessageBoxResult SaveReference(string referenceName)

@@ -35,12 +35,18 @@ namespace UPSMonitor
             if (CheckIsRunning())
             {
                 Logger.Info("UPSMonitor has already run!");
-                // Shutdown does not return at once, so the tray icon below is still looked up and
-                // the Exit handler still runs.
+                // The Exit handler still runs and closes the mutex handle.
                 Shutdown();
+                return;
             }
 
             _notifyIcon = (Hardcodet.Wpf.TaskbarNotification.TaskbarIcon)FindResource("NotifyIcon");
+            _notifyIcon.DataContext = new ViewModels.NotifyIconViewModel();
+            // The window's PowerStatus view model starts the power monitor; the window stays in the tray
+            // until it is shown from there or by /show.
+            MainWindow = new MainWindow();
+            if (new CommandLine().Show)
+                MainWindow.Show();
         }
 
         private void App_OnExit(object sender, ExitEventArgs e)

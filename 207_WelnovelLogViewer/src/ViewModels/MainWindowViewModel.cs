@@ -344,13 +344,15 @@ namespace Welnovel.LogViewer.ViewModels
             }
         }
 
-        private static void OnImport(object obj)
+        private void OnImport(object obj)
         {
             OpenFileDialog dialog = new OpenFileDialog();
 
             if (!ShowFileDialog(dialog)) return;
 
             LogManager.Import(dialog.FileName, true, "Import");
+            // The imported logs are listed as the "Import" sources, as after a drop on the window.
+            LogSourceNames = null;
         }
         #endregion
 

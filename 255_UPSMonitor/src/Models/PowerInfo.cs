@@ -55,10 +55,9 @@ namespace UPSMonitor.Models
         public event EventHandler<MessageEventArgs> MessageEvent;
         public event EventHandler<ConnectEventArgs> ConnectEvent;
 
-        private const string Connect = "ws://127.0.0.1:8086";
         private const string Hello = "hello";
         private ClientWebSocket ws_;
-        private readonly Uri uri_ = new Uri(Connect);
+        private readonly Uri uri_ = new Uri(Settings.Instance.WSConnect);
         private System.Threading.CancellationToken ct_;
         private readonly byte[] recvBuffer_ = new byte[256];
         private ArraySegment<byte> recvData_;

@@ -181,6 +181,8 @@ namespace UPSMonitor.Models
 		private string _defaultUPS = "dummy";
 		private string wsConnect_ = "ws://127.0.0.1:8086";
 
+		public string WSConnect => wsConnect_;
+
 		public int DefaultBufferSize
 		{
 			get { return _defaultBufferSize; }
