@@ -32,6 +32,13 @@ namespace Welnovel.Programs.Tests
                 Assert.Contains(viewModel.LogEntries, entry => entry.Text == "pump started");
                 Assert.Contains(viewModel.LogEntries, entry => entry.Text == "pump failed");
 
+                // The interval is PrevDays days up to the end of ToDate, today by default.
+                viewModel.RefreshInterval.Execute(null);
+                Assert.Contains(viewModel.LogEntries, entry => entry.Text == "pump started");
+                viewModel.Settings.SearchQuery = "failed";
+                viewModel.Search.Execute(null);
+                Assert.Equal("pump failed", viewModel.SelectedLogEntry.Text);
+
                 viewModel.Settings.FilterShowQuery = "FAILED";
                 viewModel.Filter.Execute(null);
                 Assert.Equal("pump failed", viewModel.LogEntries.Single().Text);

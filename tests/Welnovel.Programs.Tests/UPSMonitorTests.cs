@@ -1,6 +1,5 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
+using System.IO;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
@@ -11,30 +10,41 @@ using Xunit;
 
 namespace Welnovel.Programs.Tests
 {
-    // UPSMonitor's PowerInfo (a WPF timer and window messages) sends "hello" in a 256-byte text frame every tick and
-    // reads the service's BatteryInfo into a BatteryState; with no system battery the reported line drives cool mode.
+    // UPSMonitor's PowerInfo (a WPF timer and window messages) connects to the WSConnect setting and sends "hello" in a
+    // 256-byte text frame every tick, reading the service's BatteryInfo into a BatteryState; with no system battery the
+    // reported line drives cool mode. Its window and App (WPF) do not load under Mono, so the poll is made here.
     public class UPSMonitorTests
     {
         [Fact]
-        public void TheMonitorReadsTheLineStateOfTheUpsServiceAndSeesTheMainsLoss()
+        public void TheMonitorReadsTheLineStateOfTheUpsServiceItsSettingNamesAndSeesTheMainsLoss()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            using (var device = new UpsDevice())
-            using (var webSocket = new ClientWebSocket())
+            // Mono puts ApplicationData, where Settings writes its defaults, under XDG_CONFIG_HOME.
+            var config = Path.Combine(Path.GetTempPath(), "ups-" + Guid.NewGuid().ToString("N")) + "/";
+            var previous = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            try
             {
-                device.Start(port);
-                webSocket.ConnectAsync(new Uri("ws://127.0.0.1:" + port), CancellationToken.None).Wait();
+                var address = new Uri(Settings.Instance.WSConnect);
+                Assert.Equal("127.0.0.1", address.Host);
+                using (var device = new UpsDevice())
+                using (var webSocket = new ClientWebSocket())
+                {
+                    device.Start(address.Port);
+                    webSocket.ConnectAsync(address, CancellationToken.None).Wait();
 
-                var state = Poll(webSocket);
-                Assert.Equal(ACLineStatus.Online, state.line);
-                Assert.Equal(0x80u, state.flag & 0x80u);
-                Assert.Equal(100u, state.life);
+                    var state = Poll(webSocket);
+                    Assert.Equal(ACLineStatus.Online, state.line);
+                    Assert.Equal(0x80u, state.flag & 0x80u);
+                    Assert.Equal(100u, state.life);
 
-                device.SetMains(false);
-                Assert.Equal(ACLineStatus.Offline, Poll(webSocket).line);
+                    device.SetMains(false);
+                    Assert.Equal(ACLineStatus.Offline, Poll(webSocket).line);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", previous);
+                Directory.Delete(config, true);
             }
         }
 
