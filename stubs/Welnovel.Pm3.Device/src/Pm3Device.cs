@@ -7,7 +7,9 @@
 // values written are kept and reported back as the assigned (set) value. Every activation code (C1 Code) is refused.
 // Optionally it answers discovery ("Hello, Mozg!") on a UDP port, and relays the periphery bytes the
 // driver tunnels through parameter AS1 C (hex text) to and from a TCP client on an AUX port, where a
-// periphery stand-in connects.
+// periphery stand-in connects. With a line port, it is also the instrument's line for the passive devices:
+// the Panel's passive-device channel connects there, and while it is connected the bytes pass unchanged
+// between it and the AUX client (stubs/Welnovel.Passive.Device) instead of through AS1 C.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +41,8 @@ namespace Welnovel.Pm3.Device
         private TcpClient _client;
         private TcpListener _auxListener;
         private volatile Stream _aux;
+        private TcpListener _lineListener;
+        private volatile Stream _line;
         private Stream _stream;
         private Timer _timer;
         private volatile bool _disposed;
@@ -53,13 +57,21 @@ namespace Welnovel.Pm3.Device
 
         public int AuxPort => _auxListener == null ? 0 : ((IPEndPoint)_auxListener.LocalEndpoint).Port;
 
+        public int LinePort => _lineListener == null ? 0 : ((IPEndPoint)_lineListener.LocalEndpoint).Port;
+
         public int DiscoveryPort => _udp == null ? 0 : ((IPEndPoint)_udp.Client.LocalEndPoint).Port;
 
         /// <summary> Commands received, for the log. </summary>
         public List<Command> Received { get; } = new List<Command>();
 
-        public void Start(IPAddress address, int port, int discoveryPort = -1, int auxPort = -1)
+        public void Start(IPAddress address, int port, int discoveryPort = -1, int auxPort = -1, int linePort = -1)
         {
+            if (linePort >= 0)
+            {
+                _lineListener = new TcpListener(address, linePort);
+                _lineListener.Start();
+                new Thread(LineLoop) { IsBackground = true, Name = "PM3 stand-in line" }.Start();
+            }
             if (auxPort >= 0)
             {
                 _auxListener = new TcpListener(address, auxPort);
@@ -118,6 +130,13 @@ namespace Welnovel.Pm3.Device
                     int read;
                     while ((read = _aux.Read(buffer, 0, buffer.Length)) > 0)
                     {
+                        var line = _line;
+                        if (line != null)
+                        {
+                            try { line.Write(buffer, 0, read); }
+                            catch (Exception) { }
+                            continue;
+                        }
                         var hex = string.Concat(buffer.Take(read).Select(b => b.ToString("X2")));
                         Send(Make("AS", 1, "C", ParamType.Binary, hex));
                     }
@@ -125,6 +144,30 @@ namespace Welnovel.Pm3.Device
                 catch (Exception)
                 {
                 }
+                client.Close();
+            }
+        }
+
+        private void LineLoop()
+        {
+            while (!_disposed)
+            {
+                TcpClient client;
+                try { client = _lineListener.AcceptTcpClient(); }
+                catch { return; }
+                var stream = client.GetStream();
+                _line = stream;
+                var buffer = new byte[4096];
+                try
+                {
+                    int read;
+                    while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                        _aux?.Write(buffer, 0, read);
+                }
+                catch (Exception)
+                {
+                }
+                if (_line == stream) _line = null;
                 client.Close();
             }
         }
@@ -266,6 +309,8 @@ namespace Welnovel.Pm3.Device
             _listener?.Stop();
             _auxListener?.Stop();
             _aux?.Close();
+            _lineListener?.Stop();
+            _line?.Close();
             _udp?.Close();
             lock (_writeLock)
             {
