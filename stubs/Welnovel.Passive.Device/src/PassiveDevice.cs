@@ -64,9 +64,9 @@ namespace Welnovel.Passive.Device
         };
 
         /// <summary> NAMUR configuration (LEDs, relays, response delays) and tax block, as last written. </summary>
-        public byte[] Config { get; private set; } = new byte[7];
+        public byte[] Config { get; private set; } = { 0, 0, 0, 0, 0, 5, 5 };
 
-        public byte[] Tax { get; private set; } = new byte[8];
+        public byte[] Tax { get; private set; } = { 1, 0, 0, 0, 1, 0, 0, 0 };
 
         public void Connect(string host, int port)
         {
@@ -170,8 +170,8 @@ namespace Welnovel.Passive.Device
             // A slave takes only frames with its address and a good CRC, and says nothing otherwise.
             if (request[0] != 1 || !ModBusCrc.CheckCrc(request)) return;
             var function = request[1];
-            var address = (request[2] << 8) | request[3];
-            var count = (request[4] << 8) | request[5];
+            var address = request.Length == 8 ? (request[2] << 8) | request[3] : 0;
+            var count = request.Length == 8 ? (request[4] << 8) | request[5] : 0;
             var answer = new List<byte> { 1, function };
             if (Kind == "vympel" && function == 4 && count <= 60)
             {
