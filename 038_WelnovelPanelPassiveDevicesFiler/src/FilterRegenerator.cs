@@ -59,9 +59,10 @@ namespace Welnovel.Panel.PassiveDevices.FilerRegenerationDevice
                 // but "st" is ignored.
                 var p = SelfType.GetProperty(pair.Property);
 
-                // The int read is converted to the property's type (Pr1 and Pr2 are double).
+                // The value is always a boxed int, so setting the double properties Pr1 and Pr2
+                // through reflection throws and ends processing of the rest of the line.
                 if (p != null)
-                    p.SetValue(this, Convert.ChangeType(pair.Value, p.PropertyType), null);
+                    p.SetValue(this, pair.Value, null);
             }
         }
 
