@@ -1,4 +1,4 @@
-// Runs the PM3 stand-in: Welnovel.Pm3.Device.exe [/ip=127.0.0.1] [/port=2010] [/discovery=2011] [/aux=2012] [/line=4001]
+// Runs the PM3 stand-in: Welnovel.Pm3.Device.exe [/ip=127.0.0.1] [/port=2010] [/discovery=2011] [/aux=2012] [/line=4001] (the passive devices' line; off unless given)
 using System;
 using System.Linq;
 using System.Net;
