@@ -63,7 +63,7 @@ namespace Welnovel.Passive.Device
             ["Coils"] = 0x0105, ["R0"] = 1500, ["R1"] = 25, ["R2"] = 0, ["R3"] = 1480, ["R4"] = 24, ["R5"] = 1,
         };
 
-        /// <summary> NAMUR configuration (LEDs, relays, response delays) and tax block, as last written. </summary>
+        /// <summary> NAMUR configuration (LEDs, relays, response delays) and tax block, as it holds them. </summary>
         public byte[] Config { get; private set; } = { 0, 0, 0, 0, 0, 5, 5 };
 
         public byte[] Tax { get; private set; } = { 1, 0, 0, 0, 1, 0, 0, 0 };
@@ -124,6 +124,7 @@ namespace Welnovel.Passive.Device
                 if (Kind == "gauge")
                 {
                     var start = _pending.IndexOf(0x82);
+                    if (start < 0) return;
                     if (start < 3) { _pending.RemoveAt(0); continue; }
                     if (_pending.Count < start - 3 + 12) return;
                     var request = Take(start - 3, 12);
