@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using IoLogikE1200;
 using Welnovel.AnalogTransmitter;
+using Welnovel.AnalogTransmitter.Connection;
 using Xunit;
 
 namespace Welnovel.Passive.Tests
@@ -31,6 +32,31 @@ namespace Welnovel.Passive.Tests
                 finally
                 {
                     e1241.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void DigitalModuleReadsEachInputStateOfItsChannels()
+        {
+            using (var module = new IoLogikDevice())
+            {
+                var device = DigitalDevice.Create(Welnovel.AnalogTransmitter.Helpers.MoxaType.E1212, 4);
+                device.Ip = "127.0.0.1";
+                device.Password = "";
+                var e12 = (E12)device.Connection;
+                e12.Port = (ushort)module.Port;
+                try
+                {
+                    e12.Open();
+                    Assert.True(SpinWait.SpinUntil(() => e12.IsConnected, 5000));
+                    module.DiscreteInputs[1] = module.DiscreteInputs[3] = true;
+
+                    Assert.Equal(new[] { false, true, false, true }, e12.GetDigitalInputSatus());
+                }
+                finally
+                {
+                    device.Dispose();
                 }
             }
         }

@@ -170,8 +170,10 @@ namespace MOXA_CSharp_MXIO
             byte[] reply;
             var result = Request(handle, function, new[] { (byte)(address >> 8), (byte)address, (byte)0, count }, out reply);
             if (result != MXIO_OK) return result;
+            // The states come packed into the first word, one bit per channel from the start channel.
+            values[0] = 0;
             for (int i = 0; i < count; i++)
-                values[i] = (uint)((reply[1 + i / 8] >> (i % 8)) & 1);
+                values[0] |= (uint)((reply[1 + i / 8] >> (i % 8)) & 1) << i;
             return MXIO_OK;
         }
 
