@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -150,20 +151,22 @@ namespace Welnovel.Panel.Drivers.Tests
                     try
                     {
                         WaitFor(() => instrument.IsAllParamsLoaded, "all params loaded");
-                        byte[] received = null;
+                        var received = new List<byte[]>();
                         Welnovel.Panel.Common.Param port = null;
-                        instrument.PeripheralDataReceived += (sender, param, data) => { port = param; received = data; };
+                        instrument.PeripheralDataReceived += (sender, param, data) => { port = param; lock (received) received.Add(data); };
                         periphery.Connect(IPAddress.Loopback, device.AuxPort);
-                        periphery.GetStream().Write(new byte[] { 0x02, 0x7D, 0xC0 }, 0, 3);
-                        WaitFor(() => received != null, "periphery data received");
-                        Assert.Equal(new byte[] { 0x02, 0x7D, 0xC0 }, received);
+                        // Two messages of the line in one write (a configuration and a state) arrive one by one.
+                        periphery.GetStream().Write(new byte[] { 3, 0, 0x02, 0x7D, 0xC0, 3, 0, 1, 5, 0x80 }, 0, 10);
+                        WaitFor(() => { lock (received) return received.Count == 2; }, "periphery data received");
+                        Assert.Equal(new byte[] { 0x02, 0x7D, 0xC0 }, received[0]);
+                        Assert.Equal(new byte[] { 1, 5, 0x80 }, received[1]);
                         Assert.Equal("AS", port.Id.DeviceId);
 
                         instrument.SendDataToPeripheral(port, new byte[] { 0x05, 0xC1 });
-                        var buffer = new byte[2];
+                        var buffer = new byte[4];
                         periphery.ReceiveTimeout = 10000;
-                        Assert.Equal(2, periphery.GetStream().Read(buffer, 0, 2));
-                        Assert.Equal(new byte[] { 0x05, 0xC1 }, buffer);
+                        Assert.Equal(4, periphery.GetStream().Read(buffer, 0, 4));
+                        Assert.Equal(new byte[] { 2, 0, 0x05, 0xC1 }, buffer);
                     }
                     finally
                     {

@@ -3,15 +3,17 @@
 // escaping: 298 Utils) as the plugin reads them: to the configuration request [1] (also the probe
 // C0 01 F1 E1 C1) it sends its configuration frame [1, 8 (the ДАЖ-28 type), versions, config number, syringe, vials,
 // depths, PP4, PP3] (058 AS24ConfigCadr); every 2 s and to a ping [0] it sends its state frame [4,
-// busy bit + state, pause/ready/error, config number] (AS24StateCadr); a program [3, ...] starts with
-// SetState (Mov Ax, state), whose state it echoes, busy for a few seconds, then idle; pause [7, 1, on]
-// sets the pause flag; calibration [8, p] is accepted.
+// busy bit + state, pause/ready/error, config number] (AS24StateCadr); a program [3, ...] is walked
+// instruction by instruction (168 CommandBuilder sizes): each SetState (Mov Ax, state; SetState) sets the
+// state it echoes, busy for a moment, then idle with a state frame at once; pause [7, 1, on] sets the
+// pause flag; calibration [8, p] is accepted.
 // Start: Welnovel.Periphery.AS2M24.Device.exe [/ip=127.0.0.1] [/port=4001]
 using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Welnovel.Periphery.Compilers;
 using Welnovel.Periphery.Connection;
 
 namespace Welnovel.Periphery.AS2M24.Device
@@ -79,10 +81,8 @@ namespace Welnovel.Periphery.AS2M24.Device
                     Send(config.WorkArray);
                     break;
                 case 3:
-                    // Mov Ax, state: opcode, register, then the state as a little-endian int.
-                    if (frame.Length > 3)
-                        _state = frame[3] & 0x7F;
-                    _busyUntil = DateTime.Now.AddSeconds(3);
+                    Run(frame);
+                    _busyUntil = DateTime.Now.AddSeconds(0.5);
                     SendState();
                     break;
                 case 7:
@@ -91,12 +91,39 @@ namespace Welnovel.Periphery.AS2M24.Device
             }
         }
 
+        /// <summary>Follows the byte code after the frame id: AX as Mov sets it, the state as SetState sets it from AX.</summary>
+        private static void Run(byte[] frame)
+        {
+            var ax = 0;
+            for (var pc = 1; pc < frame.Length;)
+            {
+                var command = frame[pc];
+                if (command == CommandBuilder._Mov && pc + 5 < frame.Length && frame[pc + 1] == (byte)Reg.Ax)
+                    ax = BitConverter.ToInt32(frame, pc + 2);
+                else if (command == CommandBuilder._setState)
+                    _state = ax & 0x7F;
+                int size;
+                try { size = Convert.ToInt32(CommandBuilder.CommandTo(command, CommandToStringType.Size)); }
+                catch (Exception) { return; }
+                pc += Math.Max(size, 1);
+            }
+        }
+
         private static void Report()
         {
+            var last = DateTime.MinValue;
+            var busy = false;
             while (true)
             {
-                SendState();
-                Thread.Sleep(2000);
+                // Every 2 s, and at once when a program has been done.
+                if (DateTime.Now - last > TimeSpan.FromSeconds(2) || busy && DateTime.Now >= _busyUntil)
+                {
+                    busy = DateTime.Now < _busyUntil;
+                    last = DateTime.Now;
+                    SendState();
+                }
+                busy |= DateTime.Now < _busyUntil;
+                Thread.Sleep(50);
             }
         }
 

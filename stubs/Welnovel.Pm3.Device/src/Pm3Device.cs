@@ -7,7 +7,8 @@
 // values written are kept and reported back as the assigned (set) value. Every activation code (C1 Code) is refused.
 // Optionally it answers discovery ("Hello, Mozg!") on a UDP port, and relays the periphery bytes the
 // driver tunnels through parameter AS1 C (hex text) to and from a TCP client on an AUX port, where a
-// periphery stand-in connects.
+// periphery stand-in connects. On the AUX port each message of the periphery line goes with its length
+// (two bytes, low first), so each one is relayed whole, as one AS1 C.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -112,13 +113,12 @@ namespace Welnovel.Pm3.Device
                 try { client = _auxListener.AcceptTcpClient(); }
                 catch { return; }
                 _aux = client.GetStream();
-                var buffer = new byte[4096];
                 try
                 {
-                    int read;
-                    while ((read = _aux.Read(buffer, 0, buffer.Length)) > 0)
+                    byte[] message;
+                    while ((message = ReadAux(_aux, 2)) != null && (message = ReadAux(_aux, message[0] | message[1] << 8)) != null)
                     {
-                        var hex = string.Concat(buffer.Take(read).Select(b => b.ToString("X2")));
+                        var hex = string.Concat(message.Select(b => b.ToString("X2")));
                         Send(Make("AS", 1, "C", ParamType.Binary, hex));
                     }
                 }
@@ -127,6 +127,14 @@ namespace Welnovel.Pm3.Device
                 }
                 client.Close();
             }
+        }
+
+        private static byte[] ReadAux(Stream stream, int count)
+        {
+            var bytes = new byte[count];
+            for (int read, done = 0; done < count; done += read)
+                if ((read = stream.Read(bytes, done, count - done)) <= 0) return null;
+            return bytes;
         }
 
         private void OnDiscovery(IAsyncResult ar)
@@ -183,6 +191,7 @@ namespace Welnovel.Pm3.Device
                 case "AS1C":
                     var text = command.Data.Item as string ?? string.Empty;
                     var bytes = Enumerable.Range(0, text.Length / 2).Select(i => Convert.ToByte(text.Substring(i * 2, 2), 16)).ToArray();
+                    bytes = new[] { (byte)bytes.Length, (byte)(bytes.Length >> 8) }.Concat(bytes).ToArray();
                     try { _aux?.Write(bytes, 0, bytes.Length); }
                     catch (Exception) { }
                     return;

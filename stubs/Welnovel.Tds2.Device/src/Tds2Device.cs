@@ -1,7 +1,8 @@
 // Stand-in for the TDS2 thermal desorber that Welnovel.Periphery.TDS2 (254) drives over a direct TCP
 // connection (port 2019). The Panel's DirectPeripheralManager sends its identification request on
-// connect; the TDS2 answers with the bare CommonPM3 command of its TDSA device (TDSA 1 Version), which
-// TdsPlugin.CheckSupport recognises. From then on it speaks PM3 (C0 ... C1 frames of 158 FrameProcessor
+// connect (after the other plugins' requests, which the TDS2 does not answer); until it comes, or a PM3
+// frame, the TDS2 sends nothing. It answers with the bare CommonPM3 command of its TDSA device (TDSA 1
+// Version), which TdsPlugin.CheckSupport recognises. From then on it speaks PM3 (C0 ... C1 frames of 158 FrameProcessor
 // carrying CommonPM3 commands) to the SimplePM3 driver that 254's InstrumentWrapper runs on the channel:
 // - N1 ReSendData: its TDSA (serial number, version "TDA ..."), PM and ARM modules, state (Stage, CST,
 //   Idle - sent as 1 while busy, as TdsState reads it inverted -, ArmOper, ArmState, Error, ArmError),
@@ -54,6 +55,7 @@ namespace Welnovel.Tds2.Device
         private Stream _stream;
         private Timer _timer;
         private volatile bool _disposed;
+        private volatile bool _talking;
         private int _stage = Waiting;
         private DateTime _stageStart = DateTime.Now;
         private double _stageMinutes;
@@ -114,6 +116,7 @@ namespace Welnovel.Tds2.Device
                     _client = client;
                     _stream = client.GetStream();
                     _reader.Reset();
+                    _talking = false;
                 }
                 var buffer = new byte[4096];
                 try
@@ -127,6 +130,7 @@ namespace Welnovel.Tds2.Device
                         {
                             var answer = Serialize(Measured("TDSA", "Version", _versions["TDSA"]));
                             lock (_sync) _stream.Write(answer, 0, answer.Length);
+                            _talking = true;
                             data = data.Skip(Probe.Length).ToArray();
                         }
                         lock (_sync) _reader.Read(new ArraySegment<byte>(data));
@@ -140,6 +144,7 @@ namespace Welnovel.Tds2.Device
 
         private void OnFrame(ArraySegment<byte> frame)
         {
+            _talking = true;
             foreach (var command in _serializer.ReadCommands(frame.Array.Skip(frame.Offset).Take(frame.Count - 2)).ToList())
                 Process(command);
         }
@@ -255,7 +260,7 @@ namespace Welnovel.Tds2.Device
         {
             lock (_sync)
             {
-                if (_stream == null) return;
+                if (_stream == null || !_talking) return;
                 var minutes = (DateTime.Now - _stageStart).TotalSeconds / MinuteSeconds;
                 Send(Measured("TDSA", "CST", minutes));
                 if (!_busy || minutes < _stageMinutes || _stage == Ready) return;
@@ -350,7 +355,7 @@ namespace Welnovel.Tds2.Device
         {
             lock (_sync)
             {
-                if (_stream == null) return;
+                if (_stream == null || !_talking) return;
                 var packet = _writer.CreatePacket(Serialize(commands));
                 try
                 {
