@@ -191,8 +191,14 @@ namespace Welnovel.OtherPeriphery.Tests
 
                     // Service test and diagnostics, as the Service tab sends them.
                     device.CommandToManager(CommandId.RunTest, new byte[] { 1, 2, 0, 0 });
+                    // The tests asked for are run; a part at fault fails its test and the common result.
+                    las.Faults.Add("TouchSensor");
+                    device.LasModel.StartDiagnostics.XAxiTest = device.LasModel.StartDiagnostics.TouchSensorTest = true;
                     device.CommandToManager(CommandId.Diagnostics);
-                    Assert.True(SpinWait.SpinUntil(() => device.LasModel.DiagnosticResults.DeviceCommonTestResult, 10000), "diagnosed");
+                    Assert.True(SpinWait.SpinUntil(() => device.LasModel.DiagnosticResults.XAxiTestResult, 10000), "diagnosed");
+                    Assert.False(device.LasModel.DiagnosticResults.TouchSensorTestResult);
+                    Assert.False(device.LasModel.DiagnosticResults.DeviceCommonTestResult);
+                    Assert.False(device.LasModel.DiagnosticResults.YAxiTestResult);
                     Assert.True(SpinWait.SpinUntil(() => Frames(las).Any(d => d.SequenceEqual(new byte[] { DataProcessing.TestFrameId, 1, 2, 0, 0 })), 10000), "tested");
                 }
                 finally

@@ -41,12 +41,13 @@ namespace Welnovel.OtherPeriphery.Tests
 
         /// <summary>
         /// The plugin's open-resource request and the frames PalCommunication sends after it, as the
-        /// plugin reads the answers (CheckSupport itself shows a MessageBox on refusal, which Mono cannot load).
+        /// plugin reads the answers (CheckSupport itself shows a MessageBox on refusal, which Mono cannot load):
+        /// a method is made only from a script the PAL has, and the batch's jobs run to their end.
         /// </summary>
         [Fact]
         public void PalOpensItsResourceChecksReadinessRunsABatchAndAborts()
         {
-            using (var system = new PalRtcSystem(IPAddress.Loopback, 0))
+            using (var system = new PalRtcSystem(IPAddress.Loopback, 0) { JobSeconds = 1 })
             using (var client = new TcpClient("127.0.0.1", system.Port) { ReceiveTimeout = 5000 })
             {
                 var psp = new PalPspCommands();
@@ -57,16 +58,23 @@ namespace Welnovel.OtherPeriphery.Tests
                 var modules = psp.GetModules(Ask(client, psp.CreatePspQueryModulesFrame("LiquidTool")));
                 Assert.Equal("LiquidTool1", modules.Single().Name);
                 Assert.True(psp.IsSystemReady(Ask(client, psp.CreatePspIsSystemReadyFrame())));
-                Assert.True(psp.HasScript(Ask(client, psp.CreatePspHasScriptFrame("GC-Inject"))));
+                Assert.False(psp.HasScript(Ask(client, psp.CreatePspHasScriptFrame("GC-Inject"))));
+                Assert.NotEqual("", psp.CheckPspError(Ask(client, psp.CreatePspCreateMethodFromScriptFrame("GC-Inject", "Inject"))));
+                Assert.True(psp.CheckAddScriptPerformed(Ask(client, psp.CreateAddScriptFrame("GC-Inject", new byte[] { 1 })), "GC-Inject"));
+                Assert.True(psp.CheckCreateMethodFromScriptPerformed(Ask(client, psp.CreatePspCreateMethodFromScriptFrame("GC-Inject", "Inject"))));
+                Assert.True(psp.HasMethod(Ask(client, psp.CreatePspHasMethodFrame("Inject"))));
 
-                var jobs = psp.CreateJobsList(new List<int> { 1, 2 }, modules.Single(), "GC-Inject");
-                var started = Ask(client, psp.CreatePspStartBatchRunFrame(jobs));
+                var started = Ask(client, psp.CreatePspStartBatchRunFrame(psp.CreateJobsList(new List<int> { 1, 2 }, modules.Single(), "Inject")));
                 Assert.NotEqual("", psp.CheckStartBatchRunPerformed(started));
-                Assert.Equal(2, psp.GetBatchJobIds(started).Count);
+                var jobs = psp.GetBatchJobIds(started);
                 Assert.Equal("Running", psp.GetStatus(Ask(client, psp.CreatePspGetStatusMessageFrame())));
+                Assert.False(psp.IsSystemReady(Ask(client, psp.CreatePspIsSystemReadyFrame())));
+                System.Threading.Thread.Sleep(1200);
+                Assert.True(psp.GetJobInfo(Ask(client, psp.CreatePspGetJobInfoFrame(jobs[0]))));
+                Assert.False(psp.GetJobInfo(Ask(client, psp.CreatePspGetJobInfoFrame(jobs[1]))));
                 Ask(client, psp.CreatePspAbortRunFrame());
                 Assert.Equal("Idle", psp.GetStatus(Ask(client, psp.CreatePspGetStatusMessageFrame())));
-                Assert.Equal(new[] { "Open", "QueryModules", "IsSystemReady", "HasScript", "StartBatchRun", "GetStatusMessage", "AbortRun", "GetStatusMessage" }, system.Received);
+                Assert.NotEqual("", psp.CheckPspError(Ask(client, psp.CreatePspGetJobInfoFrame(jobs[1]))));
             }
         }
 

@@ -6,7 +6,10 @@
 //   01 initialization request                              -> initialization frame 01 <type> <soft> <board>
 //   03 method (compiled byte code)                         -> every SetState (Mov Ax,state; SetState) of the
 //                                                             code is reported busy and accepted, then idle
-//   06 diagnostics start                                   -> diagnostics result frame 06 (every test passed)
+//   06 diagnostics start (the tests asked for)             -> diagnostics result frame 06: each test asked for
+//                                                             passes unless its part is in Faults, a test not
+//                                                             asked for is not passed; the common result is
+//                                                             passed when some test ran and all of them passed
 //   07 test (service mode, motor, valve, light)            -> service frame 07 (sensors)
 // Status frames 10 <flags: bit 0 busy, bit 1 method accepted> <state> <error> <syringe cycles> <tap cycles>
 // also go out every second (the plugin resets the link after 20 s of silence). It moves nothing and keeps
@@ -55,6 +58,10 @@ namespace Welnovel.Periphery.LAS2.Device
         public byte Error { get; set; }
 
         public uint SyringeCycles { get; private set; }
+
+        /// <summary> Parts whose diagnostic test fails, named as the diagnostics frame names the test without
+        /// "Test" (DevicePlusFiveVolts, XAxi, YAxi, ThickIdleMove, ThinIdleMove, TouchSensor, TapPosition...). </summary>
+        public HashSet<string> Faults { get; } = new HashSet<string>();
 
         /// <summary> Data of every frame received (frame id first), for the log. </summary>
         public List<byte[]> Received { get; } = new List<byte[]>();
@@ -147,12 +154,7 @@ namespace Welnovel.Periphery.LAS2.Device
                     new Thread(() => Run(states)) { IsBackground = true }.Start();
                     break;
                 case DataProcessing.DiagnosticsFrameId:
-                    Send(DataProcessing.DiagnosticsFrameId, new LASDiagnosticsResult
-                    {
-                        DeviceCommonTestResult = true, DevicePlusFiveVoltsTestResult = true, DevicePlusTwelveVoltsTestResult = true,
-                        DevicePlusTwentyfourVoltsTestResult = true, XAxiTestResult = true, YAxiTestResult = true,
-                        ThickIdleMoveTestResult = true, ThinIdleMoveTestResult = true, TouchSensorTestResult = true, TapPositionTestResult = true
-                    });
+                    Send(DataProcessing.DiagnosticsFrameId, Diagnose(data));
                     break;
                 case DataProcessing.TestFrameId:
                     Send(DataProcessing.TestFrameId, new LASService());
@@ -161,6 +163,25 @@ namespace Welnovel.Periphery.LAS2.Device
                     SendStatus(0);
                     break;
             }
+        }
+
+        /// <summary> Runs the tests the frame asks for (AutoSamplerStartDiagnostics) and gives their results. </summary>
+        private LASDiagnosticsResult Diagnose(byte[] data)
+        {
+            var asked = new LASDiagnostics();
+            using (var stream = new MemoryStream(data, 1, data.Length - 1))
+                asked.Serialize(new ReadWrapper(stream));
+            var result = new LASDiagnosticsResult();
+            var ran = 0;
+            foreach (var test in typeof(LASDiagnostics).GetProperties().Where(p => p.PropertyType == typeof(bool) && (bool)p.GetValue(asked)))
+            {
+                ran++;
+                var passed = !Faults.Contains(test.Name.Substring(0, test.Name.Length - "Test".Length));
+                typeof(LASDiagnosticsResult).GetProperty(test.Name + "Result")?.SetValue(result, passed);
+                if (!passed) ran = int.MinValue;
+            }
+            result.DeviceCommonTestResult = ran > 0;
+            return result;
         }
 
         /// <summary> The states the byte code sets, in order. </summary>

@@ -1,11 +1,17 @@
 // Stand-in for the CTC PAL RTC autosampler (243 Welnovel.Periphery.Pal), reached by the Panel over TCP
 // (port 64500 by default). Every frame is "[PSPBm]" + an XML PSPEnvelope + F1 FF (243 PalPspCommands).
 // It answers the resource open (PspResource) with PspResourceResponse Result = a client id, and each
-// PspMethod by its Name as the plugin reads the PspMethodResponse: IsSystemReady, HasScript, HasMethod
-// and the method/script commands -> Result "True"; QueryModules -> one liquid tool module; StartBatchRun
-// -> Result BatchId with the JobIds; GetJobInfo -> Result HasCompleted="True"; GetStatusMessage ->
-// Result "Idle" (or "Running" while a batch runs); AbortRun ends the batch. Other frames get no answer.
-// Start: Welnovel.Periphery.Pal.Device.exe [/ip=127.0.0.1] [/port=64500]
+// PspMethod by its Name as the plugin reads the PspMethodResponse, from what it holds:
+// - the scripts it has (from /scripts=a,b and those added with AddScript, whose Result is the script's name;
+//   a script with no bytes is refused) and the methods made from them (CreateMethodFromScript: an unknown
+//   script gets a PspError); HasScript / HasMethod -> "True" or "False";
+// - ValidateMethod and SetMethodParameters of an unknown method -> a ValidationMessage / PspError;
+// - StartBatchRun: each job's MethodName must be a method it has (else PspError); the jobs then run one
+//   after another, JobSeconds each; Result BatchId with the JobIds; GetJobInfo tells HasCompleted by that
+//   time (an unknown job gets a PspError); IsSystemReady is "True" only while no batch runs;
+//   GetStatusMessage: "Running" while jobs run, "Moving to Home position." for 2 s after the last, then
+//   "Idle"; AbortRun ends the batch. QueryModules -> one liquid tool module. Other frames get no answer.
+// Start: Welnovel.Periphery.Pal.Device.exe [/ip=127.0.0.1] [/port=64500] [/scripts=name,name]
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,8 +27,16 @@ namespace Welnovel.Periphery.Pal.Device
     {
         private static readonly byte[] Tail = { 0xF1, 0xFF };
         private readonly TcpListener _listener;
-        private bool _batchRunning;
+        private readonly Dictionary<string, string> _methods = new Dictionary<string, string>();
+        private readonly Dictionary<string, DateTime> _jobEnds = new Dictionary<string, DateTime>();
+        private DateTime _batchEnd = DateTime.MinValue;
         private int _jobs;
+
+        /// <summary>Names of the scripts the PAL has.</summary>
+        public readonly HashSet<string> Scripts = new HashSet<string>();
+
+        /// <summary>Seconds one job of a batch lasts.</summary>
+        public double JobSeconds { get; set; } = 2;
 
         /// <summary>Names of the PspMethod frames received, in order ("Open" for a resource open).</summary>
         public readonly List<string> Received = new List<string>();
@@ -42,6 +56,8 @@ namespace Welnovel.Periphery.Pal.Device
             var port = args.Where(a => a.StartsWith("/port=")).Select(a => int.Parse(a.Substring(6))).FirstOrDefault();
             using (var system = new PalRtcSystem(IPAddress.Parse(ip), port == 0 ? 64500 : port))
             {
+                foreach (var script in args.Where(a => a.StartsWith("/scripts=")).SelectMany(a => a.Substring(9).Split(',')).Where(a => a != ""))
+                    system.Scripts.Add(script);
                 Console.WriteLine("PAL RTC stand-in on {0}:{1}", ip, system.Port);
                 Thread.Sleep(Timeout.Infinite);
             }
@@ -103,37 +119,88 @@ namespace Welnovel.Periphery.Pal.Device
             if (method == null) return null;
             var name = (string)method.Attribute("Name");
             lock (Received) Received.Add(name);
-            XElement result;
+            var strings = method.Descendants("String").Select(e => e.Value).ToArray();
+            var now = DateTime.Now;
+            XElement result = null;
+            lock (_methods)
             switch (name)
             {
                 case "QueryModules":
                     result = new XElement("Result", new XElement("Module", new XAttribute("xNS", "Pal"),
                         new XAttribute("Type", "LiquidTool"), new XAttribute("Name", "LiquidTool1"), new XAttribute("Reference", "1")));
                     break;
+                case "IsSystemReady":
+                    result = Bool(now >= _batchEnd);
+                    break;
+                case "HasScript":
+                    result = Bool(Scripts.Contains(strings.FirstOrDefault() ?? ""));
+                    break;
+                case "AddScript":
+                    if (strings.Length == 0 || string.IsNullOrEmpty((string)method.Descendants("Bytes").FirstOrDefault()))
+                        return Error("The script has no content");
+                    Scripts.Add(strings[0]);
+                    result = new XElement("Result", strings[0]);
+                    break;
+                case "HasMethod":
+                    result = Bool(_methods.ContainsKey(strings.FirstOrDefault() ?? ""));
+                    break;
+                case "CreateMethodFromScript":
+                    if (strings.Length < 2 || !Scripts.Contains(strings[0]))
+                        return Error("Unknown script " + strings.FirstOrDefault());
+                    _methods[strings[1]] = strings[0];
+                    break;
+                case "ValidateMethod":
+                    result = new XElement("Result");
+                    if (!_methods.ContainsKey(strings.FirstOrDefault() ?? ""))
+                        result.Add(new XElement("ValidationMessage", new XAttribute("xNS", "Common"), new XAttribute("Topic", "Method"),
+                            new XAttribute("Message", "Unknown method " + strings.FirstOrDefault())));
+                    break;
+                case "SetMethodParameters":
+                    if (!_methods.ContainsKey(strings.FirstOrDefault() ?? ""))
+                        return Error("Unknown method " + strings.FirstOrDefault());
+                    break;
                 case "StartBatchRun":
-                    _batchRunning = true;
+                    var jobs = method.Descendants("Job").ToArray();
+                    var unknown = jobs.Select(j => (string)j.Attribute("MethodName")).FirstOrDefault(m => m == null || !_methods.ContainsKey(m));
+                    if (jobs.Length == 0 || unknown != null)
+                        return Error("Unknown method " + unknown);
+                    if (now < _batchEnd)
+                        return Error("A batch is running");
                     var jobIds = new XElement("JobIds");
-                    foreach (var job in method.Descendants("Job"))
-                        jobIds.Add(new XElement("String", "job-" + ++_jobs));
-                    result = new XElement("Result", new XAttribute("BatchId", "batch-1"), jobIds);
+                    _batchEnd = now;
+                    foreach (var job in jobs)
+                    {
+                        _batchEnd = _batchEnd.AddSeconds(JobSeconds);
+                        var id = "job-" + ++_jobs;
+                        _jobEnds[id] = _batchEnd;
+                        jobIds.Add(new XElement("String", id));
+                    }
+                    result = new XElement("Result", new XAttribute("BatchId", "batch-" + _jobs), jobIds);
                     break;
                 case "GetJobInfo":
-                    _batchRunning = false;
-                    result = new XElement("Result", new XAttribute("HasCompleted", "True"), "Completed");
+                    if (!_jobEnds.TryGetValue(strings.FirstOrDefault() ?? "", out var end))
+                        return Error("Unknown job " + strings.FirstOrDefault());
+                    result = new XElement("Result", new XAttribute("HasCompleted", now >= end ? "True" : "False"), now >= end ? "Completed" : "Running");
                     break;
                 case "GetStatusMessage":
-                    result = new XElement("Result", _batchRunning ? "Running" : "Idle");
+                    result = new XElement("Result", now < _batchEnd ? "Running" : now < _batchEnd.AddSeconds(2) ? "Moving to Home position." : "Idle");
                     break;
                 case "AbortRun":
-                    _batchRunning = false;
-                    result = new XElement("Result", "True");
+                    if (now < _batchEnd)
+                        foreach (var job in _jobEnds.Where(j => j.Value > now).Select(j => j.Key).ToArray())
+                            _jobEnds.Remove(job);
+                    _batchEnd = DateTime.MinValue;
+                    result = Bool(true);
                     break;
                 default:
-                    result = new XElement("Result", "True");
-                    break;
+                    return null;
             }
             return Envelope(new XElement("PspMethodResponse", new XAttribute("Name", name), result));
         }
+
+        private static XElement Bool(bool value) => new XElement("Result", value ? "True" : "False");
+
+        private static string Error(string message) => Envelope(new XElement("PspError", new XAttribute("ErrorMessage", message)));
 
         private static string Envelope(XElement content)
         {
