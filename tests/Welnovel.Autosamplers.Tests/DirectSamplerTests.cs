@@ -1,4 +1,9 @@
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Welnovel.Periphery.AS2M24.Device;
+using Welnovel.Periphery.SequencePlayer;
 using Welnovel.Periphery.AS2M24;
 using Welnovel.Periphery.AS3D;
 using Welnovel.Periphery.AS3DU;
@@ -25,6 +30,47 @@ namespace Welnovel.Autosamplers.Tests
             Assert.True(state.IsBusy);
             Assert.Equal(5, state.State);
             Assert.Equal(AS24StateError.EmptyVial, state.Error);
+        }
+
+        // 058 behind its Moxa, as AS24Device.Execute plays a stage: the connection resets the
+        // sampler's program state (Reset, then SetState), then the player sends each element of the
+        // vials' sequence once the sampler reports the state of the element before done.
+        [Fact]
+        public void AS2M24PlaysTheSequenceOfTwoVialsStepByStep()
+        {
+            using (var sampler = new As24Sampler())
+            {
+                sampler.Start(IPAddress.Loopback, 0);
+                using (var client = new TcpClient("127.0.0.1", sampler.Port))
+                {
+                    var stream = client.GetStream();
+                    var wrapper = new PanelConnectionWrapper(data => stream.Write(data, 0, data.Length));
+                    var connection = new AS24Connection(wrapper.Send, null);
+                    wrapper.OnData += connection.ConnectionCheckCadr;
+                    new Thread(() =>
+                    {
+                        var buffer = new byte[4096];
+                        int read;
+                        try { while ((read = stream.Read(buffer, 0, buffer.Length)) > 0) wrapper.Recive(buffer, read); }
+                        catch (System.Exception) { }
+                    }) { IsBackground = true }.Start();
+
+                    var compiler = new SequenceCompiler(null);
+                    compiler.StartSequence();
+                    compiler.MoveCassete((ushort)1);
+                    compiler.MoveCassete((ushort)2);
+                    compiler.Finish();
+                    var player = new Player();
+                    player.Enqueue(compiler.FinishProgram().Cast<SeqObject>().ToArray(), true);
+                    player.Init(connection.Send, connection.IsFree);
+                    connection.Start(player);
+                    player.Play();
+
+                    Assert.True(SpinWait.SpinUntil(() => player.State == PlayerState.Done, 30000), "played");
+                    // The reset and each element once, each with the next state.
+                    lock (sampler.States) Assert.Equal(Enumerable.Range(sampler.States[0], 4), sampler.States);
+                }
+            }
         }
 
         // 300: ДАЖ-3ДУ answers as device 11; its long wash vials sit right after the last sample

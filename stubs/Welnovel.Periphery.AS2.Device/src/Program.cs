@@ -1,76 +1,90 @@
 // Stand-in for the AUX autosamplers of the AS2 family (073 ДАЖ-14 = 1, 179 ДАЖ-3Д = 4, 194 ДАЖ-18 = 5,
 // 300 ДАЖ-3ДУ = 11), which the chromatograph relays through its parameter "C". It connects to the AUX
-// port of the chromatograph stand-in (stubs/Welnovel.Pm3.Device) and answers as the plugins read it:
+// port of the chromatograph stand-in (stubs/Welnovel.Pm3.Device), where each message goes with its length
+// (two bytes, low first), and answers as the plugins read it:
 // every 2 s it reports its identification and configuration [1, type, vials, depth, waste vials,
 // PP3 x 10000 low, high] (ДАЖ-18 also its state [1, 5, flags], bit 0x80 busy); it collects the method
-// packets [0, n, ...] and confirms the method with [3, 0] when the last (short) packet arrives; a
-// start [5, 3] makes it busy for a few seconds, a stop [5, 1] frees it.
+// packets [0, n, ...] (093 PeriperyUtils.SplitPeripheryMethod: numbered from 0, the method followed by its
+// CRC-16, a short packet last) and, on the last one, confirms the method with [3, 0] when every packet came
+// in order and the CRC is right, or refuses it with [3, 1]; a start [5, 3] makes it busy for a few
+// seconds, a stop [5, 1] frees it.
 // Start: Welnovel.Periphery.AS2.Device.exe [/host=127.0.0.1] [/aux=2012] [/type=1] [/vials=14] [/depth=30]
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using Welnovel.Panel.Common.Helpers;
 
 namespace Welnovel.Periphery.AS2.Device
 {
-    public static class Program
+    public class As2Sampler : IDisposable
     {
-        private static readonly object Lock = new object();
-        private static NetworkStream _stream;
-        private static byte _type;
-        private static byte _vials;
-        private static byte _depth;
-        private static DateTime _busyUntil = DateTime.MinValue;
+        private const int PacketLength = 64;
+        private readonly object _lock = new object();
+        private readonly byte _type;
+        private readonly byte _vials;
+        private readonly byte _depth;
+        private readonly List<byte> _method = new List<byte>();
+        private TcpClient _client;
+        private NetworkStream _stream;
+        private Timer _timer;
+        private int _nextPacket;
+        private DateTime _busyUntil = DateTime.MinValue;
+
+        public As2Sampler(byte type, byte vials, byte depth = 30)
+        {
+            _type = type;
+            _vials = vials;
+            _depth = depth;
+        }
+
+        /// <summary>Methods accepted (their bytes without the CRC), in order.</summary>
+        public List<byte[]> Methods { get; } = new List<byte[]>();
+
+        public bool Busy => DateTime.Now < _busyUntil;
 
         public static int Main(string[] args)
         {
             var host = GetValue(args, "host", "127.0.0.1");
             var port = int.Parse(GetValue(args, "aux", "2012"));
-            _type = byte.Parse(GetValue(args, "type", "1"));
-            _vials = byte.Parse(GetValue(args, "vials", _type == 5 ? "18" : _type == 4 ? "78" : "14"));
-            _depth = byte.Parse(GetValue(args, "depth", "30"));
-            using (var client = new TcpClient(host, port))
+            var type = byte.Parse(GetValue(args, "type", "1"));
+            var vials = byte.Parse(GetValue(args, "vials", type == 5 ? "18" : type == 4 ? "78" : "14"));
+            using (var sampler = new As2Sampler(type, vials, byte.Parse(GetValue(args, "depth", "30"))))
             {
-                _stream = client.GetStream();
-                Console.WriteLine("AS2 sampler stand-in (type {0}, {1} vials) on AUX {2}:{3}. Press Enter to stop.", _type, _vials, host, port);
-                new Thread(Report) { IsBackground = true }.Start();
-                new Thread(Read) { IsBackground = true }.Start();
+                sampler.Connect(host, port);
+                Console.WriteLine("AS2 sampler stand-in (type {0}, {1} vials) on AUX {2}:{3}. Press Enter to stop.", type, vials, host, port);
                 Console.ReadLine();
             }
             return 0;
         }
 
-        private static void Report()
+        public void Connect(string host, int port)
         {
-            while (true)
-            {
-                // PP3 0.274 (the 2M default) as ten-thousandths, low byte first.
-                Send(new byte[] { 1, _type, _vials, _depth, 3, 0xB4, 0x0A });
-                if (_type == 5)
-                    Send(new byte[] { 1, 5, (byte)(DateTime.Now < _busyUntil ? 0x80 : 0) });
-                Thread.Sleep(2000);
-            }
+            _client = new TcpClient(host, port);
+            _stream = _client.GetStream();
+            new Thread(Read) { IsBackground = true }.Start();
+            _timer = new Timer(_ => Report(), null, 0, 2000);
         }
 
-        private static void Read()
+        private void Report()
         {
-            var buffer = new byte[4096];
-            var pending = new List<byte>();
-            int read;
+            // PP3 0.274 (the 2M default) as ten-thousandths, low byte first.
+            Send(new byte[] { 1, _type, _vials, _depth, 3, 0xB4, 0x0A });
+            if (_type == 5)
+                Send(new byte[] { 1, 5, (byte)(Busy ? 0x80 : 0) });
+        }
+
+        private void Read()
+        {
             try
             {
-                while ((read = _stream.Read(buffer, 0, buffer.Length)) > 0)
+                byte[] length;
+                while ((length = ReadFully(2)) != null)
                 {
-                    pending.AddRange(buffer.Take(read));
-                    while (pending.Count > 0)
-                    {
-                        // Method packets are 64 bytes but the last; commands are two bytes.
-                        var length = pending[0] == 0 ? Math.Min(64, pending.Count) : Math.Min(2, pending.Count);
-                        var packet = pending.Take(length).ToArray();
-                        pending.RemoveRange(0, length);
-                        Process(packet);
-                    }
+                    var message = ReadFully(length[0] | length[1] << 8);
+                    if (message == null) break;
+                    if (message.Length > 0) Process(message);
                 }
             }
             catch (Exception)
@@ -79,11 +93,39 @@ namespace Welnovel.Periphery.AS2.Device
             }
         }
 
-        private static void Process(byte[] packet)
+        private byte[] ReadFully(int count)
         {
-            if (packet[0] == 0 && packet.Length < 64)
+            var bytes = new byte[count];
+            for (int read, done = 0; done < count; done += read)
+                if ((read = _stream.Read(bytes, done, count - done)) <= 0) return null;
+            return bytes;
+        }
+
+        private void Process(byte[] packet)
+        {
+            if (packet[0] == 0 && packet.Length >= 2)
             {
-                Send(new byte[] { 3, 0 });
+                // A packet numbered 0 starts a method; one out of order spoils the method it belongs to.
+                if (packet[1] == 0)
+                {
+                    _method.Clear();
+                    _nextPacket = 0;
+                }
+                if (_nextPacket >= 0 && packet[1] == (byte)_nextPacket)
+                {
+                    _method.AddRange(packet.Skip(2));
+                    _nextPacket++;
+                }
+                else
+                    _nextPacket = -1;
+                if (packet.Length == PacketLength)
+                    return;
+                var good = _nextPacket > 0 && Crc.CheckCrc(_method);
+                if (good)
+                    lock (Methods) Methods.Add(_method.Take(_method.Count - 2).ToArray());
+                _method.Clear();
+                _nextPacket = -1;
+                Send(new byte[] { 3, (byte)(good ? 0 : 1) });
             }
             else if (packet[0] == 5 && packet.Length == 2)
             {
@@ -91,11 +133,11 @@ namespace Welnovel.Periphery.AS2.Device
             }
         }
 
-        private static void Send(byte[] data)
+        private void Send(byte[] data)
         {
-            lock (Lock)
+            lock (_lock)
             {
-                try { _stream.Write(data, 0, data.Length); }
+                try { _stream.Write(new[] { (byte)data.Length, (byte)(data.Length >> 8) }.Concat(data).ToArray(), 0, data.Length + 2); }
                 catch (Exception) { }
             }
         }
@@ -105,6 +147,12 @@ namespace Welnovel.Periphery.AS2.Device
             var prefix = "/" + name + "=";
             var arg = args.FirstOrDefault(a => a.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
             return arg == null ? defaultValue : arg.Substring(prefix.Length);
+        }
+
+        public void Dispose()
+        {
+            _timer?.Dispose();
+            _client?.Close();
         }
     }
 }

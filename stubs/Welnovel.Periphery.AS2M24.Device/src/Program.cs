@@ -9,6 +9,7 @@
 // pause flag; calibration [8, p] is accepted.
 // Start: Welnovel.Periphery.AS2M24.Device.exe [/ip=127.0.0.1] [/port=4001]
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -18,30 +19,51 @@ using Welnovel.Periphery.Connection;
 
 namespace Welnovel.Periphery.AS2M24.Device
 {
-    public static class Program
+    public class As24Sampler : IDisposable
     {
         private const byte ConfigNum = 1;
-        private static readonly object Lock = new object();
-        private static NetworkStream _stream;
-        private static int _state;
-        private static bool _pause;
-        private static DateTime _busyUntil = DateTime.MinValue;
+        private readonly object Lock = new object();
+        private TcpListener _listener;
+        private volatile bool _disposed;
+        private NetworkStream _stream;
+        private int _state;
+        private bool _pause;
+        private DateTime _busyUntil = DateTime.MinValue;
+
+        /// <summary>States the programs received have set, in order.</summary>
+        public List<int> States { get; } = new List<int>();
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
         public static int Main(string[] args)
         {
-            var listener = new TcpListener(IPAddress.Parse(GetValue(args, "ip", "127.0.0.1")), int.Parse(GetValue(args, "port", "4001")));
-            listener.Start();
-            Console.WriteLine("ДАЖ-28 stand-in on {0}. Press Enter to stop.", listener.LocalEndpoint);
-            new Thread(() => Accept(listener)) { IsBackground = true }.Start();
-            new Thread(Report) { IsBackground = true }.Start();
-            Console.ReadLine();
-            listener.Stop();
+            using (var sampler = new As24Sampler())
+            {
+                sampler.Start(IPAddress.Parse(GetValue(args, "ip", "127.0.0.1")), int.Parse(GetValue(args, "port", "4001")));
+                Console.WriteLine("ДАЖ-28 stand-in on {0}. Press Enter to stop.", sampler._listener.LocalEndpoint);
+                Console.ReadLine();
+            }
             return 0;
         }
 
-        private static void Accept(TcpListener listener)
+        public void Start(IPAddress address, int port)
         {
-            while (true)
+            _listener = new TcpListener(address, port);
+            _listener.Start();
+            new Thread(() => Accept(_listener)) { IsBackground = true }.Start();
+            new Thread(Report) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            _disposed = true;
+            _listener?.Stop();
+            _stream?.Close();
+        }
+
+        private void Accept(TcpListener listener)
+        {
+            while (!_disposed)
             {
                 TcpClient client;
                 try { client = listener.AcceptTcpClient(); }
@@ -59,15 +81,14 @@ namespace Welnovel.Periphery.AS2M24.Device
                             Process(frame);
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    Console.WriteLine(ex);
                 }
                 client.Close();
             }
         }
 
-        private static void Process(byte[] frame)
+        private void Process(byte[] frame)
         {
             if (frame.Length == 0)
                 return;
@@ -92,7 +113,7 @@ namespace Welnovel.Periphery.AS2M24.Device
         }
 
         /// <summary>Follows the byte code after the frame id: AX as Mov sets it, the state as SetState sets it from AX.</summary>
-        private static void Run(byte[] frame)
+        private void Run(byte[] frame)
         {
             var ax = 0;
             for (var pc = 1; pc < frame.Length;)
@@ -101,7 +122,7 @@ namespace Welnovel.Periphery.AS2M24.Device
                 if (command == CommandBuilder._Mov && pc + 5 < frame.Length && frame[pc + 1] == (byte)Reg.Ax)
                     ax = BitConverter.ToInt32(frame, pc + 2);
                 else if (command == CommandBuilder._setState)
-                    _state = ax & 0x7F;
+                    lock (States) States.Add(_state = ax & 0x7F);
                 int size;
                 try { size = Convert.ToInt32(CommandBuilder.CommandTo(command, CommandToStringType.Size)); }
                 catch (Exception) { return; }
@@ -109,11 +130,11 @@ namespace Welnovel.Periphery.AS2M24.Device
             }
         }
 
-        private static void Report()
+        private void Report()
         {
             var last = DateTime.MinValue;
             var busy = false;
-            while (true)
+            while (!_disposed)
             {
                 // Every 2 s, and at once when a program has been done.
                 if (DateTime.Now - last > TimeSpan.FromSeconds(2) || busy && DateTime.Now >= _busyUntil)
@@ -127,7 +148,7 @@ namespace Welnovel.Periphery.AS2M24.Device
             }
         }
 
-        private static void SendState()
+        private void SendState()
         {
             var state = new AS24StateCadr();
             state.SetState(DateTime.Now < _busyUntil, _state);
@@ -136,7 +157,7 @@ namespace Welnovel.Periphery.AS2M24.Device
             Send(state.WorkArray);
         }
 
-        private static void Send(byte[] payload)
+        private void Send(byte[] payload)
         {
             var stream = _stream;
             if (stream == null)
