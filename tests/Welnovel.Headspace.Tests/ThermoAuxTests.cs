@@ -4,6 +4,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Welnovel.Panel.Common;
+using Welnovel.Panel.Common.Helpers;
+using Welnovel.Panel.Scheduler.Communication;
+using Welnovel.Pm3.Device;
 using Welnovel.Periphery.AS3DU2ThermoAux;
 using Welnovel.Periphery.ASHS;
 using Welnovel.Periphery.ASHS.Device;
@@ -16,8 +20,9 @@ namespace Welnovel.Headspace.Tests
     public class ThermoAuxTests
     {
         // 273: the AS3DU-2 thermo aux is tunnelled through the chromatograph, so its frames carry
-        // only the CRC (AS3DUDevice.SendData / ChannelDataReceived). Its config frame 01 0E is the
-        // plugin's and the connection's device; the commands its compiler emits (vial into the
+        // only the CRC (AS3DUDevice.SendData / ChannelDataReceived). On the PM3's AUX line it
+        // reports its config frame 01 0E by itself, which the plugin recognises (the instrument
+        // peripheral manager binds it on such a report); the commands its compiler emits (vial into the
         // thermostat, needle down, wait for the incubation timer the load started, draw, needle
         // up, vial back) are played through its connection to the sampler stand-in, each step a
         // byte-code frame (03) the status frames confirm, and the sampling waits out the
@@ -26,37 +31,27 @@ namespace Welnovel.Headspace.Tests
         [Fact]
         public void ThermoAuxIsIdentifiedAndItsVialProgramWaitsForTheIncubation()
         {
+            using (var pm3 = new Pm3Device())
             using (var device = new HeadspaceDevice(14, true))
             {
-                device.Listen(IPAddress.Loopback, 0);
-                using (var client = new TcpClient("127.0.0.1", device.Port) { NoDelay = true })
+                pm3.Start(IPAddress.Loopback, 0, -1, 0);
+                var instrument = (IPeripheralSupport)PluginFactory.Panels["PM3"].GetInstrument();
+                instrument.Connect(new ConnectionParameters { ConnectionType = ConnectionType.Tcp, Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0), Port = pm3.Port, PluginId = "PM3" }.Serialize());
+                try
                 {
-                    var stream = client.GetStream();
+                    Param port = null;
                     byte[] config = null;
-                    var connection = new AS3DUConnection(data =>
-                    {
-                        var frame = Welnovel.Periphery.Connection.Utils.WrapCadrByCrc(data);
-                        lock (stream) stream.Write(frame, 0, frame.Length);
-                    });
-                    new Thread(() =>
-                    {
-                        var buffer = new byte[4096];
-                        int read;
-                        try
-                        {
-                            while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
-                            {
-                                var frame = buffer.Take(read).ToArray();
-                                if (frame[0] == 1) config = frame;
-                                connection.ConnectionCheckCadr(frame);
-                            }
-                        }
-                        catch (Exception) { }
-                    }) { IsBackground = true }.Start();
-
+                    instrument.PeripheralDataReceived += (s, p, data) => { if (data[0] == 1 && config == null) { port = p; config = data; } };
+                    DirectLink.WaitFor(() => instrument.IsAllParamsLoaded);
+                    device.ConnectAux("127.0.0.1", pm3.AuxPort);
+                    DirectLink.WaitFor(() => config != null);
+                    Assert.True(new Welnovel.Periphery.AS3DU2ThermoAux.Plugin().CheckSupport(config));
+                    var channel = new InstrumentPeripheralChannel();
+                    channel.Initialize(instrument, port);
+                    var connection = new AS3DUConnection(data => channel.SendData(Welnovel.Periphery.Connection.Utils.WrapCadrByCrc(data)));
+                    channel.DataReceived += connection.ConnectionCheckCadr;
                     connection.InitRequest();
                     DirectLink.WaitFor(() => connection.Init != null);
-                    Assert.True(new Welnovel.Periphery.AS3DU2ThermoAux.Plugin().CheckSupport(config));
                     Assert.True(connection.IsCorrectDevice);
 
                     var program = new SeqObject[]
@@ -81,6 +76,10 @@ namespace Welnovel.Headspace.Tests
                     lock (device.Received) Assert.True(device.Received.Count(a => a[0] == 3) >= 6);
                     Assert.Equal(connection.State, device.State);
                     connection.Dispose();
+                }
+                finally
+                {
+                    instrument.Disconnect();
                 }
             }
         }

@@ -102,13 +102,9 @@ namespace Welnovel.OtherPeriphery.Tests
         {
             Tds2.Start(IPAddress.Loopback, 0);
             Client.Connect(IPAddress.Loopback, Tds2.Port);
-            // DirectPeripheralManager's probe; the TDS2 plugin recognises the answer and gets the channel.
-            var request = new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 };
-            Client.GetStream().Write(request, 0, request.Length);
-            var buffer = new byte[4096];
-            var answer = buffer.Take(Client.GetStream().Read(buffer, 0, buffer.Length)).ToArray();
+            // The channel as DirectPeripheralManager hands it to the plugin once it has identified the TDS2
+            // (Welnovel.Panel.Logic.Tests SchedulerTests).
             Plugin = (TdsPlugin)PeripheralPluginManager.Instance[TdsPlugin.ID];
-            Assert.True(Plugin.CheckSupport(answer));
             Line = new Tds2Line(Client);
             Device = (TdsDevice)Plugin.GetPeripheralDevice(Line, "Tds2Test" + Guid.NewGuid().ToString("N"));
             Line.Open();

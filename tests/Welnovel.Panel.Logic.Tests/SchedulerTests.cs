@@ -9,6 +9,8 @@ using Welnovel.Panel.Common;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.Scheduler.Tasks.Blowing;
+using Welnovel.Periphery.TDS2;
+using Welnovel.Tds2.Device;
 using Xunit;
 
 namespace Welnovel.Panel.Logic.Tests
@@ -112,6 +114,38 @@ namespace Welnovel.Panel.Logic.Tests
                 manager.Clear();
                 device.Wait();
                 listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void DirectPeripheryManagerIdentifiesTheTds2OnItsFirstConnection()
+        {
+            using (var tds2 = new Tds2Device())
+            {
+                tds2.Start(IPAddress.Loopback, 0);
+                var connection = new ConnectionParameters
+                {
+                    ConnectionType = ConnectionType.Tcp,
+                    Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0),
+                    Port = tds2.Port
+                };
+                var profile = _connected.Profile;
+                var manager = profile.SchedulerManager.DirectPeripheralManager;
+                profile.ExternalConnections.Add(connection);
+                try
+                {
+                    manager.Connect();
+
+                    Pm3.WaitFor(() => manager.Devices.Any(), "TDS2 found", 30000);
+                    var device = Assert.IsType<TdsDevice>(manager.Devices.Single().Key);
+                    Assert.Equal(TdsPlugin.ID, connection.PluginId);
+                    Pm3.WaitFor(() => device.Version == "TDA 2.0", "TDS2 parameters loaded");
+                }
+                finally
+                {
+                    profile.ExternalConnections.Remove(connection);
+                    manager.Clear();
+                }
             }
         }
 

@@ -1,7 +1,10 @@
 // Stand-in for a headspace-family sampler (the HS protocol of Welnovel.Periphery.ASHS HSConnection).
 // Directly (a Moxa NPort in TCP server mode, port 4001) it listens on loopback and takes C0 ... CRC16 C1
 // frames; through the chromatograph (/aux=port) it connects as a client to the PM3 stand-in's AUX port and
-// takes frames that carry only the CRC16. It answers as the driver's code reads the frames:
+// takes frames that carry only the CRC16 (each with its length in two bytes, low first, as the AUX port
+// relays them); there, as a sampler on the chromatograph's line, it reports its config frame every 2 s
+// until the Panel first speaks to it, since the Panel binds a sampler on the line only on such a report.
+// It answers as the driver's code reads the frames:
 //   01        config request  -> config frame 01 <type> ... (HSConfigCadr layout: versions, syringe,
 //                                vial counts, depths x10, steps x1e4, thermostat positions)
 //   00        ping            -> status frame
@@ -38,6 +41,7 @@ namespace Welnovel.Periphery.ASHS.Device
         private Timer _timer;
         private volatile bool _disposed;
         private byte[] _input = new byte[0];
+        private volatile bool _addressed;
 
         public HeadspaceDevice(byte samplerType = 9, bool crcOnly = false)
         {
@@ -88,7 +92,14 @@ namespace Welnovel.Periphery.ASHS.Device
         {
             var client = new TcpClient(host, port);
             new Thread(() => ReadLoop(client)) { IsBackground = true, Name = "HS stand-in AUX" }.Start();
-            _timer = new Timer(_ => SendState(), null, 1000, 1000);
+            var ticks = 0;
+            _timer = new Timer(_ =>
+            {
+                if (!_addressed && ticks++ % 2 == 0)
+                    Send(ConfigFrame());
+                if (_addressed)
+                    SendState();
+            }, null, 0, 1000);
         }
 
         private void AcceptLoop()
@@ -110,14 +121,15 @@ namespace Welnovel.Periphery.ASHS.Device
             try
             {
                 int read;
-                while ((read = _stream.Read(buffer, 0, buffer.Length)) > 0)
+                while (_crcOnly && ReadFully(_stream, buffer, 2) == 2)
+                {
+                    var length = buffer[0] | buffer[1] << 8;
+                    if (ReadFully(_stream, buffer, length) < length) break;
+                    OnPayload(buffer.Take(length).ToArray());
+                }
+                while (!_crcOnly && (read = _stream.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     var chunk = buffer.Take(read).ToArray();
-                    if (_crcOnly)
-                    {
-                        OnPayload(chunk);
-                        continue;
-                    }
                     Utils.Copy(chunk, ref _input, _input.Length, chunk.Length);
                     foreach (var frame in Utils.GetCadrs(ref _input))
                         OnPayload(frame);
@@ -130,10 +142,19 @@ namespace Welnovel.Periphery.ASHS.Device
             client.Close();
         }
 
+        /// <summary> Reads count bytes into the buffer, from its start; 0 when the line is closed. </summary>
+        private static int ReadFully(Stream stream, byte[] buffer, int count)
+        {
+            for (int read, done = 0; done < count; done += read)
+                if ((read = stream.Read(buffer, done, count - done)) <= 0) return done;
+            return count;
+        }
+
         private void OnPayload(byte[] frame)
         {
-            if (!Crc.CheckCrc(frame))
+            if (frame.Length < 3 || !Crc.CheckCrc(frame))
                 return;
+            _addressed = true;
             var data = frame.Take(frame.Length - 2).ToArray();
             lock (Received)
                 Received.Add(data);
@@ -225,6 +246,8 @@ namespace Welnovel.Periphery.ASHS.Device
             if (stream == null || _disposed)
                 return;
             var bytes = _crcOnly ? Utils.WrapCadrByCrc(payload) : Utils.BuildFinalCadr(payload);
+            if (_crcOnly)
+                bytes = new[] { (byte)bytes.Length, (byte)(bytes.Length >> 8) }.Concat(bytes).ToArray();
             try
             {
                 lock (stream)
