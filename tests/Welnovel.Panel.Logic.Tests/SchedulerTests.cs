@@ -86,13 +86,17 @@ namespace Welnovel.Panel.Logic.Tests
             };
             var profile = _connected.Profile;
             var manager = profile.SchedulerManager.DirectPeripheralManager;
-            var probe = new byte[5];
+            var probe = new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 };
+            var received = new List<byte>();
             var device = Task.Run(() =>
             {
                 using (var client = listener.AcceptTcpClient())
                 {
+                    // The plugins' own requests (the PAL's) come first, then the probe.
                     var stream = client.GetStream();
-                    stream.Read(probe, 0, probe.Length);
+                    int b;
+                    while (!received.Skip(received.Count - probe.Length).SequenceEqual(probe) && (b = stream.ReadByte()) >= 0)
+                        received.Add((byte)b);
                     stream.Write(ProbedSampler.Answer, 0, ProbedSampler.Answer.Length);
                     Thread.Sleep(3000);
                 }
@@ -103,7 +107,7 @@ namespace Welnovel.Panel.Logic.Tests
                 manager.Connect();
 
                 Pm3.WaitFor(() => manager.Devices.Any(), "sampler found");
-                Assert.Equal(new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 }, probe);
+                Assert.Equal(probe, received.Skip(received.Count - probe.Length));
                 Assert.Equal(manager.Devices.Single().Value.Id, connection.PluginId);
                 Assert.IsType<ProbedSampler>(manager.Devices.Single().Value);
                 Assert.True(manager.Devices.Single().Key.Communication.Channel.IsConnected);
