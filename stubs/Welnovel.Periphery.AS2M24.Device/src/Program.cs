@@ -123,10 +123,8 @@ namespace Welnovel.Periphery.AS2M24.Device
                     ax = BitConverter.ToInt32(frame, pc + 2);
                 else if (command == CommandBuilder._setState)
                     lock (States) States.Add(_state = ax & 0x7F);
-                int size;
-                try { size = Convert.ToInt32(CommandBuilder.CommandTo(command, CommandToStringType.Size)); }
-                catch (Exception) { return; }
-                pc += Math.Max(size, 1);
+                // The commands that CommandTo gives no size for (vial load position, vial check) take no operand.
+                pc += CommandBuilder.CommandTo(command, CommandToStringType.Size) is int size && size > 0 ? size : 1;
             }
         }
 
