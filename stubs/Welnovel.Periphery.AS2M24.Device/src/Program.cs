@@ -22,7 +22,7 @@ namespace Welnovel.Periphery.AS2M24.Device
     public class As24Sampler : IDisposable
     {
         private const byte ConfigNum = 1;
-        private readonly object Lock = new object();
+        private readonly object _lock = new object();
         private TcpListener _listener;
         private volatile bool _disposed;
         private NetworkStream _stream;
@@ -161,7 +161,7 @@ namespace Welnovel.Periphery.AS2M24.Device
             if (stream == null)
                 return;
             var frame = Utils.BuildFinalCadr(payload);
-            lock (Lock)
+            lock (_lock)
             {
                 try { stream.Write(frame, 0, frame.Length); }
                 catch (Exception) { }
