@@ -9,6 +9,8 @@ using Welnovel.Panel.Common;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.Scheduler.Tasks.Blowing;
+using Welnovel.Periphery.TDS2;
+using Welnovel.Tds2.Device;
 using Xunit;
 
 namespace Welnovel.Panel.Logic.Tests
@@ -84,13 +86,17 @@ namespace Welnovel.Panel.Logic.Tests
             };
             var profile = _connected.Profile;
             var manager = profile.SchedulerManager.DirectPeripheralManager;
-            var probe = new byte[5];
+            var probe = new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 };
+            var received = new List<byte>();
             var device = Task.Run(() =>
             {
                 using (var client = listener.AcceptTcpClient())
                 {
+                    // The plugins' own requests (the PAL's) come first, then the probe.
                     var stream = client.GetStream();
-                    stream.Read(probe, 0, probe.Length);
+                    int b;
+                    while (!received.Skip(received.Count - probe.Length).SequenceEqual(probe) && (b = stream.ReadByte()) >= 0)
+                        received.Add((byte)b);
                     stream.Write(ProbedSampler.Answer, 0, ProbedSampler.Answer.Length);
                     Thread.Sleep(3000);
                 }
@@ -101,7 +107,7 @@ namespace Welnovel.Panel.Logic.Tests
                 manager.Connect();
 
                 Pm3.WaitFor(() => manager.Devices.Any(), "sampler found");
-                Assert.Equal(new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 }, probe);
+                Assert.Equal(probe, received.Skip(received.Count - probe.Length));
                 Assert.Equal(manager.Devices.Single().Value.Id, connection.PluginId);
                 Assert.IsType<ProbedSampler>(manager.Devices.Single().Value);
                 Assert.True(manager.Devices.Single().Key.Communication.Channel.IsConnected);
@@ -112,6 +118,38 @@ namespace Welnovel.Panel.Logic.Tests
                 manager.Clear();
                 device.Wait();
                 listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void DirectPeripheryManagerIdentifiesTheTds2OnItsFirstConnection()
+        {
+            using (var tds2 = new Tds2Device())
+            {
+                tds2.Start(IPAddress.Loopback, 0);
+                var connection = new ConnectionParameters
+                {
+                    ConnectionType = ConnectionType.Tcp,
+                    Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0),
+                    Port = tds2.Port
+                };
+                var profile = _connected.Profile;
+                var manager = profile.SchedulerManager.DirectPeripheralManager;
+                profile.ExternalConnections.Add(connection);
+                try
+                {
+                    manager.Connect();
+
+                    Pm3.WaitFor(() => manager.Devices.Any(), "TDS2 found", 30000);
+                    var device = Assert.IsType<TdsDevice>(manager.Devices.Single().Key);
+                    Assert.Equal(TdsPlugin.ID, connection.PluginId);
+                    Pm3.WaitFor(() => device.Version == "TDA 2.0", "TDS2 parameters loaded");
+                }
+                finally
+                {
+                    profile.ExternalConnections.Remove(connection);
+                    manager.Clear();
+                }
             }
         }
 

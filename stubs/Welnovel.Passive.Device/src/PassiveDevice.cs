@@ -5,7 +5,8 @@
 // lines; "nitrogenhplc" for the HPLC model), the NAMUR module (230, ModBus with its config and tax
 // functions) and the hydrogen generator (295, text lines; "set disp_mode 2" switches to tab-separated
 // fields). It connects to the AUX port of the PM3 stand-in (stubs/Welnovel.Pm3.Device), which relays the
-// line of the Panel's passive-device channel to it. It answers from the readings it keeps (Values, set by
+// line of the Panel's passive-device channel to it; each message it sends goes with its length (two bytes, low
+// first), as the AUX port takes them. It answers from the readings it keeps (Values, set by
 // switches) and from what it was sent: ModBus requests with a wrong CRC or address go unanswered, unknown
 // functions get an exception reply, and the settings written to it are kept and reported back.
 using System;
@@ -107,7 +108,7 @@ namespace Welnovel.Passive.Device
         {
             lock (_lock)
             {
-                try { _stream.Write(data, 0, data.Length); }
+                try { _stream.Write(new[] { (byte)data.Length, (byte)(data.Length >> 8) }.Concat(data).ToArray(), 0, data.Length + 2); }
                 catch (Exception) { }
             }
         }

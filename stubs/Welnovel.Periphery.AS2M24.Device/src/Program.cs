@@ -3,43 +3,67 @@
 // escaping: 298 Utils) as the plugin reads them: to the configuration request [1] (also the probe
 // C0 01 F1 E1 C1) it sends its configuration frame [1, 8 (the ДАЖ-28 type), versions, config number, syringe, vials,
 // depths, PP4, PP3] (058 AS24ConfigCadr); every 2 s and to a ping [0] it sends its state frame [4,
-// busy bit + state, pause/ready/error, config number] (AS24StateCadr); a program [3, ...] starts with
-// SetState (Mov Ax, state), whose state it echoes, busy for a few seconds, then idle; pause [7, 1, on]
-// sets the pause flag; calibration [8, p] is accepted.
+// busy bit + state, pause/ready/error, config number] (AS24StateCadr); a program [3, ...] is walked
+// instruction by instruction (168 CommandBuilder sizes): each SetState (Mov Ax, state; SetState) sets the
+// state it echoes, busy for a moment, then idle with a state frame at once; pause [7, 1, on] sets the
+// pause flag; calibration [8, p] is accepted.
 // Start: Welnovel.Periphery.AS2M24.Device.exe [/ip=127.0.0.1] [/port=4001]
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Welnovel.Periphery.Compilers;
 using Welnovel.Periphery.Connection;
 
 namespace Welnovel.Periphery.AS2M24.Device
 {
-    public static class Program
+    public class As24Sampler : IDisposable
     {
         private const byte ConfigNum = 1;
-        private static readonly object Lock = new object();
-        private static NetworkStream _stream;
-        private static int _state;
-        private static bool _pause;
-        private static DateTime _busyUntil = DateTime.MinValue;
+        private readonly object _lock = new object();
+        private TcpListener _listener;
+        private volatile bool _disposed;
+        private NetworkStream _stream;
+        private int _state;
+        private bool _pause;
+        private DateTime _busyUntil = DateTime.MinValue;
+
+        /// <summary>States the programs received have set, in order.</summary>
+        public List<int> States { get; } = new List<int>();
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
         public static int Main(string[] args)
         {
-            var listener = new TcpListener(IPAddress.Parse(GetValue(args, "ip", "127.0.0.1")), int.Parse(GetValue(args, "port", "4001")));
-            listener.Start();
-            Console.WriteLine("ДАЖ-28 stand-in on {0}. Press Enter to stop.", listener.LocalEndpoint);
-            new Thread(() => Accept(listener)) { IsBackground = true }.Start();
-            new Thread(Report) { IsBackground = true }.Start();
-            Console.ReadLine();
-            listener.Stop();
+            using (var sampler = new As24Sampler())
+            {
+                sampler.Start(IPAddress.Parse(GetValue(args, "ip", "127.0.0.1")), int.Parse(GetValue(args, "port", "4001")));
+                Console.WriteLine("ДАЖ-28 stand-in on {0}. Press Enter to stop.", sampler._listener.LocalEndpoint);
+                Console.ReadLine();
+            }
             return 0;
         }
 
-        private static void Accept(TcpListener listener)
+        public void Start(IPAddress address, int port)
         {
-            while (true)
+            _listener = new TcpListener(address, port);
+            _listener.Start();
+            new Thread(() => Accept(_listener)) { IsBackground = true }.Start();
+            new Thread(Report) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            _disposed = true;
+            _listener?.Stop();
+            _stream?.Close();
+        }
+
+        private void Accept(TcpListener listener)
+        {
+            while (!_disposed)
             {
                 TcpClient client;
                 try { client = listener.AcceptTcpClient(); }
@@ -57,15 +81,14 @@ namespace Welnovel.Periphery.AS2M24.Device
                             Process(frame);
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    Console.WriteLine(ex);
                 }
                 client.Close();
             }
         }
 
-        private static void Process(byte[] frame)
+        private void Process(byte[] frame)
         {
             if (frame.Length == 0)
                 return;
@@ -79,10 +102,8 @@ namespace Welnovel.Periphery.AS2M24.Device
                     Send(config.WorkArray);
                     break;
                 case 3:
-                    // Mov Ax, state: opcode, register, then the state as a little-endian int.
-                    if (frame.Length > 3)
-                        _state = frame[3] & 0x7F;
-                    _busyUntil = DateTime.Now.AddSeconds(3);
+                    Run(frame);
+                    _busyUntil = DateTime.Now.AddSeconds(0.5);
                     SendState();
                     break;
                 case 7:
@@ -91,16 +112,41 @@ namespace Welnovel.Periphery.AS2M24.Device
             }
         }
 
-        private static void Report()
+        /// <summary>Follows the byte code after the frame id: AX as Mov sets it, the state as SetState sets it from AX.</summary>
+        private void Run(byte[] frame)
         {
-            while (true)
+            var ax = 0;
+            for (var pc = 1; pc < frame.Length;)
             {
-                SendState();
-                Thread.Sleep(2000);
+                var command = frame[pc];
+                if (command == CommandBuilder._Mov && pc + 5 < frame.Length && frame[pc + 1] == (byte)Reg.Ax)
+                    ax = BitConverter.ToInt32(frame, pc + 2);
+                else if (command == CommandBuilder._setState)
+                    lock (States) States.Add(_state = ax & 0x7F);
+                // The commands that CommandTo gives no size for (vial load position, vial check) take no operand.
+                pc += CommandBuilder.CommandTo(command, CommandToStringType.Size) is int size && size > 0 ? size : 1;
             }
         }
 
-        private static void SendState()
+        private void Report()
+        {
+            var last = DateTime.MinValue;
+            var busy = false;
+            while (!_disposed)
+            {
+                // Every 2 s, and at once when a program has been done.
+                if (DateTime.Now - last > TimeSpan.FromSeconds(2) || busy && DateTime.Now >= _busyUntil)
+                {
+                    busy = DateTime.Now < _busyUntil;
+                    last = DateTime.Now;
+                    SendState();
+                }
+                busy |= DateTime.Now < _busyUntil;
+                Thread.Sleep(50);
+            }
+        }
+
+        private void SendState()
         {
             var state = new AS24StateCadr();
             state.SetState(DateTime.Now < _busyUntil, _state);
@@ -109,13 +155,13 @@ namespace Welnovel.Periphery.AS2M24.Device
             Send(state.WorkArray);
         }
 
-        private static void Send(byte[] payload)
+        private void Send(byte[] payload)
         {
             var stream = _stream;
             if (stream == null)
                 return;
             var frame = Utils.BuildFinalCadr(payload);
-            lock (Lock)
+            lock (_lock)
             {
                 try { stream.Write(frame, 0, frame.Length); }
                 catch (Exception) { }
