@@ -77,6 +77,8 @@ namespace Analytic31Console
                 storage.LoadFromFile(consoleParam.SettingsFileName);
             }
             settings.GroupsInfo[0].Chromatograms = consoleParam.Chromatograms.ToList();
+            // The project of the plan's chromatograms (<project>\.chromatograms\<file>), as the selector sets it.
+            settings.GroupsInfo[0].Project = System.IO.Path.GetDirectoryName(System.IO.Path.GetDirectoryName(consoleParam.Chromatograms.FirstOrDefault()));
 
             var planerResult = extension.PlannerCalc(settings, new CalculationObject(null));
             if (planerResult == null) {

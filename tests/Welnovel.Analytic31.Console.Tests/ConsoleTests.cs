@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Welnovel.Analytic31.CalibrationControl;
+using Welnovel.Analytic31.Combine;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Chromatogram.Model.Helpers;
 using Xunit;
@@ -83,6 +84,33 @@ namespace Welnovel.Analytic31.Console.Tests
                 var bad = program.Output.Split('\n').Where(a => a.StartsWith(PlannerMessage.cBadChrom)).Select(a => a.Substring(PlannerMessage.cBadChrom.Length).Trim());
                 Assert.Equal(chromatograms.OrderBy(a => a), bad.OrderBy(a => a));
                 Assert.Contains("R2", program.Output);
+            }
+        }
+
+        [Fact]
+        public void PlannerExecuteRunsCombineOnThePlansChromatogramsAndWritesItsReport()
+        {
+            using (var program = new ConsoleProgram())
+            {
+                var chromatograms = program.Save("helium", ConsoleProgram.Chromatogram(1, "He"), ConsoleProgram.Chromatogram(2, "He"));
+                // The plan as the planner editor saves it: Combine's default sections in a storage file.
+                var plan = Path.Combine(program.Root, "Combine.plan");
+                var storage = new UniversalStorage();
+                new CombineSettings().RegisterIn(storage);
+                storage.SaveToFile(plan);
+                var param = Planner.MakeExtensionParamFile(CombineExtension.CombineExtensionId, plan, chromatograms);
+                try
+                {
+                    Assert.Equal(0, program.Run("plannerexecute=" + param));
+                }
+                finally
+                {
+                    File.Delete(param);
+                }
+
+                // The report is written under the data root's Reports folder.
+                var report = Directory.GetFiles(Path.Combine(program.Data, "Reports"), "*.html", SearchOption.AllDirectories).Single();
+                Assert.Contains("<h1>CommonInfo</h1>", File.ReadAllText(report));
             }
         }
 

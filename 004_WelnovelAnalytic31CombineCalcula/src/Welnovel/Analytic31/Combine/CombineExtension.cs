@@ -115,11 +115,11 @@ namespace Welnovel.Analytic31.Combine
 
             //Prepare ChromatogramPackage
             var package = Common.GetValue(settings, "Package") as ChromatogramPackage;
-            // Without a package, chromatograms are loaded from the first group of this extension's
-            // own Settings, not from the settings argument.
+            // Without a package, chromatograms are loaded from the first group of the settings
+            // argument (the extension's own Settings when the program runs it).
             if (package == null)//При расчёте в бэкграунде передаётся пакет
             {
-                var info = ((SelectionInfo) Settings).GroupsInfo[0];
+                var info = ((SelectionInfo) settings).GroupsInfo[0];
                 var group = info.Chromatograms.FirstOrDefault();
                 var store = Common.CreateStore(group);
                 package = AddChromatogramToPackage(LoadChromatograms(param, store, info, LoadOptions.Full).Chromatograms);
