@@ -580,7 +580,7 @@ namespace Welnovel.Analytic31.ViewModel
                         var directory = Path.GetDirectoryName(exportFileName);
                         // The legacy converter writes into the chosen directory under its own
                         // name; the result is then moved to the name the user picked.
-                        var res = Converter.ChromatogramOpener.ChromatogramOpener.Convert(path, directory, Converter.ChromatogramOpener.ChromatogramOpener.ConvertionType.Ezchrom);
+                        var res = Converter.ChromatogramOpener.ChromatogramOpener.Convert(path, directory, Converter.ChromatogramOpener.ChromatogramOpener.ConvertionType.Anz);
                         // An empty result means the converter produced no file, and null is
                         // returned to the caller instead of a path.
                         if (String.IsNullOrEmpty(res))

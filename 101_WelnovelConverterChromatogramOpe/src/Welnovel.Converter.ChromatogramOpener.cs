@@ -281,9 +281,7 @@ namespace Welnovel.Converter.ChromatogramOpener
             Anx,
             Anz,
             Cdf,
-            Unknown,
-            // 055 Analytic31View's export to XML (Analytic 2.x); no converter for it is in the tree.
-            Ezchrom
+            Unknown
         }
 
 
