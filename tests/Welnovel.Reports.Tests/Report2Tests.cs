@@ -46,5 +46,39 @@ namespace Welnovel.Reports.Tests
                 if (!existed) File.Delete(ReportEngine.TempFileHtml);
             }
         }
+
+        /// <summary>
+        /// With its default settings Report2 names each report from the run's analysis time and the report's
+        /// own time, so the reports of two runs stand apart in the reports folder.
+        /// </summary>
+        [Fact]
+        public void EachReportIsWrittenUnderItsOwnDefaultName()
+        {
+            var folder = Path.Combine(Runs.Root, "Report2 names");
+            foreach (var day in new[] { 1, 2 })
+            {
+                var chromatogram = Runs.Chromatogram("Sample " + day);
+                chromatogram.AnalyseDate = new DateTime(2026, 3, day, 10, 0, 0);
+                var process = new Process(Report.id);
+                var sections = ReportSettings.InitSections();
+                var engine = sections.First(s => s.Id == ReportEngine.Id).Parameters;
+                engine.First(p => p.Name == ReportEngine.ReportFormats).Value = "TXT";
+                engine.First(p => p.Name == ReportEngine.ReportPath).Value = folder;
+                // Not opened in a viewer after writing.
+                engine.First(p => p.Name == "ReportEngineOpen").Value = false;
+                sections.First(s => s.Id == ChromatogramChart.Id).IsActive = false;
+                new ReportSettings(Report.id, new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } }, process.Extras)
+                {
+                    SectionsString = ReportSettings.SaveReportSettingsToString(sections)
+                };
+
+                Runs.Run(chromatogram, process);
+            }
+
+            var names = Directory.GetFiles(folder, "*.txt").Select(Path.GetFileName).OrderBy(a => a).ToArray();
+            Assert.Equal(2, names.Length);
+            Assert.StartsWith("2026-03-01 10-00-00 -- ", names[0]);
+            Assert.StartsWith("2026-03-02 10-00-00 -- ", names[1]);
+        }
     }
 }
