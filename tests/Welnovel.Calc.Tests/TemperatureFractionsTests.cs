@@ -58,5 +58,21 @@ namespace Welnovel.Calc.Tests
             Assert.True(fractions.Length > 1, string.Join(", ", fractions));
             Assert.Equal(area, channel.Peaks.Sum(p => p.Calculation.Area), 3);
         }
+
+        [Fact]
+        public void OnItsDefaultSettingsTheBuiltInReferenceGivesTheFractions()
+        {
+            var channel = Signals.Integrated("FID");
+            channel.Peaks["A"].Name = "n-C6H14";
+            channel.Peaks["B"].Name = "n-C8H18";
+            channel.Peaks["C"].Name = "n-C10H22";
+            var process = new Process(global::TemperatureFractions.TemperatureFractions.id);
+            var data = Signals.Data(Signals.Chromatogram(channel), process);
+
+            Signals.Run(data);
+
+            Assert.Equal(125.7, channel.Peaks["n-C8H18"].Doubles.Value1);
+            Assert.True(channel.Peaks.Select(p => p.Strings.Value0).Where(a => !string.IsNullOrEmpty(a)).Distinct().Count() > 1);
+        }
     }
 }
