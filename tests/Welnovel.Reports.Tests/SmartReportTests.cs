@@ -31,7 +31,8 @@ namespace Welnovel.Reports.Tests
             var wrapper = new SmartReportWrapper(report, Resources.DefaultSettings);
             wrapper.Deserialize(Resources.DefaultSettings);
 
-            Assert.Equal(11, wrapper.MainPage.Bands.Count);
+            // A band for each of the 11 slave pages, and the master's title band.
+            Assert.Equal(12, wrapper.MainPage.Bands.Count);
             Assert.Equal(new[] { "pSlaveSampleInfo", "pSlaveGraph", "pSlaveTablePeak", "pSlaveCalibration", "pSlaveInstrumentMethod" },
                 wrapper.Pages.Where(p => p.IsVisible).Select(p => p.Id).ToArray());
         }
@@ -72,6 +73,52 @@ namespace Welnovel.Reports.Tests
             Assert.DoesNotContain(visible, p => p.Id == "pSlaveGraph");
             var index = System.Array.FindIndex(visible, p => p.Id == "pSlaveTablePeak" && string.IsNullOrEmpty(p.CloneId));
             Assert.Equal("c1", visible[index + 1].CloneId);
+        }
+
+        /// <summary>
+        /// Each text field of the shipped templates (the master merged with its slaves, 061's and 145's)
+        /// names a data source and a member of the rows that the process registers for the run.
+        /// </summary>
+        [Theory]
+        [InlineData(null)]
+        [InlineData("BioliquidAlcoholReport")]
+        [InlineData("CalcPhthalides")]
+        public void EveryFieldOfTheTemplatesIsBoundToTheDataTheProcessRegisters(string process)
+        {
+            var chromatogram = Runs.Chromatogram("Sample 42");
+            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
+            TemplatesRegistrator.RegisterTemplates(data);
+            var settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, null);
+            var report = new SmartReport<SmartReportSettings> { Settings = settings };
+            var template = process == null ? Resources.MasterMainPage
+                : (byte[])new System.Resources.ResourceManager(process + ".Properties.Resources", System.Reflection.Assembly.Load(process + ".Process")).GetObject("ReportTemplate");
+            using (var stream = new MemoryStream(template))
+                report.SmartLoad(stream);
+            report.Merge(data.ReportTemplates.Select(t => (Welnovel.Chromatogram.SmartReport.Process.ReportTemplate)new ResourceReportTemplate(t.Name, t.Template, t.DefaultSettings)).ToList());
+
+            // The manager's template loading and its templates manager run on WPF: here it only hands on the settings.
+            var manager = (ReportSettingsManager)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ReportSettingsManager));
+            typeof(ReportSettingsManager).GetField("_settings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(manager, settings);
+
+            ReportProcessor.PrepareReportData(data, manager, report);
+
+            var fields = report.AllObjects.OfType<FastReport.TextObject>().Select(t => t.Text).Where(t => t.StartsWith("[")).ToArray();
+            Assert.NotEmpty(fields);
+            foreach (var field in fields)
+            {
+                var path = field.Trim('[', ']').Split('.');
+                var source = report.GetDataSource(path[0]);
+                Assert.True(source != null && source.Enabled, field);
+                // This run has no passport user fields.
+                if (source.Rows.Count == 0) continue;
+                var type = source.Rows[0].GetType();
+                foreach (var member in path.Skip(1))
+                {
+                    var property = type.GetProperty(member);
+                    Assert.True(property != null, field);
+                    type = property.PropertyType;
+                }
+            }
         }
     }
 }
