@@ -55,6 +55,7 @@ namespace Welnovel.Reports.Tests
         public void EachReportIsWrittenUnderItsOwnDefaultName()
         {
             var folder = Path.Combine(Runs.Root, "Report2 names");
+            var existed = File.Exists(ReportEngine.TempFileHtml);
             foreach (var day in new[] { 1, 2 })
             {
                 var chromatogram = Runs.Chromatogram("Sample " + day);
@@ -79,6 +80,7 @@ namespace Welnovel.Reports.Tests
             Assert.Equal(2, names.Length);
             Assert.StartsWith("2026-03-01 10-00-00 -- ", names[0]);
             Assert.StartsWith("2026-03-02 10-00-00 -- ", names[1]);
+            if (!existed) File.Delete(ReportEngine.TempFileHtml);
         }
     }
 }
