@@ -176,6 +176,11 @@ namespace Welnovel.Analytic31.CommonClasses.UI
         {
             Connection.InformPanelCalcExecuted();
         }
+
+        public void StopScheduler(string explanation)
+        {
+            Connection.StopScheduler(explanation);
+        }
         #endregion wrapper
 
         /// <summary>

@@ -87,6 +87,36 @@ namespace Welnovel.Analytic31.CommonClasses
             return ElementType.etUnknown;
         }
 
+        private static readonly System.Collections.Generic.Dictionary<string, Welnovel.Chromatogram.Model.Extras> ProcessExtras =
+            new System.Collections.Generic.Dictionary<string, Welnovel.Chromatogram.Model.Extras>();
+
+        /// <summary>
+        /// Настройки процесса уровня level (291 BaseSettings через PluginHelper.GetExtras): Project и Current
+        /// хранятся с проектом (ProjectStorage), User - с настройками пользователя (UniversalStorage); другие - null.
+        /// </summary>
+        public static Welnovel.Chromatogram.Model.Extras GetProcessExtras(string id, string level)
+        {
+            var storage = level == "User" ? UniversalStorage : level == "Project" || level == "Current" ? ProjectStorage : null;
+            if (storage == null)
+                return null;
+            var key = "ProcessExtras." + level + "." + id;
+            lock (ProcessExtras)
+            {
+                if (!ProcessExtras.ContainsKey(key))
+                {
+                    // A loaded file without this key gives the default, which becomes fresh settings.
+                    var defaultValue = new Welnovel.Chromatogram.Model.Extras();
+                    ProcessExtras[key] = new Welnovel.Chromatogram.Model.Extras();
+                    storage.RegisterExtras(key, () => ProcessExtras[key], a =>
+                    {
+                        lock (ProcessExtras)
+                            ProcessExtras[key] = a == null || a == defaultValue ? new Welnovel.Chromatogram.Model.Extras() : a;
+                    }, defaultValue);
+                }
+                return ProcessExtras[key];
+            }
+        }
+
         /// <summary>
         /// Если на входе Project - то выдает ProjectStorage, во всех других случаях - UniversalStorage
         /// </summary>

@@ -301,6 +301,8 @@ namespace Welnovel.Analytic31.ViewModel
                             //no body cares if no relevant description to display
                         }
                         break;
+                    case PluginHelper.ActionType.AddData:
+                    case PluginHelper.ActionType.AddExtra:
                     case PluginHelper.ActionType.AddUserField:
                         var extra = param as Extra;
 

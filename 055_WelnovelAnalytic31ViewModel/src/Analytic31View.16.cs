@@ -79,6 +79,8 @@ namespace Welnovel.Analytic31.ViewModel {
             Welnovel.Analytic31.CommonClasses.CalcMiddle.MiddleCalc.CalcMiddleProcess = pack => Welnovel.Chromatogram.Quantitation.Process.Calculation.PostRun(pack, Welnovel.Chromatogram.Model.Log.Null, () => { });
             Welnovel.Analytic31.CommonClasses.Logic.SetupReportsTemplateDelegate = AddReportTemplates;
             Welnovel.Analytic31.CommonClasses.Common.StoreDelegate = Welnovel.Analytic31.DataAccesHub.DataHub.CreateStore;
+            Welnovel.Analytic31.CommonClasses.Common.UserRights = Classes.UserRights.Instance;
+            Welnovel.Chromatogram.Model.PluginHelper.ExtrasDelegate = Welnovel.Analytic31.CommonClasses.Storage.GetProcessExtras;
 
             SubscribeToSources();
             InitUserView();

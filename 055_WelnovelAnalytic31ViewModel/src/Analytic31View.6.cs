@@ -111,6 +111,10 @@ namespace Welnovel.Analytic31.ViewModel
                result.Program = Program.Analytic31;
                result.Package = ChromatogramPackage;
             }
+            // The spectrum of the MSD view (signal less noise) is published for the RAC process.
+            var spectr = Manual?.GetFinalSpectr();
+            if (spectr != null)
+               result.ObjectTables[ProcessesUtils.Analytic31MSDSpectr] = spectr;
             return result;
          }
       }

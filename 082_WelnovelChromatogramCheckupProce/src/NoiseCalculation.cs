@@ -34,7 +34,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
 			{
 				checkCancel();
 				DetectorType detectorType = GetDetectorType(channel.Name, null);
-				CalcChannel(channel, settings, instrument[detectorType, settings.Document, channel.Modification]);
+				CalcChannel(channel, settings, instrument?[detectorType, settings.Document, channel.Modification]);
 			});
 		}
 

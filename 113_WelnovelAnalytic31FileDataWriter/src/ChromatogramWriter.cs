@@ -6,6 +6,7 @@ namespace Welnovel.Analytic31.FileDataWriter
     using System.Threading;
 
     using Welnovel.A4MSD.SearchResult;
+    using Welnovel.Analytic3.ProcessCommand;
     using Welnovel.Analytic31.CommonClasses;
     using Welnovel.Analytic31.CommonClasses.Connection;
     using Welnovel.Analytic31.CommonClasses.PDA;
@@ -757,6 +758,8 @@ namespace Welnovel.Analytic31.FileDataWriter
 
                 InforModBus(resultAsync.ChromatogramPackage);
 
+                StopPlanner(resultAsync.PluginData);
+
                 ExecuteResult(resultAsync);
 
                 OnCalcCompleted();
@@ -771,6 +774,19 @@ namespace Welnovel.Analytic31.FileDataWriter
         public void InforModBus(ChromatogramPackage package)
         {
             ProjectSettings.ModBus.CalcExecuted(package);
+        }
+
+        /// <summary>Процессы контроля (смещения времени, шума) просят командой StopPlanner остановить планировщик панели</summary>
+        private void StopPlanner(PluginData pluginData)
+        {
+            var connection = Connection;
+            if (pluginData == null || connection == null)
+                return;
+            foreach (var command in Analytic3ProcessCommand.GetCommandsList(pluginData).Select(Analytic3ProcessCommand.ParseCommandWithParameters))
+            {
+                if (command[0] == Commands.StopPlanner)
+                    connection.StopScheduler(command.Count > 1 ? command[1] : null);
+            }
         }
 
 

@@ -7,7 +7,7 @@ using Welnovel.Chromatogram.Model;
 
 namespace Welnovel.Analytic31.CustomProcessBase
 {
-	public abstract class BaseProcess : IProcessPlugin, IPluginInitSettings
+	public abstract class BaseProcess : IProcessPlugin, IPluginInit, IPluginInitSettings
 	{
 		private string _group = Welnovel.Chromatogram.Model.Properties.Resources.BaseProcess__group_Пользовательские;
 		private readonly List<ReinitInfo> _listReinit = new List<ReinitInfo>();

@@ -48,9 +48,13 @@ namespace Welnovel.Analytic31.DataProcess
 
         public bool IsCanceled { get; set; }
 
+        /// <summary>The data the processes ran on (null after a merge)</summary>
+        public PluginData PluginData { get; private set; }
+
         internal ExecutedChromatogramPackageResultAsync(DataProcessing.BGCalcParams bgParams, Exception exception = null)
             : base(bgParams.PluginData.Package, exception)
         {
+            PluginData = bgParams.PluginData;
             AttachedObject = bgParams.AttachedObject;
             Ticket = bgParams.Ticket;
         }

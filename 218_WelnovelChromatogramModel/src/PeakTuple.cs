@@ -55,10 +55,12 @@ namespace Welnovel.Chromatogram.Model
 
         /// <summary>
         /// Одноимённые пики того же канала во всех хроматограммах пакета с заданной целью; для
-        /// хроматограммы без такого пика Peak равен null.
+        /// хроматограммы без такого пика Peak равен null; без пакета (калибровка None) пусто.
         /// </summary>
         public static IEnumerable<PeakTuple> ParallelPeaks(Peak peak, Channel channel, ChromatogramPackage package, ChromatogramPurpose purpose)
         {
+            if (package == null)
+                yield break;
             foreach (var chromatogram in package.GetChromatograms(purpose))
             {
                 var parallelChannel = chromatogram.Channels[channel];

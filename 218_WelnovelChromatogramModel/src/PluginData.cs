@@ -15,7 +15,7 @@ namespace Welnovel.Chromatogram.Model
         }
 
         /// <summary>Обрабатываемый пакет хроматограмм</summary>
-        public ChromatogramPackage Package { get; set; }
+        public ChromatogramPackage Package { get; set; } = new ChromatogramPackage();
 
         /// <summary>Очередь процессов обработки</summary>
         public IList<Process> Processes { get; set; } = new Processes();

@@ -6,7 +6,7 @@ namespace Welnovel.Chromatogram.Model
     /// <summary>
     /// Связь процессов обработки с программой, в которой они работают: запросы к программе
     /// (ActionDelegate), поиск опорных пиков МСД (SupportPeaksDelegate) и настройки процессов
-    /// уровня проекта.
+    /// уровней проекта и пользователя (ExtrasDelegate).
     /// </summary>
     public static class PluginHelper
     {
@@ -44,6 +44,9 @@ namespace Welnovel.Chromatogram.Model
         /// <summary>Обработчик запросов, который устанавливает программа</summary>
         public static Func<ActionType, object, object> ActionDelegate { get; set; }
 
+        /// <summary>Хранилище программы для настроек процесса: id процесса, уровень (Project, User...); null - не хранит</summary>
+        public static Func<string, string, Extras> ExtrasDelegate { get; set; }
+
         /// <summary>Поиск опорных пиков МСД: пик, данные МСД, настройки проекта</summary>
         public static Func<Peak, object, object, SupportPeakInfo[]> SupportPeaksDelegate { get; set; }
 
@@ -66,16 +69,24 @@ namespace Welnovel.Chromatogram.Model
             return DoAction(ActionType.GetPDASpectr, peak);
         }
 
-        /// <summary>Настройки процесса уровня проекта; создаются при первом обращении</summary>
-        public static Extras GetExtras(string id)
+        /// <summary>
+        /// Настройки процесса уровня level (по умолчанию проекта) из хранилища программы; те, что она не
+        /// хранит, - на время работы программы, создаются при первом обращении
+        /// </summary>
+        public static Extras GetExtras(string id, string level = "Project")
         {
+            var stored = ExtrasDelegate?.Invoke(id, level);
+            if (stored != null)
+            {
+                return stored;
+            }
             lock (ProjectExtras)
             {
                 Extras extras;
-                if (!ProjectExtras.TryGetValue(id, out extras))
+                if (!ProjectExtras.TryGetValue(level + ":" + id, out extras))
                 {
                     extras = new Extras();
-                    ProjectExtras[id] = extras;
+                    ProjectExtras[level + ":" + id] = extras;
                 }
                 return extras;
             }

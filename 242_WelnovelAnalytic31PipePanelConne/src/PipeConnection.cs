@@ -27,6 +27,11 @@ namespace Welnovel.Analytic31.PipePanelConnection
         {
         }
 
+        /// <summary>The pipe protocol has no command to stop the scheduler.</summary>
+        public override void StopScheduler(string explanation)
+        {
+        }
+
         protected override void DoDisconnect()
         {
             // The client is copied to a local first, so the null check and the Disconnect call

@@ -107,6 +107,10 @@ namespace Analytic31Console
             Utils.ImpersonateDelegate = SecureUser.TryImpersonate;
             // Calculations open the store of the chromatograms they are given.
             Common.StoreDelegate = DataHub.CreateStore;
+            // User processes read the user's rights (GLP mode forbids them).
+            Common.UserRights = new ConsoleUserRights();
+            // Process settings of the project and user levels stay with the project and the user.
+            PluginHelper.ExtrasDelegate = Storage.GetProcessExtras;
             // Middle calculations reuse the post-run step with a null log and an empty completion
             // callback.
             Welnovel.Analytic31.CommonClasses.CalcMiddle.MiddleCalc.CalcMiddleProcess = pack => Calculation.PostRun(pack, Log.Null, () => { });

@@ -16,7 +16,6 @@ namespace Welnovel.Chromatogram.BaseProcessSettings
     {
         private readonly Extras _processExtras;
         private readonly Extras _chromatogramExtras;
-        private Extras _projectExtras;
         private readonly string _id;
 
         private bool _isInit;
@@ -118,22 +117,18 @@ namespace Welnovel.Chromatogram.BaseProcessSettings
             switch (level)
             {
                 case VariableLevel.Process:
+                case VariableLevel.Conserved:
                     return GetExtra(key, name, _processExtras, forceCreate);
                 case VariableLevel.Chromatogram:
                 case VariableLevel.ChromatogramParameters:
                     return GetExtra(key, name, _chromatogramExtras, forceCreate, true);
                 case VariableLevel.Project:
-                case VariableLevel.Conserved:
                 case VariableLevel.User:
                 case VariableLevel.Session:
                 case VariableLevel.Current:
-                    // Project extras are fetched lazily on first use at project level and cached
-                    // for later calls.
-                    if (_projectExtras == null)
-                    {
-                        _projectExtras = PluginHelper.GetExtras(_id);
-                    }
-                    return GetExtra(key, name, _projectExtras, forceCreate);
+                    // Kept by the program where the level belongs (the project, the user), Session
+                    // for the program's run.
+                    return GetExtra(key, name, PluginHelper.GetExtras(_id, level.ToString()), forceCreate);
                 default:
                     return null;
             }

@@ -10,13 +10,13 @@ namespace Welnovel.Chromatogram.BaseProcessSettings
         Project,
         /// <summary>Параметры хроматограммы: хранятся как Chromatogram</summary>
         ChromatogramParameters,
-        /// <summary>Сохраняемые между расчётами: хранятся как Project</summary>
+        /// <summary>Сохраняемые между расчётами: хранятся с процессом в очереди, как Process</summary>
         Conserved,
-        /// <summary>Настройки пользователя: хранятся как Project</summary>
+        /// <summary>Настройки пользователя: хранятся с настройками пользователя</summary>
         User,
-        /// <summary>На время работы программы: хранятся как Project</summary>
+        /// <summary>На время работы программы</summary>
         Session,
-        /// <summary>Текущее значение: хранится как Project</summary>
+        /// <summary>Текущее значение: хранится с проектом</summary>
         Current
     }
 }

@@ -253,6 +253,21 @@ namespace Welnovel.Analytic31.WcfPanelConnection
             }
         }
 
+        public override void StopScheduler(string explanation)
+        {
+            try
+            {
+                PanelClient client = Client;
+                if ( client == null )
+                    return;
+                client.StopScheduler( explanation );
+            }
+            catch ( Exception e )
+            {
+                StaticLog.Log( e, true );
+            }
+        }
+
         protected override void DoDisconnect()
         {
             var client = Client;

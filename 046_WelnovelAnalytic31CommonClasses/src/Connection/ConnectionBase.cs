@@ -679,6 +679,7 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
     protected abstract void InformPanelToDisconnect();
     
     public abstract void InformPanelCalcExecuted();
+    public abstract void StopScheduler(string explanation);
     protected abstract void DoDisconnect();
     protected abstract bool DoConnect(string connectionString);
 

@@ -115,5 +115,10 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
         /// Tells the panel that a calculation has been run.
         /// </summary>
         void InformPanelCalcExecuted();
+
+        /// <summary>
+        /// Останавливает планировщик панели (процессы контроля просят об этом командой StopPlanner).
+        /// </summary>
+        void StopScheduler(string explanation);
     }
 }
