@@ -562,6 +562,59 @@ namespace Welnovel.Analytic31.CommonClasses
             return pluginData;
         }
 
+        /// <summary>
+        /// Поле паспорта проекта по полю процесса (запросы процессов AddUserField, AddData, AddExtra к программе)
+        /// </summary>
+        public static object AddUserField(this PassportFields fields, Extra extra)
+        {
+            // Without an extra the answer is null, else true.
+            if (extra == null)
+                return null;
+
+            // A field is matched by Path, so adding the same key again updates the
+            // existing field instead of creating a duplicate.
+            var field = fields.Fields.FirstOrDefault(a => a.Path == extra.Key);
+            
+            if (field == null)
+            {
+                field = fields.CreateNew();
+                field.Path = extra.Key;
+            }
+
+            field.Name = field.OriginalName = extra.Name;
+
+            var valueObject = extra.Value;
+
+            // Enum is checked before int, so enum values get the enumeration type and
+            // not the integer type.
+            if (valueObject is Enum)
+            {
+                field.SetValueType(PassportValueType.Enum);
+            }
+            else if (valueObject is int)
+            {
+                field.SetValueType(PassportValueType.Int);
+            }
+            else if (valueObject is double)
+            {
+                field.SetValueType(PassportValueType.Double);
+            }
+            else if (valueObject is DateTime)
+            {
+                field.SetValueType(PassportValueType.DateTime);
+            }
+            else
+            {
+                field.SetValueType(PassportValueType.String);
+            }
+
+            // For string fields a non-string value, such as null or an unrecognised
+            // type, becomes a null default.
+            field.DefaultValue = field.ValueType == PassportValueType.String ? valueObject as string : valueObject;
+
+            return true;
+        }
+
         public static PluginData SetupPluginData(this PluginData pluginData)
         {
             return SetupReportTemplates(pluginData);

@@ -304,55 +304,7 @@ namespace Welnovel.Analytic31.ViewModel
                     case PluginHelper.ActionType.AddData:
                     case PluginHelper.ActionType.AddExtra:
                     case PluginHelper.ActionType.AddUserField:
-                        var extra = param as Extra;
-
-                        // A non-Extra parameter returns null instead of the default true.
-                        if (extra == null)
-                            return null;
-
-                        var fields = Analytic31.CommonClasses.Storage.ProjectSettings.PassportFields;
-                        // A field is matched by Path, so adding the same key again updates the
-                        // existing field instead of creating a duplicate.
-                        var field = fields.Fields.FirstOrDefault(a => a.Path == extra.Key);
-                        
-                        if (field == null)
-                        {
-                            field = fields.CreateNew();
-                            field.Path = extra.Key;
-                        }
-
-                        field.Name = field.OriginalName = extra.Name;
-
-                        var valueObject = extra.Value;
-
-                        // Enum is checked before int, so enum values get the enumeration type and
-                        // not the integer type.
-                        if (valueObject is Enum)
-                        {
-                            field.SetValueType(PassportValueType.Enum);
-                        }
-                        else if (valueObject is int)
-                        {
-                            field.SetValueType(PassportValueType.Int);
-                        }
-                        else if (valueObject is double)
-                        {
-                            field.SetValueType(PassportValueType.Double);
-                        }
-                        else if (valueObject is DateTime)
-                        {
-                            field.SetValueType(PassportValueType.DateTime);
-                        }
-                        else
-                        {
-                            field.SetValueType(PassportValueType.String);
-                        }
-
-                        // For string fields a non-string value, such as null or an unrecognised
-                        // type, becomes a null default.
-                        field.DefaultValue = field.ValueType == PassportValueType.String ? valueObject as string : valueObject;
-
-                        break;
+                        return Analytic31.CommonClasses.Storage.ProjectSettings.PassportFields.AddUserField(param as Extra);
 
                     case PluginHelper.ActionType.SetupDataGrid:
                         var dataGrid = param as DataGrid;

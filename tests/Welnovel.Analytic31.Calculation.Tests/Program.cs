@@ -56,6 +56,7 @@ namespace Welnovel.Analytic31.Calculation.Tests
                 Copy("", "", "Welnovel.Chromatogram.FormulaCalculator.Process.dll", "Welnovel.Analytic31.DataProcess.dll",
                     "Welnovel.Chromatogram.Model.dll", "Welnovel.Analytic31.CommonClasses.dll", "Welnovel.Analytic31.CustomProcessBase.dll");
                 Copy("", @"Processes/Copy", "Welnovel.Chromatogram.CopyChannel.Process.dll");
+                Copy("", @"Processes/Air", "Welnovel.Chromatogram.Air.Process.dll");
                 // A process library that also holds a WPF converter (its types that load under Mono still serve).
                 Copy("", @"Processes/Checkup", "Welnovel.Chromatogram.Checkup.Process.dll", "Welnovel.Panel.InstrumentInfo.dll",
                     "Welnovel.Reference.dll", "Welnovel.Analytic3.ProcessCommand.dll");

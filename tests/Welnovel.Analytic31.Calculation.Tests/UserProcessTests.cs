@@ -42,6 +42,21 @@ public class Mark : BaseProcess {
             Assert.Equal("user:" + process.Id, package.Chromatogram.Comment);
         }
 
+        [Fact]
+        public void ANewProcessFromTheEditorCompilesAndJoinsAQueue()
+        {
+            Directory.CreateDirectory(_folder);
+            CustomProgramming.InitInstance(_folder);
+            ProcessesUtils.Init(new IProcessPlugin[0], new IEditPlugin[0], () => new PluginData(), Enumerable.Empty<string>());
+
+            // The program editor's "new process" starts from the template.
+            var info = CustomProgramming.Instance.CreateNewCustomProcess("Новый");
+            Assert.NotNull(info.Plugin);
+            Assert.Contains(ProcessesUtils.GetQueueProcess(), a => a.Id == info.Id);
+            // As 248 Processing.AddProcessExecute adds it to a queue.
+            ProcessesUtils.InitProcess(ProcessesUtils.AddProcess(info.Id, new Processes(), 0));
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(_folder))

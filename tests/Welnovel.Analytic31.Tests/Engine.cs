@@ -7,13 +7,14 @@ using Welnovel.Analytic31.DataProcess;
 using Welnovel.Analytic31.MSD;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
+using Welnovel.Chromatogram.TimeShiftControl.Process;
 
 namespace Welnovel.Analytic31.Tests
 {
     /// <summary>
     /// Sets up the program once per test run, as the Analytic console start does: language, named
     /// file mutexes, impersonation and the processing engine, with one processing plugin that appends
-    /// its id to the chromatogram's comment.
+    /// its id to the chromatogram's comment and the time shift control.
     /// </summary>
     internal static class Engine
     {
@@ -37,7 +38,7 @@ namespace Welnovel.Analytic31.Tests
                 Utils.FileMutexDelegate = MutexGenerator.Instance.Generate;
                 Utils.ImpersonateDelegate = SecureUser.TryImpersonate;
                 BaseAsyncCalculation.PreRunProcess = MSDComponentsV2.PreRun;
-                var plugins = new IProcessPlugin[] { new MarkProcess() };
+                var plugins = new IProcessPlugin[] { new MarkProcess(), new TimeShiftControlProcess() };
                 PluginFactory.Processes.ReInitPlugins(Array.AsReadOnly(plugins), Array.AsReadOnly(new string[0]));
                 ProcessesUtils.Init(plugins, new IEditPlugin[0], () => new PluginData(), Enumerable.Empty<string>());
                 // As the Analytic view does: user processes come from a folder (an empty one here).

@@ -63,5 +63,7 @@ namespace Welnovel.Analytic31.Tests
         public ChromatogramPackage Analytic31ViewChromatogramPackage => null;
         public Func<string, ChromatogramPackage> Analytic31ChromatogramLoader { get; set; }
         public void InformPanelCalcExecuted() { }
+        public string StopSchedulerExplanation { get; private set; }
+        public void StopScheduler(string explanation) => StopSchedulerExplanation = explanation;
     }
 }

@@ -5,6 +5,7 @@ using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.FileDataAcces;
 using Welnovel.Analytic31.FileDataWriter;
 using Welnovel.Chromatogram.Model;
+using Welnovel.Chromatogram.TimeShiftControl.Process;
 using Xunit;
 
 namespace Welnovel.Analytic31.Tests
@@ -53,6 +54,33 @@ namespace Welnovel.Analytic31.Tests
             Assert.Equal("Запись", loaded.Chromatogram.Name);
             Assert.Equal(new[] { 0.0, 1.0, 4.0, 1.0, 0.0 }, loaded.Chromatogram.Channels[0].Samples.Data);
             Assert.Equal("[" + Engine.MarkId + "]", loaded.Chromatogram.Comment);
+        }
+
+        [Fact]
+        public void AControlThatFailsInTheRecordsCalculationStopsThePanelsScheduler()
+        {
+            var writer = new ChromatogramWriter(FileDataUtils.GetProviderString(Path.Combine(_root, "Projects", "Control")), null, null);
+            var package = new ChromatogramPackage();
+            var fid = new Channel { Name = "ПИД", IsIntegrable = true };
+            var peak = new Peak { Name = "Этан", Points = new PeakPoints() };
+            peak.Retention.Time.Value = 4.0;
+            peak.Points.Top.Time = 4.3;
+            peak.Doubles[1] = 0.25;
+            fid.Peaks.Add(peak);
+            package.Chromatogram.Channels.Add(fid);
+            var control = new Process(TimeShiftControlProcess.Id);
+            new TimeShiftControlProcessSettings(TimeShiftControlProcess.Id, new PluginData { Package = package }, control.Extras) { SelectedNumber = 1 };
+            package.Chromatogram.Processes.Add(control);
+            var connection = new FakePanelConnection(package.Chromatogram);
+            writer.SetConnection(connection);
+            writer.SetRecordPackage(package, false);
+            var calculated = new ManualResetEvent(false);
+            writer.CalcCompleted += _ => calculated.Set();
+
+            writer.ExecuteCalculation(null);
+
+            Assert.True(calculated.WaitOne(20000));
+            Assert.Contains("Этан", connection.StopSchedulerExplanation);
         }
 
         public void Dispose()

@@ -34,5 +34,19 @@ namespace Welnovel.Chromatogram.Processes.Tests
             var peak = analysis.Channels["FID"].Peaks["Benzene"];
             Assert.Equal(30, peak.Calculation.Concentration.Value, 6);
         }
+
+        [Fact]
+        public void CalibrationTypeNoneLeavesTheOtherChromatogramsOfThePackageOut()
+        {
+            var analysis = Integrated(1500, ChromatogramPurpose.Analysis);
+            var data = Signals.Data(analysis, new Process("Rennodex.Chromatogram.Quantitation.Process"));
+            data.Package.Chromatogram.ProcessCalibration.Type = CalibrationType.None;
+            data.Package.Chromatogram.ProcessQuantitation.Unknowns = DefaultResponse.None;
+            data.Package.Chromatogram.Channels["FID"].Peaks["Benzene"].CalibrationFunc = new PolynomialCalibrationFunction();
+
+            Signals.Run(data);
+
+            Assert.NotNull(analysis.Channels["FID"].Peaks["Benzene"].CalibrationFunc);
+        }
     }
 }

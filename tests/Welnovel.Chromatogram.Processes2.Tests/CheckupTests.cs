@@ -12,10 +12,10 @@ namespace Welnovel.Chromatogram.Processes.Tests
     public class CheckupTests
     {
         [Fact]
-        public void NoiseProcessMeasuresTheDetectorNoiseAndDriftAgainstItsAllowedValues()
+        public void NoiseProcessMeasuresTheDetectorNoiseOfAnInstrumentTheAllowedValuesDoNotList()
         {
             // A baseline run of the flame ionisation detector: a slope of 0.5 mV/min and a ±0.1 mV ripple.
-            var fid = new Channel { Name = "FID", IsIntegrable = true };
+            var fid = new Channel { Name = "ПИД", IsIntegrable = true };
             fid.Samples.Frequency = Signals.Frequency;
             var data = new double[600 * 20];
             for (var i = 0; i < data.Length; i++)
@@ -23,14 +23,15 @@ namespace Welnovel.Chromatogram.Processes.Tests
             fid.Samples.Data = data;
             var chromatogram = Signals.Chromatogram(fid);
             var noise = new Process(NoiseProcess.ID);
+            // The allowed values shipped beside the library give the first instrument by default.
+            Assert.Equal("Crystal2000M", new NoiseSettings(new Extras(), chromatogram).InstrumentType);
+            new NoiseSettings(noise.Extras, chromatogram).InstrumentType = "Crystal 1000";
 
             Signals.Run(Signals.Data(chromatogram, noise));
 
             var channel = new ChannelWrapper(fid);
             Assert.False(double.IsNaN(channel.NoiseInVolts));
-            Assert.True(channel.IsNoiseNormal);
-            Assert.Equal(0.5, channel.NoiseNormative);
-            Assert.Equal(5, channel.DriftNormative);
+            Assert.Equal(0, channel.NoiseNormative);
         }
 
         /// <summary>

@@ -377,8 +377,8 @@ namespace Welnovel.Analytic31.Calculation.Classes
                                             processList.Add(p);
 
                                             // Passport fields are read right after creation, while
-                                            // the real instance is at hand; the cache keeps only
-                                            // the plugin Ids and types, not these fields.
+                                            // the real instance is at hand; the cache keeps them
+                                            // with the plugin's entry.
                                             FillPassportFields(p);
                                         }
                                         else
@@ -469,6 +469,8 @@ namespace Welnovel.Analytic31.Calculation.Classes
                     s.Group = processPlugin.Group;
                     s.Description = processPlugin.Description;
                     s.ProcessType = processPlugin is IPluginInit ? ProcessType.Init : ProcessType.Default;
+                    string passportFields;
+                    s.PassportFields = PassportFieldsInfo.TryGetValue(processPlugin.Id, out passportFields) ? passportFields : null;
                     s.FileNameProcess = info.FileName;
                     var t = processPlugin.GetType();
                     s.ProcessTypeName = t.FullName;
