@@ -21,11 +21,6 @@ namespace Welnovel.UsrManagement
     public static class UsrProcessor
     {
         private const int MulticastPort = 1500;
-
-        /// <summary>
-        /// Where the search goes: the LAN broadcast on port 1500 unless set otherwise (a module stand-in on loopback).
-        /// </summary>
-        public static IPEndPoint SearchEndPoint = new IPEndPoint(IPAddress.Broadcast, MulticastPort);
         private static readonly PacketSerializer<byte> PacketSerializer;
         static UsrProcessor()
         {
@@ -44,7 +39,7 @@ namespace Welnovel.UsrManagement
         public static void Search(Action<Usr> finded)
         {
             _finded = finded;
-            var multicastEndPoint = SearchEndPoint;
+            var multicastEndPoint = new IPEndPoint(IPAddress.Broadcast, MulticastPort);
             var udpClient = new UdpClient(new IPEndPoint(IPAddress.Any, 0)) { EnableBroadcast = true };
             // Receiving starts before the send so a fast reply is not missed.
             udpClient.BeginReceive(DataReceived, new SearchBundle { Client = udpClient, FindedAction = finded, MulticastEndPoint = multicastEndPoint });

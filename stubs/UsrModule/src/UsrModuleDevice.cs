@@ -1,6 +1,7 @@
-// Stand-in for a USR serial-to-Ethernet module: a UDP endpoint on 127.0.0.1 (free port) that answers
-// a search packet (Id 0x01) with its search response and a read-configuration packet (Id 0x03) with
-// its configuration block, using the packet layouts of Welnovel.UsrManagement.
+// Stand-in for a USR serial-to-Ethernet module: it listens on UDP port 1500 of every local address, where
+// the Panel's search broadcasts (a broadcast sent from this machine reaches it), and answers a search packet
+// (Id 0x01) with its search response and a read-configuration packet (Id 0x03) with its configuration block,
+// using the packet layouts of Welnovel.UsrManagement.
 using System;
 using System.IO;
 using System.Net;
@@ -12,19 +13,19 @@ namespace UsrModule
 {
     public class UsrModuleDevice : IDisposable
     {
-        private readonly UdpClient _udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+        private readonly UdpClient _udp = new UdpClient { ExclusiveAddressUse = false };
 
         public string Name = "USR-TCP232";
         public IPAddress IpAddress = IPAddress.Parse("127.0.0.1");
         public ushort Port = 20108;
         public byte[] Mac = { 0xD8, 0xB0, 0x4C, 0x01, 0x02, 0x03 };
 
-        public UsrModuleDevice()
+        public UsrModuleDevice(int port = 1500)
         {
+            _udp.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            _udp.Client.Bind(new IPEndPoint(IPAddress.Any, port));
             new System.Threading.Thread(Receive) { IsBackground = true }.Start();
         }
-
-        public IPEndPoint EndPoint { get { return (IPEndPoint)_udp.Client.LocalEndPoint; } }
 
         private void Receive()
         {
