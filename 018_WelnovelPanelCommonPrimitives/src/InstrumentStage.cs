@@ -41,7 +41,6 @@ namespace Welnovel.Panel.Common.Primitives
         Begin,
         Busy,
         BusyWithHandlingRequest,
-        CHANNEL_STAGE_ANALYSIS,
         ColumnCooling,
         ColumnTemperatureMaintenance,
         CoolingOvenAndDetectors,

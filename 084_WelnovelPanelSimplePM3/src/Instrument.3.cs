@@ -605,12 +605,12 @@ namespace Welnovel.Panel.SimplePM3
 
         private void CheckStart(InstrumentStage stage, TimeSpan stageTime, int startChannel)
         {
-            if (stage != InstrumentStage.Ready || _isOnAnalysis[startChannel - 1])
+            if (stage != InstrumentStage.Analysis || _isOnAnalysis[startChannel - 1])
             {
                 return;
             }
 
-            // A start is inferred only in the Ready stage, within the first 0.05 min (3 s) of the
+            // A start is inferred only in the Analysis stage, within the first 0.05 min (3 s) of the
             // stage, for a channel that has a "CST" parameter and is not already analysing.
             if (stageTime.TotalMinutes >= 0 && stageTime.TotalMinutes < 0.05 && Params["H", startChannel, "CST"] != null)
             {
@@ -621,9 +621,9 @@ namespace Welnovel.Panel.SimplePM3
 
         private void CheckStop(InstrumentStage stage, TimeSpan stageTime, int startChannel)
         {
-            // A stop is inferred once a stage other than Ready has run past 0.01 min (0.6 s) on a
+            // A stop is inferred once a stage other than Analysis has run past 0.01 min (0.6 s) on a
             // channel that is analysing.
-            if (stage != InstrumentStage.Ready && _isOnAnalysis[startChannel - 1] && stageTime.TotalMinutes > 0.01 && Params["H", startChannel, "CST"] != null)
+            if (stage != InstrumentStage.Analysis && _isOnAnalysis[startChannel - 1] && stageTime.TotalMinutes > 0.01 && Params["H", startChannel, "CST"] != null)
             {
                 EventsLogger.Info(this, "Остановка анализа на канале СТАРТ-{0} по изменению этапа на {1}-{2}", startChannel, stage, stageTime);
                 ChromatographStopped(startChannel);

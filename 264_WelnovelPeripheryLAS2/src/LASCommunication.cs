@@ -398,7 +398,7 @@ namespace Welnovel.Periphery.LAS2
                     // Without preparation, the stage also waits until the chromatograph leaves the
                     // analysis stage.
                     if (!_model.Configuration.Preparation)
-                        WaitForInstrumentStage(s => s != InstrumentStage.CHANNEL_STAGE_ANALYSIS);
+                        WaitForInstrumentStage(s => s != InstrumentStage.Analysis);
                     return CheckErrorResult(AnalysisStatus.Finished);
                 }
             }
@@ -560,7 +560,7 @@ namespace Welnovel.Periphery.LAS2
                         _communication.Master.StartAnalysis(_settings.StartChannel, _device);
 
                         EventsLogger.Info(this, "Ожидаем статус Анализ");
-                        if (!WaitForInstrumentStage(s => s == InstrumentStage.CHANNEL_STAGE_ANALYSIS))
+                        if (!WaitForInstrumentStage(s => s == InstrumentStage.Analysis))
                             return Result(AnalysisStatus.Interrupted);
                         // After injection the analysis is started and this stage returns once the
                         // instrument reports analysis. Waiting for the autosampler to stop is left
@@ -619,7 +619,7 @@ namespace Welnovel.Periphery.LAS2
                     _communication.Master.StartAnalysis(_settings?.StartChannel ?? 1, _device);//запус хроматографа
 
                     EventsLogger.Info(this, "Ожидаем статуса Анализа");
-                    if (!WaitForInstrumentStage(s => s == InstrumentStage.CHANNEL_STAGE_ANALYSIS))
+                    if (!WaitForInstrumentStage(s => s == InstrumentStage.Analysis))
                         return Result(AnalysisStatus.Interrupted);
                     return Result(AnalysisStatus.Finished);
                 }

@@ -66,7 +66,7 @@ namespace Welnovel.OtherPeriphery.Tests
         public void Close() => _client.Close();
 
         public bool StartAnalysis(int startChannel, IPeripheralDevice device) => Started = true;
-        public int GetStage(int startChannel) => (int)(Started ? InstrumentStage.CHANNEL_STAGE_ANALYSIS : InstrumentStage.Ready);
+        public int GetStage(int startChannel) => (int)(Started ? InstrumentStage.Analysis : InstrumentStage.Ready);
         public void StopAnalysis(int startChannel) { }
         public int GetInletsCount() => 1;
         public bool GetIsGcConnected() => true;

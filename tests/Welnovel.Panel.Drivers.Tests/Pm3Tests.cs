@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
+using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.CommonPM3;
 using Welnovel.Panel.CommonPM3.Helpers;
 using Welnovel.Pm3.Device;
@@ -99,6 +100,10 @@ namespace Welnovel.Panel.Drivers.Tests
                     instrument.Stopped += (sender, args) => stopped = args.StartChannel;
                     instrument.Start(1);
                     WaitFor(() => started == 1 && instrument.IsOnAnalysis(1), "started");
+                    // The samplers wait for Analysis after their start; the driver's own stage check keeps the run.
+                    Assert.Equal(InstrumentStage.Analysis, instrument.Stage[0]);
+                    Thread.Sleep(1500);
+                    Assert.True(instrument.IsOnAnalysis(1));
                     WaitFor(() => ParamValueHelper.GetValues<double>(instrument.Params["D", 1, "S"], p => p.Measured).Any(v => v > 50), "detector signal");
 
                     var events = instrument.RunMethod(1);

@@ -76,9 +76,10 @@ namespace Welnovel.Panel.Logic.Tests
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
+            // A periphery connection as the connection page adds it.
             var connection = new ConnectionParameters
             {
-                ConnectionType = ConnectionType.Tcp,
+                ConnectionType = ConnectionType.Moxa,
                 Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0),
                 Port = ((IPEndPoint)listener.LocalEndpoint).Port
             };

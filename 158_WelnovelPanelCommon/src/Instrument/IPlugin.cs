@@ -50,7 +50,7 @@ namespace Welnovel.Panel.Common
         Usb = Com,
         Udp = 2,
         Virtual = 3,
-        Moxa = 4
+        Moxa = Tcp
     }
 
     [Flags]

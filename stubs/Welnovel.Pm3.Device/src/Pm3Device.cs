@@ -3,7 +3,8 @@
 // as the driver's code reads them: on N1 ReSendData it reports its identity, clock, activation state
 // (C1 Defence = 1 with an EndDate already past), the start channel's stage and method time, then
 // N1 CF (configuration applied); it streams the stage time (H1 CST) and the detector signal (D1 S);
-// H1 Start/Stop switch the stage and are reported as H1 Started/Stopped; H1 RunMethod is confirmed;
+// H1 Start puts the start channel into Analysis (H1 Started) until H1 Stop or its analysis time is over, then
+// it prepares for a second and is Ready again (H1 Stopped); H1 RunMethod is confirmed;
 // values written are kept and reported back as the assigned (set) value. Every activation code (C1 Code) is refused.
 // Optionally it answers discovery ("Hello, Mozg!") on a UDP port, and relays the periphery bytes the
 // driver tunnels through parameter AS1 C (hex text) to and from a TCP client on an AUX port, where a
@@ -24,10 +25,10 @@ namespace Welnovel.Pm3.Device
     public class Pm3Device : IDisposable
     {
         // Welnovel.Panel.Common.Primitives.InstrumentStage, which the driver reads as a number:
-        // Preparation = 1, Ready = 4. The PM3 stays Ready while it analyses; the stage time restarts at
-        // a start, and a stage other than Ready ends the analysis (Instrument.CheckStart/CheckStop).
+        // Preparation = 1, Ready = 4, Analysis = 9 (the stage the samplers wait for after their start).
         public const int StagePreparation = 1;
         public const int StageReady = 4;
+        public const int StageAnalysis = 9;
 
         private readonly object _writeLock = new object();
         private readonly CommandSerializer _serializer = new CommandSerializer();
@@ -172,13 +173,11 @@ namespace Welnovel.Pm3.Device
                     return;
                 case "H1Start":
                     _running = true;
-                    SetStage(StageReady);
+                    SetStage(StageAnalysis);
                     Send(Measured("H", 1, "Started", 1));
                     return;
                 case "H1Stop":
-                    _running = false;
-                    SetStage(StagePreparation);
-                    Send(Measured("H", 1, "Stopped", 1));
+                    EndRun();
                     return;
                 case "AS1C":
                     var text = command.Data.Item as string ?? string.Empty;
@@ -219,9 +218,21 @@ namespace Welnovel.Pm3.Device
             Send(Measured("H", 1, "Stage", stage), Measured("H", 1, "CST", 0.0));
         }
 
+        private void EndRun()
+        {
+            _running = false;
+            SetStage(StagePreparation);
+            Send(Measured("H", 1, "Stopped", 1));
+        }
+
         private void Tick()
         {
             if (_stream == null) return;
+            var minutes = (DateTime.Now - _stageStart).TotalMinutes;
+            if (_running && minutes >= Convert.ToDouble(_values.TryGetValue("H1AnalysisTime", out var time) ? time : 10.0))
+                EndRun();
+            else if (_stage == StagePreparation && minutes > 1 / 60.0)
+                SetStage(StageReady);
             var samples = Enumerable.Range(0, 2).Select(i => Math.Sin(_signalPhase += 0.1) * 10.0 + (_running ? 100.0 : 0.0)).ToArray();
             Send(Measured("H", 1, "CST", (DateTime.Now - _stageStart).TotalMinutes), Measured("D", 1, "S", samples));
         }
