@@ -82,6 +82,7 @@ namespace Welnovel.OtherPeriphery.Tests
         [Fact]
         public void ZensaTiaIsKnownByItsConfigurationAnswerAndRunsTheRowsModeOnItsVial()
         {
+            Assert.IsType<ZensaTiaPlugin>(PeripheralPluginManager.Instance[ZensaTiaPlugin.ID]);
             var plugin = new ZensaTiaPlugin();
             Assert.Equal(Frame(new AsGetConfigurationInformation()), plugin.GetRequest("127.0.0.1:2010"));
             Assert.False(plugin.CheckSupport(Frame(new InstrumentInformationRequestPacket())));

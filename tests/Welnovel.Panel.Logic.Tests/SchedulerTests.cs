@@ -6,9 +6,12 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.MelsaNia;
+using Welnovel.Panel.MelsaNia.Model;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.Scheduler.Tasks.Blowing;
+using Welnovel.ZensaTia.Device;
 using Xunit;
 
 namespace Welnovel.Panel.Logic.Tests
@@ -90,8 +93,10 @@ namespace Welnovel.Panel.Logic.Tests
             {
                 using (var client = listener.AcceptTcpClient())
                 {
+                    // The plugins' own requests (the longer ones) come first.
                     var stream = client.GetStream();
-                    stream.Read(probe, 0, probe.Length);
+                    while (probe[0] != 0xC0 || probe[4] != 0xC1)
+                        stream.Read(probe, 0, probe.Length);
                     stream.Write(ProbedSampler.Answer, 0, ProbedSampler.Answer.Length);
                     Thread.Sleep(3000);
                 }
@@ -113,6 +118,38 @@ namespace Welnovel.Panel.Logic.Tests
                 manager.Clear();
                 device.Wait();
                 listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void DirectPeripheryManagerFindsZensaTiaByItsConfigurationAnswerAndTheSamplerPlaysWhatItIsSent()
+        {
+            using (var sampler = new ZensaTiaDevice { StepTime = 1000 })
+            {
+                sampler.Start(IPAddress.Loopback, 0);
+                var connection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0), Port = sampler.Port };
+                var profile = _connected.Profile;
+                var manager = profile.SchedulerManager.DirectPeripheralManager;
+                profile.ExternalConnections.Add(connection);
+                try
+                {
+                    manager.Connect();
+
+                    Pm3.WaitFor(() => manager.Devices.Any(), "ZensaTia found");
+                    var device = Assert.IsType<global::ZensaTia.Peripheral.Device>(manager.Devices.Single().Key);
+                    Assert.Equal(global::ZensaTia.Peripheral.Plugin.ID, connection.PluginId);
+                    device.Autosampler.FirstSample = device.Autosampler.LastSample = 4;
+                    device.Autosampler.NumberOfSample = 1;
+                    device.TransferMode();
+                    device.SendPacket(new AsActionNotificationPacket { AutoSampler = AutoSamplerNumber.Front, ControlValue = 3 });
+                    Pm3.WaitFor(() => device.Autosampler.RunningStatus == AsRunningStatus.Analyzing, "sample injected");
+                    Assert.Equal(4, sampler.Samplers[0].Current);
+                }
+                finally
+                {
+                    profile.ExternalConnections.Remove(connection);
+                    manager.Clear();
+                }
             }
         }
 
