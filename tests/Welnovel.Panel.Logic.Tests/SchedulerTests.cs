@@ -11,6 +11,9 @@ using Welnovel.Panel.MelsaNia.Model;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.Scheduler.Tasks.Blowing;
+using Welnovel.Periphery.LAS2;
+using Welnovel.Periphery.LAS2.Device;
+using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
 using Welnovel.ZensaTia.Device;
 using Xunit;
 
@@ -147,6 +150,52 @@ namespace Welnovel.Panel.Logic.Tests
                 }
                 finally
                 {
+                    profile.ExternalConnections.Remove(connection);
+                    manager.Clear();
+                }
+            }
+        }
+
+        [Fact]
+        public void Las2FoundByTheDirectManagerInjectsIntoThePm3sAnalysisAndWaitsForItsEnd()
+        {
+            using (var las = new Las2Device())
+            {
+                las.Listen(IPAddress.Loopback, 0);
+                var connection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0), Port = las.Port };
+                var profile = _connected.Profile;
+                var instrument = (IInstrument2)profile.Instrument;
+                var manager = profile.SchedulerManager.DirectPeripheralManager;
+                profile.ExternalConnections.Add(connection);
+                try
+                {
+                    manager.Connect();
+
+                    Pm3.WaitFor(() => manager.Devices.Any(), "LAS2 found");
+                    var device = Assert.IsType<LASDevice>(manager.Devices.Single().Key);
+                    Pm3.WaitFor(() => device.LasModel.Status.DeviceState == (int)SamplerStateId.Reset && device.LasModel.Status.DeviceStage == 0, "configured", 20000);
+                    var mode = device.Modes.Single();
+                    mode.CheckSampling = true;
+                    mode.SampleVolume = 1;
+                    var settings = new LASSettings(device) { VialNumber = 3, StartChannel = 1, AnalysisTime = 1 };
+                    settings.LasModeState.Mode = mode.MethodId;
+                    var stages = device.GetStages(settings).ToArray();
+                    device.Start();
+
+                    var injection = Task.Run(() => device.Execute(stages.First()));
+                    Assert.True(injection.Wait(30000), "injected into the analysis");
+                    Assert.Equal(PeripheralExecutionResult.Success, injection.Result.Result);
+                    Assert.True(instrument.IsOnAnalysis(1));
+                    var end = Task.Run(() => device.Execute(stages.Last()));
+                    Assert.False(end.Wait(1000));
+                    instrument.Stop(1);
+                    Assert.True(end.Wait(15000), "post-injection ended with the run");
+                    Assert.Equal(PeripheralExecutionResult.Success, end.Result.Result);
+                }
+                finally
+                {
+                    manager.Devices.Select(d => d.Key).OfType<LASDevice>().ToList().ForEach(d => d.Stop());
+                    instrument.Stop(1);
                     profile.ExternalConnections.Remove(connection);
                     manager.Clear();
                 }
