@@ -6,11 +6,17 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.MelsaNia;
+using Welnovel.Panel.MelsaNia.Model;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.Scheduler.Tasks.Blowing;
 using Welnovel.Periphery.TDS2;
 using Welnovel.Tds2.Device;
+using Welnovel.Periphery.LAS2;
+using Welnovel.Periphery.LAS2.Device;
+using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
+using Welnovel.ZensaTia.Device;
 using Xunit;
 
 namespace Welnovel.Panel.Logic.Tests
@@ -78,9 +84,10 @@ namespace Welnovel.Panel.Logic.Tests
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
+            // A periphery connection as the connection page adds it.
             var connection = new ConnectionParameters
             {
-                ConnectionType = ConnectionType.Tcp,
+                ConnectionType = ConnectionType.Moxa,
                 Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0),
                 Port = ((IPEndPoint)listener.LocalEndpoint).Port
             };
@@ -147,6 +154,84 @@ namespace Welnovel.Panel.Logic.Tests
                 }
                 finally
                 {
+                    profile.ExternalConnections.Remove(connection);
+                    manager.Clear();
+                }
+            }
+        }
+
+        [Fact]
+        public void DirectPeripheryManagerFindsZensaTiaByItsConfigurationAnswerAndTheSamplerPlaysWhatItIsSent()
+        {
+            using (var sampler = new ZensaTiaDevice { StepTime = 1000 })
+            {
+                sampler.Start(IPAddress.Loopback, 0);
+                var connection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0), Port = sampler.Port };
+                var profile = _connected.Profile;
+                var manager = profile.SchedulerManager.DirectPeripheralManager;
+                profile.ExternalConnections.Add(connection);
+                try
+                {
+                    manager.Connect();
+
+                    Pm3.WaitFor(() => manager.Devices.Any(), "ZensaTia found");
+                    var device = Assert.IsType<global::ZensaTia.Peripheral.Device>(manager.Devices.Single().Key);
+                    Assert.Equal(global::ZensaTia.Peripheral.Plugin.ID, connection.PluginId);
+                    device.Autosampler.FirstSample = device.Autosampler.LastSample = 4;
+                    device.Autosampler.NumberOfSample = 1;
+                    device.TransferMode();
+                    device.SendPacket(new AsActionNotificationPacket { AutoSampler = AutoSamplerNumber.Front, ControlValue = 3 });
+                    Pm3.WaitFor(() => device.Autosampler.RunningStatus == AsRunningStatus.Analyzing, "sample injected");
+                    Assert.Equal(4, sampler.Samplers[0].Current);
+                }
+                finally
+                {
+                    profile.ExternalConnections.Remove(connection);
+                    manager.Clear();
+                }
+            }
+        }
+
+        [Fact]
+        public void Las2FoundByTheDirectManagerInjectsIntoThePm3sAnalysisAndWaitsForItsEnd()
+        {
+            using (var las = new Las2Device())
+            {
+                las.Listen(IPAddress.Loopback, 0);
+                var connection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0), Port = las.Port };
+                var profile = _connected.Profile;
+                var instrument = (IInstrument2)profile.Instrument;
+                var manager = profile.SchedulerManager.DirectPeripheralManager;
+                profile.ExternalConnections.Add(connection);
+                try
+                {
+                    manager.Connect();
+
+                    Pm3.WaitFor(() => manager.Devices.Any(), "LAS2 found");
+                    var device = Assert.IsType<LASDevice>(manager.Devices.Single().Key);
+                    Pm3.WaitFor(() => device.LasModel.Status.DeviceState == (int)SamplerStateId.Reset && device.LasModel.Status.DeviceStage == 0, "configured", 20000);
+                    var mode = device.Modes.Single();
+                    mode.CheckSampling = true;
+                    mode.SampleVolume = 1;
+                    var settings = new LASSettings(device) { VialNumber = 3, StartChannel = 1, AnalysisTime = 1 };
+                    settings.LasModeState.Mode = mode.MethodId;
+                    var stages = device.GetStages(settings).ToArray();
+                    device.Start();
+
+                    var injection = Task.Run(() => device.Execute(stages.First()));
+                    Assert.True(injection.Wait(30000), "injected into the analysis");
+                    Assert.Equal(PeripheralExecutionResult.Success, injection.Result.Result);
+                    Assert.True(instrument.IsOnAnalysis(1));
+                    var end = Task.Run(() => device.Execute(stages.Last()));
+                    Assert.False(end.Wait(1000));
+                    instrument.Stop(1);
+                    Assert.True(end.Wait(15000), "post-injection ended with the run");
+                    Assert.Equal(PeripheralExecutionResult.Success, end.Result.Result);
+                }
+                finally
+                {
+                    manager.Devices.Select(d => d.Key).OfType<LASDevice>().ToList().ForEach(d => d.Stop());
+                    instrument.Stop(1);
                     profile.ExternalConnections.Remove(connection);
                     manager.Clear();
                 }
