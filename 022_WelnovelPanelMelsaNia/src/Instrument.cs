@@ -39,6 +39,9 @@ namespace Welnovel.Panel.MelsaNia
         private bool _isConnected;
         private bool _isAllParamsLoaded;
         private bool _isOnAnalysis;
+        // Headers (M P C) of the method packets RunMethod sent that the instrument has not answered yet.
+        private readonly List<int> _unanswered = new List<int>();
+        private ManualResetEvent _methodAnswered = new ManualResetEvent(true);
 
         public Instrument()
         {
@@ -159,6 +162,10 @@ namespace Welnovel.Panel.MelsaNia
                 }
                 using (var stream = new MemoryStream(packet.Array, packet.Offset, packet.Count, false))
                     _serializer.Deserialize(stream);
+                // The instrument answers each method packet with the values it took.
+                lock (_unanswered)
+                    if (_unanswered.Remove(Header(packet.Array[packet.Offset], packet.Array[packet.Offset + 1], packet.Array[packet.Offset + 2])) && _unanswered.Count == 0)
+                        _methodAnswered.Set();
             }
             catch (Exception e)
             {
@@ -227,6 +234,7 @@ namespace Welnovel.Panel.MelsaNia
                     _serializer.AddPackets(sequenceStatusPacket);
                     AddDevice(new Autosampler(this, (AutoSamplerNumber)(i + 1), autosamplers[i], sequenceStatusPacket));
                 }
+            DescribeParams();
             IsAllParamsLoaded = true;
         }
 
@@ -291,7 +299,10 @@ namespace Welnovel.Panel.MelsaNia
             var param = Params[deviceId, number, paramId] as T;
             if (param != null)
                 return param;
-            param = factory(deviceId, number, paramId, ParamInfos[deviceId, paramId]);
+            var info = ParamInfos[deviceId, paramId];
+            if (info == null)
+                ParamInfos.Add(info = new ParamInfo(deviceId, paramId, ParamInfos[deviceId] ?? new DeviceInfo(deviceId, DeviceCategory.Unknown)) { Name = paramId });
+            param = factory(deviceId, number, paramId, info);
             Params.Add(param);
             return param;
         }
@@ -299,6 +310,33 @@ namespace Welnovel.Panel.MelsaNia
         public void RemoveParam(Param param)
         {
             Params.Remove(param);
+        }
+
+        /// <summary>
+        /// Gives each param's info what its attribute says: an [AssignedParameter] value belongs to the
+        /// method, a detector's measured signal S is a channel to record.
+        /// </summary>
+        private void DescribeParams()
+        {
+            foreach (var param in Params.OfType<ParamPropertyWrapper>().ToArray())
+            {
+                var value = param.AssignedGetter != null ? param.Assigned : param.Measured;
+                param.Info.Type = param.Info.Type ?? value?.GetType();
+                if (param.AssignedGetter != null)
+                    param.Info.Category |= ParamCategory.Mode;
+                if (param.Id.ParamId == "S" && param.OwnerDevice is Detector)
+                {
+                    param.Info.Category |= ParamCategory.IsChannel;
+                    param.Info.Integrable = true;
+                }
+            }
+        }
+
+        private void LoadParamInfos(ParamInfos infos)
+        {
+            foreach (var info in ParamInfos.ToArray())
+                if (infos[info.Id] == null)
+                    infos.Add(info);
         }
 
         public bool IsAllParamsLoaded
@@ -324,10 +362,21 @@ namespace Welnovel.Panel.MelsaNia
             SendPackets(_devices.SelectMany(d => d.TransferConfig() ?? Enumerable.Empty<IPacket>()).ToArray());
         }
 
-        /// <summary> Sends every device's method settings. </summary>
+        /// <summary> Sends every device's method settings, its parts' (heaters, gases) among them. </summary>
         public void ResendData()
         {
-            SendPackets(_devices.SelectMany(d => d.TransferMode() ?? Enumerable.Empty<IPacket>()).ToArray());
+            SendPackets(ModePackets());
+        }
+
+        private IPacket[] ModePackets()
+        {
+            return _devices.SelectMany(d => (d.TransferMode() ?? Enumerable.Empty<IPacket>())
+                .Concat((d.DeviceParts ?? Enumerable.Empty<IDevicePart>()).Where(p => p != null).SelectMany(p => p.TransferMode() ?? Enumerable.Empty<IPacket>()))).ToArray();
+        }
+
+        private static int Header(byte m, byte p, byte c)
+        {
+            return m << 16 | p << 8 | c;
         }
 
         public void Cooling()
@@ -362,7 +411,7 @@ namespace Welnovel.Panel.MelsaNia
 
         public void SetModeXml(ModeType modeType, string xml)
         {
-            ModeHelper.SetModeXml(this, modeType, xml, infos => { });
+            ModeHelper.SetModeXml(this, modeType, xml, LoadParamInfos);
             ResendData();
         }
 
@@ -378,7 +427,7 @@ namespace Welnovel.Panel.MelsaNia
 
         public Params LoadModeParams(string xml)
         {
-            return ModeHelper.RestoreParams(xml, infos => { }, new ParamInfoEngine(this), this);
+            return ModeHelper.RestoreParams(xml, LoadParamInfos, new ParamInfoEngine(this), this);
         }
 
         public IModeInfo GetModeInfo(string xml)
@@ -440,11 +489,20 @@ namespace Welnovel.Panel.MelsaNia
             if (handler != null) handler(this, new InstrumentMultiStartEventArgs { StartChannel = startChannel });
         }
 
+        /// <summary> Sends the method; the returned event is set once the instrument has answered every packet of it. </summary>
         public ManualResetEvent[] RunMethod(int startChannel = 0)
         {
-            ResendData();
+            var packets = ModePackets();
+            var answered = new ManualResetEvent(packets.Length == 0);
+            lock (_unanswered)
+            {
+                _unanswered.Clear();
+                _unanswered.AddRange(packets.Select(p => Header(p.M, p.P, p.C)));
+                _methodAnswered = answered;
+            }
+            SendPackets(packets);
             _startChannel.RunMethod();
-            return new[] { new ManualResetEvent(true) };
+            return new[] { answered };
         }
 
         private void RaiseStageChanged(StageChangedEventArgs args)

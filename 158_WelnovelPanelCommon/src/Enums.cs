@@ -20,8 +20,9 @@ namespace Welnovel.Panel.Common
         Events = 64,
         EventsDefinition = 128,
         Common = 256,
-        Run = 512,
-        Ipc = 1024,
+        // A method loaded to run (249 MethodLoader) or sent over ModBus (246 ModBusEngine): the method.
+        Run = Mode,
+        Ipc = Mode,
         Analyasys = 2048,
         All = 0xFFFF
     }

@@ -222,14 +222,16 @@ namespace Welnovel.Panel.Manager
         }
 
         /// <summary>
-        /// The panel holds a global mutex named after Id; failing to take it within 1 ms means the
-        /// panel is running.
+        /// The panel holds a global mutex named after ProfileId (246 ProfileManager); failing to take
+        /// it within 1 ms means the panel is running. A mutex taken here is released at once.
         /// </summary>
         private bool IsPanelProfileActive()
         {   
-            using (var mutex = new Mutex(false, @"Global\" + Id))
+            using (var mutex = new Mutex(false, @"Global\" + ProfileId))
             {
-                return !mutex.WaitOne(1);
+                if (!mutex.WaitOne(1)) return true;
+                mutex.ReleaseMutex();
+                return false;
             }
         }
 

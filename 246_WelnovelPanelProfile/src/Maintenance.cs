@@ -23,6 +23,7 @@ namespace Welnovel.Panel.Profile
             _instrument = instrument;
             _profile = profile;
             instrument.ConnectedStateChanged += ConnectionStateChanged;
+            instrument.AllParametersLoaded += AllParametersLoaded;
             instrument.Started += AnalysysStarted;
             instrument.Params.CollectionChanged += ParamsCollectionChaged;
             var msdInt = instrument as IMsdSupport;
@@ -53,16 +54,20 @@ namespace Welnovel.Panel.Profile
             if (device == null)
                 return;
             // On disconnect the counters are saved and the current device is kept; it is replaced
-            // on the next connect.
+            // once the next connection has loaded its params.
             if (!device.IsConnected && MaintenanceDevice != null)
             {
                 MaintenanceManager.Instance.Save(MaintenanceDevice);
-                return;
-
             }
-            // Looked up by the profile's connection serial, so a reconnect resumes the counters of
-            // the same instrument.
-            MaintenanceDevice = MaintenanceManager.Instance[_profile.Connection.Serial, device];
+        }
+
+        /// <summary>
+        /// Raised once per connection, when the instrument has reported its serial: the counters are
+        /// looked up by it, so a reconnect resumes the counters of the same instrument.
+        /// </summary>
+        private void AllParametersLoaded(IInstrument device)
+        {
+            MaintenanceDevice = MaintenanceManager.Instance[device.SerialNumber, device];
             MaintenanceDevice.Reset();
             MaintenanceDevice.Init();
         }
@@ -122,6 +127,7 @@ namespace Welnovel.Panel.Profile
         public void Dispose()
         {
             _instrument.ConnectedStateChanged -= ConnectionStateChanged;
+            _instrument.AllParametersLoaded -= AllParametersLoaded;
             _instrument.Started -= AnalysysStarted;
             _instrument.Params.CollectionChanged -= ParamsCollectionChaged;
             var msdInt = _instrument as IMsdSupport;

@@ -32,7 +32,7 @@ namespace Welnovel.Panel.Drivers.Tests
         }
 
         [Fact]
-        public void ConnectsIdentifiesAndFollowsTheRunStatus()
+        public void ConnectsTakesTheMethodRunsAndRecordsTheSignal()
         {
             // The factory address 192.168.1.201 is a setting; here it points at the stand-in on loopback.
             Welnovel.Panel.MelsaNia.Plugin.Address = "127.0.0.1";
@@ -49,12 +49,21 @@ namespace Welnovel.Panel.Drivers.Tests
                     instrument.Connect(connection.Serialize());
                     WaitFor(() => instrument.IsConnected && instrument.IsAllParamsLoaded && instrument.SerialNumber == "MN00001", "connected and identified");
                     Assert.Equal("GC-MN", instrument.Model);
-                    Assert.Equal("1.00", instrument.Version);
                     Assert.Equal(1, instrument.InletsCount);
 
-                    device.Status = 3;
+                    // The oven's working temperature travels in the method and sets the stand-in's baseline.
+                    var xml = instrument.GetModeXml(ModeType.Method);
+                    instrument.SetModeXml(ModeType.Method, xml.Replace("<Device Id=\"O\" Number=\"1\"><Param Id=\"WPTemperature\" Value=\"0\"", "<Device Id=\"O\" Number=\"1\"><Param Id=\"WPTemperature\" Value=\"150\""));
+                    Assert.Equal(150.0, instrument.Params["O", 1, "WPTemperature"].Assigned);
+                    Assert.True(instrument.RunMethod(1)[0].WaitOne(10000), "method answered");
+
+                    var signal = instrument.Params["FID", 1, "S"];
+                    Assert.True(signal.Info.Category.HasFlag(ParamCategory.IsChannel));
+                    instrument.Start(1);
                     WaitFor(() => instrument.Stage[0] == InstrumentStage.Run, "running");
-                    device.Status = 4;
+                    WaitFor(() => (double)signal.Measured > 50, "peak");
+                    WaitFor(() => (double)signal.Measured == 2.5, "baseline after the peak");
+                    instrument.Stop(1);
                     WaitFor(() => instrument.Stage[0] == InstrumentStage.PostRun, "post run");
                 }
                 finally

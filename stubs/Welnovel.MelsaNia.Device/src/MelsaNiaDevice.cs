@@ -3,9 +3,15 @@
 // byte, the driver's Crc) and answers as the driver's packets read them: the instrument information
 // request (72 00 82) with its configuration (front FID, capillary column on inlet 1), each identity
 // request (72 00 86, code + 11 ASCII bytes) with its text, and every 500 ms it sends the system status
-// (72 00 80: status, three detector states, two words). Other packets are kept in Received.
+// (72 00 80: status, three detector states, two words). Every method or configuration packet is kept and
+// answered with the values taken (sent back as received); the oven's working temperature (72 01 20, heater
+// 1) sets the detector's baseline. The detector action (72 60 81) 33 switches measuring on and starts the
+// run (status Running), 34 ends it (PostRun for a second, then Ready). While measuring, the front FID
+// sends its sample (72 18 A0, thousandths; words in the driver's machine order) every 500 ms: the baseline, plus a peak two seconds into the
+// run. All packets are kept in Received.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -29,7 +35,12 @@ namespace Welnovel.MelsaNia.Device
         public string SerialNumber { get; set; } = "MN00001";
 
         /// <summary> The run status the status packet reports (0 Stop, 2 Ready, 3 Running, 4 PostRun...). </summary>
-        public byte Status { get; set; } = 2;
+        public byte Status { get; private set; } = 2;
+
+        /// <summary> Method and configuration packets taken, by M P C and their first two bytes. </summary>
+        private readonly Dictionary<string, byte[]> _kept = new Dictionary<string, byte[]>();
+        private bool _measuring;
+        private DateTime _runStart, _postRunEnd;
 
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
@@ -41,7 +52,7 @@ namespace Welnovel.MelsaNia.Device
             _listener = new TcpListener(address, port);
             _listener.Start();
             new Thread(Accept) { IsBackground = true, Name = "MelsaNia stand-in" }.Start();
-            _timer = new Timer(state => Send(0x80, new byte[] { Status, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 }), null, 500, 500);
+            _timer = new Timer(state => Tick(), null, 500, 500);
         }
 
         private void Accept()
@@ -73,9 +84,20 @@ namespace Welnovel.MelsaNia.Device
             var bytes = new byte[packet.Count];
             Array.Copy(packet.Array, packet.Offset, bytes, 0, packet.Count);
             lock (Received) Received.Add(bytes);
-            if (bytes.Length < 4 || bytes[0] != 0x72 || bytes[1] != 0x00)
+            if (bytes.Length < 4 || bytes[0] != 0x72)
                 return;
-            switch (bytes[2])
+            if (bytes[2] == 0x81 && bytes.Length > 4)
+            {
+                Act(bytes[4]);
+                return;
+            }
+            if (bytes[2] != 0x82 && bytes[2] != 0x86 && bytes[2] != 0x80)
+            {
+                lock (_kept) _kept[BitConverter.ToString(bytes.Take(3).Concat(bytes.Skip(4).Take(2)).ToArray())] = bytes;
+                Send(bytes[1], bytes[2], bytes.Skip(4).ToArray());
+                return;
+            }
+            switch (bytes[1] == 0x00 ? bytes[2] : 0)
             {
                 case 0x82:
                     // Front FID, no back/aux detector, capillary column on inlet 1, no valves, aux EPCs or autosamplers.
@@ -94,13 +116,61 @@ namespace Welnovel.MelsaNia.Device
             }
         }
 
+        private void Act(byte command)
+        {
+            lock (_kept)
+            {
+                if (command == 33)
+                {
+                    _measuring = true;
+                    _runStart = DateTime.Now;
+                    Status = 3;
+                }
+                else if (command == 34 && _measuring)
+                {
+                    _measuring = false;
+                    _postRunEnd = DateTime.Now.AddSeconds(1);
+                    Status = 4;
+                }
+            }
+        }
+
+        /// <summary> The oven's working temperature as the last working-pattern packet for heater 1 set it. </summary>
+        private double OvenTemperature()
+        {
+            var oven = _kept.Values.FirstOrDefault(b => b.Length >= 12 && b[1] == 0x01 && b[2] == 0x20 && b[4] == 0x09 && b[5] == 1);
+            return oven == null ? 0 : BitConverter.ToUInt32(oven, 8) / 1000.0;
+        }
+
+        private void Tick()
+        {
+            double sample;
+            lock (_kept)
+            {
+                if (Status == 4 && DateTime.Now >= _postRunEnd)
+                    Status = 2;
+                var t = (DateTime.Now - _runStart).TotalSeconds - 2;
+                sample = 1 + OvenTemperature() / 100 + (Status == 3 ? 100 * Math.Exp(-t * t) : 0);
+            }
+            Send(0x80, new byte[] { Status, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 });
+            if (!_measuring)
+                return;
+            Send(0x18, 0xA0, BitConverter.GetBytes((uint)(sample * 1000)).Concat(new byte[8]).ToArray());
+        }
+
         private void Send(byte c, byte[] body)
+        {
+            Send(0x00, c, body);
+        }
+
+        private void Send(byte p, byte c, byte[] body)
         {
             var stream = _stream;
             if (stream == null)
                 return;
             var payload = new byte[4 + body.Length];
             payload[0] = 0x72;
+            payload[1] = p;
             payload[2] = c;
             Array.Copy(body, 0, payload, 4, body.Length);
             try
