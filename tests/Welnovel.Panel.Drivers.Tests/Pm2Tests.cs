@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
@@ -12,14 +13,8 @@ using static Welnovel.Panel.Drivers.Tests.Pm3Tests;
 
 namespace Welnovel.Panel.Drivers.Tests
 {
-    public class Pm2Tests : IDisposable
+    public class Pm2Tests
     {
-        /// <summary>Removes the param infos file the driver writes beside itself on first use ("Параметры").</summary>
-        public void Dispose()
-        {
-            File.Delete(Path.Combine(Path.GetDirectoryName(typeof(Welnovel.Panel.PM2.Plugin).Assembly.Location), "Параметры"));
-        }
-
         /// <summary>Connects the PM2 driver the Panel finds by id to a stand-in on a free loopback port.</summary>
         private static IInstrument2 Connect(Pm2Device device)
         {
@@ -102,6 +97,39 @@ namespace Welnovel.Panel.Drivers.Tests
 
                     // Alive every second, chromatograph alive every five with the session seconds.
                     WaitFor(() => Sent(device, f => f[1] == 0x00) && Sent(device, f => f[1] == 0x7F), "keep-alive");
+                }
+                finally
+                {
+                    instrument.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void MethodLoadedToRunIsAppliedKeptAndFollowedByTheSignal()
+        {
+            using (var device = new Pm2Device())
+            {
+                var instrument = Connect(device);
+                try
+                {
+                    var signal = instrument.Params.First(p => p.Id.DeviceId == "FID" && p.Id.ParamId == "S");
+                    Assert.True(signal.Info.Category.HasFlag(ParamCategory.IsChannel));
+                    WaitFor(() => signal.Measured is double[] values && values[0] > 0, "samples");
+                    var before = ((double[])signal.Measured)[0];
+
+                    // The first gas's value (Iso, the first step of its program) goes to 30 in the method loaded to run.
+                    var xml = Regex.Replace(instrument.GetModeXml(ModeType.Method), "(<Device Id=\"Gas\" Number=\"1\">.*?<Param Id=\"Iso\" Value=\")[^\"]*", "${1}30");
+                    instrument.SetModeXml(ModeType.Run, xml);
+                    var iso = instrument.Params.First(p => p.Id.DeviceId == "Gas" && p.Id.DeviceNumber == 1 && p.Id.ParamId == "Iso");
+                    Assert.Equal(30.0, ((System.Collections.IEnumerable)iso.Assigned).Cast<object>().Select(Convert.ToDouble).First());
+                    // As MethodLoader does when it runs the method: the method packet goes out.
+                    Assert.True(instrument.RunMethod(1).All(e => e.WaitOne(10000)), "method confirmed");
+                    WaitFor(() => ((double[])signal.Measured)[0] > before, "signal follows the method the instrument keeps");
+
+                    instrument.Start(1);
+                    var baseline = ((double[])signal.Measured)[0];
+                    WaitFor(() => ((double[])signal.Measured).Any(v => v > baseline * 2), "peak during the analysis");
                 }
                 finally
                 {

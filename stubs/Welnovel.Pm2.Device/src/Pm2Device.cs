@@ -3,12 +3,13 @@
 // driver's packets read them: it opens the session with its state packet (0x40) and sends it, with
 // one measured-sample packet of its FID, every 250 ms; the first data request (command 0x40 GetData,
 // index 0) is answered with the versions (0x59: centre, serial, loader, temperature and gas modules),
-// configuration (0x44), method (0x42), detectors (0x4C), amplifier recognition (0x58: one FID at
+// configuration (0x44), the method it keeps (0x42, as last received), detectors (0x4C), amplifier recognition (0x58: one FID at
 // address 0x0C), heaters (0x5A), protection (0x5B) and last the identification (0x53, device type
 // code), with, when asked to, the periphery configuration (0x80) and the state of a taps block on
 // channel 0 (0x88); a packet request (command 26) is answered with that packet, and every packet received is
 // confirmed (0x5E). Start/stop analysis commands are answered with the chromatograph commands
-// Start1/Stop1 (0x54) and change the reported stage. The stand-in refuses every activation code: it
+// Start1/Stop1 (0x54) and change the reported stage. The FID sample is its zero (Signal) plus ten per unit
+// of the gas values of the kept method, plus, during an analysis, a peak two seconds after the start. The stand-in refuses every activation code: it
 // answers ChromatographNotActive and keeps its protection.
 // Which data request index brings which packets, and the byte layouts of the taps/stream-taps/HSS
 // state packets, are this project's own (the first commit does not give them).
@@ -34,6 +35,8 @@ namespace Welnovel.Pm2.Device
         private NetworkStream _stream;
         private Timer _timer;
         private byte _counter;
+        private readonly MethodPacket _method = new MethodPacket();
+        private DateTime _analysisStart;
         private volatile bool _disposed;
 
         public string SerialNumber { get; set; } = "20001";
@@ -45,7 +48,7 @@ namespace Welnovel.Pm2.Device
         /// <summary> The instrument stage code the state packet reports (Pm2Stage: 3 Ready, 5 Analysis...). </summary>
         public byte Stage { get; set; } = 3;
 
-        /// <summary> The FID signal the measured packets carry. </summary>
+        /// <summary> The FID's zero: the sample with no gas and outside a run. </summary>
         public int Signal { get; set; } = 1234;
 
         /// <summary> True while the protection (trial period) is set; no code the device gets removes it. </summary>
@@ -61,6 +64,7 @@ namespace Welnovel.Pm2.Device
 
         public void Start(IPAddress address, int port)
         {
+            _serializer.AddPackets(_method);
             _listener = new TcpListener(address, port);
             _listener.Start();
             new Thread(Accept) { IsBackground = true, Name = "PM2 stand-in" }.Start();
@@ -108,6 +112,8 @@ namespace Welnovel.Pm2.Device
             // first confirmation on the driver waits for them.
             if (frame.Length > 1 && frame[1] != 0)
                 SendRaw(0x5E, w => w.AsBytes(4, () => new byte[] { frame[1], 0, 0, 0 }, b => { }));
+            if (frame.Length > 1 && frame[1] == 0x42)
+                _serializer.Deserialize(new MemoryStream(frame));
             // [len][id][command][data...]; the panel's 0x40 is its command packet.
             if (frame.Length < 3 || frame[1] != 0x40)
                 return;
@@ -124,6 +130,7 @@ namespace Welnovel.Pm2.Device
                     break;
                 case Command.StartAnalysis:
                     Stage = 5;
+                    _analysisStart = DateTime.Now;
                     SendCommand(data.Length > 0 && data[0] == 1 ? ChromatographCommands.Start2 : ChromatographCommands.Start1);
                     break;
                 case Command.StopAnalysis:
@@ -148,7 +155,7 @@ namespace Welnovel.Pm2.Device
                                             new { Index = (byte)0x02, Text = "Loader v1.02" }, new { Index = (byte)0x20, Text = "Temp v1.10" }, new { Index = (byte)0x10, Text = "Gas v1.20" } })
                 Send(new VersionsPacket1 { Index = version.Index, Version = version.Text.PadRight(20, '\0') });
             Send(new ConfigPacket());
-            Send(new MethodPacket());
+            Send(_method);
             Send(new DetectorsPacket());
             var recognition = new AmplifierRecognitionPacket();
             foreach (var detector in recognition.Detectorrs)
@@ -217,7 +224,9 @@ namespace Welnovel.Pm2.Device
             SendRaw(DetectorAddress, w =>
             {
                 w.AsByte(() => _counter++, b => { });
-                var value = (Signal << 4) | (Stage == 5 ? 1 : 0);
+                var t = (DateTime.Now - _analysisStart).TotalSeconds - 2;
+                var sample = Signal + (int)(_method.Gases.Sum(g => double.IsNaN(g.Value) ? 0 : g.Value) * 10) + (Stage == 5 ? (int)(5000 * Math.Exp(-t * t)) : 0);
+                var value = (sample << 4) | (Stage == 5 ? 1 : 0);
                 for (var i = 0; i < 4; i++)
                     w.AsBytes(4, () => new byte[] { 1, (byte)(value >> 16), (byte)(value >> 8), (byte)value }, b => { });
             });
