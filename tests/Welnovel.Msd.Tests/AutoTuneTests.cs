@@ -43,6 +43,20 @@ namespace Welnovel.Msd.Tests
         }
 
         [Fact]
+        public void LeakTestSeesTheCalibrationGasComeAndGoWithItsValve()
+        {
+            using (var session = new MsdSession())
+            {
+                Assert.True(MsdSession.WaitFor(() => session.Msd.Status.Stage == Stage.WaitingForMethod));
+                var leak = ReportTest.DefaultQueueItems.OfType<LeakTest>().Single();
+
+                Assert.True(new QueueExecutor().Run(new[] { leak }, new QueueState(session.Msd, new Tune(), false)));
+                Assert.All(leak.Result, row => Assert.True(row.IsValid, row.Name));
+                Assert.True((double)leak.Result[0].Cell.Value > 20 * (double)leak.Result[1].Cell.Value);
+            }
+        }
+
+        [Fact]
         public void TuneQueueFromItsFileMovesGainAndKeepsTheMassScale()
         {
             var name = "test" + System.Guid.NewGuid().ToString("N");

@@ -55,6 +55,8 @@ namespace Welnovel.Msd.Tests
                 method.AnalyseTime = System.TimeSpan.FromSeconds(1);
                 method.Segments[0].IsCatodeOn = true;
 
+                // the calibration gas is let in, as the tunes do
+                Assert.True(msd.Connection.OpenValves(Welnovel.Msd.Communication.Frames.VacuumValves.CalGas1));
                 Assert.True(msd.SendMethod(method, waitStart: false));
                 Assert.True(MsdSession.WaitFor(() => ended));
                 Assert.True(scans.Count >= 3);

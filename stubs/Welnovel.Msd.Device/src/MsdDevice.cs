@@ -2,7 +2,8 @@
 // answers discovery ("Hello, Mozg!") on UDP 2011 and one TCP session of C0 ... C1 frames (7D
 // escaping, CRC16) as the driver's frame classes describe them: diagnostic about once a second,
 // identify, flash pages, vacuum sub-commands, digital I/O, configuration, DAC and sweeps, and the
-// scans of a method followed by EndScanSpec. Values are plain simulated readings on loopback.
+// scans of a method followed by EndScanSpec. Values are plain simulated readings on loopback; the
+// calibration gas lines are in the scans while a calibration-gas valve (vacuum sub-command 03) is open.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -29,13 +30,17 @@ namespace Welnovel.Msd.Device
         private static readonly byte[] DiscoveryReset = { 0xA0, 0x25, 0xEB, 0x20, 0x6C, 0x7C, 0xEE, 0x3C };
 
         /// <summary>
-        /// Calibration gas and air peaks (mass, ADC counts) seen while the cathode is on.
+        /// Air and water peaks (mass, ADC counts) seen while the cathode is on.
         /// </summary>
-        private static readonly double[][] Peaks =
+        private static readonly double[][] AirPeaks = { new[] { 18.0, 300 }, new[] { 28.0, 800 }, new[] { 32.0, 40 } };
+
+        /// <summary>
+        /// Calibration gas peaks, seen while the cathode is on and a calibration-gas valve is open.
+        /// </summary>
+        private static readonly double[][] CalibrationGasPeaks =
         {
-            new[] { 18.0, 300 }, new[] { 28.0, 800 }, new[] { 32.0, 200 }, new[] { 69.0, 3000 }, new[] { 70.0, 33 }, new[] { 100.0, 300 },
-            new[] { 131.0, 1300 }, new[] { 219.0, 1500 }, new[] { 220.0, 66 }, new[] { 264.0, 300 }, new[] { 414.0, 100 }, new[] { 502.0, 250 },
-            new[] { 503.0, 25 },
+            new[] { 31.0, 2000 }, new[] { 69.0, 3000 }, new[] { 70.0, 33 }, new[] { 100.0, 300 }, new[] { 131.0, 1300 }, new[] { 219.0, 1500 },
+            new[] { 220.0, 66 }, new[] { 264.0, 300 }, new[] { 414.0, 100 }, new[] { 502.0, 250 }, new[] { 503.0, 25 },
         };
 
         private readonly object _sync = new object();
@@ -711,7 +716,8 @@ namespace Welnovel.Msd.Device
         /// <summary>
         /// The instrument's own mass scale is that of a default tune (1 amu at an RF offset that
         /// goes from 24 at 100 amu/s to 60 at 3000 amu/s, 1200 amu at 90 % of full range); peaks
-        /// grow with the multiplier voltage, as they are at 1107 V.
+        /// grow with the multiplier voltage, as they are at 1107 V. The calibration gas lines follow its
+        /// valves (either flow).
         /// </summary>
         private ushort[] Simulate(ScanSpec scan, bool cathode, double multiplierVolts)
         {
@@ -721,6 +727,7 @@ namespace Welnovel.Msd.Device
             var rate = Math.Abs(scan.EndRf - scan.StartRf) / rfPerMass / Math.Max(scan.NumSteps * 30e-6, 1e-6);
             var offset = 24 + (60 - 24) * (rate - 100) / (3000 - 100);
             var gain = Math.Exp((multiplierVolts - 1107) / 200);
+            var peaks = (_valves & (VacuumValves.CalGas1 | VacuumValves.CalGas2)) != 0 ? AirPeaks.Concat(CalibrationGasPeaks).ToArray() : AirPeaks;
             lock (_random)
                 for (var i = 0; i < values.Length; i++)
                 {
@@ -728,7 +735,7 @@ namespace Welnovel.Msd.Device
                     var mass = 1 + (rf - offset) / rfPerMass;
                     var value = (double)_random.Next(3);
                     if (cathode)
-                        value += gain * Peaks.Sum(peak => peak[1] * Math.Exp(-Math.Pow((mass - peak[0]) / 0.25, 2) / 2));
+                        value += gain * peaks.Sum(peak => peak[1] * Math.Exp(-Math.Pow((mass - peak[0]) / 0.25, 2) / 2));
                     values[i] = (ushort)Math.Min(4096, Math.Round(value));
                 }
             return values;
