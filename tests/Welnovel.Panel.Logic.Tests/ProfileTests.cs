@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Welnovel.Chromatogram.Model;
+using Welnovel.Panel.Analysing;
 using Welnovel.Panel.Analysing.Helpers;
 using Welnovel.Panel.Common;
 using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
@@ -99,6 +101,76 @@ namespace Welnovel.Panel.Logic.Tests
             Assert.False(taken);
             Assert.Equal(profile.ProfileId, _connected.Saved.ProfileId);
             Assert.Equal(_connected.Device.Port, _connected.Saved.Connection.Port);
+        }
+
+        [Fact]
+        public void RunStartedFromTheProfileRecordsTheDetectorChannel()
+        {
+            var profile = _connected.Profile;
+            var signal = profile.Instrument.Params["D", 1, "S"].Id.ToString();
+            Assert.Contains(profile.Channels, channel => channel.Id == signal);
+            // The channel chosen for the session, as a method file's channel list chooses it (249 MethodLoader).
+            profile.ActivateChannels(new[] { signal }, profile.Sessions.Items[0]);
+            var processor = (AnalysisProcessor)profile.AnalysisProcessorManager[profile.Sessions.Items[0]];
+            processor.Start(false);
+            try
+            {
+                Pm3.WaitFor(() => processor.GetChannels().Any(channel => channel.Id == signal && channel.Count > 0), "detector recorded");
+            }
+            finally
+            {
+                processor.Stop();
+            }
+        }
+
+        [Fact]
+        public void MethodCheckComparesTheMethodValuesWithTheInstrument()
+        {
+            var instrument = _connected.Profile.Instrument;
+            var method = instrument.GetModeXml(ModeType.Method);
+            Assert.True(string.IsNullOrEmpty(instrument.CheckMode(ModeType.Method, method, 1)));
+            Assert.Contains("Температура", instrument.CheckMode(ModeType.Method, Regex.Replace(method, "(<Param Id=\"Temp\" Value=\")[^\"]*", "${1}123"), 1));
+        }
+
+        [Fact]
+        public void MethodLoadedToRunReachesTheInstrument()
+        {
+            var sent = _connected.Device.Received.Count;
+            var instrument = _connected.Profile.Instrument;
+            // As 249 MethodLoader loads a method file's instrument part.
+            instrument.SetModeXml(ModeType.Run, Regex.Replace(instrument.GetModeXml(ModeType.Method), "(<Param Id=\"Temp\" Value=\")[^\"]*", "${1}47"));
+            Pm3.WaitFor(() => _connected.ReceivedSince(sent).Any(c => c.Device.Id == "T" && c.Param.Id == "Temp" && Equals(c.Data.Item, 47.0)), "method sent");
+        }
+
+        [Fact]
+        public void MaintenanceCountersAreKeptUnderTheSerialOfTheConnectedInstrument()
+        {
+            var maintenance = _connected.Profile.Maintenance;
+            Pm3.WaitFor(() => maintenance.MaintenanceDevice != null, "counters loaded");
+            Assert.Equal(_connected.Device.SerialNumber, maintenance.MaintenanceDevice.DeviceSerial);
+        }
+
+        [Fact]
+        public void PanelManagerSeesEachProfileByItsOwnMutexAndLetsItGo()
+        {
+            var check = typeof(Welnovel.Panel.Manager.Profile).GetMethod("IsPanelProfileActive", BindingFlags.NonPublic | BindingFlags.Instance);
+            // Checked from a thread of its own, as the manager service is a process of its own.
+            Func<string, bool> active = id =>
+            {
+                var result = false;
+                var checker = new Thread(() => { using (var p = new Welnovel.Panel.Manager.Profile { Id = "PM3", ProfileId = id }) result = (bool)check.Invoke(p, null); });
+                checker.Start();
+                checker.Join();
+                return result;
+            };
+            var other = Guid.NewGuid().ToString("B");
+            Assert.True(active(_connected.Profile.ProfileId));
+            Assert.False(active(other));
+            var taken = false;
+            var thread = new Thread(() => { using (var mutex = new Mutex(false, @"Global\" + other)) taken = mutex.WaitOne(0); });
+            thread.Start();
+            thread.Join();
+            Assert.True(taken);
         }
     }
 }
