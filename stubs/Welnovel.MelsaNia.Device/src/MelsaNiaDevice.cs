@@ -7,8 +7,8 @@
 // answered with the values taken (sent back as received); the oven's working temperature (72 01 20, heater
 // 1) sets the detector's baseline. The detector action (72 60 81) 33 switches measuring on and starts the
 // run (status Running), 34 ends it (PostRun for a second, then Ready). While measuring, the front FID
-// sends its sample (72 18 A0, thousandths; words in the driver's machine order) every 500 ms: the baseline, plus a peak two seconds into the
-// run. All packets are kept in Received.
+// sends its sample (72 18 A0, thousandths; words in the driver's machine order) every 500 ms: the
+// baseline, plus a peak two seconds into the run. All packets are kept in Received.
 using System;
 using System.Collections.Generic;
 using System.Linq;
