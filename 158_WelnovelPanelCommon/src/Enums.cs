@@ -20,10 +20,11 @@ namespace Welnovel.Panel.Common
         Events = 64,
         EventsDefinition = 128,
         Common = 256,
-        // A method loaded to run (249 MethodLoader) or sent over ModBus (246 ModBusEngine): the method.
+        // A method loaded to run (249 MethodLoader), sent over ModBus (246 ModBusEngine) or checked before an
+        // analysis by the scheduler (241 AnalysisTask): the method.
         Run = Mode,
         Ipc = Mode,
-        Analyasys = 2048,
+        Analyasys = Mode,
         All = 0xFFFF
     }
 
