@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -234,6 +235,10 @@ namespace Welnovel.Panel.Logic.Tests
                     instrument.Stop(1);
                     profile.ExternalConnections.Remove(connection);
                     manager.Clear();
+                    // The plugin keeps the last initialization it parsed (one LAS per Panel), which would claim the
+                    // next device probed in this process: a Panel started anew has a new plugin.
+                    var plugin = PeripheralPluginManager.Instance.Plugins.OfType<Welnovel.Periphery.LAS2.Plugin>().Single();
+                    typeof(Welnovel.Periphery.LAS2.Plugin).GetField("dataManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(plugin, new DataManager(null, true));
                 }
             }
         }
