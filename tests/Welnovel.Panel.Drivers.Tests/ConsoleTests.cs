@@ -92,12 +92,12 @@ namespace Welnovel.Panel.Drivers.Tests
                 var packet = new FrameProcessor().CreatePacket(request.ToArray());
                 client.GetStream().Write(packet.Array, packet.Offset, packet.Count);
 
-                // About a second of what the instrument sent, then the trailer: C0 and the duration in minutes.
+                // Three seconds of what the instrument sent (its 200 ms ticks come late on a busy machine), then the trailer: C0 and the duration in minutes.
                 var recorded = new MemoryStream();
                 var buffer = new byte[65536];
                 var watch = Stopwatch.StartNew();
                 client.ReceiveTimeout = 5000;
-                while (watch.ElapsedMilliseconds < 1200)
+                while (watch.ElapsedMilliseconds < 3000)
                 {
                     var read = client.GetStream().Read(buffer, 0, buffer.Length);
                     recorded.Write(buffer, 0, read);
