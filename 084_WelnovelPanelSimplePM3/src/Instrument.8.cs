@@ -292,7 +292,7 @@ using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChange
             {
                 FirmwareProgress = 0;
                 // Flashing is refused while either channel is acquiring.
-                if (Stage[0] == InstrumentStage.Acquisition || Stage[1] == InstrumentStage.Acquisition)
+                if (Stage[0] == InstrumentStage.Analysis || Stage[1] == InstrumentStage.Analysis)
                 {
                     service.MessageService.ShowMessage(Resources.Instrument_UploadImossible, Ph.P());
                     return false;

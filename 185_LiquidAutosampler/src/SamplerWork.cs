@@ -289,7 +289,7 @@ namespace LiquidAutosampler
                                             _master.TryStart(_sampler, 1);
                                             analysis.Status = AnalysisStatus.Analysis;
 
-                                            if (!WaitHelper.Wait(() => _master.GetStage(1) == InstrumentStage.Run ||
+                                            if (!WaitHelper.Wait(() => _master.GetStage(1) == InstrumentStage.Analysis ||
                                                 IsAnyError(_sampler.OperativeAutosampler.Status.DeviceError),
                                                 100, () => !_work))
                                             {
@@ -310,7 +310,7 @@ namespace LiquidAutosampler
                                     // Waits for the chromatograph to leave Run. Without
                                     // CheckSampling it may never have entered Run, so this wait
                                     // can pass at once.
-                                    if (!WaitHelper.Wait(() => !(_master.GetStage(1) == InstrumentStage.Run),
+                                    if (!WaitHelper.Wait(() => !(_master.GetStage(1) == InstrumentStage.Analysis),
                                         100, () => !_work))
                                     {
                                         return;

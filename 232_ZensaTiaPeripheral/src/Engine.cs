@@ -125,7 +125,7 @@ namespace ZensaTia.Peripheral
             _device.AsStart();
 
             // Success is an empty result, with default Result and no Message.
-            if (WaitForInstrumentStage(st => st == InstrumentStage.StartInjection))
+            if (WaitForInstrumentStage(st => st == InstrumentStage.Analysis))
                 return r;
 
             return WaitingInterruptedResult();

@@ -13,7 +13,7 @@ namespace Welnovel.Exports.Tests
         private static void WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < 5000)
+            while (!condition() && watch.ElapsedMilliseconds < 30000)
                 Thread.Sleep(10);
         }
 

@@ -88,7 +88,7 @@ namespace Welnovel.OtherPeriphery.Tests
             Assert.False(plugin.CheckSupport(Frame(new InstrumentInformationRequestPacket())));
             Assert.True(plugin.CheckSupport(Frame(new AsGetConfigurationInformation { FrontAutosampler = (byte)AutosamplerType.FL1092T_A })));
 
-            var line = new ZensaTiaLine { Stage = (int)InstrumentStage.StartInjection };
+            var line = new ZensaTiaLine { Stage = (int)InstrumentStage.Analysis };
             var device = (ZensaTiaDevice)plugin.GetPeripheralDevice(line, "zt1");
             var mode = new SamplerMode();
             mode["SampleWash"].SetValue(3);

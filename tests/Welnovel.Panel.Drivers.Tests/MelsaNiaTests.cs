@@ -60,7 +60,7 @@ namespace Welnovel.Panel.Drivers.Tests
                     var signal = instrument.Params["FID", 1, "S"];
                     Assert.True(signal.Info.Category.HasFlag(ParamCategory.IsChannel));
                     instrument.Start(1);
-                    WaitFor(() => instrument.Stage[0] == InstrumentStage.Run, "running");
+                    WaitFor(() => instrument.Stage[0] == InstrumentStage.Analysis, "running");
                     WaitFor(() => (double)signal.Measured > 50, "peak");
                     WaitFor(() => (double)signal.Measured == 2.5, "baseline after the peak");
                     instrument.Stop(1);

@@ -270,7 +270,7 @@ namespace Welnovel.Panel.MelsaNia.Model
         /// <summary>
         /// Runs once a second from the timer thread. Priority order: a just-started method forces
         /// Preparation; with a mass detector, its stage wins when the GC is not connected, and any
-        /// stage other than Ready or Run maps to Stop or Preparation; otherwise the GC status
+        /// stage other than Ready or Analysis maps to Stop or Preparation; otherwise the GC status
         /// packet decides.
         /// </summary>
         private void UpdateStage()
@@ -290,7 +290,7 @@ namespace Welnovel.Panel.MelsaNia.Model
                 }
 
                 if (_instrument.MsdProcessor.InstrumentStage != InstrumentStage.Ready &&
-                    _instrument.MsdProcessor.InstrumentStage != InstrumentStage.Run)
+                    _instrument.MsdProcessor.InstrumentStage != InstrumentStage.Analysis)
                 {
                     switch (_instrument.MsdProcessor.InstrumentStage)
                     {
@@ -330,7 +330,7 @@ namespace Welnovel.Panel.MelsaNia.Model
                         ? InstrumentStage.Ready : InstrumentStage.Preparation;
                     break;
                 case InstrumentStatus.Running:
-                    Stage = InstrumentStage.Run;
+                    Stage = InstrumentStage.Analysis;
                     break;
                 case InstrumentStatus.PostRun:
                     Stage = InstrumentStage.PostRun;

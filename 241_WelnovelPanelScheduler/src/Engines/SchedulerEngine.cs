@@ -92,7 +92,7 @@ namespace Welnovel.Panel.Scheduler.Engines
                                                             // analysing, so a running analysis is not
                                                             // interrupted by loading another method.
                                                             if (((IMultipleStartInstrument) manager.Instrument).Stage.All(
-                                                                    s => s != InstrumentStage.Analysing))
+                                                                    s => s != InstrumentStage.Analysis))
                                                                 RunMethodBeforeStart();
                                                             // Stop can be called while the method is loading;
                                                             // this bails out before any check or dialog is
@@ -252,7 +252,7 @@ namespace Welnovel.Panel.Scheduler.Engines
                                                             // must choose between waiting for it to finish and
                                                             // stopping it.
                                                             if (!_scheduler.IsPaused && ((IMultipleStartInstrument)manager.Instrument).Stage.Any(
-                                                                    s => s == InstrumentStage.Analysing))
+                                                                    s => s == InstrumentStage.Analysis))
                                                             {
                                                                 double time = 0;
                                                                 for (var i = 0; i < ((IMultipleStartInstrument)manager.Instrument).Stage.Length; i++)
@@ -260,7 +260,7 @@ namespace Welnovel.Panel.Scheduler.Engines
                                                                     // Only channels currently analysing count toward the
                                                                     // wait, and the largest remainder wins, so the plan
                                                                     // waits for the slowest channel.
-                                                                    if (((IMultipleStartInstrument)manager.Instrument).Stage[i] == InstrumentStage.Analysing)
+                                                                    if (((IMultipleStartInstrument)manager.Instrument).Stage[i] == InstrumentStage.Analysis)
                                                                     {
                                                                         // Remaining minutes on a channel are its planned
                                                                         // analysis time minus the elapsed time. Channels are
@@ -277,7 +277,7 @@ namespace Welnovel.Panel.Scheduler.Engines
                                                                         MessageHelper.PopupMessage(Resources.SchedulerEngine_PlanAfterAnalysisFinished, Ph.P());
                                                                         // Choosing to wait starts the plan at once and
                                                                         // leaves the waiting to SchedulerWork, which polls
-                                                                        // until every channel has left the Analysing stage.
+                                                                        // until every channel has left the Analysis stage.
                                                                         PanelThreadHelper.QueueUserWorkItem(() => StartInternal(resetEvents));
                                                                     }, () =>
                                                                         {
@@ -289,7 +289,7 @@ namespace Welnovel.Panel.Scheduler.Engines
                                                                                     //останавливаем текущие анализы и запускаем план
                                                                                     for (var channel = 0; channel < manager.Instrument.StartChannelsCount; channel++)
                                                                                     {
-                                                                                        if (((IMultipleStartInstrument)manager.Instrument).Stage[channel] == InstrumentStage.Analysing)
+                                                                                        if (((IMultipleStartInstrument)manager.Instrument).Stage[channel] == InstrumentStage.Analysis)
                                                                                             ((IMultipleStartInstrument)manager.Instrument).Stop(channel + 1);
                                                                                     }
                                                                                     StartInternal(resetEvents);
@@ -422,11 +422,11 @@ namespace Welnovel.Panel.Scheduler.Engines
                 // A plan started with "wait for the current analysis" reaches here while channels
                 // are busy. It polls every second until all channels are idle, and leaves early if
                 // Stop is requested.
-                if (((IMultipleStartInstrument)manager.Instrument).Stage.Any(s => s == InstrumentStage.Analysing))
+                if (((IMultipleStartInstrument)manager.Instrument).Stage.Any(s => s == InstrumentStage.Analysis))
                 {
                     //ждем пока все каналы не станут простаивать
                     if (!Welnovel.Panel.Common.Helpers.WaitHelper.Wait(
-                        () => ((IMultipleStartInstrument)manager.Instrument).Stage.All(s => s != InstrumentStage.Analysing), 1000,
+                        () => ((IMultipleStartInstrument)manager.Instrument).Stage.All(s => s != InstrumentStage.Analysis), 1000,
                         () => _stopPending))
                         return;
                 }
@@ -488,7 +488,7 @@ namespace Welnovel.Panel.Scheduler.Engines
                 // analysing keeps its data.
                 for (int i = 0; i < ((IMultipleStartInstrument)manager.Instrument).Stage.Length; i++)
                 {
-                    if (((IMultipleStartInstrument)manager.Instrument).Stage[i] != InstrumentStage.Analysing)
+                    if (((IMultipleStartInstrument)manager.Instrument).Stage[i] != InstrumentStage.Analysis)
                     {
                         SampleInfoCache.SetSampleInfo(i, null);     
                     }

@@ -39,7 +39,7 @@ namespace Welnovel.Panel.UI.Controls
                     break;
                 case InstrumentStage.NotReady:
                 case InstrumentStage.Ready:
-                case InstrumentStage.Run:
+                case InstrumentStage.Analysis:
                     color = Color.FromArgb(255, 103, 226, 140);
                     break;
                 case InstrumentStage.Pending:

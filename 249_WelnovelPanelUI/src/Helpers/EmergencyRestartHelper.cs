@@ -87,8 +87,8 @@ namespace Welnovel.Panel.UI.Helpers
             {
                 return;
             }
-            // Polls until no stage is Analysing, giving up if the instrument disconnects.
-            WaitHelper.Wait(() => instrument.Stage.All(s => s != InstrumentStage.Analysing), 1000,
+            // Polls until no stage is Analysis, giving up if the instrument disconnects.
+            WaitHelper.Wait(() => instrument.Stage.All(s => s != InstrumentStage.Analysis), 1000,
                 () => !instrument.IsConnected);
         }
 

@@ -133,7 +133,7 @@ namespace Welnovel.Panel.UI.Pages {
                 TaskManager.Stop();
 
                 // Проверка на условие остановки анализа.
-                if (TaskManager.Instrument.Stage.Any(s => s == InstrumentStage.AnalysisInProgress)
+                if (TaskManager.Instrument.Stage.Any(s => s == InstrumentStage.Analysis)
                     && TaskManager.Instrument is IPeripherySupport
                     && ((IPeripherySupport)TaskManager.Instrument).CanStopSequenceWithoutStopAnalysis) {
                     // Спрашиваем и останавливаем иструмент.
@@ -148,7 +148,7 @@ namespace Welnovel.Panel.UI.Pages {
                             // Every start channel in analysis is stopped (channels are numbered from 1).
                             var instrument = (IMultipleStartInstrument)taskManager.Instrument;
                             for (var channel = 1; channel <= instrument.StartChannelsCount; channel++)
-                                if (taskManager.Instrument.Stage[channel - 1] == InstrumentStage.AnalysisInProgress)
+                                if (taskManager.Instrument.Stage[channel - 1] == InstrumentStage.Analysis)
                                     instrument.Stop(channel);
                         });
                     });

@@ -123,7 +123,7 @@ namespace Welnovel.Panel.UI.Pages {
             var instrument = GetInstrument() as ILcSupport;
             e.CanExecute = instrument != null
                 && instrument.IsLc  // Только LC.
-                && ((IInstrument2)instrument).Stage.All(s => s != InstrumentStage.AnalysisInProgress);
+                && ((IInstrument2)instrument).Stage.All(s => s != InstrumentStage.Analysis);
         }
 
         private void CommandPumpStopExecuted(object sender, ExecutedRoutedEventArgs e) {

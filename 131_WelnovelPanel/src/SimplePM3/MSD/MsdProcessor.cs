@@ -576,7 +576,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
                             return InstrumentStage.Warm;
 
                         case Stage.Running:
-                            return InstrumentStage.Run;
+                            return InstrumentStage.Analysis;
 
                         case Stage.Error:
                             return InstrumentStage.Error;

@@ -799,7 +799,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 			}
 
 			// Stage is indexed from zero while start channels count from 1, hence the -1.
-			if (!WaitHelper.Wait(() => ((IMultipleStartInstrument)scheduler.Instrument).Stage[PeripheralSettings.StartChannel - 1] != InstrumentStage.Run, 1000, () => Engine.StopPending))
+			if (!WaitHelper.Wait(() => ((IMultipleStartInstrument)scheduler.Instrument).Stage[PeripheralSettings.StartChannel - 1] != InstrumentStage.Analysis, 1000, () => Engine.StopPending))
 			{
 				return false;
 			}
@@ -1168,7 +1168,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 			// A lost instrument connection also ends the wait, so a disconnect does not stall the
 			// task.
 			return WaitHelper.Wait(
-				() => ((IMultipleStartInstrument)scheduler.Instrument).Stage[PeripheralSettings.StartChannel - 1] == InstrumentStage.Run ||
+				() => ((IMultipleStartInstrument)scheduler.Instrument).Stage[PeripheralSettings.StartChannel - 1] == InstrumentStage.Analysis ||
 							  !IsInstrumentConnected(),
 				1000,
 				() => Engine.StopPending);
@@ -1183,7 +1183,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 
 			var scheduler = SchedulerElementHelper.GetParent<SchedulerManager>(this);
 			if (!WaitHelper.Wait(
-				() => ((IMultipleStartInstrument)scheduler.Instrument).Stage[PeripheralSettings.StartChannel - 1] != InstrumentStage.Run ||
+				() => ((IMultipleStartInstrument)scheduler.Instrument).Stage[PeripheralSettings.StartChannel - 1] != InstrumentStage.Analysis ||
 							  !IsInstrumentConnected(), 1000,
 				() => Engine.StopPending))
 			{
@@ -1590,8 +1590,8 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 
 		private void InstrumentStageChanged(IInstrument sender, StageChangedEventArgs e)
 		{
-			// Only a Run transition on this task's start channel counts as the analysis starting.
-			if (e.StartChannel == StartChannel && e.NewStage == InstrumentStage.Run)
+			// Only a transition to Analysis on this task's start channel counts as the analysis starting.
+			if (e.StartChannel == StartChannel && e.NewStage == InstrumentStage.Analysis)
 			{
 				_analysisStarted = true;
 			}
