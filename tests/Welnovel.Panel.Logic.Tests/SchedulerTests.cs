@@ -7,10 +7,12 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.MelsaNia;
 using Welnovel.Panel.MelsaNia.Model;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Model;
+using Welnovel.Panel.Scheduler.Tasks.Analysis;
 using Welnovel.Panel.Scheduler.Tasks.Blowing;
 using Welnovel.Periphery.TDS2;
 using Welnovel.Tds2.Device;
@@ -76,6 +78,37 @@ namespace Welnovel.Panel.Logic.Tests
             }
             finally
             {
+                scheduler.Events[0].Tasks.Remove(task);
+            }
+        }
+
+        [Fact]
+        public void SchedulerAnalysisTaskStartsTheRunOnThePm3AndEndsWithIt()
+        {
+            var instrument = (IMultipleStartInstrument)_connected.Profile.Instrument;
+            var scheduler = _connected.Profile.SchedulerManager.Scheduler;
+            // As the scheduler page adds an analysis: its sampler is the first passive plugin (Autostart), which starts the run.
+            var task = (AnalysisTask)new AnalysisTask().CreateInstance();
+            task.WaitCalculationFinishTime = 0;
+            task.SampleInfos[0].Project = _connected.Project;
+            task.SampleInfos[0].Method = _connected.SaveMethod("Analysis", 50);
+            task.SampleInfos[0].Purpose = Welnovel.Panel.Analysing.AnalysisChromatogramPurpose.Synthetic;
+            scheduler.Events[0].Tasks.Add(task);
+            try
+            {
+                scheduler.Engine.Start();
+
+                Pm3.WaitFor(() => instrument.Stage[0] == InstrumentStage.Analysis, "run started", 30000);
+                // Its point before Finish waits for the run's end.
+                Pm3.WaitFor(() => task.CurrentSyncPoint == task.SyncPoints[task.SyncPoints.Count - 2], "task waits for the run's end");
+                Thread.Sleep(2000);
+                Assert.Equal(SchedulerTaskStatus.Processing, task.Status);
+                instrument.Stop(1);
+                Pm3.WaitFor(() => task.Status == SchedulerTaskStatus.Finished && !scheduler.IsBusy, "task ended with the run", 30000);
+            }
+            finally
+            {
+                instrument.Stop(1);
                 scheduler.Events[0].Tasks.Remove(task);
             }
         }

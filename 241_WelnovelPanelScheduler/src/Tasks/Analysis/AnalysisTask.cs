@@ -46,7 +46,6 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 		/// </summary>
 		public AnalysisTask()
 		{
-			_internalSyncPoints = new ObservableCollection<SchedulerSyncPoint>();
 			_vialsItems = new List<Vial>();
 			_vials = "1";
 			ColumnPropertyName = "Column";
@@ -1611,7 +1610,8 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 
 		#region Поля / Fields
 
-		private readonly ObservableCollection<SchedulerSyncPoint> _internalSyncPoints;
+		// Made before the base constructor, which subscribes to it to mirror the points into SyncPoints.
+		private readonly ObservableCollection<SchedulerSyncPoint> _internalSyncPoints = new ObservableCollection<SchedulerSyncPoint>();
 		private Action _analysisFinishedAction;
 		private IList<Vial> _vialsItems;
 		private Timer _settingsChangedTimer;
