@@ -92,6 +92,7 @@ namespace Welnovel.Panel.Logic.Tests
             task.WaitCalculationFinishTime = 0;
             task.SampleInfos[0].Project = _connected.Project;
             task.SampleInfos[0].Method = _connected.SaveMethod("Analysis", 50);
+            // No recording is prepared for a synthetic sample (preparing one reads the account manager, a WPF type).
             task.SampleInfos[0].Purpose = Welnovel.Panel.Analysing.AnalysisChromatogramPurpose.Synthetic;
             scheduler.Events[0].Tasks.Add(task);
             try
