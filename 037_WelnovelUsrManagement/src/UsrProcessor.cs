@@ -21,6 +21,11 @@ namespace Welnovel.UsrManagement
     public static class UsrProcessor
     {
         private const int MulticastPort = 1500;
+        /// <summary>
+        /// Where the search goes: the broadcast address, or the "UsrSearchAddress" application setting (or this
+        /// field), e.g. 127.0.0.1 for a stand-in.
+        /// </summary>
+        public static string SearchAddress = System.Configuration.ConfigurationManager.AppSettings["UsrSearchAddress"] ?? IPAddress.Broadcast.ToString();
         private static readonly PacketSerializer<byte> PacketSerializer;
         static UsrProcessor()
         {
@@ -39,7 +44,7 @@ namespace Welnovel.UsrManagement
         public static void Search(Action<Usr> finded)
         {
             _finded = finded;
-            var multicastEndPoint = new IPEndPoint(IPAddress.Broadcast, MulticastPort);
+            var multicastEndPoint = new IPEndPoint(IPAddress.Parse(SearchAddress), MulticastPort);
             var udpClient = new UdpClient(new IPEndPoint(IPAddress.Any, 0)) { EnableBroadcast = true };
             // Receiving starts before the send so a fast reply is not missed.
             udpClient.BeginReceive(DataReceived, new SearchBundle { Client = udpClient, FindedAction = finded, MulticastEndPoint = multicastEndPoint });

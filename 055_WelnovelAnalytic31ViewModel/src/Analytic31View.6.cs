@@ -115,6 +115,8 @@ namespace Welnovel.Analytic31.ViewModel
             var spectr = Manual?.GetFinalSpectr();
             if (spectr != null)
                result.ObjectTables[ProcessesUtils.Analytic31MSDSpectr] = spectr;
+            else
+               result.ObjectTables.Remove(ProcessesUtils.Analytic31MSDSpectr);
             return result;
          }
       }

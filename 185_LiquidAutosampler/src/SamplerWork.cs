@@ -307,8 +307,8 @@ namespace LiquidAutosampler
                                         continue;
                                     }
 
-                                    // Waits for the chromatograph to leave Run. Without
-                                    // CheckSampling it may never have entered Run, so this wait
+                                    // Waits for the chromatograph to leave Analysis. Without
+                                    // CheckSampling it may never have entered Analysis, so this wait
                                     // can pass at once.
                                     if (!WaitHelper.Wait(() => !(_master.GetStage(1) == InstrumentStage.Analysis),
                                         100, () => !_work))

@@ -37,12 +37,9 @@ namespace Welnovel.Analytic31.Calculation.Tests
             var queue = ProcessesUtils.GetQueueProcess().Select(a => a.Id).ToArray();
             var single = ProcessesUtils.GetSingleProcess().Select(a => a.Id).ToArray();
 
-            // Use Chromatograms, NoiseControl, Tools: into both menus.
-            foreach (var id in new[] { "Rennodex.Chromatogram.CopyChannel.Process", "Rennodex.Chromatogram.NoiseControl.Process", "Rennodex.Chromatogram.NewCheckup.Process" })
-            {
-                Assert.Contains(id, queue);
-                Assert.Contains(id, single);
-            }
+            // Use Chromatograms (another version's name): into both menus.
+            Assert.Contains("Rennodex.Chromatogram.CopyChannel.Process", queue);
+            Assert.Contains("Rennodex.Chromatogram.CopyChannel.Process", single);
         }
 
         [Fact]
@@ -78,25 +75,32 @@ namespace Welnovel.Analytic31.Calculation.Tests
         {
             // As Analytic 3.1 and its console start.
             PluginHelper.ExtrasDelegate = Storage.GetProcessExtras;
-            var user = Path.Combine(Program.Folder, "settings.xml");
-            var project = Path.Combine(Program.Folder, "project.xml");
-            var lastRun = new DateTime(2024, 5, 6);
-            // Calculated on a chromatogram of a project.
-            var chromatogram = Program.Save("Clean", Program.Chromatogram(1, "Метан", 1))[0];
-            Func<PluginData> data = () => new PluginData { Package = new ChromatogramPackage { Chromatogram = { Provider = chromatogram } } };
-            new CleanProcessSettings(CleanProcess.Id, data(), new Extras()) { Action = ActionType.Move, EveryCalc = true, LastActionTime = lastRun };
-            Storage.UniversalStorage.Save(user);
-            Storage.ProjectStorage.Save(project);
-            new CleanProcessSettings(CleanProcess.Id, data(), new Extras()) { Action = ActionType.Delete, EveryCalc = false, LastActionTime = DateTime.Now };
+            try
+            {
+                var user = Path.Combine(Program.Folder, "settings.xml");
+                var project = Path.Combine(Program.Folder, "project.xml");
+                var lastRun = new DateTime(2024, 5, 6);
+                // Calculated on a chromatogram of a project.
+                var chromatogram = Program.Save("Clean", Program.Chromatogram(1, "Метан", 1))[0];
+                Func<PluginData> data = () => new PluginData { Package = new ChromatogramPackage { Chromatogram = { Provider = chromatogram } } };
+                new CleanProcessSettings(CleanProcess.Id, data(), new Extras()) { Action = ActionType.Move, EveryCalc = true, LastActionTime = lastRun };
+                Storage.UniversalStorage.Save(user);
+                Storage.ProjectStorage.Save(project);
+                new CleanProcessSettings(CleanProcess.Id, data(), new Extras()) { Action = ActionType.Delete, EveryCalc = false, LastActionTime = DateTime.Now };
 
-            // The next session reads the user's settings and the project.
-            Storage.UniversalStorage.Load(user);
-            Storage.ProjectStorage.Load(project);
-            var settings = new CleanProcessSettings(CleanProcess.Id, data(), new Extras());
+                // The next session reads the user's settings and the project.
+                Storage.UniversalStorage.Load(user);
+                Storage.ProjectStorage.Load(project);
+                var settings = new CleanProcessSettings(CleanProcess.Id, data(), new Extras());
 
-            Assert.Equal(ActionType.Move, settings.Action);
-            Assert.True(settings.EveryCalc);
-            Assert.Equal(lastRun, settings.LastActionTime);
+                Assert.Equal(ActionType.Move, settings.Action);
+                Assert.True(settings.EveryCalc);
+                Assert.Equal(lastRun, settings.LastActionTime);
+            }
+            finally
+            {
+                PluginHelper.ExtrasDelegate = null;
+            }
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using Welnovel.Panel.Common;
-using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Scheduler.Communication;
 using Welnovel.Periphery.AS2.Device;
 using Welnovel.Periphery.AS2M;

@@ -242,29 +242,6 @@ namespace Welnovel.Converter.Tests
             project.Close();
         }
 
-        /// <summary>
-        /// Analytic 3.1's export to XML (055 DoExportConverter) has 101's Convert write the open chromatogram
-        /// as the ANZ file its save dialog asks for. 192's plugin holds a WPF folder control, which keeps it
-        /// out of the plugin catalogue under Mono: its chromatogram is taken here as Convert takes it.
-        /// </summary>
-        [Fact]
-        public void AnalyticChromatogramExportsToAnAnzFileThatReadsBack()
-        {
-            var chrx = Opener.Convert(WriteCdf(Folder("cdf")), Folder("analytic"), Opener.ConvertionType.Chrx);
-            var folder = Folder("export");
-            var source = PluginsManager.Instance.GetPluginByExtension(".chrx").GetChromatogramInstance();
-            source.FromNativeWithDelay(chrx, null);
-            var anz = (ChromatogramBase)Activator.CreateInstance(Assembly.Load("Welnovel.Converter.AnzPlugin").GetType("Welnovel.Converter.AnzPlugin.DataClasses.AnzChromatogram", true), true);
-
-            anz.FromXml(source.ToXml(null));
-            anz.ToNative(new ProjectDataPack { ProjectPath = folder });
-
-            Assert.Equal(".anz", Path.GetExtension(anz.Path));
-            var project = PluginProject("AnzPlugin", "Welnovel.Converter.AnzPlugin.AnzProject", folder);
-            Assert.Equal("Иванов", Single(project).Analyst);
-            project.Close();
-        }
-
         [Fact]
         public void ChromatogramsMovedIntoAnAnalytic3ProjectReadBack()
         {

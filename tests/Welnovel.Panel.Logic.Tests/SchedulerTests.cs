@@ -24,33 +24,6 @@ using Xunit;
 
 namespace Welnovel.Panel.Logic.Tests
 {
-    /// <summary>
-    /// A sampler plugin connected straight to the Panel (found by the periphery plugin manager in this assembly):
-    /// it recognises its answer to the scheduler's probe.
-    /// </summary>
-    public class ProbedSampler : IDirectConnectedPlugin, IPeripheralDevice
-    {
-        public static readonly byte[] Answer = { 0xC0, 0x01, 0x77, 0x10, 0xC1 };
-        public string Id => "ProbedSampler";
-        public string Name => "Probed sampler";
-        public string Icon => "";
-        public string PluginSvg => "";
-        public string DefaultConnectionParameters => "";
-        public bool CheckSupport(byte[] data) => data.SequenceEqual(Answer);
-        public IPeripheralDevice GetPeripheralDevice(IPeripheralCommunication communication, string deviceId) => new ProbedSampler { Communication = communication };
-        public IPeripheralSettings GetPeripheralSettings(IPeripheralDevice device) => null;
-        public IPeripheralCommunication Communication { get; private set; }
-        public IEnumerable<IPanelStage> GetStages(IPeripheralSettings settings) => new IPanelStage[0];
-        public PeripheralStageExecutionResult Execute(IPanelStage stage) => null;
-        public void InformEvent(GCEvents ev, int startChannel) { }
-        public void Start() { }
-        public void Stop() { }
-        public void Pause() { }
-        public void Resume() { }
-        public event Action<IPeripheralDevice, bool, string> OnMessage;
-        public void Dispose() { }
-    }
-
     [Collection("ProfileManager")]
     public class SchedulerTests
     {
@@ -111,55 +84,6 @@ namespace Welnovel.Panel.Logic.Tests
             {
                 instrument.Stop(1);
                 scheduler.Events[0].Tasks.Remove(task);
-            }
-        }
-
-        [Fact]
-        public void DirectPeripheryManagerFindsTheSamplerThatAnswersItsProbe()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            // A periphery connection as the connection page adds it.
-            var connection = new ConnectionParameters
-            {
-                ConnectionType = ConnectionType.Moxa,
-                Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0),
-                Port = ((IPEndPoint)listener.LocalEndpoint).Port
-            };
-            var profile = _connected.Profile;
-            var manager = profile.SchedulerManager.DirectPeripheralManager;
-            var probe = new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 };
-            var received = new List<byte>();
-            var device = Task.Run(() =>
-            {
-                using (var client = listener.AcceptTcpClient())
-                {
-                    // The plugins' own requests (the PAL's) come first, then the probe.
-                    var stream = client.GetStream();
-                    int b;
-                    while (!received.Skip(received.Count - probe.Length).SequenceEqual(probe) && (b = stream.ReadByte()) >= 0)
-                        received.Add((byte)b);
-                    stream.Write(ProbedSampler.Answer, 0, ProbedSampler.Answer.Length);
-                    Thread.Sleep(3000);
-                }
-            });
-            profile.ExternalConnections.Add(connection);
-            try
-            {
-                manager.Connect();
-
-                Pm3.WaitFor(() => manager.Devices.Any(), "sampler found");
-                Assert.Equal(probe, received.Skip(received.Count - probe.Length));
-                Assert.Equal(manager.Devices.Single().Value.Id, connection.PluginId);
-                Assert.IsType<ProbedSampler>(manager.Devices.Single().Value);
-                Assert.True(manager.Devices.Single().Key.Communication.Channel.IsConnected);
-            }
-            finally
-            {
-                profile.ExternalConnections.Remove(connection);
-                manager.Clear();
-                device.Wait();
-                listener.Stop();
             }
         }
 

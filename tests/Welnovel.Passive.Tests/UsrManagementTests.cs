@@ -13,6 +13,7 @@ namespace Welnovel.Passive.Tests
         {
             using (new UsrModuleDevice())
             {
+                UsrProcessor.SearchAddress = "127.0.0.1";
                 UsrManager.Instance.Refresh();
                 for (int i = 0; i < 50 && UsrManager.Instance.Count == 0; i++) Thread.Sleep(100);
 

@@ -8,11 +8,11 @@
 // values written are kept and reported back as the assigned (set) value. Every activation code (C1 Code) is refused.
 // Optionally it answers discovery ("Hello, Mozg!") on a UDP port, and relays the periphery bytes the
 // driver tunnels through parameter AS1 C (hex text) to and from a TCP client on an AUX port, where a
-// periphery stand-in connects. On the AUX port each message of the periphery line goes with its length
-// (two bytes, low first), so each one is relayed whole, as one AS1 C. With a line port, it is also the
-// instrument's line for the passive devices: the Panel's passive-device channel connects there, and while it
-// is connected the messages pass unchanged between it and the AUX client (stubs/Welnovel.Passive.Device)
-// instead of through AS1 C.
+// periphery stand-in connects. Each message the AUX client sends goes with its length (two bytes, low first),
+// so each one is relayed whole, as one AS1 C; what the driver tunnels reaches the client raw. With a line port,
+// it is also the instrument's line for the passive devices: the Panel's passive-device channel connects there,
+// and while it is connected the line's bytes reach the AUX client (stubs/Welnovel.Passive.Device) raw and the
+// client's messages reach the line without their length prefix, instead of going through AS1 C.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,14 +2,13 @@
 // TCP sessions of DLE STX ... DLE ETX frames (the MelsaNia ProtocolEncoder; header M P C and the byte-sum CRC in
 // the fourth byte, frames with a wrong CRC are dropped) and answers the autosampler packets (M = 72, P = 0B):
 // the configuration request (C = 82) with its front, back and tray types (its switches), as the plugin's
-// CheckSupport reads them; it keeps the setups it is sent (basic, method, solvent/waste, calibration) and the
-// sequence setup (27: samplers, first and last vial, injections per vial, volume); the actions (81) reset (01),
+// CheckSupport reads them; it takes the other setups (basic, method, solvent/waste, calibration) and keeps the
+// sequence setup (27: samplers, first and last vial, injections per vial); the actions (81) reset (01),
 // stop (02) and start (03) a sampler or the sequence. A start plays the sequence set up: for each vial the
 // sampler washes, draws, waits for injection, injects and reports analysing, counting the injections done and
 // left; a start without a sequence setup raises DataSetupError, a vial outside the tray NoSampleBottle. Once the
 // Panel has spoken to it, it reports each installed sampler's status (80) and the sequence status (83) every 500 ms.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -26,8 +25,7 @@ namespace Welnovel.ZensaTia.Device
         {
             public AsRunningStatus Status = AsRunningStatus.Ready;
             public AsAlarmStatus Alarm;
-            public byte Current, Finished, Residue, First, Last, Count, Method;
-            public double Volume;
+            public byte Current, Finished, Residue, First, Last, Count;
             public bool HasSequence;
             public int Run;
         }
@@ -55,12 +53,6 @@ namespace Welnovel.ZensaTia.Device
         public SequenceRunningStatus SequenceStatus { get; private set; }
         public byte CurrentSequence { get; private set; }
         public byte TotalSequence { get; private set; }
-
-        /// <summary>The last body of each setup packet received, by C and sampler.</summary>
-        public readonly Dictionary<string, byte[]> Setups = new Dictionary<string, byte[]>();
-
-        /// <summary>Packets received with a good CRC (M P C CRC and body).</summary>
-        public List<byte[]> Received { get; } = new List<byte[]>();
 
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
@@ -104,7 +96,6 @@ namespace Welnovel.ZensaTia.Device
             var bytes = packet.Array.Skip(packet.Offset).Take(packet.Count).ToArray();
             if (bytes.Length < 4 || !Crc.CheckCrc(new ArraySegment<byte>(bytes)) || bytes[0] != 0x72)
                 return;
-            lock (Received) Received.Add(bytes);
             if (bytes[1] != 0x0B)
                 return;
             _reporting = true;
@@ -128,12 +119,7 @@ namespace Welnovel.ZensaTia.Device
                         sampler.First = body[3];
                         sampler.Last = body[4];
                         sampler.Count = body[5];
-                        sampler.Method = body[6];
-                        sampler.Volume = (body[8] << 8 | body[9]) / 100.0;
                         sampler.HasSequence = true;
-                        break;
-                    default:
-                        Setups[bytes[2].ToString("X2") + " " + body[0]] = body;
                         break;
                 }
             }

@@ -775,7 +775,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 
 		/// <summary>
 		/// This waits first for the expected purge to start, if the instrument reports one, then
-		/// for any purge to end, then for the channel to leave Run. Each step returns false on a
+		/// for any purge to end, then for the channel to leave Analysis. Each step returns false on a
 		/// stop request.
 		/// </summary>
 		private bool WaitForConditions()
@@ -1080,7 +1080,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 				}
 			}
 			while ((((IMultipleStartInstrument)schedulerManager.Instrument).Stage[startChannel] != InstrumentStage.Ready) && !Engine.StopPending);
-			// The stage handler is attached only after readiness, so a Run seen from then on sets
+			// The stage handler is attached only after readiness, so an Analysis seen from then on sets
 			// _analysisStarted. Removing it first avoids a double subscription.
 			if (schedulerManager != null)
 			{
@@ -1159,7 +1159,7 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 				return false;
 			}
 
-			// If the Run stage was already seen during the ready wait, polling is skipped so a
+			// If the Analysis stage was already seen during the ready wait, polling is skipped so a
 			// short run is not missed.
 			if (_analysisStarted) return true;
 
