@@ -79,6 +79,45 @@ namespace Welnovel.OtherPeriphery.Tests
         }
 
         /// <summary>
+        /// A PAL that lacks the liquid injection script: the Panel's check chain (PalCommunication, as PalDevice
+        /// builds it) uploads the script, makes the method from it and sets its parameters; a two-vial batch then
+        /// runs with it to the PAL's return home.
+        /// </summary>
+        [Fact]
+        public void PalLackingTheLiquidScriptReceivesItAndRunsATwoVialBatch()
+        {
+            using (var system = new PalRtcSystem(IPAddress.Loopback, 0) { JobSeconds = 0.2 })
+            {
+                var line = new Las2Line(system.Port);
+                var method = new PalLiquidInjectionMode { MethodName = "Liquid" };
+                var modules = new List<PalModule>();
+                var log = new List<string>();
+                var validated = new System.Threading.ManualResetEvent(false);
+                var type = typeof(PalMethod).Assembly.GetType("Welnovel.Periphery.Pal.PalCommunication");
+                var pal = Activator.CreateInstance(type, line, new IPEndPoint(IPAddress.Loopback, system.Port), (Func<IPalMethod>)(() => method),
+                    (Action<IEnumerable<PalModule>>)modules.AddRange, (Converter<string, string>)(n => ""), (Action<string>)(m => { lock (log) log.Add(m); }),
+                    (Action)(() => validated.Set()), (Action)(() => { }), (Func<bool>)(() => false));
+                line.Open();
+                try
+                {
+                    type.GetMethod("ConnectSend").Invoke(pal, null);
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => type.GetField("PalTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pal) != null, 5000));
+                    type.GetMethod("StartPalCheckCommandsChain").Invoke(pal, null);
+                    Assert.True(validated.WaitOne(5000));
+                    Assert.Contains("Welnovel_Liquid_Script", system.Scripts);
+
+                    var jobs = new PalPspCommands().CreateJobsList(new List<int> { 1, 2 }, modules.First(), method.MethodName);
+                    type.GetMethod("RunBatch", new[] { typeof(IEnumerable<IPalJob>) }).Invoke(pal, new object[] { jobs });
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => { lock (log) return log.Contains("Moving to Home position."); }, 5000));
+                    lock (system.Received)
+                        Assert.Equal(new[] { "HasScript", "AddScript", "HasMethod", "CreateMethodFromScript", "ValidateMethod", "SetMethodParameters", "StartBatchRun" },
+                            system.Received.Where(r => r != "Open" && r != "QueryModules" && r != "IsSystemReady" && r != "GetStatusMessage").ToArray());
+                }
+                finally { line.Close(); }
+            }
+        }
+
+        /// <summary>
         /// The project's Saving event writes each device's PAL methods into the project storage.
         /// PalDevice itself cannot be built under Mono (WindowsBase's PropertyChangedEventManager), so the
         /// storage is put where GetPeripheralDevice puts it.

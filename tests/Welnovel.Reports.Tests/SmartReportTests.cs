@@ -76,18 +76,22 @@ namespace Welnovel.Reports.Tests
         }
 
         /// <summary>
-        /// Each text field of the shipped templates (the master merged with its slaves, 061's and 145's)
-        /// names a data source and a member of the rows that the process registers for the run.
+        /// Each text field of the shipped templates (the master merged with its slaves, and with 145's slave
+        /// where 145 registers it; 061's and 145's) names a data source and a member of the rows that the process
+        /// registers for the run.
         /// </summary>
         [Theory]
         [InlineData(null)]
+        [InlineData(null, true)]
         [InlineData("BioliquidAlcoholReport")]
         [InlineData("CalcPhthalides")]
-        public void EveryFieldOfTheTemplatesIsBoundToTheDataTheProcessRegisters(string process)
+        public void EveryFieldOfTheTemplatesIsBoundToTheDataTheProcessRegisters(string process, bool phthalidesSlave = false)
         {
             var chromatogram = Runs.Chromatogram("Sample 42");
             var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
             TemplatesRegistrator.RegisterTemplates(data);
+            if (phthalidesSlave)
+                data.ReportTemplates.Add(CalcPhthalides.CalcPhthalides.ReportTemplate);
             var settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, null);
             var report = new SmartReport<SmartReportSettings> { Settings = settings };
             var template = process == null ? Resources.MasterMainPage
@@ -104,6 +108,7 @@ namespace Welnovel.Reports.Tests
 
             var fields = report.AllObjects.OfType<FastReport.TextObject>().Select(t => t.Text).Where(t => t.StartsWith("[")).ToArray();
             Assert.NotEmpty(fields);
+            Assert.Equal(phthalidesSlave, report.AllObjects.OfType<FastReport.TextObject>().Any(t => t.Name.StartsWith("tdSlavePhthalides")));
             foreach (var field in fields)
             {
                 var path = field.Trim('[', ']').Split('.');
