@@ -76,9 +76,9 @@ namespace Welnovel.Reports.Tests
         }
 
         /// <summary>
-        /// Each text field of the shipped templates (the master merged with its slaves, and with 145's slave
-        /// where 145 registers it; 061's and 145's) names a data source and a member of the rows that the process
-        /// registers for the run.
+        /// Each text field of the shipped templates (the master merged with its slaves, alone and with the slave
+        /// 145 registers; 061's and 145's) names a data source and a member of the rows that the process registers
+        /// for the run.
         /// </summary>
         [Theory]
         [InlineData(null)]
