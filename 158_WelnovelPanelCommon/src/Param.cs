@@ -158,9 +158,10 @@ namespace Welnovel.Panel.Common
                 try
                 {
                     // Every incoming value is converted to the type declared by Info; Info must
-                    // not be null or this throws.
+                    // not be null or this throws. The change carries the old and new values.
+                    var oldValue = _assigned;
                     _assigned = Info.ChangeType( value );
-                    RaisePropertyChanged(AssignedProp);
+                    RaisePropertyChangedEx(oldValue, _assigned, AssignedProp);
 
                     var rangeInfo = Info as RangeInfo;
                     if (rangeInfo != null)

@@ -699,8 +699,14 @@ namespace Welnovel.Panel.Profile
         {
         }
 
+        /// <summary>
+        /// Raised once per connection, when the instrument has reported its serial: its journal is
+        /// named after it, so a first connect does not write to a journal with no name.
+        /// </summary>
         private void AllParametersLoaded(IInstrument instrument)
         {
+            InstrumentAudit.InitInstrument(instrument.SerialNumber, exception => EventsLogger.Error("InstrumentAudit", exception));
+            InstrumentAudit.Start(Resources.InstrumentConnectedLog, Connection);
             PanelThreadHelper.QueueUserWorkItem(() =>
             {
                 // Locking the profile keeps a second parameters-loaded notification from merging
@@ -835,8 +841,6 @@ namespace Welnovel.Panel.Profile
             if (Instrument.IsConnected)
             {
                 GlobalFlagsManager.Instance.IsConnected = true;
-                InstrumentAudit.InitInstrument(Connection.Serial, exception => EventsLogger.Error("InstrumentAudit", exception));
-                InstrumentAudit.Start(Resources.InstrumentConnectedLog, Connection);
                 if (Instrument is IPeripherySupport peripherySupport)
                 {
                     peripherySupport.ActivatePassivePeriphery(PassivePeripheryId);

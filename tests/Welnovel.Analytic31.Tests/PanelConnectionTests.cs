@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.IO.MemoryMappedFiles;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel.Description;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.WcfPanelConnection;
@@ -11,6 +13,27 @@ namespace Welnovel.Analytic31.Tests
 {
     public class PanelConnectionTests
     {
+        /// <summary>
+        /// The Panel answers its program's version (245 GetPanelVersion: the entry assembly's), and
+        /// the connection (305) refuses a Panel below the version it names.
+        /// </summary>
+        [Fact]
+        public void TheBuiltPanelPassesTheConnectionsVersionCheck()
+        {
+            var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(PanelConnectionTests).Assembly.Location));
+            while (!File.Exists(Path.Combine(dir.FullName, "Directory.Build.props")))
+                dir = dir.Parent;
+            var panel = AssemblyName.GetAssemblyName(Path.Combine(dir.FullName, "bin", "Welnovel.Panel.UI.exe")).Version;
+
+            Assert.True(new VersionCheck().Accepts(panel));
+            Assert.False(new VersionCheck().Accepts(new Version(0, 0, 0, 0)));
+        }
+
+        private class VersionCheck : WcfConnection
+        {
+            public bool Accepts(Version panel) => CheckVersion(panel, MinPanelWorkVersion);
+        }
+
         /// <summary>
         /// The Analytic's client of the Panel (305) and the Panel's analysis host (069 IPanel) must
         /// agree on every message: each call and each callback the client knows has its action,

@@ -143,6 +143,28 @@ namespace Welnovel.Panel.Tests
             Assert.Null(loaded["H", 1, "Address"]);
         }
 
+        /// <summary>
+        /// A new assigned value is raised with the one it replaces: 246's AuditManager journals a
+        /// method parameter's change only from these.
+        /// </summary>
+        [Fact]
+        public void AssignedChangeCarriesTheOldAndTheNewValue()
+        {
+            var infos = new ParamInfos();
+            infos.Deserialize(XmlReader.Create(new StringReader(
+                "<Devices><Device Id='H' Name='Channel' Category='Channel'>" +
+                "<Param Id='AnalysisTime' Name='Time' Category='Mode' Type='Double' />" +
+                "</Device></Devices>")));
+            var param = new Param("H", 1, "AnalysisTime", infos) { Assigned = 71.5 };
+            PropertyChangedEventArgsEx change = null;
+            param.PropertyChanged += (sender, e) => change = e.PropertyName == "Assigned" ? e as PropertyChangedEventArgsEx : change;
+
+            param.Assigned = 88.25;
+
+            Assert.Equal(71.5, change.OldValue);
+            Assert.Equal(88.25, change.NewValue);
+        }
+
         public class TestsPlugin : IPlugin
         {
             public string Id => "PanelTests*";
