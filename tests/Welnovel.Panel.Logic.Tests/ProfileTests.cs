@@ -48,12 +48,14 @@ namespace Welnovel.Panel.Logic.Tests
 
         public string Project => Path.Combine(Folder, "Projects", "Test");
 
-        /// <summary>A method file whose instrument part sets the oven to the temperature given.</summary>
-        public string SaveMethod(string name, double temperature)
+        /// <summary>A method file whose instrument part sets the oven to the temperature given (and the analysis time, minutes).</summary>
+        public string SaveMethod(string name, double temperature, double? analysisTime = null)
         {
             var method = Path.Combine(Folder, name + ".mthx");
             var package = new ChromatogramPackage();
             package.Chromatogram.InstrumentXml = Regex.Replace(Profile.Instrument.GetModeXml(ModeType.Method), "(<Param Id=\"Temp\" Value=\")[^\"]*", "${1}" + temperature);
+            if (analysisTime.HasValue)
+                package.Chromatogram.InstrumentXml = Regex.Replace(package.Chromatogram.InstrumentXml, "(<Param Id=\"AnalysisTime\" Value=\")[^\"]*", "${1}" + analysisTime.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             MethodHelper.SavePackage(package, method);
             return method;
         }

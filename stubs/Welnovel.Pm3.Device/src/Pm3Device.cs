@@ -13,6 +13,9 @@
 // it is also the instrument's line for the passive devices: the Panel's passive-device channel connects there,
 // and while it is connected the line's bytes reach the AUX client (stubs/Welnovel.Passive.Device) raw and the
 // client's messages reach the line without their length prefix, instead of going through AS1 C.
+// With a Welratra sampler (WelratraSampler) it also reports that device every second and plays the
+// program written to its C on the start: the start channel stays Ready while the sampler moves to the
+// vial (2 s), is in Begin while it injects (2 s), then in Analysis; a vial error ends the run at once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +26,7 @@ using System.Text;
 using System.Threading;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.CommonPM3;
+using Welnovel.VirtualChromatograph.Welratra.Autosampler;
 
 namespace Welnovel.Pm3.Device
 {
@@ -33,6 +37,7 @@ namespace Welnovel.Pm3.Device
         public const int StagePreparation = 1;
         public const int StageReady = 4;
         public const int StageAnalysis = 9;
+        public const int StageBegin = 21;
 
         private readonly object _writeLock = new object();
         private readonly CommandSerializer _serializer = new CommandSerializer();
@@ -53,6 +58,10 @@ namespace Welnovel.Pm3.Device
         private DateTime _stageStart = DateTime.Now.AddMinutes(-1);
         private bool _running;
         private double _signalPhase;
+        private WelratraSampler _sampler;
+        private int _samplerPhase;
+        private DateTime _samplerStep;
+        private int _ticks;
 
         public string SerialNumber { get; set; } = "PM3-00001";
 
@@ -63,6 +72,18 @@ namespace Welnovel.Pm3.Device
         public int LinePort => _lineListener == null ? 0 : ((IPEndPoint)_lineListener.LocalEndpoint).Port;
 
         public int DiscoveryPort => _udp == null ? 0 : ((IPEndPoint)_udp.Client.LocalEndPoint).Port;
+
+        /// <summary>The Welratra sampler behind the chromatograph (none by default); taking it away reports it lost.</summary>
+        public WelratraSampler Sampler
+        {
+            get { return _sampler; }
+            set
+            {
+                var lost = _sampler != null && value == null;
+                _sampler = value;
+                if (lost) Send(Measured(Autosampler.ID, 1, "Lost", 1));
+            }
+        }
 
         /// <summary> Commands received, for the log. </summary>
         public List<Command> Received { get; } = new List<Command>();
@@ -224,6 +245,14 @@ namespace Welnovel.Pm3.Device
                     Send(new Command { Device = command.Device, Param = new Param { Id = "Code", Type = ParamType.Write }, Data = new Data { Item = 1 } });
                     return;
                 case "H1Start":
+                    if (_sampler != null && _sampler.Start())
+                    {
+                        _samplerPhase = 1;
+                        _samplerStep = DateTime.Now.AddSeconds(2);
+                        Send(Measured("H", 1, "Started", 1));
+                        ReportSampler();
+                        return;
+                    }
                     _running = true;
                     SetStage(StageAnalysis);
                     Send(Measured("H", 1, "Started", 1));
@@ -237,6 +266,11 @@ namespace Welnovel.Pm3.Device
                     bytes = new[] { (byte)bytes.Length, (byte)(bytes.Length >> 8) }.Concat(bytes).ToArray();
                     try { _aux?.Write(bytes, 0, bytes.Length); }
                     catch (Exception) { }
+                    return;
+                case Autosampler.ID + "1C":
+                    if (_sampler == null) break;
+                    lock (_sampler) _sampler.TakeProgram(command.Data.Item as string);
+                    ReportSampler();
                     return;
                 case "H1RunMethod":
                     Send(Measured("H", 1, "RunMethod", command.Data.Item ?? 1));
@@ -262,6 +296,45 @@ namespace Welnovel.Pm3.Device
                  Description("T", 1, "Temp", _values.TryGetValue("T1Temp", out var temp) ? temp : 40.0),
                  Measured("D", 1, "S", new[] { 0.0 }),
                  Measured("N", 1, "CF", 1));
+            ReportSampler();
+        }
+
+        private void ReportSampler()
+        {
+            var sampler = _sampler;
+            if (sampler == null) return;
+            string model;
+            lock (sampler) model = sampler.Model.Serialize();
+            Send(Measured(Autosampler.ID, 1, "PeripheryID", Autosampler.PeripheryId), Measured(Autosampler.ID, 1, "C", model));
+        }
+
+        private void StepSampler()
+        {
+            if (_samplerPhase == 0 || DateTime.Now < _samplerStep) return;
+            _samplerStep = DateTime.Now.AddSeconds(2);
+            bool vialFound;
+            lock (_sampler)
+            {
+                if (_samplerPhase == 2) _sampler.Inject();
+                vialFound = _samplerPhase == 2 || _sampler.CheckVial();
+            }
+            if (_samplerPhase == 2)
+            {
+                _samplerPhase = 0;
+                _running = true;
+                SetStage(StageAnalysis);
+            }
+            else if (vialFound)
+            {
+                _samplerPhase = 2;
+                SetStage(StageBegin);
+            }
+            else
+            {
+                _samplerPhase = 0;
+                EndRun();
+            }
+            ReportSampler();
         }
 
         private void SetStage(int stage)
@@ -281,6 +354,11 @@ namespace Welnovel.Pm3.Device
         private void Tick()
         {
             if (_stream == null) return;
+            if (_sampler != null)
+            {
+                StepSampler();
+                if (++_ticks % 5 == 0) ReportSampler();
+            }
             var minutes = (DateTime.Now - _stageStart).TotalMinutes;
             if (_running && minutes >= Convert.ToDouble(_values.TryGetValue("H1AnalysisTime", out var time) ? time : 10.0))
                 EndRun();
