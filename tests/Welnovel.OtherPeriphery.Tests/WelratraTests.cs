@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Welnovel.VirtualChromatograph.Welratra.Autosampler;
 using Welnovel.VirtualChromatograph.Welratra.ModBus;
+using Welnovel.Welratra.Device;
 using Xunit;
 
 namespace Welnovel.OtherPeriphery.Tests
@@ -41,8 +44,54 @@ namespace Welnovel.OtherPeriphery.Tests
         }
     }
 
+    /// <summary>
+    /// The serial line from 096's Autosampler to the Welratra stand-in, in process: Mono's System.IO.Ports opens
+    /// no pseudo-terminal (its DTR/RTS ioctls fail there).
+    /// </summary>
+    internal class StandInLine : ModBusConnection
+    {
+        private readonly WelratraDevice _device;
+        private bool _open;
+        public StandInLine(WelratraDevice device) { _device = device; }
+        public override bool Open() { _open = true; Connected?.Invoke(this, EventArgs.Empty); return true; }
+        public override void Close() => _open = false;
+        public override event EventHandler Connected;
+        public override event EventHandler Disconnected { add { } remove { } }
+        public override bool IsConnected => _open;
+
+        public override void WriteData(byte[] data)
+        {
+            var answer = _device.Answer(data);
+            if (answer != null) Task.Run(() => OnDataReceived(answer));
+        }
+    }
+
     public class WelratraTests
     {
+        // The host example runs 096's device on the stand-in: identity and status, a two-vial program whose
+        // injections come as external starts, and an injection outside the tray that the device refuses.
+        [Fact]
+        public void HostExampleRunsATwoVialProgramAndReportsTheRefusedCommand()
+        {
+            var line = new StandInLine(new WelratraDevice());
+            var device = new Autosampler(line, WelratraDevice.DeviceId);
+            var log = new StringWriter();
+            line.Open();
+            try
+            {
+                Assert.True(Welnovel.LcHost.Example.Program.Run(device, log), log.ToString());
+            }
+            finally
+            {
+                line.Close();
+            }
+            Assert.Contains("Welratra AS, serial 0001, periphery id EvrelioAutosampler", log.ToString());
+            Assert.Contains("Injection 1: vial 1", log.ToString());
+            Assert.Contains("Injection 2: vial 2", log.ToString());
+            Assert.Contains("Program done: injection valve cycles 4", log.ToString());
+            Assert.Contains("Inject vial 101: refused by the device", log.ToString());
+        }
+
         [Fact]
         public void AutosamplerRegistersAreReadAndWrittenOverModbusAscii()
         {
