@@ -46,7 +46,7 @@ namespace Welnovel.OtherPeriphery.Tests
 
     /// <summary>
     /// The serial line from 096's Autosampler to the Welratra stand-in, in process: Mono's System.IO.Ports opens
-    /// no pseudo-terminal (its DTR/RTS ioctls fail there).
+    /// no pseudo-terminal and raises no DataReceived.
     /// </summary>
     internal class StandInLine : ModBusConnection
     {
@@ -86,6 +86,7 @@ namespace Welnovel.OtherPeriphery.Tests
                 line.Close();
             }
             Assert.Contains("Welratra AS, serial 0001, periphery id EvrelioAutosampler", log.ToString());
+            Assert.Contains("Status: sequence stopped, vial error 0, injection valve cycles 0, tray 10 x 10", log.ToString());
             Assert.Contains("Injection 1: vial 1", log.ToString());
             Assert.Contains("Injection 2: vial 2", log.ToString());
             Assert.Contains("Program done: injection valve cycles 4", log.ToString());

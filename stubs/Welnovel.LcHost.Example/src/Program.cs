@@ -62,7 +62,8 @@ namespace Welnovel.LcHost.Example
             var state = read();
             var info = state.InstrumentInformation;
             log.WriteLine("{0}: {1} {2}, serial {3}, periphery id {4}", device.Name, info.ManufacturerId.Trim('\0'), info.ManufacturerDeviceId.Trim('\0'), device.Serial.Trim('\0'), sampler.PeripheryID);
-            log.WriteLine("Status: sequence {0}, vial error {1}, injection valve cycles {2}, tray {3} x {4}", state.ProgramStatus.CurrentStateOfAnalysisSequence,
+            log.WriteLine("Status: sequence {0}, vial error {1}, injection valve cycles {2}, tray {3} x {4}",
+                          state.ProgramStatus.CurrentStateOfAnalysisSequence == AnalysisSequenceState.AnalysisSequenceRunning ? "running" : "stopped",
                           state.Status.VialError, state.Status.TotalNumOfSwitchingCyclesForInjectionValve, state.Positions.PositionsX, state.Positions.PositionsY);
 
             var injections = 0;

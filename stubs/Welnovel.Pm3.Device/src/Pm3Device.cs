@@ -310,13 +310,14 @@ namespace Welnovel.Pm3.Device
 
         private void StepSampler()
         {
-            if (_samplerPhase == 0 || DateTime.Now < _samplerStep) return;
+            var sampler = _sampler;
+            if (sampler == null || _samplerPhase == 0 || DateTime.Now < _samplerStep) return;
             _samplerStep = DateTime.Now.AddSeconds(2);
             bool vialFound;
-            lock (_sampler)
+            lock (sampler)
             {
-                if (_samplerPhase == 2) _sampler.Inject();
-                vialFound = _samplerPhase == 2 || _sampler.CheckVial();
+                if (_samplerPhase == 2) sampler.Inject();
+                vialFound = _samplerPhase == 2 || sampler.CheckVial();
             }
             if (_samplerPhase == 2)
             {
@@ -354,11 +355,8 @@ namespace Welnovel.Pm3.Device
         private void Tick()
         {
             if (_stream == null) return;
-            if (_sampler != null)
-            {
-                StepSampler();
-                if (++_ticks % 5 == 0) ReportSampler();
-            }
+            StepSampler();
+            if (++_ticks % 5 == 0) ReportSampler();
             var minutes = (DateTime.Now - _stageStart).TotalMinutes;
             if (_running && minutes >= Convert.ToDouble(_values.TryGetValue("H1AnalysisTime", out var time) ? time : 10.0))
                 EndRun();

@@ -5,7 +5,6 @@
 // on the chromatograph's start: it moves to the vial (sequence running) and checks that the vial is in
 // its tray of PositionsX x PositionsY; a vial outside it is reported as the vial error and the sequence
 // stops; otherwise it injects (two switches of the injection valve) and its sequence ends.
-using System;
 using Welnovel.VirtualChromatograph.Welratra.Autosampler;
 
 namespace Welnovel.Pm3.Device
@@ -22,13 +21,9 @@ namespace Welnovel.Pm3.Device
             Model.InstrumentInformation.Serial = "0001";
             Model.Positions.PositionsX = 10;
             Model.Positions.PositionsY = 10;
-            Model.Positions.EndPositionX = 90;
-            Model.Positions.EndPositionY = 90;
         }
 
         public int Vial => Model.SampleSequence.StartVial;
-
-        public bool IsRunning => Model.ProgramStatus.CurrentStateOfAnalysisSequence == AnalysisSequenceState.AnalysisSequenceRunning;
 
         public void TakeProgram(string model)
         {
@@ -37,16 +32,12 @@ namespace Welnovel.Pm3.Device
             _programTaken = true;
         }
 
-        /// <summary>Starts the program taken (false without one) and moves to its vial.</summary>
+        /// <summary>Starts the program taken (false without one): the sequence runs, at its vial.</summary>
         public bool Start()
         {
             if (!_programTaken) return false;
             _programTaken = false;
             Model.Status.VialError = 0;
-            var positions = Model.Positions;
-            var index = Math.Max(Vial - 1, 0);
-            Model.MotorPositions.XAxisMotorPosition = positions.StartPositionX + (positions.EndPositionX - positions.StartPositionX) * (index % Math.Max(positions.PositionsX, 1)) / Math.Max(positions.PositionsX - 1, 1);
-            Model.MotorPositions.YAxisMotorPosition = positions.StartPositionY + (positions.EndPositionY - positions.StartPositionY) * (index / Math.Max(positions.PositionsX, 1) % Math.Max(positions.PositionsY, 1)) / Math.Max(positions.PositionsY - 1, 1);
             Model.ProgramStatus.CurrentVialOfSequence = Vial;
             Model.ProgramStatus.CurrentInjectionOfSequence = 0;
             Model.ProgramStatus.CurrentStateOfAnalysisSequence = AnalysisSequenceState.AnalysisSequenceRunning;
@@ -58,7 +49,7 @@ namespace Welnovel.Pm3.Device
         {
             if (Vial >= 1 && Vial <= Model.Positions.PositionsX * Model.Positions.PositionsY) return true;
             Model.Status.VialError = Vial;
-            Finish();
+            Model.ProgramStatus.CurrentStateOfAnalysisSequence = AnalysisSequenceState.AnalysisSequenceStopped;
             return false;
         }
 
@@ -66,13 +57,6 @@ namespace Welnovel.Pm3.Device
         {
             Model.Status.TotalNumOfSwitchingCyclesForInjectionValve += 2;
             Model.ProgramStatus.CurrentInjectionOfSequence = 1;
-            Finish();
-        }
-
-        private void Finish()
-        {
-            Model.MotorPositions.XAxisMotorPosition = 0;
-            Model.MotorPositions.YAxisMotorPosition = 0;
             Model.ProgramStatus.CurrentStateOfAnalysisSequence = AnalysisSequenceState.AnalysisSequenceStopped;
         }
     }
