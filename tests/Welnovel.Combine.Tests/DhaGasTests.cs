@@ -98,7 +98,7 @@ namespace Welnovel.Combine.Tests
             // The section's own library (Welnovel.Analytic31.Gost31371_7_2020.dll) is absent, so its
             // MD5 self-check refuses the report section.
             var section = Run(settings, Gost31371_7_2020.Id);
-            Assert.Equal("HashIncorrect", section.SubSections.Single().Messages.Single().GetValue());
+            Assert.StartsWith("HashIncorrect", section.SubSections.Single().Messages.Single().GetValue());
 
             // Behind it, method A: K = c * V / area from the calibration run, then c = area * K / V.
             var data = DataPreparation.PreparationProcess(new CombineData(settings.Package, _folder.Project), settings);

@@ -4,6 +4,7 @@ using System.Linq;
 using Welnovel.Analytic31.Combine;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Calculations;
+using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Reference;
@@ -110,7 +111,7 @@ namespace Welnovel.Combine.Tests
         public void Gost57851SeparatedGasHasItsRepeatabilityAndExpandedUncertainty()
         {
             var settings = new CombineSettings();
-            Section(settings, Gost57851_1_2017.DefaultSettings(), "CommonRepeatability\nDistillationComposition");
+            Section(settings, Gost57851_1_2017.DefaultSettings(), "CommonRepeatability\nDistillationComposition\nDistillationReportSections_GS_PhysicalCharacteristicsShort");
             var runs = new[] { 3.6, 4.0 }.Select((c5, i) =>
             {
                 var run = SimDis(i + 1, true, P("C5", 1, c5), P("C6", 2, 3.8), P("C7", 3, 3.8), P("C8", 4, 3.8), P("C9", 5, 3.8));
@@ -134,6 +135,8 @@ namespace Welnovel.Combine.Tests
             var c5Composition = composition.First(r => ((string)r[0].Value).EndsWith("C5"));
             Assert.Equal("20.00 ± 0.73", ((string)c5Composition[2].Value).Replace('\u00a0', ' '));
             Assert.Equal("14.40 ± 0.53", ((string)c5Composition[3].Value).Replace('\u00a0', ' '));
+            // The physical characteristics name each value with its unit.
+            Assert.Contains(Table(section, "AddCalcSg"), r => ((string)r[0].Value).Contains(Resources.Gost31369CombustionHeatVolumeSi));
         }
 
         [Fact]
@@ -190,7 +193,7 @@ namespace Welnovel.Combine.Tests
             Assert.Equal(ids.Length, data.ReportSections.Count(s => ids.Contains(s.Name)));
             Assert.DoesNotContain("color:red", File.ReadAllText(ReportEngine.TempFileHtml));
             // The self-check of a standard whose signed library is absent refuses its section.
-            Assert.Contains("HashIncorrect", data.ReportSections.First(s => s.Name == "RRaldeza59_2010").SubSections.SelectMany(s => s.Messages).Select(m => m.GetValue()));
+            Assert.Contains(data.ReportSections.First(s => s.Name == "RRaldeza59_2010").SubSections.SelectMany(s => s.Messages), m => m.GetValue().StartsWith("HashIncorrect"));
         }
     }
 }

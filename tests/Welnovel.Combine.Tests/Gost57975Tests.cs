@@ -108,7 +108,7 @@ namespace Welnovel.Combine.Tests
             Assert.Equal(0.6 * 68.7 + 0.4 * 60.3, (double)hexanes[1].Value, 6);
             Assert.Equal(86.177, (double)hexanes[2].Value, 6);
             Assert.Equal(86.177 / (100 * z * 0.0240551), (double)hexanes[5].Value, 6);
-            Assert.Contains(section.SubSections.First(s => s.Id == "Fr").Messages, m => m.GetValue() == Resources.Gost57975AlternativeCalcSumFactor);
+            Assert.Contains(section.SubSections.First(s => s.Id == "Fr").Messages, m => m.GetValue() == string.Format(Resources.Gost57975AlternativeCalcSumFactor, "2-метилпентан"));
             Assert.Contains(section.SubSections, s => s.Id == "FrTemp");
         }
 

@@ -77,10 +77,10 @@ namespace Welnovel.Combine.Tests
             // (Gost10679's "sum is not 100 %" note among them).
             var messages = data.ReportSections.SelectMany(s => s.SubSections ?? new System.Collections.Generic.List<ReportSubSection>())
                 .Where(s => s.Table == null).SelectMany(s => s.Messages).Select(m => m.GetValue()).ToList();
-            Assert.Contains("GostXXXXXNormNotXXXPerc", messages);
+            Assert.Contains(messages, m => m.StartsWith("GostXXXXXNormNotXXXPerc"));
             Assert.All(messages, m => Assert.DoesNotMatch("[0-9]", m));
             // The self-check of a standard whose signed library is absent refuses its section.
-            Assert.Contains("HashIncorrect", data.ReportSections.First(s => s.Name == "Gost34704_2020").SubSections.SelectMany(s => s.Messages).Select(m => m.GetValue()));
+            Assert.Contains(data.ReportSections.First(s => s.Name == "Gost34704_2020").SubSections.SelectMany(s => s.Messages), m => m.GetValue().StartsWith("HashIncorrect"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Report2.Process;
 using Welnovel.Chromatogram.Report2.Sections;
@@ -12,7 +13,8 @@ namespace Welnovel.Reports.Tests
     {
         /// <summary>
         /// The Report2 process, run by the process engine on a chromatogram, writes the report's HTML with
-        /// a row per peak in the peak table (its default columns, read by the paths the settings name).
+        /// a row per peak in the peak table (its default columns, read by the paths the settings name) and
+        /// the sample information (the program's build, the note of a channel made by subtraction).
         /// </summary>
         [Fact]
         public void TheProcessRendersTheChromatogramsHtmlReport()
@@ -22,6 +24,8 @@ namespace Welnovel.Reports.Tests
             {
                 var chromatogram = Runs.Chromatogram("Sample 42");
                 chromatogram.Channels.First().Peaks["CH4"].Calculation.Time = 1.25;
+                // A channel made by subtraction: its content and ion range.
+                chromatogram.Channels.First().AdditionInfo = "Blank-7|12.5|99.5";
                 var process = new Process(Report.id);
                 var sections = ReportSettings.InitSections();
                 // No file formats: the HTML is only rendered (the HTML format would open the file in a browser).
@@ -40,6 +44,12 @@ namespace Welnovel.Reports.Tests
                 Assert.Contains("<td>C2H6</td>", html);
                 // CH4's row: its retention time and its channel as the detector.
                 Assert.Matches("<td>CH4 </td>.*>1.250</td>.*<td>FID </td>", html);
+                // The column captions are the resources read under the parameters' names, not the names.
+                Assert.DoesNotContain("PeaksResultParam.", html);
+                // The build line carries the program's version, the subtraction line its channel, range and content.
+                Assert.Matches(@"<td>SampleInfoApp</td>\s*<td>[^<]*\d+\.\d+\.\d+\.\d+</td>", html);
+                var subtraction = Regex.Match(html, "<p>([^<]*Blank-7[^<]*)</p>").Groups[1].Value;
+                Assert.All(new[] { "FID", "12.5", "99.5" }, part => Assert.Contains(part, subtraction));
             }
             finally
             {
