@@ -7,7 +7,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.SingleActions.RetentionTimeLo
 /// <summary>
 /// Supplies a single settings tab for the retention-time-lock action.
 /// </summary>
-internal class RetentionTimeLockSingleActionPluginUI : ISingleActionUIPlugin, IPluginMetadata
+public class RetentionTimeLockSingleActionPluginUI : ISingleActionUIPlugin, IPluginMetadata
 {
 	public string Id => "Welnovel.Panel.Scheduler.SingleActions.RetentionTimeLock";
 
