@@ -64,7 +64,7 @@ namespace Welnovel.Analytic31.Calculation.Tests
                     "Welnovel.Analytic31.MDL.SettingsEdit.dll", "Welnovel.Analytic31.RTL.dll", "Welnovel.Analytic31.Search.dll",
                     "Welnovel.Analytic31.Search.SettingsEdit.dll", "Welnovel.Analytic31.CalibrationControl.dll",
                     // An extension whose library also holds WPF types (they do not load under Mono).
-                    "Welnovel.Analytic31.SequenceReview.dll", "Welnovel.A4MSD.Data.dll", "Welnovel.A4MSD.Model.dll", "Welnovel.A4MSD.ChannelBuilder.dll", "Welnovel.Analytic31.GroupProcessing.dll");
+                    "Welnovel.Analytic31.SequenceReview.dll", "Welnovel.Analytic31.GroupProcessing.dll");
                 typeof(Paths).GetProperty("ExePath").SetValue(null, Folder);
                 typeof(Paths).GetProperty("Extension").SetValue(null, Path.Combine(Folder, "Extension"));
 
