@@ -367,10 +367,11 @@ namespace Welnovel.Periphery.AS3DU2
         {
             var cfg = new HSConfigCadr();
             cfg.GetDataFrom(cadr);
-            HardConfig = cfg;
             // The device counts as correct only when its reported sampler type equals
-            // DeviceNumber, 11 by default.
+            // DeviceNumber, 11 by default; settled before HardConfig is published, so whoever sees
+            // the config sees the device's correctness too.
             SetDeviceCorrectness(() => cfg.SamplerType == DeviceNumber);
+            HardConfig = cfg;
             RaiseOnHardConfigChanged(HardConfig);
         }
 
