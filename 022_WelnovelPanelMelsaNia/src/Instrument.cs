@@ -20,9 +20,9 @@ namespace Welnovel.Panel.MelsaNia
     /// byte-sum CRC, read into the registered packets by PacketSerializer. On connect it asks for the
     /// instrument information (detectors, inlets, valves, autosamplers), builds the devices from it and
     /// asks for the identity (type, maker, firmware, serial). The system status packet drives the start
-    /// channel's stage.
+    /// channel's stage. The autosamplers' packets go to and come from the periphery bound to them.
     /// </summary>
-    public class Instrument : NotifyPropertyChanged, IInstrument2, IGcInstrument, IDisposable
+    public class Instrument : NotifyPropertyChanged, IInstrument2, IGcInstrument, IPeripheralSupport, IDisposable
     {
         private readonly object _sendSync = new object();
         private readonly object _receiveSync = new object();
@@ -160,8 +160,13 @@ namespace Welnovel.Panel.MelsaNia
                     EventsLogger.Debug(this, "Неверная контрольная сумма пакета.");
                     return;
                 }
+                IPacket received;
                 using (var stream = new MemoryStream(packet.Array, packet.Offset, packet.Count, false))
-                    _serializer.Deserialize(stream);
+                    received = _serializer.Deserialize(stream);
+                var autosampler = _devices.OfType<Autosampler>().FirstOrDefault(a => a.Packets.Contains(received));
+                var handler = PeripheralDataReceived;
+                if (autosampler != null && handler != null)
+                    handler(this, autosampler.FlatParams.FirstOrDefault(), packet.ToArray());
                 // The instrument answers each method packet with the values it took.
                 lock (_unanswered)
                     if (_unanswered.Remove(Header(packet.Array[packet.Offset], packet.Array[packet.Offset + 1], packet.Array[packet.Offset + 2])) && _unanswered.Count == 0)
@@ -192,6 +197,19 @@ namespace Welnovel.Panel.MelsaNia
             foreach (var packet in packets ?? Enumerable.Empty<IPacket>())
                 SendPacket(packet);
         }
+
+        /// <summary> Sends a packet of the periphery (header, data, CRC) framed, when the param is an autosampler's. </summary>
+        public void SendDataToPeripheral(Param param, byte[] data)
+        {
+            var connection = _connection;
+            if (connection == null || !_devices.OfType<Autosampler>().Any(a => a.FlatParams.Any(p => p == param)))
+                return;
+            lock (_sendSync)
+                connection.Write(_sendEncoder.EncodePacket(new ArraySegment<byte>(data)));
+        }
+
+        public event Action<IPeripheralSupport, Param, byte[]> PeripheralDataReceived;
+        public event Action<IPeripheralSupport, Param> PeripheralLost;
 
         #endregion
 
@@ -417,7 +435,7 @@ namespace Welnovel.Panel.MelsaNia
 
         public string CheckMode(ModeType modeType, string xml, int startChannel)
         {
-            return ModeHelper.CheckMode(this, modeType, xml, startChannel, null);
+            return ModeHelper.CheckMode(this, modeType, xml, startChannel, (p1, p2) => null);
         }
 
         public string GetModeText
@@ -532,6 +550,10 @@ namespace Welnovel.Panel.MelsaNia
         public void Dispose()
         {
             Disconnect();
+            var lost = PeripheralLost;
+            if (lost != null)
+                foreach (var autosampler in _devices.OfType<Autosampler>())
+                    lost(this, autosampler.FlatParams.FirstOrDefault());
             _startChannel.Dispose();
             _devices.Where(d => d != _startChannel).ToList().ForEach(d => d.Dispose());
             _devices.Clear();

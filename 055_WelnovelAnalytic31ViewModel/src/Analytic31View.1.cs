@@ -693,6 +693,7 @@ namespace Welnovel.Analytic31.ViewModel
             pluginData.PassportFields = Storage.ProjectSettings.PassportFields;
             pluginData.ReportTemplatesPath = Utils.GetReportTemplatesPath("Analytic31");
             pluginData.Program = Program.Analytic31;
+            SetupMsdSpectr(pluginData);
         }
 
         /// <summary>The calculated package replaces the one shown; the messages of the run are shown.</summary>

@@ -111,14 +111,19 @@ namespace Welnovel.Analytic31.ViewModel
                result.Program = Program.Analytic31;
                result.Package = ChromatogramPackage;
             }
-            // The spectrum of the MSD view (signal less noise) is published for the RAC process.
-            var spectr = Manual?.GetFinalSpectr();
-            if (spectr != null)
-               result.ObjectTables[ProcessesUtils.Analytic31MSDSpectr] = spectr;
-            else
-               result.ObjectTables.Remove(ProcessesUtils.Analytic31MSDSpectr);
+            SetupMsdSpectr(result);
             return result;
          }
+      }
+
+      /// <summary> The spectrum of the MSD view (signal less noise) is published for the RAC process. </summary>
+      private void SetupMsdSpectr(PluginData pluginData)
+      {
+         var spectr = Manual?.GetFinalSpectr();
+         if (spectr != null)
+            pluginData.ObjectTables[ProcessesUtils.Analytic31MSDSpectr] = spectr;
+         else
+            pluginData.ObjectTables.Remove(ProcessesUtils.Analytic31MSDSpectr);
       }
 
       public IEnumerable<string> FavoriteMethods

@@ -842,7 +842,7 @@ namespace Welnovel.Panel.Profile
                     peripherySupport.ActivatePassivePeriphery(PassivePeripheryId);
                 }
                 PanelLog.InfoMessage(Resources.Profile_InstrumentConnected, Name, Connection);
-                if (Diagnostics.SaveDiagnosticThread)
+                if (Diagnostics.SaveDiagnosticThread && Instrument is IDiagnosticLogSupport)
                 {
                     OpenDiagnosticLog(Instrument);
                 }

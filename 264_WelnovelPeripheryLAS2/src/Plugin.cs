@@ -45,7 +45,7 @@ namespace Welnovel.Periphery.LAS2
 		{
 			// Parses the buffer into the shared data manager, so the model read below reflects
 			// this data.
-			dataManager.CommandProcessor.Processing.ParseDataFromBuffer(data);
+			var frames = dataManager.CommandProcessor.Processing.ParseDataFromBuffer(data);
 
 			StaticLog.LogInfo(
 				"CheckSupport cadr='{0}' ({1})",
@@ -53,8 +53,9 @@ namespace Welnovel.Periphery.LAS2
 				ID
 			);
 
-			// The device is recognised only when the parsed device type equals the LAS model.
-			bool result =
+			// The device is recognised only when this data holds an initialization frame whose
+			// device type is the LAS model.
+			bool result = frames.Exists(f => f[3] == DataProcessing.InitializationFrameId) &&
 				(
 					(AutomationSystemModel)
 					dataManager.CommandProcessor.Processing.AutoSamplerModel.Initialization.DeviceType

@@ -51,11 +51,16 @@ namespace Welnovel.Panel.Drivers.Tests
                     Assert.Equal("GC-MN", instrument.Model);
                     Assert.Equal(1, instrument.InletsCount);
 
-                    // The oven's working temperature travels in the method and sets the stand-in's baseline.
-                    var xml = instrument.GetModeXml(ModeType.Method);
-                    instrument.SetModeXml(ModeType.Method, xml.Replace("<Device Id=\"O\" Number=\"1\"><Param Id=\"WPTemperature\" Value=\"0\"", "<Device Id=\"O\" Number=\"1\"><Param Id=\"WPTemperature\" Value=\"150\""));
+                    // The oven's working temperature travels in the method and sets the stand-in's baseline; a method
+                    // sent switches the heaters on (command 9), so its heaters are on.
+                    var xml = instrument.GetModeXml(ModeType.Method).Replace("\"IsHeatingOn\" Value=\"False\"", "\"IsHeatingOn\" Value=\"True\"");
+                    var method = xml.Replace("<Device Id=\"O\" Number=\"1\"><Param Id=\"WPTemperature\" Value=\"0\"", "<Device Id=\"O\" Number=\"1\"><Param Id=\"WPTemperature\" Value=\"150\"");
+                    instrument.SetModeXml(ModeType.Method, method);
                     Assert.Equal(150.0, instrument.Params["O", 1, "WPTemperature"].Assigned);
                     Assert.True(instrument.RunMethod(1)[0].WaitOne(10000), "method answered");
+                    // The scheduler's method check: nothing for the method sent, the oven's temperature for another.
+                    Assert.Null(instrument.CheckMode(ModeType.Method, method, 1));
+                    Assert.Contains("WPTemperature 150 != 120", instrument.CheckMode(ModeType.Method, method.Replace("\"WPTemperature\" Value=\"150\"", "\"WPTemperature\" Value=\"120\""), 1));
 
                     var signal = instrument.Params["FID", 1, "S"];
                     Assert.True(signal.Info.Category.HasFlag(ParamCategory.IsChannel));

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using Welnovel.Chromatogram.Model;
+using Welnovel.MelsaNia.Device;
+using Welnovel.Panel.Analysing.Helpers;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.MelsaNia;
@@ -18,6 +21,7 @@ using Welnovel.Periphery.TDS2;
 using Welnovel.Tds2.Device;
 using Welnovel.Periphery.LAS2;
 using Welnovel.Periphery.LAS2.Device;
+using Welnovel.Periphery.AS2M24.Device;
 using Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2;
 using Welnovel.ZensaTia.Device;
 using Xunit;
@@ -152,6 +156,96 @@ namespace Welnovel.Panel.Logic.Tests
         }
 
         [Fact]
+        public void MelsaNiaProfileBindsTheZensaTiaAndItsScheduledAnalysisRunsToItsEnd()
+        {
+            Welnovel.Panel.MelsaNia.Plugin.Address = "127.0.0.1";
+            using (var gc = new MelsaNiaDevice())
+            using (var sampler = new ZensaTiaDevice())
+            {
+                gc.Start(IPAddress.Loopback, 0);
+                sampler.Start(IPAddress.Loopback, 0);
+                var profile = new Welnovel.Panel.Profile.Profile { Name = "MelsaNia" + Guid.NewGuid().ToString("N"), Id = "MelsaNia" };
+                profile.Sessions.Items.Add(new Session.Session());
+                profile.Connection.Port = gc.Port;
+                var instrument = profile.Instrument;
+                var connection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0), Port = sampler.Port };
+                profile.ExternalConnections.Add(connection);
+                try
+                {
+                    instrument.Connect(profile.Connection.Serialize());
+                    Pm3.WaitFor(() => instrument.IsConnected && instrument.IsAllParamsLoaded, "MelsaNia connected");
+                    var manager = profile.SchedulerManager;
+                    Assert.NotNull(manager.InstrumentPeripheralManager);
+                    manager.DirectPeripheralManager.Connect();
+                    Pm3.WaitFor(() => manager.DirectPeripheralManager.Devices.Any(), "ZensaTia found");
+                    var device = Assert.IsType<global::ZensaTia.Peripheral.Device>(manager.DirectPeripheralManager.Devices.Single().Key);
+                    var mode = new global::ZensaTia.Peripheral.SamplerMode();
+                    device.Modes.Add(mode);
+
+                    var method = Path.Combine(_connected.Folder, "MelsaNia.mthx");
+                    var package = new ChromatogramPackage();
+                    package.Chromatogram.InstrumentXml = instrument.GetModeXml(ModeType.Method);
+                    MethodHelper.SavePackage(package, method);
+                    var task = (AnalysisTask)new AnalysisTask().CreateInstance();
+                    task.WaitCalculationFinishTime = 0;
+                    task.SampleInfos[0].Project = _connected.Project;
+                    task.SampleInfos[0].Method = method;
+                    task.SampleInfos[0].Purpose = Welnovel.Panel.Analysing.AnalysisChromatogramPurpose.Synthetic;
+                    manager.Scheduler.Events[0].Tasks.Add(task);
+                    task.PeripheralConnection = connection;
+                    task.PeripheralPluginId = global::ZensaTia.Peripheral.Plugin.ID;
+                    ((global::ZensaTia.Peripheral.Settings)task.PeripheralSettings).Internal.ModeId = mode.Id;
+                    manager.Scheduler.Engine.Start();
+
+                    // The sampler's start contact starts the run once it has injected.
+                    Pm3.WaitFor(() => sampler.Samplers[0].Finished == 1, "sample injected", 60000);
+                    instrument.Start(1);
+                    Pm3.WaitFor(() => task.CurrentSyncPoint == task.SyncPoints[task.SyncPoints.Count - 2], "task waits for the run's end", 30000);
+                    instrument.Stop(1);
+                    Pm3.WaitFor(() => task.Status == SchedulerTaskStatus.Finished && !manager.Scheduler.IsBusy, "task ended with the run", 30000);
+                }
+                finally
+                {
+                    profile.SchedulerManager.DirectPeripheralManager?.Clear();
+                    profile.AnalysisProcessorManager?.Dispose();
+                    instrument.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void Las2AndAs2m24OnTwoConnectionsAreBoundToTheirOwnPlugins()
+        {
+            using (var las = new Las2Device())
+            using (var as24 = new As24Sampler())
+            {
+                las.Listen(IPAddress.Loopback, 0);
+                as24.Start(IPAddress.Loopback, 0);
+                var loopback = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0);
+                var lasConnection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = loopback, Port = las.Port };
+                var as24Connection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = loopback, Port = as24.Port };
+                var profile = _connected.Profile;
+                var manager = profile.SchedulerManager.DirectPeripheralManager;
+                profile.ExternalConnections.Add(lasConnection);
+                profile.ExternalConnections.Add(as24Connection);
+                try
+                {
+                    manager.Connect();
+
+                    Pm3.WaitFor(() => manager.Devices.Count == 2, "both found", 30000);
+                    Assert.Equal(Welnovel.Periphery.LAS2.Plugin.ID, lasConnection.PluginId);
+                    Assert.Equal(Welnovel.Periphery.AS2M24.Plugin.ID, as24Connection.PluginId);
+                }
+                finally
+                {
+                    profile.ExternalConnections.Remove(lasConnection);
+                    profile.ExternalConnections.Remove(as24Connection);
+                    manager.Clear();
+                }
+            }
+        }
+
+        [Fact]
         public void Las2FoundByTheDirectManagerInjectsIntoThePm3sAnalysisAndWaitsForItsEnd()
         {
             using (var las = new Las2Device())
@@ -193,10 +287,6 @@ namespace Welnovel.Panel.Logic.Tests
                     instrument.Stop(1);
                     profile.ExternalConnections.Remove(connection);
                     manager.Clear();
-                    // The plugin keeps the last initialization it parsed (one LAS per Panel), which would claim the
-                    // next device probed in this process: a Panel started anew has a new plugin.
-                    var plugin = PeripheralPluginManager.Instance.Plugins.OfType<Welnovel.Periphery.LAS2.Plugin>().Single();
-                    typeof(Welnovel.Periphery.LAS2.Plugin).GetField("dataManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(plugin, new DataManager(null, true));
                 }
             }
         }
