@@ -507,7 +507,10 @@ namespace Welnovel.Panel.MelsaNia
             if (handler != null) handler(this, new InstrumentMultiStartEventArgs { StartChannel = startChannel });
         }
 
-        /// <summary> Sends the method; the returned event is set once the instrument has answered every packet of it. </summary>
+        /// <summary>
+        /// Sends the method; the returned event is set once the instrument has answered every packet of it. Callers
+        /// index the events by start channel (0 all, 1 the one start channel), so both are that event.
+        /// </summary>
         public ManualResetEvent[] RunMethod(int startChannel = 0)
         {
             var packets = ModePackets();
@@ -520,7 +523,7 @@ namespace Welnovel.Panel.MelsaNia
             }
             SendPackets(packets);
             _startChannel.RunMethod();
-            return new[] { answered };
+            return new[] { answered, answered };
         }
 
         private void RaiseStageChanged(StageChangedEventArgs args)
