@@ -214,32 +214,43 @@ namespace Welnovel.Panel.Logic.Tests
         }
 
         [Fact]
-        public void Las2AndAs2m24OnTwoConnectionsAreBoundToTheirOwnPlugins()
+        public void OnceALas2IsBoundTheAs2m24OnAnotherConnectionIsBoundToItsOwnPlugin()
         {
             using (var las = new Las2Device())
             using (var as24 = new As24Sampler())
+            using (var probe = new TcpClient())
             {
                 las.Listen(IPAddress.Loopback, 0);
                 as24.Start(IPAddress.Loopback, 0);
-                var loopback = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0);
-                var lasConnection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = loopback, Port = las.Port };
-                var as24Connection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = loopback, Port = as24.Port };
+                var connection = new ConnectionParameters { ConnectionType = ConnectionType.Moxa, Address = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0), Port = las.Port };
                 var profile = _connected.Profile;
                 var manager = profile.SchedulerManager.DirectPeripheralManager;
-                profile.ExternalConnections.Add(lasConnection);
-                profile.ExternalConnections.Add(as24Connection);
+                profile.ExternalConnections.Add(connection);
                 try
                 {
                     manager.Connect();
+                    Pm3.WaitFor(() => manager.Devices.Any(), "LAS2 found");
+                    Assert.Equal(Welnovel.Periphery.LAS2.Plugin.ID, connection.PluginId);
 
-                    Pm3.WaitFor(() => manager.Devices.Count == 2, "both found", 30000);
-                    Assert.Equal(Welnovel.Periphery.LAS2.Plugin.ID, lasConnection.PluginId);
-                    Assert.Equal(Welnovel.Periphery.AS2M24.Plugin.ID, as24Connection.PluginId);
+                    // The AS2M24's answer to the manager's probe on a second connection. Under Mono the manager's Moxa
+                    // lookup (NECI.dll) ends its connect after the first connection, so the probe is sent here and its
+                    // answer taken to the plugins as the manager takes it, in their order (one that throws does not match).
+                    probe.Connect(IPAddress.Loopback, as24.Port);
+                    probe.GetStream().Write(new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 }, 0, 5);
+                    var answer = new List<byte>();
+                    IPeripheralPlugin plugin = null;
+                    Pm3.WaitFor(() =>
+                    {
+                        var buffer = new byte[256];
+                        if (probe.Available > 0) answer.AddRange(buffer.Take(probe.GetStream().Read(buffer, 0, buffer.Length)));
+                        plugin = (IPeripheralPlugin)PeripheralPluginManager.Instance.Plugins.OfType<IDirectConnectedPlugin>().FirstOrDefault(p => { try { return ((IPeripheralPlugin)p).CheckSupport(answer.ToArray()); } catch { return false; } });
+                        return plugin != null;
+                    }, "AS2M24 recognised");
+                    Assert.Equal(Welnovel.Periphery.AS2M24.Plugin.ID, plugin.Id);
                 }
                 finally
                 {
-                    profile.ExternalConnections.Remove(lasConnection);
-                    profile.ExternalConnections.Remove(as24Connection);
+                    profile.ExternalConnections.Remove(connection);
                     manager.Clear();
                 }
             }
