@@ -371,8 +371,8 @@ namespace Welnovel.Periphery.AS2M24
         {
             AS24ConfigCadr cfg = new AS24ConfigCadr();
             cfg.GetDataFrom(cadr);
-            Config = cfg;
             SetDeviceCorrectness(() => cfg.Version == 8);
+            Config = cfg;
         }
 
         private void CallConfigChanged(AS24ConfigCadr config)

@@ -490,10 +490,10 @@ namespace Welnovel.Periphery.ASHS
         {
             var info = new HSConfigCadr();
             info.GetDataFrom(cadr);
-            Init = info;
             // The connection is considered the correct device only when the reported sampler type
-            // is 9.
-            SetDeviceCorrectness(() => Init.SamplerType == 9);
+            // is 9; settled before Init is published, so whoever sees Init sees the correctness too.
+            SetDeviceCorrectness(() => info.SamplerType == 9);
+            Init = info;
         }
 
         private HSConfigCadr _init;

@@ -16,10 +16,10 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
     {
       var hsConfigCadr = new HSConfigCadr();
       hsConfigCadr.GetDataFrom(cadr);
+      // The device counts as correct only when it reports sampler type 14; settled before Init is
+      // published.
+      SetDeviceCorrectness(() => hsConfigCadr.SamplerType == 14);
       Init = hsConfigCadr;
-
-      // The device counts as correct only when it reports sampler type 14.
-      SetDeviceCorrectness(() => Init.SamplerType == 14);
     }
 
     protected override bool EnterProbeBuildCheckReady(HSEnterProbe ep, IHSVial vial)
