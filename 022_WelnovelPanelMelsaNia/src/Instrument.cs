@@ -250,7 +250,7 @@ namespace Welnovel.Panel.MelsaNia
                 {
                     var sequenceStatusPacket = new AsSequenceStatusNotificationPacket();
                     _serializer.AddPackets(sequenceStatusPacket);
-                    AddDevice(new Autosampler(this, (AutoSamplerNumber)(i + 1), autosamplers[i], sequenceStatusPacket));
+                    AddDevice(new Autosampler(this, (AutoSamplerNumber)i, autosamplers[i], sequenceStatusPacket));
                 }
             DescribeParams();
             IsAllParamsLoaded = true;
