@@ -18,9 +18,9 @@ namespace Welnovel.Panel.MelsaNia
     /// <summary>
     /// The MelsaNia chromatograph over a TCP socket: DLE-framed packets (ProtocolEncoder) with the
     /// byte-sum CRC, read into the registered packets by PacketSerializer. On connect it asks for the
-    /// instrument information (detectors, inlets, valves, autosamplers), builds the devices from it and
-    /// asks for the identity (type, maker, firmware, serial). The system status packet drives the start
-    /// channel's stage. The autosamplers' packets go to and come from the periphery bound to them.
+    /// identity (type, maker, firmware, serial), so the serial is known once the parameters are loaded,
+    /// then for the instrument information (detectors, inlets, valves, autosamplers) and builds the
+    /// devices from it. The system status packet drives the start channel's stage. The autosamplers' packets go to and come from the periphery bound to them.
     /// </summary>
     public class Instrument : NotifyPropertyChanged, IInstrument2, IGcInstrument, IPeripheralSupport, IDisposable
     {
@@ -110,10 +110,10 @@ namespace Welnovel.Panel.MelsaNia
         private void ConnectionConnected(object sender, EventArgs e)
         {
             IsConnected = true;
-            if (!IsSearching)
-                SendPacket(new InstrumentInformationRequestPacket());
             foreach (var code in new[] { GcIdentityRequestCode.GCType, GcIdentityRequestCode.Manufacturer, GcIdentityRequestCode.FirmwareVersion, GcIdentityRequestCode.GCSerialNumber })
                 SendPacket(new GcIdentityInformationPacket { RequestCode = code });
+            if (!IsSearching)
+                SendPacket(new InstrumentInformationRequestPacket());
         }
 
         private void ConnectionDisconnected(object sender, EventArgs e)

@@ -44,10 +44,14 @@ namespace Welnovel.Panel.Drivers.Tests
                 Assert.Equal(Loopback, connection.Address);
                 connection.Port = device.Port;
                 var instrument = (IInstrument2)plugin.GetInstrument();
+                // The profile names the GLP journal after the serial when the parameters are loaded.
+                string serial = null;
+                instrument.AllParametersLoaded += i => serial = i.SerialNumber;
                 try
                 {
                     instrument.Connect(connection.Serialize());
                     WaitFor(() => instrument.IsConnected && instrument.IsAllParamsLoaded && instrument.SerialNumber == "MN00001", "connected and identified");
+                    Assert.Equal("MN00001", serial);
                     Assert.Equal("GC-MN", instrument.Model);
                     Assert.Equal(1, instrument.InletsCount);
 

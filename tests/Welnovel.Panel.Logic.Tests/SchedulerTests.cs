@@ -197,7 +197,7 @@ namespace Welnovel.Panel.Logic.Tests
                     ((global::ZensaTia.Peripheral.Settings)task.PeripheralSettings).Internal.ModeId = mode.Id;
                     manager.Scheduler.Engine.Start();
 
-                    // The sampler's start contact starts the run once it has injected.
+                    // The sampler's start contact (played here: the stand-ins are not wired) starts the run once it has injected.
                     Pm3.WaitFor(() => sampler.Samplers[0].Finished == 1, "sample injected", 60000);
                     instrument.Start(1);
                     Pm3.WaitFor(() => task.CurrentSyncPoint == task.SyncPoints[task.SyncPoints.Count - 2], "task waits for the run's end", 30000);
