@@ -76,9 +76,9 @@ namespace Welnovel.Reports.Tests
         }
 
         /// <summary>
-        /// Each text field of the shipped templates (the master merged with its slaves, alone and with the slave
-        /// 145 registers; 061's and 145's) names a data source and a member of the rows that the process registers
-        /// for the run.
+        /// Each text field of the shipped templates (the master merged with its slaves, alone and with the slaves
+        /// 145's Init registers; 061's and 145's) names a data source and a member of the rows that the process
+        /// registers for the run.
         /// </summary>
         [Theory]
         [InlineData(null)]
@@ -91,7 +91,7 @@ namespace Welnovel.Reports.Tests
             var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
             TemplatesRegistrator.RegisterTemplates(data);
             if (phthalidesSlave)
-                data.ReportTemplates.Add(CalcPhthalides.CalcPhthalides.ReportTemplate);
+                new CalcPhthalides.CalcPhthalides().Init(data, new Extras());
             var settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, null);
             var report = new SmartReport<SmartReportSettings> { Settings = settings };
             var template = process == null ? Resources.MasterMainPage
