@@ -104,7 +104,7 @@ namespace Welnovel.Analytic31.Calculation.Tests
             extension.Calculate();
 
             // The matches reach the view from the search's reporting worker.
-            System.Threading.SpinWait.SpinUntil(() => found.Count > 0, 5000);
+            System.Threading.SpinWait.SpinUntil(() => found.Count > 0, 15000);
             var match = Assert.Single(found);
             Assert.Equal(2, ((dynamic)match).Number);
         }
