@@ -233,6 +233,9 @@ namespace Welnovel.Analytic31
       workaround.Visible = true;
 
       UserControlSettings.Init(CommandLine.CommandLineParser, Storage.UniversalStorage);
+      // The views' display settings (spectrum, chromatogram) are kept with the project; opening a
+      // project reloads ProjectStorage and clears their cache.
+      StorageUI.Init(Storage.ProjectStorage);
       // The startup project hands the libraries its data stores and extensions.
       CommonClasses.Common.StoreDelegate = Welnovel.Analytic31.DataAccesHub.DataHub.CreateStore;
       CommonClasses.Common.ExtensionDelegate = Welnovel.Analytic31.Calculation.Classes.Extensions.GetExtension;
