@@ -3,7 +3,8 @@
 // escaping, CRC16) as the driver's frame classes describe them: diagnostic about once a second,
 // identify, flash pages, vacuum sub-commands, digital I/O, configuration, DAC and sweeps, and the
 // scans of a method followed by EndScanSpec. Values are plain simulated readings on loopback; the
-// calibration gas lines are in the scans while a calibration-gas valve (vacuum sub-command 03) is open.
+// calibration gas lines are in the scans while a calibration-gas valve (vacuum sub-command 03) is open
+// or a running method asks for the gas (its CalGas flags), stronger at high flow.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -24,6 +25,7 @@ namespace Welnovel.Msd.Device
         private const int PagesPerSector = 256;
         private const ushort PartitionsPage = ushort.MaxValue;
         private const int SamplesPerFrame = 1000;
+        private const double HighFlowGas = 1.25; // the high flow brings a quarter more gas than the low flow
 
         private static readonly Encoding Latin1 = Encoding.GetEncoding("iso-8859-1");
         private static readonly byte[] DiscoveryRequest = Latin1.GetBytes("Hello, Mozg!");
@@ -35,7 +37,7 @@ namespace Welnovel.Msd.Device
         private static readonly double[][] AirPeaks = { new[] { 18.0, 300 }, new[] { 28.0, 800 }, new[] { 32.0, 40 } };
 
         /// <summary>
-        /// Calibration gas peaks, seen while the cathode is on and a calibration-gas valve is open.
+        /// Calibration gas peaks at low flow, seen while the cathode is on and a calibration-gas valve is open.
         /// </summary>
         private static readonly double[][] CalibrationGasPeaks =
         {
@@ -639,13 +641,16 @@ namespace Welnovel.Msd.Device
             _softStart.Reset();
             if (waitStart)
                 _digital |= DigitalState.MsReadyOut;
-            _runner = new Thread(() => Run(segments, waitStart, generation)) { IsBackground = true, Name = "MSD method" };
+            // the method's calibration gas flows while it runs, as through the valve of that flow
+            var gas = parameters.HasFlag(MethodWritableParams.CalGasHighFlow) ? VacuumValves.CalGas2
+                : parameters.HasFlag(MethodWritableParams.CalGasLowFlow) ? VacuumValves.CalGas1 : 0;
+            _runner = new Thread(() => Run(segments, waitStart, generation, gas)) { IsBackground = true, Name = "MSD method" };
             _runner.Start();
         }
 
         private bool IsCurrent(int generation) => !_disposed && generation == Volatile.Read(ref _methodGeneration);
 
-        private void Run(List<SegmentSpec> segments, bool waitStart, int generation)
+        private void Run(List<SegmentSpec> segments, bool waitStart, int generation, VacuumValves gas)
         {
             if (waitStart)
             {
@@ -673,7 +678,7 @@ namespace Welnovel.Msd.Device
                             bool filament;
                             lock (_sync)
                                 filament = _digital.HasFlag(DigitalState.FilOn);
-                            var values = Simulate(scan, segment.Cathode || filament, segment.MultiplierVolts);
+                            var values = Simulate(scan, segment.Cathode || filament, segment.MultiplierVolts, gas);
                             for (var offset = 0; offset < values.Length || offset == 0; offset += SamplesPerFrame)
                             {
                                 var count = Math.Min(SamplesPerFrame, values.Length - offset);
@@ -717,9 +722,9 @@ namespace Welnovel.Msd.Device
         /// The instrument's own mass scale is that of a default tune (1 amu at an RF offset that
         /// goes from 24 at 100 amu/s to 60 at 3000 amu/s, 1200 amu at 90 % of full range); peaks
         /// grow with the multiplier voltage, as they are at 1107 V. The calibration gas lines follow its
-        /// valves (either flow).
+        /// valves and the running method's gas, the high flow stronger than the low one.
         /// </summary>
-        private ushort[] Simulate(ScanSpec scan, bool cathode, double multiplierVolts)
+        private ushort[] Simulate(ScanSpec scan, bool cathode, double multiplierVolts, VacuumValves gas)
         {
             var count = (int)Math.Round(scan.NumSteps * 30e-6 / 5.12e-6 / scan.DownSamplingRatio);
             var values = new ushort[Math.Max(count, 0)];
@@ -727,7 +732,9 @@ namespace Welnovel.Msd.Device
             var rate = Math.Abs(scan.EndRf - scan.StartRf) / rfPerMass / Math.Max(scan.NumSteps * 30e-6, 1e-6);
             var offset = 24 + (60 - 24) * (rate - 100) / (3000 - 100);
             var gain = Math.Exp((multiplierVolts - 1107) / 200);
-            var peaks = (_valves & (VacuumValves.CalGas1 | VacuumValves.CalGas2)) != 0 ? AirPeaks.Concat(CalibrationGasPeaks).ToArray() : AirPeaks;
+            gas |= _valves;
+            var flow = gas.HasFlag(VacuumValves.CalGas2) ? HighFlowGas : gas.HasFlag(VacuumValves.CalGas1) ? 1 : 0;
+            var peaks = flow > 0 ? AirPeaks.Concat(CalibrationGasPeaks.Select(peak => new[] { peak[0], peak[1] * flow })).ToArray() : AirPeaks;
             lock (_random)
                 for (var i = 0; i < values.Length; i++)
                 {
