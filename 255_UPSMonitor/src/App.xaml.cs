@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.ServiceModel;
 using System.Threading;
 using System.Windows;
 
@@ -47,6 +48,10 @@ namespace UPSMonitor
             MainWindow = new MainWindow();
             if (new CommandLine().Show)
                 MainWindow.Show();
+            // Browser's start page shows the window through this service (address in the .config); it is
+            // opened on the UI thread, where its calls then run.
+            _upsMonitorHost = new ServiceHost(new UpsMonitorService((ViewModels.NotifyIconViewModel)_notifyIcon.DataContext));
+            _upsMonitorHost.Open();
         }
 
         private void App_OnExit(object sender, ExitEventArgs e)
@@ -54,6 +59,7 @@ namespace UPSMonitor
             Logger.Info("The service is done");
             Trace.TraceInformation("The service is done");
 
+            _upsMonitorHost?.Close();
             _notifyIcon?.Dispose();
 
             // A mutex that is not owned must not be released, as ReleaseMutex would throw; the
@@ -65,6 +71,7 @@ namespace UPSMonitor
 
 
         Hardcodet.Wpf.TaskbarNotification.TaskbarIcon _notifyIcon;
+        private ServiceHost _upsMonitorHost;
         private Mutex _appMutex;
         private bool _ownsMutex;
     }
