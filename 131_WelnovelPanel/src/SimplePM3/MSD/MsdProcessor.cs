@@ -71,8 +71,9 @@ namespace Welnovel.Panel.SimplePM3.MSD
         private MsdCountersProcessor _countersProcessor;
         private DeviceMethod _deviceMethod;
         private A4MSDSettingsViewModel _msdModel;
-        private static MSDSettingsView _msdControl;
-        private static MSDSettingsReview _msdSettingsControlView;
+        // Held as object, so the processor's type loads where the WPF views cannot (Mono).
+        private static object _msdControl;
+        private static object _msdSettingsControlView;
         private const string MsdModeControlProperty = "MsdModeControl";
         private bool _isVaccumInterLockPresent;
         private bool _vacuumInterLockOn;
@@ -134,12 +135,12 @@ namespace Welnovel.Panel.SimplePM3.MSD
                     return null;
                 // One view instance is reused across all processors; the view model is rebuilt
                 // each time and reset through null so the binding sees a change.
-                _msdControl = _msdControl ?? new MSDSettingsView();
+                var control = (MSDSettingsView)(_msdControl = _msdControl ?? new MSDSettingsView());
 
                 _msdModel = new A4MSDSettingsViewModel(_msdSettings, _msdConfig);
-                _msdControl.SettingsView = null;
-                _msdControl.SettingsView = _msdModel;
-                return _msdControl;
+                control.SettingsView = null;
+                control.SettingsView = _msdModel;
+                return control;
             }
         }
 
@@ -149,12 +150,12 @@ namespace Welnovel.Panel.SimplePM3.MSD
             {
                 if (!_msdConfig.SettingsFilled)
                     return null;
-                _msdSettingsControlView = _msdSettingsControlView ?? new MSDSettingsReview();
+                var view = (MSDSettingsReview)(_msdSettingsControlView = _msdSettingsControlView ?? new MSDSettingsReview());
 
                 _msdModel = new A4MSDSettingsViewModel(_msdSettings, _msdConfig);
-                _msdSettingsControlView.SettingsView = null;
-                _msdSettingsControlView.SettingsView = _msdModel;
-                return _msdSettingsControlView;
+                view.SettingsView = null;
+                view.SettingsView = _msdModel;
+                return view;
             }
         }
 
