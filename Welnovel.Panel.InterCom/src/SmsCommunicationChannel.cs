@@ -1,14 +1,17 @@
+using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.IO.Ports;
 using System.Text;
+using Welnovel.Converter.Logger;
 
 namespace Welnovel.Panel.InterCom
 {
     /// <summary>
     /// Sends messages as text-mode SMS through a GSM modem's AT commands on the serial port named by the
-    /// "SmsComPort" application setting. A modem's ERROR is thrown as an IOException.
+    /// "SmsComPort" application setting. A modem's ERROR ends the dialogue with an IOException, which
+    /// SendMessage logs.
     /// </summary>
     public class SmsCommunicationChannel : ICommunicationChannel
     {
@@ -28,10 +31,18 @@ namespace Welnovel.Panel.InterCom
 
         public void SendMessage(IEnumerable<string> recipients, string message)
         {
-            using (var port = new SerialPort(PortName) { ReadTimeout = 60000 })
+            // A message the modem cannot send is logged, as the e-mail channel logs its failures.
+            try
             {
-                port.Open();
-                SendMessage(port.BaseStream, recipients, message);
+                using (var port = new SerialPort(PortName) { ReadTimeout = 60000 })
+                {
+                    port.Open();
+                    SendMessage(port.BaseStream, recipients, message);
+                }
+            }
+            catch (Exception ex)
+            {
+                EventsLogger.Error(this, ex, "{3f9a7c2e-81d4-4b6a-a0e5-7c2d9f4b1e86}");
             }
         }
 
