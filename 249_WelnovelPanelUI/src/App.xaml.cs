@@ -32,8 +32,8 @@ namespace Welnovel.Panel.UI
             PanelThreadHelper.InitDispatcher(action => Dispatcher.Invoke(action), action => Dispatcher.BeginInvoke(action));
             CommandInvalidator.RegisterInvalidator(() => Dispatcher.BeginInvoke((Action)CommandManager.InvalidateRequerySuggested));
             MsdDiagnosticsHelper.SetupDiagnosticsEvents();
-            // Past the memory limit the Panel restarts (if MemoryLimitControl allows), unless the
-            // memory is back under the limit once the running work has finished.
+            // Past the memory limit the Panel restarts (if MemoryLimitControl allows) when IsCitical,
+            // asked again once the running work has finished, still holds.
             MemoryWatcher.OnCriticalMemoryLevel += () => EmergencyRestartHelper.Restart(MemoryWatcher.IsCitical);
             MemoryWatcher.Init();
             StageWatcher.Run();

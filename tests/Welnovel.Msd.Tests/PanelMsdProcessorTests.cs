@@ -14,8 +14,8 @@ using Xunit;
 namespace Welnovel.Msd.Tests
 {
     /// <summary>
-    /// The Panel's MSD processor (131) holds WPF views, so under Mono its recording is reached
-    /// through the pieces it joins: the method it builds from the MSD settings and its scan file.
+    /// The Panel's MSD processor's (131) recording, through the pieces it joins: the method it builds
+    /// from the MSD settings and its scan file.
     /// </summary>
     // MSD stand-in sessions share the static data root, so they run one at a time
     [Collection("MsdSession")]

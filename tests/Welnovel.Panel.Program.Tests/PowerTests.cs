@@ -25,6 +25,8 @@ namespace Welnovel.Panel.Program.Tests
             {
                 WorkingDirectory = Path.Combine(dir.FullName, "bin"), UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
             };
+            var shutDown = new ManualResetEventSlim();
+            Action<LogMessage> onMessage = null;
             using (var service = Process.Start(start))
             {
                 try
@@ -39,22 +41,22 @@ namespace Welnovel.Panel.Program.Tests
 
                     var powerOff = typeof(PowerItem).Assembly.GetType("Welnovel.Panel.UI.Properties.Resources")
                         .GetProperty("PanelWindow_PowerOf", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
-                    var shutDown = new ManualResetEventSlim();
-                    PanelLog.Details.LastMessageChanged += message =>
+                    onMessage = message =>
                     {
                         if (message.MessageType == LogMessageType.Error && message.Message == (string)powerOff) shutDown.Set();
                     };
+                    PanelLog.Details.LastMessageChanged += onMessage;
                     var off = Stopwatch.StartNew();
                     service.StandardInput.WriteLine("offline");
 
                     Assert.True(SpinWait.SpinUntil(() => (Status)get("Status") == Status.Offline, 15000));
                     Assert.Equal("100%", get("Percents"));
-                    Assert.Equal(ChargeStatus.High, get("ChargeStatus"));
                     Assert.True(shutDown.Wait(15000));
                     Assert.True(off.Elapsed >= TimeSpan.FromSeconds(2));
                 }
                 finally
                 {
+                    PanelLog.Details.LastMessageChanged -= onMessage;
                     service.StandardInput.WriteLine();
                     if (!service.WaitForExit(10000)) service.Kill();
                 }

@@ -37,7 +37,8 @@ namespace Welnovel.Msd.Device
         private static readonly double[][] AirPeaks = { new[] { 18.0, 300 }, new[] { 28.0, 800 }, new[] { 32.0, 40 } };
 
         /// <summary>
-        /// Calibration gas peaks at low flow, seen while the cathode is on and a calibration-gas valve is open.
+        /// Calibration gas peaks at low flow, seen while the cathode is on and a calibration-gas valve is open
+        /// or a running method asks for the gas.
         /// </summary>
         private static readonly double[][] CalibrationGasPeaks =
         {
