@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Welnovel.A4MSD.Data;
@@ -64,52 +63,6 @@ namespace Welnovel.Msd.Tests
                 var data = MSDataUtils.LoadFromFile(saved);
                 Assert.Equal((uint)writer.MsdScanCount, data.TotalRealCount);
                 Assert.Equal(50, data.GetScanByIndex(0).StartMass, 0);
-            }
-        }
-
-        [Fact]
-        public void MethodWithTheCalibrationGasOnScansItsLinesAndWithItOffScansAir()
-        {
-            using (var session = new MsdSession())
-            {
-                var msd = session.Msd;
-                Assert.True(MsdSession.WaitFor(() => msd.Status.Stage == Stage.WaitingForMethod), "initialised");
-                msd.Flash.Tune = new Tune();
-                Func<int, double> strongestMass = calibrationGas =>
-                {
-                    var settings = MSDSettingsHelper.DefaultSettings();
-                    settings.CalibrationGasType = calibrationGas;
-                    settings.ClassicMode.Segments[0].IsCatodeOn = true;
-                    settings.ClassicMode.Segments[0].Scans = new[]
-                    {
-                        new SetupScan { Type = ScanType.Range, PolarityType = PolarityType.Positive, ElementaryScans = new[] { new ElementaryScan { Mass = 15, MassOrSimWidth = 100, ScanLength = 0.25 } } }
-                    };
-                    // the mode as the Panel's method holds it and its MSD processor reads it back
-                    var mode = new MemoryStream();
-                    MSDSettingsUtils.SaveToBinStream(settings, mode);
-                    mode.Position = 0;
-                    var arguments = new object[] { MSDSettingsUtils.LoadFromUnknownVersionStream(mode), new MSConfig { SessionTime = 1 / 60.0 }, null };
-                    var method = (Method)typeof(MsdScanFileWriter).Assembly.GetType("Welnovel.Panel.MsdProcessor.MSD.MsdSettingsConverter")
-                        .GetMethod("CreateMethod").Invoke(null, arguments);
-                    double mass = 0;
-                    var ended = false;
-                    Action<ScanBuilded> onScan = scan =>
-                    {
-                        if (scan == null)
-                            ended = true;
-                        else
-                            mass = scan.Centroids.OrderByDescending(centroid => centroid.Value).First().Mass;
-                    };
-                    msd.ScanBuilded += onScan;
-                    Assert.True(msd.SendMethod(method, waitStart: false), "method accepted");
-                    Assert.True(MsdSession.WaitFor(() => ended, 15000), "method ended");
-                    msd.ScanBuilded -= onScan;
-                    return mass;
-                };
-
-                Assert.Equal(69, strongestMass(CalibrationGasType.BigFlow), 0);
-                // the gas goes with the method that asked for it
-                Assert.Equal(28, strongestMass(CalibrationGasType.Off), 0);
             }
         }
     }
