@@ -69,7 +69,7 @@ namespace Welnovel.Periphery.ASCommon
 
             // Old files are deleted before the copy so that methods absent from the source do not
             // remain on disk.
-            if (!_isInternal)
+            if (!_isInternal && Directory.Exists(Path))
                 foreach (var file in GetFiles())
                     File.Delete(file);
 
@@ -380,6 +380,10 @@ namespace Welnovel.Periphery.ASCommon
             try
             {
                 Methods.Remove(method);
+                method.PropertyChanged -= MethodPropertyChanged;
+                method.OnMethodChanged -= method_OnMethodChanged;
+                lock (ChangedMethods)
+                    ChangedMethods.Remove(method);
                 if (_isInternal)
                     return;
                 // The file is found by the current name, so it must match the name used when it
