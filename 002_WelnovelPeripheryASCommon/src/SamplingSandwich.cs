@@ -223,12 +223,24 @@ namespace Welnovel.Periphery.ASCommon
         public Double StandartVolume
         {
             get { return _standartVolume; }
-            // Unlike SolventVolume, this does not raise SumVolume, and StandartVolume is not part
-            // of the total.
-            set { SetProperty(ref _standartVolume, value, StandartVolumeStr); }
+            // Like SolventVolume, this raises SumVolume, and StandartVolume is part of the total.
+            set
+            {
+                SetProperty(ref _standartVolume, value, StandartVolumeStr);
+                CallChangeSumVolume();
+            }
         }
 
         #endregion
+
+        /// <summary>
+        /// Суммарный объем упаковки сэндвича
+        /// </summary>
+        [Browsable(false)]
+        public override double SumVolume
+        {
+            get { return base.SumVolume + StandartVolume; }
+        }
 
     }
 }

@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using Welnovel.Periphery.ASCommon;
 
 namespace Welnovel.Periphery.AS2M24
@@ -9,11 +8,5 @@ namespace Welnovel.Periphery.AS2M24
         {
             Speed = 300;
         }
-
-        /// <summary>
-        /// The total includes the standard volume. It is hidden from the property grid.
-        /// </summary>
-        [Browsable(false)]
-        public override double SumVolume => base.SumVolume + StandartVolume;
     }
 }
