@@ -123,12 +123,16 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     foreach (var groupedGroup in Enum.GetValues(typeof(GasGroup)).OfType<GasGroup>().Where(g => g != GasGroup.GrUnknowns))
                     {
                         // A missing key yields a default pair, so Value is 0 and Key is null.
-                        var gr = groupInfo.Groups.FirstOrDefault(g => g.Key.ToGasGroup() == groupedGroup);
-                        // For GrNotDeclared the raw key is used, and the empty check below drops
-                        // the row when no such key exists.
-                        var groupTmp = groupedGroup == GasGroup.GrNotDeclared ? gr.Key : groupedGroup.ToGasGroupStr();
-                        if (!string.IsNullOrEmpty(groupTmp))
-                            list.Add(new GasPercentItem { CGroupStr = groupInfo.GroupStr, CGroup = groupInfo.Group, Group = groupTmp, Value = gr.Value });
+                        foreach (var gr in groupedGroup == GasGroup.GrNotDeclared
+                            ? groupInfo.Groups.Where(g => g.Key.ToGasGroup() == groupedGroup)
+                            : new[] { groupInfo.Groups.FirstOrDefault(g => g.Key.ToGasGroup() == groupedGroup) })
+                        {
+                            // For GrNotDeclared the raw key is used, and the empty check below drops
+                            // the row when no such key exists.
+                            var groupTmp = groupedGroup == GasGroup.GrNotDeclared ? gr.Key : groupedGroup.ToGasGroupStr();
+                            if (!string.IsNullOrEmpty(groupTmp))
+                                list.Add(new GasPercentItem { CGroupStr = groupInfo.GroupStr, CGroup = groupInfo.Group, Group = groupTmp, Value = gr.Value });
+                        }
                     }
                 }
                 foreach (var groupInfo in Items.OrderBy(i => i.Group))
