@@ -70,9 +70,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 IsNewPdfPage = CombineBase.IsNewPage(settings.Calculations, _calcName),
                 SubSections = new List<ReportSubSection>(),
             };
-            // Errors are reset per report; RefError is not reset here, so a value from an earlier
-            // run can still reach this report.
+            // Errors are reset per report, RefError included, so a value from an earlier
+            // run cannot reach this report.
             MessagesErrors.InputDataErrors = new List<string>();
+            MessagesErrors.RefError = null;
             if (data.Package.Chromatogram.Number == 0)
                 return section.ReturnEmptySection(Resources.NotSelectedChromatograms);
 
