@@ -53,7 +53,7 @@ namespace Welnovel.Analytic31.Combine.Calculations {
     string IAvgFraction.Name { get { return Name; } }
     int IAvgFraction.Count { get { return _chromaFractions.Length; } }
     double IAvgFraction.AverageConcentration { get { return AvgConcentration; } }
-    public double this[int index] { get { return _chromaFractions[index].CommonConcentration; } }
+    public double this[int index] { get { return (_chromaFractions[index] == null) ? 0.0 : _chromaFractions[index].CommonConcentration; } }
 
     public IEnumerator<double> GetEnumerator() {
       return this._chromaFractions.Select(f => ((f == null) ? 0.0 : f.CommonConcentration)).GetEnumerator();
