@@ -70,9 +70,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
         public bool IsStandardItself
         {
-            // The getter assigns false to the backing field and returns it, so this property
-            // always reads false and resets _isStandardItself as a side effect.
-            get { return _isStandardItself = false; }
+            // The getter returns the flag set by CheckCalibrationMethod without changing it.
+            get { return _isStandardItself; }
         }
 
         public const double K = 2;
