@@ -1636,7 +1636,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     // Calculations
                     var noise = CalcChannel53367(chan1, peak1);
 
-                    double resp, funcXh = 0, funcYh = 0;
+                    double resp, funcXh = double.NaN, funcYh = double.NaN;
 
                     try
                     {
@@ -2307,9 +2307,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 foreach (var chrom in allChroms)
                 {
-                    // Matches on number or date, not both. A chromatogram sharing either one with
-                    // the peak also writes its volume, and the last match wins.
-                    if (chrom.Number == uPf.ChromNumber || chrom.AnalyseDate == uPf.ChromDate)
+                    // Matches on both number and date, so only the peak's own chromatogram
+                    // writes its volume.
+                    if (chrom.Number == uPf.ChromNumber && chrom.AnalyseDate == uPf.ChromDate)
                     {
                         // The volume is stored as a round-trip string here.
                         // Gost53367GetAdditionalExtrasExpressions, called at the end of this
@@ -2604,7 +2604,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 foreach (var chrom in allChrss)
                 {
-                    if (chrom.Number == uP.ChromNumber || chrom.AnalyseDate == uP.ChromDate)
+                    if (chrom.Number == uP.ChromNumber && chrom.AnalyseDate == uP.ChromDate)
                     {
                         uP.Extras.AddOrSet(new Extra { Key = Gost53367Vol, Group = "V", Value = chrom.Sample.Volume.Value });
                         uP.Extras.AddOrSet(new Extra { Key = "Gost53367_2009Volume", Group = "V", Value = chrom.Sample.Volume.Value });
@@ -3426,11 +3426,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 var needChange = false;
 
-                // Flags the component when the measured value exceeds the set value by more than
-                // its absolute uncertainty. Only positive excess is checked.
+                // Flags the component when the measured value differs from the set value by more
+                // than its absolute uncertainty, in either direction.
                 if (wr.Cmid != 0 & !double.IsNaN(wr.Cmid) & wr.Conc != 0 & !double.IsNaN(wr.Conc))
                 {
-                    if (wr.Cmid - wr.Conc > wr.Uabs)
+                    if (Math.Abs(wr.Cmid - wr.Conc) > wr.Uabs)
                     {
                         badComponents = badComponents + wr.Name1 + ", ";
                         needChange = true;
