@@ -399,6 +399,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     continue;
                 }
 
+                var originalTimes = new List<double>();
+
                 if (settings.Is3D)
                 {
                     // In 3D mode each successive channel is offset in time by 10 pixels' worth of
@@ -410,12 +412,16 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     {
                         var shift = idx * factor;
 
-                        // The shift mutates the shared channel and peak data in place and is not
-                        // undone here, so later users of the same package see shifted times.
+                        // The shift mutates the shared channel and peak data in place, so the
+                        // original times are kept and restored after rendering.
+                        originalTimes.Add(channel.Samples.StartTime);
                         channel.Samples.StartTime += shift;
 
                         foreach (var peak in channel.Peaks.Where(p => p.Points != null))
                         {
+                            originalTimes.Add(peak.Points.Begin.Time);
+                            originalTimes.Add(peak.Points.Top.Time);
+                            originalTimes.Add(peak.Points.End.Time);
                             peak.Points.Begin.Time += shift;
                             peak.Points.Top.Time += shift;
                             peak.Points.End.Time += shift;
@@ -438,6 +444,22 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 {
                                     bitmap = ReportChart.GetChannelChart(simplicityChannels, settings);
                                 }));
+                }
+
+                if (settings.Is3D)
+                {
+                    var k = 0;
+                    foreach (var channel in simplicityChannels)
+                    {
+                        channel.Samples.StartTime = originalTimes[k++];
+
+                        foreach (var peak in channel.Peaks.Where(p => p.Points != null))
+                        {
+                            peak.Points.Begin.Time = originalTimes[k++];
+                            peak.Points.Top.Time   = originalTimes[k++];
+                            peak.Points.End.Time   = originalTimes[k++];
+                        }
+                    }
                 }
 
                 if (bitmap != null)
