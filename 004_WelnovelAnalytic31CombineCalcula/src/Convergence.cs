@@ -705,7 +705,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 					// example, "Res3" reads Results[3].
 					var num = Convert.ToInt32(name.ToLower().Replace("num", ""));
 					var numbers = peaks.Select(p => p.Results[num]).Where(r => r > 0);
-					return numbers.Average();
+					return numbers.Any() ? numbers.Average() : Double.NaN;
 				case "Res0":
 				case "Res1":
 				case "Res2":
@@ -718,7 +718,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 				case "Res9":
 					var res = Convert.ToInt32(name.ToLower().Replace("res", ""));
 					var numbers2 = peaks.Select(p => p.Results[res]).Where(r => r > 0);
-					return numbers2.Average();
+					return numbers2.Any() ? numbers2.Average() : Double.NaN;
 				case "Detector":
 					return peak?.Detector ?? "";
 				default:
