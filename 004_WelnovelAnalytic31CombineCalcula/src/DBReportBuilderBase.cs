@@ -26,8 +26,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
         }
         try
         {
-          // The empty file is created first. If a later step fails, the file stays on disk, and
-          // the next call will skip creation because the file exists.
+          // The empty file is created first. If a later step fails, the file is dropped again so
+          // that the next call creates it anew.
           FbConnection.CreateDatabase(csb.ToString());
           using (var cn = new FbConnection(csb.ToString()))
           {
@@ -55,6 +55,17 @@ namespace Welnovel.Analytic31.Combine.Calculations
         }
         catch (Exception ex)
         {
+          if (File.Exists(csb.Database))
+          {
+            try
+            {
+              FbConnection.ClearAllPools();
+              FbConnection.DropDatabase(csb.ToString());
+            }
+            catch
+            {
+            }
+          }
           return ex.Message;
         }
       }
