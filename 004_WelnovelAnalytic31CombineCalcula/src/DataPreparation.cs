@@ -303,21 +303,19 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 // NaN entries add nothing.
                                 newp.Area = groupP.Where(p => p.Area > 0).Sum(p => p.Area);
                                 var s1 = groupP.Where(p => p.Conc?.Value > 0).Sum(p => p.Conc?.Value ?? 0);
-                                // The Delta fields here hold the sum of squared deltas; only
-                                // ConcStandard takes the square root, so its Delta is a
-                                // root-sum-square. For deltas 3 and 4, Conc.Delta is 25 while
-                                // ConcStandard.Delta is 5.
+                                // Each Delta here is the root-sum-square of the positive deltas.
+                                // For deltas 3 and 4, Conc.Delta and ConcStandard.Delta are both 5.
                                 var s2 = groupP.Where(p => p.Conc?.Delta > 0).Sum(p => Math.Pow(p.Conc?.Delta ?? 0, 2));
-                                newp.Conc = new DeltaValue { Value = s1, Delta = s2 };
+                                newp.Conc = new DeltaValue { Value = s1, Delta = Math.Sqrt(s2) };
                                 var s3 = groupP.Where(p => p.ConcMass?.Value > 0).Sum(p => p.ConcMass?.Value ?? 0);
                                 var s4 = groupP.Where(p => p.ConcMass?.Delta > 0).Sum(p => Math.Pow(p.ConcMass?.Delta ?? 0, 2));
-                                newp.ConcMass = new DeltaValue { Value = s3, Delta = s4 };
+                                newp.ConcMass = new DeltaValue { Value = s3, Delta = Math.Sqrt(s4) };
                                 var s5 = groupP.Where(p => p.ConcMolar?.Value > 0).Sum(p => p.ConcMolar?.Value ?? 0);
                                 var s6 = groupP.Where(p => p.ConcMolar?.Delta > 0).Sum(p => Math.Pow(p.ConcMolar?.Delta ?? 0, 2));
-                                newp.ConcMolar = new DeltaValue { Value = s5, Delta = s6 };
+                                newp.ConcMolar = new DeltaValue { Value = s5, Delta = Math.Sqrt(s6) };
                                 var s7 = groupP.Where(p => p.ConcVolume?.Value > 0).Sum(p => p.ConcVolume?.Value ?? 0);
                                 var s8 = groupP.Where(p => p.ConcVolume?.Delta > 0).Sum(p => Math.Pow(p.ConcVolume?.Delta ?? 0, 2));
-                                newp.ConcVolume = new DeltaValue { Value = s7, Delta = s8 };
+                                newp.ConcVolume = new DeltaValue { Value = s7, Delta = Math.Sqrt(s8) };
                                 var s9 = groupP.Where(p => p.ConcStandard?.Value > 0).Sum(p => p.ConcStandard?.Value ?? 0);
                                 var s10 = groupP.Where(p => p.ConcStandard?.Delta > 0).Sum(p => Math.Pow(p.ConcStandard?.Delta ?? 0, 2));
                                 newp.ConcStandard = new DeltaValue { Value = s9, Delta = Math.Sqrt(s10) };
