@@ -35,7 +35,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
             ci.CalculatedPeaksCount = count.ToString();
 
-            if (ci.Comments != null)
+            if (ph.Any() && ph.First().Comments != null)
             {
                 ci.Comments = ph.First().Comments;
             }
