@@ -98,7 +98,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 }
                 List<PeaksForReport> k = result.GroupPeaksForReport
                     .OrderBy(t => t.SortNumber)
-                    .ThenBy(t => Convert.ToDouble(t.Time)).ToList();
+                    .ThenBy(t => ParseTime(t.Time)).ToList();
 
                 // Identified peaks are grouped by name, so a component that appears in several
                 // runs becomes a single row key. Groups keep their first-appearance order from the
@@ -108,7 +108,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // Unidentified peaks have no usable name and are keyed by retention time instead.
                 // Peaks from different runs share a row only when their times parse to exactly the
                 // same double.
-                var unique1 = k.Where(n => n.Group.Contains(Properties.Resources.DhaNotIdentified)).OrderBy(n => Convert.ToDouble(n.Time)).ThenBy(n => Convert.ToDouble(n.Time)).ToList().GroupBy(n => Convert.ToDouble(n.Time));
+                var unique1 = k.Where(n => n.Group.Contains(Properties.Resources.DhaNotIdentified)).OrderBy(n => ParseTime(n.Time)).ThenBy(n => ParseTime(n.Time)).ToList().GroupBy(n => ParseTime(n.Time));
 
                 foreach (var p in peaks)
                 {
@@ -183,13 +183,13 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     }
                     // All seven lists are re-sorted after every peak. The result is the same as
                     // sorting once after the loop, only repeated.
-                    parafs = parafs.OrderBy(t => Convert.ToDouble(t.Time)).ToList();
-                    isoparafs = isoparafs.OrderBy(t => Convert.ToDouble(t.Time)).ToList();
-                    naphtenes = naphtenes.OrderBy(t => Convert.ToDouble(t.Time)).ToList();
-                    aromat = aromat.OrderBy(t => Convert.ToDouble(t.Time)).ToList();
-                    onaft = onaft.OrderBy(t => Convert.ToDouble(t.Time)).ToList();
-                    oxygenat = oxygenat.OrderBy(t => Convert.ToDouble(t.Time)).ToList();
-                    unknownGroup = unknownGroup.OrderBy(t => Convert.ToDouble(t.Time)).ToList();
+                    parafs = parafs.OrderBy(t => ParseTime(t.Time)).ToList();
+                    isoparafs = isoparafs.OrderBy(t => ParseTime(t.Time)).ToList();
+                    naphtenes = naphtenes.OrderBy(t => ParseTime(t.Time)).ToList();
+                    aromat = aromat.OrderBy(t => ParseTime(t.Time)).ToList();
+                    onaft = onaft.OrderBy(t => ParseTime(t.Time)).ToList();
+                    oxygenat = oxygenat.OrderBy(t => ParseTime(t.Time)).ToList();
+                    unknownGroup = unknownGroup.OrderBy(t => ParseTime(t.Time)).ToList();
                 }
                 {
                     var approvedPeaks = new List<PeaksForReport>();
@@ -234,6 +234,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 table.Messages.AddCell(st, "R");
             }
             return table;
+        }
+
+        private static double ParseTime(string time)
+        {
+            return time == "" ? double.NaN : Convert.ToDouble(time);
         }
 
         /// <summary>
