@@ -315,13 +315,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
 
             // нормирование массовой %%
+            massAstmSum = 0;
             peaks
                 .Where(p => p != hexen)
                 .ProcessAll(peakWrapper =>
                     {
                         peakWrapper.MassPercASTM = peakWrapper.Area * peakWrapper.Sensitivity;
-                        // massAstmSum still holds the sum from the first loop, so the divisor is
-                        // roughly twice the ASTM sum and these percents total about 50.
+                        // massAstmSum is reset above, so the divisor is the sum of these new
+                        // ASTM values and the percents total 100.
                         massAstmSum += peakWrapper.MassPercASTM;
                     })
                 .ProcessAll(
@@ -648,14 +649,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 volumeSum += peak.VolumePerc;
             }
 
-            // The last group is moved up to the final Z with the full volume sum and added again,
-            // so it appears twice in the list. The second entry closes the top band for
-            // interpolation.
+            // A closing group at the final Z with the full volume sum is added after the last
+            // one. This entry closes the top band for interpolation.
             if (previousZ != null && Z >= previousZ.LineIndex)
             {
-                previousZ.LineIndex = Z;
-                previousZ.VolumeSum = volumeSum;
-                gasLineIndexGroups.Add(previousZ);
+                gasLineIndexGroups.Add(new GasLineIndexGroup { LineIndex = Z, VolumeSum = volumeSum });
             }
 
             foreach (var gasDistillation in gasTemperatures.Items)
