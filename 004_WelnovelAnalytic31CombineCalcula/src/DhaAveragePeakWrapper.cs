@@ -39,6 +39,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             MolarPerc = parallelPeaksList.Average(p => p.MolarPerc);
             VolumePerc = parallelPeaksList.Average(p => p.VolumePerc);
             MassPercASTM = parallelPeaksList.Average(p => p.MassPercASTM);
+            MolarPercASTM = parallelPeaksList.Average(p => p.MolarPercASTM);
         }
 
 
