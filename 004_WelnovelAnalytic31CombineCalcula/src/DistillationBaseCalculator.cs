@@ -840,7 +840,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var p7934Time = peaks
                 .FirstOrDefault(dp => dp.IsParaffin && 
                                       (dp.OnNormalizationChannel || dp.OnChannelForHydrocarbonComposition))
-                ?.Points.Top.Time ?? double.PositiveInfinity;
+                ?.Points?.Top.Time ?? double.PositiveInfinity;
             int indexToInsert = 0;
             var indexes = new List<KeyValuePair<int, DistPeak>>();
             foreach (var peak in peaks)
