@@ -1756,6 +1756,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 };
                 foreach (var error in calcConfig.Errors)
                     sub.Messages.AddCell(error, "R");
+                return sub;
             }
 
             var tData = new DistillationTable(string.Empty).SetFirstColumnStyle(CellStyle.Mark);
