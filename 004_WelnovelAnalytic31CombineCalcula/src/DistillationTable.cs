@@ -115,13 +115,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             // CreateRow reuses a row of the same name, so a total row named like a data row marks
             // that row as total and overwrites its cells.
-            var row = CreateRow(name); row.IsTotal = true;
+            var row = CreateRow(name);
             headers.ForEach(h =>
             {
-                // GetSum runs over all rows, including this total row, with a missing cell counted
-                // as 0; a total row already present adds its own old value into the sum.
+                // GetSum runs over all rows not marked as total, with a missing cell counted as 0;
+                // a total row already present is left out of the sum.
                 row.SetValue(h, GetSum(h));
             });
+            row.IsTotal = true;
         }
 
         /// <summary>
@@ -264,8 +265,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// <returns></returns>
         private double GetSum(string header)
         {
-            // Sums over every row, so total rows already present are included.
-            return Rows.Sum(r => r.GetValue(header, 0));
+            // Sums over every row except total rows already present.
+            return Rows.Where(r => !r.IsTotal).Sum(r => r.GetValue(header, 0));
         }
     }
 }
