@@ -551,10 +551,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             foreach (var pks in peaks)
             {
-                // The component is selected by its first run, which after sorting is the lowest
-                // chromatogram number. A component whose first peak has no internal standard is
-                // excluded from every table.
-                if (string.IsNullOrEmpty(pks.PeaksValues[0].Standard))
+                // The component is selected by its first run that has an internal standard, in
+                // chromatogram number order. A component with no such peak is excluded from every
+                // table.
+                var firstPeak = pks.PeaksValues.FirstOrDefault(p => !string.IsNullOrEmpty(p.Standard));
+                if (firstPeak == null)
                 {
                     pks.Show = false;
                     continue;
@@ -564,17 +565,17 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var density = double.NaN;
                 var molarMass = double.NaN;
                 var atomicWeigthOxy = 16.0;
-                ChemFormulaInfo fi = new ChemFormulaInfo(pks.PeaksValues[0].Formula(Id));
+                ChemFormulaInfo fi = new ChemFormulaInfo(firstPeak.Formula(Id));
                 int countOxy = fi.AtomCount("O");
 
 
 
                 try
                 {
-                    // The standard density is read once from the first run's peak and used for
+                    // The standard density is read once from the selected peak and used for
                     // every run of this component; a missing or unparsable value hides the whole
                     // component instead of producing NaN concentrations.
-                    standardDensity = Convert.ToDouble((Convert.ToDouble(pks.PeaksValues[0].Extras.FirstOrDefault(k => k.Key == "En13132_2012Density")?.Value) == null ? (object)null : (object)Convert.ToDouble(pks.PeaksValues[0].Extras.FirstOrDefault(k => k.Key == "En13132_2012Density")?.Value)));
+                    standardDensity = Convert.ToDouble(firstPeak.Extras.FirstOrDefault(k => k.Key == "En13132_2012Density")?.Value ?? throw new InvalidOperationException());
                 }
                 catch
                 {
