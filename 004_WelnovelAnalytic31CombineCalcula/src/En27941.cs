@@ -271,10 +271,9 @@ namespace Welnovel.Analytic31.Combine.Calculations {
         // limit is below zero.
         if (peaks.Count >= 1) {
           var row = new Cells(new[] { group.Key });
-          // Cells are written for every chromatogram in the package, while the headers list only
-          // the reference chromatograms, so the row length matches the headers only when all
-          // chromatograms are reference ones.
-          foreach (var chromatogram in data.Package.AllChromatograms) {
+          // Cells are written for the reference chromatograms only, so the row length matches the
+          // headers.
+          foreach (var chromatogram in refChroms) {
             var peak = peaks.FirstOrDefault(p => p.Name == group.Key && p.ChromId == chromatogram.Id);
             double concMass = peak == null ? double.NaN : peak.ConcMass.Value * multiplier;
             row.AddCell(concMass, strFormat);
