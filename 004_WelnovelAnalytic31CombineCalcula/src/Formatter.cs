@@ -62,6 +62,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             StringBuilder builder = new StringBuilder();
             bool sparatorOne = true;            
             var separator = separator1;
+            var lastAppended = separator1;
             foreach (TItem item in enumerable)
             {
                 object itemData = converter == null ? item : converter(item);
@@ -69,7 +70,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // as repeats or nulls, so pairing follows input position.
                 separator = sparatorOne ? separator1 : separator2;
                 sparatorOne = !sparatorOne;
-                if (removetwins)
+                if (removetwins && itemData != null)
                 {
                     if (twinFilter.ContainsKey(itemData)) continue;
                     twinFilter.Add(itemData, itemData);
@@ -79,11 +80,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 {
                     builder.Append(itemData);
                     builder.Append(separator);
+                    lastAppended = separator;
                 }
             }
             if (!keepLast && builder.Length > 0)
             {
-                builder.Remove(builder.Length - separator.Length, separator.Length);
+                builder.Remove(builder.Length - lastAppended.Length, lastAppended.Length);
             }
             return builder.ToString();
         }
