@@ -179,7 +179,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             Add("Lu", 174.967);
             Add("Th", 232.0381);
             Add("Pa", 231.0359);
-            Add("Ux", 238.0289);
+            Add("U", 238.0289);
             Add("Np", 237.0482);
             Add("Pu", 244.0642);
             Add("Am", 243.0614);
