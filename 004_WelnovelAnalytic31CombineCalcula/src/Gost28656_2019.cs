@@ -350,7 +350,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 isMolarFraction = false;
                 CalcMassConcentration(proportions, 0.0, peaksComponents);
                 CalcMolarFraction(proportions, 0.0, peaksComponents);
-                endTotalSumMcFin = NewCalcMassConcentration(proportions, 0.0, 0.0, peaksComponents, endTotalSumMcFin, settingsGost.Round);
+                endTotalSumMcFin = NewCalcMolarFraction(proportions, 0.0, 0.0, peaksComponents, endTotalSumMcFin, settingsGost.Round);
             }
 
             DensityProcessinAndInterpolation(settingsGost, peaksComponents, hydrocarbonDensities, isMolarFraction, proportions, noDensityComponentsTemp,
@@ -1139,7 +1139,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     {
                         if (t == resultTemperatureCol[i])
                         {
-                            var minimalTemp = resultTemperatureCol[i - 1];
+                            var minimalTemp = new List<double> { 45.0, -20.0, -30.0, -35.0 }.Where(d => d < t).Max();
                             double maximalTemp;
                             if (resultTemperatureCol[i + 1] == 45 && resultTemperatureCol[i + 1] == -20 &&
                                 resultTemperatureCol[i + 1] == -30 && resultTemperatureCol[i + 1] == -35)
@@ -1339,6 +1339,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 MessagesErrors.PressureErrors.Add(string.Format(Resources.Gost28656NoFugComps, string.Join(", ", noFugComps.Distinct())));
             }
 
+            // The pressure balance uses molar shares as fractions, whatever the output unit.
+            var pressurePeaks = settingsGost.ConcUnit == ConcUnit.PartOfOne
+                ? peaksComponents
+                : peaksComponents.Select(p => new PeakComponent { Name = p.Name, MolarConcentration = p.MolarConcentration / 100 }).ToList();
+
             foreach (var fugVapourColTps in fugColCalcVapPress)
             {
                 bool isResult = true;
@@ -1347,7 +1352,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // Distinct pressures in table order. The last two form the starting bracket for
                 // ConvergencePressure, so the reference table is expected to list pressures so
                 // that the last two rows bracket the answer.
-                if (absolutePressureCol.Count != 0)
+                if (absolutePressureCol.Count > 1)
                 {
                     double pmax = absolutePressureCol[absolutePressureCol.Count - 1];
                     double pmin = absolutePressureCol[absolutePressureCol.Count - 2];
@@ -1356,7 +1361,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     // rather than aborting the whole report.
                     try
                     {
-                        presColSpecial = ConvergencePressure(absolutePressureCol, pmin, pmax, fugVapourColTps.NewFugs, peaksComponents);
+                        presColSpecial = ConvergencePressure(absolutePressureCol, pmin, pmax, fugVapourColTps.NewFugs, pressurePeaks);
                     }
                     catch (Exception)
                     {
@@ -1626,7 +1631,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     {
                         if (Math.Abs(t - resultTemperature[i]) < 0.000000001)
                         {
-                            var minimalTemp = resultTemperature[i - 1];
+                            var minimalTemp = resultTemperature.Where(d => d < t && !appropriateGostTemperature.Contains(d)).Max();
                             double maximalTemp;
                             if (Math.Abs(resultTemperature[i + 1] - 50.0) < 0.000000001 &&
                                 Math.Abs(resultTemperature[i + 1] - 45) < 0.000000001 &&
