@@ -480,7 +480,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 case "BTU/ft³":
                     return 26.839224990539176;
                 case "lb/ft³":
-                    return 16.018463373997246;
+                    return 1.0 / 16.018463373997246;
                 default:
                     return 1.0;
             }
