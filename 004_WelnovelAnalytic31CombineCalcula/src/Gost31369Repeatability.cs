@@ -90,10 +90,10 @@ public class Gost27577_2000 {
         string[] needSettings = { Gost27577OctaneNumberFormat };
 
         // Input taken from another calculation is always molar. The stored setting is overwritten
-        // so that the settings table in the report shows it. This assumes that settings for Id
-        // exist and contain CommonConcType; otherwise the call fails on null.
+        // so that the settings table in the report shows it. This assumes that settings for this
+        // calculation name exist and contain CommonConcType; otherwise the call fails on null.
         if (isInputDataFromCalc) {
-            var concType = settings.Calculations.FirstOrDefault(c => c.Name == Id).
+            var concType = settings.Calculations.FirstOrDefault(c => c.Name == _calcName).
                 Parameters.Where(p => p.Name == "CommonConcType").ToList().FirstOrDefault();
             concType.Value = ConcType.Molar;
             concType.EnumString = "ConcType_Molar";
