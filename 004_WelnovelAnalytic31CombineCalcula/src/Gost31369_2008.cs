@@ -647,9 +647,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var concUnitRes = CombineBase.GetValue(settings.Calculations,
                 _calcName, ConcUnitKey, Gost31369ConcUnit.Percents);
             
-            // Reference properties are weighted by concentrations in percent, so a unit-fraction
-            // setting rescales the weights by 0.01.
-            var unit = concUnitRes == Gost31369ConcUnit.UnitFraction ? 0.01 : 1.0;
+            // The display unit setting affects only the report, so the stored concentrations
+            // are weighted the same way for every unit choice.
+            var unit = 1.0;
             var combustionTemperature = CombineBase.GetValue(settings.Calculations, _calcName,
                 "CommonCombustionTemperature", "20");
             var temperatureMetering = CombineBase.GetValue(settings.Calculations, _calcName, MeteringTemperatureKey, "20");
