@@ -1011,11 +1011,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             var count = molarMassUncerts.Count;
             var result = new double[count, count];
-            // This matrix uses the same count - 1 bounds, so the last row and column stay zero.
+            // This matrix covers every row and column, including the last component.
             // Air components are uncorrelated with everything except themselves.
-            for (var i = 0; i < count - 1; i++)
+            for (var i = 0; i < count; i++)
             {
-                for (var j = 0; j < count - 1; j++)
+                for (var j = 0; j < count; j++)
                 {
                     if (i == j)
                         result[i, j] = 1.0;
@@ -1087,12 +1087,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     x.Xn.Delta /= 100.0;
                 }
             }
-            // Both loops stop at count - 1, so the last row and the last column stay zero,
-            // including the diagonal cell there. The output workbook writes the full count x count
-            // matrix, so that zero row and column appear in it.
-            for (var i = 0; i < count - 1; i++)
+            // Both loops cover every row and column, including the last one, which the output
+            // workbook writes with the rest of the count x count matrix.
+            for (var i = 0; i < count; i++)
             {
-                for (var j = 0; j < count - 1; j++)
+                for (var j = 0; j < count; j++)
                 {
                     if (i == j)
                         result[i, j] = 1.0;
