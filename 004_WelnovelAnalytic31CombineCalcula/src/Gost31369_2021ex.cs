@@ -384,40 +384,40 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     if (type == Mass)
                     {
                         component.ConcMolar = component.ConcMass / mm / sumXmol;
-                        // Unlike GetMassVolumeConc, there is no zero check here. A zero source
-                        // fraction makes the delta NaN.
-                        component.ConcMolar.Delta = component.ConcMass.Delta * component.ConcMolar.Value / component.ConcMass.Value;
+                        // As in GetMassVolumeConc, a zero source fraction gives zero delta to
+                        // avoid 0/0.
+                        component.ConcMolar.Delta = component.ConcMass.Value == 0 ? 0 : component.ConcMass.Delta * component.ConcMolar.Value / component.ConcMass.Value;
                         component.ConcVolume = component.ConcMass * cf / mm / sumXmas;
-                        component.ConcVolume.Delta = component.ConcMass.Delta * component.ConcVolume.Value / component.ConcMass.Value;
+                        component.ConcVolume.Delta = component.ConcMass.Value == 0 ? 0 : component.ConcMass.Delta * component.ConcVolume.Value / component.ConcMass.Value;
 
                         component.ConcMolar2 = component.ConcMass2 / mm / sumXmol2;
-                        component.ConcMolar2.Delta = component.ConcMass2.Delta * component.ConcMolar2.Value / component.ConcMass2.Value;
+                        component.ConcMolar2.Delta = component.ConcMass2.Value == 0 ? 0 : component.ConcMass2.Delta * component.ConcMolar2.Value / component.ConcMass2.Value;
                         component.ConcVolume2 = component.ConcMass2 * cf / mm / sumXmas2;
-                        component.ConcVolume2.Delta = component.ConcMass2.Delta * component.ConcVolume2.Value / component.ConcMass2.Value;
+                        component.ConcVolume2.Delta = component.ConcMass2.Value == 0 ? 0 : component.ConcMass2.Delta * component.ConcVolume2.Value / component.ConcMass2.Value;
                     }
                     else if (type == Molar)
                     {
                         component.ConcMass = component.ConcMolar * mm / sumXmm;
-                        component.ConcMass.Delta = component.ConcMolar.Delta * component.ConcMass.Value / component.ConcMolar.Value;
+                        component.ConcMass.Delta = component.ConcMolar.Value == 0 ? 0 : component.ConcMolar.Delta * component.ConcMass.Value / component.ConcMolar.Value;
                         component.ConcVolume = component.ConcMolar * cf / sumXcf;
-                        component.ConcVolume.Delta = component.ConcMolar.Delta * component.ConcVolume.Value / component.ConcMolar.Value;
+                        component.ConcVolume.Delta = component.ConcMolar.Value == 0 ? 0 : component.ConcMolar.Delta * component.ConcVolume.Value / component.ConcMolar.Value;
 
                         component.ConcMass2 = component.ConcMolar2 * mm / sumXmm2;
-                        component.ConcMass2.Delta = component.ConcMolar2.Delta * component.ConcMass2.Value / component.ConcMolar2.Value;
+                        component.ConcMass2.Delta = component.ConcMolar2.Value == 0 ? 0 : component.ConcMolar2.Delta * component.ConcMass2.Value / component.ConcMolar2.Value;
                         component.ConcVolume2 = component.ConcMolar2 * cf / sumXcf2;
-                        component.ConcVolume2.Delta = component.ConcMolar2.Delta * component.ConcVolume2.Value / component.ConcMolar2.Value;
+                        component.ConcVolume2.Delta = component.ConcMolar2.Value == 0 ? 0 : component.ConcMolar2.Delta * component.ConcVolume2.Value / component.ConcMolar2.Value;
                     }
                     else if (type == Volume)
                     {
                         component.ConcMass = component.ConcVolume * mm / cf / sumXvol;
-                        component.ConcMass.Delta = component.ConcVolume.Delta * component.ConcMass.Value / component.ConcVolume.Value;
+                        component.ConcMass.Delta = component.ConcVolume.Value == 0 ? 0 : component.ConcVolume.Delta * component.ConcMass.Value / component.ConcVolume.Value;
                         component.ConcMolar = component.ConcVolume / cf / sumXvolCf;
-                        component.ConcMolar.Delta = component.ConcVolume.Delta * component.ConcMolar.Value / component.ConcVolume.Value;
+                        component.ConcMolar.Delta = component.ConcVolume.Value == 0 ? 0 : component.ConcVolume.Delta * component.ConcMolar.Value / component.ConcVolume.Value;
 
                         component.ConcMass2 = component.ConcVolume2 * mm / cf / sumXvol2;
-                        component.ConcMass2.Delta = component.ConcVolume2.Delta * component.ConcMass2.Value / component.ConcVolume2.Value;
+                        component.ConcMass2.Delta = component.ConcVolume2.Value == 0 ? 0 : component.ConcVolume2.Delta * component.ConcMass2.Value / component.ConcVolume2.Value;
                         component.ConcMolar2 = component.ConcVolume2 / cf / sumXvolCf2;
-                        component.ConcMolar2.Delta = component.ConcVolume2.Delta * component.ConcMolar2.Value / component.ConcVolume2.Value;
+                        component.ConcMolar2.Delta = component.ConcVolume2.Value == 0 ? 0 : component.ConcVolume2.Delta * component.ConcMolar2.Value / component.ConcVolume2.Value;
                     }
                 }
             }
