@@ -147,11 +147,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             IndividualParametersInGroups = new List<Gost31371IndividualParametersInGroup>();
             // Set only for method B when some hydrocarbon peak has more than six carbon atoms.
             IsMethodBAndExistC7Higher = isMethodB && allPeaks.Any(p => p.ChemFormula != null && p.ChemFormula.IsHydrocarbon && p.ChemFormula.AtomCount("C") > 6);
-            // This flag is shared across all groups and is cleared once any component anywhere
-            // gets a standard. After that, later groups never use the group-name fallback below.
+            // This flag is reset for each group and is cleared once any component in that group
+            // gets a standard. Such a group then does not use the group-name fallback below.
             bool isAllInGroupsEnoughCalibration = true;
             foreach (var group in allPeaks.GroupBy(p => p.Group))
             {
+                isAllInGroupsEnoughCalibration = true;
                 var analysedPeaksInGroup = allPeaks.Where(p => p.Group == group.Key);
                 // GroupBy never yields an empty group, so this guard is never taken.
                 if (analysedPeaksInGroup.Count() < 1) continue;
@@ -218,9 +219,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 if (calibrationLevelInGroup.Count() == 1)
                 {
                     group1.GroupParameters.StandardName = calibrationLevelInGroup.FirstOrDefault();
-                    // The standards of the first component are used, even if that component itself
-                    // found no calibration.
-                    group1.GroupParameters.Standards = group1.IndividualParameters.FirstOrDefault()?.Standards ?? new List<DeltaValue>();
+                    // The standards of the first component that found a calibration are used.
+                    group1.GroupParameters.Standards = group1.IndividualParameters.FirstOrDefault(p => p.Standards.Any())?.Standards ?? new List<DeltaValue>();
                     group1.GroupParameters.IsNullConcentration = group1.IndividualParameters.All(p => p.IsNullConcentration);
                 }
                 else if (isAllInGroupsEnoughCalibration) //если хоть в каком-либо уровне каждого изучаемого компонента нет ни одного компонента калибровки с ненулевой концентрацией
