@@ -18,8 +18,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             List<Gost31371CalibrationMethodV> calibrationsMethodV)
         {
             // Only chromatograms with an empty Value9 string set the columns. The per-component
-            // loop below, however, walks all chromatograms, so the cell count can differ from the
-            // header count.
+            // loop below walks the same chromatograms, so the cell count matches the header count.
             var chromNumbers = data.Package.AllChromatograms.Where(c => string.IsNullOrEmpty(c.Strings.Value9)).Select(c=> c.Number).ToArray();
             // No section is built when no chromatogram qualifies, or when the single one has
             // number zero.
@@ -80,7 +79,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                 var cells = new Cells(groupName.Key);
                 //сумма концентраций в каждом хроме
-                foreach (var chromatogram in data.Package.AllChromatograms)
+                foreach (var chromatogram in data.Package.AllChromatograms.Where(c => string.IsNullOrEmpty(c.Strings.Value9)))
                 {
                     var peaksInChrom = provider31371.AllPeaks.Where(p => p.ChromId == chromatogram.Id);
                     // Only a non-negative concentration is shown. If no such peak exists, the cell
@@ -147,7 +146,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             // The sum row is added only when every chromatogram got a total. If there are no peak
             // groups, sumConcs stays empty and no row is added.
-            if (sumConcs.Count == data.Package.AllChromatograms.Count())
+            if (sumConcs.Count == chromNumbers.Length)
             {
                 var totalSumCells = new Cells();
                 totalSumCells.AddCell(Resources.CommonSum, CellStyle.Total, "R");
