@@ -51,12 +51,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     peakWrapper.Conc.Value = sum;
                     peakWrapper.Conc2.Value = sum;
                 }
-                // The C6+ rows are removed right after being set to the sum. The correction and
-                // the average therefore use only the other components, and the Where in the
-                // average has nothing left to filter.
-                alliPeaksCopy = alliPeaksCopy.Where(p => p.Name.ToLower() != C6Plus).ToList();
+                // The C6+ rows are kept after being set to the sum. The correction uses all
+                // components, and the average is taken over the corrected C6+ rows; without a
+                // C6+ row the sum stands uncorrected.
                 Gost31371_7_2020ex.ConcCheckAndCorrection(data, _calcName, alliPeaksCopy, false);
-                sum = alliPeaksCopy.Where(p => p.Name.ToLower() != C6Plus).Select(p => p.Conc.Value).Average();
+                sum = alliPeaksCopy.Where(p => p.Name.ToLower() == C6Plus).Select(p => p.Conc.Value).DefaultIfEmpty(sum).Average();
             }
             double uncert = double.NaN;
             if (c6Basic != null && !double.IsNaN(sum))
