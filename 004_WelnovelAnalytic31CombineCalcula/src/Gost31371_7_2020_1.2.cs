@@ -98,9 +98,9 @@ namespace Welnovel.Analytic31.Combine.Calculations {
                         inRangeMethodA.Add(grpPk.Key);
                     }
                     var cels = new Cells(grpPk.Key);
-                    // Walks every chromatogram, including those excluded from the headers, so row
-                    // cell counts follow AllChromatograms rather than numbers.
-                    foreach (var channel in data.Package.AllChromatograms) {
+                    // Walks only the chromatograms shown in the headers, so row cell counts
+                    // follow numbers.
+                    foreach (var channel in data.Package.AllChromatograms.Where(c => string.IsNullOrEmpty(c.Strings.Value9))) {
                         var peaks = provider31371.AllPeaks.Where(p => p.ChromId == ((IIdItem)channel).Id);
                         // Negative concentrations are ignored; a missing peak becomes NaN and is
                         // printed as 0.
@@ -123,8 +123,9 @@ namespace Welnovel.Analytic31.Combine.Calculations {
                     // If any chromatogram lacks this component the minimum is taken as 0, so the
                     // spread equals the maximum; e.g. maximum 0.8 with one missing gives delta
                     // 0.8.
-                    double conc = partsCount > grpPk.Count() ? 0 : grpPk.Min(p => p.Conc.Value);
-                    var delta = grpPk.Max(p => p.Conc.Value) - conc;
+                    var inPeaks = grpPk.Where(p => data.Package.AllChromatograms.Any(ch => string.IsNullOrEmpty(ch.Strings.Value9) && ((IIdItem)ch).Id == p.ChromId)).ToList();
+                    double conc = partsCount > inPeaks.Count ? 0 : inPeaks.Min(p => p.Conc.Value);
+                    var delta = inPeaks.Select(p => p.Conc.Value).DefaultIfEmpty(0d).Max() - conc;
 
                     var isOutTable = CombineHelper.IsExtraExist(model.Extras, "Gost31371_7_2020_1OutOfTable1");
                     // Components flagged out of table 1 are never normed by the general formula.
@@ -184,7 +185,7 @@ namespace Welnovel.Analytic31.Combine.Calculations {
             }
             // The sum row is added only when one sum per chromatogram was collected, i.e. at least
             // one row was built; three blank cells pad the spread, norm and acceptability columns.
-            if (messageCalcAllConc.Count == data.Package.AllChromatograms.Count()) {
+            if (messageCalcAllConc.Count == numbers.Length) {
                 var total = new Cells();
                 total.AddCell(Welnovel.Analytic31.Combine.Properties.Resources.CommonSum, CellStyle.Sum, "R");
                 foreach (var onec in messageCalcAllConc) {
