@@ -267,9 +267,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
             double conc3 = 100.0 - concMainWithout;
             double uncert3 = Math.Sqrt(uncertMainWithout);
 
-            // Every peak that is a synonym of the main component gets the derived value, not only
-            // the first.
-            foreach (var pw in provider31371.AllPeaks.Where(p => CombineBase.IsRefSynonim(data, Id, p.Name, provider31371.MainPeakName)))
+            // By difference, every peak that is a synonym of the main component gets the derived
+            // value, not only the first.
+            foreach (var pw in provider31371.AllPeaks.Where(p => provider31371.IsMethaneByDifference && CombineBase.IsRefSynonim(data, Id, p.Name, provider31371.MainPeakName)))
             {
                 pw.Conc2.Value = conc3;
                 pw.Conc2.Delta = uncert3;
