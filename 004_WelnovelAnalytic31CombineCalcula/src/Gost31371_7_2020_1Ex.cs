@@ -2286,8 +2286,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var concForCalc = double.NaN;
             if (UncertOutOfRange == UncertOutOfRangeApproximation)
             {
-                uk = uData[0].Uk;
-                ub = uData[0].Ub;
+                var row = conc2 > uData[0].Max ? uData[uData.Length - 1] : uData[0];
+                uk = row.Uk;
+                ub = row.Ub;
                 concForCalc = conc2;
             }
             // The checks run in sequence and later matches override earlier ones. Above the first
