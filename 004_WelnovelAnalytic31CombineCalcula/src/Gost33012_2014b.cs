@@ -1037,6 +1037,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var index1 = rplgmmConc.FindIndex(t => Math.Abs(t.MassConcentrationDouble - maxdouble) < 1e-9);
                 massmax -= massDiff;
                 rplgmmConc[index1].MassConcentration = massmax.ToString("R");
+                rplgmmConc[index1].MassConcentrationDouble = massmax;
             }
 
             // A shortfall below 100 is added to the smallest component, mirroring the excess case.
@@ -1048,6 +1049,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var index2 = rplgmmConc.FindIndex(t => Math.Abs(t.MassConcentrationDouble - mindouble) < 1e-9);
                 massmin += massDiff;
                 rplgmmConc[index2].MassConcentration = massmin.ToString("R");
+                rplgmmConc[index2].MassConcentrationDouble = massmin;
             }
 
             // Molar fractions are corrected independently of mass fractions, using their own digit
@@ -1060,6 +1062,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var index3 = rplgmmConc.FindIndex(t => Math.Abs(t.MolarConcentrationDouble - maxdouble) < 1e-9);
                 molmax -= molDiff;
                 rplgmmConc[index3].MolarConcentration = molmax.ToString("R");
+                rplgmmConc[index3].MolarConcentrationDouble = molmax;
             }
 
             if (molarConcSum < 100)
@@ -1070,6 +1073,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var index4 = rplgmmConc.FindIndex(t => Math.Abs(t.MolarConcentrationDouble - mindouble) < 1e-9);
                 molmin += molDiff;
                 rplgmmConc[index4].MolarConcentration = molmin.ToString("R");
+                rplgmmConc[index4].MolarConcentrationDouble = molmin;
             }
         }
 
