@@ -54,16 +54,16 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             if (c2.Length > 0) {
                 // All two-carbon hydrocarbons are summed from ConcVolume2 into one peak, which
-                // takes the name and formula of the first one found.
+                // takes the name of the first one found and the C2H6 formula.
                 double v2 = c2.Sum((p) => p.ConcVolume2.Value);
-                c2H6 = new Gost34704PeakWrapper(c2[0].Name, c2[0].ChemFormula, v2);
+                c2H6 = new Gost34704PeakWrapper(c2[0].Name, new ChemFormulaInfo("C2H6"), v2);
             }
 
             var c3 = param.Where((p) => p.ChemFormula.IsHydrocarbon && p.ChemFormula.AtomCount("C") == 3).ToArray();
             Gost34704PeakWrapper c3H8 = null;
             if (c3.Length > 0) {
                 double v3 = c3.Sum((p) => p.ConcVolume2.Value);
-                c3H8 = new Gost34704PeakWrapper(c3[0].Name, c3[0].ChemFormula, v3);
+                c3H8 = new Gost34704PeakWrapper(c3[0].Name, new ChemFormulaInfo("C3H8"), v3);
             }
 
             var c4 = param.Where((p) => p.ChemFormula.IsHydrocarbon && p.ChemFormula.AtomCount("C") == 4).ToArray();
