@@ -334,8 +334,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         gradCheckMain.GradCheckComponents.Add(new GradCheckComponents { Name = name, Function = func, Coeffs = koeffs });
                     }
                 }
-                // Sorting by name lets index j point to the same component in neighbouring
-                // chromatograms. This holds only if every chromatogram has the same set of peaks.
+                // Sorting by name keeps the components in a stable order. Neighbouring
+                // chromatograms are matched by component name.
                 gradCheckMain.GradCheckComponents = gradCheckMain.GradCheckComponents.OrderBy(n => n.Name).ToList();
             }
             for (int i = 0; i < gcm.Count; i++)
@@ -347,8 +347,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     if (i != gcm.Count - 1)
                     {
                         List<double> koeffsInList = gcm[i].GradCheckComponents[j].Coeffs;
-                        // Throws if the next chromatogram has fewer components than this one.
-                        List<double> koeffsInNextList = gcm[i + 1].GradCheckComponents[j].Coeffs;
+                        // The same component is looked up by name in the next chromatogram. If it
+                        // is missing there, there is nothing to compare.
+                        var nextComponent = gcm[i + 1].GradCheckComponents.FirstOrDefault(c => c.Name == gcm[i].GradCheckComponents[j].Name);
+                        if (nextComponent == null)
+                        {
+                            continue;
+                        }
+                        List<double> koeffsInNextList = nextComponent.Coeffs;
                         if (koeffsInList.Count == koeffsInNextList.Count)
                         {
                             for (int decoef = 0; decoef < koeffsInList.Count; decoef++)
@@ -970,7 +976,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     // sulfur, and its absolute uncertainty is squared for root-sum-square.
                     if (pO.IsMercaptan)
                     {
-                        if (pO.Cmid >= 1)
+                        if (pO.Cmid >= 1 && pO.MolarMassSulfar != 0)
                         {
                             double c3Res = pO.Cmid * 32.065 / pO.MolarMassSulfar;
                             resultMerc2 = resultMerc2 + c3Res;
@@ -979,7 +985,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             sumUrelConcMrc2 = sumUrelConcMrc2 + uCorel3;
                         }
                     }
-                    if (pO.Cmid >= 1)
+                    if (pO.Cmid >= 1 && pO.MolarMassSulfar != 0)
                     {
                         double c3Res = pO.Cmid * 32.065 / pO.MolarMassSulfar;
                         resultTotal2 = resultTotal2 + c3Res;
@@ -1272,10 +1278,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             foreach (var po in peaksObjects1)
             {
                 double resolution = 0;
+                int pairedCount = 0;
                 foreach (var k in po.PeaksWrappers)
                 {
                     if (k.Count > 1)
                     {
+                        pairedCount++;
                         PeakWrapper peakExA = k[0];
                         PeakWrapper peakExB = k[1];
                         if (peakExA.Detector == null)
@@ -1299,9 +1307,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         }
                     }
                 }
-                // Divides by every chromatogram list, including those with no partner.
-                // Chromatograms where Name2 is missing therefore pull the average down.
-                po.Resolution = resolution / po.PeaksWrappers.Count;
+                // Divides by the chromatogram lists that have a partner peak.
+                po.Resolution = resolution / pairedCount;
                 // The single-line | evaluates both sides. A single run or the last name yields
                 // NaN.
                 if (po.PeaksWrappers.Count < 2 | po.Name2 == "")
@@ -1785,9 +1792,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             FindUo(peakWrapper2Value, reference, concMinForGrad);
                             FindUo(peakWrapper2Value, reference, concMaxForGrad);
                             // The limit factor runs linearly from 0.8 at Cmin down to 0.65 at
-                            // Cmax. Example: with range 1–50 and C=25.5, (24.5/49)*0.15 + 0.65 =
+                            // Cmax. Example: with range 1–50 and C=25.5, 0.8 - (24.5/49)*0.15 =
                             // 0.725.
-                            relay = (((peakWrapper2Value.Conc - concMinForGrad)/(concMaxForGrad - concMinForGrad))*(0.8 - 0.65))+0.65;
+                            relay = 0.8 - (((peakWrapper2Value.Conc - concMinForGrad)/(concMaxForGrad - concMinForGrad))*(0.8 - 0.65));
                         }
                         else
                         {
@@ -1901,9 +1908,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 foreach (var chromatogram in allChroms)
                 {
-                    // Because of |, a chromatogram matching only by date also sets the volume, and
-                    // the last match wins.
-                    if (chromatogram.Number == currentPeak.ChromNumber | chromatogram.AnalyseDate == currentPeak.ChromDate)
+                    // Both the number and the date must match.
+                    if (chromatogram.Number == currentPeak.ChromNumber & chromatogram.AnalyseDate == currentPeak.ChromDate)
                     {
                         currentPeak.Extras.AddOrSet(new Extra { Key = Id + "Vol", Group = "V", Value = chromatogram.Sample.Volume.Value.ToString("R") });
                     }
@@ -2086,8 +2092,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 foreach (Chromatogram.Model.Chromatogram chrom in allChrss)
                 {
-                    // Same | rule as before: a number or date match is enough.
-                    if ((chrom.Number == i.ChromNumber) | (chrom.AnalyseDate == i.ChromDate))
+                    // Both the number and the date must match.
+                    if ((chrom.Number == i.ChromNumber) & (chrom.AnalyseDate == i.ChromDate))
                     {
                         i.Extras.AddOrSet(new Extra
                         {
@@ -2206,7 +2212,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
             foreach (var wrapper in result)
             {
-                string firstDetector = wrapper.Values.FirstOrDefault().Detector;
+                string firstDetector = wrapper.Values.Select(v => v.Detector).FirstOrDefault(d => !string.IsNullOrEmpty(d)) ?? "";
                 foreach (var value in wrapper.Values)
                 {
                     // Empty detectors, meaning runs without the peak, are ignored when checking
@@ -2222,8 +2228,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 if (!wrapper.DetectorsAreNotEqual)
                 {
                     // Linear means a detector other than the flame-photometric ones. It is decided
-                    // by the first run, which may have an empty detector.
-                    string detector = wrapper.Values.FirstOrDefault().Detector;
+                    // by the first run that has the peak.
+                    string detector = wrapper.Values.Select(v => v.Detector).FirstOrDefault(d => !string.IsNullOrEmpty(d)) ?? "";
                     if (!(detector.ToLower().Contains(Resources.Gost34723DetectorPFD.ToLower()) | detector.ToLower().Contains(Resources.Gost34723DetectorPPFD.ToLower())))
                     {
                         wrapper.DetectorsAreAllLinear = true;
