@@ -2233,7 +2233,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 {
                     // Only non-clone rows are parsed back; a positive value below 1 adds the
                     // low-concentration note.
-                    if (Convert.ToDouble(concString) > 0 & Convert.ToDouble(concString) < 1)
+                    if (MyConvert(concString) > 0 & MyConvert(concString) < 1)
                     {
                         concLess1 = Resources.Gost34723ConcLess1Error;
                     }
