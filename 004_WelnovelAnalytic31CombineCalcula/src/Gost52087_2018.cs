@@ -146,7 +146,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
 
             double octaneNumberAll = 0d;
-            // Both totals sum Conc2 without a NaN check, so one NaN concentration makes the whole
+            // Both totals skip NaN concentrations, so one NaN concentration does not make the whole
             // total NaN.
             double concAll = 0d;
             double concUnsaturated = 0.0d;
@@ -165,16 +165,16 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     currOctaneNumber = 0;
                 }
                 // Mass-weighted octane number. A component at 50 % with octane 90 adds 45.
-                octaneNumberAll += currConc * currOctaneNumber * 0.01;
+                if (!double.IsNaN(currConc)) octaneNumberAll += currConc * currOctaneNumber * 0.01;
                 
                 //заполняем таблицу
                 subSection.Table.Add(new Cells(new Cell(peak.Name), new Cell(currConc, concRound)));
                 
                 //Суммарная концентрация всех компонентов (Примечание 2).
-                concAll += peak.Conc2.Value;
+                if (!double.IsNaN(peak.Conc2.Value)) concAll += peak.Conc2.Value;
 
                 //массовая доля непредельных компонентов C5+ (Примечание 7).
-                if (IsUnsaturatedComponent(peak.Formula(Id))) concUnsaturated += peak.Conc2.Value;
+                if (!double.IsNaN(peak.Conc2.Value) && IsUnsaturatedComponent(peak.Formula(Id))) concUnsaturated += peak.Conc2.Value;
             }
 
 
