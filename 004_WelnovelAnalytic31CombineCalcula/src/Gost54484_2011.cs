@@ -761,6 +761,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 foreach (var component in relativeComponents)
                 {
                     var peakEx = component.PeakExs[i];
+                    peakEx.Peak.Response = PeakResponse.Area;
                     responseSums[i] += component.GradCheck.CalcedKoef * PeakExtension.Response(peakEx.Peak);
                 }
             }
@@ -773,7 +774,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     var peakEx = component.PeakExs[i];
                     var koef = component.GradCheck.CalcedKoef;
                     // After this line, Response(peak) reads area rather than amplitude. The
-                    // earlier responseSums were computed before the switch.
+                    // earlier responseSums were computed with the same area response.
                     peakEx.Peak.Response = PeakResponse.Area;
                     // Uncalibrated components keep the chromatogram's own concentration. Absolute
                     // components are divided by the sample volume. Relative ones are their share
@@ -824,9 +825,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     var concSum = badTailConcSums[i] + normalizedConcSums[i] + methanolConcSums[i];
                     if (concSum > GostConstants.D102 || concSum < GostConstants.D98)
                     {
-                        // calibrationChromatograms is indexed by i, the analysis index, to get the
-                        // date. With fewer calibration than analysis chromatograms this throws.
-                        var chromatogram = calibrationChromatograms[i];
+                        // The date is taken from the analysis chromatogram of index i.
+                        var chromatogram = componentMatrix.Values.First().PeakExs[i].Chromatogram;
                         messagers.ConcentrationAndUncertaintyMessager.AddMessage(Resources.Gost54484NormalizedConcSumNot100 + chromatogram.AnalyseDate + ".");
                     }
                 }
@@ -1401,11 +1401,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (Math.Abs(pointsA.End.Time - pointsB.Begin.Time) < 1e-09)
             {
                 var chromatogram = peakExA.Channel.Samples;
-                var heightBorderTimeA = chromatogram.IndexToTime(endIndexA);
-                var heightBorderTimeB = chromatogram.IndexToTime(startIndexB);
-                // The smaller of the two border values is used as the valley level. It is compared
-                // with heights, yet it is built from IndexToTime, so it holds whatever unit
-                // IndexToTime returns.
+                var heightBorderTimeA = Math.Abs(chromatogram.Data[endIndexA] - lineA.X2Y(endIndexA));
+                var heightBorderTimeB = Math.Abs(chromatogram.Data[startIndexB] - lineB.X2Y(startIndexB));
+                // The smaller of the two border signal heights above each peak's baseline is used
+                // as the valley level and is compared with the peak heights.
                 var heightBorder = heightBorderTimeA < heightBorderTimeB ? heightBorderTimeA : heightBorderTimeB;
                 // A non-positive border leaves the default half-height parameters in place.
                 if (heightBorder > 0)
