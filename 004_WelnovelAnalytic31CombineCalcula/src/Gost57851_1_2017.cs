@@ -202,7 +202,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                     // This scales the fraction's expanded uncertainty from its own concentration
                     // to its sulphur share, expressed in percent.
-                    double value = sulfurConc * eu / fraction.Xmol * 100;
+                    double value = fraction.Xmol == 0 ? 0 : sulfurConc * eu / fraction.Xmol * 100;
 
                     deltaSum += Math.Pow(value, 2);
                 }
