@@ -123,7 +123,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
             else if (x > 10 && x <= 25)
             {
-                result = 13 - (0.3*x);
+                result = 19 - (0.3*x);
             }
             else if (x > 25 && x <= 40)
             {
