@@ -115,7 +115,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     }
                     else if (x > 30 && x <= 95)
                     {
-                        result = (0.16*x) + 0.7;
+                        result = (0.016*x) + 0.7;
                     }
                     else
                     {
