@@ -63,11 +63,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
 				keyToSubSection.Add("CommonSettings",
 					new List<ReportSubSection> {CombineHelper.GetCalculationSettingsForReport(commonSettings, calcName, null)});
 
-			// This dereferences result before the null check further down, so a null result fails
-			// here whenever the chromatograms section is requested.
+			// Warning messages are passed only when a result exists; a null result passes null.
 			if (showAllSections || sectionsId.Contains("CommonChromatograms"))
 				keyToSubSection.Add("CommonChromatograms",
-					new List<ReportSubSection> {DistillationBaseReportBuilder.GetCommonChromatogramInfo(data, result.WarningMessages)});
+					new List<ReportSubSection> {DistillationBaseReportBuilder.GetCommonChromatogramInfo(data, result?.WarningMessages)});
 
 			if (result != null)
 			{
