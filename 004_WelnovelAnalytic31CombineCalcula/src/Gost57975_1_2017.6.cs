@@ -77,7 +77,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var row = new Cells(group.Key);
                 var index = -1;
                 var concs = new List<double>();
-                foreach (var chromatogram in data.Package.AllChromatograms)
+                foreach (var chromatogram in data.Package.AllChromatograms.Where(c => string.IsNullOrEmpty(c.Strings.Value9)))
                 {
                     index++;
                     var peakById = peaks.FirstOrDefault(p => p.ChromId == chromatogram.Id);
@@ -88,9 +88,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     }
                     var absoluteConcentration = peakById.Conc.Value;
                     var isNAN = Double.IsNaN(absoluteConcentration);
-                    // totals is indexed by the position in AllChromatograms, but its length is the
-                    // count of the filtered hasConcs. This index is valid only while every
-                    // chromatogram with a peak here also passes that filter.
+                    // totals is indexed by the position among the chromatograms with an empty
+                    // Value9, the same ones that make up hasConcs.
                     totals[index] += isNAN ? 0 : absoluteConcentration;
                     row.Add(isNAN ? new Cell("","R") : new Cell(absoluteConcentration, massRound));
                     if (!isNAN)
@@ -331,7 +330,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 var conc2 = peak.ConcMolar2.Value;
 
                                 // count is simply the number of peaks in the group. The spread is
-                                // measured around the first peak's value, not around the mean.
+                                // measured from the single results around their mean conc2.
                                 var count = peaks.Select(p => p.ConcMolar2.Value).Count();
 
                                 if (count < 2)
@@ -340,7 +339,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 }
                                 // Сумма квадратов отклонений отдельных результатов определений от среднего арифметического значения
                                 var sumOfSquareDeviationsOfResultFromMean =
-                                        peaks.Select(p => p.ConcMolar2.Value).Sum(r => Math.Pow(r - conc2, 2));
+                                        peaks.Select(p => p.ConcMolar.Value).Sum(r => Math.Pow(r - conc2, 2));
 
                                 // Оценка среднего квадратического отклонения результата измерений
                                 double meanQSquareDeviation = (count > 1) ? sumOfSquareDeviationsOfResultFromMean / (count - 1) : 0.0;
