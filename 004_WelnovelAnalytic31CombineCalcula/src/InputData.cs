@@ -257,9 +257,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
 				section.Table.Add(cells);
 			}
 
-			// Both result flags receive the homogeneity outcome, whether or not the check row is
-			// shown.
-			data.AddResult(_calcName, new InputDataResult(isHomogeneity, isHomogeneity));
+			// The result carries the homogeneity outcome and whether the check setting is enabled.
+			data.AddResult(_calcName, new InputDataResult(isHomogeneity, isCheckHomogeneity));
 
 			if (absents.Count > 0)
 			{
