@@ -177,6 +177,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                             foreach (var cpk in calcPeaksWrappers) {
                                 var calcNotGradPeak = calcNotGradPeaks.Where(n => n.Name == cpk.Name).FirstOrDefault();
+                                if (calcNotGradPeak == null) {
+                                    continue;
+                                }
                                 calcNotGradPeak.Conc.Value = cpk.XStar;
                                 calcNotGradPeak.Conc2.Value = cpk.XStar;
                                 calcNotGradPeak.Conc.Delta = cpk.SxStar;
@@ -548,9 +551,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                             // The relative variances of sample and control gas, the response
                             // scatter of the component and of the standard, and the certified term
-                            // are added. The certified term is added as a ratio, not as its
-                            // square.
-                            pks.SxStar = pks.XStar * Math.Sqrt(dispConcentrationSample + dispConcentrationGso + rAddPartComponent + rAddPartStandard + relativeUncertPredefStandard);
+                            // are added. The certified term is added as its square.
+                            pks.SxStar = pks.XStar * Math.Sqrt(dispConcentrationSample + dispConcentrationGso + rAddPartComponent + rAddPartStandard + relativeUncertPredefStandard * relativeUncertPredefStandard);
 
                         } else {
                             // Unequal mode evaluates each injection separately, then takes the
@@ -596,7 +598,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             // content at the control gas, as in the equal branch.
                             pks.XStar = (pksStandard.GsoConc / (pks._concentrationsGSOByCalFuncAvg)) * creatureConcentrationSample;
                             // здесь нету delta(R), поскольку она равна нулю.
-                            pks.SxStar = pks.XStar * Math.Sqrt(dispConcentrationSample / (creatureConcentrationSample * creatureConcentrationSample) + dispConcentrationGso + relativeUncertPredefStandart);
+                            pks.SxStar = pks.XStar * Math.Sqrt(dispConcentrationSample / (creatureConcentrationSample * creatureConcentrationSample) + dispConcentrationGso + relativeUncertPredefStandart * relativeUncertPredefStandart);
                         }
                     } else {
                         Double gsoConcentration = pks.GsoConc;
@@ -696,6 +698,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 }
                             }
                             AreaCalcedResult = v2 / v1;
+                            pks._varianceSample = AreasCalced.Length / v1;
 
                             pks.XStar = gsoConcentration / AreaAddCurveCalcedResult * AreaCalcedResult;
                         }
