@@ -158,9 +158,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 new Cell(sumConcMol2 * multiplier, CellStyle.Bold, roundFormat),
                 new Cell(sumConcMass2 * multiplier, CellStyle.Bold, roundFormat)));
             section.Messages.AddCell(Resources.En589VolumeConcNote, "R");
-            // The unsaturated molar sum is tested as stored, before the display multiplier,
+            // The unsaturated molar sum is tested in percent, after the display multiplier,
             // against a limit of 0.5.
-            if (sumConcMol2 > 0.5)
+            if (sumConcMol2 * multiplier > 0.5)
             {
                 section.Messages.AddCellError(Resources.En589ErrorMolDien);
             }
