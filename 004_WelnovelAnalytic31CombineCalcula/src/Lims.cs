@@ -77,7 +77,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 return;
             }
             var from = Path.GetDirectoryName(reportFile);
-            var file = Path.GetFileNameWithoutExtension(reportFile);
+            var file = Path.GetFileName(reportFile);
             // The formats are read from the ReportEngine settings as a space-separated list, and
             // each one is turned into a lower-case file extension.
             var rf = CombineBase.GetValue<string>(calcs, "ReportEngine", "ReportFormats", "").Split(' ');
