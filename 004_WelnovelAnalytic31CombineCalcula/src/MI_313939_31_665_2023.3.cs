@@ -33,17 +33,17 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 min = 0;
                 max = conc * 2;
             }
-            else if (conc > 0.1 & conc < 1)
+            else if (conc > 0.1 & conc <= 1)
             {
                 min = conc * 50 / 100;
                 max = conc * 150 / 100;
             }
-            else if (conc > 1 & conc < 10)
+            else if (conc > 1 & conc <= 10)
             {
                 min = conc * 90 / 100;
                 max = conc * 110 / 100;
             }
-            else if (conc > 10 & conc < 50)
+            else if (conc > 10 & conc <= 50)
             {
                 min = conc * 95 / 100;
                 max = conc * 105 / 100;
@@ -293,7 +293,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// <returns>Результат.</returns>
         private static int GradLevelsFindIndexR2(List<double> collectionCV, double r2)
         {
-            return collectionCV.IndexOf(r2);
+            return collectionCV.LastIndexOf(r2);
         }
 
         /// <summary>
@@ -322,9 +322,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // band starts at the first value after the last one taken.
                 var tempRange = GradLevelesRanges(r1, r2, collectionSkip);
                 collectionCVRange.Add(tempRange);
-                // IndexOf finds the first occurrence, so when the list holds repeats of the band's
-                // last value, the index is one past that first copy and the later copies begin the
-                // next band.
+                // The last occurrence of the band's last value is found, so repeats of that value
+                // stay in this band and the index is one past the last copy.
                 int indexR2 = GradLevelsFindIndexR2(collectionSkip, tempRange.Last()) + 1;//Index находится exclusive правой границы.
                 // When only the last element or nothing is left after this band, it is taken as a
                 // final band of its own, even if it is a single value.
@@ -486,10 +485,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 {
                     result.GradDependenciesTableShow = true;
                 }
-                // The GSO sample-check section turns on the same flag as the dependencies table.
+                // The GSO sample-check section turns on the stability-control table.
                 if (report.Contains(Resources.Mi2024TableGSOSampleCheck))
                 {
-                    result.GradDependenciesTableShow = true;
+                    result.StableGradControlShow = true;
                 }
                 if (report.Contains(Resources.Mi2024TableNormSampleComp))
                 {
@@ -850,9 +849,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             var chemFormula = peakShape.PeaksCalc.FirstOrDefault().ChemFormula.AtomCount("C");
                             var h = peakShape.PeaksCalc.FirstOrDefault().ChemFormula.AtomCount("H");
                             var calK = GetCalibrationCoeffs(peakShapes.Function);
-                            // peakPar is null when n-butane has no peak in the same chromatogram,
-                            // and reading its Detector then throws.
-                            if (chemFormula >= 5 & chemFormula <= 8 & peakShapes.Area > 0 & peakShapes.Detector == peakPar.Detector & calK.Count == 0)
+                            // peakPar is null when n-butane has no peak in the same chromatogram;
+                            // the component then does not take the n-butane K.
+                            if (chemFormula >= 5 & chemFormula <= 8 & peakShapes.Area > 0 && peakPar != null && peakShapes.Detector == peakPar.Detector & calK.Count == 0)
                             {
                                 var sensitivityCoefficient = nButane.KAver;
                                 // A C5–C8 hydrocarbon without its own calibration takes K from the
