@@ -124,23 +124,27 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 if ((tableNumber == 45 || tableNumber == 60) && pS.Formula.IsHydrocarbon)
 				{
 					int carbonCount = pS.Formula.AtomCount("C");
+					var target = tableNumber == 45 ? pS.TZDataTable45 : pS.TZDataTable60;
                     if (carbonCount == 6)
                     {
-                        pS.InTable45 = true;
-                        pS.TZDataTable45.AddRange(table["гексаны"][0]);
-                        pS.TZDataTable45.AddRange(table["гексаны"][1]);
+                        if (tableNumber == 45) pS.InTable45 = true; else pS.InTable60 = true;
+                        var row = table.First(r => r.Key.ToLower().Contains("гексан")).Value;
+                        target.AddRange(row[0]);
+                        target.AddRange(row[1]);
                     }
                     if (carbonCount == 7)
                     {
-                        pS.InTable45 = true;
-                        pS.TZDataTable45.AddRange(table["гептаны"][0]);
-                        pS.TZDataTable45.AddRange(table["гептаны"][1]);
+                        if (tableNumber == 45) pS.InTable45 = true; else pS.InTable60 = true;
+                        var row = table.First(r => r.Key.ToLower().Contains("гептан")).Value;
+                        target.AddRange(row[0]);
+                        target.AddRange(row[1]);
                     }
                     if (carbonCount > 7)
                     {
-                        pS.InTable45 = true;
-                        pS.TZDataTable45.AddRange(table["октаны"][0]);
-                        pS.TZDataTable45.AddRange(table["октаны"][1]);
+                        if (tableNumber == 45) pS.InTable45 = true; else pS.InTable60 = true;
+                        var row = table.First(r => r.Key.ToLower().Contains("октан")).Value;
+                        target.AddRange(row[0]);
+                        target.AddRange(row[1]);
                     }
 				}
 			}
@@ -521,8 +525,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
 				// The samples stored in the peak extras by MiPreliminaryWork are used. _samples is
 				// the fallback when the peak has none.
 				var samples = peakExA.Extras.GetExtraValue<Samples>("MI_313939_31_665_2023Samples", _samples);
-				var ttt = samples.IndexToTime(endIndexA); 
-				var ttts = samples.IndexToTime(beginIndexB);
+				var ttt = Math.Abs(samples.Data[endIndexA] - lineA.X2Y(endIndexA)); 
+				var ttts = Math.Abs(samples.Data[beginIndexB] - lineB.X2Y(beginIndexB));
                 double valueToCheck = ttt < ttts ? ttt : ttts;
 				if (valueToCheck > 0)
 				{
