@@ -53,6 +53,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
             foreach (PeakShape item in peaks)
 			{                
                  
+                delta = double.NaN;
+                accuracy = double.NaN;
+                deltaRounded = double.NaN;
+                accuracyRounded = double.NaN;
                 if(item.ConcStandard > 0 && item.InTable2 && item.DataTable2.Count > 0)
                 {
                     acceptability = "";
@@ -65,7 +69,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         // For accuracy the normative is a percentage of the passport concentration
                         // taken from DataTable2[2], e.g. 2.5 % of 40 gives 1.0; outside the
                         // DataTable2Range bounds the component is marked uncontrolled and accuracy
-                        // keeps its previous value.
+                        // stays NaN.
                         case Mi2024QualityControl.Accuracy:
                             //Расчет норматива, числовое значение записывается без знака после округления до двух значащих цифр
                             if (item.ConcStandard >= item.DataTable2Range[0] && item.ConcStandard <= item.DataTable2Range[1])
@@ -107,16 +111,15 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     acceptability = Resources.Gost34723NonControled;
                 }
 
-                // The deltaRounded and accuracyRounded values compared here carry over from the
-                // last controlled peak when the current one is skipped, so a skipped row can still
-                // be styled from a previous comparison.
+                // The deltaRounded and accuracyRounded values compared here are reset for every
+                // peak, so a skipped row is never styled from a previous comparison.
                 CellStyle deltaStyle = CellStyle.Default;
 
                 if (deltaRounded > accuracyRounded)
                     deltaStyle = CellStyle.Important;
 
-                string deltaRoundedString = new DeltaValueRounded(delta, delta, UncertaintyRule.CountValueAfterSeparator2).ValueString;
-                string accuracyRoundedString = new DeltaValueRounded(accuracy, accuracy, UncertaintyRule.CountValueAfterSeparator2).ValueString;
+                string deltaRoundedString = NanCheck(new DeltaValueRounded(delta, delta, UncertaintyRule.CountValueAfterSeparator2).ValueString);
+                string accuracyRoundedString = NanCheck(new DeltaValueRounded(accuracy, accuracy, UncertaintyRule.CountValueAfterSeparator2).ValueString);
 
                 // Peaks without a positive passport concentration produce no row at all, even
                 // though the loop still runs for them.
