@@ -402,7 +402,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             }
                         }
 
-                        var groupByLevel = peakTuples.GroupBy(p => p.CalibrationConcentration.Value);
+                        var groupByLevel = table.GroupBy(p => p.CalibrationConcentration.Value);
                         bool formulaChanged = true;
                         int levelCount = 0;
                         string currentLevel = "";
@@ -436,9 +436,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
                                 currentLevel = currentLevel == "" ? " " : "";
                             }
 
-                            // Per-level RSD is taken over the areas of every tuple whose standard
-                            // concentration matches this level, across all components, not just
-                            // the current one. Zero concentrations and zero areas are left out,
+                            // Per-level RSD is taken over the areas of this component's tuples
+                            // whose standard concentration matches this level. Zero concentrations
+                            // and zero areas are left out,
                             // and if no group matches, the value becomes NaN.
                             var rsd = groupByLevel
                                 .FirstOrDefault(g => g.Key.IsEqual(concStandard, Epsilon))
