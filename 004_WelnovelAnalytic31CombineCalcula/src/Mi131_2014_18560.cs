@@ -329,22 +329,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
             reportSubSection.AddKeyAndSimpleHeader("Kavg", Resources.Mi131Kavg); // Kср
             reportSubSection.AddKeyAndSimpleHeader("Kcalibr", Resources.Mi131Kcalibr); // Kград.
 
-            List<string> chroms = new List<string>();
-            // Collects the distinct run numbers across all components. The loop reads the list
-            // while filling it, so duplicates inside one component are skipped as well.
-            foreach (var item in reportCalibrationControl.ReportCalibrationCoefsTable.SelectMany(rct => rct.ChromResults.Where(r => !chroms.Contains(r.ChromNum))))
-            {
-                chroms.Add(item.ChromNum);
-            }
-
             foreach (var reportCalibrationCoefs in reportCalibrationControl.ReportCalibrationCoefsTable)
             {
                 Cells cells = new Cells(
                     new Cell(reportCalibrationCoefs.PeakName, "R"),
                     new Cell(reportCalibrationCoefs.MolConc, "R"));
-                // Text order of run numbers fixes the column order. It must match the "InputChrom"
-                // headers, which follow input order.
-                foreach (var chromNum in chroms.OrderBy(c => c))
+                // Input order of the calibration runs fixes the column order, so it matches the
+                // "InputChrom" headers.
+                foreach (var chromNum in reportCalibrationControl.ReportInputChroms.Select(r => r.ChromNumber))
                 {
                     ReportPeakInChrom chromResultByChrom = reportCalibrationCoefs.ChromResults.FirstOrDefault(c => c.ChromNum == chromNum);
                     // An empty cell is written where a component has no factor for that run, so
