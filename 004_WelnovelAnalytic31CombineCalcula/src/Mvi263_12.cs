@@ -409,7 +409,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var rangeNorm = new DeltaValueRounded(s.RangeNorm, s.RangeNorm, 2).Delta;
                 // The average is shown with as many decimals as the rounded uncertainty has, so
                 // both columns line up.
-                var res = "F" + HowManySymbols(uncertaintyMol).ToString();
+                var res = double.IsNaN(uncertaintyMol) ? currentFormat : "F" + HowManySymbols(uncertaintyMol).ToString();
                 var average = Convert.ToDouble(s.AverageConc.ToString(res));
 
                 // Acceptability is only ever set to true here, never reset. A NaN on either side
@@ -1745,10 +1745,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 {
                     var conc = peakWrapper.ConcStandard.Value;
                     var conc2 = conc != Double.NaN ? conc : Double.NaN;
-                    // The NaN test here always passes for the same reason, so only a zero
-                    // concentration is filtered out. A NaN concentration would still be added to
-                    // ConcColl.
-                    if ((conc2 != Double.NaN) & (conc2 != 0))
+                    // NaN and zero concentrations are both filtered out of ConcColl.
+                    if (!double.IsNaN(conc2) & (conc2 != 0))
                     {
                         peak.ConcColl.Add(conc2);
                     }
