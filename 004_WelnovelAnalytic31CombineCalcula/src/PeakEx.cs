@@ -258,7 +258,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 sxy += y1*(i + 1); // индексация отсчётов начинается с 1
             }
 
-            a = (12.0*sxy - 6*(n + 1)*sy)/(n*(n*n - 1));
+            a = (12.0*sxy - 6*(n + 1)*sy)/((double)n*((double)n*n - 1));
             b = sy/n - a*(n - 1)/2;
         }
 
