@@ -186,14 +186,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
         /// <summary>
         /// Unlike the mass variant, there is no minimum of one digit. This rounds
-        /// AverageConcentration, not MolarConcentration.
+        /// MolarConcentration.
         /// </summary>
         public string MolarConcentrationRoundedForReport
         {
             get
             {
                 var digits = GetDigitsCountAfterPoint(MolarUncertainty.Round(2));
-                var r = Math.Round(AverageConcentration, digits);
+                var r = Math.Round(MolarConcentration, digits);
                 return r.Round("F" + digits);
             }
         }
