@@ -297,7 +297,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 if (validateOstPs)
                 {
-                    break;
+                    validateOstPs = false;
                 }
                 foreach (char c1 in "0123456789HC")
                 {
@@ -383,9 +383,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     concRanges = pO.ConcRanges; // именно так, без выбора чего-то другого
                 }
                 
-                // Stops at the first range where Conc is at or below the lower bound or above the
-                // upper bound. The message texts are swapped against their property names, so each
-                // property keeps the text it has always shown. When no row triggers, k stays 0.
+                // Stops at the first range that holds Conc, or where Conc is at or below the lower
+                // bound, or above the upper bound of the last range. The message texts are swapped
+                // against their property names, so each property keeps the text it has always shown.
+                // When no row triggers, k stays 0.
                 for (var i = 0; i < concRanges.Count; i++)
                 {
                     if (!(pO.Conc > concRanges[i][0]))
@@ -397,10 +398,17 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                     if (!(pO.Conc <= concRanges[i][1]))
                     {
+                        if (i < concRanges.Count - 1)
+                        {
+                            continue;
+                        }
                         pO.ConcLessThanRange = Resources.RRaldeza59ConcMoreThanRange + " " + concRanges[i][1];
                         k = i;
                         break;
                     }
+
+                    k = i;
+                    break;
                 }
 
                 var metrologicalCharacteristics = pO.IsSera ? pO.MetrologicalSCharacteristics : pO.MetrologicalCharacteristics;
@@ -686,9 +694,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 foreach (var c in oghChromsRraldeZa)
                 {
-                    // With '|' the sample volume is written when either the number or the date
-                    // matches. A later matching chromatogram overwrites the value.
-                    if (c.Number == up.ChromNumber | c.AnalyseDate == up.ChromDate)
+                    // The sample volume is written when both the number and the date match.
+                    // A later matching chromatogram overwrites the value.
+                    if (c.Number == up.ChromNumber & c.AnalyseDate == up.ChromDate)
                     {
                         var sample = c.Sample.Volume.Value;
                         up.Extras.AddOrSet(new Extra { Key = "RRaldeza59_2010Vol", Group = "V", Value = sample.ToString("R") });
