@@ -115,7 +115,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                     //пункт 2
                     if (onePointFixated &&
-                        peakObject.PeaksWrappers2.Count < 2 &&
+                        peakObject.PeaksWrappers2.Count > 1 &&
                         peakObject.ConcStandardCol.Count < 2)
                     {
                         if (needMessages)
