@@ -71,7 +71,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {"2-Метил-2-пропилмеркаптан",new List<List<double>>(){new List<double>{0.0001,0.05}}},
             {"2-Метил-1-пропилмеркаптан",new List<List<double>>(){new List<double>{0.0001,0.05}}},
             {"1-Метил-1-пропилмеркаптан",new List<List<double>>(){new List<double>{0.0001,0.05}}},
-            {"1-Бутилмеркаптан",new List<List<double>>(){new List<double>{0.0001,0.005}}},
+            {"1-Бутилмеркаптан",new List<List<double>>(){new List<double>{0.0001,0.05}}},
             {"диметилдисульфид",new List<List<double>>(){new List<double>{0.0002,0.05}}},
             {"диэтилсульфид",new List<List<double>>(){new List<double>{0.0002,0.05}}},
             {"тетрагидротиофен",new List<List<double>>(){new List<double>{0.0002,0.05}}},
