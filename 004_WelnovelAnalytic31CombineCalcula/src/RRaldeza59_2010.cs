@@ -505,10 +505,13 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     var allPeaksFinalCalcR59 = new List<PeakWrapper>();
                     foreach (R59PeakObject pO in calcWrappers)
                     {
-                        // Each calculated component must have a peak with the same name in the
-                        // selected chromatogram; otherwise peakExm is null and the assignments
-                        // below throw.
+                        // Each calculated component is written to the peak with the same name in the
+                        // selected chromatogram; components without such a peak are skipped.
                         PeakWrapper peakExm = newAllPeaks.Where(n => n.Name == pO.Name1).FirstOrDefault();
+                        if (peakExm == null)
+                        {
+                            continue;
+                        }
                         // Molar and ordinary concentrations, in both slots, get the same value and
                         // the same uncertainty.
                         peakExm.ConcMolar.Value = pO.Conc;
@@ -712,10 +715,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (System.Math.Abs(rt2.End.Time - rt1.Begin.Time) < 1e-9)
             {
                 Samples signalA = peakExA.Extras.GetExtraValue("RRaldeza59_2010" + Samples, _samples); // Сигнал датчика
-                double a = signalA.IndexToTime(endA, false);
-                double b = signalA.IndexToTime(beginB, false);
-                // The smaller of the two boundary times is then compared against peak heights as a
-                // depth.
+                double a = System.Math.Abs(signalA.Data[endA] - lineA.X2Y(endA));
+                double b = System.Math.Abs(signalA.Data[beginB] - lineB.X2Y(beginB));
+                // The smaller of the two valley heights above the baselines is then compared
+                // against peak heights as a depth.
                 double depth = a < b ? a : b;
 
                 if (depth > 0d)
@@ -883,10 +886,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             foreach (R59PeakObject allPs in r59peakss)
             {
                 double summResolution = 0d;
+                int pairCount = 0;
                 foreach (List<PeakWrapper> pkEx in allPs.PeaksWrappers)
                 {
                     if (pkEx.Count > 1)
                     {
+                        pairCount++;
                         PeakWrapper p1 = pkEx[0];
                         PeakWrapper p2 = pkEx[1];
                         // Null detectors are replaced with empty strings so that two peaks with no
@@ -912,9 +917,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         }
                     }
                 }
-                // The sum is divided by the count of all groups, including groups with only one
-                // peak that added nothing, which lowers the average.
-                allPs.Resolution = summResolution / allPs.PeaksWrappers.Count;
+                // The sum is divided by the count of groups that hold both peaks.
+                allPs.Resolution = summResolution / pairCount;
                 if (allPs.Name2 == "")
                 {
                     allPs.Resolution = double.NaN;
