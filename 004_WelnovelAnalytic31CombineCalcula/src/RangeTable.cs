@@ -10,9 +10,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
     {
         public static void CalcRange(PeakWrapper1 peak)
         {
-            // Computed from Rx itself rather than from the average concentration, unlike the limit
-            // for fewer than three runs.
-            var repeatabilityIndicator = CalcRepeatabilityIndicator(peak.Rx);
+            // Computed from the average concentration, like the limit for fewer than three runs.
+            var repeatabilityIndicator = CalcRepeatabilityIndicator(peak.AverageConcentration);
 
             // With fewer than 3 analysis runs a fixed concentration table is used; with 3 or more
             // the repeatability indicator is multiplied by a factor that grows with the run count.
