@@ -53,6 +53,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var distResults = CalcDistillation(package);
                 var isByGroups = Conf.CalculationType == CompositionCalculationType.ByGroups;
                 var tables = GetAvgTables(distResults, package.ChannelCompositions, isByGroups);
+                var groupTables = isDg && !isByGroups ? GetAvgTables(distResults, package.ChannelCompositions, true) : tables;
 
                 var sumUnnormConc = tables.SelectMany(tbl => tbl).Sum(f => f.AvgConcentration);
 
@@ -67,7 +68,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                 res.SumUnnormConcentrations = sumUnnormConc;
 
-                foreach (var table in tables)
+                foreach (var table in ReferenceEquals(groupTables, tables) ? tables : tables.Concat(groupTables))
                 {
                     foreach (var fraction in table)
                     {
@@ -83,7 +84,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 res.AverageTables = tables;
                 // For gas samples not already grouped, group tables are built separately from the
                 // same results; otherwise the same list instance is reused.
-                res.GroupAverageTables = isDg && !isByGroups ? GetAvgTables(distResults, package.ChannelCompositions, true) : tables;
+                res.GroupAverageTables = groupTables;
 
                 var packageResults = new List<DistillationPackageResult>();
                 foreach (var curDistResult in distResults)
