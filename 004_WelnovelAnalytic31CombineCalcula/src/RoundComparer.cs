@@ -28,14 +28,15 @@ namespace Welnovel.Analytic31.Combine.Calculations
         internal static double SdRound(double number, int roundLen)
         {
             if (double.IsNaN(number) || double.IsInfinity(number) || System.Math.Abs(number) < 1.0e-09) return number;
+            if (number < 0) return -SdRound(-number, roundLen);
             number = System.Math.Abs(number);
             // floor is the decimal exponent of the leading digit. For 12345 it is 4; for 0.012345
             // it is -2.
             int floor = (int)System.Math.Floor(System.Math.Log10(number));
-            // When the digits to keep reach past the decimal point, ordinary decimal rounding does
+            // When the digits to keep reach the decimal point or past it, ordinary decimal rounding does
             // the job. For 0.012345 with roundLen 2 that gives 3 decimals, so 0.012. Decimals are
             // capped at 15, the most Math.Round accepts.
-            if (floor + 1 < roundLen)
+            if (floor + 1 <= roundLen)
             {
                 int roundLenLeft = roundLen - floor - 1;
                 if (roundLenLeft > 15) roundLenLeft = 15;
