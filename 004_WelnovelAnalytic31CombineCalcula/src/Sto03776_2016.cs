@@ -240,8 +240,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
             };
             foreach (var pws in peaksWithSynonyms)
             {
-                // Mean of the found concentrations. Only non-empty groups get here.
-                pws.AverConc = pws.Peaks.Sum(c => c.Conc.Value) / pws.Peaks.Count;
+                // Mean of the found concentrations; for hydrocarbons, the sum of each compound's
+                // mean. Only non-empty groups get here.
+                pws.AverConc = pws.TableName == "Углеводороды"
+                    ? pws.Peaks.GroupBy(c => c.Name.ToLower()).Sum(g => g.Sum(c => c.Conc.Value) / g.Count())
+                    : pws.Peaks.Sum(c => c.Conc.Value) / pws.Peaks.Count;
             }
 
             // Grade A has the tighter limits. Any other mark falls to the grade B values.
