@@ -126,7 +126,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 }
                 else if (x >= 0.0002 && x <= 0.001)
                 {
-                    result = 0.0001 + 0.31 * x;
+                    result = 0.00001 + 0.31 * x;
                 }
                 else if (x > 0.001 && x <= 0.005)
                 {
