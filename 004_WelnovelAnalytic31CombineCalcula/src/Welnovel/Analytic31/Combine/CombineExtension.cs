@@ -171,6 +171,7 @@ namespace Welnovel.Analytic31.Combine
                 Calculations.Lims.SendToLims(calculationSettings, calculationSettings.Calculations, data.ReportPath);
                 // Opens the HTML temp file that CreateReport wrote just before.
                 if (calculationSettings.IsPreviewInBrowser) Process.Start(ReportEngine.TempFileHtml);
+                plannerResult.PlanResult = ConsoleResult.Ok;
             }
             catch (Exception e)
             {
@@ -186,9 +187,9 @@ namespace Welnovel.Analytic31.Combine
             Result = data;
             plannerResult.Result = Result;
             plannerResult.ReportResult = data.ReportSections;
-            // The run ends as a Warning only when the Gost31371_7_2020 result reports an
-            // unacceptable calibration, and as Success otherwise.
-            plannerResult.PlanResult = GetResult(data);
+            // A failed run stays Exception; otherwise it ends as BadChroms only when the
+            // Gost31371_7_2020 result reports an unacceptable calibration, and as Ok otherwise.
+            if (plannerResult.PlanResult is ConsoleResult.Ok) plannerResult.PlanResult = GetResult(data);
 
             return plannerResult;
         }
