@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -251,9 +252,9 @@ namespace Welnovel.Analytic31.Combine
                 return null;
             }
 
-            // The display name is mapped back to a resource key through the current culture's
+            // The display name is mapped back to a resource key through the current UI culture's
             // resource set. A name the set does not hold leaves a default entry with a null Key.
-            var inputDataCalcNameDictionaryEntry = Properties.Resources.ResourceManager.GetResourceSet(Thread.CurrentThread.CurrentCulture, false, false)
+            var inputDataCalcNameDictionaryEntry = Properties.Resources.ResourceManager.GetResourceSet(CultureInfo.CurrentUICulture, true, true)
                 .OfType<DictionaryEntry>()
                 .FirstOrDefault(dictionaryEntry => dictionaryEntry.Value.ToString() == inputDataName);
 
@@ -268,15 +269,15 @@ namespace Welnovel.Analytic31.Combine
             if (allPeaksResultsKey.IsNotNull() && allPeaksResultsKey.Value != null && allPeaksResultsKey.Value.Count > 0)
             {
                 isInputDataFromCalc = true;
-                // Delta is halved in place on the shared result objects, so each call halves it
-                // again. Example: 0.4 becomes 0.2, and a second call makes it 0.1.
+                // Delta is halved in place on the shared result objects, once per object.
+                // Example: 0.4 becomes 0.2, and a second call leaves it at 0.2.
                 foreach (var peakWrapper in allPeaksResultsKey.Value)
                 {
-                    if (peakWrapper.Conc != null)
+                    if (peakWrapper.Conc != null && MarkDeltaHalved(peakWrapper.Conc))
                     {
                         peakWrapper.Conc.Delta /= 2;
                     }
-                    if (peakWrapper.ConcMolar != null)
+                    if (peakWrapper.ConcMolar != null && MarkDeltaHalved(peakWrapper.ConcMolar))
                     {
                         peakWrapper.ConcMolar.Delta /= 2;
                     }
@@ -287,6 +288,18 @@ namespace Welnovel.Analytic31.Combine
             {
                 isInputDataFromCalc = false;
                 return null;
+            }
+        }
+
+        private static readonly ConditionalWeakTable<object, object> HalvedDeltas = new ConditionalWeakTable<object, object>();
+
+        private static bool MarkDeltaHalved(object value)
+        {
+            lock (HalvedDeltas)
+            {
+                if (HalvedDeltas.TryGetValue(value, out _)) return false;
+                HalvedDeltas.Add(value, new object());
+                return true;
             }
         }
 
@@ -853,10 +866,10 @@ namespace Welnovel.Analytic31.Combine
                     ws.Cells[row, 8].Value = "conc";
                     ws.Cells[row, 9].Value = "uncertainty";
                     ws.Cells[row, 10].Value = "concStd";
-                    ws.Cells[row, 10].Value = "uncertStd";
-                    ws.Cells[row, 10].Value = "identification";
-                    ws.Cells[row, 11].Value = "detector";
-                    ws.Cells[row, 12].Value = "standard";
+                    ws.Cells[row, 11].Value = "uncertStd";
+                    ws.Cells[row, 12].Value = "identification";
+                    ws.Cells[row, 13].Value = "detector";
+                    ws.Cells[row, 14].Value = "standard";
                     foreach (var channel in package.Chromatogram.Channels.Where(c => c.IsIntegrable))
                     {
                         foreach (var peak in channel.Peaks.Where(p => p.IsPermanent))
@@ -871,19 +884,19 @@ namespace Welnovel.Analytic31.Combine
                             ws.Cells[row, 8].Value = peak.Calculation.Concentration.Value;
                             ws.Cells[row, 9].Value = peak.Calculation.Concentration.Delta;
                             ws.Cells[row, 10].Value = peak.Concentration.Value;
-                            ws.Cells[row, 10].Value = peak.Concentration.Delta;
-                            ws.Cells[row, 10].Value = $"{peak.Identification}".ToLower();
-                            ws.Cells[row, 11].Value = channel.Name;
-                            ws.Cells[row, 12].Value = peak.Standard;
+                            ws.Cells[row, 11].Value = peak.Concentration.Delta;
+                            ws.Cells[row, 12].Value = $"{peak.Identification}".ToLower();
+                            ws.Cells[row, 13].Value = channel.Name;
+                            ws.Cells[row, 14].Value = peak.Standard;
                         }
                     }
 
                     ws.Cells[++row, 1].Value = "*channels";
 
                     var col = 1;
-                    // Channel data starts on the "*channels" row: one column per channel, holding
-                    // its name, then its frequency, then the samples.
-                    var channelRow = row;
+                    // Channel data starts on the row after "*channels": one column per channel,
+                    // holding its name, then its frequency, then the samples.
+                    var channelRow = row + 1;
                     foreach (var channel in package.Chromatogram.Channels.Where(c => c.IsIntegrable))
                     {
                         ws.Cells[channelRow, col].Value = channel.Name;
@@ -1591,15 +1604,15 @@ namespace Welnovel.Analytic31.Combine
                             break;
                         case ConcType.Volume:
                             peakWrapper.ConcVolume = peakWrapper.Conc.Value;
-                            // ConcMolar is computed from the ConcMass just set above, so these two
-                            // lines must stay in this order.
+                            // ConcMolar is computed from the ConcVolume just set above, as volume
+                            // over compress factor.
                             peakWrapper.ConcMass = mPercent * (peakWrapper.ConcVolume.Value * molarMass / zDeltaDensity.Value) / massPdTemp;
-                            peakWrapper.ConcMolar = mPercent * (peakWrapper.ConcMass.Value / zDeltaDensity.Value) / volPdNoTemp;
+                            peakWrapper.ConcMolar = mPercent * (peakWrapper.ConcVolume.Value / zDeltaDensity.Value) / volPdNoTemp;
 
 
                             peakWrapper.ConcVolume2 = peakWrapper.Conc2.Value;
                             peakWrapper.ConcMass2 = mPercent * (peakWrapper.ConcVolume2.Value * molarMass / zDeltaDensity.Value) / massPd2Temp;
-                            peakWrapper.ConcMolar2 = mPercent * (peakWrapper.ConcMass2.Value / zDeltaDensity.Value) / volPd2NoTemp;
+                            peakWrapper.ConcMolar2 = mPercent * (peakWrapper.ConcVolume2.Value / zDeltaDensity.Value) / volPd2NoTemp;
                             break;
                     }
                 }
