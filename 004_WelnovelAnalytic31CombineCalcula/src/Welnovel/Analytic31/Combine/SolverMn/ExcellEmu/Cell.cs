@@ -43,7 +43,7 @@ namespace Welnovel.Analytic31.Combine.SolverMn.ExcellEmu
         {
             // The flag is set only when the value really differs and stays set until
             // ClearValueChanged; meanwhile dependent formulas recompute on every read.
-            _isValueChanged = value != _value;
+            _isValueChanged = _isValueChanged || value != _value;
             this._value = value;
         }
 
