@@ -65,12 +65,12 @@ namespace Welnovel.Analytic31.Combine.SolverMn.ExcellEmu
 
         public CellFormula AddCellFormula(string name, string[] cellNames, Func<Cell[], double> func)
         {
-            // Only the dictionary key is lower-cased; the CellFormula itself keeps the name as
-            // passed, which is what ReplaceCell compares against.
+            // The dictionary key and the CellFormula's own name are both lower-cased, and the
+            // name is what ReplaceCell compares against.
             var nameS = name.ToLowerInvariant();
             // References are resolved now, so any not yet added come back as DebtCell placeholders
             // until FinishFill replaces them.
-            var cell = new CellFormula(name, func)
+            var cell = new CellFormula(nameS, func)
             {
                 ReferencedCells = cellNames.Select(a => Cell(a)).ToArray()
             };
