@@ -1513,8 +1513,9 @@ namespace Welnovel.Analytic31.Combine.SolverMn
                 // one is recomputed below.
                 for (var i = 0; i < source.Count - 1; i++)
                     cells.Add(source[i]);
-                // source.Last() throws on an empty list, so every column in the dictionary needs
-                // at least one positive cell among rows 272-275.
+                // A column with no positive cell among rows 272-275 has no last cell to recompute.
+                if (source.Count == 0)
+                    continue;
                 var cf = new CellFormula(source.Last(),
                     (Cell[] _cells) =>
                      {
