@@ -376,7 +376,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// </summary>
         public static List<double> SumCheck(List<double> concs, int rightSum)
         {
-            var sum = concs.Sum();
+            var sum = concs.Where(c => !double.IsNaN(c)).Sum();
             if (sum != rightSum)
             {
                 var max = concs.Max();
