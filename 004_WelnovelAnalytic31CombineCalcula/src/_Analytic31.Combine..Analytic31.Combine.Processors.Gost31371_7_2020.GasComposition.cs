@@ -107,7 +107,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 if (!peaks.Any())
                     continue;
 
-                var peak = peaks.FirstOrDefault();
+                var peak = peaks.FirstOrDefault(p => !DataPreparation.IsAverageWithoutZero || p.Conc.Value > 0) ?? peaks.FirstOrDefault();
                 if (peak == null)
                     continue;
 
@@ -152,7 +152,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             double uncert = Math.Sqrt(sumConc);      // Methane by difference (NaN if AppA + Correction)    
 
             // Copy methane concentration result to blend
-            foreach (var p in provider31371.AllPeaks.Where(p => CombineBase.IsRefSynonim(data, Id, p.Name, provider31371.MainPeakName)))
+            foreach (var p in provider31371.AllPeaks.Where(p => provider31371.IsMethaneByDifference && CombineBase.IsRefSynonim(data, Id, p.Name, provider31371.MainPeakName)))
             {
                 p.Conc2.Value = conc;
                 p.Conc2.Delta = uncert;
