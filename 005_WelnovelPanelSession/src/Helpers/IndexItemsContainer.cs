@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Runtime.Serialization;
 
 namespace Welnovel.Panel.Session.Helpers
 {
@@ -12,6 +13,12 @@ namespace Welnovel.Panel.Session.Helpers
         private readonly ObservableCollection<T> _items = new ObservableCollection<T>();
 
         public IndexItemsContainer()
+        {
+            Items.CollectionChanged += ItemsCollectionChanged;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
         {
             Items.CollectionChanged += ItemsCollectionChanged;
         }
