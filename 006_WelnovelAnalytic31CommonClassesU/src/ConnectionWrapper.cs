@@ -25,6 +25,7 @@ namespace Welnovel.Analytic31.CommonClasses.UI
             Connection = connection;
             connection.StartRecord += ConnectionStartRecord;
             connection.FinishRecord += ConnectionFinishRecord;
+            connection.Disconnected += ConnectionDisconnected;
             connection.PropertyChanged += (sender, args) => OnPropertyChanged(args.PropertyName);
             CreateCommands();
         }
@@ -33,11 +34,21 @@ namespace Welnovel.Analytic31.CommonClasses.UI
         private void ConnectionFinishRecord(object sender)
         {
             RefreshCommands();
+            var handler = FinishRecord;
+            if (handler != null) handler(this);
         }
 
         private void ConnectionStartRecord(object sender)
         {
             RefreshCommands();
+            var handler = StartRecord;
+            if (handler != null) handler(this);
+        }
+
+        private void ConnectionDisconnected(object sender)
+        {
+            var handler = Disconnected;
+            if (handler != null) handler(this);
         }
 
         /// <summary>
@@ -109,8 +120,8 @@ namespace Welnovel.Analytic31.CommonClasses.UI
         }
 
         /// <summary>
-        /// The events declared here are never raised by this class and are not linked to the
-        /// wrapped connection's events.
+        /// ProcessData, OnPanelCommand and OnMethodTransfered are never raised by this class and
+        /// are not linked to the wrapped connection's events.
         /// </summary>
         public event ProcessDataDelegate ProcessData;
         public void SetCurrentChromatogram(string chromatogramName)
