@@ -44,7 +44,7 @@ namespace Welnovel.Analytic31.CommonClasses.UI
         }
 
         public StoreGridLength(string path, GridLength defValue, string name, StorageLocations store)
-            : base(path, defValue.Value, name, store)
+            : base(path, ToDouble(defValue), name, store)
         {
         }
 
