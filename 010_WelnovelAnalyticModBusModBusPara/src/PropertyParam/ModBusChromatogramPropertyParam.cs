@@ -83,9 +83,9 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.PropertyParam
         // DateTime branch get a double.
         var val = Value is DateTime ? ((DateTime)Value).ToOADate() : Value;
 
-        // Text can only go out through the String format; any numeric format refuses it here
-        // instead of letting Convert fail.
-        if (val is string && ValueType != AnalyticParamValueType.String)
+        // Text can only go out through the String or DateTime format; any numeric format refuses
+        // it here instead of letting Convert fail.
+        if (val is string && ValueType != AnalyticParamValueType.String && ValueType != AnalyticParamValueType.DateTime)
         {
           // Значение надо отправить в виде строки
           return 51;
