@@ -84,10 +84,10 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.PropertyParam
 
     public static bool Allow(PropertyDescriptor property, object propertyOwner)
     {
-      // Properties marked Browsable(true) are excluded; unmarked properties and Browsable(false)
+      // Properties marked Browsable(false) are excluded; unmarked properties and Browsable(true)
       // properties pass.
       if (property.Attributes.OfType<Attribute>()
-                  .Any(a => a is BrowsableAttribute && ((BrowsableAttribute)a).Browsable)) return false;
+                  .Any(a => a is BrowsableAttribute && !((BrowsableAttribute)a).Browsable)) return false;
 
       var value = property.GetValue(propertyOwner);
 
