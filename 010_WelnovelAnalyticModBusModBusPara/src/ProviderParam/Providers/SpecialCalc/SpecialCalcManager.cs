@@ -60,7 +60,7 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.ProviderParam.Providers.SpecialC
                 _watcher.EnableRaisingEvents = false;
                 _watcher.Changed -= ReportFileChanged;
             }
-            var dir = Path.GetDirectoryName(_settings.FilePath) ?? "";
+            var dir = Path.GetDirectoryName(Path.GetFullPath(_settings.FilePath)) ?? "";
             // FileSystemWatcher throws on a directory that does not exist, so the directory is
             // created before watching.
             if (!Directory.Exists(dir))
@@ -76,7 +76,7 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.ProviderParam.Providers.SpecialC
         {
             // The watcher sees every file in the folder, so events for other files are ignored.
             // Change(1000, 0) fires once after one second with no repeat.
-            if (string.Equals(e.FullPath, _settings.FilePath, StringComparison.CurrentCultureIgnoreCase))
+            if (string.Equals(e.FullPath, Path.GetFullPath(_settings.FilePath), StringComparison.CurrentCultureIgnoreCase))
                 _updateTimer.Change(1000, 0);
         }
 
