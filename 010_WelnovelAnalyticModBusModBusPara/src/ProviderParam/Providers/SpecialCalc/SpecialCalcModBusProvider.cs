@@ -89,6 +89,7 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.ProviderParam.Providers.SpecialC
                     // Each settings object gets its own manager, which starts its own watcher.
                     Manager = new SpecialCalcManager(_specialCalcSettings);
                 }
+                _firstTime = true;
                 WrapperChanged(null,null);
             }
         }
