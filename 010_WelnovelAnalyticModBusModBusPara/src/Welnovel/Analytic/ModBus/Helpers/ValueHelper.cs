@@ -39,7 +39,7 @@ namespace Welnovel.Analytic.ModBus.Helpers
             var prop = type.GetProperty(nextPath);
             if (prop == null) return null;
             var nextValue = prop.GetValue(source, null);
-            if (n == 1) return nextValue;
+            if (n == 1 && index < 0) return nextValue;
 
             var arrValue = nextValue as IEnumerable;
             if (arrValue == null)
@@ -60,7 +60,7 @@ namespace Welnovel.Analytic.ModBus.Helpers
                     // An index past the end of the collection falls through and returns null.
                     if (index <= 0)
                     {
-                        return GetValue(one, pathArray.Skip(1));
+                        return n == 1 ? one : GetValue(one, pathArray.Skip(1));
                     }
                 }
             }
