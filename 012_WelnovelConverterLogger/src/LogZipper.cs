@@ -34,8 +34,8 @@ namespace Welnovel.Converter.Logger
                         try
                         {
                             AddFilesToArchive(new[] { file }, file + ".zip");
-                            // The source is deleted even if archiving silently failed, because
-                            // AddFilesToArchive swallows its exceptions.
+                            // The source is deleted only when archiving succeeded, because
+                            // AddFilesToArchive passes its exceptions on.
                             File.Delete(file);
                         }
                         catch
@@ -70,6 +70,7 @@ namespace Welnovel.Converter.Logger
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
