@@ -228,8 +228,8 @@ namespace Welnovel.Converter.Logger
 
                 // Names have one-second resolution, so a clash is resolved by stepping the
                 // timestamp forward a second until free. Under a debugger the name is fixed, so an
-                // existing file stops the loop only if it is absent.
-                while (File.Exists(logName = CreateLogFileName(dir, now)))
+                // existing file is overwritten instead.
+                while (File.Exists(logName = CreateLogFileName(dir, now)) && !Debugger.IsAttached)
                 {
                     now = now.AddSeconds(1);
                 }
