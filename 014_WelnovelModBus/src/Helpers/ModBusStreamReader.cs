@@ -12,43 +12,54 @@ namespace Welnovel.ModBus.Helpers
     /// </summary>
     public static class ModBusStreamReader
     {
+        private static void ReadFully(Stream stream, byte[] buffer, int count)
+        {
+            var offset = 0;
+            while (offset < count)
+            {
+                var read = stream.Read(buffer, offset, count - offset);
+                if (read <= 0)
+                    break;
+                offset += read;
+            }
+        }
+
         /// <summary>
         /// Read int32 from stream with whith byte swaping in two bytes
         /// </summary>
         public static int ReadInt32(this Stream stream)
         {
             var buffer = new byte[4];
-            // The return value of Read is ignored, so a short read leaves trailing zero bytes that
-            // are then converted as data.
-            stream.Read(buffer, 0, buffer.Length);
+            // Reads repeat until the buffer is filled or the stream ends.
+            ReadFully(stream, buffer, buffer.Length);
             return ModBusBitConverter.ToInt32(buffer);
         }
 
         public static Int16 ReadInt16(this Stream stream)
         {
             var buffer = new byte[2];
-            stream.Read(buffer, 0, buffer.Length);
+            ReadFully(stream, buffer, buffer.Length);
             return ModBusBitConverter.ToInt16(buffer);
         }
 
         public static UInt32 ReadUInt32(this Stream stream)
         {
             var buffer = new byte[4];
-            stream.Read(buffer, 0, buffer.Length);
+            ReadFully(stream, buffer, buffer.Length);
             return ModBusBitConverter.ToUInt32(buffer);
         }
 
         public static UInt16 ReadUInt16(this Stream stream)
         {
             var buffer = new byte[2];
-            stream.Read(buffer, 0, buffer.Length);
+            ReadFully(stream, buffer, buffer.Length);
             return ModBusBitConverter.ToUInt16(buffer);
         }
 
         public static float ReadSingle(this Stream stream, bool inverse = false)
         {
             var buffer = new byte[4];
-            stream.Read(buffer, 0, buffer.Length);
+            ReadFully(stream, buffer, buffer.Length);
             // Inverse on the reversed buffer undoes the per-word swap that ToSingle applies next,
             // so the result equals BitConverter on the fully reversed bytes, which reverses the
             // register order as well.
@@ -60,7 +71,7 @@ namespace Welnovel.ModBus.Helpers
         public static double ReadDouble(this Stream stream, bool inverse = false)
         {
             var buffer = new byte[8];
-            stream.Read(buffer, 0, buffer.Length);
+            ReadFully(stream, buffer, buffer.Length);
             if (inverse)
                 buffer = ModBusStreamWriter.Inverse(buffer.Reverse().ToArray());
             return ModBusBitConverter.ToDouble(buffer);
@@ -69,14 +80,14 @@ namespace Welnovel.ModBus.Helpers
         public static string ReadString(this Stream stream, int length)
         {
             var buffer = new byte[length];
-            stream.Read(buffer, 0, length);
+            ReadFully(stream, buffer, length);
             return Encoding.UTF8.GetString(buffer);
         }
 
         public static long ReadInt64(this Stream stream, bool inverse = false)
         {
             var buffer = new byte[8];
-            stream.Read(buffer, 0, buffer.Length);
+            ReadFully(stream, buffer, buffer.Length);
             if (inverse)
                 buffer = ModBusStreamWriter.Inverse(buffer.Reverse().ToArray());
             return ModBusBitConverter.ToInt64(buffer);
