@@ -94,8 +94,9 @@ namespace Welnovel.ModBus
         }
 
         /// <summary>
-        /// Treats a packet as Modbus TCP only if it is longer than 8 bytes, the protocol id is 0
-        /// and the length high byte is 0, so declared lengths above 255 are rejected.
+        /// Treats a packet as Modbus TCP only if it is longer than 8 bytes, the protocol id is 0,
+        /// the length high byte is 0 and the declared length matches the bytes after the header,
+        /// so declared lengths above 255 are rejected.
         /// </summary>
         private bool CheckModBusTcp(ICollection<byte> receivedData)
         {
@@ -112,6 +113,10 @@ namespace Welnovel.ModBus
                 return false;
             }
             if (_savedPrefix[ModbusMessageLengthHiIndex] != 0)
+            {
+                return false;
+            }
+            if (_savedPrefix[ModbusMessageLengthLoIndex] != receivedData.Count - ModbusTcpPrefixLength)
             {
                 return false;
             }
@@ -323,7 +328,7 @@ namespace Welnovel.ModBus
 
         /// <summary>
         /// Shared path for multi-write: the request is address, quantity, byte count, values; the
-        /// reply echoes the whole request.
+        /// reply echoes address and quantity.
         /// </summary>
         private byte[] ProceedWriteResponse(
             ModBusParserResult parserResult,
@@ -345,9 +350,8 @@ namespace Welnovel.ModBus
             var address = BitConverter.ToUInt16(new[] {data[1], data[0]}, 0);
             var quantity = BitConverter.ToUInt16(new[] {data[3], data[2]}, 0);
 
-            // Takes every byte from index 5 on, so any bytes past the declared count also reach
-            // the handler.
-            var bits = new List<byte>(data.Skip(5).Take(data.Length - 4));
+            // Takes the declared count of value bytes from index 5 on.
+            var bits = new List<byte>(data.Skip(5).Take(data[ByteCount]));
 
             var evt = new ModBusReadWriteEventArgs(0, address, quantity, bits.ToArray()) {DeviceId = parserResult.DeviceId};            
             eventHandler(this, evt);
@@ -357,13 +361,13 @@ namespace Welnovel.ModBus
                 return ErrorResponse(parserResult, data, evt.ModBusException);
             }
 
-            return data;
+            return data.Take(PointsLo + 1).ToArray();
 
         }
 
         /// <summary>
         /// Shared path for single writes: address plus a raw 2-byte value; Quantity is 0 and the
-        /// reply echoes the request.
+        /// reply echoes address and value.
         /// </summary>
         private byte[] ProceedWriteSingleResponse(
             ModBusParserResult parserResult,
@@ -395,7 +399,7 @@ namespace Welnovel.ModBus
                 return ErrorResponse(parserResult, data, evt.ModBusException);
             }
 
-            return data;
+            return data.Take(ValueLo + 1).ToArray();
 
         }
 
