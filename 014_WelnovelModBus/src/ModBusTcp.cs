@@ -19,15 +19,24 @@ namespace Welnovel.ModBus
         private readonly object _sync = new object();
         private readonly byte[] _buffer = new byte[10240];
 
-        public ModBusTcpClient(TcpClient tcpClient)
+        public ModBusTcpClient(TcpClient tcpClient) : this(tcpClient, null)
+        {
+        }
+
+        internal ModBusTcpClient(TcpClient tcpClient, Action<ModBusTcpClient> beforeRead)
         {
             _tcpClient = tcpClient;
 
-            // Reading starts in the constructor, so a packet can arrive before the owner
-            // subscribes to OnReceivePacket.
+            // Reading starts in the constructor; beforeRead runs first so the owner can
+            // subscribe to the events before any packet or disconnect arrives.
             EventsLogger.Info(this, $"Клиент {((IPEndPoint) _tcpClient.Client.RemoteEndPoint).Address} подключился.");
 
             NetworkStream networkStream = _tcpClient.GetStream();
+            if (beforeRead != null)
+            {
+                beforeRead(this);
+            }
+
             networkStream.BeginRead(_buffer, 0, _buffer.Length, DataReceived, networkStream);
         }
 
@@ -301,8 +310,7 @@ namespace Welnovel.ModBus
         protected override void WorkCycle()
         {
             // Создаем нового клиента.
-            ModBusTcpClient client = new ModBusTcpClient(_server.AcceptTcpClient());
-            OpenClient(client);
+            ModBusTcpClient client = new ModBusTcpClient(_server.AcceptTcpClient(), OpenClient);
         }
 
         private void OnClientReceivePacket(object sender, ConnectionReceivePacketEventArgs eventargs)
