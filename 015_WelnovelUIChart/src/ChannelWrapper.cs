@@ -99,8 +99,9 @@ namespace Welnovel.UI.Chart {
 			set {
 				// Brush is also notified, and the cached brush is dropped so the next read builds
 				// it with the new colour.
-				if(!SetProperty(ref _color, value, "Color", "Brush")) return;
+				if(_color==value) return;
 				_brush = null;
+				SetProperty(ref _color, value, "Color", "Brush");
 			}
 		}
 		private Brush _brush;
@@ -283,16 +284,15 @@ namespace Welnovel.UI.Chart {
 				// 編集の有無チェックとマークを行ってから値を代入
 				var y = line.X2Y(p.Points.Begin.Time);
 				if(!p.Points.Begin.Response.IsEqual(y)) {
-					// Only the peak passed in is marked as edited, even when the moved point
-					// belongs to another peak in the chain.
-					peak.IsPointsEdited = true;
+					// The peak that owns the moved point is marked as edited.
+					p.IsPointsEdited = true;
 					channel.IsPeakPointsEdited = true;
 				}
 				p.Points.Begin.Response = y;
 
 				y = line.X2Y(p.Points.End.Time);
 				if(!p.Points.End.Response.IsEqual(y)) {
-					peak.IsPointsEdited = true;
+					p.IsPointsEdited = true;
 					channel.IsPeakPointsEdited = true;
 				}
 				p.Points.End.Response = y;
