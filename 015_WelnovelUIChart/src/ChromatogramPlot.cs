@@ -1424,6 +1424,7 @@ public void SplitPeak() {
 			points.Begin.Time = point.Time;
 			points.Begin.Response = point.Response;
 			peaks.Insert(index, peak);
+			index++;
 		}
 		else {
 			peak.Points.Begin = point;
