@@ -82,7 +82,8 @@ namespace Welnovel.UI.Chart
             // control's current height.
             Y = new ViewHelper(() => ActualHeight, true);
             // Setting null runs the coerce callback, which gives every new axis its own default
-            // ViewZ instead of leaving it null.
+            // ViewY and ViewZ instead of leaving them null.
+            ViewY = null;
             ViewZ = null;
             ClipToBounds = true;
             Focusable = false;
