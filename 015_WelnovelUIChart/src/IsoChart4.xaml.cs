@@ -22,20 +22,34 @@ namespace Welnovel.UI.Chart {
 
         public IsoChart4() {
             InitializeComponent();
+            Unloaded += OnUnloaded;
         }
 
         /// <summary>
-        /// Handlers are attached on Loaded. Each load adds them again, so a control that is loaded
-        /// twice runs every marker change twice.
+        /// Handlers are attached on Loaded and detached on Unloaded, so each marker change runs once
+        /// per load.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e) {
             var descripter2 = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerXProperty, typeof(IsoPlot));
             if (descripter2 != null) {
+                descripter2.RemoveValueChanged(IsoChart.Plot, OnMakrerX);
                 descripter2.AddValueChanged(IsoChart.Plot, OnMakrerX);
             }
             var descripter3 = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerYProperty, typeof(IsoPlot));
             if (descripter3 != null) {
+                descripter3.RemoveValueChanged(IsoChart.Plot, OnMakrerY);
                 descripter3.AddValueChanged(IsoChart.Plot, OnMakrerY);
+            }
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e) {
+            var descripter2 = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerXProperty, typeof(IsoPlot));
+            if (descripter2 != null) {
+                descripter2.RemoveValueChanged(IsoChart.Plot, OnMakrerX);
+            }
+            var descripter3 = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerYProperty, typeof(IsoPlot));
+            if (descripter3 != null) {
+                descripter3.RemoveValueChanged(IsoChart.Plot, OnMakrerY);
             }
         }
 
