@@ -96,7 +96,7 @@ namespace Welnovel.UI.Chart
                     writer2.Write(Command == null ? string.Empty : Command.Name ?? string.Empty);
                     if (writer != null) writer(writer2);
                     writer2.Flush();
-                    return stream.GetBuffer();
+                    return stream.ToArray();
                 }
             }
         }
