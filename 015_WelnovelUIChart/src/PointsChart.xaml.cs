@@ -28,7 +28,13 @@ namespace Welnovel.UI.Chart {
         private static void
         ChildChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-          ((PointsChart)d).CallOnChildChanged();
+          var chart = (PointsChart)d;
+          var oldChild = e.OldValue as UIElement;
+          if (oldChild != null)
+          {
+              chart._plot.Children.Remove(oldChild);
+          }
+          chart.CallOnChildChanged();
         }
 
         /// <summary>
@@ -46,14 +52,14 @@ namespace Welnovel.UI.Chart {
         private void
         CallOnChildChanged()
         {
-            // A null Child is ignored; the previously added child stays in the plot.
+            // A null Child adds nothing; the previous child has already been removed from the plot.
             var child = Child;
             if (child == null)
             {
                 return;
             }
 
-            // Each new Child is added to the plot's children; the one before it is not removed.
+            // Each new Child is added to the plot's children in place of the one before it.
             _plot.Children.Add(child);
         }
         public Axis AxisX
