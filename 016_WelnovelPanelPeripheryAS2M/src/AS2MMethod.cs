@@ -297,6 +297,7 @@ namespace Welnovel.Panel.Periphery.AS2M
                 var injectionStage = stage as InjectionBase;
                 if (injectionStage != null)
                 {
+                    injectionStage.WashingStages.Clear();
                     injectionStage.SamplingStage = SamplingStage;
                     injectionBase = injectionStage;
                 }
