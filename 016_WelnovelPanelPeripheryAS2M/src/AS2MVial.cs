@@ -208,6 +208,7 @@ namespace Welnovel.Panel.Periphery.AS2M
             var sb = new StringBuilder();
             bool first = true;
             int prevValue = -1;
+            int step = 0;
             bool needSave = false;
             foreach (var vialNumber in VialNumbers)
             {
@@ -219,8 +220,9 @@ namespace Welnovel.Panel.Periphery.AS2M
                 }
                 else
                 {
-                    if(Math.Abs(vialNumber - prevValue) == 1)
+                    if((!needSave && Math.Abs(vialNumber - prevValue) == 1) || (needSave && vialNumber - prevValue == step))
                     {
+                        step = vialNumber - prevValue;
                         prevValue = vialNumber;
                         needSave = true;
                     }
@@ -319,6 +321,7 @@ namespace Welnovel.Panel.Periphery.AS2M
             clone.VialNumber = VialNumber;
             clone.VialNumber2 = VialNumber2;
             clone.VialNumbers = VialNumbers;
+            clone.BuildNumberText();
             clone.CountRepeat = CountRepeat;
             return clone;
         }
