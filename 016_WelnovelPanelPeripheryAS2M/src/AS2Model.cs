@@ -285,10 +285,11 @@ namespace Welnovel.Panel.Periphery.AS2M
         {
             try
             {
-                // ChannelStart is written even if the base save failed, and true is returned
-                // either way unless an exception occurs.
-                if (base.Save(stream))
-                    stream.WriteString(ASStatic.Config.Syringe.Guid);
+                // The syringe GUID and ChannelStart are written only after a successful base save;
+                // false is returned if the base save fails or an exception occurs.
+                if (!base.Save(stream))
+                    return false;
+                stream.WriteString(ASStatic.Config.Syringe.Guid);
                 stream.WriteInt(ChannelStart);
                 return true;
             }
