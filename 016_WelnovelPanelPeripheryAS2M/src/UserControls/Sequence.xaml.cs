@@ -405,8 +405,11 @@ namespace Welnovel.Panel.Periphery.AS2M.UserControls
             _dGrid.SelectedItem = null;
             _dGrid.SelectedItem = vial;
 
-            // First throws if no method has the vial's MethodId.
-            AS2MCommands.Mode.Method = Model.Methods.First(a => a.Id == vial.MethodId);
+            // Nothing to open if no method has the vial's MethodId.
+            var method = Model.Methods.FirstOrDefault(a => a.Id == vial.MethodId);
+            if (method == null)
+                return;
+            AS2MCommands.Mode.Method = method;
             // Activation is posted so it happens after the current mouse event finishes.
             ASStatic.Dispatcher.BeginInvoke(new Action(() =>
             {
