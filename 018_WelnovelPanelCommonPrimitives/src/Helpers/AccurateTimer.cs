@@ -16,7 +16,7 @@ namespace Welnovel.Panel.Common.Primitives.Helpers
         public Action<object, Exception, string> OnError { get; set; }
         public Action<object, string, object> OnInfo { get; set; }
         private readonly string _name;
-        private bool _isStopped;
+        private volatile bool _isStopped;
 
         /// <summary>
         /// Example: a freq of 4 gives a 250 ms interval.
@@ -37,10 +37,10 @@ namespace Welnovel.Panel.Common.Primitives.Helpers
         private Thread _thread;
         public void Start()
         {
+            _isStopped = false;
             _thread = PanelThreadHelper.StartThread(() =>
             {
                 OnInfo(this, "Таймер {0} запущен.", _name);
-                _isStopped = false;
 
                 var sw = new Stopwatch();
                 sw.Start();
