@@ -199,8 +199,11 @@ namespace Welnovel.Panel.Common.Primitives.Helpers
         /// </summary>
         public static T DeserializeFromBase64String<T>(string source, Type[] extraTypes = null)
         {
-            // Extra types are accepted but not passed on to the byte-array path.
-            return string.IsNullOrEmpty(source) ? default(T) : DeserializeFromByteArray<T>(Convert.FromBase64String(source));
+            // Extra types are passed on to the stream reader.
+            if (string.IsNullOrEmpty(source))
+                return default(T);
+            using (var memoryStream = new MemoryStream(Convert.FromBase64String(source)))
+                return DeserializeFromStream<T>(memoryStream, extraTypes);
         }
         /// <summary>
         ///     Десериализация из массив
