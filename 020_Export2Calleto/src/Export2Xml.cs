@@ -80,7 +80,7 @@ namespace Export2Calleto
 
             try
             {
-                if (!Directory.Exists(directory))
+                if (directory.Length > 0 && !Directory.Exists(directory))
                     Directory.CreateDirectory(directory);
                 File.WriteAllText(_path, export, Encoding.Default);
             }
@@ -90,7 +90,7 @@ namespace Export2Calleto
                 // under impersonation; a second failure propagates to the caller.
                 using (var tokenHandle = SecureUser.TryImpersonate())
                 {
-                    if (!Directory.Exists(directory))
+                    if (directory.Length > 0 && !Directory.Exists(directory))
                         Directory.CreateDirectory(directory);
                     File.WriteAllText(_path, export, Encoding.Default);
                 }
