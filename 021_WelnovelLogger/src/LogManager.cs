@@ -150,32 +150,41 @@ namespace Welnovel.Logger
             // Each per-file enumerator is advanced once here; files with no entries are dropped so
             // the merge loop can always read Current.
             var items = logFileNames.Select(file => GetLogEntries(file).GetEnumerator()).ToList();
-            for (var i = items.Count - 1; i >= 0; i--)
-                if (!items[i].MoveNext())
-                    items.RemoveAt(i);
-
-            string previous = null;
-            // K-way merge: each round picks the enumerator whose current entry has the smallest
-            // timestamp string. This relies on LogEntry.DateTime strings sorting chronologically
-            // under ordinal comparison; ties go to the earlier file in the list.
-            while (items.Count > 0)
+            var enumerators = items.ToArray();
+            try
             {
-                var min = items[0];
-                for (var i = 1; i < items.Count; i++)
-                    if (String.CompareOrdinal(min.Current.DateTime, items[i].Current.DateTime) > 0)
-                        min = items[i];
+                for (var i = items.Count - 1; i >= 0; i--)
+                    if (!items[i].MoveNext())
+                        items.RemoveAt(i);
 
-                // A timestamp lower than the one last emitted means some file was not in time
-                // order. A marker entry is emitted before the offending entry, which is still
-                // returned. CompareOrdinal with null previous is never positive, so the first
-                // entry is not flagged.
-                if (String.CompareOrdinal(previous, min.Current.DateTime) > 0)
-                    yield return new LogEntry(min.Current.DateTime, "Log", string.Empty, "Нарушение порядка следования записей");
+                string previous = null;
+                // K-way merge: each round picks the enumerator whose current entry has the smallest
+                // timestamp string. This relies on LogEntry.DateTime strings sorting chronologically
+                // under ordinal comparison; ties go to the earlier file in the list.
+                while (items.Count > 0)
+                {
+                    var min = items[0];
+                    for (var i = 1; i < items.Count; i++)
+                        if (String.CompareOrdinal(min.Current.DateTime, items[i].Current.DateTime) > 0)
+                            min = items[i];
 
-                previous = min.Current.DateTime;
-                yield return min.Current;
-                if (!min.MoveNext())
-                    items.Remove(min);
+                    // A timestamp lower than the one last emitted means some file was not in time
+                    // order. A marker entry is emitted before the offending entry, which is still
+                    // returned. CompareOrdinal with null previous is never positive, so the first
+                    // entry is not flagged.
+                    if (String.CompareOrdinal(previous, min.Current.DateTime) > 0)
+                        yield return new LogEntry(min.Current.DateTime, "Log", string.Empty, "Нарушение порядка следования записей");
+
+                    previous = min.Current.DateTime;
+                    yield return min.Current;
+                    if (!min.MoveNext())
+                        items.Remove(min);
+                }
+            }
+            finally
+            {
+                foreach (var enumerator in enumerators)
+                    enumerator.Dispose();
             }
         }
 
