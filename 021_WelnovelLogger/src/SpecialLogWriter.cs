@@ -39,6 +39,6 @@ namespace Welnovel.Logger
             new Lazy<ILogWriter>(() => new LineLogWriter(Console.WriteLine, "con"));
         /// <summary>Lazy initialize file writer</summary>
         private static readonly Lazy<ILogWriter> LazyFile =
-            new Lazy<ILogWriter>(() => LogManager.GetLogWriter(Assembly.GetCallingAssembly().GetName().Name, null));
+            new Lazy<ILogWriter>(() => LogManager.GetLogWriter((Assembly.GetEntryAssembly() ?? typeof(SpecialLogWriter).Assembly).GetName().Name, null));
     }
 }
