@@ -20,6 +20,8 @@ namespace Welnovel.Logger
         private StreamReader _reader;
         /// <summary>The last read item</summary>
         private LogEntry _current;
+        /// <summary>Was the underlying stream opened by this reader?</summary>
+        private bool _ownsStream;
 
         /// <summary>Reads an entry from the log</summary>
         /// <remarks>
@@ -80,6 +82,8 @@ namespace Welnovel.Logger
         /// <summary>Releases unmanaged and - optionally - managed resources</summary>
         void IDisposable.Dispose()
         {
+            if (_ownsStream)
+                _stream.Dispose();
         }
 
         /// <summary>Reading the next entry in the log</summary>
@@ -136,6 +140,7 @@ namespace Welnovel.Logger
         public StreamLogReader(string filename, bool compress = false)
             : this(new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), compress)
         {
+            _ownsStream = true;
         }
     }
 }
