@@ -106,18 +106,18 @@ namespace Welnovel.Panel.MelsaNia
             byte channel = 0;
             wrapper.AsByte(() => channel, b => channel = b);
             wrapper.Back(1);
-            // Matching is done against ChannelConfigurationPacket instances by channel number;
+            // Matching is done against ChannelStatusExtendedPacket instances by channel number;
             // returns null when none is present.
-            return source.OfType<ChannelConfigurationPacket>().FirstOrDefault(p => p.ChannelNumber == channel);
+            return source.OfType<ChannelStatusExtendedPacket>().FirstOrDefault(p => p.ChannelNumber == channel);
         }
 
         /// <summary>
-        /// True only for a ChannelConfigurationPacket with the same channel number; any other
+        /// True only for a ChannelStatusExtendedPacket with the same channel number; any other
         /// packet type compares unequal.
         /// </summary>
         public bool IsEqualsWith(IPacket packet)
         {
-            var p = packet as ChannelConfigurationPacket;
+            var p = packet as ChannelStatusExtendedPacket;
             if (p == null)
                 return false;
             return p.ChannelNumber == ChannelNumber;
