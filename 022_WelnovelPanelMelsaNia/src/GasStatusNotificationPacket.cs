@@ -90,9 +90,9 @@ namespace Welnovel.Panel.MelsaNia
                             wrapper.AsUInt16(() => ColumnPressure*100, (d => ColumnPressure = d/100));
                             // Septum Purge
                             wrapper.AsUInt16(() => SeptumPurge*100, (d => SeptumPurge = d/100));
-                            // Packed layout has three values against five for capillary; the two
+                            // Packed layout has three values against five for capillary; the four
                             // skipped bytes keep the body the same length.
-                            wrapper.Skip(2);
+                            wrapper.Skip(4);
                             break;
                         case ColumnType.CapillaryColumn:
                             // Bit array order is the bit order: element 0 is the split flag and
