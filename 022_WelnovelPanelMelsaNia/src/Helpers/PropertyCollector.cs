@@ -64,13 +64,14 @@ namespace Welnovel.Panel.MelsaNia.Helpers
                              select p;
 
             var prop = source as INotifyPropertyChanged;
+            var ownParams = new Dictionary<string, ParamPropertyWrapper>();
             // A handler is attached on every walk and never detached, so walking the same source
-            // twice delivers each change twice. The handler looks up the shared dictionary, which
-            // may hold an entry from a different object with the same property name.
+            // twice delivers each change twice. The handler looks up only the wrappers created for
+            // this source object.
             if (prop != null) prop.PropertyChanged += (sender, e) =>
             {
                 ParamPropertyWrapper wrapper;
-                if (!dictionary.TryGetValue(e.PropertyName, out wrapper))
+                if (!ownParams.TryGetValue(e.PropertyName, out wrapper))
                     return;
                 wrapper.NotifyWrappedPropertyChanged(e.PropertyName);
             };
@@ -137,6 +138,7 @@ namespace Welnovel.Panel.MelsaNia.Helpers
                             param.SetPropertyMap(property.Name, "AllowableValue");
                         }
                         dictionary[property.Name] = param;
+                        ownParams[property.Name] = param;
                     }
                 }
                 else
