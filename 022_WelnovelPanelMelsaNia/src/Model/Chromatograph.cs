@@ -205,12 +205,12 @@ namespace Welnovel.Panel.MelsaNia.Model
             set { SetProperty(ref _inlet2Column, value, Inlet2ColumnPropertyName); }
         }
 
-        public const string ValveQuantityPropertyName = "valveQuantity";
+        public const string ValveQuantityPropertyName = "ValveQuantity";
         private int _valveQuantity;
 
         /// <summary>
-        /// When this property changes, the notification carries the name "valveQuantity", with a
-        /// lowercase first letter.
+        /// When this property changes, the notification carries the name "ValveQuantity", the
+        /// same as the property.
         /// </summary>
         [MeasuredParameter]
         public int ValveQuantity
