@@ -40,7 +40,7 @@ namespace Welnovel.Panel.MelsaNia.Model
                 , () => _workingPatternPacket.Temperature, val => _workingPatternPacket.Temperature = val);
             Mapper[_workingPatternPacket].AddMap(() => WPExtremeTemperature, val => WPExtremeTemperature = val
                 , () => _workingPatternPacket.ExtremeTemperature, val => _workingPatternPacket.ExtremeTemperature = val);
-            Mapper[_workingPatternPacket].AddMap(() => (IsHeatingOn ? 9 : 0), val => IsHeatingOn = val > 0
+            Mapper[_workingPatternPacket].AddMap(() => (IsHeatingOn ? 9 : 0), val => { _isHeatingOn = val > 0; RaisePropertyChanged(IsHeatingOnPropertyName); }
                 , () => _workingPatternPacket.Command, val => _workingPatternPacket.Command = (byte)val);
 
             _heatingStatusNotificationPacket = new HeatingStatusNotificationPacket { Heater = _heaterType };
