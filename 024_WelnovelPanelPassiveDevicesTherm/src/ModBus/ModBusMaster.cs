@@ -84,10 +84,10 @@ namespace Welnovel.Panel.PassiveDevices.ThermoHygrometerVympel.ModBus
                     return;
                 }
                 // Byte 2 is the reply's byte count; a complete reply is address, function, count,
-                // data and a 2-byte CRC, for example count 4 gives 4+4=8 bytes. An exception reply
-                // is 5 bytes and is only signalled once 5+4 bytes arrive, so it usually shows up
-                // through the timeout instead.
-                if (_recSegment.Count < _recSegment.Array[2]+4)
+                // data and a 2-byte CRC, for example count 4 gives 4+5=9 bytes. An exception reply,
+                // marked by the high bit of the function code, is 5 bytes.
+                int expectedLength = (_recSegment.Array[1] & 0x80) != 0 ? 5 : _recSegment.Array[2] + 5;
+                if (_recSegment.Count < expectedLength)
                 {
                     return;
                 }
@@ -140,10 +140,10 @@ namespace Welnovel.Panel.PassiveDevices.ThermoHygrometerVympel.ModBus
 
         protected static byte[] ConstructData(byte deviceId, byte funcId, ushort address, ushort noOfRegistars,byte[] data)
         {
-            // The byte count and payload follow the CRC of the header here, not precede it.
-            var result=new List<byte>(ConstructData(deviceId,funcId,address,noOfRegistars)) {(byte) data.Length};
+            // The header is taken without its CRC; byte count and payload follow, then the CRC of the whole frame.
+            var result=new List<byte>(ConstructData(deviceId,funcId,address,noOfRegistars).Take(6)) {(byte) data.Length};
             result.AddRange(data);
-            return result.ToArray();
+            return result.Concat(BitConverter.GetBytes(Crc.CalcCrc(result))).ToArray();
         }
 
         protected byte[] Request(byte[] packet)
@@ -344,9 +344,9 @@ namespace Welnovel.Panel.PassiveDevices.ThermoHygrometerVympel.ModBus
                 return funcResult;
             }
             // The reply echoes only the address, function, start address and quantity of the
-            // request, which are its first 6 bytes. Res still holds the CRC, so this comparison
-            // needs ParseResponse to remove it.
-            if (!packet.Take(6).SequenceEqual(res))
+            // request, which are its first 6 bytes. Only those 6 bytes of res are compared, so a
+            // trailing CRC does not matter.
+            if (!packet.Take(6).SequenceEqual(res.Take(6)))
             {
                 return ModBusFuncResult.ErrorNotExpectedResponse;
             }
