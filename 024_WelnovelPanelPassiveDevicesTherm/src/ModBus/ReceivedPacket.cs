@@ -50,11 +50,11 @@ namespace Welnovel.Panel.PassiveDevices.ThermoHygrometerVympel.ModBus
                 return;
             }
             var data = new System.Collections.Generic.List<ushort>();
-            // The loop runs from index 3 to Length/2 and reads overlapping pairs, one byte apart,
-            // in machine byte order.
-            for (int i = 3; i < source.Length / 2; i++)
+            // The loop runs from index 3 over ByteCount payload bytes and reads consecutive
+            // big-endian pairs, one register per two bytes.
+            for (int i = 3; i + 1 < 3 + ByteCount && i + 1 < source.Length; i += 2)
             {
-                data.Add(BitConverter.ToUInt16(source, i));
+                data.Add((ushort)((source[i] << 8) | source[i + 1]));
             }
             Data = data.ToArray();
         }
