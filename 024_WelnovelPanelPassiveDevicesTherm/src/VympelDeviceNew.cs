@@ -1066,9 +1066,10 @@ namespace Welnovel.Panel.PassiveDevices.ThermoHygrometerVympel
         void ChannelConnected()
         {
             _isActual = true;
-            // A new polling thread is started on every Connected event, and nothing stops the
-            // previous one here. Repeated Connected events without Dispose leave several loops
-            // sharing _master and _buffer.
+            // A new polling thread is started only when no earlier one is still running, so
+            // repeated Connected events without Dispose keep a single loop on _master and _buffer.
+            if (_workThread != null && _workThread.IsAlive)
+                return;
             _workThread = PanelThreadHelper.StartThread(ProcessRequests);
         }
 
@@ -1089,12 +1090,12 @@ namespace Welnovel.Panel.PassiveDevices.ThermoHygrometerVympel
                 Thread.Sleep(1000);
                 try
                 {
-                    // Asks for 51 input registers starting at address 0. The out argument replaces
+                    // Asks for 52 input registers starting at address 0. The out argument replaces
                     // _buffer with whatever array the master returns, so the 56-byte initial
                     // allocation is never what gets parsed after the first call. The decode below
                     // walks a fixed layout and throws if the reply is shorter than that layout;
                     // the catch block then logs it and the loop goes on to the next poll.
-                    var res = _master.ReadInputRegisters(0, 51, out _buffer);
+                    var res = _master.ReadInputRegisters(0, 52, out _buffer);
                     if (res == ModBusFuncResult.Ok)
                     {
                         using (var reader = new MemoryStream(_buffer))
