@@ -200,7 +200,7 @@ namespace Welnovel.Analytic31.CalculationMiddle
             for (var i = 0; i < channelName1.Length; i++)
             {
                 if (i >= channelName2.Length)
-                    return false;
+                    return true;
                 if (channelName1[i] != channelName2[i])
                     return false;
                 if (channelName1[i] == '-' && channelName2[i] == '-')
