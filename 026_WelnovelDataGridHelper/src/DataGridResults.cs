@@ -206,13 +206,18 @@ namespace Welnovel.DataGridHelper
     private void OnDataGridChanged()
     {
       var dataGrid = DataGrid;
+      if (dataGrid == null)
+      {
+        CreateResults();
+        return;
+      }
       var d = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
       // Remove before add keeps a single subscription when the same grid is set again.
       d.RemoveValueChanged(dataGrid, ItemsSourceChanged);
       d.AddValueChanged(dataGrid, ItemsSourceChanged);
       dataGrid.SetResults(this);
       CheatStyle(dataGrid);
-      // The calls above already use dataGrid, so a null grid fails before this check.
+      // A null grid has already returned above, so this check always passes.
       if (dataGrid != null)
       {
         dataGrid.Columns.CollectionChanged -= Columns_CollectionChanged;
