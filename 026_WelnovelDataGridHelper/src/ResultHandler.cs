@@ -270,9 +270,9 @@ namespace Welnovel.DataGridHelper
               {
                 // Null values are skipped: not summed, yet still counted for the average.
                 if (obj == null) continue;
-                // An unboxing cast; a non-double value throws and the loop stops with the partial
-                // totals.
-                var doubleValue = (double)obj;
+                // A value that cannot be converted to double throws and the loop stops with the
+                // partial totals.
+                var doubleValue = Convert.ToDouble(obj, CultureInfo.InvariantCulture);
                 sum += doubleValue;
                 if (double.IsNaN(min))
                 {
