@@ -199,7 +199,7 @@ namespace Welnovel.Analytic3.UserControls
             }
             catch (Exception)
             {
-                return "*" + Path.GetFileName(assembly.Location);
+                return "*" + (assembly == null ? string.Empty : Path.GetFileName(assembly.Location));
             }
         }
 
