@@ -48,6 +48,7 @@ namespace Welnovel.Globals.Commands {
         /// </summary>
         private static byte[][] GetResponse(System.Reflection.MethodBase method,byte[] bytes) {
             List<byte[]> result = new List<byte[]>();
+            List<System.Net.Sockets.UdpClient> clients = new List<System.Net.Sockets.UdpClient>();
             UdpMessageSender.SendMessage(ServerAddress, ServerPort,
                                          (System.Text.Encoding.UTF8.GetBytes(method.Name + "#")).
                                              Concat(bytes).ToArray(),
@@ -57,9 +58,10 @@ namespace Welnovel.Globals.Commands {
                                              lock (result) {
                                                  result.Add(recBytes);
                                              }
-                                         });
-            // Anything arriving after this fixed wait is not returned.
+                                         }, clients);
+            // Anything arriving after this fixed wait is not returned, so the sockets are closed.
             Thread.Sleep(ReceiveTimeOut);
+            clients.ForEach(client => client.Close());
             lock (result) {
                 return result.ToArray();
             }

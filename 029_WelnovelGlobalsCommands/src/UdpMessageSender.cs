@@ -1,5 +1,6 @@
 namespace Welnovel.Globals.Commands {
     using System;
+    using System.Collections.Generic;
     using System.Net;
     using System.Net.NetworkInformation;
     using System.Net.Sockets;
@@ -7,7 +8,10 @@ namespace Welnovel.Globals.Commands {
 
     internal static class UdpMessageSender {
 
-        public static bool SendMessage(IPAddress address,int port,byte[] message,Action<IPEndPoint,byte[]> dataReceived) {
+        /// <summary>
+        /// The sockets opened are added to clients; the caller closes them when it stops waiting for replies.
+        /// </summary>
+        public static bool SendMessage(IPAddress address,int port,byte[] message,Action<IPEndPoint,byte[]> dataReceived,List<UdpClient> clients) {
             try {
                 var localAddresses = NetworkInterface.GetAllNetworkInterfaces()
                     .SelectMany(a => a.GetIPProperties().UnicastAddresses)
@@ -18,6 +22,7 @@ namespace Welnovel.Globals.Commands {
                 // socket's replies reach the same callback.
                 foreach (IPAddress localAddress in localAddresses) {
                     UdpClient client = new UdpClient(new IPEndPoint(localAddress, 0));
+                    clients.Add(client);
                     // Receiving starts before sending so a fast reply is not missed.
                     client.BeginReceive(ReceiveCallBack,new Bundle{Client = client,ReceivedAction = dataReceived});
                     client.Send(message, message.Length, new IPEndPoint(address, port));
@@ -34,11 +39,18 @@ namespace Welnovel.Globals.Commands {
             if(bundle == null || bundle.ReceivedAction == null) return;
             UdpClient client = bundle.Client;
             IPEndPoint remotePoint = new IPEndPoint(IPAddress.Any,0);
-            byte[] bytes = client.EndReceive(ar, ref remotePoint);
+            byte[] bytes;
+            try {
+                bytes = client.EndReceive(ar, ref remotePoint);
+            } catch (ObjectDisposedException) {
+                return;
+            }
             bundle.ReceivedAction(remotePoint, bytes);
-            // Re-arming takes the next reply; sockets are never closed here, so this keeps
-            // listening for each reply.
-            client.BeginReceive(ReceiveCallBack, bundle);
+            // Re-arming takes the next reply until the caller closes the socket.
+            try {
+                client.BeginReceive(ReceiveCallBack, bundle);
+            } catch (ObjectDisposedException) {
+            }
         }
         
         private class Bundle {
