@@ -79,7 +79,7 @@ namespace Welnovel.Analytic.ModBus.UI.UserControls.Providers.NaturalGas
             // default folder.
             OpenFileDialog dialog = new OpenFileDialog()
             {
-                InitialDirectory = Path.GetDirectoryName(Settings.FilePath),
+                InitialDirectory = string.IsNullOrEmpty(Settings.FilePath) ? null : Path.GetDirectoryName(Settings.FilePath),
                 FileName = Settings.FilePath
             };
 
