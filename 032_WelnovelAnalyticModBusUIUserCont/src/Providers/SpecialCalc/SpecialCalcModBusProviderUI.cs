@@ -63,7 +63,7 @@ namespace Welnovel.Analytic.ModBus.UI.UserControls.Providers.SpecialCalc
             // default location.
             var dig = new OpenFileDialog()
             {
-                InitialDirectory = Path.GetDirectoryName(Settings.FilePath),
+                InitialDirectory = string.IsNullOrEmpty(Settings.FilePath) ? null : Path.GetDirectoryName(Settings.FilePath),
                 FileName = Settings.FilePath
             };
 
