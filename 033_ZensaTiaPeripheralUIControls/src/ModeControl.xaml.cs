@@ -102,7 +102,7 @@ namespace ZensaTia.Peripheral.UI.Controls
 
         private bool ResetModeCanExecute(IPluginCommand arg1, object arg2)
         {
-            return true;
+            return LbModes.SelectedItem != null;
         }
 
         /// <summary>
