@@ -129,8 +129,8 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
         #endregion
 
         /// <summary>
-        /// The latest baseline is fetched after a dispatcher turn, but the selector is updated
-        /// right away with the value as it stands now.
+        /// The latest baseline is fetched after a dispatcher turn, and the selector is updated
+        /// again once it has been fetched.
         /// </summary>
         private void LastCheckBoxOnChecked(object sender, RoutedEventArgs e)
         {
@@ -141,6 +141,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
                 Dispatcher.BeginInvoke((Action)(() =>
                 {
                     Settings.BaseLineChromatogram = BaseLineHelper.GetLatestBaseLine(Package);
+                    ChromatogramsSelector.SelectChromatogramsByPath(new[] { Settings.BaseLineChromatogram });
                 }));
             }
             ChromatogramsSelector.SelectChromatogramsByPath(new[] { Settings.BaseLineChromatogram });
