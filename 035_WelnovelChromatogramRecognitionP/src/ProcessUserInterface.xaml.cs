@@ -460,9 +460,12 @@ namespace Welnovel.Chromatogram.Recognition.Process.UI
                 double meanX = points.Average(p => p.X);
                 double meanY = points.Average(p => p.Y);
                 // Least-squares slope of scaled peak width against apex time; the intercept
-                // follows as meanY - b * meanX. If every apex has the same time the denominator is
-                // zero and the result is not finite.
-                b = (points.Average(p => p.X * p.Y) - meanX * meanY) / (points.Average(p => p.X * p.X) - meanX * meanX);
+                // follows as meanY - b * meanX. If every apex has the same time the slope stays
+                // zero and the intercept is the mean scaled width.
+                if (points.Any(p => p.X != points[0].X))
+                {
+                    b = (points.Average(p => p.X * p.Y) - meanX * meanY) / (points.Average(p => p.X * p.X) - meanX * meanX);
+                }
                 first = meanY - b * meanX;
             }
             
