@@ -98,7 +98,7 @@ namespace Welnovel.Chromatogram.Recognition.Process.UI.SubSettings
 
             // One peak gives a flat line at its own scaled width. Two or more give a least-squares
             // fit where the slope is cov(X,Y)/var(X). If every apex has the same time, var(X) is
-            // zero and the slope is not finite.
+            // zero, so the slope stays zero and the line is flat at the mean scaled width.
             var d0 = a0[0].Y;
             var k0 = 0.0;
             if (a0.Length >= 2)
@@ -107,7 +107,8 @@ namespace Welnovel.Chromatogram.Recognition.Process.UI.SubSettings
                 var ay = a0.Average(p => p.Y);
                 // For example, the points (1,2) and (3,4) give ax=2, ay=3 and k0=(7-6)/(5-4)=1, so
                 // d0=1.
-                k0 = (a0.Average(p => p.X * p.Y) - ax * ay) / (a0.Average(p => p.X * p.X) - ax * ax);
+                if (a0.Any(p => p.X != a0[0].X))
+                    k0 = (a0.Average(p => p.X * p.Y) - ax * ay) / (a0.Average(p => p.X * p.X) - ax * ax);
                 d0 = ay - k0 * ax;
             }
 
