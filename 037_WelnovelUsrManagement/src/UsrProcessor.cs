@@ -37,6 +37,7 @@ namespace Welnovel.UsrManagement
 
         private static readonly SearchResponsePacket SearchResponsePacket;
         private static Action<Usr> _finded;
+        private static readonly object FindedLock = new object();
         /// <summary>
         /// Only the latest callback is kept in _finded, so a new search redirects results of any
         /// earlier, still-listening client. Each call opens a new socket on an ephemeral port.
@@ -93,7 +94,8 @@ namespace Welnovel.UsrManagement
                     var usr = configrationPacket.ToUsr();
                     // Modules reporting an empty name are not reported.
                     if (usr != null && !string.IsNullOrEmpty(usr.Name))
-                        _finded(usr);
+                        lock (FindedLock)
+                            _finded(usr);
                 }
                 else
                 {
