@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Welnovel.Panel.PassiveDevices.Common;
 
@@ -40,10 +41,12 @@ namespace Welnovel.Panel.PassiveDevices.FilerRegenerationDevice
                         try
                         {
                             var property = new string(s.TakeWhile(c => c != '=').ToArray());
+                            var text = s.Replace(property + "=", "");
 
-                            // Only integers parse; "Pr1=1.5" or an empty value throws and the
+                            // The double properties Pr1 and Pr2 take numbers such as "Pr1=1.5", the
+                            // others only integers; an empty or non-numeric value throws and the
                             // token is dropped as null.
-                            return new { Property = property, Value = int.Parse(s.Replace(property + "=", "")) };
+                            return new { Property = property, Value = SelfType.GetProperty(property)?.PropertyType == typeof(double) ? (object)double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture) : int.Parse(text) };
                         }
                         catch
                         {
@@ -59,8 +62,8 @@ namespace Welnovel.Panel.PassiveDevices.FilerRegenerationDevice
                 // but "st" is ignored.
                 var p = SelfType.GetProperty(pair.Property);
 
-                // The value is always a boxed int, so setting the double properties Pr1 and Pr2
-                // through reflection throws and ends processing of the rest of the line.
+                // The value was parsed as the property's type, so it is set through reflection as
+                // it is.
                 if (p != null)
                     p.SetValue(this, pair.Value, null);
             }
