@@ -25,6 +25,11 @@ namespace Welnovel.ModBus.Slave
         /// </summary>
         private readonly string _id = Guid.NewGuid().ToString("B");
 
+        /// <summary>
+        /// Unregisters the device number that was last registered; null when nothing was registered.
+        /// </summary>
+        private Action _unRegisterDevice;
+
         private Settings _settings = new Settings();
 
         private Cache _cache = new Cache();
@@ -49,14 +54,23 @@ namespace Welnovel.ModBus.Slave
             {
                 try
                 {
-                    IsRegistered = _wcfClient.Service.RegisterDevice(Settings.DeviceNumber, _id);
+                    var deviceNumber = Settings.DeviceNumber;
+                    IsRegistered = _wcfClient.Service.RegisterDevice(deviceNumber, _id);
+                    if (IsRegistered)
+                    {
+                        _unRegisterDevice = () =>
+                        {
+                            _wcfClient.Service.UnRegisterDevice(deviceNumber, _id);
+                            EventsLogger.Info(this, string.Format("Удалена регистрация SlaveId = {0}", deviceNumber));
+                        };
+                    }
 
                     EventsLogger.Info(
                         this,
                         string.Format(
                             "{0} попытка регистрации SlaveId = {1}.",
                             IsRegistered ? "Удачная" : "Неудачная",
-                            Settings.DeviceNumber));
+                            deviceNumber));
                     Thread.Sleep(1000);
                 }
                 catch (Exception e)
@@ -227,11 +241,11 @@ namespace Welnovel.ModBus.Slave
                     // Unregistering is only tried while connected; the flag is cleared either way.
                     if (_wcfClient.IsConnected)
                     {
-                        _wcfClient.Service.UnRegisterDevice(Settings.DeviceNumber, _id);
-                        EventsLogger.Info(this, string.Format("Удалена регистрация SlaveId = {0}", Settings.DeviceNumber));
+                        _unRegisterDevice?.Invoke();
                     }
 
                     IsRegistered = false;
+                    _unRegisterDevice = null;
                 }
                 catch (Exception e)
                 {
@@ -253,12 +267,12 @@ namespace Welnovel.ModBus.Slave
 
                     if (_wcfClient.IsConnected)
                     {
-                        _wcfClient.Service.UnRegisterDevice(Settings.DeviceNumber, _id);
-                        EventsLogger.Info(this, string.Format("Удалена регистрация SlaveId = {0}", Settings.DeviceNumber));
+                        _unRegisterDevice?.Invoke();
                     }
 
                     _wcfClient.Close();
                     IsRegistered = false;
+                    _unRegisterDevice = null;
 
                     RaisePropertyChanged(nameof(IsModBusActive));
                 }
