@@ -106,7 +106,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.Chromatogram
                 }
                 chromatorgramPackage.Chromatogram.Comment = string.Format(Resources.Comment, Resources.Process_Name, Assembly.GetAssembly(typeof(MSD.CdfToMsdConverter)).GetName().Version);
                 //数据保存
-                chromatogramFileName = Path.Combine(projectFolder, GetChromatogramFileName(chromatogram, projectFolder));
+                chromatogramFileName = GetChromatogramFileName(chromatogram, projectFolder);
                 ChromatogramPackageSerializer.Serialize(chromatorgramPackage,
                                                         chromatogramFileName);
             }
