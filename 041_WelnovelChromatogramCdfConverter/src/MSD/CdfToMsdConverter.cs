@@ -123,10 +123,10 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
             List<IdealMassItem> massList = new List<IdealMassItem>();
             for (int i = 0; i < scan_index.Length; i++)
             {
-                // Range ends snap to the nearest multiple of 55, e.g. 30.2 becomes 55 and 290
-                // becomes 275.
-                double massMin = Math.Round(mass[scan_index[i]] / 55D) * 55D;
-                double massMax = Math.Round(mass[Math.Max(scan_index[i] + point_count[i] - 1, 0)] / 55D) * 55D;
+                // Range ends snap outward to multiples of 55, e.g. 30.2 becomes 0 and 290
+                // becomes 330.
+                double massMin = Math.Floor(mass[scan_index[i]] / 55D) * 55D;
+                double massMax = Math.Ceiling(mass[Math.Max(scan_index[i] + point_count[i] - 1, 0)] / 55D) * 55D;
                 massRangeMin[i] = massMin;
                 massRangeMax[i] = massMax;
                 massList.Add(new IdealMassItem(massMin, massMax, i, 50D));
