@@ -249,6 +249,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
                         startMass = (float)(unit.Mass - width);
                         endMass = (float)(unit.Mass + width);
                     }
+                    break;
                 }
                 else iscan -= s.ElementaryScans.Length;
             }
