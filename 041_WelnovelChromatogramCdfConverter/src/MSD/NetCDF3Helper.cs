@@ -231,6 +231,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
             if (_cdf4)
             {
                 Res = NetCDF4Wrapper.nc_inq_unlimdims(Ncid, ref numUnlimited, unlimitedDimIds);
+                Array.Resize(ref unlimitedDimIds, numUnlimited);
             }
             else
             {
@@ -375,6 +376,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
                 if (_cdf4)
                 {
                     Res = NetCDF4Wrapper.nc_inq_unlimdims(Ncid, ref numUnlimited, unlimitedDimIds);
+                    Array.Resize(ref unlimitedDimIds, numUnlimited);
                 }
                 else
                 {
@@ -461,6 +463,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
                 if (_cdf4)
                 {
                     Res = NetCDF4Wrapper.nc_inq_unlimdims(Ncid, ref numUnlimited, unlimitedDimIds);
+                    Array.Resize(ref unlimitedDimIds, numUnlimited);
                 }
                 else
                 {
@@ -715,7 +718,10 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
             int length = 1;
             if (variable.Dims.Count == 1 && variable.Dims[0].IsUnlimited)
             {
+                int dimLen = 0;
                 length = this.GetStart0(variable.VarId);
+                Res = _cdf4 ? NetCDF4Wrapper.nc_inq_dimlen(Ncid, variable.Dims[0].DimId, ref dimLen) : NetCDF3Wrapper.nc_inq_dimlen(Ncid, variable.Dims[0].DimId, ref dimLen);
+                length = Math.Max(length, dimLen);
             }
             else
             {
