@@ -119,12 +119,14 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.MSD
         public Variable AddStringVariable(string name, Dimension dim,int len, string value = "", AttrCollection attrCollection = null)
         {
             //重新调整预定义的字符串数据维度，维度是2个
-            var dims = new List<Dimension>(2) { dim, dim.DimCol[FindSuitableStringDim(len, dim.DimCol.StringNumbers)] };
+            var strDimIndex = FindSuitableStringDim(len, dim.DimCol.StringNumbers);
+            if (strDimIndex < 0) throw new System.ArgumentOutOfRangeException("len");
+            var dims = new List<Dimension>(2) { dim, dim.DimCol[strDimIndex] };
 
             //假设是2维的数据
             var ARVar = new Variable(name, NcFileDef.NumberTypes.NC_CHAR, dims, value.ToCharArray(), attrCollection);
             // The variable uses NC_CHAR with the record dimension plus a string-length dimension.
-            // When FindSuitableStringDim returns -1, the DimCol indexer is given -1.
+            // When FindSuitableStringDim returns -1, an ArgumentOutOfRangeException is thrown.
             _varList.Add(ARVar);
             if (_varTab.ContainsKey(name)) _varTab.Remove(name);
             _varTab.Add(name, ARVar);
