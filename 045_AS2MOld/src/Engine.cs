@@ -163,7 +163,7 @@ namespace AS2MOld
                                         // run.
                                         if (
                                             !_master.PrepareAnalysis(_plugin, analysis.SampleInfo, 1,
-                                                                     new VialInfo {Number = (analysis.CurrentVial + 1) + String.Empty}, true,
+                                                                     new VialInfo {Number = currentVial + String.Empty}, true,
                                                                      () => _master.DataToPeriphery(_plugin, Serializer.SerializeToByteArray(mode))))
                                         {
                                             return;
@@ -233,8 +233,9 @@ namespace AS2MOld
                     CurrentAnalysisNumber = 0;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _master.LogMessage(PeripheryLogMessageType.Error, ex.Message);
             }
         }
 
