@@ -16,7 +16,9 @@ namespace AS2MOld
             // Too few values gives null, which clears the text.
             if(values.Length < 2)
                 return null;
-            // The unboxing cast throws if the first value is unset or not an AnalysisStatus.
+            // A first value that is unset or not an AnalysisStatus also gives null.
+            if(!(values[0] is AnalysisStatus))
+                return null;
             var analysisStatus = ( AnalysisStatus )values[0];
             var anal=values[1] as Analysis;
             switch ( analysisStatus )
