@@ -72,9 +72,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 SubSections = new List<ReportSubSection>()
             };
 
-            // This list is static and gathers messages across the whole calculation. It is reset
+            // These are static and gather messages across the whole calculation. They are reset
             // on each call so messages from an earlier report do not carry over.
             MessagesErrors.OctaneNumberErrors = new List<string>();
+            MessagesErrors.InputDataError = null;
 
             // With no chromatogram selected, the section is returned holding only a message and no
             // calculation runs.
