@@ -109,5 +109,19 @@ namespace Welnovel.Combine.Tests
             Assert.Equal(101.325, calculation.Parameters.First(p => p.Name == "En589AtmPressure").Value);
             Assert.Equal(settings.Calculations.Select(c => c.Id), restored.Calculations.Select(c => c.Id));
         }
+
+        [Fact]
+        public void ComponentsSummedByGroupAddTheirUncertaintiesInQuadrature()
+        {
+            var chromatogram = _folder.Gas(1, Tuple.Create("i-C4H10", 30.0), Tuple.Create("n-C4H10", 40.0));
+            foreach (var peak in chromatogram.Channels[0].Peaks)
+                peak.Group = "C4";
+            var data = DataPreparation.PreparationProcess(new CombineData(new ChromatogramPackage { Chromatogram = chromatogram }, _folder.Project), new CombineSettings());
+
+            // Sums by group are on by default: 30 ± 0.3 and 40 ± 0.4 give 70 ± 0.5.
+            var group = DataPreparation.GetAllGruppedPeaks(data.AllPeaks, false).Single();
+            Assert.Equal(70.0, group.Conc.Value, 9);
+            Assert.Equal(0.5, group.Conc.Delta, 9);
+        }
     }
 }

@@ -55,6 +55,31 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void Astm2421ReportsMissingReferenceDataOnlyInTheRunThatLacksIt()
+        {
+            var settings = new CombineSettings();
+            var astm2421 = Astm2421_2021.DefaultSettings();
+            settings.Calculations.Add(astm2421);
+            var package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, Tuple.Create("C3H8", 60.0), Tuple.Create("C4H10", 40.0)) };
+            Func<string, string[]> messages = butaneDensity =>
+            {
+                var reference = new ReferencePackage();
+                reference.Components.Add(new Component { Names = { "C3H8" }, Formula = "C3H8", MolarMass = 44.097, Extras = { ["Density156"] = "0.5077" } });
+                reference.Components.Add(new Component { Names = { "C4H10" }, Formula = "C4H10", MolarMass = 58.123, Extras = { ["Density156"] = butaneDensity } });
+                var dir = Path.Combine(Analytic3DataPath.References, astm2421.Id);
+                Directory.CreateDirectory(dir);
+                reference.Serialize(Path.Combine(dir, "lpg" + butaneDensity + ".ref"));
+                astm2421.Parameters.First(p => p.Name == "CommonReference").Value = "lpg" + butaneDensity + ".ref";
+                var data = DataPreparation.PreparationProcess(new CombineData(package, _folder.Project), settings);
+                return Astm2421_2021.GetReportSection(data, settings, Astm2421_2021.Id).SubSections.First(s => s.Id == "IndComp").Messages.Select(m => m.GetValue()).ToArray();
+            };
+
+            // Without the butane density the report says so; the next report, its handbook complete, does not.
+            Assert.Contains(messages("-"), m => m.StartsWith("AstmD2421NoRefData"));
+            Assert.DoesNotContain(messages("0.5844"), m => m.StartsWith("AstmD2421NoRefData"));
+        }
+
+        [Fact]
         public void EveryBuiltStandardRunsOnAGasChromatogram()
         {
             var ids = new[] { "Gost55598_2013", "Gost34704_2020", "Gost52087_2018", "Gost31369_2008", "Gost31369_2021", "En589_2008", "En13132_2012", "Iso8973", "Iso15403", "Gost10679_2019", "Gost10679_2019_1", "Sto03776_2016", "Mvi263_12", "Astm3588_98", "Mi131_2014_18560", "Gost33012_2014b", "Iso6974_2000", "Gost53367_2009", "Gost34723_2021", "Distillation", "Astm7213_15", "Astm7213_23", "Astm7500_15", "Astm7500_24", "Astm5442_17", "Astm6352_19", "Astm6352_24", "Astm7169_18", "Astm7169_23", "En15199_2_2020", "En15199_3_2021" };
