@@ -80,6 +80,30 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void En13132ShowsAnOxygenateMissingFromTheFirstRun()
+        {
+            var settings = new CombineSettings();
+            var en13132 = En13132_2012.DefaultSettings();
+            settings.Calculations.Add(en13132);
+            var reference = new ReferencePackage();
+            reference.Components.Add(new Component { Names = { "MTBE" }, Formula = "C5H12O", MolarMass = 88.15, Extras = { ["Density"] = "0.740" } });
+            var dir = Path.Combine(Analytic3DataPath.References, en13132.Id);
+            Directory.CreateDirectory(dir);
+            reference.Serialize(Path.Combine(dir, "oxygenates.ref"));
+            en13132.Parameters.First(p => p.Name == "CommonReference").Value = "oxygenates.ref";
+            var first = _folder.Gas(1, Tuple.Create("C7H16", 100.0));
+            var second = _folder.Gas(2, Tuple.Create("C7H16", 98.0), Tuple.Create("MTBE", 2.0));
+            second.Channels[0].Peaks[1].Standard = "C7H16";
+            var package = new ChromatogramPackage { Chromatogram = first };
+            package.AddChromatogram(second);
+            var data = DataPreparation.PreparationProcess(new CombineData(package, _folder.Project), settings);
+
+            // MTBE was found in the second run only; its row still shows that run's 2 mass %.
+            var mass = En13132_2012.GetReportSection(data, settings, En13132_2012.Id).SubSections.First(s => s.Id == "IndCompMass").Table;
+            Assert.Equal("2.000", mass.Single(r => (string)r[0].Value == "MTBE")[2].GetValue());
+        }
+
+        [Fact]
         public void EveryBuiltStandardRunsOnAGasChromatogram()
         {
             var ids = new[] { "Gost55598_2013", "Gost34704_2020", "Gost52087_2018", "Gost31369_2008", "Gost31369_2021", "En589_2008", "En13132_2012", "Iso8973", "Iso15403", "Gost10679_2019", "Gost10679_2019_1", "Sto03776_2016", "Mvi263_12", "Astm3588_98", "Mi131_2014_18560", "Gost33012_2014b", "Iso6974_2000", "Gost53367_2009", "Gost34723_2021", "Distillation", "Astm7213_15", "Astm7213_23", "Astm7500_15", "Astm7500_24", "Astm5442_17", "Astm6352_19", "Astm6352_24", "Astm7169_18", "Astm7169_23", "En15199_2_2020", "En15199_3_2021" };
