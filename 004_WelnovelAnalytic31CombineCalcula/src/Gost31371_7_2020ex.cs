@@ -1990,11 +1990,13 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var ub     = double.NaN;
             var concF  = double.NaN;
 
-            // Approximation mode extends the first row's Uk/Ub to the actual concentration.
+            // Approximation mode extends the nearest row's Uk/Ub to the actual concentration: the
+            // last row above the first row's maximum, the first row otherwise.
             if (UncertOutOfRange == UncertOutOfRangeApproximation)
             {
-                uncert = uncertainties[0].Uk;
-                ub     = uncertainties[0].Ub;
+                var row = conc > uncertainties[0].Max ? uncertainties[uncertainties.Length - 1] : uncertainties[0];
+                uncert = row.Uk;
+                ub     = row.Ub;
                 concF  = conc;
             }
 
