@@ -100,10 +100,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 }
 
                 var deltaValue = new DeltaValueRounded(double.NaN, double.NaN, 0);
-                var min = groupName.Min(p=>p.Conc.Value);
+                // Only the runs shown in the columns enter the spread.
+                var shown = groupName.Where(p => data.Package.AllChromatograms.Any(c => string.IsNullOrEmpty(c.Strings.Value9) && c.Id == p.ChromId)).Select(p => p.Conc.Value).DefaultIfEmpty(double.NaN).ToList();
+                var min = shown.Min();
                 // Despite its name, max holds the spread of this component across runs: largest
                 // minus smallest concentration. Example: 2.10 and 2.04 give 0.06.
-                var max = groupName.Max(p => p.Conc.Value) - min;
+                var max = shown.Max() - min;
                 var outOfTable1 = CombineHelper.IsExtraExist(peak.Extras, "Gost31371_7_2020OutOfTable1");
                 // A range problem blocks the normed check unless the settings force calculation
                 // outside the range and the peak has no concentration-out-of-range mark. Being
