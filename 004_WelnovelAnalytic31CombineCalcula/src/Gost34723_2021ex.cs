@@ -912,7 +912,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                     // Only mercaptans at or above 1 enter the combined mercaptan-sulfur
                     // uncertainty.
-                    if (pO.IsMercaptan & pO.Cmid >= 1) // для дополнительной расширенной неопределенности (для суммарной массовой концентрации меркаптановой серы)
+                    if (pO.IsMercaptan & pO.Cmid >= 1 && pO.MolarMassSulfar != 0) // для дополнительной расширенной неопределенности (для суммарной массовой концентрации меркаптановой серы)
                     {
                         // Converts to sulfur equivalent, Cmid·32.065/M. For Cmid 10 and M 48.11
                         // this is ≈ 6.665.
@@ -925,7 +925,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         sumUabsQSquare = sumUabsQSquare + uabsQSquare;
                     }
 
-                    if (pO.Cmid >= 1)
+                    if (pO.Cmid >= 1 && pO.MolarMassSulfar != 0)
                     {
                         double shvSulfar = pO.Cmid * 32.065 / pO.MolarMassSulfar;
 
@@ -1230,10 +1230,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             foreach (PeakObject sul in sulfarsWrapper)
             {
                 double resRes = 0;
+                int pairedCount = 0;
                 foreach (var pkLL in sul.PeaksWrappers)
                 {
                     if (pkLL.Count > 1) //если больше одного значения в ячейке, значит нашли два пика с одинаковым именем, определяем разрешение
                     {
+                        pairedCount++;
                         var peakExA = pkLL[0];
                         var peakExB = pkLL[1];
 
@@ -1259,9 +1261,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         }
                     }
                 }
-                // Divides by all chromatogram entries, including those where no partner peak was
-                // found.
-                sul.Resolution = resRes / sul.PeaksWrappers.Count;
+                // Divides by the chromatogram entries that have a partner peak.
+                sul.Resolution = resRes / pairedCount;
                 if (sul.PeaksWrappers.Count < 2 | sul.Name2 == "")
                 {
                     sul.Resolution = Double.NaN;
@@ -1757,11 +1758,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             var uMin = FindUo(pwV, reference, concMin);
                             var uMax = FindUo(pwV, reference, concMax);
 
-                            // Interpolates the ratio linearly between 0.65 at concMin and 0.8 at
-                            // concMax. For concMin 1, concMax 50 and Conc 25.5: 0.5·0.15 + 0.65 =
+                            // Interpolates the ratio linearly between 0.8 at concMin and 0.65 at
+                            // concMax. For concMin 1, concMax 50 and Conc 25.5: 0.8 - 0.5·0.15 =
                             // 0.725. Values equal to either bound fall to the else branch, which
                             // assigns them separately.
-                            ratio = ((pwV.Conc - concMin) / (concMax - concMin)) * (0.8 - 0.65) + 0.65;
+                            ratio = 0.8 - ((pwV.Conc - concMin) / (concMax - concMin)) * (0.8 - 0.65);
                         }
                         else
                         {
@@ -1881,8 +1882,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 foreach (Chromatogram.Model.Chromatogram chr in allChroms)
                 {
-                    // A chromatogram matches when either its number or its date agrees.
-                    if (chr.Number == uPf.ChromNumber | chr.AnalyseDate == uPf.ChromDate)
+                    // A chromatogram matches when both its number and its date agree.
+                    if (chr.Number == uPf.ChromNumber & chr.AnalyseDate == uPf.ChromDate)
                     {
                         uPf.Extras.AddOrSet(new Extra { Key = Gost34723_2021ex.Gost34723Vol, Group = "V", Value = chr.Sample.Volume.Value.ToString("R") });
                     }
@@ -2117,7 +2118,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 foreach (Chromatogram.Model.Chromatogram chr in allChrss)
                 {
-                    if (chr.Number == uPs.ChromNumber | chr.AnalyseDate == uPs.ChromDate)
+                    if (chr.Number == uPs.ChromNumber & chr.AnalyseDate == uPs.ChromDate)
                     {
                         uPs.Extras.AddOrSet(new Extra { Key = Gost34723_2021ex.Gost34723Vol, Group = "V", Value = chr.Sample.Volume.Value });
                         uPs.Extras.AddOrSet(new Extra { Key = Id + Gost34723_2021ex.Volume, Group = "V", Value = chr.Sample.Volume.Value });
@@ -2207,7 +2208,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             foreach (GradKoeffsWrapper grW1 in gradKoeffsWrapper)
             {
-                string det1 = grW1.Values.FirstOrDefault().Detector;
+                string det1 = grW1.Values.Select(v => v.Detector).FirstOrDefault(d => !string.IsNullOrEmpty(d)) ?? "";
                 foreach (GradKoeffsValuesWrapper val1 in grW1.Values)
                 {
                     // Empty detectors are ignored; any two different named detectors mark the set
@@ -2224,7 +2225,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 if (!grW1.DetectorsAreNotEqual)
                 {
 
-                    var det1 = grW1.Values.FirstOrDefault().Detector;
+                    var det1 = grW1.Values.Select(v => v.Detector).FirstOrDefault(d => !string.IsNullOrEmpty(d)) ?? "";
 
                     // Any detector that is not flame photometric counts as linear.
                     if (!(det1.ToLower().Contains(Resources.Gost34723DetectorPFD.ToLower()) |
