@@ -1339,11 +1339,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (Math.Abs(PointsA.End.Time - PointsB.Begin.Time) < 1e-9)
             {
                 var mpcom = peakExA.Extras.GetExtraValue(Id + Samples, _samples);
-                double timeB = mpcom.IndexToTime(endA);
-                double timeA = mpcom.IndexToTime(beginB);
-                // The smaller of the two boundary times is compared against fractions of peak
-                // heights, so the heights and the times must be on comparable scales for these
-                // branches to fire.
+                double timeB = Math.Abs(mpcom.Data[endA] - lineA.X2Y(endA));
+                double timeA = Math.Abs(mpcom.Data[beginB] - lineB.X2Y(beginB));
+                // The smaller of the two boundary signal heights above each peak's baseline is
+                // compared against fractions of peak heights.
                 double intervalTime = Math.Min(timeB, timeA);
                 if (intervalTime > 0)
                 {
