@@ -1298,8 +1298,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (Math.Abs(peakAEnd - peakBBegin) < 0.000000001)
             {
                 var samplesExtra = peakExA.Extras.GetExtraValue("Gost34723_2021Samples", _samples);
-                var timeA = samplesExtra.IndexToTime(baselineEIndexA, false);
-                var timeB = samplesExtra.IndexToTime(baselineBIndex, false);
+                var timeA = Math.Abs(samplesExtra.Data[baselineEIndexA] - baselineA.X2Y(baselineEIndexA));
+                var timeB = Math.Abs(samplesExtra.Data[baselineBIndex] - baselineB.X2Y(baselineBIndex));
                 var widthToBegin = timeA < timeB ? timeA : timeB;
 
                 if (widthToBegin > 0)
