@@ -1391,14 +1391,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var factor2 = 1/2.0;
 
             // The resolution factors change only when the two peaks touch (B's end equals A's
-            // begin). The shared-baseline time is then compared with the half heights to choose
-            // between half-height width, 0.607 height, or the 0.5/0.882 pair.
+            // begin). The smaller valley height above the two baselines is then compared with the
+            // half heights to choose between half-height width, 0.607 height, or the 0.5/0.882 pair.
             if (Math.Abs(peakPointsB.End.Time - peakPointsA.Begin.Time) < 1e-9)
             {
                 var samples = peakExA.Extras.GetExtraValue("Gost53367_2009Samples",_samples);
 
-                var time1 = samples.IndexToTime(endIndex2);
-                var time2 =  samples.IndexToTime(beginIndex1);
+                var time1 = Math.Abs(samples.Data[endIndex2] - line2.X2Y(endIndex2));
+                var time2 = Math.Abs(samples.Data[beginIndex1] - line1.X2Y(beginIndex1));
                 var time = time1 < time2 ? time1 : time2;
 
                 if (time > 0)
