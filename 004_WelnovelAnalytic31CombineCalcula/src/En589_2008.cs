@@ -194,9 +194,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
             subSection.Table = table;
             subSection.Messages.AddCell(Resources.En589VolumeConcNote, "R");
-            // The diene limit is checked on the stored molar total, before the display factor
-            // multi is applied.
-            if (dienMolar > 0.5)
+            // The diene limit is checked in percent, after the display factor multi is applied.
+            if (dienMolar * multi > 0.5)
             {
                 subSection.Messages.AddCellError(Resources.En589ErrorMolDien);
             }
