@@ -219,9 +219,9 @@ namespace Welnovel.Analytic31.Combine.Calculations {
 
       result.Table = table;
       result.Messages.AddCell(Resources.En589VolumeConcNote, "R");
-      // The unsaturated molar sum is compared before scaling, so the 0.5 limit is in percent
+      // The unsaturated molar sum is compared in percent, after scaling, so the 0.5 limit holds
       // whatever display unit is chosen.
-      if (sumMolDien > 0.5) {
+      if (sumMolDien * multiplier > 0.5) {
         result.Messages.AddCellError(Resources.En589ErrorMolDien);
       }
 
