@@ -104,6 +104,25 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void Iso8973FlagsDienesOverHalfAPercentInFractionsOfOneToo()
+        {
+            var settings = new CombineSettings();
+            var iso8973 = Iso8973.DefaultSettings();
+            iso8973.Parameters.First(p => p.Name == "CommonConcUnit").Value = ConcUnit.PartOfOne;
+            settings.Calculations.Add(iso8973);
+            Reference(iso8973, Tuple.Create("C3H8", "C3H8", 44.097), Tuple.Create("1,3-бутадиен", "C4H6", 54.092));
+            var package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, Tuple.Create("C3H8", 0.99), Tuple.Create("1,3-бутадиен", 0.01)) };
+            var data = DataPreparation.PreparationProcess(new CombineData(package, _folder.Project), settings);
+
+            var section = Iso8973.GetReportSection(data, settings, Iso8973.Id);
+
+            // The run gives fractions of one: butadiene's 0.01 is shown as 1 mol %, over the 0.5 mol % limit.
+            var composition = section.SubSections.First(s => s.Id == "InConc");
+            Assert.Equal(1.0, (double)composition.Table.First(r => r[0].GetValue() == "1,3-бутадиен")[1].Value, 6);
+            Assert.Contains(composition.Messages, m => m.GetValue() == Welnovel.Analytic31.Combine.Properties.Resources.En589ErrorMolDien);
+        }
+
+        [Fact]
         public void EveryBuiltStandardRunsOnAGasChromatogram()
         {
             var ids = new[] { "Gost55598_2013", "Gost34704_2020", "Gost52087_2018", "Gost31369_2008", "Gost31369_2021", "En589_2008", "En13132_2012", "Iso8973", "Iso15403", "Gost10679_2019", "Gost10679_2019_1", "Sto03776_2016", "Mvi263_12", "Astm3588_98", "Mi131_2014_18560", "Gost33012_2014b", "Iso6974_2000", "Gost53367_2009", "Gost34723_2021", "Distillation", "Astm7213_15", "Astm7213_23", "Astm7500_15", "Astm7500_24", "Astm5442_17", "Astm6352_19", "Astm6352_24", "Astm7169_18", "Astm7169_23", "En15199_2_2020", "En15199_3_2021" };
