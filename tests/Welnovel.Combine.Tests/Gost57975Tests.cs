@@ -113,6 +113,25 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void ARunLeftOutOfTheTableGetsNoColumnInTheInputComposition()
+        {
+            Run(14, true);
+            var left = Run(5, false);
+            left.Strings.Value9 = "left out";
+            var package = new ChromatogramPackage { Chromatogram = Run(4, false) };
+            package.AddChromatogram(left);
+            var settings = Settings("14");
+            var data = DataPreparation.PreparationProcess(new CombineData(package, _folder.Project), settings);
+
+            var section = Gost57975_1_2017.GetReportSection(data, settings, Gost57975_1_2017.Id);
+
+            // Only run 4 has a column, and every row (the sum too) has one cell per header.
+            var input = section.SubSections.First(s => s.Id == "InConc");
+            Assert.Equal(new[] { "#4" }, input.SimpleHeaders.Where(h => h.StartsWith("#")));
+            Assert.All(input.Table, row => Assert.Equal(input.SimpleHeaders.Count, row.Count));
+        }
+
+        [Fact]
         public void CalibrationIsUnacceptableWhenTheFactorsSpreadBeyondTheNorm()
         {
             Run(12, true);
