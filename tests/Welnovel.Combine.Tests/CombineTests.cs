@@ -94,6 +94,22 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void AReportWhoseNameHasADotIsCopiedToTheLimsFolder()
+        {
+            var settings = new HandedCombineSettings { Project = _folder.Project, Package = Package() };
+            settings.Package.Chromatogram.Sample.Name = "Gas 1.5";
+            settings.Calculations.First(c => c.Id == ReportEngine.Id).Parameters.First(p => p.Name == "ReportFileNameTemplate").Value = Path.Combine(_folder.Root, "Reports", "{SampleName}");
+            var lims = settings.Calculations.First(c => c.Id == Lims.Id);
+            lims.IsActive = true;
+            var folder = Directory.CreateDirectory(Path.Combine(_folder.Root, "Lims")).FullName;
+            lims.Parameters.First(p => p.Name == "LimsFolder").Value = folder;
+
+            new CombineExtension().PlannerCalc(settings, null);
+
+            Assert.True(File.Exists(Path.Combine(folder, "Gas 1.5.html")));
+        }
+
+        [Fact]
         public void PlannerSettingsKeepTheirSectionsAndEnumValuesAsAString()
         {
             var settings = new CombineSettings();
