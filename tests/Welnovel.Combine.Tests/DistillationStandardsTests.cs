@@ -161,6 +161,20 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void Gost57851_2UncertaintyTablesRunOnPastTheirBandLimits()
+        {
+            var components = new[] { "C3H8" }.Select(f => DistComponent.Create(new Component { Names = { f }, Formula = f })).ToList();
+            var condensate = new Gost57851_2_2017_DcExpandedUncertaintyCalculator(components, DistillationResponseFactor.Absolute, DistillationCalibrationUnits.Molar);
+            var gas = new Gost57851_2_2017_DgExpandedUncertaintyCalculator(components);
+
+            // The condensate's relative uncertainty goes on from 16 % at 10 % (21 - 0.5·10) down the next band.
+            Assert.Equal(16.0, condensate.CalcExpandedUncertaintyByMolar(10), 9);
+            Assert.Equal(19 - 0.3 * 20, condensate.CalcExpandedUncertaintyByMolar(20), 9);
+            // Above 30 % the gas component's absolute uncertainty goes on at 0.016·x + 0.7, 1.18 at 30 %.
+            Assert.Equal(0.016 * 50 + 0.7, gas.CalcExpandedUncertainty(50, Gost57851_2DgFractionExpandedUncertaintyType.Component), 9);
+        }
+
+        [Fact]
         public void ARunWithoutTheSimDisMarkingIsReportedNotDistilled()
         {
             var settings = new CombineSettings();
