@@ -446,9 +446,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     new string[] { reportCalcCompositionOperativeControl.PeakName }
                     );
                 var peakInChromList = reportCalcCompositionOperativeControl.PeakInChrom;
-                foreach (var peakInChrom in peakInChromList)
+                // Input order of the runs fixes the column order, so it matches the "InputChrom"
+                // headers; a run the component lacks gets "-".
+                foreach (var chromNum in reportCalcComposition.ReportInputChroms.Select(r => r.ChromNumber))
                 {
-                    cells.AddCell(peakInChrom.PeakConc, "R");
+                    cells.AddCell(peakInChromList.FirstOrDefault(p => p.ChromNum == chromNum)?.PeakConc ?? "-", "R");
                 }
                 cells.AddCell(reportCalcCompositionOperativeControl.Delta, "R");
                 cells.AddCell(reportCalcCompositionOperativeControl.DeltaNorm, "R");
