@@ -140,6 +140,27 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void Gost57851SeparatedGasByFractionsWithMethaneByDifferenceHasItsGroupComposition()
+        {
+            var settings = new CombineSettings();
+            var calculation = Section(settings, Gost57851_1_2017.DefaultSettings(), "DistillationComposition");
+            calculation.Parameters.First(p => p.Name == "DistillationCalculate").Value = CompositionCalculationType.ByComponentTemperatureFractions;
+            calculation.Parameters.First(p => p.Name == "DistillationMethane").Value = DistillationMethane.ByDifferenсe;
+            var runs = Enumerable.Range(1, 2).Select(i =>
+            {
+                var run = SimDis(i, true, P("C5", 1, 3.8), P("C6", 2, 3.8), P("C7", 3, 3.8));
+                run.CalcType.Id = "SimDisSeparatedGas";
+                return run;
+            }).ToArray();
+
+            var section = Gost57851_1_2017.GetReportSection(Prepare(settings, runs), settings, Gost57851_1_2017.Id);
+
+            // The group tables built apart from the fraction tables get their sort data too, so the
+            // group composition by difference is made.
+            Assert.Contains(section.SubSections, s => s.Id == "GrCompSg");
+        }
+
+        [Fact]
         public void Gost57851UncertaintyClassesFollowTheComponentAndTheMethod()
         {
             var components = new[] { "CH4", "H2S", "CH3OH", "C3H8" }.Select(f => DistComponent.Create(new Component { Names = { f }, Formula = f })).ToList();
