@@ -4,6 +4,7 @@ using System.Linq;
 using Welnovel.Analytic31.Combine;
 using Welnovel.Analytic31.Combine.Base;
 using Welnovel.Analytic31.Combine.Calculations;
+using Welnovel.Analytic31.Combine.Properties;
 using Welnovel.Chromatogram.Model;
 using Welnovel.Chromatogram.Model.Helpers;
 using Welnovel.Reference;
@@ -120,6 +121,48 @@ namespace Welnovel.Combine.Tests
             var composition = section.SubSections.First(s => s.Id == "InConc");
             Assert.Equal(1.0, (double)composition.Table.First(r => r[0].GetValue() == "1,3-бутадиен")[1].Value, 6);
             Assert.Contains(composition.Messages, m => m.GetValue() == Welnovel.Analytic31.Combine.Properties.Resources.En589ErrorMolDien);
+        }
+
+        [Fact]
+        public void En589TakesTheMolarFractionsOfAVolumeCompositionThroughTheCompressFactors()
+        {
+            var settings = new CombineSettings();
+            var en589 = En589_2008.DefaultSettings();
+            en589.Parameters.First(p => p.Name == "CommonConcType").Value = ConcType.Volume;
+            settings.Calculations.Add(en589);
+            Reference(en589, Tuple.Create("C3H8", "C3H8", 44.097), Tuple.Create("C4H10", "C4H10", 58.123));
+            var file = Path.Combine(Analytic3DataPath.References, en589.Id, "lpg.ref");
+            var reference = ReferencePackage.Deserialize(file);
+            reference.Components[0].Temperatures2CompressFactors.Add(new Temperature2CompressFactor { Temperature = 20, CompressFactor = 0.98 });
+            reference.Components[1].Temperatures2CompressFactors.Add(new Temperature2CompressFactor { Temperature = 20, CompressFactor = 0.96 });
+            reference.Serialize(file);
+            var package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, Tuple.Create("C3H8", 60.0), Tuple.Create("C4H10", 40.0)) };
+            var data = DataPreparation.PreparationProcess(new CombineData(package, _folder.Project), settings);
+
+            var section = En589_2008.GetReportSection(data, settings, En589_2008.Id);
+
+            // Moles are the volumes over their compress factors: 60 / 0.98 : 40 / 0.96.
+            var composition = section.SubSections.First(s => s.Id == "IndComp").Table;
+            Assert.Equal(100 * (60 / 0.98) / (60 / 0.98 + 40 / 0.96), (double)composition[0][1].Value, 4);
+            Assert.Equal(60.0, (double)composition[0][2].Value, 6);
+        }
+
+        [Fact]
+        public void Sto03776PassportSumsTheHydrocarbonsOfTheHelium()
+        {
+            var settings = new CombineSettings();
+            settings.Calculations.Add(Sto03776_2016.DefaultSettings());
+            var helium = new[] { Tuple.Create("He", 99.99986), Tuple.Create("CH4", 0.00008), Tuple.Create("C2H6", 0.00006) };
+            var package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, helium) };
+            package.AddChromatogram(_folder.Gas(2, helium));
+            var data = DataPreparation.PreparationProcess(new CombineData(package, _folder.Project), settings);
+
+            var section = Sto03776_2016.GetReportSection(data, settings, Sto03776_2016.Id);
+
+            // Methane and ethane add up to 0.00014 %, above the 0.0001 % of grade A.
+            var passport = section.SubSections.Single(s => s.Id == "PassportReport").Table;
+            var hydrocarbons = passport.Single(r => (string)r[0].Value == Resources.Sto0377VolumeFractionHydrocarbons);
+            Assert.StartsWith(Resources.Sto03776MoreNorm + " 0.0001 (0.00014", (string)hydrocarbons[3].Value);
         }
 
         [Fact]
