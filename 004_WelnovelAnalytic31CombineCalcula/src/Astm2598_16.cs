@@ -342,7 +342,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// </summary>
         public static List<double> SumCh(List<double> concs,int rightSum)
         {
-            var currSum = concs.Sum();
+            var currSum = concs.Where(c => !double.IsNaN(c)).Sum();
             // This is an exact floating-point comparison, so even a tiny binary residue triggers
             // the adjustment.
             if (currSum != rightSum)
