@@ -1329,10 +1329,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             foreach (var prObj in peaksResObjects)
             {
                 var resolution = 0.0;
+                var pairCount = 0;
                 foreach (var peakW in prObj.PeaksWrappers)
                 {
                     if (peakW.Count > 1)
                     {
+                        pairCount++;
                         var firstPeak = peakW[0];
                         var secondPeak = peakW[1];
                         
@@ -1358,9 +1360,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     }
                 }
 
-                // The averaged resolution over replicate chromatograms. One pair on different
-                // detectors makes the whole result NaN.
-                prObj.Resolution = resolution / prObj.PeaksWrappers.Count;
+                // The averaged resolution over the replicate chromatograms that hold both peaks. One
+                // pair on different detectors makes the whole result NaN.
+                prObj.Resolution = resolution / pairCount;
 
                 // The last name in order has no neighbor, and fewer than two replicates give no
                 // reliable average. Both report NaN, which the resolution report drops.
@@ -1397,11 +1399,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 var samples = peakExA.Extras.GetExtraValue("Gost53367_2009Samples",_samples);
 
-                var time1 = Math.Abs(samples.Data[endIndex2] - line2.X2Y(endIndex2));
-                var time2 = Math.Abs(samples.Data[beginIndex1] - line1.X2Y(beginIndex1));
-                var time = time1 < time2 ? time1 : time2;
+                var depth1 = Math.Abs(samples.Data[endIndex2] - line2.X2Y(endIndex2));
+                var depth2 = Math.Abs(samples.Data[beginIndex1] - line1.X2Y(beginIndex1));
+                var depth = depth1 < depth2 ? depth1 : depth2;
 
-                if (time > 0)
+                if (depth > 0)
                 {
                     var hmax1 = peakExA.Height;
                     var val1 = hmax1 / 2.0;
@@ -1409,12 +1411,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     var hmax2 = peakExB.Height;
                     var val2 = hmax2 / 2.0;
 
-                    if (Math.Min(val1, val2) < time)
+                    if (Math.Min(val1, val2) < depth)
                     {
                         var val3 = hmax1 * 0.607;
                         val2 = hmax2 * 0.607;
 
-                        if (Math.Min(val3, val2) < time)
+                        if (Math.Min(val3, val2) < depth)
                         {
                             factor1 = 0.5;
                             factor2 = 0.882;
