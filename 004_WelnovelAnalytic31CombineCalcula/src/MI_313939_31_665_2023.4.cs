@@ -453,10 +453,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             foreach (var peakSh in peakShapes)
             {
 				double sumRes = 0;
+				int pairCount = 0;
                 foreach (var p in peakSh.PeaksWrappers)
                 {
 					if (p.Count > 1)
                     {
+						pairCount++;
 						var peakA = p[0];
 						var peakB = p[1];
 						// Null detectors are turned into empty strings so the equality check below
@@ -487,10 +489,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
 						}
 					}
                 }
-				// The sum is divided by the count of all wrappers, including those holding a
-				// single peak, which add nothing to the sum. One NaN from a failed or
-				// cross-detector pair makes the whole average NaN.
-				peakSh.Resolution = sumRes / peakSh.PeaksWrappers.Count;
+				// The sum is divided by the count of wrappers that hold both peaks. One NaN from a
+				// failed or cross-detector pair makes the whole average NaN.
+				peakSh.Resolution = sumRes / pairCount;
 				//невозможно посчитать среднее
                 if (peakSh.Name2 == "")
                 {
