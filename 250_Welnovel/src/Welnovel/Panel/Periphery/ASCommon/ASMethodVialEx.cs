@@ -186,6 +186,7 @@ namespace Welnovel.Panel.Periphery.ASCommon
             var sb = new StringBuilder();
             bool first = true;
             int position=-1;
+            int step = 0;
             bool startRange = false;
             foreach (var number in VialNumbers)
             {
@@ -195,8 +196,9 @@ namespace Welnovel.Panel.Periphery.ASCommon
                     position = number;
                     first = false;
                 }
-                else if (Math.Abs(number - position) == 1)
+                else if ((!startRange && Math.Abs(number - position) == 1) || (startRange && number - position == step))
                 {
+                    step = number - position;
                     position = number;
                     startRange = true;
                 }
