@@ -218,6 +218,7 @@ namespace Welnovel.Panel.Periphery.TDS.Classes
             var result = new StringBuilder();
             var isFirst = true;
             var prev = -1;
+            var step = 0;
             var space = false;
             foreach (var vialNumber in VialNumbers)
             {
@@ -229,10 +230,12 @@ namespace Welnovel.Panel.Periphery.TDS.Classes
                 }
                 else
                 {
-                    // A step of ±1 in either direction extends the current range.
+                    // A step of ±1 in either direction starts a range; the range goes on only
+                    // while the step stays the same.
                     var abs = Math.Abs(vialNumber - prev);
-                    if (abs == 1)
+                    if ((!space && abs == 1) || (space && vialNumber - prev == step))
                     {
+                        step = vialNumber - prev;
                         prev = vialNumber;
                         space = true;
                     }
