@@ -326,9 +326,11 @@ namespace AsHeadSpaceSPME.UserControls {
             _dGrid.SelectedItem = null;
             _dGrid.SelectedItem = vial;
 
-            // First throws if no method has this vial's id, for instance the extra fixed id in
+            // Nothing to open if no method has this vial's id, for instance the extra fixed id in
             // MethodIDs.
-            SPMECommands.Mode.Method = Model.Methods.First(a => a.Id == vial.MethodId);
+            var method = Model.Methods.FirstOrDefault(a => a.Id == vial.MethodId);
+            if (method == null) return;
+            SPMECommands.Mode.Method = method;
 
             // Activation is deferred to the dispatcher so it runs after this mouse event finishes
             // processing, and the grid does not take the focus back.
