@@ -369,8 +369,10 @@ namespace Welnovel.Panel.Periphery.TDS.UserControls
             // was already selected.
             _dGrid.SelectedItem = null;
             _dGrid.SelectedItem = mVial;
-            // First throws if the vial's MethodId names no method of the model.
-            TDSCommands.Mode.Method = Model.Methods.First(a => a.Id == mVial.MethodId);
+            // Nothing to open if the vial's MethodId names no method of the model.
+            var mMethod = Model.Methods.FirstOrDefault(a => a.Id == mVial.MethodId);
+            if (mMethod == null) return;
+            TDSCommands.Mode.Method = mMethod;
             // Activation is queued on the dispatcher so it runs after this mouse event has
             // finished.
             ASStatic.Dispatcher.BeginInvoke(new Action(() => TDSCommands.Mode.IsActive = true));
