@@ -69,5 +69,18 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Equal(2, loaded.CountRepeat);
             Assert.Equal(5, loaded.VialNumber2);
         }
+
+        // 016: vials that turn back ("1-3; 2") keep their text, so taking the text in again keeps
+        // every vial; a copied row shows the text of its vials.
+        [Fact]
+        public void SequenceRowTextKeepsVialsThatTurnBack()
+        {
+            ASStatic.Config.ASType = ASType.AS2M;
+            var vial = new AS2MVial { VialNumberText = "1-3;2" };
+            Assert.Equal("1-3; 2", vial.VialNumberText);
+            vial.VialNumberText = vial.VialNumberText;
+            Assert.Equal(new[] { 1, 2, 3, 2 }, vial.VialNumbers);
+            Assert.Equal("1-3; 2", vial.Clone().VialNumberText);
+        }
     }
 }
