@@ -161,9 +161,9 @@ namespace EvrelioAutosampler
 
                                     analysis.Status = AnalysisStatus.RunMethod;
                                     logEntry = StatusMessage(null, analysis, vial);
-                                    // The vial number reported here is the position within the
-                                    // analysis, starting at 1, not the rack number.
-                                    if (!_master.PrepareAnalysis(_plugin, analysis.SampleInfo, 1, new VialInfo { Number = (analysis.CurrentVial + 1) + "" }, true, null))
+                                    // The vial number reported here is the rack number that this
+                                    // injection takes.
+                                    if (!_master.PrepareAnalysis(_plugin, analysis.SampleInfo, 1, new VialInfo { Number = vial + "" }, true, null))
                                     {
                                         return;
                                     }
