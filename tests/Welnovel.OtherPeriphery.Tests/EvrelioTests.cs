@@ -50,7 +50,8 @@ namespace Welnovel.OtherPeriphery.Tests
         public ISampleInfo NewSampleInfo() => new SampleInfo();
         public ISampleInfo GetSampleInfo(string source, Action<string> setter = null) => new SampleInfo { SampleVolume = 2, AnalysisTime = 10 };
         public object GetSampleEditor(IEnumerable<ISampleInfo> samples) => null;
-        public bool PrepareAnalysis(IPeripheryPlugin source, ISampleInfo sampleInfo, int startChannel, VialInfo vialInfo, bool runMethod = true, Action doBetweenStoreParamsAndRunMethod = null) => true;
+        public VialInfo Vial;
+        public bool PrepareAnalysis(IPeripheryPlugin source, ISampleInfo sampleInfo, int startChannel, VialInfo vialInfo, bool runMethod = true, Action doBetweenStoreParamsAndRunMethod = null) { Vial = vialInfo; return true; }
         public bool TransferMethod(IPeripheryPlugin sender, byte[] method) => true;
         public void DataToPeripheryEx(IPeripheryPlugin sender, byte[] data) { }
         public void PreStart(IPeripheryPlugin sender, int channel) { }
@@ -77,6 +78,8 @@ namespace Welnovel.OtherPeriphery.Tests
 
             var program = master.Programs.Single();
             Assert.Equal(4, program.SampleSequence.StartVial);
+            // the chromatogram is labelled with the vial injected, not its place in the list
+            Assert.Equal("4", master.Vial.Number);
             Assert.Equal(2f, program.AnalysisProgram.InjectionVolume);
             Assert.Equal(2, program.AnalysisProgram.WashPortWashesBeforeInjection);
             Assert.Equal(1, plugin.AnalysesCount);
