@@ -113,6 +113,7 @@ namespace Welnovel.Passive.Tests
         [Theory]
         [InlineData("VympelDeviceNew", "Mode1DataT", 23.45f)]
         [InlineData("FilterRegenerator", "Pr1", 150.0)]
+        [InlineData("FilterRegenerator", "Pr2", 148.5)]
         [InlineData("DigitalPressureGauge", "Pressure", 101.3f)]
         [InlineData("AquaTraceTransmitter", "Measured", 0.85)]
         [InlineData("NitrogenGenerator", "TReact", 450.0)]

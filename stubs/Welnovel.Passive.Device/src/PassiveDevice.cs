@@ -54,7 +54,7 @@ namespace Welnovel.Passive.Device
             // thermo-hygrometers, gauge
             ["T"] = 23.45, ["T2"] = 24.5, ["RH"] = 41.2, ["RH2"] = 40.5, ["Tdp"] = -12.5, ["Gpm"] = 1.234, ["P"] = 101.3,
             // filter regenerator
-            ["St"] = 2, ["Pr1"] = 150, ["Pr2"] = 148, ["ADC1"] = 512, ["ADC2"] = 498,
+            ["St"] = 2, ["Pr1"] = 150, ["Pr2"] = 148.5, ["ADC1"] = 512, ["ADC2"] = 498,
             // pyrolytic evaporator: the ambient its heaters start from
             ["Ambient"] = 25,
             // AquaTrace, nitrogen and hydrogen generators
@@ -322,7 +322,7 @@ namespace Welnovel.Passive.Device
             switch (Kind)
             {
                 case "filer":
-                    SendText($"St={(int)V("St")} Time={seconds} Pr1={(int)V("Pr1")} Pr2={(int)V("Pr2")} ADC1={(int)V("ADC1")} ADC2={(int)V("ADC2")}\r");
+                    SendText($"St={(int)V("St")} Time={seconds} Pr1={(int)V("Pr1")} Pr2={F(V("Pr2"))} ADC1={(int)V("ADC1")} ADC2={(int)V("ADC2")}\r");
                     break;
                 case "nitrogen":
                 case "nitrogenhplc":
