@@ -243,6 +243,25 @@ namespace Welnovel.Converter.Tests
         }
 
         [Fact]
+        public void ForeignCdfOpensIntoAFolderNamedRelativeToTheCurrentOne()
+        {
+            var cdf = WriteCdf(Folder("cdf"));
+            var relative = "ConverterTests" + Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(relative);
+            try
+            {
+                var chrx = Opener.Convert(cdf, relative, Opener.ConvertionType.Chrx);
+
+                Assert.Equal(Path.GetFullPath(relative), Path.GetDirectoryName(Path.GetFullPath(chrx)));
+                Assert.Equal("Иванов", ChromatogramPackageSerializer.Deserialize(chrx).Chromatogram.User);
+            }
+            finally
+            {
+                Directory.Delete(relative, true);
+            }
+        }
+
+        [Fact]
         public void ChromatogramsMovedIntoAnAnalytic3ProjectReadBack()
         {
             var cdf = new NetCDFProject(Folder("cdf"));
