@@ -64,7 +64,7 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.ProviderParam.Providers.NaturalG
                 _watcher.EnableRaisingEvents = false;
                 _watcher.Changed -= ReportFileChanged;
             }
-            var dir = Path.GetDirectoryName(GasFile) ?? "";
+            var dir = Path.GetDirectoryName(Path.GetFullPath(GasFile)) ?? "";
             if (!Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
             _watcher = new FileSystemWatcher(dir);
@@ -76,7 +76,7 @@ namespace Welnovel.Analytic.ModBus.ModBusParams.ProviderParam.Providers.NaturalG
 
         private void ReportFileChanged(object sender, FileSystemEventArgs e)
         {
-            if (string.Equals(e.FullPath, GasFile, StringComparison.CurrentCultureIgnoreCase))
+            if (string.Equals(e.FullPath, Path.GetFullPath(GasFile), StringComparison.CurrentCultureIgnoreCase))
                 _updateTimer.Change(1000, 0);
         }
 
