@@ -41,7 +41,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.NaturalGas
                 _watcher.EnableRaisingEvents = false;
                 _watcher.Changed -= ReportFileChanged;
             }
-            var path = Path.GetDirectoryName(GasFile) ?? "";
+            var path = Path.GetDirectoryName(Path.GetFullPath(GasFile)) ?? "";
             // FileSystemWatcher throws on a missing directory, so the folder is created first.
             if (!Directory.Exists(path)) Directory.CreateDirectory(path);
             _watcher = new FileSystemWatcher(path);
@@ -58,7 +58,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.NaturalGas
         /// </summary>
         private void ReportFileChanged(object sender, FileSystemEventArgs e)
         {
-            if (string.Equals(e.FullPath, GasFile, StringComparison.CurrentCultureIgnoreCase))
+            if (string.Equals(e.FullPath, Path.GetFullPath(GasFile), StringComparison.CurrentCultureIgnoreCase))
             {
                 lock (this)
                 {
