@@ -44,7 +44,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.SpecialCalc
                 _watcher.Changed -= ReportFileChanged;
             }
 
-            var dir = Path.GetDirectoryName(_settings.FilePath) ?? "";
+            var dir = Path.GetDirectoryName(Path.GetFullPath(_settings.FilePath)) ?? "";
             if (!Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
 
@@ -65,7 +65,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.SpecialCalc
         void ReportFileChanged(object sender, FileSystemEventArgs e)
         {
             // Compared case-insensitively because Windows file paths ignore case.
-            if (string.Equals(e.FullPath, _settings.FilePath, StringComparison.CurrentCultureIgnoreCase))
+            if (string.Equals(e.FullPath, Path.GetFullPath(_settings.FilePath), StringComparison.CurrentCultureIgnoreCase))
             {
                 lock (this)
                 {
