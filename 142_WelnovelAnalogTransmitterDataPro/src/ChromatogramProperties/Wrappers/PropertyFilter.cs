@@ -25,11 +25,11 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties.Wrapper
         /// </summary>
         public static bool Allow(PropertyDescriptor property, object propertyOwner)
         {
-            // Any property with a Browsable attribute whose flag is true is rejected. Only
-            // properties without it, or marked non-browsable, pass.
+            // Any property with a Browsable attribute whose flag is false is rejected. Only
+            // properties without it, or marked browsable, pass.
             if (
                 property.Attributes.OfType<Attribute>().Any(
-                    a => a is BrowsableAttribute && ((BrowsableAttribute) a).Browsable)) return false;
+                    a => a is BrowsableAttribute && !((BrowsableAttribute) a).Browsable)) return false;
             // The value is read here, so a getter that throws aborts the whole wrapping.
             var value = property.GetValue(propertyOwner);
             // Extras and raw double arrays are hidden even though their names pass the list.
