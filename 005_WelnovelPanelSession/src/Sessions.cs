@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.Serialization;
 using Welnovel.Panel.Session.Helpers;
 
 namespace Welnovel.Panel.Session
@@ -17,6 +18,13 @@ namespace Welnovel.Panel.Session
         {
             Items.CollectionChanged += CollectionChanged;
             // Covers sessions already in the list; later ones are wired in CollectionChanged.
+            SubscribeItems(Items);
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            Items.CollectionChanged += CollectionChanged;
             SubscribeItems(Items);
         }
 
