@@ -76,5 +76,37 @@ namespace Welnovel.ModBus.Tests
                 modBus.Close();
             }
         }
+
+        [Fact]
+        public void WritesHandOnOnlyTheValuesAndAnswerAddressAndQuantityOrValue()
+        {
+            var port = Master.FreePort();
+            var modBus = new ModBus(new Server { Ip = IPAddress.Loopback, Port = port });
+            ModBusReadWriteEventArgs request = null;
+            modBus.OnWriteMultipleRegisters += (s, e) => request = e;
+            modBus.OnWriteSingleRegister += (s, e) => request = e;
+            try
+            {
+                using (var master = new Master(port))
+                {
+                    Assert.Equal(Master.Tcp(1, 7, ModBusParser.FUNC_WRITE_MULTIPLE_REGISTER, 0, 0, 0, 2),
+                        master.Send(Master.Tcp(1, 7, ModBusParser.FUNC_WRITE_MULTIPLE_REGISTER, 0, 0, 0, 2, 4, 0x11, 0x22, 0x33, 0x44)));
+                    Assert.Equal(new byte[] { 0x11, 0x22, 0x33, 0x44 }, request.DataBytes);
+
+                    // An RTU write of two registers at address 0: its CRC stays out of the values.
+                    Assert.Equal(Master.Rtu(1, ModBusParser.FUNC_WRITE_MULTIPLE_REGISTER, 0, 0, 0, 2),
+                        master.Send(Master.Rtu(1, ModBusParser.FUNC_WRITE_MULTIPLE_REGISTER, 0, 0, 0, 2, 4, 0x55, 0x66, 0x77, 0x88)));
+                    Assert.Equal(new byte[] { 0x55, 0x66, 0x77, 0x88 }, request.DataBytes);
+
+                    var single = Master.Rtu(1, ModBusParser.FUNC_WRITE_SINGLE_REGISTER, 0, 5, 0x12, 0x34);
+                    Assert.Equal(single, master.Send(single));
+                    Assert.Equal(5, request.Address);
+                }
+            }
+            finally
+            {
+                modBus.Close();
+            }
+        }
     }
 }
