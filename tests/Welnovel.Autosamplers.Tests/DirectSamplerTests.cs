@@ -89,5 +89,20 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Contains("01 98", hex);
             Assert.Contains("01 09", hex);
         }
+
+        // 300 and 058: a sandwich with a standard draws sample, three sample layers and the
+        // standard, so the syringe total counts the standard once and follows its changes.
+        [Fact]
+        public void SandwichWithStandardCountsTheStandardOnceInTheSyringeTotal()
+        {
+            foreach (var stage in new SamplingSandwichWithStandart[] { new AS3DUSamplingSandwichWithStandart(), new AS24SamplingSandwichWithStandart() })
+            {
+                var raised = false;
+                stage.PropertyChanged += (s, e) => raised |= e.PropertyName == SamplingSandwich.SumVolumeStr;
+                stage.StandartVolume = 3;
+                Assert.True(raised);
+                Assert.Equal(stage.Volume + stage.VolumeUp + stage.VolumeMid + stage.VolumeDown + 3, stage.SumVolume);
+            }
+        }
     }
 }
