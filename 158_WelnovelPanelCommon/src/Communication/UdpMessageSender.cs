@@ -27,12 +27,14 @@ namespace Welnovel.Panel.Common.Communication
                     {
                         var client = new UdpClient(new IPEndPoint(ip, 0)){EnableBroadcast =  true};
                         // Receiving starts before Send so that a fast reply is not lost. Nothing
-                        // disposes the socket, so it keeps receiving until the process ends.
+                        // disposes a socket with a handler, so it keeps receiving until the process ends.
                         client.BeginReceive(ReceiveCallBack, new Bundle { Client = client, ReceivedAction = dataReceived });
 
                         // Any send error is swallowed, so the return value shows only whether the
                         // interface listing succeeded.
                         client.Send(message, message.Length, new IPEndPoint(address, port));
+                        // Without a handler no reply is read, so the socket is closed once sent.
+                        if (dataReceived == null) client.Close();
                     }
                     catch
                     {
