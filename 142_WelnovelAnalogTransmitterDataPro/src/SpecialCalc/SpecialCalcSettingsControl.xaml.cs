@@ -36,7 +36,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.SpecialCalc
             if (Provider.SpecialCalcSettings == null)
                 return;
             var fd = new OpenFileDialog();
-            fd.InitialDirectory = Path.GetDirectoryName(Provider.SpecialCalcSettings.FilePath);
+            fd.InitialDirectory = string.IsNullOrEmpty(Provider.SpecialCalcSettings.FilePath) ? null : Path.GetDirectoryName(Provider.SpecialCalcSettings.FilePath);
             fd.FileName = Provider.SpecialCalcSettings.FilePath;
             var result = fd.ShowDialog();
             if (result.Value)
