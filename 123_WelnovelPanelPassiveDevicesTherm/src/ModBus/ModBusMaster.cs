@@ -123,10 +123,10 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer.ModBus
 
         protected static byte[] ConstructData(byte deviceId, byte funcId, ushort address, ushort noOfRegistars, byte[] data)
         {
-            var head = new List<byte>(ConstructData(deviceId, funcId, address, noOfRegistars)) { (byte)data.Length };
+            var head = new List<byte>(ConstructData(deviceId, funcId, address, noOfRegistars).Take(6)) { (byte)data.Length };
             head.AddRange(data);
 
-            return head.ToArray();
+            return head.Concat(BitConverter.GetBytes(Crc.CalcCrc(head))).ToArray();
         }
 
         /// <summary>
@@ -312,8 +312,8 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer.ModBus
                 return result;
             }
 
-            // Only the first 6 bytes of the request are compared with the reply.
-            if (!packet.Take(6).SequenceEqual(actual))
+            // Only the first 6 bytes of the request are compared with those of the reply.
+            if (!packet.Take(6).SequenceEqual(actual.Take(6)))
             {
                 return ModBusFuncResult.ErrorNotExpectedResponse;
             }

@@ -54,9 +54,9 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer.ModBus
             
             var dataList = new System.Collections.Generic.List<ushort>();
 
-            for (int i = 3; i < source.Length / 2; i++)
+            for (int i = 3; i + 1 < 3 + ByteCount && i + 1 < source.Length; i += 2)
             {
-                dataList.Add(System.BitConverter.ToUInt16(source, i));
+                dataList.Add((ushort)((source[i] << 8) | source[i + 1]));
             }
 
             Data = dataList.ToArray();
