@@ -172,9 +172,9 @@ namespace Welnovel.Panel.PassiveDevices.Namur.ModBus
 			if (source.Length < minSourceLength) return;
 
 			var res = new List<ushort>();
-			for (var i = dataIndex; i < source.Length/2; i++)
+			for (var i = dataIndex; i + 1 < dataIndex + ByteCount && i + 1 < source.Length; i += 2)
 			{
-				res.Add(BitConverter.ToUInt16(source, i));
+				res.Add((ushort)((source[i] << 8) | source[i + 1]));
 			}
 			Data = res.ToArray();
 		}
@@ -293,12 +293,12 @@ namespace Welnovel.Panel.PassiveDevices.Namur.ModBus
         /// <param name="data">Данные для записи</param>
 		protected static byte[] ConstructData(byte deviceId, byte funcId, ushort address, ushort noOfRegistars, byte[] data)
 		{
-            var buffer = new List<byte>(ConstructData(deviceId, funcId, address, noOfRegistars))
+            var buffer = new List<byte>(ConstructData(deviceId, funcId, address, noOfRegistars).Take(6))
                 {
                     (byte)data.Length
                 };
             buffer.AddRange(data);
-		    return buffer.ToArray();
+		    return buffer.Concat(BitConverter.GetBytes(Crc.CalcCrc(buffer))).ToArray();
 		}
 
         private static byte[] ConstructData(byte deviceId, byte funcId, ushort adress, IEnumerable<byte> data)
@@ -583,9 +583,8 @@ namespace Welnovel.Panel.PassiveDevices.Namur.ModBus
             {
                 return funcResult;
             }
-            // The comparison covers only the first six bytes, so the reply must be exactly six
-            // bytes long for it to match.
-            if (!requestData.Take(6).SequenceEqual(response))
+            // The comparison covers only the first six bytes of the request and of the reply.
+            if (!requestData.Take(6).SequenceEqual(response.Take(6)))
             {
                 return ModBusFuncResult.ErrorNotExpectedResponse;
             }
