@@ -44,10 +44,9 @@ namespace Welnovel.VirtualChromatograph.Welratra.ModBus
         {
             if (source.Length < 4) { return; }
             var list = new List<ushort>();
-            // BitConverter reads in machine order with byte offset i, so successive values overlap
-            // by one byte.
-            for (var i = 3; i < source.Length / 2; i++)
-                list.Add(BitConverter.ToUInt16(source, i));
+            // Consecutive big-endian pairs over ByteCount payload bytes, one register per two bytes.
+            for (var i = 3; i + 1 < 3 + ByteCount && i + 1 < source.Length; i += 2)
+                list.Add((ushort)((source[i] << 8) | source[i + 1]));
             Data = list.ToArray();
         }
 
