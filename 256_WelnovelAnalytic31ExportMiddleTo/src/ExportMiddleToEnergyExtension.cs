@@ -257,7 +257,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             for (int i = 0; i < channelName1.Length; i++)
             {
                 if (i >= channelName2.Length)
-                    return false;
+                    return true;
                 if (channelName1[i] != channelName2[i])
                     return false;
                 if (channelName1[i] == '-' && channelName2[i] == '-')
