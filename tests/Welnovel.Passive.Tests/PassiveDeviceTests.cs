@@ -112,6 +112,7 @@ namespace Welnovel.Passive.Tests
 
         [Theory]
         [InlineData("VympelDeviceNew", "Mode1DataT", 23.45f)]
+        [InlineData("VympelDeviceNew", "CellState", 1f)]
         [InlineData("FilterRegenerator", "Pr1", 150.0)]
         [InlineData("FilterRegenerator", "Pr2", 148.5)]
         [InlineData("DigitalPressureGauge", "Pressure", 101.3f)]
