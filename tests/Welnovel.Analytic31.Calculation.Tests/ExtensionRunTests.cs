@@ -85,6 +85,22 @@ namespace Welnovel.Analytic31.Calculation.Tests
         }
 
         [Fact]
+        public void AveragesTakeAChannelNamedWithASuffixAsTheSameChannel()
+        {
+            var numbered = Program.Chromatogram(1, "Этан", 1);
+            var plain = Program.Chromatogram(2, "Этан", 3);
+            numbered.Chromatogram.Channels[0].Name = "ПИД-1";
+            // a detector's channels (a non-permanent one is taken for a mass spectrometer's)
+            numbered.Chromatogram.Channels[0].IsPermanent = plain.Chromatogram.Channels[0].IsPermanent = true;
+            var extension = Select(Extensions.CalcMiddleId, "middlenames", Program.Save("middlenames", numbered, plain));
+
+            extension.Calculate();
+
+            var peak = Assert.Single((ResultPeak[])((dynamic)extension.Result).CalcMidle);
+            Assert.Equal("ПИД", peak.Channel.Name);
+        }
+
+        [Fact]
         public void SearchReportsTheChromatogramsOfTheProjectThatMatchTheQuery()
         {
             var saved = Program.Save("search", Program.Chromatogram(1, "Метан", 1), Program.Chromatogram(2, "Гексан", 1));
