@@ -142,17 +142,17 @@ namespace Welnovel.Panel.MelsaNia.Model
                 k => _detectorStatusPacket.TurnOnOpticalFilterHeating = (byte)k);
 
             // This map and the IsHighVoltagesOfMeasured map both read IsHighVoltagesOn from the
-            // status packet. A status update therefore sets the boolean as well, which can send a
-            // HighVoltagesOn or HighVoltagesOff aux packet from the setter.
+            // status packet. A status update therefore sets the boolean as well, through its field,
+            // so an incoming status does not send an aux packet from the setter.
             _mapper[_detectorStatusPacket].AddMap(
                 () => IsHighVoltagesOn ? 1 : 0,
-                i => IsHighVoltagesOn = i > 0,
+                i => { _isHighVoltagesOn = i > 0; RaisePropertyChanged(IsHighVoltagesOnPropertyName); },
                 () => _detectorStatusPacket.IsHighVoltagesOn,
                 k => _detectorStatusPacket.IsHighVoltagesOn = (byte)k);
 
             _mapper[_detectorStatusPacket].AddMap(
                 () => IsOpticalFilterHeatingOn ? 1 : 0,
-                i => IsOpticalFilterHeatingOn = i > 0,
+                i => { _isOpticalFilterHeatingOn = i > 0; RaisePropertyChanged(IsOpticalFilterHeatingOnPropertyName); },
                 () => _detectorStatusPacket.TurnOnOpticalFilterHeating,
                 k => _detectorStatusPacket.TurnOnOpticalFilterHeating = (byte)k);
 
@@ -160,13 +160,13 @@ namespace Welnovel.Panel.MelsaNia.Model
             // Whichever of the two updates last decides the property.
             _mapper[_detectorStatusPacket].AddMap(
                 () => IsFlameOn ? 1 : 0,
-                i => IsFlameOn = i > 0,
+                i => { _isFlameOn = i > 0; RaisePropertyChanged(IsFlameOnPropertyName); },
                 () => _detectorStatusPacket.IsFlameOn,
                 k => _detectorStatusPacket.IsFlameOn = (byte)k);
 
             _mapper[_detectorStatusPacket].AddMap(
                 () => IsCurrentOn ? 1 : 0,
-                i => IsCurrentOn = i > 0,
+                i => { _isCurrentOn = i > 0; RaisePropertyChanged(IsCurrentOnPropertyName); },
                 () => _detectorStatusPacket.CurrentOn,
                 k => _detectorStatusPacket.CurrentOn = (byte)k);
 
@@ -198,7 +198,7 @@ namespace Welnovel.Panel.MelsaNia.Model
             _detectorParameterSetupPacket.Updated += PacketUpdated;
             _mapper[_detectorParameterSetupPacket].AddMap(
                 () => IsFlameOn ? 1 : 0,
-                i => IsFlameOn = i > 0,
+                i => { _isFlameOn = i > 0; RaisePropertyChanged(IsFlameOnPropertyName); },
                 () => _detectorParameterSetupPacket.IsFlameOn,
                 k => _detectorParameterSetupPacket.IsFlameOn = (byte)k);
 
@@ -385,7 +385,7 @@ namespace Welnovel.Panel.MelsaNia.Model
             {
                 // The aux packet is sent only when SetProperty reports a change. Setting the
                 // current value again sends nothing. A value that arrives from a status or setup
-                // packet also changes the property, so it sends a switching packet too.
+                // packet is set through the field, so it sends no switching packet.
                 if (SetProperty(ref _isFlameOn, value, IsFlameOnPropertyName))
                     _instrument.SendPacket(new DetectorAuxParameterSetupPacket(_detectorCode)
                     {
