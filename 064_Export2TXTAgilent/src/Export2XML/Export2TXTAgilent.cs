@@ -182,7 +182,7 @@ namespace Export2TXTAgilent
             // A root path has no directory name, so nothing is written.
             if (dir == null)
                 return;
-            if (!Directory.Exists(dir))
+            if (dir.Length > 0 && !Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
             File.WriteAllText(path, result, System.Text.Encoding.UTF8);
         }
