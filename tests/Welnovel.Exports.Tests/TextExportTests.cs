@@ -57,6 +57,26 @@ namespace Welnovel.Exports.Tests
         }
 
         [Fact]
+        public void CalletoAndAgilentWriteABareFileNameToTheWorkingFolder()
+        {
+            var chromatogram = Processed();
+            chromatogram.Provider = "file:" + Path.Combine(Folder, "Data", "ProjA", "Seq1", "run.D");
+            var current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Folder;
+            try
+            {
+                Assert.Empty(Errors(Run(chromatogram, "Rennodex.Chromatogram.Export2Calleto.Id", Set("Path", "%SAMPLE%.txt"))));
+                Assert.Empty(Errors(Run(chromatogram, "Rennodex.Chromatogram.Export2TXTAgilent", Set("Path", "%SampleName%_%Number%.txt"), Set("IsOpenFile", false))));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
+            Assert.True(File.Exists(Path.Combine(Folder, "Air.txt")));
+            Assert.True(File.Exists(Path.Combine(Folder, "Air_12.txt")));
+        }
+
+        [Fact]
         public void XmlIsWrittenBesideTheChromatogramAndCopiedToLims()
         {
             var chromatogram = Processed();
