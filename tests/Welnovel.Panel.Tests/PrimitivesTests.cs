@@ -1,4 +1,6 @@
+using System;
 using System.ComponentModel;
+using System.Threading;
 using Welnovel.Panel.Common.Primitives;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Xunit;
@@ -30,6 +32,23 @@ namespace Welnovel.Panel.Tests
             Assert.Equal("SystemReady", converter.ConvertToString(InstrumentStage.SystemReady));
             // Periphery waits for stage 9 as the analysis.
             Assert.Equal(InstrumentStage.Analysis, (InstrumentStage)9);
+        }
+
+        [Fact]
+        public void TimersStoppedRightAfterTheirStartEndWithoutATick()
+        {
+            var ticks = 0;
+            var ended = new CountdownEvent(10);
+            for (var i = 0; i < 10; i++)
+            {
+                var timer = new AccurateTimer(() => Interlocked.Increment(ref ticks), "test" + i) { Interval = TimeSpan.FromMilliseconds(20) };
+                timer.OnInfo = (o, text, name) => { if (text.EndsWith("остановлен.")) ended.Signal(); };
+                timer.Start();
+                timer.Stop();
+            }
+
+            Assert.True(ended.Wait(2000), "every timer's thread ended");
+            Assert.Equal(0, ticks);
         }
     }
 }
