@@ -32,6 +32,28 @@ namespace Welnovel.Base.Tests
         }
 
         [Fact]
+        public void ReadingTheLogsReleasesTheirFiles()
+        {
+            var source = "Tests" + Guid.NewGuid().ToString("N");
+            try
+            {
+                using (var writer = LogManager.GetLogWriter(source))
+                    writer.Info("first");
+
+                // A viewer that stops after the file's first line, and one that reads them all.
+                Assert.Equal(2, LogManager.GetLastLogEntries(new[] { source }).Take(2).Count());
+                Assert.Contains(LogManager.GetLastLogEntries(new[] { source }).ToList(), e => e.Text == "first");
+
+                var file = Directory.GetFiles(Path.Combine(LogManager.RootPath, source)).Single();
+                using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(LogManager.RootPath, source), true);
+            }
+        }
+
+        [Fact]
         public void ExportedLogsAreInTheZip()
         {
             var source = "Tests" + Guid.NewGuid().ToString("N");
