@@ -801,12 +801,12 @@ namespace Welnovel.Analytic31.CommonClasses
         private void PackagePropertyChanged(Object sender, PropertyChangedEventArgs e)
         {
             AddToJournal(sender, e);
-            // A replaced collection or chromatogram is subscribed again, but only the top object;
-            // its children are not walked here.
+            // A replaced collection is subscribed again, but only the top object; its children are
+            // not walked here. A replaced chromatogram is subscribed together with its children.
             if (e.PropertyName == "Chromatograms")
                 SubscribeCollectionEx(_package.Chromatograms);
-            if (e.PropertyName == "Chromatogram")
-                SubscribeEx(_package.Chromatogram);
+            if (e.PropertyName == "Chromatogram" && _package.Chromatogram != null)
+                SubscribeToChromatogram(_package.Chromatogram);
         }
 
         private void PeakPropertyChanged(Object sender, PropertyChangedEventArgs e)
