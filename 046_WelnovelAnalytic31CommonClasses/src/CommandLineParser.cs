@@ -34,7 +34,7 @@ namespace Welnovel.Analytic31.CommonClasses
             {
                 if (i == 0)
                 {
-                    CommandLineParams.Add(ExeName, s[i]);
+                    CommandLineParams[ExeName] = s[i];
                     continue;
                 }
                 int index = s[i].IndexOf("/", StringComparison.Ordinal);
