@@ -240,12 +240,12 @@ namespace Welnovel.Analytic31.CommonClasses
                 }
             }
 
-            // Without an index the whole collection is returned, even when more path steps follow.
+            // Without an index the collection itself is the value; an unmatched id gives null.
             if (arrIdx < 0)
             {
-                if (enumerableValue != null)
-                    return value;
-                return null;
+                if (!string.IsNullOrEmpty(id))
+                    return null;
+                return length == 1 ? value : GetValue(value, pathArray.Skip(1));
             }
 
             // Takes the item at the zero-based position by counting down; an index past the end
@@ -296,6 +296,8 @@ namespace Welnovel.Analytic31.CommonClasses
 
         private static void FillCollectionValue(object source, string[] pathArray, List<double> values)
         {
+            if (pathArray.Length == 0 && (source is Int32 || source is double))
+                values.Add(Convert.ToDouble(source));
             object value = source;
             for (int i = 0; i < pathArray.Length; i++)
             {
@@ -364,6 +366,18 @@ namespace Welnovel.Analytic31.CommonClasses
             return list;
         }
 
+        private static bool ReplaceItem(IEnumerable collection, object item, object value)
+        {
+            var list = collection as IList;
+            if (list == null)
+                return false;
+            int idx = list.IndexOf(item);
+            if (idx < 0)
+                return false;
+            list[idx] = value;
+            return true;
+        }
+
         /// <summary>
         /// Mirror of GetValue for assignment; returns false when the path cannot be resolved.
         /// Reflection errors from a failed set are not caught.
@@ -402,7 +416,7 @@ namespace Welnovel.Analytic31.CommonClasses
             var property = sourceType.GetProperty(pathElem);
             if (property == null)
                 return false;
-            if (length == 1)
+            if (length == 1 && (arrIdx > -1 || string.IsNullOrEmpty(id)))
             {
 
                 // An index on the last segment is passed as an indexer argument, so "Name[2]" here
@@ -429,10 +443,8 @@ namespace Welnovel.Analytic31.CommonClasses
                             continue;
                         if (length == 1)
                         {
-                            // Assigns the matched property on the collection object itself, not on
-                            // the item the id selected.
-                            property.SetValue(propValue, value, null);
-                            return true;
+                            // Replaces the item the id selected in the collection.
+                            return ReplaceItem(enumerableValue, it, value);
                         }
                         return SetValue(it, pathArray.Skip(1), value);
                     }
@@ -440,8 +452,7 @@ namespace Welnovel.Analytic31.CommonClasses
                         continue;
                     if (length == 1)
                     {
-                        property.SetValue(propValue, value, null);
-                        return true;
+                        return ReplaceItem(enumerableValue, it, value);
                     }
                     return SetValue(it, pathArray.Skip(1), value);
                 }
