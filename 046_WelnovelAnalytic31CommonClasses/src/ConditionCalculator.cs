@@ -78,7 +78,7 @@ namespace Welnovel.Analytic31.CommonClasses
             var collection = ConditionCollectionSequence;
             var values = new List<object>();
             int state = 0;
-            bool? hasNext = true;
+            bool? hasNext = null;
 
             foreach (var child in collection)
             {
@@ -99,8 +99,12 @@ namespace Welnovel.Analytic31.CommonClasses
                         // Every item after an expression must be a ConditionLogic, or the cast
                         // throws.
                         var logic = (ConditionLogic)child;
-                        values.Add(hasNext);
-                        values.Add(logic);
+                        // A null result is dropped together with the operator after it.
+                        if (hasNext.HasValue)
+                        {
+                            values.Add(hasNext);
+                            values.Add(logic);
+                        }
                         // Resetting to null keeps a trailing operator from duplicating the
                         // previous result.
                         hasNext = null;
@@ -127,8 +131,7 @@ namespace Welnovel.Analytic31.CommonClasses
                     switch (state)
                     {
                         case 0:
-                            // A null result stored earlier fails this cast, and the exception
-                            // propagates to the caller.
+                            // Null results are never stored, so every operand here is a bool.
                             last = (bool)val;
                             state = 1;
                             break;
