@@ -167,6 +167,7 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
 			if (count < 1) return 0;
 
 			int index = _position;
+			if (_position + count > RecordDataFloat.Data.Length) count = RecordDataFloat.Data.Length - _position;
 			// This call already moves _position forward, so it must not be moved again here.
 			var data = ReadDoubleArray(count);
 			foreach (var d in data)
@@ -175,7 +176,7 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
 				index++;
 			}
 			RecordDataFloat.SetCount(_position);
-			return index;
+			return count;
 		}
 
 		public int RefreshFloatFloat()
