@@ -422,19 +422,20 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
         // DoConnect runs on its own thread so that a hung call cannot block the caller. After 5000
         // ms the caller goes on. The thread is not stopped, and IsConnected stays false unless
         // DoConnect has already returned true.
+        var connected = false;
         var thread = new Thread(() =>
                                   {
-                                    IsConnected = DoConnect(sessionId);
+                                    connected = DoConnect(sessionId);
                                     syncEvent.Set();
                                   }) {Name = "Connection"};
         thread.Start();
 
-        syncEvent.WaitOne(5000);
-
-        if (!IsConnected)
+        if (!syncEvent.WaitOne(5000) || !connected)
         {
           return false;
         }
+
+        IsConnected = true;
 
         // All handshake events are reset and stale actions are dropped before the workers start,
         // so a reconnect does not see signals left from the previous session.
@@ -510,7 +511,10 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
         InformPanelToDisconnect();
 
         IsConnected = false;
-        InRecord = false;
+        if (!wait)
+        {
+          InRecord = false;
+        }
       }
 
 
@@ -519,6 +523,7 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
       if (wait)
       {
         _bgFinished.WaitOne();
+        InRecord = false;
       }
       else
       {
@@ -912,11 +917,10 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
         _bgEvent.Reset();
         timer.Start();
 
-        // Signalled only after the first poll below has started. Connect is released here, and the
-        // first poll then runs.
-        _bgStarted.Set();
-
+        // Signalled only after the first poll below has run. Connect is released here.
         ExecuteList(actions, worker);
+
+        _bgStarted.Set();
 
         while (!worker.CancellationPending)
         {
@@ -1016,7 +1020,8 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
       }
       finally
       {
-        // Releases a queue worker that may be waiting, even when this worker fails.
+        // Releases Connect and a queue worker that may be waiting, even when this worker fails.
+        _bgStarted.Set();
         _syncEvent.Set();
 
         if (!shutDown)
