@@ -113,9 +113,9 @@ namespace Welnovel.Analytic31.CommonClasses.Connection
 
         public void CopyTo(T[] array, int arrayIndex)
         {
-            // Copies into array from index 0 and reads from _data at arrayIndex.
-            for (int i = 0, count = Math.Min(array.Length, arrayIndex + Count); i < count; i++)
-                array[i] = _data[arrayIndex + i];
+            // Copies the first Count items into array starting at arrayIndex.
+            for (int i = 0, count = Math.Min(array.Length - arrayIndex, Count); i < count; i++)
+                array[arrayIndex + i] = _data[i];
         }
 
         public bool Remove(T item)
