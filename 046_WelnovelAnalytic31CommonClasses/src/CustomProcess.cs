@@ -120,7 +120,13 @@ namespace Welnovel.Analytic31.CommonClasses
                 log.Error(Resources.CustomProcess_Run_Использование_самописных_плагинов_при_включенном_режиме_GLP___запрещено_);
                 return;
             }
-            _processInfo.Plugin.Run(data, settings, log, parallel);
+            var plugin = _processInfo.Plugin;
+            if (plugin == null)
+            {
+                log.Error("Плагин процесса \"" + Name + "\" недоступен");
+                return;
+            }
+            plugin.Run(data, settings, log, parallel);
         }
 
         /// <summary>
