@@ -49,6 +49,16 @@ namespace Welnovel.Analytic31.CommonClasses
             chromatogram.PropertyChanged -= ChromatogramPropertyChanged;
             if (!flg)
             {
+                chromatogram.Channels.CollectionChanged -= Channels_CollectionChanged;
+                foreach (var channel in chromatogram.Channels)
+                {
+                    SubscibeToChannel(channel, false);
+                    SubscribeToPeaks(chromatogram, channel.Peaks, false);
+                    foreach (var peak in channel.Peaks)
+                    {
+                        peak.Concentration.PropertyChanged -= Concentration_PropertyChanged;
+                    }
+                }
                 return;
             }
             chromatogram.PropertyChanged += ChromatogramPropertyChanged;
