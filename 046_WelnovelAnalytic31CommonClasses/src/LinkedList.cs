@@ -42,6 +42,7 @@ namespace Welnovel.Analytic31.CommonClasses
             prev.Next = next;
             // Prev is never null because of the sentinel, but Next is null for the last node.
             if (next != null) next.Prev = prev;
+            else _lastItem = prev;
             Count--;
         }
 
