@@ -1378,10 +1378,9 @@ namespace Welnovel.Analytic31.CommonClasses
                         break;
                 }
             }
-            // The result is taken from the top of the stack; this overload always returns false,
-            // so callers have to use result rather than the return value.
+            // The result is taken from the top of the stack.
             result = numbers[curSimbol];
-            return false;
+            return true;
         }
 
         #endregion Methods
