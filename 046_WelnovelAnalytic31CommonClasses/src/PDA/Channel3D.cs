@@ -67,8 +67,8 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
 
         public bool IsValidIndex(double index)
         {
-            // The upper bound is inclusive. GetStartEndIndex can round to CountPerScan itself.
-            return index <= CountPerScan && index >= 0;
+            // The upper bound is exclusive. Index CountPerScan is the first point of the next scan.
+            return index < CountPerScan && index >= 0;
         }
 
         public bool IsValidDataIndex(double index)
@@ -204,9 +204,9 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
         {
             var widthHalf = double.IsNaN(width) ? 0.0 : Math.Abs(width) / 2;
             // The band is given in wavelength units and mapped to a point index. The scale here
-            // divides by the full range, not by StepScan.
-            index1 = (int)Math.Round((value - StartScan - widthHalf) * CountPerScan / (EndScan - StartScan), MidpointRounding.AwayFromZero);
-            index2 = (int)Math.Round((value - StartScan + widthHalf) * CountPerScan / (EndScan - StartScan), MidpointRounding.AwayFromZero);
+            // matches StepScan and IndexToWave.
+            index1 = (int)Math.Round((value - StartScan - widthHalf) * (CountPerScan - 1) / (EndScan - StartScan), MidpointRounding.AwayFromZero);
+            index2 = (int)Math.Round((value - StartScan + widthHalf) * (CountPerScan - 1) / (EndScan - StartScan), MidpointRounding.AwayFromZero);
             return IsValidIndex(index1) && IsValidIndex(index2);
         }
 
