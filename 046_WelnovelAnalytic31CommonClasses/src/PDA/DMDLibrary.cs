@@ -153,9 +153,9 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
 
             if (originalSpectrY == null || originalSpectrX == null) return false;
 
-            // The existing entry is found by the peak's own name, but the new entry is stored
-            // under the name argument. If the two differ, an older entry is kept.
-            var findPeak = DMDPeaks.FirstOrDefault(a => a.Name == peak.Name);
+            // The existing entry is found by the name argument, the same name the new entry is
+            // stored under, so it is replaced.
+            var findPeak = DMDPeaks.FirstOrDefault(a => a.Name == name);
             if (findPeak != null)
                 DMDPeaks.Remove(findPeak);
 
