@@ -33,7 +33,16 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
             // Find until the user turns one off.
             foreach (var file in Directory.EnumerateFiles(libraryFolderPath, "*" + LibExt))
             {
-                var library = LoadFromFile(file);
+                DMDLibrary library;
+                try
+                {
+                    library = LoadFromFile(file);
+                }
+                catch (Exception ex)
+                {
+                    StaticLog.Log(ex, false);
+                    library = null;
+                }
                 // LoadFromFile returns null when the identifier does not match or parsing throws.
                 // Such a file stays on disk but is not listed.
                 if (library == null) continue;
@@ -74,11 +83,13 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
                         // Setting the flag again makes the next Save retry this library. The
-                        // exception is not reported.
+                        // exception is logged and kept in LastException.
                         a.IsChanged = true;
+                        LastException = ex;
+                        StaticLog.Log(ex, false);
                     }
                 }
             }
@@ -126,7 +137,10 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
                 if (Libraries.FirstOrDefault(a => a.Name == name) == null)
                     Libraries.Add(new DMDLibrary { FileName = fileName, Name = name, IsUse = true, IsChanged = true });
 
+                LastException = null;
                 Save();
+                if (LastException != null)
+                    return NewLibraryResult.Error;
 
                 return NewLibraryResult.Ok;
             }
