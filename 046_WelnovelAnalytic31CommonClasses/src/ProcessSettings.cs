@@ -69,10 +69,11 @@ namespace Welnovel.Analytic31.CommonClasses
 
                     var deserialized = Serializer.DeserializeFromBase64String<ProcessDicElement[]>(text);
                     
+                    Dic.Clear();
                     foreach (var element in deserialized)
                     {
-                        // Loaded entries are merged over existing keys; keys absent from the
-                        // stored value are kept.
+                        // Loaded entries replace the dictionary contents; keys absent from the
+                        // stored value are removed.
                         Dic[element.Key] = element.Value;
                     }
                 }
