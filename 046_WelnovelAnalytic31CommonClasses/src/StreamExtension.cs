@@ -30,8 +30,15 @@ namespace Welnovel.Analytic31.CommonClasses
         public static byte[] Read(this Stream stream, int count)
         {
             var value = new byte[count];
-            // The return value of Read is ignored; at end of stream the missing bytes stay zero.
-            stream.Read(value, 0, count);
+            // Reads until count bytes are read; at end of stream the missing bytes stay zero.
+            var offset = 0;
+            while (offset < count)
+            {
+                var read = stream.Read(value, offset, count - offset);
+                if (read <= 0)
+                    break;
+                offset += read;
+            }
             return value;
         }
 
@@ -332,12 +339,6 @@ namespace Welnovel.Analytic31.CommonClasses
         }
 
         /// <summary>
-        /// Shared by ReadString, so ReadString must not be called from several threads at once.
-        /// </summary>
-        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        private static readonly StringBuilder StringBuilder = new StringBuilder();
-
-        /// <summary>
         /// Читает из потока <paramref name="stream"/> строку
         /// </summary>
         public static string ReadString(this Stream stream, bool compressed = false)
@@ -349,10 +350,10 @@ namespace Welnovel.Analytic31.CommonClasses
            // fails the result is null; compressed mode skips the check.
            if ((compressed || (size >= 0 && size <= stream.Length - stream.Position)))
             {
-                StringBuilder.Clear();
+                var builder = new StringBuilder();
                 for (var i = 0; i < size; i++)
-                    StringBuilder.Append(stream.ReadChar());
-                res = StringBuilder.ToString();   
+                    builder.Append(stream.ReadChar());
+                res = builder.ToString();   
             }
             return res;
         }
