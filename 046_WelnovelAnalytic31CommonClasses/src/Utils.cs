@@ -1582,7 +1582,7 @@ using Welnovel.Analytic31.CommonClasses;
         {
             if (value is double || value is float)
             {
-                return Convert.ToDouble(value).ToString("F99").TrimEnd('0');
+                return Convert.ToDouble(value).ToString("F99", CultureInfo.InvariantCulture).TrimEnd('0');
             }
             return value.ToString();
         }
@@ -1778,7 +1778,7 @@ using Welnovel.Analytic31.CommonClasses;
             t = Regex.Replace(t, @"\[\!([^\]]+?)\]", @"[^$1]", RegexOptions.Singleline);
             t = Regex.Replace(t, @"(?<!\\)\?", @".{1}", RegexOptions.Singleline);
             t = Regex.Replace(t, @"(?<!\\)\*", @".*?", RegexOptions.Singleline);
-            t = Regex.Replace(t, @"(?<!\\)\#", @"[0-9]{1}", RegexOptions.Singleline);
+            t = Regex.Replace(t, @"(?<!\\)\#", @"[0123456789]{1}", RegexOptions.Singleline);
             t = Regex.Replace(t, @"(?<!\\)([\!\$\+\-\(\)\,\|\&\'\=])", @"\$1", RegexOptions.Singleline);
             return new Regex(string.Format("^{0}$", t), rx_opt);
         }
