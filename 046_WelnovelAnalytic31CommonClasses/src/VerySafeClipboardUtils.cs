@@ -17,7 +17,7 @@ namespace Welnovel.Analytic31.CommonClasses
             try
             {
                 // Written as UTF-16 so that clip reads non-ASCII text correctly.
-                File.WriteAllLines(tmp, new[] { value }, UnicodeEncoding.Unicode);
+                File.WriteAllText(tmp, value, UnicodeEncoding.Unicode);
                 var arguments = String.Format("/c clip < \"{0}\"", tmp);
                 var exitCode = RunProcess(CreateProcess("cmd", arguments));
                 if (exitCode != 0)
