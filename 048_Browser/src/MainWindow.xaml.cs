@@ -508,48 +508,50 @@ namespace Browser
             {
                 return;
             }
-            var doc = new XpsDocument(file, FileAccess.Read);
-            var reader = doc.FixedDocumentSequenceReader;
-            if (reader == null)
+            using (var doc = new XpsDocument(file, FileAccess.Read))
             {
-                return;
-            }
-            var documents = reader.FixedDocuments;
-            var query = Helpers.Search.Instance.Query.ToLower();
-            var index = 0;
-            var name = Path.GetFileNameWithoutExtension(file);
-            foreach (var d in documents)
-            {
-                foreach (var p in d.FixedPages)
+                var reader = doc.FixedDocumentSequenceReader;
+                if (reader == null)
                 {
-                    var glifs = new List<string>();
-                    var page = p.PageNumber;
-                    var xpsreader = p.XmlReader;
-                    while (xpsreader.Read())
+                    return;
+                }
+                var documents = reader.FixedDocuments;
+                var query = Helpers.Search.Instance.Query.ToLower();
+                var index = 0;
+                var name = Path.GetFileNameWithoutExtension(file);
+                foreach (var d in documents)
+                {
+                    foreach (var p in d.FixedPages)
                     {
-                        if (xpsreader.NodeType != System.Xml.XmlNodeType.Element || xpsreader.Name != "Glyphs" || !xpsreader.MoveToAttribute("UnicodeString"))
+                        var glifs = new List<string>();
+                        var page = p.PageNumber;
+                        var xpsreader = p.XmlReader;
+                        while (xpsreader.Read())
                         {
-                            continue;
+                            if (xpsreader.NodeType != System.Xml.XmlNodeType.Element || xpsreader.Name != "Glyphs" || !xpsreader.MoveToAttribute("UnicodeString"))
+                            {
+                                continue;
+                            }
+                            glifs.AddRange(xpsreader.Value.Split(' '));
                         }
-                        glifs.AddRange(xpsreader.Value.Split(' '));
-                    }
-                    var mlifs = new List<string>();
-                    var wordsCount = query.Split(' ').Length;
-                    for (var i = 0; i <= glifs.Count - wordsCount; i++)
-                    {
-                        mlifs.Add(string.Join(" ", glifs.GetRange(i, wordsCount)).TrimEnd(' '));
-                    }
-                    foreach (var fword in FuzzySearch.Search(query, mlifs, 0.7))
-                    {
-                        Dispatcher.Invoke(new Action(() => Helpers.Search.Instance.SearchResults.Add(new SearchResult
+                        var mlifs = new List<string>();
+                        var wordsCount = query.Split(' ').Length;
+                        for (var i = 0; i <= glifs.Count - wordsCount; i++)
                         {
-                            Index = index,
-                            File = file,
-                            Name = name,
-                            Match = fword,
-                            Page = page
-                        })));
-                        index++;
+                            mlifs.Add(string.Join(" ", glifs.GetRange(i, wordsCount)).TrimEnd(' '));
+                        }
+                        foreach (var fword in FuzzySearch.Search(query, mlifs, 0.7))
+                        {
+                            Dispatcher.Invoke(new Action(() => Helpers.Search.Instance.SearchResults.Add(new SearchResult
+                            {
+                                Index = index,
+                                File = file,
+                                Name = name,
+                                Match = fword,
+                                Page = page
+                            })));
+                            index++;
+                        }
                     }
                 }
             }
