@@ -754,7 +754,7 @@ namespace Browser
                     {
                         if (ndir != null && !Directory.Exists(ndir))
                             Directory.CreateDirectory(ndir);
-                        FileCopySafety(old, target);
+                        File.Copy(old, target, true);
                     }
                 }
                 Directory.Delete(targetPath, true);
@@ -768,7 +768,7 @@ namespace Browser
 
         private static void SetLang()
         {
-            Lang = External.GetSafeRegistryValue(Registry.LocalMachine, @"Software\Welnovel\Panels", "Language", "eng") ?? External.GetSafeRegistryValue(Registry.LocalMachine, @"Software\Welnovel\\CrystallPanels2", "Language", "eng");
+            Lang = External.GetSafeRegistryValue(Registry.LocalMachine, @"Software\Welnovel\Panels", "Language", (string)null) ?? External.GetSafeRegistryValue(Registry.LocalMachine, @"Software\Welnovel\\CrystallPanels2", "Language", "eng");
         }
 
         public static void OpenContextMenu(string path, RoutedEventHandler runMethod)
@@ -841,9 +841,9 @@ namespace Browser
 
         public static void SaveXaml(object obj, string file)
         {
-            using (var stream = File.Open(file, FileMode.Create))
+            using (SecureUser.TryImpersonate())
             {
-                using (SecureUser.TryImpersonate())
+                using (var stream = File.Open(file, FileMode.Create))
                 {
                     XamlWriter.Save(obj, stream);
                 }
@@ -1249,6 +1249,7 @@ namespace Browser
         public void ScreenRecordStart()
         {
             _timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
+            _timer.Tick -= TimerOnTick;
             _timer.Tick += TimerOnTick;
             _timer.Start();
 
