@@ -381,8 +381,9 @@ namespace Browser
                 return currentDataStore;
 
             // The product folder is always appended; picking a drive root gives "D:\\Analytic 3",
-            // which is collapsed to "D:\Analytic 3". A UNC path's leading "\\" is collapsed too.
-            return Path.Combine(dialog.SelectedPath, "Analytic 3").Replace(@"\\", @"\");
+            // which is collapsed to "D:\Analytic 3". A UNC path keeps its leading "\\".
+            var combined = Path.Combine(dialog.SelectedPath, "Analytic 3");
+            return (combined.StartsWith(@"\\") ? @"\" : string.Empty) + combined.Replace(@"\\", @"\");
         }
 
         private void DataStorePrimarySelectorClick(object sender, RoutedEventArgs e)
@@ -581,9 +582,9 @@ namespace Browser
         private void PasswordApplyClick(object sender, RoutedEventArgs e)
         {
             var fileName = Path.Combine(NavigatorHelper.PathNavigator, "LocalDataStore.exe");
-            // The password is passed on the command line with no quoting, so a password that
-            // contains spaces reaches the tool split into several arguments.
-            var cmd = "/pwd=" + SecureUserPassword.Password;
+            // The whole argument is quoted so a password that contains spaces reaches the tool
+            // as one argument.
+            var cmd = "\"/pwd=" + SecureUserPassword.Password + "\"";
             ConsoleOutput(fileName, cmd);
         }
 
