@@ -242,16 +242,21 @@ namespace Browser
         /// </summary>
         private void LoadAuditTrail(string file)
         {
+            Mutex mutex = null;
+            var loaded = false;
             try
             {
                 if (string.IsNullOrEmpty(file) || !File.Exists(file))
                     return;
 
                 // The mutex name is the path with backslashes replaced, so other processes using
-                // the same naming share the lock. WaitOne gives up after one second and reading
-                // goes on either way.
-                var mutex = new Mutex(false, file.Replace(@"\", "_"));
-                mutex.WaitOne(1000);
+                // the same naming share the lock. WaitOne gives up after one second; the journal
+                // is then read but not rewritten.
+                var journalMutex = new Mutex(false, file.Replace(@"\", "_"));
+                if (journalMutex.WaitOne(1000))
+                    mutex = journalMutex;
+                else
+                    journalMutex.Dispose();
 
                 // The whole file is read before AuditTrail is cleared, so a read failure leaves
                 // the previous trail on screen.
@@ -330,6 +335,7 @@ namespace Browser
                               };
                     AuditTrail.Add(log);
                 }
+                loaded = true;
             }
             catch (Exception ex)
             {
@@ -340,9 +346,9 @@ namespace Browser
             /* Сжатие только project-аудита */
             try
             {
-                // Runs even when the load above returned early or failed, so the guards here must
-                // not rely on the first block having succeeded.
-                if (file == null)
+                // Runs even when the load above failed, so the rewrite is skipped unless the
+                // journal was read in full under the lock.
+                if (file == null || !loaded || mutex == null)
                     return;
                 // Only project journals are rewritten. System, instrument, sequence and report
                 // journals are left as read.
@@ -360,7 +366,7 @@ namespace Browser
                     // offset suffix, which ParseDate strips again.
                     engaged += string.Format("{0:yyyy-MM-dd HH:mm:ss \"GMT\"zzz}\t{1}\t{2}\t{3}\t{4}\t{5}\r\n",
                                              audit.Date, audit.User, audit.EventOriginal, audit.Object,
-                                             audit.Description, audit.Computer);
+                                             audit.Description.Replace(Environment.NewLine, "\\n"), audit.Computer);
                 }
                 using (SecureUser.TryImpersonate())
                     File.WriteAllText(file, engaged, Encoding.UTF8);
@@ -369,6 +375,14 @@ namespace Browser
             {
                 StaticLog.LogError("PageAudit | LoadAuditTrail | Сжатие журнала аудита");
                 StaticLog.LogError(ex.ToString());
+            }
+            finally
+            {
+                if (mutex != null)
+                {
+                    mutex.ReleaseMutex();
+                    mutex.Dispose();
+                }
             }
         }
 
@@ -381,41 +395,49 @@ namespace Browser
                 return;
 
             var mutex = new Mutex(false, file.Replace(@"\", "_"));
-            mutex.WaitOne(1000);
-
-            var engaged = ChromatogramPackageSerializer.Deserialize(file, ChromatogramPackageDepth.Log).LogEntries;
-            AuditTrail.Clear();
-            if (file.Contains(".chrx"))
-                AuditHeader = Properties.Resources.AuditHeaderChromatogram;
-            if (file.Contains(".mthx"))
-                AuditHeader = Properties.Resources.AuditHeaderMethod;
-            AuditFile = file;
-            foreach (var entry in engaged)
+            var acquired = mutex.WaitOne(1000);
+            try
             {
-                var desription = string.Empty;
-                foreach (var prop in entry.Properties)
+                var engaged = ChromatogramPackageSerializer.Deserialize(file, ChromatogramPackageDepth.Log).LogEntries;
+                AuditTrail.Clear();
+                if (file.Contains(".chrx"))
+                    AuditHeader = Properties.Resources.AuditHeaderChromatogram;
+                if (file.Contains(".mthx"))
+                    AuditHeader = Properties.Resources.AuditHeaderMethod;
+                AuditFile = file;
+                foreach (var entry in engaged)
                 {
-                    // A new value of "\0" marks a property that was only named, not changed.
-                    // Otherwise NUL characters become spaces. Example: "Flow: 1.0 -> 1.2".
-                    var modification = prop.NewValue == "\0"
-                                           ? string.Empty
-                                           : ": " +
-                                             prop.OldValue.Replace("\0", " ") + " -> " +
-                                             prop.NewValue.Replace("\0", " ") + "\n";
-                    desription += prop.Name + modification;
+                    var desription = string.Empty;
+                    foreach (var prop in entry.Properties)
+                    {
+                        // A new value of "\0" marks a property that was only named, not changed.
+                        // Otherwise NUL characters become spaces. Example: "Flow: 1.0 -> 1.2".
+                        var modification = prop.NewValue == "\0"
+                                               ? string.Empty
+                                               : ": " +
+                                                 prop.OldValue.Replace("\0", " ") + " -> " +
+                                                 prop.NewValue.Replace("\0", " ") + "\n";
+                        desription += prop.Name + modification;
+                    }
+                    // Drops the trailing newline after the last property.
+                    if (desription.EndsWith("\n"))
+                        desription = desription.Remove(desription.LastIndexOf("\n", StringComparison.OrdinalIgnoreCase));
+                    var audit = new Audit
+                                {
+                                    Date = entry.DateTime,
+                                    User = entry.User,
+                                    Event = GetTextFromId(entry.Operation.ToString()),
+                                    Object = GetTextFromId(entry.Name),
+                                    Description = desription
+                                };
+                    AuditTrail.Add(audit);
                 }
-                // Drops the trailing newline after the last property.
-                if (desription.EndsWith("\n"))
-                    desription = desription.Remove(desription.LastIndexOf("\n", StringComparison.OrdinalIgnoreCase));
-                var audit = new Audit
-                            {
-                                Date = entry.DateTime,
-                                User = entry.User,
-                                Event = GetTextFromId(entry.Operation.ToString()),
-                                Object = GetTextFromId(entry.Name),
-                                Description = desription
-                            };
-                AuditTrail.Add(audit);
+            }
+            finally
+            {
+                if (acquired)
+                    mutex.ReleaseMutex();
+                mutex.Dispose();
             }
         }
 
@@ -872,9 +894,12 @@ namespace Browser
         private void LoadRevisions(string file)
         {
             Revisions.Clear();
-            // The file path must contain "\Projects" (case-sensitive), or Remove throws. The part
+            // Without "\Projects" (any case) in the file path no revisions are listed. The part
             // before it is replaced by the GLP root to find the audit copy.
-            var projectPath = file.Remove(file.IndexOf(@"\Projects", StringComparison.Ordinal));
+            var projectsIndex = file.IndexOf(@"\Projects", StringComparison.OrdinalIgnoreCase);
+            if (projectsIndex == -1)
+                return;
+            var projectPath = file.Remove(projectsIndex);
             var filePath = Path.GetDirectoryName(file);
             var fileName = Path.GetFileName(file);
             if (filePath == null)
@@ -941,6 +966,7 @@ namespace Browser
                 return;
             }
             IsShowRevisions = false;
+            _previousAuditFile = string.Empty;
             LoadAuditTrail(BrowserSettings.Instance.LastLoadedAudit);
             FillAuditTrailGrid(BrowserSettings.Instance.LastLoadedAudit);
         }
