@@ -67,7 +67,7 @@ namespace Browser
         private string _order;
         private string _activationId;
         private bool _isActivationIdSetted;
-        private ObservableCollection<SoftwareOrder> _orders;
+        private ObservableCollection<SoftwareOrder> _orders = new ObservableCollection<SoftwareOrder>();
         private bool _isAutorized;
 
         #endregion
@@ -656,7 +656,7 @@ namespace Browser
                 var profiles = Directory.GetFiles(profilesDir, profile);
                 var arg1 = profiles.Length > 0 ? $"\"{Path.GetFileName(profiles[0])}\"" : "\"\"";
 
-                var arg2 = string.IsNullOrEmpty(SelectedSpecialDocs) ? "\"\"" : SelectedSpecialDocs;
+                var arg2 = string.IsNullOrEmpty(SelectedSpecialDocs) ? "\"\"" : $"\"{SelectedSpecialDocs}\"";
 
                 var arg3 = SelectedConnection?.Projects.Count > 0 ? SelectedConnection.Projects[0].Replace(projects + "\\", "") : "";
                 var arg4 = SelectedConnection?.Projects.Count > 1 ? SelectedConnection.Projects[1].Replace(projects + "\\", "") : "";
@@ -812,6 +812,9 @@ namespace Browser
 
                 TaskSubject = "";
                 TaskDescription = "";
+                Attaches = "";
+                _attachesExternal = "";
+                _attachments.Clear();
 
                 MessageBox.Show("Задача создана");
                 Process.Start(redmineUrl);
