@@ -109,7 +109,14 @@ namespace Browser
 			{
 				return;
 			}
-			var apiIp = NewMoxaIp.Split('.').Select(int.Parse);
+			int octet;
+			var parts = NewMoxaIp.Split('.');
+			if (parts.Length != 4 || parts.Any(p => !int.TryParse(p, out octet) || octet < 0 || octet > 255))
+			{
+				MessageBox.Show(Properties.Resources.ConnectionIpIncorrect);
+				return;
+			}
+			var apiIp = parts.Select(int.Parse);
 			NewMoxaIp = string.Join(".", apiIp);
 			var ip = IPAddress.Parse(NewMoxaIp);
 			m.SetSettings(ip, OperationMode.Idle);
