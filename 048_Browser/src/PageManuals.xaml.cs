@@ -660,14 +660,13 @@ namespace Browser
         private void AssociatedDocsButtonClick(object sender, RoutedEventArgs e)
         {
             string filename = ((Button)sender).Tag.ToString();
-            OpenDocument(filename);
-            // The history point is added after opening, with page 1, which is the start of the
-            // newly opened document.
+            // The history point is added before opening, with the document and page being left.
             HistoryPointsList.Add(new HistoryPoint
             {
-                FileName = filename,
-                Page = 1
+                FileName = _currentDocument,
+                Page = Manual.MasterPageNumber
             });
+            OpenDocument(filename);
         }
 
         /// <summary>
@@ -691,7 +690,7 @@ namespace Browser
 
             if (e.Delta > 0 && Manual.CanGoToPreviousPage)
             {
-                Manual.GoToPage(Manual.MasterPageNumber);
+                Manual.PreviousPage();
             }
 
             Manual.FitToMaxPagesAcross();
@@ -878,11 +877,11 @@ namespace Browser
                     return;
                 }
 
-                // The page recorded here is the target page, not the page being left.
+                // The page recorded here is the page being left, not the target page.
                 HistoryPointsList.Add(new HistoryPoint
                 {
                     FileName = _currentDocument,
-                    Page = newPage
+                    Page = prevPage
                 });
 
                 Manual.GoToPage(newPage);
@@ -989,12 +988,12 @@ namespace Browser
             // number of steps follows the order of the results list.
             foreach (var searchResult in Search.Instance.SearchResults.Where(r => r.Match.IndexOf(selectedResult.Match, StringComparison.OrdinalIgnoreCase) != -1 && r.File == selectedResult.File))
             {
-                GotoSearchResult("Next", selectedResult.Match);
-
                 if (searchResult.Index > selectedResult.Index)
                 {
                     break;
                 }
+
+                GotoSearchResult("Next", selectedResult.Match);
             }
         }
 
