@@ -185,9 +185,12 @@ namespace Browser
                             // grid belong to the UI thread, so the rebuild is marshalled through
                             // the Dispatcher. Clearing the field lets the next event start a fresh
                             // timer.
+                            lock (this)
+                            {
+                                _timer.Dispose();
+                                _timer = null;
+                            }
                             this.Dispatcher.Invoke(new Action(CreateReportsList));
-                            _timer.Dispose();
-                            _timer = null;
                         });
                 _timer.Change(1000, 0);
             }
@@ -310,6 +313,8 @@ namespace Browser
                 }
 
                 ReportLocation = path;
+                if (IsFilterByDate)
+                    FilterByDate();
             }
             catch
             {
@@ -497,8 +502,7 @@ namespace Browser
             {
                 ReportLocation = path;
                 CreateReportsList();
-                // Reapplies the date filter to the new folder's list, because CreateReportsList
-                // fills Reports and not the filtered view.
+                // Reapplies the date filter to the new folder's list.
                 if (IsFilterByDate)
                 {
                     ReportsGrid.ItemsSource =
@@ -593,7 +597,7 @@ namespace Browser
         private void ForceFocus(bool isGotoFirst)
         {
             ReportsGrid.Focus();
-            ReportsGrid.SelectedIndex = 0;
+            ReportsGrid.SelectedIndex = isGotoFirst ? 0 : ReportsGrid.Items.Count - 1;
             if (ReportsGrid.Items.Count < 1)
                 return;
             ReportsGrid.CurrentCell = isGotoFirst
@@ -707,7 +711,7 @@ namespace Browser
         private void DeleteItemClick(object sender, RoutedEventArgs e)
         {
             var selectedReport = SelectedReport;
-            if (selectedReport == null)
+            if (selectedReport == null || (selectedReport.IsDir && selectedReport.Name == ".."))
                 return;
 
             if (MessageBox.Show(Browser.Properties.Resources.ReportsDeleteSelectedObjectConfirm, "",
