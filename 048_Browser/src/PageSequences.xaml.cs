@@ -210,10 +210,10 @@ namespace Browser
                     component.GraphAreaPercent = 100 * component.Area / maxArea;
                     // Maps min..max onto widths 5..100, so the smallest area still shows a 5-wide
                     // bar. For areas 2, 4 and 10 the widths are 5, 14.5 and 100.
-                    component.GraphAreaScatter = 5 + 95 * (component.Area - minArea) / areaLength;
+                    component.GraphAreaScatter = areaLength == 0 ? 100 : 5 + 95 * (component.Area - minArea) / areaLength;
                     // Offset of the time marker: 0 for the earliest retention time in the group,
                     // 50 for the latest.
-                    component.GraphTime = 50 * (component.RetTime - minRetTime) / retTimeLength;
+                    component.GraphTime = retTimeLength == 0 ? 0 : 50 * (component.RetTime - minRetTime) / retTimeLength;
                 }
             }
 
@@ -244,21 +244,21 @@ namespace Browser
             }
             if (p.IsLogarithmic)
             {
-                // The free term is appended only when it is positive: "Lg(y) = k1Lg(x) + k0".
-                var  l = p.K[0] > 0 ? " + "+p.K[0].ToString("G3") : "";
+                // The free term is appended only when it is non-zero: "Lg(y) = k1Lg(x) + k0".
+                var  l = p.K[0] > 0 ? " + "+p.K[0].ToString("G3") : p.K[0] < 0 ? " - "+(-p.K[0]).ToString("G3") : "";
                 return "Lg(y) = "+p.K[1].ToString("G3") + "Lg(x)" + l;
             }
             var function_string = "";
             for (var i = 0; i <= p.K.Count - 1; i++)
             {
                 // Terms are prepended, so the highest power comes first. Coefficients below
-                // double.Epsilon are omitted, which includes zero and negative ones. For example,
+                // double.Epsilon in magnitude are omitted, which includes zero ones. For example,
                 // K = [0.5, 2, 3] gives "y = 3x^2 + 2x + 0.5".
-                if (!(p.K[i] < double.Epsilon)) function_string = " + " + p.K[i].ToString("G3") + GetX(i) + function_string;
+                if (Math.Abs(p.K[i]) >= double.Epsilon) function_string = (p.K[i] < 0 ? " - " : " + ") + Math.Abs(p.K[i]).ToString("G3") + GetX(i) + function_string;
             }
             function_string = "y = "+ function_string;
             // Removes the " + " left in front of the first term.
-            function_string = function_string.Replace("y =  + ", "y = ");
+            function_string = function_string.Replace("y =  + ", "y = ").Replace("y =  - ", "y = -");
             return function_string;
         }
 
@@ -508,6 +508,7 @@ namespace Browser
                     {
                         "ПИД;FID",
                         "ТИД;NPD",
+                        "ППФД;PFPD",
                         "ПФД;FPD",
                         "ДТП;TCD",
                         "ДТХ;CCD",
@@ -515,8 +516,7 @@ namespace Browser
                         "ФИД;PID",
                         "ПРД;PDD",
                         "ГИД;HID",
-                        "МСД;MSD",
-                        "ППФД;PFPD"
+                        "МСД;MSD"
                     };
                     var channels = package.Chromatogram.Channels.Where(c => c.IsIntegrable);
                     foreach (var channel in channels)
