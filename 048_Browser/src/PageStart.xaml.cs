@@ -227,9 +227,12 @@ namespace Browser
                     // UI dispatcher.
                     _timer = new Timer(s =>
                     {
+                        lock (this)
+                        {
+                            _timer.Dispose();
+                            _timer = null;
+                        }
                         Dispatcher.Invoke(new Action(Helpers.Connections.Instance.CreateConnections));
-                        _timer.Dispose();
-                        _timer = null;
                     });
                 }
                 // A period of 0 makes the timer fire once, one second after the latest change.
