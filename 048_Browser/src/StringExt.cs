@@ -9,7 +9,7 @@ namespace Browser
 		{
 			if (!string.IsNullOrEmpty( text ))
 			{
-				return text.Replace( "&", "&amp;" ).Replace( "<", "&lt;" ).Replace( ">", "&gt;" ).Replace( "«", "&quot;" ).Replace( "'", "&apos;" );
+				return text.Replace( "&", "&amp;" ).Replace( "<", "&lt;" ).Replace( ">", "&gt;" ).Replace( "\"", "&quot;" ).Replace( "'", "&apos;" );
 			}
 			return "";
 		}
