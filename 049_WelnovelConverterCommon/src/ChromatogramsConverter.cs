@@ -6,6 +6,7 @@ using Welnovel.Converter.CommonTypes;
 using Welnovel.Converter.CommonTypes.Helpers;
 using Welnovel.Converter.Common.Properties;
 using Welnovel.Converter.CommonTypes.CommonPlugins;
+using Welnovel.Converter.Logger;
 
 namespace Welnovel.Converter.Common
 {
@@ -32,6 +33,11 @@ namespace Welnovel.Converter.Common
         /// no target project.
         /// </summary>
         public ManualResetEvent IsConvertionFinished = new ManualResetEvent(false);
+
+        /// <summary>
+        /// Exception raised by the last asynchronous run, or null when it completed without error.
+        /// </summary>
+        public Exception ConvertionError { get; private set; }
 
         public ChromatogramsConverter(IList<ChromatogramBase> chromatogramsToConvert, ProjectBase targetProject)
         {
@@ -99,6 +105,9 @@ namespace Welnovel.Converter.Common
         {
             // Finished handlers run before IsConvertionFinished is set, so a thread waiting on the
             // event wakes only after they have returned.
+            ConvertionError = e.Error;
+            if (e.Error != null)
+                EventsLogger.Error(this, e.Error);
             InvokeConvertionFinished();
 
             _worker.DoWork -= ConvertionWork;

@@ -130,6 +130,8 @@ namespace Welnovel.Converter.Common.CommonControls
 					}
 
 					converterThread.IsConvertionFinished.WaitOne();
+					if (converterThread.ConvertionError != null)
+						project = null;
 					isConverted.Set();
 				},
 				"OnDataObjectGetFilesData", true, ApartmentState.STA);

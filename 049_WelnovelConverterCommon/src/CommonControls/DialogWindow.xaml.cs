@@ -149,6 +149,8 @@ namespace Welnovel.Converter.Common.CommonControls
                     // Waits for the whole conversion, not just its start, so the files exist on
                     // disk before they are listed.
                     expConvertionResult.IsConvertionFinished.WaitOne();
+                    if (expConvertionResult.ConvertionError != null)
+                        project = null;
                     isConverted.Set();
                 }, "OnDataObjectGetFilesData", true, ApartmentState.STA);
             isConverted.WaitOne();
