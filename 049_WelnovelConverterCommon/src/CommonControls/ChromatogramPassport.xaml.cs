@@ -48,7 +48,11 @@ namespace Welnovel.Converter.Common.CommonControls
                 }
                 // The timer callback is off the UI thread, so DataContext must be set through the
                 // dispatcher.
-                passport.Dispatcher.BeginInvoke(new Action(() => passport.DataContext = e.NewValue)
+                passport.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (ReferenceEquals(passport.Chromatogram, e.NewValue))
+                        passport.DataContext = e.NewValue;
+                })
                     );
             });
         }
