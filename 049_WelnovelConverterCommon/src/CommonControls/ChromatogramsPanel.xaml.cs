@@ -100,6 +100,8 @@ namespace Welnovel.Converter.Common.CommonControls
 			var isConverted = new ManualResetEvent(false);
 			ThreadHelper.StartThread(() =>
 				{
+					try
+					{
 					IConverterPlugin converter = DialogCheckFormat.Execute();
 					if (converter == null)
 					{
@@ -133,6 +135,13 @@ namespace Welnovel.Converter.Common.CommonControls
 					if (converterThread.ConvertionError != null)
 						project = null;
 					isConverted.Set();
+					}
+					catch (Exception)
+					{
+						project = null;
+						isConverted.Set();
+						throw;
+					}
 				},
 				"OnDataObjectGetFilesData", true, ApartmentState.STA);
 
@@ -461,6 +470,10 @@ namespace Welnovel.Converter.Common.CommonControls
 		private void CbFilterSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			var tag = (string) ((ComboBox) sender).Tag;
+			if (((ComboBox) sender).SelectedItem == null)
+			{
+				return;
+			}
 
 			// Only one column filter is active at a time; choosing a value in one header clears
 			// the others.
