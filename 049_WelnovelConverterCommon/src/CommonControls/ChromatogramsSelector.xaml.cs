@@ -662,7 +662,7 @@ namespace Welnovel.Converter.Common.CommonControls
             {
                 // Items beyond MaxSelectedCount are removed from the end of SelectedItems. If the
                 // last item has no generated row, for example because it is virtualised out of
-                // view, nothing changes and the loop does not end.
+                // view, it is removed from SelectedItems directly.
                 while (dataGrid.SelectedItems.Count > MaxSelectedCount)
                 {
                     var item = dataGrid.SelectedItems.OfType<ChromatogramBase>().LastOrDefault();
@@ -676,6 +676,10 @@ namespace Welnovel.Converter.Common.CommonControls
                             {
                                 dataGrid.SelectedCells.Remove(cell);
                             }
+                        }
+                        else
+                        {
+                            dataGrid.SelectedItems.Remove(item);
                         }
                     }
                 }
