@@ -12,13 +12,13 @@ namespace Welnovel.Converter.Common.CommonControls
     public partial class DialogConvert
     {
         /// <summary>
-        /// Static, so a value stored by one conversion is still returned by a later Execute that
-        /// was cancelled.
+        /// Static; cleared at the start of each Execute, so a cancelled dialog returns null.
         /// </summary>
         private static ProjectBase _result;
 
         public static ProjectBase Execute()
         {
+            _result = null;
             var dlg = new DialogConvert();
             dlg.ShowDialog();
 
