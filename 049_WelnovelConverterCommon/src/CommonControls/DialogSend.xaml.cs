@@ -16,13 +16,13 @@ namespace Welnovel.Converter.Common.CommonControls
     public partial class DialogSend
     {
         /// <summary>
-        /// Static, so a value stored by one send is still returned by a later Execute that was
-        /// cancelled.
+        /// Static; cleared at the start of each Execute so a cancelled dialog returns null.
         /// </summary>
         private static ProjectBase _result;
 
         public static ProjectBase Execute(IList source = null)
         {
+            _result = null;
             var dlg = new DialogSend();
             dlg.ShowDialog();
             return _result;
