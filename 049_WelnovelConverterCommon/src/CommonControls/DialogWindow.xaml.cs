@@ -123,6 +123,8 @@ namespace Welnovel.Converter.Common.CommonControls
             ThreadHelper.StartThread(
                 () =>
                 {
+                    try
+                    {
                     var converter = DialogCheckFormat.Execute();
                     if(converter == null)
                     {
@@ -152,6 +154,17 @@ namespace Welnovel.Converter.Common.CommonControls
                     if (expConvertionResult.ConvertionError != null)
                         project = null;
                     isConverted.Set();
+                    }
+                    catch
+                    {
+                        // Nothing is supplied from a conversion that failed part way.
+                        project = null;
+                        throw;
+                    }
+                    finally
+                    {
+                        isConverted.Set();
+                    }
                 }, "OnDataObjectGetFilesData", true, ApartmentState.STA);
             isConverted.WaitOne();
             // project stays null when no format was chosen or the project could not be opened, and
@@ -762,22 +775,7 @@ namespace Welnovel.Converter.Common.CommonControls
         /// </summary>
         private void SelectedChromatogramsToBuffer()
         {
-            var chromatogramBuffers = new ChromatogramBuffers();
-            foreach (var chroms in
-                from item in grdChromatograms.SelectedItems.OfType<ChromatogramBase>()
-                group item by item.PluginId)
-            {
-                var chromatogramBuffer = new ChromatogramBuffer();
-                foreach(var chrom in chroms)
-                {
-                    chromatogramBuffer.Chromatograms.Add(chrom.Path);
-                    chromatogramBuffer.PluginId = chrom.PluginId;
-                    chromatogramBuffer.ProjectPath = chrom.ProjectPath;
-                }
-                chromatogramBuffers.Add(chromatogramBuffer);
-            }
-            _chromatorgamBuffers =
-                ChromatogramsBufferSerializer.Serialize(chromatogramBuffers);
+            _chromatorgamBuffers = SerializeSelectedChromatograms();
             Clipboard.SetDataObject(_converterDataObject);
         }
 
@@ -1132,7 +1130,25 @@ namespace Welnovel.Converter.Common.CommonControls
         private void GrdChromatogramsOnGetDragData(object sender, GetDataEventArgs eventargs)
         {
             _selectedChromatogramsBuffer = SelectedChromatogramsToString();
+            _chromatorgamBuffers = SerializeSelectedChromatograms();
             eventargs.Data = _converterDataObject;
+        }
+
+        private string SerializeSelectedChromatograms()
+        {
+            var chromatogramBuffers = new ChromatogramBuffers();
+            foreach (var chroms in grdChromatograms.SelectedItems.OfType<ChromatogramBase>().GroupBy(item => item.PluginId))
+            {
+                var chromatogramBuffer = new ChromatogramBuffer();
+                foreach (var chrom in chroms)
+                {
+                    chromatogramBuffer.Chromatograms.Add(chrom.Path);
+                    chromatogramBuffer.PluginId = chrom.PluginId;
+                    chromatogramBuffer.ProjectPath = chrom.ProjectPath;
+                }
+                chromatogramBuffers.Add(chromatogramBuffer);
+            }
+            return ChromatogramsBufferSerializer.Serialize(chromatogramBuffers);
         }
 
         /// <summary>
