@@ -49,6 +49,12 @@ namespace Welnovel.Converter.Common.CommonControls.Grouping
 
 		private void ChromatogramsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
+			if (e.Action == NotifyCollectionChangedAction.Reset)
+			{
+				Fill();
+				return;
+			}
+
 			// Added items that are not methods are merged into the existing tree, creating missing
 			// year, month and day nodes.
 			if (e.NewItems != null && e.NewItems.OfType< ChromatogramBase >().Where(ch => !ch.IsMethod).Any())
