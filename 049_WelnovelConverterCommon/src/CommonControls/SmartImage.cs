@@ -1,6 +1,7 @@
 namespace Welnovel.Converter.Common.CommonControls {
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Media.Imaging;
 
     /// <summary>
     /// 画像をデバイスピクセルに変換して表示するための Image コントロールです
@@ -25,9 +26,10 @@ namespace Welnovel.Converter.Common.CommonControls {
                 return;
 
             // ロードした画像のサイズから、ディップに変換したサイズを求める
-            image.Width = image.Source.Width * Render.PixelSize;
+            var bitmap = image.Source as BitmapSource;
+            image.Width = (bitmap != null ? bitmap.PixelWidth : image.Source.Width) * Render.PixelSize;
             // For example a 48-wide source at 144 DPI gets Width 48 × 0.667 = 32.
-            image.Height = image.Source.Height * Render.PixelSize;
+            image.Height = (bitmap != null ? bitmap.PixelHeight : image.Source.Height) * Render.PixelSize;
         }
     }
 }
