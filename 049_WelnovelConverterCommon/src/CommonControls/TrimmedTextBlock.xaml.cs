@@ -31,6 +31,12 @@ namespace Welnovel.Converter.Common.CommonControls
 			// ActualWidth is not a property with a change callback here, so a descriptor hook
 			// re-trims whenever the laid-out width changes.
 			widthPropertyDescriptor.AddValueChanged(this, WidthChanged);
+			Loaded += (s, e) =>
+			{
+				widthPropertyDescriptor.RemoveValueChanged(this, WidthChanged);
+				widthPropertyDescriptor.AddValueChanged(this, WidthChanged);
+			};
+			Unloaded += (s, e) => widthPropertyDescriptor.RemoveValueChanged(this, WidthChanged);
 		}
 
 		public string Text
