@@ -114,6 +114,10 @@ namespace Welnovel.Converter.Common.CommonControls
 
 					ghostChild.Offset(0, ghostChild.Height);
 				}
+				else if (!isVirtual)
+				{
+					settings.Placement.Add(ghostChild);
+				}
 			}
 
 			if (res)
