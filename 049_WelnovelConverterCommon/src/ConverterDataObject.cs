@@ -65,13 +65,13 @@ namespace Welnovel.Converter.Common
         /// </PermissionSet>
         public object GetData(string format, bool autoConvert)
         {
-            // Text requests ask an OnGetTextData handler for data. That handler must set Data,
-            // because it is read here without a null check.
+            // Text requests ask an OnGetTextData handler for data. If no handler sets Data,
+            // null is returned.
             if ((format == DataFormats.StringFormat) || (format == DataFormats.UnicodeText))
             {
                 var getDataEventArgs = new GetDataEventArgs();
                 InvokeOnGetTextData(getDataEventArgs);
-                return getDataEventArgs.Data.GetData(DataFormats.StringFormat);
+                return getDataEventArgs.Data == null ? null : getDataEventArgs.Data.GetData(DataFormats.StringFormat);
             } else
             if (format == DataFormats.FileDrop)
             {
