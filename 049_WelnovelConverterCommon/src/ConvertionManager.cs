@@ -32,12 +32,12 @@ namespace Welnovel.Converter.Common
 
         public ChromatogramsConverter Convert(ProjectBase targetProject, ChromatogramBuffers chromatogramBuffers)
         {
-            
+            var previousProjectId = targetProject.ProjectId;
 
             try
             {
                 // For a MultiProject the id is cleared and then chosen again through the dialog.
-                // If any step throws, the exception is swallowed and the id may stay null.
+                // If any step throws, the previous id is restored and no import is started.
                 if (targetProject is MultiProject)
                 {
                     targetProject.ProjectId = null;
@@ -45,7 +45,12 @@ namespace Welnovel.Converter.Common
                     targetProject.ProjectId = ent.GetProjectByPath(targetProject.Path).Id;
                 }
             }
-            catch {}
+            catch (Exception ex)
+            {
+                targetProject.ProjectId = previousProjectId;
+                EventsLogger.Current.InfoMessage(this, ex.Message);
+                return null;
+            }
 
             var allChromatograms = new List<ChromatogramBase>();
             foreach (var chromatogramsBuffer in chromatogramBuffers)
