@@ -211,9 +211,8 @@ namespace Welnovel.Converter.Common.Helpers
 
 
                 case NotifyCollectionChangedAction.Reset:
-                    // Clear runs on the raising thread, not through the dispatcher like the other
-                    // branches.
-                    Clear();
+                    // Clear runs through the dispatcher like the other branches.
+                    SyncAction(Clear);
                     break;
                 case NotifyCollectionChangedAction.Move:
                     break;
