@@ -250,6 +250,7 @@ namespace Welnovel.Converter.Common.Helpers
         private static void GridSettingsChanged(object sender, PropertyChangedEventArgs e)
         {
             GridColumnsStorage gridColumnsStorage;
+            if (_isSaving) return;
             if (!Storages.TryGetValue(e.PropertyName, out gridColumnsStorage)) return;
             if (gridColumnsStorage == null) return;            
             UnSubscribeDataGrid(gridColumnsStorage.DataGrid);
