@@ -75,7 +75,7 @@ namespace Welnovel.Converter.Common.Helpers
             }
             catch(Exception)
             {
-                
+                throw;
             }
 
         }
@@ -98,10 +98,10 @@ namespace Welnovel.Converter.Common.Helpers
         {
             foreach (var file in files)
             {
-                var streamFile = GetFileStream(file);
-                if (streamFile != null && streamFile.Length > 0)
-                    using (var stream = package.CreateStream(Path.GetFileName(file) + StreamExtension))
-                        streamFile.CopyTo(stream);
+                using (var streamFile = GetFileStream(file))
+                    if (streamFile != null && streamFile.Length > 0)
+                        using (var stream = package.CreateStream(Path.GetFileName(file) + StreamExtension))
+                            streamFile.CopyTo(stream);
 
                 using (var stream = package.CreateStream(Path.GetFileName(file) ?? ""))
                 using (var fileStream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -132,7 +132,7 @@ namespace Welnovel.Converter.Common.Helpers
                     {
                         // A file that does not open as a package is copied to the folder
                         // unchanged.
-                        File.Copy(file, Path.Combine(folder, Path.GetFileName(file) ?? ""));
+                        File.Copy(file, Path.Combine(folder, Path.GetFileName(file) ?? ""), true);
                     }
                 }
             }
