@@ -211,7 +211,7 @@ namespace Welnovel.Analytic31.NIST.Classes
 				num_peaks = (uint) x.Length
 			};
 
-			var search_type = (NISTSearchType)_pio.cntls.search_mode;
+			var search_type = (NISTSearchType)(_pio.cntls.search_mode & ~SearchModePresearchFast);
 
 			if (search_type == NISTSearchType.LossNeutral || search_type == NISTSearchType.Hybrid)
 			{
@@ -224,6 +224,8 @@ namespace Welnovel.Analytic31.NIST.Classes
 				}
 				else
 				{
+					_pio.cntls = srch_controls;
+					_pio.hit_list = hitList;
 					return sourceResult;
 				}
 			}
@@ -651,6 +653,7 @@ namespace Welnovel.Analytic31.NIST.Classes
 
 		public void FindNistIdByCas(string casId)
 		{
+			var prevHitList = _pio.hit_list;
 			try
 			{
 				_pio.string_in = casId;
@@ -672,6 +675,10 @@ namespace Welnovel.Analytic31.NIST.Classes
 			catch (Exception e)
 			{
 				Console.WriteLine(e);
+			}
+			finally
+			{
+				_pio.hit_list = prevHitList;
 			}
 		}
 
