@@ -398,6 +398,7 @@ namespace Validation
                 // file is already present.
                 if (File.Exists(path))
                     File.Delete(path);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
                 var image = Clipboard.GetImage();
 
                 var encoder = new PngBitmapEncoder();
@@ -998,11 +999,12 @@ namespace Validation
 		/// </summary>
 		public string Versions
         {
-            // Every read loads the file again and replaces whatever was set before, so the
-            // setter's value only lasts until the next read. A missing or unreadable file gives an
-            // empty string.
+            // The file is read only while no value has been set, so a value loaded from a saved
+            // report is kept. A missing or unreadable file gives an empty string.
             get
             {
+                if (_versions != null)
+                    return _versions;
                 try
                 {
                     _versions = System.IO.File.ReadAllText(@"c:\ProgramData\Welnovel\Logs\Browser\Versions.txt");
@@ -1011,8 +1013,8 @@ namespace Validation
                 {
                     _versions = string.Empty;
                 }
-                // During XML saving this getter also runs, so the saved value is the file's
-                // contents at that moment.
+                // During XML saving this getter also runs, so a new report saves the file's
+                // contents from its first read.
                 return _versions;
             }
             set
