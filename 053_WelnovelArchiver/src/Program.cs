@@ -115,6 +115,9 @@ namespace Welnovel.Archiver
                         }
                     }
                 }
+                // A new project has no .config folder until its settings are first saved.
+                if (!Directory.Exists(Path.Combine(_project, ".config")))
+                    return;
                 foreach (var filename in Directory.GetFiles(Path.Combine(_project,".config")))
                 {
                     var originPath = Path.GetFileName(filename);
@@ -122,11 +125,14 @@ namespace Welnovel.Archiver
                         FileCopySafe(filename, Path.Combine(othersFiles, originPath));
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any copy failure ends copying here after a 3-second pause. Archiving still runs
-                // on whatever was already copied.
+                // Any copy failure ends copying here after a 3-second pause. No archive is made
+                // from a partial copy.
+                Console.WriteLine(@"Error copying files: {0}", ex.Message);
                 Thread.Sleep(3000);
+                DeleteTempDir();
+                Environment.Exit(1);
             }
         }
 
