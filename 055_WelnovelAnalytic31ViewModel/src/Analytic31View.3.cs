@@ -172,7 +172,16 @@ namespace Welnovel.Analytic31.ViewModel
                     {
                         if (dic.ContainsKey(channel.Name))
                         {
-                            Rename(channel, dic[channel.Name]);
+                            // A channel renamed twice on the active chromatogram (an infinity TIC
+                            // channel that a rule matched later) is followed to its final name.
+                            var newName = dic[channel.Name];
+                            var steps = 0;
+                            while (dic.ContainsKey(newName) && dic[newName] != newName && steps++ < dic.Count)
+                            {
+                                newName = dic[newName];
+                            }
+
+                            Rename(channel, newName);
                         }
                     }
                 }
