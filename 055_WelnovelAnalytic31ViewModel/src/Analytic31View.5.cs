@@ -249,7 +249,7 @@ namespace Welnovel.Analytic31.ViewModel
                 }
                 // The panel is informed only when the chromatogram matches the connection's
                 // current one and its calculation has finished.
-                if (chromatogram.GetId() != ChromatogramPackage.Chromatogram.GetId())
+                if (chromatogram.GetId() != package.Chromatogram.GetId())
                 {
                     StaticLog.LogInfo("Идентификаторы хроматограмм отличаются - панель НЕ информируем");
                     return;
@@ -494,8 +494,12 @@ namespace Welnovel.Analytic31.ViewModel
                 {
                     Connections.Remove(connectionWrapper);
                 }
-                // The active connection is cleared even when a different connection disconnected.
-                ActiveConnection = null;
+                // The active connection is cleared only when it is the one that disconnected.
+                ConnectionWrapper active = ActiveConnection;
+                if (active != null && active.Connection == o)
+                {
+                    ActiveConnection = null;
+                }
             }
             DoDisconnected(false);
         }
