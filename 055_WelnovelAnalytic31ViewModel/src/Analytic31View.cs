@@ -639,6 +639,8 @@ namespace Welnovel.Analytic31.ViewModel
             }
             try
             {
+                this._calcMiddleDic
+                    = new Dictionary<string, string[]>();
                 foreach (string[]
                     savedMiddleDic in
                     (
@@ -655,9 +657,9 @@ namespace Welnovel.Analytic31.ViewModel
                         ) //(value.DeserializeFromBase64String<string[][]>()).Where(delegate(string[] a){return a.Length > 1;})
                     )
                 {
-                    // Loaded entries are merged into the current dictionary, and later duplicates
-                    // of a key win. If a deserialisation error occurs, all of it is dropped,
-                    // including entries merged before the error.
+                    // Loaded entries fill a fresh dictionary, and later duplicates of a key win.
+                    // If a deserialisation error occurs, all of it is dropped, including entries
+                    // added before the error.
                     this._calcMiddleDic[
                         savedMiddleDic[0]
                         ] =
@@ -868,6 +870,8 @@ namespace Welnovel.Analytic31.ViewModel
             {
                 return;
             }
+            bool
+                isFailed = false;
             try
             {
                 // The ids are copied, because the finally block clears the list and other calls
@@ -948,12 +952,16 @@ namespace Welnovel.Analytic31.ViewModel
             catch (Exception error)
             {
                 StaticLog.Log(error, false);
+                isFailed = true;
             }
             finally
             {
-                // The list is cleared even after cancellation or an error, so ids that were not
-                // saved are no longer pending.
-                this._saveChromList.Clear();
+                // The list is cleared even after cancellation, so ids that were not saved are no
+                // longer pending. After an error it is kept so the save can be retried.
+                if (!isFailed)
+                {
+                    this._saveChromList.Clear();
+                }
                 GuiUtils.BeginInvoke(
                     HideProgress
                     ); //GuiUtils.BeginInvoke(HideProgress)
@@ -1095,8 +1103,8 @@ namespace Welnovel.Analytic31.ViewModel
                         cMid.RecalcPackage.DeepClone(); //cMid.RecalcPackage.DeepClone()
                     this.BackgroudRecalc(ref retPack, true, cancel
                         ); //this.BackgroudRecalc(ref retPack, true, cancel)
-                    // isSuccesfull and resultPackage are set here but this method never reads them
-                    // afterwards, so the recalculated package goes no further than these locals.
+                    // isSuccesfull and resultPackage are read in the finally block, which applies
+                    // the recalculated package to the view.
                     isSuccesfull = true;
                     resultPackage = retPack;
                 } //} else {
@@ -1110,6 +1118,11 @@ namespace Welnovel.Analytic31.ViewModel
                 GuiUtils.BeginInvoke(
                     delegate()
                     {
+                        this.HideProgress();
+                        if (isSuccesfull && !cMid.IsReport)
+                        {
+                            this.SetSpecialPackage(resultPackage);
+                        }
                     }
                     ); //GuiUtils.BeginInvoke(delegate {})
             }
