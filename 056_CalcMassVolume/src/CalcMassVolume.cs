@@ -60,8 +60,8 @@ namespace CalcMassVolume
                     peak.FormulaResult.Value0 = concentration;
                     peak.FormulaResult.Value1 = concentrationVol;
                 }
-                // These sums are reassigned per channel, so normalization uses only the last
-                // channel's totals.
+                // These sums are reassigned per channel; normalization recomputes each channel's
+                // totals before scaling its peaks.
                 sumConcentration = channel.Peaks.Sum(p => p.FormulaResult.Value0);
                 sumConcentrationVol = channel.Peaks.Sum(p => p.FormulaResult.Value1);
             }
@@ -69,6 +69,8 @@ namespace CalcMassVolume
             if (!GetValue(settings, "IsNormalization", true)) return;
             foreach (var channel in data.Package.Chromatogram.Channels)
             {
+                sumConcentration = channel.Peaks.Sum(p => p.FormulaResult.Value0);
+                sumConcentrationVol = channel.Peaks.Sum(p => p.FormulaResult.Value1);
                 foreach (var peak in channel.Peaks.Where(p => p.Points != null))
                 {
                     // Each value becomes a percentage of the sum, e.g. 9 of a total 45 gives 20; a
