@@ -45,6 +45,7 @@ namespace Welnovel.Panel.ModeConverter
         /// </summary>
         public static void Convert(string method, Action<string> onMessage = null)
         {
+            bool moved = false;
             try
             {
                 if (onMessage != null)
@@ -64,6 +65,7 @@ namespace Welnovel.Panel.ModeConverter
                 // File.Move throws if a .bak with that name already exists, which stops the
                 // conversion of this method.
                 File.Move(method, method + BakExtension);
+                moved = true;
 
                 var instrument = package.Chromatogram.InstrumentXml;
                 using (var @params = new Params())
@@ -98,6 +100,21 @@ namespace Welnovel.Panel.ModeConverter
                 if (onMessage != null)
                 {
                     onMessage(ex.ToString());
+                }
+                if (moved)
+                {
+                    try
+                    {
+                        if (File.Exists(method)) File.Delete(method);
+                        File.Move(method + BakExtension, method);
+                    }
+                    catch (Exception restoreEx)
+                    {
+                        if (onMessage != null)
+                        {
+                            onMessage(restoreEx.ToString());
+                        }
+                    }
                 }
             }
         }
@@ -213,6 +230,7 @@ namespace Welnovel.Panel.ModeConverter
             device = DeviceFpd;
             ProcessParams(@params, device, ParamThermostat, p => p.ConvertParam<int>(v => v + 1));
             ProcessParams(@params, device, ParamRegulator, p => p.ConvertParam<int>(v => v + 1));
+            ProcessParams(@params, device, ParamRegulator1, p => p.ConvertParam<int>(v => v + 1));
             ProcessParams(@params, device, ParamRegulator2, p => p.ConvertParam<int>(v => v + 1));
             ProcessParams(@params, device, ParamRegulator3, p => p.ConvertParam<int>(v => v + 1));
 
