@@ -618,6 +618,7 @@ namespace Welnovel.Periphery.AS2M24
 
                     if (IsStoped)
                     {
+                        FreeDevice();
                         return new PeripheralStageExecutionResult
                         {
                             Result = PeripheralExecutionResult.Stopped
@@ -790,6 +791,7 @@ namespace Welnovel.Periphery.AS2M24
             catch (Exception ex)
             {
                 LogError2File(ex);
+                executeResult = PeripheralExecutionResult.EquipmentFailure;
             }
             finally
             {
@@ -805,7 +807,7 @@ namespace Welnovel.Periphery.AS2M24
             }
 
             // Reached on errors and exceptions; the device is reset before reporting. An exception
-            // leaves the result as Success with no message.
+            // reports an equipment failure with no message.
             AS24Connection.Reset();
             return string.IsNullOrEmpty(error)
                 ? new PeripheralStageExecutionResult
