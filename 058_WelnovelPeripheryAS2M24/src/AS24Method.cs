@@ -3,6 +3,7 @@ namespace Welnovel.Periphery.AS2M24
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
+    using System.Globalization;
     using System.Linq;
     using System.Reflection;
     using System.Text;
@@ -275,7 +276,7 @@ namespace Welnovel.Periphery.AS2M24
                 // example, {"3.Volume": 40} becomes "3.Volume,40" before encoding. An empty or
                 // null map encodes the empty string.
                 var content = this._volumeRelatives?.Count > 0
-                                  ? this._volumeRelatives?.Select(kvp => kvp.Key + "," + kvp.Value).Aggregate((x, y) => x + ";" + y)
+                                  ? this._volumeRelatives?.Select(kvp => kvp.Key + "," + kvp.Value.ToString(CultureInfo.InvariantCulture)).Aggregate((x, y) => x + ";" + y)
                                   : "";
                 return Convert.ToBase64String(Encoding.UTF8.GetBytes(content));
             }
@@ -294,9 +295,9 @@ namespace Welnovel.Periphery.AS2M24
             // double.TryParse sets the result to 0 when parsing fails, so an unparsable value is
             // stored as 0, not NaN. Two entries with the same key make ToDictionary throw.
             this._volumeRelatives = Encoding.UTF8.GetString(Convert.FromBase64String(value))
-                .Split(';')
+                .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(str => str.Split(','))
-                .ToDictionary(kvp => kvp[0], kvp => { double result = double.NaN; double.TryParse(kvp[1].Trim(), out result); return result; });
+                .ToDictionary(kvp => kvp[0], kvp => { double result = double.NaN; double.TryParse(kvp[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result); return result; });
         }
 
         /// <summary>
