@@ -31,8 +31,9 @@ namespace Welnovel.Chromatogram.Energy.Process.Helpers
     /// <returns></returns>
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-      // Throws on a null value or a string that does not parse as a ru-RU date, for example
-      // "31.12.2020 14:30".
+      // A null value passes through; throws on a string that does not parse as a ru-RU date,
+      // for example "31.12.2020 14:30".
+      if (value == null) return null;
       var dt = DateTime.Parse(value.ToString(), _culture);
       // Must run before ConvertBack; until then the field is zero and ConvertBack produces
       // midnight.
@@ -53,6 +54,7 @@ namespace Welnovel.Chromatogram.Energy.Process.Helpers
     {
       // This uses the plain ru-RU culture, not the _culture field, so user overrides are ignored
       // here.
+      if (value == null) return null;
       var dt = DateTime.Parse(value.ToString(), CultureInfo.CreateSpecificCulture("ru-RU"));
       // Milliseconds are dropped. For example, the date 05.03.2021 with a stored time of 14:30:15
       // gives 05.03.2021 14:30:15.
