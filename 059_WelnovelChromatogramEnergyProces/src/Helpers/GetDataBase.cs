@@ -242,24 +242,22 @@ namespace Welnovel.Chromatogram.Energy.Process.Helpers
                         // Guarantee is not cast in the query, so it is read directly; an empty
                         // value throws and stops the loop.
                         setupTable.Guarantee = int.Parse(reader["Guarantee"].ToString());
-                        // The dot is swapped for a comma so that double.Parse succeeds under a
-                        // culture whose decimal separator is a comma. For example, "0.01" becomes
-                        // "0,01", which parses as 0.01 under ru-RU. Under a dot-decimal culture,
-                        // the same text becomes 1.
-                        setupTable.H2 = double.Parse(reader["CAST(SetupTable.H2 AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.Ch4 = double.Parse(reader["CAST(SetupTable.CH4 AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.C2H2 = double.Parse(reader["CAST(SetupTable.C2H2 AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.C2H4 = double.Parse(reader["CAST(SetupTable.C2H4 AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.C2H6 = double.Parse(reader["CAST(SetupTable.C2H6 AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.CO = double.Parse(reader["CAST(SetupTable.CO AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.Co2 = double.Parse(reader["CAST(SetupTable.CO2 AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.ECxHy = double.Parse(reader["CAST(SetupTable.ECxHy AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.MCoFree = double.Parse(reader["CAST(SetupTable.MCOFree AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.MCoPlen = double.Parse(reader["CAST(SetupTable.MCOPlen AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.MCo2FreeBefore10 = double.Parse(reader["CAST(SetupTable.MCO2FreeBefore10 AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.MCo2PlenBefore10 = double.Parse(reader["CAST(SetupTable.MCO2PlenBefore10 AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.MCo2FreeAfter10 = double.Parse(reader["CAST(SetupTable.MCO2FreeAfter10 AS VARCHAR(15))"].ToString().Replace(".", ","));
-                        setupTable.MCo2PlenAfter10 = double.Parse(reader["CAST(SetupTable.MCO2PlenAfter10 AS VARCHAR(15))"].ToString().Replace(".", ","));
+                        // Any comma is swapped for a dot and the text is parsed with the invariant
+                        // culture, so "0.01" and "0,01" both give 0.01 under any current culture.
+                        setupTable.H2 = double.Parse(reader["CAST(SetupTable.H2 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.Ch4 = double.Parse(reader["CAST(SetupTable.CH4 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.C2H2 = double.Parse(reader["CAST(SetupTable.C2H2 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.C2H4 = double.Parse(reader["CAST(SetupTable.C2H4 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.C2H6 = double.Parse(reader["CAST(SetupTable.C2H6 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.CO = double.Parse(reader["CAST(SetupTable.CO AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.Co2 = double.Parse(reader["CAST(SetupTable.CO2 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.ECxHy = double.Parse(reader["CAST(SetupTable.ECxHy AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.MCoFree = double.Parse(reader["CAST(SetupTable.MCOFree AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.MCoPlen = double.Parse(reader["CAST(SetupTable.MCOPlen AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.MCo2FreeBefore10 = double.Parse(reader["CAST(SetupTable.MCO2FreeBefore10 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.MCo2PlenBefore10 = double.Parse(reader["CAST(SetupTable.MCO2PlenBefore10 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.MCo2FreeAfter10 = double.Parse(reader["CAST(SetupTable.MCO2FreeAfter10 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        setupTable.MCo2PlenAfter10 = double.Parse(reader["CAST(SetupTable.MCO2PlenAfter10 AS VARCHAR(15))"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
                         // Other columns in the query, such as the per-gas Plen/Free limits and the
                         // Before5/After5 values, are selected but not mapped to this row.
                         setupTables.Add(setupTable);
