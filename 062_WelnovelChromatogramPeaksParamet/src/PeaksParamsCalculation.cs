@@ -102,9 +102,9 @@ namespace Welnovel.Chromatogram.PeaksParameters.Process
                         default:
                             throw new ArgumentOutOfRangeException();                            
                     }
-                    // The column length is in cm per its label, so this is plates per column
-                    // length unit. A length of 0 gives infinity.
-                    peak.Peak.Calculation.PlatesPerMeter = peak.Peak.Calculation.Plates / settings.ColumnLength;
+                    // The column length is in cm per its label, so it is converted to metres
+                    // here. A length of 0 gives infinity.
+                    peak.Peak.Calculation.PlatesPerMeter = peak.Peak.Calculation.Plates / (settings.ColumnLength / 100.0);
                 }
             }     
         }
@@ -268,7 +268,7 @@ namespace Welnovel.Chromatogram.PeaksParameters.Process
                     break;
                 }
 
-                if (peak.Samples[i] < line1.Point1.Y)
+                if (peak.Peak.Points.IsNegative ? peak.Samples[i] > line1.Point1.Y : peak.Samples[i] < line1.Point1.Y)
                 {
                     left = peak.Channel.Samples.IndexToTime(center - i, true);
                     break;
@@ -291,7 +291,7 @@ namespace Welnovel.Chromatogram.PeaksParameters.Process
                     break;
                 }
 
-                if (peak.Samples[i] < line1.Point1.Y)
+                if (peak.Peak.Points.IsNegative ? peak.Samples[i] > line1.Point1.Y : peak.Samples[i] < line1.Point1.Y)
                 {
                     right = peak.Channel.Samples.IndexToTime(i - center, true);
                     break;
