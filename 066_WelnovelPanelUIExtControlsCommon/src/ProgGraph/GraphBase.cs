@@ -205,9 +205,9 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph
 
                double freeWidth = ActualWidth - strictSections.Sum((s) => s.ActualWidth);
 
-               // This check uses Max over the strict sections, which throws when every section is
+               // This check uses Max over the strict sections and is skipped when every section is
                // free.
-               if (freeWidth < strictSections.Max((s) => s.ActualWidth) * freeSections.Length)
+               if (strictSections.Length != 0 && freeWidth < strictSections.Max((s) => s.ActualWidth) * freeSections.Length)
                {
                     enlarge = true;
                     // When there is too little room, the free sections get half of the width and
@@ -228,8 +228,8 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph
 
                //пересчитываем коэффициенты
                double[] coeffs = null;
-               // This block builds coefficients shared by all visible graphs, but the assignment
-               // after it replaces them with the local ones.
+               // This block builds coefficients shared by all visible graphs; the local ones are
+               // used only when no shared ones were built.
                if (GraphManager != null)
                {
                     GraphBase[] graphBases = GraphManager.GetAllGraphs<GraphBase>((g) => g.IsUserVisible()).ToArray();
@@ -245,13 +245,15 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph
                          coeffs = new double[size];
                          if (size > 1)
                               coeffs[1] = maps.Where((cb) => cb.Length > 1).Max((cb) => cb[1]);
-                         coeffs[0] = maps.Min((cb) => cb[0]);
+                         if (size > 0)
+                              coeffs[0] = maps.Where((cb) => cb.Length > 0).Min((cb) => cb[0]);
                     }
                }
 
 
                //вычисляем коэффициенты для свободных коэффициентов
-               coeffs = GetFreeSectionsCoeffs(freeSections);
+               if (coeffs == null)
+                    coeffs = GetFreeSectionsCoeffs(freeSections);
 
 
                // Each free section gets freeWidth times its coefficient, so two free sections in
