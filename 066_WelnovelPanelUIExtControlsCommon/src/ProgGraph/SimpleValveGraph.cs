@@ -125,10 +125,10 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph
         {
             IList<Point> points = PreBuildPoints(values, StartPosition);
             TrimPoints(points);
-            // An all-zero wave gives maxY 0 and an infinite scale, so Math.Max(…, 5) then pins the
+            // An all-zero wave gives maxY 0 and a zero scale, so Math.Max(…, 5) then pins the
             // line 5 px above the bottom.
             double maxY = points.Max(p => p.Y);
-            double koef = (AnalysisSection.LastBounds.Height - 10) / maxY;
+            double koef = maxY > 0 ? (AnalysisSection.LastBounds.Height - 10) / maxY : 0;
             ProcessPoints(points, point => new Point(point.X, AnalysisSection.LastBounds.Bottom - Math.Max(point.Y * koef, 5)));
             double timeKoef = AnalysisSection.LastBounds.Width / AnalysisTime;
             ProcessPoints(points, point => new Point(point.X * timeKoef + AnalysisSection.LastBounds.Left, point.Y));
