@@ -88,10 +88,9 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph
             // Cuts the curve at AnalysisTime, unless Blowing is set, in which case it runs on into
             // the blowing section.
             TrimPoints(points, Blowing ?? false, AnalysisTime);
-            // With only one or two points, the baseline is held at zero or lower, so a flat hold
-            // does not collapse to the bottom edge. A flat curve with more points makes maxY 0 and
-            // an infinite scale.
-            double minY = points.Count > 2 ? points.Min(p => p.Y) : Math.Min(points.Min(p => p.Y), 0);
+            // With only one or two points, or a flat curve, the baseline is held at zero or lower,
+            // so a flat hold does not collapse to the bottom edge.
+            double minY = points.Count > 2 && points.Max(p => p.Y) > points.Min(p => p.Y) ? points.Min(p => p.Y) : Math.Min(points.Min(p => p.Y), 0);
             ProcessPoints(points, point => new Point(point.X, point.Y - minY));
             double maxY = points.Max(p => p.Y);
             double tempKoef = (AnalysisSection.LastBounds.Height - 10 - 5) / maxY;
