@@ -169,7 +169,7 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph {
             // Level 1 is drawn near the top of the analysis section, with a 10-unit margin. Level
             // 0 is lifted to at least 5 units above the bottom, so it stays visible.
             double maxHeight = points.Max(p => p.Y);
-            double coef = (AnalysisSection.LastBounds.Height - 10) / maxHeight;
+            double coef = maxHeight > 0 ? (AnalysisSection.LastBounds.Height - 10) / maxHeight : 0;
 
             ProcessPoints(points, point =>
                 new Point(point.X, AnalysisSection.LastBounds.Bottom -
