@@ -223,6 +223,8 @@ namespace Welnovel.Msd.Tuner.Helpers
             {
                 BasedOn = selector.ItemContainerStyle
             };
+            if (style.BasedOn != null)
+                style.TargetType = style.BasedOn.TargetType;
             style.Triggers.Add(dataTrigger);
             selector.ItemContainerStyle = style;
         }
@@ -419,13 +421,13 @@ namespace Welnovel.Msd.Tuner.Helpers
             if ((args.NewValue as bool?).GetValueOrDefault())
             {
                 uiElement.PreviewMouseDown += OnUpDownTextBoxMouseDown;
-                uiElement.MouseWheel += OnUpDownTextBoxMouseWheel;
+                uiElement.PreviewMouseWheel += OnUpDownTextBoxMouseWheel;
                 uiElement.PreviewKeyDown += OnUpDownTextBoxKeyDown;
             }
             else
             {
                 uiElement.PreviewMouseDown -= OnUpDownTextBoxMouseDown;
-                uiElement.MouseWheel -= OnUpDownTextBoxMouseWheel;
+                uiElement.PreviewMouseWheel -= OnUpDownTextBoxMouseWheel;
                 uiElement.PreviewKeyDown -= OnUpDownTextBoxKeyDown;
             }
         }
