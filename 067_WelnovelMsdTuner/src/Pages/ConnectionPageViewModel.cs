@@ -26,6 +26,7 @@ namespace Welnovel.Msd.Tuner.Pages
     private Communication.Connections.DiscoveryInfo _selectedInfo;
     private Communication.Connections.DiscoveryInfo _choosenInfo;
     private string _hostname;
+    private int _discoveryGeneration;
 
     #endregion
 
@@ -93,28 +94,35 @@ namespace Welnovel.Msd.Tuner.Pages
       }
 
       Infos.Clear();
+      var generation = ++_discoveryGeneration;
 
       // Discovery runs for 2000 and calls back once per found instrument, off the UI thread.
       Task.Factory.StartNew(() => Communication.Connections.Discovery.Run(2000, lower, upper, info => {
         try {
-          // Duplicates by Id are ignored.
-          if (Infos.FirstOrDefault(item => item.Id == info.Id) != null) {
-            return;
-          }
-
-          for (int index = 0; index < Infos.Count; ++index) {
-            // Inserts before the first Id ordinally not less, keeping the list sorted by Id.
-            if (string.CompareOrdinal(Infos[index].Id, info.Id) >= 0) {
-              Wpf.Invoke(() => Infos.Insert(index, info));
+          Wpf.Invoke(() => {
+            // Results from an earlier discovery are ignored.
+            if (generation != _discoveryGeneration) {
               return;
             }
-          }
-          Wpf.Invoke(() => Infos.Add(info));
+            // Duplicates by Id are ignored.
+            if (Infos.FirstOrDefault(item => item.Id == info.Id) != null) {
+              return;
+            }
+
+            for (int index = 0; index < Infos.Count; ++index) {
+              // Inserts before the first Id ordinally not less, keeping the list sorted by Id.
+              if (string.CompareOrdinal(Infos[index].Id, info.Id) >= 0) {
+                Infos.Insert(index, info);
+                return;
+              }
+            }
+            Infos.Add(info);
+          });
         }
         finally {
           // Lets the UI apply the insert before ChoosenInfo is matched against Infos.
           Wpf.DoEvents(System.Windows.Threading.DispatcherPriority.Background);
-          HandleMessage(Msd);
+          Wpf.Invoke(() => HandleMessage(Msd));
           // Preselects the connected instrument if the user has not selected one.
           if (SelectedInfo == null && ChoosenInfo != null) {
             SelectedInfo = ChoosenInfo;
