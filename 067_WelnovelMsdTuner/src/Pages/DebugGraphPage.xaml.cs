@@ -141,11 +141,11 @@ namespace Welnovel.Msd.Tuner.Pages
             var count = 0;
             // Sums the log ratio of channel 0 to channel 1 over plus or minus DeltaFrequency
             // around the centre. The result of 20 times the mean is in dB.
-            for (int i = Frequency2Index(fmedium - DeltaFrequency); i < Frequency2Index(fmedium + DeltaFrequency); ++i)
+            for (int i = Math.Max(0, Frequency2Index(fmedium - DeltaFrequency)); i < Math.Min(Frequency2Index(fmedium + DeltaFrequency), (items.Count + 1) / 3); ++i)
             {
                 var pos = i * 3;
-                // A zero in either channel gives an infinite or NaN term. An index outside the
-                // sweep throws.
+                // A zero in either channel gives an infinite or NaN term. The window is limited
+                // to the sweep.
                 sum += Math.Log10((double)items[pos].Value / items[pos + 1].Value);
                 ++count;
             }
