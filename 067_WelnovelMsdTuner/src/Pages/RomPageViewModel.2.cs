@@ -132,14 +132,14 @@ namespace Welnovel.Msd.Tuner.Pages
 
         public RomPageViewModel()
         {
-            // The selectors capture the instrument that is current at construction. A later
-            // reconnect does not update these checks.
-            var msd = Globals.Msd;
+            // The selectors read the instrument that is current at each check, so a later
+            // reconnect is picked up by these checks.
             _mainRom = new RomSelector(
                 delegate(RomSelector selector)
                 {
                     // A file matches only when its type and hardware version equal those the
                     // instrument reports. Without file info or a connection, nothing matches.
+                    var msd = Globals.Msd;
                     if (msd == null || selector.Info == null)
                         return false;
                     var id = msd.Connection.Identify;
@@ -152,6 +152,7 @@ namespace Welnovel.Msd.Tuner.Pages
             _vacuumRom = new RomSelector(
                 delegate(RomSelector selector)
                 {
+                    var msd = Globals.Msd;
                     if (msd == null || selector.Info == null)
                         return false;
                     // Vacuum hardware is queried on every check and is not cached, so each
