@@ -116,7 +116,7 @@ namespace Welnovel.Msd.Tuner.TuneViews
                         if (scanBuilded != null) plot.Draw(scanBuilded.Centroids);
 
                         plot.Header.Text = Model.Settings.Mass + " " + Resources.Unit_U + "\n\n"
-                                         + scanBuilded.CalcPeakInfo().ToString(Globals.IsExpert);
+                                         + (scanBuilded != null ? scanBuilded.CalcPeakInfo().ToString(Globals.IsExpert) : string.Empty);
                     }
                     break;
             }
