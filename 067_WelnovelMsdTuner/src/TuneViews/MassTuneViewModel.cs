@@ -77,9 +77,9 @@ namespace Welnovel.Msd.Tuner.TuneViews
                 ScanBuilded splitted = massScan.ScanSplitted;
                 if (splitted != null) plot.Draw(splitted.Centroids);
 
-                // Uses splitted without a null check, unlike the Draw call above.
+                // Peak info is left empty until splitted is available.
                 plot.Header.Text = string.Format("{0:f0} {1}\n{2} = {3}\n\n{4}", plot1.Item2, Resources.Unit_U,
-                    Resources.Msg_ScanRate, plot1.Item3, splitted.CalcPeakInfo().ToString(Globals.IsExpert));
+                    Resources.Msg_ScanRate, plot1.Item3, splitted != null ? splitted.CalcPeakInfo().ToString(Globals.IsExpert) : string.Empty);
             }
 
             // Checked on every event, so Result text appears as soon as any change finds a result.
