@@ -65,10 +65,9 @@ namespace Welnovel.Chromatogram.SmartReport.Process.UI
             {
                 _isShowReport2 = value;
 
-                // Each assignment adds another filter delegate to the view, and the view is the
-                // shared default view of ReportManager.Processes, so the filter also affects other
-                // Ui instances over that collection.
-                ProcessView.Filter += o =>
+                // Each assignment replaces the filter on this Ui's own view of
+                // ReportManager.Processes, so other Ui instances are not affected.
+                ProcessView.Filter = o =>
                 {
                     var plugin = (IProcessPlugin) o;
 
@@ -93,7 +92,7 @@ namespace Welnovel.Chromatogram.SmartReport.Process.UI
 
             // Must run before InitializeComponent so the ListBox binding finds ProcessView already
             // set.
-            ProcessView = CollectionViewSource.GetDefaultView(ReportManager.Processes);
+            ProcessView = new CollectionViewSource { Source = ReportManager.Processes }.View;
             InitializeComponent();
         }
 
