@@ -16,6 +16,7 @@ namespace Welnovel.Panel.Scheduler.Log.Helpers
 		{
 			// The key is property plus the unformatted message, so one property can hold several
 			// errors, each cleared by the same template.
+			var clearAll = string.IsNullOrEmpty(property);
 			property += Separator + message;
 
 			message = string.Format(message, args);
@@ -30,7 +31,7 @@ namespace Welnovel.Panel.Scheduler.Log.Helpers
 					result = oldMessage != message;
 				_errors[property] = message;
 			}
-			else if (!string.IsNullOrEmpty(property))
+			else if (!clearAll)
 				result = _errors.Remove(property);
 			else
 			{
