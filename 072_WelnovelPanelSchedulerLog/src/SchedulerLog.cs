@@ -51,6 +51,9 @@ namespace Welnovel.Panel.Scheduler.Log
 		/// </summary>
 		public void CopyTo(SchedulerLog target)
 		{
+			if (Plan == null || target.Plan == null)
+				return;
+
 			while (target.Plan.Sequences.Count < Plan.Sequences.Count)
 				target.Plan.Sequences.Add(new Sequence());
 
