@@ -34,9 +34,9 @@ namespace Welnovel.Panel.Scheduler.Log
 				foreach (var fileName in Directory.EnumerateFiles(Path, "*.schlog"))
 					AddLog(fileName);
 
-				// The watcher has no filter, so changes to any file in the folder reach the
+				// The watcher filters on .schlog, so only changes to log files reach the
 				// handlers.
-				_watcher = new FileSystemWatcher(path);
+				_watcher = new FileSystemWatcher(path, "*.schlog");
 				_watcher.Changed += Changed;
 				_watcher.Created += Changed;
 				_watcher.Deleted += Changed;
