@@ -47,17 +47,21 @@ namespace Welnovel.Periphery.AS2M
         /// </summary>
         public virtual byte[] Compile(System.Collections.Generic.IEnumerable<Welnovel.PeripheryPlugin.Common.Stage> stages, AS2Config config, T compiler, int startChannel, ushort sampleVial, double? volume = default(double?), ushort sampleVial2 = 0, ushort evaporatorNumber = 0)
         {
-            // The per-run state is reset here. The wash and sampling delegates are not cleared, so
-            // a second Compile on the same instance still sees the handlers from the earlier run.
+            // The per-run state is reset here, including the wash and sampling delegates.
             this._prevStage = 0;
+            this.samplingStage = null;
+            this.samplingStageWithVial = null;
+            this.topWashStage = null;
+            this.solventWashStage = null;
+            this.sampleWashStage = null;
+            this.airWashStage = null;
             this._sampleVial = sampleVial;
             this._sampleVial2 = sampleVial2;
             this._config = config;
             this._stages = stages;
             SamplingBase samplingBase = this.GetSamplingStage();
-            // Throws NullReferenceException when no volume is given and the stages contain no
-            // SamplingBase.
-            double sampleVolume = volume ?? samplingBase.Volume;
+            // When no volume is given and the stages contain no SamplingBase, the volume is zero.
+            double sampleVolume = volume ?? (samplingBase != null ? samplingBase.Volume : 0d);
             compiler.StartSequence(false);
             foreach (PeripheryPlugin.Common.Stage stage in stages)
             {
