@@ -122,8 +122,8 @@ namespace Welnovel.Converter.Analytic3Plugin
     protected override IEnumerable<Presenter> GetPresenters()
     {
       var projs = ProjectManager.Projects.NextNodes;
-      // The handler is attached again on every call, so repeated calls can handle one change
-      // several times.
+      // The handler is detached before it is attached, so it stays subscribed only once.
+      projs.CollectionChanged -= ProjectsCollectionChanged;
       projs.CollectionChanged += ProjectsCollectionChanged;
       var projects = projs.ToList();
       // Presenters are rebuilt only when the count differs, so a rename with an equal count keeps
