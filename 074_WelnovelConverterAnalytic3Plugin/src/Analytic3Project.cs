@@ -303,7 +303,9 @@ namespace Welnovel.Converter.Analytic3Plugin
             // Every file that shares the base name is deleted, whatever its extension; for
             // example, "a.chrx" also removes "a.bak".
             var prefix = System.IO.Path.GetFileNameWithoutExtension(path) + ".*";
-            var paths = Directory.GetFiles(System.IO.Path.GetDirectoryName(path) ?? "", prefix);
+            var paths = Directory.GetFiles(System.IO.Path.GetDirectoryName(path) ?? "", prefix)
+                .Where(f => string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), System.IO.Path.GetFileNameWithoutExtension(path), StringComparison.OrdinalIgnoreCase))
+                .ToArray();
             foreach (var p in paths)
             {
                 Stream s = null;
@@ -399,10 +401,12 @@ namespace Welnovel.Converter.Analytic3Plugin
             const ChromatogramPackageDepth depth = ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties | ChromatogramPackageDepth.Samples |
                 ChromatogramPackageDepth.Peaks | ChromatogramPackageDepth.Markers;
             var sourcePackage = ChromatogramPackageSerializer.Deserialize(fileName, depth);
+            if (sourcePackage == null) return;
             var sourceFull = sourcePackage.Chromatogram;
             foreach (var selectedChromatogram in selectedChromatograms)
             {
                 var chrFull = ChromatogramPackageSerializer.Deserialize(selectedChromatogram.Path, depth);
+                if (chrFull == null) continue;
                 foreach (var sourceChannel in sourceFull.Channels)
                 {
                     // Channels are matched by exact name; channels in the target that have no
