@@ -63,8 +63,8 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                 chromatogram.Channels.Add(channel);
 
                 // With an empty DetectorIdRef and no channels yet, the channel is registered under
-                // that empty or null key; a null key makes Dictionary.Add throw.
-                dictionaries.Channels.Add(DetectorIdRef, channel);
+                // an empty key; a null reference is registered as an empty key.
+                dictionaries.Channels.Add(DetectorIdRef ?? String.Empty, channel);
             }
 
             Welnovel.Chromatogram.Model.Peak peak;
@@ -299,6 +299,7 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                 FunctionDegree = ntData.Degree;
                 FunctionIsLogarythmic = ntData.IsLogarithmic;
                 FunctionIsK0Zero = ntData.IsK0Zero;
+                FunctionIsAdd = ntData.IsAddition;
                 K = ntData.K.ToArray();
             }
 
