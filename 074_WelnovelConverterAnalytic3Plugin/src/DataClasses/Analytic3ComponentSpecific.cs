@@ -37,10 +37,10 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                     case (int)Value.ByStandard: parentPeak.Identification = PeakIdentification.Reper; break;
                 }
                 
-                // A missing limit becomes an infinity, with a negative maximum and a positive
+                // A missing limit becomes an infinity, with a positive maximum and a negative
                 // minimum.
-                parentPeak.Concentration.MaxLimit = MaxConcentration ?? Double.NegativeInfinity;
-                parentPeak.Concentration.MinLimit = MinConcentration ?? Double.PositiveInfinity;
+                parentPeak.Concentration.MaxLimit = MaxConcentration ?? Double.PositiveInfinity;
+                parentPeak.Concentration.MinLimit = MinConcentration ?? Double.NegativeInfinity;
                 parentPeak.Calculation.Volume.Value = EffVolume ?? 0;
 
                 // A zero effective volume falls back to the passport volume when one is set.
@@ -79,8 +79,9 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
             {
                 Peak parentPeak = (Peak)parentResult;
 
-                // The identification enum value is stored as-is, without the reverse of the switch
-                // above.
+                // The model values that the switch above writes (Usual, Reper, Undetected) have
+                // the numbers of the native codes Unidentified, ByStandard and NotFount, so the
+                // value is stored as-is; Undef and Main, read as Usual, come back as Unidentified.
                 IdentifyType = (int) parentPeak.Identification;
                 MaxConcentration = parentPeak.Concentration.MaxLimit;
                 MinConcentration = parentPeak.Concentration.MinLimit;
