@@ -28,7 +28,17 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
             if (null == chromatogramExtrasPi)
                 return parentResult;
 
-            chromatogramExtrasPi.GetValue(parentResult, null);
+            Extras chromatogramExtras = chromatogramExtrasPi.GetValue(parentResult, null) as Extras;
+            if (chromatogramExtras == null)
+            {
+                if (chromatogramExtrasPi.CanWrite)
+                    chromatogramExtrasPi.SetValue(parentResult, _extras, null);
+            }
+            else if (!ReferenceEquals(chromatogramExtras, _extras))
+            {
+                foreach (var extra in _extras)
+                    chromatogramExtras.Add(extra);
+            }
             return parentResult;
         }
 
