@@ -14,7 +14,7 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
             Chromatogram.Model.Chromatogram modelChromatogram = (Chromatogram.Model.Chromatogram)parentResult;
             // The marker string stands in for NUL characters in the native text and is swapped
             // back here.
-            modelChromatogram.Instrument = TextualMode.Text.Replace("SEPARATOR-CFE146EF-E07E-4B96-936F-931BFA31E1F3", "\0");
+            modelChromatogram.Instrument = (TextualMode.Text == null) ? null : TextualMode.Text.Replace("SEPARATOR-CFE146EF-E07E-4B96-936F-931BFA31E1F3", "\0");
             modelChromatogram.InstrumentXml = BinaryMode.Text;
             return modelChromatogram;
         }
