@@ -46,7 +46,7 @@ namespace Welnovel.CommonSettingsLibrary
                 if (_watchers.Any(a => a.Path == path)) return;
                 var watcher = new FileSystemWatcher
                                      {
-                                         NotifyFilter = NotifyFilters.FileName | NotifyFilters.Attributes,
+                                         NotifyFilter = NotifyFilters.FileName | NotifyFilters.Attributes | NotifyFilters.LastWrite,
                                          Path = path
                                      };
                 watcher.Created += WatcherChanged;
