@@ -243,11 +243,12 @@ namespace Welnovel.CommonSettingsLibrary
                     _storedValues[us.Key] = us.CurrentValue;
                 }
                 var serializer = new XmlSerializer(typeof(List<CustomDicElement>));
-                // FileMode.Create truncates at once, so a serialization failure leaves a truncated
-                // file. Errors are only logged.
-                using (var fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                // Serialized in memory first, so a serialization failure leaves the existing file
+                // untouched. Errors are only logged.
+                using (var ms = new MemoryStream())
                 {
-                    serializer.Serialize(fs, GetList());
+                    serializer.Serialize(ms, GetList());
+                    File.WriteAllBytes(fileName, ms.ToArray());
                 }
             }
             catch (System.Exception ex)
