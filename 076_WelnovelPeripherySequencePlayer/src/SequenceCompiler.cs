@@ -25,6 +25,11 @@ namespace Welnovel.Periphery.SequencePlayer
         private int curNumber = -1;
         private int curNumber2 = -1;
 
+        /// <summary>
+        /// Top-washing multi-vial moves kept unresolved inside cycle bodies.
+        /// </summary>
+        private readonly List<ProgramElement> _topWashingCycles = new List<ProgramElement>();
+
         public SequenceCompiler(BaseASConfig config)
         {
             _config = config;
@@ -80,6 +85,8 @@ namespace Welnovel.Periphery.SequencePlayer
             if (command == ASCommands.MoveCasseteCycle)
                 if (list == ProgramElements)
                     element = MakeCycleVial(element, isTopWashing);
+                else if (isTopWashing)
+                    _topWashingCycles.Add(element);
             AddTo(GetProgramElements(), element);
         }
         private void MovePistonInternalHz(int position, ushort speed)
@@ -105,6 +112,11 @@ namespace Welnovel.Periphery.SequencePlayer
                 };
             }
             return programElement;
+        }
+
+        private bool IsTopWashingCycle(ProgramElement element)
+        {
+            return _topWashingCycles.Any(e => ReferenceEquals(e, element));
         }
 
         private int GetRandom(ushort[] ar)
@@ -151,6 +163,7 @@ namespace Welnovel.Periphery.SequencePlayer
             _curStage = 0;
             ProgramElements.Clear();
             CycleStack.Clear();
+            _topWashingCycles.Clear();
         }
 
 
@@ -169,7 +182,18 @@ namespace Welnovel.Periphery.SequencePlayer
             var curList = GetProgramElements();
             for (; count > 0; count--)
                 foreach (var sa in list)
-                    curList.Add(MakeCycleVial(sa.Clone()));
+                {
+                    var isTop = IsTopWashingCycle(sa);
+                    var clone = sa.Clone();
+                    if (curList == ProgramElements)
+                        curList.Add(MakeCycleVial(clone, isTop));
+                    else
+                    {
+                        if (isTop)
+                            _topWashingCycles.Add(clone);
+                        curList.Add(clone);
+                    }
+                }
         }
 
         public void MoveCassete(ushort[] positions)
