@@ -50,6 +50,7 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Controls
 
             if (p == null)
             {
+                _image = null;
                 return;
             }
 
