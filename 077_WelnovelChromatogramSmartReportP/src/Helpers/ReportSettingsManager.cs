@@ -154,6 +154,11 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Helpers
                                                      _tracker.Changed += ReportChanged;
                                                  }
                                              }
+                                             catch (Exception)
+                                             {
+                                                 // A template that cannot be built leaves
+                                                 // Report as it was.
+                                             }
                                              finally
                                              {
                                                  _initialized.Set();
