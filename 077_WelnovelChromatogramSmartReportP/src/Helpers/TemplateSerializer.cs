@@ -183,6 +183,8 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Helpers
                             var ptw = pageWrappers.FirstOrDefault(p => p.Id == id) ?? pageWrappers.FirstOrDefault(p => p.Id == CloneHelper.ToOriginalName(id));
                             if (ptw == null)
                             {
+                                pageWrapper = null;
+                                tableBand = null;
                                 continue;
                             }
 
