@@ -37,6 +37,7 @@ using FastReport.Design;
 using FastReport.Export.Csv;
 using FastReport.Export.Html;
 using FastReport.Export.OoXML;
+using FastReport.Export.Odf;
 using FastReport.Export.Pdf;
 using FastReport.Export.Text;
 using FastReport.Utils;
@@ -269,7 +270,7 @@ namespace Welnovel.Chromatogram.SmartReport.Process
 					break;
 				case SmartReportFormat.Ods:
 					var odtFileName = pathWithoutExtension + ".ods";
-					SaveFile(odtFileName, s => report.Export(new OOExportBase(), s));
+					SaveFile(odtFileName, s => report.Export(new ODSExport(), s));
 					break;
 				case SmartReportFormat.Xps:
 					var xpsFileName = pathWithoutExtension + ".xps";
@@ -805,7 +806,7 @@ namespace Welnovel.Chromatogram.SmartReport.Process
 						throw new ArgumentOutOfRangeException();
 				}
 
-			return Regex.Replace(source, @"[\/?:*""><|]+", "_", RegexOptions.Compiled);
+			return Regex.Replace(source, @"[\\/?:*""><|]+", "_", RegexOptions.Compiled);
 		}
 
 		private static string GetTag(ReportFileTags tag)
