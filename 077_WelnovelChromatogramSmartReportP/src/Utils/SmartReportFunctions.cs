@@ -48,10 +48,10 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Utils
                 {
                     return;
                 }
-                // Only public static methods of FastReportFunctions are scanned, and only those
+                // Only public static methods of SmartReportFunctions are scanned, and only those
                 // with the FReport RegistrableAttribute; the attribute declared next to this class
                 // is not the one looked for.
-                foreach (var methodInfo in typeof(FastReportFunctions).GetMethods(BindingFlags.Static | BindingFlags.Public))
+                foreach (var methodInfo in typeof(SmartReportFunctions).GetMethods(BindingFlags.Static | BindingFlags.Public))
                 {
                     var atr = methodInfo.GetCustomAttributes(false).FirstOrDefault(a => a is Welnovel.Chromatogram.FReport.Process.RegistrableAttribute);
                     if (atr == null) continue;
