@@ -162,8 +162,12 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Utils
             IList<Welnovel.Chromatogram.Model.Process> info;
             if (_package != null)
             {
-                // This branch reads _package.Chromatogram without a null check, unlike the
+                // A package without a main chromatogram gives an empty Process, as in the
                 // single-argument overload.
+                if (_package.Chromatogram == null)
+                {
+                    return new Welnovel.Chromatogram.Model.Process();
+                }
                 info = _package.Chromatogram.Processes.Where(proc => proc.Id == processId).ToList();
             }
             else
