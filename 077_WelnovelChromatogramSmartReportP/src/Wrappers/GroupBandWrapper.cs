@@ -10,8 +10,11 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Wrappers
             : base(band)
         {
             Band = band;
-            // A group wraps exactly one data band, taken from its Data property.
-            Bands.Add(new DataBandWrapper(band.Data));
+            // A group wraps exactly one band: its nested group if present, otherwise its Data band.
+            if (band.NestedGroup != null)
+                Bands.Add(new GroupBandWrapper(band.NestedGroup));
+            else
+                Bands.Add(new DataBandWrapper(band.Data));
         }
 
         #endregion
