@@ -63,6 +63,7 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Wrappers
         /// </summary>
         private void FillColumns()
         {
+            _columns = new List<ColumnWrapper>();
             var buttleBand = Bands.OfType<DataBandWrapper>().FirstOrDefault();
             if (buttleBand == null)
                 return;
@@ -88,8 +89,6 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Wrappers
             // data cells.
             if (data.Length != 0)
                 TableBand = data[0].Parent as DataBand;
-
-            _columns = new List<ColumnWrapper>();
 
             foreach (var header in headers)
             {
