@@ -47,7 +47,13 @@ namespace Welnovel.Panel.ServiceOperations.Helpers
             {
                 parameters.ReferencedAssemblies.Add(assembly.Location);
             }
-            Type type = cs.CompileAssemblyFromSource(parameters, program).CompiledAssembly.GetType("ServiceOperations.FunctionCompiler");
+            CompilerResults results = cs.CompileAssemblyFromSource(parameters, program);
+            if (results.Errors.HasErrors)
+            {
+                throw new InvalidOperationException(string.Join(Environment.NewLine,
+                    results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ToString()).ToArray()));
+            }
+            Type type = results.CompiledAssembly.GetType("ServiceOperations.FunctionCompiler");
             MethodInfo getValueMethod = type.GetMethod("GetValue");
             return getValueMethod.Invoke(null, null);
         }
