@@ -26,9 +26,9 @@ namespace Welnovel.Controls.Common
 
     public DataGridUniversalColumn()
     {
-      // The bool text display binds "Value" through BoolComboBoxConverter; the shown code does not
-      // make clear what that path refers to from the cell.
-      BoolBinding = new Binding("Value") { Converter = BoolComboBoxConverter.Instance };
+      // The bool text display converts the cell value, bound to the element's DataContext, through
+      // BoolComboBoxConverter.
+      BoolBinding = new Binding { Converter = BoolComboBoxConverter.Instance };
 
       EnumBinding = new Binding
       {
@@ -165,6 +165,7 @@ namespace Welnovel.Controls.Common
           {
             var tb = new TextBlock();
             DefaultApply(tb);
+            ApplyBinding(tb, FrameworkElement.DataContextProperty);
             ApplyBinding(tb, TextBlock.TextProperty, BoolBinding);
             return tb;
           }
