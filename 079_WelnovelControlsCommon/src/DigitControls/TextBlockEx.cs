@@ -28,6 +28,8 @@ namespace Welnovel.Controls.Common.DigitControls
             // Watches the control's own ActualWidth so the shown text is re-trimmed on every
             // resize, not only when Text changes.
             DependencyPropertyDescriptor descr = DependencyPropertyDescriptor.FromProperty(ActualWidthProperty, typeof(TextBlock));
+            Loaded += (s, e) => { descr.RemoveValueChanged(this, Changed); descr.AddValueChanged(this, Changed); Changed(this, EventArgs.Empty); };
+            Unloaded += (s, e) => descr.RemoveValueChanged(this, Changed);
             descr.AddValueChanged(this, Changed);                                                                                                        
         }
 
