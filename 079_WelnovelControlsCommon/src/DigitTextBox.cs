@@ -214,8 +214,10 @@ namespace Welnovel.Controls.Common
         SelectAll();
       }
 
-      // Once focus arrives by any route the first-click select-all no longer applies.
-      _justLoaded = false;
+      // Once focus arrives by a route other than a click the first-click select-all no longer
+      // applies.
+      if (Mouse.LeftButton != MouseButtonState.Pressed && Mouse.RightButton != MouseButtonState.Pressed)
+        _justLoaded = false;
     }
 
     private bool _justLoaded;
