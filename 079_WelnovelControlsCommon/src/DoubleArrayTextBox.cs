@@ -39,9 +39,9 @@ namespace Welnovel.Controls.Common
                 // Empty pieces from doubled or trailing separators are skipped.
                 if (string.IsNullOrEmpty(str)) continue;
                 double v;
-                // double.MinValue marks unparsable text; when Min is above it, clamping can change
-                // the mark before the check below.
-                double res =  CheckForSpecialValues(str, out v) ? Utils.MakeInRange(v, Min, Max) : Utils.MakeInRange(Utils.ToDouble(str, double.MinValue), Min, Max);
+                // double.MinValue marks unparsable text; parsed items are clamped only after the
+                // check below.
+                double res =  CheckForSpecialValues(str, out v) ? Utils.MakeInRange(v, Min, Max) : Utils.ToDouble(str, double.MinValue);
 
                 // One bad item rejects the whole entry: Value stays as it was and the text is
                 // redrawn from it.
@@ -51,7 +51,7 @@ namespace Welnovel.Controls.Common
                     break;
                 }
                 
-                tmp.Add(res);
+                tmp.Add(Utils.MakeInRange(res, Min, Max));
             }
             if (allValid)
             {
