@@ -8,12 +8,12 @@ namespace Welnovel.Controls.Common
     #region NullValueText
 
     /// <summary>
-    /// Registered with DoubleQTextBox as owner type. Changing it redraws the text at once.
+    /// Registered with DoubleQTextBlock as owner type. Changing it redraws the text at once.
     /// </summary>
     public static readonly DependencyProperty NullValueTextProperty =
       DependencyProperty.Register("NullValueText",
         typeof(string),
-        typeof(DoubleQTextBox),
+        typeof(DoubleQTextBlock),
         new UIPropertyMetadata(Properties.Resources.DoubleQTextBlock_NullValueTextProperty, ValChanged));
 
     private static void ValChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
