@@ -31,23 +31,23 @@ namespace Welnovel.Controls.Common
                 if (targetType == typeof(Thickness))
                 {
                     // The parameter is "left|top|right|bottom" factors. With value 2 and
-                    // "1|0|1|0", the thickness is 2,0,2,0. The factors are parsed with the current
-                    // culture.
+                    // "1|0|1|0", the thickness is 2,0,2,0. The factors are parsed with the
+                    // invariant culture.
                     string[] s = ((string)parameter).Split('|');
                     double vl = ((double)value);
 
                     return new Thickness(
-                        vl * double.Parse(s[0]),
-                        vl * double.Parse(s[1]),
-                        vl * double.Parse(s[2]),
-                        vl * double.Parse(s[3])
+                        vl * double.Parse(s[0], CultureInfo.InvariantCulture),
+                        vl * double.Parse(s[1], CultureInfo.InvariantCulture),
+                        vl * double.Parse(s[2], CultureInfo.InvariantCulture),
+                        vl * double.Parse(s[3], CultureInfo.InvariantCulture)
                     );
                 }
 
-                // A double parameter is used directly. A string parameter is parsed in the current
-                // culture.
+                // A double parameter is used directly. A string parameter is parsed in the
+                // invariant culture.
                 double val = (((double)value) *
-                    ((parameter is double) ? (double)parameter : double.Parse(parameter as string)));
+                    ((parameter is double) ? (double)parameter : double.Parse(parameter as string, CultureInfo.InvariantCulture)));
 
                 if (targetType == typeof(GridLength))
                 {
