@@ -101,11 +101,13 @@ namespace Welnovel.Controls.Common.UserControls
 
 		/// <summary>
 		/// Only the first value change builds the editor, because SetupContentControl returns early
-		/// once ContentControl is set; later values flow through the existing binding.
+		/// once ContentControl is set; later values flow through the existing binding, except in
+		/// Auto mode, where a change away from null rebuilds the editor for the new type.
 		/// </summary>
 		private static void ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			((LabeledBox)d).SetupContentControl(e.NewValue);
+			var box = (LabeledBox)d;
+			box.SetupContentControl(e.NewValue, box.ValueType == LabeledTextBoxValueType.Auto && e.OldValue == null);
 		}
 
 		public object Value
@@ -233,9 +235,8 @@ namespace Welnovel.Controls.Common.UserControls
 				// Clearing ContentControl first is needed, because otherwise SetupContentControl
 				// returns without doing anything.
 				ContentControl = null;
-				// Passing null means that in Auto mode the plain text box is chosen until Value
-				// changes again.
-				SetupContentControl(null);
+				// Passing the current Value lets Auto mode pick the editor for its runtime type.
+				SetupContentControl(Value);
 				OnPropertyChanged("ValueType");
 			}
 		}
@@ -302,8 +303,9 @@ namespace Welnovel.Controls.Common.UserControls
 			}
 
 			// If no branch matches, result is null here, e.g. an Auto value of an unmatched type
-			// such as bool.
-			SetupEnebaledBinding(result);
+			// such as bool; no editor is shown then.
+			if(result != null)
+				SetupEnebaledBinding(result);
 			ContentControl = result;
 		}
 
