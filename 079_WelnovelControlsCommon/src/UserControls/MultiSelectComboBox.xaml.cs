@@ -44,7 +44,7 @@ namespace Welnovel.Controls.Common.UserControls
         /// <summary>Зависимое свойство "Выбранные значения". Запрещено использование CLR-свойства для ComboBox.SelectedValue, так как WPF вызывает его в обход привязанного CLR-свойства.</summary>
         [Localizable(false)]
         public static readonly DependencyProperty SelectedValueProperty =
-            DependencyProperty.Register("SelectedValue", typeof(IEnumerable), typeof(MultiSelectComboBox), new PropertyMetadata(null, SelectedValueChanged));
+            DependencyProperty.Register("SelectedValue", typeof(IEnumerable), typeof(MultiSelectComboBox), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, SelectedValueChanged));
 
         /// <summary>Зависимое свойство "Источник значений".</summary>
         [Localizable(false)]
