@@ -44,10 +44,16 @@ namespace Welnovel.Controls.Common.UserControls
         /// <param name="result">Структура метаданных.</param>
         private static void RecursiveParse(object rootObject, object source, ParsedProperties result)
         {
-            if (source == null)
+            RecursiveParse(rootObject, source, result, new List<object>());
+        }
+
+        private static void RecursiveParse(object rootObject, object source, ParsedProperties result, List<object> ancestors)
+        {
+            if (source == null || ancestors.Exists(a => ReferenceEquals(a, source)))
             {
                 return;
             }
+            ancestors.Add(source);
 
             // Group attributes of every nested object are registered, with the first registration
             // of a key kept.
@@ -66,11 +72,11 @@ namespace Welnovel.Controls.Common.UserControls
                     // Properties without InfoProperty are descended into, except collections,
                     // whose elements are not edited; strings count as collections and are skipped.
                     var innerSource = prop.GetValue(source, null);
-                    if (!(innerSource is System.Collections.IEnumerable))
+                    if (!(innerSource is System.Collections.IEnumerable) && !(type.IsValueType && prop.PropertyType == type))
                     {
-                        // Nothing here tracks visited objects, so a reference cycle among unmarked
-                        // properties keeps recursing.
-                        RecursiveParse(rootObject, innerSource, result);
+                        // Objects already on the current path are skipped, so a reference cycle among
+                        // unmarked properties ends there.
+                        RecursiveParse(rootObject, innerSource, result, ancestors);
                     }
                     continue;
                 }
@@ -125,6 +131,7 @@ namespace Welnovel.Controls.Common.UserControls
                     result.Add(element);
                 }
             }
+            ancestors.RemoveAt(ancestors.Count - 1);
         }
     }
 }
