@@ -316,10 +316,10 @@ namespace Welnovel.Controls.Common
             {
                 str = str.Substring(0, n) + replace + str.Substring(n + search.Length);
 
-                // The next search starts one character past the end of the replaced text, measured
-                // in the original positions; once that passes the source length the loop stops.
-                int n2 = n + search.Length + 1;
-                if (n2 < source.Length)
+                // The next search starts right after the inserted text, measured in the current
+                // string; once that reaches its length the loop stops.
+                int n2 = n + (replace ?? String.Empty).Length + (search.Length == 0 ? 1 : 0);
+                if (n2 < str.Length)
                     n = str.IndexOf(search, n2, StringComparison.Ordinal);
                 else
                     n = -1;
