@@ -40,11 +40,13 @@ namespace Welnovel.GLPLibrary
           catch (Exception e)
           {
             exception = e;
+            throw;
           }
         }
         catch (Exception e)
         {
           exception = e;
+          throw;
         }
       }
     }
@@ -67,6 +69,7 @@ namespace Welnovel.GLPLibrary
         catch (Exception e)
         {
           exception = e;
+          throw;
         }
       }
     }
