@@ -78,7 +78,7 @@ namespace Welnovel.GLPLibrary
               LastError = e;
             }
             // Up to three attempts, 50 ms apart, to cover a file briefly held open elsewhere; the
-            // method still returns true if all fail.
+            // method returns false if all fail.
             for (int i = 0; i < 3; i++)
               try
               {
@@ -92,8 +92,11 @@ namespace Welnovel.GLPLibrary
                 }
                 break;
               }
-              catch (Exception)
+              catch (Exception e)
               {
+                LastError = e;
+                if (i == 2)
+                  return false;
                 System.Threading.Thread.Sleep(50);
               }
           }
