@@ -126,9 +126,9 @@ namespace Welnovel.Chromatogram.Checkup.Process
                 foreach (var peakWrapper in peaksList)
                 {
                     var wrapper = peakWrapper;
-                    // Each peak gets the outliers that share its name, collected from the first
-                    // chromatogram's list only.
-                    peakWrapper.AnormalPeaks = (from p in peaksList where (p.IsAreaAnormal || p.IsHeightAnormal || p.IsTimeAnormal) && p.Name == wrapper.Name select p).Cast<PeakWrapperBase>().ToList();
+                    // Each peak gets the outliers that share its name, collected from every
+                    // chromatogram in the calculation.
+                    peakWrapper.AnormalPeaks = (from ch in calcChromatograms from p in ch.Peaks where (p.IsAreaAnormal || p.IsHeightAnormal || p.IsTimeAnormal) && p.Name == wrapper.Name select p).Cast<PeakWrapperBase>().ToList();
                 }
             }
 
