@@ -64,10 +64,8 @@ namespace Welnovel.Chromatogram.Checkup.Process
 
         public IEnumerable<string> GetChromatogramsForCalc()
         {
-            // An empty stored string gives one empty entry, not an empty sequence. After the
-            // constructor, "a" plus current "b" is stored as "a\0\0b"... only if the list was
-            // empty, since the empty entry is kept.
-            return ChromatogramsForCalc.Split(ChromatogramsSplitter);
+            // Empty entries are dropped, so an empty stored string gives an empty sequence.
+            return ChromatogramsForCalc.Split(new[] { ChromatogramsSplitter }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         public void SetChromatogramsForCalc(IEnumerable<string> chromatograms)
@@ -155,7 +153,7 @@ namespace Welnovel.Chromatogram.Checkup.Process
             set
             {
                 ChromatogramExtras.SetValue(MethodBase.GetCurrentMethod(), value);
-                PropertyChanged.Raise(this, nameof(ChromatogramsForCalc));
+                PropertyChanged.Raise(this, nameof(ChromatogramsForSignalChangeCalc));
             }
         }
 
