@@ -178,10 +178,10 @@ namespace Welnovel.Chromatogram.Checkup.Process.Helpers
                                         if (value != null)
                                         {
                                             // A value that cannot be parsed drops only this
-                                            // control. Convert uses the current culture here.
+                                            // control. A decimal comma is read as a point.
                                             try
                                             {
-                                                items.Add(new GasItem { Name = string.Format(Resources.GasControl, i+1), Pressure = Convert.ToDouble(value.Value) });
+                                                items.Add(new GasItem { Name = string.Format(Resources.GasControl, i+1), Pressure = Convert.ToDouble(value.Value.Replace(@",", @"."), CultureInfo.InvariantCulture) });
                                             }
                                             catch
                                             {
@@ -255,7 +255,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.Helpers
                                 var dat = paramValue.Split(';');
                                 if (dat.Any())
                                 {
-                                    param.Value = Convert.ToDouble(dat[0]);
+                                    param.Value = Convert.ToDouble(dat[0].Replace(@",", @"."), CultureInfo.InvariantCulture);
                                     items.Add(param);
                                 }
                             }
