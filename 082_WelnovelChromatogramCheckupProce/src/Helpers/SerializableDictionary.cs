@@ -42,10 +42,10 @@ namespace Welnovel.Chromatogram.Checkup.Process.Helpers
             // moves to the end of Items.
             set
             {
-                var v = _items.FirstOrDefault(s => Equals(s.Key, key));
-                if (v.Key != null)
+                var i = _items.FindIndex(s => Equals(s.Key, key));
+                if (i >= 0)
                 {
-                    _items.Remove(v);
+                    _items.RemoveAt(i);
                 }
                 _items.Add(new SerializableKeyValuePair<TKey, TValue>(key, value));
                 RaisePropertyChanged("[]");
