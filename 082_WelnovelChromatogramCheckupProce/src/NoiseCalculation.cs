@@ -48,9 +48,9 @@ namespace Welnovel.Chromatogram.Checkup.Process
 				return;
 			var windowWidth = halfWidth*2 + 1;
 			double[] buffer = new double[windowWidth];
-			// The window is preloaded with the first windowWidth samples, so the first shift drops
-			// samples[0] and re-adds samples[windowWidth-1], leaving the same window for i = 0.
-			double[] window = samples.Take(windowWidth).ToArray();
+			// The window is preloaded with a placeholder and the first windowWidth-1 samples, so the
+			// first shift drops the placeholder and adds samples[windowWidth-1], giving the window for i = 0.
+			double[] window = new double[] { 0 }.Concat(samples.Take(windowWidth - 1)).ToArray();
 			for (int i = 0; i <= samples.Length - windowWidth; i++)
 			{
 				Array.Copy(window, 1, window, 0, windowWidth - 1);
@@ -360,7 +360,8 @@ namespace Welnovel.Chromatogram.Checkup.Process
 			{
 				var noiseIntervalParams = new DataBundle[width];
 				noisesAndGause.CopyTo(i, noiseIntervalParams, 0, width);
-				var noiseMinutesInterVal = noiseIntervalParams.OrderBy(db => db.Noise).Last(); // максимальное значение шума в мин.интервале
+				var noisiestWindow = noiseIntervalParams.OrderBy(db => db.Noise).Last(); // максимальное значение шума в мин.интервале
+				var noiseMinutesInterVal = new DataBundle { Noise = noisiestWindow.Noise, Gauge = noisiestWindow.Gauge };
 				noiseMinutesInterVal.BeginInterval = i/60.0 + channel.StartTime; //получение начальной секунды мин.интервала
 				noiseMinutesInterVal.EndInterval = (i + width)/60.00 + channel.StartTime; //получение конечной секунды мин. интервала
 
