@@ -68,17 +68,19 @@ namespace ImportFromExcel.Process.UI
         ExcelWorkbook _workbook;
 
         /// <summary>
-        /// Each read of this property opens the file dialog, so any binding that reads it prompts
-        /// the user.
+        /// Sheet names of the workbook last picked with the open-file button.
         /// </summary>
         public List<string> Sheets
         {
             get
             {
-                _sheets = GetSheet();
                 return _sheets;
             }
-            set { _sheets = value; }
+            set
+            {
+                _sheets = value;
+                OnPropertyChanged("Sheets");
+            }
         }
 
         public List<string> ChannelList
