@@ -39,7 +39,8 @@ namespace Welnovel.Panel.SimplePM3.Helpers
 
         protected override bool TimeSet(double time)
         {
-            // Uses _msd without a null check, unlike TimeGet.
+            // Rejects the value when no processor exists, like TimeGet reads 0.
+            if (_msd == null) return false;
             _msd.SessionTime = time;
             return true;
         }
