@@ -36,10 +36,10 @@ namespace Welnovel.Panel.SimplePM3
         #region Replace
 
         /// <summary>
-        /// Shared by all instances because it is static. InitializeUid clears and refills it, so
-        /// the last instance to call it sets the table for all of them.
+        /// Each instance has its own table. InitializeUid clears and refills it for this
+        /// instance's device type.
         /// </summary>
-        private static readonly Dictionary<byte, string> PidUids = new Dictionary<byte, string>();
+        private readonly Dictionary<byte, string> PidUids = new Dictionary<byte, string>();
 
         /// <summary>
         /// Pm3Mini gets the nine common entries. Every other device type also gets the key 45, so
@@ -80,7 +80,7 @@ namespace Welnovel.Panel.SimplePM3
         /// <summary>
         /// Throws KeyNotFoundException for any uid that InitializeUid did not add.
         /// </summary>
-        static string UidToPidChar(byte uid)
+        string UidToPidChar(byte uid)
         {
             return PidUids[uid];
         }
