@@ -221,19 +221,12 @@ namespace Welnovel.Panel.SimplePM3
 
         private List<Param> SwapPortAndColumn(List<Param> parameters)
         {
-            // Finds the first port. If there is none, index equals Count and Insert appends.
-            int index = 0;
-            while (index < parameters.Count && parameters[index].Id.DeviceId != "P")
-            {
-                index++;
-            }
-
-            // Going in reverse and inserting each column at the same index keeps the columns in
-            // their original order.
+            // Going in reverse and inserting each column right after the last port keeps the
+            // columns in their original order, after the ports.
             foreach (Param param in parameters.Where(p => p.Id.DeviceId == "J").Reverse())
             {
                 parameters.Remove(param);
-                parameters.Insert(index, param);
+                parameters.Insert(parameters.FindLastIndex(p => p.Id.DeviceId == "P") + 1, param);
             }
             return parameters;
         }
