@@ -320,9 +320,8 @@ namespace Welnovel.Panel.SimplePM3
         public Panel.Common.Params LoadModeParams(string xml)
         {
             var reader = new StringReader(xml);
-            // The collection is disposed when the using block ends, so callers receive a Params
-            // that has already been disposed.
-            using (var storedParameters = new Panel.Common.Params())
+            // The collection is returned to the caller, who owns it from then on.
+            var storedParameters = new Panel.Common.Params();
             {
                 var paramInfos = new ParamInfos();
                 LoadParamInfos(paramInfos);
