@@ -367,9 +367,9 @@ using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChange
                 {
                     responseEvent.Reset();
                 }
-                // Always returns false, even after the inner upload succeeded; the outer finally
-                // then resets progress to 0.
-                return false;
+                // Reached only after the inner upload succeeded; the outer finally then resets
+                // progress to 0.
+                return true;
             }
             finally
             {
@@ -485,9 +485,7 @@ using NotifyPropertyChanged = Welnovel.Panel.Common.Helpers.NotifyPropertyChange
                     WriteParams(new ParamBundle(new Param(targetDeviceId, targetDeviceNumber, @"PRGPC", (ParamInfo)null, this) { Measured = 0 }));
                 }
 
-                WaitFirmwareFinish(progressEvent, s => service.MessageService.ShowMessage(s, Ph.P()));
-
-                return true;
+                return WaitFirmwareFinish(progressEvent, s => service.MessageService.ShowMessage(s, Ph.P()));
             }
 
             finally
