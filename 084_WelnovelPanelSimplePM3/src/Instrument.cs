@@ -184,8 +184,8 @@ namespace Welnovel.Panel.SimplePM3
 
 		private void Reconnect()
 		{
-			// Address 0 means no instrument socket, so there is nothing to refresh.
-			if (_connectionParams == null || _connectionParams.Address > 0)
+			// A TCP address of 0 means no instrument socket, so there is nothing to refresh.
+			if (_connectionParams == null || _connectionParams.ConnectionType != ConnectionType.Tcp || _connectionParams.Address > 0)
 				_connection.Refresh();
 		}
 
@@ -660,7 +660,10 @@ namespace Welnovel.Panel.SimplePM3
 						if (!ReferenceEquals(state, _msdProcessor))
 							EventsLogger.Debug(this, "Unknown wrapper");
 						if (_connection.IsConnected)
+						{
+							RaiseMsdDisconnected(this);
 							return;
+						}
 					}
 
 					// Counts go back to one channel until the next connect reports the real
