@@ -21,18 +21,19 @@ namespace Welnovel.Panel.SimplePM3
 
         public void Process(Action<Param> action)
         {
-            if (_timer == null)
+            var timer = _timer;
+            if (timer == null)
             {
                 // The callback runs on a thread-pool thread and clears _timer, so the next Process
                 // call creates a fresh timer.
-                _timer = new Timer(state =>
+                _timer = timer = new Timer(state =>
                                        {
                                            action(_param);
                                            _timer = null;
                                        });
             }
             // A period of 0 makes the timer fire once instead of repeating.
-            _timer.Change(2000, 0);
+            timer.Change(2000, 0);
         }
     }
 
