@@ -25,7 +25,7 @@ namespace Welnovel.Chromatogram.Project
 
         public ChromatogramsCache(string path)
         {
-            _asyncRuner = new AsyncRuner(SaveCache);
+            _asyncRuner = new AsyncRuner(SaveCache, true);
             _fileName = Path.Combine(path, ".config", CacheFileName);
         }
 
@@ -92,8 +92,9 @@ namespace Welnovel.Chromatogram.Project
         }
 
         /// <summary>
-        /// Runs on the timer thread of the AsyncRuner, about Timeout ms after the last SaveCahce
-        /// call. Any failure drops both the stream and the runner, so later saves do nothing.
+        /// Runs on the UI thread when a WPF Application exists, otherwise on the timer thread of the
+        /// AsyncRuner, about Timeout ms after the last SaveCahce call. Any failure drops both the
+        /// stream and the runner, so later saves do nothing.
         /// </summary>
         private void SaveCache(object value)
         {
@@ -192,9 +193,15 @@ namespace Welnovel.Chromatogram.Project
         {
             // Runs on the UI thread only when forceGui was set and a WPF Application exists.
             // Otherwise it runs on the timer's thread-pool thread. The WPF lookup stands in its
-            // own method, so a run without forceGui needs no WPF assembly.
-            if (!_forceGui || !InvokeInGui())
+            // own method and is made only once WPF is loaded, so a run without WPF needs no WPF
+            // assembly.
+            if (!_forceGui || !IsWpfLoaded() || !InvokeInGui())
                 _execute.Invoke(Obj);
+        }
+
+        private static bool IsWpfLoaded()
+        {
+            return Array.Exists(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == "PresentationFramework");
         }
 
         private bool InvokeInGui()
