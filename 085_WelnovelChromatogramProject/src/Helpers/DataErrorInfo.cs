@@ -34,7 +34,7 @@ namespace Welnovel.Chromatogram.Project.Helpers
                     ret = existing != message;
                 _errors[property] = message;
             }
-            else if (!string.IsNullOrEmpty(property))
+            else if (!property.StartsWith(Separator, StringComparison.Ordinal))
                 ret = _errors.Remove(property);
             else
             {
