@@ -242,13 +242,13 @@ namespace Welnovel.Chromatogram.Project
         /// </summary>
         public void UpdateFiles()
         {
-            // Accessing the properties creates missing watchers, so the null checks never fire;
-            // SaveCache then throws when the project was opened without cache.
-            var watcher = ChromatogramWatcher;
+            // Only watchers that already exist are refreshed; SaveCache does nothing when the
+            // project has no cache.
+            var watcher = _chromatogramWatcher;
             watcher?.UpdateFiles();
-            watcher = MethodWatcher;
+            watcher = _methodWatcher;
             watcher?.UpdateFiles();
-            watcher = MsdFileWatcher;
+            watcher = _msdFileWatcher;
             watcher?.UpdateFiles();
             SaveCache();
         }
@@ -258,7 +258,7 @@ namespace Welnovel.Chromatogram.Project
         /// </summary>
         public void UpdateMethods()
         {
-            var watcher = MethodWatcher;
+            var watcher = _methodWatcher;
             watcher?.UpdateFiles();
             SaveCache();
         }
@@ -539,7 +539,8 @@ namespace Welnovel.Chromatogram.Project
                     // Переносим и масс спектр
                     MoveFile(oldFile, PathMethods, true);
                 }
-                else
+                // A chromatogram goes with its side files: TIC (.msdx), search result (.msr) and 3D channels (.mchx, .mchx1...).
+                else if (new[] { ChromatogramFileExtension, MSDFileExtension, ".msr" }.Contains(ext.ToLower(CultureInfo.InvariantCulture)) || ext.ToLower(CultureInfo.InvariantCulture).StartsWith(Channel3DFileExtension, StringComparison.Ordinal))
                     MoveFile(oldFile, PathChromatograms, false);
             }
         }
@@ -710,8 +711,8 @@ namespace Welnovel.Chromatogram.Project
         /// </summary>
         private void SaveCache()
         {
-            // Requires _cache to be set: only reachable safely when the project was built with
-            // useCache true.
+            // Does nothing when the project was built without cache or is already disposed.
+            if (_cache == null) return;
             _cache.Chromatograms =ChromatogramWatcher.InternalFiles;
             _cache.Methods = MethodWatcher.InternalFiles;
             _cache.MSDFiles = MsdFileWatcher.InternalFiles;
@@ -764,8 +765,13 @@ namespace Welnovel.Chromatogram.Project
             // Only the file name is stored, so a rooted path from another folder is recorded as if
             // it lived in the chromatogram folder.
             var fn = System.IO.Path.IsPathRooted(chromatogramFolder) ? System.IO.Path.GetFileName(chromatogramFolder) : chromatogramFolder;
-            // Writes to the cache list directly and not to the watcher, so this fails with a null
-            // reference when the project was built without cache or is already disposed.
+            // Writes to the cache list directly and not to the watcher; without cache the name goes
+            // to the snapshot list, if there is one.
+            if (_cache == null)
+            {
+                if (_chromatograms != null && !_chromatograms.Contains(fn)) _chromatograms.Add(fn);
+                return;
+            }
             _cache.Chromatograms.Add(fn);
             _cache.SaveCahce();
         }
