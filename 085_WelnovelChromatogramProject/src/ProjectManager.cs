@@ -831,7 +831,19 @@ namespace Welnovel.Chromatogram.Project
         {
             var node = FindNode(oldPath);
             if (node != null)
+            {
                 node.FullPath = newPath; // after update GUI self
+                UpdateChildPaths(node);
+            }
+        }
+
+        private static void UpdateChildPaths(ProjectNode node)
+        {
+            foreach (var child in node.NextNodes)
+            {
+                child.FullPath = Path.Combine(node.FullPath, Path.GetFileName(child.FullPath));
+                UpdateChildPaths(child);
+            }
         }
 
         private void DeleteDir(string fullPath)
