@@ -8,9 +8,9 @@ namespace Welnovel.Chromatogram.Project.ProjectViewer
   {
     public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
     {
-      // Compares references as objects, so boxed value types are never equal and strings match
-      // only as the same instance.
-      return values[0] == values[1];
+      // Compares by value, so equal boxed value types and equal strings match
+      // even as distinct instances.
+      return Equals(values[0], values[1]);
     }
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
