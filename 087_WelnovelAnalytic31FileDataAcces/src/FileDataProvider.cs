@@ -365,10 +365,10 @@ namespace Welnovel.Analytic31.FileDataAcces
                 foreach (var channel in channels)
                 {
                     // Channel numbers start at 0 and follow list order, matching the order
-                    // LoadPDAChannels reads them back. OpenOrCreate does not truncate, so a
-                    // shorter new channel can leave old bytes at the end of the file.
+                    // LoadPDAChannels reads them back. Create truncates an existing file, so no
+                    // old bytes remain after a shorter new channel.
                     using (FileStream stream = new FileStream(Path.ChangeExtension(
-                        fileName, FileDataUtils.GetPDAExtension(channelCounter++)), FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read))
+                        fileName, FileDataUtils.GetPDAExtension(channelCounter++)), FileMode.Create, FileAccess.Write, FileShare.Read))
                     {
                         PDAWork.SaveToStream(channel, stream);
                     }
@@ -499,7 +499,11 @@ namespace Welnovel.Analytic31.FileDataAcces
                 if (chromatogramPackage.Chromatogram.GetInRecord() && !param.Force && !param.SaveMSDSearchResult)
                 {
                     threadParam.Info = new FinishedDataProviderArgs{Exception = new Exception(Chromatogram.Model.Properties.Resources.FileDataProvider_AsyncSave_Мнимое_сохранение)};
-                    InThreadSaveComplited(threadParam);
+                    var local = Saved;
+                    if (local != null)
+                    {
+                        local(this, threadParam.Info);
+                    }
                     return;
                 }
                 _saveQueue.Add(threadParam);
