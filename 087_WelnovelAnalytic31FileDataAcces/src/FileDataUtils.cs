@@ -192,10 +192,8 @@ namespace Welnovel.Analytic31.FileDataAcces
                 {
                     if (!fileMutex.WaitOne(waitTime))
                     {
-                        // The mutex was not acquired here, so releasing it throws
-                        // ApplicationException out of SaveToFile; the CreateNew retry below this
-                        // throw is never reached.
-                        fileMutex.ReleaseMutex();
+                        // The mutex was not acquired here, so it is not released; an overwrite
+                        // reports the file as busy and a new file waits again.
                         if (fileMode == FileMode.Create)
                         {
                             throw new FileBusyException(fileName);
@@ -450,9 +448,8 @@ namespace Welnovel.Analytic31.FileDataAcces
             stream.Position = 0;
             try
             {
-                // OpenOrCreate does not shorten an existing file, so a shorter new content leaves
-                // old bytes at the end.
-                using (var outputFile = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read))
+                // Create truncates an existing file, so no old bytes remain at the end.
+                using (var outputFile = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.Read))
                 {
                     stream.CopyTo(outputFile);
                 }
