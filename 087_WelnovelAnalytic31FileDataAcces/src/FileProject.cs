@@ -183,7 +183,7 @@ namespace Welnovel.Analytic31.FileDataAcces
 
 		public void RemoveFromFavorites(string item)
 		{
-			_favoriteMethods.Remove(item);
+			_favoriteMethods.Remove(ConvertToNormal(item));
 		}
 
 		public string Id
@@ -253,6 +253,7 @@ namespace Welnovel.Analytic31.FileDataAcces
 						return false;
 					}
 					_project.Dispose();
+					_project = null;
 				}
 				InternalCreateProject(path, name, param);
 				result = true;
