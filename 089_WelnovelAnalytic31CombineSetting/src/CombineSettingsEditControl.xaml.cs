@@ -22,6 +22,7 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
         private string[] _storedSettings;
         private IAnalytic31View _view;
         private ISelectorChromatogram _source;
+        private string _loadedProjectId;
 
         public CombineSettings Settings
         {
@@ -125,7 +126,7 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
             }
             // Saves the settings currently shown under the old project before they are replaced by
             // the new DataContext. On the first load, Settings may still be null here.
-            CombineHelper.SaveSettings(Settings, Source.ProjectId, SettingsName);
+            CombineHelper.SaveSettings(Settings, _loadedProjectId ?? Source.ProjectId, SettingsName);
             var settings = DataContext as CombineSettings;
             Settings = settings;
             // A DataContext that is not CombineSettings leaves Settings null. The dropdown and
@@ -138,6 +139,7 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
             // entry.
             Source.BindChromatograms(settings.GroupsInfo[0], "Chromatograms", "Project");
             Source.ProjectId = projectId;
+            _loadedProjectId = projectId;
 
             var store = CombineHelper.LoadSettings(Settings, Source.ProjectId);
             Settings.Calculations = store.Calculations;
@@ -195,8 +197,12 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
 
         private void SettingsDeleteClick(object sender, RoutedEventArgs e)
         {
-            // Throws if the settings folder does not exist, unlike GetStoredSettings, which checks
-            // for it first.
+            // Does nothing if the settings folder does not exist, like GetStoredSettings, which
+            // checks for it first.
+            if (!Directory.Exists(CombineHelper.SettingsDir))
+            {
+                return;
+            }
             var files = Directory.GetFiles(CombineHelper.SettingsDir, "*.xml");
             var window = new Window
             {
