@@ -46,6 +46,10 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit
         /// </summary>
         private static string ConvertParameter(object value, string action)
         {
+            if (value == null)
+            {
+                return string.Empty;
+            }
             var type = value.GetType();
             if (value is Enum)
             {
