@@ -91,6 +91,12 @@ namespace Welnovel.Analytic31.Combine.SettingsEdit.UserControls
         {
             // Apply always writes to SettingsPath, which can lie outside InitDir, so creating
             // InitDir does not ensure the target folder exists.
+            if (string.IsNullOrEmpty(SettingsPath))
+            {
+                SaveSettingsClick(sender, e);
+                if (string.IsNullOrEmpty(SettingsPath)) return;
+            }
+
             if (!Directory.Exists(InitDir))
             {
                 Directory.CreateDirectory(InitDir);
