@@ -220,7 +220,7 @@ namespace Welnovel.Panel.ModBus.ModBusParams
                     case PanelParamValueType.UInt:
                         return (ushort)(2 * ValuesCount);
                     case PanelParamValueType.String:
-                        return (ushort)(MaxStringLength/2);
+                        return (ushort)(MaxStringLength/2 * ValuesCount);
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
