@@ -144,8 +144,8 @@ namespace Welnovel.Panel.PM2
             public byte Number
             {
                 get { return _number; }
-                // Changing Number also raises a change notification for Index.
-                set { this.SetProperty(ref _number, value, "Index");}
+                // Changing Number raises a change notification for Number.
+                set { this.SetProperty(ref _number, value);}
             }
 
             public byte Index
