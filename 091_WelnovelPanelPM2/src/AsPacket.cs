@@ -115,7 +115,7 @@ namespace Welnovel.Panel.PM2
         /// <summary>
         /// 进样体积
         /// </summary>
-        [Range(0, 255)]
+        [Range(0, 25.5)]
         [Group("样品参数")]
         public double Volume
         {
@@ -241,7 +241,7 @@ namespace Welnovel.Panel.PM2
         /// <summary>
         /// 进样包气液体积
         /// </summary>
-        [Range(0, 255)]
+        [Range(0, 25.5)]
         [Group("进样参数")]
         public double TopAirVolume
         {
@@ -259,7 +259,7 @@ namespace Welnovel.Panel.PM2
         /// <summary>
         /// 溶剂体积
         /// </summary>
-        [Range(0, 255)]
+        [Range(0, 25.5)]
         [Group("进样参数")]
         public double SolventVolume
         {
@@ -277,7 +277,7 @@ namespace Welnovel.Panel.PM2
         /// <summary>
         /// 液样之间气液体积
         /// </summary>
-        [Range(0, 255)]
+        [Range(0, 25.5)]
         [Group("进样参数")]
         public double MiddleAirVolume
         {
@@ -295,7 +295,7 @@ namespace Welnovel.Panel.PM2
         /// <summary>
         /// 样品尾端气液体积
         /// </summary>
-        [Range(0, 255)]
+        [Range(0, 25.5)]
         [Group("进样参数")]
         public double BottomAirVolume
         {
@@ -331,7 +331,7 @@ namespace Welnovel.Panel.PM2
         /// <summary>
         /// 进样针与进样阀之间溶液体积
         /// </summary>
-        [Range(0, 255)]
+        [Range(0, 25.5)]
         [Group("进样参数")]
         public double RinseLinerVolume
         {
