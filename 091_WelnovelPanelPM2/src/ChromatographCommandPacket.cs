@@ -26,9 +26,10 @@ namespace Welnovel.Panel.PM2
         {
             wrapper.AsByte(() => Command, command => Command = command);
             // Data is sized from what is left in the wrapper after the command byte, so the
-            // payload has no length of its own on the wire. This replaces Data on every call,
-            // reads and writes alike.
-            Data = new Byte[wrapper.Size - wrapper.Position];
+            // payload has no length of its own on the wire. Data is replaced when reading, or
+            // when there is none yet; otherwise the existing Data is written.
+            if (wrapper is ReaderWrapper || Data == null)
+                Data = new Byte[wrapper.Size - wrapper.Position];
             for (Int32 i = 0; i < Data.Length; i++)
             {
                 var index = i;
