@@ -221,7 +221,7 @@ namespace Welnovel.Panel.PM2
         /// </summary>
         public event EventHandler Updated;
 
-        private static readonly byte MaxLength = new Lazy<byte>(() => new ProgrammingInletMethodPacket().Length())
+        private static readonly byte MaxLength = new Lazy<byte>(() => new ProgrammingInletStatePacket().Length())
             .Value;
     }
 
@@ -435,7 +435,7 @@ namespace Welnovel.Panel.PM2
         /// </summary>
         public event EventHandler Updated;
 
-        private static readonly byte MaxLength = new Lazy<byte>(() => new ThermoCabinetMethodPacket().Length())
+        private static readonly byte MaxLength = new Lazy<byte>(() => new ThermoCabinetStatePacket().Length())
             .Value;
     }
 }
