@@ -15,8 +15,8 @@ namespace Welnovel.Panel.PM2
 		public Frequency Frequency
 		{
 			get { return this._frequency; }
-			// Raises the change under "frequency" in lower case, not under the property name.
-			set { this.SetProperty(ref this._frequency, value, "frequency"); }
+			// Raises the change under the property name.
+			set { this.SetProperty(ref this._frequency, value); }
 		}
 
 		public DetectorStart Start
