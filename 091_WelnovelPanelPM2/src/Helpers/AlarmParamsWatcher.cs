@@ -18,19 +18,25 @@ namespace Welnovel.Panel.PM2.Helpers
         /// </summary>
         public void UpdateParam(ParamPropertyWrapper<byte> param)
         {
-            Timer timer;
-            if (!_params.TryGetValue(param, out timer))
+            lock (_params)
             {
-                // The callback runs on a thread-pool thread and changes the dictionary without a
-                // lock, while UpdateParam may be reading it on another thread.
-                _params[param] = timer =
-                    new Timer(state =>
-                                  {
-                                      param.Owner.RemoveParam(param);
-                                      _params.Remove(param);                                      
-                                  });
+                Timer timer;
+                if (!_params.TryGetValue(param, out timer))
+                {
+                    // The callback runs on a thread-pool thread and changes the dictionary under
+                    // the same lock that UpdateParam holds while reading it on another thread.
+                    _params[param] = timer =
+                        new Timer(state =>
+                                      {
+                                          lock (_params)
+                                          {
+                                              param.Owner.RemoveParam(param);
+                                              _params.Remove(param);                                      
+                                          }
+                                      });
+                }
+                timer.Change(Interval, 0);
             }
-            timer.Change(Interval, 0);
         }
 
         private readonly Dictionary<ParamPropertyWrapper<byte>, Timer> _params
