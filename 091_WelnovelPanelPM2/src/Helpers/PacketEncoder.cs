@@ -50,10 +50,9 @@ namespace Welnovel.Panel.PM2.Helpers
 
                 if (!ReadByte(stream, out length))
                 {
-                    // If the length byte is an escape at the very end, the whole stream, not just
-                    // this frame, goes into tale.
-                    stream.Position = 0;
-                    tale = new byte[stream.Length];
+                    // If the length byte is an escape at the very end, this frame goes into tale.
+                    stream.Position = start;
+                    tale = new byte[stream.Length - stream.Position];
                     stream.Read(tale, 0, tale.Length);
                     return result;
                 }
@@ -142,10 +141,13 @@ namespace Welnovel.Panel.PM2.Helpers
             if (stream.Length - stream.Position < byteLength)
                 return null;
 
+            var packet = new byte[byteLength];
+            Array.Copy(stream.GetBuffer(), start, packet, 0, byteLength);
+
             // Shifts the bytes after start + byteLength to the front of the buffer.
             Array.Copy(stream.GetBuffer(), start + byteLength, stream.GetBuffer(), 0, length - start - byteLength);
 
-            return new ArraySegment<byte>(stream.GetBuffer(), start, byteLength);
+            return new ArraySegment<byte>(packet, 0, byteLength);
         }
 
         /// <summary>
