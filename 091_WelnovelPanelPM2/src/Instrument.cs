@@ -884,6 +884,7 @@ namespace Welnovel.Panel.PM2
 					                                    _transmitterFirmware = new byte[firmwareFile.Length];
 					                                    firmwareFile.Read(_transmitterFirmware, 0, _transmitterFirmware.Length);
 				                                    }
+				                                    IsUploading = false;
 			                                    });
 		}
 
@@ -1336,7 +1337,7 @@ namespace Welnovel.Panel.PM2
 					PanelLog.InfoMessage(Resources.Instrument_StopSequence, 1);
 					break;
 				case ChromatographCommands.StopSequence2:
-					RaiseSequenceStopped(1);
+					RaiseSequenceStopped(2);
 					PanelLog.InfoMessage(Resources.Instrument_StopSequence, 2);
 					break;
 				case ChromatographCommands.CommandFirstConnection:
@@ -1581,7 +1582,7 @@ namespace Welnovel.Panel.PM2
 							PanelThreadHelper.BeginInvoke(() =>
 							                              MessageHelper.Confirm("Изменилась конфигурация прибора. Сохранить изменения?", () =>
 							                                                                                                               {
-									                                                                                                            CommandPacket configPacket = new CommandPacket { Command = Command.SaveTemperatures };
+									                                                                                                            CommandPacket configPacket = new CommandPacket { Command = Command.SaveConfig };
 									                                                                                                            SendPacket(configPacket);
 								                                                                                                            }));
 						}
