@@ -24,6 +24,7 @@ namespace Welnovel.Panel.PM2.Model
             _configPacket.Updated += PacketUpdated;
             _configPacket.StartChannelUpdated += StartChannelUpdated;
             _dataPacket = new DataPacket {Channel = (byte)channel};
+            _dataPacket.Updated += PacketUpdated;
             _statePacket.Updated += PacketUpdated;
             // The start value is indexed by the constructor's channel, so each conditioner owns
             // one slot of the shared Starts array.
@@ -61,8 +62,7 @@ namespace Welnovel.Panel.PM2.Model
             _configPacket.Updated -= PacketUpdated;
             _configPacket.StartChannelUpdated -= StartChannelUpdated;
             _statePacket.Updated -= PacketUpdated;
-            // The data packet is never subscribed in the constructor, so removing this handler has
-            // no effect but is harmless.
+            // The data packet is subscribed in the constructor, so its handler is removed here too.
             _dataPacket.Updated -= PacketUpdated;
         }
 
