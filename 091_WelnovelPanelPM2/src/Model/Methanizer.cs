@@ -9,7 +9,7 @@ namespace Welnovel.Panel.PM2.Model
     /// <summary>
     /// Methanizer heater model; its heater is entry 7 of the power packet.
     /// </summary>
-    internal class Methanizer : NotifyPropertyChanged, INamedDevice<byte>, IModeDevice<byte>
+    internal class Methanizer : NotifyPropertyChanged, INamedDevice<byte>, IModeDevice<byte>, IConfigDevice
     {
         private readonly IInstrument _instrument;
         private readonly TapsStatePacket _tapsStatePacket;
@@ -108,7 +108,8 @@ namespace Welnovel.Panel.PM2.Model
             {
                 SetProperty(ref _inputPower, value);
                 // Output power uses integer division, so 150 at 33% gives 49.
-                OutPower = value * PowerLimit / 100;
+                _outPower = value * PowerLimit / 100;
+                RaisePropertyChanged("OutPower");
             }
             get
             {
@@ -187,6 +188,15 @@ namespace Welnovel.Panel.PM2.Model
             // Only the taps packet is sent, after the model's values are copied into it.
             _mapper[_tapsPacket].ToMember();
             return new IPacket<byte>[] { _tapsPacket };
+        }
+
+        /// <summary>
+        /// Copies the power values into the shared power-limiting packet, which the instrument
+        /// sends with the configuration.
+        /// </summary>
+        public void TransferConfig()
+        {
+            _mapper[_powerLimitingPacket].ToMember();
         }
     }
 }
