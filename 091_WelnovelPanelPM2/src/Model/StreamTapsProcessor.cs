@@ -24,7 +24,7 @@ namespace Welnovel.Panel.PM2.Model
       private readonly List<StreamSwitchingTap> _switchingTaps = new List<StreamSwitchingTap>();
 
       private StreamValves _streamValves;
-      private StreamTapsFlags _currentFlags;
+      private StreamTapsFlags? _currentFlags;
 
       public StreamTapsProcessor(Instrument instrument, byte channel,
          StreamTapsMethodPacket methodPacket,
@@ -54,8 +54,7 @@ namespace Welnovel.Panel.PM2.Model
 
       /// <summary>
       /// The handler unsubscribes itself in finally, so devices are built at most once. This holds
-      /// even if an exception is thrown, or if the flags match the initial default and it returns
-      /// early.
+      /// even if an exception is thrown.
       /// </summary>
       private void StatePacketUpdated(object sender, EventArgs e)
       {
