@@ -109,7 +109,8 @@ namespace Welnovel.Panel.PM2.Model
             {
                 SetProperty(ref _inputPower, value);
                 // Output power uses integer division, so 150 at 33% gives 49.
-                OutPower = value * PowerLimit / 100;
+                _outPower = value * PowerLimit / 100;
+                RaisePropertyChanged("OutPower");
             }
             get
             {
