@@ -349,6 +349,7 @@ namespace Welnovel.Panel.PM2.Model {
             set {
                 _stage = value;
                 RaisePropertyChanged("Stage");
+                RaisePropertyChanged(BT_CPropertyName);
             }
         }
 
@@ -356,8 +357,12 @@ namespace Welnovel.Panel.PM2.Model {
         public TdsAlarm Alarm {
             get { return _alarm; }
             // Unlike the other readings, Alarm raises a change only when the flag set actually
-            // differs.
-            set { SetProperty(ref _alarm, value, "Alarm"); }
+            // differs. Every state report refreshes the alarm parameters, so the watcher keeps a
+            // lasting alarm.
+            set {
+                SetProperty(ref _alarm, value, "Alarm");
+                ProcessAlarms(value);
+            }
         }
         private int _start;
         private int _methodNumber;
