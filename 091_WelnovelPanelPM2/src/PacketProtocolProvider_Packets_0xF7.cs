@@ -361,10 +361,16 @@ namespace Welnovel.Panel.PM2
 
         void IBinarySerializable.Serialize(Wrapper wrapper)
         {
-            // The whole 12-byte block goes through the wrapper first and is decoded afterwards, so
-            // the properties are recomputed from the raw bytes on both read and write.
+            // The whole 12-byte block is built from the properties, goes through the wrapper, and
+            // on read the properties are recomputed from the raw bytes.
             var data = new Byte[12];
+            if (!(wrapper is ReaderWrapper))
+                using (var stream = new System.IO.MemoryStream(data))
+                    foreach (var value in new[] { Pressure1, Pressure2, V24, V12, V5, V3 })
+                        stream.WriteUInt16((UInt16)Math.Round(value * 100.0), false);
             wrapper.AsBytes(12, () => data, bytes => data = bytes);
+            if (!(wrapper is ReaderWrapper))
+                return;
 
             using (var stream = new System.IO.MemoryStream(data))
             {
