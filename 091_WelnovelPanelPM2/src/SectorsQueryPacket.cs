@@ -16,9 +16,10 @@ namespace Welnovel.Panel.PM2
 
         public void Serialize(Wrapper wrapper)
         {
-            // Replaces the array on every pass, so Length must be set before reading or writing;
-            // an odd payload size drops its last byte.
-            Sectors = new ushort[_length / 2];
+            // Replaces the array when reading or when it is too short, so Length must be set before
+            // reading or writing; an odd payload size drops its last byte.
+            if (wrapper is ReaderWrapper || Sectors == null || Sectors.Length < _length / 2)
+                Sectors = new ushort[_length / 2];
             for (int i = 0; i < _length / 2; i++)
             {
                 // Copied so each lambda keeps its own index instead of the loop variable's final
