@@ -95,9 +95,12 @@ namespace Welnovel.Panel.PM2
             IsSequenceStarted2 = bits[1];
         }
 
+        /// <summary>
+        /// Measured on this instance, so it follows the layout that IsTransmitter chooses.
+        /// </summary>
         byte IPacket<byte>.MaxLength
         {
-            get { return MaxLength; }
+            get { return this.Length(); }
         }
 
         public event EventHandler Updated;
@@ -120,12 +123,6 @@ namespace Welnovel.Panel.PM2
         private Flame _flame;
         private Periphery _periphery;
         private double _stageTime;
-
-        /// <summary>
-        /// Measured on a new instance where IsTransmitter is false, so it always uses the
-        /// non-transmitter layout length.
-        /// </summary>
-        private static readonly byte MaxLength = new Lazy<byte>(() => new StatePacket().Length()).Value;
 
         public TemperatureTolerance TemperatureTolerance
         {
