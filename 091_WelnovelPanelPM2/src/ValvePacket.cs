@@ -59,9 +59,9 @@ namespace Welnovel.Panel.PM2
                 for (Int32 i = 0; i < 4; i++)
                 {
                     var time = i;
-                    // An array longer than four still takes up the four slots, but they are
-                    // written as zero and read values are dropped.
-                    if (valve.Times.Length > 4)
+                    // A slot past the end of the array is written as zero and its read value
+                    // is dropped.
+                    if (time >= valve.Times.Length)
                         wrapper.AsUInt16(() => 0, d => { });
                     else
                         wrapper.AsUInt16(() => valve.Times[time] * 60, d => valve.Times[time] = d / 60);
