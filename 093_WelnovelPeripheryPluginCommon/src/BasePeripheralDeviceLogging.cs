@@ -57,7 +57,7 @@ namespace Welnovel.PeripheryPlugin.Common
 
         public void LogError2File(Exception ex)
         {
-            Log2File("Error", ex.ToString());
+            Log2File("Error", "{0}", ex.ToString());
         }
 
         public void Log2File(string type, string message, params object[] args)
