@@ -23,18 +23,17 @@ namespace Welnovel.PeripheryPlugin.Common
         /// </summary>
         protected override T ConvertToValue(byte[] ar, int position)
         {
-            // The byte is boxed and cast straight to T, so T must be byte-backed; an int-backed
-            // enum throws InvalidCastException here.
-            return (T)(object)ar[position];
+            // The byte is converted to T via Enum.ToObject, so any underlying enum type is accepted.
+            return (T)Enum.ToObject(typeof(T), ar[position]);
         }
         /// <summary>
         /// Преобразовать значение в массив байт.
         /// </summary>
         protected override byte[] ConvertValueToArray(T value)
         {
-            // Writing unboxes the value as int, so here T must be int-backed, unlike the read
-            // path.
-            return new[] { (byte)(int)(object)value };
+            // Writing converts the value to int, so any underlying enum type is accepted, as on the
+            // read path.
+            return new[] { (byte)Convert.ToInt32((object)value) };
         }
     }
 }
