@@ -8,12 +8,6 @@ namespace Welnovel.Analytic3
     // ReSharper disable once InconsistentNaming ( для того чтобы не затенять ексловы)
     public static class StreamExtension
     {
-        /// <summary>
-        /// One buffer is shared by every ReadString call, so concurrent string reads on different
-        /// threads can corrupt each other's text.
-        /// </summary>
-        private static readonly StringBuilder StringBuilder = new StringBuilder();
-
         public static int Write(this Stream stream, byte[] value)
         {
             stream.Write(value, 0, value.Length);
@@ -21,13 +15,20 @@ namespace Welnovel.Analytic3
         }
 
         /// <summary>
-        /// Stream.Read may return fewer bytes than asked; the unread tail of the array then stays
-        /// zero, and the count actually read is not checked.
+        /// Reads until count bytes are read; at end of stream the unread tail of the array stays
+        /// zero.
         /// </summary>
         public static byte[] Read(this Stream stream, int count)
         {
             var bytes = new byte[count];
-            stream.Read(bytes, 0, count);
+            var offset = 0;
+            while (offset < count)
+            {
+                var read = stream.Read(bytes, offset, count - offset);
+                if (read <= 0)
+                    break;
+                offset += read;
+            }
             return bytes;
         }
 
@@ -228,10 +229,10 @@ namespace Welnovel.Analytic3
             // returns null instead of reading.
             if (compressed || (count >= 0 && count <= (stream.Length - stream.Position)))
             {
-                StringBuilder.Clear();
+                var builder = new StringBuilder();
                 for (var i = 0; i < count; i++)
-                    StringBuilder.Append(stream.ReadChar());
-                res = StringBuilder.ToString();
+                    builder.Append(stream.ReadChar());
+                res = builder.ToString();
                 return res;
             }
 

@@ -8,11 +8,6 @@ namespace Welnovel.Periphery.Compilers
 {
   public static class StreamExtension
   {
-    /// <summary>
-    /// Shared across all calls, so ReadString is not thread-safe.
-    /// </summary>
-    private static readonly StringBuilder StringBuilder = new StringBuilder();
-
     public static int Write(this Stream stream, byte[] value)
     {
       stream.Write(value, 0, value.Length);
@@ -22,9 +17,15 @@ namespace Welnovel.Periphery.Compilers
     public static byte[] Read(this Stream stream, int count)
     {
       var result = new byte[count];
-      // The byte count actually read is ignored, so a short stream leaves trailing zeros in the
-      // result.
-      stream.Read(result, 0, count);
+      // Reads until count bytes are read; a short stream leaves trailing zeros in the result.
+      var offset = 0;
+      while (offset < count)
+      {
+        var read = stream.Read(result, offset, count - offset);
+        if (read <= 0)
+          break;
+        offset += read;
+      }
       return result;
     }
 
@@ -388,11 +389,11 @@ namespace Welnovel.Periphery.Compilers
       // returns null.
       if (!(!compressed && (size < 0 || size > stream.Length - stream.Position)))
       {
-        StringBuilder.Clear();
+        var builder = new StringBuilder();
 
         for (var i = 0; i < size; i++)
-          StringBuilder.Append(stream.ReadChar());
-        result = StringBuilder.ToString();
+          builder.Append(stream.ReadChar());
+        result = builder.ToString();
       }
       return result;
     }

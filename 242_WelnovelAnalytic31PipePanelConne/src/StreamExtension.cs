@@ -10,12 +10,6 @@ namespace Welnovel.Analytic31.PipePanelConnection
     /// </summary>
     public static class StreamExtension
     {
-        /// <summary>
-        /// One builder is shared by every ReadString call, so reads from different threads at the
-        /// same time would mix their characters together.
-        /// </summary>
-        private static readonly StringBuilder StringBuilder = new StringBuilder();
-  
 
         /// <summary>
         /// Записывает вектор byte в поток.
@@ -34,9 +28,15 @@ namespace Welnovel.Analytic31.PipePanelConnection
         public static byte[] Read(this Stream stream, int count)
         {
             byte[] bytes = new byte[count];
-            // The count that Stream.Read returns is ignored. On a short read, the rest of the
-            // array stays zero and the value built from it will be wrong without any error.
-            stream.Read(bytes, 0, count);
+            // Reads until count bytes are read; at end of stream the missing bytes stay zero.
+            var offset = 0;
+            while (offset < count)
+            {
+                var read = stream.Read(bytes, offset, count - offset);
+                if (read <= 0)
+                    break;
+                offset += read;
+            }
             return bytes;
         }
 
@@ -332,10 +332,10 @@ namespace Welnovel.Analytic31.PipePanelConnection
             // without checking the length.
             if (compressed || (cnt >= 0 && cnt <= stream.Length - stream.Position))
             {
-                StringBuilder.Clear();
+                var builder = new StringBuilder();
                 for (int i = 0; i < cnt; i++)
-                    StringBuilder.Append(stream.ReadChar());
-                text = StringBuilder.ToString();
+                    builder.Append(stream.ReadChar());
+                text = builder.ToString();
             }
             return text;
         }

@@ -21,9 +21,16 @@ namespace Welnovel.Panel.Periphery.ASCommon
         public static byte[] Read(this Stream stream, int count)
         {
             byte[] res = new byte[count];
-            // A short read is not checked, so bytes past the end of the stream stay zero in the
+            // Reads until count bytes are read; bytes past the end of the stream stay zero in the
             // returned array.
-            stream.Read(res, 0, count);
+            var offset = 0;
+            while (offset < count)
+            {
+                var read = stream.Read(res, offset, count - offset);
+                if (read <= 0)
+                    break;
+                offset += read;
+            }
             return res;
         }
 
