@@ -69,6 +69,15 @@ namespace Welnovel.Analytic31.Tests
         }
 
         [Fact]
+        public void PdaChannelAtAWaveOfTheScanTakesThatWavesPoints()
+        {
+            var pda = new FixChannel3D { Name = "ДМД", Frequency = 2, StartScan = 200, EndScan = 400, CountPerScan = 3, Data = new List<float> { 1, 2, 3, 4, 5, 6 } };
+
+            Assert.Equal(new double[] { 2, 5 }, PDAWork.CreatePDAChannel(pda, 300, 0).Samples.Data);
+            Assert.Equal(new double[] { 3, 6 }, PDAWork.CreatePDAChannel(pda, 400, 0).Samples.Data);
+        }
+
+        [Fact]
         public void PassportLoadReadsOnlyTheMainChromatogramFields()
         {
             var store = DataHub.CreateStore(FileDataUtils.GetProviderString(_project));
