@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Welnovel.Analytic31.CommonClasses;
 using Welnovel.Analytic31.CommonClasses.PDA;
 using Welnovel.Analytic31.DataAccesHub;
@@ -75,6 +76,19 @@ namespace Welnovel.Analytic31.Tests
 
             Assert.Equal(new double[] { 2, 5 }, PDAWork.CreatePDAChannel(pda, 300, 0).Samples.Data);
             Assert.Equal(new double[] { 3, 6 }, PDAWork.CreatePDAChannel(pda, 400, 0).Samples.Data);
+        }
+
+        [Fact]
+        public void PdaLibraryReplacesTheEntryOfTheGivenNameAndKeepsTheOthers()
+        {
+            var library = new DMDLibrary { Name = "Библиотека" };
+            var peak = new Peak { Name = "Бензол", Points = new PeakPoints() };
+
+            library.Append("Бензол", peak, new[] { 1.0, 2.0 }, new[] { 200.0, 400.0 });
+            library.Append("Бензол 2", peak, new[] { 1.0, 2.0 }, new[] { 200.0, 400.0 });
+            library.Append("Бензол 2", peak, new[] { 2.0, 1.0 }, new[] { 200.0, 400.0 });
+
+            Assert.Equal(new[] { "Бензол", "Бензол 2" }, library.DMDPeaks.Select(a => a.Name));
         }
 
         [Fact]
