@@ -9,7 +9,7 @@ namespace Welnovel.Panel.PM2.Model
     /// <summary>
     /// Thermostat for the valve; its heater is entry 6 of the power packet.
     /// </summary>
-    internal class TapsThermostat : NotifyPropertyChanged, INamedDevice<byte>, IModeDevice<byte>
+    internal class TapsThermostat : NotifyPropertyChanged, INamedDevice<byte>, IModeDevice<byte>, IConfigDevice
     {
         private readonly IInstrument _instrument;
         private readonly TapsStatePacket _tapsStatePacket;
@@ -188,6 +188,15 @@ namespace Welnovel.Panel.PM2.Model
         {
             _mapper[_tapsPacket].ToMember();
             return new IPacket<byte>[] { _tapsPacket };
+        }
+
+        /// <summary>
+        /// Copies the power values into the shared power-limiting packet, which the instrument
+        /// sends with the configuration.
+        /// </summary>
+        public void TransferConfig()
+        {
+            _mapper[_powerLimitingPacket].ToMember();
         }
     }
 }
