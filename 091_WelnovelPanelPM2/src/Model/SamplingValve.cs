@@ -129,10 +129,10 @@ namespace Welnovel.Panel.PM2.Model
             set
             {
                 SetProperty(ref _inputPower, value);
-                // Goes through the OutPower setter, so PowerLimit is recomputed from the truncated
-                // output. Example: input 30 and limit 50 give output 15, and the limit stays 50;
-                // input 7 and limit 50 give output 3, and the limit becomes 42.
-                OutPower = value * PowerLimit / 100;
+                // Writes the field directly, so PowerLimit is not recomputed from the truncated
+                // output. Example: input 7 and limit 50 give output 3, and the limit stays 50.
+                _outPower = value * PowerLimit / 100;
+                RaisePropertyChanged("OutPower");
             }
         }
 
