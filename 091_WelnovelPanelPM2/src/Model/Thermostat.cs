@@ -209,9 +209,10 @@ namespace Welnovel.Panel.PM2.Model
             {
                 SetProperty(ref _inputPower, value, "InputPower");
                 // Derives the output power from the new input and the current limit, e.g. input
-                // 500 with limit 40 gives 200; the OutPower setter then recomputes PowerLimit from
-                // these values.
-                OutPower = value * PowerLimit / 100;
+                // 500 with limit 40 gives 200; the field is written directly so PowerLimit is not
+                // recomputed from the truncated output.
+                _outPower = value * PowerLimit / 100;
+                RaisePropertyChanged("OutPower");
             }
         }
 
