@@ -57,9 +57,9 @@ namespace Welnovel.Panel.PM2
                 for (Int32 i = 0; i < 4; i++)
                 {
                     var time = i;
-                    // Arrays longer than four are sent as zeros and their read values are dropped,
-                    // the same as in ValvePacket.
-                    if (valve.Times.Length > 4)
+                    // A slot past the end of the array is written as zero and its read value is
+                    // dropped, the same as in ValvePacket.
+                    if (time >= valve.Times.Length)
                         wrapper.AsUInt16(() => 0, d => { });
                     else
                         wrapper.AsUInt16(() => valve.Times[time] * 60, d => valve.Times[time] = d / 60);
@@ -235,7 +235,7 @@ namespace Welnovel.Panel.PM2
                 for (Int32 j = 0; j < 4; j++)
                 {
                     var time = j;
-                    if (valve.Times.Length > 4)
+                    if (time >= valve.Times.Length)
                         wrapper.AsUInt32(() => 0, d => { });
                     else
                         wrapper.AsUInt32(() => valve.Times[time] * (600), d => valve.Times[time] = d / (600));
