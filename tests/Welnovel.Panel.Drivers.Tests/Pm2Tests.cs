@@ -6,6 +6,7 @@ using System.Threading;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives;
+using Welnovel.Panel.PM2;
 using Welnovel.Pm2.Device;
 using Xunit;
 using static Welnovel.Panel.Drivers.Tests.Pm3Tests;
@@ -152,6 +153,33 @@ namespace Welnovel.Panel.Drivers.Tests
                     instrument.RunMethod(1);
                     // The taps method of channel 0 goes out with the run method.
                     WaitFor(() => Sent(device, f => f[1] == 0x87 && f[2] == 0), "taps method sent");
+                }
+                finally
+                {
+                    instrument.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void MethanizerPowerLimitIsKeptAndSentWithTheConfiguration()
+        {
+            using (var device = new Pm2Device { Taps = true, DeviceType = Pm2DeviceType.ModK7000Stream })
+            {
+                var instrument = Connect(device);
+                try
+                {
+                    Param Methanizer(string id) => instrument.Params.First(p => p.Id.DeviceId == "Methanizer" && p.Id.ParamId == id);
+                    WaitFor(() => instrument.Params.Any(p => p.Id.DeviceId == "Methanizer" && p.Id.ParamId == "PowerLimit"), "methanizer");
+                    Methanizer("PowerLimit").Assigned = 50;
+                    Methanizer("InputPower").Assigned = 7;
+                    // 7 at 50% gives 3; the limit stays as set.
+                    Assert.Equal(3, Convert.ToInt32(Methanizer("OutPower").Assigned));
+                    Assert.Equal(50, Convert.ToInt32(Methanizer("PowerLimit").Assigned));
+
+                    ((IInstrument)instrument).RunConfig();
+                    // The methanizer's heater is entry 7 of the power packet: nominal power, then limit.
+                    WaitFor(() => Sent(device, f => f[1] == 0x5D && f[16] == 7 && f[17] == 50), "methanizer power sent");
                 }
                 finally
                 {
