@@ -835,6 +835,8 @@ namespace Welnovel.Converter.Common.CommonControls
         private void CbFilterSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var tag = (string) ((ComboBox) sender).Tag;
+            if (((ComboBox) sender).SelectedItem == null)
+                return;
             ClearFilters();
             _filters[tag] = (string)((ComboBox)sender).SelectedItem;
             if (grdChromatograms.ItemsSource == null)
