@@ -147,6 +147,8 @@ namespace Welnovel.Reference.Dialog.Helpers
         private static void GridSettingsChanged(object sender, PropertyChangedEventArgs e)
         {
             GridColumnsStorage gridStorage;
+            if (_isSaving)
+                return;
             if (!Storages.TryGetValue(e.PropertyName, out gridStorage))
                 return;
 
