@@ -50,6 +50,22 @@ namespace Welnovel.Analytic31.Tests
             Assert.Equal(new[] { "Toluene" }, result.Components.Select(a => a.Name.Name).ToArray());
         }
 
+        [Fact]
+        public void HybridSearchAfterASpectrumWithNoMatchStillFindsTheCompound()
+        {
+            var nist = new NISTDataBase(new NistLibrarySettings { Path = _root, SearchType = NISTSearchType.Hybrid });
+            nist.InitEx();
+            nist.SetupSearch();
+
+            // Nothing in the library has these masses, so the molecular-mass estimate fails.
+            Assert.False(nist.Find(new uint[] { 200, 201 }, new uint[] { 1000, 500 }).IsSucceded);
+
+            var result = nist.Find(new uint[] { 65, 91, 92 }, new uint[] { 80, 1000, 600 });
+
+            Assert.True(result.IsSucceded);
+            Assert.Equal("Toluene", result.Components.First().Name.Name);
+        }
+
         public void Dispose()
         {
             Directory.Delete(_root, true);
