@@ -75,5 +75,48 @@ namespace Welnovel.Programs.Tests
                 Directory.Delete(root, true);
             }
         }
+
+        [Fact]
+        public void ArchiverMakesNoBackupWhenAChromatogramCannotBeRead()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "archiver-" + Guid.NewGuid().ToString("N"));
+            var project = Path.Combine(root, "data", "Projects", "Oil");
+            Directory.CreateDirectory(Path.Combine(project, ".chromatograms"));
+            Directory.CreateDirectory(Path.Combine(root, "tmp"));
+            var run = Path.Combine(project, ".chromatograms", "run1.chrx");
+            File.WriteAllText(run, "not a chromatogram package");
+            var key = Path.Combine(root, "registry", "LocalMachine", "software", "welnovel", "analytic30");
+            Directory.CreateDirectory(key);
+            File.WriteAllText(Path.Combine(key, "values.xml"),
+                "<values>\n<value name=\"Data\"\ntype=\"string\">" + Path.Combine(root, "data") + "</value>\n</values>\n");
+
+            var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(ArchiverTests).Assembly.Location));
+            while (!File.Exists(Path.Combine(dir.FullName, "Directory.Build.props")))
+                dir = dir.Parent;
+            try
+            {
+                var start = new ProcessStartInfo("mono", "Welnovel.Archiver.exe \"" + run + "\"")
+                {
+                    WorkingDirectory = Path.Combine(dir.FullName, "bin"),
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                };
+                start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "registry");
+                start.EnvironmentVariables["TMPDIR"] = Path.Combine(root, "tmp");
+                using (var process = Process.Start(start))
+                {
+                    var output = process.StandardOutput.ReadToEnd();
+                    Assert.True(process.WaitForExit(60000), output);
+                    // The copy failed, so the run ends with an error and zips nothing.
+                    Assert.Equal(1, process.ExitCode);
+                    Assert.Contains("Error copying files", output);
+                }
+                Assert.False(Directory.Exists(Path.Combine(root, "tmp", "TempProjects")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
     }
 }
