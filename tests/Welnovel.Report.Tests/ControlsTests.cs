@@ -38,5 +38,11 @@ namespace Welnovel.Report.Tests
             Assert.Equal(0, view.Minimum);
             Assert.Equal(30, view.Maximum);
         }
+
+        [Fact]
+        public void ReplaceExReplacesBackToBackOccurrences()
+        {
+            Assert.Equal("12", Utils.ReplaceEx("1  2", " ", string.Empty));
+        }
     }
 }
