@@ -1,4 +1,6 @@
+using System;
 using Welnovel.Controls.Common;
+using Welnovel.Controls.Common.UserControls;
 using Welnovel.DataGridHelper;
 using Welnovel.UI.Chart;
 using Xunit;
@@ -43,6 +45,20 @@ namespace Welnovel.Report.Tests
         public void ReplaceExReplacesBackToBackOccurrences()
         {
             Assert.Equal("12", Utils.ReplaceEx("1  2", " ", string.Empty));
+        }
+
+        public class EditedSettings
+        {
+            public DateTime Created { get; set; }
+        }
+
+        [Fact]
+        public void PropertyEditorParsesAnObjectWithAnUnmarkedDate()
+        {
+            // The date's own Date property is a date again: the parse must end there.
+            var parsed = AttributesUtils.ParseClass(new EditedSettings { Created = new DateTime(2024, 3, 5) });
+
+            Assert.Empty(parsed.Groups);
         }
     }
 }
