@@ -402,10 +402,10 @@ namespace Welnovel.Analytic31.UserControls.Classes
                         dvalue*parametr.Bottom);
                 }
 
-                // The parameter is either a double or a numeric string parsed with the current
-                // culture; value 3 and "1.5" give 4.5 where '.' is the decimal sign.
+                // The parameter is either a double or a numeric string parsed in invariant
+                // culture; value 3 and "1.5" give 4.5.
                 var dresult = (double) value*
-                              (parameter is double ? (double) parameter : Double.Parse(parameter as string));
+                              (parameter is double ? (double) parameter : Double.Parse(parameter as string, CultureInfo.InvariantCulture));
 
                 if (targetType == typeof (GridLength))
                     return dresult < 0 ? GridLength.Auto : new GridLength(dresult);
