@@ -33,6 +33,29 @@ namespace Welnovel.Calc.Tests
         }
 
         [Fact]
+        public void CalcMassVolumeNormalizesEachChannelToItsOwnTotal()
+        {
+            var fid = Signals.Integrated("FID");
+            var tcd = Signals.Integrated("TCD");
+            foreach (var peak in fid.Peaks)
+                peak.Calculation.Concentration.Value = 10;
+            foreach (var peak in tcd.Peaks)
+                peak.Calculation.Concentration.Value = 30;
+            foreach (var peak in fid.Peaks.Concat(tcd.Peaks))
+                peak.Doubles.Value1 = 800;
+            var process = new Process("Rennodex.Chromatogram.CalcMassVolume.Id");
+            Signals.Set(process.Extras, "UnitsDimension", (int)CalcMassVolume.CalcMassVolume.Dimension.Mass);
+            Signals.Set(process.Extras, "IsNormalization", true);
+            var data = Signals.Data(Signals.Chromatogram(fid, tcd), process);
+            Signals.Set(data.Package.Chromatogram.Extras, "Density", 720.0);
+
+            Signals.Run(data);
+
+            Assert.Equal(100, fid.Peaks.Sum(p => p.FormulaResult.Value0), 9);
+            Assert.Equal(100, tcd.Peaks.Sum(p => p.FormulaResult.Value1), 9);
+        }
+
+        [Fact]
         public void SeparateNormalizationScalesTheRegularPeaksOfEachChannelToWhatTheStandardLeaves()
         {
             var channel = new Channel { Name = "ПИД-1", IsIntegrable = true };
