@@ -79,6 +79,27 @@ namespace Welnovel.Panel.Drivers.Tests
         }
 
         [Fact]
+        public void ModeConverterPutsBackAMethodItCannotConvert()
+        {
+            var method = Path.Combine(_folder, "Flame.chrx");
+            using (var @params = new Params { PluginId = "PM3" })
+            {
+                @params.Add(new Welnovel.Panel.Common.Param("FID", 1, "Regulator", new ParamInfos()) { Assigned = "H2" });
+                var writer = new StringWriter();
+                Serializer.Serialize(@params, new XmlTextWriter(writer), "PM3", "1");
+                var chromatogram = new Welnovel.Chromatogram.Model.Chromatogram { Name = "Flame", IsMethod = true, InstrumentXml = writer.ToString() };
+                ChromatogramPackageSerializer.Serialize(new ChromatogramPackage { Chromatogram = chromatogram }, method, DataFormat.Xml);
+            }
+            var original = File.ReadAllBytes(method);
+
+            Assert.Contains("FormatException", Run("Welnovel.Panel.ModeConverter.exe", "Methods=\"" + method + "\""));
+
+            // The regulator index is not a number: the method stays where it was, unchanged, and a rerun can retry it.
+            Assert.Equal(original, File.ReadAllBytes(method));
+            Assert.False(File.Exists(method + ".bak"));
+        }
+
+        [Fact]
         public void LogConverterReplaysRecordedPm3TrafficIntoAChromatogram()
         {
             var log = Path.Combine(_folder, "pm3.log");
