@@ -118,9 +118,9 @@ namespace Welnovel.Panel.UI.ExtControls.Common.ProgGraph
             // Смаштабировать по координатам
             // ReSharper disable once PossibleNullReferenceException
             var max = points.Max(p => p.Y);
-            // If every level is 0, max is 0 and the division gives infinity or NaN; the 5-pixel
-            // floor keeps the low level visible above the bottom edge.
-            var coef = (AnalysisSection.LastBounds.Height - 10) / max;
+            // If every level is 0, max is 0 and the scale is 0; the 5-pixel floor keeps the low
+            // level visible above the bottom edge.
+            var coef = max > 0 ? (AnalysisSection.LastBounds.Height - 10) / max : 0;
             ProcessPoints(points, point => new Point(point.X, AnalysisSection.LastBounds.Bottom - Math.Max(point.Y * coef, 5)));
 
             // Converts program time to pixels across the analysis section width.
