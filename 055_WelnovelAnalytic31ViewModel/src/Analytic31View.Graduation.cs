@@ -578,6 +578,9 @@ namespace Welnovel.Analytic31.ViewModel
 				{
 					HideProgress();
 					HideProgress();
+					// The finished clone replaces the shown package; a failed or cancelled run leaves it.
+					if (isSuccesfull)
+						SetSpecialPackage(resultPackage);
 				});
 			}
 		}
