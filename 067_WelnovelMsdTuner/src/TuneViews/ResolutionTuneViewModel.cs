@@ -80,7 +80,7 @@ namespace Welnovel.Msd.Tuner.TuneViews
                         plot.Draw(scanBuilded);
 
                         plot.Header.Text = plots.Item3 + " " + Resources.Unit_U + "\n\n" +
-                            scanBuilded.CalcPeakInfo().ToString(Globals.IsExpert);
+                            (scanBuilded != null ? scanBuilded.CalcPeakInfo().ToString(Globals.IsExpert) : string.Empty);
                         break;
                     }
                     // Rewrites the dependency chart header from scratch, dropping any Intercept or
