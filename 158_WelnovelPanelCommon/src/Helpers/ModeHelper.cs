@@ -51,9 +51,8 @@ namespace Welnovel.Panel.Common.Helpers
         public static Params RestoreParams(string xml, Action<ParamInfos> paramInfosLoader, ParamInfoEngine engine,
             IInstrument instrument)
         {
-            // The Params instance is created in a using block yet is also the return value, so the
-            // caller gets an object that has already passed through Dispose.
-            using (var storedParameters = new Params())
+            // The collection is returned to the caller, who owns it from then on.
+            var storedParameters = new Params();
             {
                 // Десериализуем файл в параметры метода
                 if (string.IsNullOrEmpty(xml)) return storedParameters;
