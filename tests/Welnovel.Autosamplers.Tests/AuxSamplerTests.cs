@@ -33,6 +33,20 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Contains("09 02", hex);
             Assert.EndsWith("0D FF", hex);
         }
+
+        // 073: a sample preparation holds washes only and is compiled with no volume given, as
+        // the device compiles one; the program is built with no sampling stage to take it from.
+        [Fact]
+        public void AS2MPreparationOfWashesOnlyCompilesWithoutASamplingStage()
+        {
+            var config = new AS2Config(null);
+            var washing = new SolventWashing { WashVials = new[] { SpecialVials.A }, Volume = 5, Count = 1, IsChecked = true };
+            var stages = new Stage[] { new AS2M14CommonParameters(), washing };
+            var hex = Hex(new AS2Compiler<IASCompiler>().Compile(stages, config, new ASLowCompiler(config, null), 0, 0));
+
+            Assert.Contains("01 FD", hex);
+            Assert.EndsWith("0D FF", hex);
+        }
     
         // 194: ДАЖ-18 answers as device 5; its wash vials A and M compile to cassette positions
         // 253 and 252, each drained into its own waste vial (251 for A).
