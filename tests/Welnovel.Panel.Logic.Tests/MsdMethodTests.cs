@@ -104,5 +104,39 @@ namespace Welnovel.Panel.Logic.Tests
                 }
             }
         }
+
+        [Fact]
+        public void MsdLostWhileTheChromatographStaysConnectedIsReported()
+        {
+            using (var pm3 = new Pm3Device())
+            using (var msd = new MsdDevice())
+            {
+                msd.Start(IPAddress.Loopback, 0, false);
+                var profile = new Welnovel.Panel.Profile.Profile { Name = "Msd" + Guid.NewGuid().ToString("N"), Id = "PM3" };
+                var connection = Pm3.Start(pm3);
+                profile.Connection.Address = profile.Connection.MsdAddress = connection.Address;
+                profile.Connection.Port = connection.Port;
+                profile.Connection.MsdPort = msd.Port;
+                profile.Connection.IsMsdOn = true;
+                var instrument = profile.Instrument;
+                var lost = 0;
+                ((IMsdSupport)instrument).MsdDisconnected += support => lost++;
+                try
+                {
+                    instrument.Connect(profile.Connection.Serialize());
+                    var processor = ((IMsdSupport)instrument).MsdProcessor;
+                    Pm3.WaitFor(() => instrument.IsAllParamsLoaded && processor.IsConnected, "PM3 and MSD connected", 30000);
+
+                    msd.Dispose();
+                    Pm3.WaitFor(() => !processor.IsConnected, "MSD lost", 40000);
+                    Pm3.WaitFor(() => lost == 1, "MSD loss reported");
+                    Assert.True(instrument.IsConnected);
+                }
+                finally
+                {
+                    instrument.Disconnect();
+                }
+            }
+        }
     }
 }
