@@ -28,6 +28,8 @@ namespace Welnovel.Chromatogram.Processes.Tests
             // 2·Δt / (1.699·(w1 + w2)) with half-height widths of 2.355·σ.
             Assert.InRange(peaks[0].Calculation.Resolution, 9.5, 10.2);
             Assert.True(double.IsNaN(peaks[2].Calculation.Resolution));
+            // The default column is 50 cm long, that is 0.5 m.
+            Assert.Equal(peaks[0].Calculation.Plates / 0.5, peaks[0].Calculation.PlatesPerMeter, 6);
         }
     }
 }
