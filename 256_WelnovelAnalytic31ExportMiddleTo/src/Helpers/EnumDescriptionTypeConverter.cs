@@ -20,7 +20,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
 
         /// <summary>
         /// Only records the time of day and passes the value through unchanged; a null value
-        /// throws.
+        /// passes through.
         /// </summary>
         public object Convert(
             object value
@@ -28,6 +28,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
             , object parameter
             , CultureInfo culture)
         {
+            if (value == null) return null;
             DateTime dateValue = DateTime.Parse(value.ToString(), _culture);
             _time = dateValue.TimeOfDay;
 
@@ -40,6 +41,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy.Helpers
             , Object parameter
             , CultureInfo culture)
         {
+            if (value == null) return null;
             var date = DateTime.Parse(value.ToString(), CultureInfo.CreateSpecificCulture("ru-RU"));
             // The date comes from the picker and the time from the last Convert call, so Convert
             // must run before ConvertBack.
