@@ -277,6 +277,11 @@ namespace Welnovel.Converter.Tests
             target.Close();
 
             Assert.All(chromatograms, Assert.Null);
+            // The .cdf component has no concentration limits, so none may be set on the peak.
+            var chrx = Directory.GetFiles(folder, "*.chrx", SearchOption.AllDirectories).Single();
+            var peak = ChromatogramPackageSerializer.Deserialize(chrx).Chromatogram.Channels.Single().Peaks.Single();
+            Assert.Equal(double.PositiveInfinity, peak.Concentration.MaxLimit);
+            Assert.Equal(double.NegativeInfinity, peak.Concentration.MinLimit);
             var project = PluginProject("Analytic3Plugin", "Welnovel.Converter.Analytic3Plugin.Analytic3Project", folder);
             var chromatogram = Single(project);
             Assert.Equal("Иванов", chromatogram.Analyst);
