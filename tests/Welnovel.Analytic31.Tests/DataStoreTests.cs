@@ -107,6 +107,20 @@ namespace Welnovel.Analytic31.Tests
             Assert.Null(loaded.MSDData);
         }
 
+        [Fact]
+        public void AFavouriteMethodIsRemovedByTheNameTheFavouritesListGives()
+        {
+            var projectProvider = DataHub.CreateStore(FileDataUtils.GetProviderString(_project)).ProjectProvider;
+            var method = projectProvider.CreateMethodDataProviderString("Метод");
+            File.WriteAllText(projectProvider.ConvertToNormal(method), "");
+            projectProvider.AddToFavorites(method);
+            var favourite = Assert.Single(projectProvider.FavoriteMethods);
+
+            projectProvider.RemoveFromFavorites(favourite);
+
+            Assert.Empty(projectProvider.FavoriteMethods);
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(_root))
