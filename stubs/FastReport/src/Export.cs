@@ -72,3 +72,8 @@ namespace FastReport.Export.OoXML
     public class XPSExport : ExportBase { }
     public class OOExportBase : ExportBase { }
 }
+
+namespace FastReport.Export.Odf
+{
+    public class ODSExport : ExportBase { }
+}
