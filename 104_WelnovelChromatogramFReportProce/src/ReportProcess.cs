@@ -27,6 +27,7 @@ using FastReport.Export;
 using FastReport.Export.Csv;
 using FastReport.Export.Html;
 using FastReport.Export.OoXML;
+using FastReport.Export.Odf;
 using FastReport.Export.Pdf;
 using FastReport.Export.Text;
 using FastReport.Utils;
@@ -907,7 +908,7 @@ namespace Welnovel.Chromatogram.FReport.Process
 					break;
 				case ReportFormat.ODS:
 					fileName = tempName + ".ods";
-					SaveFile(fileName, s => report.Export(new OOExportBase(), s));
+					SaveFile(fileName, s => report.Export(new ODSExport(), s));
 					break;
 				case ReportFormat.XPS:
 					fileName = tempName + ".xps";
