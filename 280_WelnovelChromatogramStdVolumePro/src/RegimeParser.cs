@@ -164,7 +164,7 @@ namespace Welnovel.Chromatogram.StdVolume.Process
 					{
 						// A value that fails to convert drops only this gas; the displayed number
 						// is one-based.
-						items.Add(new GasItem { Name = string.Format(Resources.GasPressure, cylinderIndex + 1), Pressure = Convert.ToDouble(isolineValue.Value) });
+						items.Add(new GasItem { Name = string.Format(Resources.GasPressure, cylinderIndex + 1), Pressure = Convert.ToDouble(isolineValue.Value.Replace(",", "."), CultureInfo.InvariantCulture) });
 					}
 					catch { }
 				}
@@ -240,9 +240,7 @@ namespace Welnovel.Chromatogram.StdVolume.Process
 								// значение может содержать несколько частей, берётся первая — pvs[0]
 								if (pvs.Any())
 								{
-									// Parsed with the current culture, unlike the invariant parse
-									// used for the other source.
-									param.Value = Convert.ToDouble(pvs[0]);
+									param.Value = Convert.ToDouble(pvs[0].Replace(",", "."), CultureInfo.InvariantCulture);
 									items.Add(param);
 								}
 							}
