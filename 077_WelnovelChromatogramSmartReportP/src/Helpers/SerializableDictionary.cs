@@ -46,9 +46,9 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Helpers
             {
                 // Setting a value removes the old pair and appends a new one, so an updated key
                 // moves to the end of Items.
-                var item = _items.FirstOrDefault(s => Equals(s.Key, key));
-                if (item.Key != null)
-                    _items.Remove(item);
+                var i = _items.FindIndex(s => Equals(s.Key, key));
+                if (i >= 0)
+                    _items.RemoveAt(i);
                 _items.Add(new SerializableKeyValuePair<TKey, TValue>(key, value));
                 // Меняется не ссылка, индексер не сработает.
                 RaisePropertyChanged();

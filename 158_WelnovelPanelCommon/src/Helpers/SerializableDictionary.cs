@@ -46,9 +46,9 @@ namespace Welnovel.Panel.Common.Helpers
             {
                 // Any existing entry for the key is removed first, so each key appears at most
                 // once.
-                var item = _items.FirstOrDefault(s => Equals(s.Key, key));
-                if (item.Key != null)
-                    _items.Remove(item);
+                var i = _items.FindIndex(s => Equals(s.Key, key));
+                if (i >= 0)
+                    _items.RemoveAt(i);
                 _items.Add(new SerializableKeyValuePair<TKey, TValue>(key, value));
                 // Two notifications are raised: the general change and the key-specific
                 // ItemChanged.
