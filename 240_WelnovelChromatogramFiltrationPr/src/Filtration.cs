@@ -28,7 +28,7 @@ namespace Welnovel.Chromatogram.Filtration.Process
             // Samples are written in place while the window moves forward, so the window reads
             // from its own copy in xs. The output index i + halfWidth always lags the next input
             // index i + fullWidth - 1, so new inputs are read before they are overwritten.
-            var xs = samples.Take(fullWidth).ToArray();
+            var xs = new double[] { 0 }.Concat(samples.Take(fullWidth - 1)).ToArray();
             for (int i = 0; i <= samples.Count - fullWidth; i++)
             {
                 checkCancel();
@@ -70,7 +70,7 @@ namespace Welnovel.Chromatogram.Filtration.Process
                 totalWeight += weight;
             }
 
-            var xs = samples.Take(fullWidth).ToArray();
+            var xs = new double[] { 0 }.Concat(samples.Take(fullWidth - 1)).ToArray();
             for (int i = 0; i <= samples.Count - fullWidth; i++)
             {
                 checkCancel();
