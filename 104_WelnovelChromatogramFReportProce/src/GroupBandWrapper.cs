@@ -10,7 +10,11 @@ namespace Welnovel.Chromatogram.FReport.Process
             // The nested data band is collapsed when this group's name holds the END marker.
             var vis = band.Name.Contains(EndMarker) ? Visibility.Collapsed : Visibility.Visible;
             Band = band;
-            Bands.Add(new DataBandWrapper(band.Data, report, vis, reportSettings));
+            // A group wraps its nested group if present, otherwise its Data band.
+            if (band.NestedGroup != null)
+                Bands.Add(new GroupBandWrapper(band.NestedGroup, report, vis, reportSettings));
+            else
+                Bands.Add(new DataBandWrapper(band.Data, report, vis, reportSettings));
         }
 
         /// <summary>
