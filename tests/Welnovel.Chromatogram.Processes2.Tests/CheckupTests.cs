@@ -35,6 +35,20 @@ namespace Welnovel.Chromatogram.Processes.Tests
         }
 
         /// <summary>
+        /// The 3-point median that smooths each channel before its noise is measured takes every
+        /// inner sample with its two neighbours.
+        /// </summary>
+        [Fact]
+        public void TheNoiseMedianTakesEachSampleWithItsTwoNeighbours()
+        {
+            var samples = new double[] { 1, 9, 2, 3 };
+
+            NoiseCalculation.Median(samples);
+
+            Assert.Equal(new double[] { 1, 2, 3, 3 }, samples);
+        }
+
+        /// <summary>
         /// The logic under the checkup editor (034 CheckupProcessUI): its component list is the
         /// chromatogram's peak wrappers as a SensitiveObservableCollection, which reports an edited
         /// component (the editor recounts its checked peaks on it); the values stay in the peaks.
