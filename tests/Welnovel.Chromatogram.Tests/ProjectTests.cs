@@ -76,6 +76,26 @@ namespace Welnovel.Chromatogram.Tests
             Assert.Equal(new[] { "run1.chrx" }, cache.Chromatograms);
         }
 
+        /// <summary>
+        /// Opening a project whose runs still lie in its root (an old layout) moves each chromatogram
+        /// into the chromatogram folder with its 3D channel file beside it, and leaves other files.
+        /// </summary>
+        [Fact]
+        public void OpeningAnOldProjectMovesItsChromatogramsWithTheirSideFilesAndLeavesOtherFiles()
+        {
+            var path = Path.Combine(_root, "Projects", "Old");
+            Directory.CreateDirectory(path);
+            foreach (var name in new[] { "run1.chrx", "run1.mchx", "notes.txt" })
+                File.WriteAllText(Path.Combine(path, name), "");
+
+            using (var project = ProjectManager.CreateProject("Old"))
+            {
+                Assert.True(File.Exists(Path.Combine(project.PathChromatograms, "run1.chrx")));
+                Assert.True(File.Exists(Path.Combine(project.PathChromatograms, "run1.mchx")));
+                Assert.True(File.Exists(Path.Combine(path, "notes.txt")));
+            }
+        }
+
         private static string ReadShared(string fileName)
         {
             if (!File.Exists(fileName))
