@@ -76,6 +76,52 @@ namespace Welnovel.Reports.Tests
         }
 
         /// <summary>
+        /// A stored layout may hold a page that the template no longer has (here the peak table of an
+        /// older template under another id, its band switched off and filtered): it is skipped, and its
+        /// bands do not land on the page stored before it.
+        /// </summary>
+        [Fact]
+        public void AStoredPageTheTemplateNoLongerHasLeavesThePageBeforeItAsStored()
+        {
+            var chromatogram = Runs.Chromatogram("Sample 42");
+            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
+            TemplatesRegistrator.RegisterTemplates(data);
+            var slaves = data.ReportTemplates.Select(t => (Welnovel.Chromatogram.SmartReport.Process.ReportTemplate)new ResourceReportTemplate(t.Name, t.Template, t.DefaultSettings)).ToList();
+            System.Func<SmartReportWrapper> layout = () =>
+            {
+                var report = new SmartReport<SmartReportSettings> { Settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, null) };
+                using (var stream = new MemoryStream(Resources.MasterMainPage))
+                    report.SmartLoad(stream);
+                report.Merge(slaves);
+                var wrapper = new SmartReportWrapper(report, Resources.DefaultSettings);
+                wrapper.Deserialize(Resources.DefaultSettings);
+                return wrapper;
+            };
+            System.Func<string, string[]> bandsShown = stored =>
+            {
+                var wrapper = layout();
+                wrapper.Deserialize(stored);
+                var table = (TablePageWrapper)wrapper.Pages.First(p => p.Id == "pSlaveTablePeak");
+                return table.FlatBands.OfType<DataBandWrapper>().Select(b => b.Band.Name + " " + b.IsEnabled + " " + b.Filter).ToArray();
+            };
+            var saved = layout().Serialize();
+            var document = System.Xml.Linq.XDocument.Parse(saved);
+            var page = document.Root.Elements().First(e => (string)e.Attribute("Id") == "pSlaveTablePeak");
+            var gone = new System.Xml.Linq.XElement(page);
+            gone.SetAttributeValue("Id", "pSlaveTableGone");
+            foreach (var band in gone.Descendants("Band"))
+            {
+                band.SetAttributeValue("IsVisible", "False");
+                band.SetAttributeValue("Filter", "false");
+            }
+            page.AddAfterSelf(gone);
+
+            var shown = bandsShown(document.Declaration + document.ToString());
+
+            Assert.Equal(new[] { "dSlaveTablePeakSHOW True " }, shown);
+        }
+
+        /// <summary>
         /// Each text field of the shipped templates (the master merged with its slaves, alone and with the slaves
         /// 145's Init registers; 061's and 145's) names a data source and a member of the rows that the process
         /// registers for the run.
