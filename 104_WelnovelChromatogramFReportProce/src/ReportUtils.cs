@@ -131,6 +131,10 @@ namespace Welnovel.Chromatogram.FReport.Process
             IList<Model.Process> processes;
             if (_package != null)
             {
+                if (_package.Chromatogram == null)
+                {
+                    return new Model.Process();
+                }
                 processes = _package.Chromatogram.Processes.Where(proc => proc.Id == processId).ToList();
             }
             else
