@@ -163,7 +163,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             var slideWidth = halfWidth * 2 + 1;
             var window = new double[slideWidth];
-            var buffer = samples.Take(slideWidth).ToArray();
+            var buffer = new double[] { 0 }.Concat(samples.Take(slideWidth - 1)).ToArray();
 
             // The buffer carries original values while samples are overwritten, so each median
             // uses unfiltered neighbours; the first and last halfWidth samples stay unfiltered.
