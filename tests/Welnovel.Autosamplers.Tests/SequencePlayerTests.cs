@@ -38,5 +38,23 @@ namespace Welnovel.Autosamplers.Tests
             lock (sent)
                 Assert.Equal(program, sent.Cast<ProgramElement>().ToArray());
         }
+
+        // 076: a multi-vial move in a cycle nested in another takes the next vial of its set on
+        // every repeat of the outer cycle, not the same vial each time.
+        [Fact]
+        public void NestedCycleTakesTheNextVialOnEveryOuterRepeat()
+        {
+            var compiler = new SequenceCompiler(null);
+            compiler.StartSequence();
+            compiler.BeginCycle(2);
+            compiler.BeginCycle(1);
+            compiler.MoveCassete(new ushort[] { 3, 4 });
+            compiler.EndCycle(1);
+            compiler.EndCycle(2);
+            var vials = compiler.FinishProgram().Select(p => p.GetCassetePosition()).ToArray();
+
+            Assert.Equal(2, vials.Length);
+            Assert.NotEqual(vials[0], vials[1]);
+        }
     }
 }
