@@ -32,6 +32,34 @@ namespace Welnovel.Base.Tests
             }
         }
 
+        // A value the serializer cannot write (a TimeSpan setting) fails the save; the settings
+        // saved before stay in the file.
+        [Fact]
+        public void FailedSaveKeepsTheSettingsSavedBefore()
+        {
+            var file = Path.GetTempFileName();
+            try
+            {
+                var saved = 12.5;
+                var storage = new CSLUniversalStorage();
+                storage.Register("Tests_FontSize", () => saved, value => saved = (double)value);
+                storage.Save(file);
+                storage.Register("Tests_Interval", () => TimeSpan.FromSeconds(5), value => { });
+                storage.Save(file);
+
+                var loaded = 0.0;
+                var other = new CSLUniversalStorage();
+                other.Register("Tests_FontSize", () => loaded, value => loaded = (double)value);
+                other.Load(file);
+
+                Assert.Equal(12.5, loaded);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         class TestCadr : Cadr
         {
             public readonly ShortParameter Code = new ShortParameter(1);
