@@ -44,5 +44,28 @@ namespace Welnovel.Panel.Tests
                 }
             }
         }
+
+        // A log changed and then deleted before the watcher reloads it has no plan; copying it over
+        // the listed entry leaves that entry as it was instead of throwing on the watcher thread.
+        [Fact]
+        public void ALogWhoseFileIsGoneCopiesNothing()
+        {
+            var file = Path.GetTempFileName();
+            try
+            {
+                var plan = new Plan();
+                plan.Sequences.Add(new Sequence { Run = "Run 1" });
+                plan.Save(file);
+                var listed = new SchedulerLog(file);
+
+                new SchedulerLog(file + ".gone").CopyTo(listed);
+
+                Assert.Equal("Run 1", listed.Plan.Sequences.Single().Run);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
