@@ -92,6 +92,7 @@ namespace Welnovel.Panel.Periphery.Common
         //return true, if the set of errors has changed
         public bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = String.IsNullOrEmpty(property);
             // Keys are "property.message" built from the unformatted message, so one property can
             // hold several errors at once.
             property += Separator + message;
@@ -111,7 +112,7 @@ namespace Welnovel.Panel.Periphery.Common
                 _errors[property] = message;
             }
             else
-                if (!String.IsNullOrEmpty(property))
+                if (!clearAll)
                 {
                     hasChanged = _errors.Remove(property);
                 }

@@ -16,6 +16,7 @@ namespace Welnovel.ModBus.Slave.Helpers
 
         internal bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             // The key is built from the unformatted message, so the same rule with different
             // arguments replaces its own entry.
             property = property + Separator + message;
@@ -30,11 +31,11 @@ namespace Welnovel.ModBus.Slave.Helpers
                     modified = oldMessage != message;
                 _errors[property] = message;
             }
-            else if (!string.IsNullOrEmpty(property))
+            else if (!clearAll)
                 modified = _errors.Remove(property);
             else
             {
-                // Reached only when both property and message are empty. This clears every error.
+                // Reached only when the property is empty. This clears every error.
                 modified = _errors.Count > 0;
                 _errors.Clear();
             }

@@ -87,6 +87,7 @@ namespace Welnovel.Cryptography.Helpers
 
         internal bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             property = property + Separator + message;
             message = string.Format(message, args);
             bool changed = true;
@@ -99,7 +100,7 @@ namespace Welnovel.Cryptography.Helpers
             }
             else
             {
-                if (!string.IsNullOrEmpty(property))
+                if (!clearAll)
                     changed = _errors.Remove(property);
                 else
                 {

@@ -222,6 +222,7 @@ namespace Welnovel.Account.Helpers
         /// </summary>
         internal bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             property = property + Separator + message;
             message = string.Format(message, args);
 
@@ -235,7 +236,7 @@ namespace Welnovel.Account.Helpers
 
                 _errors[property] = message;
             }
-	        else if (!string.IsNullOrEmpty(property))
+	        else if (!clearAll)
                 result = _errors.Remove(property);
 	        else
 	        {

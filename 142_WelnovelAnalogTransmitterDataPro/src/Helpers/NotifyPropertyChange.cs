@@ -162,6 +162,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Helpers
 
         internal bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             // The key uses the unformatted message template, so each template for a property
             // tracks one error.
             property = property + Separator + message;
@@ -175,7 +176,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Helpers
                 if (_errors.TryGetValue(property, out error)) result = error != message;
                 _errors[property] = message;
             }
-            else if (!string.IsNullOrEmpty(property))
+            else if (!clearAll)
             {
                 result = _errors.Remove(property);
             }

@@ -18,6 +18,7 @@ namespace Welnovel.Panel.Common.Helpers
         /// </summary>
         protected bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             // The key is built before formatting, so different args for the same template replace
             // each other rather than adding a second entry.
             property = property + Separator + message;
@@ -32,7 +33,7 @@ namespace Welnovel.Panel.Common.Helpers
                 }
                 _errors[property] = message;
             }
-            else if (!string.IsNullOrEmpty(property))
+            else if (!clearAll)
             {
                 hasChanges = _errors.Remove(property);
             }

@@ -13,6 +13,7 @@ namespace Welnovel.GlobalError.Storage.Helpers
 
         protected bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             // The key is the property name plus the unformatted message template, so each template
             // holds one error per property and different arguments replace the earlier text.
             property = property + Separator + message;
@@ -27,7 +28,7 @@ namespace Welnovel.GlobalError.Storage.Helpers
                 if (_errors.TryGetValue(property, out text)) result = text != message;
                 _errors[property] = message;
             }
-            else if (!string.IsNullOrEmpty(property)) result = _errors.Remove(property);
+            else if (!clearAll) result = _errors.Remove(property);
             else
             {
                 result = _errors.Count > 0;

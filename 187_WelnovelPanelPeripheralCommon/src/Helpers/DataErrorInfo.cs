@@ -25,6 +25,7 @@ namespace Welnovel.Panel.Peripheral.Common.Helpers
         /// <returns>Does error change.</returns>
         public bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             property += Separator + message;
             message = string.Format(message, args);
 
@@ -39,7 +40,7 @@ namespace Welnovel.Panel.Peripheral.Common.Helpers
                 }
                 _errors[property] = message;
             }
-            else if (!string.IsNullOrEmpty(property))
+            else if (!clearAll)
             {
                 changed = _errors.Remove(property);
             }

@@ -38,6 +38,7 @@ namespace Welnovel.Reference.Helpers
 
     internal bool SetError(bool condition, string property, string message, params object[] args)
     {
+      var clearAll = string.IsNullOrEmpty(property);
       property += Separator + message;
       message = string.Format(message, args);
 
@@ -51,7 +52,7 @@ namespace Welnovel.Reference.Helpers
         }
         _errors[property] = message;
       }
-      else if (!string.IsNullOrEmpty(property))
+      else if (!clearAll)
       {
         changed = _errors.Remove(property);
       }

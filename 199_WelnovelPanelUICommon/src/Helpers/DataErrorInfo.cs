@@ -22,6 +22,7 @@ namespace Welnovel.Panel.UI.Common.Helpers
 		/// </summary>
 		internal bool SetError(bool condition, string property, string message, params object[] args)
 		{
+			var clearAll = string.IsNullOrEmpty(property);
 			property += Separator + message;
 			message = string.Format(message, args);
 
@@ -38,7 +39,7 @@ namespace Welnovel.Panel.UI.Common.Helpers
 
 				_errors[property] = message;
 			}
-			else if (!string.IsNullOrEmpty(property))
+			else if (!clearAll)
 				result = _errors.Remove(property);
 			else
 			{

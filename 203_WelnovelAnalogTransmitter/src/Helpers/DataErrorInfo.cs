@@ -18,6 +18,7 @@ namespace Welnovel.AnalogTransmitter.Helpers
         /// </summary>
         internal Boolean SetError(Boolean condition, String property, String message, params Object[] args)
         {
+            var clearAll = String.IsNullOrEmpty(property);
             // The key must be built before formatting so the same template maps to the same key
             // whatever the args.
             property = property + Separator + message;
@@ -34,9 +35,7 @@ namespace Welnovel.AnalogTransmitter.Helpers
             }
             else
             {
-                // property is never empty here, since the separator was appended, so the clear-all
-                // branch cannot run.
-                if (!String.IsNullOrEmpty(property))
+                if (!clearAll)
                 {
                     res = _errors.Remove(property);
                 }

@@ -13,6 +13,7 @@ namespace Welnovel.LogViewer.Helpers
 
         internal bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             // Errors are keyed "Property.messageFormat", so one property can hold several distinct
             // messages; the key uses the unformatted text.
             property += Separator + message;
@@ -25,7 +26,7 @@ namespace Welnovel.LogViewer.Helpers
                 if (this._errors.TryGetValue(property, out oldMessage)) hasErrorsChanged = oldMessage != message;
                 this._errors[property] = message;
             }
-            else if (!string.IsNullOrEmpty(property))
+            else if (!clearAll)
             {
                 hasErrorsChanged = this._errors.Remove(property);
             }

@@ -17,6 +17,7 @@ namespace Welnovel.MoxaManagement.Helpers
 
         internal bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             // The key joins the property and the unformatted message, so one property can hold
             // several errors, e.g. "Port.{0} too big".
             property = property + Separator + message;
@@ -32,7 +33,7 @@ namespace Welnovel.MoxaManagement.Helpers
                 _errors[property] = message;
             }
             else
-                if (!string.IsNullOrEmpty(property))
+                if (!clearAll)
                     result = _errors.Remove(property);
                 else
                 {

@@ -18,6 +18,7 @@ namespace Welnovel.Chromatogram.Model.Helpers
         /// </summary>
         internal bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             // The key joins property and unformatted message, e.g. "Width.{0} too small", so each
             // rule per property has its own entry.
             property += Separator + message;
@@ -31,7 +32,7 @@ namespace Welnovel.Chromatogram.Model.Helpers
                 if (_errors.TryGetValue(property, out oldMessage)) result = oldMessage != message;
                 _errors[property] = message;
             }
-            else if (!string.IsNullOrEmpty(property))
+            else if (!clearAll)
                 result = _errors.Remove(property);
             else
             {

@@ -17,6 +17,7 @@ namespace Welnovel.Msd.Communication.Helpers
 
         internal bool SetError(bool condition, string property, string message, params object[] args)
         {
+            var clearAll = string.IsNullOrEmpty(property);
             // The key uses the unformatted message, so one check keeps the same key even when its
             // arguments change.
             property += Separator + message;
@@ -31,7 +32,7 @@ namespace Welnovel.Msd.Communication.Helpers
                 }
                 _errors[property] = message;
             }
-            else if (!string.IsNullOrEmpty(property))
+            else if (!clearAll)
             {
                 changed = _errors.Remove(property);
             }
