@@ -260,7 +260,7 @@ namespace Welnovel.Msd.Tuner.TuneViews
                         plot.Draw(scanBuilded);
 
                         plot.Header.Text = Model.Settings.Masses[i] + " " + Resources.Unit_U + Environment.NewLine + Environment.NewLine
-                                         + scanBuilded.CalcPeakInfo().ToString(Globals.IsExpert);
+                                         + (scanBuilded != null ? scanBuilded.CalcPeakInfo().ToString(Globals.IsExpert) : string.Empty);
                     }
                     break;
             }
