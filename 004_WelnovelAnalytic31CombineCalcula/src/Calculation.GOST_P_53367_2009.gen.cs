@@ -1708,7 +1708,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             var wndWidth = halfWidth * 2 + 1;
             var wnd = new double[wndWidth];
-            var buffer = Take53367(samples, wndWidth);
+            var buffer = new double[] { 0 }.Concat(Take53367(samples, wndWidth - 1)).ToArray();
 
             for (int i = 0; i <= samples.Count - wndWidth; i++)
             {
