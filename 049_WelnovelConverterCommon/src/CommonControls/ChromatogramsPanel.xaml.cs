@@ -102,39 +102,39 @@ namespace Welnovel.Converter.Common.CommonControls
 				{
 					try
 					{
-					IConverterPlugin converter = DialogCheckFormat.Execute();
-					if (converter == null)
-					{
-					    isConverted.Set();
-                        return;
-					}
-					else
-					{
-						Directory.CreateDirectory(tempProjectPath);
-						project = converter.GetProjectByPath(tempProjectPath);
-					}
+						IConverterPlugin converter = DialogCheckFormat.Execute();
+						if (converter == null)
+						{
+						    isConverted.Set();
+	                        return;
+						}
+						else
+						{
+							Directory.CreateDirectory(tempProjectPath);
+							project = converter.GetProjectByPath(tempProjectPath);
+						}
 
-					if (project == null)
-					{
-                        isConverted.Set();
-						return;
-					}
+						if (project == null)
+						{
+	                        isConverted.Set();
+							return;
+						}
 
-					// The buffer string is deserialized again here rather than reusing the buffers
-					// above, so the thread converts whatever _chromatorgamBuffers holds when it
-					// runs.
-					ChromatogramsConverter converterThread = ConvertionManager.Instance.Convert(project, ChromatogramsBufferSerializer.Deserialize(_chromatorgamBuffers));
+						// The buffer string is deserialized again here rather than reusing the buffers
+						// above, so the thread converts whatever _chromatorgamBuffers holds when it
+						// runs.
+						ChromatogramsConverter converterThread = ConvertionManager.Instance.Convert(project, ChromatogramsBufferSerializer.Deserialize(_chromatorgamBuffers));
 
-					if (converterThread == null)
-					{
+						if (converterThread == null)
+						{
+							isConverted.Set();
+							return;
+						}
+
+						converterThread.IsConvertionFinished.WaitOne();
+						if (converterThread.ConvertionError != null)
+							project = null;
 						isConverted.Set();
-						return;
-					}
-
-					converterThread.IsConvertionFinished.WaitOne();
-					if (converterThread.ConvertionError != null)
-						project = null;
-					isConverted.Set();
 					}
 					catch (Exception)
 					{

@@ -125,35 +125,35 @@ namespace Welnovel.Converter.Common.CommonControls
                 {
                     try
                     {
-                    var converter = DialogCheckFormat.Execute();
-                    if(converter == null)
-                    {
+                        var converter = DialogCheckFormat.Execute();
+                        if(converter == null)
+                        {
+                            isConverted.Set();
+                            return;
+                        }
+                        Directory.CreateDirectory(tempProjectPath);
+                        project = converter.GetProjectByPath(tempProjectPath);
+                        if(project == null)
+                        {
+                            isConverted.Set();
+                            return;
+                        }
+                        // The buffer string is deserialized again here rather than reusing
+                        // chromatogramBuffers from above.
+                        var expConvertionResult =
+                            ConvertionManager.Instance.Convert(project,
+                                ChromatogramsBufferSerializer.Deserialize(_chromatorgamBuffers));
+                        if(expConvertionResult == null)
+                        {
+                            isConverted.Set();
+                            return;
+                        }
+                        // Waits for the whole conversion, not just its start, so the files exist on
+                        // disk before they are listed.
+                        expConvertionResult.IsConvertionFinished.WaitOne();
+                        if (expConvertionResult.ConvertionError != null)
+                            project = null;
                         isConverted.Set();
-                        return;
-                    }
-                    Directory.CreateDirectory(tempProjectPath);
-                    project = converter.GetProjectByPath(tempProjectPath);
-                    if(project == null)
-                    {
-                        isConverted.Set();
-                        return;
-                    }
-                    // The buffer string is deserialized again here rather than reusing
-                    // chromatogramBuffers from above.
-                    var expConvertionResult =
-                        ConvertionManager.Instance.Convert(project,
-                            ChromatogramsBufferSerializer.Deserialize(_chromatorgamBuffers));
-                    if(expConvertionResult == null)
-                    {
-                        isConverted.Set();
-                        return;
-                    }
-                    // Waits for the whole conversion, not just its start, so the files exist on
-                    // disk before they are listed.
-                    expConvertionResult.IsConvertionFinished.WaitOne();
-                    if (expConvertionResult.ConvertionError != null)
-                        project = null;
-                    isConverted.Set();
                     }
                     catch
                     {
@@ -773,9 +773,29 @@ namespace Welnovel.Converter.Common.CommonControls
         /// The serialized string is kept in a field so the lazy data object can produce it on
         /// request.
         /// </summary>
+        private void SerializeSelectedChromatograms()
+        {
+            var chromatogramBuffers = new ChromatogramBuffers();
+            foreach (var chroms in
+                from item in grdChromatograms.SelectedItems.OfType<ChromatogramBase>()
+                group item by item.PluginId)
+            {
+                var chromatogramBuffer = new ChromatogramBuffer();
+                foreach(var chrom in chroms)
+                {
+                    chromatogramBuffer.Chromatograms.Add(chrom.Path);
+                    chromatogramBuffer.PluginId = chrom.PluginId;
+                    chromatogramBuffer.ProjectPath = chrom.ProjectPath;
+                }
+                chromatogramBuffers.Add(chromatogramBuffer);
+            }
+            _chromatorgamBuffers =
+                ChromatogramsBufferSerializer.Serialize(chromatogramBuffers);
+        }
+
         private void SelectedChromatogramsToBuffer()
         {
-            _chromatorgamBuffers = SerializeSelectedChromatograms();
+            SerializeSelectedChromatograms();
             Clipboard.SetDataObject(_converterDataObject);
         }
 
@@ -1132,25 +1152,8 @@ namespace Welnovel.Converter.Common.CommonControls
         private void GrdChromatogramsOnGetDragData(object sender, GetDataEventArgs eventargs)
         {
             _selectedChromatogramsBuffer = SelectedChromatogramsToString();
-            _chromatorgamBuffers = SerializeSelectedChromatograms();
+            SerializeSelectedChromatograms();
             eventargs.Data = _converterDataObject;
-        }
-
-        private string SerializeSelectedChromatograms()
-        {
-            var chromatogramBuffers = new ChromatogramBuffers();
-            foreach (var chroms in grdChromatograms.SelectedItems.OfType<ChromatogramBase>().GroupBy(item => item.PluginId))
-            {
-                var chromatogramBuffer = new ChromatogramBuffer();
-                foreach (var chrom in chroms)
-                {
-                    chromatogramBuffer.Chromatograms.Add(chrom.Path);
-                    chromatogramBuffer.PluginId = chrom.PluginId;
-                    chromatogramBuffer.ProjectPath = chrom.ProjectPath;
-                }
-                chromatogramBuffers.Add(chromatogramBuffer);
-            }
-            return ChromatogramsBufferSerializer.Serialize(chromatogramBuffers);
         }
 
         /// <summary>
