@@ -21,37 +21,16 @@ namespace Welnovel.Programs.Tests
             var project = Path.Combine(root, "data", "Projects", "Oil");
             Directory.CreateDirectory(Path.Combine(project, ".chromatograms"));
             Directory.CreateDirectory(Path.Combine(project, ".config"));
-            Directory.CreateDirectory(Path.Combine(root, "tmp"));
             var run = Path.Combine(project, ".chromatograms", "run1.txt");
             File.WriteAllText(run, "run");
             File.WriteAllText(Path.Combine(project, ".config", "settings.xml"), "<settings/>");
-            var key = Path.Combine(root, "registry", "LocalMachine", "software", "welnovel", "analytic30");
-            Directory.CreateDirectory(key);
-            File.WriteAllText(Path.Combine(key, "values.xml"),
-                "<values>\n<value name=\"Data\"\ntype=\"string\">" + Path.Combine(root, "data") + "</value>\n</values>\n");
-
-            var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(ArchiverTests).Assembly.Location));
-            while (!File.Exists(Path.Combine(dir.FullName, "Directory.Build.props")))
-                dir = dir.Parent;
-            var bin = Path.Combine(dir.FullName, "bin");
 
             var backup = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Welnovel\Backup");
             var before = Directory.Exists(backup) ? Directory.GetFiles(backup) : new string[0];
             try
             {
-                var start = new ProcessStartInfo("mono", "Welnovel.Archiver.exe \"" + run + "\"")
-                {
-                    WorkingDirectory = bin,
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                };
-                start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "registry");
-                start.EnvironmentVariables["TMPDIR"] = Path.Combine(root, "tmp");
-                using (var process = Process.Start(start))
-                {
-                    var output = process.StandardOutput.ReadToEnd();
-                    Assert.True(process.WaitForExit(60000), output);
-                }
+                int exitCode;
+                Archive(root, run, out exitCode);
 
                 var archive = Directory.GetFiles(backup).Except(before).Single();
                 try
@@ -80,11 +59,33 @@ namespace Welnovel.Programs.Tests
         public void ArchiverMakesNoBackupWhenAChromatogramCannotBeRead()
         {
             var root = Path.Combine(Path.GetTempPath(), "archiver-" + Guid.NewGuid().ToString("N"));
-            var project = Path.Combine(root, "data", "Projects", "Oil");
-            Directory.CreateDirectory(Path.Combine(project, ".chromatograms"));
-            Directory.CreateDirectory(Path.Combine(root, "tmp"));
-            var run = Path.Combine(project, ".chromatograms", "run1.chrx");
+            var chromatograms = Path.Combine(root, "data", "Projects", "Oil", ".chromatograms");
+            Directory.CreateDirectory(chromatograms);
+            var run = Path.Combine(chromatograms, "run1.chrx");
             File.WriteAllText(run, "not a chromatogram package");
+            try
+            {
+                int exitCode;
+                var output = Archive(root, run, out exitCode);
+
+                // The copy failed, so the run ends with an error and zips nothing.
+                Assert.Equal(1, exitCode);
+                Assert.Contains("Error copying files", output);
+                Assert.False(Directory.Exists(Path.Combine(root, "tmp", "TempProjects")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// Runs the archiver on one file of a project under root/data, the Analytic data root its
+        /// registry value names, with root/tmp as its temporary folder; returns what it printed.
+        /// </summary>
+        private static string Archive(string root, string run, out int exitCode)
+        {
+            Directory.CreateDirectory(Path.Combine(root, "tmp"));
             var key = Path.Combine(root, "registry", "LocalMachine", "software", "welnovel", "analytic30");
             Directory.CreateDirectory(key);
             File.WriteAllText(Path.Combine(key, "values.xml"),
@@ -93,29 +94,20 @@ namespace Welnovel.Programs.Tests
             var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(ArchiverTests).Assembly.Location));
             while (!File.Exists(Path.Combine(dir.FullName, "Directory.Build.props")))
                 dir = dir.Parent;
-            try
+            var start = new ProcessStartInfo("mono", "Welnovel.Archiver.exe \"" + run + "\"")
             {
-                var start = new ProcessStartInfo("mono", "Welnovel.Archiver.exe \"" + run + "\"")
-                {
-                    WorkingDirectory = Path.Combine(dir.FullName, "bin"),
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                };
-                start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "registry");
-                start.EnvironmentVariables["TMPDIR"] = Path.Combine(root, "tmp");
-                using (var process = Process.Start(start))
-                {
-                    var output = process.StandardOutput.ReadToEnd();
-                    Assert.True(process.WaitForExit(60000), output);
-                    // The copy failed, so the run ends with an error and zips nothing.
-                    Assert.Equal(1, process.ExitCode);
-                    Assert.Contains("Error copying files", output);
-                }
-                Assert.False(Directory.Exists(Path.Combine(root, "tmp", "TempProjects")));
-            }
-            finally
+                WorkingDirectory = Path.Combine(dir.FullName, "bin"),
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "registry");
+            start.EnvironmentVariables["TMPDIR"] = Path.Combine(root, "tmp");
+            using (var process = Process.Start(start))
             {
-                Directory.Delete(root, true);
+                var output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(60000), output);
+                exitCode = process.ExitCode;
+                return output;
             }
         }
     }

@@ -16,8 +16,11 @@ namespace Welnovel.Reports.Tests
     /// </summary>
     public class SmartReportTests
     {
-        [Fact]
-        public void TheMasterTemplateShowsTheSlavePagesItsDefaultSettingsName()
+        /// <summary>
+        /// The master template merged with the slave templates the process registers for a run, laid
+        /// out by its default settings.
+        /// </summary>
+        private static SmartReportWrapper Layout()
         {
             var chromatogram = Runs.Chromatogram("Sample 42");
             var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
@@ -26,10 +29,16 @@ namespace Welnovel.Reports.Tests
             var report = new SmartReport<SmartReportSettings> { Settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, null) };
             using (var stream = new MemoryStream(Resources.MasterMainPage))
                 report.SmartLoad(stream);
-
             report.Merge(slaves);
             var wrapper = new SmartReportWrapper(report, Resources.DefaultSettings);
             wrapper.Deserialize(Resources.DefaultSettings);
+            return wrapper;
+        }
+
+        [Fact]
+        public void TheMasterTemplateShowsTheSlavePagesItsDefaultSettingsName()
+        {
+            var wrapper = Layout();
 
             // A band for each of the 11 slave pages, and the master's title band.
             Assert.Equal(12, wrapper.MainPage.Bands.Count);
@@ -44,21 +53,7 @@ namespace Welnovel.Reports.Tests
         [Fact]
         public void TheEditorsClonedAndHiddenPagesComeBackFromTheStoredLayout()
         {
-            var chromatogram = Runs.Chromatogram("Sample 42");
-            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
-            TemplatesRegistrator.RegisterTemplates(data);
-            var slaves = data.ReportTemplates.Select(t => (Welnovel.Chromatogram.SmartReport.Process.ReportTemplate)new ResourceReportTemplate(t.Name, t.Template, t.DefaultSettings)).ToList();
-            System.Func<SmartReportWrapper> layout = () =>
-            {
-                var report = new SmartReport<SmartReportSettings> { Settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, null) };
-                using (var stream = new MemoryStream(Resources.MasterMainPage))
-                    report.SmartLoad(stream);
-                report.Merge(slaves);
-                var wrapper = new SmartReportWrapper(report, Resources.DefaultSettings);
-                wrapper.Deserialize(Resources.DefaultSettings);
-                return wrapper;
-            };
-            var edited = layout();
+            var edited = Layout();
             var table = edited.Pages.First(p => p.Id == "pSlaveTablePeak");
             // As ComamndCloneExecuted and CoammandHideExecuted do.
             edited.Pages.Insert(edited.Pages.IndexOf(table) + 1, table.Clone("c1"));
@@ -66,7 +61,7 @@ namespace Welnovel.Reports.Tests
             graph.IsVisible = false;
             var stored = edited.Serialize();
 
-            var restored = layout();
+            var restored = Layout();
             restored.Deserialize(stored);
 
             var visible = restored.Pages.Where(p => p.IsVisible).OrderBy(p => p.Order).ToArray();
@@ -83,28 +78,14 @@ namespace Welnovel.Reports.Tests
         [Fact]
         public void AStoredPageTheTemplateNoLongerHasLeavesThePageBeforeItAsStored()
         {
-            var chromatogram = Runs.Chromatogram("Sample 42");
-            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
-            TemplatesRegistrator.RegisterTemplates(data);
-            var slaves = data.ReportTemplates.Select(t => (Welnovel.Chromatogram.SmartReport.Process.ReportTemplate)new ResourceReportTemplate(t.Name, t.Template, t.DefaultSettings)).ToList();
-            System.Func<SmartReportWrapper> layout = () =>
-            {
-                var report = new SmartReport<SmartReportSettings> { Settings = new SmartReportSettings(new Extras(), chromatogram.UserInfo, null) };
-                using (var stream = new MemoryStream(Resources.MasterMainPage))
-                    report.SmartLoad(stream);
-                report.Merge(slaves);
-                var wrapper = new SmartReportWrapper(report, Resources.DefaultSettings);
-                wrapper.Deserialize(Resources.DefaultSettings);
-                return wrapper;
-            };
             System.Func<string, string[]> bandsShown = stored =>
             {
-                var wrapper = layout();
+                var wrapper = Layout();
                 wrapper.Deserialize(stored);
                 var table = (TablePageWrapper)wrapper.Pages.First(p => p.Id == "pSlaveTablePeak");
                 return table.FlatBands.OfType<DataBandWrapper>().Select(b => b.Band.Name + " " + b.IsEnabled + " " + b.Filter).ToArray();
             };
-            var saved = layout().Serialize();
+            var saved = Layout().Serialize();
             var document = System.Xml.Linq.XDocument.Parse(saved);
             var page = document.Root.Elements().First(e => (string)e.Attribute("Id") == "pSlaveTablePeak");
             var gone = new System.Xml.Linq.XElement(page);
