@@ -578,7 +578,8 @@ namespace Welnovel.Analytic31.ViewModel
 				{
 					HideProgress();
 					HideProgress();
-					// The finished clone replaces the shown package; a failed or cancelled run leaves it.
+					// The finished clone replaces the shown package; a failed or cancelled run
+					// leaves it.
 					if (isSuccesfull)
 						SetSpecialPackage(resultPackage);
 				});

@@ -48,8 +48,9 @@ namespace Welnovel.Chromatogram.Checkup.Process
 				return;
 			var windowWidth = halfWidth*2 + 1;
 			double[] buffer = new double[windowWidth];
-			// The window is preloaded with a placeholder and the first windowWidth-1 samples, so the
-			// first shift drops the placeholder and adds samples[windowWidth-1], giving the window for i = 0.
+			// The window is preloaded with a placeholder and the first windowWidth-1 samples, so
+			// the first shift drops the placeholder and adds samples[windowWidth-1], giving the
+			// window for i = 0.
 			double[] window = new double[] { 0 }.Concat(samples.Take(windowWidth - 1)).ToArray();
 			for (int i = 0; i <= samples.Length - windowWidth; i++)
 			{

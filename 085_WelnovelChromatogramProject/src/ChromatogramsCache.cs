@@ -92,9 +92,9 @@ namespace Welnovel.Chromatogram.Project
         }
 
         /// <summary>
-        /// Runs on the UI thread when a WPF Application exists, otherwise on the timer thread of the
-        /// AsyncRuner, about Timeout ms after the last SaveCahce call. Any failure drops both the
-        /// stream and the runner, so later saves do nothing.
+        /// Runs on the UI thread when a WPF Application exists, otherwise on the timer thread of
+        /// the AsyncRuner, about Timeout ms after the last SaveCahce call. Any failure drops both
+        /// the stream and the runner, so later saves do nothing.
         /// </summary>
         private void SaveCache(object value)
         {

@@ -539,8 +539,10 @@ namespace Welnovel.Chromatogram.Project
                     // Переносим и масс спектр
                     MoveFile(oldFile, PathMethods, true);
                 }
-                // A chromatogram goes with its side files: TIC (.msdx), search result (.msr) and 3D channels (.mchx, .mchx1...).
-                else if (new[] { ChromatogramFileExtension, MSDFileExtension, ".msr" }.Contains(ext.ToLower(CultureInfo.InvariantCulture)) || ext.ToLower(CultureInfo.InvariantCulture).StartsWith(Channel3DFileExtension, StringComparison.Ordinal))
+                // A chromatogram goes with its side files: TIC (.msdx), search result (.msr) and
+                // 3D channels (.mchx, .mchx1...).
+                else if (new[] { ChromatogramFileExtension, MSDFileExtension, ".msr" }.Contains(ext.ToLower(CultureInfo.InvariantCulture))
+                         || ext.ToLower(CultureInfo.InvariantCulture).StartsWith(Channel3DFileExtension, StringComparison.Ordinal))
                     MoveFile(oldFile, PathChromatograms, false);
             }
         }

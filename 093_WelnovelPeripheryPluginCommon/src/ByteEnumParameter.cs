@@ -23,7 +23,8 @@ namespace Welnovel.PeripheryPlugin.Common
         /// </summary>
         protected override T ConvertToValue(byte[] ar, int position)
         {
-            // The byte is converted to T via Enum.ToObject, so any underlying enum type is accepted.
+            // The byte is converted to T via Enum.ToObject, so any underlying enum type is
+            // accepted.
             return (T)Enum.ToObject(typeof(T), ar[position]);
         }
         /// <summary>

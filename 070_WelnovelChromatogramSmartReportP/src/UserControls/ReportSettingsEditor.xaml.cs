@@ -100,7 +100,8 @@ namespace Welnovel.Chromatogram.SmartReport.Process.UI.UserControls
             if (reportTemplate == null) return; 
 
             var manager = new ReportSettingsManager(settings);
-            // Waits up to 10 s for the manager to load; on timeout or a failed load nothing is created.
+            // Waits up to 10 s for the manager to load; on timeout or a failed load nothing is
+            // created.
             if (!manager.Initialized.WaitOne(10000) || manager.Report == null) return;
             manager.PrepareReport();
 
