@@ -31,14 +31,13 @@ namespace Welnovel.PeripheryPlugin.Common
         public string ParamName { get; set; }
 
         /// <summary>
-        /// Compares by stage id and name; if either side is null both == and != return false, even
-        /// for two nulls.
+        /// Compares by stage id and name; a null side equals only another null.
         /// </summary>
         public static bool operator ==(ParameterInfo value1, ParameterInfo value2)
         {
             if (ReferenceEquals(value1, null) || ReferenceEquals(value2, null))
             {
-                return false;
+                return ReferenceEquals(value1, value2);
             }
 
             return value1.StageId == value2.StageId && value1.ParamName == value2.ParamName;
@@ -48,7 +47,7 @@ namespace Welnovel.PeripheryPlugin.Common
         {
             if (ReferenceEquals(value1, null) || ReferenceEquals(value2, null))
             {
-                return false;
+                return !ReferenceEquals(value1, value2);
             }
 
             return value1.StageId != value2.StageId || value1.ParamName != value2.ParamName;
