@@ -447,14 +447,15 @@ namespace Export2CSV
 		    
             // Without averaging, a calibration (permanent) peak is read from the first parallel
             // peak, which the ordering in GetParallelPeaks makes this analysis's own match; with
-            // averaging, every parallel peak, including other runs, is summed and divided by the
-            // count.
-            var peaksResult = !_isAverage
+            // averaging, every parallel peak of a permanent peak, including other runs, is summed
+            // and divided by the count; a non-permanent peak is always read from itself.
+            var peaksResult = !_isAverage || !peak.IsPermanent
                 ? new List<Peak> {!peak.IsPermanent ? peak : parallelPeaks.Select(parallelPeak => parallelPeak.Peak).FirstOrDefault()}
                 : parallelPeaks.Select(parallelPeak => parallelPeak.Peak).ToList();
 
             foreach (var p in peaksResult)
 			{
+				if (p == null) continue;
 				try
 				{
 					switch (key)
@@ -565,7 +566,7 @@ namespace Export2CSV
 		private static IEnumerable<PeakTuple> GetParallelPeaks(Peak peak, ChromatogramPurpose purpose, Channel chan = null, ChromatogramPackage pack = null)
 		{
 			// Peaks that are not permanent have no parallel counterparts, so an empty set is
-			// returned and averaging over them yields nothing to add.
+			// returned.
 			if (peak == null || !peak.IsPermanent) return new PeakTuple[0];
 			
 			var channel = chan ?? peak.FindOwner<Channel>();
