@@ -74,7 +74,7 @@ namespace Welnovel.VirtualChromatograph.Welratra.Helpers
 
         public override void AsByte<T>(Func<T> get, Action<T> set)
         {
-            set((T)Convert.ChangeType(Stream.ReadBool(), typeof(T)));
+            set((T)Convert.ChangeType(Stream.ReadByte(), typeof(T)));
         }
     }
 
@@ -118,7 +118,7 @@ namespace Welnovel.VirtualChromatograph.Welratra.Helpers
 
         public override void AsByte<T>(Func<T> get, Action<T> set)
         {
-            // Writes a single byte, so the stream moves by half a register, unlike the read side.
+            // Writes a single byte, so the stream moves by half a register, as on the read side.
             Stream.WriteByte(Convert.ToByte(get()));
         }
     }
