@@ -44,9 +44,8 @@ namespace Welnovel.VirtualChromatograph.Welratra.ModBus
             // SoapHexBinary writes two uppercase hex digits per byte, so three bytes give six
             // characters.
             var hexString = new SoapHexBinary(data.ToArray()).ToString();
-            // The "??" sits where the checksum pair goes; CalcLrc is not applied to outgoing
-            // packets.
-            hexString = string.Format("{0}{1}{2}{3}", ModBusConsts.ASCII_BEGIN_SYMBOL, hexString, "??", ModBusConsts.ASCII_END_SYMBOL);
+            // The checksum pair from CalcLrc goes between the hex payload and the end symbol.
+            hexString = string.Format("{0}{1}{2}{3}", ModBusConsts.ASCII_BEGIN_SYMBOL, hexString, CalcLrc(data), ModBusConsts.ASCII_END_SYMBOL);
             return hexString.GetBytes();
         }
 

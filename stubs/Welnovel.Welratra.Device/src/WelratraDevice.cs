@@ -1,6 +1,6 @@
 // Stand-in for the Welratra autosampler that 096 (Welnovel.VirtualChromatograph.Welratra) drives over Modbus
-// ASCII: ":" + hex + LRC + CR LF frames to device 15 (096's DevicePlugin). 096 sends "??" where the LRC goes, so
-// the LRC of a request is not checked; answers carry 096's CalcLrc. The registers are the image of 096's own
+// ASCII: ":" + hex + LRC + CR LF frames to device 15 (096's DevicePlugin). The LRC of a request is not
+// checked; answers carry 096's CalcLrc. The registers are the image of 096's own
 // device parts (AutosamplerModel, each part at its StartAddress, written and read with the part's Serialize):
 // 03/04 read them, 06/16 write the holding parts; the command registers of AutosamplerCommands act (home, move
 // to X/Y or to a vial, start and stop the sample sequence, inject a vial, clear the vial error, reset the valve
