@@ -728,7 +728,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                         // The first register's value is saved in i_tmp before that register is
                         // overwritten, so it can be written into the second register afterwards.
                         sb.AppendLine(itmp + "=" + MemPattern(1));
-                        sb.AppendLine(setupReg + ProgPattern(1) + "," + ProgPattern(2) + ")");
+                        sb.AppendLine(setupReg + ProgPattern(1) + "," + MemPattern(2) + ")");
                         sb.AppendLine(setupReg + ProgPattern(2) + "," + itmp + ")");
                         sb.AppendLine(PCPattern(1 + 1 + 1));
                     }
@@ -970,7 +970,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                         return 1 + 1 + 1;
                     if (type == CommandToStringType.Code)
                     {
-                        sb.AppendLine(RegPattern("*" + ProgPattern(2)));
+                        sb.AppendLine(RegPattern("*(sbyte)" + ProgPattern(2)));
                         sb.AppendLine(PCPattern(1 + 1 + 1));
                     }
                     else return ChoseString(type, "MulChar" + RegParse(mus), "Reg=Reg*[char]");
@@ -1000,7 +1000,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                         return 1 + 1 + 1;
                     if (type == CommandToStringType.Code)
                     {
-                        sb.AppendLine(RegPattern("/" + ProgPattern(2)));
+                        sb.AppendLine(RegPattern("/(sbyte)" + ProgPattern(2)));
                         sb.AppendLine(PCPattern(1 + 1 + 1));
                     }
                     else return ChoseString(type, "DivChar" + RegParse(mus), "Reg=Reg/[char]");
@@ -1645,10 +1645,9 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                         return 1;
                     if (type == CommandToStringType.Code)
                     {
-                        sb.AppendLine("MoveNeedleSync((" + MemPattern(Reg.Ax) + ">>8)&0xFFFF," + MemPattern(Reg.Ax) + "&0xFF, (" + MemPattern(Reg.Bx) + ">>8)&0xFFFF," + MemPattern(Reg.Bx) + "&0xFF)");//MoveNeedle (позиция, скорость, позиция, скорость)
-                        sb.AppendLine(PCPattern(1));
+                        sb.AppendLine("PC=0");
                     }
-                    else return ChoseString(type, "MoveNeedleSync", "Двигать иглы синхронно AX = [2 байта позиция][1 байт скорость], BX = [2 байта позиция][1 байт скорость]");
+                    else return ChoseString(type, "Reset", "Рестарт программы");
                     break;
             }
             // For Code an unknown opcode produces an empty string, because nothing was appended to
