@@ -305,12 +305,11 @@ namespace Welnovel.Converter.ChromatogramOpener
 
         private static ConvertionType ToConvertionType(this string extension)
         {
-            // Unknown has no extension and makes ToExtension throw; it is last in the enum, so the
-            // loop returns on any real match before reaching it, and an extension with no match
-            // throws rather than returning Unknown.
+            // Unknown has no extension and makes ToExtension throw, so the loop skips it; an
+            // extension with no match returns Unknown.
             foreach (var conv in Enum.GetValues(typeof (ConvertionType)).OfType<ConvertionType>()) 
             {
-                if (ToExtension(conv).Equals(extension, StringComparison.InvariantCultureIgnoreCase))
+                if (conv != ConvertionType.Unknown && ToExtension(conv).Equals(extension, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return conv;
                 }
