@@ -391,7 +391,7 @@ namespace Welnovel.Periphery.AS3DU2
             }
             // Doubled braces keep {0},{1},{2} as placeholders for the method label, stage label
             // and stage name, while the method name is inserted directly.
-            SetMainDeviceState($"{{0}}: \"{CurrentStage.Settings.Method.Name}\". {{1}}: {{2}}",
+            SetMainDeviceState($"{{0}}: \"{CurrentStage?.Settings?.Method?.Name}\". {{1}}: {{2}}",
                 ASCommon.Properties.Resources.UpdateDeviceState_Метод,
                 ASCommon.Properties.Resources.UpdateDeviceState_Этап,
                 _stageConverter.ConvertToString((CompilerStages)stage)
