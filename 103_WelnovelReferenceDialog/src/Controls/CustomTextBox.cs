@@ -57,6 +57,7 @@ namespace Welnovel.Reference.Dialog.Controls
 			// Value on lost focus only if TryParse fails.
 			if (string.IsNullOrEmpty(Text))
 			{
+				base.OnTextChanged(e);
 				return;
 			}
 			T val;
@@ -72,6 +73,7 @@ namespace Welnovel.Reference.Dialog.Controls
 			}
 			Value = val;
 			_validText = Text;
+			base.OnTextChanged(e);
 		}
 
 		protected override void OnLostFocus(RoutedEventArgs e)
