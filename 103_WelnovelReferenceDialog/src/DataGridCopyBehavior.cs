@@ -173,7 +173,7 @@ namespace Welnovel.Reference.Dialog
       }
 
       // まずテキストを行に分割する
-      var lines = text.Replace("\r", "").Split("\r\n".ToCharArray());
+      var lines = text.Replace("\r", "").TrimEnd('\n').Split("\r\n".ToCharArray());
 
       var targetCollection = dataGrid.ItemsSource as IList;
       if (targetCollection == null)
