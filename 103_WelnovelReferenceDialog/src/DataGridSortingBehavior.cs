@@ -64,6 +64,8 @@ namespace Welnovel.Reference.Dialog
       {
         //ソート処理を予約
         dataGrid.Sorting += DataGridSorting;
+        dataGrid.Loaded += DataGridLoaded;
+        dataGrid.Unloaded += DataGridUnloaded;
 
         if (descriptor != null)
         {
@@ -75,6 +77,8 @@ namespace Welnovel.Reference.Dialog
       {
         //ソート予約を除去
         dataGrid.Sorting -= DataGridSorting;
+        dataGrid.Loaded -= DataGridLoaded;
+        dataGrid.Unloaded -= DataGridUnloaded;
 
         if (descriptor != null)
         {
@@ -88,6 +92,28 @@ namespace Welnovel.Reference.Dialog
     /// any of them wins.
     /// </summary>
     static SortDirectionBundle _sortDirection;
+
+    private static void DataGridLoaded(object sender, RoutedEventArgs e)
+    {
+      var dataGrid = sender as DataGrid;
+      var descriptor = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
+      if (dataGrid != null && descriptor != null)
+      {
+        descriptor.RemoveValueChanged(dataGrid, DataGridItemsSourceChanged);
+        descriptor.AddValueChanged(dataGrid, DataGridItemsSourceChanged);
+      }
+    }
+
+    private static void DataGridUnloaded(object sender, RoutedEventArgs e)
+    {
+      var dataGrid = sender as DataGrid;
+      var descriptor = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
+      if (dataGrid != null && descriptor != null)
+      {
+        descriptor.RemoveValueChanged(dataGrid, DataGridItemsSourceChanged);
+      }
+    }
+
     private static void DataGridItemsSourceChanged(object sender, EventArgs e)
     {
       var dataGrid = sender as DataGrid;
@@ -97,7 +123,7 @@ namespace Welnovel.Reference.Dialog
       }
 
       // 再ソート
-      var view = CollectionViewSource.GetDefaultView(dataGrid.DataContext);
+      var view = CollectionViewSource.GetDefaultView(dataGrid.ItemsSource);
       if (view == null)
       {
         return;
