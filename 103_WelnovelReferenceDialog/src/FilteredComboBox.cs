@@ -98,8 +98,9 @@ namespace Welnovel.Reference.Dialog
                         if (SelectedIndex > 0)
                             SelectedIndex--;
 
-                    // Returning early skips the base handling, so the default arrow navigation
-                    // does not run a second time.
+                    // Marking the event handled stops the default arrow navigation from running
+                    // a second time.
+                    e.Handled = true;
                     return;
                 }
             }
