@@ -60,6 +60,8 @@ namespace Welnovel.Reference.Dialog.Helpers
         {
             if (value == null)
                 return null;
+            if (targetType.IsInstanceOfType(value) || !(value is IConvertible))
+                return value;
             // Nullable targets convert to their underlying type; Convert.ChangeType cannot target
             // Nullable<T> directly.
             if (targetType.IsGenericType && targetType.GetGenericTypeDefinition() == typeof(Nullable<>))
