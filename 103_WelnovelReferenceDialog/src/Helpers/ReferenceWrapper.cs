@@ -227,7 +227,7 @@ namespace Welnovel.Reference.Dialog.Helpers
 			if (File.Exists(fileName))
 			{
 				var name = _referenceManager.FullPathToReferenceName(fileName);
-				var wrapper = new ReferenceWrapper(name, _referenceManager.GetReference(fileName));
+				var wrapper = new ReferenceWrapper(name, _referenceManager.GetReference(fileName), null, () => _referenceManager.VerifyReference(name));
 				if (wrapper.IsSigned)
 				{
 					MessageBox.Show(string.Format(Resources.ReferenceWrapper_IsSigned_CanNotSave, fileName));
