@@ -45,7 +45,7 @@ namespace Welnovel.Chromatogram.FReport.Process.Data
                 .OrderBy(ch => ch.Name)
                 .ToArray();
 
-            if(channelsOnOneChart)
+            if(channelsOnOneChart && channels.Length > 0)
             {
                 // One list of parts is shared by all channels, or each channel gets its own list.
                 _parts.AddRange(Split(channels, chromatogramSectionWidth));
