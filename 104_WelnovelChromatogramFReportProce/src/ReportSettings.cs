@@ -56,7 +56,7 @@ namespace Welnovel.Chromatogram.FReport.Process
         [XmlIgnore]
         public Model.Chromatogram Chromatogram
         {
-            get { return _pluginData.Package.Chromatogram; }
+            get { return _pluginData.Package == null ? null : _pluginData.Package.Chromatogram; }
         }
 
         public ReportManager ReportManager { get; private set; }
