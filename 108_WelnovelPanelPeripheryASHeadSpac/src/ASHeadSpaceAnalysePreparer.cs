@@ -72,7 +72,15 @@ public class ASHeadSpaceAnalysePreparer
                         vial.Sw = null;
                         // The host call and the OnVialPrepared handlers run on the worker thread
                         // while the lock is held.
-                        PrepareAnalyse(startChannel, vial.Vial);
+                        try
+                        {
+                            PrepareAnalyse(startChannel, vial.Vial);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Write("#PrepareAnalysis error channel={0} vial={1} {2}",
+                                startChannel, vial.Vial.VialNumber, ex);
+                        }
                     }
                 }
             }
