@@ -97,7 +97,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace {
 		#region Compile
 
 		private static bool CompileToClipboardCanExecuted(object parameter) {
-			return true;
+			return Sequence != null;
 		}
 
 		private static void CompileToClipboardExecuted(object parameter) {
