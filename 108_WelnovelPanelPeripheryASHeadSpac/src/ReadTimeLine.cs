@@ -343,9 +343,9 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
 			if(!double.IsNaN(CurTime) && CurTime > 0)
 				context.DrawRectangle(_curTimeBrush, null, BuildRect(CurTime, 0, 1.5));
 
-			// Spans from PreStartTime up to StartTime; if PreStartTime is later the width is
-			// negative.
-			if (!double.IsNaN(PreStartTime))
+			// Spans from PreStartTime up to StartTime; drawn only when PreStartTime is not later,
+			// so the width stays non-negative.
+			if (!double.IsNaN(PreStartTime) && PreStartTime <= StartTime)
 			{
 				context.DrawRectangle(DeviceBusyBrush, _deviceBusyPen, BuildRect(PreStartTime, StartTime - PreStartTime, false));
 			}
