@@ -151,10 +151,6 @@ namespace Welnovel.Chromatogram.Report2.Sections
             {
                 var calibrationPeak = peaks[i];
 
-                // Volume is read with .Value, so a sample without a volume throws here rather than
-                // yielding an empty amount.
-                double vol = calibrationPeak.Chromatogram.Sample.Volume.Value;
-
                 var funcString = calibrationPeak.Peak.CalibrationFunc.FuncToString("E3");
 
                 var subsection = new ReportSubSection
@@ -202,9 +198,9 @@ namespace Welnovel.Chromatogram.Report2.Sections
                     // per row per column, relying on the key to avoid duplicates.
                     subsection.AddKeyAndSimpleHeader("Number", "#");
                     var targetConcentration = ((DeltaValue)p.Peak.Concentration).Value;
-                    // Amount = sample volume × target concentration, e.g. 0.5 × 20 = 10; the cast
-                    // assumes Concentration is a DeltaValue.
-                    var amount = vol * targetConcentration;
+                    // Amount = the run's own sample volume × target concentration, e.g.
+                    // 0.5 × 20 = 10; the cast assumes Concentration is a DeltaValue.
+                    var amount = p.Chromatogram.Sample.Volume.Value * targetConcentration;
                     var cells = new Cells(new Cell(p.Chromatogram.Number, "R"));
 
                     foreach (Parameter parameter in parameters)
