@@ -681,7 +681,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
                             ? allPeaks.Where(p => !string.IsNullOrEmpty(p.Standard))
                             : allPeaks;
 
-                        var arr = seq.Select(p => (double)Common.GetValue(p, key)).ToArray();
+                        var arr = seq.Select(p => Convert.ToDouble(Common.GetValue(p, key))).ToArray();
 
                         if (key.Contains("Group"))
                         {
@@ -810,10 +810,11 @@ namespace Welnovel.Chromatogram.Report2.Sections
                 case PeakConcAvg: path = "Calculation.Concentration.Value"; break;
             }
 
-            // NaN values are dropped before averaging. Average throws when no value is left.
+            // NaN values are dropped before averaging. The result is NaN when no value is left.
             return allPeaks.Where(p => p.Name == name)
                 .Select(p => (double)Common.GetValue(p, path))
                 .Where(d => !double.IsNaN(d))
+                .DefaultIfEmpty(double.NaN)
                 .Average();
         }
 
