@@ -225,7 +225,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
             ReportSectionProcessor.SaveTextFile(TempFileHtml, template);
 
             //while creating preview instead of real end
-            if (Report.IsPreview) return reportFile;
+            if (Report.IsPreview || string.IsNullOrEmpty(reportFile)) return reportFile;
 
             string formats = ReportHelper.GetValue(settingsSections, Id, ReportFormats, TypeHtml);
 
