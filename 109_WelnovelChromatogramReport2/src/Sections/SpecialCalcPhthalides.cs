@@ -155,10 +155,8 @@ namespace Welnovel.Chromatogram.Report2.Sections
                     // A parallel with no matching peak gets no row.
                     if (parallel.Peak != null)
                     {
-                        // The components are looked up in the first integrable channel that has
-                        // peaks, not in the channel of the peak being listed. If no channel
-                        // qualifies, this is null and the lookups below throw.
-                        var channel = data.Package.Chromatogram.Channels.FirstOrDefault(c => c.IsIntegrable && c.Peaks.Count > 0);
+                        // The components are looked up in the channel of the peak being listed.
+                        var channel = parallel.Channel;
                         var sumCarbonOxides = Process.ReportHelper.GetValue<double>(section, SumCarbonOxides, 1.0);
                         // Normalises the sample volume to 273 K and 101.3 kPa, then multiplies by
                         // the carbon-oxide sum setting over 2240. Example: volume 10, pressure
