@@ -102,9 +102,9 @@ namespace Welnovel.Chromatogram.Report2.Sections
             //Формируем таблицу: каждый её ряд содержит данные по всем каналам
             ReportTable newTable = new ReportTable();
             // In preview the row count is fixed at PreviewLimit even if channels are shorter;
-            // shorter channels then get blank cells. Outside preview Max throws when no channel is
-            // integrable.
-            for (int rowCount = IsPreview ? PreviewLimit : vccChannels.Max(c => c.Samples.Data.Count), i = 0; i < rowCount; i++)
+            // shorter channels then get blank cells. Outside preview no rows are built when no
+            // channel is integrable.
+            for (int rowCount = IsPreview ? PreviewLimit : vccChannels.Select(c => c.Samples.Data.Count).DefaultIfEmpty(0).Max(), i = 0; i < rowCount; i++)
             {
                 Cells cells = new Cells();
                 for (int j = 0; j < vccChannels.Length; j++)
