@@ -533,7 +533,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
             // This is the Le Chatelier mixing rule. Each limit sum adds concentration divided by
             // that gas's limit, and the mixture limit is the total divided by that sum. Example:
             // 1% CH4 and 1% H2 give a lower limit of 2 / (1/5.0 + 1/4.0) = 2 / 0.45 ≈ 4.44%.
-            for (int i = 0; i < length - 1; i++)
+            for (int i = 0; i < length; i++)
             {
                 sLower = sLower + gases[i] / ExposionTriangles[i, 0];
                 sUpper = sUpper + gases[i] / ExposionTriangles[i, 1];
@@ -569,7 +569,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
             // the denominator is 0, the result is infinite or NaN.
             double inertFactor = (cCO2 - 0.03) / (cCO2 + cN2 - 3.778 * cO2);
 
-            for (int i = 0; i < length - 1; i++)
+            for (int i = 0; i < length; i++)
             {
                 // The result is written into a static array shared by every call, so the value for
                 // index i is only valid during this loop.
