@@ -659,7 +659,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
 
                 var revPropanolArea = peakPropanol != null ? peakPropanol.Calculation.Area : 0;
 
-                if (peakEthanol != null)
+                if (peakEthanol != null && revPeakEthanol != null && revPeakPropanol != null)
                 {
                     var k_etha = GetCalibrationFactor(data);
                     // When the reference run has a propanol peak with positive area, the
@@ -669,15 +669,15 @@ namespace Welnovel.Chromatogram.Report2.Sections
                     // and ratios 1.5 and 0.5, the result is 0.95 * 2.0 / 1.0 = 1.9. Otherwise the
                     // concentration is the factor times k_etha times the sample's ethanol/propanol
                     // area ratio. Both branches read revPeakPropanol and revPeakEthanol from this
-                    // sample, so those peaks must exist whenever a reference ethanol peak is
-                    // found.
+                    // sample, so the recalculation runs only when both of those peaks exist.
                     var concentration = revPropanolArea > 0
                         ? _temperatureFactor * k_etha / Math.Abs(revPeakPropanol.Calculation.Area / revPeakEthanol.Calculation.Area - revPropanolArea / peakEthanol.Calculation.Area)
                         : _temperatureFactor * k_etha * revPeakEthanol.Calculation.Area / revPeakPropanol.Calculation.Area;
                     // The recalculated value is written back onto the sample's ethanol peak
-                    // object. peakConc was captured earlier from that peak, so Conc in the result
-                    // and the database row hold the value from before this overwrite.
+                    // object. peakConc is updated as well, so Conc in the result and the database
+                    // row hold the recalculated value.
                     revPeakEthanol.Calculation.Concentration.Value = concentration;
+                    peakConc = concentration;
                 }
             }
 
@@ -777,11 +777,10 @@ namespace Welnovel.Chromatogram.Report2.Sections
                 }
             }
 
-            // The result is the summed ethanol concentrations times the summed propanol/ethanol
-            // area ratios, divided by the chromatogram count. These are two sums multiplied
-            // together, not an average of per-run products. For example, two runs with
-            // concentrations 1 and 1 and ratios 0.5 and 0.5 give (2 * 1.0) / 2 = 1.0.
-            return (amplitude * relation) / iCount;
+            // The result is the mean ethanol concentration times the mean propanol/ethanol
+            // area ratio, each divided by the chromatogram count. For example, two runs with
+            // concentrations 1 and 1 and ratios 0.5 and 0.5 give (2 / 2) * (1.0 / 2) = 0.5.
+            return (amplitude / iCount) * (relation / iCount);
         }
 
         private static object SaveDataBase(string dbPath)
