@@ -102,6 +102,11 @@ namespace Welnovel.Chromatogram.Report2.Sections
 			((Collection<Cell>)cells).Add(new Cell(string.Format("Температура удерживания {0}, {1} : {2}", result.ChannelName, result.ComponentName, result.Temperature), "R"));
 			Cells cells2 = cells;
 			reportSubSection.Messages = cells2;
+			if (!data.Package.Chromatogram.Channels.Any(
+				(Welnovel.Chromatogram.Model.Channel a) => a.Name == result.ChannelName))
+			{
+				cells2.AddCell(Resources.RetentionTemperatureWarning, CellStyle.Warning, "R");
+			}
 			return reportSubSection;
 		}
 
