@@ -36,6 +36,8 @@ namespace Welnovel.Periphery.FirmwareLoader.Client
         /// </summary>
         private string _responseBuffer = string.Empty;
 
+        private readonly object _bufferLock = new object();
+
         public PeripheralChannelClient(IPeripheralChannel channel, ILoadingLogService logService)
         {
             _logService = logService;
@@ -77,76 +79,79 @@ namespace Welnovel.Periphery.FirmwareLoader.Client
             // the channel reports a disconnect, which yields ConnectionError.
             while(_isConnected)
             {
-                if (IsComplitedMessage)
+                lock (_bufferLock)
                 {
-                    // Single-byte replies match only when the buffer is exactly that byte, so a
-                    // 'C' followed by other text falls through to the text checks.
-                    switch(_responseBuffer)
+                    if (IsComplitedMessage)
                     {
-                        case "C":
-                            _logService.WriteLog("Debug", $"device response {ResponseType.Rwc}");
-                            _responseBuffer = _responseBuffer.Remove(0, 1);
-                            return ResponseType.Rwc;
-                        case "\x06":
-                            _logService.WriteLog("Debug", $"device response {ResponseType.Ack}");
-                            _responseBuffer = _responseBuffer.Remove(0, 1);
-                            return ResponseType.Ack;
-                        case "\x15":
-                            _logService.WriteLog("Debug", $"device response {ResponseType.Nak}");
-                            _responseBuffer = _responseBuffer.Remove(0, 1);
-                            return ResponseType.Nak;
-                        default:
-                            if (_responseBuffer.StartsWith("waiting for data"))
-                            {
-                                _logService.WriteLog("Debug", $"device response {ResponseType.WaitingForData}");
-                                // Drops the line together with its two-byte CRLF terminator, e.g.
-                                // "timeout.\r\n" removes 10 characters.
+                        // Single-byte replies match only when the buffer is exactly that byte, so a
+                        // 'C' followed by other text falls through to the text checks.
+                        switch(_responseBuffer)
+                        {
+                            case "C":
+                                _logService.WriteLog("Debug", $"device response {ResponseType.Rwc}");
+                                _responseBuffer = _responseBuffer.Remove(0, 1);
+                                return ResponseType.Rwc;
+                            case "\x06":
+                                _logService.WriteLog("Debug", $"device response {ResponseType.Ack}");
+                                _responseBuffer = _responseBuffer.Remove(0, 1);
+                                return ResponseType.Ack;
+                            case "\x15":
+                                _logService.WriteLog("Debug", $"device response {ResponseType.Nak}");
+                                _responseBuffer = _responseBuffer.Remove(0, 1);
+                                return ResponseType.Nak;
+                            default:
+                                if (_responseBuffer.StartsWith("waiting for data"))
+                                {
+                                    _logService.WriteLog("Debug", $"device response {ResponseType.WaitingForData}");
+                                    // Drops the line together with its two-byte CRLF terminator,
+                                    // e.g. "timeout.\r\n" removes 10 characters.
+                                    _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
+                                    return ResponseType.WaitingForData;
+                                }
+
+                                if (_responseBuffer.StartsWith("application fail."))
+                                {
+                                    _logService.WriteLog("Error", $"device response {ResponseType.ApplicationFail}");
+                                    _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
+                                    return ResponseType.ApplicationFail;
+                                }
+
+                                if (_responseBuffer.StartsWith("waiting for password"))
+                                {
+                                    _logService.WriteLog("Debug", $"device response {ResponseType.WaitingForPassword}");
+                                    _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
+                                    return ResponseType.WaitingForPassword;
+                                }
+
+                                if (_responseBuffer.StartsWith("timeout."))
+                                {
+                                    _logService.WriteLog("Error", $"device response {ResponseType.Timeout}");
+                                    _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
+                                    return ResponseType.Timeout;
+                                }
+
+                                if (_responseBuffer.StartsWith("update success."))
+                                {
+                                    _logService.WriteLog("Debug", $"device response {ResponseType.UpdateSuccess}");
+                                    _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
+                                    return ResponseType.UpdateSuccess;
+                                }
+
+                                // An overlong buffer is reported as Unknown but left in place, so
+                                // the next call sees the same buffer again.
+                                if (_responseBuffer.Length > 255)
+                                {
+                                    _logService.WriteLog("Debug", $"device response {ResponseType.Unknown} [{_responseBuffer}]");
+                                    return ResponseType.Unknown;
+                                }
+
+                                _logService.WriteLog("Debug", $"device response {ResponseType.CheckName} [{_responseBuffer} {BitConverter.ToString(Encoding.ASCII.GetBytes(_responseBuffer))}]");
+                                // Any other CRLF-terminated line is taken as the device name,
+                                // without the terminator.
+                                DeviceName = _responseBuffer.Substring(0, _responseBuffer.IndexOf("\r\n"));
                                 _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
-                                return ResponseType.WaitingForData;
-                            }
-
-                            if (_responseBuffer.StartsWith("application fail."))
-                            {
-                                _logService.WriteLog("Error", $"device response {ResponseType.ApplicationFail}");
-                                _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
-                                return ResponseType.ApplicationFail;
-                            }
-
-                            if (_responseBuffer.StartsWith("waiting for password"))
-                            {
-                                _logService.WriteLog("Debug", $"device response {ResponseType.WaitingForPassword}");
-                                _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
-                                return ResponseType.WaitingForPassword;
-                            }
-
-                            if (_responseBuffer.StartsWith("timeout."))
-                            {
-                                _logService.WriteLog("Error", $"device response {ResponseType.Timeout}");
-                                _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
-                                return ResponseType.Timeout;
-                            }
-
-                            if (_responseBuffer.StartsWith("update success."))
-                            {
-                                _logService.WriteLog("Debug", $"device response {ResponseType.UpdateSuccess}");
-                                _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
-                                return ResponseType.UpdateSuccess;
-                            }
-
-                            // An overlong buffer is reported as Unknown but left in place, so the
-                            // next call sees the same buffer again.
-                            if (_responseBuffer.Length > 255)
-                            {
-                                _logService.WriteLog("Debug", $"device response {ResponseType.Unknown} [{_responseBuffer}]");
-                                return ResponseType.Unknown;
-                            }
-
-                            _logService.WriteLog("Debug", $"device response {ResponseType.CheckName} [{_responseBuffer} {BitConverter.ToString(Encoding.ASCII.GetBytes(_responseBuffer))}]");
-                            // Any other CRLF-terminated line is taken as the device name, without
-                            // the terminator.
-                            DeviceName = _responseBuffer.Substring(0, _responseBuffer.IndexOf("\r\n"));
-                            _responseBuffer = _responseBuffer.Remove(0, _responseBuffer.IndexOf("\r\n", StringComparison.Ordinal) + 2);
-                            return ResponseType.CheckName;
+                                return ResponseType.CheckName;
+                        }
                     }
                 }
             }
@@ -158,7 +163,10 @@ namespace Welnovel.Periphery.FirmwareLoader.Client
         {
             // Bytes are appended as ASCII, so values above 127 do not survive as their original
             // byte.
-            _responseBuffer += Encoding.ASCII.GetString(data);
+            lock (_bufferLock)
+            {
+                _responseBuffer += Encoding.ASCII.GetString(data);
+            }
         }
     }
 }
