@@ -42,6 +42,7 @@ namespace Welnovel.Periphery.FirmwareLoader
         {
             IsHex = false;
             IsExistedConnection = false;
+            Firmware = new Firmware();
             _fileService = fileService;
             _loadService = loadService;
             LogService = logService;
