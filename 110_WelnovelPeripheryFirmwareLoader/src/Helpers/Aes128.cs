@@ -232,6 +232,10 @@ namespace Welnovel.Periphery.FirmwareLoader.Helpers
                     newArr = XORBytes(SubBytes(newArr), tempArr);
                     tempArr[0] = CalcDat(tempArr[0]); // Round constant update
                 }
+                else if (_keyLength == 32 && i % _keyLength == 16)
+                {
+                    newArr = SubBytes(newArr);
+                }
 
                 newArr = XORBytes(newArr, expandedKey.Skip(bytesGenerated - _keyLength).Take(4).ToArray());
                 Array.Copy(newArr, 0, expandedKey, bytesGenerated, 4);
