@@ -360,7 +360,7 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
                             if (firmware.DataSize < address + dataLen)
                             {
                                 firmware.DataSize = address + dataLen;
-                                if (firmware.DataSize > firmware.Info.FlashSize)
+                                if (firmware.DataSize > firmware.Info.FlashSize - 2)
                                 {
                                     return false;
                                 }
@@ -374,8 +374,8 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
                         case 2:
                             // Type 2 gives a segment base, and the value is multiplied by 16 to
                             // form an address.
-                            upperAddressBin = ByteHelper.CharToByte(str[9], str[10]) * 256 +
-                                              ByteHelper.CharToByte(str[11], str[12]) * 16;
+                            upperAddressBin = (ByteHelper.CharToByte(str[9], str[10]) * 256 +
+                                               ByteHelper.CharToByte(str[11], str[12])) * 16;
                             break;
 
                         case 4:
