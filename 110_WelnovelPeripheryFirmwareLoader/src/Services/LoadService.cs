@@ -91,6 +91,7 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
             _status.SendData = 0;
             _status.SendPackage = 0;
             _status.TotalRetry = 0;
+            _status.RetryCurrentPackage = 0;
             _status.MaxRetry = RetryMaxCount;
         }
         
@@ -129,6 +130,7 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
                                     _status.TotalRetry++;
                                 }
                                 ++_status.SendPackage;
+                                ++_packageNumber;
                                 _status.SendData = firmware.Info.FrameLen * _status.SendPackage;
 
                                 if (_status.SendPackage == _status.TotalPackage)
@@ -235,8 +237,7 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
 
             Thread.Sleep(250);
 
-            // The block number advances on every send, retries included.
-            ++_packageNumber;
+            // The block number advances only on Ack, so a resend repeats the same number.
 
             _logService.UpdateProgress(_status);
         }

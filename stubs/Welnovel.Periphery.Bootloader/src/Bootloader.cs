@@ -83,13 +83,13 @@ namespace Welnovel.Periphery.Bootloader
                     Array.Copy(frame, 3, Flash, position, _frameLen);
                     position += _frameLen;
                     stream.WriteByte(0x06);
+                    // The loader moves to the next block number only on ACK; a resend repeats it.
+                    block++;
                 }
                 else
                 {
                     stream.WriteByte(0x15);
                 }
-                // The loader numbers every block it sends, resent ones included.
-                block++;
             }
         }
 
