@@ -122,7 +122,7 @@ namespace Welnovel.Chromatogram.FReport.Process.UI
                         
                         // If no file template with the saved path is in Reports at this point, the
                         // selection is left as it was.
-                        var template = this.ReportManager.Reports.OfType<FileReportTemplate>().FirstOrDefault(r =>r.Path == dialog.FileName);
+                        var template = this.ReportManager.Reports.FirstOrDefault(r => r.ReportTemplate is FileReportTemplate && ((FileReportTemplate)r.ReportTemplate).Path == dialog.FileName);
 
                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
