@@ -408,7 +408,7 @@ namespace Fractions
                 {
                     FractionsEnd = lastPeakEndTime.Points.End.Time;
                 }
-                else if (GetResponce(channel, lastPeakEndTime.Points.End.Time, 0) > GetResponce(channel, lastPeakEndTime.Points.Begin.Time, 0))
+                else if (permanentPeakEndRightCol != null && GetResponce(channel, lastPeakEndTime.Points.End.Time, 0) > GetResponce(channel, lastPeakEndTime.Points.Begin.Time, 0))
                 {
                     // permanentPeakEndRightCol is null when only one peak has points.
                     FractionsEnd = permanentPeakEndRightCol.Points.End.Time;
@@ -495,10 +495,10 @@ namespace Fractions
                 else if (peak.IsPermanent)
                 {
                     var fraction = getPeakNameByTime.FirstOrDefault(f => f.Name == peak.Name);
-                    // An incomplete permanent peak inside the settings' no-markup limits keeps its
+                    // An incomplete permanent peak inside the no-markup limits keeps its
                     // own points, re-read from the signal. It is added back after the baseline
                     // step, so that step leaves it alone.
-                    if ((peak.Doubles.Value4.IsZero(1e-15) || peak.Doubles.Value5.IsZero(1e-15)) && (peak.Points?.Top?.Time ?? peak.Retention?.Time.Value ?? 0) >= settings.ProhibitMarkupLeft && (peak.Points?.Top?.Time ?? peak.Retention?.Time.Value ?? 0) <= settings.ProhibitMarkupRight)
+                    if ((peak.Doubles.Value4.IsZero(1e-15) || peak.Doubles.Value5.IsZero(1e-15)) && (peak.Points?.Top?.Time ?? peak.Retention?.Time.Value ?? 0) >= ProhibitMarkupLeft && (peak.Points?.Top?.Time ?? peak.Retention?.Time.Value ?? 0) <= ProhibitMarkupRight)
                     {
                         if (peak.Points != null)
                         {
@@ -657,8 +657,8 @@ namespace Fractions
             }
 
             // If no permanent peak was turned into a fraction, this stays the first peak with
-            // points, or null when there is none. The line dereferences it without a check.
-            if (lastFractionPeak.Points.End.Time < FractionsEnd)
+            // points, or null when there is none. The tail is added only when it still has points.
+            if (lastFractionPeak?.Points != null && lastFractionPeak.Points.End.Time < FractionsEnd)
             {
                 var middlePointForBaseline = lastFractionPeak.Points.End.Time + (FractionsEnd - lastFractionPeak.Points.End.Time) / 2;
                 var lastPeakForBaseline = new Peak
@@ -931,8 +931,18 @@ namespace Fractions
                 indexEnd = channel.Samples.Data.Count - 1;
             }
 
+            if (indexBegin > channel.Samples.Data.Count - 1)
+            {
+                indexBegin = channel.Samples.Data.Count - 1;
+            }
+
+            if (indexEnd < indexBegin)
+            {
+                indexEnd = indexBegin;
+            }
+
             // A window gives the mean of [begin, end), and a single index gives the sample itself.
-            // An index past the end of the data is not clamped on that single-index path.
+            // An index outside the data is clamped to the nearest sample.
             if (indexBegin != indexEnd)
             {
                 var listData = channel.Samples.Data.ToList();
