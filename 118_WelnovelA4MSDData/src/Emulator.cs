@@ -292,7 +292,7 @@ namespace Welnovel.A4MSD.Data
             {
                 // The end is rounded up to whole cycles; for example, a 100 s span with 30 s
                 // cycles gives 4 cycles and ends 120 s after the start.
-                Count = Math.Max(1, (uint)Math.Ceiling((endTime - BeginTime)/OneCircleTime));
+                Count = (uint)Math.Max(1.0, Math.Ceiling((endTime - BeginTime)/OneCircleTime));
                 EndTime = OneCircleTime * Count + BeginTime;
             }
         }
