@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Threading;
 using Welnovel.A4MSD.Model;
 using Welnovel.A4MSD.Model.Classes;
 using Welnovel.A4MSD.Model.Utils;
@@ -17,6 +18,7 @@ namespace Welnovel.A4MSD.Data
         private string _fileName;
         private Stream _tmpStream;
         private bool _isLongWork;
+        private int _longWorkThreadId;
         private IList<StoredSegment> _storedSegments;
         private CacheQueue<StoredSegment> _cache;
         private DeviceScan[] _deviceScans;
@@ -143,6 +145,7 @@ namespace Welnovel.A4MSD.Data
 
         protected void BeginLongWork()
         {
+            _longWorkThreadId = Thread.CurrentThread.ManagedThreadId;
             _isLongWork = true;
         }
 
@@ -173,10 +176,12 @@ namespace Welnovel.A4MSD.Data
 
         protected Stream GetStream()
         {
-            // During long work every call gets the same stream, and FreeStream leaves that stream
-            // open. Outside long work each call opens a new file stream, which the caller must
-            // pass back to FreeStream.
-            return !_isLongWork ? CreateFileStream() : (_tmpStream ?? (_tmpStream = CreateFileStream()));
+            // During long work every call from the thread that began it gets the same stream,
+            // and FreeStream leaves that stream open. Otherwise each call opens a new file stream,
+            // which the caller must pass back to FreeStream.
+            return !_isLongWork || _longWorkThreadId != Thread.CurrentThread.ManagedThreadId
+                ? CreateFileStream()
+                : (_tmpStream ?? (_tmpStream = CreateFileStream()));
         }
 
         protected virtual Stream CreateFileStream()
@@ -360,8 +365,8 @@ namespace Welnovel.A4MSD.Data
                         var distance = Math.Abs(endTime - scans[i1].BeginTime);
                         if (distance > prev)
                         {
-                            // Leaving here skips EndLongWork, so the shared stream stays open
-                            // until a later EndLongWork call.
+                            // Long work is ended here too, so the shared stream is closed.
+                            EndLongWork();
                             yield break;
                         }
                         prev = distance;
