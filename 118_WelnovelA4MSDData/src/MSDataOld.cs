@@ -240,6 +240,8 @@ namespace Welnovel.A4MSD.Data
 
       if (groupSize > 0)
       {
+        Array.Sort(stored, 0, groupSize, comparer);
+        stored[0].NumScanInClassicMode = (short)(simNumber + 1);
         yield return StoredSegment.Merge(stored, groupSize, groupByteSize, blockNumber++, minMass);
       }
     }
