@@ -24,9 +24,12 @@ namespace Welnovel.VirtualChromatograph.Common.Helpers
 
 		public static void WaitForTime(TimeSpan time, Func<bool> stopped)
 		{
-			// Compares only the time of day with the target, so the wait ends as soon as the clock
-			// reaches that time.
-			Wait(() => DateTime.Now.TimeOfDay >= time, 1000, stopped);
+			// Waits until the next occurrence of the target time of day, which is tomorrow
+			// when that time has already passed today.
+			DateTime target = DateTime.Today + time;
+			if (target <= DateTime.Now)
+				target = target.AddDays(1);
+			Wait(() => DateTime.Now >= target, 1000, stopped);
 		}
 
 		/// <summary>
