@@ -103,7 +103,7 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
                     var args = e as PropertyChangedEventArgs;
                     if (args.PropertyName != null)
                     {
-                        var prop = _flatProps.FirstOrDefault(p => p.PropertyOwner == sender && p.Path.EndsWith(args.PropertyName));
+                        var prop = _flatProps.FirstOrDefault(p => p.PropertyOwner == sender && p.Path.EndsWith("." + args.PropertyName));
                         if (prop == null) return;
 
                         var grProp = _groupedProps.FirstOrDefault(gp => gp.Key == prop.Path);
@@ -141,6 +141,7 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
                             case NotifyCollectionChangedAction.Remove:
                                 foreach (var collection in lists)
                                     collection.RemoveAt(args.OldStartingIndex);
+                                Recompose();
                                 break;
                             case NotifyCollectionChangedAction.Reset:
                                 foreach (var collection in lists)
