@@ -64,12 +64,15 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         }
         
         /// <summary>
-        /// Each connect starts a new polling thread. The loop ends only when _isActual is cleared
-        /// by Dispose.
+        /// A connect starts the polling thread unless it is still running, as it is after a
+        /// disconnect. The loop ends only when _isActual is cleared by Dispose.
         /// </summary>
         private void ChannelConnected()
         {
             _isActual = true;
+
+            if (_workThread != null && _workThread.IsAlive)
+                return;
 
             _workThread = PanelThreadHelper.StartThread(ProcessRequests);
         }
@@ -202,7 +205,7 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         private void CreateMaster()
         {
             // Responses are accepted only when their device id matches the id given here.
-            _master = new SimplyModBus(_channel, 1);
+            _master = new SimplyModBus(_channel, (byte)SlaveId);
         }
 
         [MeasuredParameter]
@@ -359,7 +362,12 @@ namespace Welnovel.Panel.PassiveDevices.Thermohygrometer
         public int SlaveId
         {
             get { return _slaveId; }
-            set { SetProperty(ref _slaveId, value, () => SlaveId); }
+            set
+            {
+                SetProperty(ref _slaveId, value, () => SlaveId);
+                if (_channel != null)
+                    CreateMaster();
+            }
         }
 
         /// <summary>
