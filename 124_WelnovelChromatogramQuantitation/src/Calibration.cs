@@ -31,7 +31,7 @@ namespace Welnovel.Chromatogram.Quantitation.Process {
                         if (levels <= 1) {
                             degree = 1;
                             isK0Zero = true;
-                        } else if (degree > levels) {
+                        } else if (degree > levels || degree == levels && !isK0Zero) {
                             degree = levels - 1;
                         }
                         if (isK0Zero && degree == 1 && levels == 1) {
