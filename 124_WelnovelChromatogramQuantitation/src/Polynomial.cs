@@ -38,8 +38,11 @@ namespace Welnovel.Chromatogram.Quantitation.Process
         /// <summary>Вычислить производную полинома</summary>
         public static double CalcDerivative(IEnumerable<double> coeffs, double x)
         {
-            // For index 0 the factor index is 0, so the x^-1 term adds nothing even when x is 0.
-            return coeffs.Select((coeff, index) => coeff * index * Math.Pow(x, index - 1)).Sum();
+            // The constant term (index 0) is taken as 0, so the x^-1 term adds nothing even when x
+            // is 0.
+            return coeffs
+                .Select((coeff, index) => index == 0 ? 0.0 : coeff * index * Math.Pow(x, index - 1))
+                .Sum();
         }
         
         /// <summary>Вычислить число степеней свободы полинома</summary>
