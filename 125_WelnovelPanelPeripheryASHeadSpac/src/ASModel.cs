@@ -436,6 +436,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                             preSmpl = asVial.SampleInfo;
                             prevAnalyseTime = asVial.AnalyseTime;
                             prevDelayTime = asVial.DelayTime;
+                            prevVial = asVial;
                         }
                     }
                     else
