@@ -452,6 +452,7 @@ namespace Welnovel.Analytic3
                     }
                     catch(Exception)
                     {
+                        stream.WriteUByte((byte) TypeValue.Null);
                         Thread.Sleep(0);
                     }
                 }
