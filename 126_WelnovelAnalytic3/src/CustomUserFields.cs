@@ -25,9 +25,9 @@ namespace Welnovel.Analytic3 {
                 var file = string.IsNullOrEmpty(fileName) ? DefaultFile : fileName;
                 var xDoc = new XmlDocument();
                 xDoc.Load(file);
-                // FirstChild is the XML declaration when the file has one; then that node, not the
-                // root element, becomes the root field.
-                var xRoot = xDoc.FirstChild;
+                // The root element becomes the root field, whatever declaration or comments
+                // precede it.
+                var xRoot = xDoc.DocumentElement;
                 RootField = new UserField();
                 Load(RootField, xRoot);
             } catch (Exception) {
@@ -193,7 +193,8 @@ namespace Welnovel.Analytic3 {
                             return val.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         case ValueType.Date:
                             var date = (DateTime) Value;
-                            return date.ToString(DateFormat);
+                            return date.ToString(DateFormat,
+                                System.Globalization.CultureInfo.InvariantCulture);
                         default:
                            var str = Value as string;
                             return string.IsNullOrEmpty(str) ? string.Empty : str;
