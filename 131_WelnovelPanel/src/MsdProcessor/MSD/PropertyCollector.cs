@@ -57,7 +57,8 @@ namespace Welnovel.Panel.MsdProcessor.MSD
                     propInfo.PropertyType.IsEnum ||
                     (propInfo.PropertyType.HasElementType && propInfo.PropertyType.GetElementType().IsPrimitive) ||
                     (propInfo.PropertyType.IsGenericType && propInfo.PropertyType.GetGenericArguments()[0].IsPrimitive) ||
-                    propInfo.PropertyType == typeof(TimeSpan)
+                    propInfo.PropertyType == typeof(TimeSpan) ||
+                    propInfo.PropertyType == typeof(DateTime)
                     )
                 {
                     var getter = propInfo.GetValueGetter<object>();
