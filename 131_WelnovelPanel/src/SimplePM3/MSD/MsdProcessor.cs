@@ -355,7 +355,8 @@ namespace Welnovel.Panel.SimplePM3.MSD
         {
             // Stops the running method before the new one is built, so the instrument is not left
             // acquiring under the old method while the check runs.
-            _msd.StopMethod();
+            if (_msd != null)
+                _msd.StopMethod();
             var method = MsdSettingsConverter.CreateMethod(_msdSettings, _msdConfig, out _deviceMethod);
             var check = CheckMode();
             if (!String.IsNullOrEmpty(check))
