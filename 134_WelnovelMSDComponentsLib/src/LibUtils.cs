@@ -21,7 +21,10 @@ namespace Welnovel.MSD.ComponentsLib
 		/// <returns>Загруженная библиотека компонентов.</returns>
 		public static Library LoadFromFile(string fileName)
 		{
-			return LoadFromStream(new FileStream(fileName, FileMode.Open, FileAccess.Read));
+			using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+			{
+				return LoadFromStream(fileStream);
+			}
 		}
 
 		/// <summary>
