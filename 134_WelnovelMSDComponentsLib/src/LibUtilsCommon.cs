@@ -160,7 +160,7 @@ namespace Welnovel.MSD.ComponentsLib
 		/// <param name="value">Записываемое количество.</param>
 		public static void WriteCount(this BinaryWriter binWriter, int value)
 		{
-			binWriter.Write((ushort)value);
+			binWriter.Write(checked((ushort)value));
 		}
 
 		/// <summary>
