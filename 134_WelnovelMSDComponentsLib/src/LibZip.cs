@@ -35,12 +35,13 @@ namespace Welnovel.MSD.ComponentsLib
 		public override void Write(byte[] array, int offset, int count)
 		{
 			int limit = offset + count;
+			byte[] buffer = new byte[count];
 			for (int i = offset; i < limit; i++)
 			{
-				array[i] ^= this.GetByte();
+				buffer[i - offset] = (byte)(array[i] ^ this.GetByte());
 			}
 
-			base.Write(array, offset, count);
+			base.Write(buffer, 0, count);
 		}
 
 		/// <summary>
