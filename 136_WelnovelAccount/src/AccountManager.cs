@@ -99,9 +99,25 @@ namespace Welnovel.Account
             if (autoLogoutTime <= 0) return;
             if (Native.GetIdleInputTickCount() < autoLogoutTime * 60000) return;
             if (_sharedAccountHash.Buffer.Length == 0) return;
-            Logout();
-            var owner = Owner;
-            if (owner != null) owner.Dispatcher.Invoke((Action)CommandManager.InvalidateRequerySuggested);
+            try
+            {
+                var app = Application.Current;
+                if (app != null)
+                {
+                    app.Dispatcher.Invoke((Action)(() =>
+                    {
+                        Logout();
+                        CommandManager.InvalidateRequerySuggested();
+                    }));
+                }
+                else
+                {
+                    Logout();
+                }
+            }
+            catch
+            {
+            }
         }
 
         #endregion
