@@ -20,7 +20,7 @@ namespace Welnovel.Account
             {
                 using (var key = Registry.LocalMachine.OpenSubKey(RegKey))
                 {
-                    if (key != null)
+                    if (key != null && key.GetValue(RegVal) != null)
                     {
                         var bytes = (byte[])key.GetValue(RegVal);
                         using (var stream = new MemoryStream(bytes))
@@ -30,8 +30,9 @@ namespace Welnovel.Account
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                throw new InvalidDataException("Stored accounts could not be read.", ex);
             }
             return new Accounts();
         }
