@@ -223,7 +223,7 @@ namespace Welnovel.Account.Helpers
         internal bool SetError(bool condition, string property, string message, params object[] args)
         {
             var clearAll = string.IsNullOrEmpty(property);
-            property = property + Separator + message;
+            string key = property + Separator + message;
             message = string.Format(message, args);
 
             bool result = true;
@@ -231,13 +231,13 @@ namespace Welnovel.Account.Helpers
             if (condition && !string.IsNullOrEmpty(message))
             {
                 string currentMessage;
-                if (_errors.TryGetValue(property, out currentMessage))
+                if (_errors.TryGetValue(key, out currentMessage))
                     result = currentMessage != message;
 
-                _errors[property] = message;
+                _errors[key] = message;
             }
 	        else if (!clearAll)
-                result = _errors.Remove(property);
+                result = _errors.Remove(key);
 	        else
 	        {
 	            result = _errors.Count > 0;
