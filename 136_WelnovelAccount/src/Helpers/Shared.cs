@@ -101,13 +101,16 @@ namespace Welnovel.Account.Helpers
         /// </summary>
         public void Dispose()
         {
-            using ( _mutex.Lock() )
+            _mutex.Lock();
+            try
             {
                 _event.Dispose();
                 _file.Dispose();
             }
-
-            _mutex.Dispose();
+            finally
+            {
+                _mutex.Dispose();
+            }
         }
 
         /// <summary>
