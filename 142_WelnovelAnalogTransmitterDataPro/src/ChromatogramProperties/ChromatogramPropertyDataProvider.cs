@@ -146,6 +146,9 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties
         private void ProviderSettingsChanged(object sender, PropertyChangedEventArgs e)
         {
             SettingsChanged?.Invoke(this, EventArgs.Empty);
+            if (string.IsNullOrEmpty(e.PropertyName) ||
+                e.PropertyName == nameof(ChromatogramPropertyDataProviderSettings.Project))
+                InitGlobalCollection(_providerSettings);
             // The wrapper depends on the project setting, so the view tree is asked to refresh.
             RaisePropertyChanged(ChromatogramWrapperPropertyName);
         }
@@ -187,6 +190,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties
                     if (string.IsNullOrEmpty(chromatogramName)) return null;
                     chromatogramName = project.GetFullChromatogramName(chromatogramName);
                     var chromatogram = GetChromatogram(_providerSettings.Project, chromatogramName);
+                    if (chromatogram == null) return null;
 
 
                     var chromatogramWrapper = new ChromatogramWrapper(null, "Chromatogram", chromatogram.Chromatogram);
