@@ -164,18 +164,24 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramPurpose
             try
             {
                 Timer timer;
-                // Dictionary is not thread-safe, yet the timer callbacks remove entries from it on
-                // pool threads.
-                if (!ToLightTimers.TryGetValue(chromatogram, out timer))
-                    timer = ToLightTimers[chromatogram] = new Timer(state =>
-                    {
-                        chromatogram.ToLigthMode();
-                        ToLightTimers.Remove(chromatogram);
-                    });
+                // Dictionary is not thread-safe, so every access, including removal by the timer
+                // callbacks on pool threads, takes its lock.
+                lock (ToLightTimers)
+                {
+                    if (!ToLightTimers.TryGetValue(chromatogram, out timer))
+                        timer = ToLightTimers[chromatogram] = new Timer(state =>
+                        {
+                            lock (ToLightTimers)
+                            {
+                                chromatogram.ToLigthMode();
+                                ToLightTimers.Remove(chromatogram);
+                            }
+                        });
 
-                // Resets the one-shot delay to 2000 ms. A notice that arrives again within that
-                // time postpones light mode.
-                timer.Change(2000, 0);
+                    // Resets the one-shot delay to 2000 ms. A notice that arrives again within that
+                    // time postpones light mode.
+                    timer.Change(2000, 0);
+                }
             }
             catch (Exception ex)
             {
