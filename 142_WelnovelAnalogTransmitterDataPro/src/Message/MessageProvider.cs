@@ -38,7 +38,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Message
         /// </summary>
         private void OnMessage(IntPtr wParam, IntPtr lParam)
         {
-            _value = wParam.ToInt32();
+            _value = unchecked((int)wParam.ToInt64());
             RaiseDataChanged();
         }
 
