@@ -15,10 +15,10 @@ namespace Welnovel.AnalogTransmitter.DataProvider.NaturalGas
         private double _value;
 
         /// <summary>
-        /// Starting at the current time means an analysis dated earlier than provider creation is
-        /// never taken.
+        /// Starting at the earliest date means an analysis loaded before provider creation is
+        /// still taken.
         /// </summary>
-        private DateTime _lastAnalysisDate = DateTime.Now;
+        private DateTime _lastAnalysisDate = DateTime.MinValue;
 
         // --- Ctor ---
 
