@@ -85,11 +85,13 @@ namespace Welnovel.AnalogTransmitter.DataProvider
 
 
         /// <summary>
-        /// Throws if no manager exists; a missing parameter or unread file gives 0 through the
-        /// wrapper's default value.
+        /// Builds a manager for the current settings if none exists yet; a missing parameter or
+        /// unread file gives 0 through the wrapper's default value.
         /// </summary>
         public override double GetDataItem()
         {
+            if (_manager == null)
+                Manager = new SpecialCalcManager(SpecialCalcSettings);
             var o = _manager.SpecialCalcWrapper.GetValue(SpecialCalcSettings.ValuePath);
             return o;
         }
