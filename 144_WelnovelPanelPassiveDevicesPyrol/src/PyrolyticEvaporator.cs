@@ -377,6 +377,8 @@ namespace Welnovel.Panel.PassiveDevices.PyrolyticEvaporator {
             _channel.OnRunMethod -= RunMethod;
             _channel.OnAnalysisStarted -= AnalysisStarted;
             _channel.OnAnalysisStopped -= AnalysisStopped;
+            if (_aliveTimer != null) _aliveTimer.Dispose();
+            if (_stageTimer != null) _stageTimer.Dispose();
             // Parameter removal from the instrument is queued to a worker thread rather than run
             // inline during Dispose.
             PanelThreadHelper.QueueUserWorkItem(() => 
