@@ -43,7 +43,7 @@ namespace Welnovel.Analytic31.MSDNoise
                 case WindowType.WELCH_WINDOW:     
                     for (i = 0, j = size - 1; i <= Wsize_half; i++, j--)
                     {
-                        window[j] = window[i] = 1 - (float)Math.Sqrt((float)(i - Wsize_half1) / (float)Wsize_half2);
+                        window[j] = window[i] = 1 - (float)Math.Pow((float)(i - Wsize_half1) / (float)Wsize_half2, 2);
                     }
                     break;
                 case WindowType.PARZEN_WINDOW:     
