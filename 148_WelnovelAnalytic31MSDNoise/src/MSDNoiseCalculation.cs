@@ -74,6 +74,7 @@ namespace Welnovel.Analytic31.MSDNoise
 
                 if (calcObj.NeedAbort)
                 {
+                    result.Error = Resources.MSDNoiseCalculation_ISQCalc_Расчёт_прерван;
                     return result;
                 }
 
@@ -85,6 +86,7 @@ namespace Welnovel.Analytic31.MSDNoise
 
                 if (calcObj.NeedAbort)
                 {
+                    result.Error = Resources.MSDNoiseCalculation_ISQCalc_Расчёт_прерван;
                     return result;
                 }
 
@@ -118,6 +120,7 @@ namespace Welnovel.Analytic31.MSDNoise
 
                 if (calcObj.NeedAbort)
                 {
+                    result.Error = Resources.MSDNoiseCalculation_ISQCalc_Расчёт_прерван;
                     return result;
                 }
 
@@ -139,6 +142,7 @@ namespace Welnovel.Analytic31.MSDNoise
 
                 if (calcObj.NeedAbort)
                 {
+                    result.Error = Resources.MSDNoiseCalculation_ISQCalc_Расчёт_прерван;
                     return result;
                 }
 
@@ -168,6 +172,7 @@ namespace Welnovel.Analytic31.MSDNoise
 
                 if(calcObj.NeedAbort)
                 {
+                    result.Error = Resources.MSDNoiseCalculation_ISQCalc_Расчёт_прерван;
                     return result;
                 }
 
@@ -189,6 +194,7 @@ namespace Welnovel.Analytic31.MSDNoise
 
                 if(calcObj.NeedAbort)
                 {
+                    result.Error = Resources.MSDNoiseCalculation_ISQCalc_Расчёт_прерван;
                     return result;
                 }
 
