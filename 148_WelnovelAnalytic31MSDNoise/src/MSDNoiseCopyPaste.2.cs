@@ -108,7 +108,7 @@ namespace Welnovel.Analytic31.MSDNoise
 
         /// <summary>
         /// Signal-to-noise uses the quietest window of count points as the noise region; the result
-        /// is (max - sigma) / baseline.
+        /// is (max - baseline) / sigma.
         /// </summary>
         public static double CalcSignalNoiseWithoutUI(double[] ar, int count, bool isStd)
         {
@@ -120,8 +120,8 @@ namespace Welnovel.Analytic31.MSDNoise
             double sigma;
             signalNoiseCalculator.GetSignalNoise(ar,
                 startNoiseArea, endNoiseArea,
-                out baseline, out sigma);
-            double sn = (ar.Max() - sigma) / baseline;
+                out sigma, out baseline);
+            double sn = (ar.Max() - baseline) / sigma;
             return sn;
         }
 
@@ -147,7 +147,7 @@ namespace Welnovel.Analytic31.MSDNoise
             {
                 startNoise = maxInd + 2;
             }
-            int startMax = maxInd - 1;
+            int startMax = Math.Max(maxInd - 1, 0);
             A4MSD.Data.Scans.IScan[] scanArrays = msData.EnumerateAllScans().ToArray();
             double[] avgEtalonMassMax, acgEtalonMassMaxX, avgEtalonMassMin, avgEtalonMinX;
             double startMass, endMass;
