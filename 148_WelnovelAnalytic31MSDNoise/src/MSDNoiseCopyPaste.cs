@@ -171,12 +171,12 @@ namespace Welnovel.Analytic31.MSDNoise
 
             if (startPoint >= 0)
             {
-                spectr.NoiseStartPoint = (int) noiseStart;
+                spectr.NoiseStartPoint = startPoint;
             }
 
             if (finishPoint >=0)
             {
-                spectr.NoiseEndPoint = (int)noiseEnd;
+                spectr.NoiseEndPoint = finishPoint;
             }
 
             // Copying more than 128 points would overflow the default arrays.
