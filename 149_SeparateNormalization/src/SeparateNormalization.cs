@@ -26,12 +26,12 @@ namespace SeparateNormalization
             {
                 log.Error(Resources.ErrorNotChannels);
             }
-            if (channel1 != null) ChannelNormalization(channel1);
-            if (channel2 != null) ChannelNormalization(channel2);
-            if (channel3 != null) ChannelNormalization(channel3);
+            if (channel1 != null) ChannelNormalization(channel1, GetValue<double>(settings, "Norm1", 100d));
+            if (channel2 != null) ChannelNormalization(channel2, GetValue<double>(settings, "Norm2", 100d));
+            if (channel3 != null) ChannelNormalization(channel3, GetValue<double>(settings, "Norm3", 100d));
         }
 
-        static void ChannelNormalization(Channel channel)
+        static void ChannelNormalization(Channel channel, double norm)
         {
             double identification = 0, value = 0, not = 0, standard;
             // Standard peaks are checked before the exclusion flag, so a standard peak that is
@@ -47,9 +47,10 @@ namespace SeparateNormalization
             }
 
             // Regular peaks are scaled so their sum fills what is left after standard and excluded
-            // peaks. Example: standard 10, excluded 5, regular sum 170 gives factor 85/170 = 0.5.
+            // peaks. Example: target 100, standard 10, excluded 5, regular sum 170 gives factor
+            // 85/170 = 0.5.
             // If the regular sum is zero the factor becomes infinity or NaN.
-            standard = (100 - identification - not) / value;
+            standard = (norm - identification - not) / value;
             foreach (Peak peak in channel.Peaks)
             {
                 if (peak.Identification != PeakIdentification.Reper && !peak.IsNotNormalize)
@@ -65,8 +66,8 @@ namespace SeparateNormalization
             AddValue<string>(settings, "Channel2", Resources.ChannelNumber + " 2", Resources.DefaultChannel + "-2");
             AddValue<string>(settings, "Channel3", Resources.ChannelNumber + " 3", Resources.DefaultChannel + "-3");
 
-            // The Norm settings are registered here but Run never reads them, so the target stays
-            // at 100.
+            // The Norm settings are registered here and Run reads them as the normalization target
+            // of each channel.
             AddValue<double>(settings, "Norm1", Resources.Norm + " 1, %", 100d);
             AddValue<double>(settings, "Norm2", Resources.Norm + " 2, %", 100d);
             AddValue<double>(settings, "Norm3", Resources.Norm + " 3, %", 100d);
