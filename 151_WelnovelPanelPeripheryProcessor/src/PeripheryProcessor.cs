@@ -63,7 +63,7 @@ namespace Welnovel.Panel.Periphery.Processor
             {
                 var orgKey = _plugins.FirstOrDefault(p => p.Value == key).Key;
 
-                if (orgKey == null)
+                if (!_plugins.Any(p => p.Value == key))
                     return;
 
                 _plugins.Remove(orgKey);
@@ -91,7 +91,7 @@ namespace Welnovel.Panel.Periphery.Processor
             // several keys.
             var orgKey = _plugins.FirstOrDefault(p => p.Value == plugin).Key;
 
-            if (orgKey == null)
+            if (!_plugins.Any(p => p.Value == plugin))
                 return;
 
             _plugins.Remove(orgKey);
