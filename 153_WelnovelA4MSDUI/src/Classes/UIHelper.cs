@@ -275,12 +275,14 @@ namespace Welnovel.A4MSD.UI.Classes
                 return;
 
             dataGrid.ScrollIntoView(dataGrid.SelectedItem);
+            dataGrid.UpdateLayout();
             // The row container may be null if not generated yet; the cell is then null too, and
-            // Focus throws.
+            // nothing is focused.
             var row = dataGrid.ItemContainerGenerator.ContainerFromIndex(selIndex) as DataGridRow;
             var cel = GetCell(dataGrid, row, displayIndex);
 
-            cel.Focus();
+            if (cel != null)
+                cel.Focus();
         }
 
         private static DataGridCell GetCell(DataGrid dataGrid, DataGridRow rowContainer, int column)
