@@ -447,6 +447,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
             _settingsValues = _config.GetSettings(_gs.IonizationType.GetPolarityType(PolarityType), _gs.IonizationType);
             SettingsIdsValues = MSDComboBoxValue.CreateSettingsValues(_settingsValues.Select(a => a.Name));
             var curSet = _.SettingsId;
+            _settingsIndex = -1;
             SettingsIndex = _settingsValues.IndexOf(curSet,
                                            set => string.IsNullOrEmpty(curSet) ? string.IsNullOrEmpty(set.FileName) : set.FileName == curSet);
         }
