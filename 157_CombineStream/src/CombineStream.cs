@@ -72,7 +72,7 @@ namespace CombineStream
                 // The stream copy is written beside the source file, so the stored set itself is
                 // never overwritten. With settings name "Mine", the target becomes
                 // ...\SpecialCalcs\Stream.xml.
-                var value = file.Replace(settingsName, "Stream");
+                var value = System.IO.Path.Combine(SettingsDir, "Stream" + ".xml");
                 // The parameters were edited in place, so this reassigns the same collection.
                 combineSettingsStore.Calculations = calculations;
                 Serializer.SerializeToXml(combineSettingsStore, value);
