@@ -44,8 +44,8 @@ namespace Welnovel.Panel.Common.Communication
         }
 
         /// <summary>
-        /// Any known line error closes the port and starts a new guard loop through Open. The
-        /// default case throws for any error type not listed.
+        /// Any known line error closes the port as Close does, and the running guard loop reopens
+        /// it. The default case throws for any error type not listed.
         /// </summary>
         private void SerialErrorReceived(object sender, SerialErrorReceivedEventArgs e)
         {
@@ -73,8 +73,8 @@ namespace Welnovel.Panel.Common.Communication
             }
             EventsLogger.Debug(this, "Получена ошибка COM порта: {0}", log);
             EventsLogger.Debug(this, "Переподключаемся...");
-            Close();
-            Open();
+            RaiseDisconnecting();
+            CloseConnection();
 
         }
 
@@ -134,10 +134,10 @@ namespace Welnovel.Panel.Common.Communication
 
         private void CreateSerialPort()
         {
-            // The constructor always gets 115200. BaudRate and HandShake are applied only after
-            // Open in the guard loop, so OpenSync never applies them.
-            _serialPort = new SerialPort(Port, 115200, Parity, DataBits, StopBits)
+            // The constructor gets BaudRate and HandShake, so OpenSync applies them too.
+            _serialPort = new SerialPort(Port, BaudRate, Parity, DataBits, StopBits)
             {
+                Handshake = HandShake,
                 ReadBufferSize = 10 * 1024,
                 WriteBufferSize = 10 * 1024,
                 DtrEnable = true,
@@ -249,9 +249,12 @@ namespace Welnovel.Panel.Common.Communication
                     _writeStream.Read(buffer, 0, buffer.Length);
                     // Writes one byte at a time and then flushes, so the whole block is out before
                     // the next pass.
-                    foreach (var t in buffer)
-                        _serialPort.BaseStream.WriteByte(t);
-                    _serialPort.BaseStream.Flush();
+                    lock (_writeSync)
+                    {
+                        foreach (var t in buffer)
+                            _serialPort.BaseStream.WriteByte(t);
+                        _serialPort.BaseStream.Flush();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -317,10 +320,10 @@ namespace Welnovel.Panel.Common.Communication
                 return;
             if (data.Array == null)
                 return;
-            // The lock keeps these direct writes from interleaving with each other; it does not
-            // cover the sender loop in Work.
+            // The lock keeps these direct writes from interleaving with each other and with the
+            // sender loop in Work.
             lock (_writeSync)
-                _serialPort.Write(data.Array, data.Offset, data.Count);
+                sp.Write(data.Array, data.Offset, data.Count);
 
         }
 
