@@ -172,12 +172,13 @@ namespace Welnovel.Panel.Common.Communication
             while (_stream.Position < _stream.Length && IsActual)
             {
                 // Each chunk gets its own MemoryStream. Both receive events share that instance,
-                // so a handler that reads it moves the position seen by the next one.
+                // and its position is rewound before the second event is raised.
                 MemoryStream outp = new MemoryStream();
                 int count = _stream.Read(buffer, 0, buffer.Length);
                 outp.Write(buffer, 0, count);
                 outp.Position = 0;
                 RaiseDataReceived(outp);
+                outp.Position = 0;
                 RaiseDataReceivedEx(outp);
                 // Progress is a percentage from 0 to 100, based on how far the source stream has
                 // been read.
