@@ -242,7 +242,7 @@ namespace Welnovel.Panel.Common.Communication
                 try
                 {
                     var stream = c.GetStream();
-                    if (!RaiseNeedData(stream) && !RaiseNeedDataEx(stream)) 
+                    if (!RaiseNeedData(stream) & !RaiseNeedDataEx(stream)) 
                         return;
                 }
                 catch (Exception ex)
