@@ -149,6 +149,10 @@ namespace Welnovel.Panel.Common.Communication
                         break;
                     EventsLogger.Error(this, ex, "{E47B3F28-48E8-4912-9D2C-54FB38F72632}");
                 }
+                catch (Exception ex)
+                {
+                    EventsLogger.Error(this, ex, "{E47B3F28-48E8-4912-9D2C-54FB38F72632}");
+                }
             }
         }
 
