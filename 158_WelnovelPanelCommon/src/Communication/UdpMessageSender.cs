@@ -64,8 +64,18 @@ namespace Welnovel.Panel.Common.Communication
             
             IPEndPoint ep = new IPEndPoint(IPAddress.Any, 0);
 
-            // An exception from EndReceive is not caught, and it ends the receive loop.
-            var received = client.EndReceive(ar, ref ep);
+            // A socket error from EndReceive (such as an unreachable notice) skips this datagram
+            // and the receive loop goes on.
+            byte[] received;
+            try
+            {
+                received = client.EndReceive(ar, ref ep);
+            }
+            catch (SocketException)
+            {
+                client.BeginReceive(ReceiveCallBack, bundle);
+                return;
+            }
             bundle.ReceivedAction(ep, received);
 
             client.BeginReceive(ReceiveCallBack, bundle);
