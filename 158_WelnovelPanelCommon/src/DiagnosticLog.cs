@@ -239,8 +239,11 @@ namespace Welnovel.Panel.Common
 
                         }
 
-                        _rxMsdStream.Write(buff, 0, buff.Length);
-                        _rxMsdStream.Flush();
+                        if (_rxMsdStream != null)
+                        {
+                            _rxMsdStream.Write(buff, 0, buff.Length);
+                            _rxMsdStream.Flush();
+                        }
                     }
                 }
             }
