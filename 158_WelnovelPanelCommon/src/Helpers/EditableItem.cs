@@ -10,7 +10,7 @@ namespace Welnovel.Panel.Common.Helpers
  {
   private readonly Func<T> _getter;
   private readonly Action<T> _setter;
-  private object _value;
+  private object _value = default(T);
 
   public EditableItem(string name, Func<T> getter = null, Action<T> setter = null, string postName = null)
   {
