@@ -51,9 +51,12 @@ namespace Welnovel.Panel.Common.Helpers
         }
 
         // The handler is called even when the CRC check fails, and the mismatch is only logged.
-        // After an overflow the position is -1.
+        // After an overflow or a Reset the position is -1, and the EOF is ignored.
         if (item == FrameEof)
         {
+          if (_position < 0)
+            continue;
+
           var buffer = new ArraySegment<byte>(_receiveBuffer, 0, _position);
           var isValid = Crc.CheckCrc(buffer);
 
