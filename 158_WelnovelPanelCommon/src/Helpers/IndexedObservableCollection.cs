@@ -64,6 +64,8 @@ namespace Welnovel.Panel.Common.Helpers
     {
       lock (_items)
       {
+        TItem tmp;
+        _items.TryRemove(this[index].Id, out tmp);
         _items[item.Id] = item;
         base.SetItem(index, item);
       }
