@@ -30,9 +30,9 @@ namespace Welnovel.Panel.Common.Helpers
             {
                 _profile = value; 
                 RaisePropertyChanged("Profile");
-                // "[]" notifies bindings to the indexer. An empty name, as the indexer setter
+                // "Item[]" notifies bindings to the indexer. An empty name, as the indexer setter
                 // raises, refreshes every property.
-                RaisePropertyChanged("[]");
+                RaisePropertyChanged("Item[]");
             }
         }
 
