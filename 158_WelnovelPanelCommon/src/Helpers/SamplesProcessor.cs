@@ -106,6 +106,7 @@ namespace Welnovel.Panel.Common.Helpers
         public void SetFrequency(int frequency)
         {
             _frequency = frequency;
+            _position = 0;
         }
 
         private float _lastSample = float.NaN;
