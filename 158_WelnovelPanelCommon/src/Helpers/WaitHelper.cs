@@ -25,7 +25,7 @@ namespace Welnovel.Panel.Common.Helpers
         {
             // The default one-second poll is used. If the target time of day has already passed,
             // this returns at once without waiting for the next day.
-            return Wait(() => DateTime.Now.TimeOfDay < time, stopped: stopped);
+            return Wait(() => DateTime.Now.TimeOfDay >= time, stopped: stopped);
         }
 
         public static bool WaitForTime(double minutes, Func<bool> stopped)
