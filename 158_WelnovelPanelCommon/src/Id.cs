@@ -89,14 +89,14 @@ namespace Welnovel.Panel.Common
         #endregion
 
         /// <summary>
-        /// A null left side always yields false, so null == null is false and null != null is true.
-        /// Use a cast to object for null checks, as Params does.
+        /// A null left side equals only a null right side, so null == null is true and
+        /// null != null is false.
         /// </summary>
         public static bool operator ==(Id left, Id right)
         {
             if ((object)left == null)
             {
-                return false;
+                return (object)right == null;
             }
             return left.Equals(right);
         }
