@@ -200,7 +200,7 @@ namespace Welnovel.Panel.Common
                 }
                 if (Maximum != null && comparable.CompareTo(ChangeType(Maximum)) > 0)
                 {
-                    return Minimum;
+                    return Maximum;
                 }
             }
             return value;
