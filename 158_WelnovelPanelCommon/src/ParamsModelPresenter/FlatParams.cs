@@ -24,6 +24,12 @@ namespace Welnovel.Panel.Common.ParamsModelPresenter
         private void SourcePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             ParamPropertyWrapper<TIdType> wrapperProperty;
+            if (string.IsNullOrEmpty(e.PropertyName))
+            {
+                foreach (var pair in _properties)
+                    pair.Value.NotifyWrappedPropertyChanged(pair.Key);
+                return;
+            }
             // Changes to properties outside the collected set are ignored.
             if (!_properties.TryGetValue(e.PropertyName, out wrapperProperty))
                 return;
