@@ -436,9 +436,9 @@ namespace Welnovel.Panel.Common.ParamsModelPresenter
                         }
 
                         // The dictionary is keyed by the bare property name, without the prefix or
-                        // alias. A nested or repeated name therefore overwrites an earlier entry,
-                        // although AddParam still received the full id.
-                        dictionary[property.Name] = parameter;
+                        // alias. When that name is already taken, the full id is used as the key.
+                        var key = dictionary.ContainsKey(property.Name) ? paramId : property.Name;
+                        dictionary[key] = parameter;
                     }
                     //Complex object
                     else
