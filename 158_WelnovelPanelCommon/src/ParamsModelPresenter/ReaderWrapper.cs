@@ -63,8 +63,8 @@ namespace Welnovel.Panel.Common.ParamsModelPresenter
         }
         public override void AsSByte<T>(Func<T> getter, Action<T> setter)
         {
-            // Reads an unsigned byte, so a stored 0xFF arrives as 255, not -1.
-            setter(Cast<T>(Math.Max(_stream.ReadByte(), 0)));
+            // Reads a byte and reinterprets it as signed, so a stored 0xFF arrives as -1.
+            setter(Cast<T>(unchecked((sbyte)Math.Max(_stream.ReadByte(), 0))));
         }
         public override void AsUInt16<T>(Func<T> getter, Action<T> setter)
         {
