@@ -79,9 +79,8 @@ namespace Welnovel.Panel.Common.ParamsModelPresenter
         }
         public override void AsSByte<T>(Func<T> getter, Action<T> setter)
         {
-            // Converted with ToByte, so negative values throw instead of being written as two's
-            // complement.
-            _stream.WriteByte(getter().ToByte(FormatProvider));
+            // Converted with ToSByte, so negative values are written as two's complement.
+            _stream.WriteByte(unchecked((byte)getter().ToSByte(FormatProvider)));
         }
     }
 }
