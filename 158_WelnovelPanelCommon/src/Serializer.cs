@@ -67,8 +67,8 @@ namespace Welnovel.Panel.Common
 
         /// <summary>
         /// Groups parameters by device id. The first parameter's Device supplies the device
-        /// attributes, so it must not be null. The simple form omits comments, formats, frequencies
-        /// and colours.
+        /// attributes, so it must not be null. The simple form omits comments, formats, frequencies,
+        /// colours, flags, factors, integrability and groups.
         /// </summary>
         public static void Serialize(this IEnumerable<ParamInfo> paramInfos, XmlWriter writer, bool isSimple = false)
         {
@@ -81,8 +81,16 @@ namespace Welnovel.Panel.Common
                 writer.WriteAttributeString("Name", deviceInfo.Name);
                 writer.WriteAttributeString("Category", deviceInfo.Category.ToString());
                 if (!isSimple) writer.WriteAttributeString("Comment", deviceInfo.Comment);
+                var currentGroup = string.Empty;
                 foreach (var paramInfo in @group)
                 {
+                    if (!isSimple && (paramInfo.Group ?? string.Empty) != currentGroup)
+                    {
+                        currentGroup = paramInfo.Group ?? string.Empty;
+                        writer.WriteStartElement("Group");
+                        writer.WriteAttributeString("Name", currentGroup);
+                        writer.WriteEndElement();
+                    }
                     writer.WriteStartElement("Param");
                     WriteInfo(paramInfo, writer, isSimple);
                     writer.WriteEndElement();
@@ -103,6 +111,13 @@ namespace Welnovel.Panel.Common
             if (!isSimple) writer.WriteAttributeString("Freq", paramInfo.Freq.ToString(CultureInfo.InvariantCulture));
             writer.WriteAttributeString("Masked", paramInfo.Masked.ToString());
             if (!isSimple) writer.WriteAttributeString("Color", paramInfo.Color);
+            if (!isSimple) writer.WriteAttributeString("Comment", paramInfo.Comment);
+            if (!isSimple)
+                writer.WriteAttributeString("Flags", paramInfo.Flags.ToString(CultureInfo.InvariantCulture));
+            if (!isSimple)
+                writer.WriteAttributeString("Factor",
+                    Convert.ToString(paramInfo.Factor, CultureInfo.InvariantCulture));
+            if (!isSimple) writer.WriteAttributeString("Integrable", paramInfo.Integrable.ToString());
             var ri = paramInfo as RangeInfo;
             if (ri != null)
             {
