@@ -59,6 +59,10 @@ public class TcpProxy
                 // loop.
                 break;
             }
+            catch (SocketException) when (!IsRunning)
+            {
+                break;
+            }
         }
     }
 
@@ -85,8 +89,20 @@ public class TcpProxy
 
                 using (var upstreamStream = upstream.GetStream())
                 {
-                    var t1 = new Thread(() => CopyStream(clientStream, upstreamStream)) { IsBackground = true };
-                    var t2 = new Thread(() => CopyStream(upstreamStream, clientStream)) { IsBackground = true };
+                    // Whichever copy returns first closes both sockets, so the other one's blocked
+                    // read ends too.
+                    var t1 = new Thread(() =>
+                    {
+                        CopyStream(clientStream, upstreamStream);
+                        upstream.Close();
+                        client.Close();
+                    }) { IsBackground = true };
+                    var t2 = new Thread(() =>
+                    {
+                        CopyStream(upstreamStream, clientStream);
+                        upstream.Close();
+                        client.Close();
+                    }) { IsBackground = true };
                     t1.Start();
                     t2.Start();
                     // Both directions are joined, so the session ends only when both copies have
