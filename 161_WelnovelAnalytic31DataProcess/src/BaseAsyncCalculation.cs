@@ -175,7 +175,8 @@ namespace Welnovel.Analytic31.DataProcess
 			ParallelOptions options = new ParallelOptions();
 			// Without a started calculation there is no token, so steps cannot be cancelled
 			// through the options.
-			if(_cancelSource != null) options.CancellationToken = _cancelSource.Token;
+			var cancelSource = _cancelSource;
+			if(cancelSource != null) options.CancellationToken = cancelSource.Token;
 			int progress = 0;
 
 			// Called without a null check, so PreRunProcess must be assigned before the first Run.
@@ -190,8 +191,8 @@ namespace Welnovel.Analytic31.DataProcess
 				// Each step runs on a copy of its settings; with clone set, the updated settings
 				// are copied back to the library step afterwards.
 				var enableProcess = libProcess.DeepCloneEx();
-				if(_cancelSource != null)
-					_cancelSource.Token.ThrowIfCancellationRequested();
+				if(cancelSource != null)
+					cancelSource.Token.ThrowIfCancellationRequested();
 				var procObj = ProcessesUtils.FindProcess(enableProcess.Id);
 				if(procObj == null)
 				{
