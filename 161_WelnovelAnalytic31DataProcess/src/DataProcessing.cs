@@ -456,7 +456,15 @@ namespace Welnovel.Analytic31.DataProcess
                 // PluginData, for example its Processes.
                 if (beforeCalc != null)
                 {
-                    beforeCalc(((BGCalcParams)args.Argument).PluginData);
+                    try
+                    {
+                        beforeCalc(((BGCalcParams)args.Argument).PluginData);
+                    }
+                    catch (Exception ex)
+                    {
+                        args.Result = new BGChromatogramPackageResult((BGCalcParams)args.Argument, ex);
+                        return;
+                    }
                 }
                 var bgParams = (BGCalcParams)args.Argument;
                 // Always clones, because the background thread must not change the package the
@@ -515,10 +523,17 @@ namespace Welnovel.Analytic31.DataProcess
             {
                 Language.SetupThreadCulture();
                 var bgParams = (BGMergeParams)args.Argument;
-                // ProcessBySample has no try/catch here, so a failure surfaces only through
-                // RunWorkerCompleted; the result is marked successful only when it returns
-                // normally.
-                ProcessBySample(bgParams.SamplePackage, bgParams.DestPackage, processParams);
+                // A failure of ProcessBySample is caught and reported in the result; the result is
+                // marked successful only when it returns normally.
+                try
+                {
+                    ProcessBySample(bgParams.SamplePackage, bgParams.DestPackage, processParams);
+                }
+                catch (Exception ex)
+                {
+                    args.Result = new BGChromatogramPackageResult(bgParams, ex);
+                    return;
+                }
                 args.Result =
                     new BGChromatogramPackageResult(bgParams) { Result = { IsSucces = true } };
             };
@@ -552,9 +567,8 @@ namespace Welnovel.Analytic31.DataProcess
         private static void BgRunWorkerCompleted(
             object sender, RunWorkerCompletedEventArgs e)
         {
-            // e.Result is read without checking e.Error; if a DoWork handler throws before setting
-            // Result (ProcessBySample has no catch), reading it rethrows here on the completing
-            // thread and the callback is never called.
+            // e.Result is read without checking e.Error; the DoWork handlers catch the merge and
+            // before-calc failures and report them through Result.
             var bgChromatogramPackageResult = (BGChromatogramPackageResult)e.Result;
             var calculated = bgChromatogramPackageResult.Calculated;
             if (calculated != null)
