@@ -160,7 +160,14 @@ namespace Welnovel.Periphery.LAS2.UI.Controls {
         private void OpenMode() {
             this._openFileDialog.FileName = this._saveDirectory != string.Empty ? this._saveDirectory : string.Empty;
             if ((this._openFileDialog.ShowDialog() == true)) {
-                Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData.LASMode mode = Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers.SerializerHelper.FromXmlString<Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData.LASMode>(System.IO.File.ReadAllText(this._openFileDialog.FileName));
+                Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData.LASMode mode;
+                try {
+                    mode = Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.Helpers.SerializerHelper.FromXmlString<Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManager2.LASData.LASMode>(System.IO.File.ReadAllText(this._openFileDialog.FileName));
+                }
+                catch (System.Exception ex) {
+                    System.Windows.MessageBox.Show(ex.Message, Welnovel.Periphery.LAS2.Properties.Resources.OpeningMethod, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                    return;
+                }
                 this.AddOrUpdateMode(mode);
             }
         }
