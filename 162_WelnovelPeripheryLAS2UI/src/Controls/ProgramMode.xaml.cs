@@ -595,7 +595,10 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
             {
                 // The Analysis flag is cleared before the step is removed, so the Analysis command
                 // can be dragged in again.
-                this.SetModeAnalysisFlag(deleted, mode, false);
+                if (ContainsAnalysis(deleted))
+                {
+                    mode.IsAnalysis = false;
+                }
                 // Removal starts from the root list because the recursion above only finds the
                 // level that holds the Id. The element argument mode.Commands[0] is ignored by the
                 // move-or-remove operation, and the null option selects removal.
@@ -653,8 +656,18 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
                 {
                     if (asModeCommand != null)
                     {
-                        this.HandleTypedElement(selectedMode.Commands, asModeCommand, option, _addOrInsertOperation, "ModeElements", "InsertModeElement");
-                        SetModeAnalysisFlag(asModeCommand, selectedMode, true);
+                        var inserted = false;
+                        ElementOperation<ObservableCollection<AsModeCommand>, AsModeCommand, string> insertOperation = (list, item, crit, opt) =>
+                            {
+                                var done = _addOrInsertOperation(list, item, crit, opt);
+                                inserted |= done;
+                                return done;
+                            };
+                        this.HandleTypedElement(selectedMode.Commands, asModeCommand, option, insertOperation, "ModeElements", "InsertModeElement");
+                        if (inserted)
+                        {
+                            SetModeAnalysisFlag(asModeCommand, selectedMode, true);
+                        }
                     }
                 }
                 else if (criteria != null && position == "Change")
@@ -666,6 +679,12 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
             }
 
             e.Handled = true;
+        }
+
+        private static bool ContainsAnalysis(AsModeCommand command)
+        {
+            return command.CommandId == AsModeCommandId.StartAnalysisCommand
+                || (command.ModeElements != null && command.ModeElements.Any(x => ContainsAnalysis(x)));
         }
 
         private void SetModeAnalysisFlag(AsModeCommand command, LasProgMode mode, bool value)
