@@ -56,6 +56,10 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
 
         private bool RunTestCanExecute(IPluginCommand command, object obj)
         {
+            if (Device == null)
+            {
+                return false;
+            }
             bool connected = Device.Communication.Channel.IsConnected;    
             return connected;
         }
