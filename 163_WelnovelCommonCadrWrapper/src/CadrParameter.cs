@@ -26,9 +26,9 @@ namespace Welnovel.Common.CadrWrapper
         public virtual object ObjectValue
         {
             get { return Value; }
-            // Convert.ChangeType needs an IConvertible value, so enum values usually need a
-            // numeric source here.
-            set { Value = (T)Convert.ChangeType(value, typeof(T)); }
+            // Enum targets go through Enum.ToObject, which needs an integral or enum source; other
+            // types use Convert.ChangeType, which needs an IConvertible value.
+            set { Value = typeof(T).IsEnum ? (T)Enum.ToObject(typeof(T), value) : (T)Convert.ChangeType(value, typeof(T)); }
         }
 
         /// <summary>
