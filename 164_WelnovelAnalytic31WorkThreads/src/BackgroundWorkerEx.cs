@@ -60,16 +60,20 @@ namespace Welnovel.Analytic31.WorkThreads
         {
             OnThreadStarted();
 
-            // Each pass runs DoWork once; the finally block resets the handle so the loop blocks
-            // until the next RunWorkerAsync or Dispose sets it.
+            // Each pass runs DoWork once; the handle is reset at the start of each pass so the loop
+            // blocks until the next RunWorkerAsync or Dispose sets it.
             while (_bgWork.WaitOne())
             {
                 try
                 {
-                    if (_isExit) break;
-
                     // Marks the worker busy so Cancel blocks until this pass has finished.
-                    _bgIsFree.Reset();
+                    lock (this)
+                    {
+                        _bgWork.Reset();
+                        _bgIsFree.Reset();
+                    }
+
+                    if (_isExit) break;
 
                     OnWork(_parameter);
                     lock (this)
@@ -81,9 +85,6 @@ namespace Welnovel.Analytic31.WorkThreads
                 }
                 finally
                 {
-                    lock (this)
-                        _bgWork.Reset();
-
                     _bgIsFree.Set();
                 }
             }
