@@ -50,7 +50,7 @@ namespace Welnovel.Converter.CommonTypes
             {
                 // The prefix is resolved against the parent's in-scope namespace declarations, so
                 // "dt:dt" only gets a namespace if an ancestor declares the "dt" prefix.
-                attrName1 = parent.GetNamespaceOfPrefix(namespc) + attrName;
+                attrName1 = (parent.GetNamespaceOfPrefix(namespc) ?? XNamespace.None) + attrName;
             }
             else
             {
@@ -281,10 +281,9 @@ namespace Welnovel.Converter.CommonTypes
                             if (doubleArrayAttr != null)
                             {
                                 var i = 0;
-                                // Matches elements that start with the array name and are at most
-                                // two characters longer, so indices 0 to 99 are found; a third
-                                // index digit is skipped.
-                                var elements = element.Elements().Cast<XElement>().Where(el => el.Name.LocalName.IndexOf(doubleArrayAttr.Name) == 0 && ((el.Name.LocalName.Length - 2) <= doubleArrayAttr.Name.Length)).ToList();
+                                // Matches elements that start with the array name followed only by
+                                // index digits, so every written index is found.
+                                var elements = element.Elements().Cast<XElement>().Where(el => el.Name.LocalName.IndexOf(doubleArrayAttr.Name) == 0 && el.Name.LocalName.Substring(doubleArrayAttr.Name.Length).All(char.IsDigit)).ToList();
                                 var array = new double[elements.Count()];
                                 foreach (var el in elements)
                                 {
