@@ -187,8 +187,8 @@ namespace Welnovel.Converter.CommonTypes
 
         /// <summary>
         /// Returns true once the file opens for reading and is non-empty; it gives up after 10
-        /// failed opens, about a second, and returns false. An empty file that opens does not count
-        /// toward the 10 tries, so it is polled until it gains content.
+        /// failed tries, about a second, and returns false. An empty file that opens counts as a
+        /// failed try.
         /// </summary>
         protected bool WaitForFile(string path)
         {
@@ -202,7 +202,8 @@ namespace Welnovel.Converter.CommonTypes
                     {
                         if (fs.Length == 0)
                         {
-                            System.Threading.Thread.Sleep(1);
+                            System.Threading.Thread.Sleep(100);
+                            count++;
                             continue;
                         }
                     }
