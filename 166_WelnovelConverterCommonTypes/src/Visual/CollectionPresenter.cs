@@ -57,6 +57,11 @@ namespace Welnovel.Converter.CommonTypes.Visual
         /// </summary>
         protected virtual void Scan()
         {
+            if (_thread == Thread.CurrentThread)
+            {
+                _thread = null;
+            }
+
             ChangeProperty("IsThreadWorking");
         }
 
