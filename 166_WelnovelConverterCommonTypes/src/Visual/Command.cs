@@ -7,7 +7,7 @@ namespace Welnovel.Converter.CommonTypes.Visual
 	/// <summary>
 	/// ICommand with a display text and description for menu binding.
 	/// </summary>
-	public class Command : ICommand
+	public class Command : ICommand, INotifyPropertyChanged
 	{
 		#region fields
 
