@@ -67,7 +67,7 @@ namespace Welnovel.Converter.CommonTypes.Visual
 						{
 							// Only files whose extension equals a filter pattern minus "*" are
 							// added; for "*.ext" that is ".ext". The comparison is case-sensitive.
-							if(FileFilter.All(ff => System.IO.Path.GetExtension(e.FullPath) != ff.Pattern.Replace("*", ""))) return;
+							if(IsFoldersOnly || FileFilter.All(ff => System.IO.Path.GetExtension(e.FullPath) != ff.Pattern.Replace("*", ""))) return;
 							var file = new FilePresenter(e.FullPath);
 							Cache.Add(file);
 							ChangeCollectionNewItem(file);
@@ -84,8 +84,16 @@ namespace Welnovel.Converter.CommonTypes.Visual
 						Cache.Remove(p);
 						ChangeCollectionDeleteItem(p, index);
 						break;
-					case WatcherChangeTypes.Changed:
 					case WatcherChangeTypes.Renamed:
+						var old = Cache.FirstOrDefault(pp => pp.Path == ((RenamedEventArgs)e).OldFullPath);
+						if (old != null)
+						{
+							var oldIndex = Cache.IndexOf(old);
+							Cache.Remove(old);
+							ChangeCollectionDeleteItem(old, oldIndex);
+						}
+						goto case WatcherChangeTypes.Created;
+					case WatcherChangeTypes.Changed:
 					case WatcherChangeTypes.All:
 						break;
 					default:
