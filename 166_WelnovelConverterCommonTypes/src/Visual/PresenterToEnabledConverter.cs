@@ -21,8 +21,19 @@ namespace Welnovel.Converter.CommonTypes.Visual
 				return true;
 			}
 			// Enabled only when the folder has at least one subfolder; an unreadable or missing
-			// path throws here.
-			return new DirectoryInfo(presenter.Path).GetDirectories().Length > 0;
+			// path is treated as not expandable.
+			try
+			{
+				return new DirectoryInfo(presenter.Path).GetDirectories().Length > 0;
+			}
+			catch (UnauthorizedAccessException)
+			{
+				return false;
+			}
+			catch (IOException)
+			{
+				return false;
+			}
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
