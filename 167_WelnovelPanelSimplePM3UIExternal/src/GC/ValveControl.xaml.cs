@@ -73,12 +73,14 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.GC
                 return;
             var oldParam = e.OldValue as Param;
             var newParam = e.NewValue as Param;
-            // The old parameter is unsubscribed, but nothing here subscribes the new one.
+            // The old parameter is unsubscribed and the new one is subscribed.
             if (oldParam != null)
                 oldParam.PropertyChanged -= ctrl.ParamPropertyChanged;
 
             if (newParam == null)
                 return;
+
+            newParam.PropertyChanged += ctrl.ParamPropertyChanged;
 
             // A new collection replaces the current one, and ValveParamsChangedCallBack moves
             // change tracking onto it.
