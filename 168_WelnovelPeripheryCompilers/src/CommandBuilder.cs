@@ -659,7 +659,7 @@ namespace Welnovel.Periphery.Compilers
                         return 0 + 1 + 1 + 1;
                     if (type == CommandToStringType.Code)
                     {
-                        s.AppendLine($"{RegPattern($"*{ProgPattern(2)}")}");
+                        s.AppendLine($"{RegPattern($"*({ssbyte}){ProgPattern(2)}")}");
                         s.AppendLine($"{PCPattern(3)}");
                     }
                     else
@@ -692,7 +692,7 @@ namespace Welnovel.Periphery.Compilers
                         return 0 + 1 + 1 + 1;
                     if (type == CommandToStringType.Code)
                     {
-                        s.AppendLine($"{RegPattern($"/{ProgPattern(2)}")}");
+                        s.AppendLine($"{RegPattern($"/({ssbyte}){ProgPattern(2)}")}");
                         s.AppendLine($"{PCPattern(3)}");
                     }
                     else
@@ -1578,8 +1578,8 @@ namespace Welnovel.Periphery.Compilers
         }
 
         /// <summary>
-        /// The operand width is chosen as in SubAdd, but with no Inc/Dec shortcut and no 4-byte
-        /// form.
+        /// The operand width is chosen as in SubAdd, but with no Inc/Dec shortcut. A value wider
+        /// than 16 bits goes through a temporary register that is saved on the stack.
         /// </summary>
         public void Mul(Reg reg, int value)
         {
@@ -1594,6 +1594,14 @@ namespace Welnovel.Periphery.Compilers
                 WriteCommand(_MulShort);
                 _stream.WriteByte((byte)reg);
                 _stream.WriteShort((short)value);
+            }
+            else
+            {
+                var tmp = reg == Reg.Ax ? Reg.Bx : Reg.Ax;
+                Push(tmp);
+                Mov(tmp, value);
+                Mul(reg, tmp);
+                Pop(tmp);
             }
         }
 
@@ -1617,6 +1625,14 @@ namespace Welnovel.Periphery.Compilers
                 WriteCommand(_DivShort);
                 _stream.WriteByte((byte)reg);
                 _stream.WriteShort((short)value);
+            }
+            else
+            {
+                var tmp = reg == Reg.Ax ? Reg.Bx : Reg.Ax;
+                Push(tmp);
+                Mov(tmp, value);
+                Div(reg, tmp);
+                Pop(tmp);
             }
         }
 
