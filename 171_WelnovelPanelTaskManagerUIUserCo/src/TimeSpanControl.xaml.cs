@@ -33,7 +33,7 @@ namespace Welnovel.Panel.TaskManager.UI.UserControls
 
 		public static readonly DependencyProperty TimeSpanProperty =
 			DependencyProperty.Register("TimeSpan", typeof (TimeSpan), typeof (TimeSpanControl),
-			                            new FrameworkPropertyMetadata(new TimeSpan(), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+			                            new FrameworkPropertyMetadata(new TimeSpan(8, 0, 0), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
 			                                                          TimeSpanChanged));
 
 		public TimeSpanControl()
@@ -224,15 +224,16 @@ namespace Welnovel.Panel.TaskManager.UI.UserControls
 		}
 
 		/// <summary>
-		/// Blocks typed input when the current text with the new characters appended does not
-		/// match; this appends at the end whatever the caret position.
+		/// Blocks typed input when the current text with the new characters put in place of the
+		/// selection at the caret does not match.
 		/// </summary>
 		private static void TextInput(object sender, TextCompositionEventArgs e)
 		{
 			var textBox = sender as TextBox;
 			if(textBox == null) return;
 
-			string source = textBox.Text + e.Text;
+			string source = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength)
+			                            .Insert(textBox.SelectionStart, e.Text);
 			var pattern = textBox.GetValue(PatternProperty) as string;
 
 			e.Handled = !IsMatch(source, pattern);
