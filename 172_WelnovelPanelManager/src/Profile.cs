@@ -69,7 +69,7 @@ namespace Welnovel.Panel.Manager
                     EventsLogger.Info(this, "Процесс, занимавший SlveId={0} не активен. Занимаю SlaveId={0}", ModBus.Settings.DeviceNumber);
                     // Clears the stale owner entry before reconnecting, so the new connection is
                     // not refused by the dead process's record.
-                    SlaveIdsGlobalCollection[Id] = null;
+                    SlaveIdsGlobalCollection[$"{ModBus.Settings.DeviceNumber}"] = null;
                     ModBus.Disconnect();
                     ModBus.Connect();
                 }
