@@ -44,6 +44,7 @@ namespace Welnovel.Panel.Manager
         private ProfileManager()
         {
             _changeTimer = new Timer(UpdateProfiles);
+            Directory.CreateDirectory(ProfilesFolder);
             // Profiles are loaded before the watcher starts, so files changed in between are not
             // picked up until they change again.
             FillProfiles();
@@ -181,6 +182,11 @@ namespace Welnovel.Panel.Manager
                 if (Path.GetExtension(e.FullPath) == ".profile")
                 {
                     _changedProfiles[e.FullPath] = true;
+                }
+                var renamed = e as RenamedEventArgs;
+                if (renamed != null && Path.GetExtension(renamed.OldFullPath) == ".profile")
+                {
+                    _changedProfiles[renamed.OldFullPath] = true;
                 }
             }
             // Restarting the one-shot timer on each event debounces bursts, e.g. the several
