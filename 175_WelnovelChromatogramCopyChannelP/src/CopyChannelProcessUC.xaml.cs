@@ -35,6 +35,36 @@ namespace Welnovel.Chromatogram.CopyChannel.Process.UI
             CreateCommands();
 
             Loaded += CopyChannelProcessUC_Loaded;
+            Unloaded += CopyChannelProcessUC_Unloaded;
+        }
+
+        private void CopyChannelProcessUC_Unloaded(object s, RoutedEventArgs e)
+        {
+            // Listeners are released while unloaded and attached again on the next load.
+            SetSelectorListeners(false);
+            Loaded -= CopyChannelProcessUC_Reloaded;
+            Loaded += CopyChannelProcessUC_Reloaded;
+        }
+
+        private void CopyChannelProcessUC_Reloaded(object s, RoutedEventArgs e)
+        {
+            Loaded -= CopyChannelProcessUC_Reloaded;
+            SetSelectorListeners(true);
+        }
+
+        private void SetSelectorListeners(bool attach)
+        {
+            var dependency1 = DependencyPropertyDescriptor.FromProperty(ChromatogramsSelector.ChromatogramsProperty,
+                                                                        typeof (ChromatogramsSelector));
+            var dependency2 = DependencyPropertyDescriptor.FromProperty(ChromatogramsSelector.ProjectPathProperty,
+                                                                        typeof (ChromatogramsSelector));
+            // Remove before add keeps exactly one subscription per handler on the selector.
+            dependency1.RemoveValueChanged(selector, ChromatogramsChanged);
+            dependency2.RemoveValueChanged(selector, ProjectPathChanged);
+            if (!attach)
+                return;
+            dependency1.AddValueChanged(selector, ChromatogramsChanged);
+            dependency2.AddValueChanged(selector, ProjectPathChanged);
         }
 
         private void CopyChannelProcessUC_Loaded(object s, RoutedEventArgs e)
@@ -59,16 +89,7 @@ namespace Welnovel.Chromatogram.CopyChannel.Process.UI
                 selector.SelectChromatogramsByPath(chroms.ToArray());
             }
 
-            var dependency1 = DependencyPropertyDescriptor.FromProperty(ChromatogramsSelector.ChromatogramsProperty,
-                                                                        typeof (ChromatogramsSelector));
-            // Remove before add keeps exactly one subscription per handler on the selector.
-            dependency1.RemoveValueChanged(selector, ChromatogramsChanged);
-            dependency1.AddValueChanged(selector, ChromatogramsChanged);
-
-            var dependency2 = DependencyPropertyDescriptor.FromProperty(ChromatogramsSelector.ProjectPathProperty,
-                                                                        typeof (ChromatogramsSelector));
-            dependency2.RemoveValueChanged(selector, ProjectPathChanged);
-            dependency2.AddValueChanged(selector, ProjectPathChanged);
+            SetSelectorListeners(true);
 
             // Built explicitly because the listeners were attached after the saved selection was
             // restored.
