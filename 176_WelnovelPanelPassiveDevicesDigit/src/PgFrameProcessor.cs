@@ -60,6 +60,7 @@ namespace Welnovel.Panel.PassiveDevices.DigitalPressureGaugeDM5002M
     public void Reset()
     {
       _position = 0;
+      _started = false;
     }
   }
 }
