@@ -76,7 +76,8 @@ namespace Welnovel.Analytic31.SequenceReview
 
         /// <summary>
         /// Loads every chromatogram file named by the events of the plan at LastReviewedSequence,
-        /// in event order. A missing path gives an empty list.
+        /// in event order. A missing path gives an empty list; a file that fails to load is left
+        /// out and the later ones are still loaded.
         /// </summary>
         private List<ChromatogramPackageEx> LoadDataForSequence()
         {
@@ -96,20 +97,26 @@ namespace Welnovel.Analytic31.SequenceReview
                 // and counted twice.
                 foreach (string fileName in plan.Events.SelectMany(e => e.Chromatograms))
                 {
-                    ChromatogramPackage package = ChromatogramPackageSerializer
-                        .Deserialize(
-                            fileName,
-                            ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties |
-                            ChromatogramPackageDepth.Peaks | ChromatogramPackageDepth.Samples);
+                    try
+                    {
+                        ChromatogramPackage package = ChromatogramPackageSerializer
+                            .Deserialize(
+                                fileName,
+                                ChromatogramPackageDepth.MainChromatogram | ChromatogramPackageDepth.ChanneslProperties |
+                                ChromatogramPackageDepth.Peaks | ChromatogramPackageDepth.Samples);
 
-                    string providerString = package.Chromatogram.Provider;
-                    // The provider string is both the store selector and the key to its data, so
-                    // the same value goes to CreateStore and LoadMSDData.
-                    var ecmData = Common.CreateStore(providerString).DataProvider.LoadMSDData(providerString);
+                        string providerString = package.Chromatogram.Provider;
+                        // The provider string is both the store selector and the key to its data,
+                        // so the same value goes to CreateStore and LoadMSDData.
+                        var ecmData = Common.CreateStore(providerString).DataProvider.LoadMSDData(providerString);
 
-                    var packageEx = new ChromatogramPackageEx(providerString, package, ecmData);
+                        var packageEx = new ChromatogramPackageEx(providerString, package, ecmData);
 
-                    packagesEx.Add(packageEx);
+                        packagesEx.Add(packageEx);
+                    }
+                    catch
+                    {
+                    }
                 }
             }
             catch
