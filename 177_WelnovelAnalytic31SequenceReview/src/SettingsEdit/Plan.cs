@@ -78,7 +78,8 @@ namespace Welnovel.Analytic31.SequenceReview.SettingsEdit
         {
             get { return _sequences; }
             // Unhooks the old collection before replacing it, so changes to a detached collection
-            // no longer touch Events. Events already copied from it are not removed here.
+            // no longer touch Events. Events already copied from it are not removed here; the
+            // sequences already in the new collection are hooked and their events added.
             set
             {
                 if (_sequences != null)
@@ -91,6 +92,8 @@ namespace Welnovel.Analytic31.SequenceReview.SettingsEdit
                 if (_sequences != null)
                 {
                     _sequences.CollectionChanged += SequencesCollectionChanged;
+                    SequencesCollectionChanged(_sequences, new NotifyCollectionChangedEventArgs(
+                        NotifyCollectionChangedAction.Add, _sequences.ToList()));
                 }
             }
         }
