@@ -36,6 +36,23 @@ namespace Welnovel.Analytic31.SequenceReview.SettingsEdit
                 {
                     _events.CollectionChanged += EventsCollectionChanged;
                 }
+                SetOwnedEvents(
+                    _events == null ? Enumerable.Empty<Event>() : _events.OfType<Event>());
+            }
+        }
+
+        private List<Event> _ownedEvents = new List<Event>();
+
+        private void SetOwnedEvents(IEnumerable<Event> events)
+        {
+            foreach (var evnt in _ownedEvents)
+            {
+                evnt.Sequence = null;
+            }
+            _ownedEvents = events.ToList();
+            foreach (var evnt in _ownedEvents)
+            {
+                evnt.Sequence = this;
             }
         }
 
@@ -46,6 +63,11 @@ namespace Welnovel.Analytic31.SequenceReview.SettingsEdit
 
         private void EventsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                SetOwnedEvents(_events.OfType<Event>());
+                return;
+            }
             // Removed items are cleared before added ones are set, so an event removed and
             // re-added in one change stays owned.
             if (e.OldItems != null)
@@ -62,6 +84,7 @@ namespace Welnovel.Analytic31.SequenceReview.SettingsEdit
                     evnt.Sequence = this;
                 }
             }
+            _ownedEvents = _events.OfType<Event>().ToList();
         }
 
         public void CopyTo(Sequence target)
