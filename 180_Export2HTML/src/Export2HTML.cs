@@ -431,15 +431,14 @@ namespace Export2HTML
             }
             else
             {
-                // With averaging, every parallel peak counts, including entries whose Peak is
-                // null. Reading from those throws, the exception is swallowed, and the entry still
-                // counts as zero.
+                // With averaging, every parallel peak is read, including entries whose Peak is
+                // null. Reading from those throws, and the entry is skipped and not counted.
                 peaks = parallelPeaks.Select(parallelPeak => parallelPeak.Peak).ToList();
             }
 
-            // Each peak adds its value and raises count even when reading the value fails, so a
-            // failure pulls the average down rather than being skipped. Example: values 4 and 6
-            // with one failing read give (4+6+0)/3 = 3.33.
+            // Each peak adds its value and raises count; a peak whose value cannot be read is
+            // skipped and not counted. Example: values 4 and 6 with one failing read give
+            // (4+6)/2 = 5.
             foreach (Peak p in peaks)
             {
                 try
@@ -516,7 +515,7 @@ namespace Export2HTML
                 }
                 catch
                 {
-                    value += 0;
+                    continue;
                 }
                 count++;
             }
