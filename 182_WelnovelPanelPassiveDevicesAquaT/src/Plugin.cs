@@ -84,6 +84,7 @@ namespace Welnovel.Panel.PassiveDevices.AquaTraceTransmitter
             _channel.Connected -= ChannelConnected;
             _channel.Disconnected -= ChannelDisconnected;
             _channel.DataRecveived -= ChannelDataReceived;
+            _isActual = false;
             // Parameters are removed on the panel's worker thread, not the caller's thread.
             PanelThreadHelper.QueueUserWorkItem(() => _flatParams.ProcessAll(fp => _channel.Instrument.RemoveParam(fp)));            
         }
