@@ -93,6 +93,7 @@ namespace Welnovel.Analytic31.Search
             var sw = Stopwatch.StartNew();
             var reporter = new BackgroundWorker();
             bool isEnd = false;
+            var reporterDone = new ManualResetEventSlim(false);
             NoMutexGenerator = true;
 
             var sm = CommonClasses.Utils.CreateSpeedMeter();
@@ -101,31 +102,38 @@ namespace Welnovel.Analytic31.Search
             // after isEnd is set, so no match found in the last interval is lost.
             reporter.DoWork += (sender, args) =>
             {
-                while (true)
+                try
                 {
-                    if ((sw.ElapsedMilliseconds > 100) || isEnd)
+                    while (true)
                     {
-                        // Loop bodies add to resultList under the same lock, so no match is added
-                        // between flushing and clearing.
-                        lock (resultList)
+                        if ((sw.ElapsedMilliseconds > 100) || isEnd)
                         {
-                            CallOnPartCalc(resultList);
-                            resultList.Clear();
-                        }
-                        // i counts chromatograms started, not finished, so progress can run
-                        // slightly ahead. With 200 chromatograms and i = 50 it shows 25.0%.
-                        Progress = 100.0 * i / count;
-                        sm.UpdateSpeed();
-                        State = string.Format("{0:F1}%       {1:F2} / {2:F2} (хр/сек)", Progress, sm.Speed, sm.SpeedTotal);
-                        sw.Restart();
+                            // Loop bodies add to resultList under the same lock, so no match is
+                            // added between flushing and clearing.
+                            lock (resultList)
+                            {
+                                CallOnPartCalc(resultList);
+                                resultList.Clear();
+                            }
+                            // i counts chromatograms started, not finished, so progress can run
+                            // slightly ahead. With 200 chromatograms and i = 50 it shows 25.0%.
+                            Progress = 100.0 * i / count;
+                            sm.UpdateSpeed();
+                            State = string.Format("{0:F1}%       {1:F2} / {2:F2} (хр/сек)", Progress, sm.Speed, sm.SpeedTotal);
+                            sw.Restart();
 
-                        if (isEnd)
-                        {
-                            break;
+                            if (isEnd)
+                            {
+                                break;
+                            }
                         }
+
+                        Thread.Sleep(10);
                     }
-
-                    Thread.Sleep(10);
+                }
+                finally
+                {
+                    reporterDone.Set();
                 }
             };
             reporter.RunWorkerAsync();
@@ -176,6 +184,8 @@ namespace Welnovel.Analytic31.Search
                 // an exception.
                 isEnd = true;
             }
+
+            reporterDone.Wait();
             
             if (param.NeedAbort)
             {
