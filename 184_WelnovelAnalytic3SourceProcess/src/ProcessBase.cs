@@ -228,8 +228,8 @@ namespace Welnovel.Analytic3.SourceProcess
             {
                 return;
             }
-            // Picks the allowed index nearest the front of the list; with no allowed index, for
-            // example an empty list, the step goes in at index zero.
+            // Picks the allowed index nearest the front of the list; the end of the list is always
+            // allowed, so a step ordered after every existing one goes last.
             var pos = SelectPosition(GetAvailiblePositions(processes, id), 0);
             processes.Insert(pos, new Process(id));
         }
@@ -299,6 +299,7 @@ namespace Welnovel.Analytic3.SourceProcess
                     result.Add(i);
                 }
             }
+            result.Add(processes.Count);
             return result;
         }
 
