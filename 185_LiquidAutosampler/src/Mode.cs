@@ -776,8 +776,9 @@ namespace LiquidAutosampler
                         {
                             if (!ValidationHelper.InRange(Convert.ToDouble(value), 0.1F, maxIncrement))
                             {
-                                // A failure here returns without adding to ModeWrongParameters, so
-                                // on its own it does not block CanStartSequence.
+                                // A failure here adds the name to ModeWrongParameters, so it
+                                // blocks CanStartSequence.
+                                ModeWrongParameters.Add(columnName);
                                 return Resources.Validation_ValueRangeOut + " " + "0,1..." + maxIncrement.ToString();
                             }
                         }
@@ -785,6 +786,7 @@ namespace LiquidAutosampler
                         {
                             if (!ValidationHelper.InRange(Convert.ToDouble(value), 0.5F, maxIncrement))
                             {
+                                ModeWrongParameters.Add(columnName);
                                 return Resources.Validation_ValueRangeOut + " " + "0,5..." + maxIncrement.ToString();
                             }
                         }

@@ -338,8 +338,6 @@ namespace LiquidAutosampler
         /// <returns>Returns <value>true</value> if we can.</returns>
         public bool CanStartSequence(string state)
         {
-            // Only parameters that failed table checks are listed here; the syringe-scale check in
-            // Mode.this[] does not add entries.
             if (_settings.Mode.ModeWrongParameters.Count > 0 || _settings.Configuration.ConfigurationWrongParameters.Count>0)
             {
                 return false;
