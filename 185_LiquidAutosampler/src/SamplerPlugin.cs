@@ -226,10 +226,10 @@ namespace LiquidAutosampler
         {
             lock (this)
             {
-                // Only this combined case exits early: busy work, device type 0 and WorkMode all
-                // true. Inside it the !WorkMode message can never appear.
-                if (_samplerWork != null && _samplerWork.IsBusy && _settings.Initialization.DeviceType == 0
-                    && WorkMode)
+                // Exits early when the work is busy, the device type is 0 or the plugin is in
+                // service mode (WorkMode false).
+                if ((_samplerWork != null && _samplerWork.IsBusy) || _settings.Initialization.DeviceType == 0
+                    || !WorkMode)
                 {                   
                         if (!WorkMode)
                         {
