@@ -111,8 +111,8 @@ namespace LiquidAutosampler
 
         /// <summary>
         /// Worker loop. Every return path ends in the outer finally, which stops sequences and
-        /// clears the busy flags. A false result from a wait means the stop or pause predicate
-        /// fired, and the loop abandons the queue.
+        /// clears the busy flags. A false result from a wait means the stop predicate fired, and
+        /// the loop abandons the queue.
         /// </summary>
         private void Work()
         {
@@ -160,7 +160,7 @@ namespace LiquidAutosampler
                                         analysis.Status = AnalysisStatus.Paused;
                                         // Polls once a second until resumed. Returning false ends
                                         // the whole run.
-                                        if (!WaitHelper.Wait(() => !_isPaused, 1000, () => _isPaused))
+                                        if (!WaitHelper.Wait(() => !_isPaused, 1000, () => !_work))
                                         {
                                             return;
                                         }
