@@ -265,6 +265,7 @@ namespace Welnovel.Analytic31.Calculation.UI.ExtensionControls
             var count = _items.Length;
             Array.Resize(ref _items, count + 1);
             _items[count] = newItem;
+            OnPropertyChanged("Items");
         }
 
         /// <summary>
