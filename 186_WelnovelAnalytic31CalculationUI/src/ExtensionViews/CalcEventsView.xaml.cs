@@ -36,11 +36,15 @@ namespace Welnovel.Analytic31.Calculation.UI.ExtensionViews
             {
                 // Removing before adding keeps the same calculation from registering this view
                 // twice when the DataContext is set again.
+                var oldCalculation = e.OldValue as ICalculation;
+                if (oldCalculation != null)
+                    CalculationEventManager.RemoveListener(oldCalculation, this);
                 CalculationEventManager.RemoveListener(calculation, this);
                 CalculationEventManager.AddListener(calculation, this);
 
                 // Past events are copied in under the same lock that guards live delivery, so a
                 // live event cannot be handled halfway through this replay.
+                Events.Clear();
                 foreach (var calculationEvent in calculation.GetEvents())
                 {
                     Events.Add(calculationEvent);
@@ -107,15 +111,15 @@ namespace Welnovel.Analytic31.Calculation.UI.ExtensionViews
                 return false;
             }
             
-            lock (_lockObject)
+            // The lock is taken on the UI thread inside the dispatched action; ObservableCollection
+            // must only change on the UI thread.
+            Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                // Invoke is synchronous, so the lock is held until the UI thread has added the
-                // event; ObservableCollection must only change on the UI thread.
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                lock (_lockObject)
                 {
                     SafeAddEvent(args.CalculationEvent);
-                }));
-            }
+                }
+            }));
 
             return true;
         }
