@@ -451,7 +451,7 @@ namespace Welnovel.Analytic31.Calculation.UI.ExtensionViews
                     {
                         if (result == true)
                         {
-                            GuiUtils.ShowSaveFileDialog(GuiUtils.MainWindow, GetDialogParam(true, fileName));
+                            fileName = Save(storage, fileName);
                         }
                         setupWindow.SetupControl = null;
                         setupWindow.Content = null;
