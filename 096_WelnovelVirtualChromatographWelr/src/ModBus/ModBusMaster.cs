@@ -88,8 +88,11 @@ namespace Welnovel.VirtualChromatograph.Welratra.ModBus
         private void OnDataReceived(object sender, byte[] data)
         {
             // Runs on the serial thread; Request reads the buffer after the event is set.
-            ReceivedBuffer.AddRange(data);
-            _responseEvent.Set();
+            lock (_receivedBuffer)
+            {
+                ReceivedBuffer.AddRange(data);
+                _responseEvent.Set();
+            }
         }
 
         protected List<byte> ReceivedBuffer { get { return _receivedBuffer; } }
@@ -124,13 +127,19 @@ namespace Welnovel.VirtualChromatograph.Welratra.ModBus
         {
             // Clearing and resetting before the write keeps a reply to an earlier request from
             // ending this wait.
-            ReceivedBuffer.Clear();
-            _responseEvent.Reset();
+            lock (_receivedBuffer)
+            {
+                ReceivedBuffer.Clear();
+                _responseEvent.Reset();
+            }
             _connection.WriteData(packet);
 
             // The return value is ignored; after a timeout an empty buffer is treated as no reply.
             _responseEvent.WaitOne(ResponseTimeOut);
-            return ReceivedBuffer.ToArray();
+            lock (_receivedBuffer)
+            {
+                return ReceivedBuffer.ToArray();
+            }
         }
 
         private byte[] GetResponse(byte[] requestData, out ModBusFuncResult funcResult)
