@@ -86,7 +86,7 @@ namespace Welnovel.AnalogTransmitter
 
         public override void AsByte<T>(Func<T> get, Action<T> set)
         {
-            set((T)Convert.ChangeType(StreamHelper.ReadBool(Stream), typeof(T)));
+            set((T)Convert.ChangeType(Stream.ReadByte(), typeof(T)));
         }
     }
 
