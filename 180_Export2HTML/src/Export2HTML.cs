@@ -413,10 +413,10 @@ namespace Export2HTML
 
             List <Peak> peaks;
 
-            // Without averaging, a non-permanent peak reports its own value, and a permanent one
-            // reports the first parallel peak, which by the ordering is the peak of the current
-            // chromatogram when it has one.
-            if (!_isAverage)
+            // A non-permanent peak always reports its own value. Without averaging, a permanent
+            // one reports the first parallel peak, which by the ordering is the peak of the
+            // current chromatogram when it has one.
+            if (!_isAverage || !peak.IsPermanent)
             {
                 if (peak.IsPermanent == false)
                 {
