@@ -67,7 +67,12 @@ namespace Welnovel.Exports.Tests
         /// </summary>
         protected static Messages Run(Chromatogram.Model.Chromatogram chromatogram, string id, params Tuple<string, object>[] settings)
         {
-            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
+            return Run(new ChromatogramPackage { Chromatogram = chromatogram }, id, settings);
+        }
+
+        protected static Messages Run(ChromatogramPackage package, string id, params Tuple<string, object>[] settings)
+        {
+            var data = new PluginData { Package = package };
             var process = new Process(id);
             var plugin = PluginFactory.Processes[id];
             Assert.True(plugin != null, string.Join(Environment.NewLine, PluginFactory.Processes.Errors));

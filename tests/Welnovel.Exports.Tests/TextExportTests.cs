@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Welnovel.Chromatogram.Model;
 using Xunit;
 
 namespace Welnovel.Exports.Tests
@@ -29,6 +30,27 @@ namespace Welnovel.Exports.Tests
             // The unknown peak is exported too (filter "All"), ordered by retention time.
             Assert.Equal(new[] { "CH4", "C2H6", "" }, lines.Skip(5).Where(l => l.Length > 0).Select(l => l.Split(';')[0]).ToArray());
             Assert.Equal(File.ReadAllText(file), File.ReadAllText(Path.Combine(lims, "Air 12.csv")));
+        }
+
+        [Fact]
+        public void CsvOfSeveralRunsAveragesEachPeakOverTheRunsThatHaveIt()
+        {
+            var package = new ChromatogramPackage { Chromatogram = Processed() };
+            var parallel = Processed(3.5);
+            parallel.Number = 13;
+            parallel.Channels[0].Peaks.RemoveAt(1);
+            package.AddChromatogram(parallel);
+            var messages = Run(package, "Rennodex.Chromatogram.Export2CSV.Id",
+                Set("OutputFolderCsv", Path.Combine(Folder, "out")),
+                Set("OutputFileCsv", "%SampleName% %Number%"),
+                Set("IsOpenFileCsv", false));
+
+            Assert.Empty(Errors(messages));
+            var rows = File.ReadAllLines(Path.Combine(Folder, "out", "Air 12.csv")).Skip(5).Where(l => l.Length > 0).Select(l => l.Split(';')).ToArray();
+            // CH4 is in both runs, C2H6 only in this one, and the unknown peak is read from itself.
+            Assert.Equal(new[] { 120.5.ToString("F3"), 3.0.ToString("F5") }, new[] { rows[0][4], rows[0][6] });
+            Assert.Equal(80.25.ToString("F3"), rows[1][4]);
+            Assert.Equal(5.0.ToString("F3"), rows[2][4]);
         }
 
         [Fact]
