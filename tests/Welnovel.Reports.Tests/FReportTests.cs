@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using FastReport;
 using Welnovel.Chromatogram.FReport.Process;
+using Welnovel.Chromatogram.FReport.Process.Data;
 using Welnovel.Chromatogram.FReport.Process.Helpers;
 using Welnovel.Chromatogram.Model;
 using Xunit;
@@ -34,6 +35,20 @@ namespace Welnovel.Reports.Tests
 
             Assert.Equal(ReportProcess.ReportTemplate.Name, settings.TemplatePath);
             Assert.Single(report.Pages.OfType<ReportPage>().Single().AllObjects.OfType<DataBand>());
+        }
+
+        /// <summary>
+        /// The editor builds the settings before any chromatogram is loaded, and a chromatogram may have no
+        /// channel to draw: both give an empty result.
+        /// </summary>
+        [Fact]
+        public void SettingsAndChartsAreBuiltWithNothingToShow()
+        {
+            Assert.Null(new ReportSettings(new Extras(), new PluginData { Package = null }).Chromatogram);
+
+            var chromatogram = Runs.Chromatogram("Sample 42");
+            chromatogram.Channels[0].IsIntegrable = false;
+            Assert.Empty(new GraphicData(chromatogram, true, 10, false).Parts);
         }
     }
 }
