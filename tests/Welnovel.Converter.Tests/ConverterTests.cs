@@ -243,6 +243,15 @@ namespace Welnovel.Converter.Tests
         }
 
         [Fact]
+        public void AFileOfAnotherTypeIsLeftToThePluginsAndNotConverted()
+        {
+            var file = Path.Combine(Folder("other"), "notes.txt");
+            File.WriteAllText(file, "not a chromatogram");
+
+            Assert.Null(Opener.Convert(file, Folder("analytic"), Opener.ConvertionType.Chrx));
+        }
+
+        [Fact]
         public void ForeignCdfOpensIntoAFolderNamedRelativeToTheCurrentOne()
         {
             var cdf = WriteCdf(Folder("cdf"));
