@@ -260,7 +260,8 @@ namespace Welnovel.Controls.Common
             // Заменяем exp на e^
             str = str.OpnReplaceEx("exp", "e^");
             // Заменяем "," на "."
-            str = str.OpnReplaceEx(",", ".").ToLowerInvariant();
+            str = new string(str.OpnReplaceEx(",", ".")
+                .Select(c => c < 128 ? char.ToLowerInvariant(c) : c).ToArray());
 
             // A leading minus becomes multiplication by -1. For example, "-x" becomes "(0-1)*x",
             // so the parser never sees a unary minus.
@@ -701,10 +702,13 @@ namespace Welnovel.Controls.Common
             if (!string.IsNullOrEmpty(LastError))
                 return false;
 
-            // A formula that is only a number returns here without rebuilding the recorded steps,
-            // so IsCalculated and CalcMachine keep whatever an earlier formula left behind.
-            if (double.TryParse(str, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
+            // A formula that is only a number returns here and is recorded as a single literal
+            // step, so CalcMachine replays that number.
+            if (double.TryParse(str, NumberStyles.Any & ~NumberStyles.AllowParentheses, CultureInfo.InvariantCulture, out result))
+            {
+                _actions = new List<ActionElement> {new ActionElement(6, result)};
                 return true;
+            }
 
             //преобразуем выражение в обратную польскую нотацию
             str = Raspoz(str);
@@ -940,9 +944,8 @@ namespace Welnovel.Controls.Common
         }
 
         /// <summary>
-        /// This replays the steps recorded by the last Calc that went past the plain-number
-        /// shortcut. The coeff argument is null, so it works only for formulas without coefficient
-        /// symbols.
+        /// This replays the steps recorded by the last Calc. The coeff argument is null, so it
+        /// works only for formulas without coefficient symbols.
         /// </summary>
         public bool CalcMachine(out double result, double x = 0, double y = 0, double z = 0)
         {
@@ -1109,7 +1112,7 @@ namespace Welnovel.Controls.Common
             }
             // The result is the value at the current stack top after the last recorded action.
             result = stack[i];
-            return false;
+            return i == 1;
         }
     }
 
