@@ -380,8 +380,10 @@ namespace Welnovel.Analytic31.CommonClasses
             // left inside other text could change how the names are read.
             exp = exp.OpnReplaceEx("exp", 'e' + "^");
             // Commas become decimal points here, and the text is lower-cased only at this point,
-            // so any replacement above this line is case-sensitive.
-            exp = exp.OpnReplaceEx(Comma.ToString(CultureInfo.InvariantCulture), ".").ToLowerInvariant();
+            // so any replacement above this line is case-sensitive. Only ASCII letters are
+            // lower-cased, so coefficient symbols (codes 200 to 255) keep their slots.
+            exp = new string(exp.OpnReplaceEx(Comma.ToString(CultureInfo.InvariantCulture), ".")
+                .Select(c => c < 128 ? char.ToLowerInvariant(c) : c).ToArray());
             // The two-character comparisons are reduced to single symbols because the parser reads
             // one character per token.
             exp = exp.OpnReplaceEx("<=", "≤");
@@ -932,10 +934,13 @@ namespace Welnovel.Analytic31.CommonClasses
             if (!String.IsNullOrEmpty(LastError))
                 return false;
 
-            // A formula that is just a plain number is returned without conversion; note that the
-            // action list from an earlier call is left in place in that case.
+            // A formula that is just a plain number is returned without conversion and recorded
+            // as a single literal step, so CalcMachine replays that number.
             if (!opn.Contains("(") && double.TryParse(opn, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
+            {
+                _actions = new List<ActionElement> { new ActionElement(6, result) };
                 return true;
+            }
             opn = Raspoz(opn);
             if (!String.IsNullOrEmpty(LastError))
                 return false;
