@@ -82,7 +82,15 @@ namespace Welnovel.Periphery.ASHS
                     {
                         var startChannel = keyValue.Key;
                         var qVial = keyValue.Value;
-                        CheckVialForReady(startChannel, qVial);
+                        try
+                        {
+                            CheckVialForReady(startChannel, qVial);
+                        }
+                        catch (Exception ex)
+                        {
+                            LoggerWrite("#PrepareAnalysis error channel={0} vial={1} {2}",
+                                startChannel, qVial.Vial.VialNumber, ex);
+                        }
                     }
                 }
 
