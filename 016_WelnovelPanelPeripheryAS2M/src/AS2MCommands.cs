@@ -106,8 +106,8 @@ namespace Welnovel.Panel.Periphery.AS2M
 
         private static bool CompileToClipboardCanExecuted(object obj)
         {
-            // Compiling to the clipboard is offered only on AS3DU.
-            return ASStatic.Config.ASType == ASType.AS3DU;
+            // Compiling to the clipboard is offered only on AS3DU, once Sequence is assigned.
+            return Sequence != null && ASStatic.Config.ASType == ASType.AS3DU;
         }
 
         private static void CompileToClipboardExecuted(object obj)
