@@ -160,6 +160,16 @@ namespace SimDistBlankCorrection
                 indexEnd = channel.Samples.Data.Count - 1;
             }
 
+            if (indexBegin > (channel.Samples.Data.Count - 1))
+            {
+                indexBegin = channel.Samples.Data.Count - 1;
+            }
+
+            if (indexEnd < indexBegin)
+            {
+                indexEnd = indexBegin;
+            }
+
             if (indexBegin == indexEnd)
             {
                 return channel.Samples.Data[indexBegin];
