@@ -20,6 +20,25 @@ namespace Welnovel.Report.Tests
         }
 
         [Fact]
+        public void FormulaReadsItsCoefficientsAndReplaysItsLastCalculation()
+        {
+            var opn = new OPN();
+            // Symbol 201 stands for coeff[1]; lower-casing made it 233, past the array.
+            Assert.True(opn.Calc("2*\u00C9", out var value, coeff: new[] { 1.0, 5.0 }));
+            Assert.Equal(10, value);
+
+            // A bracketed number is that number, not its negative.
+            Assert.True(opn.Calc("(5)", out value));
+            Assert.Equal(5, value);
+
+            // The replay gives the last formula's value, the plain number 7, and reports success.
+            Assert.True(opn.Calc("x+1", out value, 2));
+            Assert.True(opn.Calc("7", out value));
+            Assert.True(opn.CalcMachine(out value, 2));
+            Assert.Equal(7, value);
+        }
+
+        [Fact]
         public void ResultRowMenuNamesResultTypesFromResources()
         {
             Assert.Equal("Сумма", ResultTypeEnumConvert.ToString(DataGridResultType.Sum));
