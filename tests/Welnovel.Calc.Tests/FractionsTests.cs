@@ -39,5 +39,17 @@ namespace Welnovel.Calc.Tests
             Assert.Equal(a.End.Time, channel.Peaks["B"].Points.Begin.Time);
             Assert.InRange(channel.Peaks.Where(p => p.Points != null).Sum(p => p.Calculation.Area) / area, 0.999, 1.001);
         }
+
+        [Fact]
+        public void ResponseOutsideTheRunIsItsNearestSample()
+        {
+            // One minute at 10 samples per second; each sample's response is its index.
+            var channel = new Channel();
+            channel.Samples.Frequency = 10;
+            channel.Samples.Data = Enumerable.Range(0, 600).Select(i => (double)i).ToArray();
+
+            Assert.Equal(599, Fractions.Fractions.GetResponce(channel, 2.0, 2.1));
+            Assert.Equal(0, Fractions.Fractions.GetResponce(channel, -0.5, -0.4));
+        }
     }
 }
