@@ -50,6 +50,7 @@ namespace AsHeadSpaceSPME.UserControls {
             // The model and its methods are cast to BasePropertyChanged to reach their
             // PropertyChanged event. Removing each handler before adding it keeps a repeated call
             // from attaching it twice.
+            if (Model == null) return;
             var innerM = (BasePropertyChanged)Model;
             innerM.PropertyChanged -= ModelPropertyChanged;
             innerM.PropertyChanged += ModelPropertyChanged;
