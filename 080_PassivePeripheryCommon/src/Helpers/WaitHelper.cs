@@ -22,9 +22,12 @@ namespace PassivePeripheryCommon.Helpers
 
        public static void WaitForTime(TimeSpan time, Func<bool> stopped)
        {
-           // Compares only the time of day, so a target earlier than now returns at once rather
-           // than waiting for the next day.
-           Wait(() => DateTime.Now.TimeOfDay >= time, stopped: stopped);
+           // Waits until the next occurrence of the target time of day, which is tomorrow when
+           // that time has already passed today.
+           var target = DateTime.Today + time;
+           if (target <= DateTime.Now)
+               target = target.AddDays(1);
+           Wait(() => DateTime.Now >= target, stopped: stopped);
        }
     }
 }
