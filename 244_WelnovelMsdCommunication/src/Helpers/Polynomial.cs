@@ -16,8 +16,11 @@ namespace Welnovel.Msd.Communication.Helpers
 
         public static double CalcDerivative(IEnumerable<double> coeffs, double x)
         {
-            // For index 0 the term is 0 * x^-1. At x = 0 that is 0 * infinity, which gives NaN.
-            return coeffs.Select((coeff, index) => coeff*index*Math.Pow(x, index - 1)).Sum();
+            // The constant term (index 0) is taken as 0, so the x^-1 term adds nothing even when x
+            // is 0.
+            return coeffs
+                .Select((coeff, index) => index == 0 ? 0.0 : coeff*index*Math.Pow(x, index - 1))
+                .Sum();
         }
 
         /// <summary>
