@@ -39,6 +39,22 @@ namespace Welnovel.Chromatogram.Tests
         }
 
         [Fact]
+        public void BinaryPackageKeepsTheExtrasAfterOneOfAnUnlistedType()
+        {
+            var fileName = Path.Combine(_folder, "extras.chrx");
+            var package = ChromatogramFileTests.CreatePackage(false);
+            package.Chromatogram.Extras.Add(new Extra { Key = "Price", Value = 1.5m });
+            package.Chromatogram.Extras.Add(new Extra { Key = "Vial", Value = 7 });
+
+            BinPackage.SavePackageEx(package, fileName);
+            var loaded = BinPackage.LoadPackageEx(fileName);
+
+            Assert.Null(loaded.Chromatogram.Extras.Value("Price"));
+            Assert.Equal(7, loaded.Chromatogram.Extras.Value("Vial"));
+            Assert.Equal("Gas", loaded.Chromatogram.Name);
+        }
+
+        [Fact]
         public void FreeFileCommandSucceedsOnlyWhenNoInstanceKeepsTheFile()
         {
             var fileName = Path.Combine(_folder, "held.chrx");
