@@ -36,6 +36,29 @@ namespace Welnovel.Chromatogram.Processes.Tests
         }
 
         [Fact]
+        public void CubicCalibrationOnThreeLevelsIsLoweredToTheQuadraticThroughThem()
+        {
+            var analysis = Integrated(1500, ChromatogramPurpose.Analysis);
+            var data = Signals.Data(analysis, new Process("Rennodex.Chromatogram.Quantitation.Process"));
+            // areas 600, 1400 and 3600
+            foreach (var level in new[] { 10.0, 20.0, 40.0 })
+            {
+                var calibration = Integrated(50 * level + level * level, ChromatogramPurpose.Calibration);
+                calibration.Channels["FID"].Peaks["Benzene"].Concentration.Value = level;
+                data.Package.Chromatograms.Add(calibration);
+            }
+            data.Package.Chromatogram.ProcessCalibration.Type = CalibrationType.ExternalStandard;
+            data.Package.Chromatogram.ProcessQuantitation.Norm = 0;
+            data.Package.Chromatogram.ProcessQuantitation.Basic = null;
+            data.Package.Chromatogram.ProcessQuantitation.Unknowns = DefaultResponse.None;
+            analysis.Channels["FID"].Peaks["Benzene"].CalibrationFunc = new PolynomialCalibrationFunction { Degree = 3, IsK0Zero = false };
+
+            Signals.Run(data);
+
+            Assert.Equal(21.147727, analysis.Channels["FID"].Peaks["Benzene"].Calculation.Concentration.Value, 6);
+        }
+
+        [Fact]
         public void CalibrationTypeNoneLeavesTheOtherChromatogramsOfThePackageOut()
         {
             var analysis = Integrated(1500, ChromatogramPurpose.Analysis);
