@@ -55,6 +55,35 @@ namespace Welnovel.Base.Tests
         }
 
         [Fact]
+        public void AccountsThatCannotBeReadAreNotTakenForNoAccounts()
+        {
+            byte[] previous;
+            using (var key = Registry.LocalMachine.OpenSubKey(AccountsKey))
+                previous = key == null ? null : key.GetValue(null) as byte[];
+            try
+            {
+                // the key holds only the auto-logout time: no accounts are stored yet
+                using (var key = Registry.LocalMachine.CreateSubKey(AccountsKey))
+                {
+                    key.DeleteValue("", false);
+                    key.SetValue("AutoLogoutTime", 30);
+                }
+                Assert.Empty(Accounts.Load());
+
+                using (var key = Registry.LocalMachine.CreateSubKey(AccountsKey))
+                    key.SetValue(null, new byte[] { 1, 2, 3 });
+                Assert.Throws<InvalidDataException>(() => Accounts.Load());
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(AccountsKey, false);
+                if (previous != null)
+                    using (var key = Registry.LocalMachine.CreateSubKey(AccountsKey))
+                        key.SetValue(null, previous);
+            }
+        }
+
+        [Fact]
         public void NothingIsJournaledWhileGlpIsNotSetUp()
         {
             Assert.False(GLPCommon.Settings.IsGLPSetuped);
