@@ -92,15 +92,23 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Chromatogram
             try
             {
                 Timer timer;
-                if (!ToLightTimers.TryGetValue(chromatogram, out timer))
-                    timer = ToLightTimers[chromatogram] = new Timer(state =>
-                    {
-                        chromatogram.ToLigthMode();
-                        ToLightTimers.Remove(chromatogram);
-                    });
-                // One-shot after 2000 ms, since a period of 0 does not repeat. Each new event for
-                // the same chromatogram pushes the due time back.
-                timer.Change(2000, 0);
+                // The timer callbacks remove entries on pool threads, so every access to the
+                // dictionary takes its lock.
+                lock (ToLightTimers)
+                {
+                    if (!ToLightTimers.TryGetValue(chromatogram, out timer))
+                        timer = ToLightTimers[chromatogram] = new Timer(state =>
+                        {
+                            lock (ToLightTimers)
+                            {
+                                chromatogram.ToLigthMode();
+                                ToLightTimers.Remove(chromatogram);
+                            }
+                        });
+                    // One-shot after 2000 ms, since a period of 0 does not repeat. Each new event
+                    // for the same chromatogram pushes the due time back.
+                    timer.Change(2000, 0);
+                }
             }
             catch (Exception exc)
             {
