@@ -67,7 +67,9 @@ namespace Welnovel.Panel.Periphery.TDS.Classes
                 }
                 // Setting one number replaces the whole list.
                 VialNumbers = new List<int> { value }; 
+                BuildNumberText();
                 OnPropertyChanged("VialNumber");
+                OnPropertyChanged(TDSVial.VialNumberTextStr);
 
             }
         }
