@@ -52,7 +52,9 @@ namespace Welnovel.Panel.Periphery.AS2M
             {
                 if (!CanEdit("VialNumber")) return;
                 VialNumbers = new List<int> { value };
+                BuildNumberText();
                 OnPropertyChanged("VialNumber");
+                OnPropertyChanged(VialNumberTextStr);
             }
         }
 
