@@ -54,7 +54,9 @@ namespace Welnovel.Panel.Periphery.ASCommon
                 if (CanEdit(VialNumberStr)==false)
                     return;
                 VialNumbers = new List<int> { value };
+                BuildNumberText();
                 OnPropertyChanged(VialNumberStr);
+                OnPropertyChanged(VialNumberTextStr);
             }
         }
 
