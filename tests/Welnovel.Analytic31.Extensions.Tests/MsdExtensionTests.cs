@@ -110,6 +110,18 @@ namespace Welnovel.Analytic31.Extensions.Tests
         }
 
         [Fact]
+        public void MsdNoiseReportsACancelledCalculationAsCancelled()
+        {
+            var chromatograms = Program.Save("msdnoiseabort", Program.Chromatogram(1, "Октафторнафталин", 1));
+            var data = MSDataUtils.LoadFromFile(SaveMsd(chromatograms[0], 5000));
+            var calculation = new Welnovel.Analytic31.DataProcess.CalculationObject(null) { NeedAbort = true };
+
+            var result = MSDNoiseCalculation.ISQCalc(data, new MSDNoiseSettings(), calculation, state => { });
+
+            Assert.Equal(Welnovel.Analytic31.MSDNoise.Properties.Resources.MSDNoiseCalculation_ISQCalc_Расчёт_прерван, result.Error);
+        }
+
+        [Fact]
         public void RacChecksTheRelativeAbundancesOfTheSpectrumByTheSetOfItsStorage()
         {
             RACDataStorage.Instance.Create("BFB", "@BFB\r\n95\tBase peak, 100% relative abundance\r\n96\t5-9% of m/z 95\r\n174\t> 50% of m/z 95\r\n");

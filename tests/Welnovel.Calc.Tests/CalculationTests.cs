@@ -76,6 +76,29 @@ namespace Welnovel.Calc.Tests
         }
 
         [Fact]
+        public void SeparateNormalizationNormalizesEachChannelToItsNormSetting()
+        {
+            var channel = new Channel { Name = "ПИД-1", IsIntegrable = true };
+            foreach (var (name, concentration) in new[] { ("S", 10.0), ("X", 20.0), ("Y", 40.0) })
+            {
+                var peak = new Peak { Name = name };
+                peak.Calculation.Concentration.Value = concentration;
+                channel.Peaks.Add(peak);
+            }
+            channel.Peaks["S"].Identification = PeakIdentification.Reper;
+            var process = new Process("Rennodex.Chromatogram.SeparateNormalization.Id");
+            Signals.Set(process.Extras, "Norm1", 50.0);
+            var data = Signals.Data(Signals.Chromatogram(channel), process);
+
+            Signals.Run(data);
+
+            // 50 % less the standard's 10 is shared by X and Y in their ratio.
+            Assert.Equal(10, channel.Peaks["S"].Calculation.Concentration.Value, 9);
+            Assert.Equal(40.0 / 3, channel.Peaks["X"].Calculation.Concentration.Value, 9);
+            Assert.Equal(80.0 / 3, channel.Peaks["Y"].Calculation.Concentration.Value, 9);
+        }
+
+        [Fact]
         public void CalcExtractionSetsTheDilutionFromTheVolumesAndUnits()
         {
             var process = new Process("Rennodex.Chromatogram.CalcExtraction.Id");
