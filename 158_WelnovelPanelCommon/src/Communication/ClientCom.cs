@@ -220,12 +220,9 @@ namespace Welnovel.Panel.Common.Communication
                 try
                 {
                     _writeStream.SetLength(0);
-                    if (!RaiseNeedData(_writeStream))
+                    if (!RaiseNeedData(_writeStream) & !RaiseNeedDataEx(_writeStream))
                     {
-                        if (!RaiseNeedDataEx(_writeStream))
-                        {
-                            break;
-                        }
+                        break;
                     }
 
                     if (_writeStream.Length == 0)
