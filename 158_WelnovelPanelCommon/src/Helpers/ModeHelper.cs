@@ -397,7 +397,11 @@ namespace Welnovel.Panel.Common.Helpers
                 {
                     // Collections are rebuilt element by element into a new list of the target's
                     // element type. Strings count as scalars here.
-                    var listNew = newValue.OfType<object>().Select(i => Convert.ChangeType(i, GetParamType(target))).ToList();
+                    var elemType = GetParamType(target);
+                    var listNew = (System.Collections.IList)Activator.CreateInstance(
+                        typeof(List<>).MakeGenericType(elemType));
+                    foreach (var i in newValue.OfType<object>())
+                        listNew.Add(Convert.ChangeType(i, elemType));
                     target.Assigned = listNew;
                 }
                 else
