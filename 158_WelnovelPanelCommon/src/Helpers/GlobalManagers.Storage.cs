@@ -73,8 +73,7 @@ namespace Welnovel.Panel.Common.Helpers
     {
       get
       {
-        // A missing key is passed straight to the dictionary indexer, so it is not turned into
-        // null here.
+        // The dictionary's indexer gives null for a missing key.
         return _innerStorage[key];
       }
       set
