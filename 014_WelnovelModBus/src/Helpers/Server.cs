@@ -125,6 +125,10 @@ namespace Welnovel.ModBus.Helpers
                         return;
                     EventsLogger.Error(this, ex, "{E47B3F28-48E8-4912-9D2C-54FB38F72632}");
                 }
+                catch (Exception ex)
+                {
+                    EventsLogger.Error(this, ex, "{E47B3F28-48E8-4912-9D2C-54FB38F72632}");
+                }
         }
 
         private void AsyncReadCallback(IAsyncResult ar)
