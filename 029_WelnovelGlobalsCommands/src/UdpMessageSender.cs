@@ -44,8 +44,11 @@ namespace Welnovel.Globals.Commands {
                 bytes = client.EndReceive(ar, ref remotePoint);
             } catch (ObjectDisposedException) {
                 return;
+            } catch (SocketException) {
+                // An unreachable notice skips this datagram; the next reply is still taken.
+                bytes = null;
             }
-            bundle.ReceivedAction(remotePoint, bytes);
+            if (bytes != null) bundle.ReceivedAction(remotePoint, bytes);
             // Re-arming takes the next reply until the caller closes the socket.
             try {
                 client.BeginReceive(ReceiveCallBack, bundle);
