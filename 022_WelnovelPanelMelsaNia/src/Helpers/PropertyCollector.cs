@@ -17,8 +17,8 @@ namespace Welnovel.Panel.MelsaNia.Helpers
     internal static class PropertyCollector
     {
         /// <summary>
-        /// The result is keyed by bare property name, so properties with the same name in nested
-        /// objects overwrite each other, and the last one visited wins.
+        /// The result is keyed by bare property name; a name already taken is keyed by the
+        /// parameter's title instead, so properties with the same name in nested objects are kept.
         /// </summary>
         public static Dictionary<string, ParamPropertyWrapper> GetProperties(this INamedDevice source, IInstrument instrument, Predicate<PropertyInfo> propertyFilter = null)
         {
@@ -137,7 +137,7 @@ namespace Welnovel.Panel.MelsaNia.Helpers
                             param.AllowableSetter = (o => setter(source, Cast(o, property.PropertyType)));
                             param.SetPropertyMap(property.Name, "AllowableValue");
                         }
-                        dictionary[property.Name] = param;
+                        dictionary[dictionary.ContainsKey(property.Name) ? title : property.Name] = param;
                         ownParams[property.Name] = param;
                     }
                 }
