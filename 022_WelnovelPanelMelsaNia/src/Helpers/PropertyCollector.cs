@@ -71,6 +71,12 @@ namespace Welnovel.Panel.MelsaNia.Helpers
             if (prop != null) prop.PropertyChanged += (sender, e) =>
             {
                 ParamPropertyWrapper wrapper;
+                if (string.IsNullOrEmpty(e.PropertyName))
+                {
+                    foreach (var pair in ownParams)
+                        pair.Value.NotifyWrappedPropertyChanged(pair.Key);
+                    return;
+                }
                 if (!ownParams.TryGetValue(e.PropertyName, out wrapper))
                     return;
                 wrapper.NotifyWrappedPropertyChanged(e.PropertyName);
