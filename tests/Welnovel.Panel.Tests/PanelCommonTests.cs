@@ -56,6 +56,38 @@ namespace Welnovel.Panel.Tests
         }
 
         [Fact]
+        public void ServerKeepsAcceptingAfterAConnectHandlerThrows()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var server = new Server { Ip = IPAddress.Loopback, Port = port };
+            var first = true;
+            server.OnClientConnected += (sender, stream) =>
+            {
+                if (first) { first = false; throw new InvalidOperationException(); }
+            };
+            using (var one = new TcpClient())
+            using (var two = new TcpClient())
+            {
+                try
+                {
+                    server.Open();
+                    one.Connect(IPAddress.Loopback, port);
+                    Assert.True(SpinWait.SpinUntil(() => !first, 5000));
+                    two.Connect(IPAddress.Loopback, port);
+                    Assert.True(SpinWait.SpinUntil(() => server.Clients.Count == 2, 5000));
+                }
+                finally
+                {
+                    server.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void FrameKeepsEscapedBytesAndEndsWithItsCrc()
         {
             var payload = new byte[] { 0x10, FrameProcessor.FrameBof, FrameProcessor.FrameEscape, 0x20 };
@@ -73,6 +105,20 @@ namespace Welnovel.Panel.Tests
 
             // The periphery probe the scheduler sends (241 DirectPeripheralManager).
             Assert.Equal(new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 }, sender.CreatePacket(new byte[] { 1 }).ToArray());
+        }
+
+        [Fact]
+        public void FrameEndAfterAResetIsSkippedAndTheNextFrameIsRead()
+        {
+            var frame = new FrameProcessor().CreatePacket(new byte[] { 1, 2 }).ToArray();
+            var packets = new List<byte[]>();
+            var receiver = new FrameProcessor { PacketReaded = data => packets.Add(data.ToArray()) };
+
+            receiver.Reset();
+            receiver.Read(new ArraySegment<byte>(new[] { FrameProcessor.FrameEof }.Concat(frame).ToArray()));
+
+            Assert.Single(packets);
+            Assert.Equal(new byte[] { 1, 2 }, packets[0].Take(2));
         }
 
         private class Header : HeaderPacket<byte>
@@ -141,6 +187,29 @@ namespace Welnovel.Panel.Tests
             Assert.Equal("PM2", loaded.PluginId);
             Assert.Equal(12.5, loaded["H", 1, "AnalysisTime"].Assigned);
             Assert.Null(loaded["H", 1, "Address"]);
+        }
+
+        [Fact]
+        public void FullParamInfosKeepGroupCommentFlagsAndFactorOnARoundTrip()
+        {
+            var infos = new ParamInfos();
+            infos.Deserialize(XmlReader.Create(new StringReader(
+                "<Devices><Device Id='H' Name='Channel' Category='Channel'><Group Name='Oven' />" +
+                "<Param Id='T' Name='Temp' Category='Mode' Type='Double' Comment='Column' Flags='4' " +
+                "Factor='0.1' Integrable='True' />" +
+                "</Device></Devices>")));
+            var xml = new StringWriter();
+            using (var writer = XmlWriter.Create(xml))
+                infos.Serialize(writer);
+
+            var loaded = new ParamInfos();
+            loaded.Deserialize(XmlReader.Create(new StringReader(xml.ToString())));
+            var info = loaded["H", "T"];
+            Assert.Equal("Oven", info.Group);
+            Assert.Equal("Column", info.Comment);
+            Assert.Equal(4, info.Flags);
+            Assert.Equal(0.1, info.Factor);
+            Assert.True(info.Integrable);
         }
 
         /// <summary>
