@@ -318,7 +318,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
         private bool StopModeCanExecute(PluginCommand arg)
         {
             // Stop is offered only while a program started here is running on a connected device.
-            if (Device.Work && Device.IsProgModeOn && this.Device.Communication.Channel.IsConnected)
+            if (Device != null && Device.Work && Device.IsProgModeOn && this.Device.Communication.Channel.IsConnected)
             {
                 return true;
             }
@@ -340,7 +340,7 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
         {
             // Start needs a free scheduler, a connected channel, a device that is not already
             // working, and the device in the Waiting stage.
-            if (SchedulerFlags.Instance.IsBusy || !Device.Communication.Channel.IsConnected || Device.Work || Device.LasModel.Status.DeviceStage != (int)MethodStage.Waiting)
+            if (Device == null || SchedulerFlags.Instance.IsBusy || !Device.Communication.Channel.IsConnected || Device.Work || Device.LasModel.Status.DeviceStage != (int)MethodStage.Waiting)
             {
                 return false;
             }
