@@ -170,7 +170,16 @@ namespace Welnovel.Periphery.LAS2.UI.Controls
             _openFileDialog.FileName = _saveDirectory != string.Empty ? _saveDirectory : string.Empty;
             if (_openFileDialog.ShowDialog() == true)
             {
-                var mode = SerializerHelper.FromXmlString<LasProgMode>(System.IO.File.ReadAllText(_openFileDialog.FileName));
+                LasProgMode mode;
+                try
+                {
+                    mode = SerializerHelper.FromXmlString<LasProgMode>(System.IO.File.ReadAllText(_openFileDialog.FileName));
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, Properties.Resources.OpeningMethod, MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 AddOrUpdateMode(mode);
             }
 
