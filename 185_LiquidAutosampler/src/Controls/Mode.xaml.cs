@@ -230,7 +230,16 @@ namespace LiquidAutosampler.Controls
             _openFileDialog.FileName = _saveDirectory != string.Empty ? _saveDirectory : string.Empty;
             bool? result = _openFileDialog.ShowDialog();
             if (result != true) return;
-            var mode = SerializerHelper.FromXmlString<LiquidAutosampler.Mode>(File.ReadAllText(_openFileDialog.FileName));
+            LiquidAutosampler.Mode mode;
+            try
+            {
+                mode = SerializerHelper.FromXmlString<LiquidAutosampler.Mode>(File.ReadAllText(_openFileDialog.FileName));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, Properties.Resources.OpeningMethod, MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             // The loaded mode replaces the current one. Analyses keep the mode they already hold
             // until a save reloads them.
             Settings.Mode = mode;
