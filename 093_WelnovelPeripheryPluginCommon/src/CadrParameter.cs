@@ -24,9 +24,9 @@ namespace Welnovel.PeripheryPlugin.Common
             }
             set
             {
-                // Convert.ChangeType needs an IConvertible value; a null or an enum target type T
-                // makes it throw.
-                Value = (T)Convert.ChangeType(value, typeof(T));
+                // Enum targets go through Enum.ToObject, which needs an integral or enum source;
+                // other types use Convert.ChangeType, which needs an IConvertible value.
+                Value = typeof(T).IsEnum ? (T)Enum.ToObject(typeof(T), value) : (T)Convert.ChangeType(value, typeof(T));
             }
         }
         /// <summary>
