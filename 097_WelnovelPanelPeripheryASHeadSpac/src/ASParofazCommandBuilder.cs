@@ -2004,7 +2004,13 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                 WriteCommand(_MulShort);
                 _stream.WriteByte((byte)reg);
                 _stream.WriteShort((short)value);
+                return;
             }
+            var tmp = reg == Reg.Ax ? Reg.Bx : Reg.Ax;
+            Push(tmp);
+            Mov(tmp, value);
+            Mul(reg, tmp);
+            Pop(tmp);
         }
         /// <summary>
         /// reg = reg1/reg
@@ -2038,7 +2044,13 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                 WriteCommand(_DivShort);
                 _stream.WriteByte((byte)reg);
                 _stream.WriteShort((short)value);
+                return;
             }
+            var tmp = reg == Reg.Ax ? Reg.Bx : Reg.Ax;
+            Push(tmp);
+            Mov(tmp, value);
+            Div(reg, tmp);
+            Pop(tmp);
         }
         public void Cmp(Reg reg, int value)
         {
