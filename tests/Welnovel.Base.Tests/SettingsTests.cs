@@ -89,5 +89,28 @@ namespace Welnovel.Base.Tests
             Assert.Equal((short)7, BitConverter.ToInt16(cadr.WorkArray, 0));
             Assert.Equal(1.5f, BitConverter.ToSingle(cadr.WorkArray, 2));
         }
+
+        enum Valve { Closed, Open, Purge }
+
+        class ValveCadr : Cadr
+        {
+            public readonly ByteEnumParameter<Valve> State = new ByteEnumParameter<Valve>(1);
+
+            public ValveCadr()
+            {
+                Add(State);
+                CreateWorkArray();
+            }
+        }
+
+        [Fact]
+        public void CadrEnumFieldTakesANumber()
+        {
+            var cadr = new ValveCadr();
+            cadr.GetValuesFromCollection(new IParameter[] { new Value { Id = 1, ObjectValue = 2 } });
+
+            Assert.Equal(Valve.Purge, cadr.State.Value);
+            Assert.Equal(2, cadr.WorkArray[0]);
+        }
     }
 }
