@@ -302,5 +302,26 @@ namespace Welnovel.Converter.Tests
             cdf.Close();
             Analytic3DataPath.TmpRoot = null;
         }
+
+        class Curve : ElementBase
+        {
+            protected override string ClassName => "curve";
+
+            [WritableDoubleArray("k", "r8")]
+            public double[] K { get; set; }
+        }
+
+        [Fact]
+        public void DoubleArrayWrittenWithoutAParentLoadsBackWhole()
+        {
+            // 150 values: k0 to k149, each with its dt:dt type attribute.
+            var values = Enumerable.Range(0, 150).Select(i => i * 0.5).ToArray();
+            var xml = new Curve { K = values }.ToXml();
+
+            var loaded = new Curve();
+            loaded.FromXml(xml);
+
+            Assert.Equal(values, loaded.K);
+        }
     }
 }
