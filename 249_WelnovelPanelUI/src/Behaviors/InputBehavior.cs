@@ -68,9 +68,12 @@ namespace Welnovel.Panel.UI.Behaviors
             var transformTextBox = sender as TextBox;
             if (transformTextBox == null) return;
 
-            // Checks the current text with the typed characters appended at the end, regardless of
-            // caret position or selection.
-            var isMatch = IsMatch(transformTextBox.Text + e.Text, transformTextBox.GetValue(PatternProperty) as string);
+            // Checks the current text with the typed characters put in place of the selection at
+            // the caret.
+            var source = transformTextBox.Text
+                .Remove(transformTextBox.SelectionStart, transformTextBox.SelectionLength)
+                .Insert(transformTextBox.SelectionStart, e.Text);
+            var isMatch = IsMatch(source, transformTextBox.GetValue(PatternProperty) as string);
             e.Handled = !isMatch;
         }
 
