@@ -77,9 +77,11 @@ internal static class InputBehavior
 	{
 		if (sender is TextBox textBox)
 		{
-			// Typed input is rejected when the text plus the new characters would not match; this
-			// appends at the end, ignoring caret and selection.
-			e.Handled = !(textBox.Text + e.Text).IsMatch(textBox.GetValue(PatternProperty) as string);
+			// Typed input is rejected when the text with the new characters put in place of the
+			// selection at the caret would not match.
+			var source = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength)
+			                         .Insert(textBox.SelectionStart, e.Text);
+			e.Handled = !source.IsMatch(textBox.GetValue(PatternProperty) as string);
 		}
 	}
 
