@@ -82,6 +82,44 @@ namespace Welnovel.Analytic31.Extensions.Tests
         }
 
         [Fact]
+        public void SequenceReviewWithThePlanGoesOnPastARunThatFailsToLoad()
+        {
+            var chromatograms = Program.Save("planfail", Program.Chromatogram(1, "Метан", 1), Program.Chromatogram(2, "Метан", 2));
+            foreach (var providerString in chromatograms)
+            {
+                var fileName = FileDataUtils.GetFileNameFromProviderInfo(providerString);
+                var package = ChromatogramPackageSerializer.Deserialize(fileName);
+                package.Chromatogram.Provider = providerString;
+                ChromatogramPackageSerializer.Serialize(package, fileName);
+            }
+            // the first run listed by the plan was deleted since
+            var missing = Path.Combine(Path.GetTempPath(), "a31ext-" + Guid.NewGuid().ToString("N") + ".chr");
+            var plan = new Plan();
+            var sequence = new Sequence();
+            sequence.Events.Add(new Event { Chromatograms = new ObservableCollection<string>(new[] { missing }.Concat(chromatograms.Select(FileDataUtils.GetFileNameFromProviderInfo))) });
+            plan.Sequences.Add(sequence);
+            var file = Path.Combine(Path.GetTempPath(), "a31ext-" + Guid.NewGuid().ToString("N") + ".plan");
+            plan.Save(file);
+            try
+            {
+                var extension = new SequenceReviewExtension();
+                extension.Settings.LastReviewedSequence = file;
+                extension.Settings.IsShowSequenceDetail = true;
+                extension.Settings.GroupsInfo[0].Project = Program.Project("planfail");
+                extension.Settings.GroupsInfo[0].Chromatograms = chromatograms.ToList();
+
+                extension.Calculate();
+
+                var component = Assert.Single(Assert.IsType<SequenceReviewResult>(extension.Result).Components);
+                Assert.Equal(new[] { 1, 2 }, component.ComponentDetails.Select(d => d.Number));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void ExportWritesTheAveragesOfTheRunsIntoTheEnergyDatabaseAndStartsTheProgramOnTheTransformer()
         {
             using (var energetic = new Energetic())
