@@ -69,5 +69,25 @@ namespace Welnovel.OtherPeriphery.Tests
             Assert.Equal(string.Empty, settings.Configuration["DeviceInjectionDelay"]);
             Assert.True(plugin.CanStartSequence(null));
         }
+
+        /// <summary>
+        /// A sample volume within the table's limits but above what the syringe and loop allow (syringe 100,
+        /// loop 100: at most 75) keeps the sequence from starting until it is corrected.
+        /// </summary>
+        [Fact]
+        public void SampleVolumeAboveTheSyringeLimitKeepsTheSequenceFromStarting()
+        {
+            var settings = new Settings();
+            settings.Configuration.DeviceSyringeVolume = 100;
+            settings.Configuration.DeviceLoopVolume = 100;
+            var plugin = Plugin(settings);
+
+            settings.Mode.SampleVolume = 80;
+            Assert.NotEqual(string.Empty, settings.Mode["SampleVolume"]);
+            Assert.False(plugin.CanStartSequence(null));
+            settings.Mode.SampleVolume = 50;
+            Assert.Equal(string.Empty, settings.Mode["SampleVolume"]);
+            Assert.True(plugin.CanStartSequence(null));
+        }
     }
 }
