@@ -69,7 +69,8 @@ namespace Welnovel.Panel.Scheduler.Log
 		public Sequences Sequences
 		{
 			get { return _sequences; }
-			// Unhook the old collection before swapping so its changes no longer feed Events.
+			// Unhook the old collection before swapping so its changes no longer feed Events; the
+			// sequences already in the new collection are hooked and their events added.
 			set
 			{
 				if (_sequences != null)
@@ -78,7 +79,11 @@ namespace Welnovel.Panel.Scheduler.Log
 				SetProperty(ref _sequences, value);
 
 				if (_sequences != null)
+				{
 					_sequences.CollectionChanged += SequencesCollectionChanged;
+					SequencesCollectionChanged(_sequences, new NotifyCollectionChangedEventArgs(
+						NotifyCollectionChangedAction.Add, _sequences.ToList()));
+				}
 			}
 		}
 
