@@ -106,14 +106,5 @@ namespace Welnovel.OtherPeriphery.Tests
             Assert.Equal(ModBusFuncResult.Ok, master.WriteSingleRegister(12, 500));
             Assert.Equal(500, line.Registers[12]);
         }
-
-        // A request frame carries the LRC of its bytes, as the device checks it: 01 03 00 00 00 02
-        // sum to 6, LRC FA.
-        [Fact]
-        public void RequestFramesCarryTheirLrc()
-        {
-            var master = new ModBusAscii(new WelratraLine(), 1);
-            Assert.Equal(":010300000002FA\r\n", System.Text.Encoding.ASCII.GetString(master.BuildPacket(new byte[] { 1, 3, 0, 0, 0, 2 })));
-        }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Welratra autosampler that 096 (Welnovel.VirtualChromatograph.Welratra) drives over Modbus
-// ASCII: ":" + hex + LRC + CR LF frames to device 15 (096's DevicePlugin). The LRC of a request is not
-// checked; answers carry 096's CalcLrc. The registers are the image of 096's own
+// ASCII: ":" + hex + LRC + CR LF frames to device 15 (096's DevicePlugin). A request whose LRC is wrong is
+// left unanswered; answers carry 096's CalcLrc. The registers are the image of 096's own
 // device parts (AutosamplerModel, each part at its StartAddress, written and read with the part's Serialize):
 // 03/04 read them, 06/16 write the holding parts; the command registers of AutosamplerCommands act (home, move
 // to X/Y or to a vial, start and stop the sample sequence, inject a vial, clear the vial error, reset the valve
@@ -67,6 +67,7 @@ namespace Welnovel.Welratra.Device
             if (!text.StartsWith(":") || text.Length < 15) return null;
             var request = Enumerable.Range(0, (text.Length - 3) / 2).Select(i => Convert.ToByte(text.Substring(1 + i * 2, 2), 16)).ToArray();
             if (request[0] != DeviceId) return null;
+            if (!string.Equals(text.Substring(text.Length - 2), ModBusAscii.CalcLrc(request), StringComparison.OrdinalIgnoreCase)) return null;
             byte[] reply;
             lock (_sync) reply = Execute(request);
             return Encoding.ASCII.GetBytes(":" + string.Concat(reply.Select(b => b.ToString("X2"))) + ModBusAscii.CalcLrc(reply) + "\r\n");
