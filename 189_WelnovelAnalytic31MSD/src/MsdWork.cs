@@ -564,6 +564,11 @@ namespace Welnovel.Analytic31.MSD
                     foreach (var deviceScan in msdData.DeviceScans)
                     {
                         var ionoPointList = new List<RangeIonoPoint>();
+                        RangeIonoPoint[] previousPoints;
+                        if (minMaxDictionary.TryGetValue(MSDHelper.GetScanId(deviceScan), out previousPoints))
+                        {
+                            ionoPointList.AddRange(previousPoints);
+                        }
                         if (RangeUtils.IsIntersect(range, deviceScan.MinMass, deviceScan.MaxMass))
                         {
                             ionoPointList.Add(new RangeIonoPoint(rangeId, range.Start, range.End));
@@ -606,12 +611,16 @@ namespace Welnovel.Analytic31.MSD
 
 
                     var isAccumulate = false;
-                    for (; startPosition < ionoPoints.Length; startPosition++)
+                    for (var position = startPosition; position < ionoPoints.Length; position++)
                     {
-                        var ionoPoint = ionoPoints[startPosition];
+                        var ionoPoint = ionoPoints[position];
                         if (ionoPoint.MinMass <= mass && mass <= ionoPoint.MaxMass)
                         {
                             ionoPoint.Value += value;
+                            if (!isAccumulate)
+                            {
+                                startPosition = position;
+                            }
                             isAccumulate = true;
                         }
                         else if (isAccumulate)
@@ -667,6 +676,7 @@ namespace Welnovel.Analytic31.MSD
                     }
                     channel.Samples.Data.Add(ionoPoint.Value);
                     ionoChannel.EndTime = scan.BeginTime;
+                    ionoPoint.Value = 0;
                 }
                 // Подсчет частот
                 foreach (var ionoChannel in retVal)
@@ -839,6 +849,10 @@ namespace Welnovel.Analytic31.MSD
 
             foreach (var marker in spectrSingleMarkers)
             {
+                if (marker.SpectrResult == null)
+                {
+                    continue;
+                }
                 var triangle = (Triangle) marker.Tag;
                 triangle.SetSpectr(marker.SpectrResult.Points);
                 triangle.Info = marker.SpectrResult.Info;
@@ -1385,9 +1399,9 @@ namespace Welnovel.Analytic31.MSD
             {
                 return;
             }
-            // Only scans between the first and last marker time are enumerated, converted from
-            // minutes to seconds. A marker after the last scan gets an empty spectrum below.
-            var scans = msdData.EnumerateScansByTime((float)bundles.First().Value * 60f, (float)bundles.Last().Value * 60f);
+            // All scans are enumerated, so the scan index counts from the start of the run. A
+            // marker after the last scan gets an empty spectrum below.
+            var scans = msdData.EnumerateAllScans();
             var centroid = msdData.DeviceMethod.IsCentroid;
             var scanIndex = -1;
             var bundleIndex = 0;
