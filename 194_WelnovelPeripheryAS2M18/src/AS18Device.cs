@@ -56,12 +56,12 @@ namespace Welnovel.Periphery.AS2M18
         }
 
         /// <summary>
-        /// Byte 1 carries the error: its low 7 bits are the code, and any nonzero value counts as
+        /// Byte 1 carries the error: its low 7 bits are the code, and bit 0x80 marks it as
         /// temporary. Example: 0x95 gives code 21 and temporary.
         /// </summary>
         private void UpdateDeviceError(byte[] data)
         {
-            bool isTempError = data[1] > (byte)0;
+            bool isTempError = (data[1] & 0x80) > 0;
             UpdateDeviceError((AS18Error)(data[1] & 0x7F), data, isTempError);
         }
 
