@@ -245,7 +245,10 @@ namespace Welnovel.A4MSD.ChannelBuilder
                 if (isNice)
                 {
                     if (scan.ArX[i] >= ranges[k].Start)
+                    {
                         isNice = false;
+                        continue;
+                    }
                     else
                     {
                         i++;
