@@ -32,12 +32,16 @@ namespace Welnovel.Reference
             set
             {
                 var index = GetNameIndex();
-                // When the slot for the culture does not exist yet, the value is appended. With an
-                // empty list and a non-"ru" culture, this fills slot 0 rather than slot 1.
+                // When the slot for the culture does not exist yet, empty slots are added before it
+                // and the value is appended, so it lands in the slot for the culture.
                 if (Names.Count > index)
                     Names[index] = value;
                 else
+                {
+                    while (Names.Count < index)
+                        Names.Add(string.Empty);
                     Names.Add(value!);
+                }
                 RaisePropertyChanged(NameProp, NamesProp);
                 // The check reads Name back after the write, so it tests the slot that was
                 // actually filled.
@@ -433,10 +437,9 @@ namespace Welnovel.Reference
             // The result is materialised so that Length can be read without enumerating twice.
             var valueEnumerable = names.Duplicates().ToArray();
 
-            // Names that resolve to no component share the null key, so two such names are
-            // reported as duplicates of each other.
+            // Names that resolve to no component share the null key, and that group is skipped.
             return valueEnumerable.Length > 0 ? valueEnumerable :
-                names.GroupBy(s => this[s]).Where(g => g.Skip(1).Any()).SelectMany(g => g).Distinct();
+                names.GroupBy(s => this[s]).Where(g => g.Key != null && g.Skip(1).Any()).SelectMany(g => g).Distinct();
         }
 
         #endregion
@@ -483,11 +486,12 @@ namespace Welnovel.Reference
 
         #region method GetHashCode
         /// <summary>
-        /// A known name hashes by the component's culture-selected Name, so all synonyms of that
-        /// component share one hash. An unknown name hashes by its synonym form, which matches the
-        /// first test in IsSynonyms.
+        /// A known name hashes by the component's culture-selected Name, or its first name when that
+        /// slot is missing, so all synonyms of that component share one hash. An unknown name hashes
+        /// by its synonym form, which matches the first test in IsSynonyms.
         /// </summary>
-        int IEqualityComparer<string>.GetHashCode(string s) => (_components[s] is Component component ? component.Name : s.ToSynonym()).GetHashCode();
+        int IEqualityComparer<string>.GetHashCode(string s) => (_components[s] is Component component
+            ? component.Name ?? component.Names.FirstOrDefault() ?? string.Empty : s.ToSynonym()).GetHashCode();
 
         #endregion
 
