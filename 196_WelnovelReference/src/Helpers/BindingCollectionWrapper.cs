@@ -73,6 +73,18 @@ namespace Welnovel.Reference.Helpers
 
         #region Overrided function
 
+        protected override void ClearItems()
+        {
+            foreach (BindingItemWrapper<T> wrapper in Items)
+            {
+                // Reading Value caches the current item before the wrapper is detached.
+                _ = wrapper.Value;
+                wrapper.Init(null, null);
+            }
+            _collection.Clear();
+            base.ClearItems();
+        }
+
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             if (e.OldItems != null)
