@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace Welnovel.Reference.Helpers
 {
@@ -25,6 +26,12 @@ namespace Welnovel.Reference.Helpers
         private bool _isDirty;
         private readonly Type[] _types;
         private readonly int _maxRecursion;
+
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object x, object y) { return ReferenceEquals(x, y); }
+            public int GetHashCode(object obj) { return RuntimeHelpers.GetHashCode(obj); }
+        }
 
         #endregion
 
@@ -90,24 +97,26 @@ namespace Welnovel.Reference.Helpers
 
         #region Protected function
 
-        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0)
+        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0, HashSet<object> visited = null)
         {
             if (obj == null) return false;
 
-            // Depth is capped by _maxRecursion, default 50, which bounds walks through cyclic
-            // graphs; only direct self-references are skipped explicitly.
+            // Depth is capped by _maxRecursion, default 50; objects already reached in the
+            // current walk are skipped, so cyclic graphs are walked only once.
             if (++recursion > _maxRecursion)
                 return false;
 
             // Objects not matching any configured type are neither subscribed nor descended into.
             if (!_types.Any(type=>type.IsInstanceOfType(obj)))   return false;
+            visited = visited ?? new HashSet<object>(new ReferenceComparer());
+            if (!visited.Add(obj)) return true;
 
             bool i = func(obj);
             // Collection elements are walked even when the collection itself raised no events; the
             // walk stops at the first element returning false.
             if (obj is IEnumerable)
                 foreach (object item in (IEnumerable) obj)
-                    if (item != obj && !Enumerate(item, func, recursion)) break;
+                    if (item != obj && !Enumerate(item, func, recursion, visited)) break;
 
             // Properties are descended only when func succeeded, i.e. the object raises events or
             // is being unsubscribed.
@@ -117,7 +126,7 @@ namespace Welnovel.Reference.Helpers
                     if (!descriptor.IsBrowsable) continue;
                     object value = descriptor.GetValue(obj);
                     if (value != obj)
-                        Enumerate(value, func, recursion);
+                        Enumerate(value, func, recursion, visited);
                 }
 
             return i;
