@@ -175,6 +175,7 @@ namespace Welnovel.Reference.Helpers
     [Serializable]
     public class SteppedChange<TValue> : IEnumerable<KeyValuePair<double, TValue>>
     {
+        [Serializable]
         private struct KeyValueComparer : IComparer<KeyValuePair<double, TValue>>
         {
             public int Compare(KeyValuePair<double, TValue> pair1, KeyValuePair<double, TValue> pair2)
@@ -191,6 +192,7 @@ namespace Welnovel.Reference.Helpers
 
         #region Caching
 
+        [Serializable]
         private struct Cache
         {
             public double BeginTime, EndTime;
