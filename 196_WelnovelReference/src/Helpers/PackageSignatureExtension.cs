@@ -52,7 +52,8 @@ namespace Welnovel.Reference.Helpers
         var certs = store.Certificates.Find(X509FindType.FindBySubjectName, x509Subject, false);
         if (certs.Count != 1)
         {
-          return;
+          throw new InvalidOperationException(
+            "Expected exactly one certificate with subject '" + x509Subject + "', found " + certs.Count + ".");
         }
         package.Sign(certs[0], countersign);
       }
