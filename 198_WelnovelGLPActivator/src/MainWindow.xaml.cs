@@ -157,8 +157,8 @@ namespace Welnovel.GLPActivator
             try
             {
                 // Trailing backslashes are stripped before the path is stored, but a
-                // single-character path keeps its last character.
-                while (path.Length > 1 && path.EndsWith("\\"))
+                // single-character path or a drive root keeps its last character.
+                while (path.Length > 1 && path.EndsWith("\\") && path != Path.GetPathRoot(path))
                 {
                     path = path.Substring(0, path.Length - 1);
                 }
