@@ -118,7 +118,7 @@ namespace Welnovel.Panel.UI.Common
     public static void CheckPassword(string text, Action<string> check)
     {
       // A password prompt that is already showing is kept and the new request is ignored.
-      if (_hostControl.Visibility == Visibility.Visible && _hostControl.HostedContent is PasswordControl)
+      if (_hostControl != null && _hostControl.Visibility == Visibility.Visible && _hostControl.HostedContent is PasswordControl)
       {
         return;
       }
