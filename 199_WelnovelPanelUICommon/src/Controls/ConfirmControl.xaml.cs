@@ -31,6 +31,8 @@ namespace Welnovel.Panel.UI.Common.Controls
         /// </summary>
         private static Timer _timer;
         private int _countDown;
+        // This instance's own countdown timer, the one Dispose stops.
+        private Timer _ownTimer;
 
         /// <summary>
         /// The lock serialises replacing the shared timer when several controls set the time at
@@ -56,7 +58,7 @@ namespace Welnovel.Panel.UI.Common.Controls
                     {
                     }
                 }
-            _timer = new Timer(confirm.AutoAnswer);
+            _timer = confirm._ownTimer = new Timer(confirm.AutoAnswer);
             // The first tick fires immediately, then once per second.
             _timer.Change(0, 1000);
             }
@@ -201,6 +203,7 @@ namespace Welnovel.Panel.UI.Common.Controls
         /// </summary>
         public void Dispose()
         {
+            _ownTimer?.Dispose();
             RaiseExited();
         }
 
