@@ -65,12 +65,14 @@ namespace Welnovel.Panel.UI.Common.Helpers
       {
         return;
       }
-      Enumerate(property == null ? item : property.GetValue(item), Subscribe);
+      string itemPath = _paths[item];
+      Enumerate(property == null ? item : property.GetValue(item), Subscribe, 0,
+        property == null ? itemPath : itemPath + PathDelimiter + property.Name);
       if (this.Changed != null)
       {
         // Paths start with the delimiter. For example, path ".Order" and property "Total" give
         // ".Order.Total".
-        this.Changed(item, e, _paths[item] + PathDelimiter + e.PropertyName);
+        this.Changed(item, e, itemPath + PathDelimiter + e.PropertyName);
       }
     }
 
@@ -229,7 +231,7 @@ namespace Welnovel.Panel.UI.Common.Helpers
       {
         return null;
       }
-      PropertyInfo property = src.GetType().GetProperty(name);
+      PropertyInfo property = src == null ? null : src.GetType().GetProperty(name);
       if (property == null)
       {
         return null;
