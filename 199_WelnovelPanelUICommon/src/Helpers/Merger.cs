@@ -82,9 +82,8 @@ namespace Welnovel.Panel.UI.Common.Helpers
 				var args = e as System.ComponentModel.PropertyChangedEventArgs;
 				if (args != null && args.PropertyName != null)
 				{
-					// EndsWith matching takes the first owner whose path ends with the name, so a
-					// property whose name is a suffix of another's can match the wrong entry.
-					var prop = _flatProps.FirstOrDefault(p => p.PropertyOwner == sender && p.Path.EndsWith(args.PropertyName));
+					// Matches the owner's property whose last path segment equals the changed name.
+					var prop = _flatProps.FirstOrDefault(p => p.PropertyOwner == sender && p.Path.EndsWith("." + args.PropertyName));
 					if (prop == null)
 						return;
 
