@@ -45,6 +45,7 @@ namespace BaselineLock
             if (baselineStart >= baselineEnd)
             {
                 log.Error(Resources.ErrorIncorrectBaselineEnd, null);
+                return;
             }
             var point = GetPoint(channel, baselineStart, baselineEnd);
 
