@@ -138,7 +138,7 @@ namespace Intervals
 
                 // The base peak receives the summed area once, after every member has been
                 // collected.
-                foreach (var interval in _groupIntervals)
+                foreach (var interval in _groupIntervals.Where(i => channel.Name == i.Detector))
                 {
                     var peak = channel.Peaks.FirstOrDefault(p => p.Name == interval.Name);
                     if (peak == null)
