@@ -126,7 +126,7 @@ namespace Welnovel.AnalogTransmitter.Connection
             try
             {
                 // Frees a stale handle before connecting again.
-                if (IsConnected) Close();
+                if (ConnectionHandle != 0) MOXA_CSharp_MXIO.MXIO_CS.MXEIO_Disconnect(ConnectionHandle);
                 if (Ip == null) return;
                 byte[] byteIP = Encoding.UTF8.GetBytes(Ip.ToString());
                 // Port (502) with a 1000 ms timeout; the address and password go in as UTF-8 bytes.
@@ -151,6 +151,7 @@ namespace Welnovel.AnalogTransmitter.Connection
         {
             try
             {
+                _isConnectionActual = false;
                 LastResult = MOXA_CSharp_MXIO.MXIO_CS.MXEIO_Disconnect(ConnectionHandle);
                 // The handle is cleared even if disconnect fails, so IsConnected reads false
                 // afterwards.
