@@ -39,13 +39,13 @@ namespace Welnovel.LogViewer.Helpers
                     // index holds the switch character.
                     if (indexOfKeyValueSeparator > 0)
                     {
-                        // Keys are lower-cased so lookups ignore case. Add throws on a repeated
-                        // switch, which fails the whole lazy parse.
-                        parsedArgs.Add(arg.Substring(1, indexOfKeyValueSeparator - 1).ToLowerInvariant(), arg.Substring(indexOfKeyValueSeparator + 1));
+                        // Keys are lower-cased so lookups ignore case. A repeated switch keeps
+                        // the last value given.
+                        parsedArgs[arg.Substring(1, indexOfKeyValueSeparator - 1).ToLowerInvariant()] = arg.Substring(indexOfKeyValueSeparator + 1);
                     }
                     else
                     {
-                        parsedArgs.Add(arg.Substring(1).ToLowerInvariant(), string.Empty);
+                        parsedArgs[arg.Substring(1).ToLowerInvariant()] = string.Empty;
                     }
                 }
                 else
