@@ -76,17 +76,22 @@ namespace Welnovel.LogViewer.Helpers
             }
             private set
             {
-                // A negative value starts a background count; meanwhile -1 is stored below.
+                // A negative value is stored first, then a background count starts.
                 // Example: 25 items at 10 per page gives 2 + 1 = 3 pages, 0 items gives 0.
+                this.SetProperty(ref this._totalPages, value, property: "TotalPages", properties: new[] { "HasPages" });
                 if (value < 0)
+                {
+                    var items = this.AllItems;
+                    var perPage = this.ItemsPerPage;
                     Task.Factory.StartNew((Action)(() =>
                     {
-                        int count = this.AllItems.Count();
-                        value = count > 0 ? count / this.ItemsPerPage + (count % this.ItemsPerPage > 0 ? 1 : 0) : 0;
+                        int count = items.Count();
+                        int pages = count > 0 ? count / perPage + (count % perPage > 0 ? 1 : 0) : 0;
+                        if (!ReferenceEquals(items, this.AllItems) || perPage != this.ItemsPerPage) return;
                         // Runs on a pool thread, so the change event is raised off the UI thread.
-                        this.SetProperty(ref this._totalPages, value, property: "TotalPages", properties: new[] { "HasPages" });
+                        this.SetProperty(ref this._totalPages, pages, property: "TotalPages", properties: new[] { "HasPages" });
                     }));
-                this.SetProperty(ref this._totalPages, value, property: "TotalPages", properties: new[] { "HasPages" });
+                }
             }
         }
 
@@ -138,9 +143,9 @@ namespace Welnovel.LogViewer.Helpers
                     {
                         this._allItemsEnumerator = this.AllItems.Skip((this.PageIndex - 1) * this.ItemsPerPage).GetEnumerator();
                     }
-                    // Take is lazy, so items are read only when the page is enumerated, and
-                    // reading it twice advances the enumerator further.
-                    value = Take(this._allItemsEnumerator, this.ItemsPerPage);
+                    // The page is read once into a list, so enumerating it again does not
+                    // advance the enumerator further.
+                    value = Take(this._allItemsEnumerator, this.ItemsPerPage).ToList();
                 }
                 this.SetProperty(ref this._pageItems, value, "PageItems");
             }
