@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace Welnovel.LogViewer.Helpers
 {
@@ -73,7 +74,7 @@ namespace Welnovel.LogViewer.Helpers
             this.PropertyChanged.Raise(this, properties);
         }
 
-        protected bool SetProperty<T>(ref T value, T newValue, string property = null, params string[] properties)
+        protected bool SetProperty<T>(ref T value, T newValue, [CallerMemberName] string property = null, params string[] properties)
         {
             // Equal values leave the field untouched and raise nothing; the return tells callers
             // whether to react.
