@@ -472,7 +472,10 @@ namespace Welnovel.LogViewer.ViewModels
 
             var import = CommandLineParser.GetValue("Import", string.Empty);
             if (File.Exists(import))
+            {
                 LogManager.Import(import, true, "Import");
+                LogSourceNames = null;
+            }
 
             // Sources are separated by '|'; an absent key gives one empty name, which deselects
             // every source.
