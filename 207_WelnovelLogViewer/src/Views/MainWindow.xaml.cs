@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Welnovel.LogViewer.ViewModels;
-using System.IO;
 using Welnovel.Logger;
 
 namespace Welnovel.LogViewer.Views
@@ -52,11 +51,6 @@ namespace Welnovel.LogViewer.Views
             {
                 LogManager.Import(filePath, reset, "Import");
                 reset = false;
-
-                // Dropped files are deleted after import; failures, such as read-only or locked
-                // files, are ignored on purpose.
-                try { File.Delete(filePath); }
-                catch { }
             }
 
             var viewModel = TryFindResource("ViewModel") as MainWindowViewModel;
