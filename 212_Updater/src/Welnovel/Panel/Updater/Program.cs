@@ -48,7 +48,11 @@ namespace Welnovel.Panel.Updater
             // The connection goes to the current server IP, while the setup script receives the
             // new server IP.
             var ssh = new SSHHelper(serverIp, login, password, Console.WriteLine);
-            ssh.Connect();
+            if (!ssh.Connect())
+            {
+                Console.ForegroundColor = oldColor;
+                return;
+            }
             ssh.Upload(file, (pair, d) => { Console.WriteLine(pair.Key); });
             // An empty or non-numeric port falls back to 2010.
             var b = Int32.TryParse(gcPortStr, out int gcPortInt);
