@@ -23,8 +23,8 @@ public static class TouchScreenUpdater
         var password = "raspberry";
         var monitorType = "2";
         var newServerIp = serverIp;
-        var wifiSsid = "HuaweiRES3";
-        var wifiPassword = "<wifi-password>";
+        var wifiSsid = "";
+        var wifiPassword = "";
 
 
         if (!MessageHelper.Edit("Parameters",
