@@ -205,6 +205,7 @@ namespace Welnovel.MoxaManagement
                 OperationMode = operationMode;
                 MoxaProcessor.LogOut(_handle);
                 MoxaProcessor.Detach(_handle);
+                _isAttached = false;
                 var m = MoxaProcessor.Search(IpAddress);
                 // Null when the device did not answer within the search timeout, which can happen
                 // while it is still restarting; the old handle is already detached then.
