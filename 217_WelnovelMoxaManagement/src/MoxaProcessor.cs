@@ -101,8 +101,8 @@ namespace Welnovel.MoxaManagement
         public static MoxaError GetIpAddress(int handle, out IPAddress address)
         {
             uint val = 0;
-            // Reads interface 1, while SetIpAddress writes interface 0.
-            var error = Neci.dsc_GetIP(handle, 1, ref val);
+            // Reads interface 0, the same one SetIpAddress writes.
+            var error = Neci.dsc_GetIP(handle, 0, ref val);
             address = new IPAddress(val);
             return (MoxaError)error;
         }
