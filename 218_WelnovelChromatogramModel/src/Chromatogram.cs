@@ -100,18 +100,18 @@ namespace Welnovel.Chromatogram.Model
         private ProcessIntegration _processIntegration;
         internal const string ProcessIntegrationMsdProp = "ProcessIntegrationMsd";
         /// <summary>
-        /// Not a data member, so a round trip through the data contract drops it and the getter
-        /// rebuilds the MSD defaults.
+        /// When absent from saved data, the getter rebuilds the MSD defaults.
         /// </summary>
+        [DataMember]
         private ProcessIntegration _processIntegrationMsd;
         internal const string ProcessIdentificationProp = "ProcessIdentification";
         [DataMember]
         private ProcessIdentification _processIdentification;
         internal const string ProcessIdentificationMsdProp = "ProcessIdentificationMsd";
         /// <summary>
-        /// Not a data member either; after deserialization it comes back as a fresh
-        /// ProcessIdentification.
+        /// When absent from saved data, it comes back as a fresh ProcessIdentification.
         /// </summary>
+        [DataMember]
         private ProcessIdentification _processIdentificationMsd;
         internal const string ProcessCalibrationProp = "ProcessCalibration";
         [DataMember]
