@@ -213,7 +213,7 @@ namespace Welnovel.Chromatogram.Model
                 .Where(b => (b.carrierPoints.Begin.Time < riderPoints.Begin.Time && riderPoints.End.Time <= b.carrierPoints.End.Time) ||
                             (b.carrierPoints.Begin.Time <= riderPoints.Begin.Time && riderPoints.End.Time < b.carrierPoints.End.Time))
                 .Select(b => b.carrier)
-                .SingleOrDefault();
+                .AloneOrDefault();
         }
     }
 }
