@@ -23,7 +23,8 @@ namespace Welnovel.Chromatogram.Model.Helpers
     private readonly bool compress;
     private readonly long position;
     private readonly byte[] signature;
-    private readonly Stream stream;
+    private readonly string filename;
+    private Stream stream;
 
     private BinaryReader reader;
     private int version;
@@ -58,8 +59,10 @@ namespace Welnovel.Chromatogram.Model.Helpers
     {
       // Rewinds to the position recorded at construction and reads the version header written
       // there.
+      if (stream == null)
+        stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
       stream.Position = position;
-      reader = new BinaryReader(compress ? new GZipStream(stream, CompressionMode.Decompress) : stream);
+      reader = new BinaryReader(compress ? new GZipStream(stream, CompressionMode.Decompress, true) : stream);
       try
       {
         version = reader.ReadInt32();
@@ -98,6 +101,13 @@ namespace Welnovel.Chromatogram.Model.Helpers
 
     void IDisposable.Dispose()
     {
+      if (compress && reader != null)
+        reader.BaseStream.Dispose();
+      if (filename != null && stream != null)
+      {
+        stream.Dispose();
+        stream = null;
+      }
     }
 
     #endregion
@@ -128,6 +138,7 @@ namespace Welnovel.Chromatogram.Model.Helpers
     public LargeCollectionReader(string filename, byte[] signature = null, bool compress = false)
       : this(new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), signature, compress)
     {
+      this.filename = filename;
     }
 
     #endregion
