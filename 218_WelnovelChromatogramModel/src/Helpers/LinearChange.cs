@@ -139,6 +139,9 @@ namespace Welnovel.Chromatogram.Model.Helpers
         }
       }
 
+      if (!found && prevValue <= value && value == current && (double.IsNaN(afterTime) || !(time < afterTime)))
+        found = true;
+
       // Under Const, a value matched by no interval yields NaN; under Line the last interval
       // examined is used.
       if (!found && _extrapolation == Extrapolation.Const)
