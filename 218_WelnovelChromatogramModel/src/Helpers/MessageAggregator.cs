@@ -99,7 +99,7 @@ namespace Welnovel.Chromatogram.Model.Helpers
             // the same channel from another thread will wait until publishing ends.
             lock (sublist)
             {
-                foreach (var subscriber in sublist)
+                foreach (var subscriber in sublist.ToList())
                 {
                     // A throwing subscriber is ignored so the remaining subscribers still receive
                     // the message.
