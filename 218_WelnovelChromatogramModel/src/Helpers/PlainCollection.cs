@@ -82,7 +82,8 @@ namespace Welnovel.Chromatogram.Model.Helpers
         {
             if (e.OldItems != null)
                 foreach (var i in this.Where(r =>
-                    r.CollectionWrapper.ExternalCollection == collection
+                    r.CollectionWrapper != null
+                    && r.CollectionWrapper.ExternalCollection == collection
                     && !r.CollectionWrapper.IsCollectionChanging
                     && e.OldItems.Contains(r.ExternalItem)).ToArray())
                 {
@@ -143,14 +144,14 @@ namespace Welnovel.Chromatogram.Model.Helpers
         public void RemoveCollection(ICollection<T> collection)
         {
             var n = collection as INotifyCollectionChanged;
-            // Lists without change notification return here, so their wrappers and items are left
-            // in place.
-            if (n == null) return;
-            n.CollectionChanged -= OnExternalCollectionChanged;
+            // Lists without change notification have no handler to detach.
+            if (n != null)
+                n.CollectionChanged -= OnExternalCollectionChanged;
 
             // ToArray snapshots the matches because Remove changes this collection during the
             // loop.
-            foreach (var i in this.Where(r => r.CollectionWrapper.ExternalCollection == collection).ToArray())
+            foreach (var i in this.Where(r =>
+                r.CollectionWrapper != null && r.CollectionWrapper.ExternalCollection == collection).ToArray())
             {
                 try
                 {
