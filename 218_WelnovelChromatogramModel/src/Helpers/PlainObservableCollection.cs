@@ -21,7 +21,11 @@ namespace Welnovel.Chromatogram.Model.Helpers
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             // Set by Add and Remove so their own changes skip the assignment logic below.
-            if (_disableOnCollectionChanged) return;
+            if (_disableOnCollectionChanged)
+            {
+                base.OnCollectionChanged(e);
+                return;
+            }
 
             using (BlockReentrancy())
             {
