@@ -46,9 +46,18 @@ namespace Welnovel.Chromatogram.Model
             // Removed items lose their owner only after the notice has been raised or queued.
             if (e.OldItems != null) 
                 foreach (var owned in e.OldItems.OfType<IOwned2>()) owned.SetOwner(null);
-            // A reset carries no old items, so every element still in the collection is released.
+            // A reset carries no old items, so every element still in the collection is adopted.
             if (e.Action == NotifyCollectionChangedAction.Reset)
-                foreach (var owned in this.OfType<IOwned2>()) owned.SetOwner(null);
+                foreach (var owned in this.OfType<IOwned2>()) owned.SetOwner(this);
         }        
+
+        /// <summary>
+        /// Cleared items lose their owner before they are removed, since the reset carries no old items.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            foreach (var owned in this.OfType<IOwned2>()) owned.SetOwner(null);
+            base.ClearItems();
+        }
     }
 }
