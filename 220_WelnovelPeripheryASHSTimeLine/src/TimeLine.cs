@@ -86,7 +86,10 @@ namespace Welnovel.Periphery.ASHS.TimeLine
             // Sets the zoom-in limit for the mouse wheel. For example, a shortest stage of 5
             // allows a visible span of at least 10. With an empty array, min stays at
             // double.MaxValue.
-            _minLength = min*2;
+            if (min < double.MaxValue)
+            {
+                _minLength = min*2;
+            }
             if (inited)
             {
                 // If all vials share one instant, or the array is empty, endTime is not greater
@@ -243,7 +246,8 @@ namespace Welnovel.Periphery.ASHS.TimeLine
             // the legend height. The view rectangle leaves YAxisWidth on the left for row numbers
             // and XAxisHeight at the bottom for tick labels.
             _baseRect = new Rect(0, (RenderSize.Height - RenderHeight)/2 + 2, RenderSize.Width, RenderHeight + InfoBlockHeight);
-            _viewRect = new Rect(YAxisWidth, _baseRect.Top, _baseRect.Width - YAxisWidth, _baseRect.Height - XAxisHeight);
+            _viewRect = new Rect(YAxisWidth, _baseRect.Top, Math.Max(0, _baseRect.Width - YAxisWidth),
+                Math.Max(0, _baseRect.Height - XAxisHeight));
             // Pixels per time unit. If EndTime equals StartTime this is infinite.
             _multX = _viewRect.Width/(EndTime - StartTime);
         }
