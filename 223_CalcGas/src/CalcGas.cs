@@ -90,7 +90,7 @@ namespace CalcGas
       CalcGasSettings Settings = new CalcGasSettings(Id, data, settings);
 
       //Полный путь к папке экстрактора
-      string appFolder = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Welnovel\Welnovel Gas 2", "AppFolder", @"c:\Program Files (x86)\Welnovel\Welnovel Gas 2");
+      string appFolder = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Welnovel\Welnovel Gas 2", "AppFolder", null) ?? @"c:\Program Files (x86)\Welnovel\Welnovel Gas 2";
       //Полный путь к exe файлу расчета параметров газовыделения
       string exeFullFile = Path.Combine(appFolder, "Welnovel Gas 2.exe");
 
