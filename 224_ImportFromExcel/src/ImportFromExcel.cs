@@ -149,10 +149,9 @@ namespace ImportFromExcel
                         switch (par.Value)
                         {
                             case ParamName.Name: // Name
-                                // A direct cast, so a numeric Name or Group cell throws and ends
-                                // the whole import. Unit uses Convert.ToString and accepts any
+                                // Convert.ToString, as for Group and Unit, accepts any
                                 // cell type.
-                                peak.Name = (string)asc;
+                                peak.Name = Convert.ToString(asc);
                                 break;
                             case ParamName.RetTime: // Retention Time
                                 peak.Retention.Time.Value = Convert.ToDouble(asc);
@@ -163,7 +162,7 @@ namespace ImportFromExcel
                                 peak.Retention.Index.Percent = 1;
                                 break;
                             case ParamName.Group: // Group
-                                peak.Group = (string)asc;
+                                peak.Group = Convert.ToString(asc);
                                 break;
                             case ParamName.K: // K (coef.)
                                 // Each K cell replaces the peak's calibration function with a new
