@@ -300,7 +300,7 @@ namespace Welnovel.Panel.Scheduler.UI.Helpers
                 ?? GetElementBinding<TextBox>(element, TextBox.TextProperty)
                 ?? GetElementBinding<DoubleTextBlock>(element, FormatedTextBlock<double>.ValueProperty)
                 ?? GetElementBinding<IntTextBlock>(element, FormatedTextBlock<int>.ValueProperty)
-                ?? GetElementBinding<DoubleTextBox>(element, DigitTextBox<int>.ValueProperty)
+                ?? GetElementBinding<DoubleTextBox>(element, DigitTextBox<double>.ValueProperty)
                 ?? GetElementBinding<IntTextBox>(element, DigitTextBox<int>.ValueProperty)
                 ?? GetElementBinding<ComboBox>(element, Selector.SelectedValueProperty)
                 ?? GetElementBinding<ComboBox>(element, Selector.SelectedItemProperty);
