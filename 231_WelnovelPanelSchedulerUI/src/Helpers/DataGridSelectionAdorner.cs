@@ -87,13 +87,13 @@ namespace Welnovel.Panel.Scheduler.UI.Helpers
 
         /// <summary>
         /// The frame runs from the cell at the top row and leftmost column to the cell at the
-        /// bottom row and rightmost column. Both bounds start as the first cell's column, so it
-        /// covers a single column.
+        /// bottom row and rightmost column. Both bounds start as the first cell's column and widen
+        /// over the selected cells.
         /// </summary>
         protected override void OnRender(DrawingContext drawingContext)
         {
-            var containerGenerator = _datagrid.ItemContainerGenerator;
-            var rows = _datagrid.SelectedCells.Select(c => containerGenerator.IndexFromContainer(containerGenerator.ContainerFromItem(c.Item))).ToArray();
+            // Rows are found by item, since a scrolled-out row has no container.
+            var rows = _datagrid.SelectedCells.Select(c => _datagrid.Items.IndexOf(c.Item)).ToArray();
             var firstCell = _datagrid.SelectedCells.FirstOrDefault();
             if (rows.Length == 0)
             {
@@ -105,8 +105,10 @@ namespace Welnovel.Panel.Scheduler.UI.Helpers
             var maxColumn = firstCell.Column.DisplayIndex;
             foreach (var cell in _datagrid.SelectedCells)
             {
-                var row = containerGenerator.IndexFromContainer(containerGenerator.ContainerFromItem(cell.Item));
+                var row = _datagrid.Items.IndexOf(cell.Item);
                 var column = cell.Column.DisplayIndex;
+                if (column < minColumn) minColumn = column;
+                if (column > maxColumn) maxColumn = column;
                 // Entries build up across renders and are never removed, and a lookup below can
                 // land on a cell from an earlier selection.
                 _cellInfoToTableRowAndColumn[cell] = new[] { row, column };
@@ -116,6 +118,10 @@ namespace Welnovel.Panel.Scheduler.UI.Helpers
                 .Key;
             var dgTopLeftCell = GetDataGridCell(topLeft);
             var dgRightBottomCell = GetDataGridCell(rightBottom);
+            if (dgTopLeftCell == null || dgRightBottomCell == null)
+            {
+                return;
+            }
             // The corners are inset by 4.5 horizontally and 3.5 vertically, so the frame sits just
             // inside the cell borders.
             var tl = dgTopLeftCell.TranslatePoint(new Point(4.5, 3.5), _datagrid);
