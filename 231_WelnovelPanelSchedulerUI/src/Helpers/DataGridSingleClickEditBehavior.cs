@@ -53,10 +53,17 @@ namespace Welnovel.Panel.Scheduler.UI.Helpers
 
             if ((bool)e.NewValue)
             {
+                var current = dg.CellStyle;
+                var style = current == null ? DatagridCellStyle : new Style(typeof(DataGridCell), current);
+                if (current != null)
+                {
+                    style.Setters.Add(new EventSetter(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(DataGridCellPreviewMouseLeftButtonDown)));
+                }
+
+                dg.CellStyle = style;
                 var dpd = DependencyPropertyDescriptor.FromProperty(DataGrid.CellStyleProperty, typeof(DataGrid));
                 // The handler runs only when CellStyle changes after this point, so each later
-                // assigned style gets the click setter and the style already set at this moment
-                // does not.
+                // assigned style gets the click setter; the style set at this moment is covered above.
                 dpd.AddValueChanged(
                     dg,
                     (sender, args) =>
