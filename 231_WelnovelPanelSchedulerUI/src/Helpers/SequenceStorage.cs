@@ -99,6 +99,12 @@ DependencyProperty.RegisterAttached("SchedulerSettingsVisibilityPath", typeof(st
           return;
         }
 
+      // The grid binds to its current storage on every Loaded and is released on Unloaded.
+      target.Loaded -= DataGridLoaded;
+      target.Loaded += DataGridLoaded;
+      target.Unloaded -= DataGridUnloaded;
+      target.Unloaded += DataGridUnloaded;
+
       // Unsubscribing before subscribing keeps a grid from being listed twice when the storage is
       // set again on the same grid.
       if (target.IsLoaded)
@@ -106,15 +112,28 @@ DependencyProperty.RegisterAttached("SchedulerSettingsVisibilityPath", typeof(st
           storage.UnSubscribeDataGrid(target);
           storage.SubscribeDataGrid(target);
         }
-      else
+    }
+
+    private static void DataGridLoaded(object sender, RoutedEventArgs e)
+    {
+      var dataGrid = (DataGrid)sender;
+      var storage = GetStorage(dataGrid);
+      if (storage == null)
         {
-          // Binding waits until the grid is loaded so its columns are in place; the handler stays
-          // attached and rebinds on every later Loaded.
-          target.Loaded += (sender, args) =>
-            {
-              storage.UnSubscribeDataGrid(target);
-              storage.SubscribeDataGrid(target);
-            };
+          return;
+        }
+
+      storage.UnSubscribeDataGrid(dataGrid);
+      storage.SubscribeDataGrid(dataGrid);
+    }
+
+    private static void DataGridUnloaded(object sender, RoutedEventArgs e)
+    {
+      var dataGrid = (DataGrid)sender;
+      var storage = GetStorage(dataGrid);
+      if (storage != null)
+        {
+          storage.UnSubscribeDataGrid(dataGrid);
         }
     }
 
