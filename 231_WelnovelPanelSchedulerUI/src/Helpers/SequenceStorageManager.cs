@@ -43,9 +43,10 @@ namespace Welnovel.Panel.Scheduler.UI.Helpers
             UpdateFromStorage();
 
             // Initialize rather long timer to prevent saving on every storage change
+            var dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
             _saveTimer = new System.Threading.Timer(state =>
                                                         {
-                                                            SaveSettings();
+                                                            dispatcher.BeginInvoke(new Action(SaveSettings));
                                                         });
         }
 
@@ -131,8 +132,8 @@ namespace Welnovel.Panel.Scheduler.UI.Helpers
 
         private void StorageChanged(object sender, EventArgs e)
         {
-            // Each change restarts a one second one-shot countdown; the save runs on a timer
-            // thread once changes stop.
+            // Each change restarts a one second one-shot countdown; the save is posted to the
+            // creating thread once changes stop.
             _saveTimer.Change(1000, 0);
         }
 
