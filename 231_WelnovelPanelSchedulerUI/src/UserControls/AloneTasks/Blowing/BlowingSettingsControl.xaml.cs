@@ -38,9 +38,9 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.Blowing
 
             e.Handled = false;
 
-            // The placement target records which button opened the popup, so it is also used as
-            // the open or closed toggle state.
-            if (Equals(this.PopMethodEditor.PlacementTarget, sender))
+            // The placement target records the grid of the button that opened the popup, so it is
+            // also used as the open or closed toggle state.
+            if (Equals(this.PopMethodEditor.PlacementTarget, button.GetVisualParent<Grid>()))
             {
                 this.PopMethodEditor.IsOpen = false;
                 this.PopMethodEditor.PlacementTarget = null;
