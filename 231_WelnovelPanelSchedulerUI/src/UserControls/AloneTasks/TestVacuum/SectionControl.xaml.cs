@@ -298,6 +298,15 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
                 editorView.Unloaded += ExternalEditorControlUnloaded;
             }
 
+            var previousView = _currentExtEditor.Value;
+            if (previousView != null && previousView != editorView && previousView.IsLoaded)
+            {
+                previousView.Unloaded -= ExternalEditorControlUnloaded;
+                var previousParam = previousView.DataContext as Param;
+                if (previousParam != null && _currentExtEditor.Key != null)
+                    _currentExtEditor.Key.StoreParam(previousView, previousParam);
+            }
+
             ExtEditorContentControl.Content = editorView;
 
             _currentExtEditor = new KeyValuePair<IExtEdit, FrameworkElement>(editPlugin, editorView);
@@ -436,7 +445,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
             var index = task.ProcessingManager.Sections.IndexOf(section);
             // A section at index 3 or above is never moved right, in line with the 4-section
             // limit.
-            if (index >= 3)
+            if (index >= 3 || index >= task.ProcessingManager.Sections.Count - 1)
                 return;
             task.ProcessingManager.Sections.Remove(section);
             task.ProcessingManager.Sections.Insert(index + 1, section);
