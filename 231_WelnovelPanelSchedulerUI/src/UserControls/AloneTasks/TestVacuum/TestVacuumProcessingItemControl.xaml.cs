@@ -19,17 +19,18 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
         private void InitVariablesCommandCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Enabled while either pressure id is unset or either default variable "Pressure1" or
-            // "Pressure2" is absent. With no item, the null-conditional makes this true.
-            e.CanExecute = Item?.Pressure1VariableId == null
-                        || Item?.Pressure2VariableId == null
+            // "Pressure2" is absent. With no item, it is disabled.
+            e.CanExecute = Item != null
+                        && (Item.Pressure1VariableId == null
+                        || Item.Pressure2VariableId == null
                         || Item.Variables.All(i => i.Id != "Pressure1")
-                        || Item.Variables.All(i => i.Id != "Pressure2");
+                        || Item.Variables.All(i => i.Id != "Pressure2"));
         }
 
         private void InitVariablesCommandExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             // Item can be null here if the DataContext changed after CanExecute returned true.
-            Item.InitVariables();
+            Item?.InitVariables();
         }
 
         TestVacuumProcessingItem Item => DataContext as TestVacuumProcessingItem;
