@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Common.Primitives.Helpers;
 using Welnovel.Panel.Scheduler.Tasks.Events;
 using Welnovel.Panel.Scheduler.Tasks.Events.Model;
@@ -87,8 +88,15 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
             var dlg = new Microsoft.Win32.SaveFileDialog();
             if (dlg.ShowDialog().GetValueOrDefault())
             {
-                // Exceptions from writing the file are not caught here.
-                Serializer.SerializeToFile(context.ProcessingManager, dlg.FileName);
+                // A file that fails to save is reported to the user.
+                try
+                {
+                    Serializer.SerializeToFile(context.ProcessingManager, dlg.FileName);
+                }
+                catch (Exception ex)
+                {
+                    MessageHelper.ShowMessage(ex.Message, Ph.P());
+                }
             }
         }
     }
