@@ -27,28 +27,39 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.VacuumTest
         }
 
         /// <summary>
-        /// Handlers are attached only inside DataContextChanged, so the stage must be set before
-        /// the DataContext arrives, and colours update only on a later PropertyChanged. Each change
-        /// of the stage or DataContext adds another handler and none is removed.
+        /// Handlers are attached when the stage is set and whenever the DataContext changes, and the
+        /// colour is applied at once. Each change of the stage adds another DataContextChanged handler;
+        /// the section handler is removed from the old section when the DataContext changes.
         /// </summary>
         private static void Callback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var el = d as FrameworkElement;
             if (el == null) return;
             var stage = (TestStage)e.NewValue;
+            PropertyChangedEventHandler handler = delegate(object sender, PropertyChangedEventArgs args)
+            {
+                var section = (TestSection)sender;
+                // Both backgrounds are set so TextBlocks and Controls are coloured alike.
+                el.SetValue(TextBlock.BackgroundProperty,
+                            section.Stage == stage ? new SolidColorBrush(Colors.Green) : new SolidColorBrush(Colors.Transparent));
+                el.SetValue(Control.BackgroundProperty,
+                            section.Stage == stage ? new SolidColorBrush(Colors.Green) : new SolidColorBrush(Colors.Transparent));
+            };
             el.DataContextChanged += (s, a) =>
             {
+                var oldSection = a.OldValue as TestSection;
+                if (oldSection != null) oldSection.PropertyChanged -= handler;
                 var section = a.NewValue as TestSection;
                 if (section == null) return;
-                section.PropertyChanged += delegate(object sender, PropertyChangedEventArgs args)
-                {
-                    // Both backgrounds are set so TextBlocks and Controls are coloured alike.
-                    el.SetValue(TextBlock.BackgroundProperty,
-                                section.Stage == stage ? new SolidColorBrush(Colors.Green) : new SolidColorBrush(Colors.Transparent));
-                    el.SetValue(Control.BackgroundProperty,
-                                section.Stage == stage ? new SolidColorBrush(Colors.Green) : new SolidColorBrush(Colors.Transparent));
-                };
+                section.PropertyChanged += handler;
+                handler(section, new PropertyChangedEventArgs(null));
             };
+            var current = el.DataContext as TestSection;
+            if (current != null)
+            {
+                current.PropertyChanged += handler;
+                handler(current, new PropertyChangedEventArgs(null));
+            }
         }
 
         /// <summary>
