@@ -120,9 +120,10 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
 
         internal void NotifyItemMouseDown(EventSelectorItem item)
         {
-            // Items holds data items, so this loop only clears containers that were added as items
-            // directly.
-            foreach (var eventSelectorItem in Items.OfType<EventSelectorItem>().Where(i => !Equals(i, item)))
+            // Items holds data items, so the generated container of each item is looked up and
+            // cleared.
+            foreach (var eventSelectorItem in Items.Cast<object>().Select(i => ItemContainerGenerator.ContainerFromItem(i))
+                         .OfType<EventSelectorItem>().Where(i => !Equals(i, item)))
             {
                 eventSelectorItem.IsSelected = false;
             }
