@@ -68,10 +68,12 @@ public partial class CalibrationGroupActionSettingsControl : UserControl, ITabCo
 		{
 			return;
 		}
-		// Refreshes settings files each time the list opens; a null selected extension throws in
-		// the lookup below.
+		// Refreshes settings files each time the list opens; nothing is listed while no extension is
+		// selected.
 		AnalyticExtensionManager.UpdateExtensionSettings();
-		PlannerExtension plannerExtension = AnalyticExtensionManager.Extensions.FirstOrDefault((PlannerExtension ex) => ex.Id.Equals(((PlannerExtension)CbExtensions.SelectedItem).Id));
+		PlannerExtension plannerExtension = CbExtensions.SelectedItem is PlannerExtension selectedExtension
+			? AnalyticExtensionManager.Extensions.FirstOrDefault((PlannerExtension ex) => ex.Id.Equals(selectedExtension.Id))
+			: null;
 		comboBox.ItemsSource = plannerExtension?.SettingsFiles;
 	}
 }
