@@ -65,9 +65,10 @@ public partial class UniversalGroupActionUserControl : UserControl, ITabControl
 		}
 		// Settings are reloaded on every drop-down so newly created files appear.
 		AnalyticExtensionManager.UpdateExtensionSettings();
-		// Throws if no extension is selected, since SelectedItem is cast and dereferenced; an
-		// unknown id leaves the list empty.
-		PlannerExtension plannerExtension = AnalyticExtensionManager.Extensions.FirstOrDefault((PlannerExtension ex) => ex.Id.Equals(((PlannerExtension)CbExtensions.SelectedItem).Id));
+		// No selected extension, or an unknown id, leaves the list empty.
+		PlannerExtension plannerExtension = CbExtensions.SelectedItem is PlannerExtension selectedExtension
+			? AnalyticExtensionManager.Extensions.FirstOrDefault((PlannerExtension ex) => ex.Id.Equals(selectedExtension.Id))
+			: null;
 		comboBox.ItemsSource = plannerExtension?.SettingsFiles;
 	}
 }
