@@ -23,7 +23,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             var projectMethod = info?.GetMethodName();
             // Otherwise red only when a method name is bound but its file exists neither as given
             // nor under the project's ".methods" folder.
-            return info == null || string.IsNullOrEmpty(methodName) || File.Exists(projectMethod) || File.Exists(Path.Combine(info.Project, ".methods", projectMethod)) ? Brushes.Black : Brushes.Red;
+            return info == null || string.IsNullOrEmpty(methodName) || File.Exists(projectMethod) || (projectMethod != null && File.Exists(Path.Combine(info.Project, ".methods", projectMethod))) ? Brushes.Black : Brushes.Red;
         }
 
         public override object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
