@@ -326,11 +326,11 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             // дата и время которых ещё не прошли
             if (!sevent.IsCalendarEvent)
                 return;
-            // The date and the time of day are checked separately, so a past time on a later date
-            // still blocks the reset.
+            // The time of day is checked only on the current date, so a later date is never
+            // blocked by its time.
             if (sevent.CalendarDate.Date < DateTime.Now.Date)
                 return;
-            if (sevent.TimeOfDay < DateTime.Now.TimeOfDay)
+            if (sevent.CalendarDate.Date == DateTime.Now.Date && sevent.TimeOfDay < DateTime.Now.TimeOfDay)
                 return;
             if (sevent.Status != SchedulerEventStatus.Finished)
                 return;
