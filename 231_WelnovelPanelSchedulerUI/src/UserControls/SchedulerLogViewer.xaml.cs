@@ -64,13 +64,12 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             if (messages.Any(sm => sm.IsError))
             {
                 var tabItem = Parent as TabItem;
-                if (tabItem == null)
+                if (tabItem != null)
                 {
-                    // An error in a control not hosted directly in a TabItem returns here, so that
-                    // batch is not added to Messages.
-                    return;
+                    // Only a control hosted directly in a TabItem brings its tab forward on an
+                    // error.
+                    tabItem.IsSelected = true;
                 }
-                tabItem.IsSelected = true;
             }
 
             foreach (var message in messages)
