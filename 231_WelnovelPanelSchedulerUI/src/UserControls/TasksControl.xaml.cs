@@ -1262,7 +1262,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
 
         private void AddRowsCommandExecuted(IPluginCommand arg1, object arg2)
         {
-            CreateAnalysis(null, null, Tasks);
+            CreateAnalysis(DataContext as SchedulerEvent, null, Tasks);
 
             var control = this.GetVisualParent<SchedulerControl>();
             if (control != null)
