@@ -100,9 +100,8 @@ namespace ZensaTia.Peripheral
 
             foreach (var p in e.NewItems.OfType<ModeParameterBase>())
             {
-                // The lookup finds the first entry with that Id, which is the existing one because
-                // defaults come first in the list.
-                var o = Items.FirstOrDefault(i => i.Id == p.Id);
+                // The lookup skips the new item itself and finds the existing entry with that Id.
+                var o = Items.FirstOrDefault(i => i.Id == p.Id && !ReferenceEquals(i, p));
                 if (o != null)
                 {
                     Items.Remove(p);
