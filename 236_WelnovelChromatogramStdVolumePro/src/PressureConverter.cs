@@ -55,7 +55,7 @@ namespace Welnovel.Chromatogram.StdVolume.Process.UI
 
             // Inverse of Convert: 760 mmHg goes back to 101.325 kPa.
             result = result / 760d * 101.325;
-            return new [] { parameter, result };
+            return new object[] { result, unit };
         }
     }
 }
