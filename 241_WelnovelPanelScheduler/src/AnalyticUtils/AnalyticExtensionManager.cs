@@ -107,17 +107,27 @@ namespace Welnovel.Panel.Scheduler.AnalyticUtils
                 consoleProcess.StartInfo.RedirectStandardError = true;
                 consoleProcess.StartInfo.StandardOutputEncoding = encoding;
                 consoleProcess.StartInfo.StandardErrorEncoding = encoding;
+                var output = new StringBuilder();
+                consoleProcess.OutputDataReceived += (sender, args) =>
+                    {
+                        if (args.Data != null)
+                            output.AppendLine(args.Data);
+                    };
                 consoleProcess.Start();
+                consoleProcess.BeginOutputReadLine();
+                consoleProcess.BeginErrorReadLine();
 
-                // Stdout is read only after exit; large output could fill the pipe before the
-                // timeout.
+                // Stdout and stderr are drained while the process runs, so large output cannot
+                // fill the pipes before the timeout.
                 if (!consoleProcess.WaitForExit(ProcessWaitTimeOut))
                 {
                     result.ExecutionResult = RunAnalyticTimeOutExpired;
                     return result;
                 }
+                // Waits until the redirected output has been read to its end.
+                consoleProcess.WaitForExit();
                 result.ExecutionResult = consoleProcess.ExitCode;
-                ParseOutput(consoleProcess.StandardOutput.ReadToEnd(), result);
+                ParseOutput(output.ToString(), result);
                 // Reassigns ExitCode after parsing, so a value set during parsing never replaces
                 // it.
                 result.ExecutionResult = consoleProcess.ExitCode;
