@@ -29,13 +29,12 @@ namespace Welnovel.Panel.Scheduler.Communication
             {
                 lock (_devices)
                 {
-                    var item = _devices.FirstOrDefault(d => Equals(key, d.Key));
-                    // Only a present entry has a non-null value, so a missing key skips the
-                    // removal. The replacement goes to the end of the list, which changes the
-                    // device's number.
-                    if (item.Value != null)
+                    var index = _devices.FindIndex(d => Equals(key, d.Key));
+                    // A missing key gives a negative index and skips the removal. The replacement
+                    // goes to the end of the list, which changes the device's number.
+                    if (index >= 0)
                     {
-                        _devices.Remove(item);
+                        _devices.RemoveAt(index);
                     }
                     _devices.Add(new KeyValuePair<T, IPeripheralDevice>(key, value));
                 }
