@@ -73,6 +73,9 @@ namespace Welnovel.Panel.Scheduler.Communication
             // Each matching client is discarded and rebuilt instead of reopened, so its handlers
             // and settings come fresh from the parameters.
             item.Key.Close();
+            // The device is kept: the factory hands it back for this connection and it is bound to
+            // the new client.
+            ReleaseDevice(item.Key, false);
             _connections.TryRemove(item.Key, out var _);
             var client = CreateClient(item.Value);
             // CreateClient already stores the pair; this assignment repeats it.
@@ -132,7 +135,18 @@ namespace Welnovel.Panel.Scheduler.Communication
       pair.Key.Disconnected -= ClientDisconnected;
       pair.Key.ConnectionFailed -= ClientFailed;
       pair.Key.Close();
+      ReleaseDevice(pair.Key, true);
       _connections.TryRemove(pair.Key, out ConnectionParameters _);
+    }
+
+    private void ReleaseDevice(Client client, bool dispose)
+    {
+      if (!_devices.TryRemove(client, out var device))
+        return;
+      _devs.RemoveAll(p => p.Key == device);
+      if (dispose)
+        device.Dispose();
+      RaiseDevicesCollectionChanged(this);
     }
 
     private void ClientFailed(object sender, EventArgs e)
