@@ -82,7 +82,8 @@ namespace Welnovel.Panel.Scheduler.Engines
                                                             _scheduler.CurrentEvent.Engine.Start();
                                                             return;
                                                         }
-                                                        EnumerableHelper.ProcessAll(_scheduler.Events, e => e.Reset());
+                                                        if (resetEvents)
+                                                            EnumerableHelper.ProcessAll(_scheduler.Events, e => e.Reset());
                                                         _scheduler.IsBusy = true;
                                                         try
                                                         {
