@@ -267,6 +267,7 @@ namespace Welnovel.Panel.Scheduler.Engines
                                                                        SkippingTask = null;
                                                                        anyStarted = true;
                                                                    });
+                        busyTasks = GetBusyTasks();
                     }
                 }
                 return anyStarted;
