@@ -175,8 +175,8 @@ namespace Welnovel.Panel.Scheduler.GroupActions.Calibration
 					foreach (AnalysisSampleInfo sampleInfo in item.SampleInfos)
 					{
 						// Only the first matching chromatogram of each sample is removed, compared
-						// without case.
-						string failedChromatogram = sampleInfo.Chromatograms.FirstOrDefault((string ch) => extensionResult.Chromatograms.Any((string chrom) => string.Equals(chrom, ch, StringComparison.InvariantCultureIgnoreCase)));
+						// without case. No list (the console missing, failed or timed out) fails none.
+						string failedChromatogram = sampleInfo.Chromatograms.FirstOrDefault((string ch) => (extensionResult.Chromatograms ?? new string[0]).Any((string chrom) => string.Equals(chrom, ch, StringComparison.InvariantCultureIgnoreCase)));
 						if (failedChromatogram == null)
 						{
 							continue;
@@ -197,9 +197,9 @@ namespace Welnovel.Panel.Scheduler.GroupActions.Calibration
 				default:
 					schedulerGropActionCalcResult = CheckResult(Settings.CalculationErrorAction, unacceptedTasks.ToArray());
 					break;
-				// Zero means the extension accepted everything, so no method file is created here.
+				// Zero means the extension accepted everything, so the result stays Success.
 				case 0:
-					return schedulerGropActionCalcResult;
+					break;
 				case -80:
 				case -92:
 				case -91:
@@ -211,7 +211,7 @@ namespace Welnovel.Panel.Scheduler.GroupActions.Calibration
 				case int.MinValue + 2:
 					// These codes are treated as calculation errors with no specific task list, so
 					// repeating does not restart the calibration.
-					schedulerGropActionCalcResult = CheckResult(Settings.CalculationErrorAction, null);
+					schedulerGropActionCalcResult = CheckResult(Settings.CalculationErrorAction, new AnalysisTask[0]);
 					break;
 				}
 			}
@@ -295,13 +295,12 @@ namespace Welnovel.Panel.Scheduler.GroupActions.Calibration
 		}
 
 		/// <summary>
-		/// A new calibration is begun only when every task is repeated; a null task list throws
-		/// here.
+		/// A new calibration is begun only when every task is repeated.
 		/// </summary>
 		private void Repeat(global::Welnovel.Panel.Scheduler.Model.Scheduler scheduler, AnalysisTask[] tasks)
 		{
 			_isRepeat = true;
-			if (tasks.Length == base.Tasks.Count)
+			if (tasks.Distinct().Count() == base.Tasks.Count)
 			{
 				scheduler.Calibrations.Engine.BeginNewCalibration(base.Tasks.OfType<AnalysisTask>(), Settings.ContinueCalibration);
 			}
