@@ -23,6 +23,10 @@ namespace Welnovel.Panel.Scheduler.Helpers
 
         private void SelfCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Move)
+            {
+                return;
+            }
             if (e.NewItems != null)
             {
                 foreach (var item in e.NewItems.OfType<T>())
