@@ -56,7 +56,19 @@ namespace Welnovel.Panel.Scheduler.Model
 			var index = scheduler.Events.IndexOf(this);
 
 			var devices = new List<IParallelPeripheralDevice>();
-			foreach(var task in _tasks.OfType<AnalysisTask>().ToArray())
+			AnalysisTask[] analysisTasks;
+			try
+			{
+				analysisTasks = _tasks.OfType<AnalysisTask>().ToArray();
+			}
+			catch(InvalidOperationException)
+			{
+				// The task list changed while it was being copied; try again after a short delay.
+				UpdateDevices();
+				return;
+			}
+
+			foreach(var task in analysisTasks)
 			{
 				var device = task.PeripheralDevice as IParallelPeripheralDevice;
 				if(device == null || task.PeripheralSettings == null)
@@ -86,7 +98,7 @@ namespace Welnovel.Panel.Scheduler.Model
 			{
 				// All tasks are pushed to the peripheral settings, but only active ones are sent
 				// to the device. Each device gets one call with its own tasks.
-				var settings = _tasks.OfType<AnalysisTask>().ToArray().Where(t => t.IsActive).ToArray().Where(t => t.PeripheralDevice == tmpDdevice).ToArray();
+				var settings = analysisTasks.Where(t => t.IsActive).ToArray().Where(t => t.PeripheralDevice == tmpDdevice).ToArray();
 				tmpDdevice.ProcessVials(settings.Select(t => t.PeripheralSettings), index);
 			}
 		}
@@ -122,10 +134,11 @@ namespace Welnovel.Panel.Scheduler.Model
 
 		private void TasksCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			if( e.NewItems != null )
+			if( e.Action != NotifyCollectionChangedAction.Move && e.NewItems != null )
 			{
 				foreach( var task in e.NewItems.OfType<SchedulerTask>() )
 				{
+					_attachedTasks.Add(task);
 					task.Parent = this;
 					// A task can carry group action ids before it is added; this attaches it to
 					// any group actions that already exist with those ids.
@@ -139,10 +152,14 @@ namespace Welnovel.Panel.Scheduler.Model
 				}
 			}
 
-			if( e.OldItems != null )
+			var oldTasks = e.Action == NotifyCollectionChangedAction.Reset
+				? _attachedTasks.Where(t => !_tasks.Contains(t)).ToArray()
+				: e.OldItems?.OfType<SchedulerTask>().ToArray();
+			if( e.Action != NotifyCollectionChangedAction.Move && oldTasks != null )
 			{
-				foreach( var task in e.OldItems.OfType<SchedulerTask>() )
+				foreach( var task in oldTasks )
 				{
+					_attachedTasks.Remove(task);
 					task.Parent = null;
 
 					// A group action left with no tasks is removed from the event, so an empty
@@ -694,6 +711,7 @@ namespace Welnovel.Panel.Scheduler.Model
 		private int _index;
 
 		private readonly ObservableCollection<SchedulerTask> _tasks = new ObservableCollection<SchedulerTask>();
+		private readonly List<SchedulerTask> _attachedTasks = new List<SchedulerTask>();
 		private readonly ObservableCollection<SchedulerSyncLine> _syncLines = new ObservableCollection<SchedulerSyncLine>();
 		private readonly ObservableCollection<SchedulerGroupAction> _groupActions = new ObservableCollection<SchedulerGroupAction>();
 		private readonly Timer _updateTimer;
