@@ -62,6 +62,7 @@ namespace Welnovel.Panel.Scheduler.Model
         /// </summary>
         private void SyncPointStarted(SchedulerSyncPoint syncPoint, bool isMissed)
         {
+            CountdownEvent countdownEvent;
             lock (this)
             {
                 if (_countdownEvent == null || _countdownEvent.IsSet)
@@ -76,10 +77,18 @@ namespace Welnovel.Panel.Scheduler.Model
                     _countdownEvent = new CountdownEvent(SyncPoints.Count(SyncPointIsSuitable));
                 }
                 _countdownEvent.Signal();
+                countdownEvent = _countdownEvent;
             }
             if (!isMissed)
             {
-                _countdownEvent.Wait();
+                try
+                {
+                    countdownEvent.Wait();
+                }
+                catch (ObjectDisposedException)
+                {
+                    // released by Abort
+                }
             }
             // After synchronizing, the point pauses for WaitingTime ms. Abort cuts the pause short
             // through _isAborted.
