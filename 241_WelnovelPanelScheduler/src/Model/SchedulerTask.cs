@@ -93,8 +93,8 @@ namespace Welnovel.Panel.Scheduler.Model
                 _syncPointsConnections = value;
                 foreach (var syncPoint in SyncPoints)
                 {
-                    // The indexer throws KeyNotFoundException if the assigned map has no entry for
-                    // a point's Id, including the fixed start and finish Ids.
+                    // A point whose Id has no entry in the assigned map gets no line: the indexer
+                    // gives null for a missing key.
                     syncPoint.SyncLineId = _syncPointsConnections[syncPoint.Id];
                 }
             }
@@ -120,9 +120,12 @@ namespace Welnovel.Panel.Scheduler.Model
                 var scheduler = this.GetParent<SchedulerEvent>();
                 
                 //Удаляем из кэша все, что удалили из конфигурации
-                if (e.OldItems != null)
+                var oldItems = e.Action == NotifyCollectionChangedAction.Reset
+                    ? SyncPoints.Where(sp => sp != StartSyncPoint && sp != FinishSyncPoint && !InternalSyncPoints.Contains(sp)).ToList()
+                    : e.OldItems?.OfType<SchedulerSyncPoint>();
+                if (oldItems != null)
                 {
-                    foreach (var item in e.OldItems.OfType<SchedulerSyncPoint>())
+                    foreach (var item in oldItems)
                     {
                         SyncPoints.Remove(item);
                         item.Parent = null;
@@ -143,7 +146,7 @@ namespace Welnovel.Panel.Scheduler.Model
                         // StartSyncPoint. For example, internal index 0 becomes cache index 1.
                         SyncPoints.Insert(e.NewStartingIndex + 1, item);
                         item.Parent = this;
-                        // Throws if the connections map has no entry for the new point's Id.
+                        // A new point with no entry in the connections map gets no line.
                         item.SyncLineId = _syncPointsConnections[item.Id];
                         if (!string.IsNullOrEmpty(item.SyncLineId))
                         {
@@ -189,11 +192,15 @@ namespace Welnovel.Panel.Scheduler.Model
             _engine = new SchedulerTaskEngine(this);
             StartSyncPoint.Parent = this;
             FinishSyncPoint.Parent = this;
-            SyncPoints.Add(StartSyncPoint);
-            SyncPoints.Add(FinishSyncPoint);
             if (InternalSyncPoints == null)
             {
+                SyncPoints.Add(StartSyncPoint);
+                SyncPoints.Add(FinishSyncPoint);
                 return;
+            }
+            foreach (var syncPoint in BuildSyncPointsCache())
+            {
+                SyncPoints.Add(syncPoint);
             }
             // Removing before adding keeps the handler from being attached twice.
             InternalSyncPoints.CollectionChanged -= InternalSyncPointsCollectionChanged;
