@@ -81,7 +81,7 @@ namespace Welnovel.Panel.Scheduler.SingleActions.RetentionTimeLock
 			// Remembered so CycleStepFinished can point the sample back at its own method after
 			// the temporary file is used.
 			_instrumentMethod = sampleInfo.InstrumentMethod;
-			_method = sampleInfo.InstrumentMethod ?? sampleInfo.Method;
+			_method = sampleInfo.Method;
 
 			// The package and original value are read only on the first step after Initialize, so
 			// every shift is taken from the unshifted value, not from the previous step.
@@ -196,7 +196,7 @@ namespace Welnovel.Panel.Scheduler.SingleActions.RetentionTimeLock
 		private Param GetIsoPressParam(Params pars)
 		{
 			// The GCAIsoPress parameter is preferred; IsoPress is used when the inlet has none.
-			return pars["P", Settings.Inlet, "GCAIsoPress"] ?? pars["P", Settings.Inlet, "IsoPress"];
+			return pars == null ? null : (pars["P", Settings.Inlet, "GCAIsoPress"] ?? pars["P", Settings.Inlet, "IsoPress"]);
 		}
 
 		/// <summary>
