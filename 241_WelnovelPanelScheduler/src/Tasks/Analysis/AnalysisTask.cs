@@ -197,7 +197,10 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 			// This clears the flag set by InstrumentStageChanged so that a run start from an
 			// earlier session is not taken as the start of this one.
 			_analysisStarted = false;
-			((PeripheralMaster)PeripheralDevice.Communication.Master).Start();
+			if (PeripheralDevice != null)
+			{
+				((PeripheralMaster)PeripheralDevice.Communication.Master).Start();
+			}
 			ResetCycles();
 			var scheduler = SchedulerElementHelper.GetParent<SchedulerManager>(this);
 
@@ -229,6 +232,11 @@ namespace Welnovel.Panel.Scheduler.Tasks.Analysis
 
 		private void EngineStopped(SchedulerTaskEngine obj)
 		{
+			if (PeripheralDevice == null)
+			{
+				return;
+			}
+
 			((PeripheralMaster)PeripheralDevice.Communication.Master).Stop();
 		}
 
