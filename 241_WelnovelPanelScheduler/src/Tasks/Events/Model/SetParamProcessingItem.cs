@@ -47,13 +47,14 @@ namespace Welnovel.Panel.Scheduler.Tasks.Events.Model
 
             try
             {
-                // A failed write is only logged; the result below still reports success with the
-                // value the parameter holds.
+                // A failed write is logged and reported as an error result.
                 param.Assigned = ParamId.Param.Assigned;
             }
             catch (Exception exception)
             {
                 EventsLogger.Error(this, exception, "{2676A948-CD00-4A6D-BE28-6ADAD2F9B876}");
+                return new ProcessingResult(this, ProcessingStatus.Error,
+                    string.Format("Не удалось присвоить значение параметру {0}: {1}", ParamId, exception.Message));
             }
 
             string s = (param.Assigned?.ToString() ?? "");
