@@ -123,6 +123,10 @@ namespace Welnovel.Panel.Scheduler.Tasks.Events.Model
 
           break;
         case TestVacuumSummarizingWorkMode.Manual:
+          if (diagnosticsResults.All(r => r.Status == ProcessingStatus.Succided))
+          {
+            return true;
+          }
 
           var sb = new StringBuilder();
           foreach (var res in diagnosticsResults)
