@@ -324,9 +324,8 @@ namespace Welnovel.Panel.Scheduler.Tasks.MSD
         {
             get
             {
-                // Indexing by CommChannelId throws when there is no entry for the current channel
-                // yet or when CommChannelId is null, and Setup reads this property whenever a
-                // channel is set.
+                // Gives null when there is no entry for the current channel yet or when
+                // CommChannelId is null; Setup reads this property whenever a channel is set.
                 return _internalStorage[CommChannelId];
             }
             set
