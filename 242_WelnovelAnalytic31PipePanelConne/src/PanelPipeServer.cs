@@ -84,7 +84,7 @@ namespace Welnovel.Analytic31.PipePanelConnection
         }
 
         /// <summary>
-        /// Only the first byte of each read is interpreted: 0 shutdown, 1 recompose, 2 session
+        /// Each byte of a read is interpreted in order: 0 shutdown, 1 recompose, 2 session
         /// start, 3 session stop, 4 keep-alive. Other codes are ignored, and the next read is then
         /// started.
         /// </summary>
@@ -92,34 +92,36 @@ namespace Welnovel.Analytic31.PipePanelConnection
         {
             try
             {
-                if (_server.EndRead(ar) > 0)
+                int read = _server.EndRead(ar);
+                if (read > 0)
                 {
-                    switch (_buffer[0])
-                    {
-                        case 0:
-                            if (ShutDown != null)
-                                ShutDown();
-                            this.Disconnect();
-                            // Returns without starting another read, so no events are delivered
-                            // after a shutdown.
-                            return;
-                        case 1:
-                            if (Recompose != null)
-                                Recompose();
-                            break;
-                        case 2:
-                            if (SessionStart != null)
-                                SessionStart();
-                            break;
-                        case 3:
-                            if (SessionStop != null)
-                                SessionStop();
-                            break;
-                        case 4:
-                            if (IsAlive)
-                                Analytic31.CommonClasses.Utils.BeginInvoke(() => _server.Write(new byte[] { 0x00 }, 0, 1));
-                            break;
-                    }
+                    for (int i = 0; i < read; i++)
+                        switch (_buffer[i])
+                        {
+                            case 0:
+                                if (ShutDown != null)
+                                    ShutDown();
+                                this.Disconnect();
+                                // Returns without starting another read, so no events are delivered
+                                // after a shutdown.
+                                return;
+                            case 1:
+                                if (Recompose != null)
+                                    Recompose();
+                                break;
+                            case 2:
+                                if (SessionStart != null)
+                                    SessionStart();
+                                break;
+                            case 3:
+                                if (SessionStop != null)
+                                    SessionStop();
+                                break;
+                            case 4:
+                                if (IsAlive)
+                                    Analytic31.CommonClasses.Utils.BeginInvoke(() => _server.Write(new byte[] { 0x00 }, 0, 1));
+                                break;
+                        }
                     _server.BeginRead(_buffer, 0, _buffer.Length, new AsyncCallback(EndRead), _server);
                 }
                 else
