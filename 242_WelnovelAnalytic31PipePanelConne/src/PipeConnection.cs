@@ -276,7 +276,7 @@ namespace Welnovel.Analytic31.PipePanelConnection
                 LogPanel("GetChannels");
                 var channels = Client.GetChannels();
                 // If GetChannels throws, _totalChannelsCount and _channels keep their old values.
-                // The first time, _channels is still null, and PrepareChannels would fail on it.
+                // The first time, _channels is set to an empty list instead.
                 _totalChannelsCount = channels.Count;
                 _channels = new List<PipeChannel>(_totalChannelsCount);
 
@@ -290,6 +290,8 @@ namespace Welnovel.Analytic31.PipePanelConnection
             catch (Exception ex)
             {
                 StaticLog.Log(ex, false);
+                if (_channels == null)
+                    _channels = new List<PipeChannel>();
             }
         }
 
