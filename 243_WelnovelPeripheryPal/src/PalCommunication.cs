@@ -170,6 +170,10 @@ namespace Welnovel.Periphery.Pal
             catch (Exception ex)
             {
                 EventsLogger.Error(this, ex, ex.Message);
+                if (QueryModulesQueue.Count != 0)
+                    QueryModulesQueue.Dequeue().Invoke();
+                else
+                    InitPalTimer();
             }
         }
 
@@ -247,6 +251,7 @@ namespace Welnovel.Periphery.Pal
             {
                 PrintEventLogMessage("Adding script error");
                 OnValidationError();
+                PalTimer.Start();
             }
         }
 
@@ -293,6 +298,7 @@ namespace Welnovel.Periphery.Pal
             {
                 PrintEventLogMessage("Create method error");
                 OnValidationError();
+                PalTimer.Start();
             }
         }
 
@@ -337,6 +343,7 @@ namespace Welnovel.Periphery.Pal
                 }
                 PrintEventLogMessage(allMessages);
                 OnValidationError();
+                PalTimer.Start();
             }
         }
 
@@ -364,6 +371,7 @@ namespace Welnovel.Periphery.Pal
             {
                 PrintEventLogMessage("Set method parameters error");
                 OnValidationError();
+                PalTimer.Start();
             }
         }
 
@@ -432,6 +440,8 @@ namespace Welnovel.Periphery.Pal
             else
             {
                 PrintEventLogMessage("Start run batch error");
+                OnValidationError();
+                PalTimer.Start();
             }
         }
 
