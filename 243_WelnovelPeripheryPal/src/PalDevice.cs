@@ -306,20 +306,23 @@ namespace Welnovel.Periphery.Pal
 
     /// <summary>
     /// Auto-reset, so each validation release wakes one waiting check and then resets. A release
-    /// that arrives with no waiter stays signalled and satisfies the next WaitOne at once.
+    /// that arrives with no waiter stays signalled until the next check resets it.
     /// </summary>
     private AutoResetEvent validateMethodRE = new AutoResetEvent(false);
 
     /// <summary>
-    /// Unsubscribes itself, so the communication, the file helper and the address are set up only
-    /// on the first connect-state change.
+    /// Tracks the connected state on every change. The communication, the file helper and the
+    /// address are set up only on the first connect-state change.
     /// </summary>
     private void OnConnectedStateChanged(IPeripheralChannel channel, bool arg)
     {
-      Communication.Channel.ConnectedStateChanged -= OnConnectedStateChanged;
+      IsConnected = arg;
+      if (SamplerCommunication != null)
+      {
+        return;
+      }
       var stopPoint = channel.Name;
       Address = pspCommands.GetAddressInfo(stopPoint);
-      IsConnected = true;
       EventsLogger.Info(this, "Device " + Address + " was connected");
       SamplerCommunication = new PalCommunication(Communication, Address,
         GetSelectedPalMethod,
@@ -519,11 +522,12 @@ namespace Welnovel.Periphery.Pal
       // The check chain reads the method to validate through GetSelectedPalMethod, so
       // SelectedPalMethod must be set before the chain starts.
       SelectedPalMethod = job.Method;
+      isValidationSuccessful = false;
+      validateMethodRE.Reset();
       SamplerCommunication.StartPalCheckCommandsChain();
       // Blocks the calling thread for up to 40 seconds until the sampler's check chain calls
-      // ValidationSuccessfulRelease or ValidationErrorRelease. On a timeout isValidationSuccessful
-      // keeps whatever value it had, so it is cleared on mode change and set by each release
-      // callback.
+      // ValidationSuccessfulRelease or ValidationErrorRelease. A timeout counts as a failed
+      // check.
       validateMethodRE.WaitOne(TimeSpan.FromSeconds(40), true);
       if (!isValidationSuccessful)
       {
