@@ -99,12 +99,12 @@ namespace Welnovel.Periphery.Pal
         private string _description;
 
         /// <summary>
-        /// When the collection is null, the getter returns a fresh empty one on every read without
-        /// storing it, so items added to that result are lost.
+        /// When the collection is null, the getter creates an empty one and stores it, so items
+        /// added to that result are kept.
         /// </summary>
-        public ObservableCollection<string> Syringes { get => _syringes ?? new ObservableCollection<string>(); set { _syringes = value; OnPropertyChanged(nameof(Syringes)); } }
+        public ObservableCollection<string> Syringes { get => _syringes ?? (_syringes = new ObservableCollection<string>()); set { _syringes = value; OnPropertyChanged(nameof(Syringes)); } }
         public string SelectedSyringe { get => _selectedSyringe; set { _selectedSyringe = value; OnPropertyChanged(nameof(SelectedSyringe)); } }
-        public ObservableCollection<string> GCList { get => _gcList ?? new ObservableCollection<string>(); set { _gcList = value; OnPropertyChanged(nameof(GCList)); } }
+        public ObservableCollection<string> GCList { get => _gcList ?? (_gcList = new ObservableCollection<string>()); set { _gcList = value; OnPropertyChanged(nameof(GCList)); } }
         public string SelectedGC { get => _selectedGC; set { _selectedGC = value; OnPropertyChanged(nameof(SelectedGC)); } }
         public double AnalysisTime { get => _analysisTime; set { _analysisTime = value; OnPropertyChanged(nameof(AnalysisTime)); } }
         public double SampleVolume { get => _sampleVolume; set { _sampleVolume = value; OnPropertyChanged(nameof(SampleVolume)); } }
@@ -120,7 +120,7 @@ namespace Welnovel.Periphery.Pal
         public double SyncBeforeIncubationEndTime { get => _syncBeforeIncubationEndTime; set { _syncBeforeIncubationEndTime = value; OnPropertyChanged(nameof(SyncBeforeIncubationEndTime)); } }
         public double IncubationTime { get => _incubationTime; set { _incubationTime = value; OnPropertyChanged(nameof(IncubationTime)); } }
         public double IncubationTemperature { get => _incubationTemperature; set { _incubationTemperature = value; OnPropertyChanged(nameof(IncubationTemperature)); } }
-        public ObservableCollection<string> Agitators { get => _agitators ?? new ObservableCollection<string>(); set { _agitators = value; OnPropertyChanged(nameof(Agitators)); } }
+        public ObservableCollection<string> Agitators { get => _agitators ?? (_agitators = new ObservableCollection<string>()); set { _agitators = value; OnPropertyChanged(nameof(Agitators)); } }
         public string SelectedAgitator { get => _selectedAgitator; set { _selectedAgitator = value; OnPropertyChanged(nameof(SelectedAgitator)); } }
         public bool HeatAgitator { get => _heatAgitator; set { _heatAgitator = value; OnPropertyChanged(nameof(HeatAgitator)); } }
         public bool WaitForReadinessAgitator { get => _waitForReadinessAgitator; set { _waitForReadinessAgitator = value; OnPropertyChanged(nameof(WaitForReadinessAgitator)); } }
@@ -132,7 +132,7 @@ namespace Welnovel.Periphery.Pal
         public double AgitatorOffTime { get => _agitatorOffTime; set { _agitatorOffTime = value; OnPropertyChanged(nameof(AgitatorOffTime)); } }
         public double PreInjectionDwellTime { get => _preInjectionDwellTime; set { _preInjectionDwellTime = value; OnPropertyChanged(nameof(PreInjectionDwellTime)); } }
         public double PostInjectionDwellTime { get => _postInjectionDwellTime; set { _postInjectionDwellTime = value; OnPropertyChanged(nameof(PostInjectionDwellTime)); } }
-        public ObservableCollection<string> Injectors { get => _injectors ?? new ObservableCollection<string>(); set { _injectors = value; OnPropertyChanged(nameof(Injectors)); } }
+        public ObservableCollection<string> Injectors { get => _injectors ?? (_injectors = new ObservableCollection<string>()); set { _injectors = value; OnPropertyChanged(nameof(Injectors)); } }
         public string SelectedInjector { get => _selectedInjector; set { _selectedInjector = value; OnPropertyChanged(nameof(SelectedInjector)); } }
         public double InjectionFlowRate { get => _injectionFlowRate; set { _injectionFlowRate = value; OnPropertyChanged(nameof(InjectionFlowRate)); } }
         public double InjectorPenetrationDepth { get => _injectorPenetrationDepth; set { _injectorPenetrationDepth = value; OnPropertyChanged(nameof(InjectorPenetrationDepth)); } }
