@@ -330,9 +330,9 @@ namespace Welnovel.Periphery.Pal
 
         /// <summary>
         /// The Attributes children are positional. The module type string always comes first, and
-        /// each Bool is added only when its flag is true, so a false flag is sent by leaving the
-        /// element out rather than as "false". With only includeChildren true, its Bool lands in
-        /// the position used for includeParameters.
+        /// a trailing false flag is sent by leaving the element out rather than as "false". When
+        /// includeChildren is true, the includeParameters Bool is always written first so each
+        /// flag keeps its position.
         /// </summary>
         public byte[] CreatePspQueryModulesFrame(string typeOfModule, bool includeParameters = false, bool includeChildren = false)
         {
@@ -350,7 +350,7 @@ namespace Welnovel.Periphery.Pal
             XElement attributes = new XElement("Attributes");
             XElement attrType = new XElement("String", typeOfModule);
             attributes.Add(attrType);
-            if (includeParameters)
+            if (includeParameters || includeChildren)
             {
                 // XElement writes the bool value as "true" in lowercase. The reply checks
                 // elsewhere compare against "True".
