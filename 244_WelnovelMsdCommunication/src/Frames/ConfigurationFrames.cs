@@ -20,7 +20,7 @@ namespace Welnovel.Msd.Communication.Frames
         void IReadableFrame.Read(BinaryReader reader, FrameContext context)
         {
             Frequency = reader.ReadUInt32() * 0.001;
-            Bender = reader.ReadUInt16() * 500.0 / 32768.0 / 1.02;
+            Bender = reader.ReadInt16() * 500.0 / 32768.0 / 1.02;
             DcRfRatio = reader.ReadByte() / 256.0 * 0.5 + 0.75;
             Params = (ConfigurationParams)reader.ReadByte();
         }
