@@ -12,6 +12,7 @@ namespace Welnovel.Msd.Communication.Helpers
     {
         private readonly List<double> _weightCoeffs = new List<double>(1024);
         private readonly List<double> _buffer = new List<double>(1024);
+        private readonly List<double> _result = new List<double>(1024);
 
         private static void CalcWeightCoeffs(IList<double> coeffs, int size)
         {
@@ -79,10 +80,14 @@ namespace Welnovel.Msd.Communication.Helpers
                 CalcWeightCoeffs(_weightCoeffs, halfWidth * 2 + 1);
             }
             _buffer.Clear();
-            // A copy is needed because the convolution writes its result into values.
+            // A copy is needed because the result is written back into values.
             _buffer.AddRange(values);
 
-            CalcConvolution(_buffer, _weightCoeffs, values);
+            CalcConvolution(_buffer, _weightCoeffs, _result);
+            for (var i = 0; i < _result.Count; i++)
+            {
+                values[i] = _result[i];
+            }
         }
     }
 }
