@@ -77,6 +77,11 @@ namespace Welnovel.Msd.Communication.Helpers
                 }
             }
 
+            if (pre.Key == cur.Key)
+            {
+                return time < cur.Key ? pre.Value : cur.Value;
+            }
+
             return Line.X2Y(pre.Key, pre.Value, cur.Key, cur.Value, time);
         }
 
