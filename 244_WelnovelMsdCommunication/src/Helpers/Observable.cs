@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace Welnovel.Msd.Communication.Helpers
 {
     /// <summary>
-    /// A minimal observable. The subscription list has no locking, and subscribing or disposing
-    /// from inside a notification changes the list while it is being enumerated.
+    /// A minimal observable. The subscription list has no locking; notifications enumerate a
+    /// snapshot, so subscribing or disposing from inside a notification is allowed.
     /// </summary>
     public class Observable<T> : IObservable<T>
     {
@@ -25,7 +25,7 @@ namespace Welnovel.Msd.Communication.Helpers
 
         protected void NotifyNext(T value)
         {
-            foreach (var subscription in _subscriptions)
+            foreach (var subscription in _subscriptions.ToArray())
             {
                 subscription.Subscriber.OnNext(value);
             }
@@ -33,7 +33,7 @@ namespace Welnovel.Msd.Communication.Helpers
 
         protected void NotifyCompleted()
         {
-            foreach (var subscription in _subscriptions)
+            foreach (var subscription in _subscriptions.ToArray())
             {
                 subscription.Subscriber.OnCompleted();
             }
@@ -44,7 +44,7 @@ namespace Welnovel.Msd.Communication.Helpers
 
         protected void NotifyError(Exception error)
         {
-            foreach (var subscription in _subscriptions)
+            foreach (var subscription in _subscriptions.ToArray())
             {
                 subscription.Subscriber.OnError(error);
             }
