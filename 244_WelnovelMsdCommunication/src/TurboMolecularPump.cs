@@ -104,8 +104,9 @@ namespace Welnovel.Msd.Communication
             {
                 Name = name;
                 Version = query("0010031202=?101", "00110312");
-                // An empty or non-numeric reply makes int.Parse throw here.
-                MaxRpm = int.Parse(query("0010030802=?106", "00110308"));
+                // An empty or non-numeric reply leaves the maximum speed at zero.
+                int maxRpm;
+                MaxRpm = int.TryParse(query("0010030802=?106", "00110308"), out maxRpm) ? maxRpm : 0;
 
                 return;
             }
