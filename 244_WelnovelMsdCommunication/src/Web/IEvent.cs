@@ -91,8 +91,8 @@ namespace Welnovel.Msd.Communication.Web
 
         /// <summary>
         /// Trims non-finite values from both ends and sends the y values with only the first and
-        /// last x. Xs are index2X(fir) and index2X(las), while Ys holds las - fir values, so the
-        /// value at las is left out. For [NaN,1,2,3,NaN], Ys is [1,2] with the ends at x of 1 and
+        /// last x. Xs are index2X(fir) and index2X(las), while Ys holds las - fir + 1 values, so the
+        /// value at las is included. For [NaN,1,2,3,NaN], Ys is [1,2,3] with the ends at x of 1 and
         /// 3. If every value is non-finite, both ends become 0 and Ys is empty.
         /// </summary>
         public static GraphSeq Values(this System.Collections.Generic.IEnumerable<double> ys, Func<double, double> index2X, uint color = Color.Black)
@@ -104,7 +104,7 @@ namespace Welnovel.Msd.Communication.Web
             if (las < 0) las = 0;
             if (fir > las)
                 fir = las = 0;
-            var trunk = new double[las - fir];
+            var trunk = new double[ysa.Length == 0 || !NumericExtension.IsFinite(ysa[las]) ? 0 : las - fir + 1];
             Array.Copy(ysa, fir, trunk, 0, trunk.Length);
             return new GraphSeq
                            {
