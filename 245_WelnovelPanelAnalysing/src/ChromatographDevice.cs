@@ -169,7 +169,8 @@ namespace Welnovel.Panel.Analysing
 				if (param == _nameQualifierParam)
 				{
 					param.PropertyChanged -= NameQualifierChanged;
-					RaisePropertyChanged("Name", "FullName");
+					_nameQualifierParam = null;
+					RaisePropertyChanged("Name", "FullName", "Index");
 				}
 				Param removed;
 				_params.TryRemove(paramId, out removed);
