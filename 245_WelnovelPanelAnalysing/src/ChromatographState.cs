@@ -114,7 +114,7 @@ namespace Welnovel.Panel.Analysing
 
         public void Dispose()
         {
-            if (Instrument == null)
+            if (Instrument == null || Instrument.Params == null)
             {
                 return;
             }
