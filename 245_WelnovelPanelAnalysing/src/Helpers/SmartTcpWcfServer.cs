@@ -51,7 +51,7 @@ namespace Welnovel.Panel.Analysing.Helpers
 					var done = false;
 					// Retries until the mapping is created or the server is disposed;
 					// InvalidOperationException causes another attempt immediately, any other
-					// exception ends the thread silently.
+					// exception is logged and ends the thread.
 					while (!done && _isAlive)
 					{
 						try
@@ -95,8 +95,10 @@ namespace Welnovel.Panel.Analysing.Helpers
 						}
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					EventsLogger.Error(this, ex, "Не удалось опубликовать порт для TCP подключения SessionId={0} PORT={1}",
+						sessionId, port);
 				}
 			}, "PortPublisher");
 		}
