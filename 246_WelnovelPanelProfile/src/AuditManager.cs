@@ -84,14 +84,14 @@ namespace Welnovel.Panel.Profile
         }
 
         /// <summary>
-        /// Compares only the double elements; two non-sequence values always count as different, so
-        /// scalars are always logged.
+        /// Compares only the double elements; two non-sequence values, strings included, always count
+        /// as different, so scalars and text are always logged.
         /// </summary>
         private bool IsSequenceEquals(object oldVal, object newVal)
         {
             var oldSrc = oldVal as IEnumerable;
             var newSrc = newVal as IEnumerable;
-            if (oldSrc == null || newSrc == null)
+            if (oldSrc == null || newSrc == null || oldVal is string || newVal is string)
                 return false;
             return oldSrc.OfType<double>().SequenceEqual(newSrc.OfType<double>());
         }
