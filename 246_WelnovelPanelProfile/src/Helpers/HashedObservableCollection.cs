@@ -52,7 +52,8 @@ namespace Welnovel.Panel.Profile.Helpers
 					// Replaces the item in place so its list position is kept. IndexOf finds the
 					// first equal item, so duplicate values can hit the wrong slot.
 					var index = IndexOf(oldValue);
-					base[index] = value;
+					if(index >= 0) base[index] = value;
+					else Add(value);
 				}
 				else Add(value);
 				_dictionary[key] = value;
