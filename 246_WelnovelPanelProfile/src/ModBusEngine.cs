@@ -106,21 +106,21 @@ namespace Welnovel.Panel.Profile
         }
 
         /// <summary>
-        /// Added parameters are bound to matching registers before removed ones are unbound, so a
-        /// Replace that reuses an id ends with the register unbound.
+        /// Removed parameters are unbound from matching registers before added ones are bound, so a
+        /// Replace that reuses an id ends with the register bound to the new parameter.
         /// </summary>
         private void ParamsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.NewItems != null)
-            {
-                var @params = e.NewItems.OfType<Param>().ToArray();
-                AddModBusParams(@params);
-            }
-
             if (e.OldItems != null)
             {
                 var @params = e.OldItems.OfType<Param>().ToArray();
                 RemoveModBusParams(@params);
+            }
+
+            if (e.NewItems != null)
+            {
+                var @params = e.NewItems.OfType<Param>().ToArray();
+                AddModBusParams(@params);
             }
         }
 
@@ -195,9 +195,8 @@ namespace Welnovel.Panel.Profile
 
         public void Dispose()
         {
-            // Disposes the shared static SlaveIds collection, so it is not usable by any later
-            // engine in this process.
-            SlaveIdsGlobalCollection.Dispose();
+            // The shared static SlaveIds collection is kept for the life of the process, so later
+            // engines and the queued unregistration write can still use it.
             _modBus.Disconnect();
 
             _instrument.ConnectedStateChanged -= ConnectionStateChanged;
@@ -297,9 +296,8 @@ namespace Welnovel.Panel.Profile
             catch (Exception ex)
             {
                 EventsLogger.Error(this, ex, "{5E8365B8-C845-4CB0-9E37-489A23F0468D}");
+                return false;
             }
-            // Returns true even when Start throws; the failure is only logged, unlike StopAnalysis
-            // which reports false.
             return true;
         }
 
