@@ -807,9 +807,9 @@ namespace Welnovel.Panel.Profile
                                 // analysis.
                                 if (SchedulerType == SchedulerType.All || SchedulerType == SchedulerType.Auto && TaskManagers.All(tm => !IsAsHeadspace(tm.Plugin)))
                                 {
-                                    if (!_schedulerManager.Scheduler.IsBusy)
+                                    if (!SchedulerManager.Scheduler.IsBusy)
                                     {
-                                        _schedulerManager.Scheduler.Engine.Start(true);
+                                        SchedulerManager.Scheduler.Engine.Start(true);
                                     }
                                 }
                                 else
