@@ -146,8 +146,8 @@ namespace Welnovel.Chromatogram.DriftCompensation.Process
                 startIndex = 0;
             }
 
-            // The end is clamped to Count and not Count-1, so CutPeaks can still read
-            // Data[endIndex] one past the last sample when a peak runs to the end.
+            // The end is clamped to Count and not Count-1, so the filters still reach the last
+            // sample when a peak runs to the end.
             if (endIndex > channel.Samples.Data.Count)
             {
                 endIndex = channel.Samples.Data.Count;
@@ -164,6 +164,12 @@ namespace Welnovel.Chromatogram.DriftCompensation.Process
             int startIndex;
             int endIndex;
             if (!channel.GetIndexes(beginInterval, endInterval, out startIndex, out endIndex))
+            {
+                return;
+            }
+
+            endIndex = Math.Min(endIndex, channel.Samples.Data.Count - 1);
+            if (startIndex + 1 > endIndex - 1)
             {
                 return;
             }
