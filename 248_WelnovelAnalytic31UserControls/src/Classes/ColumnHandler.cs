@@ -432,7 +432,6 @@ namespace Welnovel.Analytic31.UserControls.Classes
             else
             {
                 Format = null;
-                _formatBinding = null;
             }
         }
 
