@@ -159,15 +159,16 @@ namespace Welnovel.Analytic31.UserControls.Classes
         }
 
         /// <summary>
-        /// Assumes every column in one change belongs to the same grid and has already had DataGrid
-        /// set on it. A newly added, never-registered column returns null here.
+        /// Assumes every column in one change belongs to the same grid, which is found as the
+        /// registered grid that owns the changed column collection.
         /// </summary>
         private void ColumnsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             var added = e.NewItems;
             if (added == null || added.Count == 0) return;
             var dataGridColumns = added.Cast<DataGridColumn>().ToArray();
-            AddToControl(ColumnHandlerProps.GetDataGrid(dataGridColumns[0]), dataGridColumns);
+            var ownerGrid = DataGridExtension.RegisteredDataGrid.FirstOrDefault(g => g.Columns == sender);
+            AddToControl(ownerGrid, dataGridColumns);
         }
 
         public void AddToControl(DataGrid dataGrid, IEnumerable<DataGridColumn> columns)
