@@ -37,7 +37,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         #region Методы private, protected 
 
         /// <summary>
-        /// The handler is attached before the initial fill, so each existing tuple is re-inserted
+        /// The handler is attached after the initial fill, so existing tuples are not re-inserted
         /// into CalcTuples while the loop enumerates that same list.
         /// </summary>
         private void Init(ConditionCalculators conditionCalculators)
@@ -47,9 +47,9 @@ namespace Welnovel.Analytic31.UserControls.Classes
             BindingPaths = new List<PathDesc>();
 
             CalcTupleWrappers = new ObservableCollection<CalcTupleWrapper>();
-            CalcTupleWrappers.CollectionChanged += CalcTupleWrappersCollectionChanged;
             foreach (var calcTuple in _conditionCalculators.CalcTuples)
                 CalcTupleWrappers.Add(new CalcTupleWrapper(calcTuple));
+            CalcTupleWrappers.CollectionChanged += CalcTupleWrappersCollectionChanged;
 
             DefaultValue = Brushes.White;
         }
@@ -60,6 +60,13 @@ namespace Welnovel.Analytic31.UserControls.Classes
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
                 _conditionCalculators.CalcTuples.Clear();
+                return;
+            }
+
+            // A Move is mirrored by index so the moved tuple leaves its old position.
+            if (e.Action == NotifyCollectionChangedAction.Move)
+            {
+                _conditionCalculators.CalcTuples.Move(e.OldStartingIndex, e.NewStartingIndex);
                 return;
             }
 
