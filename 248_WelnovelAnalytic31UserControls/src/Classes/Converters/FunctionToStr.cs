@@ -104,9 +104,8 @@ namespace Welnovel.Analytic31.UserControls.Classes
                         if (!flgStarted)
                         {
                             flgStarted = true;
-                            // A leading minus is written only when the first printed term is the
-                            // highest coefficient.
-                            if ((i == koltz.Count() - 1) && (koltz[i] < 0))
+                            // A leading minus is written when the first printed term is negative.
+                            if (koltz[i] < 0)
 								sb.Append("-");
                         }
                         else if (koltz[i] < 0) sb.Append(" - ");
