@@ -220,7 +220,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
         /// </summary>
         private void ClearSort(DataGridSortingEventArgs e)
         {
-            for (int i = 0; i < _sortColumns.Length; i++)
+            for (int i = 0; _sortColumns != null && i < _sortColumns.Length; i++)
                 _sortColumns[i] = 0;
             _sortDescriptions.Clear();
             Sort(null);
@@ -266,6 +266,8 @@ namespace Welnovel.Analytic31.UserControls.Classes
             }
 
             _sortDescriptions = GetSortDescriptions(e.Column);
+            Sort(null);
+            e.Handled = true;
             SortInformation = GetStringSort();
         }
 
@@ -524,6 +526,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
                 if (string.IsNullOrEmpty(xml))
                 {
                     StoredData.FromDataGrid(_dataGrid).ResetToDefault(_dataGrid);
+                    ResetInfo();
                     SortInformation = null;
                     AsyncSort();
                     return;
