@@ -69,6 +69,29 @@ namespace Welnovel.Analytic31.UserControls.Classes
 
             dpd.RemoveValueChanged(dataGrid, ItemsSourceChanged);
             dpd.AddValueChanged(dataGrid, ItemsSourceChanged);
+
+            // The ItemsSource watch is released while the list is unloaded and restored when it
+            // is loaded again.
+            dataGrid.Unloaded -= ListUnloaded;
+            dataGrid.Unloaded += ListUnloaded;
+            dataGrid.Loaded -= ListLoaded;
+            dataGrid.Loaded += ListLoaded;
+        }
+
+        private static void ListUnloaded(object sender, RoutedEventArgs e)
+        {
+            System.ComponentModel.DependencyPropertyDescriptor
+                .FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid))
+                .RemoveValueChanged(sender, ItemsSourceChanged);
+        }
+
+        private static void ListLoaded(object sender, RoutedEventArgs e)
+        {
+            var dpd = System.ComponentModel.DependencyPropertyDescriptor
+                .FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
+
+            dpd.RemoveValueChanged(sender, ItemsSourceChanged);
+            dpd.AddValueChanged(sender, ItemsSourceChanged);
         }
 
         private static void ItemsSourceChanged(object sender, System.EventArgs e)
