@@ -1039,7 +1039,7 @@ namespace Welnovel.Analytic31.UserControls.Classes {
 			}
 			var window = app.MainWindow;
 			//Если окно еще не загрузилось
-			if(window.IsInitialized == false) {
+			if(window != null && window.IsInitialized == false) {
 				// If the main window is not initialized yet, errors are queued and shown when it
 				// loads. The lock guards the queue against additions while it is being drained.
 				lock(NeedToShow) {
