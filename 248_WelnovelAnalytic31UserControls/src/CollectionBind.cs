@@ -69,6 +69,7 @@ namespace Welnovel.Analytic31.UserControls
     public class ChromatogramsBind : ChromatogramPackageBind
 	{
         private readonly CollectionBind _collectionBind = new CollectionBind();
+        private WeakReference _chromatograms;
         public ChromatogramsBind() : base(false)
         {
             Changed += ChromatogramsBind_Changed;
@@ -90,8 +91,14 @@ namespace Welnovel.Analytic31.UserControls
         {
             var package = ChromatogramPackage;
             // For a null package the old collection stays watched, because CollectionBind ignores
-            // null.
-            _collectionBind.Bind(package == null ? null : package.Chromatograms);
+            // null; another package's collection replaces the one watched before.
+            var chromatograms = package == null ? null : package.Chromatograms;
+            var previous = _chromatograms == null ? null : _chromatograms.Target as INotifyCollectionChanged;
+            if (chromatograms != null && previous != null)
+                CollectionChangedEventManager.RemoveListener(previous, _collectionBind);
+            if (chromatograms != null)
+                _chromatograms = new WeakReference(chromatograms);
+            _collectionBind.Bind(chromatograms);
         }
         public CollectionBind ChromatogramsCollectionBind
         {
