@@ -332,9 +332,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.CalcMiddleControls {
 
         private void PeakTupleTableRefreshed() {
             var selectedPeakTuple = SelectedPeakTuple;
-            // Reads the package before the guard, so this handler needs a computed result to
-            // exist.
-            var package = _middleResult.Package;
+            // Reads the package before the guard; with no computed result the package is null.
+            var package = _middleResult?.Package;
             if(_isGroup || selectedPeakTuple == null || package == null) {
                 return;
             }
