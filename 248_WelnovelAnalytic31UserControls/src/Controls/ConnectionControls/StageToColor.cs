@@ -71,9 +71,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.ConnectionControls
             _blue = new SolidColorBrush(Color.FromArgb(255, 201, 236, 255));
             _darkblue = new SolidColorBrush(Color.FromArgb(255, 145, 204, 235));
             _red = new SolidColorBrush(Color.FromArgb(255, 255, 174, 154));
-            // The yellow brush uses the same color values as red, so preparation and diagnostic
-            // stages look like fault stages.
-            _yellow = new SolidColorBrush(Color.FromArgb(255, 255, 174, 154));
+            // The yellow brush keeps preparation and diagnostic stages apart from fault stages.
+            _yellow = new SolidColorBrush(Colors.Yellow);
             _green = new SolidColorBrush(Color.FromArgb(255, 103, 226, 140));
             _unknown = new SolidColorBrush(Color.FromArgb(255, 255, 000, 000));
         }
