@@ -104,6 +104,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
                     {
                         childBounds = Shift(childBounds, lastColumnWidth);
                         lastColumnWidth = childBounds.Width;
+                        realBounds.Height = Math.Max(realBounds.Height, childBounds.Bottom);
                         isSuccess = childBounds.Right <= settings.PlacementSize.Width;
                         if (isSuccess && needCalcCountColumn)
                         {
@@ -182,7 +183,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
             if (double.IsInfinity(size.Height) || double.IsInfinity(size.Width))
             {
                 // Clamps an infinite size to DoubleInfinity before it is returned.
-                return new Size(Math.Min(DoubleInfinity, size.Height), Math.Min(DoubleInfinity, size.Width));
+                return new Size(Math.Min(DoubleInfinity, size.Width), Math.Min(DoubleInfinity, size.Height));
             }
             return size;
         }
