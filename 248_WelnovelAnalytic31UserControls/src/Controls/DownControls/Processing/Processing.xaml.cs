@@ -62,6 +62,9 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.Processing
 
         private void Refresh(Chromatogram.Model.Chromatogram chromatogram)
         {
+            if (_originalProcesses != null)
+                _originalProcesses.CollectionChanged -= ProcessesCollectionChanged;
+
             _originalProcesses = chromatogram == null ? null : chromatogram.Processes;
             // Wraps the chromatogram's process list in a filtered view. Removing from this view
             // removes from the underlying list as well.
@@ -70,12 +73,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.Processing
                             : null;
 
             if (_originalProcesses != null)
-            {
-                // Remove-then-add keeps one handler per list when the same chromatogram is
-                // refreshed again.
-                _originalProcesses.CollectionChanged -= ProcessesCollectionChanged;
                 _originalProcesses.CollectionChanged += ProcessesCollectionChanged;
-            }
         }
 
         /// <summary>
@@ -339,10 +337,11 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.Processing
                 // is allowed.
                 var dragIndex = Math.Abs(ProcessesUtils.Order(dragProcess.Id));
 
-                // InsertPosition indexes the raw list here, while the bound check above uses the
-                // filtered count.
-                var prevIndex = index > 0 ? Math.Abs(ProcessesUtils.Order(processes[index - 1].Id)) : 0;
-                var nextIndex = Math.Abs(ProcessesUtils.Order(processes[index].Id));
+                // InsertPosition indexes the filtered view, the same one the bound check above uses.
+                var prevIndex = index > 0 ? Math.Abs(ProcessesUtils.Order(((Process)Processes.GetItemAt(index - 1)).Id)) : 0;
+                var nextIndex = index < Processes.Count
+                                    ? Math.Abs(ProcessesUtils.Order(((Process)Processes.GetItemAt(index)).Id))
+                                    : dragIndex;
 
                 e.CanDo = dragIndex == 0 || prevIndex <= dragIndex && dragIndex <= nextIndex;
             }
