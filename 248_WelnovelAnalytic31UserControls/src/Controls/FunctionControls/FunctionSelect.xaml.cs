@@ -328,6 +328,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.FunctionControls
                     FunctionMod = FunctionMod.IsK0Zerro;
                 else if (poly.IsAddition)
                     FunctionMod = FunctionMod.AddOn;
+                else
+                    FunctionMod = FunctionMod.None;
 				// Functions that no preset covers open in the wide expert view with nothing
 				// selected in the list. For polynomials this uses the MoveToZero value from
 				// earlier, because it is not refreshed here.
