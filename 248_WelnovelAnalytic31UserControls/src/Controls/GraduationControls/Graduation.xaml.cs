@@ -305,6 +305,17 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls
 				StaticLog.LogDebug("UpdateGraduations {0}",
 					graduation == null ? "Пусто" : string.Format("Array={0}", graduation.Length));
 
+				if (_graduationPoints != null)
+				{
+					foreach (var oldPoint in _graduationPoints)
+					{
+						if (oldPoint.Peak != null)
+						{
+							oldPoint.Peak.PropertyChanged -= PointPeakPropertyChanged;
+						}
+					}
+				}
+
 				GraduationPoints = graduation;
 
 				if (graduation != null)
@@ -315,16 +326,10 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls
 
 						if (peak != null)
 						{
-							// A handler is added on every reload and is never removed. Reloading
-							// the same peaks attaches repeated redraw handlers.
-							peak.PropertyChanged +=
-								(sender, args) =>
-								{
-									if (args.PropertyName == "IsReject")
-									{
-										graduationGraph.Redraw();
-									}
-								};
+							// Handlers of the previous points are removed above, and removing
+							// before adding keeps a single redraw handler per peak.
+							peak.PropertyChanged -= PointPeakPropertyChanged;
+							peak.PropertyChanged += PointPeakPropertyChanged;
 						}
 					}
 				}
@@ -338,6 +343,14 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls
 			catch (Exception exception)
 			{
 				StaticLog.Log(exception, false);
+			}
+		}
+
+		private void PointPeakPropertyChanged(object sender, PropertyChangedEventArgs args)
+		{
+			if (args.PropertyName == "IsReject")
+			{
+				graduationGraph.Redraw();
 			}
 		}
 
