@@ -219,9 +219,9 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
         private double PointToValue(ViewHelper helper, double maximum, double minimum, double point)
         {
             double size = helper.Size;
-            // Before layout, Size is 0. NaN is returned here, so a margin cannot be computed until
-            // the control has a size.
-            if (size <= 0) { return double.NaN; }
+            // Before layout, Size is 0. The same value is returned for any point here, so the
+            // margin comes out as zero until the control has a size.
+            if (size <= 0) { return minimum; }
             double range = maximum - minimum;
             if (!helper.Inverse)
             {
