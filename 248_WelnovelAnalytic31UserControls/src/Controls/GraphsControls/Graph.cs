@@ -89,7 +89,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
 
         private void CreateCommands()
         {
-            // Ctrl+S and Ctrl+D are bound here. Ctrl+D is also handled in _graph_PreviewKeyDown,
+            // Ctrl+S and Ctrl+D are bound here. Ctrl+Delete is handled in _graph_PreviewKeyDown,
             // which deletes the active channel.
             SplitPeak =
                 Analytic31CommadExtensions.SetKeyGesture(Analytic31Command.CreateCommand(a => _graph.SplitPeak(), a => _graph.CanSplitPeak(), "BreakPeakssIcon", "BreakPeaksDisabledIcon", Properties.Resources.Graph_CreateCommands_Разбить_пик), new KeyGesture(Key.S, ModifierKeys.Control), InputBindings);
@@ -1243,7 +1243,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
                     case Key.V:
                         PasteChannelsFromClipboard(e);
                         return;
-                    case Key.D:
+                    case Key.Delete:
                         DeleteActiveChannel(e);
                         return;
                 }
