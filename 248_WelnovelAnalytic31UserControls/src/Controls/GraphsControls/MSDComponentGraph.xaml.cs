@@ -363,8 +363,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
 
         bool UndoCorrectedPeakCanExecute(object obj)
         {
-            // && binds before ||, so when MainPeak is null the second operand still runs.
-            return MainPeak != null && MainPeak.IsPointsEdited || MainPeak.GetUserSupportPeaks() != null;
+            // The null check on MainPeak guards both conditions.
+            return MainPeak != null && (MainPeak.IsPointsEdited || MainPeak.GetUserSupportPeaks() != null);
         }
 
         public IAnalytic31Command UndoCorrectedPeak { get; set; }
