@@ -355,7 +355,9 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
                     points.Add(
                         Common.CreateLabeledPoint(
                             peak.Points.Top.Time,
-                            peak.Points.Top.Response,
+                            SpectrSettings.AxisType == SpectrAxis.RetentionTime
+                                ? peak.Points.Top.Response
+                                : peak.Points.Top.Response / (profilePoints.Max / 100),
                             string.Format("FWHM = {0:F3}\nH = {1:F3}", peak.WidthH2, peak.Points.Top.Response)));
                 _pointsPlotChart.AddPoints(points, Colors.Red, false);
             }
