@@ -161,7 +161,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
 
             // Every result is cleared first, then only the selected rows are set; skipping the
             // reset would leave rows that were deselected still drawn in the graph.
-            foreach (var item in FoundResults)
+            foreach (var item in FoundResults ?? new List<DMDFoundResult>())
             {
                 item.ShowInGraph = false;
             }
