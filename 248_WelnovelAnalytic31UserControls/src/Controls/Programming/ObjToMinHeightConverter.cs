@@ -15,7 +15,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.Programming
 		/// </summary>
 		public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-            return value == null ? 0 : 100;
+            return value == null ? 0d : 100d;
 		}
 	}
 }
