@@ -58,6 +58,16 @@ namespace Welnovel.Analytic31.UserControls.SetupControls
         /// </summary>
         private void Init()
         {
+            var oldSetups = FieldSetups;
+            if (oldSetups != null)
+            {
+                SubscribeCollection(oldSetups, false);
+                foreach (var oldSetup in oldSetups)
+                {
+                    Subscribe(oldSetup, false);
+                    oldSetup.UnSubscribe();
+                }
+            }
             ProjectSettings.PassportFields.BuildMergeCollection();
             var fields = (from a in ProjectSettings.PassportFields.Fields orderby a.Order select a).ToArray();
             var fSetups = new ObservableCollection<PassportFieldSetup>();
