@@ -40,9 +40,9 @@ namespace Welnovel.Analytic31.UserControls.SetupControls.Table
 		//
 		void TableMasterDetail_Loaded(object sender, RoutedEventArgs e)
 		{
-			// Waits until ColumnHandlers is set before building; while it is null the handler
+			// Waits until DataGrid is set before building; while it is null the handler
 			// stays attached and retries on the next Loaded.
-			if (ColumnHandlers != null)
+			if (DataGrid != null)
 			{
 				SubscribeToLoaded(false);
 				Init();
