@@ -276,9 +276,9 @@ namespace Welnovel.Analytic31.UserControls.SetupControls.Table
 
         void RemoveProfileExecute()
         {
-            // Deletes by ProfileName, the display text of the selection, not by
-            // SelectedProfile.Id.
-            DataGridProfilesFactory.DeleteProfile(_dataGrid, ProfileName);
+            // Deletes by SelectedProfile.Id, not by ProfileName, the display text of the
+            // selection.
+            DataGridProfilesFactory.DeleteProfile(_dataGrid, SelectedProfile.Id);
             RefreshProfiles();
             CheckValid();
             OnChanged();
