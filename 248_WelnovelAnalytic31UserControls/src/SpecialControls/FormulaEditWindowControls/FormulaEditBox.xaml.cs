@@ -28,7 +28,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.FormulaEditWindowCont
 
         /// <summary>
         /// An empty formula clears the result without reporting an error. A successful result goes
-        /// through decimal so it is shown in invariant culture without exponent notation.
+        /// through decimal when it fits, so it is shown in invariant culture without exponent notation.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
@@ -43,7 +43,9 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.FormulaEditWindowCont
             }
             if (_opn.Calc(opnArgs, out result))
             {
-                var strResult = Convert.ToDecimal(result).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                var strResult = Math.Abs(result) < (double)decimal.MaxValue
+                    ? Convert.ToDecimal(result).ToString(System.Globalization.CultureInfo.InvariantCulture)
+                    : result.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 dtBlock.Text = strResult;
                 dtBlock.Foreground = Brushes.Green;
             }
