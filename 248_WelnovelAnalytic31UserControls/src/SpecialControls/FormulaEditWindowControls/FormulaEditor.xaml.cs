@@ -93,7 +93,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.FormulaEditWindowCont
             {
                 var binding = BindingOperations.GetBinding(this, FormulaProperty);
                 if (binding == null) return;
-                var path = binding.Path.Path;
+                var path = binding.Path.Path.TrimEnd(']');
                 var indexStr = path.Substring(path.Length - 1, 1);
                 var index = int.Parse(indexStr);
                 var items = package.Chromatogram.AllPeaks(false).ToArray();
