@@ -185,6 +185,7 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.Menu {
         /// header.
         /// </summary>
         private void OnShortViewChanged() {
+            if (!_isLoaded) return;
             _isInit = false;
             InitAllIcons();
             DefaultIcon();
@@ -342,9 +343,8 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.Menu {
         public string DisabledIconKey { get; set; }
 
         /// <summary>
-        /// Before Loaded this does nothing. After Loaded it re-adds every item. Each call adds the
-        /// Click and Loaded handlers again, so a MenuItem refreshed twice raises MenuItemClick
-        /// twice.
+        /// Before Loaded this does nothing. After Loaded it re-adds every item. Each call removes
+        /// the Click and Loaded handlers before adding them, so each MenuItem keeps one of each.
         /// </summary>
         public void RefreshMenuItems() {
             if (!_isLoaded) return;
@@ -352,7 +352,9 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.Menu {
             foreach (var item in MenuItems) {
                 var menu = item as MenuItem;
                 if (menu != null) {
+                    menu.Click -= MItemClick;
                     menu.Click += MItemClick;
+                    menu.Loaded -= mItem_Loaded;
                     menu.Loaded += mItem_Loaded;
                 }
                 
