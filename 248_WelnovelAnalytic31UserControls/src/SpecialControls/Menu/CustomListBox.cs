@@ -224,7 +224,10 @@ namespace Welnovel.Analytic31.UserControls.SpecialControls.Menu
             {
                 // Storage registration comes last so the saved value is applied to fully populated
                 // wrappers.
-                StorePlace.Register(this, false);
+                if (StorePlace != null)
+                {
+                    StorePlace.Register(this, false);
+                }
             }
         }
         #endregion
