@@ -202,11 +202,11 @@ namespace Welnovel.Analytic31.UserControls.Windows
 		public IAnalytic31Command RemoveProfile { get; private set; }
 
 		/// <summary>
-		/// Deletes by the typed ProfileName rather than by SelectedProfile.Id.
+		/// Deletes by SelectedProfile.Id rather than by the typed ProfileName.
 		/// </summary>
 		private void RemoveProfileExecute()
 		{
-			DataGridProfilesFactory.DeleteProfile(this._dataGrid, ProfileName);
+			DataGridProfilesFactory.DeleteProfile(this._dataGrid, SelectedProfile.Id);
 			RefreshProfiles();
 
             CheckValid();
