@@ -19,6 +19,7 @@ namespace Welnovel.Panel.UI.Controls
 
         public DropDownButton()
         {
+            SetValue(ItemsProperty, new List<MenuItem>());
             InitializeComponent();
         }
 
