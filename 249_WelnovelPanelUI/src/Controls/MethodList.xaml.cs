@@ -315,12 +315,13 @@ namespace Welnovel.Panel.UI.Controls
         {
             PanelThreadHelper.Invoke(() => GlobalFlagsManager.Instance.MethodState = !GlobalFlagsManager.Instance.MethodState);
 
-            if (CollectionChanged == null)
+            var handler = CollectionChanged;
+            if (handler == null)
             {
                 return;
             }
 
-            _dispatcher.BeginInvoke((Action) (() => CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset))));
+            _dispatcher.BeginInvoke((Action) (() => handler(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset))));
         }
 
         private void ComposeParts()
@@ -344,12 +345,13 @@ namespace Welnovel.Panel.UI.Controls
             // call re-arms the timer. The period of 0 means it fires only once per arming.
             _methodsCollectionChangedTimer.Change(1000, 0);
             GlobalFlagsManager.Instance.MethodState = !GlobalFlagsManager.Instance.MethodState;
-            if (CollectionChanged == null)
+            var handler = CollectionChanged;
+            if (handler == null)
             {
                 return;
             }
 
-            _dispatcher.BeginInvoke((Action)(() => CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset))));
+            _dispatcher.BeginInvoke((Action)(() => handler(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset))));
         }
 
         #region IEnumerable<string> Members
