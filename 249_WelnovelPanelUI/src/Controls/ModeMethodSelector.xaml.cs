@@ -266,8 +266,8 @@ namespace Welnovel.Panel.UI.Controls
 
         /// <summary>
         /// A path that cannot be resolved through ProjectCache resets Project to null, which
-        /// re-enters this handler with an empty path and returns early; the method list is left as
-        /// it was.
+        /// re-enters this handler with an empty path; the main project is then cleared and the
+        /// method list rebuilt without it.
         /// </summary>
         private static void ProjectChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -281,6 +281,9 @@ namespace Welnovel.Panel.UI.Controls
                 string path = e.NewValue as string;
                 if (string.IsNullOrEmpty(path))
                 {
+                    sender._project = null;
+                    sender.Methods = null;
+                    sender.UpdateMethods();
                     return;
                 }
                 // A trailing backslash is trimmed so that "C:\P\" and "C:\P" give the same cache
