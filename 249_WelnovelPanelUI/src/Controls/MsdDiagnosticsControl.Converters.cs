@@ -46,6 +46,8 @@ namespace Welnovel.Panel.UI.Controls
                     return this.ProcessingBrush;
                 case QueueItemPhase.Completed:
                     return this.SuccessBrush;
+                case QueueItemPhase.Faulted:
+                    return this.FaultedBrush;
                 case QueueItemPhase.Canceled:
                     // Canceled steps share the faulted brush, so an interrupted step shows the
                     // same colour as a failure.
