@@ -5,7 +5,7 @@ using Welnovel.Panel.UI.Common.Helpers;
 
 namespace Welnovel.Panel.UI.Controls
 {
-    internal class NanToVisibilityConverter : ConverterBase<NanToBoolConverter>
+    internal class NanToVisibilityConverter : ConverterBase<NanToVisibilityConverter>
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
