@@ -174,7 +174,8 @@ namespace Welnovel.Panel.UI.Controls
                 DeviceNumber = device,
                 ParameterId = this.ParamId.ParameterId,
                 ParamName = this.ParamId.ParamName,
-                IsParamIdManual = this.ParamId.IsParamIdManual
+                IsParamIdManual = this.ParamId.IsParamIdManual,
+                Type = this.ParamId.Type
             };
         }
 
@@ -236,7 +237,8 @@ namespace Welnovel.Panel.UI.Controls
                 DeviceNumber = this.ParamId.DeviceNumber,
                 ParameterId = this.ParamId.ParameterId,
                 ParamName = this.ParamId.ParamName,
-                IsParamIdManual = this.ParamId.IsParamIdManual
+                IsParamIdManual = this.ParamId.IsParamIdManual,
+                Type = this.ParamId.Type
             };
         }
         #endregion Param
