@@ -52,6 +52,7 @@ namespace Welnovel.Panel.UI.Controls
                 oldParam.PropertyChanged -= control.ParamPropertyChanged;
             }
 
+            control.ProgParams = null;
             if (param == null) return;
 
             // Subscription happens before the ProgInfo check, so a non-program Param still gets
@@ -78,8 +79,8 @@ namespace Welnovel.Panel.UI.Controls
                     }
                     else
                     {
-                        // Only grows or updates; surplus trailing entries stay when the new array
-                        // is shorter.
+                        // Updates in place, growing or trimming to match the length of the new
+                        // array.
                         for (var i = 0; i < values.Length; i++)
                         {
                             if (ProgParams.Count <= i)
@@ -90,6 +91,10 @@ namespace Welnovel.Panel.UI.Controls
                             {
                                 ProgParams[i].Value = Convert.ToDouble(values[i]);
                             }
+                        }
+                        while (ProgParams.Count > values.Length)
+                        {
+                            ProgParams.RemoveAt(ProgParams.Count - 1);
                         }
                     }
                 }));
