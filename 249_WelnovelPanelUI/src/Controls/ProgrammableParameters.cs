@@ -136,8 +136,8 @@ namespace Welnovel.Panel.UI.Controls
                             break;
                     }
                 }
-                // Trims surplus rows. For 4 values of width 2, the limit is 4/2+1 = 3 rows.
-                while (Count > (values.Length / width) + 1)
+                // Trims surplus rows. For 4 values of width 2, the limit is 4/2 = 2 rows.
+                while (Count > (values.Length + width - 1) / width)
                 {
                     RemoveAt(Count - 1);
                 }
