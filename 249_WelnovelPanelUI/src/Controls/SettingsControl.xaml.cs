@@ -47,10 +47,11 @@ namespace Welnovel.Panel.UI.Controls
                 return;
             }
 
-            // The cast assumes the instrument implements IMultipleStartInstrument. If any stage is
+            // Instruments that do not implement IMultipleStartInstrument are skipped. If any stage is
             // stopped, method 0 is run.
-            if (((IMultipleStartInstrument)profile.Instrument).Stage.Any(s => s == InstrumentStage.Stop))
-                ((IMultipleStartInstrument)profile.Instrument).RunMethod(0);
+            var multiple = profile.Instrument as IMultipleStartInstrument;
+            if (multiple != null && multiple.Stage.Any(s => s == InstrumentStage.Stop))
+                multiple.RunMethod(0);
         }
 
         /// <summary>
