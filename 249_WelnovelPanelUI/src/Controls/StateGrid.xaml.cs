@@ -105,7 +105,7 @@ namespace Welnovel.Panel.UI.Controls
 		{
 			if (value == null) return typeof(object);
 			var enumerable = value as System.Collections.IEnumerable;
-			if (enumerable == null) return value.GetType();
+			if (enumerable == null || value is string) return value.GetType();
 			var first = enumerable.OfType<object>().FirstOrDefault();
 			return first == null ? enumerable.GetType() : first.GetType();
 		}
