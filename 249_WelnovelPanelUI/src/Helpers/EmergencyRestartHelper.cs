@@ -60,10 +60,11 @@ namespace Welnovel.Panel.UI.Helpers
             WaitAnalysis();
 
             // checkNeeded is re-evaluated after the waits, since the restart may no longer be
-            // needed; clearing IsRestarting lets later requests proceed.
+            // needed; CancelRestart then starts the stopped managers and scheduler again and clears
+            // IsRestarting, which lets later requests proceed.
             if (checkNeeded != null && !checkNeeded())
             {
-                ProfileManager.Instance.IsRestarting = false;
+                CancelRestart(runTaskManagers, scheduler);
                 return;
             }
 
@@ -118,6 +119,10 @@ namespace Welnovel.Panel.UI.Helpers
                 // finishes instead of continuing.
                 tm.EventFinished += ev =>
                 {
+                    if (eventFinished.WaitOne(0))
+                    {
+                        return;
+                    }
                     eventFinished.Set();
                     ev.IsRestarting = true;
                     ev.StopSequence = true;
