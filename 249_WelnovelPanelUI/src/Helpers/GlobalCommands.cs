@@ -1034,8 +1034,8 @@ namespace Welnovel.Panel.UI.Helpers
 									return;
 								ContentHostingService.Confirm(
 									Resources.GlobalCommands_StopPump,
-									null,
-									lc.Stop);
+									lc.Stop,
+									null);
 							},
 						(ICommand command, object o) => ProfileManager.Instance.ActiveProfile != null &&
 														ProfileManager.Instance.ActiveProfile.Instrument is ILcSupport &&
@@ -1820,7 +1820,7 @@ namespace Welnovel.Panel.UI.Helpers
 				PanelThreadHelper.BeginInvoke(() =>
 				{
 					Profile.Profile profile = ProfileManager.Instance.ActiveProfile;
-					IMsdSupport instrument = profile.Instrument as IMsdSupport;
+					IMsdSupport instrument = profile?.Instrument as IMsdSupport;
 					if (instrument == null) 
 						return;
 					EventsLogger.Info("GlobalCommands", @"Запуск тюнера. Отключаем МСД.");
