@@ -20,6 +20,12 @@ namespace Welnovel.AnalogTransmitter.Helpers
         private readonly Type[] _types;
         private readonly int _maxRecursion;
 
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object x, object y) { return ReferenceEquals(x, y); }
+            public int GetHashCode(object obj) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj); }
+        }
+
         #region Public
 
         /// <summary>
@@ -59,15 +65,17 @@ namespace Welnovel.AnalogTransmitter.Helpers
         #endregion
         #region Protected
 
-        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0)
+        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0, HashSet<object> visited = null)
         {
             // Recursion.
             if (obj == null) return false;
-            // Depth limit, also guarding against cycles, since visited objects are not recorded.
+            // Depth limit; objects already reached in this walk are skipped, so cycles are walked once.
             if (++recursion > _maxRecursion) return false;
 
             // Validate type.
             if (!Array.Exists(_types, type => type.IsInstanceOfType(obj))) return false;
+            visited = visited ?? new HashSet<object>(new ReferenceComparer());
+            if (!visited.Add(obj)) return true;
 
             // Execute.
             var result = func(obj);
@@ -79,7 +87,7 @@ namespace Welnovel.AnalogTransmitter.Helpers
             var en = obj as IEnumerable; 
             if (en != null)
                 foreach (var item in en)
-                    if (item != obj && !this.Enumerate(item, func, recursion))
+                    if (item != obj && !this.Enumerate(item, func, recursion, visited))
                         break;
 
             // Attached to properties.
@@ -89,9 +97,7 @@ namespace Welnovel.AnalogTransmitter.Helpers
                         TypeDescriptor.GetProperties(obj).Cast<PropertyDescriptor>().Where(pd => pd.IsBrowsable))
                 {
                     var value = pd.GetValue(obj);
-                    // The self check only stops direct self-references; longer cycles end at
-                    // _maxRecursion.
-                    if (value != obj) this.Enumerate(value, func, recursion);
+                    if (value != obj) this.Enumerate(value, func, recursion, visited);
                 }
 
             // Done.
