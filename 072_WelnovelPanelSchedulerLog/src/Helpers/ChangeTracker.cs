@@ -20,6 +20,12 @@ namespace Welnovel.Panel.Scheduler.Log.Helpers
 		private readonly Type[] _types;
 		private readonly int _maxRecursion;
 
+		private sealed class ReferenceComparer : IEqualityComparer<object>
+		{
+			public new bool Equals(object x, object y) { return ReferenceEquals(x, y); }
+			public int GetHashCode(object obj) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj); }
+		}
+
 		[field: NonSerialized]
 		public event EventHandler Changed;
 
@@ -67,18 +73,21 @@ namespace Welnovel.Panel.Scheduler.Log.Helpers
 				Changed(collection, e);
 		}
 
-		protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0)
+		protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0, HashSet<object> visited = null)
 		{
 			if (obj == null)
 				return false;
 
-			// Depth is capped by maxRecursion (default 50), which also stops cycles between
-			// distinct objects.
+			// Depth is capped by maxRecursion (default 50); objects already reached in this walk
+			// are skipped, so cycles between distinct objects are walked once.
 			if (++recursion > _maxRecursion)
 				return false;
 
 			if (!_types.Any(type => type.IsInstanceOfType(obj)))
 				return false;
+			visited = visited ?? new HashSet<object>(new ReferenceComparer());
+			if (!visited.Add(obj))
+				return true;
 
 			var result = func(obj);
 
@@ -88,7 +97,7 @@ namespace Welnovel.Panel.Scheduler.Log.Helpers
 			{
 				foreach (var item in (IEnumerable)obj)
 					if (item != obj)
-						if (!Enumerate(item, func, recursion))
+						if (!Enumerate(item, func, recursion, visited))
 							break;
 			}
 
@@ -102,7 +111,7 @@ namespace Welnovel.Panel.Scheduler.Log.Helpers
 						var value = property.GetValue(obj);
 
 						if (value != obj)
-							Enumerate(value, func, recursion);
+							Enumerate(value, func, recursion, visited);
 					}
 				}
 
