@@ -20,6 +20,12 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
         readonly Type[] _types;
         readonly int _maxRecursion;
 
+        sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object x, object y) { return ReferenceEquals(x, y); }
+            public int GetHashCode(object obj) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj); }
+        }
+
         /// <summary>
         /// Fires when anything changes in the subscribed tree
         /// </summary>
@@ -95,8 +101,9 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
         /// <param name="obj">Object to subscribe, or nested collection tree to subscribe</param>
         /// <param name="func">Function to execute in each node</param>
         /// <param name="recursion">current recursion level</param>
+        /// <param name="visited">Objects already reached in this walk, skipped so that cycles are walked once</param>
         /// <returns>Subscribing result - true/false</returns>
-        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0)
+        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0, HashSet<object> visited = null)
         {
             // root level
             if (obj == null)
@@ -115,6 +122,11 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
             {
                 return false;
             }
+            visited = visited ?? new HashSet<object>(new ReferenceComparer());
+            if (!visited.Add(obj))
+            {
+                return true;
+            }
 
             // func is applied before the children, so a node is hooked even when the walk into it
             // stops early.
@@ -124,7 +136,7 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
                 foreach (var item in collection)
                 {
                     // do not subscribe to unsafe collections
-                    if (item != obj && !Enumerate(item, func, recursion))
+                    if (item != obj && !Enumerate(item, func, recursion, visited))
                     {
                         break;
                     }
@@ -141,7 +153,7 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
                     {
                         var nested = pdcObj.GetValue(obj);
                         if (nested != obj)
-                            Enumerate(nested, func, recursion);
+                            Enumerate(nested, func, recursion, visited);
                     }
                 }
 
