@@ -23,6 +23,12 @@ namespace Welnovel.Panel.Common.Helpers
         private readonly object _obj;
         private readonly int _maxRecursion;
 
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object x, object y) { return ReferenceEquals(x, y); }
+            public int GetHashCode(object obj) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj); }
+        }
+
         /// <summary>
         /// Emmited when any tracked object has been changed
         /// </summary>
@@ -78,22 +84,25 @@ namespace Welnovel.Panel.Common.Helpers
         /// <summary>
         /// Enumerates object tree
         /// </summary>
-        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0)
+        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0, HashSet<object> visited = null)
         {
             if (obj == null)
                 return false;
             // Depth is counted per path, so with the default of 50 the root is depth 1 and
-            // anything nested deeper than 50 is skipped. This also bounds cycles that the
-            // self-reference checks do not catch.
+            // anything nested deeper than 50 is skipped. Objects already reached in this walk are
+            // skipped, so cycles are walked once.
             if (++recursion > _maxRecursion)
                 return false;
             //Check if supported
             if (!_types.Any(type => type.IsInstanceOfType(obj)) || _rejectedTypes.Any(type => type.IsInstanceOfType(obj)))
                 return false;
+            visited = visited ?? new HashSet<object>(new ReferenceComparer());
+            if (!visited.Add(obj))
+                return true;
             bool result = func(obj);
             if (obj is IEnumerable enumerable)
                 foreach (object item in enumerable)
-                    if (item != obj && !Enumerate(item, func, recursion))
+                    if (item != obj && !Enumerate(item, func, recursion, visited))
                         break;
             // Child properties are walked only when func succeeded. During Unsubscribe, which
             // always returns true, every reached node is walked.
@@ -104,7 +113,7 @@ namespace Welnovel.Panel.Common.Helpers
                     {
                         object child = property.GetValue(obj);
                         if (child != obj)
-                            Enumerate(child, func, recursion);
+                            Enumerate(child, func, recursion, visited);
                     }
 
             return result;
