@@ -29,6 +29,12 @@ namespace Welnovel.Panel.UI.Common.Helpers
     /// </summary>
     private readonly ConcurrentDictionary<object, string> _paths = new ConcurrentDictionary<object, string>();
 
+    private sealed class ReferenceComparer : IEqualityComparer<object>
+    {
+      public new bool Equals(object x, object y) { return ReferenceEquals(x, y); }
+      public int GetHashCode(object obj) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj); }
+    }
+
     public string Id = Guid.NewGuid().ToString();
     [field: NonSerialized]
     public event Action<object, EventArgs, string> Changed;
@@ -104,7 +110,8 @@ namespace Welnovel.Panel.UI.Common.Helpers
     /// The return value is func's result. A false from any collection item stops the walk over the
     /// remaining items of that collection.
     /// </summary>
-    protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0, string propertyPath = "")
+    protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0, string propertyPath = "",
+      HashSet<object> visited = null)
     {
       if (obj != null)
       {
@@ -115,7 +122,7 @@ namespace Welnovel.Panel.UI.Common.Helpers
         return false;
       }
       // The root counts as depth 1, so with the default of 50, objects deeper than 50 levels are
-      // skipped. This also bounds longer reference cycles.
+      // skipped. Objects already reached in this walk are skipped, so reference cycles are walked once.
       if (++recursion > _maxRecursion)
       {
         return false;
@@ -123,6 +130,11 @@ namespace Welnovel.Panel.UI.Common.Helpers
       if (!_types.Any(type => type.IsInstanceOfType(obj)))
       {
         return false;
+      }
+      visited = visited ?? new HashSet<object>(new ReferenceComparer());
+      if (!visited.Add(obj))
+      {
+        return true;
       }
       bool breakChildren = func(obj);
       var enumerableObject = obj as IEnumerable;
@@ -132,7 +144,7 @@ namespace Welnovel.Panel.UI.Common.Helpers
         {
           // Collection items are walked with an empty path, and a collection that contains itself
           // is not walked again.
-          if (item != obj && !Enumerate(item, func, recursion))
+          if (item != obj && !Enumerate(item, func, recursion, "", visited))
           {
             break;
           }
@@ -154,7 +166,7 @@ namespace Welnovel.Panel.UI.Common.Helpers
             var value = e.GetValue(obj);
             if (value != obj)
             {
-              Enumerate(value, func, recursion, propertyPath + PathDelimiter + e.Name);
+              Enumerate(value, func, recursion, propertyPath + PathDelimiter + e.Name, visited);
             }
           }
           catch
