@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using Welnovel.Reference;
 using Welnovel.Reference.Helpers;
 using Xunit;
@@ -65,6 +70,57 @@ namespace Welnovel.Report.Tests
             // Literal repeats win; otherwise names of one component count as duplicates.
             Assert.Equal(new[] { "O2" }, components.Duplicates(new[] { "O2", "N2", "O2" }));
             Assert.Equal(new[] { "CH4", "Метан" }, components.Duplicates(new[] { "CH4", "N2", "Метан" }));
+        }
+
+        [Fact]
+        public void ComponentNamesWorkOutsideTheRussianCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                var nitrogen = new Component { Name = "Nitrogen" };
+                Assert.Equal("Nitrogen", nitrogen.Name);
+                Assert.True(nitrogen.IsValid);
+
+                var components = new Components { new Component { Names = { "Argon" } } };
+                // Two names that match no component are no duplicates of each other.
+                Assert.Empty(components.Duplicates(new[] { "Xenon", "Krypton" }));
+                Assert.Equal(components.ComponentNamesEqualityComparer.GetHashCode("ARGON"),
+                    components.ComponentNamesEqualityComparer.GetHashCode("argon"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void ClearingAWrappedListClearsTheListItself()
+        {
+            var columns = new List<string> { "T", "rho" };
+            var wrapper = new BindingCollectionWrapper<string>(columns);
+
+            wrapper.Clear();
+            wrapper.Add(new BindingItemWrapper<string> { Value = "P" });
+
+            Assert.Equal(new[] { "P" }, columns);
+            Assert.Equal("P", wrapper[0].Value);
+        }
+
+        [Fact]
+        public void ChangeTrackerWalksAGraphWithBackReferencesOnce()
+        {
+            // A parent list holds two children, and each child holds its parent again.
+            var parent = new ObservableCollection<object>();
+            var first = new ObservableCollection<object> { parent };
+            parent.Add(first);
+            parent.Add(new ObservableCollection<object> { parent });
+
+            var walk = Task.Run(() => new ChangeTracker(parent));
+            Assert.True(walk.Wait(TimeSpan.FromSeconds(10)));
+            first.Add("child");
+            Assert.True(walk.Result.IsDirty);
         }
     }
 }
