@@ -31,6 +31,22 @@ namespace Welnovel.Calc.Tests
         }
 
         [Fact]
+        public void BaselineLockWithItsStartAfterItsEndLeavesThePeaksAlone()
+        {
+            var channel = Signals.Integrated("FID");
+            var begins = channel.Peaks.Where(p => p.Points != null).Select(p => p.Points.Begin.Response).ToArray();
+            var process = new Process("Rennodex.Chromatogram.BaselineLock");
+            Signals.Set(process.Extras, "Channel", "FID");
+            Signals.Set(process.Extras, "BaselineStart", 1.0);
+            Signals.Set(process.Extras, "BaselineEnd", 0.5);
+
+            var messages = Signals.RunLogged(Signals.Data(Signals.Chromatogram(channel), process));
+
+            Assert.Contains(messages, m => m.Type == MessageType.Error);
+            Assert.Equal(begins, channel.Peaks.Where(p => p.Points != null).Select(p => p.Points.Begin.Response).ToArray());
+        }
+
+        [Fact]
         public void IntervalsFoldThePeaksOfAnIntervalIntoItsBasePeak()
         {
             // A and B are components; the peak at 6 min is found but not identified.
@@ -50,6 +66,22 @@ namespace Welnovel.Calc.Tests
             Assert.Equal(0, other.Calculation.Area);
             Assert.Equal("B", other.Standard);
             Assert.Equal(areaC, other.FormulaResult.Value9, 6);
+        }
+
+        [Fact]
+        public void IntervalsLeaveTheSameNamedPeakOfAnotherDetectorAlone()
+        {
+            var channel = Signals.Integrated("FID", named: 2);
+            var tcd = Signals.Integrated("TCD", named: 2);
+            var areaB = tcd.Peaks["B"].Calculation.Area;
+            var process = new Process("Rennodex.Chromatogram.Intervals.Id");
+            var data = Signals.Data(Signals.Chromatogram(channel, tcd), process);
+            var intervals = new ObservableCollection<GroupInterval> { new GroupInterval { Name = "B", Detector = "FID", Begin = 3, End = 7 } };
+            new IntervalsSettings("Rennodex.Chromatogram.Intervals.Id", data, process.Extras).GroupIntervals = Serializer.SerializeToBase64String(intervals);
+
+            Signals.Run(data);
+
+            Assert.Equal(areaB, tcd.Peaks["B"].Calculation.Area, 6);
         }
 
         [Fact]
