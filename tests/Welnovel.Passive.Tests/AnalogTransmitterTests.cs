@@ -37,6 +37,22 @@ namespace Welnovel.Passive.Tests
         }
 
         [Fact]
+        public void ClosedConnectionIsNotMadeAgain()
+        {
+            using (var module = new IoLogikDevice())
+            {
+                var e1241 = new E1241 { IpAddressAsString = "127.0.0.1", Port = (ushort)module.Port, Password = "" };
+                e1241.Open();
+                Assert.True(SpinWait.SpinUntil(() => e1241.IsConnected, 5000));
+
+                e1241.Close();
+
+                // The guard polls every 1.5 s; once closed it does not connect again.
+                Assert.False(SpinWait.SpinUntil(() => e1241.IsConnected, 3000));
+            }
+        }
+
+        [Fact]
         public void DigitalModuleReadsEachInputStateOfItsChannels()
         {
             using (var module = new IoLogikDevice())
