@@ -59,6 +59,12 @@ namespace Welnovel.Analytic31.Tests
             Assert.Equal(5, channel.Samples.Data.Count);
             Assert.True(channel.Samples.Data.Zip(channel.Samples.Data.Skip(1), (a, b) => b > a).All(grows => grows));
             Assert.Equal(5, ((IMSData)writer.GetMSDData()).EnumerateAllScans().Count());
+
+            // A marker at 3 min takes the fourth scan of the run, whose number is 3.
+            var marker = new SpectrSingleMarker(3);
+            MsdWork.CalculateSpectrSinglePoint(new[] { marker }, (IMSData)writer.GetMSDData(), () => false, null);
+            Assert.Equal(3, marker.SpectrResult.Info.Signal.StartScanNumber);
+            Assert.Equal(4, marker.SpectrResult.Points[0].Y, 3);
         }
 
         public void Dispose()
