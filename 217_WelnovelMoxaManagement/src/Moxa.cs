@@ -236,6 +236,7 @@ namespace Welnovel.MoxaManagement
                 OperationMode = operationMode;
                 MoxaProcessor.LogOut(_handle);
                 MoxaProcessor.Detach(_handle);
+                _isAttached = false;
                 // The address is unchanged, so the search uses the current one.
                 var m = MoxaProcessor.Search(IpAddress);
                 if (m == null)
