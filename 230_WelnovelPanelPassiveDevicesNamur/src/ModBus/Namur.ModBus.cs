@@ -86,7 +86,14 @@ namespace Welnovel.Panel.PassiveDevices.Namur.ModBus
                 const int minFrameLength = 4;
                 // A frame ends after 5 bytes plus the length byte: address, function, length,
                 // data, then two CRC bytes. For example, a length byte of 4 gives a 9-byte frame.
-                if (_position <= _receiveBuffer[2] + minFrameLength) continue;
+                // Exception replies have no length byte and are 5 bytes long. Write echoes are 8 bytes.
+                var funcId = _receiveBuffer[1];
+                var frameEnd = (funcId & 0x80) != 0 ? minFrameLength
+                    : (funcId == (byte)ModBusFuncs.FuncWriteSingleCoil || funcId == (byte)ModBusFuncs.FuncWriteSingleRegister ||
+                       funcId == (byte)ModBusFuncs.FuncWriteMultipleCoil || funcId == (byte)ModBusFuncs.FuncWriteMultipleRegister)
+                        ? minFrameLength + 3
+                        : _receiveBuffer[2] + minFrameLength;
+                if (_position <= frameEnd) continue;
                 // The segment points into the shared buffer, so the handler has to copy it before
                 // returning. The next byte overwrites it from index 0.
                 PacketReaded(new ArraySegment<byte>(_receiveBuffer, 0, _position));
