@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using Welnovel.Logger;
+using Welnovel.LogViewer.Helpers;
 using Welnovel.LogViewer.ViewModels;
 using Xunit;
 
@@ -52,6 +53,17 @@ namespace Welnovel.Programs.Tests
                 File.Delete(zip);
                 Directory.Delete(Path.Combine(LogManager.RootPath, source), true);
             }
+        }
+
+        [Fact]
+        public void APageReadTwiceShowsTheSameItemsAndTheNextPageFollowsIt()
+        {
+            var pagination = new Pagination<int>(10) { AllItems = Enumerable.Range(0, 25) };
+            Assert.Equal(Enumerable.Range(0, 10), pagination.PageItems.ToArray());
+            Assert.Equal(Enumerable.Range(0, 10), pagination.PageItems.ToArray());
+
+            pagination.GoToNextPage.Execute(null);
+            Assert.Equal(Enumerable.Range(10, 10), pagination.PageItems.ToArray());
         }
     }
 }
