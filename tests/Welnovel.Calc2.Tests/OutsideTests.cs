@@ -149,5 +149,38 @@ namespace Welnovel.Calc.Tests
             Assert.Equal(90.0, peaks["Метан"].Concentration.Value);
             Assert.Equal("% мол.", peaks["Этан"].Concentration.Unit);
         }
+
+        [Fact]
+        public void ImportFromExcelTakesNumbersAsNamesAndGroups()
+        {
+            var file = Path.Combine(_root, "groups.xlsx");
+            using (var package = new ExcelPackage(new FileInfo(file)))
+            {
+                var sheet = package.Workbook.Worksheets.Add("Компоненты");
+                sheet.Cells[1, 1].Value = "Метан";
+                sheet.Cells[1, 2].Value = 1;
+                sheet.Cells[2, 1].Value = 2;
+                sheet.Cells[2, 2].Value = 2;
+                package.Save();
+            }
+            var chromatogram = Signals.Chromatogram(Signals.Channel("FID"));
+            var process = new Process(ImportFromExcel.ImportFromExcel.id);
+            var data = Signals.Data(chromatogram, process);
+            var settings = new ImportFromExcel.ImportFromExcelSettings(ImportFromExcel.ImportFromExcel.id, data, process.Extras);
+            settings.InputFile = file;
+            settings.Sheet = "Компоненты";
+            settings.FirstRow = 1;
+            settings.ChannelName = "FID";
+            settings.Params = new ObservableCollection<ImportFromExcel.Param>
+            {
+                new ImportFromExcel.Param { Column = "A", Value = ImportFromExcel.ParamName.Name },
+                new ImportFromExcel.Param { Column = "B", Value = ImportFromExcel.ParamName.Group },
+            }.SerializeToBase64String();
+            Signals.Run(data);
+
+            var peaks = chromatogram.Channels["FID"].Peaks;
+            Assert.Equal(new[] { "Метан", "2" }, peaks.Select(p => p.Name));
+            Assert.Equal(new[] { "1", "2" }, peaks.Select(p => p.Group));
+        }
     }
 }
