@@ -97,7 +97,8 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Helpers
 
         // --- Set methods ---
 
-        protected bool SetProperty<T>(ref T value, T newValue, string property = null, params string[] properties)
+        protected bool SetProperty<T>(ref T value, T newValue,
+            [System.Runtime.CompilerServices.CallerMemberName] string property = null, params string[] properties)
         {
             // Equal values raise nothing and return false.
             if (Equals(value, newValue)) return false;
