@@ -19,7 +19,8 @@ namespace Welnovel.Panel.Scheduler.Log.Helpers
 			PropertyChanged.Raise(this, properties);
 		}
 
-		protected bool SetProperty<T>(ref T value, T newValue, string property = null, params string[] properties)
+		protected bool SetProperty<T>(ref T value, T newValue,
+			[System.Runtime.CompilerServices.CallerMemberName] string property = null, params string[] properties)
 		{
 			// Equal values raise nothing and return false.
 			if (Equals(value, newValue))
