@@ -871,7 +871,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             }
             e.Handled = false;
 
-            if (Equals(PopChannelsSelector.PlacementTarget, sender))
+            if (Equals(PopChannelsSelector.PlacementTarget, btn.GetVisualParent<DataGridCell>()))
             {
                 PopChannelsSelector.IsOpen = false;
                 PopChannelsSelector.PlacementTarget = null;
@@ -926,7 +926,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             }
             e.Handled = false;
 
-            if (Equals(PopMethodEditor.PlacementTarget, sender))
+            if (Equals(PopMethodEditor.PlacementTarget, btn.GetVisualParent<DataGridCell>()))
             {
                 PopMethodEditor.IsOpen = false;
                 PopMethodEditor.PlacementTarget = null;
@@ -968,7 +968,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             }
             e.Handled = false;
 
-            if (Equals(PopInstrumentMethodEditor.PlacementTarget, sender))
+            if (Equals(PopInstrumentMethodEditor.PlacementTarget, btn.GetVisualParent<DataGridCell>()))
             {
                 PopInstrumentMethodEditor.IsOpen = false;
                 PopInstrumentMethodEditor.PlacementTarget = null;
