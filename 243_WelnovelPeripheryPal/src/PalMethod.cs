@@ -72,16 +72,15 @@ namespace Welnovel.Periphery.Pal
         }
 
         /// <summary>
-        /// The list getters below return a new empty collection while the field is null. That
-        /// collection is not stored, so items added to it are lost and it raises no change events
-        /// to bindings; assign the property to keep a list.
+        /// The list getters below create an empty collection while the field is null and store it,
+        /// so items added to it are kept.
         /// </summary>
         private ObservableCollection<string> _injectors;
         public ObservableCollection<string> Injectors
         {
             get
             {
-                return _injectors ?? new ObservableCollection<string>();
+                return _injectors ?? (_injectors = new ObservableCollection<string>());
             }
             set
             {
@@ -109,7 +108,7 @@ namespace Welnovel.Periphery.Pal
         {
             get
             {
-                return _syringes ?? new ObservableCollection<string>();
+                return _syringes ?? (_syringes = new ObservableCollection<string>());
             }
             set
             {
@@ -137,7 +136,7 @@ namespace Welnovel.Periphery.Pal
         {
             get
             {
-                return _gcList ?? new ObservableCollection<string>();
+                return _gcList ?? (_gcList = new ObservableCollection<string>());
             }
             set
             {
@@ -261,7 +260,7 @@ namespace Welnovel.Periphery.Pal
         {
             get
             {
-                return _washStations ?? new ObservableCollection<string>();
+                return _washStations ?? (_washStations = new ObservableCollection<string>());
             }
             set
             {
