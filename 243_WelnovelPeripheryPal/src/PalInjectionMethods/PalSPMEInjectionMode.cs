@@ -68,10 +68,9 @@ namespace Welnovel.Periphery.Pal.PalInjectionMethods
         /// </summary>
         public ObservableCollection<string> Syringes
         {
-            // When no list has been assigned, each read returns a new empty collection. Items
-            // added to that collection are not kept, so a list must be assigned through the
-            // setter.
-            get { return _syringes ?? new ObservableCollection<string>(); }
+            // When no list has been assigned, the first read creates an empty collection and
+            // stores it, so items added to it are kept.
+            get { return _syringes ?? (_syringes = new ObservableCollection<string>()); }
             set
             {
                 _syringes = value;
@@ -98,9 +97,8 @@ namespace Welnovel.Periphery.Pal.PalInjectionMethods
         /// </summary>
         public ObservableCollection<string> GCList
         {
-            // Same rule as Syringes: an unassigned list reads as a fresh empty collection every
-            // time.
-            get { return _gcList ?? new ObservableCollection<string>(); }
+            // Same rule as Syringes: an unassigned list is created and stored on the first read.
+            get { return _gcList ?? (_gcList = new ObservableCollection<string>()); }
             set
             {
                 _gcList = value;
@@ -126,9 +124,8 @@ namespace Welnovel.Periphery.Pal.PalInjectionMethods
         /// </summary>
         public ObservableCollection<string> Agitators
         {
-            // Same rule as Syringes: an unassigned list reads as a fresh empty collection every
-            // time.
-            get { return _agitators ?? new ObservableCollection<string>(); }
+            // Same rule as Syringes: an unassigned list is created and stored on the first read.
+            get { return _agitators ?? (_agitators = new ObservableCollection<string>()); }
             set
             {
                 _agitators = value;
@@ -154,9 +151,8 @@ namespace Welnovel.Periphery.Pal.PalInjectionMethods
         /// </summary>
         public ObservableCollection<string> Injectors
         {
-            // Same rule as Syringes: an unassigned list reads as a fresh empty collection every
-            // time.
-            get { return _injectors ?? new ObservableCollection<string>(); }
+            // Same rule as Syringes: an unassigned list is created and stored on the first read.
+            get { return _injectors ?? (_injectors = new ObservableCollection<string>()); }
             set
             {
                 _injectors = value;
@@ -179,9 +175,8 @@ namespace Welnovel.Periphery.Pal.PalInjectionMethods
 
         public ObservableCollection<string> ConditioningPorts
         {
-            // Same rule as Syringes: an unassigned list reads as a fresh empty collection every
-            // time.
-            get { return _conditioningPorts ?? new ObservableCollection<string>(); }
+            // Same rule as Syringes: an unassigned list is created and stored on the first read.
+            get { return _conditioningPorts ?? (_conditioningPorts = new ObservableCollection<string>()); }
             set
             {
                 _conditioningPorts = value;
@@ -201,9 +196,8 @@ namespace Welnovel.Periphery.Pal.PalInjectionMethods
 
         public ObservableCollection<string> InternalStdStations
         {
-            // Same rule as Syringes: an unassigned list reads as a fresh empty collection every
-            // time.
-            get { return _internalStdStations ?? new ObservableCollection<string>(); }
+            // Same rule as Syringes: an unassigned list is created and stored on the first read.
+            get { return _internalStdStations ?? (_internalStdStations = new ObservableCollection<string>()); }
             set
             {
                 _internalStdStations = value;
