@@ -67,8 +67,9 @@ namespace Welnovel.Msd.Communication
                     {
                         Name = parts[0];
                         Version = parts[1];
-                        // A non-numeric speed field throws instead of falling back.
-                        MaxRpm = int.Parse(parts[2]);
+                        // A non-numeric speed field leaves the maximum speed at zero.
+                        int maxRpm;
+                        MaxRpm = int.TryParse(parts[2], out maxRpm) ? maxRpm : 0;
 
                         return;
                     }
