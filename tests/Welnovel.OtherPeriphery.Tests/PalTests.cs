@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using Welnovel.Periphery.ASCommon;
 using Welnovel.Periphery.Pal;
+using Welnovel.Periphery.Pal.PalInjectionMethods;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.Common.Helpers;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Periphery.Pal.Device;
+using Welnovel.Panel.TaskManager.Helpers;
 using Xunit;
 using PalPlugin = Welnovel.Periphery.PalRtc.Plugin;
 
@@ -115,6 +118,22 @@ namespace Welnovel.OtherPeriphery.Tests
                 }
                 finally { line.Close(); }
             }
+        }
+
+        /// <summary>
+        /// A method copied or loaded through the XML serializer (Clone, as CopyMethod and LoadMethod use it) keeps
+        /// the module lists it was saved with.
+        /// </summary>
+        [Fact]
+        public void PalMethodsKeepTheirModuleListsThroughTheXmlSerializer()
+        {
+            var liquid = new PalLiquidInjectionMode { Syringes = new ObservableCollection<string> { "Syringe1" } };
+            var headspace = new PalHeadspaceInjectionMode { Agitators = new ObservableCollection<string> { "Agitator1" } };
+            var spme = new PalSPMEInjectionMode { Injectors = new ObservableCollection<string> { "Arrow1" } };
+
+            Assert.Equal(new[] { "Syringe1" }, liquid.Clone().Syringes);
+            Assert.Equal(new[] { "Agitator1" }, headspace.Clone().Agitators);
+            Assert.Equal(new[] { "Arrow1" }, spme.Clone().Injectors);
         }
 
         /// <summary>
