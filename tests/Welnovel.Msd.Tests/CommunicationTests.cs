@@ -33,6 +33,22 @@ namespace Welnovel.Msd.Tests
         }
 
         [Fact]
+        public void ANegativeBenderIsReadBackAtTheNextStart()
+        {
+            using (var session = new MsdSession())
+            {
+                Assert.True(MsdSession.WaitFor(() => session.Msd.Status.Stage == Stage.WaitingForMethod));
+                Assert.True(session.Msd.Connection.SendConfiguration(new ConfigurationWritable { Frequency = 1100, Bender = -10, DcRfRatio = 1 }));
+                session.Msd.Dispose();
+
+                // the next start reads the configuration from the instrument and sends it back
+                session.Msd = new Communication.Msd(new ConnectionInfo("127.0.0.1", session.Device.Port), session.Log);
+                Assert.True(MsdSession.WaitFor(() => session.Msd.Status.Stage == Stage.WaitingForMethod));
+                Assert.Equal(-10, session.Msd.Connection.Configuration.Bender, 1);
+            }
+        }
+
+        [Fact]
         public void MethodRunDeliversItsScansThenTheEnd()
         {
             using (var session = new MsdSession())
