@@ -768,11 +768,11 @@ namespace Welnovel.Analytic31.UserControls.Classes
         }
 
         /// <summary>
-        /// Returns the parameter on any write-back, whatever value arrives.
+        /// Returns the parameter on write-back; unchecking yields no update.
         /// </summary>
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (parameter == null) return Binding.DoNothing;
+            if (parameter == null || false.Equals(value)) return Binding.DoNothing;
             return (ViewType) parameter;
 
         }
@@ -879,7 +879,8 @@ namespace Welnovel.Analytic31.UserControls.Classes
             // The parameter is scaled by Gui.Mult. When value equals Mult the scaled amount itself
             // is returned, otherwise it is subtracted; for example Mult 1.5 and parameter 10 give
             // 100 - 15 = 85.
-            var paramValue = ((parameter is double) ? (double) parameter : Double.Parse((string) parameter));
+            var paramValue = ((parameter is double) ? (double) parameter
+                : Double.Parse((string) parameter, CultureInfo.InvariantCulture));
             var val = paramValue*UserControlClasses.Gui.Mult;
             var d = (double) value;
             return Utils.IsSame(d, UserControlClasses.Gui.Mult, double.Epsilon) ? val : d - val;
