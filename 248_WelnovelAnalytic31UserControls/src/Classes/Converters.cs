@@ -511,7 +511,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
                 // parameter gives the base size.
                 var n = (double) values[1];
                 
-                var size = Double.Parse(parameter as string);
+                var size = Double.Parse(parameter as string, CultureInfo.InvariantCulture);
 
 
                 return ConvertEx(values[0], size, n);
