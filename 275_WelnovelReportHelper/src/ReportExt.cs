@@ -300,10 +300,8 @@ namespace Welnovel.ReportHelper
                     else
                     {
                         first = true;
-                        // A leading minus is written only when the first printed term is the
-                        // highest degree; lower leading terms lose their sign because MakeString
-                        // prints absolute values.
-                        if (i == end && koefs[i] < 0)
+                        // A leading minus is written when the first printed term is negative.
+                        if (koefs[i] < 0)
                         {
                             answer += "-";
                         }
