@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Welnovel.Chromatogram.Model;
 using Welnovel.ReportHelper;
 using Xunit;
 
@@ -77,6 +78,14 @@ namespace Welnovel.Report.Tests
             var rounded = new DeltaValueRounded(1.23456, 0.0271);
             Assert.Equal("1.235", rounded.ValueString);
             Assert.Equal("0.027", rounded.DeltaString);
+        }
+
+        [Fact]
+        public void CalibrationFormulaKeepsTheSignOfItsFirstTerm()
+        {
+            // The highest coefficient is zero, so the first printed term is the negative K1.
+            var function = new PolynomialCalibrationFunction { Degree = 2, IsK0Zero = false, K = new Doubles(new[] { 1.5, -2.5, 0.0 }) };
+            Assert.Equal("Y = -2.5∙X + 1.5", function.FuncToString("F1"));
         }
     }
 }
