@@ -102,6 +102,7 @@ namespace Welnovel.Converter.Common.CommonControls
 					{
 						ghostChild = Shift(ghostChild, ghostWidth);
 						ghostWidth = ghostChild.Width;
+						res0.Height = Math.Max(res0.Height, ghostChild.Bottom);
 
 						res = ghostChild.Right <= settings.PlacementSize.Width;
 						if (res && needCalcCountColumn) settings.ColumnCount++;
