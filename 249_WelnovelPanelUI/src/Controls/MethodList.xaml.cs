@@ -85,6 +85,8 @@ namespace Welnovel.Panel.UI.Controls
             var projectName = e.NewValue as string;
             if (string.IsNullOrEmpty(projectName))
             {
+                methodList._project = null;
+                methodList.Methods = null;
                 return;
             }
 
