@@ -42,7 +42,7 @@ namespace Welnovel.Panel.UI.Controls
         /// <summary>
         /// Moves the PropertyChanged subscription from the old setting to the new one, so a
         /// replaced setting no longer drives this editor. A collection is built only when Info is a
-        /// ProgInfo; otherwise ProgParams keeps its previous value.
+        /// ProgInfo; otherwise ProgParams is cleared.
         /// </summary>
         private static void ParamChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -59,6 +59,7 @@ namespace Welnovel.Panel.UI.Controls
                 oldParam.PropertyChanged -= that.ParamPropertyChanged;
             }
 
+            that.ProgParams = null;
             if (newParam == null)
             {
                 return;
