@@ -51,6 +51,20 @@ namespace Welnovel.Panel.Program.Tests
         }
 
         [Fact]
+        public void ProgramReloadedWithOneStepFewerDropsTheOldLastStep()
+        {
+            var names = new List<string> { "T", "t", "v" };
+            var rows = new ProgrammableParameters(ProgramParam("DES", "IsoTherm", names, 100, 5, 20, 200, 10, 30));
+            var param = ProgramParam("DES", "IsoTherm", names, 150, 8, 25);
+
+            rows.Update(param);
+            Assert.Single(rows);
+
+            rows.SaveToParam();
+            Assert.Equal(new[] { 150d, 8, 25 }, (IEnumerable<double>)param.Assigned);
+        }
+
+        [Fact]
         public void LcTemperatureProgramWritesEachEditBackToTheParam()
         {
             var param = ProgramParam("T", "Program", new List<string> { "t", "T" }, 0, 40, 5, 60);
