@@ -34,16 +34,16 @@ namespace Welnovel.Msd.Communication.Helpers
                 {
                     var separatorPos = arg.IndexOfAny(KeyValueSeparators);
                     // A key is the text between the prefix and the first "=" or ":"; "/Mode:fast"
-                    // gives mode=fast. Repeating a key makes Add throw.
+                    // gives mode=fast. A repeated key keeps the last value.
                     if (separatorPos > 0)
                     {
-                        dic.Add(arg.Substring(1, separatorPos - 1).ToLowerInvariant(), arg.Substring(separatorPos + 1));
+                        dic[arg.Substring(1, separatorPos - 1).ToLowerInvariant()] = arg.Substring(separatorPos + 1);
                     }
                     else
                     {
                         // A switch with no value is stored as an empty string, so HasKey can still
                         // find it.
-                        dic.Add(arg.Substring(1).ToLowerInvariant(), String.Empty);
+                        dic[arg.Substring(1).ToLowerInvariant()] = String.Empty;
                     }
                 }
             }
