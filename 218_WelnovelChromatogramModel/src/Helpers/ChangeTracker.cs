@@ -22,6 +22,12 @@ namespace Welnovel.Chromatogram.Model.Helpers
 
         #region Поля/свойства
 
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object x, object y) { return ReferenceEquals(x, y); }
+            public int GetHashCode(object obj) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj); }
+        }
+
         private bool _isDirty;
         /// <summary>
         /// Были ли изменения
@@ -77,13 +83,16 @@ namespace Welnovel.Chromatogram.Model.Helpers
         /// Walks obj, its items and its browsable properties, applying func to each object of an
         /// allowed type. Depth counts from the root, so recursion at 50 caps nesting at 50 levels.
         /// </summary>
-        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0)
+        protected bool Enumerate(object obj, Func<object, bool> func, int recursion = 0, HashSet<object> visited = null)
         {
             if (obj == null) return false;
             if (++recursion > _maxRecursion) return false;
 
             // Objects matching none of the allowed types stop the walk at that branch.
             if (!_types.Any(type => type.IsInstanceOfType(obj))) return false;
+            // Objects already reached in this walk are skipped, so cycles are walked once.
+            visited = visited ?? new HashSet<object>(new ReferenceComparer());
+            if (!visited.Add(obj)) return true;
 
             var result = func(obj);
 
@@ -92,11 +101,9 @@ namespace Welnovel.Chromatogram.Model.Helpers
             {
                 foreach (var child in enumerable)
                 {
-                    // Skipping an item equal to its container stops direct self-reference; longer
-                    // cycles are stopped only by the depth limit.
                     if (child == obj) continue;
                     // Stops walking the rest of a collection once one item is rejected.
-                    if (!Enumerate(child, func, recursion)) break;
+                    if (!Enumerate(child, func, recursion, visited)) break;
                 }
             }
 
@@ -109,7 +116,7 @@ namespace Welnovel.Chromatogram.Model.Helpers
 
                     var child = descriptor.GetValue(obj);
                     if (child == obj) continue;
-                    Enumerate(child, func, recursion);
+                    Enumerate(child, func, recursion, visited);
                 }
             }
 
