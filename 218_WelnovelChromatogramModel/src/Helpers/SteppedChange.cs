@@ -149,6 +149,7 @@ namespace Welnovel.Chromatogram.Model.Helpers
       }
     }
 
+    [Serializable]
     private struct Cache
     {
       public double BeginTime;
