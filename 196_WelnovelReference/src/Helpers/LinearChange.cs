@@ -100,6 +100,9 @@ namespace Welnovel.Reference.Helpers
                     break;
             }
 
+            if (prev.Key == current.Key)
+                return time < current.Key ? prev.Value : current.Value;
+
             // E.g. points (1,10) and (3,30) at time 2 give 20.
             return Line.X2Y(prev.Key, prev.Value, current.Key, current.Value, time);
         }

@@ -77,6 +77,9 @@ namespace Welnovel.Chromatogram.Model.Helpers
           break;
       }
 
+      if (right.Key == left.Key)
+        return time < left.Key ? right.Value : left.Value;
+
       return Line.X2Y(right.Key, right.Value, left.Key, left.Value, time);
     }
 
