@@ -291,6 +291,14 @@ namespace Welnovel.Panel.UI.Controls {
                 element.Unloaded -= ExternalEditorControlUnloaded;
                 element.Unloaded += ExternalEditorControlUnloaded;
             }
+            // An editor still loaded unloads only after it is replaced, so it stores its param here.
+            var previous = _currentExtEditor.Value;
+            if(previous != null && previous != element && previous.IsLoaded) {
+                previous.Unloaded -= ExternalEditorControlUnloaded;
+                var previousParam = previous.DataContext as Param;
+                if(previousParam != null && _currentExtEditor.Key != null)
+                    _currentExtEditor.Key.StoreParam(previous, previousParam);
+            }
             ExtEditorContentControl.Content = element;
             // This remembers which plugin built the element, so the unload handler stores through
             // that same plugin.
