@@ -177,8 +177,10 @@ namespace Welnovel.Panel.UI.Controls
             ProgEditor.PlacementTarget = (Button) sender;
 
             // Detach from the old editor before replacing it, so its Unloaded handler does not
-            // stay hooked.
-            UnsubscribeControl(EditorContentHost.Content);
+            // stay hooked; one still loaded stores its edits first.
+            var previous = EditorContentHost.Content as FrameworkElement;
+            if (previous != null && previous.IsLoaded) EditorUnloaded(previous, null);
+            UnsubscribeControl(previous);
             EditorContentHost.Content = SelectEditor(param);
             SubscribeControl(EditorContentHost.Content);
 
