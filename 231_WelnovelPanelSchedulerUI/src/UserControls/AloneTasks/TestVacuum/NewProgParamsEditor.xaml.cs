@@ -50,6 +50,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
                 old.PropertyChanged -= editor.ParamPropertyChanged;
             }
 
+            editor.ProgParams = null;
             if (param == null)
             {
                 return;
@@ -57,8 +58,8 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
 
             param.PropertyChanged += editor.ParamPropertyChanged;
 
-            // Only a ProgInfo describes a segmented list. For any other Param the editor keeps its
-            // previous ProgParams.
+            // Only a ProgInfo describes a segmented list. For any other Param ProgParams stays
+            // cleared.
             if (!(param.Info is ProgInfo))
             {
                 return;
@@ -545,9 +546,9 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
                 }
 
                 // Trims segments left over from an earlier, longer list so that reloading replaces
-                // the rows rather than appending. With 6 values and count 3 this keeps at most 3
+                // the rows rather than appending. With 6 values and count 3 this keeps at most 2
                 // rows.
-                while (Count > values.Length / count + 1)
+                while (Count > (values.Length + count - 1) / count)
                 {
                     RemoveAt(Count - 1);
                 }
@@ -594,7 +595,7 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls.AloneTasks.TestVacuum
         }
     }
 
-    class NanToVisibilityConverter : ConverterBase<NanToBoolConverter>
+    class NanToVisibilityConverter : ConverterBase<NanToVisibilityConverter>
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
