@@ -319,5 +319,28 @@ namespace Welnovel.Panel.Logic.Tests
             copy.Time = 1;
             Assert.Equal(2.5, task.Time);
         }
+
+        [Fact]
+        public void MovedTasksAndSamplesStayAttachedAndClearedTasksAreDetached()
+        {
+            var schedulerEvent = new SchedulerEvent();
+            var analysis = (AnalysisTask)new AnalysisTask().CreateInstance();
+            var blowing = new BlowingTask();
+            schedulerEvent.Tasks.Add(analysis);
+            schedulerEvent.Tasks.Add(blowing);
+            analysis.SampleInfos.Add(new AnalysisSampleInfo());
+
+            schedulerEvent.Tasks.Move(0, 1);
+            analysis.SampleInfos.Move(0, 1);
+
+            Assert.Same(schedulerEvent, analysis.Parent);
+            Assert.Equal(2, analysis.Number);
+            Assert.All(analysis.SampleInfos, si => Assert.Same(analysis, si.Owner));
+
+            schedulerEvent.Tasks.Clear();
+
+            Assert.Null(analysis.Parent);
+            Assert.Null(blowing.Parent);
+        }
     }
 }
