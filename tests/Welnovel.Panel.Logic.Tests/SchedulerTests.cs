@@ -60,6 +60,33 @@ namespace Welnovel.Panel.Logic.Tests
         }
 
         [Fact]
+        public void SchedulerStartedToContinueRunsOnlyTheEventsNotYetFinished()
+        {
+            var method = _connected.SaveMethod("Continued", 45);
+            var done = new BlowingTask { Project = _connected.Project, Method = method, Time = 0.01 };
+            var next = new BlowingTask { Project = _connected.Project, Method = method, Time = 0.01 };
+            var scheduler = _connected.Profile.SchedulerManager.Scheduler;
+            var nextEvent = new SchedulerEvent();
+            scheduler.Events[0].Tasks.Add(done);
+            scheduler.Events.Add(nextEvent);
+            nextEvent.Tasks.Add(next);
+            scheduler.Events[0].Status = SchedulerEventStatus.Finished;
+            try
+            {
+                // As the emergency restart and the ModBus and Analytic start commands continue a plan.
+                scheduler.Engine.Start(false);
+
+                Pm3.WaitFor(() => next.Status == SchedulerTaskStatus.Finished && !scheduler.IsBusy, "scheduler finished", 30000);
+                Assert.False(done.Runned);
+            }
+            finally
+            {
+                scheduler.Events[0].Tasks.Remove(done);
+                scheduler.Events.Remove(nextEvent);
+            }
+        }
+
+        [Fact]
         public void SchedulerAnalysisTaskStartsTheRunOnThePm3AndEndsWithIt()
         {
             var instrument = (IMultipleStartInstrument)_connected.Profile.Instrument;
