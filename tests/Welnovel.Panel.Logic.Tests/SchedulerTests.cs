@@ -15,6 +15,7 @@ using Welnovel.Panel.MelsaNia;
 using Welnovel.Panel.MelsaNia.Model;
 using Welnovel.Panel.Peripheral.Common;
 using Welnovel.Panel.Scheduler.Model;
+using Welnovel.Panel.Scheduler.SingleActions.RetentionTimeLock;
 using Welnovel.Panel.Scheduler.Tasks.Analysis;
 using Welnovel.Panel.Scheduler.Tasks.Blowing;
 using Welnovel.Periphery.TDS2;
@@ -345,6 +346,25 @@ namespace Welnovel.Panel.Logic.Tests
             Assert.Equal(2.5, copy.Time);
             copy.Time = 1;
             Assert.Equal(2.5, task.Time);
+        }
+
+        [Fact]
+        public void RetentionTimeLockOutsideASchedulerReportsThePressureUnreadAndLeavesTheSamplesMethods()
+        {
+            var task = (AnalysisTask)new AnalysisTask().CreateInstance();
+            var sample = task.SampleInfos[0];
+            var instrumentMethod = _connected.SaveMethod("RtlInstrument", 50);
+            sample.Project = _connected.Project;
+            sample.Method = "Sample";
+            sample.InstrumentMethod = instrumentMethod;
+            var action = new RetentionTimeLockAction();
+
+            var error = action.CycleStepPreview(0, task);
+            action.CycleStepFinished(0, task);
+
+            Assert.NotNull(error);
+            Assert.Equal("Sample", sample.Method);
+            Assert.Equal(instrumentMethod, sample.InstrumentMethod);
         }
 
         [Fact]
