@@ -18,6 +18,8 @@ using Welnovel.Panel.Scheduler.Model;
 using Welnovel.Panel.Scheduler.SingleActions.RetentionTimeLock;
 using Welnovel.Panel.Scheduler.Tasks.Analysis;
 using Welnovel.Panel.Scheduler.Tasks.Blowing;
+using Welnovel.Panel.Scheduler.Tasks.Events;
+using Welnovel.Panel.Scheduler.Tasks.Events.Model;
 using Welnovel.Periphery.TDS2;
 using Welnovel.Tds2.Device;
 using Welnovel.Periphery.LAS2;
@@ -365,6 +367,19 @@ namespace Welnovel.Panel.Logic.Tests
             Assert.NotNull(error);
             Assert.Equal("Sample", sample.Method);
             Assert.Equal(instrumentMethod, sample.InstrumentMethod);
+        }
+
+        [Fact]
+        public void VacuumTestSummarisedByHandLetsThePlanGoOnWhenEveryCheckPassed()
+        {
+            var passed = new ProcessingResult(new TestVacuumProcessingItem(), ProcessingStatus.Succided, "") { Section = new ProcessingSection { Name = "Vacuum" } };
+            var results = new ProcessingResults { passed };
+            var summary = new TestVacuumSummarizingProcessingItem { WorkMode = TestVacuumSummarizingWorkMode.Manual };
+
+            var summarized = Task.Run(() => summary.Summarize(results, _connected.Profile.SchedulerManager, new TestVacuumTask()));
+
+            Assert.True(summarized.Wait(5000), "summarized without asking the operator");
+            Assert.True(summarized.Result);
         }
 
         [Fact]
