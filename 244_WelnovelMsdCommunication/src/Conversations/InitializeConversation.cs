@@ -18,7 +18,7 @@ namespace Welnovel.Msd.Communication.Conversations
         //  4  Stop analysis
         //  5  Molecular pump gentle run-up
         //  6  Enable turbo molecular pump
-        //  7  Disable RF power
+        //  7  Enable RF power
         //  8  Wait voltages
         //  9  Send configuration
         // 10  Detect polarity switch
