@@ -151,7 +151,13 @@ namespace Welnovel.Panel.UI.Helpers
                     PanelLog.ErrorMessage(Resources.PanelWindow_PowerOf);
 
                     var profile = ProfileManager.Instance.ActiveProfile;
-                    if (profile == null) return;
+                    if (profile == null)
+                    {
+                        EventsLogger.Info(nameof(PowerMonitorHelper), "Выключаем компьютер");
+                        // выключение компьютера
+                        Process.Start("cmd", "/c shutdown -s -f -t 00");
+                        return;
+                    }
 
                     profile.TaskManagers.ProcessAll(tm => tm.Stop());
                     if (profile.SchedulerManager != null)
