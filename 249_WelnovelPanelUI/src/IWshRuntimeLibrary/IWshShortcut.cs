@@ -26,6 +26,8 @@ namespace IWshRuntimeLibrary
           System.Runtime.CompilerServices.MethodImplOptions.InternalCall), System.Runtime.InteropServices.DispId(1000)] [param:
           System.Runtime.InteropServices.In, System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] set; }
 
+        void _VtblGap1_4();
+
         /// <summary>
         /// IconLocation uses the form "path,index", where index selects an icon inside that file.
         /// </summary>
@@ -36,12 +38,16 @@ namespace IWshRuntimeLibrary
           System.Runtime.CompilerServices.MethodImplOptions.InternalCall), System.Runtime.InteropServices.DispId(1003)] [param:
           System.Runtime.InteropServices.In, System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] set; }
 
+        void _VtblGap2_1();
+
         [System.Runtime.InteropServices.DispId(1005)]
         string TargetPath { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall), 
           System.Runtime.InteropServices.DispId(1005)] [return: System.Runtime.InteropServices.MarshalAs(
           System.Runtime.InteropServices.UnmanagedType.BStr)] get; [System.Runtime.CompilerServices.MethodImpl(
           System.Runtime.CompilerServices.MethodImplOptions.InternalCall), System.Runtime.InteropServices.DispId(1005)] [param:
           System.Runtime.InteropServices.In, System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] set; }
+
+        void _VtblGap3_2();
 
         /// <summary>
         /// WorkingDirectory is the current directory the target starts in.
@@ -53,6 +59,8 @@ namespace IWshRuntimeLibrary
           System.Runtime.CompilerServices.MethodImplOptions.InternalCall), System.Runtime.InteropServices.DispId(1007)] [param:
           System.Runtime.InteropServices.In, System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] set; }
 
+
+        void _VtblGap4_1();
 
         /// <summary>
         /// Changes to the properties above stay in memory and reach the shortcut file only when
