@@ -39,10 +39,21 @@ namespace Welnovel.Panel.UI.Mnemo
         {
             if (Binding != null)
             {
-                Binding.Source = DataContext;
-                Binding.Mode = BindingMode.OneWay;
-                Binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-                SetBinding(ControlValueProperty, Binding);
+                var binding = new Binding
+                {
+                    Path = Binding.Path,
+                    XPath = Binding.XPath,
+                    Converter = Binding.Converter,
+                    ConverterParameter = Binding.ConverterParameter,
+                    ConverterCulture = Binding.ConverterCulture,
+                    StringFormat = Binding.StringFormat,
+                    FallbackValue = Binding.FallbackValue,
+                    TargetNullValue = Binding.TargetNullValue,
+                    Source = DataContext,
+                    Mode = BindingMode.OneWay,
+                    UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+                };
+                SetBinding(ControlValueProperty, binding);
             }
             else
             {
