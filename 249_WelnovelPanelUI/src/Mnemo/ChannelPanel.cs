@@ -397,9 +397,9 @@ namespace Welnovel.Panel.UI.Mnemo
 
             // Clamps X so the element stays inside the panel: width 400 and element width 100 give
             // the range -150 to 150.
-            double x = value.ToRange(
-                CalcVirtualX(panel, GetCenterX(panel) - (panel.ActualWidth / 2) + (element.Width / 2)),
-                CalcVirtualX(panel, GetCenterX(panel) + (panel.ActualWidth / 2) - (element.Width / 2)));
+            double minX = CalcVirtualX(panel, GetCenterX(panel) - (panel.ActualWidth / 2) + (element.Width / 2));
+            double maxX = CalcVirtualX(panel, GetCenterX(panel) + (panel.ActualWidth / 2) - (element.Width / 2));
+            double x = value.ToRange(Math.Min(minX, maxX), Math.Max(minX, maxX));
             element.SetValue(XProperty, x);
 
             element.Arrange(CalcElementRect(_panelSize, element));
