@@ -198,6 +198,11 @@ namespace Welnovel.Panel.UI.Mnemo
             }
             // DoDragDrop blocks until the drop ends; the dragged element itself is the data.
             DragDrop.DoDragDrop(element, element, DragDropEffects.Move);
+            if (_adorner != null)
+            {
+                _adorner.Detach();
+                _adorner = null;
+            }
         }
 
         private void SourcePreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
