@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Windows.Data;
 using Welnovel.Panel.UI.Common.Helpers;
 
 namespace Welnovel.Panel.UI.Pages
@@ -32,7 +33,10 @@ namespace Welnovel.Panel.UI.Pages
             var comPorts = new List<string>(ports);
             // The selected index is turned back into a number by stripping "COM"; for example,
             // "COM12" gives 12.
-            return Int32.Parse(comPorts[(int) value].Replace("COM", ""));
+            var index = (int) value;
+            if (index < 0 || index >= comPorts.Count)
+                return Binding.DoNothing;
+            return Int32.Parse(comPorts[index].Replace("COM", ""));
         }
     }
 }
