@@ -57,6 +57,7 @@ namespace Welnovel.Panel.UI.Pages
             // instrument implements IMultipleStartInstrument and throws otherwise.
             e.CanExecute =
                 ProfileManager.Instance.ActiveProfile != null
+                && ProfileManager.Instance.ActiveProfile.Instrument != null
                 && ((IMultipleStartInstrument)ProfileManager.Instance.ActiveProfile.Instrument).Stage.All(s => s != InstrumentStage.Prerun);
         }
 
