@@ -375,7 +375,8 @@ namespace Welnovel.Panel.UI.Pages
 			// restore it.
 			if ((bool) e.NewValue)
 			{
-				var msdSupport = ProfileManager.Instance.ActiveProfile.Instrument as IMsdSupport;
+				var profile = ProfileManager.Instance.ActiveProfile;
+				var msdSupport = profile != null ? profile.Instrument as IMsdSupport : null;
 				if (msdSupport != null && msdSupport.IsMsdPresent)
 				{
 					_storedMsdMode = msdSupport.MsdProcessor.Mode;
