@@ -291,8 +291,12 @@ namespace Welnovel.Panel.UI.Pages
                 return;
             }
 
-            // Past this point TaskManager is assumed to be non-null, since its plugin is used
-            // without a check.
+            // Without a TaskManager there is no plugin, so the tab control is left empty.
+            if (TaskManager == null)
+            {
+                return;
+            }
+
             var plugin = TaskManager.Plugin;
             if (plugin.Controls == null)
             {
