@@ -250,6 +250,7 @@ namespace Welnovel.Panel.UI.Pages
             }
             catch (Exception ex)
             {
+                ContentHostingService.ShowMessage(string.Format(Properties.Resources.SaveModePage_MergeChannelsAndSave, fileName));
                 EventsLogger.Error(this, ex, "{727D1058-577F-463E-931C-364891472C3F}");
             }
 
@@ -310,7 +311,10 @@ namespace Welnovel.Panel.UI.Pages
 
         private void CommandSaveExpertToChromatographExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            // No null check on ActiveProfile here, unlike the mode command.
+            // ActiveProfile is checked for null here, as in the mode command.
+            if (ProfileManager.Instance.ActiveProfile == null)
+                return;
+
             var instrument = ProfileManager.Instance.ActiveProfile.Instrument as IInstrumentSaveConfigSupport;
             if (instrument == null)
                 return;
