@@ -115,16 +115,17 @@ namespace Welnovel.Panel.UI.Pages
         }
 
         /// <summary>
-        /// This returns only when no tracker was ever created. After that, a null manager reaches
-        /// the Tabs access.
+        /// This returns when there is no tracker or no old manager. The tracker is cleared after
+        /// unsubscribing.
         /// </summary>
         private void UnSubscribeAdditionalManager(AdditionalStateTabsManager manager)
         {
-            if (_additionalTracker == null)
+            if (_additionalTracker == null || manager == null)
                 return;
 
             this._additionalTracker.Changed -= AdditionalTabsManagerPropertyChanged;
             manager.Tabs.CollectionChanged -= AdditionalTabsColelctionChanged;
+            this._additionalTracker = null;
         }
 
         /// <summary>
@@ -319,8 +320,11 @@ namespace Welnovel.Panel.UI.Pages
                 return;
             if (!grd.IsVisible)
                 return;
-            // Last() throws when the log is empty.
-            this.GrdLog.ScrollIntoView(PanelLog.LogMessages.Last());
+            // Nothing is scrolled while the log is empty.
+            var last = PanelLog.LogMessages.LastOrDefault();
+            if (last == null)
+                return;
+            this.GrdLog.ScrollIntoView(last);
         }
     }
 }
