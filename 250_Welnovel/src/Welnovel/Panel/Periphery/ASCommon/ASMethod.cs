@@ -101,8 +101,12 @@ namespace Welnovel.Panel.Periphery.ASCommon
                 Name = stream.ReadString();
                 foreach (var s in Stages)
                 {
-                    if (!s.Load(stream) && res)
+                    if (!s.Load(stream))
                     {
+                        if (!res)
+                        {
+                            break;
+                        }
                         s.IsEnabled = false;
                     }
                     else
