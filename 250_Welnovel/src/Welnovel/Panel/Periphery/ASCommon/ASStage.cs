@@ -160,7 +160,8 @@ namespace Welnovel.Panel.Periphery.ASCommon
     //------------------------------------------------------------------------
     protected Parameter<int> CreateNewParameter(string name, int defValue, int min = int.MinValue, int max = int.MaxValue)
     {
-      // New parameters are skipped by Load, so streams written before they existed still load.
+      // New parameters are read by Load only when present, so streams written before they existed
+      // still load.
       var res = CreateParameter(name, defValue, min, max);
       res.IsNewParameter = true;
       return res;
@@ -286,8 +287,13 @@ namespace Welnovel.Panel.Periphery.ASCommon
           IsEnabledForSave = stream.ReadBool();
           // Values are read in list order with no per-field names, so Save and Load must see the
           // same parameter order. SetIndex changes that order.
-          foreach (var param in Parameters.Where(a=>!a.IsNewParameter))
+          foreach (var param in Parameters)
           {
+            if (param.IsNewParameter)
+            {
+              TryReadNewValue(stream, param);
+              continue;
+            }
             ParameterType type = (ParameterType)stream.ReadByte();
             // A type byte that does not match ends the load with false, but parameters already
             // read keep their loaded values.
@@ -330,6 +336,38 @@ namespace Welnovel.Panel.Periphery.ASCommon
     }
 
     //------------------------------------------------------------------------
+    private static bool TryReadNewValue(Stream stream, BaseParameter param)
+    {
+      var position = stream.Position;
+      try
+      {
+        if (position < stream.Length && (ParameterType)stream.ReadByte() == param.Type)
+        {
+          switch (param.Type)
+          {
+            case ParameterType.Enum:
+              param.SetValue(stream.ReadEnum());
+              return true;
+            case ParameterType.Bool:
+              param.SetValue(stream.ReadBool());
+              return true;
+            case ParameterType.Int:
+              param.SetValue(stream.ReadInt());
+              return true;
+            case ParameterType.Double:
+              param.SetValue(stream.ReadDouble());
+              return true;
+          }
+        }
+      }
+      catch (System.Exception)
+      {
+      }
+      stream.Position = position;
+      return false;
+    }
+
+    //------------------------------------------------------------------------
     [Localizable(false)]
     public virtual bool Save(Stream stream)
     {
@@ -337,8 +375,8 @@ namespace Welnovel.Panel.Periphery.ASCommon
       {
         stream.WriteString(Guid);
         stream.WriteBool(IsEnabledForSave);
-        // Save writes every parameter, new ones included, while Load skips new ones; this stays
-        // aligned only while new parameters come after all the others.
+        // Save writes every parameter, new ones included; Load reads a new one only where its type
+        // byte stands, so streams written before it existed still load.
         foreach (var param in Parameters)
         {
           stream.WriteByte((byte)param.Type);
