@@ -180,7 +180,7 @@ namespace Welnovel.Panel.Periphery.ASCommon
         public static void LoadMethod<T>(ASMethod<T> method, int number, Dictionary<string, object> dic) where T : ASStage
         {
             method.IsLoading = true;
-            method.SetId(GetMethodPrefix(method, number) + MethodId);
+            method.SetId(Convert.ToString(dic[GetMethodPrefix(method, number) + MethodId]));
             ParseObject(method, GetMethodPrefix(method, number), dic, false);
             method.IsLoading = false;
         }
