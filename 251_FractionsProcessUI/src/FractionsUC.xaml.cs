@@ -267,11 +267,11 @@ namespace Fractions.Process.UI
             // channel.
             var chrom = Settings.ChannelName == "–"
                 ? Package.Chromatogram.Channels.FirstOrDefault(c => c.IsIntegrable)?.Peaks.OrderBy(p => p.Points?.Top?.Time ?? p.Retention?.Time.Value ?? 0)
-                : Package.Chromatogram.Channels.FirstOrDefault(c => c.IsIntegrable && c.Name == Settings.ChannelName).Peaks.OrderBy(p => p.Points?.Top?.Time ?? p.Retention?.Time.Value ?? 0);
+                : Package.Chromatogram.Channels.FirstOrDefault(c => c.IsIntegrable && c.Name == Settings.ChannelName)?.Peaks.OrderBy(p => p.Points?.Top?.Time ?? p.Retention?.Time.Value ?? 0);
 
             var pointTemperatureRanges = new List<KeyValuePair<double, double>>();
 
-            foreach (var peak in chrom)
+            foreach (var peak in chrom ?? Enumerable.Empty<Peak>())
             {
                 if (!peak.IsPermanent || peak.Doubles.Value4 == 0 || peak.Doubles.Value5 == 0)
                     continue;
