@@ -62,7 +62,7 @@ namespace Fractions.Process.UI
                     ribbon.FractionsBegin = firstPeak.Points.Begin.Time;
                 var lastPeak = chrom.Peaks.LastOrDefault(p => p.Points != null);
                 if (lastPeak != null && ribbon.FractionsEnd <= 0)
-                    ribbon.FractionsEnd = lastPeak.Points.Begin.Time;
+                    ribbon.FractionsEnd = lastPeak.Points.End.Time;
                 if (lastPeak != null && ribbon.ProhibitMarkupRight <= 0)
                     ribbon.ProhibitMarkupRight = lastPeak.Points.End.Time + 2;
             }
