@@ -172,7 +172,10 @@ namespace Welnovel.Periphery.TDS2 {
             EventsLogger.Info(this, "Занял устройство");
             // Blocks until the running analysis ends, so the desorbed sample goes into the next
             // one.
-            if (!WaitForInstrumentStage(s => s != InstrumentStage.Analysis)) return WaitingInterruptedResult();
+            if (!WaitForInstrumentStage(s => s != InstrumentStage.Analysis)) {
+              _device.DeviceIsWorking = false;
+              return WaitingInterruptedResult();
+            }
           } else {
             return res;
           }
@@ -218,7 +221,10 @@ namespace Welnovel.Periphery.TDS2 {
             EventsLogger.Info(this, "Освободил устройство");
           }
         } else {
-          if (!WaitForStage(TdsInstrumentStage.Ready)) return WaitingInterruptedResult();
+          if (!WaitForStage(TdsInstrumentStage.Ready)) {
+            _device.Occupied.Set();
+            return WaitingInterruptedResult();
+          }
           _device.DeviceIsWorking = true;
           try {
             EventsLogger.Info(this, "Injected +=");
