@@ -117,6 +117,7 @@ namespace Welnovel.Periphery.TDS2
             _tdsDevice = device as TdsDevice;
             if (_tdsDevice == null)
                 throw new ArgumentException("It is not TdsDevice");
+            Device = device;
         }
 
         /// <summary>
