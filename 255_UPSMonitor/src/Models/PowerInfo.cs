@@ -71,6 +71,7 @@ namespace UPSMonitor.Models
         /// </summary>
         private UInt32 batFlagsSave_ = batFlagNoSystemBattery;
         private int counter_;
+        private bool busy_;
         private ACLineStatus lineStatus_;
         public CoolModeSender CoolModeSender { get; } = new CoolModeSender();
         private PowerStatus systemPowerStatus_ = SystemInformation.PowerStatus;
@@ -97,11 +98,12 @@ namespace UPSMonitor.Models
         }
 
         /// <summary>
-        /// Async void on a dispatcher timer: continuations resume on the UI thread, and a slow
-        /// reply can overlap the next tick.
+        /// Async void on a dispatcher timer: continuations resume on the UI thread, and a tick
+        /// that arrives while a reply is pending is skipped.
         /// </summary>
         private async void _OnTimerTick(object sender, EventArgs e)
         {
+            if (busy_) return;
             // Defaults stand for "no data": no battery, unknown line, life above 100, so failed
             // polls show as disconnected.
             var batteryInfo = new BatteryInfo()
@@ -119,6 +121,7 @@ namespace UPSMonitor.Models
                 // A receive buffer of 256 bytes limits a single reply; longer messages are not
                 // reassembled.
                 counter_ = 0;
+                busy_ = true;
                 try
                 {
                     App.Logger.Debug("WebSocket: Send hello...");
@@ -136,7 +139,7 @@ namespace UPSMonitor.Models
                             batteryInfo = BatteryInfo.Parser.ParseFrom(recvBuffer_, 0, result.Count);
                             App.Logger.Debug($"Recieve {result.Count}: {batteryInfo.Line}, Life: {batteryInfo.LifePercent}%, Flag: {batteryInfo.Flag:X4}, Name: \"{batteryInfo.Name}\"");
                         }
-                        catch (WebSocketException ex)
+                        catch (InvalidProtocolBufferException ex)
                         {
                             App.Logger.Error(ex, "WebSocket: {0}", ex);
                             RaiseOnMessageEvent(ex.Message);
@@ -153,8 +156,12 @@ namespace UPSMonitor.Models
                     App.Logger.Error(ex, "WebSocket: {0}", ex);
                     RaiseOnMessageEvent(ex.Message);
                 }
+                finally
+                {
+                    busy_ = false;
+                }
             }
-            else if (ws_.State == WebSocketState.None || ws_.State == WebSocketState.Closed || ws_.State == WebSocketState.Aborted)
+            else if (ws_.State == WebSocketState.None || ws_.State == WebSocketState.Closed || ws_.State == WebSocketState.Aborted || ws_.State == WebSocketState.CloseReceived)
             {
                 counter_++;
                 // While disconnected a reconnect is tried only every tenth tick; with a 2 s
