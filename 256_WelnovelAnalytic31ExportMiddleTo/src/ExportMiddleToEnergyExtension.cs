@@ -461,8 +461,8 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
 
             Result = middleResult.Result;
             ReportResult = middleResult.ReportResult;
-            // The result is a MiddleResult, not a ChromatogramPackage, so this cast gives null.
-            Package = middleResult.Result as Chromatogram.Model.ChromatogramPackage;
+            // The result is a MiddleResult that carries the built package.
+            Package = ((MiddleResult)middleResult.Result).Package;
 
             List<Chromatogram.Model.Chromatogram> chromatograms = base.LoadChromatograms(param, ((ExportMiddleToEnergySettings)Settings).GroupsInfo, CommonClasses.LoadOptions.Full).Chromatograms.ToList();
 
