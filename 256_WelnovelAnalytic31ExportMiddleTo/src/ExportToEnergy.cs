@@ -502,9 +502,9 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             {
                 if (analyse.AnalyseDate.Equals(existAnalyse))
                 {
-                    // The key lookup filters by date alone, so if two transformers share an
-                    // analysis date, the first row returned is used.
-                    var key = new List<string>(Connection.GetStringCollection("SELECT AnalysPassportTableKey FROM AnalysPassportTable WHERE AnalysDate='" + EscapeSql(analyse.AnalyseDate) + "';", "AnalysPassportTableKey"));
+                    // The key lookup filters by date within the same transformer name, so the
+                    // other transformers' analyses on the same date are not chosen.
+                    var key = new List<string>(Connection.GetStringCollection("SELECT AnalysPassportTableKey FROM AnalysPassportTable INNER JOIN TransformerPassportTable ON AnalysPassportTable.TransformerKey=TransformerPassportTable.TransformerKey WHERE AnalysDate='" + EscapeSql(analyse.AnalyseDate) + "' AND TransformerPassportTable.TransformerName='" + EscapeSql(settings.Transformer) + "';", "AnalysPassportTableKey"));
                     if (key.Count > 0)
                     {
                         keyAnalyse = Convert.ToInt32(key[0]);
