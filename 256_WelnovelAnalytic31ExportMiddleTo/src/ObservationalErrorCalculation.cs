@@ -171,8 +171,8 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             double xSum = xValues.Sum();
             double xSquares = xValues.Sum(xValue => Math.Pow(xValue, 2));
 
-            // Si0 enters here unsquared, unlike the intercept deviation, which squares it.
-            return Math.Sqrt(Si0 * _n / (_n * xSquares - Math.Pow(xSum, 2)));
+            // Si0 enters here squared, like the intercept deviation.
+            return Math.Sqrt(Math.Pow(Si0, 2) * _n / (_n * xSquares - Math.Pow(xSum, 2)));
         }
 
         /// <summary>
@@ -227,10 +227,10 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             double sumQx = concentrations.Sum(xValue => Math.Pow(xValue, 2));
             double concentrationGenMid = GetGeneralMiddleConcentration(concentrations);
             double deltaHi = _student * Si0 *
-                             Math.Sqrt(1 / L +
-                                       1 / _n +
+                             Math.Sqrt(1.0 / L +
+                                       1.0 / _n +
                                        _n * Math.Pow(concentrations[0] - concentrationGenMid, 2) /
-                                       _n * (sumQx - Math.Pow(sumX, 2)));
+                                       (_n * sumQx - Math.Pow(sumX, 2)));
             return deltaHi;
         }
 
@@ -241,10 +241,10 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
         /// <param name="YiMid">几次平均值</param>
         private double GetSko(double Yi, double YiMid, double sumX, double sumQx)
         {
-            // Same integer divisions as the high-concentration interval: 1 / L throws while L is
-            // 0.
-            return Si0 / aGradK * Math.Sqrt(1 / L + 1 / _n + _n * Math.Pow(Yi - YiMid, 2) /
-                             (Math.Pow(bGradK, 2) * (_n * (sumQx - Math.Pow(sumX, 2)))));
+            // Same reciprocal terms as the high-concentration interval: 1.0 / L is infinite while
+            // L is 0.
+            return Si0 / bGradK * Math.Sqrt(1.0 / L + 1.0 / _n + _n * Math.Pow(Yi - YiMid, 2) /
+                             (Math.Pow(bGradK, 2) * (_n * sumQx - Math.Pow(sumX, 2))));
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
 
             if (check > 8)
             {
-                return relUnexcludedSysErr;//总误差部分相应其非排除部分代替
+                return absUnexcludedSysErr;//总误差部分相应其非排除部分代替
             }
 
             return 0;
