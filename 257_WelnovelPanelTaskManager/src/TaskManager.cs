@@ -782,7 +782,7 @@ namespace Welnovel.Panel.TaskManager
 
         /// <summary>
         /// Returns true only if the channel is prepared and no stop is pending. Any exception is
-        /// logged and the result still depends only on the stop flag.
+        /// logged and the result is false.
         /// </summary>
         public bool PrepareAnalysis(IPeripheryPlugin source, ISampleInfo sampleInfo, int startChannel, VialInfo vialInfo, bool runMethod = true, Action doBetweenStoreParamsAndRunMethod = null)
             {
@@ -889,6 +889,7 @@ namespace Welnovel.Panel.TaskManager
             catch (Exception e)
                 {
                 EventsLogger.Error(this, e, "{F51D6995-31A1-4579-9A45-754AF2528191}");
+                return false;
                 }
             return !_stopPending;
             }
