@@ -135,10 +135,12 @@ namespace Welnovel.Panel.TaskManager
                     PanelLog.InfoMessage(entry.Message);
                     break;
                 case PeripheryLogMessageType.Error:
-                    // Appending here changes Message, which raises PropertyChanged and reenters
-                    // WriteLog through EntryPropertyChanged, so the error is written again with
+                    // The handler is detached while appending, so the change to Message does not
+                    // reenter WriteLog through EntryPropertyChanged; the error is written once with
                     // the parameter list.
+                    entry.PropertyChanged -= EntryPropertyChanged;
                     entry.Message += GetWrongParams();
+                    entry.PropertyChanged += EntryPropertyChanged;
                     _logWriter.Value.Error(entry.Message);
                     TaskManagerAudit.Error(entry.Message);
                     PanelLog.InfoMessage(entry.Message);
