@@ -69,6 +69,9 @@ namespace Welnovel.Analytic31.FileMsdWriter
 
 			lock (_lockObject)
 			{
+				if (!HaveMSData)
+					return;
+
 				IEnumerable<A4MSD.Data.Scans.IScan> newScans = _recordProcess.SetRawCount(newCount);
 				foreach (var scan in newScans)
 					_channelBuilder.Process(scan);
@@ -84,6 +87,9 @@ namespace Welnovel.Analytic31.FileMsdWriter
 
 			lock (_lockObject)
 			{
+				if (!HaveMSData)
+					return;
+
 				_recordProcess.Finish();
 			}
 		}
