@@ -587,6 +587,7 @@ namespace Welnovel.Periphery.LAS2
                 // other target is ignored.
                 if (cycleCommand?.CommandId != AsModeCommandId.RepeatCommand) return;
                 var newCommand = CreateModeCommand(data.CommandId, data.CommandName) as AsModeCommand;
+                if (newCommand == null) return;
                 cycleCommand.ModeElements.Add(newCommand);
             }
             else if (data.Operation == LasProgModeCommand.Positioning)
