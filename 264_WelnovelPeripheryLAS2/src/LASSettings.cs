@@ -34,6 +34,7 @@ namespace Welnovel.Periphery.LAS2
 			{
 				throw new ArgumentException("It's not LASDevice");
 			}
+			Device = _lasDevice;
 		}
 
 		#endregion
