@@ -214,7 +214,8 @@ namespace Welnovel.Periphery.ASHS
         // ждём, когда планировшик переключит состояние
         WaitForPostStageResult(stageSettings);
 
-        if (_queueVials[ActiveSeriesIndex].Count == 0)
+        List<HSPanelStage> activeQueue;
+        if (!_queueVials.TryGetValue(ActiveSeriesIndex, out activeQueue) || activeQueue.Count == 0)
         {
           LogInfo2File("Execute: Виал в очереди нет. Сбрасываем флаг запущенной серии.");
           _isSeriesStarted = false;
@@ -566,8 +567,11 @@ namespace Welnovel.Periphery.ASHS
             //ожидаем инициализации дозатора 
             if (HSConnection.Init == null)//если init не считали достаточно времени, а нужно, то появится ошибка. возможно это неверно и тогда продолжим выполнение
             { step = 3; break; }
+            IHSVial[] compiledVials;
+            if (!Vials.TryGetValue(seriesIndex, out compiledVials))
+            { step = 3; break; }
             var compiler = new HSHiCompiler<IHSVial>(HSConnection.Init.ThermostatPositionNum);
-            Player.Enqueue(compiler.Compile(Vials[seriesIndex], Config), true);
+            Player.Enqueue(compiler.Compile(compiledVials, Config), true);
             Player.Play();
             step = 2;
             break;
@@ -578,8 +582,9 @@ namespace Welnovel.Periphery.ASHS
             }
             break;
           case 3:
-            var vs = Vials[seriesIndex];
-            if (isPlannerStarted && _isSeriesStarted)
+            IHSVial[] vs;
+            Vials.TryGetValue(seriesIndex, out vs);
+            if (isPlannerStarted && _isSeriesStarted && vs != null)
             {
               foreach (var hsvial in vs)
               {
@@ -658,7 +663,10 @@ namespace Welnovel.Periphery.ASHS
       {
         vialsList.Add(sequence.Settings);
       }
-      CompileVials(vialsList.ToArray(), seriesIndex, 0);
+      if (CompileVials(vialsList.ToArray(), seriesIndex, 0) == null)
+      {
+        return false;
+      }
 
       if (flgStartPreparer)
       {
@@ -802,7 +810,9 @@ namespace Welnovel.Periphery.ASHS
       var seriesIndex = Vials.FirstOrDefault(v => v.Value.FirstOrDefault(_v => _v.Equals(vial)) != null).Key;
       if (vial == null)
       {
-        vial = Vials[seriesIndex].FirstOrDefault(a => a.VialNumber == vialNumber);
+        IHSVial[] seriesVials;
+        seriesIndex = currentSeriesIndex;
+        vial = Vials.TryGetValue(seriesIndex, out seriesVials) ? seriesVials.FirstOrDefault(a => a.VialNumber == vialNumber) : null;
       }
       if (vial == null)
       {
@@ -833,7 +843,7 @@ namespace Welnovel.Periphery.ASHS
             Preparer.MissVial(vial.StartChannel, vial);
           }
 
-          if (!(arr[curPos] is ResetProgramElement))
+          if (arr == null || !(arr[curPos] is ResetProgramElement))
           {
             curPos = Math.Max(curPos - 1, 0);
           }
@@ -859,11 +869,14 @@ namespace Welnovel.Periphery.ASHS
             LogError2File("Start analysis failed for vial ({0})", vial.VialNumber, error);
           }
 
-          curPos = arr.ToList().FindIndex(c =>
+          if (arr != null)
           {
-            var het = c as HSElement;
-            return het.Command == HSCommand.MoveIncubatorToVial && vial.VialNumber == ((IHSVial)het.Vial).VialNumber;
-          });
+            curPos = arr.ToList().FindIndex(c =>
+            {
+              var het = c as HSElement;
+              return het.Command == HSCommand.MoveIncubatorToVial && vial.VialNumber == ((IHSVial)het.Vial).VialNumber;
+            });
+          }
 
           Preparer.StopAnalyse(vial.StartChannel);
         }
