@@ -361,9 +361,12 @@ namespace Welnovel.Periphery.ASHS {
 
           if (lastVial == null) {
             lastVial = vial;
-            SetStartTime(lastVial, 0, method, vials);
+            var firstStartTime = Math.Max(thermostat.GetTimeFree(out incubatorNumber), 0);
+            if (timeOffset > firstStartTime && vial.Stage == HSVialStage.Unknown) {
+              firstStartTime = timeOffset;
+            }
+            SetStartTime(lastVial, firstStartTime, method, vials);
             SetupEnds(lastVial);
-            thermostat.GetTimeFree(out incubatorNumber);
             timeLine.Add(GetRanges(lastVial, method));
           } else {
             // StartChannel 0 marks a vial injected as an extra on the previous head vial's column;
