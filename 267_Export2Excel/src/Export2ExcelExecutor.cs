@@ -163,6 +163,7 @@ namespace Export2Excel
             if (tagRanges == null)
                 return;
             var countAddedRows = 0;
+            var indexImg = 0;
             // Ranges are processed in name order, because GetTagRanges numbers them that way.
             foreach (var tagRange in tagRanges.OrderBy(t => t.IndexRange).ToList())
             {  
@@ -218,7 +219,6 @@ namespace Export2Excel
 
                     //insert values
                     var ind = 0;
-                    var indexImg = 0;
                     foreach (var tag in tagRange.Tags)
                     {
                         // The keys of the processed values line up with each tag's position in
@@ -462,7 +462,7 @@ namespace Export2Excel
                     continue;
                 if (tag.Contains("ChromatogramAverages") && chromatogram.Purpose != ChromatogramPurpose.Analysis)
                     continue;
-                _worksheet.Cells[startRow + i, startCol].Value = string.Format("{0:yyyy-MM-dd hh:mm:ss}  №{1}", chromatogram.AnalyseDate, chromatogram.Number);
+                _worksheet.Cells[startRow + i, startCol].Value = string.Format("{0:yyyy-MM-dd HH:mm:ss}  №{1}", chromatogram.AnalyseDate, chromatogram.Number);
                 _worksheet.InsertRow(startRow + i + 1, 1, startRow);
                 i++;
             }
@@ -715,8 +715,8 @@ namespace Export2Excel
         /// </summary>
         private static string GetAddressByTag(ExcelWorksheet worksheet, string tag)
         {
-            for (var row = 1; row <= worksheet.Dimension.Rows; row++)
-                for (var col = 1; col <= worksheet.Dimension.Columns; col++)
+            for (var row = 1; row <= worksheet.Dimension.End.Row; row++)
+                for (var col = 1; col <= worksheet.Dimension.End.Column; col++)
                 {
                     var val = worksheet.Cells[row, col].Value as string;
                     if (val != null && (val.Contains(tag) && !val.Contains(",")))
