@@ -373,8 +373,8 @@ namespace Export2Excel
                     // newest-first order from GetParallelPeaks.
                     foreach (PeakTuple tup in tuple.OrderBy(l => l.Chromatogram.AnalyseDate))
                     {
-                        // Tuples with no matching peak in that chromatogram give no row, but they
-                        // still count in the averages below.
+                        // Tuples with no matching peak in that chromatogram give no row, and they
+                        // are left out of the averages below.
                         if (tup.Peak == null)
                             continue;
                         // Consecutive rows for the same peak name show the name only on the first
@@ -502,8 +502,9 @@ namespace Export2Excel
             double sum = 0;
             foreach (PeakTuple peak in peaks)
             {
-                // A tuple with a null Peak throws a NullReferenceException here; it is swallowed
-                // and counted as 0, which pulls the average toward zero.
+                // A tuple with a null Peak is skipped and does not count in the divisor.
+                if (peak == null || peak.Peak == null)
+                    continue;
                 try
                 {
                     if (key != null)
@@ -633,8 +634,8 @@ namespace Export2Excel
                 }
                 i++;
             }
-            // The divisor counts every tuple, including ones whose peak is missing: areas 10 and
-            // 20 plus one missing peak average to 10, not 15.
+            // The divisor counts only tuples with a peak: areas 10 and 20 plus one missing peak
+            // average to 15.
             return (i != 0) ? sum / i : sum;
         }
 
