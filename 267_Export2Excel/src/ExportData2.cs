@@ -506,15 +506,16 @@ namespace Export2Excel
             {
                 var average = 0.0;
                 var peaks = GetParallelPeaks(peak, purpose).ToArray();
-                // The count includes tuples whose value is null, so a missing peak lowers the
-                // average: values 2 and 4 with one missing give 2, not 3.
-                var count = peaks.Count();
+                // Only tuples with a value are counted: values 2 and 4 with one missing give 3.
+                var count = 0;
 
                 foreach (var p in peaks)
                 {
+                    // A tuple with no peak would throw in GetValue and turn the average into NaN.
+                    if (p.Peak == null) continue;
                     object o = p.Peak;
                     foreach (var s in property.Split('.')) o = PropertyReflector.GetValue(o, s);
-                    if (o != null) average += (double)o;
+                    if (o != null) { average += (double)o; count++; }
                 }
                 // With no parallel peaks the result is NaN, never 0.
                 if (count <= 0) return double.NaN;
