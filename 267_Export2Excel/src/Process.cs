@@ -178,13 +178,27 @@ namespace Export2Excel
             // дата анализа yyyy-MM-dd hh-mm-ss
             res = res.Replace("%AnalysisDate%", string.Format("{0:yyyy-MM-dd hh-mm-ss}", data.Package.Chromatogram.AnalyseDate));
             // [Chromatogram.User]
-            res = res.Replace("%User%", data.Package.Chromatogram.User);
+            res = res.Replace("%User%", SafeFileNamePart(data.Package.Chromatogram.User));
             // [Chromatogram.Sample.Name]
-            res = res.Replace("%SampleName%", data.Package.Chromatogram.Sample.Name);
+            res = res.Replace("%SampleName%", SafeFileNamePart(data.Package.Chromatogram.Sample.Name));
             // [Chromatogram.Number]
             res = res.Replace("%Number%", data.Package.Chromatogram.Number.ToString(CultureInfo.InvariantCulture)) + @".xlsx";
             // результат.xlsx
             return Path.Combine(folder, res);
+        }
+
+        // недопустимые символы имени файла заменяются на "_"
+        private static string SafeFileNamePart(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+            foreach (var c in Path.GetInvalidFileNameChars())
+            {
+                value = value.Replace(c, '_');
+            }
+            return value;
         }
 
         // папка доступна для создания и/или записи
@@ -207,12 +221,11 @@ namespace Export2Excel
                 // повторная попытка после олицетворения пользователя приложения
                 try
                 {
-                    // The impersonation scope is disposed straight away, so the second
-                    // CreateDirectory runs after the using block ends.
+                    // The second CreateDirectory runs inside the impersonation scope.
                     using (SecureUser.TryImpersonate())
                     {
+                        Directory.CreateDirectory(path);
                     }
-                    Directory.CreateDirectory(path);
                     return true;
                 }
                 catch
