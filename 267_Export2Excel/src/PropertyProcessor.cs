@@ -54,8 +54,10 @@ namespace Export2Excel
 
                 if (lastProperty.IsCollection)
                 {
-                    // A null collection value throws here, because the cast and foreach do not
-                    // guard against null.
+                    // A null collection value yields no rows for this collection.
+                    if (propertyValue == null)
+                        yield break;
+
                     foreach (var item in (System.Collections.IEnumerable)propertyValue)
                     {
                         if (lastProperty.Context2 != null)
