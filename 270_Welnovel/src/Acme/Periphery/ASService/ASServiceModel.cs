@@ -253,7 +253,7 @@ namespace Welnovel.Periphery.ASService
         private void UpdateXYZParam(ServiceXYZCadr cadr)
         {
             var posType = (PosType)(byte)cadr.GetValue(XYZId.Type);
-            var posParam = XYZParameters.FirstOrDefault(a => a.Type == posType);
+            var posParam = XYZParameters == null ? null : XYZParameters.FirstOrDefault(a => a.Type == posType);
             if (posParam == null) return;
 
             posParam.RamX = (short) cadr.GetValue(XYZId.RamX);
