@@ -255,7 +255,9 @@ namespace Welnovel.Chromatogram.Report2.Process.UI
                 {
                     var index = Sections.IndexOf(SelectedSettingsSection);
                     // Inserted before the selected section, which pushes the selected section one
-                    // place down.
+                    // place down; when the first section is selected or the selection is not in
+                    // the list, it goes before the last section so the first section stays first.
+                    if (index <= 0) index = Math.Max(Sections.Count - 1, 0);
                     Sections.Insert(index, section);
                 }
 
