@@ -27,6 +27,7 @@ namespace Welnovel.Chromatogram.Report2.Process.UI
         private static ReportSettings _settings;
         private static ObservableCollection<SettingsSection> _sections;
         private static PluginData _data;
+        private static readonly object RenderLock = new object();
 
         public string Id
         {
@@ -65,7 +66,7 @@ namespace Welnovel.Chromatogram.Report2.Process.UI
                                       };
             uc.DataChanged += (pluginData) =>
                                   {
-                                      data = pluginData;
+                                      _data = pluginData;
                                       SaveSettings();
                                   };
             return uc;
@@ -99,13 +100,14 @@ namespace Welnovel.Chromatogram.Report2.Process.UI
         {
             if (e.NewItems != null)
             {
-                // Only the new section's own PropertyChanged is hooked here; its Parameters
-                // collection and parameters are not subscribed until Subscribe runs again.
+                // The new section's own PropertyChanged is hooked here; Subscribe then hooks its
+                // Parameters collection and parameters.
                 foreach (SettingsSection item in e.NewItems)
                 {
                     item.PropertyChanged -= SectionOnPropertyChanged;
                     item.PropertyChanged += SectionOnPropertyChanged;
                 }
+                Subscribe();
             }
             SaveSettings();
         }
@@ -130,13 +132,13 @@ namespace Welnovel.Chromatogram.Report2.Process.UI
             _settings.SectionsString = ReportSettings.SaveReportSettingsToString(_sections);
 
             // Rendering runs on a pool thread so the editor stays responsive; each save queues its
-            // own render, and these can overlap.
+            // own render, and these run one at a time.
             ThreadPool.QueueUserWorkItem(w =>
             {
                 // Pool threads do not inherit the UI culture, so it is set before rendering
                 // localized report text.
                 Language.SetupThreadCulture();
-                Render();
+                lock (RenderLock) Render();
             });
         }
 
