@@ -157,6 +157,9 @@ namespace Welnovel.Panel.PluginUiCommon.UserControls
 
     private void BuildOctets()
     {
+      if (IpAddress == null)
+        return;
+
       var address = IpAddress.GetAddressBytes();
 
       Octet1 = address[0];
