@@ -131,6 +131,7 @@ namespace Welnovel.Panel.PluginUiCommon.UserControls
       switch (e.Key)
       {
         case Key.Decimal:
+        case Key.OemPeriod:
         case Key.Enter:
         case Key.OemComma:
           e.Handled = true;
@@ -157,7 +158,7 @@ namespace Welnovel.Panel.PluginUiCommon.UserControls
         default:
           // The fixed count of 3 also applies to the port box, which can hold 5 digits, so the
           // port gives up focus once it holds 3 characters unless Next is unset.
-          if (Text.Length == 3)
+          if (Text.Length == 3 && ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9)))
             NextControl(true);
           // After typing, a single Right at the end is enough to move on.
           _rightFlag = true;
