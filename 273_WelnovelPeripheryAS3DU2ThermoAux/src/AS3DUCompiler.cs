@@ -39,6 +39,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
       this.volumeSteps = (Func<double, int>) (a => config.Syringe.VolumeToSteps(a, config.PP3));
       this.speedToInt = (Func<double, int>) (a => this._config.Syringe.SpeedTo(a, config.PP3));
       this.curVial = vial;
+      this.samplingStage = null;
       CommonParameters commonParameters = method.CommonParameters;
       // The temperature commands come first so the thermostat and syringe start heating before the
       // vial is loaded.
@@ -93,7 +94,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
             this.CompileSampleWashing((SampleWashing) stage, method, vial);
           else if (stage is AS3DUInjectionBig)
           {
-            // Relies on a Sampling stage having run earlier in the loop; if none did,
+            // Relies on a sampling stage having run earlier in the loop; if none did,
             // samplingStage is null and the repeated injections would fail when CountInjection is
             // above 1.
             this.CompileInjectionBig(method, vial, this.samplingStage);
@@ -113,11 +114,23 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
             this.samplingStage();
           }
           else if (stage is SamplingSandwichWithSolvent)
-            this.CompileSamplingSandwichWithSolvent(method, vial, (SamplingSandwichWithSolvent) stage);
+          {
+            SamplingSandwichWithSolvent sandwichStage = (SamplingSandwichWithSolvent) stage;
+            this.samplingStage = (Action) (() => this.CompileSamplingSandwichWithSolvent(method, vial, sandwichStage));
+            this.samplingStage();
+          }
           else if (stage is SamplingSandwichWithStandart)
-            this.CompileSamplingSandwichWithStandart(method, vial, (SamplingSandwichWithStandart) stage);
+          {
+            SamplingSandwichWithStandart sandwichStage = (SamplingSandwichWithStandart) stage;
+            this.samplingStage = (Action) (() => this.CompileSamplingSandwichWithStandart(method, vial, sandwichStage));
+            this.samplingStage();
+          }
           else if (stage is SamplingSandwich)
-            this.CompileSamplingSandwich(method, vial, (SamplingSandwich) stage);
+          {
+            SamplingSandwich sandwichStage = (SamplingSandwich) stage;
+            this.samplingStage = (Action) (() => this.CompileSamplingSandwich(method, vial, sandwichStage));
+            this.samplingStage();
+          }
         }
       }
       // Position 0 parks the head after the last stage.
