@@ -278,9 +278,9 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 				if (num > 0)
 				{
 					// Skips the steps already done: with 10 compiled steps and num 3, it copies
-					// steps from index 2 into slots 0 to 6, and the nulls left after them are
+					// steps from index 2 into slots 0 to 7, and the nulls left after them are
 					// filtered out below.
-					Array.ConstrainedCopy(array, num - 1, array2, 0, array2.Length - num);
+					Array.ConstrainedCopy(array, num - 1, array2, 0, array2.Length - num + 1);
 					array2 = (from seqObj in array2
 							  where seqObj != null
 							  select seqObj).ToArray();
