@@ -439,12 +439,14 @@ namespace Welnovel.ReportHelper
             {
                 var serializer = new JavaScriptSerializer();
                 // NaN is not valid JSON, so it is replaced with null. Every "NaN" substring is
-                // replaced, including any inside string values. Errors are swallowed.
+                // replaced, including any inside string values.
                 string json = serializer.Serialize(exportData)?.Replace("NaN", "null");
                 SaveTextFile(file, json);
             }
-            catch
-            { }
+            catch (Exception e)
+            {
+                throw new Exception(e.Message, e.InnerException);
+            }
         }
         /// <summary>
         /// Sections without an id are left out of the export.
@@ -676,7 +678,7 @@ namespace Welnovel.ReportHelper
             foreach (var section in reportSections)
             {
                 string sectionLine =
-                    dictionary.FirstOrDefault(l => l.Contains(section.Name));
+                    dictionary.FirstOrDefault(l => section.Name != null && l.Contains(section.Name));
                 if (sectionLine != null && sectionLine.Contains(";"))
                     section.Name = sectionLine.Split(';')[1];
 
@@ -688,10 +690,11 @@ namespace Welnovel.ReportHelper
                             section.Messages[i].Value = messageLine.Split(';')[1];
                     }
 
-                // SubSections is not null-checked here, unlike in the render methods.
+                // SubSections is null-checked here, as in the render methods.
+                if (section.SubSections != null)
                 foreach (var subSection in section.SubSections)
                 {
-                    string subSectionLine = dictionary.FirstOrDefault(l => l.Contains(subSection.Name));
+                    string subSectionLine = dictionary.FirstOrDefault(l => subSection.Name != null && l.Contains(subSection.Name));
                     if (subSectionLine != null && subSectionLine.Contains(";"))
                         subSection.Name = subSectionLine.Split(';')[1];
 
