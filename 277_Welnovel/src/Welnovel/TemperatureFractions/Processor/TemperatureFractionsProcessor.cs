@@ -385,8 +385,13 @@ namespace Welnovel.TemperatureFractions.Processor
                 return double.NaN;
             }
 
-            // When both brackets have equal temperatures (an exact match), this divides 0 by 0 and
-            // gives NaN, so that boundary is dropped.
+            // When both brackets have equal temperatures (an exact match), the left time is used
+            // directly.
+            if (left.Temperature.IsEqual(right.Temperature))
+            {
+                return left.Time;
+            }
+
             return CalcXByY(left.Time, right.Time, left.Temperature, right.Temperature, temperature);
         }
 
