@@ -98,7 +98,7 @@ namespace Welnovel.Converter.NetCDFPlugin.DataClasses
                             writer.SetFloatVariable("actual_sampling_interval", (float?)(1 / channel.Frequency) ?? 1);
                             // Times are held in days and written in seconds. A dead time of 0.001
                             // days gives 86.4 s.
-                            writer.SetFloatVariable("actual_delay_time", (float)(Passport.DeadTime * TimeSpan.FromDays(1).TotalSeconds));
+                            if (Passport.DeadTime != null) writer.SetFloatVariable("actual_delay_time", (float)(Passport.DeadTime * TimeSpan.FromDays(1).TotalSeconds));
                             for (var i = 0; i < channel.Samples.Length; i++)
                             {
                                 writer.SetFloatVariable("ordinate_values", (float)channel.Samples[i], i);
