@@ -48,8 +48,8 @@ namespace Welnovel.Converter.NetCDFPlugin.DataClasses
                     LoadDictionary.Components[peakName] = this.ComponentIdRef;
                 }
             }
-            this.BeginTime = reader.Reader.GetFloatVariable("baseline_start_time", reader.PeakIndex);
-            this.EndTime = reader.Reader.GetFloatVariable("baseline_stop_time", reader.PeakIndex);
+            this.BeginTime = reader.Reader.GetFloatVariable("baseline_start_time", reader.PeakIndex) / TimeSpan.FromDays(1).TotalSeconds;
+            this.EndTime = reader.Reader.GetFloatVariable("baseline_stop_time", reader.PeakIndex) / TimeSpan.FromDays(1).TotalSeconds;
             this.BeginResponse = reader.Reader.GetFloatVariable("baseline_start_value", reader.PeakIndex);
             this.EndResponse = reader.Reader.GetFloatVariable("baseline_stop_value", reader.PeakIndex);
             this.Area = reader.Reader.GetFloatVariable("peak_area", reader.PeakIndex);
