@@ -114,12 +114,17 @@ namespace Welnovel.Converter.NetCDFPlugin.Helpers
             try
             {
                 var value = new int[1];
+                var varid = GetVariableId(variable);
 
                 // With no indexes the first element of the whole variable is read; with indexes
                 // exactly one element at that position is read.
-                Check(indexes.Length == 0
-                    ? NetCdf.nc_get_var_int(Handle, GetVariableId(variable), value)
-                    : NetCdf.nc_get_var1_int(Handle, GetVariableId(variable), indexes, value));
+                if (indexes.Length == 0)
+                {
+                    int dims;
+                    Check(NetCdf.nc_inq_varndims(Handle, varid, out dims));
+                    indexes = new int[dims];
+                }
+                Check(NetCdf.nc_get_var1_int(Handle, varid, indexes, value));
 
                 return value[0];
             }
@@ -139,10 +144,15 @@ namespace Welnovel.Converter.NetCDFPlugin.Helpers
             try
             {
                 var value = new float[1];
+                var varid = GetVariableId(variable);
 
-                Check(indexes.Length == 0
-                    ? NetCdf.nc_get_var_float(Handle, GetVariableId(variable), value)
-                    : NetCdf.nc_get_var1_float(Handle, GetVariableId(variable), indexes, value));
+                if (indexes.Length == 0)
+                {
+                    int dims;
+                    Check(NetCdf.nc_inq_varndims(Handle, varid, out dims));
+                    indexes = new int[dims];
+                }
+                Check(NetCdf.nc_get_var1_float(Handle, varid, indexes, value));
 
                 return value[0];
             }
