@@ -527,7 +527,7 @@ namespace Welnovel.Periphery.ASAN
             sb.AppendLine();
             sb.AppendFormat("{0}: {1}", ASCommon.Properties.Resources.UpdateDeviceState_Этап, subState);
 
-            SetDeviceState(sb.ToString());
+            SetDeviceState("{0}", sb.ToString());
         }
 
         #endregion Device Status for UI
