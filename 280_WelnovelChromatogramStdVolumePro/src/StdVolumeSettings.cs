@@ -123,6 +123,7 @@ namespace Welnovel.Chromatogram.StdVolume.Process
 			{
 				ProcessExtras.SetValue(MethodBase.GetCurrentMethod(), value);
 				InvokePropertyChanged("Overpressure", "AbsolutePressure");
+				CalcStdVolume();
 			}
 		}
 
