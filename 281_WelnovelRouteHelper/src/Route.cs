@@ -58,6 +58,10 @@ namespace Welnovel.RouteHelper
                     {
                         result.Add(pingReply.Address);
                     }
+                    if (ttl >= byte.MaxValue)
+                    {
+                        break;
+                    }
                     IEnumerable<IPAddress> replys = GetTraceRoute(ip, ttl + 1); // пошлём ещё один пакет с увеличеным временем жизни.
                     result.AddRange(replys);
                     break;
@@ -137,7 +141,9 @@ namespace Welnovel.RouteHelper
 
         public static bool Delete(IPAddress destination, bool isPermanent)
         {
-            return RunRoute(string.Format("delete {0} {1}", isPermanent ? "-p" : "", destination));
+            var destinationForTable = new IPAddress(destination.GetAddressBytes().Take(3).Concat(new byte[] { 0 }).ToArray());
+
+            return RunRoute(string.Format("delete {0} {1}", isPermanent ? "-p" : "", destinationForTable));
         }
 
         private static bool RunRoute(string arguments)
