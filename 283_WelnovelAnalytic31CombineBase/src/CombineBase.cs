@@ -713,10 +713,10 @@ namespace Welnovel.Analytic31.Combine.Base
                 return null;
             }
 
-            // Only the first item is used: spaces become commas and the split is on spaces, so "5
-            // 6" yields "5,6" and the mask "*5,6.chrx". Unlike the plural method, the number is
+            // Only the first item is used: spaces become commas and the split is on commas, so "5
+            // 6" yields "5" and the mask "*5.chrx". Unlike the plural method, the number is
             // not padded to four digits.
-            var condition = calibration.Replace(" ", ",").Split(new[] { ' ' }).Distinct().FirstOrDefault();
+            var condition = calibration.Replace(" ", ",").Split(new[] { ',' }).Distinct().FirstOrDefault();
             var chromFiles = Directory.GetFiles(chromDirectory, "*" + condition + ".chrx").ToArray();
             if (chromFiles.Length < 1)
             {
