@@ -23,6 +23,9 @@ namespace GasCalculator2.Helpers
                         ? (PressureUnit)values[1]
                         : PressureUnit.KPA;
             
+            if (values[0] == null || values[0].Equals(DependencyProperty.UnsetValue))
+                return DependencyProperty.UnsetValue;
+
             double number = double.Parse(values[0].ToString());
             
             // Example: 100 kPa shows as 14.504 psi or 1 bar.
