@@ -93,14 +93,14 @@ namespace GasCalculator2.Helpers
             var command = ((DependencyObject)sender).GetValue(_property) as ICommand;
             if (command != null)
             {
-                // CanExecute receives the event args while Execute receives the text box, so a
-                // command must accept both parameter types.
-                if (command.CanExecute(e))
+                // CanExecute and Execute both receive the text box, so a command sees a single
+                // parameter type.
+                // OriginalSource is used because the sender can be a container; text that is
+                // not a TextBox, such as a RichTextBox, is ignored.
+                var textbox = e.OriginalSource as TextBox;
+                if (textbox != null)
                 {
-                    // OriginalSource is used because the sender can be a container; text that is
-                    // not a TextBox, such as a RichTextBox, is ignored.
-                    var textbox = e.OriginalSource as TextBox;
-                    if (textbox != null)
+                    if (command.CanExecute(textbox))
                     {
                         command.Execute(textbox);
                     }
