@@ -280,8 +280,8 @@ namespace GasCalculator2.Model
 
         /// <summary>
         /// Marks which quantity the user is typing, so that the worker derives the others from it.
-        /// Flags are only ever set here, never cleared, and the first matching branch in
-        /// Calculation_DoWork wins.
+        /// Typing one quantity sets its flag and clears the other two, and the first matching
+        /// branch in Calculation_DoWork wins.
         /// </summary>
         public void TextChanged(object sender)
         {
@@ -292,12 +292,18 @@ namespace GasCalculator2.Model
             {
                 case "SpeedGasTxt":
                     SpeedGasIsCalculated = true;
+                    GasFlowIsCalculated = false;
+                    RelativePressureIsCalculated = false;
                     break;
                 case "GasFlowTxt":
                     GasFlowIsCalculated = true;
+                    RelativePressureIsCalculated = false;
+                    SpeedGasIsCalculated = false;
                     break;
                 case "RelativePressureTxt":
                     RelativePressureIsCalculated = true;
+                    GasFlowIsCalculated = false;
+                    SpeedGasIsCalculated = false;
                     break;
             }
             // Keeps focus and puts the caret at the end, so typing continues after the text is
@@ -361,8 +367,8 @@ namespace GasCalculator2.Model
         {
             if (ColumnLengthIsCalculated)
             {
-                SpeedGasCalculate();
                 LengthCalculateByPressureAndFlow();
+                SpeedGasCalculate();
             }
             else if (GasFlowIsCalculated)
             {
