@@ -99,6 +99,10 @@ namespace Welnovel.Msd.AutoTune
         /// </summary>
         public static IEnumerable<string> GetNames(string serialId)
         {
+            if (!Directory.Exists(GetReportsPath(serialId)))
+            {
+                return Enumerable.Empty<string>();
+            }
             return Directory.EnumerateFiles(GetReportsPath(serialId), "*" + YamlFileExtension)
                 .Select(path => Path.GetFileNameWithoutExtension(path))
                 .OrderBy(v => v, new Timestamp());
