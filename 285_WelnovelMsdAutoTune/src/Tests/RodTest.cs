@@ -53,9 +53,9 @@ namespace Welnovel.Msd.AutoTune.Tests
             // Magnitudes are averaged, so pairs of opposite polarity do not cancel. Example: +49
             // and -51 average 50.
             var average = (Math.Abs(rodA) + Math.Abs(rodB)) / 2.0;
-            result[0].Cell.SetDeltaValue(rodA, Math.Sign(rodA) * 50.0, 2.5);
-            result[1].Cell.SetDeltaValue(rodB, Math.Sign(rodB) * 50.0, 2.5);
-            result[2].Cell.SetDeltaValue(average, Math.Sign(average) * 50.0, 2.5);
+            result[0].Cell.SetDeltaValue(rodA, (double.IsNaN(rodA) ? 1 : Math.Sign(rodA)) * 50.0, 2.5);
+            result[1].Cell.SetDeltaValue(rodB, (double.IsNaN(rodB) ? 1 : Math.Sign(rodB)) * 50.0, 2.5);
+            result[2].Cell.SetDeltaValue(average, (double.IsNaN(average) ? 1 : Math.Sign(average)) * 50.0, 2.5);
         }
 
         /// <summary>
@@ -84,7 +84,8 @@ namespace Welnovel.Msd.AutoTune.Tests
                 connection.SendConfiguration(reversed);
             }
             Func<TestTableRow, double> value = row => row.Cell.Value is double ? (double)row.Cell.Value : Double.NaN;
-            Result[3].Cell.SetBoolValue(Math.Sign(value(Result[0])) == -Math.Sign(value(rows[0])) && Math.Sign(value(Result[1])) == -Math.Sign(value(rows[1])) && Math.Sign(value(rows[0])) != 0);
+            // A pair with no readback (NaN) has no sign, so the check fails before Math.Sign.
+            Result[3].Cell.SetBoolValue(new[] { Result[0], Result[1], rows[0], rows[1] }.All(row => !double.IsNaN(value(row))) && Math.Sign(value(Result[0])) == -Math.Sign(value(rows[0])) && Math.Sign(value(Result[1])) == -Math.Sign(value(rows[1])) && Math.Sign(value(rows[0])) != 0);
             return Result.All(row => row.IsValid);
         }
     }
