@@ -192,8 +192,9 @@ namespace Welnovel.Msd.AutoTune.Tunes
                     break;
                 }
                 if (Result != null) break;
-                // ushort arithmetic wraps below zero, and the loop ends only through Result or a
-                // failed query.
+                // The loop ends through Result, a failed query, or an amplitude too low for
+                // another step.
+                if (amplitude1 < Iteration2.Settings.StepAmplitude) return false;
                 amplitude1 -= Iteration2.Settings.StepAmplitude;
             }
 
@@ -221,11 +222,11 @@ namespace Welnovel.Msd.AutoTune.Tunes
             if (ivalues.Length == 0) return false;
 
             // The result is the centre of the span above half the peak. For example, values
-            // {1,5,10,6,2} give level 5, imin 1 and imax 4, and the frequencies at index 1 and 4
+            // {1,5,10,6,2} give level 5, imin 1 and imax 3, and the frequencies at index 1 and 3
             // are averaged.
             var level = ivalues.Max() / 2;
             var imin = ivalues.TakeWhile(value => value < level).Count();
-            var imax = ivalues.Length - ivalues.Reverse().TakeWhile(value => value < level).Count();
+            var imax = ivalues.Length - 1 - ivalues.Reverse().TakeWhile(value => value < level).Count();
             Result = (Settings.Index2Frequency(imin) + Settings.Index2Frequency(imax)) * 0.5;
 
             return true;
