@@ -39,7 +39,7 @@ namespace Welnovel.Msd.AutoTune.Tunes
         {
             // Each XML attribute names a Tune property to set; names with a colon
             // (namespace-qualified) are skipped.
-            foreach (var attribute in Settings.Attributes)
+            foreach (var attribute in Settings.Attributes ?? new System.Xml.XmlAttribute[0])
             {
                 if (attribute.Name.Contains(":"))
                 {
