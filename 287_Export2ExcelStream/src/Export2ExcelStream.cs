@@ -292,7 +292,7 @@ namespace Export2ExcelStream
                     case ParamChannelTime:
                         if (channel == null)
                             break;
-                        var separator = CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
+                        var separator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         // Both ',' and '.' are mapped to the current decimal separator, so "1,5"
                         // and "1.5" read the same. If parsing fails, time stays 0.
                         double.TryParse(exportParam.Value.Replace(",", separator).Replace(".", separator), out var time);
@@ -333,7 +333,9 @@ namespace Export2ExcelStream
 
             for (var i = RowStart; i <= row; i++)
             {
-                var current = (double)worksheet.Cells[i, col].Value;
+                if (!(worksheet.Cells[i, col].Value is IConvertible cell)
+                    || !double.TryParse(cell.ToString(CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out var current))
+                    continue;
                 if (current < min2)
                 {
                     min2 = current;
@@ -347,6 +349,8 @@ namespace Export2ExcelStream
                 sum += current;
                 count++;
             }
+            if (count == 0)
+                return;
             avg = sum / count;
             worksheet.Cells[RowStart - 5, col].Value = min2;
             worksheet.Cells[RowStart - 4, col].Value = min;
@@ -392,7 +396,7 @@ namespace Export2ExcelStream
         private static double GetValueByIndex(Channel channel, int index)
         {
             // An index past the end yields NaN rather than an exception.
-            if (index >= channel.Samples.Data.Count && index >= 0)
+            if (channel?.Samples?.Data == null || (index >= channel.Samples.Data.Count && index >= 0))
             {
                 return double.NaN;
             }
@@ -496,7 +500,7 @@ namespace Export2ExcelStream
         private static object GetCombineCalcParam(ExportParam exportParam)
         {
             // A missing key yields the default pair, so the value written is null.
-            return _combineResult.FirstOrDefault(r => r.Key == exportParam.Extra).Value;
+            return _combineResult?.FirstOrDefault(r => r.Key == exportParam.Extra).Value;
         }
 
         public override void Init(PluginData data, Extras settings)
