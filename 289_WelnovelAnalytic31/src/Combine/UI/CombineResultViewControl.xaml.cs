@@ -146,11 +146,11 @@ namespace Welnovel.Analytic31.Combine.UI
                     File.Delete(filePath);
 
                     watcher.EnableRaisingEvents = false;
-                    WBrowser.Navigate(path);
+                    Dispatcher.Invoke(() => WBrowser.Navigate(path));
                 }
                 catch(Exception exception)
                 {
-                    MessageBox.Show(exception.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    Dispatcher.Invoke(() => MessageBox.Show(exception.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error));
                 }
             };
         }
