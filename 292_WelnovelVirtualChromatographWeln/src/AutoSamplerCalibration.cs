@@ -19,9 +19,9 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
 		public byte MotionDirection
 		{
 			get { return _motionDirection;} 
-			// The change is reported as "Direction", not "MotionDirection", so name-based bindings
-			// on MotionDirection miss it.
-			set { PropertyChanged.Raise(this, "Direction", value, ref _motionDirection); }
+			// The change is reported as "MotionDirection", so name-based bindings
+			// on MotionDirection see it.
+			set { PropertyChanged.Raise(this, "MotionDirection", value, ref _motionDirection); }
 		}
 
 		private byte _stepNumber;
