@@ -12,9 +12,9 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
 		public CommandId Command
 		{
 			get { return _command;}
-			// Listeners get "CommandToSampler", not "Command"; bindings to the property by name
-			// will not see this change.
-			set{ PropertyChanged.Raise(this, "CommandToSampler", value, ref _command); } 
+			// Listeners get "Command", so bindings to the property by name
+			// will see this change.
+			set{ PropertyChanged.Raise(this, "Command", value, ref _command); } 
 		}
 
 		#region Implementation of INotifyPropertyChanged
