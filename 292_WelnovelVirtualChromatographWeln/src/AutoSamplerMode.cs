@@ -42,10 +42,10 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         public byte WashingPortBeforeDoseNumber
         {
             get { return _washingPortBeforeDoseNumber; }
-            // The notified name "WashingPortBeforeDose" differs from the property name, so
-            // bindings on WashingPortBeforeDoseNumber get no update; the same holds for the other
+            // The notified name matches the property name, so bindings on
+            // WashingPortBeforeDoseNumber get the update; the same holds for the other
             // *Number properties below.
-            set { PropertyChangedHelper.Raise(PropertyChanged, this, "WashingPortBeforeDose", value, ref _washingPortBeforeDoseNumber); }
+            set { PropertyChangedHelper.Raise(PropertyChanged, this, "WashingPortBeforeDoseNumber", value, ref _washingPortBeforeDoseNumber); }
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         public byte WashingInjectionPortBeforeDoseNumber
         {
             get { return _washingInjectionPortBeforeDoseNumber; }
-            set { PropertyChangedHelper.Raise(PropertyChanged, this, "WashingInjectionPortBeforeDose", value, ref _washingInjectionPortBeforeDoseNumber); }
+            set { PropertyChangedHelper.Raise(PropertyChanged, this, "WashingInjectionPortBeforeDoseNumber", value, ref _washingInjectionPortBeforeDoseNumber); }
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         public byte SolventWashingInVialBeforeDoseNumber
         {
             get { return _solventWashingInVialBeforeDoseNumber; }
-            set { PropertyChangedHelper.Raise(PropertyChanged, this, "SolventWashingInVialBeforeDose", value, ref _solventWashingInVialBeforeDoseNumber); }
+            set { PropertyChangedHelper.Raise(PropertyChanged, this, "SolventWashingInVialBeforeDoseNumber", value, ref _solventWashingInVialBeforeDoseNumber); }
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         public byte WashingPortAfterDoseNumber
         {
             get { return _washingPortAfterDoseNumber; }
-            set { PropertyChangedHelper.Raise(PropertyChanged, this, "WashingPortAfterDose", value, ref _washingPortAfterDoseNumber); }
+            set { PropertyChangedHelper.Raise(PropertyChanged, this, "WashingPortAfterDoseNumber", value, ref _washingPortAfterDoseNumber); }
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         public byte WashingInjectionPortAfterDoseNumber
         {
             get { return _washingInjectionPortAfterDoseNumber; }
-            set { PropertyChangedHelper.Raise(PropertyChanged, this, "WashingInjectionPortAfterDose", value, ref _washingInjectionPortAfterDoseNumber); }
+            set { PropertyChangedHelper.Raise(PropertyChanged, this, "WashingInjectionPortAfterDoseNumber", value, ref _washingInjectionPortAfterDoseNumber); }
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         public byte SolventWashingInVialAfterDoseNumber
         {
             get { return _solventWashingInVialAfterDoseNumber; }
-            set { PropertyChangedHelper.Raise(PropertyChanged, this, "SolventWashingInVialAfterDose", value, ref _solventWashingInVialAfterDoseNumber); }
+            set { PropertyChangedHelper.Raise(PropertyChanged, this, "SolventWashingInVialAfterDoseNumber", value, ref _solventWashingInVialAfterDoseNumber); }
         }
 
         /// <summary>
