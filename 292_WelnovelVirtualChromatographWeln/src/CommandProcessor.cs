@@ -286,9 +286,10 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
             if (!Controller("SyringeMovementCommand: currentVolume = "+currentVolume))
                 return false;
 
-            // The result of this preparation is not checked. The Controller call that follows
-            // still decides the return value.
-            CommandPreparing(SamplerStateId.NeedleSyncUpMovement);
+            // A failed preparation ends the sink; otherwise the Controller call that follows
+            // decides the return value.
+            if (!CommandPreparing(SamplerStateId.NeedleSyncUpMovement))
+                return false;
             NeedleSyncUpMovementCommand();
             if (!Controller("NeedleSyncUpMovementCommand"))
                 return false;
@@ -1125,14 +1126,15 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
             return true;
         }
         /// <summary>
-        /// Empties the syringe at the washing port, then parks the carriage at Home. The result of
-        /// the Home preparation is not checked; only its Controller result counts.
+        /// Empties the syringe at the washing port, then parks the carriage at Home. A failed Home
+        /// preparation returns false; otherwise its Controller result counts.
         /// </summary>
         internal bool SampleSinkCommand()
         {
             if (!Sink())
                 return false;
-            CommandPreparing(SamplerStateId.CarriageMovementToHome);
+            if (!CommandPreparing(SamplerStateId.CarriageMovementToHome))
+                return false;
             CarriageMovementCommand((int) SyringeDestinationType.Home);
             if (!Controller("CarriageMovementCommand -> Home"))
                 return false;
