@@ -450,6 +450,8 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
             // Runs the list _cyclesNums[_incloseDeep] times. The top level always holds 1, so a
             // top-level call runs once, and a nested RepeatCommand runs its Cycles value. If
             // Cycles is 0, the nested list is skipped, but it is still popped at the end.
+            try
+            {
             for (var i = 0; i < _cyclesNums[_incloseDeep]; i++)
             {
                 for (var j = 0; j < commands.Count; j++)
@@ -478,7 +480,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
                                 modeInfo.WashingVolume = (UInt16)volume;
                                 // A failed step returns only from this level. An enclosing
                                 // RepeatCommand keeps going with its next element, and this
-                                // level's entry in _cyclesNums is not popped.
+                                // level's entry in _cyclesNums is still popped.
                                 if (!CommandProcessor.InjectionPortWashing(1, modeInfo)) return;
                                 break;
                             case AsModeCommandId.IntakeCommand:
@@ -556,13 +558,16 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
                     }
                 }
             }
-
-            // Leave a nesting level on exit. The count check keeps the base entry { 1 } in place,
-            // so a top-level call never pops it and _incloseDeep never goes below zero.
-            if (_cyclesNums.Count > 1)
+            }
+            finally
             {
-                _cyclesNums.RemoveAt(_cyclesNums.Count - 1);
-                _incloseDeep--;
+                // Leave a nesting level on exit. The count check keeps the base entry { 1 } in place,
+                // so a top-level call never pops it and _incloseDeep never goes below zero.
+                if (_cyclesNums.Count > 1)
+                {
+                    _cyclesNums.RemoveAt(_cyclesNums.Count - 1);
+                    _incloseDeep--;
+                }
             }
         }
         
