@@ -12,7 +12,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
     {
         /// <summary>
         /// Stack of cycle counts per nesting level; the bottom 1 runs the top-level list once. This
-        /// state and volume are static and never reset between Validate calls.
+        /// state and volume are static and are reset at the start of each Validate call.
         /// </summary>
         private static List<byte> cyclesNums = new List<byte> { 1 };
 
@@ -28,6 +28,9 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         {
             // Returns null when valid or when there are no commands, otherwise a message key or
             // exception text.
+            cyclesNums = new List<byte> { 1 };
+            incloseDeep = 0;
+            volume = 0;
             return progMode.Commands != null ? ProcessMode(progMode.Commands) : null;
         }
 
@@ -51,9 +54,12 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
                             case AsModeCommandId.RepeatCommand:
                                 cyclesNums.Add(currentCommand.Cycles);
                                 incloseDeep++;
-                                // The result of the nested call is dropped, so an error inside a
-                                // repeat block does not stop validation.
-                                ProcessMode(currentCommand.ModeElements);
+                                // An error inside a repeat block stops validation and is returned.
+                                var nestedResult = ProcessMode(currentCommand.ModeElements);
+                                if (nestedResult != null)
+                                {
+                                    return nestedResult;
+                                }
                                 break;
                             case AsModeCommandId.IntakeCommand:
                                 var modeSampleVolume = currentCommand.Parameters.FirstOrDefault(parameter => parameter.Name == "Mode_SampleVolume");
