@@ -47,6 +47,7 @@ namespace CalcSumAllPoints
 			}
 
 			int j = 0;
+			double requestedBegin = timeBegin, requestedEnd = timeEnd;
             // With an empty channel name every integrable channel is summed; otherwise only
             // channels whose name matches exactly.
             foreach (var channel in data.Package.Chromatogram.Channels.Where(c=>c.IsIntegrable))
@@ -59,8 +60,8 @@ namespace CalcSumAllPoints
                         // Times are in minutes and Frequency is taken as points per second, so the
                         // index is minutes * frequency * 60; e.g. 2.5 min at 10 Hz gives index
                         // 1500. The cast truncates toward zero.
-                        int iTimeBegin = (int)(timeBegin * channel.Samples.Frequency * 60.0);
-                        int iTimeEnd = (int)(timeEnd * channel.Samples.Frequency * 60.0);
+                        int iTimeBegin = (int)(requestedBegin * channel.Samples.Frequency * 60.0);
+                        int iTimeEnd = (int)(requestedEnd * channel.Samples.Frequency * 60.0);
                         // A start past the data falls back to 0, and the reported begin time is
                         // reset to match.
                         if (iTimeBegin < 0 || iTimeBegin > channel.Samples.Data.Count)
@@ -68,12 +69,12 @@ namespace CalcSumAllPoints
                             iTimeBegin = 0;
                             timeBegin = 0.0;
                         }
-                        // The end is clamped to the last point and the reported end becomes the
-                        // channel duration, so the loop never reads past Data.
+                        // The end is clamped to the last point and the reported end is kept no
+                        // later than the channel duration, so the loop never reads past Data.
                         if (iTimeEnd > channel.Samples.Data.Count - 1)
                         {
                             iTimeEnd = channel.Samples.Data.Count - 1;
-                            timeEnd = channel.Samples.DurationTime;
+                            timeEnd = Math.Min(timeEnd, channel.Samples.DurationTime);
                         }
 
                         double sum = 0;
