@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Windows.Controls;
 using Welnovel.Chromatogram.Model;
@@ -22,14 +21,29 @@ namespace Intervals.Process.UI
             // Settings are rebuilt on every call, so each control saves into the settings of the
             // data it was opened with.
             _settings = new IntervalsSettings(Id, data, settings);
+            var controlSettings = _settings;
             var groupIntervals = Intervals.LoadFromString(_settings.GroupIntervals);
-            groupIntervals.CollectionChanged += GroupIntervalsCollectionChanged;
+            PropertyChangedEventHandler itemChanged = (s, e) => SaveCollection(controlSettings, groupIntervals);
+            // New items get the property handler so edits inside a row are saved, not only adds;
+            // removals also save here.
+            groupIntervals.CollectionChanged += (s, e) =>
+            {
+                if (e.NewItems != null)
+                {
+                    foreach (GroupInterval newInterval in e.NewItems)
+                    {
+                        newInterval.PropertyChanged -= itemChanged;
+                        newInterval.PropertyChanged += itemChanged;
+                    }
+                }
+                SaveCollection(controlSettings, groupIntervals);
+            };
             foreach (var groupInterval in groupIntervals)
             {
                 // Detaching first keeps a handler from being attached twice, which would save
                 // twice per edit.
-                groupInterval.PropertyChanged -= NewItemPropertyChanged;
-                groupInterval.PropertyChanged += NewItemPropertyChanged;
+                groupInterval.PropertyChanged -= itemChanged;
+                groupInterval.PropertyChanged += itemChanged;
             }
             _groupIntervals = groupIntervals;
             return new IntervalsUC
@@ -41,32 +55,12 @@ namespace Intervals.Process.UI
         }
 
         /// <summary>
-        /// New items get the property handler so edits inside a row are saved, not only adds;
-        /// removals also reach SaveCollection here.
+        /// The whole collection is reserialized on each change, so an empty collection still
+        /// overwrites the stored value.
         /// </summary>
-        private void GroupIntervalsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private static void SaveCollection(IntervalsSettings settings, ObservableCollection<GroupInterval> groupIntervals)
         {
-            if (e.NewItems != null)
-            {
-                foreach (GroupInterval groupInterval in e.NewItems)
-                {
-                    groupInterval.PropertyChanged -= NewItemPropertyChanged;
-                    groupInterval.PropertyChanged += NewItemPropertyChanged;
-                }
-            }
-            SaveCollection();
-        }
-
-        private void NewItemPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            SaveCollection();
-        }
-
-        private void SaveCollection()
-        {
-            // The whole collection is reserialized on each change, so an empty collection still
-            // overwrites the stored value.
-            _settings.GroupIntervals = Serializer.SerializeToBase64String(_groupIntervals);
+            settings.GroupIntervals = Serializer.SerializeToBase64String(groupIntervals);
         }
 
         /// <summary>
