@@ -314,7 +314,13 @@ namespace Welnovel.Periphery.Connection
                         {
                             if (p == null || (!p.IsPlaying || p.IsPaused))
                             {
-                                SendPing();
+                                try
+                                {
+                                    SendPing();
+                                }
+                                catch (Exception)
+                                {
+                                }
                             }
                         }
                     }

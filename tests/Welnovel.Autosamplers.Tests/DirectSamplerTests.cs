@@ -69,6 +69,7 @@ namespace Welnovel.Autosamplers.Tests
                     Assert.True(SpinWait.SpinUntil(() => player.State == PlayerState.Done, 30000), "played");
                     // The reset and each element once, each with the next state.
                     lock (sampler.States) Assert.Equal(Enumerable.Range(sampler.States[0], 4), sampler.States);
+                    connection.Dispose();
                 }
             }
         }
