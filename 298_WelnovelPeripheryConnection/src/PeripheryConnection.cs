@@ -87,7 +87,7 @@ namespace Welnovel.Periphery.Connection
                 var address = string.Format("http://{0}/09Set.htm?Submit=Submit", _ip.ToString());
                 var request = (HttpWebRequest)WebRequest.Create(address);
                 request.Timeout = 5000;
-                request.GetResponse();
+                request.GetResponse().Close();
             }
             catch (Exception)
             {
@@ -104,8 +104,11 @@ namespace Welnovel.Periphery.Connection
         {
             try
             {
-                _client.Close();
-                _client = null;
+                lock (this)
+                {
+                    _client.Close();
+                    _client = null;
+                }
                 IsConnecting = false;
                 OnPropertyChanged(IsConnectedStr);
             }
@@ -212,9 +215,12 @@ namespace Welnovel.Periphery.Connection
             }
             catch (Exception)
             {
-                // Any read error, including a closed client, starts a new connect to the last
+                // Any read error on the current client starts a new connect to the last
                 // address.
-                ReConnect();
+                lock (this)
+                {
+                    if (client == _client) ReConnect();
+                }
             }
         }
 
