@@ -68,16 +68,22 @@ namespace Welnovel.Converter.Analytic2Plugin
         /// </summary>
         public ChromatogramBase GetChromatogramByPath(string projectPath, string chromatogramPath)
         {
+            IbProvider provider = null;
             try
             {
+                provider = new IbProvider(projectPath);
                 var chromatogram = new Analytic2Chromatogram();
                 chromatogram.FromNative(
-                    new Analytic2ProjectDataPack(chromatogramPath, new IbProvider(projectPath)));
+                    new Analytic2ProjectDataPack(chromatogramPath, provider));
                 return chromatogram;
             }
             catch (Exception e)
             {
                 EventsLogger.Current.ErrorMessage(this, e, "{D8B12B88-933D-4FC6-8230-C6A4F2BC4EFD}");
+            }
+            finally
+            {
+                provider?.Close();
             }
             return null;
         }
