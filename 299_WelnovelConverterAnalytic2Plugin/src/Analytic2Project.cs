@@ -45,6 +45,11 @@ namespace Welnovel.Converter.Analytic2Plugin
             {
                 try
                 {
+                    double total;
+                    using (var countProvider = new IbProvider(Path))
+                    {
+                        total = Convert.ToDouble(countProvider.GetTable("SELECT COUNT(*) FROM TBL_Injections")?.Rows[0][0]);
+                    }
                     _provider = new IbProvider(Path);
                     using (
                         var reader = _provider.GetReader($"{ChromatogramsQuery} Order By DateTime", this))
@@ -57,10 +62,9 @@ namespace Welnovel.Converter.Analytic2Plugin
                                 if (isCancelled) return;
                                 var chromatogram = CreateChromatogram(reader);
                                 Chromatograms.Add(chromatogram);
-                                // Depth is the reader's nesting depth, not a row count, so this
-                                // value is not a true percentage.
-                                LoadPercents = progress/reader.Depth*100;
+                                // Rows read so far against the row count taken before loading.
                                 progress++;
+                                LoadPercents = progress/Math.Max(total, progress)*100;
                             }
                         }
                     }
@@ -122,10 +126,15 @@ namespace Welnovel.Converter.Analytic2Plugin
         }
 
         /// <summary>
-        /// Cleared by Close to end the polling loop; it is not volatile, so the thread may see the
-        /// change late.
+        /// Cleared by Close to end the polling loop; it is volatile, so the thread sees the
+        /// change promptly.
         /// </summary>
-        private bool _isUpdatesActual = true;
+        private volatile bool _isUpdatesActual = true;
+
+        /// <summary>
+        /// Set by Close, so the polling pause ends at once and Close does not wait it out.
+        /// </summary>
+        private readonly ManualResetEvent _updatesStopped = new ManualResetEvent(false);
 
         private void UpdateProc()
         {
@@ -172,9 +181,8 @@ namespace Welnovel.Converter.Analytic2Plugin
                         {
                             var chromatogram = CreateChromatogram(reader);
                             Chromatograms.Add(chromatogram);
-                            // Rows arrive in no set order, so lastDate ends as the last row read,
-                            // not necessarily the latest.
-                            lastDate = chromatogram.Date;
+                            // Rows arrive in no set order, so lastDate keeps the latest date seen.
+                            if (chromatogram.Date > lastDate) lastDate = chromatogram.Date;
                         }
                     }
                 }
@@ -182,7 +190,7 @@ namespace Welnovel.Converter.Analytic2Plugin
                 {
                     _provider.ReleaseBundle(this);
                 }
-                Thread.Sleep(5000);
+                _updatesStopped.WaitOne(5000);
             }
  
 
@@ -223,6 +231,8 @@ namespace Welnovel.Converter.Analytic2Plugin
         {
             base.Close();
             _isUpdatesActual = false;
+            _updatesStopped.Set();
+            _updateThread?.Join();
             _provider?.Dispose();
         }
 
