@@ -17,12 +17,13 @@ namespace Welnovel.Converter.Analytic2Plugin
         {
             try
             {
-                // Only the file name without extension is swapped; Replace changes every
-                // occurrence of that text in the full path, so a folder with the same name is
-                // renamed too.
+                // Only the file name without extension is swapped; the folder part of the path
+                // and the extension are kept as they are.
                 var oldPath = System.IO.Path.GetFileNameWithoutExtension(Path) ?? "";
                 var newPath = value;
-                var newFullPath = Path.Replace(oldPath, newPath);
+                var oldFileName = System.IO.Path.GetFileName(Path) ?? "";
+                var newFullPath = Path.Substring(0, Path.Length - oldFileName.Length) + newPath +
+                    oldFileName.Substring(oldPath.Length);
                 // The 32-bit registry view is used so the key is found under the same node on
                 // 64-bit Windows as on 32-bit.
                 var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
@@ -30,15 +31,14 @@ namespace Welnovel.Converter.Analytic2Plugin
                     .OpenSubKey("Software\\Welnovel\\Analytic250\\RecordManager\\Projects\\" + Project.Id, true);
                 // With no registry entry the file is still moved, so the project file and its
                 // record can disagree.
-                if (key != null)
-                {
-                    key.SetValue("Name", value);
-                    key.SetValue("Path", Path.Replace(oldPath, newPath));
-                }
-
                 // The stored path may carry a "localhost:" server prefix for Firebird; it is
                 // stripped to get a plain file path for the move.
                 System.IO.File.Move(Path.Replace("localhost:", ""), newFullPath.Replace("localhost:", ""));
+                if (key != null)
+                {
+                    key.SetValue("Name", value);
+                    key.SetValue("Path", newFullPath);
+                }
                 // Runs only after a successful move; any failure is logged and the parent is not
                 // updated.
                 _parent.Update(value);
