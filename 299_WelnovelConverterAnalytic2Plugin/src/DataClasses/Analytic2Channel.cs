@@ -79,7 +79,7 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
                 EventsLogger.Current.ErrorMessage(this, ex, "{B0D9B3DA-3A55-42A7-B6E8-8A99C049DC77}");
             }
             // Children always receive a pack keyed by this channel's Id, even when saving failed.
-            return new Analytic2ProjectDataPack(Id, ((Analytic2ProjectDataPack) parentResult).Provider);
+            return new Analytic2ProjectDataPack(GuidPacker.Pack(Id), ((Analytic2ProjectDataPack) parentResult).Provider);
         }
 
         private static void NanToZero(double[] source)
