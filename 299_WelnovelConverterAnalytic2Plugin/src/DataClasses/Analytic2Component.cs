@@ -20,8 +20,8 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
                 var fields = new[] { "Id", "InjectionId", "Name", "SumGroup", "RetentionTime",
                                      "TimeWindow", "LineIndex","LogIndex", "IndexWindow", "CalFuncTypeID",
                                      "K2", "K1", "K0", "ResponseTypeID", "IdentifyTypeID", "RMS",
-                                     "SensorId", "Concentration", "ConcentrationUnit", "Multiplier", "AbsStdError" };
-                var fieldsValue = new object[21];
+                                     "SensorId", "Concentration", "ConcentrationUnit", "Multiplier", "AbsStdError", "K3" };
+                var fieldsValue = new object[22];
                 fieldsValue[0] = GuidPacker.Pack(Id);
                 fieldsValue[1] = ((Analytic2ProjectDataPack)parentResult).InjectionId;
                 fieldsValue[2] = Name;
@@ -43,6 +43,7 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
                 fieldsValue[18] = ConcentrationUnit;
                 fieldsValue[19] = Multiplier == 0 ? (Double?)null : Multiplier;
                 fieldsValue[20] = AbsStdError;
+                fieldsValue[21] = K.Length > 3 ? (object)K[3] : null;
                 var tbl = provider.GetTable(String.Format("SELECT Id FROM Tbl_Components Where Id='{0}'", 
                                                         GuidPacker.Pack(Id)));
                 if (tbl.Rows.Count == 0)
