@@ -13,7 +13,7 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
             {
                 var index = 
                     TextualMode.Text.IndexOf("SEPARATOR-CFE146EF-E07E-4B96-936F-931BFA31E1F3", StringComparison.InvariantCulture);
-                var part1 = TextualMode.Text.Substring(0, index);
+                var part1 = index >= 0 ? TextualMode.Text.Substring(0, index) : TextualMode.Text;
                ((Analytic2ProjectDataPack)parentResult).Provider.UpdateRecord("Tbl_Injections", String.Format("Id='{0}'", ((Analytic2ProjectDataPack)parentResult).InjectionId),
                                                   new[] { "InstrumentTXT", "InstrumentXML" },
                                                   new object[] { (part1), BinaryMode.Text });
