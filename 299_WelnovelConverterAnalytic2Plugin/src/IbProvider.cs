@@ -205,12 +205,13 @@ namespace Welnovel.Converter.Analytic2Plugin
             }
             catch (Exception ex)
             {
-                // After any failure the cached connection is thrown away, so the next access to
-                // Connection opens a new one.
-                if ( _connection != null )
-                _connection.Dispose();
-                _connection = null;
-                _connection = null;
+                // After any failure the cached connection is thrown away, unless readers are still
+                // open on it, so the next access to Connection opens a new one.
+                if ( _connection != null && _createdBundles.Count == 0 )
+                {
+                    _connection.Dispose();
+                    _connection = null;
+                }
                 EventsLogger.Current.ErrorMessage(this, ex, "{DCAE9829-A56C-4C8B-B120-C619759256B8}");
                 return null;
             }
