@@ -153,7 +153,7 @@ namespace Welnovel.Analytic31.SequenceReview.SettingsEdit
             // If the folder does not exist, Connections keeps its previous value.
             if (!Directory.Exists(connectionsFolder)) return;
             Connections = Directory.GetDirectories(connectionsFolder).Select(Path.GetFileName);
-            if(string.IsNullOrEmpty(_settings?.LastReviewedConnection))
+            if(!string.IsNullOrEmpty(_settings?.LastReviewedConnection))
                 SelectedConnection = _settings?.LastReviewedConnection ?? "";
         }
 
