@@ -17,7 +17,9 @@ namespace Welnovel.A4MSD.SearchResult.Common
    [DataContractAttribute]
    public enum ImprovedSpectrType
    {
+      [EnumMember]
       Clear,
+      [EnumMember]
       Substraction
    }
 }
