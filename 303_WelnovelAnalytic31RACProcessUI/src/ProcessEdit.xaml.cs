@@ -108,23 +108,29 @@ namespace Welnovel.Analytic31.RAC.Process.UI
             this._isReloading = true;
             var set = Settings;
             Settings = null;
-            // An unknown or missing storage falls back to the first source, and First throws when
-            // there are no sources.
-            if (!(from a in this.RACDataSources where a.FileName == set.RACStorage select a).Any())
-                set.RACStorage = this.RACDataSources.First().FileName;
-            RACData.Instance.LoadFromFile(set.RACStorage, false);
-            var raCs = RACData.Instance.RACs;
-            // An unknown name falls back to the first condition; with no conditions RACName is
-            // kept unchanged.
-            if (!(from a in raCs where a.Name == set.RACName select a).Any())
+            try
             {
-                var first = raCs.FirstOrDefault();
-                if (first != null)
-                    set.RACName = first.Name;
+                // An unknown or missing storage falls back to the first source, and First throws
+                // when there are no sources.
+                if (!(from a in this.RACDataSources where a.FileName == set.RACStorage select a).Any())
+                    set.RACStorage = this.RACDataSources.First().FileName;
+                RACData.Instance.LoadFromFile(set.RACStorage, false);
+                var raCs = RACData.Instance.RACs;
+                // An unknown name falls back to the first condition; with no conditions RACName
+                // is kept unchanged.
+                if (!(from a in raCs where a.Name == set.RACName select a).Any())
+                {
+                    var first = raCs.FirstOrDefault();
+                    if (first != null)
+                        set.RACName = first.Name;
+                }
+                RACs = raCs;
             }
-            RACs = raCs;
-            this.Settings = set;
-            this._isReloading = false;
+            finally
+            {
+                this.Settings = set;
+                this._isReloading = false;
+            }
         }
 
         #region INotifyPropertyChanged Members
