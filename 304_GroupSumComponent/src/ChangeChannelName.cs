@@ -2,6 +2,7 @@ using Welnovel.Analytic3.SourceProcess;
 using GroupSumComponent.Properties;
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Welnovel.Chromatogram.Model;
 
 namespace GroupSumComponent
@@ -62,9 +63,10 @@ namespace GroupSumComponent
                         // delta of sqrt(9+16) = 5.
                         delta += Math.Pow(p.Concentration.Delta, 2);
 
-                        // Contains is a substring test on the whole setting text, so a peak named
-                        // "A" also matches when the list holds "AB".
-                        if (isAllComponents || components.Contains(p.Name))
+                        // The name must appear in the setting text as a whole entry, not bordered
+                        // by letters or digits, so a peak named "A" does not match "AB".
+                        if (isAllComponents || Regex.IsMatch(components,
+                                @"(?<![\p{L}\p{N}])" + Regex.Escape(p.Name) + @"(?![\p{L}\p{N}])"))
                         {
                             // The totals were read before this zeroing, so reset members still
                             // count toward the group sum.
