@@ -423,9 +423,9 @@ namespace Welnovel.Panel.UI.Mnemo
                 return;
             }
 
-            double y = value.ToRange(
-                CalcVirtualY(panel, GetCenterY(panel) - (panel.ActualHeight / 2) + (element.Height / 2)),
-                CalcVirtualY(panel, GetCenterY(panel) + (panel.ActualHeight / 2) - (element.Height / 2)));
+            double minY = CalcVirtualY(panel, GetCenterY(panel) - (panel.ActualHeight / 2) + (element.Height / 2));
+            double maxY = CalcVirtualY(panel, GetCenterY(panel) + (panel.ActualHeight / 2) - (element.Height / 2));
+            double y = value.ToRange(Math.Min(minY, maxY), Math.Max(minY, maxY));
             element.SetValue(YProperty, y);
 
             element.Arrange(CalcElementRect(_panelSize, element));
