@@ -864,7 +864,7 @@ namespace Welnovel.Panel.UI.Helpers
 							(ICommand command, object o) =>
 							{
 								Profile.Profile profile = ProfileManager.Instance.ActiveProfile;
-								if (profile == null)
+								if (profile == null || profile.Instrument == null)
 									return false;
 
 								ILcSupport lc = profile.Instrument as ILcSupport;
@@ -938,7 +938,7 @@ namespace Welnovel.Panel.UI.Helpers
 		private static bool PurgeDetectorCanExecute(ICommand command, object param)
 		{
 			Profile.Profile profile = ProfileManager.Instance.ActiveProfile;
-			if (profile == null)
+			if (profile == null || profile.Instrument == null)
 				return false;
 
 			ILcSupport lc = profile.Instrument as ILcSupport;
@@ -1313,7 +1313,7 @@ namespace Welnovel.Panel.UI.Helpers
 
 		private static bool ChangeAnalysisTiumeCanExecute(ICommand arg1, object arg2)
 		{
-			if (ProfileManager.Instance.ActiveProfile != null)
+			if (ProfileManager.Instance.ActiveProfile != null && ProfileManager.Instance.ActiveProfile.Instrument != null)
 			{
 				// The analysis time can be changed only during SetupStart, with every task manager
 				// idle and the scheduler idle.
@@ -1462,7 +1462,7 @@ namespace Welnovel.Panel.UI.Helpers
 			// while any work is running or during SetupStart.
 			if (profile.SchedulerManager.IsBusy || profile.TaskManagers.Any(tm => tm.IsBusy))
 				return false;
-			if (profile.Instrument.Stage.Any(s => s == InstrumentStage.SetupStart))
+			if (profile.Instrument != null && profile.Instrument.Stage.Any(s => s == InstrumentStage.SetupStart))
 				return false;
 			return true;
 		}
@@ -1556,7 +1556,8 @@ namespace Welnovel.Panel.UI.Helpers
 		private static bool CommandShowVersionsCanExecute(ICommand command, object param)
 		{
 			// Shown only while the active instrument is connected.
-			return ProfileManager.Instance.ActiveProfile != null && ProfileManager.Instance.ActiveProfile.Instrument.IsConnected;
+			return ProfileManager.Instance.ActiveProfile != null && ProfileManager.Instance.ActiveProfile.Instrument != null
+				   && ProfileManager.Instance.ActiveProfile.Instrument.IsConnected;
 		}
 
 		private static void RunFar(string logFile)
