@@ -235,8 +235,8 @@ namespace Welnovel.Analytic31.CalculationMiddle
                 return;
             Result = r.Result;
             ReportResult = r.ReportResult;
-            // Package stays null unless Result is a ChromatogramPackage.
-            Package = Result as ChromatogramPackage;
+            // The result is a MiddleResult that carries the built package.
+            Package = ((MiddleResult)Result).Package;
             State = Resources.CalcMiddle_Calculate_Расчёт_выполнен;
         }
 
