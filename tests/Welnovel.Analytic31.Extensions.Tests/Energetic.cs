@@ -14,7 +14,10 @@ namespace Welnovel.Analytic31.Extensions.Tests
     internal sealed class Energetic : IDisposable
     {
         private static readonly string Key = (Environment.Is64BitOperatingSystem ? @"SOFTWARE\Wow6432Node\" : @"SOFTWARE\") + @"Welnovel\Energetic3";
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "a31ext-energy-" + Guid.NewGuid().ToString("N"));
+        // One folder for the test process: Mono keeps the key that the export opens by its own name
+        // ("\\Welnovel\\Energetic3", left open) with the values of the first Energetic.
+        private static readonly string Run = Guid.NewGuid().ToString("N");
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "a31ext-energy-" + Run);
         public readonly string DataBase;
 
         public Energetic()

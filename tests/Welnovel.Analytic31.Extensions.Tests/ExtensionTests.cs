@@ -145,5 +145,33 @@ namespace Welnovel.Analytic31.Extensions.Tests
                 Assert.Throws<NullReferenceException>(() => ExportToEnergy.Connection.GetState());
             }
         }
+
+        [Fact]
+        public void ExportAgainUpdatesItsTransformersAnalysisNotAnotherOfTheSameDate()
+        {
+            using (var energetic = new Energetic())
+            {
+                var extension = new ExportMiddleToEnergyExtension();
+                var settings = (ExportMiddleToEnergySettings)extension.GetSettings();
+                settings.Station = "ПС Северная";
+                settings.Place = "Т-1";
+                settings.Transformer = "ТДН-16000";
+                settings.GroupsInfo[0].Project = Program.Project("energy2");
+                settings.GroupsInfo[0].Chromatograms = Program.Save("energy2", Program.Chromatogram(1, "Водород", 10)).ToList();
+                extension.Calculate();
+                energetic.WaitForProgram();
+                File.Delete(Path.Combine(energetic.Folder, "Energy3Plugin.log"));
+                // Another transformer's analysis of the same date, stored before this one's.
+                energetic.Execute("INSERT INTO TransformerPassportTable VALUES(8, 1, 1, 'ТМ-6300');" +
+                                  "INSERT INTO AnalysPassportTable(AnalysPassportTableKey, TransformerKey, AnalysDate) SELECT 2, 7, AnalysDate FROM AnalysPassportTable;" +
+                                  "UPDATE AnalysPassportTable SET TransformerKey = 8 WHERE AnalysPassportTableKey = 1;");
+
+                extension.Calculate();
+
+                Assert.Equal(1L, energetic.Execute("SELECT COUNT(*) FROM AnalysPassportTable WHERE TransformerKey = 8"));
+                Assert.Equal(2L, energetic.Execute("SELECT AnalysPassportTableKey FROM AnalysPassportTable WHERE TransformerKey = 7 AND H2 IS NOT NULL"));
+                Assert.Equal("Energy3Plugin: transformer 7", energetic.WaitForProgram());
+            }
+        }
     }
 }
