@@ -175,8 +175,8 @@ namespace Export2Excel
         {
             string folder = set.OutputFolderXlsx;
             string res = set.OutputFileXlsx;
-            // дата анализа yyyy-MM-dd hh-mm-ss
-            res = res.Replace("%AnalysisDate%", string.Format("{0:yyyy-MM-dd hh-mm-ss}", data.Package.Chromatogram.AnalyseDate));
+            // дата анализа yyyy-MM-dd HH-mm-ss
+            res = res.Replace("%AnalysisDate%", string.Format("{0:yyyy-MM-dd HH-mm-ss}", data.Package.Chromatogram.AnalyseDate));
             // [Chromatogram.User]
             res = res.Replace("%User%", SafeFileNamePart(data.Package.Chromatogram.User));
             // [Chromatogram.Sample.Name]
