@@ -219,9 +219,8 @@ namespace CalcGas
     /// </summary>
     private string GetFileOutput(Chromatogram chromatogram, Extras settings, string fileName)
     {
-      // "hh" is the 12-hour clock without an AM/PM marker, so 02:30 and 14:30 both give
-      // "02-30-00". Dashes are used because colons are not allowed in file names.
-      fileName = fileName.Replace("%AnalysisDate%", string.Format("{0:yyyy-MM-dd hh-mm-ss}", chromatogram.AnalyseDate));
+      // Dashes are used because colons are not allowed in file names.
+      fileName = fileName.Replace("%AnalysisDate%", string.Format("{0:yyyy-MM-dd HH-mm-ss}", chromatogram.AnalyseDate));
       fileName = fileName.Replace("%User%", chromatogram.User);
       // Sample and its fields are read without null checks, so a chromatogram with no Sample
       // throws here. An exception here ends Run before the process is started.
