@@ -221,10 +221,10 @@ namespace CalcGas
     {
       // Dashes are used because colons are not allowed in file names.
       fileName = fileName.Replace("%AnalysisDate%", string.Format("{0:yyyy-MM-dd HH-mm-ss}", chromatogram.AnalyseDate));
-      fileName = fileName.Replace("%User%", chromatogram.User);
+      fileName = fileName.Replace("%User%", string.Join("_", (chromatogram.User ?? "").Split(Path.GetInvalidFileNameChars())));
       // Sample and its fields are read without null checks, so a chromatogram with no Sample
       // throws here. An exception here ends Run before the process is started.
-      fileName = fileName.Replace("%SampleName%", chromatogram.Sample.Name);
+      fileName = fileName.Replace("%SampleName%", string.Join("_", (chromatogram.Sample.Name ?? "").Split(Path.GetInvalidFileNameChars())));
       fileName = fileName.Replace("%SampleLocation%", chromatogram.Sample.SamplingPlace);
       fileName = fileName.Replace("%Number%", chromatogram.Number.ToString(CultureInfo.InvariantCulture));
       return fileName;
