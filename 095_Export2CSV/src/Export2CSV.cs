@@ -590,8 +590,8 @@ namespace Export2CSV
 		{
 			return set.OutputFileCsv
 				.Replace("%AnalysisDate%", string.Format("{0:yyyy-MM-dd HH-mm-ss}", data.Package.Chromatogram.AnalyseDate))
-				.Replace("%User%", data.Package.Chromatogram.User)
-				.Replace("%SampleName%", data.Package.Chromatogram.Sample.Name)
+				.Replace("%User%", string.Join("_", (data.Package.Chromatogram.User ?? "").Split(Path.GetInvalidFileNameChars())))
+				.Replace("%SampleName%", string.Join("_", (data.Package.Chromatogram.Sample.Name ?? "").Split(Path.GetInvalidFileNameChars())))
 				.Replace("%Number%", data.Package.Chromatogram.Number.ToString());
 		}
 		
