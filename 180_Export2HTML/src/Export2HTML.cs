@@ -726,14 +726,14 @@ namespace Export2HTML
 
         /// <summary>
         /// Fills placeholders in the subfolder pattern. The date uses dashes instead of colons
-        /// because colons are not allowed in folder names. Values are not sanitised, so a user or
-        /// sample name with a backslash creates nested folders.
+        /// because colons are not allowed in folder names. Characters not allowed in a file name
+        /// become "_" in the user and sample names, so they cannot add or leave folders.
         /// </summary>
         private static string GetSubFolder(PluginData data, Export2HTMLSettings set)
         {
             return set.OutputSubFolderHtml.Replace("%AnalysisDate%", string.Format("{0:yyyy-MM-dd HH-mm-ss}", data.Package.Chromatogram.AnalyseDate))
-                                          .Replace("%User%", data.Package.Chromatogram.User)
-                                          .Replace("%SampleName%", data.Package.Chromatogram.Sample.Name)
+                                          .Replace("%User%", string.Join("_", (data.Package.Chromatogram.User ?? "").Split(Path.GetInvalidFileNameChars())))
+                                          .Replace("%SampleName%", string.Join("_", (data.Package.Chromatogram.Sample.Name ?? "").Split(Path.GetInvalidFileNameChars())))
                                           .Replace("%Number%", data.Package.Chromatogram.Number.ToString());
         }
 
