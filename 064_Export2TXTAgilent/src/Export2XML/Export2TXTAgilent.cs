@@ -133,7 +133,7 @@ namespace Export2TXTAgilent
             // Uses hyphens in the time part because colons are not allowed in Windows file names.
             path = path.Replace("%AnalysisDate%", data.Package.Chromatogram.AnalyseDate.ToString("yyyy-MM-dd HH-mm-ss"));
             path = path.Replace("%Number%", data.Package.Chromatogram.Number.ToString());
-            path = path.Replace("%SampleName%", data.Package.Chromatogram.Sample.Name);
+            path = path.Replace("%SampleName%", string.Join("_", (data.Package.Chromatogram.Sample.Name ?? "").Split(Path.GetInvalidFileNameChars())));
             // Strips any leftover percent signs from unknown placeholders so they do not end up in
             // the file name.
             path = path.Replace("%", "");
