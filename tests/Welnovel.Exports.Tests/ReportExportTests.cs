@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using Export2ExcelStream;
 using OfficeOpenXml;
 using Welnovel.Chromatogram.Model;
@@ -43,6 +44,22 @@ namespace Welnovel.Exports.Tests
             {
                 Assert.NotNull(package.Workbook.Worksheets[settings.TemplateSheetName]);
             }
+        }
+
+        // The data under Export2Excel's template (ExportData, as the executor builds it) averages a peak
+        // over the parallel runs that have it.
+        [Fact]
+        public void ExcelDataAveragesAPeakOverTheRunsThatHaveIt()
+        {
+            var package = new ChromatogramPackage { Chromatogram = Processed() };
+            var parallel = Processed();
+            parallel.Number = 13;
+            parallel.Channels[0].Peaks.RemoveAt(1);
+            package.AddChromatogram(parallel);
+            package.Chromatogram.Instrument = package.Chromatogram.Provider = "";
+
+            var c2h6 = new Export2Excel.ExportData(package.Chromatogram).Xpeaks.Single(p => p.Name == "C2H6");
+            Assert.Equal(80.25, c2h6.Xparams.Single(p => p.Key == "PeakAreaAverage").Value);
         }
 
         [Fact]
