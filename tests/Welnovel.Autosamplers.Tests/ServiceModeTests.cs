@@ -29,5 +29,20 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Equal(2, sent.Count);
             Assert.Equal(Service.TurnServiceMode(false).WorkArray, sent[1]);
         }
+
+        // 270: a cassette sampler (AS2M) has no XYZ positions; the position frame (F2) that answers
+        // its reset of the positions is passed over.
+        [Fact]
+        public void CassetteSamplerTakesThePositionFrameAfterAResetOfThePositions()
+        {
+            var communication = new ASOldCommunication();
+            using (var model = new ASServiceModel(communication, DagType.AS2M))
+            {
+                model.ResetPositions();
+                var position = new ServiceXYZCadr().WorkArray;
+                position[0] = 0xF2;
+                Assert.Null(Record.Exception(() => communication.OnDataReceived(position)));
+            }
+        }
     }
 }
