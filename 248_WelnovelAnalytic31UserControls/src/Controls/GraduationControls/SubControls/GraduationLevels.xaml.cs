@@ -419,10 +419,10 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraduationControls.SubContro
                 var worksheet = workbook.Worksheets.FirstOrDefault() ?? workbook.Worksheets.Add("Levels");
 
                 // потом определяем кол-во строк
-                var rows = worksheet.Dimension.Rows;
+                var rows = worksheet.Dimension.End.Row;
 
                 // кол-во колонок
-                var columns = worksheet.Dimension.Columns;
+                var columns = worksheet.Dimension.End.Column;
 
                 // Row 1 is handled like any other row; it is skipped only when its cells fail the
                 // number checks below.
