@@ -76,11 +76,15 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.Chromatogram {
         public int? GetIntegerVariable(string variable, params int[] indexes) {
             try {
                 var result = new int[1];
-                // With no indexes the whole variable is read into a one-element buffer, so only a
-                // scalar fits; with indexes a single element is read.
-                Check(indexes.Length == 0
-                    ? NetCdf.nc_get_var_int(Handle, GetVariableId(variable), result)
-                    : NetCdf.nc_get_var1_int(Handle, GetVariableId(variable), indexes, result));
+                var variableId = GetVariableId(variable);
+                // With no indexes the first element of the whole variable is read; with indexes a
+                // single element is read.
+                if (indexes.Length == 0) {
+                    int number;
+                    Check(NetCdf.nc_inq_varndims(Handle, variableId, out number));
+                    indexes = new int[number];
+                }
+                Check(NetCdf.nc_get_var1_int(Handle, variableId, indexes, result));
                 return result[0];
             }
             catch (NetCdfException exception) {
@@ -96,9 +100,13 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.Chromatogram {
         public float? GetFloatVariable(string variable, params int[] indexes) {
             try {
                 var result = new float[1];
-                Check(indexes.Length == 0
-                    ? NetCdf.nc_get_var_float(Handle, GetVariableId(variable), result)
-                    : NetCdf.nc_get_var1_float(Handle, GetVariableId(variable), indexes, result));
+                var variableId = GetVariableId(variable);
+                if (indexes.Length == 0) {
+                    int number;
+                    Check(NetCdf.nc_inq_varndims(Handle, variableId, out number));
+                    indexes = new int[number];
+                }
+                Check(NetCdf.nc_get_var1_float(Handle, variableId, indexes, result));
                 return result[0];
             }
             catch (NetCdfException exception) {
