@@ -195,7 +195,7 @@ namespace Welnovel.Periphery.AS2M18
         /// </summary>
         protected override void SetDeviceState(string text, params string[] parameters)
         {
-            DeviceState = string.Format(text, parameters);
+            DeviceState = parameters.Length > 0 ? string.Format(text, parameters) : text;
             DeviceStateWithParams = text;
             DeviceStateParams = parameters;
         }
