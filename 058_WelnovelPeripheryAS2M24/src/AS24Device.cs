@@ -688,8 +688,8 @@ namespace Welnovel.Periphery.AS2M24
 
                 var fnBreak = false;
 
-                SetMainDeviceState(string.Format("{{0}}: \"{0}\"; ", compiled.Name)
-                    , panelStage.IsSamplePreparation ? AS24Resources.AS24Device_Execute_Пробоподготовка : AS24Resources.AS24Device_Execute_Отбор);
+                SetMainDeviceState("{0}: \"{1}\"; "
+                    , panelStage.IsSamplePreparation ? AS24Resources.AS24Device_Execute_Пробоподготовка : AS24Resources.AS24Device_Execute_Отбор, compiled.Name);
 
 
                 Player.Enqueue(compiled.Elements.Cast<SeqObject>().ToArray(), true);
