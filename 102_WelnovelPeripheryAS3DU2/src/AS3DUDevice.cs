@@ -390,8 +390,8 @@ namespace Welnovel.Periphery.AS3DU2
                 return;
             }
             // Doubled braces keep {0},{1},{2} as placeholders for the method label, stage label
-            // and stage name, while the method name is inserted directly.
-            SetMainDeviceState($"{{0}}: \"{CurrentStage?.Settings?.Method?.Name}\". {{1}}: {{2}}",
+            // and stage name, while the method name is inserted directly, its braces doubled.
+            SetMainDeviceState($"{{0}}: \"{CurrentStage?.Settings?.Method?.Name?.Replace("{", "{{").Replace("}", "}}")}\". {{1}}: {{2}}",
                 ASCommon.Properties.Resources.UpdateDeviceState_Метод,
                 ASCommon.Properties.Resources.UpdateDeviceState_Этап,
                 _stageConverter.ConvertToString((CompilerStages)stage)
