@@ -44,14 +44,14 @@ namespace Welnovel.Converter.Tests
         /// A chromatogram of one FID channel with one named peak, written as .cdf by the NetCDF
         /// plugin.
         /// </summary>
-        private string WriteCdf(string folder)
+        private string WriteCdf(string folder, double? deadTime = 0)
         {
             var chromatogram = new NetCDFChromatogram();
             chromatogram.Passport.Date = new DateTime(2020, 3, 2, 14, 5, 9);
             chromatogram.Passport.Analyst = "Иванов";
             chromatogram.Passport.Sample = "Газ";
             chromatogram.Passport.Comment.Text = "";
-            chromatogram.Passport.DeadTime = 0;
+            chromatogram.Passport.DeadTime = deadTime;
             chromatogram.Instrument.TextualMode.Text = "";
             var channel = (NetCDFChannel)chromatogram.Channels.AddItem();
             channel.Name = "FID";
@@ -108,6 +108,17 @@ namespace Welnovel.Converter.Tests
             var peak = (PeakBase)channel.Peaks.Single();
             Assert.Equal(12.5, peak.Area.Value, 3);
             Assert.Equal("Метан", ((ComponentBase)chromatogram.Components.Single()).Name);
+            project.Close();
+        }
+
+        [Fact]
+        public void CdfOfAChromatogramWithoutDeadTimeKeepsItsSamples()
+        {
+            var folder = Folder("nodead");
+            WriteCdf(folder, null);
+
+            var project = new NetCDFProject(folder);
+            Assert.Equal(new[] { 1.0, 2.0, 5.0, 2.0, 1.0 }, ((ChannelBase)Single(project).Channels.Single()).Samples);
             project.Close();
         }
 
