@@ -113,6 +113,18 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void TheFirstOfTheListedBlankRunsGivesTheSignalToNoiseCheck()
+        {
+            Run(15, true);
+            var settings = Settings("15");
+            settings.Calculations.First(c => c.Id == Gost57975_1_2017.Id).Parameters.First(p => p.Name == "CommonChromatogramBlank").Value = "15 16";
+
+            var section = Section(settings, Run(6, false));
+
+            Assert.Contains(section.SubSections, s => s.Id == "SignNoise");
+        }
+
+        [Fact]
         public void ARunLeftOutOfTheTableGetsNoColumnInTheInputComposition()
         {
             Run(14, true);
