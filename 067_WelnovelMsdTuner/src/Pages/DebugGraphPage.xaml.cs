@@ -127,10 +127,10 @@ namespace Welnovel.Msd.Tuner.Pages
                 return;
 
             // Half of the peak is the threshold. imin is the first point at or above it, and imax
-            // is one past the last such point.
+            // is the last such point.
             var level = values.Max() / 2;
             var imin = values.TakeWhile(value => value < level).Count();
-            var imax = values.Length - values.Reverse().TakeWhile(value => value < level).Count();
+            var imax = values.Length - 1 - values.Reverse().TakeWhile(value => value < level).Count();
             // fmedium is the midpoint of the band at or above half the peak. Example: imin 40,
             // imax 60 with min 1050 and step 0.5 gives 1065.
             var fmedium = (Index2Frequency(imin) + Index2Frequency(imax)) / 2;
