@@ -96,5 +96,29 @@ namespace Welnovel.Exports.Tests
                 Assert.Equal(2.0, sheet.Cells[7, 3].Value);
             }
         }
+
+        [Fact]
+        public void ExcelStreamStillSavesAfterAnAnalysisWithoutThePeak()
+        {
+            var parameters = Serializer.SerializeToBase64String(new ObservableCollection<ExportParam>
+            {
+                new ExportParam { Type = Export2ExcelStream.Export2ExcelStream.ParamPeakConc, Header = "CH4", Value = "CH4|FID" },
+            });
+            var withoutPeak = Processed();
+            withoutPeak.Channels[0].Peaks.RemoveAt(0);
+            var next = Processed(3.5);
+            next.AnalyseDate = AnalyseDate.AddHours(1);
+            foreach (var chromatogram in new[] { withoutPeak, next })
+                Run(chromatogram, Export2ExcelStream.Export2ExcelStream.id, Set("ExportParams", parameters));
+
+            using (var package = new ExcelPackage(new FileInfo(Path.Combine(Analytic3DataPath.Reports, "MyData.xlsx"))))
+            {
+                var sheet = package.Workbook.Worksheets["Data"];
+                Assert.Null(sheet.Cells[8, 2].Value);
+                Assert.Equal(3.5, sheet.Cells[9, 2].Value);
+                // The empty cell is left out of the average.
+                Assert.Equal(3.5, sheet.Cells[7, 2].Value);
+            }
+        }
     }
 }
