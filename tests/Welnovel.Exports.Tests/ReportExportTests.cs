@@ -120,5 +120,22 @@ namespace Welnovel.Exports.Tests
                 Assert.Equal(3.5, sheet.Cells[7, 2].Value);
             }
         }
+
+        [Fact]
+        public void ExcelStreamSavesACombineColumnBeforeCombineHasAResult()
+        {
+            var parameters = Serializer.SerializeToBase64String(new ObservableCollection<ExportParam>
+            {
+                new ExportParam { Type = Export2ExcelStream.Export2ExcelStream.ParamCombine, Header = "Wobbe", Value = "", Extra = "Wobbe" },
+            });
+            Run(Processed(), Export2ExcelStream.Export2ExcelStream.id, Set("ExportParams", parameters));
+
+            using (var package = new ExcelPackage(new FileInfo(Path.Combine(Analytic3DataPath.Reports, "MyData.xlsx"))))
+            {
+                var sheet = package.Workbook.Worksheets["Data"];
+                Assert.Equal(AnalyseDate, DateTime.FromOADate((double)sheet.Cells[8, 1].Value));
+                Assert.Null(sheet.Cells[8, 2].Value);
+            }
+        }
     }
 }
