@@ -161,7 +161,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
                     {
                         PostMethodOperation(() =>
                         {
-                            CommandProcessor.CommandPreparing(SamplerStateId.CarriageMovementToVial);
+                            if (!CommandProcessor.CommandPreparing(SamplerStateId.CarriageMovementToVial)) return;
                             CommandProcessor.CarriageMovementCommand(CommandProcessor.Processing.AutoSamplerModel.Mode.VialNumber);
                             CommandProcessor.Controller("PreSampleWashing : CarriageMovementCommand -> Vial = " + CommandProcessor.Processing.AutoSamplerModel.Mode.VialNumber);
                         });
@@ -396,7 +396,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
                 return;
             }
 
-            CommandProcessor.CommandPreparing(SamplerStateId.NeedleSyncUpMovement);
+            if (!CommandProcessor.CommandPreparing(SamplerStateId.NeedleSyncUpMovement)) return;
             CommandProcessor.NeedleSyncUpMovementCommand();
             // If a controller step fails, the remaining steps are skipped and DeviceStage keeps
             // its last value instead of going back to 0.
@@ -407,12 +407,12 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
             if (positioning != null) positioning();
             else
             {
-                CommandProcessor.CommandPreparing(SamplerStateId.CarriageMovementToHome);
+                if (!CommandProcessor.CommandPreparing(SamplerStateId.CarriageMovementToHome)) return;
                 CommandProcessor.CarriageMovementCommand(); // Return the carriage to the initial position
                 if (!CommandProcessor.Controller("CarriageMovementCommand -> Home")) return;
             }
 
-            CommandProcessor.CommandPreparing(SamplerStateId.Standby);
+            if (!CommandProcessor.CommandPreparing(SamplerStateId.Standby)) return;
             CommandProcessor.FinishMethod();
             if (!CommandProcessor.Controller("FinishMethod")) return;
 
