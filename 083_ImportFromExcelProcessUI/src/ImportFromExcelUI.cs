@@ -22,16 +22,29 @@ namespace ImportFromExcel.Process.UI
         public object GetUserControl(PluginData data, Extras settings)
         {
             _settings = new ImportFromExcelSettings(Id, data, settings);
+            var controlSettings = _settings;
             var paramList = LoadFromString(_settings.Params);
+            System.ComponentModel.PropertyChangedEventHandler itemChanged = (s, e) => SaveCollection(controlSettings, paramList);
             // Attach before hooking items so that rows added later are hooked in the collection
-            // handler.
-            paramList.CollectionChanged += GroupIntervalsCollectionChanged;
+            // handler; every add, remove or clear rewrites the mapping of this control's data.
+            paramList.CollectionChanged += (s, e) =>
+            {
+                if (e.NewItems != null)
+                {
+                    foreach (Param item in e.NewItems)
+                    {
+                        item.PropertyChanged -= itemChanged;
+                        item.PropertyChanged += itemChanged;
+                    }
+                }
+                SaveCollection(controlSettings, paramList);
+            };
             foreach (var param in paramList)
             {
                 // Unhook first so a param already hooked is not subscribed twice and saved twice
                 // per edit.
-                param.PropertyChanged -= NewItemPropertyChanged;
-                param.PropertyChanged += NewItemPropertyChanged;
+                param.PropertyChanged -= itemChanged;
+                param.PropertyChanged += itemChanged;
             }
             _params = paramList;
             return new ImportFromExcelUC
@@ -42,31 +55,12 @@ namespace ImportFromExcel.Process.UI
             };
         }
         /// <summary>
-        /// New rows get a property hook, and every add, remove or clear rewrites the saved mapping.
-        /// </summary>
-        private void GroupIntervalsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (e.NewItems != null)
-            {
-                foreach (Param item in e.NewItems)
-                {
-                    item.PropertyChanged -= NewItemPropertyChanged;
-                    item.PropertyChanged += NewItemPropertyChanged;
-                }
-            }
-            SaveCollection();
-        }
-        private void NewItemPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
-        {
-            SaveCollection();
-        }
-        /// <summary>
         /// The whole collection is serialized on each change, so settings always hold the full
         /// current mapping.
         /// </summary>
-        private void SaveCollection()
+        private static void SaveCollection(ImportFromExcelSettings settings, ObservableCollection<Param> paramList)
         {
-            _settings.Params = Serializer.SerializeToBase64String(_params);
+            settings.Params = Serializer.SerializeToBase64String(paramList);
         }
         protected T GetValue<T>(Extras extras, string key, T defValue)
         {
