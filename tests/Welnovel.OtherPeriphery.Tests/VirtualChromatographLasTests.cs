@@ -145,6 +145,25 @@ namespace Welnovel.OtherPeriphery.Tests
         }
 
         [Fact]
+        public void AStepFailingInsideARepeatDoesNotRepeatTheRestOfTheProgram()
+        {
+            var manager = new DataManager();
+            var line = new LasLine(manager);
+            var repeat = new RepeatCommand("repeat", "1") { Cycles = 3 };
+            var position = new SyringePositioningCommand("position", "2");
+            // No vial, port or home is at 200, so the step fails at once.
+            position.Parameters[0].Value = 200;
+            repeat.ModeElements.Add(position);
+            manager.CommandProcessor.Processing.AutoSamplerModel.ProgMode.Commands.Add(repeat);
+            manager.CommandProcessor.Processing.AutoSamplerModel.ProgMode.Commands.Add(new DelayCommand("delay", "3"));
+
+            manager.DataFromPanel(Command(CommandId.RunProgMethod));
+
+            Assert.True(SpinWait.SpinUntil(() => { lock (line.States) return line.States.LastOrDefault() == (int)SamplerStateId.Standby && line.States.Count > 1; }, 20000));
+            Assert.Equal(1, line.States.Count(s => s == (int)SamplerStateId.Wait));
+        }
+
+        [Fact]
         public void PanelSettingsReachTheModelButNotWhatTheDeviceReports()
         {
             var manager = new DataManager();
