@@ -164,6 +164,20 @@ namespace Welnovel.OtherPeriphery.Tests
         }
 
         [Fact]
+        public void AnIntakeInARepeatIsCheckedAgainstAnEmptySyringeInEachValidation()
+        {
+            var outtake = new OuttakeCommand("out", "1");
+            outtake.Parameters[1].Value = 10;
+            Assert.Null(ModeValidator.Validate(new LasProgMode { Commands = { outtake } }));
+
+            var repeat = new RepeatCommand("repeat", "2");
+            var intake = new IntakeCommand("in", "3");
+            intake.Parameters[0].Value = 10;
+            repeat.ModeElements.Add(intake);
+            Assert.Equal("ModeValidation_InMoreOut", ModeValidator.Validate(new LasProgMode { Commands = { repeat } }));
+        }
+
+        [Fact]
         public void PanelSettingsReachTheModelButNotWhatTheDeviceReports()
         {
             var manager = new DataManager();
