@@ -172,6 +172,21 @@ namespace Welnovel.Calc.Tests
         }
 
         [Fact]
+        public void CalcSumAllPointsSumsALongerChannelOverTheWholeWindowAfterAShorterOne()
+        {
+            var longer = Signals.Channel("TCD");
+            var process = new Process("Rennodex.Chromatogram.CalcSumAllPoints.Id");
+            Signals.Set(process.Extras, "TimeBegin", 1.0);
+            Signals.Set(process.Extras, "TimeEnd", 3.0);
+            var data = Signals.Data(Signals.Chromatogram(Signals.Channel("FID", 2), longer), process);
+
+            Signals.Run(data);
+
+            var expected = Enumerable.Range(600, 1201).Sum(i => longer.Samples.Data[i]);
+            Assert.Equal(expected, (double)((Extras)data.ObjectTables["ExtraParams"])["SumPointsChannel1"].Value, 6);
+        }
+
+        [Fact]
         public void CalcSumAllPointsRefusesAReversedWindow()
         {
             var process = new Process("Rennodex.Chromatogram.CalcSumAllPoints.Id");
