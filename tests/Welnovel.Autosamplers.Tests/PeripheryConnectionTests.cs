@@ -72,6 +72,30 @@ namespace Welnovel.Autosamplers.Tests
             }
         }
 
+        [Fact]
+        public void AConnectionClosedDuringItsReadDoesNotConnectAgain()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var connection = new PeripheryConnection();
+            try
+            {
+                connection.BeginConnect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                using (listener.AcceptTcpClient())
+                {
+                    Assert.True(SpinWait.SpinUntil(() => connection.IsConnected, 5000));
+                    Thread.Sleep(200);
+                    connection.Close();
+                    Thread.Sleep(500);
+                    Assert.False(listener.Pending());
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
         private static byte[] ReadFrame(Stream stream)
         {
             var frame = new List<byte>();
