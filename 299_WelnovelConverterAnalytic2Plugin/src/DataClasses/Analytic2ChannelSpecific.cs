@@ -59,7 +59,7 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
                 }
                 var fields = new[] { "IsHandPeaks", "IntervalBEgin", "IntervalEnd", "Noise", "Drift", "Dc", "Extra" };
                 var fieldsValue = new object[] { IsHandPeaks, IntervalBegin, IntervalEnd, Noise, Drift, Dc, ExtraString };
-                parent.Provider.UpdateRecord("Tbl_Channels", String.Format("InjectionId='{0}'", parent.InjectionId),
+                parent.Provider.UpdateRecord("Tbl_Channels", String.Format("Id='{0}'", parent.InjectionId),
                                              fields, fieldsValue);
             }
             catch (Exception ex)
