@@ -6,6 +6,7 @@ using System.Drawing;
 using Welnovel.Analytic3.SourceProcess;
 using Welnovel.Chromatogram.Model;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace CalcPyrogas
 {
@@ -32,8 +33,8 @@ namespace CalcPyrogas
 
             var tcd = GetChannel(data, Properties.Resources.ChannelTcd);
             var fid = GetChannel(data, Properties.Resources.ChannelFid);
-            // Lower-cased once so the substring match below ignores case; a name matches if it
-            // appears anywhere in the list.
+            // Lower-cased once so the match below ignores case; a name matches only as a whole
+            // entry, not bordered by letters or digits, so "этан" does not match "метан".
             var componentNames = GetValue<string>(settings, "AbsCalibrationComponents", Properties.Resources.AbsCalibrationComponentsValue).ToLower();
 
             if (tcd == null)
@@ -57,7 +58,8 @@ namespace CalcPyrogas
             var components = tcd.Peaks.Where(p => p.IsPermanent);
             foreach (var peak in components)
             {
-                if (componentNames.Contains(peak.Name.ToLower()))
+                if (Regex.IsMatch(componentNames,
+                        @"(?<![\p{L}\p{N}])" + Regex.Escape(peak.Name.ToLower()) + @"(?![\p{L}\p{N}])"))
                     sumAllComponents += peak.Calculation.Concentration.Value;
             }
 
