@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Text.RegularExpressions;
 using Welnovel.Chromatogram.Report2.Process;
 using Welnovel.Chromatogram.Model;
 using Welnovel.ReportHelper;
@@ -112,9 +113,9 @@ namespace Welnovel.Chromatogram.Report2.Sections
 
 		private static RetentionTemperatureResult GetRetentionTemperatureResult(PluginData data, SettingsSection section)
 		{
-			// The component setting filters peaks by substring. A peak is kept when its name
-			// occurs anywhere in this text, so "A,B" selects peaks named "A" and "B". An empty
-			// setting keeps every peak.
+			// The component setting filters peaks by name. A peak is kept when its name stands in
+			// this text as a whole entry, not bordered by letters or digits, so "A,B" selects peaks
+			// named "A" and "B", and "AB" does not select "A". An empty setting keeps every peak.
 			string text = section.GetValue("RetentionTemperatureComponentName", "");
 			double correctionFactor = section.GetValue("RetentionTemperatureCorrectionFactor", 1.0);
 			string value = section.GetValue("RetentionTemperatureTemperatureChannelName", "");
@@ -137,7 +138,8 @@ namespace Welnovel.Chromatogram.Report2.Sections
 				foreach (Peak peak in item.Peaks)
 				{
 					// Peaks without points have no top time to look up, so they are skipped.
-					if (peak.Points == null || (!string.IsNullOrEmpty(text) && !text.Contains(peak.Name)))
+					if (peak.Points == null || (!string.IsNullOrEmpty(text) && !Regex.IsMatch(text,
+						@"(?<![\p{L}\p{N}])" + Regex.Escape(peak.Name) + @"(?![\p{L}\p{N}])")))
 					{
 						continue;
 					}
