@@ -117,6 +117,22 @@ namespace Welnovel.Calc.Tests
         }
 
         [Fact]
+        public void GroupSumComponentKeepsAMemberWhoseNameIsOnlyPartOfAListedName()
+        {
+            var ethane = Signals.Peak("Этан", 1, 10);
+            ethane.Group = "G";
+            var ethanol = Signals.Peak("Этанол", 2, 30);
+            ethanol.Group = "G";
+            var process = new Process("Rennodex.Chromatogram.GroupSumComponent.Id");
+            Signals.Set(process.Extras, "ResetComponents", "Этанол");
+
+            Signals.Run(Signals.Data(Signals.Chromatogram(Named("FID", ethane, ethanol)), process));
+
+            Assert.Equal(10, ethane.Calculation.Area);
+            Assert.Equal(0, ethanol.Calculation.Area);
+        }
+
+        [Fact]
         public void ChangeChannelNameRenamesAfterTheRecordAndRefusesWhileRecording()
         {
             var chromatogram = Signals.Chromatogram(Named("ПИД-1"), Named("ДТП"));
