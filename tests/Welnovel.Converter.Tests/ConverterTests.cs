@@ -228,6 +228,43 @@ namespace Welnovel.Converter.Tests
             }
         }
 
+        /// <summary>Needs the Firebird server, as the test above.</summary>
+        [Fact]
+        public void AnAnalytic2ChromatogramKeepsItsInstrumentTextFourthCoefficientAndChannelNoise()
+        {
+            var type = typeof(IbProvider).Assembly.GetType("Welnovel.Converter.Analytic2Plugin.DataClasses.Analytic2Chromatogram", true);
+            var saved = (ChromatogramBase)Activator.CreateInstance(type, true);
+            var cdf = new NetCDFProject(Folder("cdf"));
+            WriteCdf(cdf.Path);
+            saved.FromXml(Single(cdf).ToXml());
+            cdf.Close();
+            saved.Instrument.TextualMode.Text = "ГХ-1";
+            var component = (ComponentBase)saved.Components.Single();
+            component.CalcFuncType = 6;
+            component.K = new[] { 1.0, 2.0, 3.0, 4.0 };
+            var specific = ((ChannelBase)saved.Channels.Single()).Specific;
+            specific.GetType().GetProperty("Noise").SetValue(specific, (double?)0.5);
+            var database = Path.Combine(Path.GetTempPath(), "ConverterTests" + Guid.NewGuid().ToString("N") + ".ANP");
+            IbProvider.CreateDataBase(database);
+            try
+            {
+                saved.ToNative(new ProjectDataPack { ProjectPath = database });
+
+                var read = (ChromatogramBase)Activator.CreateInstance(type, true);
+                read.FromNative(new Analytic2ProjectDataPack(GuidPacker.Pack(saved.Passport.Id), new IbProvider(database)));
+                Assert.Equal("ГХ-1", read.Instrument.TextualMode.Text);
+                Assert.Equal(new[] { 1.0, 2.0, 3.0, 4.0 }, ((ComponentBase)read.Components.Single()).K);
+                specific = ((ChannelBase)read.Channels.Single()).Specific;
+                Assert.Equal(0.5, specific.GetType().GetProperty("Noise").GetValue(specific));
+                read.Close();
+            }
+            finally
+            {
+                FbConnection.ClearAllPools();
+                File.Delete(database);
+            }
+        }
+
         [Fact]
         public void ForeignCdfOpensAsAnalyticChromatogramAndExportsBack()
         {
