@@ -38,6 +38,11 @@ namespace Fractions
                 return;
             }
             var channel = GetChannelBasic(data, set);
+            if (channel == null)
+            {
+                log.Error(string.Format(Properties.Resources.ErrorChannelNotFound, set.ChannelName));
+                return;
+            }
             // The scale maps boiling point to retention time, fitted on permanent reference peaks
             // that have both a boiling point and a fraction end. It converts temperature settings
             // into times.
