@@ -382,7 +382,7 @@ namespace Welnovel.Analytic31.Combine.Base
                     // "0007.chrx", matching the padding done when calibration files are searched.
                     var provider = Path.Combine(
                        Analytic3DataPath.Projects,
-                       $"{analyseDate:yyyy-MM-dd hh-mm-ss} {numberChrom:D4}.chrx");
+                       $"{analyseDate:yyyy-MM-dd HH-mm-ss} {numberChrom:D4}.chrx");
                     Welnovel.Chromatogram.Model.Chromatogram chrom = new Welnovel.Chromatogram.Model.Chromatogram
                     {
                         Purpose = purpose,
