@@ -98,7 +98,15 @@ namespace Welnovel.Periphery.LAS2
                     // with method commands. It also keeps the device answering, which restarts the
                     // watchdog.
                     if (!_work)
-                        SendPing();
+                    {
+                        try
+                        {
+                            SendPing();
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
                 }
                 System.Threading.Thread.Sleep(100);
             }
