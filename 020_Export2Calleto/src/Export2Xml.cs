@@ -71,7 +71,7 @@ namespace Export2Calleto
             // settings only while the settings supply a "Path" value; otherwise the already
             // expanded path from an earlier run is reused.
             _path = _path.Replace("%DATE%", string.Format("{0:yyyy-MM-dd  HH-mm-ss}", DateTime.Now));
-            _path = _path.Replace("%SAMPLE%", data.Package.Chromatogram.Sample.Name);
+            _path = _path.Replace("%SAMPLE%", string.Join("_", (data.Package.Chromatogram.Sample.Name ?? "").Split(Path.GetInvalidFileNameChars())));
             
             var directory = Path.GetDirectoryName(_path);
             // Null comes back for a root or empty path, and then no report is written.
