@@ -153,9 +153,7 @@ namespace Welnovel.Panel.UI.Helpers
                     var profile = ProfileManager.Instance.ActiveProfile;
                     if (profile == null)
                     {
-                        EventsLogger.Info(nameof(PowerMonitorHelper), "Выключаем компьютер");
-                        // выключение компьютера
-                        Process.Start("cmd", "/c shutdown -s -f -t 00");
+                        ShutdownComputer();
                         return;
                     }
 
@@ -207,15 +205,20 @@ namespace Welnovel.Panel.UI.Helpers
 
                     Thread.Sleep(5000);
 
-                    EventsLogger.Info(nameof(PowerMonitorHelper), "Выключаем компьютер");
-                    // выключение компьютера
-                    Process.Start("cmd", "/c shutdown -s -f -t 00");
+                    ShutdownComputer();
                 }
                 catch (Exception e)
                 {
                     EventsLogger.Error(nameof(PowerMonitorHelper), e, "{5B5BD3B6-A6F7-49EC-AD67-757454CF8088}");
                 }
             }
+        }
+
+        private static void ShutdownComputer()
+        {
+            EventsLogger.Info(nameof(PowerMonitorHelper), "Выключаем компьютер");
+            // выключение компьютера
+            Process.Start("cmd", "/c shutdown -s -f -t 00");
         }
 
         public double PowerOffTimeOut
