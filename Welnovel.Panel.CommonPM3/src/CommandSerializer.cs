@@ -7,7 +7,7 @@ using System.Text;
 namespace Welnovel.Panel.CommonPM3
 {
     /// <summary>
-    /// Binary form of PM3 commands inside a C0..C1 frame (the frame and its CRC are 158's
+    /// Binary form of PM3 commands inside a C0..C1 frame (the frame and its CRC are Welnovel.Panel.Common's
     /// FrameProcessor). Each command is: device id (length byte + ASCII), device number (byte),
     /// param id (length byte + ASCII), param type (Int32 LE), data type (byte), item count (UInt16 LE),
     /// then the items: Logic 1 byte, Int Int32 LE, Double 8 bytes LE, String and Binary UInt16 LE

@@ -4,7 +4,7 @@ namespace Welnovel.Panel.CommonPM3
 {
     /// <summary>
     /// Which value of a parameter a PM3 command carries and how the instrument treats it. The letters
-    /// S, A, M, W are single flags that can be combined (131 MsdProcessor writes S | A | M | W); every
+    /// S, A, M, W are single flags that can be combined (MsdProcessor writes S | A | M | W); every
     /// named kind is its own value, as the driver switches on them one by one.
     /// </summary>
     [Flags]

@@ -11,7 +11,7 @@ using Xunit;
 namespace Welnovel.Analytic31.Calculation.Tests
 {
     /// <summary>
-    /// The processes as Analytic 3.1 loads and offers them (055 LoadProcesses, 248 Processing, 178 PluginsCache).
+    /// The processes as Analytic 3.1 loads and offers them (055 LoadProcesses, Processing, PluginsCache).
     /// </summary>
     public class ProcessesTests
     {
@@ -61,7 +61,7 @@ namespace Welnovel.Analytic31.Calculation.Tests
                 ? Storage.ProjectSettings.PassportFields.AddUserField(param as Extra) : null;
             LoadProcesses(new global::CalcMassVolume.CalcMassVolume());
 
-            // As 248 Processing.AddProcessExecute does.
+            // As Processing.AddProcessExecute does.
             ProcessesUtils.InitProcess(ProcessesUtils.AddProcess("Rennodex.Chromatogram.CalcMassVolume.Id", new Processes(), 0));
             PluginHelper.ActionDelegate = null;
 

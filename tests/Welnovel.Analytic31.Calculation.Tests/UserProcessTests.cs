@@ -53,7 +53,7 @@ public class Mark : BaseProcess {
             var info = CustomProgramming.Instance.CreateNewCustomProcess("Новый");
             Assert.NotNull(info.Plugin);
             Assert.Contains(ProcessesUtils.GetQueueProcess(), a => a.Id == info.Id);
-            // As 248 Processing.AddProcessExecute adds it to a queue.
+            // As Processing.AddProcessExecute adds it to a queue.
             ProcessesUtils.InitProcess(ProcessesUtils.AddProcess(info.Id, new Processes(), 0));
         }
 

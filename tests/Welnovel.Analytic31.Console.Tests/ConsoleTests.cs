@@ -163,7 +163,7 @@ namespace Welnovel.Analytic31.Console.Tests
             var hadCache = File.Exists(cache);
             using (var program = new ConsoleProgram())
             {
-                // 271's editor holds a WinForms WebBrowser that Mono cannot finalize: it would end the
+                // Welnovel.Chromatogram.Report2.Process.UI's editor holds a WinForms WebBrowser that Mono cannot finalize: it would end the
                 // process once the edit plugins are loaded.
                 program.LeaveOut("Welnovel.Chromatogram.Report2.Process.UI.dll");
                 try

@@ -6,7 +6,7 @@ namespace Welnovel.Analytic31.Gui.Tests
 {
     /// <summary>
     /// The service command window of Analytic 3.1 opens when CONSOLE and then Tab is typed anywhere in
-    /// the program, and COMMAND and then Tab runs the service command (055 Analytic31View.InitKeyboardHook).
+    /// the program, and COMMAND and then Tab runs the service command (Analytic31View.InitKeyboardHook).
     /// </summary>
     public class ConsoleTests
     {

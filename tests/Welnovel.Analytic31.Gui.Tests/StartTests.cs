@@ -6,7 +6,7 @@ using Xunit;
 namespace Welnovel.Analytic31.Gui.Tests
 {
     /// <summary>
-    /// What Analytic 3.1's start (228 MainWindow.OnInitialized) does for "/r": registers the program
+    /// What Analytic 3.1's start (MainWindow.OnInitialized) does for "/r": registers the program
     /// and its console beside it in HKLM\Software\Welnovel, where the Panel looks for them.
     /// </summary>
     public class StartTests

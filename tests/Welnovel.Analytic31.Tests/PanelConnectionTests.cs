@@ -35,7 +35,7 @@ namespace Welnovel.Analytic31.Tests
         }
 
         /// <summary>
-        /// The Analytic's client of the Panel (305) and the Panel's analysis host (069 IPanel) must
+        /// The Analytic's client of the Panel (305) and the Panel's analysis host (IPanel) must
         /// agree on every message: each call and each callback the client knows has its action,
         /// reply action and parameters in the Panel's contract.
         /// </summary>

@@ -44,7 +44,7 @@ namespace Welnovel.Autosamplers.Tests
             }
         }
 
-        // An old-generation sampler as 016/108/137/143 build theirs on 250's ASCommonPlugin.
+        // An old-generation sampler as 016/108/137/143 build theirs on ASCommon's ASCommonPlugin.
         private class Sampler : ASCommonPlugin<Sequence, ASStage>
         {
             public Sampler() : base(() => new Sequence(), "Test", "Test") { AutoNextAnalyse = true; }

@@ -82,7 +82,7 @@ namespace Welnovel.Chromatogram.Processes.Tests
 
         /// <summary>
         /// The types of a plugin assembly that load here: under Mono a process assembly that also
-        /// holds WPF converters (059 Energy) gives only its other types.
+        /// holds WPF converters (Energy) gives only its other types.
         /// </summary>
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {

@@ -49,7 +49,7 @@ namespace Welnovel.Chromatogram.Processes.Tests
         }
 
         /// <summary>
-        /// The logic under the checkup editor (034 CheckupProcessUI): its component list is the
+        /// The logic under the checkup editor (CheckupProcessUI): its component list is the
         /// chromatogram's peak wrappers as a SensitiveObservableCollection, which reports an edited
         /// component (the editor recounts its checked peaks on it); the values stay in the peaks.
         /// </summary>

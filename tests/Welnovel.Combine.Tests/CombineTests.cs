@@ -51,7 +51,7 @@ namespace Welnovel.Combine.Tests
 
     /// <summary>
     /// Combine settings carrying the package and the project as the host hands them on with a run
-    /// (157 CombineStream's settings add a settings file, whose loading shows WPF message boxes).
+    /// (CombineStream's settings add a settings file, whose loading shows WPF message boxes).
     /// </summary>
     public class HandedCombineSettings : CombineSettings
     {

@@ -133,7 +133,7 @@ namespace Welnovel.Combine.Tests
             {
                 CombineHelper.SaveSettings(settings, _folder.Project, name);
 
-                // 157 CombineStream reads it as its Run does; actions beyond its own first 16
+                // CombineStream reads it as its Run does; actions beyond its own first 16
                 // (ComplexSelectorControl...) are Combine's ActionId names.
                 var store = Serializer.DeserializeFromXml<CombineStream.CombineSettingsStore>(file);
                 var sections = store.Calculations.Select(c => c.Id).ToList();

@@ -35,7 +35,7 @@ namespace Welnovel.Headspace.Tests
             Assert.True(model.HaveError);
         }
 
-        // 250, through 054's model as the Panel stores a sequence: the method saved into the
+        // 250, through Welnovel.Panel.Periphery.ASHeadSpaceClassic's model as the Panel stores a sequence: the method saved into the
         // sequence's dictionary is read back with its own id (the id by which vials name a method).
         [Fact]
         public void AMethodStoredInTheDictionaryKeepsItsId()
@@ -48,7 +48,7 @@ namespace Welnovel.Headspace.Tests
             Assert.Equal(model.Method.Id, loaded.Method.Id);
         }
 
-        // 054 HSCPlugin (the classic plugin the Panel loads from bin/Periphery): the program of an
+        // HSCPlugin (the classic plugin the Panel loads from bin/Periphery): the program of an
         // analysis names its vial, the partner of a double injection, the sample volume (µl) and
         // the analysis interval (s); the temperature frame 0A fills each registered temperature,
         // Measured from its TempParam value and Controlled from the set point 6 places later.

@@ -72,7 +72,7 @@ namespace Welnovel.Headspace.Tests
     [Collection("HeadspaceLink")]
     public class HeadspaceProtocolTests
     {
-        // 266 Plugin + HSConnection: the config request (01) is answered with the config frame
+        // Plugin + HSConnection: the config request (01) is answered with the config frame
         // 01 09 ..., which the direct plugin recognises and the connection takes as the device.
         [Fact]
         public void ConfigRequestIdentifiesTheSamplerAndReadsItsConfiguration()

@@ -5,7 +5,7 @@ using RangeType = Welnovel.Panel.Periphery.ASHeadSpace.RangeType;
 namespace Welnovel.Headspace.Tests
 {
     /// <summary>
-    /// The planning under 266 HSHiCompiler.RecalcAllStartTime: thermostat slots and the shared
+    /// The planning under HSHiCompiler.RecalcAllStartTime: thermostat slots and the shared
     /// syringe's timeline. (The vials and methods themselves, HSSettings and HSMethod, subscribe
     /// through WPF's weak event managers, which Mono lacks.)
     /// </summary>

@@ -121,7 +121,7 @@ namespace Welnovel.OtherPeriphery.Tests
             }
         }
 
-        /// <summary>A mode made as 221's mode tab adds one (from the TDS2's values), and the scheduler settings of one analysis in it.</summary>
+        /// <summary>A mode made as Welnovel.Periphery.TDS2.UI's mode tab adds one (from the TDS2's values), and the scheduler settings of one analysis in it.</summary>
         public TdsSettings Settings(TdsWorkMode mode, int tube = 1)
         {
             var tdsMode = new TdsMode { Name = mode.ToString() };

@@ -45,7 +45,7 @@ namespace Welnovel.OtherPeriphery.Tests
     }
 
     /// <summary>
-    /// The serial line from 096's Autosampler to the Welratra stand-in, in process: Mono's System.IO.Ports opens
+    /// The serial line from Welnovel.VirtualChromatograph.Welratra's Autosampler to the Welratra stand-in, in process: Mono's System.IO.Ports opens
     /// no pseudo-terminal and raises no DataReceived.
     /// </summary>
     internal class StandInLine : ModBusConnection
@@ -68,7 +68,7 @@ namespace Welnovel.OtherPeriphery.Tests
 
     public class WelratraTests
     {
-        // The host example runs 096's device on the stand-in: identity and status, a two-vial program whose
+        // The host example runs Welnovel.VirtualChromatograph.Welratra's device on the stand-in: identity and status, a two-vial program whose
         // injections come as external starts, and an injection outside the tray that the device refuses.
         [Fact]
         public void HostExampleRunsATwoVialProgramAndReportsTheRefusedCommand()

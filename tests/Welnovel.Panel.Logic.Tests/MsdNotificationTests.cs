@@ -135,7 +135,7 @@ namespace Welnovel.Panel.Logic.Tests
             settings.TestMessage = "Notification test";
             using (var mail = new MailServer())
             {
-                // As 231's MsdSetupTabControl.TestClick sends it.
+                // As Welnovel.Panel.Scheduler.UI's MsdSetupTabControl.TestClick sends it.
                 channel.SendMessage(settings.TestRecipient.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries), settings.TestMessage);
 
                 Pm3.WaitFor(() => mail.Messages.Length == 2, "one message each");

@@ -111,7 +111,7 @@ namespace Welnovel.Panel.Logic.Tests
             var profile = _connected.Profile;
             var signal = profile.Instrument.Params["D", 1, "S"].Id.ToString();
             Assert.Contains(profile.Channels, channel => channel.Id == signal);
-            // The channel chosen for the session, as a method file's channel list chooses it (249 MethodLoader).
+            // The channel chosen for the session, as a method file's channel list chooses it (MethodLoader).
             profile.ActivateChannels(new[] { signal }, profile.Sessions.Items[0]);
             var processor = (AnalysisProcessor)profile.AnalysisProcessorManager[profile.Sessions.Items[0]];
             processor.Start(false);
@@ -139,7 +139,7 @@ namespace Welnovel.Panel.Logic.Tests
         {
             var sent = _connected.Device.Received.Count;
             var instrument = _connected.Profile.Instrument;
-            // As 249 MethodLoader loads a method file's instrument part.
+            // As MethodLoader loads a method file's instrument part.
             instrument.SetModeXml(ModeType.Run, Regex.Replace(instrument.GetModeXml(ModeType.Method), "(<Param Id=\"Temp\" Value=\")[^\"]*", "${1}47"));
             Pm3.WaitFor(() => _connected.ReceivedSince(sent).Any(c => c.Device.Id == "T" && c.Param.Id == "Temp" && Equals(c.Data.Item, 47.0)), "method sent");
         }

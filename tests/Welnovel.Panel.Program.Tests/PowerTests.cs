@@ -10,7 +10,7 @@ using Xunit;
 namespace Welnovel.Panel.Program.Tests
 {
     /// <summary>
-    /// The Panel's power client (249 PowerMonitorHelper, internal, reached by reflection) with the power service
+    /// The Panel's power client (PowerMonitorHelper, internal, reached by reflection) with the power service
     /// stand-in run as installed (mono bin/SystemPowerService.exe) as its server on net.tcp port 63240.
     /// </summary>
     public class PowerTests

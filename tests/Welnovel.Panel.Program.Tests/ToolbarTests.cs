@@ -5,7 +5,7 @@ using Xunit;
 namespace Welnovel.Panel.Program.Tests
 {
     /// <summary>
-    /// The logic under the Panel's toolbar (249 MainControl): which of the GlobalCommands' controls
+    /// The logic under the Panel's toolbar (MainControl): which of the GlobalCommands' controls
     /// each bar shows, from the LeftToolbar and UpToolbar settings lines.
     /// </summary>
     public class ToolbarTests

@@ -103,7 +103,7 @@ namespace Welnovel.Panel.Tests
             received[0] ^= 1;
             Assert.False(Crc.CheckCrc(received));
 
-            // The periphery probe the scheduler sends (241 DirectPeripheralManager).
+            // The periphery probe the scheduler sends (DirectPeripheralManager).
             Assert.Equal(new byte[] { 0xC0, 0x01, 0xF1, 0xE1, 0xC1 }, sender.CreatePacket(new byte[] { 1 }).ToArray());
         }
 
@@ -213,7 +213,7 @@ namespace Welnovel.Panel.Tests
         }
 
         /// <summary>
-        /// A new assigned value is raised with the one it replaces: 246's AuditManager journals a
+        /// A new assigned value is raised with the one it replaces: Welnovel.Panel.Profile's AuditManager journals a
         /// method parameter's change only from these.
         /// </summary>
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Welnovel.Panel.UI.Tests
 {
-    /// <summary>The sequence editors under the periphery screens: 120's group edit and 080's passive sequence.</summary>
+    /// <summary>The sequence editors under the periphery screens: Welnovel.Panel.Periphery.Common.Ui's group edit and PassivePeripheryCommon's passive sequence.</summary>
     public class SequenceTests
     {
         [Fact]

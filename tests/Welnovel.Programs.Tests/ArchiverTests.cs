@@ -10,7 +10,7 @@ namespace Welnovel.Programs.Tests
     /// <summary>
     /// Runs the built bin/Welnovel.Archiver.exe under Mono on a project of a temporary Analytic data
     /// root (Mono keeps the registry in files: Software\Welnovel\Analytic30 Data is written into a
-    /// registry folder of its own). The archiver calls bin/utils\7za.exe, laid by 053's build.
+    /// registry folder of its own). The archiver calls bin/utils\7za.exe, laid by Welnovel.Archiver's build.
     /// </summary>
     public class ArchiverTests
     {

@@ -36,7 +36,7 @@ namespace Welnovel.Reports.Tests
             PluginFactory.Processes.ReInitPlugins(Array.AsReadOnly(plugins), Array.AsReadOnly(new string[0]));
         }
 
-        /// <summary>Under Mono a type whose fields are WPF types (104's band wrappers) cannot be loaded: it is no plugin here.</summary>
+        /// <summary>Under Mono a type whose fields are WPF types (Welnovel.Chromatogram.FReport.Process's band wrappers) cannot be loaded: it is no plugin here.</summary>
         private static bool IsPlugin(Type type)
         {
             try

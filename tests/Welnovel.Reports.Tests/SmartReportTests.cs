@@ -47,7 +47,7 @@ namespace Welnovel.Reports.Tests
         }
 
         /// <summary>
-        /// The template editor (070 TemplateEditor) clones a table page behind its source and hides another;
+        /// The template editor (TemplateEditor) clones a table page behind its source and hides another;
         /// the layout it stores in the settings brings both back when the template is laid out again.
         /// </summary>
         [Fact]
@@ -104,7 +104,7 @@ namespace Welnovel.Reports.Tests
 
         /// <summary>
         /// Each text field of the shipped templates (the master merged with its slaves, alone and with the slaves
-        /// 145's Init registers; 061's and 145's) names a data source and a member of the rows that the process
+        /// CalcPhthalides.Process's Init registers; BioliquidAlcoholReport.Process's and CalcPhthalides.Process's) names a data source and a member of the rows that the process
         /// registers for the run.
         /// </summary>
         [Theory]

@@ -1,5 +1,5 @@
 // Stand-in for Energy3Plugin.exe, the energy program (transformer diagnostics by dissolved gases), which is
-// not in the repository. Analytic's export (256 ExportMiddleToEnergy) writes the averaged analysis into the
+// not in the repository. Analytic's export (ExportMiddleToEnergy) writes the averaged analysis into the
 // program's SQLite database, reads the program's settings from Energy3Plugin.exe.config (the gas names and
 // solubility coefficients of App.config here) and starts it with the transformer key as its only argument.
 // The stand-in takes that argument and records which transformer it was opened on, in Energy3Plugin.log beside it.

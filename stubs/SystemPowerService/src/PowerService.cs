@@ -1,4 +1,4 @@
-// Stand-in for the power service's WCF contract (249 PowerServiceReference/Reference.cs), which the Panel's
+// Stand-in for the power service's WCF contract (PowerServiceReference/Reference.cs), which the Panel's
 // PowerMonitorHelper registers with at net.tcp://localhost:63240/Power/Service: it keeps the settings that
 // clients set, sends each registered client the UPS status on registering and when the mains change
 // (UpdateStatus), SettingsChanged when another client sets the settings, and ShutDown once the mains have been

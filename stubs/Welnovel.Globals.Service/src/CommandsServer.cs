@@ -1,5 +1,5 @@
 // Stand-in for the UDP command responder of the globals server (see Program.cs). A request is a
-// command name, "#", then its payload (029 GlobalCommandsExecutor). GetServers is answered with this
+// command name, "#", then its payload (GlobalCommandsExecutor). GetServers is answered with this
 // machine's address as seen by the asker; ReleaseConnection with an empty acknowledgement; this
 // stand-in holds no instrument connections, so GetOccupyedConnection gets no answer.
 using System;

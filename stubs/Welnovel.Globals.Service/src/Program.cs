@@ -1,7 +1,7 @@
 // Stand-in for the Welnovel globals server, which is not in the repository: the service that the
-// Globals libraries talk to. It hosts the duplex WCF services "GlobalSync" (030 GlobalCollection) and
-// "SystemRunner" (154 GlobalExecutor) through Welnovel.Wcf, and answers the UDP 2108 queries of
-// 029 GlobalCommandsExecutor. Runs until Enter is pressed.
+// Globals libraries talk to. It hosts the duplex WCF services "GlobalSync" (GlobalCollection) and
+// "SystemRunner" (GlobalExecutor) through Welnovel.Wcf, and answers the UDP 2108 queries of
+// GlobalCommandsExecutor. Runs until Enter is pressed.
 using System;
 using Welnovel.Wcf;
 

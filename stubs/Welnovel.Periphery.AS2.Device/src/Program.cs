@@ -4,7 +4,7 @@
 // (two bytes, low first), and answers as the plugins read it:
 // every 2 s it reports its identification and configuration [1, type, vials, depth, waste vials,
 // PP3 x 10000 low, high] (ДАЖ-18 also its state [1, 5, flags], bit 0x80 busy); it collects the method
-// packets [0, n, ...] (093 PeriperyUtils.SplitPeripheryMethod: numbered from 0, the method followed by its
+// packets [0, n, ...] (PeriperyUtils.SplitPeripheryMethod: numbered from 0, the method followed by its
 // CRC-16, a short packet last) and, on the last one, confirms the method with [3, 0] when every packet came
 // in order and the CRC is right, or refuses it with [3, 1]; a start [5, 3] makes it busy for a few
 // seconds, a stop [5, 1] frees it.

@@ -1,10 +1,10 @@
-// Stand-in for the ДАЖ-28 autosampler (058 Welnovel.Periphery.AS2M24), reached by the Panel through a
+// Stand-in for the ДАЖ-28 autosampler (Welnovel.Periphery.AS2M24), reached by the Panel through a
 // Moxa NPort in TCP server mode. It listens on loopback and answers the C0 ... C1 frames (CRC16, 7D
-// escaping: 298 Utils) as the plugin reads them: to the configuration request [1] (also the probe
+// escaping: Utils) as the plugin reads them: to the configuration request [1] (also the probe
 // C0 01 F1 E1 C1) it sends its configuration frame [1, 8 (the ДАЖ-28 type), versions, config number, syringe, vials,
-// depths, PP4, PP3] (058 AS24ConfigCadr); every 2 s and to a ping [0] it sends its state frame [4,
+// depths, PP4, PP3] (AS24ConfigCadr); every 2 s and to a ping [0] it sends its state frame [4,
 // busy bit + state, pause/ready/error, config number] (AS24StateCadr); a program [3, ...] is walked
-// instruction by instruction (168 CommandBuilder sizes): each SetState (Mov Ax, state; SetState) sets the
+// instruction by instruction (CommandBuilder sizes): each SetState (Mov Ax, state; SetState) sets the
 // state it echoes, busy for a moment, then idle with a state frame at once; pause [7, 1, on] sets the
 // pause flag; calibration [8, p] is accepted.
 // Start: Welnovel.Periphery.AS2M24.Device.exe [/ip=127.0.0.1] [/port=4001]

@@ -1,5 +1,5 @@
-// Stand-in for the CTC PAL RTC autosampler (243 Welnovel.Periphery.Pal), reached by the Panel over TCP
-// (port 64500 by default). Every frame is "[PSPBm]" + an XML PSPEnvelope + F1 FF (243 PalPspCommands).
+// Stand-in for the CTC PAL RTC autosampler (Welnovel.Periphery.Pal), reached by the Panel over TCP
+// (port 64500 by default). Every frame is "[PSPBm]" + an XML PSPEnvelope + F1 FF (PalPspCommands).
 // It answers the resource open (PspResource) with PspResourceResponse Result = a client id, and each
 // PspMethod by its Name as the plugin reads the PspMethodResponse, from what it holds:
 // - the scripts it has (from /scripts=a,b and those added with AddScript, whose Result is the script's name;

@@ -1,5 +1,5 @@
 // Stand-in for the PM3 chromatograph that Welnovel.Panel.SimplePM3 drives. It takes one TCP session of
-// C0 ... C1 frames (158 FrameProcessor: 7D escaping, CRC16) carrying CommonPM3 commands, and answers
+// C0 ... C1 frames (FrameProcessor: 7D escaping, CRC16) carrying CommonPM3 commands, and answers
 // as the driver's code reads them: on N1 ReSendData it reports its identity, clock, activation state
 // (C1 Defence = 1 with an EndDate already past), the start channel's stage and method time, then
 // N1 CF (configuration applied); it streams the stage time (H1 CST) and the detector signal (D1 S);

@@ -2,8 +2,8 @@
 // connection (port 2019). The Panel's DirectPeripheralManager sends its identification request on
 // connect (after the other plugins' requests, which the TDS2 does not answer); until it comes, or a PM3
 // frame, the TDS2 sends nothing. It answers with the bare CommonPM3 command of its TDSA device (TDSA 1
-// Version), which TdsPlugin.CheckSupport recognises. From then on it speaks PM3 (C0 ... C1 frames of 158 FrameProcessor
-// carrying CommonPM3 commands) to the SimplePM3 driver that 254's InstrumentWrapper runs on the channel:
+// Version), which TdsPlugin.CheckSupport recognises. From then on it speaks PM3 (C0 ... C1 frames of FrameProcessor
+// carrying CommonPM3 commands) to the SimplePM3 driver that Welnovel.Periphery.TDS2's InstrumentWrapper runs on the channel:
 // - N1 ReSendData: its TDSA (serial number, version "TDA ..."), PM and ARM modules, state (Stage, CST,
 //   Idle - sent as 1 while busy, as TdsState reads it inverted -, ArmOper, ArmState, Error, ArmError),
 //   the mode values it holds, H1 Trigger and Injected, then N1 CF;

@@ -1,6 +1,6 @@
-// Stand-in for the Welratra autosampler that 096 (Welnovel.VirtualChromatograph.Welratra) drives over Modbus
-// ASCII: ":" + hex + LRC + CR LF frames to device 15 (096's DevicePlugin). A request whose LRC is wrong is
-// left unanswered; answers carry 096's CalcLrc. The registers are the image of 096's own
+// Stand-in for the Welratra autosampler that (Welnovel.VirtualChromatograph.Welratra) drives over Modbus
+// ASCII: ":" + hex + LRC + CR LF frames to device 15 (Welnovel.VirtualChromatograph.Welratra's DevicePlugin). A request whose LRC is wrong is
+// left unanswered; answers carry Welnovel.VirtualChromatograph.Welratra's CalcLrc. The registers are the image of Welnovel.VirtualChromatograph.Welratra's own
 // device parts (AutosamplerModel, each part at its StartAddress, written and read with the part's Serialize):
 // 03/04 read them, 06/16 write the holding parts; the command registers of AutosamplerCommands act (home, move
 // to X/Y or to a vial, start and stop the sample sequence, inject a vial, clear the vial error, reset the valve

@@ -1,4 +1,4 @@
-// Stand-in for the ZensaTia autosampler that 232 ZensaTia.Peripheral drives over a direct connection. It takes
+// Stand-in for the ZensaTia autosampler that ZensaTia.Peripheral drives over a direct connection. It takes
 // TCP sessions of DLE STX ... DLE ETX frames (the MelsaNia ProtocolEncoder; header M P C and the byte-sum CRC in
 // the fourth byte, frames with a wrong CRC are dropped) and answers the autosampler packets (M = 72, P = 0B):
 // the configuration request (C = 82) with its front, back and tray types (its switches), as the plugin's
