@@ -2,7 +2,7 @@ namespace Welnovel.Analytic31.Combine.Base
 {
     /// <summary>
     /// Действие редактора настроек, вызываемое для параметра расчета. Первые значения - в порядке
-    /// копии этого перечисления в CombineStream (157), читающей те же файлы настроек.
+    /// копии этого перечисления в CombineStream.Process, читающей те же файлы настроек.
     /// </summary>
     public enum ActionId
     {

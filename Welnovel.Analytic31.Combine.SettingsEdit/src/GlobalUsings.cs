@@ -1,3 +1,3 @@
-// Combine.Base and CommonClasses (046) both hold a CalculationSettings; the editor means the
+// Combine.Base and CommonClasses both hold a CalculationSettings; the editor means the
 // settings of a Combine section.
 global using CalculationSettings = Welnovel.Analytic31.Combine.Base.CalculationSettings;

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace Welnovel.Analytic.ModBus.ModBusParams.ProviderParam.Providers.SpecialCalc
 {
-    // The special-calculation report as Welnovel.ReportHelper (275) exports it to XML
+    // The special-calculation report as Welnovel.ReportHelper exports it to XML
     // (ReportSectionProcessor.SerializeXml of its ExportData list), read back here with the
-    // back-references and paths SpecialCalcWrapper fills in; 142 keeps the same copy for its own
+    // back-references and paths SpecialCalcWrapper fills in; Welnovel.AnalogTransmitter.DataProvider keeps the same copy for its own
     // SpecialCalcWrapper.
     [Serializable]
     public class ExportData
