@@ -275,23 +275,23 @@ namespace Welnovel.Analytic31.CalibrationControl
 
         private static string GetMessage(ConsoleResult result, ControlType controlType, double controlNormative)
         {
-            var str1 = result == ConsoleResult.Ok ? Resources.CalibrationControlExtension_Calculate_Градуировка_приемлема : Resources.CalibrationControlExtension_Calculate_Градуировка_неприемлема;
-            var str2 = string.Empty;
+            var verdict = result == ConsoleResult.Ok ? Resources.CalibrationControlExtension_Calculate_Градуировка_приемлема : Resources.CalibrationControlExtension_Calculate_Градуировка_неприемлема;
+            var controlTypeName = string.Empty;
             switch (controlType)
             {
                 case ControlType.Rsd:
-                    str2 = Resources.ControlType_Rsd;
+                    controlTypeName = Resources.ControlType_Rsd;
                     break;
                 case ControlType.R2:
-                    str2 = Resources.ControlType_R2;
+                    controlTypeName = Resources.ControlType_R2;
                     break;
                 case ControlType.Accuracy:
-                    str2 = Resources.ControlType_Accuracy;
+                    controlTypeName = Resources.ControlType_Accuracy;
                     break;
             }
             // The format places the verdict, the control type name and the normative in that
             // order.
-            return string.Format(Resources.CalibrationControlExtension_Result, str1, str2, controlNormative);
+            return string.Format(Resources.CalibrationControlExtension_Result, verdict, controlTypeName, controlNormative);
         }
 
         public  Icon IconForDesctop

@@ -347,8 +347,8 @@ namespace Welnovel.Analytic31.CommonClasses
 
             var entries = _package.LogEntries;
 
-            object obj0 = obj;
-            var operation0 = operation;
+            object originalObj = obj;
+            var originalOperation = operation;
 
             // An object that is not one of EntryTypes (for example a PercentValue or an Extra) is
             // logged under its nearest owner of an entry type, and the operation drops to None
@@ -450,8 +450,8 @@ namespace Welnovel.Analytic31.CommonClasses
             // An Extra added to a collection is logged again as a Value change with SpecialValue
             // as the old value, so the new value appears in the journal. The original object and
             // operation are used because obj and operation were replaced above.
-            if (operation0 == LogOperation.Insert && obj0 is Extra)
-                AddToJournal(obj0, new PropertyChangedEventArgsEx("Value", SpecialValue, ((Extra)obj0).Value));
+            if (originalOperation == LogOperation.Insert && originalObj is Extra)
+                AddToJournal(originalObj, new PropertyChangedEventArgsEx("Value", SpecialValue, ((Extra)originalObj).Value));
 
             return result;
         }

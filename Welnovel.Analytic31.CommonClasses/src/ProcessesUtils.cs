@@ -188,22 +188,22 @@ namespace Welnovel.Analytic31.CommonClasses
             var list = processes;
             if (list == null) return new List<int>();
             var order = Math.Abs(Order(processId));
-            var list2 = new List<int>();
+            var positions = new List<int>();
             for (var i = 0; i < list.Count; i++)
             {
                 var o = Math.Abs(Order(list[i].Id));
                 // An item with order 0 has o=0, which passes only when order is also 0.
                 if (order == 0 || order <= o)
                 {
-                    list2.Add(i);
+                    positions.Add(i);
                     if (order > 0 && order < o)
                     {
                         break;
                     }
                 }
             }    
-            list2.Add(list.Count);
-            return list2;
+            positions.Add(list.Count);
+            return positions;
         }
         private static int SelectPosition(IEnumerable<int> positions, int curPos)
         {

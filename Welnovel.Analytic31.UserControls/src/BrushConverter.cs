@@ -30,17 +30,17 @@ namespace Welnovel.Analytic31.UserControls
             if (values.Length < 2)
                 return Binding.DoNothing;
 
-            Brush item1 = values[0] as Brush;
-            Brush item2 = values[1] as Brush;
+            Brush preferred = values[0] as Brush;
+            Brush fallback = values[1] as Brush;
 
             // values[0] is preferred, then values[1], then NotFoundIcon; a value that is not a
             // Brush counts as missing.
-            if (item1 == null)
+            if (preferred == null)
             {
-                item1 = item2 ?? NotFoundIcon;
+                preferred = fallback ?? NotFoundIcon;
             }
 
-            return item1;
+            return preferred;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

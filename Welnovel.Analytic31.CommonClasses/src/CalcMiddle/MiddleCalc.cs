@@ -139,25 +139,25 @@ namespace Welnovel.Analytic31.CommonClasses.CalcMiddle
                     foreach (MiddleFormulaRule rule in rules)
                     {
                         FormulaRuleType type = rule.Type;
-                        double num = 0.0;
-                        int num3 = 0;
+                        double sum = 0.0;
+                        int count = 0;
                         foreach (Peak peak1 in list)
                         {
-                            double num2 = peak1.FormulaResult[rule.Key];
-                            num += num2;
+                            double value = peak1.FormulaResult[rule.Key];
+                            sum += value;
                             // IgnoreZero leaves exact zeros out of the count only; they still add
                             // 0 to the sum. For example, 2, 0 and 4 give 3, while WithZero gives
                             // 2.
                             if (type == FormulaRuleType.IgnoreZero)
                             {
-                                if (!Utils.IsSame(num2, 0.0, double.Epsilon))
+                                if (!Utils.IsSame(value, 0.0, double.Epsilon))
                                 {
-                                    num3++;
+                                    count++;
                                 }
                             }
                             else if (type == FormulaRuleType.WithZero)
                             {
-                                num3++;
+                                count++;
                             }
                             else
                             {
@@ -166,7 +166,7 @@ namespace Welnovel.Analytic31.CommonClasses.CalcMiddle
                         }
                         // If nothing was counted, for example every value is zero under
                         // IgnoreZero, the result is 0 instead of NaN.
-                        key.Peak.FormulaResult[rule.Key] = (num3 > 0) ? (num / num3) : 0.0;
+                        key.Peak.FormulaResult[rule.Key] = (count > 0) ? (sum / count) : 0.0;
                     }
                 }
             }

@@ -21,17 +21,17 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
       // Needs three values: lower limit, upper limit and concentration, in that order.
       if (!this.MakeStandartCheck(values, 3))
         return (object) null;
-      double num1 = (double) values[0];
-      double num2 = (double) values[1];
-      double num3 = (double) values[2];
+      double lowerLimit = (double) values[0];
+      double upperLimit = (double) values[1];
+      double concentration = (double) values[2];
       // With no concentration there is nothing to flag, so no colour or text is given.
-      if (double.IsNaN(num3))
+      if (double.IsNaN(concentration))
         return (object) null;
       // A missing limit opens that side, so lower NaN, upper 5 and concentration 3 counts as in
       // range.
-      double num4 = double.IsNaN(num1) ? double.NegativeInfinity : num1;
-      double num5 = double.IsNaN(num2) ? double.PositiveInfinity : num2;
-      return targetType == typeof (System.Windows.Media.Brush) ? (!num3.InRange<double>(num4, num5) ? (object) this.RedBrush : (object) this.NormalBrush) : (!num3.InRange<double>(num4, num5) ? (object) string.Format(Resources.LimitsTo_Convert_Концентрация_вне_нормы___0_____1__, (object) num4, (object) num5) : (object) string.Format(Resources.LimitsTo_Convert_Концентрация_в_норме___0_____1__, (object) num4, (object) num5));
+      double lower = double.IsNaN(lowerLimit) ? double.NegativeInfinity : lowerLimit;
+      double upper = double.IsNaN(upperLimit) ? double.PositiveInfinity : upperLimit;
+      return targetType == typeof (System.Windows.Media.Brush) ? (!concentration.InRange<double>(lower, upper) ? (object) this.RedBrush : (object) this.NormalBrush) : (!concentration.InRange<double>(lower, upper) ? (object) string.Format(Resources.LimitsTo_Convert_Концентрация_вне_нормы___0_____1__, (object) lower, (object) upper) : (object) string.Format(Resources.LimitsTo_Convert_Концентрация_в_норме___0_____1__, (object) lower, (object) upper));
     }
   }
 }
