@@ -39,9 +39,9 @@ namespace Welnovel.Analytic31.CommonClasses
 
         private void SetupCount()
         {
-            int num = MaxValues;
+            int maxCount = MaxValues;
             // Trims from the tail, so the oldest entries go first.
-            while (_files.Count > num)
+            while (_files.Count > maxCount)
                 _files.Remove(_files.Last());
         }
 

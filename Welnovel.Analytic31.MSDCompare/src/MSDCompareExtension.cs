@@ -156,11 +156,11 @@ namespace Welnovel.Analytic31.MSDCompare
             }
             double cnt = chromatograms.Count;
                 
-            int num = 0;
+            int processed = 0;
             foreach (var packageEx in loadedResult.PackagesEx)
             {
-                num ++;
-                Progress = 100 * num / cnt;
+                processed ++;
+                Progress = 100 * processed / cnt;
                 
                 if (packageEx == null) throw new Analytic31Exception("packageEx missing");
                 State = String.Format(Resources.MSDCompareExtension_Calculate_Обработка___0_, packageEx.ProviderString);

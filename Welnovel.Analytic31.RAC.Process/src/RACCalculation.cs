@@ -31,12 +31,12 @@ namespace Welnovel.Analytic31.RAC.Process
 				return null;
 			}
 
-			object obj;
+			object published;
 			// если спектр публикуется, то берем его
-			if (!settings.PluginData.ObjectTables.TryGetValue("Analytic31MSDSpectr", out obj))
+			if (!settings.PluginData.ObjectTables.TryGetValue("Analytic31MSDSpectr", out published))
 				return null;
 
-			var spectre = (obj as SpectrResult) ?? new SpectrResult(msdData.DeviceMethod.IsCentroid, 2);
+			var spectre = (published as SpectrResult) ?? new SpectrResult(msdData.DeviceMethod.IsCentroid, 2);
 
 			// вычисляем RAC
 			var result = rac.Calculate(ToRACPoints(spectre.Points.Cast<IPointD>().ToList()));
