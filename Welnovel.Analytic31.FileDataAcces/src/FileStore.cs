@@ -63,12 +63,12 @@ namespace Welnovel.Analytic31.FileDataAcces
 			FileProject fileProject = (FileProject)ProjectProvider;
 			// Only runs get an overwrite prompt; method saves skip it.
 			SaveFileDialog saveDialog = GetDefaultSaveDialog((type == ChromatogramType.Method) ? fileProject.MethodsPath : fileProject.ChromatogramsPath, type != ChromatogramType.Method);
-			bool? flag;
+			bool? dialogResult;
 			using (SecureUser.TryImpersonate())
 			{
-				flag = saveDialog.ShowDialog(owner as Window);
-				bool valueOrDefault = flag.GetValueOrDefault();
-				if (!(valueOrDefault && flag.HasValue))
+				dialogResult = saveDialog.ShowDialog(owner as Window);
+				bool valueOrDefault = dialogResult.GetValueOrDefault();
+				if (!(valueOrDefault && dialogResult.HasValue))
 				{
 					return false;
 				}

@@ -234,14 +234,14 @@ namespace Welnovel.Analytic31.UserControls.Windows
             // Null means the window was closed without an answer, for example by Escape or the
             // title bar.
             if (result == null) return MessageBoxResult.None;
-            bool flag = result.Value;
+            bool accepted = result.Value;
             switch (button)
             {
                 case MessageBoxButton.OK:
                 case MessageBoxButton.OKCancel:
-                    return flag ? MessageBoxResult.OK : MessageBoxResult.Cancel;
+                    return accepted ? MessageBoxResult.OK : MessageBoxResult.Cancel;
                 case MessageBoxButton.YesNo:
-                    return flag ? MessageBoxResult.Yes : MessageBoxResult.No;
+                    return accepted ? MessageBoxResult.Yes : MessageBoxResult.No;
                 default:
                     return MessageBoxResult.None;
             }

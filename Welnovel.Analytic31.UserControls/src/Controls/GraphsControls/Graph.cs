@@ -1113,7 +1113,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
 
             var channelWrapper = _graph.Channels.Active;
             MenuItem item;
-            bool flag = false;
+            bool hasItems = false;
             if (channelWrapper != null)
             {
                 var channel = ((IChannelWrapper)channelWrapper).Channel;
@@ -1127,7 +1127,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
                 item = new MenuItem { Header = String.Format(Properties.Resources.Graph_CreateCopyPasteMenu_Копировать__0_, channel.Name) };
                 item.Click += delegate { ClipboardChannelUtils.CopyChannels(new[] { channel }); };
                 list.Add(item);
-                flag = true;
+                hasItems = true;
             }
 
             if (ClipboardChannelUtils.CanPasteChannels())
@@ -1135,9 +1135,9 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
                 item = new MenuItem { Header = Properties.Resources.Graph_CreateCopyPasteMenu_Вставить };
                 item.Click += delegate { ClipboardChannelUtils.PasteChannels(chrom); };
                 list.Add(item);
-                flag = true;
+                hasItems = true;
             }
-            if (flag)
+            if (hasItems)
                 list.Add(new Separator());
         }
 

@@ -60,12 +60,12 @@ namespace Welnovel.Analytic31.UserControls.Controls.PDA
             if (points == null)
                 return result;
 
-            var flag = true;
+            var isFirst = true;
             foreach (var point in points)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
 
                     // A time before the first point's X gives NaN instead of the first point's Y.
                     if (time < point.X)

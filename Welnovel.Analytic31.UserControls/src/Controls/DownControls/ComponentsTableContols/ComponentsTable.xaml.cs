@@ -54,14 +54,14 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ComponentsTable
             // header is numbered from one: pair i = 0 shows "1".
             for (int i = 0; i < CountMSDColumns; i++)
             {
-                int num = i + 1;
+                int columnNumber = i + 1;
                 var dc = new DuplexColumn();
 
                 var valueColumn = new DataGridDoubleColumn
                 {
                     Min = 0.0,
                     Max = 2147483647.0,
-                    Header = string.Format(Properties.Resources.ComponentsTable_CreateMSDColumns_М_З__0_, num),
+                    Header = string.Format(Properties.Resources.ComponentsTable_CreateMSDColumns_М_З__0_, columnNumber),
                     Binding = new Binding(string.Format("{0}[{1}].Mass", "ExternalItem.MsdIdentifications", i))
 
                 };
@@ -74,7 +74,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ComponentsTable
                     MinDelta = 0.0,
                     Max = 100.0,
                     MaxDelta = 100.0,
-                    Header = string.Format(Properties.Resources.ComponentsTable_CreateMSDColumns_Интенсивность__0_, num)
+                    Header = string.Format(Properties.Resources.ComponentsTable_CreateMSDColumns_Интенсивность__0_, columnNumber)
                 };
 
                 deltaColumn.BackgroundBinding = new Binding(string.Format("{0}[{1}].IsWrong", "ExternalItem.MsdIdentifications", i))
