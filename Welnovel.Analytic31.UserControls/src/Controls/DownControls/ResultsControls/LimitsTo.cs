@@ -20,18 +20,18 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
     {
       // Needs three values: lower limit, upper limit and concentration, in that order.
       if (!this.MakeStandartCheck(values, 3))
-        return (object) null;
+        return null;
       double lowerLimit = (double) values[0];
       double upperLimit = (double) values[1];
       double concentration = (double) values[2];
       // With no concentration there is nothing to flag, so no colour or text is given.
       if (double.IsNaN(concentration))
-        return (object) null;
+        return null;
       // A missing limit opens that side, so lower NaN, upper 5 and concentration 3 counts as in
       // range.
       double lower = double.IsNaN(lowerLimit) ? double.NegativeInfinity : lowerLimit;
       double upper = double.IsNaN(upperLimit) ? double.PositiveInfinity : upperLimit;
-      return targetType == typeof (System.Windows.Media.Brush) ? (!concentration.InRange<double>(lower, upper) ? (object) this.RedBrush : (object) this.NormalBrush) : (!concentration.InRange<double>(lower, upper) ? (object) string.Format(Resources.LimitsTo_Convert_Концентрация_вне_нормы___0_____1__, (object) lower, (object) upper) : (object) string.Format(Resources.LimitsTo_Convert_Концентрация_в_норме___0_____1__, (object) lower, (object) upper));
+      return targetType == typeof (System.Windows.Media.Brush) ? (!concentration.InRange<double>(lower, upper) ? (object) this.RedBrush : (object) this.NormalBrush) : (!concentration.InRange<double>(lower, upper) ? (object) string.Format(Resources.LimitsTo_Convert_Концентрация_вне_нормы___0_____1__, lower, upper) : (object) string.Format(Resources.LimitsTo_Convert_Концентрация_в_норме___0_____1__, lower, upper));
     }
   }
 }

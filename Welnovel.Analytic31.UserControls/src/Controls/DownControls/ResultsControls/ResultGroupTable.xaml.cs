@@ -18,7 +18,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
       this.resultMaster.PermanentHideColumns("Peak.Name", "Peak.Points.Top.Time", "Channel.Name", "Peak.Retention.Time.Percent", "Calculation.Amplitude").ClearSelectedItemBinding();
       // The detail table gets its rows only from ShowDetail, so it must not bind to the inherited
       // chromatogram.
-      this.resultDetail.DataContext = (object) null;
+      this.resultDetail.DataContext = null;
       this.resultDetail.PermanentHideColumns("Calculation.Amplitude");
       this.resultMaster.SelectionChanged += new System.Action<object, ResultPeak>(this.ShowDetail);
     }

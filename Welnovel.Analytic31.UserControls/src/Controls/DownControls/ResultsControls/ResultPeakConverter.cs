@@ -24,7 +24,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
       if (this.Collection == null)
         return System.Windows.Data.Binding.DoNothing;
       if (!(value is Peak peak))
-        return (object) null;
+        return null;
       // The match is by reference, so a peak from another model copy finds no row and the target
       // is left unchanged.
       return (object) this.Collection.FirstOrDefault<ResultPeak>((Func<ResultPeak, bool>) (a => object.ReferenceEquals((object) a.Peak, (object) peak))) ?? System.Windows.Data.Binding.DoNothing;
