@@ -237,8 +237,7 @@ namespace Welnovel.Analytic3.UserControls
         {
             try
             {
-                Assembly result = Assembly.LoadFrom(fileName);
-                return result;
+                return Assembly.LoadFrom(fileName);
             }
             catch (Exception)
             {

@@ -51,8 +51,7 @@ namespace Welnovel.Analytic31.CalculationMiddle
 
         string SaveToString()
         {
-            var result = CalcMiddleSettings.SaveToString();
-            return result;
+            return CalcMiddleSettings.SaveToString();
         }
 
         void LoadFromString(string value)

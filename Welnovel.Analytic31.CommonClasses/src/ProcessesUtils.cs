@@ -79,13 +79,11 @@ namespace Welnovel.Analytic31.CommonClasses
         public static IProcessPlugin FindProcess(string processId)
         {
             // Built-in plugins win over custom processes with the same Id.
-            var find = _processPlugins.FirstOrDefault(a => a.Id == processId) ?? CustomProgramming.Instance.Processes.FirstOrDefault(a => a.Id == processId);
-            return find;
+            return _processPlugins.FirstOrDefault(a => a.Id == processId) ?? CustomProgramming.Instance.Processes.FirstOrDefault(a => a.Id == processId);
         }
         public static IEditPlugin FindEditProcess(string processId)
         {
-            var find = _editPlugins.FirstOrDefault(a => a.Id == processId);
-            return find;
+            return _editPlugins.FirstOrDefault(a => a.Id == processId);
         }
         public static object GetUserControl(IEditPlugin plugin, PluginData data, Extras extras)
         {

@@ -69,8 +69,7 @@ namespace Welnovel.Analytic31.CommonClasses
         {
             get
             {
-                var ser = _files.SerializeToBase64String();
-                return ser;
+                return _files.SerializeToBase64String();
             }
             set
             {

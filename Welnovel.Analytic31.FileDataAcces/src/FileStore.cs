@@ -67,8 +67,7 @@ namespace Welnovel.Analytic31.FileDataAcces
 			using (SecureUser.TryImpersonate())
 			{
 				dialogResult = saveDialog.ShowDialog(owner as Window);
-				bool valueOrDefault = dialogResult.GetValueOrDefault();
-				if (!(valueOrDefault && dialogResult.HasValue))
+				if (!(dialogResult.GetValueOrDefault() && dialogResult.HasValue))
 				{
 					return false;
 				}

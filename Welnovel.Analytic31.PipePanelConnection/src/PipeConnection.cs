@@ -396,8 +396,7 @@ namespace Welnovel.Analytic31.PipePanelConnection
         {
             try
             {
-                var  m = new MSDInfo(Client.GetMsdFileName());
-                return m;
+                return new MSDInfo(Client.GetMsdFileName());
             }
             catch (Exception ex)
             {

@@ -193,8 +193,7 @@ namespace Welnovel.Analytic31.RAC.Process
 			if (string.IsNullOrEmpty(fileName)) return null;
 			using (Utils.TryImpersonate())
 			{
-				var text = System.IO.File.ReadAllText(fileName, Encoding.UTF8);
-				return text;
+				return System.IO.File.ReadAllText(fileName, Encoding.UTF8);
 			}
 		}
 

@@ -236,8 +236,7 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
         public double NearestWave(double wave)
         {
             var index = WaveToIndex(wave);
-            var val = IndexToWaveUnlock(index);
-            return val;
+            return IndexToWaveUnlock(index);
         }
 
         /// <summary>
@@ -246,8 +245,7 @@ namespace Welnovel.Analytic31.CommonClasses.PDA
         public double NearestTime(double time)
         {
             var index = TimeToIndex(time);
-            var val = IndexToTime(index);
-            return val;
+            return IndexToTime(index);
         }
 
         public double IndexToTime(int index)

@@ -11,9 +11,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.GraphsControls
     {
         public override object Convert( object value, Type targetType, object parameter, System.Globalization.CultureInfo culture )
         {
-            var result = ( bool )value ? Visibility.Visible : Visibility.Collapsed;
-
-            return result;
+            return ( bool )value ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }

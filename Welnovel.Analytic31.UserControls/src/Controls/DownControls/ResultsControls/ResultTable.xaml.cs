@@ -330,8 +330,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
         };
         menuItem2.IsCheckable = true;
         // The current view is shown as the checked entry among all enum values.
-        int num = componentsViewType == this.ViewType ? 1 : 0;
-        menuItem2.IsChecked = num != 0;
+        menuItem2.IsChecked = componentsViewType == this.ViewType;
         menuItem2.Command = (ICommand) this.ChangeView;
         menuItem2.CommandParameter = (object) componentsViewType;
         menuItem1.Items.Add((object) menuItem2);
