@@ -285,16 +285,16 @@ namespace Welnovel.Analytic31.CommonClasses
                     return 0;
                 case Operators.Plus:
                 case Operators.Minus:
-                    return 1;
+                    return WPlusMinus;
                 case Operators.Mult:
                 case Operators.Div:
-                    return 2;
+                    return WMultDiv;
                 case Operators.Power:
-                    return 3;
+                    return WPower;
                 // Every other registered symbol is a function, and priority 4 is how the callers
                 // tell a function from a binary operator (values 0..3).
                 default:
-                    return 4;
+                    return InvalidOperator;
             }
         }
 
@@ -461,7 +461,7 @@ namespace Welnovel.Analytic31.CommonClasses
                 {
                     // A number or constant directly followed by a function code (priority 4) means
                     // a multiplication sign is missing, as in "2sin(x)".
-                    if (nextStep > 3)
+                    if (nextStep > WPower)
                     {
                         LastError = Resources.OPN_OperatorMissed;
                         return exp;
@@ -470,7 +470,7 @@ namespace Welnovel.Analytic31.CommonClasses
 
                 // Two binary operators in a row are rejected, so "2*-3" has to be written as
                 // "2*(-3)".
-                if ((thisStep < 4) && (nextStep < 4) && (thisStep > -1) && (nextStep > -1))
+                if ((thisStep < InvalidOperator) && (nextStep < InvalidOperator) && (thisStep > -1) && (nextStep > -1))
                 {
                     LastError = Resources.OPN_TwoOperator;
                     return exp;
@@ -488,12 +488,12 @@ namespace Welnovel.Analytic31.CommonClasses
 
                 // The check covers the last character as well, but nextStep is -5 there, so it can
                 // never fire on that position.
-                if ((exp[i] == OpenScob) && (nextStep < 4) && (nextStep > -1))
+                if ((exp[i] == OpenScob) && (nextStep < InvalidOperator) && (nextStep > -1))
                 {
                     LastError = Resources.OPN_MissedNumberOperator;
                     return exp;
                 }
-                if ((i < endPos) && (exp[i + 1] == CloseScob) && (thisStep < 4) && (thisStep > -1))
+                if ((i < endPos) && (exp[i + 1] == CloseScob) && (thisStep < InvalidOperator) && (thisStep > -1))
                 {
                     LastError = Resources.OPN_ExtraOperator;
                     return exp;
@@ -511,7 +511,7 @@ namespace Welnovel.Analytic31.CommonClasses
                     }
                 }
 
-                if ((i < endPos) && (nextStep > 3) && (exp[i] == CloseScob))
+                if ((i < endPos) && (nextStep > WPower) && (exp[i] == CloseScob))
                 {
                     LastError = Resources.OPN_MissedOperatorFuncScob;
                     return exp;

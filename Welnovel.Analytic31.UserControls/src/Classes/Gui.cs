@@ -196,7 +196,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
             if (double.IsNaN(value))
                 return 1.0;
 
-            return Math.Max(Math.Min(3.0, value), MinMult);
+            return Math.Max(Math.Min(MaxMult, value), MinMult);
         }
 
         #endregion
