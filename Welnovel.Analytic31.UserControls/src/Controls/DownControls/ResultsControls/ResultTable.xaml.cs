@@ -314,26 +314,26 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
     private System.Windows.Controls.ContextMenu CreateViewMenu(
       System.Windows.Controls.ContextMenu menu)
     {
-      System.Windows.Controls.MenuItem menuItem1 = new System.Windows.Controls.MenuItem()
+      System.Windows.Controls.MenuItem viewMenuItem = new System.Windows.Controls.MenuItem()
       {
         Header = (object) Properties.Resources.ComponentsTable_CreateViewMenu_Вид
       };
       // Both inserts go to index 0, so the view submenu ends up above the separator at the top of
       // the menu.
       menu.Items.Insert(0, (object) new System.Windows.Controls.Separator());
-      menu.Items.Insert(0, (object) menuItem1);
+      menu.Items.Insert(0, (object) viewMenuItem);
       foreach (ComponentsViewType componentsViewType in Enum.GetValues(typeof (ComponentsViewType)))
       {
-        System.Windows.Controls.MenuItem menuItem2 = new System.Windows.Controls.MenuItem()
+        System.Windows.Controls.MenuItem viewTypeItem = new System.Windows.Controls.MenuItem()
         {
           Header = (object) componentsViewType.ConvertToString()
         };
-        menuItem2.IsCheckable = true;
+        viewTypeItem.IsCheckable = true;
         // The current view is shown as the checked entry among all enum values.
-        menuItem2.IsChecked = componentsViewType == this.ViewType;
-        menuItem2.Command = (ICommand) this.ChangeView;
-        menuItem2.CommandParameter = (object) componentsViewType;
-        menuItem1.Items.Add((object) menuItem2);
+        viewTypeItem.IsChecked = componentsViewType == this.ViewType;
+        viewTypeItem.Command = (ICommand) this.ChangeView;
+        viewTypeItem.CommandParameter = (object) componentsViewType;
+        viewMenuItem.Items.Add((object) viewTypeItem);
       }
       return menu;
     }
