@@ -51,16 +51,16 @@ namespace Welnovel.Analytic31.UserControls.Controls.SubControls
                     .Select(chromatogram => new ChromatogramWrapper(chromatogram)));
                 // Throws if the package's current chromatogram is not among AllChromatograms.
                 var selectedItem = list.First(a => a.Chromatogram == package.Chromatogram);
-                var list1 = new ListCollectionView(list);
+                var collectionView = new ListCollectionView(list);
                 
                 var special = DataContext as IAnalytic31SpecialView;
                 if (null != special)
                 {
                     // In graduation mode only analytic chromatograms are listed; otherwise all are
                     // shown.
-                    list1.Filter = a => !special.IsGraduationMode || ((ChromatogramWrapper) a).Chromatogram.Purpose == ChromatogramPurpose.Analysis;
+                    collectionView.Filter = a => !special.IsGraduationMode || ((ChromatogramWrapper) a).Chromatogram.Purpose == ChromatogramPurpose.Analysis;
                 }
-                Items = list1;
+                Items = collectionView;
                 cmbBox.SelectedItem = selectedItem;
             }
             

@@ -165,27 +165,27 @@ namespace Welnovel.Analytic31.Combine.UI.UserControl
         {
             var contextMenu = new ContextMenu();
 
-            var item1 = new MenuItem { Header = Properties.Resources.SendData };
-            item1.Click += (o, args) => {
+            var sendDataItem = new MenuItem { Header = Properties.Resources.SendData };
+            sendDataItem.Click += (o, args) => {
                 CombineHelper.SaveChromatograms(_data, _settings, false, "");
             };
 
-            contextMenu.Items.Add(item1);
+            contextMenu.Items.Add(sendDataItem);
 
-            var item2 = new MenuItem { Header = Properties.Resources.GetData };
-            item2.Click += (o, args) => {
+            var getDataItem = new MenuItem { Header = Properties.Resources.GetData };
+            getDataItem.Click += (o, args) => {
                 CombineHelper.GetDataFromSupport();
                 MessageBox.Show(Properties.Resources.SettingsFromSupportLoaded, "", MessageBoxButton.OK, MessageBoxImage.Information);
             };
 
-            contextMenu.Items.Add(item2);
+            contextMenu.Items.Add(getDataItem);
 
-            var item3 = new MenuItem { Header = Properties.Resources.SaveXlsxTestA4 };
-            item3.Click += (o, args) => {
+            var saveXlsxItem = new MenuItem { Header = Properties.Resources.SaveXlsxTestA4 };
+            saveXlsxItem.Click += (o, args) => {
                 CombineHelper.SaveXlsxTestA4(_data, _settings);
             };
 
-            contextMenu.Items.Add(item3);
+            contextMenu.Items.Add(saveXlsxItem);
 
             contextMenu.IsOpen = true;
         }
