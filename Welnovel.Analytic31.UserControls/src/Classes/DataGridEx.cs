@@ -19,7 +19,8 @@ namespace Welnovel.Analytic31.UserControls.Classes
 
         private void DataGridEx_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
-            // Refer to issue #119790 - Extended WPF Toolkit (http://extwpftoolkit.codeplex.com/workitem/119790)
+            // A template column stays in edit while a popup inside its editor (for example an
+            // Extended WPF Toolkit picker) is still open.
             System.Type type = e.Column.GetType();
             if (type == typeof(DataGridTemplateColumn) || type == typeof(DataGridTemplateColumnEx))
             {
