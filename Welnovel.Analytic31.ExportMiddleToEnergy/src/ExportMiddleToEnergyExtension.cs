@@ -221,23 +221,23 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
         /// </summary>
         private bool CheckRename(List<Chromatogram.Model.Channel> channels)
         {
-            var array = new string[channels.Count];
+            var shortNames = new string[channels.Count];
             int k = 0;
             foreach (var channel in channels)
             {
                 var tmpName = Rename(channel.Name);
-                array[k] = tmpName;
+                shortNames[k] = tmpName;
                 channel.Tag = tmpName;
                 k++;
             }
 
             k = 0;
-            while (k < array.Length - 1)
+            while (k < shortNames.Length - 1)
             {
-                var str = array[k];
-                for (int i = k + 1; i < array.Length; i++)
+                var shortName = shortNames[k];
+                for (int i = k + 1; i < shortNames.Length; i++)
                 {
-                    if (str == array[i])
+                    if (shortName == shortNames[i])
                         return false;
                 }
 

@@ -156,7 +156,7 @@ namespace Welnovel.Analytic31.UserControls.Classes
 
         private static void ListSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var list = (ListBox)sender;
+            var listBox = (ListBox)sender;
 
             if (e.RemovedItems != null && e.RemovedItems.Count > 0)
             {
@@ -164,13 +164,13 @@ namespace Welnovel.Analytic31.UserControls.Classes
 
                 // A removed item that is no longer in Items means the collection was replaced; the
                 // stored value is kept for RestoreSelection.
-                if (!list.Items.Contains(item))
+                if (!listBox.Items.Contains(item))
                     return;
             }
 
-            var selection = list.SelectedItem;
+            var selection = listBox.SelectedItem;
             // A null selection or a null path value keeps the previously stored value.
-            StoreSelection(list, selection, GetStorePath(list));
+            StoreSelection(listBox, selection, GetStorePath(listBox));
         }
     }
 }
