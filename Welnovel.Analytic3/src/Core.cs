@@ -226,24 +226,24 @@ namespace Welnovel.Analytic3
         /// </summary>
         static string CombinePath(string path1, string path2)
         {
-            List<string> list1 = path1.Split('\\').ToList();
-            List<string> list2 = path2.Split('\\').ToList();
+            List<string> segments1 = path1.Split('\\').ToList();
+            List<string> segments2 = path2.Split('\\').ToList();
             // The ".." segments are counted wherever they appear, but they are skipped only from
             // the front of path2, so they should lead it.
-            int count = list2.Count(item => item == "..");
-            if (count > list1.Count)
+            int count = segments2.Count(item => item == "..");
+            if (count > segments1.Count)
                 return string.Empty;
 
             StringBuilder sb = new StringBuilder();
             for (int i = 0;
-                 i < list1.Count - count;
-                 i++) sb.Append(list1[i] + "\\\\");
+                 i < segments1.Count - count;
+                 i++) sb.Append(segments1[i] + "\\\\");
             for (int i = count;
-                 i < list2.Count;
+                 i < segments2.Count;
                  i++)
             {
-                sb.Append(list2[i]);
-                if (i < list2.Count - 1)
+                sb.Append(segments2[i]);
+                if (i < segments2.Count - 1)
                     sb.Append("\\\\");
             }
 
