@@ -38,7 +38,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
       this._peaksBind.PropChanged += new System.Action<object, string>(this.PeaksBindPropChanged);
       // The converter is taken from the control resources so CreatePeaks can hand it the current
       // rows; if it is not found, the rows still load without it.
-      this._converter = this.TryFindResource((object) "ResultPeakConverter") as ResultPeakConverter;
+      this._converter = this.TryFindResource("ResultPeakConverter") as ResultPeakConverter;
     }
 
     public ComponentsViewType ViewType
@@ -185,7 +185,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
       PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
       if (propertyChanged == null)
         return;
-      propertyChanged((object) this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+      propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
     }
 
     private void UserControlDataContextChanged(
@@ -205,7 +205,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
       Action<object, ResultPeak> selectionChanged = this.SelectionChanged;
       if (selectionChanged == null)
         return;
-      selectionChanged((object) this, selectedItem);
+      selectionChanged(this, selectedItem);
     }
 
     public event Action<object, ResultPeak[]> SelectionsChanged;
@@ -215,12 +215,12 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
       Action<object, ResultPeak[]> selectionsChanged = this.SelectionsChanged;
       if (selectionsChanged == null)
         return;
-      selectionsChanged((object) this, peaks);
+      selectionsChanged(this, peaks);
     }
 
     public void SelectItem(ResultPeak peak)
     {
-      this.dataGrid.SelectedItem = (object) peak;
+      this.dataGrid.SelectedItem = peak;
     }
 
     private void DataGridSelectionChanged(
@@ -306,7 +306,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
       e.Handled = true;
       // The menu is built anew on each right click so its column entry and the view checkmark
       // reflect the click.
-      System.Windows.Controls.ContextMenu viewMenu = this.CreateViewMenu((sender as System.Windows.Controls.DataGrid).ApplyOnMenuItemClick((object) this.DataContext).CreateDefaultDataGridContextMenu(VisualHelper.FindDataGridColumn(e.OriginalSource as System.Windows.UIElement), (object) this.Copy, (object) this.Search));
+      System.Windows.Controls.ContextMenu viewMenu = this.CreateViewMenu((sender as System.Windows.Controls.DataGrid).ApplyOnMenuItemClick(this.DataContext).CreateDefaultDataGridContextMenu(VisualHelper.FindDataGridColumn(e.OriginalSource as System.Windows.UIElement), this.Copy, this.Search));
       this.dataGrid.ContextMenu = viewMenu;
       viewMenu.IsOpen = true;
     }
@@ -316,24 +316,24 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.ResultsControls
     {
       System.Windows.Controls.MenuItem viewMenuItem = new System.Windows.Controls.MenuItem()
       {
-        Header = (object) Properties.Resources.ComponentsTable_CreateViewMenu_Вид
+        Header = Properties.Resources.ComponentsTable_CreateViewMenu_Вид
       };
       // Both inserts go to index 0, so the view submenu ends up above the separator at the top of
       // the menu.
-      menu.Items.Insert(0, (object) new System.Windows.Controls.Separator());
-      menu.Items.Insert(0, (object) viewMenuItem);
+      menu.Items.Insert(0, new System.Windows.Controls.Separator());
+      menu.Items.Insert(0, viewMenuItem);
       foreach (ComponentsViewType componentsViewType in Enum.GetValues(typeof (ComponentsViewType)))
       {
         System.Windows.Controls.MenuItem viewTypeItem = new System.Windows.Controls.MenuItem()
         {
-          Header = (object) componentsViewType.ConvertToString()
+          Header = componentsViewType.ConvertToString()
         };
         viewTypeItem.IsCheckable = true;
         // The current view is shown as the checked entry among all enum values.
         viewTypeItem.IsChecked = componentsViewType == this.ViewType;
         viewTypeItem.Command = (ICommand) this.ChangeView;
-        viewTypeItem.CommandParameter = (object) componentsViewType;
-        viewMenuItem.Items.Add((object) viewTypeItem);
+        viewTypeItem.CommandParameter = componentsViewType;
+        viewMenuItem.Items.Add(viewTypeItem);
       }
       return menu;
     }
