@@ -3,7 +3,7 @@ using System;
 namespace Welnovel.Chromatogram.Energy.Process.Annotations
 {
     /// <summary>
-    /// The part of the code annotations that Annotations.cs and Annotations.2.cs use and do not hold:
+    /// The part of the code annotations that Annotations.cs and Annotations.AspMvc.cs use and do not hold:
     /// marks a symbol as used implicitly (by reflection, by a framework).
     /// </summary>
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
