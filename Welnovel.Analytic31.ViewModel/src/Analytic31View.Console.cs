@@ -331,10 +331,10 @@ namespace Welnovel.Analytic31.ViewModel
         // Enums are set by zero-based position in Enum.GetValues, matching the numbers WriteEnum
         // prints. For example "2" picks the third declared value, and a number out of range
         // changes nothing and returns false.
-        var flag = val.ToInt(0);
-        if (flag >= 0 && flag < enmVal.Length)
+        var position = val.ToInt(0);
+        if (position >= 0 && position < enmVal.Length)
         {
-          Common.SetValue(obj, path, enmVal.GetValue(flag));
+          Common.SetValue(obj, path, enmVal.GetValue(position));
           ret = true;
         }
       }

@@ -487,15 +487,15 @@ namespace Welnovel.Analytic31.ViewModel
                 return new uint[0];
             }
             var points = new List<PointD>();
-            int num = Math.Min(x.Length, y.Length);
-            for (int i = 0; i < num; i++)
+            int pointCount = Math.Min(x.Length, y.Length);
+            for (int i = 0; i < pointCount; i++)
             {
                 points.Add(new PointD(x[i], y[i]));
             }
 
-            num = Math.Min(count, num);
+            pointCount = Math.Min(count, pointCount);
 
-            return points.OrderByDescending(a => a.Y).Take(num).Select(a => (uint)a.X).ToArray();
+            return points.OrderByDescending(a => a.Y).Take(pointCount).Select(a => (uint)a.X).ToArray();
         }
 
         /// <summary>
