@@ -61,7 +61,7 @@ namespace Welnovel.Analytic31.ViewModel {
 
         /// <summary>
         /// The main view over one data store (the program's start makes it with DataHub's default
-        /// store). It sets the engine hooks the console start (276) sets too, then builds the
+        /// store). It sets the engine hooks the console start (Analytic31Console) sets too, then builds the
         /// controls and commands, loads the processing plugins and calculation extensions, and
         /// connects to the Panel when the command line asks for it.
         /// </summary>

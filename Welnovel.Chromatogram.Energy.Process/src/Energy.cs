@@ -13,7 +13,7 @@ namespace Welnovel.Chromatogram.Energy.Process
     /// Writes the dissolved-gas analysis of a chromatogram into the transformer database of the
     /// diagnostics program (Energetic3): its exe configuration names the peaks of each gas, the registry
     /// gives that configuration and the database file. An analysis of the same transformer and date is
-    /// updated, else a new one is added (as Analytic 3.1's export to the same database, 256, does).
+    /// updated, else a new one is added (as Analytic 3.1's export to the same database, Welnovel.Analytic31.ExportMiddleToEnergy, does).
     /// </summary>
     internal static class Energy
     {

@@ -10,7 +10,7 @@ namespace Welnovel.Chromatogram.Model
         Reper,
         Undetected,
         Confirmative,
-        // Appended for the Combine standards (004 Gost31371, Gost54484, Gost57975, StoRaldeza56), in this project's order.
+        // Appended for the Combine standards (Welnovel.Analytic31.Combine: Gost31371, Gost54484, Gost57975, StoRaldeza56), in this project's order.
         Target,
         Unverified,
         EstimatedTime,

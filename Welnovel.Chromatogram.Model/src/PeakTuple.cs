@@ -25,7 +25,7 @@ namespace Welnovel.Chromatogram.Model
         /// <summary>Градуировочная концентрация пика</summary>
         public DeltaValue CalibrationConcentration { get { return Peak.CalibrationConcentration(); } }
 
-        // Члены пика, которые отчёт Report2 (109) читает у кортежа по путям из своих настроек
+        // Члены пика, которые отчёт Report2 (Welnovel.Chromatogram.Report2.Process) читает у кортежа по путям из своих настроек
         // ("PeaksResultParam.Name", "PeaksResultParam.Calculation.Area", "PeaksResultParam.Time"...)
         public string Name { get { return Peak.Name; } }
         public double OrdinalNumber { get { return Peak.OrdinalNumber; } }
