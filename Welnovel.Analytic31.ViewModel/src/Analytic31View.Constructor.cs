@@ -140,10 +140,10 @@ namespace Welnovel.Analytic31.ViewModel {
             return RecentFiles.MaxValues;
         }
 
-        private void set_RecentMaxValues(object a) {
+        private void set_RecentMaxValues(object value) {
             // The unboxing cast requires a boxed Int32. Any other boxed type, including long,
             // throws InvalidCastException.
-            RecentFiles.MaxValues = (Int32)a;
+            RecentFiles.MaxValues = (Int32)value;
         }
 
         private String get_LogFileName() {
@@ -192,9 +192,9 @@ namespace Welnovel.Analytic31.ViewModel {
         /// <summary>
         /// Дополнительный поиск пиков в активном канале 3D
         /// </summary>
-        private Boolean ADD3D_CanExecut(FixChannel3D a) {
+        private Boolean ADD3D_CanExecut(FixChannel3D channel) {
             // Enabled only for the 3D channel whose name matches oldValid3DChannelName.
-            return a.Name == oldValid3DChannelName;
+            return channel.Name == oldValid3DChannelName;
         }
 
         #endregion
@@ -344,26 +344,26 @@ namespace Welnovel.Analytic31.ViewModel {
 
         #region IViwer' Открытие
 
-        private void on_firstRecordMove(object a) {
+        private void on_firstRecordMove(object param) {
             UserMove(Navigation.MoveFirst);
         }
 
-        private void on_pageLeftMove(object a) {
+        private void on_pageLeftMove(object param) {
             UserMove(Navigation.MovePrev);
         }
 
-        private void on_leftRecordMove(object a) {
+        private void on_leftRecordMove(object param) {
             UserMove(Navigation.MovePrev);
         }
 
-        private void on_rightRecordMove(object a) {
+        private void on_rightRecordMove(object param) {
             UserMove(Navigation.MoveNext);
         }
 
         /// <summary>
         /// Page right goes to the last record, while page left only moves one record back.
         /// </summary>
-        private void on_pageRightMove(object a) {
+        private void on_pageRightMove(object param) {
             UserMove(Navigation.MoveLast);
         }
         #endregion

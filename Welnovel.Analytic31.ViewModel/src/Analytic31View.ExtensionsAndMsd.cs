@@ -621,68 +621,68 @@ namespace Welnovel.Analytic31.ViewModel
 
         #endregion
 
-        #region void BackgroundWorkerExDoWork(object arg1, Func<bool> cancel)
+        #region void BackgroundWorkerExDoWork(object argument, Func<bool> cancel)
 
         /// <summary>
         /// Dispatches a background job by the runtime type of its argument. MSDSpectrParam is
         /// tested first, so a type that derives from it never reaches a later branch.
         /// </summary>
-        private void BackgroundWorkerExDoWork(object arg1, Func<bool> cancel)
+        private void BackgroundWorkerExDoWork(object argument, Func<bool> cancel)
         {
-            var param = arg1 as MSDSpectrParam;
+            var param = argument as MSDSpectrParam;
             if (param != null)
             {
-                BackgroundSpectr(arg1, cancel);
+                BackgroundSpectr(argument, cancel);
             }
-            else if (arg1 is AutoSearchParam)
+            else if (argument is AutoSearchParam)
             {
-                BackgroundQualityAnalyse(arg1, cancel);
+                BackgroundQualityAnalyse(argument, cancel);
             }
-            else if (arg1 is Triangle)
+            else if (argument is Triangle)
             {
-                BackgroundBuildIntegrationTriangle(arg1, cancel);
+                BackgroundBuildIntegrationTriangle(argument, cancel);
             }
-            else if(arg1 is SpecialModeLoadParam)
+            else if(argument is SpecialModeLoadParam)
             {
-                BackgroundSpecialModeAdd(arg1, cancel);
+                BackgroundSpecialModeAdd(argument, cancel);
             }
-            else if(arg1 is ProcessBySampleArgs)
+            else if(argument is ProcessBySampleArgs)
             {
-                BackgroundProcessBy(arg1, cancel);
+                BackgroundProcessBy(argument, cancel);
             }
-            else if(arg1 is ImportParam)
+            else if(argument is ImportParam)
             {
-                BackgroundImport(arg1, cancel);
+                BackgroundImport(argument, cancel);
             }
-            else if (arg1 is MSDPeakIdentification)
+            else if (argument is MSDPeakIdentification)
             {
-                BackgroundMSDPeakIdentification(arg1, cancel);
+                BackgroundMSDPeakIdentification(argument, cancel);
             }
 
-            else if (arg1 is GradRecalc)
+            else if (argument is GradRecalc)
             {
-                BackgroundFullGradReCalc(arg1, cancel);
+                BackgroundFullGradReCalc(argument, cancel);
             }
-            else if (arg1 is GradSave)
+            else if (argument is GradSave)
             {
-                BackgroundSaveGrad(arg1, cancel);
+                BackgroundSaveGrad(argument, cancel);
             }
-            else if (arg1 is SaveCalcMiddle)  
+            else if (argument is SaveCalcMiddle)  
             {
-                BackgroundSaveCalcMiddle(arg1, cancel);
+                BackgroundSaveCalcMiddle(argument, cancel);
             }
 
             // This is a separate if, not part of the chain above, so its else runs
             // BackgroundFilter for every argument that is not a CalcMiddleRecalc, including ones
             // already handled by an earlier branch.
-            if (arg1 is CalcMiddleRecalc)
+            if (argument is CalcMiddleRecalc)
             {
-                BackgroundCalcMiddleRecalc(arg1, cancel);
+                BackgroundCalcMiddleRecalc(argument, cancel);
             }
 
             else
             {
-                BackgroundFilter(arg1, cancel);
+                BackgroundFilter(argument, cancel);
             }
             
         }

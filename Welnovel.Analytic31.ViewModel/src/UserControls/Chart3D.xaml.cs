@@ -34,7 +34,7 @@ namespace Welnovel.Analytic31.ViewModel.UserControls
     /// Any change of the bound 3D channel drops the cached surface so the next render rebuilds it;
     /// rendering happens now only if visible, otherwise on the next visibility change.
     /// </summary>
-    private void Active3DChannelBindChanged(object arg1, string arg2)
+    private void Active3DChannelBindChanged(object value, string path)
     {
       _data3D = null;
 

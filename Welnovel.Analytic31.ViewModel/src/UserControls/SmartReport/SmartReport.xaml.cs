@@ -31,7 +31,7 @@ namespace Welnovel.Analytic31.ViewModel.UserControls.SmartReport
 
     private IAnalytic31View View { get; set; }
 
-    private void ChromatogramBindChanged(object arg1, string arg2)
+    private void ChromatogramBindChanged(object value, string path)
     {
       ShowReport();
     }
