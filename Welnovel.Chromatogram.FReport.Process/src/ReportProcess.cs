@@ -651,8 +651,8 @@ namespace Welnovel.Chromatogram.FReport.Process
 				// A table value may be a Func<object>, which is evaluated here, so its data is
 				// built only when a report is made. A single object that is not enumerable is
 				// wrapped as a one-row source.
-				var obj = table.Value is Func<object> ? ((Func<object>)table.Value)() : table.Value;
-				RegisterData(report, obj as IEnumerable ?? Enumerable.Repeat(obj, 1), table.Key);
+				var data = table.Value is Func<object> ? ((Func<object>)table.Value)() : table.Value;
+				RegisterData(report, data as IEnumerable ?? Enumerable.Repeat(data, 1), table.Key);
 			}
 			//Регистрация таблиц
 			foreach (var table in matrixTables)

@@ -193,8 +193,8 @@ namespace Welnovel.Chromatogram.FReport.Process
         {
             try
             {
-                var obj = XDocument.Parse(source);
-                var storageElement = obj.Element("ReportWrapperStorage");
+                var document = XDocument.Parse(source);
+                var storageElement = document.Element("ReportWrapperStorage");
                 if (storageElement == null)
                     return;
 

@@ -42,13 +42,13 @@ namespace Welnovel.Chromatogram.Model
         }
         public override object GetValue(object component)
         {
-            var obj = component as IExtras;
-            if (obj == null)
+            var extras = component as IExtras;
+            if (extras == null)
             {
                 return (null);
             }
             // Returns null when no entry has this key.
-            return (obj.Extras.Value(Name));
+            return (extras.Extras.Value(Name));
         }
 
         public ExtraPropertyDescriptor(KeyValuePair<string, Type> property)

@@ -39,8 +39,8 @@ namespace Welnovel.Chromatogram.FReport.Process.Data
         {
             var channels = chromatogram.Channels.Where(ch =>
                 {
-                    var flag = PluginHelper.Convert(ch);
-                    return ch.IsIntegrable | (diagnosticsVisible && (flag == null || Equals(flag, true)));
+                    var shouldDraw = PluginHelper.Convert(ch);
+                    return ch.IsIntegrable | (diagnosticsVisible && (shouldDraw == null || Equals(shouldDraw, true)));
                 })
                 .OrderBy(ch => ch.Name)
                 .ToArray();

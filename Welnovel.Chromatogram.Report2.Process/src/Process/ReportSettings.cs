@@ -142,13 +142,13 @@ namespace Welnovel.Chromatogram.Report2.Process {
                         continue;
                     // The type needs a parameterless constructor; otherwise CreateInstance throws
                     // and the whole check returns "".
-                    var obj = Activator.CreateInstance(type);
-                    if (obj == null)
+                    var instance = Activator.CreateInstance(type);
+                    if (instance == null)
                         continue;
                     var version = type.GetProperty("Version");
                     if(version == null)
                         continue;
-                    if ((int)version.GetValue(obj, null) != section.Version)
+                    if ((int)version.GetValue(instance, null) != section.Version)
                         oldIds.Add(section.Id);
                 }
                 if (oldIds.Count <= 0)
