@@ -313,10 +313,10 @@ namespace Welnovel.Chromatogram.Recognition.Process.UI
         {
             // Setting ProjectSettings to null and back forces bindings to re-read it once the
             // control is loaded, along with MsdVisibility.
-            var tmp = ProjectSettings;
+            var projectSettings = ProjectSettings;
             ProjectSettings = null;
             PropertyChanged.Raise(this, "ProjectSettings");
-            ProjectSettings = tmp;
+            ProjectSettings = projectSettings;
             PropertyChanged.Raise(this, "ProjectSettings");
             PropertyChanged.Raise(this, MsdVisiblityStr);
         }

@@ -133,15 +133,15 @@ namespace Welnovel.Controls.Common
 
     private static void PropChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      var obj = (DigitTextBox<T>)d;
+      var textBox = (DigitTextBox<T>)d;
 
       // While CorrectValue is true, Min, Max and CorrectValue changes go only to
       // BorderValuesChanged and skip OnDependencyPropertyChanged.
-      if (obj.CorrectValue == true)
+      if (textBox.CorrectValue == true)
       {
         if (e.Property.Name == "Min" || e.Property.Name == "Max" || e.Property.Name == "CorrectValue")
         {
-          obj.BorderValuesChanged();
+          textBox.BorderValuesChanged();
           return;
         }
       }
@@ -149,13 +149,13 @@ namespace Welnovel.Controls.Common
       // A Format change is handled here and never reaches OnDependencyPropertyChanged.
       if (e.Property.Name == "Format")
       {
-        obj.SubscribeFormatChange();
-        obj.RefreshView();
+        textBox.SubscribeFormatChange();
+        textBox.RefreshView();
 
         return;
       }
 
-      obj.OnDependencyPropertyChanged(e.Property.Name);
+      textBox.OnDependencyPropertyChanged(e.Property.Name);
 
     }
 

@@ -31,7 +31,7 @@ namespace Welnovel.Controls.Common
                 return;
             }
             var allValid = true;
-            var tmp = new List<double>();
+            var values = new List<double>();
             // Commas and semicolons both count as separators, so "1,2;3" gives three items.
             t = t.Replace(',', ';');
             foreach (var str in t.Split(';'))
@@ -51,11 +51,11 @@ namespace Welnovel.Controls.Common
                     break;
                 }
                 
-                tmp.Add(Utils.MakeInRange(res, Min, Max));
+                values.Add(Utils.MakeInRange(res, Min, Max));
             }
             if (allValid)
             {
-                Value = tmp.ToArray();
+                Value = values.ToArray();
             }
             RefreshView();
         }
@@ -64,10 +64,10 @@ namespace Welnovel.Controls.Common
         {
             // A null array has nothing to clamp.
             if (Value == null) return;
-            var tmp = new List<double>();
+            var values = new List<double>();
             for (var i = 0; i < Value.Length; i++)
-                tmp.Add(Utils.MakeInRange(Value[i], Min, Max));
-            Value = tmp.ToArray();
+                values.Add(Utils.MakeInRange(Value[i], Min, Max));
+            Value = values.ToArray();
             RefreshView();
         }
     }

@@ -109,14 +109,14 @@ namespace Welnovel.Controls.Common
             {
                 return;
             }
-            var obj = SelectedValue as Enum;
+            var selected = SelectedValue as Enum;
             // A null or non-enum selection gives no type to build the list from, so the list stays
             // empty until another change.
-            if (obj == null)
+            if (selected == null)
             {
                 return;
             }
-            var values = Enum.GetValues(obj.GetType());
+            var values = Enum.GetValues(selected.GetType());
             if (ReverseOrder)
             {
                 values = values.OfType<Enum>().OrderByDescending(a => a).ToArray();
