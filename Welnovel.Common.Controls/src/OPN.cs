@@ -342,7 +342,7 @@ namespace Welnovel.Controls.Common
                         return str;
                     }
                 }
-                if ((test < 4 && test1 < 4) && (test > -1 && test1 > -1))
+                if ((test < InvalidOperator && test1 < InvalidOperator) && (test > -1 && test1 > -1))
                 {
                     LastError = Resources.OPN_TwoOperator;
                     return str;
@@ -361,13 +361,13 @@ namespace Welnovel.Controls.Common
                     return str;
                 }
                 //отлавливает случай когда после скобки идет оператор или стоит в начале выражения.
-                if (str[i] == OpenScob && ((test1 < 4 && test1 > -1)))
+                if (str[i] == OpenScob && ((test1 < InvalidOperator && test1 > -1)))
                 {
                     LastError = Resources.OPN_MissedNumberOperator;
                     return str;
                 }
                 //отлавливает 3 варианта лишних операторов
-                if (i < len && str[i + 1] == CloseScob && (test < 4 && test > -1))
+                if (i < len && str[i + 1] == CloseScob && (test < InvalidOperator && test > -1))
                 {
                     LastError = Resources.OPN_ExtraOperator;
                     return str;
@@ -582,7 +582,7 @@ namespace Welnovel.Controls.Common
                         // are written out first. Because '^' is also popped at equal level,
                         // "2^3^2" is evaluated as (2^3)^2. A function (level 4) never triggers
                         // popping, so it waits on the stack until its closing bracket.
-                        if (testinstack >= test && test < 4)
+                        if (testinstack >= test && test < InvalidOperator)
                         {
                             while (testinstack > -1 && testinstack >= test)
                             {
