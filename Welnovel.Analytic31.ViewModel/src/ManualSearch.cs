@@ -41,8 +41,7 @@ namespace Welnovel.Analytic31.ViewModel
         /// </summary>
         public SpectrResult GetFinalSpectr()
         {
-            var spectrResult = MsdWork.SubSpectr(_signal, _noise);
-            return spectrResult;
+            return MsdWork.SubSpectr(_signal, _noise);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.Helpers
         {
             // The Provider may store the path with a "file:" scheme prefix; the prefix is removed
             // before the value is used as a file name.
-            var suffix = UnPrefix(chromatogram.Provider);
-            return suffix;
+            return UnPrefix(chromatogram.Provider);
         }
 
         /// <summary>

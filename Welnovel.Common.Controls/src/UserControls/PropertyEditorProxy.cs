@@ -32,8 +32,7 @@ namespace Welnovel.Controls.Common.UserControls
             {
                 return _funcTemplates(calculationId);
             }
-            IList<string> list = new List<string>();
-            return list;
+            return new List<string>();
         }
 
         /// <summary>Переводит шаблон в имя.</summary>
