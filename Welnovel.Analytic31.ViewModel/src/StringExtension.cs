@@ -12,8 +12,7 @@ namespace Welnovel.Analytic31.ViewModel
             if (val == "false" || val == "нет") return false;
             // Any other text is parsed as a number, and only a positive value is true. "2" gives
             // true, while "0" and "-1" give false.
-            var num = Utils.ToDouble(val);
-            return num > 0;
+            return Utils.ToDouble(val) > 0;
         }
     }
 }
