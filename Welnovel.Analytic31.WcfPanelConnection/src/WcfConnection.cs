@@ -315,13 +315,13 @@ namespace Welnovel.Analytic31.WcfPanelConnection
             try
             {
                 LogPanel( "GetData {0}", GraduationLevel );
-                string str = Client.GetData(GraduationLevel);
-                if ( string.IsNullOrEmpty(str))
+                string levelText = Client.GetData(GraduationLevel);
+                if ( string.IsNullOrEmpty(levelText))
                 {
                     // -1 means unknown, both for an empty value and for a value int.Parse rejects.
                     return -1;
                 }
-                return int.Parse(str);
+                return int.Parse(levelText);
             }
             catch ( Exception )
             {

@@ -175,16 +175,16 @@ namespace Welnovel.Controls.Common
                 td[typeStr] = dic;
             }
 
-            int num = 0;
+            int index = 0;
             // Strings are matched to enum values by position in Enum.GetValues order; extra values
             // keep no entry and extra strings are ignored.
             foreach (object name in Enum.GetValues(type))
             {
-                if (num >= values.Length)
+                if (index >= values.Length)
                     return;
 
                 string key = FormKey(type, name.ToString());
-                dic[key] = values[num++];
+                dic[key] = values[index++];
             }
         }
     }

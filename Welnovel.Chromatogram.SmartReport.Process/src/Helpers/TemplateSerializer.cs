@@ -272,12 +272,12 @@ namespace Welnovel.Chromatogram.SmartReport.Process.Helpers
 
                             var bandWrapper = (DataBandWrapper)tbw;
 
-                            var num = Convert.ToInt32(reader.GetAttribute("Num"), CultureInfo.InvariantCulture);
+                            var sortIndex = Convert.ToInt32(reader.GetAttribute("Num"), CultureInfo.InvariantCulture);
 
-                            while (bandWrapper.Sort.Count < num + 1) bandWrapper.Sort.Add(new Sort());
+                            while (bandWrapper.Sort.Count < sortIndex + 1) bandWrapper.Sort.Add(new Sort());
 
-                            bandWrapper.Sort[num] = new Sort(reader.GetAttribute("Expression"), Convert.ToBoolean(reader.GetAttribute("Descending"), CultureInfo.InvariantCulture));
-                            while (bandWrapper.Sort.Count > num + 1) bandWrapper.Sort.RemoveAt(num + 1);
+                            bandWrapper.Sort[sortIndex] = new Sort(reader.GetAttribute("Expression"), Convert.ToBoolean(reader.GetAttribute("Descending"), CultureInfo.InvariantCulture));
+                            while (bandWrapper.Sort.Count > sortIndex + 1) bandWrapper.Sort.RemoveAt(sortIndex + 1);
                         }
                         catch { }
                     }
