@@ -600,13 +600,13 @@ namespace Welnovel.Analytic31.ViewModel
       _shortLeftControl = new ShortViewControl();
 
       _viewType = ViewType.Information;
-      // While flgCreate is true, the stored view type is applied to _viewType; it is cleared at
+      // While isCreating is true, the stored view type is applied to _viewType; it is cleared at
       // the end so later storage loads do not override the view chosen at run time.
-      bool flgCreate = true;
+      bool isCreating = true;
       Storage.UniversalStorage.Register("Analytic31ViewType", () => _viewType,
         a =>
         {
-          if (flgCreate)
+          if (isCreating)
             _viewType = (ViewType)a;
         }, null);
       // A stored value not in the allowed list falls back to the default layout.
@@ -673,7 +673,7 @@ namespace Welnovel.Analytic31.ViewModel
       SetupViews();
       SetupView();
       OnViewScaleChanged();
-      flgCreate = false;
+      isCreating = false;
     }
 
 

@@ -48,7 +48,7 @@ namespace Welnovel.Analytic31.ViewModel
             {
                 // The change flag is taken before the field is overwritten, because after the
                 // assignment old and new values can no longer be compared.
-                var flg = _viewType != value;
+                var isViewChanged = _viewType != value;
                 this._viewType = value;
                 // Any view other than Calculation drops the selected extension, so returning to
                 // Calculation later starts with no extension chosen.
@@ -61,7 +61,7 @@ namespace Welnovel.Analytic31.ViewModel
                 // MainViewType runs SetupView itself, so setup is skipped here to avoid building
                 // the layout twice. Setting the same view again never leaves OnlyTop and just
                 // rebuilds the layout.
-                if (flg && MainViewType == MainViewType.Up)
+                if (isViewChanged && MainViewType == MainViewType.Up)
                 {
                     MainViewType = MainViewType.UpAndDown;
                     needToSetup = false;
@@ -225,12 +225,12 @@ namespace Welnovel.Analytic31.ViewModel
         /// True begins an update and false ends it on every registered control. Controls that do
         /// not implement the update interface are skipped.
         /// </summary>
-        private void Update(bool flg)
+        private void Update(bool isBegin)
         {
-            UpdateAll(flg, _viewControls);
+            UpdateAll(isBegin, _viewControls);
         }
 
-        private void UpdateAll(bool flg, IEnumerable<IAnalytic31ViewControl> controls)
+        private void UpdateAll(bool isBegin, IEnumerable<IAnalytic31ViewControl> controls)
         {
             foreach (var i in controls)
             {
@@ -239,7 +239,7 @@ namespace Welnovel.Analytic31.ViewModel
                 {
                     continue;
                 }
-                if (flg)
+                if (isBegin)
                 {
                     updateControl.BeginUpdate();
                 }

@@ -93,8 +93,8 @@ namespace Welnovel.Analytic31.ViewModel
         /// <summary>
         /// Подписывает/отписывает объект от изменений свойств объекта
         /// </summary>
-        /// <param name="flg"></param>
-        private void Subscribe(MSDSearchResult msdSearchResult, bool flg)
+        /// <param name="subscribe"></param>
+        private void Subscribe(MSDSearchResult msdSearchResult, bool subscribe)
         {
             // A null result is allowed and leaves nothing subscribed.
             if (msdSearchResult == null)
@@ -104,7 +104,7 @@ namespace Welnovel.Analytic31.ViewModel
             // Subscribe(…, true) is called again for the same result object. Removing a handler
             // that was never attached has no effect.
             msdSearchResult.PropertyChanged -= MsdSearchResultPropertyChanged;
-            if (flg)
+            if (subscribe)
                 msdSearchResult.PropertyChanged += MsdSearchResultPropertyChanged;
         }
 

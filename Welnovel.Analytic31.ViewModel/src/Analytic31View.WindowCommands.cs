@@ -766,11 +766,11 @@ namespace Welnovel.Analytic31.ViewModel
         /// The handler is always removed first, so repeated calls never attach it twice. Passing
         /// false leaves it detached.
         /// </summary>
-        private void SubscribeToPassportFiledsChanged(bool flg)
+        private void SubscribeToPassportFiledsChanged(bool subscribe)
         {
             var pf = Storage.ProjectSettings.PassportFields;
             pf.NeedCheckChromatogramExtras -= PassportFieldsNeedCheckChromatogramExtras;
-            if (!flg) return;
+            if (!subscribe) return;
 
             pf.NeedCheckChromatogramExtras += PassportFieldsNeedCheckChromatogramExtras;
         }

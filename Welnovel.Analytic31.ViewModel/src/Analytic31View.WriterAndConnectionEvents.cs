@@ -401,7 +401,7 @@ namespace Welnovel.Analytic31.ViewModel
             }
         }
 
-        private void SubscribeConnection(IConnection connection, bool flgSubscribe)
+        private void SubscribeConnection(IConnection connection, bool subscribe)
         {
             if (connection == null)
             {
@@ -419,7 +419,7 @@ namespace Welnovel.Analytic31.ViewModel
             connection.FinishRecord -= ConnectionFinishRecord;
             connection.Disconnected -= ConnectionDisconnected;
             connection.OnPanelCommand -= connection_PanelCommand;
-            if (flgSubscribe == false)
+            if (subscribe == false)
                 return;
             connection.FinishRecord += ConnectionFinishRecord;
             connection.Disconnected += ConnectionDisconnected;
@@ -756,18 +756,18 @@ namespace Welnovel.Analytic31.ViewModel
 
 
 
-        private void SubscribeToStatic(bool flg)
+        private void SubscribeToStatic(bool subscribe)
         {
             // Handlers are removed before any are added, so calling this repeatedly never doubles
             // them.
             StaticLog.OnLog -= OnLog;
             StaticLog.OnOutOfMemory -= StaticLog_OutOfMemory;
-            if (flg)
+            if (subscribe)
             {
                 StaticLog.OnLog += OnLog;
                 StaticLog.OnOutOfMemory += StaticLog_OutOfMemory;
             }
-            SubscribeSelectorChromatogram(flg);
+            SubscribeSelectorChromatogram(subscribe);
         }
 
         private void StaticLog_OutOfMemory(object sender, LogEventArgs args)
@@ -784,10 +784,10 @@ namespace Welnovel.Analytic31.ViewModel
                 }
             }, 500);
         }
-        private void SubscribeSelectorChromatogram(bool flg)
+        private void SubscribeSelectorChromatogram(bool subscribe)
         {
             Welnovel.Analytic31.OutDatedUserControls.SelectorChromatogram.BindingIsCleared -= SelectorChromatogramBindingIsCleared;
-            if (flg)
+            if (subscribe)
             {
                 Welnovel.Analytic31.OutDatedUserControls.SelectorChromatogram.BindingIsCleared += SelectorChromatogramBindingIsCleared;
                 // The runner is created on subscribe and disposed on unsubscribe, so unsubscribing

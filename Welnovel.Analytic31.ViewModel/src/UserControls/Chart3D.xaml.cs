@@ -212,9 +212,9 @@ namespace Welnovel.Analytic31.ViewModel.UserControls
       return null;
     }
 
-    private void SetupVisibility(bool flg)
+    private void SetupVisibility(bool isChartVisible)
     {
-      if (flg)
+      if (isChartVisible)
       {
         chart3D.Visibility = System.Windows.Visibility.Visible;
         txtBlock.Visibility = System.Windows.Visibility.Collapsed;
