@@ -196,13 +196,13 @@ namespace Welnovel.Controls.Common.UserControls
 
         /// <summary>Подписывает или отписывает подборку на события.</summary>
         /// <param name="listBox">подборка.</param>
-        /// <param name="flg">true/false.</param>
-        private void Subscribe(ListBox listBox, bool flg)
+        /// <param name="subscribe">true/false.</param>
+        private void Subscribe(ListBox listBox, bool subscribe)
         {
             // Always removing first keeps at most one subscription, even if this is called with
             // true twice in a row.
             listBox.SelectionChanged -= listBox_SelectionChanged;
-            if (flg) { listBox.SelectionChanged += listBox_SelectionChanged; }
+            if (subscribe) { listBox.SelectionChanged += listBox_SelectionChanged; }
         }
 
         #endregion
