@@ -249,30 +249,30 @@ namespace Welnovel.DataGridHelper
         var sum = 0.0;
         var min = double.NaN;
         var max = double.NaN;
-        var count1 = 0;
+        var acceptedCount = 0;
         // Each accepted item's owner object is subscribed so edits to the value trigger
         // recalculation.
         foreach (var item in collection)
         {
           if (IsAccepted(item))
           {
-            ++count1;
+            ++acceptedCount;
             var property = _valuePath;
-            var obj = item.GetValue(property);
-            var ooo = GetOriginalObject(item, property);
-            if (ooo != null)
+            var value = item.GetValue(property);
+            var originalObject = GetOriginalObject(item, property);
+            if (originalObject != null)
             {
-              ooo.PropertyChanged -= originalObject_PropertyChanged;
-              ooo.PropertyChanged += originalObject_PropertyChanged;
+              originalObject.PropertyChanged -= originalObject_PropertyChanged;
+              originalObject.PropertyChanged += originalObject_PropertyChanged;
             }
             if (_containsNumbers)
               try
               {
                 // Null values are skipped: not summed, yet still counted for the average.
-                if (obj == null) continue;
+                if (value == null) continue;
                 // A value that cannot be converted to double throws and the loop stops with the
                 // partial totals.
-                var doubleValue = Convert.ToDouble(obj, CultureInfo.InvariantCulture);
+                var doubleValue = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 sum += doubleValue;
                 if (double.IsNaN(min))
                 {
@@ -303,9 +303,9 @@ namespace Welnovel.DataGridHelper
             SetResult(max);
             break;
           case DataGridResultType.Avg:
-            // count1 counts accepted items including nulls; with none accepted this is 0/0, giving
+            // acceptedCount counts accepted items including nulls; with none accepted this is 0/0, giving
             // NaN.
-            SetResult(sum / count1);
+            SetResult(sum / acceptedCount);
             break;
           default:
             _textBlock.Text = string.Empty;

@@ -49,12 +49,12 @@ namespace Welnovel.Converter.Common.CommonControls
 
 		private void PlaceChildsOnPos(List<Rect> placement)
 		{
-			var num = 0;
+			var childIndex = 0;
 			foreach (UIElement child in Children)
 			{
 				// Placement must hold one rect per child in Children order, or the index runs out
 				// of range.
-				child.Arrange(placement[num++]);
+				child.Arrange(placement[childIndex++]);
 			}
 		}
 		

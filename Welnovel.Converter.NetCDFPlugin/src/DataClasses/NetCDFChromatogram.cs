@@ -165,12 +165,12 @@ namespace Welnovel.Converter.NetCDFPlugin.DataClasses
         /// </summary>
         private static double X2Y(double beginX, double beginY, double endX, double endY, double x)
         {
-            var num = endX - beginX;
-            if (Math.Abs(num - 0d) > Double.Epsilon)
-                num = (endY - beginY) / num;
+            var slope = endX - beginX;
+            if (Math.Abs(slope - 0d) > Double.Epsilon)
+                slope = (endY - beginY) / slope;
             else
-                num = 0d;
-            return num * (x - beginX) + beginY;
+                slope = 0d;
+            return slope * (x - beginX) + beginY;
         }
 
         /// <summary>

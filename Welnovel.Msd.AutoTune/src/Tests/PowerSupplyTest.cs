@@ -45,7 +45,7 @@ namespace Welnovel.Msd.AutoTune.Tests
                 }
                 if (IsMinMaxInRange)
                 {
-                    var flag = false;
+                    var minMaxChanged = false;
                     // The first reading after Clear seeds both min and max, so the spread starts
                     // at zero.
                     if (IsActual)
@@ -53,21 +53,21 @@ namespace Welnovel.Msd.AutoTune.Tests
                         if (_min > value)
                         {
                             _min = value;
-                            flag = true;
+                            minMaxChanged = true;
                         }
                         if (_max < value)
                         {
                             _max = value;
-                            flag = true;
+                            minMaxChanged = true;
                         }
                     }
                     else
                     {
                         _min = _max = value;
-                        flag = true;
+                        minMaxChanged = true;
                     }
                     // Property changes are raised only when min or max actually moved.
-                    if (flag) { RaisePropertyChanged("MinMax", "IsMinMaxInRange"); }
+                    if (minMaxChanged) { RaisePropertyChanged("MinMax", "IsMinMaxInRange"); }
                 }
                 IsActual = true;
             }

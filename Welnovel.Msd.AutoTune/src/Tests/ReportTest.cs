@@ -87,11 +87,11 @@ namespace Welnovel.Msd.AutoTune.Tests
     {
       // Any entry, null included, marks the test failed. Names are listed only when at least one
       // is non-null, so tests that project default(object) show a bare "Failed" with no list.
-      string str = (errors.Any() ? Resources.ReportTest_Failed : Resources.ReportTest_Passed);
+      string verdict = (errors.Any() ? Resources.ReportTest_Failed : Resources.ReportTest_Passed);
       if (errors.Any(v => v != null))
-        return str + ":\n- " + string.Join("\n- ", errors);
+        return verdict + ":\n- " + string.Join("\n- ", errors);
       else
-        return str;
+        return verdict;
     }
 
 

@@ -47,12 +47,11 @@ namespace Welnovel.Msd.Communication.Scanning
             this.Time = zero;
             // -1 marks an index not yet received, so a cleared scan never matches a method segment
             // or scan.
-            int num = -1;
-            this.ScanIndex = num;
-            this.SegmentIndex = num;
-            double num2 = 0.0;
+            int notReceived = -1;
+            this.ScanIndex = notReceived;
+            this.SegmentIndex = notReceived;
             this.MaxMass = 0.0;
-            this.MinMass = num2;
+            this.MinMass = 0.0;
             this.IsSim = false;
             this.AdcValues.Clear();
             this.Values.Clear();

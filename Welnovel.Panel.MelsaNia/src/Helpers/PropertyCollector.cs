@@ -57,7 +57,7 @@ namespace Welnovel.Panel.MelsaNia.Helpers
             // The root call always passes a device, so the alias or type-name fallback applies
             // only when the device argument is null.
             var id = dev != null ? dev.Id : (alias != null && !string.IsNullOrEmpty(alias.Alias) ? alias.Alias : source.GetType().Name);
-            var num = dev != null ? dev.Number : 1;
+            var number = dev != null ? dev.Number : 1;
 
             var properties = from p in source.GetType().GetProperties()
                              where p.CanRead && (propertyFilter == null || propertyFilter(p))
@@ -107,7 +107,7 @@ namespace Welnovel.Panel.MelsaNia.Helpers
                         // The device id and number are the same for all nested objects, so titles,
                         // which include the prefix and can be replaced by an alias, must stay
                         // unique within the device.
-                        var param = instrument.AddParam(id, num, title, (devId, n, parId, i) => new ParamPropertyWrapper(devId, n, parId, i, instrument, source as IDevice));
+                        var param = instrument.AddParam(id, number, title, (devId, n, parId, i) => new ParamPropertyWrapper(devId, n, parId, i, instrument, source as IDevice));
                         if (attributes.OfType<MeasuredParameterAttribute>().FirstOrDefault() != null)
                         {
                             param.MeasuredGetter = () => getter(source);
