@@ -363,8 +363,7 @@ namespace Welnovel.Converter.Analytic3Plugin
             var chr = isMethod ? LazyProject.Value.NewMethod("method") : LazyProject.Value.NewChromatogram();
 
             var extension = System.IO.Path.GetExtension(chr);
-            var fileName = LazyProject.Value.Path + chromatogramName + extension;
-            return fileName;
+            return LazyProject.Value.Path + chromatogramName + extension;
         }
 
         public override ExternalMenu ExternalMenu

@@ -16,8 +16,7 @@ namespace Welnovel.Converter.CommonTypes
                 var xml = new XmlSerializer(typeof (ChromatogramBuffers));
                 var sw = new StringWriter();
                 xml.Serialize(sw, buffers);
-                var result = sw.ToString();
-                return result;
+                return sw.ToString();
             }
             catch (Exception)
             {
@@ -36,8 +35,7 @@ namespace Welnovel.Converter.CommonTypes
             {
                 var xml = new XmlSerializer(typeof (ChromatogramBuffers));
                 var sw = new StringReader(source);
-                var data = (ChromatogramBuffers)xml.Deserialize(sw);
-                return data;
+                return (ChromatogramBuffers)xml.Deserialize(sw);
             }
             catch
             {

@@ -326,7 +326,7 @@ namespace Welnovel.Msd.Tuner.Pages
 				{
 					// Opens Explorer with the tune's file or folder selected, not just its parent
 					// folder.
-					Process.Start("explorer.exe", string.Format("/e, /select, \"{0}\\\"", (object)Globals.Msd.Tunes.GetFullPath(SelectedTune)));
+					Process.Start("explorer.exe", string.Format("/e, /select, \"{0}\\\"", Globals.Msd.Tunes.GetFullPath(SelectedTune)));
 				}
 			}
 			catch (Exception e)

@@ -121,8 +121,7 @@ namespace Welnovel.Panel.Common.Communication
         public override bool OpenSync()
         {
             IsActual = true;
-            bool result = Connect();
-            return result;
+            return Connect();
         }
 
         /// <summary>

@@ -31,8 +31,7 @@ namespace Welnovel.Panel.Common.Helpers
             var convert = Expression.Convert(property, typeof(T));
             var lambda = Expression.Lambda(typeof(Func<object, T>), convert, instance);
 
-            var result = (Func<object, T>)lambda.Compile();
-            return result;
+            return (Func<object, T>)lambda.Compile();
         }
 
         /// <summary>
@@ -59,8 +58,7 @@ namespace Welnovel.Panel.Common.Helpers
                 instance, value
                 );
 
-            var result = lambda.Compile();
-            return result;
+            return lambda.Compile();
         }
     }
 }

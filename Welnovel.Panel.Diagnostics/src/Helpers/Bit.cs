@@ -43,6 +43,6 @@ namespace Welnovel.Panel.Diagnostics.Helpers
         /// Bit31 is the int sign bit, so it is negative as an int; the code casts to uint to use it
         /// as an unsigned bit.
         /// </summary>
-        Bit31 = (int)1 << 31,
+        Bit31 = 1 << 31,
     }
 }
