@@ -23,8 +23,8 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
         public override IEnumerable<object> GetSources(object source, object parentResult)
         {
             // The parent result must be a Channel; each native peak becomes one Analytic3Peak.
-            var chenel = (Chromatogram.Model.Channel) parentResult;
-            return chenel.Peaks;
+            var channel = (Chromatogram.Model.Channel) parentResult;
+            return channel.Peaks;
         }
     }
 }

@@ -27,8 +27,7 @@ namespace Welnovel.Panel.MelsaNia.Helpers
             // type throws InvalidCastException.
             var convert = Expression.Convert(Expression.Property(Expression.ConvertChecked(instance, propertyInfo.DeclaringType), propertyInfo), typeof(T));
             var expression = Expression.Lambda(convert, instance);
-            var compile = expression.Compile();
-            return (Func<object, T>)compile;
+            return (Func<object, T>)expression.Compile();
         }
 
         /// <summary>
