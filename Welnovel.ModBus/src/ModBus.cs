@@ -193,7 +193,7 @@ namespace Welnovel.ModBus
                 if (modBusType == ModBusType.Tcp)
                 {
                     // Remove the ModBusTcp-prefix
-                    data = data.Skip(6).ToArray();
+                    data = data.Skip(ModbusTcpPrefixLength).ToArray();
                 }
 
                 // Needs at least device id and function code; shorter packets get no reply.
@@ -304,8 +304,8 @@ namespace Welnovel.ModBus
 
             // Modbus fields are big-endian; swapping the bytes lets BitConverter read them on a
             // little-endian host, e.g. 0x00 0x0A gives 10.
-            var address = BitConverter.ToUInt16(new[] {data[1], data[0]}, 0);
-            var quantity = BitConverter.ToUInt16(new[] {data[3], data[2]}, 0);
+            var address = BitConverter.ToUInt16(new[] {data[StartLo], data[StartHi]}, 0);
+            var quantity = BitConverter.ToUInt16(new[] {data[PointsLo], data[PointsHi]}, 0);
 
             var bits = new List<byte>();
 
@@ -347,8 +347,8 @@ namespace Welnovel.ModBus
                 return ErrorResponse(parserResult, data, ModBusParser.ERROR_ILLEGAL_DATA_VALUE);
             }
 
-            var address = BitConverter.ToUInt16(new[] {data[1], data[0]}, 0);
-            var quantity = BitConverter.ToUInt16(new[] {data[3], data[2]}, 0);
+            var address = BitConverter.ToUInt16(new[] {data[StartLo], data[StartHi]}, 0);
+            var quantity = BitConverter.ToUInt16(new[] {data[PointsLo], data[PointsHi]}, 0);
 
             // Takes the declared count of value bytes from index 5 on.
             var bits = new List<byte>(data.Skip(5).Take(data[ByteCount]));
@@ -384,9 +384,9 @@ namespace Welnovel.ModBus
                 return ErrorResponse(parserResult, data, ModBusParser.ERROR_ILLEGAL_DATA_VALUE);
             }
 
-            var address = BitConverter.ToUInt16(new[] { data[1], data[0] }, 0);
+            var address = BitConverter.ToUInt16(new[] { data[StartLo], data[StartHi] }, 0);
             // Value bytes are passed in wire order, high byte first.
-            var bits = new[] {data[2], data[3]};
+            var bits = new[] {data[ValueHi], data[ValueLo]};
 
             var evt = new ModBusReadWriteEventArgs(0, address, 0, bits)
             {
