@@ -21,7 +21,7 @@ namespace Welnovel.Converter.CommonTypes
         private bool _isSelected;
 	    public abstract string PluginId { get; }
 
-        protected abstract void CloseSource(object source, object source1);
+        protected abstract void CloseSource(object source, object parentResult);
 
         protected abstract string GetFormatId();
 

@@ -40,7 +40,7 @@ namespace Welnovel.Converter.CommonTypes
         {
             get { return Dummy; }
         }
-        protected override void CloseSource(object source, object source1)
+        protected override void CloseSource(object source, object parentResult)
         {}
 
         protected override string GetFormatId()

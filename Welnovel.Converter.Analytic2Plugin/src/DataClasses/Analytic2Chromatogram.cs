@@ -17,7 +17,7 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
             get { return "Analytic25"; }
         }
 
-        protected override void CloseSource(object source, object source1)
+        protected override void CloseSource(object source, object parentResult)
         {
             var sourceData = source as Analytic2ProjectDataPack;
             if (sourceData == null)

@@ -267,7 +267,7 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
             get { return "Analytic30"; }
         }
 
-        protected override void CloseSource(object source, object source1)
+        protected override void CloseSource(object source, object parentResult)
         {
             // Dictionaries are cleared and the cached package dropped only if a package was
             // loaded; the next access to ChromatogramPackage reloads it from Path.

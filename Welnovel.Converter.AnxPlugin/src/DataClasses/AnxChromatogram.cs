@@ -160,7 +160,7 @@ namespace Welnovel.Converter.AnxPlugin.DataClasses
         /// <summary>
         /// Drops all cached data so the next access reloads from disk.
         /// </summary>
-        protected override void CloseSource(object source, object source1)
+        protected override void CloseSource(object source, object parentResult)
         {
             _chromatogramElement = null;
             _chromatogram = null;

@@ -136,7 +136,7 @@ namespace Welnovel.Converter.AnzPlugin.DataClasses
         /// <summary>
         /// Dropping all three caches forces the next access to reread the file.
         /// </summary>
-        protected override void CloseSource(object source, object source1)
+        protected override void CloseSource(object source, object parentResult)
         {
             _chromatogramElement = null;
             _chromatogram = null;

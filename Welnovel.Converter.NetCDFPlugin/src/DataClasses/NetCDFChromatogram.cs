@@ -329,7 +329,7 @@ namespace Welnovel.Converter.NetCDFPlugin.DataClasses
             get { return "NetCDF"; }
         }
 
-        protected override void CloseSource(object source, object source1)
+        protected override void CloseSource(object source, object parentResult)
         {
             if (_reader == null) return;
             _reader.Close();
