@@ -83,19 +83,19 @@ namespace Welnovel.Msd.Communication.Connections
                                 LogError(log, "Frame length is too small");
                             else
                             {
-                                var bytes1 = stream.GetBuffer();
+                                var frameBytes = stream.GetBuffer();
                                 var dataLength = (int)stream.Length - 2 /* only checksum counts */;
-                                var expected = Crc16.Calc(bytes1.Take(dataLength));
+                                var expected = Crc16.Calc(frameBytes.Take(dataLength));
                                 // The checksum is read little-endian, matching how the composer
                                 // writes it with BitConverter.
-                                var actual = BitConverter.ToUInt16(bytes1, dataLength);
+                                var actual = BitConverter.ToUInt16(frameBytes, dataLength);
                                 if (expected != actual)
                                     LogError(log, "Frame CRC is wrong");
                                 else
                                     if (FrameParsed != null)
                                         try
                                         {
-                                            FrameParsed(new ArraySegment<byte>(bytes1, 0, dataLength));
+                                            FrameParsed(new ArraySegment<byte>(frameBytes, 0, dataLength));
                                         }
                                         catch (Exception e)
                                         {
