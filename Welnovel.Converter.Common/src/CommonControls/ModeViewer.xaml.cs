@@ -34,10 +34,10 @@ namespace Welnovel.Converter.Common.CommonControls
 			if (!String.IsNullOrEmpty(chromatogram.Instrument.TextualMode.Text))
 			{
 				bool first = true;
-				var tmp = chromatogram.Instrument.TextualMode.Text.Split('\n');
+				var lines = chromatogram.Instrument.TextualMode.Text.Split('\n');
 				Mode = new List<string>();
 				var modeTmp = String.Empty;
-				foreach (var s in tmp)
+				foreach (var s in lines)
 				{
 					if (String.IsNullOrEmpty(s)) continue;
 

@@ -71,14 +71,14 @@ namespace Welnovel.Converter.Common.CommonControls
 		/// </summary>
 		private bool Calculate(PlacementSettings settings, bool isVirtual, bool needCalcCountColumn)
 		{
-			var res = true;
+			var fits = true;
 
 			settings.Placement.Clear();
 
 			settings.SumHeight = 0;
 
 			var ghostChild = new Rect(0, 0, 1, 1);
-			var res0 = new Rect(0, 0, 0, 0);
+			var bounds = new Rect(0, 0, 0, 0);
 			double ghostWidth = 0;
 
 			// Only a counting pass resets the column count; the other passes reuse it.
@@ -91,27 +91,27 @@ namespace Welnovel.Converter.Common.CommonControls
 
 				settings.SumHeight += ghostChild.Height;
 
-				if (res)
+				if (fits)
 				{
 					if (IsElementVisible(settings.PlacementSize, ghostChild, !needCalcCountColumn))
 					{
 						ghostWidth = Math.Max(ghostWidth, ghostChild.Width);
-						res0.Height = Math.Max(res0.Height, ghostChild.Bottom);
+						bounds.Height = Math.Max(bounds.Height, ghostChild.Bottom);
 					}
 					else
 					{
 						ghostChild = Shift(ghostChild, ghostWidth);
 						ghostWidth = ghostChild.Width;
-						res0.Height = Math.Max(res0.Height, ghostChild.Bottom);
+						bounds.Height = Math.Max(bounds.Height, ghostChild.Bottom);
 
-						res = ghostChild.Right <= settings.PlacementSize.Width;
-						if (res && needCalcCountColumn) settings.ColumnCount++;
+						fits = ghostChild.Right <= settings.PlacementSize.Width;
+						if (fits && needCalcCountColumn) settings.ColumnCount++;
 					}
 
 					if (!isVirtual)
 						settings.Placement.Add(ghostChild);
 
-					res0.Width = Math.Max(ghostChild.Right, res0.Width);
+					bounds.Width = Math.Max(ghostChild.Right, bounds.Width);
 
 					ghostChild.Offset(0, ghostChild.Height);
 				}
@@ -121,17 +121,17 @@ namespace Welnovel.Converter.Common.CommonControls
 				}
 			}
 
-			if (res)
+			if (fits)
 			{
-				if (res0.Height > settings.PlacementSize.Height)
+				if (bounds.Height > settings.PlacementSize.Height)
 				{
 					// A successful pass grows the height to the tallest column bottom, so the
 					// children are never clipped.
-					settings.PlacementSize = res0.Size;
+					settings.PlacementSize = bounds.Size;
 				}
 			}
 
-			return res;
+			return fits;
 		}
 
 		private Size PlaceChilds(Size availableSize, bool isVirtual)
