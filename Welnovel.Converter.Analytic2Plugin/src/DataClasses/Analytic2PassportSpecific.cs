@@ -23,8 +23,8 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
             var owner = ((Analytic2ProjectDataPack)parentResult).Provider;
             try
             {
-                var arg = new Collection<string>{"IsMethod","IsStandard","IsDisabled","CalGroup","CalcMethod","Duration","SamplingPlace","SamplingDate","ColumnLength","ColumnDiameter","AmbientPressure","AmbientTemperature","Props","ISTR"};
-                var val = new Collection<object>{IsMethod?1:0,IsStandard?1:0,IsDisabled?1:0,
+                var columns = new Collection<string>{"IsMethod","IsStandard","IsDisabled","CalGroup","CalcMethod","Duration","SamplingPlace","SamplingDate","ColumnLength","ColumnDiameter","AmbientPressure","AmbientTemperature","Props","ISTR"};
+                var values = new Collection<object>{IsMethod?1:0,IsStandard?1:0,IsDisabled?1:0,
                                                 CalGroup,CalcMethod,Duration,SamplingPlace,SamplingDate,ColumnLength,ColumnDiameter,AmbientPressure,AmbientTemperature,
                                                                                 Props.Text, ExtraString};
                 // Column names IDBL0..IDBL9 are always added, but a value only when the matching
@@ -32,11 +32,11 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
                 // arrays different lengths.
                 for (int i = 0; i < 10; i++)
                 {
-                    arg.Add("IDBL" + i);
+                    columns.Add("IDBL" + i);
                     var prop = GetType().GetProperty("Extradouble" + i);
-                    if (prop != null) val.Add(prop.GetValue(this, null));
+                    if (prop != null) values.Add(prop.GetValue(this, null));
                 }
-                owner.UpdateRecord("Tbl_Injections", "Id='" + (((Analytic2ProjectDataPack)parentResult).InjectionId ?? "").Replace("'", "''") + "'", arg.ToArray(), val.ToArray());
+                owner.UpdateRecord("Tbl_Injections", "Id='" + (((Analytic2ProjectDataPack)parentResult).InjectionId ?? "").Replace("'", "''") + "'", columns.ToArray(), values.ToArray());
             }
             catch (Exception ex)
             {

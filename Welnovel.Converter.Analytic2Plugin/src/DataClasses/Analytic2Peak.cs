@@ -35,7 +35,7 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
 
                     // The order of these column names must match the value array below one for
                     // one.
-                    var arg = new[] {"Id","ComponentId","ChannelId","IsHand","IsNegative","BeginTime","EndTime","TopTime",
+                    var columns = new[] {"Id","ComponentId","ChannelId","IsHand","IsNegative","BeginTime","EndTime","TopTime",
                         "BeginResponse","TopResponse","EndResponse","LineIndex","LogIndex","Area","Height","AreaPercent",
                         "HeightPercent","Concentration","Plates","PlatesPerMeter","Resolution","Asymmetry","Width50","RetentionCoeff",
                         "PDBL0","PDBL1","PDBL2","PDBL3","PDBL4","PDBL5","PDBL6","PDBL7","PDBL8","PDBL9", "PSTR"};
@@ -43,14 +43,14 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
                     var specific = Specific as Analytic2PeakSpecific;
                     if (specific == null)
                         throw new Exception("Specific of anotherType");
-                    var val = new object[] {
+                    var values = new object[] {
                         GuidPacker.Pack(Id),GuidPacker.Pack(ComponentIdRef),GuidPacker.Pack(GetParent<ChannelBase>().Id),IsHand,IsNegative,
                         BeginTime.HasValue?(60*24*BeginTime):null,EndTime.HasValue?(60*24*EndTime):null,TopTime.HasValue?(60*24*TopTime):null,
                         BeginResponse,TopResponse,EndResponse,LineIndex,LogIndex,Area,Height,AreaPercent,HeightPercent,Concentration,
                         specific.Plates,specific.PlatesPerMeter,specific.Resolution,specific.Asymmetry,specific.Width50,specific.RetentionCoeff,
                         specific.Extradouble0,specific.Extradouble1,specific.Extradouble2,specific.Extradouble3,specific.Extradouble4,specific.Extradouble5,specific.Extradouble6,specific.Extradouble7,specific.Extradouble8,specific.Extradouble9,
                         specific.ExtraString};
-                    source.Provider.InsertRecord("Tbl_Peaks",arg,val);
+                    source.Provider.InsertRecord("Tbl_Peaks",columns,values);
                 }
             }
             catch (Exception ex)

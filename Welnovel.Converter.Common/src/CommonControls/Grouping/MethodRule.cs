@@ -36,14 +36,14 @@ namespace Welnovel.Converter.Common.CommonControls.Grouping
         /// false does the reverse. This means reverting also collapses File, whatever its state was
         /// beforehand.
         /// </summary>
-        private void SetVisibility(ChromatogramsSelector selector, bool flag)
+        private void SetVisibility(ChromatogramsSelector selector, bool showFileOnly)
         {
-            selector.SetValue(ChromatogramsSelector.ColumnFileVisibilityProperty, flag ? Visibility.Visible : Visibility.Collapsed);
-            selector.SetValue(ChromatogramsSelector.ColumnDateVisibilityProperty, !flag ? Visibility.Visible : Visibility.Collapsed);
-            selector.SetValue(ChromatogramsSelector.ColumnNumberVisibilityProperty, !flag ? Visibility.Visible : Visibility.Collapsed);
-            selector.SetValue(ChromatogramsSelector.ColumnAnalystVisibilityProperty, !flag ? Visibility.Visible : Visibility.Collapsed);
-            selector.SetValue(ChromatogramsSelector.ColumnSampleVisibilityProperty, !flag ? Visibility.Visible : Visibility.Collapsed);
-            selector.SetValue(ChromatogramsSelector.ColumnPurposeVisibilityProperty, !flag ? Visibility.Visible : Visibility.Collapsed);
+            selector.SetValue(ChromatogramsSelector.ColumnFileVisibilityProperty, showFileOnly ? Visibility.Visible : Visibility.Collapsed);
+            selector.SetValue(ChromatogramsSelector.ColumnDateVisibilityProperty, !showFileOnly ? Visibility.Visible : Visibility.Collapsed);
+            selector.SetValue(ChromatogramsSelector.ColumnNumberVisibilityProperty, !showFileOnly ? Visibility.Visible : Visibility.Collapsed);
+            selector.SetValue(ChromatogramsSelector.ColumnAnalystVisibilityProperty, !showFileOnly ? Visibility.Visible : Visibility.Collapsed);
+            selector.SetValue(ChromatogramsSelector.ColumnSampleVisibilityProperty, !showFileOnly ? Visibility.Visible : Visibility.Collapsed);
+            selector.SetValue(ChromatogramsSelector.ColumnPurposeVisibilityProperty, !showFileOnly ? Visibility.Visible : Visibility.Collapsed);
         }
     }
 }
