@@ -74,21 +74,21 @@ namespace Welnovel.Msd.AutoTune.Helpers
         }
         protected bool RunItem(Func<TState, Action, bool> func, IQueueItem<TState> item, int index, TState state, Action checkCancellation)
         {
-            var f = false;
+            var succeeded = false;
             try
             {
                 ReportProgress(state, item, index, QueueItemPhase.Starting);
-                f = func(state, checkCancellation);
+                succeeded = func(state, checkCancellation);
             }
             finally
             {
-                ReportProgress(state, item, index, f ? QueueItemPhase.Completed : QueueItemPhase.Faulted);
+                ReportProgress(state, item, index, succeeded ? QueueItemPhase.Completed : QueueItemPhase.Faulted);
             }
-            return f;
+            return succeeded;
         }
         public bool Run(IEnumerable<IQueueItem<TState>> items, TState state)
         {
-            var r = true;
+            var allSucceeded = true;
             try
             {
                 IsRunning = true;
@@ -107,24 +107,24 @@ namespace Welnovel.Msd.AutoTune.Helpers
                             // ReSharper disable once UseNullPropagation
                             checkCancellation();
                             if (item == null) continue;
-                            var f = RunItem(item.Run, item, index, state, checkCancellation);
-                            if (!f && !IsSkipErrors)
+                            var succeeded = RunItem(item.Run, item, index, state, checkCancellation);
+                            if (!succeeded && !IsSkipErrors)
                                 return false;
-                            r &= f;
+                            allSucceeded &= succeeded;
                         }
                         ++RunCount;
                     } while (IsRunInfinite);
                 }
                 finally
                 {
-                    r &= RunItem(AfterRun, null, ProgressFinished, state, checkCancellation);
+                    allSucceeded &= RunItem(AfterRun, null, ProgressFinished, state, checkCancellation);
                 }
             }
             finally
             {
                 IsRunning = false;
             }
-            return r;
+            return allSucceeded;
         }
         public void RunAsync(IEnumerable<IQueueItem<TState>> items, TState state, Action<TState, IEnumerable<Exception>> onEnded)
         {
@@ -155,16 +155,16 @@ namespace Welnovel.Msd.AutoTune.Helpers
                     task =>
                     {
                         var exceptions = task.Exception.Enumerate().ToArray();
-                        var e = false;
+                        var isCancelled = false;
                         foreach (var exception in exceptions)
                         {
                             if (exception is OperationCanceledException)
-                                e = true;
+                                isCancelled = true;
                         }
                         if (onEnded != null)
                             onEnded(
                                 task.IsCanceled || task.IsFaulted || exceptions.Any() || !task.Result ? default(TState) : state,
-                                task.IsCanceled || e ? null : exceptions);
+                                task.IsCanceled || isCancelled ? null : exceptions);
                     });
             // ReSharper restore LocalVariableHidesMember
         }
