@@ -94,9 +94,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
         #endregion
 
         #region Локальные структуры Id
-        // These tables repeat those of RRaldeza59_2010.5.cs in an older layout (formula keys, four
+        // These tables repeat those of RRaldeza59_2010.Tables.cs in an older layout (formula keys, four
         // bounds per component, three characteristics per row); the calculation reads the layout of
-        // RRaldeza59_2010.5.cs (two bounds per range, four characteristics per row), so only that copy
+        // RRaldeza59_2010.Tables.cs (two bounds per range, four characteristics per row), so only that copy
         // is built.
 #if RRALDEZA59_OLDER_TABLES
 
