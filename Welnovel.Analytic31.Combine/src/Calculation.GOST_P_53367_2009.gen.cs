@@ -3923,17 +3923,17 @@ namespace Welnovel.Analytic31.Combine.Calculations
             return section;
         }
 
-        private static string GetMessage(string str1, string str2, List<string> coll, bool needPoint)
+        private static string GetMessage(string prefix, string suffix, List<string> coll, bool needPoint)
         {
             coll = coll.Distinct().ToList();
-            var temp = str1 + " ";
+            var temp = prefix + " ";
 
             foreach (var coll1 in coll)
             {
                 temp = temp + coll1 + ", ";
             }
 
-            // Drops the trailing ", ". An empty list would cut the last character of str1 and its
+            // Drops the trailing ", ". An empty list would cut the last character of prefix and its
             // space.
             temp = temp.Remove(temp.Length - 1, 1);
             temp = temp.Remove(temp.Length - 1, 1);
@@ -3941,11 +3941,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (needPoint)
             {
                 temp += ". ";
-                temp += str2;
+                temp += suffix;
             }
             else
             {
-                temp = temp + " " + str2;
+                temp = temp + " " + suffix;
             }
 
             return temp;

@@ -105,12 +105,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var chemicalComposition = new ReportSubSection();
             // The table selection is checked against both the localized "show all" name and the
             // literal key, so a setting saved in either form matches.
-            bool flag = settings.Tables.Contains(Resources.CommonReportShowAll);
-            if (!flag)
+            bool isShowAll = settings.Tables.Contains(Resources.CommonReportShowAll);
+            if (!isShowAll)
             {
-                flag = settings.Tables.Contains("CommonReportShowAll");
+                isShowAll = settings.Tables.Contains("CommonReportShowAll");
             }
-            if (flag || settings.Tables.Contains(Resources.DhaChemicalComposition))
+            if (isShowAll || settings.Tables.Contains(Resources.DhaChemicalComposition))
             {
                 // The three values are taken by position: index 0 is carbon, 1 is hydrogen, 2 is
                 // oxygen. Any other count yields no table.
@@ -168,10 +168,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             var chromatograms = ReportChroms(result);
             // Uses the same localized-or-literal check as ShowCnHydrNumber.
-            bool flag = settings.Tables.Contains(Resources.CommonReportShowAll) | settings.Tables.Contains("CommonReportShowAll");
+            bool isShowAll = settings.Tables.Contains(Resources.CommonReportShowAll) | settings.Tables.Contains("CommonReportShowAll");
             if (settings.ReportType == DhaReportType.Detailed)
             {
-                if (flag)
+                if (isShowAll)
                 {
                     reportSection.AddSubSection(chromatograms);
                     var pmIndex = new ReportSubSection

@@ -886,12 +886,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 if (peak.ChromId != data.Package.Chromatogram.Id) continue;
 
-                var a1 = allPeaks.Where(p => p.Name == peak.Name);
-                if (a1.Any())
+                var peaksWithName = allPeaks.Where(p => p.Name == peak.Name);
+                if (peaksWithName.Any())
                 {
-                    peak.ConcMass2 = a1.Any(p => p.ConcMass?.Value > 0) ? a1.Average(p => p.ConcMass.Value) : 0;
-                    peak.ConcMolar2 = a1.Any(p => p.ConcMolar?.Value > 0) ? a1.Average(p => p.ConcMolar.Value) : 0;
-                    peak.ConcVolume2 = a1.Any(p => p.ConcVolume?.Value > 0) ? a1.Average(p => p.ConcVolume.Value) : 0;
+                    peak.ConcMass2 = peaksWithName.Any(p => p.ConcMass?.Value > 0) ? peaksWithName.Average(p => p.ConcMass.Value) : 0;
+                    peak.ConcMolar2 = peaksWithName.Any(p => p.ConcMolar?.Value > 0) ? peaksWithName.Average(p => p.ConcMolar.Value) : 0;
+                    peak.ConcVolume2 = peaksWithName.Any(p => p.ConcVolume?.Value > 0) ? peaksWithName.Average(p => p.ConcVolume.Value) : 0;
 
                     linqsum1 += peak.ConcMass2.Value;
                     linqsum2 += peak.ConcMolar2.Value;

@@ -863,7 +863,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 xm.Xn.Delta = Math.Sqrt(sumUx);
             }
 
-            var b1 = !settings.IsMethaneByDifference;
+            var isNotMethaneByDifference = !settings.IsMethaneByDifference;
             var singleMatrix = settings.IsSingleCorrelationMatrix;
             for (int i = 0; i < n; i++)
             {
@@ -874,7 +874,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         R[i, j] = i == j ? 1 : 0;
                     }
                     else
-                    if (b1)
+                    if (isNotMethaneByDifference)
                     {
                         if (i == j)
                         {

@@ -800,12 +800,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// <summary>
         /// Joins the distinct names with ", " and removes the trailing comma and space. Example:
         /// "Text" plus {A, B} gives "Text A, B. tail". The list must be non-empty, or the two
-        /// removals eat the space and last character of str1.
+        /// removals eat the space and last character of prefix.
         /// </summary>
-        private static string GetMessage(string str1, string str2, List<string> coll, bool needPoint)
+        private static string GetMessage(string prefix, string suffix, List<string> coll, bool needPoint)
         {
             coll = coll.Distinct().ToList();
-            var message = str1 + " ";
+            var message = prefix + " ";
             foreach (var name in coll)
             {
                 message += name + ", ";
@@ -815,11 +815,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (needPoint)
             {
                 message += ". ";
-                message += str2;
+                message += suffix;
             }
             else
             {
-                message += " " + str2;
+                message += " " + suffix;
             }
             return message;
         }

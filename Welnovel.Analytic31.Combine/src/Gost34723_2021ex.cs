@@ -2209,11 +2209,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
             foreach (GradKoeffsWrapper grW1 in gradKoeffsWrapper)
             {
                 string det1 = grW1.Values.Select(v => v.Detector).FirstOrDefault(d => !string.IsNullOrEmpty(d)) ?? "";
-                foreach (GradKoeffsValuesWrapper val1 in grW1.Values)
+                foreach (GradKoeffsValuesWrapper gradValue in grW1.Values)
                 {
                     // Empty detectors are ignored; any two different named detectors mark the set
                     // as mixed.
-                    if (val1.Detector != "" && det1 != "" && val1.Detector != det1)
+                    if (gradValue.Detector != "" && det1 != "" && gradValue.Detector != det1)
                     {
                         grW1.DetectorsAreNotEqual = true;
                     }

@@ -122,7 +122,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 {
                     var add = allIndividualPeaks.Where(p => p.Group == @group.Key && p.Conc.Value > 0).Select(p => p.Name).Distinct().ToList();
                     var stand = Double.NaN;
-                    var flag = false;
+                    var isCalibratedComponentFound = false;
                     foreach (var individualName in add)
                     {
                         var levels = allCalibratedPeaks
@@ -134,7 +134,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         // A second individual component with calibration levels clears stand and
                         // stops the search. Spread then has no limit, and the component is
                         // reported as having more than one component with calibration levels.
-                        if (flag)
+                        if (isCalibratedComponentFound)
                         {
                             concsMoreThan0 = false;
                             stand = Double.NaN;
@@ -152,7 +152,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         if (minGroup != null)
                         {
                             stand = minGroup.Key;
-                            flag = true;
+                            isCalibratedComponentFound = true;
                         }
                     }
                     if (!range.Any())

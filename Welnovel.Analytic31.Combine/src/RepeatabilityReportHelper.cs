@@ -21,12 +21,12 @@ namespace Welnovel.Analytic31.Combine.Calculations {
       string title = Resources.CommonRepeatability;
       if ( string.IsNullOrEmpty(name) == false )
         title = title + " " + name;
-      ReportSubSection item1 = new ReportSubSection() {
+      ReportSubSection titleSection = new ReportSubSection() {
         Id = "Rep" + addId,
         Name = title,
         Messages = new Welnovel.ReportHelper.Cells()
       };
-      list.Add(item1);
+      list.Add(titleSection);
 
       var normid = result.NormalizationChannelId;
       // Descending order on a bool puts tables whose name starts with the normalization channel id
@@ -38,12 +38,12 @@ namespace Welnovel.Analytic31.Combine.Calculations {
 
       if ( beforeMessages != null && beforeMessages.Count() > 0 ) {
         foreach ( var message in beforeMessages )
-          item1.Messages.Add(message);
+          titleSection.Messages.Add(message);
       }
       if ( afterMessages != null && afterMessages.Count() > 0 ) {
         // Closing messages go under the last table. When no table has rows, they go under the
         // title section instead.
-        ReportSubSection lastTableSection = tabs.Count() > 0 ? tabs.LastOrDefault() : item1;
+        ReportSubSection lastTableSection = tabs.Count() > 0 ? tabs.LastOrDefault() : titleSection;
         foreach ( var message in afterMessages )
           lastTableSection.Messages.Add(message);
       }

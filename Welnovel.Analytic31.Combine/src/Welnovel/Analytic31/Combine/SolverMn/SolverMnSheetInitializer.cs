@@ -19,20 +19,20 @@ namespace Welnovel.Analytic31.Combine.SolverMn
         /// применяемой в некоторых ячеечных формулах 
         /// концентратомера
         /// </summary>
-        /// <param name="val1"></param>
-        /// <param name="val2"></param>
+        /// <param name="x"></param>
+        /// <param name="y"></param>
         /// <returns></returns>
-        static double Pow(double val1, double val2)
+        static double Pow(double x, double y)
         {
             //0 в 0-ой степени является неопределенным значением.
             //Соответственно по таким формулам - вычисления NaN
-            if (val1 == 0 && val2 == 0)
+            if (x == 0 && y == 0)
                 return double.NaN;
 
             // Math.Pow(0, 0) returns 1, so the zero-to-zero case is filtered out above to give NaN
             // instead. Zero coefficients in the tables then make whole polynomial sums NaN
             // wherever a concentration is 0 and its exponent is 0.
-            return Math.Pow(val1, val2);
+            return Math.Pow(x, y);
         }
 
         static string cols_vals = "abcdefghijklmnopqrstuvwxyz";
