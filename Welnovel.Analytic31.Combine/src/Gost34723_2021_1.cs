@@ -765,16 +765,16 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// <summary>
         ///     сообщение о первом условии
         /// </summary>
-        /// <param name="str1">первая часть строки до перечня</param>
-        /// <param name="str2">вторая часть строки после перечня</param>
+        /// <param name="prefix">первая часть строки до перечня</param>
+        /// <param name="suffix">вторая часть строки после перечня</param>
         /// <param name="coll">перечень</param>   
         /// <param name="needPoint">использовать "."</param>   
-        private static string GetMessage(string str1, string str2, List<string> coll, bool needPoint)
+        private static string GetMessage(string prefix, string suffix, List<string> coll, bool needPoint)
         {
             // Duplicates are removed, so a component rejected for several concentrations is named
             // once.
             coll = coll.Distinct().ToList();
-            var message = str1 + " ";
+            var message = prefix + " ";
             foreach (var str in coll)
             {
                 message = message + str + ", ";
@@ -786,9 +786,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
             if (needPoint)
             {
                 message += ". ";
-                message += str2;
+                message += suffix;
             }
-            else message = message + " " + str2;
+            else message = message + " " + suffix;
             return message;
         }
 
@@ -1068,18 +1068,17 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             b.ConcsStr.Add(vim.Conc.ToString());
                         }
                         b.ConcsStr = b.ConcsStr.Distinct().ToList();
-                        foreach (var str2 in b.ConcsStr) b.Concs.Add(new ReportPeaksWrapperConc_1 { Conc = str2, Values = new List<ReportPeaksWrapperValues_1>(), ConcLessList = new List<string>() });
-                        foreach (var str3 in b.Concs)
+                        foreach (var concStr in b.ConcsStr) b.Concs.Add(new ReportPeaksWrapperConc_1 { Conc = concStr, Values = new List<ReportPeaksWrapperValues_1>(), ConcLessList = new List<string>() });
+                        foreach (var concGroup in b.Concs)
                         {
                             // The component's whole ConcLessList is attached to every
                             // concentration group that appears in it.
-                            if (inner.ConcLessList.Contains(str3.Conc)) str3.ConcLessList = inner.ConcLessList;
+                            if (inner.ConcLessList.Contains(concGroup.Conc)) concGroup.ConcLessList = inner.ConcLessList;
                             foreach (var vim in inner.Values)
                             {
-                                if (str3.Conc == vim.Conc.ToString())
+                                if (concGroup.Conc == vim.Conc.ToString())
                                 {
-                                    var val = str3.Values;
-                                    val.Add(new ReportPeaksWrapperValues_1() { Conc = vim.Conc.ToString(), Chrom = vim.ChromNum, Volume = vim.Vol, Area = vim.Resp, Range = vim.ValuePairRkj, Normative = vim.ValuePairRkjNorm, Acceptability = Resources.CommonAcceptable });
+                                    concGroup.Values.Add(new ReportPeaksWrapperValues_1() { Conc = vim.Conc.ToString(), Chrom = vim.ChromNum, Volume = vim.Vol, Area = vim.Resp, Range = vim.ValuePairRkj, Normative = vim.ValuePairRkjNorm, Acceptability = Resources.CommonAcceptable });
                                 }
                             }
                         }
@@ -1233,15 +1232,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
                             b.ConcsStr.Add(vim.Conc);
                         }
                         b.ConcsStr = b.ConcsStr.Distinct().ToList();
-                        foreach (var str2 in b.ConcsStr) b.Concs.Add(new ReportPeaksWrapperConc_1 { Conc = str2, Values = new List<ReportPeaksWrapperValues_1>() });
-                        foreach (var str3 in b.Concs)
+                        foreach (var concStr in b.ConcsStr) b.Concs.Add(new ReportPeaksWrapperConc_1 { Conc = concStr, Values = new List<ReportPeaksWrapperValues_1>() });
+                        foreach (var concGroup in b.Concs)
                         {
                             foreach (var vim in inner.Values)
                             {
-                                if (str3.Conc == vim.Conc)
+                                if (concGroup.Conc == vim.Conc)
                                 {
-                                    var val = str3.Values;
-                                    val.Add(new ReportPeaksWrapperValues_1() { Conc = vim.Conc, Uabs = vim.Uabs, Unorm = vim.Unorm, Uotn = vim.Uotn, Acceptability = vim.Acceptability, notInRangeForLinears = vim.notInRangeForLinears, isLinear = vim.isLinear});
+                                    concGroup.Values.Add(new ReportPeaksWrapperValues_1() { Conc = vim.Conc, Uabs = vim.Uabs, Unorm = vim.Unorm, Uotn = vim.Uotn, Acceptability = vim.Acceptability, notInRangeForLinears = vim.notInRangeForLinears, isLinear = vim.isLinear});
                                 }
                             }
                         }
