@@ -256,7 +256,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     // With absolute errors the cell holds preformatted text. The "R" format keeps
                     // the string as is.
                     var sSulfur = string.Format(DeltaFormat, sulfur.Value, sulfur.Delta);
-                    cSulfur = new Cell((object)sSulfur, CellStyle.Float, "R")
+                    cSulfur = new Cell(sSulfur, CellStyle.Float, "R")
                     {
                         ValueString = sSulfur.Replace(" ", "&nbsp;")
                     };

@@ -134,12 +134,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         string fractionName = string.Format("{0} {1:F0}-{2:F0}", Resources.CommonFraction, temp, temp + step);
 
                         Cells emptyRow = new Cells();
-                        emptyRow.AddCell((object)fractionName, CellAlign.Right);
-                        emptyRow.AddCell((object)(temp + (step / 2)), "F2");
-                        emptyRow.AddCell((object)0.0, roundFormat);
-                        emptyRow.AddCell((object)0.0, roundFormat);
-                        emptyRow.AddCell((object)0.0, roundFormat);
-                        emptyRow.AddCell((object)0.0, roundFormat);
+                        emptyRow.AddCell(fractionName, CellAlign.Right);
+                        emptyRow.AddCell(temp + (step / 2), "F2");
+                        emptyRow.AddCell(0.0, roundFormat);
+                        emptyRow.AddCell(0.0, roundFormat);
+                        emptyRow.AddCell(0.0, roundFormat);
+                        emptyRow.AddCell(0.0, roundFormat);
                         section.Table.Add(emptyRow);
                     }
 
@@ -176,10 +176,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     mm = defaultValue ? fraction.DefaultMolarMass : (fraction.SumConcMolarMass / fraction.SumConcMolar);
 
                 var cells = new Cells();
-                cells.AddCell((object)fraction.Name, CellAlign.Right);
+                cells.AddCell(fraction.Name, CellAlign.Right);
                 cells.AddCell(byCalibration ? new Cell("-", CellAlign.Right) : new Cell(bc, "F2"));
                 cells.AddCell(byCalibrationMm ? new Cell("-", CellAlign.Right) : new Cell(mm, roundFormat));
-                cells.AddCell((object)fraction.SumConcMolar, roundFormat);
+                cells.AddCell(fraction.SumConcMolar, roundFormat);
                 cells.AddCell(fraction.SumConcMass.IsNaN() ? new Cell("-", CellAlign.Right) : new Cell(fraction.SumConcMass, roundFormat));
                 cells.AddCell(isAlternativeCalcSumFactor ? new Cell("-", CellAlign.Right) : new Cell(molarVol, roundFormat));
 

@@ -1649,8 +1649,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
 
                 // Runs are sorted by run number as text, so "10" sorts before "2".
-                var list1 = item.PeakInChrom.OrderBy(r => r.ChromNum);
-                item.PeakInChrom = list1.ToList();
+                item.PeakInChrom = item.PeakInChrom.OrderBy(r => r.ChromNum).ToList();
             }
             // Max throws on an empty list. Each row is padded with "-" cells to the longest row,
             // so the table keeps rectangular columns.
