@@ -205,7 +205,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var sumFactor = peak.SumFactor(Id, temperature.ToString()).Value;
                 // Compressibility from the summation factor: Z = 1 - P * (Σ)^2, with P = 14.696
                 // psia. For example, a sum factor of 0.05 gives 1 - 14.696 * 0.0025 = 0.96326.
-                var cp = 1-14.696*Math.Pow(sumFactor,2);
+                var cp = 1-Ppsia*Math.Pow(sumFactor,2);
                 peak.Extras.AddOrSet(new Extra { Key = "Astm3588_98Temperatures2CompressFactors" + temperature, Value = cp });
             }
         }
@@ -338,7 +338,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             }
 
             result.MolarMass = mm;
-            result.CompressFactor  = 1-14.696*Math.Pow(f,2);
+            result.CompressFactor  = 1-Ppsia*Math.Pow(f,2);
             // Heating values are mass weighted, as Σ(x·M·H) / Σ(x·M). A zero total molar mass,
             // from an empty or all-zero composition, gives NaN or infinity here, and that value
             // carries into every result that follows.
