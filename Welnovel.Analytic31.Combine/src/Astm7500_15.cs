@@ -332,7 +332,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 var cells = new Cells(new Cell(p0, CellStyle.Header, "R") { ValueString = p0.Replace(" ", "&nbsp;") });
 
                 var sum = 0.0;
-                var num = 0;
+                var count = 0;
                 var minD = double.PositiveInfinity;
                 var maxD = double.NegativeInfinity;
 
@@ -343,7 +343,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     // percent-to-temperature dependence.
                     var t = lin.Time2Value(pp);
                     sum += t;
-                    num += 1;
+                    count += 1;
                     if (t < minD)
                         minD = t;
                     if (t > maxD)
@@ -351,8 +351,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     cells.AddCell(t, format);
                 }
 
-                // num is at least 1 because the method returns early on an empty result list.
-                var avg = sum / num; // среднее арифметическое
+                // count is at least 1 because the method returns early on an empty result list.
+                var avg = sum / count; // среднее арифметическое
                 var D = Math.Abs(maxD - minD); // размах
                 var r = double.NaN; // допускаемое расхождение между параллельными определениями
 

@@ -525,20 +525,20 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                             if (ctrlStatus)
                             {
-                                var num = 1;
+                                var sectionNumber = 1;
                                 foreach (var peak in wrapper3)
                                 {
                                     if (peak.InHandBook & peak.Values.Any(c => c.Conc > 0))
                                     {
-                                        var bool2 = true;
+                                        var peakGraduationIsAcceptable = true;
                                         var section10 =
-                                            Gost53367CheckingAcceptabilityGraduation(peak, gost53367Settings.Round, true, ref bool2, false, num);
+                                            Gost53367CheckingAcceptabilityGraduation(peak, gost53367Settings.Round, true, ref peakGraduationIsAcceptable, false, sectionNumber);
                                         if (section10 != null)
                                         {
                                             section.AddSubSection(section10);
                                         }
 
-                                        num++;
+                                        sectionNumber++;
                                     }
                                 }
 

@@ -27,25 +27,25 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
             foreach (var tb1 in result.ReportOctaneNumberTable)
             {
-                var str = "";
+                var groupName = "";
 
                 switch (tb1.Group)
                 {
                     #region
-                    case GroupParaffins: str = T.DhaParaffins;
+                    case GroupParaffins: groupName = T.DhaParaffins;
                         break;
-                    case GroupIsoparaffins: str = T.DhaIsoparaffins;
+                    case GroupIsoparaffins: groupName = T.DhaIsoparaffins;
                         break;
-                    case GroupOlefins: str = T.DhaOlefins;
+                    case GroupOlefins: groupName = T.DhaOlefins;
                         break;
-                    case GroupAromatics: str = T.DhaAromatics;
+                    case GroupAromatics: groupName = T.DhaAromatics;
                         break;
-                    case GroupOxygenates: str = T.DhaOxygenates;
+                    case GroupOxygenates: groupName = T.DhaOxygenates;
                         break;
-                    case GroupNaphtenes: str = T.DhaNaphtenes;
+                    case GroupNaphtenes: groupName = T.DhaNaphtenes;
                         break;
                     #endregion
-                    default: str = tb1.Group;
+                    default: groupName = tb1.Group;
                         break;
                 }
 
@@ -54,7 +54,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // display names, not keys. Running this method twice on the same result will not
                 // map the keys again; the localized names fall to the default branch and pass
                 // through unchanged.
-                tb1.Group = str;
+                tb1.Group = groupName;
             }
 
             // The name list is built after translation, so it holds display names. The Not
@@ -169,25 +169,25 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // This initial value is always replaced, because the default branch copies the
                 // name, so an unknown group key is shown as it stands rather than as Not
                 // identified.
-                var str = T.DhaNotIdentified;
+                var groupName = T.DhaNotIdentified;
 
                 switch (year.Name)
                 {
                     #region
-                    case GroupParaffins: str = T.DhaParaffins;
+                    case GroupParaffins: groupName = T.DhaParaffins;
                         break;
-                    case GroupIsoparaffins: str = T.DhaIsoparaffins;
+                    case GroupIsoparaffins: groupName = T.DhaIsoparaffins;
                         break;
-                    case GroupOlefins: str = T.DhaOlefins;
+                    case GroupOlefins: groupName = T.DhaOlefins;
                         break;
-                    case GroupAromatics: str = T.DhaAromatics;
+                    case GroupAromatics: groupName = T.DhaAromatics;
                         break;
-                    case GroupOxygenates: str = T.DhaOxygenates;
+                    case GroupOxygenates: groupName = T.DhaOxygenates;
                         break;
-                    case GroupNaphtenes: str = T.DhaNaphtenes;
+                    case GroupNaphtenes: groupName = T.DhaNaphtenes;
                         break;
                     #endregion
-                    default: str = year.Name;
+                    default: groupName = year.Name;
                         break;
                 }
 
@@ -195,7 +195,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // its items.
                 reportSubSectionReportHydrocarbonContentGroupTableTable.Table.Add(new R.Cells
                                                                                    {
-                                                                                       new R.Cell                       { Value = str, Style = R.CellStyle.Bold, Align = "R" },
+                                                                                       new R.Cell                       { Value = groupName, Style = R.CellStyle.Bold, Align = "R" },
                                                                                        new R.Cell                       { Value = "", Style = R.CellStyle.Bold, Align = "R" }
                                                                                    });
 

@@ -107,10 +107,10 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// </summary>
         public bool FindNoiseOnBlankChromatogram(Chromatogram.Model.Chromatogram blankChromatogram)
         {
-			var array = blankChromatogram.Channels.Where(ch => ch.Name == Channel.Name).ToArray();
-            if (array.Length != 0)
+			var blankChannels = blankChromatogram.Channels.Where(ch => ch.Name == Channel.Name).ToArray();
+            if (blankChannels.Length != 0)
             {
-                var blankChannel = array[0];
+                var blankChannel = blankChannels[0];
                 double noise;
                 var errorCode = GetNoise(blankChannel.Samples.Data.ToArray(),
                     blankChannel.Samples.TimeToIndex(Peak.Points.Begin.Time), blankChannel.Samples.TimeToIndex(Peak.Points.End.Time),
