@@ -1,4 +1,4 @@
-// Combine.Base and CommonClasses (046) both hold a CalculationSettings; the Combine files mean the
+// Combine.Base and Welnovel.Analytic31.CommonClasses both hold a CalculationSettings; the Combine files mean the
 // settings of a Combine section. The Model and Reference helper namespaces repeat some classes.
 global using CalculationSettings = Welnovel.Analytic31.Combine.Base.CalculationSettings;
 global using LinearChange = Welnovel.Chromatogram.Model.Helpers.LinearChange;
