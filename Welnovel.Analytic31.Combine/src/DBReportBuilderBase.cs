@@ -44,11 +44,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
             fbbe.Execute();
             //
             cn.Open();
-            var f5 = new FbInsertCommand(cn, "TBL_Props",
+            var propsInsertCommand = new FbInsertCommand(cn, "TBL_Props",
               "ID",
               "Val");
             // Gives every newly created database its own random identifier.
-            f5.Insert(
+            propsInsertCommand.Insert(
               "DATABASE_ID",
               Guid.NewGuid().ToString());
           }
@@ -83,15 +83,15 @@ namespace Welnovel.Analytic31.Combine.Calculations
       {
         argnames = new string[arguments.Length];
         //
-        var sb1 = new StringBuilder();
-        var sb2 = new StringBuilder();
+        var columnList = new StringBuilder();
+        var parameterList = new StringBuilder();
         for (int i = 0; i < arguments.Length; i++)
         {
-          sb1.AppendFormat(i == 0 ? "{0}" : ",{0}", arguments[i]);
-          sb2.AppendFormat(i == 0 ? "{0}" : ",{0}", argnames[i] = "@" + arguments[i]);
+          columnList.AppendFormat(i == 0 ? "{0}" : ",{0}", arguments[i]);
+          parameterList.AppendFormat(i == 0 ? "{0}" : ",{0}", argnames[i] = "@" + arguments[i]);
         }
         //
-        var cmdText = String.Format("INSERT INTO {0} ({1}) VALUES ({2})", table, sb1, sb2);
+        var cmdText = String.Format("INSERT INTO {0} ({1}) VALUES ({2})", table, columnList, parameterList);
         command = new FbCommand(cmdText, connection);
       }
       //
@@ -127,15 +127,15 @@ namespace Welnovel.Analytic31.Combine.Calculations
       {
         argnames = new string[arguments.Length];
         //
-        var sb1 = new StringBuilder();
-        var sb2 = new StringBuilder();
+        var columnList = new StringBuilder();
+        var parameterList = new StringBuilder();
         for (int i = 0; i < arguments.Length; i++)
         {
-          sb1.AppendFormat(i == 0 ? "{0}" : ",{0}", arguments[i]);
-          sb2.AppendFormat(i == 0 ? "{0}" : ",{0}", argnames[i] = "@" + arguments[i]);
+          columnList.AppendFormat(i == 0 ? "{0}" : ",{0}", arguments[i]);
+          parameterList.AppendFormat(i == 0 ? "{0}" : ",{0}", argnames[i] = "@" + arguments[i]);
         }
         //
-        var cmdText = String.Format("DELETE FROM {0} WHERE {1} = {2}", table, sb1, sb2);
+        var cmdText = String.Format("DELETE FROM {0} WHERE {1} = {2}", table, columnList, parameterList);
         command = new FbCommand(cmdText, connection);
       }
       //

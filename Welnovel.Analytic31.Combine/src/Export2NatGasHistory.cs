@@ -158,7 +158,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         // are inserted without a prior delete.
         fbd31369.Execute(injectionId2);
         //
-        var f1 = new FbInsertCommand(
+        var injectionsInsert = new FbInsertCommand(
           _fbConnection, "TBL_Injections",
           "ID",
           "Project",
@@ -178,7 +178,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           "MeasureTemperature",
           "MeasurePressure",
           "RefData");
-        f1.Insert(
+        injectionsInsert.Insert(
           injectionId2,
           r31369.Project,
           r31369.InjectionDate,
@@ -199,7 +199,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           r31369.RefData
         );
         //
-        var f2 = new FbInsertCommand(_fbConnection, "TBL_Concentrations",
+        var concentrationsInsert = new FbInsertCommand(_fbConnection, "TBL_Concentrations",
           "InjectionID",
           "ComponentName",
           "ComponentToken",
@@ -209,7 +209,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         );
         // The uncertainty rows are keyed only by component token, not by injection, so each export
         // overwrites the shared row for that token.
-        var f3 = new FbInsertCommand(_fbConnection, "TBL_ConcentrationUncerts",
+        var concentrationUncertsInsert = new FbInsertCommand(_fbConnection, "TBL_ConcentrationUncerts",
           "ComponentToken",
           "ConcBoundLow",
           "ConcBoundHigh",
@@ -221,7 +221,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
           // If the component has no token extra, its name is used as the key in both tables.
           var ct = component31369.Extras.FirstOrDefault(e => e.Key == "Gost31371ComponentToken")?.Value ?? component31369.Name;
-          f2.Insert(injectionId2,
+          concentrationsInsert.Insert(injectionId2,
             component31369.Name,
             ct,
             component31369.ConcMolar2.Value,
@@ -249,7 +249,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           // token was already deleted above.
           if (valueMul != null && valueSum != null)
           {
-            f3.Insert(
+            concentrationUncertsInsert.Insert(
               ct,
               concBoundLow, concBoundHigh,
               valueMul,
@@ -279,7 +279,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           return;
         }
         //
-        var f4 = new FbInsertCommand(_fbConnection, "TBL_GasParams",
+        var gasParamsInsert = new FbInsertCommand(_fbConnection, "TBL_GasParams",
           "InjectionID",
           "ParamName",
           "IdealGas",
@@ -300,7 +300,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         var gpCorrected = r31369.GasParameters[1] as Gost31369Parameters21;
         // For the compressibility factor, only the corrected set's delta is stored, in
         // UncertaintyReal. UncertaintyIdeal is left null.
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Фактор сжимаемости",
           gpInitial.CompressFactor.Value,
           gpCorrected.CompressFactor.Value,
@@ -311,7 +311,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec4
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Молярная масса, г/моль",
           gpInitial.MolarMass.Value,
           gpCorrected.MolarMass.Value,
@@ -322,7 +322,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec4
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Молярная теплота сгорания высшая, кДж/моль",
           gpInitial.HighCombustionHeatMolar.Value,
           gpCorrected.HighCombustionHeatMolar.Value,
@@ -333,7 +333,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec2
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Молярная теплота сгорания низшая, кДж/моль",
           gpInitial.LowCombustionHeatMolar.Value,
           gpCorrected.LowCombustionHeatMolar.Value,
@@ -344,7 +344,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec2
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Массовая теплота сгорания высшая, МДж/кг",
           gpInitial.HighCombustionHeatMass.Value,
           gpCorrected.HighCombustionHeatMass.Value,
@@ -355,7 +355,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec2
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Массовая теплота сгорания низшая, МДж/кг",
           gpInitial.LowCombustionHeatMass.Value,
           gpCorrected.LowCombustionHeatMass.Value,
@@ -366,7 +366,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec2
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Объемная теплота сгорания высшая, МДж/м3",
           gpInitial.HighCombustionHeatVolume.Value,
           gpCorrected.HighCombustionHeatVolume.Value,
@@ -377,7 +377,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec2
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Объемная теплота сгорания низшая, МДж/м3",
           gpInitial.LowCombustionHeatVolume.Value,
           gpCorrected.LowCombustionHeatVolume.Value,
@@ -388,7 +388,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec2
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Плотность относительная",
           gpInitial.DensityRel.Value,
           gpCorrected.DensityRel.Value,
@@ -399,7 +399,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec4
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Плотность, кг/м3",
           gpInitial.DensityAbs.Value,
           gpCorrected.DensityAbs.Value,
@@ -410,7 +410,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec4
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Число Воббе высшее, МДж/м3",
           gpInitial.HighWobbe.Value,
           gpCorrected.HighWobbe.Value,
@@ -421,7 +421,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
           null,
           prec2
         );
-        f4.Insert(
+        gasParamsInsert.Insert(
           injectionId2, "Число Воббе низшее, МДж/м3",
           gpInitial.LowWobbe.Value,
           gpCorrected.LowWobbe.Value,
@@ -438,7 +438,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         // with a fixed uncertainty of 1.
         if (methaneNumber != null)
         {
-          f4.Insert(
+          gasParamsInsert.Insert(
             injectionId2, "Число метановое",
             methaneNumber,
             methaneNumber,
