@@ -195,8 +195,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 return "";
             }
-            var result = chromatogram.ProcessQuantitation.Basic;
-            return result;
+            return chromatogram.ProcessQuantitation.Basic;
         }
 
         private static void Export2History(CombineData data, Gost31371DataProvider provider31371, string calcName)
@@ -251,8 +250,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var groups = peaks.GroupBy(p => p.Name);
             foreach (var @group in groups)
             {
-                var any = peaks.Where(p => p.Name == @group.Key).Any(p => p.Conc.Value > 0);
-                if (!any)
+                if (!peaks.Where(p => p.Name == @group.Key).Any(p => p.Conc.Value > 0))
                 {
                     peaks.RemoveAll(p => p.Name == @group.Key);
                 }

@@ -2233,8 +2233,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             var elementZero = denominator > 0 ? sum / denominator : 0;
             var standardValue = Gost31371IndividualParametersInGroup.GetIndividualOrGroupStandard(groupsParameters, isSumByGroups, name, conc2);
             var deltaStandard = standardValue.Value.IsZero() ? 0.0 : standardValue.Delta / standardValue.Value;
-            double result = 2 * Math.Sqrt(elementZero + (Math.Pow(0.5 * deltaStandard, 2) + Math.Pow(0, 2)) * Math.Pow(conc2 / 100, 2) / 3);
-			return result;
+            return 2 * Math.Sqrt(elementZero + (Math.Pow(0.5 * deltaStandard, 2) + Math.Pow(0, 2)) * Math.Pow(conc2 / 100, 2) / 3);
 		}
 
         /// <summary>

@@ -85,8 +85,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
             {
                 if (CalculationPeaks.Count == 0) return double.NaN;
 
-                var result = CalculationPeaks.Average(p => p.Peak.Calculation.Concentration.Value);
-                    return result;
+                return CalculationPeaks.Average(p => p.Peak.Calculation.Concentration.Value);
             }
         }
 

@@ -31,8 +31,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
         public IEnumerable<ReportSubSection> MakeReportSubSections(string calcName, CombineData data, CombineSettings commonSettings, StoRaldeza55B_CalculationResult distillationResult)
         {
-            var res = GetReportSubsections(calcName, data, commonSettings, distillationResult);
-            return res;
+            return GetReportSubsections(calcName, data, commonSettings, distillationResult);
         }
 
         private List<ReportSubSection> GetReportSubsections(string calcName, CombineData data, CombineSettings commonSettings, StoRaldeza55B_CalculationResult result)
