@@ -1,4 +1,4 @@
-// The arm, dosing and working-mode parts of the settings that Settings.2.cs loads and copies member by member.
+// The arm, dosing and working-mode parts of the settings that Settings.Persistence.cs loads and copies member by member.
 using System.Collections.Generic;
 
 namespace AS2MOld
