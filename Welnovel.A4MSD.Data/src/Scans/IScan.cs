@@ -2,32 +2,74 @@ using Welnovel.A4MSD.Model.Utils;
 
 namespace Welnovel.A4MSD.Data.Scans
 {
-    public interface IScan
+    /// <summary>
+    /// Скан
+    /// </summary>
+    public interface IScan : IScanDescription
     {
-        /// <summary> Scan number </summary>
-        int Number { get; set; }
-        /// <summary> Time of scanning begin </summary>
-        float BeginTime { get; set; }
-        /// <summary> Number of scan in group </summary>
-        ushort NumScanInGroup { get; set; }
-        /// <summary> Number of segment </summary>
-        ushort NumSegment { get; set; }
-        /// <summary> Greater than 0 when the scan closes a group in classic mode </summary>
-        short NumScanInClassicMode { get; set; }
         /// <summary>
-        /// Points per mass unit; centroid scans always report 1.
+        /// Номер скана
+        /// </summary>
+        int Number { get; set; }
+
+        /// <summary>
+        /// Количество точек на единицу массы
         /// </summary>
         float SamplesPerMass { get; }
-        float StartMass { get; }
-        float[] ArX { get; }
-        float[] ArY { get; set; }
         /// <summary>
-        /// For centroid scans this is a settable count that need not equal the array lengths.
+        /// Время начала скана
+        /// </summary>
+        float BeginTime { get; }
+
+        /// <summary>
+        /// Stored as a signed 16-bit value in the scan header.
+        /// </summary>
+        short NumScanInClassicMode { get; set; }
+
+        /// <summary>
+        /// Начало диапазона масс
+        /// </summary>
+        float StartMass { get; }
+        /// <summary>
+        /// Конец диапазона масс
+        /// </summary>
+        float EndMass { get; }
+
+        /// <summary>
+        /// Количество точек
         /// </summary>
         int Count { get; }
-        uint Size();
+        /// <summary>
+        /// Массив значений интенсивностей сигнала
+        /// </summary>
+        float[] ArY { get; }
+        /// <summary>
+        /// Массив значений массового числа
+        /// </summary>
+        float[] ArX { get; }
+
+        /// <summary>
+        /// Значение массы для заданного индекса
+        /// </summary>
+        /// <param name="i">индекс элемента в массиве</param>
         float X(int i);
+
+        /// <summary>
+        /// Значение интенсивности сигнала для заданного индекса
+        /// </summary>
+        /// <param name="i">индекс элемента в массиве</param>
         float Y(int i);
+
+
+        /// <summary>
+        /// Получить индекс, масса в котором меньше или равна заданной
+        /// </summary>
         int GetIndexByLowMass(double x);
+
+
+        /// <summary>
+        /// Size in bytes; the unit is given by the implementation.
+        /// </summary>
+        uint Size();
     }
 }

@@ -3,42 +3,46 @@ using Welnovel.AnalogTransmitter.DataProvider.Helpers;
 namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties
 {
     /// <summary>
-    /// Settings of the property provider. ValuePath picks the property and ControlledValue is the
-    /// text that triggers full-scale output.
+    /// Settings for the chromatogram property provider; every setter goes through SetProperty so
+    /// that bindings are notified of the change.
     /// </summary>
-    public class ChromatogramPropertyDataProviderSettings : NotifyPropertyChanged
+    public class ChromatogramPropertyDataProviderSettings:NotifyPropertyChanged
     {
-
-        #region Public Properties
-
+        public const string ProjectPropertyName = "Project";
         private string _project;
-
+        public const string ValuePathPropertyName = "ValuePath";
+        private string _valuePath;
+        private string _samplingPlace;
+        public const string ControlledValuePropertyName = "ControlledValue";
+        private string _controlledValue;
         public string Project
         {
             get { return _project; }
-            set { SetProperty(ref _project, value); }
+            set { SetProperty(ref _project, value, ProjectPropertyName); }
         }
 
-        private string _projectType;
-
-        public string ProjectType
-        {
-            get { return _projectType; }
-            set { SetProperty(ref _projectType, value); }
-        }
-
-        private string _valuePath;
         public string ValuePath
         {
             get { return _valuePath; }
-            set { SetProperty(ref _valuePath, value); }
+            set { SetProperty(ref _valuePath, value, ValuePathPropertyName); }
         }
 
-        /// <summary>
-        /// The constant matches the property name passed to SetProperty.
-        /// </summary>
-        public const string ControlledValuePropertyName = "ControlledValue";
-        private string _controlledValue;
+        public string SamplingPlace
+        {
+            get
+            {
+                return _samplingPlace;
+            }
+            set
+            {
+                // A null sampling place is ignored, so the previous value is kept and no change
+                // notification is raised.
+                if(value == null)return;
+                // This is the only property without a public name constant, so callers listening
+                // for it must match the literal string.
+                SetProperty(ref _samplingPlace, value, "SamplingPlace");
+            }
+        }
 
         public string ControlledValue
         {
@@ -46,6 +50,5 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties
             set { SetProperty(ref _controlledValue, value, ControlledValuePropertyName); }
         }
 
-        #endregion
     }
 }

@@ -1,43 +1,42 @@
 using System.Windows;
 using System.Windows.Controls;
+using Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties.DataPanelControl;
+using Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties.Wrappers;
 
 namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties
 {
     /// <summary>
     /// Interaction logic for ChromatogramPropertyDataProviderSettingsControl.xaml
     /// </summary>
-    public partial class ChromatogramPropertyDataProviderSettingsControl
+    public partial class ChromatogramPropertyDataProviderSettingsControl : UserControl
     {
-        #region Dependency Properties
-
         /// <summary>
-        /// The provider whose settings and wrapper tree this view shows.
+        /// Holds the provider whose settings the picker writes to; it has to be set before a
+        /// selection is made.
         /// </summary>
-        public static readonly DependencyProperty ProviderProperty = DependencyProperty.Register("Provider",
-            typeof(ChromatogramPropertyDataProvider), typeof(ChromatogramPropertyDataProviderSettingsControl), new PropertyMetadata(null));
-
-        #endregion
-
-        #region Public Properties
-
-        /// <summary>
-        /// Typed access to ProviderProperty.
-        /// </summary>
-        public ChromatogramPropertyDataProvider Provider
-        {
-            get { return (ChromatogramPropertyDataProvider)GetValue(ProviderProperty); }
-            set { SetValue(ProviderProperty, value); }
-        }
-
-        #endregion
-
-        #region Constructors
+        public static readonly DependencyProperty ProviderProperty = DependencyProperty.Register(
+        "Provider", typeof(ChromatogramPropertyDataProvider), typeof(ChromatogramPropertyDataProviderSettingsControl), new PropertyMetadata(default(ChromatogramPropertyDataProvider)));
 
         public ChromatogramPropertyDataProviderSettingsControl()
         {
             InitializeComponent();
         }
 
-        #endregion
+        public ChromatogramPropertyDataProvider Provider
+        {
+            get { return (ChromatogramPropertyDataProvider) GetValue(ProviderProperty); }
+            set { SetValue(ProviderProperty, value); }
+        }
+
+        /// <summary>
+        /// Handles a pick in the property tree: it stores the chosen path as the value path and
+        /// closes the popup. Provider must not be null here.
+        /// </summary>
+        private void SelectionChanged(DataPanel arg1, PropertyWrapper propertyWrapper)
+        {
+            Provider.ProviderSettings.ValuePath = propertyWrapper.Path; 
+            // Closing the popup also clears the toggle button through the two-way IsOpen binding.
+            PopSelect.IsOpen = false;
+        }
     }
 }
