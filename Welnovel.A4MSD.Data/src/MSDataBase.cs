@@ -115,9 +115,9 @@ namespace Welnovel.A4MSD.Data
         /// than the one before it. This relies on the segments being sorted by time. The distance
         /// is taken to the nearer of the segment's start and end.
         /// </summary>
-        private StoredSegment GetSegmentByTime(float time, out int num)
+        private StoredSegment GetSegmentByTime(float time, out int segmentIndex)
         {
-            num = -1;
+            segmentIndex = -1;
             var minDistance = double.MaxValue;
             for (var i = 0; i < _storedSegments.Count; i++)
             {
@@ -126,7 +126,7 @@ namespace Welnovel.A4MSD.Data
                 distance = Math.Min(distance, Math.Abs(time - segment.EndTime));
                 if (distance < minDistance)
                 {
-                    num = i;
+                    segmentIndex = i;
                     minDistance = distance;
                 }
                 else
@@ -134,8 +134,8 @@ namespace Welnovel.A4MSD.Data
                     break;
                 }
             }
-            // With no stored segments, num stays -1 and the indexer throws.
-            return _storedSegments[num];
+            // With no stored segments, segmentIndex stays -1 and the indexer throws.
+            return _storedSegments[segmentIndex];
         }
 
         private IScan[] GetScansBySegmentIndex(int index)
@@ -337,15 +337,15 @@ namespace Welnovel.A4MSD.Data
             
             lock (_lockObject)
             {
-                int num;
+                int segmentIndex;
                 BeginLongWork();
-                GetSegmentByTime(startTime, out num);
+                GetSegmentByTime(startTime, out segmentIndex);
                 var prev = float.MaxValue;
-                for (var i = num; i < _storedSegments.Count; i++)
+                for (var i = segmentIndex; i < _storedSegments.Count; i++)
                 {
                     var segment = _storedSegments[i];
                     var scans = GetScans(segment);
-                    var first = (i == num);
+                    var first = (i == segmentIndex);
                     int n;
                     if (first)
                     {
@@ -417,8 +417,8 @@ namespace Welnovel.A4MSD.Data
             int segmentIndex;
             var scans = GetScans(GetSegmentByTime(time, out segmentIndex));
 
-            int num;
-            var scan = GetScanByTime(scans, time, scanIds, out num);
+            int scanIndex;
+            var scan = GetScanByTime(scans, time, scanIds, out scanIndex);
             // When no scan in the nearest segment matches the ids, the closest match in either
             // neighbouring segment is used.
             if (scan == null)
@@ -429,11 +429,11 @@ namespace Welnovel.A4MSD.Data
             }
             // A match at the first or last position of the segment may have a closer match in the
             // neighbouring segment, so that segment is checked too.
-            if (num == 0)
+            if (scanIndex == 0)
             {
                 return SelectMin(time, scan, GetScanByTimeSafe(GetScansBySegmentIndex(segmentIndex - 1), time, scanIds));
             }
-            return num == scans.Length - 1 ? 
+            return scanIndex == scans.Length - 1 ? 
                 SelectMin(time, scan, GetScanByTimeSafe(GetScansBySegmentIndex(segmentIndex + 1), time, scanIds)) : 
                 scan;
         }
@@ -591,17 +591,17 @@ namespace Welnovel.A4MSD.Data
         private static MidScan GetMidCentroid<T>(IEnumerable<IScan> scans, Func<float, T> massConverter, Func<T, float> reverseConverter)
         {
             var dict = new Dictionary<T, SpectrMidle>();
-            var num = 0;
+            var scanCount = 0;
             IScan templateScan = null;
             var endScan = 0;
             var endTime = 0f;
 
             foreach (var scan in scans)
             {
-                if (num == 0) templateScan = scan;
+                if (scanCount == 0) templateScan = scan;
                 endScan = scan.Number;
                 endTime = scan.BeginTime;
-                num++;
+                scanCount++;
                 for (var i = 0; i < scan.Count; i++)
                 {
                     var scanmass = scan.X(i);
@@ -619,16 +619,16 @@ namespace Welnovel.A4MSD.Data
             {
                 var arrMass = new float[dict.Values.Count];
                 var arrResp = new float[dict.Values.Count];
-                var num2 = 0;
+                var binIndex = 0;
                 foreach (var pair in dict.OrderBy(a => a.Key))
                 {
                     // When the bin's own mass is NaN, the bin key converted back to a float is
                     // used as the mass.
-                    arrMass[num2] = double.IsNaN(pair.Value.X) ? reverseConverter(pair.Key) : (float)pair.Value.X;
+                    arrMass[binIndex] = double.IsNaN(pair.Value.X) ? reverseConverter(pair.Key) : (float)pair.Value.X;
                     // The total scan count is passed in, so a bin is averaged over every scan,
                     // including scans that have no point in that bin.
-                    arrResp[num2] = (float)pair.Value.SumResponce(num);
-                    num2++;
+                    arrResp[binIndex] = (float)pair.Value.SumResponce(scanCount);
+                    binIndex++;
                 }
                 var centroid = new CentroidScan
                                    {

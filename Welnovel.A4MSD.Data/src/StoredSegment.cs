@@ -84,7 +84,7 @@ namespace Welnovel.A4MSD.Data
                 var arY = new float[totalArCount];
                 var arX = new float[totalArCount];
 
-                var num = 0;
+                var position = 0;
 
                 for (var i = 0; i < scansCount; i++)
                 {
@@ -99,7 +99,7 @@ namespace Welnovel.A4MSD.Data
                         result.NumScanInClassicMode = Math.Abs(scan.NumScanInClassicMode);
                     }
                     
-                    CopyData(scan, arY, arX, ref num);
+                    CopyData(scan, arY, arX, ref position);
                 }
 
                 result.ArY = arY;
@@ -119,15 +119,15 @@ namespace Welnovel.A4MSD.Data
         #endregion Methods
 
         /// <summary>
-        /// num is shared across calls, so each source is appended after the previous one; X(i)
+        /// position is shared across calls, so each source is appended after the previous one; X(i)
         /// gives the mass for sample i.
         /// </summary>
-        private static void CopyData(IScan source, float[] arY, float[] arX, ref int num)
+        private static void CopyData(IScan source, float[] arY, float[] arX, ref int position)
         {
             for (var i = 0; i < source.Count; i++)
             {
-                arY[num] = source.ArY[i];
-                arX[num++] = source.X(i);
+                arY[position] = source.ArY[i];
+                arX[position++] = source.X(i);
             }
         }
     }

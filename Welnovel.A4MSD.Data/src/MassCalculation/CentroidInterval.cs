@@ -16,28 +16,28 @@ namespace Welnovel.A4MSD.Data.MassCalculation
 			if (values.Count > 1)
 			{
 				// -1 means no interval start is open yet.
-				int num = values[0] > 0 ? 0 : -1;
-				int m2 = -1;
+				int intervalStart = values[0] > 0 ? 0 : -1;
+				int intervalEnd = -1;
 				for (int i = 1; i < values.Count; i++)
 				{
 					var dif = values[i] - values[i - 1];
 					if (dif > double.Epsilon)// Данные пошли на возрастание
 					{
 						// A new rise after a fall closes the previous peak.
-						if (num != -1 && num < m2)
+						if (intervalStart != -1 && intervalStart < intervalEnd)
 						{
-							yield return new CentroidInterval(num, m2);
-							num = m2 = -1;
+							yield return new CentroidInterval(intervalStart, intervalEnd);
+							intervalStart = intervalEnd = -1;
 						}
 						// Если нет граничного, определяем его как подписанный только что
 						// (минимум протяжённости 2)
-						if (num == -1)
-							num = i - 1;
+						if (intervalStart == -1)
+							intervalStart = i - 1;
 					}
 					else // Данные пошли на убыль
 					if (dif < -double.Epsilon)
 					{
-						m2 = i;
+						intervalEnd = i;
 					}
 				}
 				
@@ -45,12 +45,12 @@ namespace Welnovel.A4MSD.Data.MassCalculation
 				// A final value above zero extends the last open peak to the end of the list.
 				if (values[end] > 0)
 				{
-					m2 = end;
+					intervalEnd = end;
 				}
 
-				if (num != -1 && num < m2)
+				if (intervalStart != -1 && intervalStart < intervalEnd)
 				{
-					yield return new CentroidInterval(num, m2);
+					yield return new CentroidInterval(intervalStart, intervalEnd);
 				}
 			}
 		}
