@@ -294,16 +294,16 @@ namespace Welnovel.Panel.Periphery.TDS.Classes
             {
                 var list = new List<int>();
                 var numberArray = value.Split(';');
-                foreach (var value1 in numberArray)
+                foreach (var piece in numberArray)
                 {
                     // A leading '-' (index 0) is not treated as a range but parsed as a single
                     // number.
-                    if (value1.IndexOf('-') > 0)
+                    if (piece.IndexOf('-') > 0)
                     {
-                        var array = value1.Split('-');
+                        var rangeParts = piece.Split('-');
                         var prev = -1;
                         var have1 = false;
-                        foreach (var strVial in array)
+                        foreach (var strVial in rangeParts)
                         {
                             // The first part of a range sets the start. Clamping keeps it at least
                             // 1, so later parts always fall in the else branch.
@@ -322,12 +322,12 @@ namespace Welnovel.Panel.Periphery.TDS.Classes
                                 else
                                 {
                                     // Gives +1 or −1 for the step direction.
-                                    var flag = (vial - prev)/(Math.Abs(vial - prev));
+                                    var direction = (vial - prev)/(Math.Abs(vial - prev));
                                     var temp = prev;
                                     while (temp != vial)
                                     {
                                         list.Add(temp);
-                                        temp += flag;
+                                        temp += direction;
                                     }
                                     list.Add(vial);
                                     // A chain like "1-3-5" continues from 3, which is listed
@@ -344,7 +344,7 @@ namespace Welnovel.Panel.Periphery.TDS.Classes
                     }
                     else
                     {
-                        var vial = GetValue(value1);
+                        var vial = GetValue(piece);
                         list.Add(vial);
                     }
                 }

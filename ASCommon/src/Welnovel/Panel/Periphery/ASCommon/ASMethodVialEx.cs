@@ -292,8 +292,7 @@ namespace Welnovel.Panel.Periphery.ASCommon
                     }
                     else
                     {
-                        int num = GetValue(segment);
-                        list.Add(num);
+                        list.Add(GetValue(segment));
                     }
                 }
                 // Any parse error or empty result keeps the previous list; the text is rebuilt

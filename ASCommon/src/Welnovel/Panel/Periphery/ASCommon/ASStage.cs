@@ -113,13 +113,13 @@ namespace Welnovel.Panel.Periphery.ASCommon
       {
         if (!param.IsVisible)
           continue;
-        var obj = param.GetValue();
+        var value = param.GetValue();
         // Enums and bools use their display helpers. Other values are formatted with invariant
         // culture, so 1.5 always prints with a dot.
         res.AppendLine(string.Format("\t{0}: '{1}'"
             , param.Name
-            , (obj is Enum) ? ((Enum)obj).ConvertToString()
-            : (obj is bool) ? ((bool)obj).BoolToString() : string.Format(CultureInfo.InvariantCulture, "{0}", obj)));
+            , (value is Enum) ? ((Enum)value).ConvertToString()
+            : (value is bool) ? ((bool)value).BoolToString() : string.Format(CultureInfo.InvariantCulture, "{0}", value)));
       }
       return ASStatic.ToString(res);
     }

@@ -95,22 +95,22 @@ namespace Welnovel.Panel.Periphery.ASCommon
 
                 var key = current.Key;
 
-                var dic2 = isUp ? dic.OrderByDescending(a => a.Key) : dic.OrderBy(a => a.Key);
+                var sortedControls = isUp ? dic.OrderByDescending(a => a.Key) : dic.OrderBy(a => a.Key);
 
                 var first = new KeyValuePair<int, Control>();
-                var flag = true;
+                var isFirst = true;
 
-                foreach (var kvp in dic2)
+                foreach (var kvp in sortedControls)
                 {
                     if (!kvp.Value.IsVisible)
                     {
                         continue;
                     }
 
-                    if (flag)
+                    if (isFirst)
                     {
                         first = kvp;
-                        flag = false;
+                        isFirst = false;
                     }
 
                     // Keys are sorted in the walk direction, so the first visible key beyond the
@@ -124,7 +124,7 @@ namespace Welnovel.Panel.Periphery.ASCommon
                     }
                 }
 
-                if (!flag)
+                if (!isFirst)
                 {
                     first.Value.Focus();
                 }

@@ -76,17 +76,17 @@ namespace Welnovel.Panel.Periphery.ASCommon
                     };
                 }
 
-                var obj = (T)serializer.Deserialize(xmlReader);
+                var result = (T)serializer.Deserialize(xmlReader);
 
                 if (unknownElementEventList != null)
                 {
                     foreach (var eventArgse in unknownElementEventList)
                     {
-                        onUnknown(obj, eventArgse);
+                        onUnknown(result, eventArgse);
                     }
                 }
 
-                return obj;
+                return result;
             }
         }
 
@@ -256,10 +256,10 @@ namespace Welnovel.Panel.Periphery.ASCommon
                     }
                     else
                     {
-                        object val;
-                        if(dic.TryGetValue(path, out val))
+                        object storedValue;
+                        if(dic.TryGetValue(path, out storedValue))
                         {
-                            prop1.SetValue(value, val, null);
+                            prop1.SetValue(value, storedValue, null);
                         }
                     }
                 }

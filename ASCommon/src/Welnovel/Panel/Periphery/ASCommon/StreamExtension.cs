@@ -244,9 +244,9 @@ namespace Welnovel.Panel.Periphery.ASCommon
             if (count < 0 || count > stream.Length - stream.Position)
                 return res;
             // Each UTF-16 char takes two bytes, so 3 chars need 6 bytes.
-            byte[] array = new byte[count << 1];
-            stream.Read(array, 0, array.Length);
-            return Encoding.Unicode.GetString(array);
+            byte[] bytes = new byte[count << 1];
+            stream.Read(bytes, 0, bytes.Length);
+            return Encoding.Unicode.GetString(bytes);
         }
 
         /// <summary>
