@@ -78,12 +78,12 @@ namespace Welnovel.Panel.Periphery.TDS
 			vial = runningVial;
 			if (!runningVial.IsEnabled)
 				return null;
-			var num = runningVial.VialNumber.ToString(CultureInfo.InvariantCulture);
+			var vialNumber = runningVial.VialNumber.ToString(CultureInfo.InvariantCulture);
 			if (!ASStatic.Host.PrepareAnalysis(this, runningVial.SampleInfo, StartChannel, 
 				new VialInfo
 				{
-					Number = num,
-					ModeText = GetText(method, num)
+					Number = vialNumber,
+					ModeText = GetText(method, vialNumber)
 				}, true,
 				() => TransferMethod(TDSCompiler.Compile(model))))
 				return null;

@@ -289,29 +289,29 @@ namespace Browser
                     // shown as switched on instead of created.
                     if (file.Contains("system.txt") && (split[3] != "GLP"))
                         group += "_";
-                    var obj = GetTextFromId(split[3]).Replace("file:", "");
+                    var auditObject = GetTextFromId(split[3]).Replace("file:", "");
                     var date = ParseDate(split[0]);
                     var user = split[1];
                     var description = split[4].Replace("\\n", Environment.NewLine);
                     var computer = split.Length > 5 ? split[5] : string.Empty;
                     // These object ids are replaced by display text before the merge check below,
                     // so they are never merged.
-                    if (obj == "UsersChanged")
+                    if (auditObject == "UsersChanged")
                     {
                         group = "[u*]";
-                        obj = Properties.Resources.AuditEventUsers;
+                        auditObject = Properties.Resources.AuditEventUsers;
                     }
-                    if (obj == "UserLogin")
-                        obj = Properties.Resources.AuditEventUser;
-                    if (obj == "UserLogout")
-                        obj = Properties.Resources.AuditEventUser;
+                    if (auditObject == "UserLogin")
+                        auditObject = Properties.Resources.AuditEventUser;
+                    if (auditObject == "UserLogout")
+                        auditObject = Properties.Resources.AuditEventUser;
 
-                    if (obj.Contains(".chromatograms") || obj.Contains(".methods"))
+                    if (auditObject.Contains(".chromatograms") || auditObject.Contains(".methods"))
                     {
                         // Keeps a single row per chromatogram or method object. A later line for
                         // the same object overwrites date, user, description, event and computer
                         // in place instead of adding a row.
-                        var audit = AuditTrail.LastOrDefault(a => a.Object == obj);
+                        var audit = AuditTrail.LastOrDefault(a => a.Object == auditObject);
                         if (audit != null)
                         {
                             audit.Date = date;
@@ -329,7 +329,7 @@ namespace Browser
                                   User = user,
                                   Event = GetTextFromId(group),
                                   EventOriginal = group,
-                                  Object = obj,
+                                  Object = auditObject,
                                   Description = description,
                                   Computer = computer
                               };
@@ -990,21 +990,21 @@ namespace Browser
 
                 // Iterates the grid's current view, so the report follows the date and user
                 // filters. Rows are also limited to the selected computer.
-                foreach (Audit obj in AuditTrailGrid.ItemsSource)
+                foreach (Audit audit in AuditTrailGrid.ItemsSource)
                 {
-                    if (!string.IsNullOrEmpty(computer) && obj.Computer != computer)
+                    if (!string.IsNullOrEmpty(computer) && audit.Computer != computer)
                         continue;
-                    var user = string.IsNullOrEmpty(obj.User) ? " " : obj.User;
-                    var description = string.IsNullOrEmpty(obj.Description) ? " " : obj.Description;
-                    var date = obj.Date.ToString("yyyy-MM-dd HH:mm:ss");
+                    var user = string.IsNullOrEmpty(audit.User) ? " " : audit.User;
+                    var description = string.IsNullOrEmpty(audit.Description) ? " " : audit.Description;
+                    var date = audit.Date.ToString("yyyy-MM-dd HH:mm:ss");
                     pages += "<TableRow>" + Environment.NewLine;
                     pages += "<TableCell><Paragraph>" + date.SafeXamlChar() + "</Paragraph></TableCell>" +
                              Environment.NewLine;
                     pages += "<TableCell><Paragraph>" + user.SafeXamlChar() + "</Paragraph></TableCell>" +
                              Environment.NewLine;
-                    pages += "<TableCell><Paragraph>" + obj.Object.SafeXamlChar() + "</Paragraph></TableCell>" +
+                    pages += "<TableCell><Paragraph>" + audit.Object.SafeXamlChar() + "</Paragraph></TableCell>" +
                              Environment.NewLine;
-                    pages += "<TableCell><Paragraph>" + obj.Event.SafeXamlChar() + "</Paragraph></TableCell>" +
+                    pages += "<TableCell><Paragraph>" + audit.Event.SafeXamlChar() + "</Paragraph></TableCell>" +
                              Environment.NewLine;
                     pages += "<TableCell><Paragraph>" + description.SafeXamlChar() + "</Paragraph></TableCell>" +
                              Environment.NewLine;
@@ -1100,14 +1100,14 @@ namespace Browser
 
             var i = 3;
             // Exports the whole loaded trail, ignoring the grid filters, unlike the XPS report.
-            foreach (Audit obj in AuditTrail)
+            foreach (Audit audit in AuditTrail)
             {
-                sheet.Cells[i, 1].Value = obj.Date.ToString("yyyy-MM-dd HH:mm:ss");
-                sheet.Cells[i, 2].Value = obj.Computer;
-                sheet.Cells[i, 3].Value = obj.User;
-                sheet.Cells[i, 4].Value = obj.Object;
-                sheet.Cells[i, 5].Value = obj.Event;
-                sheet.Cells[i, 6].Value = obj.Description;
+                sheet.Cells[i, 1].Value = audit.Date.ToString("yyyy-MM-dd HH:mm:ss");
+                sheet.Cells[i, 2].Value = audit.Computer;
+                sheet.Cells[i, 3].Value = audit.User;
+                sheet.Cells[i, 4].Value = audit.Object;
+                sheet.Cells[i, 5].Value = audit.Event;
+                sheet.Cells[i, 6].Value = audit.Description;
                 i++;
             }
 

@@ -91,14 +91,14 @@ namespace EvrelioAutosampler
 
                 // Skipping the whole match and group 1 leaves only the numbers; an empty second
                 // group is dropped, so one value means a single vial and two mean a range.
-                var num = match.Groups.OfType<Group>().ToArray().Skip(2).Where(gr=>!string.IsNullOrEmpty(gr.Value)).Select(g => Convert.ToInt32(g.Value)).ToArray();
-                if (num.Length == 1)
+                var numbers = match.Groups.OfType<Group>().ToArray().Skip(2).Where(gr=>!string.IsNullOrEmpty(gr.Value)).Select(g => Convert.ToInt32(g.Value)).ToArray();
+                if (numbers.Length == 1)
                 {
-                    result.Add(new ConcreteVial {Number = num[0]});    
+                    result.Add(new ConcreteVial {Number = numbers[0]});    
                 }
-                if (num.Length == 2)
+                if (numbers.Length == 2)
                 {
-                    result.Add(new DiapasonVial{StartVial = num[0], EndVial = num[1]});    
+                    result.Add(new DiapasonVial{StartVial = numbers[0], EndVial = numbers[1]});    
                 }
             }
             // Returned as an array, so the list cannot be added to.

@@ -64,9 +64,9 @@ namespace Welnovel.A4MSD.ChannelBuilder.Utils
 
             // Scans and matching-id groups are paired by index, and any extra items on either side
             // are dropped.
-            int num = Math.Min(method.MatchingIds.Length, tsimChinaMode.Scans.Length);
+            int pairCount = Math.Min(method.MatchingIds.Length, tsimChinaMode.Scans.Length);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < pairCount; i++)
             {
                 lst.Add(new ChinaRuleDef
                 {
