@@ -104,9 +104,9 @@ namespace Welnovel.Analytic31
       {
         DeleteFile(ex.Filename);
       }
-      catch (Exception ex2)
+      catch (Exception ex)
       {
-        StaticLog.Log(ex2, true);
+        StaticLog.Log(ex, true);
       }
     }
 

@@ -182,13 +182,13 @@ namespace Export2Excel
             // marker and splitting on it; tabs become three spaces. "hdr\n[A]\n[B]" yields three
             // parts, "hdr\n", "[A]\n" and "[B]".
             string[] strInstr = chromatogram.Instrument.Replace("\t", "   ").Replace("\n[", "\n\0[").Split('\0');
-            string a1 = strInstr[0];
+            string methodText = strInstr[0];
             // The second part counts as the AS method only when there are at least three parts;
             // with exactly two, the second part goes to the config instead.
-            string a2 = strInstr.Length > 2 ? strInstr[1] : string.Empty;
+            string asMethodText = strInstr.Length > 2 ? strInstr[1] : string.Empty;
             // With three or more parts the third is the config and any further parts are dropped;
-            // with two parts the second is the config; with one part both a2 and a3 are empty.
-            string a3 = (strInstr.Length > 2) ? strInstr[2] : (strInstr.Length > 1) ? strInstr[1] : string.Empty;
+            // with two parts the second is the config; with one part both asMethodText and configText are empty.
+            string configText = (strInstr.Length > 2) ? strInstr[2] : (strInstr.Length > 1) ? strInstr[1] : string.Empty;
             // The trailing index comments mark list positions; consumers may read entries by
             // position as well as by Key, so inserting or reordering entries shifts every later
             // index.
@@ -205,9 +205,9 @@ namespace Export2Excel
                 new Xparam() { Key = "SamplingDate", Value = chromatogram.Sample.SamplingDate.ToString("yyyy-MM-dd  HH:mm:ss") }, //9
                 new Xparam() { Key = "SamplingPlace", Value = chromatogram.Sample.SamplingPlace }, //10
                 new Xparam() { Key = "Comment", Value = chromatogram.Comment }, //11
-                new Xparam() { Key = "iMethod", Value = a1 }, //12
-                new Xparam() { Key = "iMethodAS", Value = a2 }, //13
-                new Xparam() { Key = "iConfig", Value = a3 }, //14
+                new Xparam() { Key = "iMethod", Value = methodText }, //12
+                new Xparam() { Key = "iMethodAS", Value = asMethodText }, //13
+                new Xparam() { Key = "iConfig", Value = configText }, //14
                 new Xparam() { Key = "ChromatogramValue0", Value = chromatogram.Doubles.Value0 }, //15
                 new Xparam() { Key = "ChromatogramValue1", Value = chromatogram.Doubles.Value1 }, //16
                 new Xparam() { Key = "ChromatogramValue2", Value = chromatogram.Doubles.Value2 }, //17

@@ -532,11 +532,11 @@ namespace Export2Excel
         {
             var peaks = GetParallelPeaks(peak, purpose).OrderBy(p => p.Chromatogram.Number).ToList();
             var s = peaks.Count.ToString() + " (№ ";
-            var b = string.Empty;
+            var separator = string.Empty;
             foreach (var p in peaks)
             {
-                s = s + b + p.Chromatogram.Number.ToString();
-                b = ", ";
+                s = s + separator + p.Chromatogram.Number.ToString();
+                separator = ", ";
             }
             return s + ")";
         }

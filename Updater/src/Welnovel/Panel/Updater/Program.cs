@@ -55,8 +55,8 @@ namespace Welnovel.Panel.Updater
             }
             ssh.Upload(file, (pair, d) => { Console.WriteLine(pair.Key); });
             // An empty or non-numeric port falls back to 2010.
-            var b = Int32.TryParse(gcPortStr, out int gcPortInt);
-            ssh.RunScripts(newServerIp, gcIp, b ? gcPortInt : 2010, monitorType, wifiSsid, wifiPassword);
+            var isPortParsed = Int32.TryParse(gcPortStr, out int gcPortInt);
+            ssh.RunScripts(newServerIp, gcIp, isPortParsed ? gcPortInt : 2010, monitorType, wifiSsid, wifiPassword);
             Console.ForegroundColor = oldColor;
         }
 

@@ -84,10 +84,10 @@ namespace Welnovel.Panel.Updater
             stream.WriteLine($"printf '%s\\n' {Quote(monitorType)} {Quote(serverIp)} {Quote(gcIp ?? "192.168.55.99")} {Quote(gcPort.ToString())} {Quote(wifiSsid)} {Quote(wifiPassword)} | ./setupPi.sh");
             // Completion is signalled only by "Installation complete" arriving at the start of a
             // received chunk; false after ten minutes.
-            var b = _finishedEvent.WaitOne(TimeSpan.FromMinutes(10));
+            var isFinished = _finishedEvent.WaitOne(TimeSpan.FromMinutes(10));
             // Set again either way so the next helper is not blocked.
             _finishedEvent.Set();
-            return b;
+            return isFinished;
         }
 
         private static string Quote(string value) => "'" + (value ?? "").Replace("'", "'\\''") + "'";

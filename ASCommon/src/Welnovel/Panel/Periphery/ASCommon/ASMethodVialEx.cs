@@ -259,35 +259,35 @@ namespace Welnovel.Panel.Periphery.ASCommon
                     if (segment.IndexOf('-') > 0)
                     {
                         var ranges = segment.Split('-');
-                        int temp = -1;
+                        int prev = -1;
                         bool one = false;
                         foreach (var range in ranges)
                         {
-                            if (temp <= 0)
+                            if (prev <= 0)
                             {
-                                temp = GetValue(range);
+                                prev = GetValue(range);
                                 continue;
                             }
                             one = true;
-                            int temp2 = GetValue(range);
-                            if (temp2 == temp)
+                            int vial = GetValue(range);
+                            if (vial == prev)
                             {
-                                list.Add(temp);
+                                list.Add(prev);
                                 continue;
                             }
-                            int sign = (temp2 - temp)/Math.Abs(temp2-temp);
-                            int i = temp;
-                            while (i != temp2)
+                            int sign = (vial - prev)/Math.Abs(vial-prev);
+                            int i = prev;
+                            while (i != vial)
                             {
                                 list.Add(i);
                                 i += sign;
                             }
-                            list.Add(temp2);
-                            temp = temp2;
+                            list.Add(vial);
+                            prev = vial;
                         }
-                        if (temp > 0 && (one==false))
+                        if (prev > 0 && (one==false))
                         {
-                            list.Add(temp);
+                            list.Add(prev);
                         }
                     }
                     else
