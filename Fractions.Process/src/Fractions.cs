@@ -768,7 +768,7 @@ namespace Fractions
                 Value = channelClone.Samples.Data.Count() / (channelClone.Samples.Frequency * 60.0d) + 1.0d
             };
             channelClone.Markers.Add(marker2);
-            RecognitionProcess.RunCustom(chromatogram, new Channel[] { channelClone }, processIntegration, processIter, recognitionSettings, (IMSData)null, (object)null, (ILog)new FakeLog(), new ParallelOptions());
+            RecognitionProcess.RunCustom(chromatogram, new Channel[] { channelClone }, processIntegration, processIter, recognitionSettings, null, null, new FakeLog(), new ParallelOptions());
             var chanelPeaks = channelClone.Peaks;
             var fakePeaks = new Peaks();
             foreach (var peak in chanelPeaks)
@@ -805,7 +805,7 @@ namespace Fractions
                 Value = FractionsEnd
             };
             channelClone.Markers.Add(marker1);
-            RecognitionProcess.RunCustom(chromatogram, new Channel[] { channelClone }, processIntegration, processIter, recognitionSettings, (IMSData)null, (object)null, (ILog)new FakeLog(), new ParallelOptions());
+            RecognitionProcess.RunCustom(chromatogram, new Channel[] { channelClone }, processIntegration, processIter, recognitionSettings, null, null, new FakeLog(), new ParallelOptions());
             // Only named peaks that overlap the fraction range count as valley candidates for
             // paraffins.
             var parffinsList = channelClone.Peaks.Where(p => !string.IsNullOrEmpty(p.Name) && p.Points != null && p.Points.End.Time >= FractionsBegin && p.Points.Begin.Time <= FractionsEnd);
