@@ -23,7 +23,7 @@ namespace Welnovel.Panel.Periphery.ASCommon {
         /// Циклическая промывка А-B-C.
         /// </summary>
         CycleABC = 250,
-        // Names of the later AS2M plugin (016); Waste is the drain (ASVials.Sliv), the other codes
+        // Names of the later AS2M plugin (Welnovel.Panel.Periphery.AS2M); Waste is the drain (ASVials.Sliv), the other codes
         // are this project's own.
         Waste = 249,
         Full = 248,

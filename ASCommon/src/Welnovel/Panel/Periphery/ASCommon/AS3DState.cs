@@ -27,7 +27,7 @@ namespace Welnovel.Panel.Periphery.ASCommon {
         /// Цикл завершён.
         /// </summary>
         CycleComplite = 7,
-        // States of the later AS2M plugin (016); this project's own codes (8 and 9 are unnamed in
+        // States of the later AS2M plugin (Welnovel.Panel.Periphery.AS2M); this project's own codes (8 and 9 are unnamed in
         // the AS3D plugin's state list).
         Washing = 8,
         INJECTION_START = 9

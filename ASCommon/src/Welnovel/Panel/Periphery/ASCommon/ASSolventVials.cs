@@ -19,7 +19,7 @@ namespace Welnovel.Panel.Periphery.ASCommon {
         /// Пробирка с растворителем D.
         /// </summary>
         D = 250,
-        // The AS3D solvent range of the later AS2M plugin (016): Source is its lower bound, SourceB
+        // The AS3D solvent range of the later AS2M plugin (Welnovel.Panel.Periphery.AS2M): Source is its lower bound, SourceB
         // its upper bound and default (this project's choice of the present positions).
         Source = D,
         SourceB = B

@@ -249,7 +249,7 @@ namespace Welnovel.Panel.Periphery.ASCommon
     }
 
     /// <summary>
-    /// A stage that may be removed from the method (the washings of 016).
+    /// A stage that may be removed from the method (the washings of Welnovel.Panel.Periphery.AS2M).
     /// </summary>
     protected void Init(string name)
     {

@@ -35,7 +35,7 @@ namespace Welnovel.Panel.Periphery.ASCommon {
         /// Неопределён.
         /// </summary>
         Undefined = 0,
-        // The names below are those of the later AS2M plugin (016). The four ASE2M names and
+        // The names below are those of the later AS2M plugin (Welnovel.Panel.Periphery.AS2M). The four ASE2M names and
         // AS2MClassic are other names of the four types it supports (CheckSupport "10 1/4/5/11"):
         // its stages show the 3- and 4-waste-vial options for ASE2MI/ASE2MLVI and read them for
         // AS2M/AS2MClassic, give double injection to ASE2MII/ASE2MLVI128 only on 3D types, and keep

@@ -27,7 +27,7 @@ namespace Welnovel.Panel.Periphery.ASCommon {
         /// Доп.Слив для Gilson 2M.
         /// </summary>
         Special2MSliv = 250,
-        // Names of the later AS2M plugin (016): the solvents A-D of its washing stage and the
+        // Names of the later AS2M plugin (Welnovel.Panel.Periphery.AS2M): the solvents A-D of its washing stage and the
         // drain; the positions from Contramination on are this project's own codes.
         SourceA = A,
         SourceB = B,
