@@ -598,11 +598,11 @@ namespace Welnovel.A4MSD.Data.StoreUtils
 			var ver = stream.ReadByte();
 			// Block versions below 3 use 0.08 as the minimum segment length, and later versions
 			// use 0.008.
-			currMode.MinSegmentLength = ver < 3 ? 0.08 : 0.008;
+			currMode.MinSegmentLength = ver < VersionV3 ? 0.08 : 0.008;
 
 			// Versions before 2 lack polarity, settings ID and SIM length. They keep the initial
 			// values (polarity 1, SIM length 0.1) and no SettingsId.
-			if (ver >= 2)
+			if (ver >= VersionV2)
 			{
 				currMode.PolarityType = stream.ReadByte();
                 currMode.SettingsId = stream.ReadString();
