@@ -92,8 +92,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider
         {
             if (_manager == null)
                 Manager = new SpecialCalcManager(SpecialCalcSettings);
-            var o = _manager.SpecialCalcWrapper.GetValue(SpecialCalcSettings.ValuePath);
-            return o;
+            return _manager.SpecialCalcWrapper.GetValue(SpecialCalcSettings.ValuePath);
         }
 
         public override void Initialize()

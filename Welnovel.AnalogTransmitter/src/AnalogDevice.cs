@@ -203,8 +203,7 @@ namespace Welnovel.AnalogTransmitter
             {
                 // A snapshot array is returned, so a caller iterating it is not affected by later
                 // changes to the collection.
-                var channels = Channels.ToArray();
-                return channels;
+                return Channels.ToArray();
             }
         }
     }

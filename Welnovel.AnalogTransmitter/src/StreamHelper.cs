@@ -20,8 +20,7 @@ namespace Welnovel.AnalogTransmitter
             var buf = new byte[length*2];
             stream.Read(buf, 0, buf.Length);
 
-            var result = Encoding.ASCII.GetString(buf);
-            return result;
+            return Encoding.ASCII.GetString(buf);
         }
 
         /// <summary>
@@ -41,8 +40,7 @@ namespace Welnovel.AnalogTransmitter
 
             // Bytes arrive high byte first, so they are reversed before BitConverter on a
             // little-endian host: bytes 0x12,0x34 give 0x1234.
-            var r = BitConverter.ToUInt16(Enumerable.Reverse(buf).ToArray(), 0);
-            return r;
+            return BitConverter.ToUInt16(Enumerable.Reverse(buf).ToArray(), 0);
         }
 
         public static void WriteUShort(this Stream stream, ushort value)
@@ -88,8 +86,7 @@ namespace Welnovel.AnalogTransmitter
             var v = stream.ReadUInt32();
             // The raw integer is scaled by coef, not reinterpreted as IEEE bits: raw 1234 with
             // coef 10 gives 123.4.
-            var result = ((float) v)/coef;
-            return result;
+            return ((float) v)/coef;
         }
 
         public static void WriteFloat32(this Stream stream, float value, float coef = 1)
@@ -102,8 +99,7 @@ namespace Welnovel.AnalogTransmitter
         public static float ReadFloat16(this Stream stream, float coeff = 1)
         {
             var value = stream.ReadUShort();
-            var result = value/coeff;
-            return result;
+            return value/coeff;
         }
 
         public static void WriteFloat16(this Stream stream, float value, float coeff = 1)
@@ -115,8 +111,7 @@ namespace Welnovel.AnalogTransmitter
         public static bool ReadBool(this Stream stream)
         {
             // Only the lowest bit counts, so 0x0003 reads as true and 0x0002 as false.
-            var result = (stream.ReadUShort() & 0x0001) == 1;
-            return result;
+            return (stream.ReadUShort() & 0x0001) == 1;
         }
 
         public static void WriteBool(this Stream stream, bool value)
@@ -129,8 +124,7 @@ namespace Welnovel.AnalogTransmitter
         {
             // Converts the byte position into a register address: position 20 with offset 100
             // gives 110.
-            var r = (ushort) ((stream.Position/2) + offset);
-            return r;
+            return (ushort) ((stream.Position/2) + offset);
         }
 
         public static void SetAddress(this Stream stream, ushort address, ushort offset = 0)

@@ -367,8 +367,7 @@ namespace AsHeadSpaceSPME.UserControls {
             if (values.Length < 1) return Binding.DoNothing;
             // Only the first bound value is used; any further values serve only to make the
             // binding re-evaluate when they change.
-            var result = Convert(values[0], targetType, parameter, culture);
-            return result;
+            return Convert(values[0], targetType, parameter, culture);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) {

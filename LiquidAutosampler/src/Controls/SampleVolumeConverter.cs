@@ -22,8 +22,7 @@ namespace LiquidAutosampler.Controls
 
             var resource = "AnalysisStatus_" + GetState(status);
 
-            var result = Properties.Resources.ResourceManager.GetString(resource);
-            return result;
+            return Properties.Resources.ResourceManager.GetString(resource);
         }
 
         private static string GetState(AnalysisStatus status)

@@ -27,8 +27,7 @@ namespace Validation.Helpers {
 		  return parentDescriptor;
 		}
 
-		ICustomTypeDescriptor descriptor = new ItemsControlCustomTypeDescriptor(parentDescriptor);
-		return descriptor;
+		return new ItemsControlCustomTypeDescriptor(parentDescriptor);
 	  }
 	}
 

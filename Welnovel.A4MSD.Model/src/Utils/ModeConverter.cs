@@ -130,8 +130,7 @@ namespace Welnovel.A4MSD.Model.Utils {
             if(beginTime<analysisTime)
                 result.Add(CreateSegment(simMode, beginTime, false));
 
-            var res = result.OrderBy(a => a.BeginTime).ToArray();
-            return res;
+            return result.OrderBy(a => a.BeginTime).ToArray();
         }
 
         private static ElementaryScan[] ConvertFromTSim(ElementaryScan[] scans) {
@@ -262,8 +261,7 @@ namespace Welnovel.A4MSD.Model.Utils {
                 CheckSegment(result.Last());
             };
 
-            var res = result.ToArray();
-            return res;
+            return result.ToArray();
         }
 
         /// <summary>

@@ -17,8 +17,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.Chromatogram
                 ProjectBase project;
                 // A miss returns null without storing anything. The caller loads and fills the
                 // entry.
-                var retVal = _projects.TryGetValue(path, out project) ? project : null;
-                return retVal;
+                return _projects.TryGetValue(path, out project) ? project : null;
             }
             set
             {

@@ -40,8 +40,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties
         {
             get
             {
-                var ppddc = new ChromatogramPropertyDataProviderSettingsControl {Provider = this};
-                return ppddc;
+                return new ChromatogramPropertyDataProviderSettingsControl {Provider = this};
             }
         }
 
@@ -193,8 +192,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties
                     if (chromatogram == null) return null;
 
 
-                    var chromatogramWrapper = new ChromatogramWrapper(null, "Chromatogram", chromatogram.Chromatogram);
-                    return chromatogramWrapper;
+                    return new ChromatogramWrapper(null, "Chromatogram", chromatogram.Chromatogram);
                 }
             }
         }

@@ -72,8 +72,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.NaturalGas
         {
             get
             {
-                SettingsControl control = new SettingsControl {Settings = ProviderSettings};
-                return control;
+                return new SettingsControl {Settings = ProviderSettings};
             }
         }
 

@@ -73,8 +73,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.SpecialCalc
             var exportDataTable = exportData.Tables.FirstOrDefault(t => t.Id == pth[1]);
             if (exportDataTable == null || pth.Length < 3)
                 return null;
-            var exportParam = exportDataTable.Params.FirstOrDefault(p => p.Id == pth[2]);
-            return exportParam;
+            return exportDataTable.Params.FirstOrDefault(p => p.Id == pth[2]);
         }
 
         public DateTime Date { get; private set; }
