@@ -163,12 +163,12 @@ namespace Browser
 
 		private void ButtonClick(object sender, RoutedEventArgs e)
 		{
-			var b = sender as Button;
-			if (b == null)
+			var button = sender as Button;
+			if (button == null)
 			{
 				return;
 			}
-			var name = b.Name;
+			var name = button.Name;
 			switch (name)
 			{
 				case "Pm3CompIp":

@@ -87,18 +87,18 @@ namespace Welnovel.A4MSD.UI.Classes
         /// </summary>
         private static void OnSelectedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var b = d as RepeatButton;
+            var button = d as RepeatButton;
 
-            if (b != null)
+            if (button != null)
             {
                 // Removing first keeps a single Click handler even if the value changes
                 // repeatedly.
-                b.Click -= button_Click;
-                b.Click += button_Click;
+                button.Click -= button_Click;
+                button.Click += button_Click;
 
                 // The button must already sit in the list's visual tree here; if it is not yet
                 // attached, no list handlers get hooked.
-                var listBox = VisualHelper.FindVisualParent<ListBox>(b);
+                var listBox = VisualHelper.FindVisualParent<ListBox>(button);
                 if (listBox != null && !GetIsSubscribed(listBox))
                 {
                     SetIsSubscribed(listBox, true);

@@ -88,12 +88,12 @@ namespace Welnovel.Account.Helpers
             if (handler == null)
                 return;
 
-            string[] array = { null };
+            string[] allProperties = { null };
 
             if (properties == null)
-                properties = array;
+                properties = allProperties;
             else if (properties.Length == 0)
-                properties = array;
+                properties = allProperties;
 
             foreach (string property in properties)
             {

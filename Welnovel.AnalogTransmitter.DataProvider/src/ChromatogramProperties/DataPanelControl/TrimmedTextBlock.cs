@@ -46,10 +46,10 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties.DataPan
 
         private static void TrimmedTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = d as TrimmedTextBlock;
+            var textBlock = d as TrimmedTextBlock;
             // Changes made before Loaded are ignored; Loaded applies the current text.
-            if (obj == null || obj._container == null) return;
-            obj.Text = obj.GetTrimmedPath(obj._container.ActualWidth);
+            if (textBlock == null || textBlock._container == null) return;
+            textBlock.Text = textBlock.GetTrimmedPath(textBlock._container.ActualWidth);
           
         }
 
