@@ -13,22 +13,22 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
     public class ScansViewModel : BaseViewModel
     {
         /// <summary>
-        /// Underscore field is the segment being edited; every list change writes a new array back
+        /// _segment is the segment being edited; every list change writes a new array back
         /// into its Scans, and the view models are rebuilt from it.
         /// </summary>
-        private readonly Segment _;
+        private readonly Segment _segment;
         private readonly MSConfig _config;
         private readonly IScanSettings _gs;
 
         public ScansViewModel(Segment segment, MSConfig config, IScanSettings gs)
         {
-            _ = segment;
+            _segment = segment;
             _config = config;
             _gs = gs;
             // Null is normalised to an empty array so Any, Last and the selection code never see
             // null.
-            if (_.Scans == null)
-                _.Scans = new SetupScan[0];
+            if (_segment.Scans == null)
+                _segment.Scans = new SetupScan[0];
             CreateViewScans();
             SelectedScan = Scans.FirstOrDefault();
         }
@@ -60,7 +60,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
         {
             // Each rebuild creates new ScanViewModel objects, so any previously held SelectedScan
             // no longer matches; callers reselect after every rebuild.
-            Scans = _.Scans.Select(a => new ScanViewModel(a, _config, _gs, ScanViewPropertyChanged)).ToArray();
+            Scans = _segment.Scans.Select(a => new ScanViewModel(a, _config, _gs, ScanViewPropertyChanged)).ToArray();
         }
 
         private void ScanViewPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -72,7 +72,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 
         private void ApplyNewScans(IEnumerable<SetupScan> scans)
         {
-            _.Scans = scans.ToArray();
+            _segment.Scans = scans.ToArray();
             CreateViewScans();
         }
 
@@ -109,7 +109,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
         {
             var setup = new SetupScan();
             // New scan copies the type of the last scan; an empty list starts with a range scan.
-            setup.Type = _.Scans.Any() ? _.Scans.Last().Type : ScanType.Range;
+            setup.Type = _segment.Scans.Any() ? _segment.Scans.Last().Type : ScanType.Range;
             setup.PolarityType = 1;
             if (setup.Type == ScanType.Range)
                 setup.ElementaryScans = CreateDefaultRangeScan();
@@ -125,7 +125,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                                                         ScanLength = 0.1
                                                     }
                                             };
-            ApplyNewScans(_.Scans.AddToCollection(setup));
+            ApplyNewScans(_segment.Scans.AddToCollection(setup));
 
             SelectedScan = Scans.LastOrDefault();
         }
@@ -172,7 +172,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
             {
                 // The swap is done in place on the segment's array before it is reapplied, so the
                 // model order changes as well.
-                var scans = _.Scans;
+                var scans = _segment.Scans;
                 var currentScan = scans[SelectedIndex];
                 scans[SelectedIndex] = scans[newIndex];
                 scans[newIndex] = currentScan;
@@ -190,7 +190,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 
     public class ScanViewModel : BaseViewModel
     {
-        private readonly SetupScan _;
+        private readonly SetupScan _scan;
         private readonly MSConfig _config;
         private readonly IScanSettings _gs;
 
@@ -208,7 +208,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 
         public ScanViewModel(SetupScan scan, MSConfig config, IScanSettings gs, PropertyChangedEventHandler handler)
         {
-            _ = scan;
+            _scan = scan;
             _config = config;
             _gs = gs;
             PropertyChanged += handler;
@@ -218,26 +218,26 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 
         public SetupScan Scan
         {
-            get { return _; }
+            get { return _scan; }
         }
 
         public string Caption
         {
             get
             {
-                if (_.Type == ScanType.Range)
+                if (_scan.Type == ScanType.Range)
                     return GetMasses();
                 // Only the first three SIM masses are shown; "..." marks that more exist.
-                return _.ElementaryScans.GetSimString(a => a.Mass, 3) + (_.ElementaryScans.Length > 3 ? "..." : "");
+                return _scan.ElementaryScans.GetSimString(a => a.Mass, 3) + (_scan.ElementaryScans.Length > 3 ? "..." : "");
             }
         }
 
         public int Type
         {
-            get { return _.Type; }
+            get { return _scan.Type; }
             set
             {
-                _.Type = value;
+                _scan.Type = value;
                 CheckValues();
                 // Empty name raises a change for every property, since the type affects caption,
                 // masses and speeds.
@@ -253,12 +253,12 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 
         private string GetMasses()
         {
-            var array = _.ElementaryScans;
-            if (array == null)
+            var elementaryScans = _scan.ElementaryScans;
+            if (elementaryScans == null)
                 return null;
-            if (_.Type != ScanType.Range)
-                return array.GetSimString(a => a.Mass);
-            return array.GetRangeString();
+            if (_scan.Type != ScanType.Range)
+                return elementaryScans.GetSimString(a => a.Mass);
+            return elementaryScans.GetRangeString();
         }
 
         private void SetMasses(string value)
@@ -279,9 +279,9 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                         scan.MassOrSimWidth = Math.Max(rMasses[0], rMasses[1]);
                         scan.ScanLength = 0.1;
                         if (Type == ScanType.Range)
-                            scan.ScanLength = _.ElementaryScans[0].ScanLength;
+                            scan.ScanLength = _scan.ElementaryScans[0].ScanLength;
                         else
-                            _.Type = ScanType.Range;
+                            _scan.Type = ScanType.Range;
                     }
                     else
                     {
@@ -293,11 +293,11 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                         {
                             // If already SIM, width and length of the first element are kept;
                             // otherwise defaults 1 and 0.1 apply.
-                            scan.MassOrSimWidth = _.ElementaryScans[0].MassOrSimWidth;
-                            scan.ScanLength = _.ElementaryScans[0].ScanLength;
+                            scan.MassOrSimWidth = _scan.ElementaryScans[0].MassOrSimWidth;
+                            scan.ScanLength = _scan.ElementaryScans[0].ScanLength;
                         }
                         else
-                            _.Type = ScanType.Sim;
+                            _scan.Type = ScanType.Sim;
                     }
                     ApplyScans(scan);
                 }
@@ -310,21 +310,21 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                 {
                     // The element array is resized to the mass count, so entering fewer masses
                     // drops trailing elements.
-                    var array = _.ElementaryScans.MakeSize(simMasses.Length);
+                    var elementaryScans = _scan.ElementaryScans.MakeSize(simMasses.Length);
                     // Existing SIM elements keep width and length; converting from range resets
                     // them to 1 and 0.1.
                     if (Type == ScanType.Sim)
-                        for (var i = 0; i < array.Length; i++)
-                            array[i].Mass = simMasses[i];
+                        for (var i = 0; i < elementaryScans.Length; i++)
+                            elementaryScans[i].Mass = simMasses[i];
                     else
-                        for (var i = 0; i < array.Length; i++)
+                        for (var i = 0; i < elementaryScans.Length; i++)
                         {
-                            array[i].Mass = simMasses[i];
-                            array[i].MassOrSimWidth = 1;
-                            array[i].ScanLength = 0.1;
+                            elementaryScans[i].Mass = simMasses[i];
+                            elementaryScans[i].MassOrSimWidth = 1;
+                            elementaryScans[i].ScanLength = 0.1;
                         }
-                    _.Type = ScanType.Sim;
-                    ApplyScans(array);
+                    _scan.Type = ScanType.Sim;
+                    ApplyScans(elementaryScans);
                 }
             }
             OnPropertyChanged("");
@@ -332,7 +332,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 
         public string SimWidths
         {
-            get { return _.ElementaryScans.GetSimString(a => a.MassOrSimWidth); }
+            get { return _scan.ElementaryScans.GetSimString(a => a.MassOrSimWidth); }
             set
             {
                 // Entries are space separated; GetDoubleValues is given 0 as a further argument.
@@ -341,10 +341,10 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                 {
                     // Extra widths beyond the current element count are ignored; fewer widths
                     // shrink the array.
-                    var array = _.ElementaryScans.MakeSize(Math.Min(_.ElementaryScans.Length, sWidths.Length));
-                    for (var i = 0; i < array.Length; i++)
-                        array[i].MassOrSimWidth = sWidths[i];
-                    ApplyScans(array);
+                    var elementaryScans = _scan.ElementaryScans.MakeSize(Math.Min(_scan.ElementaryScans.Length, sWidths.Length));
+                    for (var i = 0; i < elementaryScans.Length; i++)
+                        elementaryScans[i].MassOrSimWidth = sWidths[i];
+                    ApplyScans(elementaryScans);
                 }
                 OnPropertyChanged(SimWidthsStr, ScanSpeedsStr);
             }
@@ -352,17 +352,17 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 
         public string ScanLengths
         {
-            get { return _.ElementaryScans.GetSimString(a => a.ScanLength); }
+            get { return _scan.ElementaryScans.GetSimString(a => a.ScanLength); }
             set
             {
                 var scLengths = (value ?? "").Split(' ').GetDoubleValues(0);
                 if (scLengths.Length != 0)
                 {
                     // Same sizing rule as SimWidths: the list never grows from here.
-                    var array = _.ElementaryScans.MakeSize(Math.Min(_.ElementaryScans.Length, scLengths.Length));
-                    for (var i = 0; i < array.Length; i++)
-                        array[i].ScanLength = scLengths[i];
-                    ApplyScans(array);
+                    var elementaryScans = _scan.ElementaryScans.MakeSize(Math.Min(_scan.ElementaryScans.Length, scLengths.Length));
+                    for (var i = 0; i < elementaryScans.Length; i++)
+                        elementaryScans[i].ScanLength = scLengths[i];
+                    ApplyScans(elementaryScans);
                 }
                 OnPropertyChanged("ScanLengths", ScanSpeedsStr);
             }
@@ -372,8 +372,8 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
         {
             get
             {
-                var isSim = _.Type == ScanType.Sim;
-                return _.ElementaryScans
+                var isSim = _scan.Type == ScanType.Sim;
+                return _scan.ElementaryScans
                     .Select(elScan => elScan.ToScanConvertParam(isSim))
                     .GetSimString(a => (a.MaxMass - a.MinMass) / a.ScanLength);
             }
@@ -381,10 +381,10 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 
         public int PolarityType
         {
-            get { return _.PolarityType; }
+            get { return _scan.PolarityType; }
             set
             {
-                _.PolarityType = value;
+                _scan.PolarityType = value;
                 // Polarity changes which settings files apply, so the list is rebuilt through
                 // CheckValues.
                 CheckValues();
@@ -403,7 +403,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                 if (value.InArrayRange(_settingsValues.Length))
                 {
                     _settingsIndex = value;
-                    _.SettingsId = _settingsValues[value].FileName;
+                    _scan.SettingsId = _settingsValues[value].FileName;
                     OnPropertyChanged(SettingsIndexStr);
                 }
             }
@@ -417,7 +417,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
                 // Falls back to the raw stored id when no list entry matches.
                 if (ind.InArrayRange(_settingsIdsValues.Length))
                     return _settingsIdsValues[ind].Text;
-                return _.SettingsId;
+                return _scan.SettingsId;
             }
         }
 
@@ -437,7 +437,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
 
         private void ApplyScans(params ElementaryScan[] scans)
         {
-            _.ElementaryScans = scans;
+            _scan.ElementaryScans = scans;
             CheckValues();
         }
 
@@ -446,7 +446,7 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
             // Settings files depend on the ionization type and the polarity derived from it.
             _settingsValues = _config.GetSettings(_gs.IonizationType.GetPolarityType(PolarityType), _gs.IonizationType);
             SettingsIdsValues = MSDComboBoxValue.CreateSettingsValues(_settingsValues.Select(a => a.Name));
-            var curSet = _.SettingsId;
+            var curSet = _scan.SettingsId;
             _settingsIndex = -1;
             SettingsIndex = _settingsValues.IndexOf(curSet,
                                            set => string.IsNullOrEmpty(curSet) ? string.IsNullOrEmpty(set.FileName) : set.FileName == curSet);
@@ -459,8 +459,8 @@ namespace Welnovel.A4MSD.UI.Classes.ViewModel.Modes
         public void CheckValues()
         {
             CreateSettingsValues();
-            _gs.IsFastScan.MakeValid(Type, _.ElementaryScans);
-            _gs.IonizationType.MakeValidSettings(_config, _);
+            _gs.IsFastScan.MakeValid(Type, _scan.ElementaryScans);
+            _gs.IonizationType.MakeValidSettings(_config, _scan);
             OnPropertyChanged("");
         }
     }
