@@ -1491,11 +1491,11 @@ namespace Browser
             if (!File.Exists(path))
                 return true;
 
-            int val;
-            if (!int.TryParse((GetFileVersion(path) + "0000").Substring(4, 7).Replace(".", ""), System.Globalization.NumberStyles.Integer, new System.Globalization.NumberFormatInfo(), out val))
+            int fileVersion;
+            if (!int.TryParse((GetFileVersion(path) + "0000").Substring(4, 7).Replace(".", ""), System.Globalization.NumberStyles.Integer, new System.Globalization.NumberFormatInfo(), out fileVersion))
                 return false;
 
-            return val >= 181211;
+            return fileVersion >= 181211;
         }
 
         public static string GetIpFromString(string textDigit)

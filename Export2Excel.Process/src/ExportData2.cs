@@ -224,8 +224,8 @@ namespace Export2Excel
                     // Retention time falls back from the peak top to the expected retention time,
                     // then to 0.
                     var time = peak.Points?.Top.Time ?? peak.Retention.Time.Value ?? 0;
-                    var o = peak.CalibrationFunc as Welnovel.Chromatogram.Model.ICalibrationStatistics;
-                    var rsd = o != null ? o.Statistics.RelativeStandardDeviation : 0;
+                    var calibration = peak.CalibrationFunc as Welnovel.Chromatogram.Model.ICalibrationStatistics;
+                    var rsd = calibration != null ? calibration.Statistics.RelativeStandardDeviation : 0;
                     // A missing extra or a value that is not a double becomes NaN, so the cell is
                     // left as NaN and not zero.
                     var timeSKO = peak.Extras["SKOTime"]?.Value as double? ?? double.NaN;
@@ -233,7 +233,7 @@ namespace Export2Excel
                     var heightSKO = peak.Extras["SKOHeight"]?.Value as double? ?? double.NaN;
 
                     // NaN in R2 and index becomes 0, while the spread values above stay NaN.
-                    var r2 = o != null && !double.IsNaN(o.Statistics.Determination) ? o.Statistics.Determination : 0;
+                    var r2 = calibration != null && !double.IsNaN(calibration.Statistics.Determination) ? calibration.Statistics.Determination : 0;
                     var ind = !double.IsNaN(peak.Calculation.Index) ? peak.Calculation.Index : 0;
                     var levels = SetLevels(peak);
                     string cas = "";
@@ -355,12 +355,12 @@ namespace Export2Excel
 
                 if (p.Peak != null)
                 {
-                    var o = p.Peak.CalibrationFunc as ICalibrationStatistics;
+                    var calibration = p.Peak.CalibrationFunc as ICalibrationStatistics;
                     // The function, RSD and R2 are written only on that first row; later rows get
                     // empty text or NaN.
-                    var cf = o != null && name != p.Peak.Name ? (string)PluginHelper.Convert(p.Peak.CalibrationFunc) : string.Empty;
-                    var rsd = o != null && name != p.Peak.Name ? o.Statistics.RelativeStandardDeviation : double.NaN;
-                    var r2 = o != null && name != p.Peak.Name && !double.IsNaN(o.Statistics.Determination) ? o.Statistics.Determination : double.NaN;
+                    var cf = calibration != null && name != p.Peak.Name ? (string)PluginHelper.Convert(p.Peak.CalibrationFunc) : string.Empty;
+                    var rsd = calibration != null && name != p.Peak.Name ? calibration.Statistics.RelativeStandardDeviation : double.NaN;
+                    var r2 = calibration != null && name != p.Peak.Name && !double.IsNaN(calibration.Statistics.Determination) ? calibration.Statistics.Determination : double.NaN;
                     var @do = p.Chromatogram.AnalyseDate.ToString("yyyy-MM-dd  HH:mm:ss");
 
                     levels.Add(new Level
