@@ -78,22 +78,22 @@ namespace BaselineLock
 
             // Time is scaled by Frequency and 60 and truncated to a sample index; for example, x1
             // = 2.5 with Frequency 10 gives index 1500.
-            var p1 = (int)(x1 * channel.Samples.Frequency * 60);
-            var p2 = (int)(x2 * channel.Samples.Frequency * 60);
+            var startIndex = (int)(x1 * channel.Samples.Frequency * 60);
+            var endIndex = (int)(x2 * channel.Samples.Frequency * 60);
             // A start index outside the data falls back to the first sample.
-            if (p1 < 0 || p1 >= channel.Samples.Data.Count)
+            if (startIndex < 0 || startIndex >= channel.Samples.Data.Count)
             {
-                p1 = 0;
+                startIndex = 0;
             }
-            // The end index is clamped to the last sample. If it ends up below p1, the loop does
-            // not run and Data[p1] is returned.
-            if (p2 > channel.Samples.Data.Count - 1)
+            // The end index is clamped to the last sample. If it ends up below startIndex, the loop does
+            // not run and Data[startIndex] is returned.
+            if (endIndex > channel.Samples.Data.Count - 1)
             {
-                p2 = channel.Samples.Data.Count - 1;
+                endIndex = channel.Samples.Data.Count - 1;
             }
 
-            var point = channel.Samples.Data[p1];
-            for (int i = p1; i <= p2; i++)
+            var point = channel.Samples.Data[startIndex];
+            for (int i = startIndex; i <= endIndex; i++)
             {
                 if (channel.Samples.Data[i] < point)
                 {

@@ -58,13 +58,13 @@ namespace Diagnostics.Process.UI.Plugins
         }
 
         /// <summary>
-        /// Assumes the panel never reports a null property; a null arg2 would throw here.
+        /// Assumes the panel never reports a null property; a null propertyWrapper would throw here.
         /// </summary>
-        private void SelectionChanged(DataPanel arg1, PropertyWrapper arg2)
+        private void SelectionChanged(DataPanel panel, PropertyWrapper propertyWrapper)
         {
-            SelectedProperty = arg2;
-            SelectedPath = arg2.Path;
-            SelectedPropertyName = arg2.FullVisualName;
+            SelectedProperty = propertyWrapper;
+            SelectedPath = propertyWrapper.Path;
+            SelectedPropertyName = propertyWrapper.FullVisualName;
 
             // Closing the popup ends the pick after one choice.
             PopSelect.IsOpen = false;

@@ -32,7 +32,7 @@ namespace Welnovel.AnalogTransmitter.DataProvider.ChromatogramProperties
         /// Handles a pick in the property tree: it stores the chosen path as the value path and
         /// closes the popup. Provider must not be null here.
         /// </summary>
-        private void SelectionChanged(DataPanel arg1, PropertyWrapper propertyWrapper)
+        private void SelectionChanged(DataPanel panel, PropertyWrapper propertyWrapper)
         {
             Provider.ProviderSettings.ValuePath = propertyWrapper.Path; 
             // Closing the popup also clears the toggle button through the two-way IsOpen binding.
