@@ -335,12 +335,12 @@ namespace Welnovel.ReportHelper
                                 ;
                             if (Regex.IsMatch(s, @"[0-9\.]+"))
                             {
-                                double num;
+                                double number;
                                 // Parsing uses invariant-style number format info, so '.' is the
                                 // decimal separator. Without the check flag, a failed parse still
-                                // writes num, which is then 0.
-                                if (double.TryParse(s, System.Globalization.NumberStyles.Any, new System.Globalization.NumberFormatInfo(), out num) || !isConvertToNumericWithCheck)
-                                    value = num;
+                                // writes number, which is then 0.
+                                if (double.TryParse(s, System.Globalization.NumberStyles.Any, new System.Globalization.NumberFormatInfo(), out number) || !isConvertToNumericWithCheck)
+                                    value = number;
                             }
                         }
 

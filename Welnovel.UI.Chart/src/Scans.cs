@@ -242,24 +242,24 @@ namespace Welnovel.UI.Chart
 
             scans.Data = new Single[30000*scans.CountPerScan];
             var data = scans.Data.AsList2D(scans.CountPerScan);
-            int val1 = 0;
-            // val2 carries over between rows rather than resetting. Each row adds 500 and then
+            int timeCounter = 0;
+            // scanCounter carries over between rows rather than resetting. Each row adds 500 and then
             // subtracts 500, so it returns to 0 by the end of the row.
-            int val2 = 0;
+            int scanCounter = 0;
             for (var index = 0; index < data.Count1; index++) {
                 if (index < data.Count1 / 2) {
-                    val1++;
+                    timeCounter++;
                 }
                 else {
-                    val1--;
+                    timeCounter--;
                 }
                 for (var scan = 0; scan < data.Size2; scan++) {
                     if (scan < data.Size2/2) {
-                        val2++;
+                        scanCounter++;
                     }else {
-                        val2--;
+                        scanCounter--;
                     }
-                    data[index, scan] = (Single) Math.Min(val1, val2);
+                    data[index, scan] = (Single) Math.Min(timeCounter, scanCounter);
                 }
             }
             return scans;

@@ -769,27 +769,27 @@ namespace Welnovel.TemperatureFractions.Processor
                         continue;
                     }
 
-                    // s3 sums area times centre temperature and s4 sums area, so Value5 ends up as
+                    // weightedTemperatureSum sums area times centre temperature and areaSum sums area, so Value5 ends up as
                     // the area-weighted temperature. Example: areas 2 and 3 at 101.5 and 102.5
                     // give (203 + 307.5) / 5 = 102.1.
-                    double s3 = 0;
-                    double s4 = 0;
+                    double weightedTemperatureSum = 0;
+                    double areaSum = 0;
                     foreach(var p in peaks)
                     {
                         // Every piece is removed, and peakBegin alone is added back, widened to
                         // span from the first piece's begin to the last piece's end.
                         channel.Peaks.Remove(p);
-                        s3 += p.Calculation.Area * p.Doubles.Value6;
-                        s4 += p.Calculation.Area;
+                        weightedTemperatureSum += p.Calculation.Area * p.Doubles.Value6;
+                        areaSum += p.Calculation.Area;
                     }
 
                     peakBegin.Points.Begin = peak.Points.Begin;
                     peakBegin.Points.End = peakEnd.Points.End;
                     peakBegin.Points.Top = peakTop.Points.Top;
-                    peakBegin.Calculation.Area = s4;
+                    peakBegin.Calculation.Area = areaSum;
                     // A total area of zero would divide by zero, so the temperature is left as NaN
                     // instead.
-                    peakBegin.Doubles.Value5 = s4.IsZero() ? double.NaN : s3 / s4;
+                    peakBegin.Doubles.Value5 = areaSum.IsZero() ? double.NaN : weightedTemperatureSum / areaSum;
                     peakBegin.Doubles.Value6 = double.NaN;
                     peakBegin.Doubles.Value7 = double.NaN;
                     channel.Peaks.Add(peakBegin);
