@@ -256,7 +256,7 @@ namespace Welnovel.PeripheryPlugin.Common.UI
                 guiControl.SetStage(stage);
                 // A custom editor manages its own parameters, so none of its controls go into the
                 // list that is coloured or auto-corrected.
-                gridValues.Children.Add((UIElement)(object)guiControl);
+                gridValues.Children.Add((UIElement)guiControl);
                 return;
             }
             _listControlInfo.AddRange(gridValues.CreateParameters(stage));

@@ -34,7 +34,7 @@ namespace Welnovel.PeripheryPlugin.Common
         {
             // Writing converts the value to int, so any underlying enum type is accepted, as on the
             // read path.
-            return new[] { (byte)Convert.ToInt32((object)value) };
+            return new[] { (byte)Convert.ToInt32(value) };
         }
     }
 }
