@@ -38,8 +38,7 @@ namespace Welnovel.VirtualChromatograph.Welratra.Helpers
                 return float.NaN;
             // The whole block is reversed, so the register holding the high word comes first on
             // the wire.
-            var value = BitConverter.ToSingle(read.Reverse().ToArray(), 0);
-            return value;
+            return BitConverter.ToSingle(read.Reverse().ToArray(), 0);
         }
 
         public static uint ReadHoldingUInt32(this ModBusMaster mb, ushort adress)
@@ -50,10 +49,10 @@ namespace Welnovel.VirtualChromatograph.Welratra.Helpers
             // Word swap: the second register is the high word, so 00 01 00 02 reads as 0x00020001.
             var bytes = new byte[] { data[2], data[3], data[0], data[1] };
             uint value = 0;
-            foreach (var data1 in bytes)
+            foreach (var nextByte in bytes)
             {
                 value <<= 8;
-                value += data1;
+                value += nextByte;
             }
             return value;
         }
