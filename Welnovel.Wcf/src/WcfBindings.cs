@@ -4,7 +4,7 @@ using System.ServiceModel;
 namespace Welnovel.Wcf
 {
     /// <summary>
-    /// The bindings the servers and clients share, set as the panel connection (305) sets its named pipe: no
+    /// The bindings the servers and clients share, set as the panel connection (Welnovel.Analytic31.WcfPanelConnection) sets its named pipe: no
     /// security and large messages.
     /// </summary>
     internal static class WcfBindings

@@ -6,7 +6,7 @@ namespace Welnovel.Wcf
 {
     /// <summary>
     /// Hosts one implementer object of a service contract on the named pipe net.pipe://localhost/&lt;name&gt;/Service,
-    /// where the panel connection (305) and WcfClient look for it. The implementer needs
+    /// where the panel connection (Welnovel.Analytic31.WcfPanelConnection) and WcfClient look for it. The implementer needs
     /// InstanceContextMode.Single. Endpoints that the application's configuration gives the service are added too.
     /// </summary>
     public class WcfServer<TService, TImpl> where TImpl : TService
