@@ -1,5 +1,5 @@
 // An example of the virtual chromatograph's host, which is not in the repository, doing its part for an autosampler
-// plugin and no more: it finds the plugin through Welnovel.VirtualChromatograph.Common's LcDevicePluginManager (the Welratra one, 096), gets its
+// plugin and no more: it finds the plugin through Welnovel.VirtualChromatograph.Common's LcDevicePluginManager (the Welratra one, Welnovel.VirtualChromatograph.Welratra), gets its
 // device (GetDevice), gives the device's serial connection the port that the app setting WelratraPort names (not
 // the first port found), opens it and runs the device: its identity and status, a two-vial program relayed as the
 // method C (vials 1-2, one injection each, 0.1 min analysis), the injections it reports (external starts), and an

@@ -1,9 +1,9 @@
 // Stand-in for the passive devices on the chromatograph's line, one at a time as a switch chooses: the Vympel
-// thermo-hygrometer (024, ModBus function 04), the thermo-hygrometer (123, function 19h), the filter
-// regenerator (038, "St=.. Time=.." lines), the pyrolytic evaporator (144, C0 ... C1 packets), the DM5002M
-// pressure gauge (176), the AquaTrace transmitter (182, "X?" requests), the nitrogen generators (226, text
-// lines; "nitrogenhplc" for the HPLC model), the NAMUR module (230, ModBus with its config and tax
-// functions) and the hydrogen generator (295, text lines; "set disp_mode 2" switches to tab-separated
+// thermo-hygrometer (Welnovel.Panel.PassiveDevices.ThermoHygrometerVympel, ModBus function 04), the thermo-hygrometer (Welnovel.Panel.PassiveDevices.Thermohygrometer, function 19h), the filter
+// regenerator (Welnovel.Panel.PassiveDevices.FilerRegenerationDevice, "St=.. Time=.." lines), the pyrolytic evaporator (Welnovel.Panel.PassiveDevices.PyrolyticEvaporator, C0 ... C1 packets), the DM5002M
+// pressure gauge (Welnovel.Panel.PassiveDevices.DigitalPressureGaugeDM5002M), the AquaTrace transmitter (Welnovel.Panel.PassiveDevices.AquaTraceTransmitter, "X?" requests), the nitrogen generators (Welnovel.Panel.PassiveDevices.NitrogenGenerator, text
+// lines; "nitrogenhplc" for the HPLC model), the NAMUR module (Welnovel.Panel.PassiveDevices.Namur, ModBus with its config and tax
+// functions) and the hydrogen generator (Welnovel.Panel.PassiveDevices.HydrogenGenerator, text lines; "set disp_mode 2" switches to tab-separated
 // fields). It connects to the AUX port of the PM3 stand-in (stubs/Welnovel.Pm3.Device), which relays the
 // line of the Panel's passive-device channel to it; each message it sends goes with its length (two bytes, low
 // first), as the AUX port takes them. It answers from the readings it keeps (Values, set by

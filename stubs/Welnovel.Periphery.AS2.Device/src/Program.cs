@@ -1,5 +1,5 @@
-// Stand-in for the AUX autosamplers of the AS2 family (073 ДАЖ-14 = 1, 179 ДАЖ-3Д = 4, 194 ДАЖ-18 = 5,
-// 300 ДАЖ-3ДУ = 11), which the chromatograph relays through its parameter "C". It connects to the AUX
+// Stand-in for the AUX autosamplers of the AS2 family (ДАЖ-14 of Welnovel.Periphery.AS2M = 1, ДАЖ-3Д of Welnovel.Periphery.AS3D = 4,
+// ДАЖ-18 of Welnovel.Periphery.AS2M18 = 5, ДАЖ-3ДУ of Welnovel.Periphery.AS3DU = 11), which the chromatograph relays through its parameter "C". It connects to the AUX
 // port of the chromatograph stand-in (stubs/Welnovel.Pm3.Device), where each message goes with its length
 // (two bytes, low first), and answers as the plugins read it:
 // every 2 s it reports its identification and configuration [1, type, vials, depth, waste vials,

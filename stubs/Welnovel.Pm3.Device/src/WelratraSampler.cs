@@ -1,6 +1,6 @@
-// The Welratra autosampler (096) as the virtual chromatograph hands it to the PM3 driver: device
+// The Welratra autosampler (Welnovel.VirtualChromatograph.Welratra) as the virtual chromatograph hands it to the PM3 driver: device
 // Welnovel.VirtualChromatograph.Welratra.Autosampler, parameter PeripheryID (EvrelioAutosampler, so the
-// driver binds the Evrelio plugin, 086) and C, the device's model (AutosamplerModel) as Base64 both
+// driver binds the Evrelio plugin of EvrelioAutosampler) and C, the device's model (AutosamplerModel) as Base64 both
 // ways. It takes the program parts of each model written to C, as Welnovel.VirtualChromatograph.Welratra's Autosampler does, and plays it
 // on the chromatograph's start: it moves to the vial (sequence running) and checks that the vial is in
 // its tray of PositionsX x PositionsY; a vial outside it is reported as the vial error and the sequence

@@ -1,4 +1,4 @@
-// Stand-in for the TDS2 thermal desorber that Welnovel.Periphery.TDS2 (254) drives over a direct TCP
+// Stand-in for the TDS2 thermal desorber that Welnovel.Periphery.TDS2 drives over a direct TCP
 // connection (port 2019). The Panel's DirectPeripheralManager sends its identification request on
 // connect (after the other plugins' requests, which the TDS2 does not answer); until it comes, or a PM3
 // frame, the TDS2 sends nothing. It answers with the bare CommonPM3 command of its TDSA device (TDSA 1

@@ -1,6 +1,6 @@
 // Runs the Welratra stand-in on a serial line: Welnovel.Welratra.Device.exe [/port=/tmp/welratra-device] [/tray=10x10]
 // A path (Linux: one end of a socat pseudo-terminal pair) is read and written as a file; a port name (COM3) is
-// opened at 115200 8N1, as 096 opens its end.
+// opened at 115200 8N1, as Welnovel.VirtualChromatograph.Welratra opens its end.
 using System;
 using System.IO;
 using System.IO.Ports;

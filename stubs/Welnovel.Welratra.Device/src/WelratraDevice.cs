@@ -5,7 +5,7 @@
 // 03/04 read them, 06/16 write the holding parts; the command registers of AutosamplerCommands act (home, move
 // to X/Y or to a vial, start and stop the sample sequence, inject a vial, clear the vial error, reset the valve
 // counters and the RAM). It refuses with a Modbus exception what the device refuses: any command but stop while
-// its sequence runs (busy, 06), as 096 stops and waits before it homes or starts; a vial outside its tray of
+// its sequence runs (busy, 06), as Welnovel.VirtualChromatograph.Welratra stops and waits before it homes or starts; a vial outside its tray of
 // PositionsX x PositionsY and clearing a vial error it does not have (illegal value, 03); writes to its input
 // registers or outside its map (illegal address, 02); other functions (01). The sequence plays StartVial to
 // EndVial, NumberOfInjectionsForEachVial each: it moves to the vial (1 s); a vial outside the tray becomes its
