@@ -11,7 +11,7 @@ using Xunit;
 namespace Welnovel.Analytic31.Calculation.Tests
 {
     /// <summary>
-    /// The processes as Analytic 3.1 loads and offers them (055 LoadProcesses, Processing, PluginsCache).
+    /// The processes as Analytic 3.1 loads and offers them (Welnovel.Analytic31.ViewModel's LoadProcesses, Processing, PluginsCache).
     /// </summary>
     public class ProcessesTests
     {
@@ -56,7 +56,7 @@ namespace Welnovel.Analytic31.Calculation.Tests
         [Fact]
         public void SampleFieldsOfAProcessAddedToTheQueueBecomePassportFields()
         {
-            // The view answers the processes' requests (055 PluginAction) with the project's passport fields.
+            // The view answers the processes' requests (Welnovel.Analytic31.ViewModel's PluginAction) with the project's passport fields.
             PluginHelper.ActionDelegate = (action, param) => action == PluginHelper.ActionType.AddData
                 ? Storage.ProjectSettings.PassportFields.AddUserField(param as Extra) : null;
             LoadProcesses(new global::CalcMassVolume.CalcMassVolume());

@@ -6,7 +6,7 @@ using Xunit;
 namespace Welnovel.Analytic31.Gui.Tests
 {
     /// <summary>
-    /// Applying a standard sample to the open chromatogram while calibrating (055
+    /// Applying a standard sample to the open chromatogram while calibrating (Welnovel.Analytic31.ViewModel's
     /// Analytic31View.ApplyStandartSampleExecute): the sample's component concentrations are copied
     /// into the peaks of the same name, and components the chromatogram lacks are added without points.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Welnovel.Analytic31.Gui.Tests
 {
     /// <summary>
-    /// The Processing view (248, shown by Welnovel.Analytic31.ViewModel's ProcessingEx) merges a resource dictionary by a relative
+    /// The Processing view (Welnovel.Analytic31.UserControls, shown by Welnovel.Analytic31.ViewModel's ProcessingEx) merges a resource dictionary by a relative
     /// path and reads its icons by key: WPF does not load under Mono, so the compiled views are read from
     /// the assembly's resources as WPF would find them.
     /// </summary>

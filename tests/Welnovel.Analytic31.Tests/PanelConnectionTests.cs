@@ -14,8 +14,8 @@ namespace Welnovel.Analytic31.Tests
     public class PanelConnectionTests
     {
         /// <summary>
-        /// The Panel answers its program's version (245 GetPanelVersion: the entry assembly's), and
-        /// the connection (305) refuses a Panel below the version it names.
+        /// The Panel answers its program's version (Welnovel.Panel.Analysing's GetPanelVersion: the entry assembly's), and
+        /// the connection (Welnovel.Analytic31.WcfPanelConnection) refuses a Panel below the version it names.
         /// </summary>
         [Fact]
         public void TheBuiltPanelPassesTheConnectionsVersionCheck()
@@ -35,7 +35,7 @@ namespace Welnovel.Analytic31.Tests
         }
 
         /// <summary>
-        /// The Analytic's client of the Panel (305) and the Panel's analysis host (IPanel) must
+        /// The Analytic's client of the Panel (Welnovel.Analytic31.WcfPanelConnection) and the Panel's analysis host (IPanel) must
         /// agree on every message: each call and each callback the client knows has its action,
         /// reply action and parameters in the Panel's contract.
         /// </summary>

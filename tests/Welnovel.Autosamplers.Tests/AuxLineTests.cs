@@ -15,7 +15,7 @@ namespace Welnovel.Autosamplers.Tests
 {
     public class AuxLineTests
     {
-        // 073 behind the chromatograph: the sampler reports itself on the PM3's AUX line, as the
+        // Welnovel.Periphery.AS2M behind the chromatograph: the sampler reports itself on the PM3's AUX line, as the
         // instrument peripheral manager waits for; its method goes over in numbered packets with
         // the method's CRC and is confirmed, while a spoilt packet gets the method refused.
         [Fact]

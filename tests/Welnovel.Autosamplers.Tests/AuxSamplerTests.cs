@@ -12,7 +12,7 @@ namespace Welnovel.Autosamplers.Tests
     {
         private static string Hex(byte[] bytes) => string.Join(" ", bytes.Select(a => a.ToString("X2")));
 
-        // 073: the GC reports the sampler's identification [1, 1] (ДАЖ-14) and the method is
+        // Welnovel.Periphery.AS2M: the GC reports the sampler's identification [1, 1] (ДАЖ-14) and the method is
         // confirmed by [3, 0]; a vial's method compiles into the classic machine's byte code:
         // the cassette goes to the sample vial, the GC is started on the start channel, and the
         // program ends with the finish command.
@@ -34,7 +34,7 @@ namespace Welnovel.Autosamplers.Tests
             Assert.EndsWith("0D FF", hex);
         }
 
-        // 073: a sample preparation holds washes only and is compiled with no volume given, as
+        // Welnovel.Periphery.AS2M: a sample preparation holds washes only and is compiled with no volume given, as
         // the device compiles one; the program is built with no sampling stage to take it from.
         [Fact]
         public void AS2MPreparationOfWashesOnlyCompilesWithoutASamplingStage()
@@ -48,7 +48,7 @@ namespace Welnovel.Autosamplers.Tests
             Assert.EndsWith("0D FF", hex);
         }
     
-        // 194: ДАЖ-18 answers as device 5; its wash vials A and M compile to cassette positions
+        // Welnovel.Periphery.AS2M18: ДАЖ-18 answers as device 5; its wash vials A and M compile to cassette positions
         // 253 and 252, each drained into its own waste vial (251 for A).
         [Fact]
         public void AS2M18WashesFromItsOwnVialsIntoTheirWasteVials()
@@ -66,7 +66,7 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Contains("01 04", hex);
         }
 
-        // 179: ДАЖ-3Д answers as device 4; its double-wash vial is cassette position 250 and every
+        // Welnovel.Periphery.AS3D: ДАЖ-3Д answers as device 4; its double-wash vial is cassette position 250 and every
         // stage tells the device its state (command 0E) so the Panel can show it.
         [Fact]
         public void AS3DCompilesItsDoubleWashVialAndStateCommands()
@@ -83,7 +83,7 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Contains("01 09", hex);
         }
 
-        // 250: the old-generation compiler repeats a loop body with its Cycle command (jump back to
+        // ASCommon: the old-generation compiler repeats a loop body with its Cycle command (jump back to
         // the body, count - 1 more times) and ends the series with the wait and finish commands.
         [Fact]
         public void OldCompilerLoopsWithTheCycleCommand()

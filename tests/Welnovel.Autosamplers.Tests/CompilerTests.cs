@@ -6,8 +6,8 @@ namespace Welnovel.Autosamplers.Tests
 {
     public class CompilerTests
     {
-        // 002: a method's stages are compiled through IASCompiler into the byte code of the
-        // device's machine (168); depths and volumes become carriage and piston steps.
+        // Welnovel.Periphery.ASCommon: a method's stages are compiled through IASCompiler into the byte code of the
+        // device's machine (Welnovel.Periphery.Compilers); depths and volumes become carriage and piston steps.
         [Fact]
         public void StagesCompileIntoTheMachinesByteCodeWithDepthsAndVolumesAsSteps()
         {

@@ -16,7 +16,7 @@ namespace Welnovel.Autosamplers.Tests
 {
     public class DirectSamplerTests
     {
-        // 058: ДАЖ-28 behind a Moxa answers the probe with a framed configuration [1, 8, ...]; its
+        // Welnovel.Periphery.AS2M24: ДАЖ-28 behind a Moxa answers the probe with a framed configuration [1, 8, ...]; its
         // state frames [4, busy bit + state, pause/ready/error, config] give the busy flag, the
         // state number the device echoes and the error number.
         [Fact]
@@ -32,7 +32,7 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Equal(AS24StateError.EmptyVial, state.Error);
         }
 
-        // 058 behind its Moxa, as AS24Device.Execute plays a stage: the connection resets the
+        // Welnovel.Periphery.AS2M24 behind its Moxa, as AS24Device.Execute plays a stage: the connection resets the
         // sampler's program state (Reset, then SetState), then the player sends each element of the
         // vials' sequence once the sampler reports the state of the element before done.
         [Fact]
@@ -74,7 +74,7 @@ namespace Welnovel.Autosamplers.Tests
             }
         }
 
-        // 300: ДАЖ-3ДУ answers as device 11; its long wash vials sit right after the last sample
+        // Welnovel.Periphery.AS3DU: ДАЖ-3ДУ answers as device 11; its long wash vials sit right after the last sample
         // vial (150 vials: wash vial 1 is cassette position 152).
         [Fact]
         public void AS3DUWashesFromTheWashVialsAfterTheSampleVials()
@@ -91,7 +91,7 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Contains("01 09", hex);
         }
 
-        // 300 and 058: a sandwich with a standard draws sample, three sample layers and the
+        // Welnovel.Periphery.AS3DU and Welnovel.Periphery.AS2M24: a sandwich with a standard draws sample, three sample layers and the
         // standard, so the syringe total counts the standard once and follows its changes.
         [Fact]
         public void SandwichWithStandardCountsTheStandardOnceInTheSyringeTotal()

@@ -44,7 +44,7 @@ namespace Welnovel.Autosamplers.Tests
             }
         }
 
-        // An old-generation sampler as 016/108/137/143 build theirs on ASCommon's ASCommonPlugin.
+        // An old-generation sampler as Welnovel.Panel.Periphery.AS2M, Welnovel.Panel.Periphery.ASHeadSpace, AsHeadSpaceSPME and AuxillaryDevices.TDS build theirs on ASCommon's ASCommonPlugin.
         private class Sampler : ASCommonPlugin<Sequence, ASStage>
         {
             public Sampler() : base(() => new Sequence(), "Test", "Test") { AutoNextAnalyse = true; }
@@ -81,7 +81,7 @@ namespace Welnovel.Autosamplers.Tests
             public bool TryStart(IPeripheryPlugin sender, int channel) => true;
         }
 
-        // 250: the sequence of an old-generation sampler runs vial by vial: each vial's program is
+        // ASCommon: the sequence of an old-generation sampler runs vial by vial: each vial's program is
         // transferred and the device started ([5, 3]); the GC's start and end of analysis move the
         // vial on to Done and the next vial is prepared; after the last one the sequence ends and
         // the Panel is told to stop.

@@ -18,7 +18,7 @@ namespace Welnovel.Autosamplers.Tests
             return string.Join(" ", ((MemoryStream)compiler.CompiledStream).ToArray().Select(a => a.ToString("X2")));
         }
 
-        // 016: a solvent washing draws from the solvent vial and drains into the drain vial the
+        // Welnovel.Panel.Periphery.AS2M: a solvent washing draws from the solvent vial and drains into the drain vial the
         // stage chose, three passes repeated by the Cycle command back to the start of the pass;
         // the China edition drains into the cassette's waste position whatever the stage chose.
         // A fast drain of more than the safe volume first pushes out down to the safe volume at
@@ -42,7 +42,7 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Contains(string.Format("05 {0:X2} {1:X2} 00 05 00 00 04", safeSteps & 0xFF, safeSteps >> 8), fast);
         }
 
-        // 016: a sequence row names its vials as text ("2-4; 9"); each vial is analysed
+        // Welnovel.Panel.Periphery.AS2M: a sequence row names its vials as text ("2-4; 9"); each vial is analysed
         // CountRepeat times in turn, the row is refused edits while it runs, and it is stored and
         // read back with its vials, repeats and second vial.
         [Fact]
@@ -70,7 +70,7 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Equal(5, loaded.VialNumber2);
         }
 
-        // 016: vials that turn back ("1-3; 2") keep their text, so taking the text in again keeps
+        // Welnovel.Panel.Periphery.AS2M: vials that turn back ("1-3; 2") keep their text, so taking the text in again keeps
         // every vial; a copied row shows the text of its vials.
         [Fact]
         public void SequenceRowTextKeepsVialsThatTurnBack()

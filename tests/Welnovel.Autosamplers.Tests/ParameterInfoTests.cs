@@ -5,7 +5,7 @@ namespace Welnovel.Autosamplers.Tests
 {
     public class ParameterInfoTests
     {
-        // 093: a method's rule check keeps the infos that are not null
+        // Welnovel.PeripheryPlugin.Common: a method's rule check keeps the infos that are not null
         // (BasePeripheryMethod.CheckParameters); a null info equals only null.
         [Fact]
         public void AParameterInfoEqualsNullOnlyWhenItIsNull()

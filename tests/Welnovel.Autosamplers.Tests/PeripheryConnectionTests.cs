@@ -13,7 +13,7 @@ namespace Welnovel.Autosamplers.Tests
 {
     public class PeripheryConnectionTests
     {
-        // 298: a directly connected sampler (AS2M24 behind a Moxa NPort) is reached over TCP. The
+        // Welnovel.Periphery.Connection: a directly connected sampler (AS2M24 behind a Moxa NPort) is reached over TCP. The
         // ping goes out as a C0..C1 frame with its CRC; the device's answer, split over two TCP
         // writes, comes back as one checked frame, and a frame with a wrong CRC is dropped.
         [Fact]

@@ -8,7 +8,7 @@ namespace Welnovel.Autosamplers.Tests
 {
     public class SequencePlayerTests
     {
-        // 076: a method compiled into sequence elements is played to the device one element each
+        // Welnovel.Periphery.SequencePlayer: a method compiled into sequence elements is played to the device one element each
         // time the device reports itself free, in order, and the player ends in Done.
         [Fact]
         public void PlayerSendsTheCompiledSequenceInOrderWhenTheDeviceIsFree()
@@ -39,7 +39,7 @@ namespace Welnovel.Autosamplers.Tests
                 Assert.Equal(program, sent.Cast<ProgramElement>().ToArray());
         }
 
-        // 076: a multi-vial move in a cycle nested in another takes the next vial of its set on
+        // Welnovel.Periphery.SequencePlayer: a multi-vial move in a cycle nested in another takes the next vial of its set on
         // every repeat of the outer cycle, not the same vial each time.
         [Fact]
         public void NestedCycleTakesTheNextVialOnEveryOuterRepeat()

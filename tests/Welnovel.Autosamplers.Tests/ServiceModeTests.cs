@@ -6,7 +6,7 @@ namespace Welnovel.Autosamplers.Tests
 {
     public class ServiceModeTests
     {
-        // 270: the service tab asks the sampler to enter service mode; the model shows service
+        // Welnovel.Periphery.ASService: the service tab asks the sampler to enter service mode; the model shows service
         // mode only once the device's status frame (F1) arrives, and leaves it on Dispose.
         [Fact]
         public void ServiceModeIsRequestedAndShownOnlyWhenTheDeviceReportsIt()
@@ -30,7 +30,7 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Equal(Service.TurnServiceMode(false).WorkArray, sent[1]);
         }
 
-        // 270: a cassette sampler (AS2M) has no XYZ positions; the position frame (F2) that answers
+        // Welnovel.Periphery.ASService: a cassette sampler (AS2M) has no XYZ positions; the position frame (F2) that answers
         // its reset of the positions is passed over.
         [Fact]
         public void CassetteSamplerTakesThePositionFrameAfterAResetOfThePositions()

@@ -44,7 +44,7 @@ namespace Welnovel.Calc.Tests
 
             var peaks = analysis.Channels["FID"].Peaks;
             var phthalide = peaks["Фталид"];
-            // The mass that the quantitation (124) gave, and its mmol by the molar mass.
+            // The mass that the quantitation (Welnovel.Chromatogram.Quantitation.Process) gave, and its mmol by the molar mass.
             Assert.True(phthalide.Doubles.Value0 > 0);
             Assert.Equal(phthalide.Calculation.Concentration.Value, phthalide.Doubles.Value0);
             Assert.Equal(phthalide.Doubles.Value0 / 134.13, phthalide.Doubles.Value1, 12);

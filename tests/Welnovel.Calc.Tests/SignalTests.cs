@@ -56,7 +56,7 @@ namespace Welnovel.Calc.Tests
             var areaC = other.Calculation.Area;
             var process = new Process("Rennodex.Chromatogram.Intervals.Id");
             var data = Signals.Data(Signals.Chromatogram(channel), process);
-            // The editor (294) stores the intervals so.
+            // The editor (Intervals.Process.UI) stores the intervals so.
             var intervals = new ObservableCollection<GroupInterval> { new GroupInterval { Name = "B", Detector = "FID", Begin = 3, End = 7 } };
             new IntervalsSettings("Rennodex.Chromatogram.Intervals.Id", data, process.Extras).GroupIntervals = Serializer.SerializeToBase64String(intervals);
 

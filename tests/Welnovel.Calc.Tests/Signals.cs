@@ -42,7 +42,7 @@ namespace Welnovel.Calc.Tests
             return channel;
         }
 
-        /// <summary>A channel whose peaks A, B, C the recognition process (160) found, integrated and named (the first <paramref name="named"/> of them).</summary>
+        /// <summary>A channel whose peaks A, B, C the recognition process (Welnovel.Chromatogram.Recognition.Process) found, integrated and named (the first <paramref name="named"/> of them).</summary>
         public static Channel Integrated(string name, int named = 3)
         {
             var channel = Channel(name);

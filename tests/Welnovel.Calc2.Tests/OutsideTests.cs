@@ -89,7 +89,7 @@ namespace Welnovel.Calc.Tests
             chromatogram.Provider = Path.Combine(_root, "P", ".chromatograms", "3.chrx");
             var process = new Process(CombineStream.CombineStream.id);
             var data = Signals.Data(chromatogram, process);
-            // The choice of the editor (132), stored through its settings.
+            // The choice of the editor (CombineStream.Process.UI), stored through its settings.
             new CombineStream.CombineStreamSettings(CombineStream.CombineStream.id, data, process.Extras) { CombineSettingsName = "Mine" };
             object handed = null;
             PluginHelper.ActionDelegate = (action, param) => action == PluginHelper.ActionType.FillFromCache ? handed = param : null;

@@ -89,7 +89,7 @@ namespace Welnovel.Combine.Tests
             Assert.Equal(2, data.AllPeaks.Count(p => p.Name == "CH4"));
             Assert.Contains(data.ReportSections, s => s.Name == "CommonInfo");
             Assert.Contains("<h1>CommonInfo</h1>", File.ReadAllText(data.ReportPath + ".html"));
-            // The result view (289) shows the temporary HTML the report engine leaves behind.
+            // The result view (Welnovel.Analytic31.Combine.UI) shows the temporary HTML the report engine leaves behind.
             Assert.Contains("<h1>CommonInfo</h1>", File.ReadAllText(ReportEngine.TempFileHtml));
         }
 

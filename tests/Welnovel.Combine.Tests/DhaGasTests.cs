@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Welnovel.Combine.Tests
 {
-    /// <summary>DHA, natural gas by GOST 31371, the settings file Combine writes and 157 reads, the Excel import.</summary>
+    /// <summary>DHA, natural gas by GOST 31371, the settings file Combine writes and CombineStream.Process reads, the Excel import.</summary>
     public class DhaGasTests : IClassFixture<CombineFolder>
     {
         private readonly CombineFolder _folder;
@@ -120,7 +120,7 @@ namespace Welnovel.Combine.Tests
         [Fact]
         public void CombineStreamReadsTheSettingsFileCombineSaved()
         {
-            // The editor (089) adds a DHA standard with its parent section and saves the set.
+            // The editor (Welnovel.Analytic31.Combine.SettingsEdit) adds a DHA standard with its parent section and saves the set.
             var settings = new CombineSettings();
             settings.Calculations.Add(Dha.DefaultSettings());
             settings.Calculations.Add(settings.GetCalculationSettings(Astm6729_20.Id));
@@ -153,7 +153,7 @@ namespace Welnovel.Combine.Tests
         [Fact]
         public void ExcelTemplateOfTheEditorIsImported()
         {
-            // The layout of the editor's "template" (089 SelectAndEditFile), filled with one peak.
+            // The layout of the editor's "template" (Welnovel.Analytic31.Combine.SettingsEdit's SelectAndEditFile), filled with one peak.
             var xlsx = Path.Combine(_folder.Root, "import.xlsx");
             using (var package = new ExcelPackage(new FileInfo(xlsx)))
             {

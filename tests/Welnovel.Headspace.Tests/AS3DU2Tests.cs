@@ -14,7 +14,7 @@ namespace Welnovel.Headspace.Tests
 {
     public class AS3DU2Tests
     {
-        // 102: the AS3DU-2 speaks the headspace protocol directly (as AS3DUDevice.InitConnection
+        // Welnovel.Periphery.AS3DU2: the AS3DU-2 speaks the headspace protocol directly (as AS3DUDevice.InitConnection
         // joins it): its config frame 01 0B identifies it, and a step of its sequence (move the
         // cassette to a vial) goes out as byte code with the next state number and is done when the
         // device reports that state idle.

@@ -7,7 +7,7 @@ namespace Welnovel.Headspace.Tests
     [Collection("HeadspaceLink")]
     public class Asan2Tests
     {
-        // 213: the commands only the ASAN-2 compiler emits (vial to the dispenser past the barcode
+        // Welnovel.Periphery.ASAN2: the commands only the ASAN-2 compiler emits (vial to the dispenser past the barcode
         // reader and back, carriage by depth, piston by volume) are played through the headspace
         // connection to the sampler stand-in, each going out as a byte-code step (03) that the
         // status frames confirm. (The compiler itself needs ANSettings/ANMethod, whose weak event

@@ -7,7 +7,7 @@ namespace Welnovel.Headspace.Tests
 {
     public class AsanTests
     {
-        // 279: the ASAN sampler's temperature program selects the heater in Bx (0 syringe,
+        // Welnovel.Periphery.ASAN: the ASAN sampler's temperature program selects the heater in Bx (0 syringe,
         // 1 thermostat, 10 needle) and gives its temperature in Ax, in tenths of a degree, as the
         // firmware's SetTemp reads them (the same code ModernCompiler.SetTemperature writes).
         [Fact]

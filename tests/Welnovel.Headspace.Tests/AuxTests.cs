@@ -4,7 +4,7 @@ namespace Welnovel.Headspace.Tests
 {
     public class AuxTests
     {
-        // 262: through the chromatograph the auxiliary headspace sampler is recognised by its
+        // Welnovel.Periphery.ASHSAux: through the chromatograph the auxiliary headspace sampler is recognised by its
         // identification frame 01 09 (the headspace type), not by another sampler's.
         [Fact]
         public void AuxiliarySamplerIsRecognisedByTheHeadspaceIdentificationFrame()

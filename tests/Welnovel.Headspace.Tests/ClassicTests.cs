@@ -10,7 +10,7 @@ namespace Welnovel.Headspace.Tests
 {
     public class ClassicTests
     {
-        // 054: the classic model holds four vials; with double injection they run in pairs (1,2)
+        // Welnovel.Panel.Periphery.ASHeadSpaceClassic: the classic model holds four vials; with double injection they run in pairs (1,2)
         // and (3,4): turning it on brings the second vial of each pair into line with the first, a
         // pair is one analysis, and a vial whose sample volume exceeds the syringe volume is a vial
         // error. (Switching one vial while it is on finds the partner by Vials.IndexOf, which
@@ -35,7 +35,7 @@ namespace Welnovel.Headspace.Tests
             Assert.True(model.HaveError);
         }
 
-        // 250, through Welnovel.Panel.Periphery.ASHeadSpaceClassic's model as the Panel stores a sequence: the method saved into the
+        // ASCommon, through Welnovel.Panel.Periphery.ASHeadSpaceClassic's model as the Panel stores a sequence: the method saved into the
         // sequence's dictionary is read back with its own id (the id by which vials name a method).
         [Fact]
         public void AMethodStoredInTheDictionaryKeepsItsId()

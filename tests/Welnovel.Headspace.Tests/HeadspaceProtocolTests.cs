@@ -14,7 +14,7 @@ using Xunit;
 namespace Welnovel.Headspace.Tests
 {
     /// <summary>
-    /// The direct link of 266 as HSDeviceBase.InitHSConnection joins it: HSConnection behind a
+    /// The direct link of Welnovel.Periphery.ASHS as HSDeviceBase.InitHSConnection joins it: HSConnection behind a
     /// PanelConnectionWrapper (C0 ... CRC16 C1) on a TCP socket to the sampler stand-in.
     /// </summary>
     internal sealed class DirectLink : IDisposable

@@ -7,7 +7,7 @@ namespace Welnovel.Headspace.Tests
 {
     public class SpmeTests
     {
-        // 137: the SPME temperature frame (two leading bytes, then set and current cleaning and
+        // AsHeadSpaceSPME: the SPME temperature frame (two leading bytes, then set and current cleaning and
         // thermostat temperatures in tenths and the shaker speed set and current) fills the
         // thermostat and shaker parameters registered with the host: Measured from the current
         // value, Controlled from the set value; a short frame changes nothing.

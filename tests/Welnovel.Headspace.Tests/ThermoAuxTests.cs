@@ -17,7 +17,7 @@ namespace Welnovel.Headspace.Tests
     [Collection("HeadspaceLink")]
     public class ThermoAuxTests
     {
-        // 273: the AS3DU-2 thermo aux is tunnelled through the chromatograph, so its frames carry
+        // Welnovel.Periphery.AS3DU2ThermoAux: the AS3DU-2 thermo aux is tunnelled through the chromatograph, so its frames carry
         // only the CRC (AS3DUDevice.SendData / ChannelDataReceived). On the PM3's AUX line it
         // reports its config frame 01 0E by itself, which the plugin recognises (the instrument
         // peripheral manager binds it on such a report); the commands its compiler emits (vial into the

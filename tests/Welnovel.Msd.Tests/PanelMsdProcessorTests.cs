@@ -13,7 +13,7 @@ using Xunit;
 namespace Welnovel.Msd.Tests
 {
     /// <summary>
-    /// The Panel's MSD processor's (131) recording, through the pieces it joins: the method it builds
+    /// The Panel's MSD processor's (Welnovel.Panel.MsdProcessor) recording, through the pieces it joins: the method it builds
     /// from the MSD settings and its scan file.
     /// </summary>
     // MSD stand-in sessions share the static data root, so they run one at a time

@@ -10,7 +10,7 @@ namespace Welnovel.OtherPeriphery.Tests
     public class TdsTests
     {
         /// <summary>
-        /// The old TDS plugin (143, TDSPlugin.ProcessDataFromPeriphery) relays the device's status frame
+        /// The old TDS plugin (AuxillaryDevices.TDS, TDSPlugin.ProcessDataFromPeriphery) relays the device's status frame
         /// (6, then the temperatures, flows, voltages and pressure in tenths, then state and readiness)
         /// into the host parameters it registered, through TDSParameterCadr and ParamWrapper. TDSPlugin
         /// and TDSModel themselves load WPF types, which Mono cannot.

@@ -21,7 +21,7 @@ namespace Welnovel.Panel.Logic.Tests
             _connected = connected;
         }
 
-        // 086 on a profile: the Welratra sampler behind the PM3 reports its PeripheryID, the driver binds
+        // EvrelioAutosampler on a profile: the Welratra sampler behind the PM3 reports its PeripheryID, the driver binds
         // Evrelio from Periphery\ and the profile gives it a task manager; its sequence sends each vial's
         // program, starts the run, the sampler injects; a vial outside the tray gets its vial error.
         [Fact]

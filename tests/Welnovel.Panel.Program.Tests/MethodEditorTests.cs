@@ -8,8 +8,8 @@ using Xunit;
 namespace Welnovel.Panel.Program.Tests
 {
     /// <summary>
-    /// The logic under the method editors: the Panel's oven program editor (249) and the PM3
-    /// device editors (167) turn a program param's flat value list into rows and back.
+    /// The logic under the method editors: the Panel's oven program editor (Welnovel.Panel.UI) and the PM3
+    /// device editors (Welnovel.Panel.SimplePM3.UI) turn a program param's flat value list into rows and back.
     /// </summary>
     public class MethodEditorTests
     {

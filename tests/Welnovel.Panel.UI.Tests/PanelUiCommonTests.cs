@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Welnovel.Panel.UI.Tests
 {
-    /// <summary>The services of 199 under the Panel's screens: popup messages and the tablet switch of the on-screen keyboard.</summary>
+    /// <summary>The services of Welnovel.Panel.UI.Common under the Panel's screens: popup messages and the tablet switch of the on-screen keyboard.</summary>
     public class PanelUiCommonTests
     {
         [Fact]
