@@ -184,7 +184,7 @@ namespace Welnovel.UI.Chart
                         RenderLine(line, lineColor2, clip);
                     }
                     //円をRender
-                    RenderCircle(point, 5, lineColor, (item.Chromatogram == ActivePoint) ? highlightColor : fillColor, clip);
+                    RenderCircle(point, Radius, lineColor, (item.Chromatogram == ActivePoint) ? highlightColor : fillColor, clip);
 
                     //reject されていたらRender
                     if (item.IsReject)
@@ -220,14 +220,14 @@ namespace Welnovel.UI.Chart
         {
             // The curve is only evaluated within 5 pixels of the cursor, which keeps hit tests
             // cheap on each mouse move.
-            return CalcFunction(point.X - 5, point.X + 5).Any(line => line[0].IntersectsWith(point, 5));
+            return CalcFunction(point.X - Tolerance, point.X + Tolerance).Any(line => line[0].IntersectsWith(point, Tolerance));
         }
 
         private Chromatogram.Model.Chromatogram HitPoint(Point point)
         {
             // The active chromatogram is tested first, so when points overlap the selection stays
             // on it. The hit radius of 5 pixels matches the circle size.
-            var item = Peak.Points.OrderBy(p => !(p.Chromatogram == ActivePoint)).FirstOrDefault(p => (new Point(X.ValueToPoint(p.Response), Y.ValueToPoint(p.Quantity.Value)) - point).Length < 5);
+            var item = Peak.Points.OrderBy(p => !(p.Chromatogram == ActivePoint)).FirstOrDefault(p => (new Point(X.ValueToPoint(p.Response), Y.ValueToPoint(p.Quantity.Value)) - point).Length < Tolerance);
             return (item != null) ? item.Chromatogram : null;
         }
 

@@ -157,14 +157,14 @@ static ChromatogramPlot() {
 		typeof(ChromatogramPlot), new CommandBinding(
 			ChartCommands.MoveUp,
 			(sender, e) =>
-				((ChromatogramPlot)sender).ViewsY.ToList().ForEach(group => group.Key.Minimum -= group.Key.Range / 5)
+				((ChromatogramPlot)sender).ViewsY.ToList().ForEach(group => group.Key.Minimum -= group.Key.Range / MoveFactor)
 		)
 	);
 	CommandManager.RegisterClassCommandBinding(
 		typeof(ChromatogramPlot), new CommandBinding(
 			ChartCommands.MoveDown,
 			(sender, e) =>
-				((ChromatogramPlot)sender).ViewsY.ToList().ForEach(group => group.Key.Minimum += group.Key.Range / 5)
+				((ChromatogramPlot)sender).ViewsY.ToList().ForEach(group => group.Key.Minimum += group.Key.Range / MoveFactor)
 		)
 	);
 
@@ -617,9 +617,9 @@ protected virtual void RenderPeakPoints(ChannelWrapper channel) {
 			}
 			int color2 = RenderColor(channel.Color, 1);
 			int color1 = RenderColor(SystemColors.WindowColor, 1);
-			RenderCircle(top, 5, color2, color1, clip);
-			RenderCircle(segment.Point1, 5, color2, color1, clip);
-			RenderCircle(segment.Point2, 5, color2, color1, clip);
+			RenderCircle(top, Radius, color2, color1, clip);
+			RenderCircle(segment.Point1, Radius, color2, color1, clip);
+			RenderCircle(segment.Point2, Radius, color2, color1, clip);
 		}
 	}
 }
@@ -749,14 +749,14 @@ private ChannelWrapper HitSamples(Point point) {
 					channel,
 					lines = CalcSamples(
 						channel,
-						X.PointToValue(point.X - 5),
-						X.PointToValue(point.X + 5)
+						X.PointToValue(point.X - Tolerance),
+						X.PointToValue(point.X + Tolerance)
 					)
 				}
 			)
 			.Where(
 				item => item.lines.Any(
-					line => line.IntersectsWith(point, 5)
+					line => line.IntersectsWith(point, Tolerance)
 				)
 			)
 			.Select(item => item.channel)
@@ -780,12 +780,12 @@ private Peak HitPeak(Point point, ChannelWrapper channel) {
 			Point2 = new Point(xValueToPoint(a.points.End.Time), yValueToPoint(a.points.End.Response))
 		} }.Concat(
 			CalcPeakInside(channel, a.points,
-				xPointToValue(point.X - 5), xPointToValue(point.X + 5)
+				xPointToValue(point.X - Tolerance), xPointToValue(point.X + Tolerance)
 			)
 		),
 		(a, line) => new { a, line }
 	).Where(
-		a => a.line.IntersectsWith(point, 5)
+		a => a.line.IntersectsWith(point, Tolerance)
 	);
 	return (
 		from p in (
@@ -805,7 +805,7 @@ private IEnumerable<TimeResponse> HitPeakPoints(Point point) {
 	if (IsReadOnly || Channels.Active == null || ActivePeak == null) yield break;
 	Func<TimeResponse, bool> isHit = timeResponse => (
 		new Point(X.ValueToPoint(timeResponse.Time), Y.ValueToPoint(timeResponse.Response)) - point
-	).Length < 5;
+	).Length < Tolerance;
 	// Only points of the active peak can start a hit. If the hit point is not the top, points of
 	// other peaks at the same spot are also returned, so a shared boundary is moved as one.
 	TimeResponse activePoint = ActivePeak.GetPeakPoints(true).FirstOrDefault(isHit);
@@ -839,7 +839,7 @@ private INumberAdapter HitTimeMarker(Point point) {
 			where new LineSegment {
 				Point1 = new Point(a.x, 0),
 				Point2 = new Point(a.x, ActualHeight)
-			}.IntersectsWith(point, 5)
+			}.IntersectsWith(point, Tolerance)
 			select a.marker
 		).FirstOrDefault();
 }

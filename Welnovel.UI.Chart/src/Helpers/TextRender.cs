@@ -13,7 +13,7 @@ namespace Welnovel.UI.Chart.Helpers {
     /// <summary>
     /// Shared 1x1 result for empty text, since a bitmap needs a positive size.
     /// </summary>
-    private static readonly RenderTargetBitmap EmptyBitmap = new RenderTargetBitmap(1, 1, 96.0, 96.0, PixelFormats.Pbgra32);
+    private static readonly RenderTargetBitmap EmptyBitmap = new RenderTargetBitmap(1, 1, VisualExtension.DefaultDpi, VisualExtension.DefaultDpi, PixelFormats.Pbgra32);
 
     private readonly CultureInfo _сulture = CultureInfo.CurrentCulture;
 
@@ -73,7 +73,7 @@ namespace Welnovel.UI.Chart.Helpers {
         dc.DrawText(formattedText, new Point(dx, 0));
       }
       // The size is floored, so a fraction of a pixel on the right or bottom edge may be cut off.
-      var bitmap = new RenderTargetBitmap((int)Math.Floor(width), (int)Math.Floor(height), 96.0, 96.0, PixelFormats.Pbgra32);
+      var bitmap = new RenderTargetBitmap((int)Math.Floor(width), (int)Math.Floor(height), VisualExtension.DefaultDpi, VisualExtension.DefaultDpi, PixelFormats.Pbgra32);
       bitmap.Render(dv);
       return bitmap;
     }
