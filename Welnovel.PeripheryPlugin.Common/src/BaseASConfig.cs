@@ -220,7 +220,7 @@ namespace Welnovel.PeripheryPlugin.Common
             }
             set { SetProperty(ref _maxVialDepth, value, "MaxVialDepth"); }
         }
-        private double _maxVialDepth = 28;
+        private double _maxVialDepth = MaxVialDepthNormal;
 
         public const string MaxVialDepthStr = "MaxVialDepth";
 
