@@ -89,7 +89,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
             Reset();
             // Every method frame starts with the 0x03 byte ahead of the compiled commands;
             // Controller builds its frames the same way.
-            var sequenceForMethodFrame = new List<byte> { 0x03 };
+            var sequenceForMethodFrame = new List<byte> { DataProcessing.MethodFrameId };
             sequenceForMethodFrame.AddRange(GetCompiledCommand());
             LastCommand = Processing.BuildFrame(sequenceForMethodFrame);
             EnqueueCommand(new CommandStructure(LastCommand, "Reset"));
@@ -203,7 +203,7 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         {
             counter = 0;
             // The 0x03 prefix matches the frame layout used in ResetSamplerCommand.
-            var sequenceForMethodFrame = new List<byte> { 0x03 };
+            var sequenceForMethodFrame = new List<byte> { DataProcessing.MethodFrameId };
             sequenceForMethodFrame.AddRange(GetCompiledCommand());
             LastCommand = Processing.BuildFrame(sequenceForMethodFrame);
             EnqueueCommand(new CommandStructure(LastCommand,name));
