@@ -36,8 +36,7 @@ namespace Welnovel.Periphery.TDS2
             // Calls the getter twice; a missing getter or null value yields default(T), e.g. 0 for
             // int.
             if (getter == null || getter() == null) return default(T);
-            var obj = getter();
-            return (T)Convert.ChangeType(obj, typeof(T));
+            return (T)Convert.ChangeType(getter(), typeof(T));
         }
 
         protected void SetValue(MethodBase methodBase, object value)
