@@ -27,19 +27,19 @@ namespace Welnovel.UI.Chart
                     (o, e) =>
                     {
                         var panel = (ColorAxis)o;
-                        var obj = e.OldValue as INotifyPropertyChanged;
-                        if (obj != null)
-                            obj.PropertyChanged -= panel.OnViewPropertyChanged;
+                        var view = e.OldValue as INotifyPropertyChanged;
+                        if (view != null)
+                            view.PropertyChanged -= panel.OnViewPropertyChanged;
 
-                        obj = e.NewValue as INotifyPropertyChanged;
-                        if (obj == null)
+                        view = e.NewValue as INotifyPropertyChanged;
+                        if (view == null)
                             return;
 
                         // Unsubscribing first keeps a handler from being attached twice when the
                         // same View instance is assigned again, which would otherwise repaint
                         // twice per change.
-                        obj.PropertyChanged -= panel.OnViewPropertyChanged;
-                        obj.PropertyChanged += panel.OnViewPropertyChanged;
+                        view.PropertyChanged -= panel.OnViewPropertyChanged;
+                        view.PropertyChanged += panel.OnViewPropertyChanged;
                     },
                     (o, v) =>
                     {
@@ -62,16 +62,16 @@ namespace Welnovel.UI.Chart
                     (o, e) =>
                     {
                         var panel = (ColorAxis)o;
-                        var obj = e.OldValue as INotifyPropertyChanged;
-                        if (obj != null)
-                            obj.PropertyChanged -= panel.OnViewPropertyChanged;
+                        var view = e.OldValue as INotifyPropertyChanged;
+                        if (view != null)
+                            view.PropertyChanged -= panel.OnViewPropertyChanged;
 
-                        obj = e.NewValue as INotifyPropertyChanged;
-                        if (obj == null)
+                        view = e.NewValue as INotifyPropertyChanged;
+                        if (view == null)
                             return;
 
-                        obj.PropertyChanged -= panel.OnViewPropertyChanged;
-                        obj.PropertyChanged += panel.OnViewPropertyChanged;
+                        view.PropertyChanged -= panel.OnViewPropertyChanged;
+                        view.PropertyChanged += panel.OnViewPropertyChanged;
                     },
                     (o, v) => (View)v ?? new View()));
         }

@@ -43,12 +43,12 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
         {
             try
             {
-                var str = obj.ToXmlString();
+                var xml = obj.ToXmlString();
                 using (
                     var sw =
                         new StreamWriter(new FileStream(_filePath, FileMode.Create, FileAccess.Write, FileShare.Read)))
                 {
-                    sw.Write(str);
+                    sw.Write(xml);
                     sw.Flush();
                 }
             }
