@@ -308,8 +308,7 @@ namespace Welnovel.PeripheryPlugin.Common
             var list = _list();
             // Error if any element of the array is missing from the allowed list; an empty array
             // is Normal, a null array throws.
-            var isAny = value.Any(v => !list.Contains(v));
-            if (isAny)
+            if (value.Any(v => !list.Contains(v)))
             {
                 return ParameterInfoStates.Error;
             }
