@@ -499,10 +499,10 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
                                 break;
                             case AsModeCommandId.SolventWashingInVialCommand:
                                 CommandProcessor.Processing.AutoSamplerModel.Status.DeviceStage = 4;
-                                var volume1 = command.Parameters.FirstOrDefault(parameter => parameter.Name == "Mode_WashingVolume").Value;
+                                var solventWashingVolume = command.Parameters.FirstOrDefault(parameter => parameter.Name == "Mode_WashingVolume").Value;
                                 var solventvialnumber = command.Parameters.FirstOrDefault(parameter => parameter.Name == "Mode_SolventVialNumber").Value;
                                 modeInfo.SolventVialNumber = (byte)solventvialnumber;
-                                modeInfo.WashingVolume = (ushort)volume1;
+                                modeInfo.WashingVolume = (ushort)solventWashingVolume;
                                 if (!CommandProcessor.AdditionalSolventWashing(1, modeInfo)) return;
                                 break;
                             case AsModeCommandId.SyringePositioningCommand:
@@ -519,8 +519,8 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
 
                             case AsModeCommandId.WashingInPortCommand:
                                 CommandProcessor.Processing.AutoSamplerModel.Status.DeviceStage = 2;
-                                var volume3 = command.Parameters.FirstOrDefault(parameter => parameter.Name == "Mode_WashingVolume").Value;
-                                modeInfo.WashingVolume = (UInt16)volume3;
+                                var portWashingVolume = command.Parameters.FirstOrDefault(parameter => parameter.Name == "Mode_WashingVolume").Value;
+                                modeInfo.WashingVolume = (UInt16)portWashingVolume;
                                 if (!CommandProcessor.PortWashing(1, modeInfo)) return;
                                 break;
                             case AsModeCommandId.TurnTapCommand:
@@ -544,12 +544,12 @@ namespace Welnovel.VirtualChromatograph.Welnovel.LiquidAutoSampler.LASDataManage
                                 if (!CommandProcessor.SampleSinkCommand()) return;
                                 break;
                             case AsModeCommandId.SyringeInCommand:
-                                var volume4 = command.Parameters.FirstOrDefault(parameter => parameter.Name == "Common_Volume").Value;
-                                if (!CommandProcessor.SyringeIn(volume4)) return;
+                                var syringeInVolume = command.Parameters.FirstOrDefault(parameter => parameter.Name == "Common_Volume").Value;
+                                if (!CommandProcessor.SyringeIn(syringeInVolume)) return;
                                 break;
                             case AsModeCommandId.SyringeOutCommand:
-                                var volume5 = command.Parameters.FirstOrDefault(parameter => parameter.Name == "Common_Volume").Value;
-                                if (!CommandProcessor.SyringeOut((volume5))) return;
+                                var syringeOutVolume = command.Parameters.FirstOrDefault(parameter => parameter.Name == "Common_Volume").Value;
+                                if (!CommandProcessor.SyringeOut((syringeOutVolume))) return;
                                 break;
                         }
                     }
