@@ -37,7 +37,7 @@ namespace Welnovel.VirtualChromatograph.Welratra.Autosampler
         private const ushort LoadAnalysisProgramFromFramAddress = 0x01F6;
         private const ushort SaveAnalysisProgramToFramAddress = 0x01F7;
         private const ushort InjectSpecifiedVialAddress = 0x01F8;
-        private const ushort ClearVialErroAddressr = 0x01F9;
+        private const ushort ClearVialErrorAddress = 0x01F9;
         private const ushort MoveToNeedleServicePositionAddress = 0x01FA;
         private const ushort StopSelectedAxisMotorAxisAddress = 0x01FB;
         private const ushort ExecuteWashInjectionPortAddress = 0x01FC;
@@ -243,7 +243,7 @@ namespace Welnovel.VirtualChromatograph.Welratra.Autosampler
         /// <returns>Успех операции</returns>
         public bool ClearVialErrorFlag(ushort vialNumber)
         {
-            var command = _modBus.WriteSingleRegister(ClearVialErroAddressr, vialNumber);
+            var command = _modBus.WriteSingleRegister(ClearVialErrorAddress, vialNumber);
             return command == ModBusFuncResult.Ok;
         }
         #endregion
