@@ -530,7 +530,7 @@ protected virtual void RenderPeakLabels(DrawingContext context, ChannelWrapper c
 	Func<double, double> yValueToPoint = Y.ValueToPointDelegate(channel.ViewY);
 	double maxY = ActualHeight;
 	bool vertical = PeakLabelsOrientation == Orientation.Vertical;
-	string empty1 = vertical ? "  " : Environment.NewLine;
+	string separator = vertical ? "  " : Environment.NewLine;
 	TextAlignment alignment = vertical ? TextAlignment.Left : TextAlignment.Center;
 	Decimator decimator = UseLabelsDecimator ? new Decimator(channel.PeakLabels.Count) : null;
 	if (vertical) context.PushTransform(new RotateTransform(-90));
@@ -549,7 +549,7 @@ protected virtual void RenderPeakLabels(DrawingContext context, ChannelWrapper c
 					Opacity = Channels.Active == channel ? 1 : InactiveChannelsOpacity
 				}));
 			}
-			FormattedText textFormat = textRender.GetFormattedText(peakLabel.Text.Replace("\0", empty1), alignment);
+			FormattedText textFormat = textRender.GetFormattedText(peakLabel.Text.Replace("\0", separator), alignment);
 			Size size = new Size(textFormat.Width, textFormat.Height);
 			// Under the -90° rotation the text's x is minus the screen y and its y is the screen
 			// x. The label is kept between the top of the plot and its bottom.
@@ -615,11 +615,11 @@ protected virtual void RenderPeakPoints(ChannelWrapper channel) {
 					color, clip
 				);
 			}
-			int color2 = RenderColor(channel.Color, 1);
-			int color1 = RenderColor(SystemColors.WindowColor, 1);
-			RenderCircle(top, Radius, color2, color1, clip);
-			RenderCircle(segment.Point1, Radius, color2, color1, clip);
-			RenderCircle(segment.Point2, Radius, color2, color1, clip);
+			int borderColor = RenderColor(channel.Color, 1);
+			int fillColor = RenderColor(SystemColors.WindowColor, 1);
+			RenderCircle(top, Radius, borderColor, fillColor, clip);
+			RenderCircle(segment.Point1, Radius, borderColor, fillColor, clip);
+			RenderCircle(segment.Point2, Radius, borderColor, fillColor, clip);
 		}
 	}
 }
@@ -666,22 +666,22 @@ private void RenderTimeMarkers(bool area) {
 [Localizable(false)]
 protected virtual void RenderTimeLabels1() {
 	Func<double, double> xValueToPoint = X.ValueToPointDelegate();
-	int color1 = RenderColor(SystemColors.WindowTextColor, 1);
-	int color2 = RenderColor(SystemColors.WindowTextColor, 0.25);
-	int color3 = RenderColor(SystemColors.HighlightColor, 0.5);
-	int color4 = RenderColor(SystemColors.WindowColor, 1);
+	int outlineColor = RenderColor(SystemColors.WindowTextColor, 1);
+	int activeLineColor = RenderColor(SystemColors.WindowTextColor, 0.25);
+	int activeFillColor = RenderColor(SystemColors.HighlightColor, 0.5);
+	int fillColor = RenderColor(SystemColors.WindowColor, 1);
 	// The reverse order draws the active label last, so its triangle lies over the others.
 	foreach (TimeLabel label in OrderedTimeLabels.Reverse()) {
 		if (!X.View.InRange(label.Time)) continue;
 		int point = (int)xValueToPoint(label.Time);
 		if (label == ActiveTimeLabel) {
-			Bitmap.DrawLineBresenham(point, 0, point, (int)Bitmap.Height, color2);
-			Bitmap.FillTriangle(point - TriangleLeg, -1, point + TriangleLeg, -1, point, TriangleLeg - 1, color3);
+			Bitmap.DrawLineBresenham(point, 0, point, (int)Bitmap.Height, activeLineColor);
+			Bitmap.FillTriangle(point - TriangleLeg, -1, point + TriangleLeg, -1, point, TriangleLeg - 1, activeFillColor);
 		}
 		else {
-			Bitmap.FillTriangle(point - TriangleLeg, -1, point + TriangleLeg, -1, point, TriangleLeg - 1, color4);
+			Bitmap.FillTriangle(point - TriangleLeg, -1, point + TriangleLeg, -1, point, TriangleLeg - 1, fillColor);
 		}
-		Bitmap.DrawTriangle(point - TriangleLeg, -1, point + TriangleLeg, -1, point, TriangleLeg - 1, color1);
+		Bitmap.DrawTriangle(point - TriangleLeg, -1, point + TriangleLeg, -1, point, TriangleLeg - 1, outlineColor);
 	}
 }
 
@@ -690,14 +690,14 @@ protected virtual void RenderTimeLabels2(DrawingContext context) {
 	Func<double, double> xValueToPoint = X.ValueToPointDelegate();
 	bool vertical = PeakLabelsOrientation == Orientation.Vertical;
 	TextRender textRender = new TextRender(this, SystemColors.WindowTextBrush);
-	string empty1 = vertical ? "  " : "\n";
+	string separator = vertical ? "  " : "\n";
 	TextAlignment alignment = vertical ? TextAlignment.Right : TextAlignment.Center;
 	Decimator decimator = UseLabelsDecimator ? new Decimator(TimeLabels.Count) : null;
 	if (vertical) context.PushTransform(new RotateTransform(-90));
 	try {
 		foreach (TimeLabel timeLabel in OrderedTimeLabels) {
 			if (timeLabel.Text == null || !X.View.InRange(timeLabel.Time)) continue;
-			FormattedText textFormat = textRender.GetFormattedText(timeLabel.Text.Replace("\0", empty1), alignment);
+			FormattedText textFormat = textRender.GetFormattedText(timeLabel.Text.Replace("\0", separator), alignment);
 			Size size = new Size(textFormat.Width, textFormat.Height);
 			Point point = vertical ?
 				new Point(-10, xValueToPoint(timeLabel.Time) - size.Height / 2) :

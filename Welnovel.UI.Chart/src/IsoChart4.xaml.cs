@@ -30,26 +30,26 @@ namespace Welnovel.UI.Chart {
         /// per load.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e) {
-            var descripter2 = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerXProperty, typeof(IsoPlot));
-            if (descripter2 != null) {
-                descripter2.RemoveValueChanged(IsoChart.Plot, OnMakrerX);
-                descripter2.AddValueChanged(IsoChart.Plot, OnMakrerX);
+            var markerXDescriptor = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerXProperty, typeof(IsoPlot));
+            if (markerXDescriptor != null) {
+                markerXDescriptor.RemoveValueChanged(IsoChart.Plot, OnMakrerX);
+                markerXDescriptor.AddValueChanged(IsoChart.Plot, OnMakrerX);
             }
-            var descripter3 = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerYProperty, typeof(IsoPlot));
-            if (descripter3 != null) {
-                descripter3.RemoveValueChanged(IsoChart.Plot, OnMakrerY);
-                descripter3.AddValueChanged(IsoChart.Plot, OnMakrerY);
+            var markerYDescriptor = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerYProperty, typeof(IsoPlot));
+            if (markerYDescriptor != null) {
+                markerYDescriptor.RemoveValueChanged(IsoChart.Plot, OnMakrerY);
+                markerYDescriptor.AddValueChanged(IsoChart.Plot, OnMakrerY);
             }
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e) {
-            var descripter2 = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerXProperty, typeof(IsoPlot));
-            if (descripter2 != null) {
-                descripter2.RemoveValueChanged(IsoChart.Plot, OnMakrerX);
+            var markerXDescriptor = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerXProperty, typeof(IsoPlot));
+            if (markerXDescriptor != null) {
+                markerXDescriptor.RemoveValueChanged(IsoChart.Plot, OnMakrerX);
             }
-            var descripter3 = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerYProperty, typeof(IsoPlot));
-            if (descripter3 != null) {
-                descripter3.RemoveValueChanged(IsoChart.Plot, OnMakrerY);
+            var markerYDescriptor = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerYProperty, typeof(IsoPlot));
+            if (markerYDescriptor != null) {
+                markerYDescriptor.RemoveValueChanged(IsoChart.Plot, OnMakrerY);
             }
         }
 
