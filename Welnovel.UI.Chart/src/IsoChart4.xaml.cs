@@ -32,24 +32,24 @@ namespace Welnovel.UI.Chart {
         private void OnLoaded(object sender, RoutedEventArgs e) {
             var markerXDescriptor = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerXProperty, typeof(IsoPlot));
             if (markerXDescriptor != null) {
-                markerXDescriptor.RemoveValueChanged(IsoChart.Plot, OnMakrerX);
-                markerXDescriptor.AddValueChanged(IsoChart.Plot, OnMakrerX);
+                markerXDescriptor.RemoveValueChanged(IsoChart.Plot, OnMarkerX);
+                markerXDescriptor.AddValueChanged(IsoChart.Plot, OnMarkerX);
             }
             var markerYDescriptor = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerYProperty, typeof(IsoPlot));
             if (markerYDescriptor != null) {
-                markerYDescriptor.RemoveValueChanged(IsoChart.Plot, OnMakrerY);
-                markerYDescriptor.AddValueChanged(IsoChart.Plot, OnMakrerY);
+                markerYDescriptor.RemoveValueChanged(IsoChart.Plot, OnMarkerY);
+                markerYDescriptor.AddValueChanged(IsoChart.Plot, OnMarkerY);
             }
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e) {
             var markerXDescriptor = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerXProperty, typeof(IsoPlot));
             if (markerXDescriptor != null) {
-                markerXDescriptor.RemoveValueChanged(IsoChart.Plot, OnMakrerX);
+                markerXDescriptor.RemoveValueChanged(IsoChart.Plot, OnMarkerX);
             }
             var markerYDescriptor = DependencyPropertyDescriptor.FromProperty(IsoPlot.MarkerYProperty, typeof(IsoPlot));
             if (markerYDescriptor != null) {
-                markerYDescriptor.RemoveValueChanged(IsoChart.Plot, OnMakrerY);
+                markerYDescriptor.RemoveValueChanged(IsoChart.Plot, OnMarkerY);
             }
         }
 
@@ -69,7 +69,7 @@ namespace Welnovel.UI.Chart {
         /// MarkerX is a time, so the cross-section runs along the scan axis. The time chart's X
         /// view is copied from the map's Y view so the two scales line up.
         /// </summary>
-        private void OnMakrerX(object sender, EventArgs e)
+        private void OnMarkerX(object sender, EventArgs e)
         {
             var timePlot = FixedTimeChart.Plot;
             var plot = IsoChart.Plot;
@@ -90,7 +90,7 @@ namespace Welnovel.UI.Chart {
         /// MarkerY is a scan value, so the cross-section runs along time, and the wave chart's X
         /// view follows the map's X view.
         /// </summary>
-        private void OnMakrerY(object sender, EventArgs e)
+        private void OnMarkerY(object sender, EventArgs e)
         {
             var wavePlot = FixedWaveChart.Plot;
             var plot = IsoChart.Plot;
