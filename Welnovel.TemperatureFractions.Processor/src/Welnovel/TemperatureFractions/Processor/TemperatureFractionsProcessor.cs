@@ -113,8 +113,8 @@ namespace Welnovel.TemperatureFractions.Processor
                     // from the single group member that has one; with two or more known members
                     // nothing is copied.
                     var peaks = channel.Peaks.Where(p => (p.Points?.Top?.Time ?? p.Retention.Time.Value ?? 0) <= pentaneLastTime);
-                    var peaks2 = peaks.Where(p => double.IsNaN(p.Doubles.Value1) && !string.IsNullOrEmpty(p.Group));
-                    var groups = peaks2.GroupBy(p=> p.Group);
+                    var unknownBoilingPeaks = peaks.Where(p => double.IsNaN(p.Doubles.Value1) && !string.IsNullOrEmpty(p.Group));
+                    var groups = unknownBoilingPeaks.GroupBy(p=> p.Group);
                     foreach (var group in groups)
                     {
                         // Это гомологи. Не важно сколько в них пиков. Если известен НТК первого, то НТК становится единым для всей группы.
@@ -123,7 +123,7 @@ namespace Welnovel.TemperatureFractions.Processor
                         {
                             var fistPeakInGroup = list.FirstOrDefault();
                             var firstPeakBoilingTemp = fistPeakInGroup?.Doubles.Value1 ?? double.NaN;
-                            var trash = peaks2.Where(p => p.Group == group.Key);
+                            var trash = unknownBoilingPeaks.Where(p => p.Group == group.Key);
                             foreach (var peak in trash)
                             {
                                 peak.Doubles.Value1 = peak.Doubles.Value5 = firstPeakBoilingTemp;
@@ -601,33 +601,33 @@ namespace Welnovel.TemperatureFractions.Processor
 
                     var beginResponse = peak.Points.Begin.Response;
                     var endResponse = peak.Points.End.Response;
-                    var beginTime2 = peak.Points.Begin.Time;
-                    var endTime2 =  peak.Points.End.Time;
+                    var peakBeginTime = peak.Points.Begin.Time;
+                    var peakEndTime =  peak.Points.End.Time;
                     var topTime = peak.Points.Top.Time;
 
                     peak.Doubles.Value7 = topTime;
 
                     var name = peak.Strings.Value0;
 
-                    var peak2 = peak;
+                    var remainder = peak;
                     var rt = peak.Retention.Time.Value ?? topTime;
                     // Cuts one slice per pass until the running end time reaches the peak end; the
                     // 1e-10 margin keeps rounding error from adding an empty trailing slice.
-                    while (endTime2 - endTime > 1e-10)
+                    while (peakEndTime - endTime > 1e-10)
                     {
                         // A cut is made only where the slice boundary falls after the current
                         // piece's begin; otherwise the loop just moves on to the next slice.
-                        if (peak2.Points.Begin.Time < endTime)
+                        if (remainder.Points.Begin.Time < endTime)
                         {
-                            var p = NewPeak(peak2);
-                            p.Standard = (string.IsNullOrEmpty(p.Name) ? peak2.Standard : p.Name) ?? "";
+                            var p = NewPeak(remainder);
+                            p.Standard = (string.IsNullOrEmpty(p.Name) ? remainder.Standard : p.Name) ?? "";
                             p.Name = "";
                             p.Strings.Value0 = name;
                             p.Doubles.Value2 = double.NaN;
                             p.Doubles.Value5 = double.NaN;
                             p.Doubles.Value7 = topTime;
 
-                            var response = CalcXByY(beginResponse, endResponse, beginTime2, endTime2, timeForSplitting);
+                            var response = CalcXByY(beginResponse, endResponse, peakBeginTime, peakEndTime, timeForSplitting);
 
                             var point = GetPoint(channel, timeForSplitting);
                             var peakEnd = new TimeResponse
@@ -642,11 +642,11 @@ namespace Welnovel.TemperatureFractions.Processor
                                 Response = response
                             };
 
-                            var topLeft = timeForSplitting > peak2.Points.Top.Time
+                            var topLeft = timeForSplitting > remainder.Points.Top.Time
                                 ? new TimeResponse
                                 {
-                                    Time = peak2.Points.Top.Time,
-                                    Response = peak2.Points.Top.Response
+                                    Time = remainder.Points.Top.Time,
+                                    Response = remainder.Points.Top.Response
                                 }
                                 : new TimeResponse
                                 {
@@ -654,7 +654,7 @@ namespace Welnovel.TemperatureFractions.Processor
                                     Response = point
                                 };
 
-                            var topRight = timeForSplitting > peak2.Points.Top.Time
+                            var topRight = timeForSplitting > remainder.Points.Top.Time
                                 ? new TimeResponse
                                 {
                                     Time = timeForSplitting,
@@ -662,8 +662,8 @@ namespace Welnovel.TemperatureFractions.Processor
                                 }
                                 : new TimeResponse
                                 {
-                                    Time = peak2.Points.Top.Time,
-                                    Response = peak2.Points.Top.Response
+                                    Time = remainder.Points.Top.Time,
+                                    Response = remainder.Points.Top.Response
                                 };
 
                             
@@ -674,17 +674,17 @@ namespace Welnovel.TemperatureFractions.Processor
                             {
                                 p.Points.Begin = peakBegin;
                                 p.Points.Top = topRight;
-                                peak2.Points.End = peakEnd;
-                                peak2.Points.Top = topLeft;
-                                peak2.Doubles.Value6 = tempCenter;
-                                // peak2 must always be the right-hand remainder, because the next
+                                remainder.Points.End = peakEnd;
+                                remainder.Points.Top = topLeft;
+                                remainder.Doubles.Value6 = tempCenter;
+                                // The remainder must always be the right-hand piece, because the next
                                 // slice boundary lies further right.
-                                peak2 = p;
+                                remainder = p;
                             }
                             else
                             {
-                                peak2.Points.Begin = peakBegin;
-                                peak2.Points.Top = topRight;
+                                remainder.Points.Begin = peakBegin;
+                                remainder.Points.Top = topRight;
                                 p.Points.End = peakEnd;
                                 p.Points.Top = topLeft;
                                 p.Doubles.Value6 = tempCenter;
@@ -706,12 +706,12 @@ namespace Welnovel.TemperatureFractions.Processor
                     // The last remainder gets the centre temperature of the final slice. If it
                     // collapsed to a single point, that centre becomes its direct temperature
                     // instead of being averaged later.
-                    peak2.Doubles.Value6 = tempCenter;
-                    if (peak2.Points.Begin.Time == peak2.Points.End.Time)
+                    remainder.Doubles.Value6 = tempCenter;
+                    if (remainder.Points.Begin.Time == remainder.Points.End.Time)
                     {
-                        peak2.Doubles.Value5 = tempCenter;
-                        peak2.Doubles.Value6 = double.NaN;
-                        peak2.Doubles.Value7 = double.NaN;
+                        remainder.Doubles.Value5 = tempCenter;
+                        remainder.Doubles.Value6 = double.NaN;
+                        remainder.Doubles.Value7 = double.NaN;
                     }
                 }
 
