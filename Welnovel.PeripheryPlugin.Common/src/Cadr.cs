@@ -142,14 +142,14 @@ namespace Welnovel.PeripheryPlugin.Common
         {
             // Starts with all own parameters and removes each one that gets a value, so the result
             // lists those the input did not cover.
-            var parameters2 = Parameters.Cast<IParameter>().ToList();
+            var unsetParameters = Parameters.Cast<IParameter>().ToList();
             foreach (var p in parameters)
             {
-                var p2 = SetValueFromParameter(p);
-                if (p2 != null)
-                    parameters2.Remove(p2);
+                var setParameter = SetValueFromParameter(p);
+                if (setParameter != null)
+                    unsetParameters.Remove(setParameter);
             }
-            return parameters2;
+            return unsetParameters;
         }
         /// <summary>
         /// Задать значение параметра из параметра с соответствующим идентификатором аналогичного типа из коллекции.
