@@ -585,7 +585,6 @@ namespace Welnovel.Periphery.TDS2
                     // Past here only TDSA params and PRGP params are handled; of these, only TDSA
                     // settings and configuration get a copy in Master.
                     if (par.Id.DeviceId != TdsDeviceId && par.Id.ParamId != "PRGP") continue;
-                    Param par1 = par;
 
                     if (par.Id.DeviceId == TdsDeviceId)
                     {
@@ -596,7 +595,7 @@ namespace Welnovel.Periphery.TDS2
                                 par.Id.DeviceId,
                                 _communication.Master.GetDeviceNumber(_device),
                                 par.Id.ParamId,
-                                (s, i, arg3, arg4) => new TdsParam(par1, i)
+                                (s, i, arg3, arg4) => new TdsParam(par, i)
                                 {
                                     IsReal = false
                                 }
