@@ -147,9 +147,9 @@ namespace Welnovel.PeripheryPlugin.Common.UI
 
                         case ValueType.vInt:
                             control = new Welnovel.Controls.Common.IntTextBox();
-                            var style2 = new Style(typeof(TextBox));
-                            style2.BasedOn = Application.Current.TryFindResource("baseTextBoxStyle") as Style;
-                            control.Style = new Style(typeof(Welnovel.Controls.Common.IntTextBox), style2);
+                            var intBaseStyle = new Style(typeof(TextBox));
+                            intBaseStyle.BasedOn = Application.Current.TryFindResource("baseTextBoxStyle") as Style;
+                            control.Style = new Style(typeof(Welnovel.Controls.Common.IntTextBox), intBaseStyle);
                             control.SetBinding(Welnovel.Controls.Common.DigitTextBox<int>.ValueProperty, bind);
                             break;
 
@@ -165,15 +165,15 @@ namespace Welnovel.PeripheryPlugin.Common.UI
                             // Two-way with a converter that copies the selection into a new object
                             // of the property's type, so the stage never holds the control's own
                             // list.
-                            var bind2 = new Binding(p.Name) { Source = stage, Mode = BindingMode.TwoWay, Converter = MultiComboBoxConverter.Instance };
-                            control.SetBinding(Welnovel.Controls.Common.UserControls.MultiSelectComboBox.SelectedValueProperty, bind2);
+                            var selectionBinding = new Binding(p.Name) { Source = stage, Mode = BindingMode.TwoWay, Converter = MultiComboBoxConverter.Instance };
+                            control.SetBinding(Welnovel.Controls.Common.UserControls.MultiSelectComboBox.SelectedValueProperty, selectionBinding);
                             break;
 
                         case ValueType.vDouble:
                             control = new Welnovel.Controls.Common.DoubleTextBox();
-                            var style1 = new Style(typeof(TextBox));
-                            style1.BasedOn = Application.Current.TryFindResource("baseTextBoxStyle") as Style;
-                            control.Style = new Style(typeof(Welnovel.Controls.Common.DoubleTextBox), style1);
+                            var doubleBaseStyle = new Style(typeof(TextBox));
+                            doubleBaseStyle.BasedOn = Application.Current.TryFindResource("baseTextBoxStyle") as Style;
+                            control.Style = new Style(typeof(Welnovel.Controls.Common.DoubleTextBox), doubleBaseStyle);
                             control.SetBinding(Welnovel.Controls.Common.DigitTextBox<double>.ValueProperty, bind);
                             break;
 
