@@ -143,13 +143,13 @@ namespace Welnovel.UI.Chart
         {
             var clip = RenderClip();
             var lineColor = RenderColor(Color, 1d);
-            var lineColor2 = RenderColor(Color, 0.25d);
+            var faintLineColor = RenderColor(Color, 0.25d);
 
             foreach (var line in CalcFunction())
             {
                 // The faint error bands are drawn first so the solid curve stays on top of them.
-                RenderLine(line[1], lineColor2, clip);
-                RenderLine(line[2], lineColor2, clip);
+                RenderLine(line[1], faintLineColor, clip);
+                RenderLine(line[2], faintLineColor, clip);
                 RenderLine(line[0], lineColor, clip);
             }
         }
@@ -160,7 +160,7 @@ namespace Welnovel.UI.Chart
             var h = Y.ValueToPointDelegate();
             var clip = RenderClip();
             var lineColor = RenderColor(Color, 1d);
-            var lineColor2 = RenderColor(Color, 0.25d);
+            var faintLineColor = RenderColor(Color, 0.25d);
             var highlightColor = RenderColor(SystemColors.HighlightColor, 0.5d); // 強調表示色
             var fillColor = RenderColor(SystemColors.WindowColor, 1d);
 
@@ -181,7 +181,7 @@ namespace Welnovel.UI.Chart
                             Point1 = new Point(point.X, h(item.Quantity.Value - item.Quantity.Delta)),
                             Point2 = new Point(point.X, h(item.Quantity.Value + item.Quantity.Delta))
                         };
-                        RenderLine(line, lineColor2, clip);
+                        RenderLine(line, faintLineColor, clip);
                     }
                     //円をRender
                     RenderCircle(point, Radius, lineColor, (item.Chromatogram == ActivePoint) ? highlightColor : fillColor, clip);

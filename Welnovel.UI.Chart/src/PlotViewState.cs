@@ -81,21 +81,21 @@ namespace Welnovel.UI.Chart
         {
             using (var stream = new MemoryStream())
             {
-                using (var writer2 = new BinaryWriter(stream))
+                using (var binaryWriter = new BinaryWriter(stream))
                 {
-                    writer2.Write(Version);
-                    writer2.Write(_views.Count);
+                    binaryWriter.Write(Version);
+                    binaryWriter.Write(_views.Count);
                     foreach (var view in _views)
                     {
-                        writer2.Write(view.Key);
-                        writer2.Write(view.Value.Range);
-                        writer2.Write(view.Value.Minimum);
+                        binaryWriter.Write(view.Key);
+                        binaryWriter.Write(view.Value.Range);
+                        binaryWriter.Write(view.Value.Minimum);
                     }
                     // A missing command or command name is written as an empty string, which Read
                     // then resolves to no command.
-                    writer2.Write(Command == null ? string.Empty : Command.Name ?? string.Empty);
-                    if (writer != null) writer(writer2);
-                    writer2.Flush();
+                    binaryWriter.Write(Command == null ? string.Empty : Command.Name ?? string.Empty);
+                    if (writer != null) writer(binaryWriter);
+                    binaryWriter.Flush();
                     return stream.ToArray();
                 }
             }

@@ -95,7 +95,7 @@ namespace Welnovel.UI.Chart3D
 
             // This group gets no transform, so the backdrop drawn into it stays fixed while the
             // trackball turns the chart.
-            var model1 = new ModelVisual3D
+            var staticModel = new ModelVisual3D
             {
                 Content = _staticModel3Dgroup
             };
@@ -109,7 +109,7 @@ namespace Welnovel.UI.Chart3D
             model.Transform = transform3DGroup;
 
             // The static group is added before the rotating group.
-            MainViewPort.Children.Add(model1);
+            MainViewPort.Children.Add(staticModel);
             MainViewPort.Children.Add(model);
 
             // The trackball is created once and kept across renders, so the handlers are attached
