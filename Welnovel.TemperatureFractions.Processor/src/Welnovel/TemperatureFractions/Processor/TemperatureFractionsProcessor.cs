@@ -118,13 +118,13 @@ namespace Welnovel.TemperatureFractions.Processor
                     foreach (var group in groups)
                     {
                         // Это гомологи. Не важно сколько в них пиков. Если известен НТК первого, то НТК становится единым для всей группы.
-                        var list = peaks.Where(p => p.Group == group.Key && !double.IsNaN(p.Doubles.Value1));
-                        if (list != null && list.Count() == 1)
+                        var knownPeaks = peaks.Where(p => p.Group == group.Key && !double.IsNaN(p.Doubles.Value1));
+                        if (knownPeaks != null && knownPeaks.Count() == 1)
                         {
-                            var fistPeakInGroup = list.FirstOrDefault();
-                            var firstPeakBoilingTemp = fistPeakInGroup?.Doubles.Value1 ?? double.NaN;
-                            var trash = unknownBoilingPeaks.Where(p => p.Group == group.Key);
-                            foreach (var peak in trash)
+                            var firstPeakInGroup = knownPeaks.FirstOrDefault();
+                            var firstPeakBoilingTemp = firstPeakInGroup?.Doubles.Value1 ?? double.NaN;
+                            var peaksToFill = unknownBoilingPeaks.Where(p => p.Group == group.Key);
+                            foreach (var peak in peaksToFill)
                             {
                                 peak.Doubles.Value1 = peak.Doubles.Value5 = firstPeakBoilingTemp;
                             }
