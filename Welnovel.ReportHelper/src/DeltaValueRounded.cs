@@ -83,10 +83,10 @@ namespace Welnovel.ReportHelper
             // Returns the first significant digit itself, not its position: 0.0042 gives 4.
             foreach (var ch in value.ToString("R").Where(ch => ch != '0' && ch != '.' && ch != ','))
             {
-                int val;
-                if (int.TryParse(ch.ToString(), out val))
+                int digit;
+                if (int.TryParse(ch.ToString(), out digit))
                 {
-                    return val;
+                    return digit;
                 }
             }
 

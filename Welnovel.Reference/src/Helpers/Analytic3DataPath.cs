@@ -26,19 +26,19 @@ namespace Welnovel.Reference.Helpers
 
         private static string GetRoot()
         {
-            object val = null;
+            object root = null;
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegKey))
             {
                 if (key != null )
                 {
-                    val = key.GetValue(RegVal);
+                    root = key.GetValue(RegVal);
                 }
             }
 
             // Without a registry value the default is "Analytic 3" at the root of the Windows
             // drive, e.g. C:\Analytic 3.
-            return val == null ? Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows)), "Analytic 3")
-                               : val.ToString();
+            return root == null ? Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows)), "Analytic 3")
+                               : root.ToString();
         }
 
         #endregion
