@@ -1,8 +1,13 @@
+using System.ComponentModel;
+using Welnovel.Panel.SimplePM3.Helpers;
+
 namespace Welnovel.Panel.SimplePM3.SolventCalculator
 {
     /// <summary>
-    /// The solvents the calculator supports. Each member must have an entry in Solvents.
+    /// Solvent choices for the solvent calculator; display names come from ResourceEnumConverter,
+    /// and values follow declaration order, so reordering changes stored values.
     /// </summary>
+    [TypeConverter(typeof(ResourceEnumConverter))]
     public enum SolventType
     {
         Acetone,
@@ -16,7 +21,7 @@ namespace Welnovel.Panel.SimplePM3.SolventCalculator
         IsoOctane,
         Isopropanol,
         Methanol,
-        Pentane,
+        Pentane,        
         Propanol,
         CarbonBisulfide,
         Tetrahydrofuran,

@@ -1,13 +1,8 @@
-using System.ComponentModel;
-using Welnovel.Panel.SimplePM3.Helpers;
-
 namespace Welnovel.Panel.SimplePM3.SolventCalculator
 {
     /// <summary>
-    /// Solvent choices for the solvent calculator; display names come from ResourceEnumConverter,
-    /// and values follow declaration order, so reordering changes stored values.
+    /// The solvents the calculator supports. Each member must have an entry in Solvents.
     /// </summary>
-    [TypeConverter(typeof(ResourceEnumConverter))]
     public enum SolventType
     {
         Acetone,
@@ -21,7 +16,7 @@ namespace Welnovel.Panel.SimplePM3.SolventCalculator
         IsoOctane,
         Isopropanol,
         Methanol,
-        Pentane,        
+        Pentane,
         Propanol,
         CarbonBisulfide,
         Tetrahydrofuran,
