@@ -19,14 +19,14 @@ internal class GaduationLevelConverter : MultiConverterBase<GaduationLevelConver
 		_ = values[1];
 		_ = values[2];
 		Model.Scheduler parent = (values[3] as SchedulerEvent).GetParent<Model.Scheduler>();
-		int num = (int)values[0];
+		int levelIndex = (int)values[0];
 		string[] graduationLevels = GraduationLevelsProvider.GetGraduationLevels((IAnalysisSampleInfo)values[4], parent);
 		// An index out of range falls back to the first level, so -1 or 5 with three levels shows
 		// level 0; an empty array throws here.
-		if (num >= graduationLevels.Count() || num < 0)
+		if (levelIndex >= graduationLevels.Count() || levelIndex < 0)
 		{
 			return graduationLevels[0];
 		}
-		return graduationLevels[num];
+		return graduationLevels[levelIndex];
 	}
 }

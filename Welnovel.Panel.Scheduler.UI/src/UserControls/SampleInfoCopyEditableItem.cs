@@ -31,8 +31,8 @@ internal class SampleInfoCopyEditableItem : NotifyPropertyChanged, IEditableItem
 		set
 		{
 			// Anything other than a boxed true, including null, clears the flag.
-			bool flag = true.Equals(value);
-			_settingsSetter(_settingsGetter().SetFlag(_itemValue, flag));
+			bool isSet = true.Equals(value);
+			_settingsSetter(_settingsGetter().SetFlag(_itemValue, isSet));
 			RaisePropertyChanged("Value");
 		}
 	}

@@ -152,27 +152,27 @@ namespace Welnovel.Panel.Scheduler.Model
         public void SetInstrumentMode(AnalysisSampleInfo sampleInfo, AnalysisTask task)
         {
             ChromatogramPackage package;
-            string text;
+            string modeXml;
             ChromatogramPackage instrumentPackage;
 
             GetMethod(task, sampleInfo, out instrumentPackage, out package);
 
             // Records the mode's provider as the last method before the mode XML is sent to the
             // instrument.
-            LastMethodHelper.Instance.LastMethod = MethodHelper.GetMode(package, out text).Chromatogram.Provider;
+            LastMethodHelper.Instance.LastMethod = MethodHelper.GetMode(package, out modeXml).Chromatogram.Provider;
 
             EventsLogger.Info(this, "Передан метод: " + package.Chromatogram.Provider);
 
-            _instrument.SetModeXml(ModeType.Method, text);
+            _instrument.SetModeXml(ModeType.Method, modeXml);
         }
 
         public static string GetInstrumentMode(AnalysisSampleInfo sampleInfo, AnalysisTask task)
         {
-            ChromatogramPackage method2;
+            ChromatogramPackage method;
             string methodXml;
             ChromatogramPackage instrumentMethod;
-            GetMethod(task, sampleInfo, out instrumentMethod, out method2);
-            LastMethodHelper.Instance.LastMethod = MethodHelper.GetMode(method2, out methodXml).Chromatogram.Provider;
+            GetMethod(task, sampleInfo, out instrumentMethod, out method);
+            LastMethodHelper.Instance.LastMethod = MethodHelper.GetMode(method, out methodXml).Chromatogram.Provider;
             return methodXml;
         }
 

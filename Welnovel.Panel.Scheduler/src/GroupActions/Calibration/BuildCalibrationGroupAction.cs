@@ -106,28 +106,28 @@ namespace Welnovel.Panel.Scheduler.GroupActions.Calibration
 			}
 			// The first task's per-slot methods and projects are copied onto every later task, so
 			// slot j of all tasks calibrates the same project and method.
-			AnalysisTask[] array = base.Tasks.OfType<AnalysisTask>().ToArray();
-			string[] array2 = null;
-			string[] array3 = null;
-			for (int i = 0; i < array.Length; i++)
+			AnalysisTask[] analysisTasks = base.Tasks.OfType<AnalysisTask>().ToArray();
+			string[] firstMethods = null;
+			string[] firstProjects = null;
+			for (int i = 0; i < analysisTasks.Length; i++)
 			{
 				if (i == 0)
 				{
-					array2 = array[i].SampleInfos.Select((AnalysisSampleInfo si) => si.Method).ToArray();
-					array3 = array[i].SampleInfos.Select((AnalysisSampleInfo si) => si.Project).ToArray();
+					firstMethods = analysisTasks[i].SampleInfos.Select((AnalysisSampleInfo si) => si.Method).ToArray();
+					firstProjects = analysisTasks[i].SampleInfos.Select((AnalysisSampleInfo si) => si.Project).ToArray();
 				}
-				AnalysisTask analysisTask = array[i];
+				AnalysisTask analysisTask = analysisTasks[i];
 				for (int j = 0; j < analysisTask.SampleInfos.Count; j++)
 				{
 					// Later tasks with more samples than the first keep their own values for the
 					// extra slots.
-					if (array2.Length > j)
+					if (firstMethods.Length > j)
 					{
-						analysisTask.SampleInfos[j].Method = array2[j];
+						analysisTask.SampleInfos[j].Method = firstMethods[j];
 					}
-					if (array3.Length > j)
+					if (firstProjects.Length > j)
 					{
-						analysisTask.SampleInfos[j].Project = array3[j];
+						analysisTask.SampleInfos[j].Project = firstProjects[j];
 					}
 				}
 				analysisTask.SampleInfos.ProcessAll(delegate(AnalysisSampleInfo si)
@@ -235,15 +235,15 @@ namespace Welnovel.Panel.Scheduler.GroupActions.Calibration
 		/// </summary>
 		private string CreateMethod(Engines.Calibration calibration, IAnalysisSampleInfo sampleInfo)
 		{
-			string text = calibration.Chromatograms.LastOrDefault();
-			if (text == null)
+			string lastChromatogram = calibration.Chromatograms.LastOrDefault();
+			if (lastChromatogram == null)
 			{
 				return null;
 			}
-			ChromatogramPackage package = MethodHelper.GetPackage(text);
-			string text2 = CreateFileName(sampleInfo);
-			ChromatogramPackageSerializer.Serialize(package, text2, DataFormat.Xml, ChromatogramPackageDepth.FullPackage, CompressionOption.Normal);
-			return text2;
+			ChromatogramPackage package = MethodHelper.GetPackage(lastChromatogram);
+			string fileName = CreateFileName(sampleInfo);
+			ChromatogramPackageSerializer.Serialize(package, fileName, DataFormat.Xml, ChromatogramPackageDepth.FullPackage, CompressionOption.Normal);
+			return fileName;
 		}
 
 		private string CreateFileName(IAnalysisSampleInfo sampleInfo)
