@@ -297,7 +297,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
         public void RecalcAllStartTime()
         {
             var th = new Thermostat(ThermostatCount);
-            var num = 0;
+            var position = 0;
 
             foreach (var pos in Method.CommonParam.UsePos)
             {
@@ -305,9 +305,9 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                 // never picks them.
                 if (!pos.Value)
                 {
-                    th.SetTime(num, int.MaxValue);
+                    th.SetTime(position, int.MaxValue);
                 }
-                num++;
+                position++;
             }
 
             if (ModelCommon.NewCompile)

@@ -908,15 +908,15 @@ public class ASHeadSpacePlugin : ASCommonPlugin<ASModel, ASStage>
             if (ModelCommon.NewCompile)
             {
                 CompilerEx.CompileEx(model);
-                var array = CompilerEx.Array;
+                var compiledMethod = CompilerEx.Array;
 
                 if (model.IsSleepCompile)
                 {
                     Logger.Write("************************************Глючные Петины слипы****************************");
                 }
-                Logger.Write("Используется новый компилятор, длина методики={0}", array.Length);
+                Logger.Write("Используется новый компилятор, длина методики={0}", compiledMethod.Length);
                 Logger.FullWrite("Временная шкала: \r\n{0}", CompilerEx.CompiledTimeLine);
-                return array;
+                return compiledMethod;
             }
 
             Compiler.Compile(model);

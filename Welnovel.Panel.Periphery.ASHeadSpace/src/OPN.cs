@@ -777,15 +777,15 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
                 else if (DigitSearch(str[i]) || OpnStatic.IsPoint(str[i]))
                 {
                     wasoper = false;
-                    string num = string.Empty;
+                    string numberText = string.Empty;
                     // In the output of Raspoz, every number is followed by a comma. The comma
                     // marks where the number ends.
                     while (str[i] != Comma)
                     {
-                        num = num + str[i];
+                        numberText = numberText + str[i];
                         i++;
                     }
-                    double res = double.Parse(num, CultureInfo.InvariantCulture);
+                    double res = double.Parse(numberText, CultureInfo.InvariantCulture);
                     Add(6, res);
                     stack.Push(res);
                 }
