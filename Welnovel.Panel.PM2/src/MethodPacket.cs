@@ -101,9 +101,9 @@ namespace Welnovel.Panel.PM2
 			if (bitArray.Length > 32)
 				throw new ArgumentException("Argument length shall be at most 32 bits.");
 
-			var array = new byte[bitArray.Length * 8];
-			bitArray.CopyTo(array, 0);
-			return array;
+			var bytes = new byte[bitArray.Length * 8];
+			bitArray.CopyTo(bytes, 0);
+			return bytes;
 		}
 
 		public event EventHandler Updated;

@@ -725,8 +725,8 @@ namespace Welnovel.Panel.Profile
                         {
                             try
                             {
-                                var array = State.Channels.Where(ch => ch.Integrable).Select(ch => ch.Id).ToArray();
-                                Sessions.Items[0].ChannelsSettings = ChromatographChannel.ChannelsToChannelsSettings(array);
+                                var integrableChannelIds = State.Channels.Where(ch => ch.Integrable).Select(ch => ch.Id).ToArray();
+                                Sessions.Items[0].ChannelsSettings = ChromatographChannel.ChannelsToChannelsSettings(integrableChannelIds);
                                 IsFirstLaunch = false;
                             }
                             catch (Exception ex)
