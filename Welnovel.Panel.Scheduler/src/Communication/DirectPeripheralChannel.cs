@@ -54,7 +54,7 @@ namespace Welnovel.Panel.Scheduler.Communication
       }
       // Raised unconditionally because a new client may already be open and will not raise
       // Connected again.
-      this.RaiseConnectedStateChanged((IPeripheralChannel) this, this.IsConnected);
+      this.RaiseConnectedStateChanged(this, this.IsConnected);
       this.RaisePropertyChanged(new[] { "IsConnected", "Name", "Client" });
     }
 
@@ -80,7 +80,7 @@ namespace Welnovel.Panel.Scheduler.Communication
 
     private void ClientConnectionFailed(object sender, EventArgs e)
     {
-      this.RaiseConnectedStateChanged((IPeripheralChannel) this, this.IsConnected);
+      this.RaiseConnectedStateChanged(this, this.IsConnected);
       this.RaisePropertyChanged(new[] { "IsConnected" });
     }
 
@@ -88,11 +88,11 @@ namespace Welnovel.Panel.Scheduler.Communication
     {
       try
       {
-        this.RaiseDisconnecting((IPeripheralChannel) this);
+        this.RaiseDisconnecting(this);
       }
       catch (Exception ex)
       {
-        EventsLogger.Error((object) this, ex, "{6777483d-6891-4bbe-9e94-6adf182de307}");
+        EventsLogger.Error(this, ex, "{6777483d-6891-4bbe-9e94-6adf182de307}");
       }
     }
 
@@ -102,7 +102,7 @@ namespace Welnovel.Panel.Scheduler.Communication
       // before the client disconnects.
       PanelLog.InfoMessage("Устройство {0} - {1} отключилось", Owner.Name, _client.ToString());
       Parameters.IsConnected = false;
-      this.RaiseConnectedStateChanged((IPeripheralChannel) this, this.IsConnected);
+      this.RaiseConnectedStateChanged(this, this.IsConnected);
       this.RaisePropertyChanged(new[] { "IsConnected" });
     }
 
@@ -110,7 +110,7 @@ namespace Welnovel.Panel.Scheduler.Communication
     {
       PanelLog.InfoMessage("Устройство {0} - {1} подключилось", Owner.Name, _client.ToString());
       Parameters.IsConnected = true;
-      this.RaiseConnectedStateChanged((IPeripheralChannel) this, this.IsConnected);
+      this.RaiseConnectedStateChanged(this, this.IsConnected);
       this.RaisePropertyChanged(new[] { "IsConnected" });
     }
 
@@ -193,14 +193,14 @@ namespace Welnovel.Panel.Scheduler.Communication
         return;
       // Refreshes the device list so the lookup by IP sees the current set of servers.
       MoxaManagement.MoxaManager.Instance.Refresh();
-      MoxaManagement.Moxa moxa = (MoxaManagement.MoxaManager.Instance).FirstOrDefault((Func<MoxaManagement.Moxa, bool>) (m => object.Equals((object) m.IpAddress, (object) clientTcp.Ip)));
+      MoxaManagement.Moxa moxa = (MoxaManagement.MoxaManager.Instance).FirstOrDefault(m => object.Equals(m.IpAddress, clientTcp.Ip));
       if (moxa == null)
         return;
       IPAddress ipAddress = moxa.IpAddress;
-      if (!object.Equals((object) ipAddress, (object) clientTcp.Ip))
+      if (!object.Equals(ipAddress, clientTcp.Ip))
         return;
       moxa.Restart();
-      EventsLogger.Info(this, "Перезагрузка МОХи {0}", (object) clientTcp.Ip);
+      EventsLogger.Info(this, "Перезагрузка МОХи {0}", clientTcp.Ip);
     }
 
     protected virtual void RaiseDataReceived(byte[] obj)
