@@ -1,4 +1,4 @@
-// The registers of the sampler's byte-code machine and the program's debug labels are those of 168
+// The registers of the sampler's byte-code machine and the program's debug labels are those of
 // Welnovel.Periphery.Compilers (Reg in CommandBuilder.2.cs, DebugInfo, DebugInfoEx, StringBuilderEx); this
 // compiler's builder uses them under the same names.
 global using Reg = Welnovel.Periphery.Compilers.Reg;

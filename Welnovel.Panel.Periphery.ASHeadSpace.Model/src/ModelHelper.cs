@@ -454,7 +454,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace
         Unload = 4,
         BlowDown = 7,
         // Earlier names of the same events, read by the compiler (ASHSCompiler dispatches
-        // them by value in this order) and by the plugin (108) from the device's reports.
+        // them by value in this order) and by ASHeadSpacePlugin from the device's reports.
         NONE = BlowDown,
         LEFT_CARRET = StartBlowDown,
         RIGHT_CARRET = EndBlowDown,
