@@ -16,8 +16,8 @@ namespace Welnovel.Panel.PM2.Helpers
         private double _columnLength = 3000;
         private double _columnRadius = 0.016;
         private double _columnTemp = 373.15;
-        private double _columnPressure = 1013000;
-        private double _environmentPressure = 1013000;
+        private double _columnPressure = REF_PRESSURE;
+        private double _environmentPressure = REF_PRESSURE;
 
         /// <summary>
         /// Stored pressure is relative to the environment, so the absolute inlet pressure is
@@ -316,7 +316,7 @@ namespace Welnovel.Panel.PM2.Helpers
         {
             // The range runs from minus one atmosphere (a full vacuum relative to default
             // surroundings) up to the same ceiling as the column pressure.
-            var tRange = EnsureRange(value, -1013000, 10350000);
+            var tRange = EnsureRange(value, -REF_PRESSURE, 10350000);
             _flow = GetFlowByPressure(tRange);
             _speed = GetSpeedByPressure(tRange);
             _pressure = tRange;
