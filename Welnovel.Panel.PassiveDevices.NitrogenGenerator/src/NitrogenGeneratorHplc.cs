@@ -63,37 +63,37 @@ namespace Welnovel.Panel.PassiveDevices.NitrogenGenerator
                       // Matches the first single digit surrounded by spaces, and the spaces stay
                       // in the stored value, e.g. " 3 ".
                       Stage = StageExp.Match(paramsString).Groups[0].Value;
-                       double val;
+                       double concO;
                         // TryParse fails on the empty capture of a missing field, so only that
                         // field keeps its old value and the other fields still update.
-                        if (Double.TryParse(ConcOExp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out val))
+                        if (Double.TryParse(ConcOExp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out concO))
                         {
-                            ConcO = val;
+                            ConcO = concO;
                         }
-                         double v;
-                        if (Double.TryParse(TreactExp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
+                         double tReact;
+                        if (Double.TryParse(TreactExp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out tReact))
                         {
-                            TReact = v;
+                            TReact = tReact;
                         }
-                        double v3;
-                        if (Double.TryParse(FcomprExp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v3))
+                        double fCompr;
+                        if (Double.TryParse(FcomprExp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out fCompr))
                         {
-                            FCompr = v3;
+                            FCompr = fCompr;
                         }
-                        double v2;
-                        if (Double.TryParse(P1Exp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v2))
+                        double p1;
+                        if (Double.TryParse(P1Exp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out p1))
                         {
-                            P1 = v2;
+                            P1 = p1;
                         }
-                    double v4;
-                        if (Double.TryParse(P2Exp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v4))
+                    double p2;
+                        if (Double.TryParse(P2Exp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out p2))
                         {
-                            P2 = v4;
+                            P2 = p2;
                         }
-                    double v5;
-                        if (Double.TryParse(QExp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v5))
+                    double q;
+                        if (Double.TryParse(QExp.Match(paramsString).Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out q))
                         {
-                            Q = v5;
+                            Q = q;
                         }
             }
             catch (Exception ex)
