@@ -819,14 +819,14 @@ namespace Welnovel.Panel.Scheduler.UI.UserControls
             {
                 return;
             }
-            var action1 = @event.GroupActions.FirstOrDefault(ga => ga.ActionId == action.ActionId);
-            if (action1 == null)
+            var eventGroupAction = @event.GroupActions.FirstOrDefault(ga => ga.ActionId == action.ActionId);
+            if (eventGroupAction == null)
             {
                 return;
             }
             foreach (var task in GrdSequence.SelectedItems.OfType<SchedulerTask>().ToArray())
             {
-                task.GroupActions.Remove(action1.Id);
+                task.GroupActions.Remove(eventGroupAction.Id);
             }
             InvalidateAdorner();
             UpdateHost(GrdSequence.SelectedItem as SchedulerTask);
