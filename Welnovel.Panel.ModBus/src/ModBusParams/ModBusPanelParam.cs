@@ -239,46 +239,46 @@ namespace Welnovel.Panel.ModBus.ModBusParams
         public override byte Serialize(StreamWrapper wrapper)
         {
             // Works on a copy, so that write callbacks can fill it in and then apply it once.
-            var val = Value.ToList();
+            var values = Value.ToList();
             for (var i = 0; i < Value.Count; i++)
             {
                 try
                 {
                     // For a numeric type, strings are skipped, and that slot's registers are not
                     // read or written.
-                    if (val[i] is string && ValueType != PanelParamValueType.String) continue;
+                    if (values[i] is string && ValueType != PanelParamValueType.String) continue;
                     switch (ValueType)
                     {
                         case PanelParamValueType.Short:
-                            wrapper.AsInt16(() => (short)Convert.ToInt32(val[i]), s => val[i] = s);
+                            wrapper.AsInt16(() => (short)Convert.ToInt32(values[i]), s => values[i] = s);
                             break;
                         case PanelParamValueType.UShort:
                             // This format provider returns 0 for every format request, which
                             // Convert treats as no format info, so the current culture applies.
-                            wrapper.AsUInt16(()=>(ushort)Convert.ToInt32(val[i],new Provider()), s=> val[i] = s);
+                            wrapper.AsUInt16(()=>(ushort)Convert.ToInt32(values[i],new Provider()), s=> values[i] = s);
                             break;
                         case PanelParamValueType.Float:
-                            wrapper.AsSingle(()=>Convert.ToSingle(val[i]), f=>val[i]=f);
+                            wrapper.AsSingle(()=>Convert.ToSingle(values[i]), f=>values[i]=f);
                             break;
                         case PanelParamValueType.FloatInverse:
-                            wrapper.AsSingle(()=>Convert.ToSingle(val[i]), f=>val[i]=f, true);
+                            wrapper.AsSingle(()=>Convert.ToSingle(values[i]), f=>values[i]=f, true);
                             break;
                         case PanelParamValueType.Double:
-                            wrapper.AsDouble(()=>Convert.ToDouble(val[i]), d=>val[i]=d);
+                            wrapper.AsDouble(()=>Convert.ToDouble(values[i]), d=>values[i]=d);
                             break;
                         case PanelParamValueType.DoubleInverse:
-                            wrapper.AsDouble(()=>Convert.ToDouble(val[i]), d=>val[i]=d, true);
+                            wrapper.AsDouble(()=>Convert.ToDouble(values[i]), d=>values[i]=d, true);
                             break;
                         case PanelParamValueType.Int:
-                            wrapper.AsInt32(()=>Convert.ToInt32(val[i]) , vi=>val[i]= vi);
+                            wrapper.AsInt32(()=>Convert.ToInt32(values[i]) , vi=>values[i]= vi);
                             break;
                         case PanelParamValueType.UInt:
                             // Goes through Int32, so a value above Int32.MaxValue throws, and the
                             // error is logged for that item.
-                            wrapper.AsUInt32(()=>(uint) Convert.ToInt32(val[i]), vi=>val[i] = vi);
+                            wrapper.AsUInt32(()=>(uint) Convert.ToInt32(values[i]), vi=>values[i] = vi);
                             break;
                         case PanelParamValueType.String:
-                            wrapper.AsString(()=>val[i] as string, vi=>val[i] = vi, MaxStringLength);
+                            wrapper.AsString(()=>values[i] as string, vi=>values[i] = vi, MaxStringLength);
                             break;
                         default:
                             throw new ArgumentOutOfRangeException();
@@ -291,7 +291,7 @@ namespace Welnovel.Panel.ModBus.ModBusParams
             }
             // The values are applied to the parameter only for writes. Reads leave the parameter
             // untouched.
-            if (wrapper is WriteWrapper) Value = val;
+            if (wrapper is WriteWrapper) Value = values;
             return BoolToModBusError.StatusOk;
         }
 
