@@ -70,8 +70,7 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace {
 			var model = new ASModel();
 			// The text is parsed into a throwaway model only to check it; the plugin receives the
 			// raw string, not the model.
-			var result = model.LoadFromBase64String(value);
-			if (result)
+			if (model.LoadFromBase64String(value))
 				ASStatic.Plugin.SetState(value, false);
 		}
 

@@ -283,8 +283,7 @@ namespace Welnovel.Panel.PM2.Helpers
 
                 var u = -q/2 + Math.Sqrt(Math.Pow(q/2, 2) - Math.Pow(-p/3, 3));
 
-                var result = Math.Pow(-q - u, 1.0/3) + Math.Pow(u, 1.0/3) - z/3 - _environmentPressure;
-                return result;
+                return Math.Pow(-q - u, 1.0/3) + Math.Pow(u, 1.0/3) - z/3 - _environmentPressure;
             }
             catch
             {

@@ -515,8 +515,7 @@ namespace Welnovel.Panel.SimplePM3.MSD
 
         public string GetModeText()
         {
-            var text = _msdSettings == null ? null : A4MSDSettingsToString.Convert(_msdSettings, _msdConfig);
-            return text;
+            return _msdSettings == null ? null : A4MSDSettingsToString.Convert(_msdSettings, _msdConfig);
         }
 
         public void Stop()
