@@ -2,7 +2,7 @@ namespace Welnovel.Periphery.ASAN
 {
     /// <summary>
     /// First byte of a frame from the sampler (ANDevice.ProcessDataFromPeriphery): an error frame
-    /// of the device (as the headspace plugin 108 reads it, 0x02), or the echo of a host command
+    /// of the device (as the headspace plugin Welnovel.Panel.Periphery.ASHeadSpace reads it, 0x02), or the echo of a host command
     /// (the host's start is 05 03, PeripheryDeviceBase.SendStartToPeriphery).
     /// </summary>
     public enum HSRequestType : byte
@@ -12,7 +12,7 @@ namespace Welnovel.Periphery.ASAN
     }
 
     /// <summary>
-    /// Second byte of a frame: the command it answers (start 03; temperatures 0x0A, as 108 reads
+    /// Second byte of a frame: the command it answers (start 03; temperatures 0x0A, as Welnovel.Panel.Periphery.ASHeadSpace reads
     /// them).
     /// </summary>
     public enum HSCommands : byte

@@ -120,7 +120,7 @@ namespace Welnovel.Periphery.ASCommon
         LongVial4 = WashVial4,
         LongVial5 = 19,
 
-        // Names of the AS3DU-2 thermo aux plugin (273): no vial chosen, its six wash vials (compiled
+        // Names of the AS3DU-2 thermo aux plugin (Welnovel.Periphery.AS3DU2ThermoAux): no vial chosen, its six wash vials (compiled
         // after the sample vials) and a free choice of vial (this project's own code).
         NoVial = None,
         UpWash = A,

@@ -216,7 +216,7 @@ namespace Welnovel.Periphery.ASHS
                             StartTimer(t.NumTimer, t.Timeout, t.AbsTime);
                             break;
                         case HSCommand.WaitTimer:
-                        // AS3DU-2 thermo aux (273): the first sampling waits for the incubation timer
+                        // AS3DU-2 thermo aux (Welnovel.Periphery.AS3DU2ThermoAux): the first sampling waits for the incubation timer
                         // its vial load started (TimerStart carries that timer's number).
                         case HSCommand.TimerStart:
                             WaitTimer(programElement.Parameter);
