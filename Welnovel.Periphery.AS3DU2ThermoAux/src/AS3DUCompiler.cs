@@ -136,9 +136,9 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
       // Position 0 parks the head after the last stage.
       this.CompileMoveToVial(0);
       HSElement[] hsElementArray = this.ProgramElements.ToArray();
-      int num = 0;
+      int ordinalNumber = 0;
       foreach (HSElement hsElement in hsElementArray)
-        hsElement.OrdinalNumber = num++;
+        hsElement.OrdinalNumber = ordinalNumber++;
       return (SeqObject[]) hsElementArray;
     }
 
@@ -173,13 +173,13 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
     protected void MakeWashing(AS3DUMethod method, Action washingPosMovement, double depth, double volume, double speed, int count)
     {
       this.BeginCycle();
-      double num = this.GetSamplingStageDelay(method)/60.0;
+      double delay = this.GetSamplingStageDelay(method)/60.0;
       washingPosMovement();
       this.CompileCarretMovement(depth);
       this.CompilePistonMovement(volume, (int) _config.DefPistonSpeed);
-      this.CompileDelay(num, 0);
+      this.CompileDelay(delay, 0);
       this.CompileCarretMovement(-1.0);
-      this.CompileSaveSliv(volume, speed, num);
+      this.CompileSaveSliv(volume, speed, delay);
       this.EndCycle(count);
     }
 
@@ -269,10 +269,10 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
     {
       if (!this._config.SolventVialDepth.HasValue)
         return method == null ? this._config.MaxVialDepth : method.CommonParameters.VialDepth;
-      double num = (double) this._config.SolventVialDepth.Value;
-      if (num > _config.MaxSolventVialDepth)
+      double solventVialDepth = (double) this._config.SolventVialDepth.Value;
+      if (solventVialDepth > _config.MaxSolventVialDepth)
         return _config.MaxSolventVialDepth;
-      return num;
+      return solventVialDepth;
     }
 
     protected void CompileWorkflowCheckPoint(IHSVial vial, string info)
@@ -305,11 +305,11 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
     protected int GetAvailableThermoNeedlePosition(IHSVial vial)
     {
       int freePosition = 0;
-      foreach (int num in this._config.UseThermostatPositions)
+      foreach (int position in this._config.UseThermostatPositions)
       {
-        if (!((IEnumerable<int>) vial.BlockThermo).Contains<int>(num) && num != vial.IncubatorNumber)
+        if (!((IEnumerable<int>) vial.BlockThermo).Contains<int>(position) && position != vial.IncubatorNumber)
         {
-          freePosition = num;
+          freePosition = position;
           break;
         }
       }
@@ -327,7 +327,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
       this.CompileMoveToIncubator(vial);
       this.CompileCarretMovement(method.CommonParameters.VialDepth);
       int speed = sampling.Speed;
-      double num1 = sampling.Delay/60.0;
+      double delay = sampling.Delay/60.0;
       double volume = sampling.Volume;
       int count = sampling.Count;
       if (count > 0)
@@ -335,14 +335,14 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
         double sampleWashingVolume = this._config.Syringe.GetSampleWashingVolume(volume);
         this.BeginCycle();
         this.CompilePistonMovement(sampleWashingVolume, speed);
-        this.CompileDelay(num1, 0);
+        this.CompileDelay(delay, 0);
         this.CompilePistonMovement(0.0, (ushort) this._config.Syringe.GetSafeSpeed(sampleWashingVolume, (double) this._config.Syringe.MaxSpeed));
-        this.CompileDelay(num1, 0);
+        this.CompileDelay(delay, 0);
         this.EndCycle(count);
       }
-      double num2 = method.InjectionBig.IsActive ? volume / (double) method.InjectionBig.CountInjection : volume;
-      this.CompilePistonMovement(num2, speed);
-      this.CompileDelay(num1, 0);
+      double injectionVolume = method.InjectionBig.IsActive ? volume / (double) method.InjectionBig.CountInjection : volume;
+      this.CompilePistonMovement(injectionVolume, speed);
+      this.CompileDelay(delay, 0);
       this.CompileCarretMovement(-1.0);
     }
 
@@ -354,20 +354,20 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
     private void MakeSamplingSandwich(IHSVial vial, Action moveAction, double delay, double depth, int speed, double upVolume, double midVolume, double downVolume, double startVolume = 0.0)
     {
       moveAction();
-      double num1 = startVolume + upVolume;
+      double upTarget = startVolume + upVolume;
       if (upVolume > 0.0)
-        this.CompilePistonMovement(num1, speed);
-      double num2 = num1 + midVolume;
+        this.CompilePistonMovement(upTarget, speed);
+      double midTarget = upTarget + midVolume;
       if (midVolume > 0.0)
       {
         this.CompileCarretMovement(depth);
-        this.CompilePistonMovement(num2, speed);
+        this.CompilePistonMovement(midTarget, speed);
         this.CompileDelay(delay/60.0, 0);
         this.CompileCarretMovement(-1.0);
       }
-      double num3 = num2 + downVolume;
+      double downTarget = midTarget + downVolume;
       if (downVolume > 0.0)
-        this.CompilePistonMovement(num3, speed);
+        this.CompilePistonMovement(downTarget, speed);
       this.CompileDelay(delay/60.0, 0);
     }
 
@@ -417,14 +417,14 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
       // The first injection is emitted outside the cycle. The cycle covers the remaining
       // CountInjection - 1, each one preceded by a delay and a fresh sampling and marked as a
       // repeat.
-      int num = injection.CountInjection - 1;
-      if (num <= 0)
+      int repeatCount = injection.CountInjection - 1;
+      if (repeatCount <= 0)
         return;
       this.BeginCycle();
       this.CompileDelay(injection.Delay/60.0, 0);
       samplingStage();
       this.CompileInjection(method, vial, (Injection) injection, vial.EvaporatorNumber, true);
-      this.EndCycle(num);
+      this.EndCycle(repeatCount);
     }
   }
 }

@@ -242,7 +242,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 				SeqObject[] sequence = base.Player.GetSequence();
 				// The ordinal of the step now at the head of the queue, or 0 when the queue is
 				// empty, is saved before the queue is cleared.
-				int num = ((sequence.Any()) ? ((HSElement)sequence[0]).OrdinalNumber : 0);
+				int headOrdinal = ((sequence.Any()) ? ((HSElement)sequence[0]).OrdinalNumber : 0);
 				base.Player.ClearSequence();
 				base.Player.WaitTrueFinish();
 				if (error == HSVialError.ERR_READY_FLAG)
@@ -261,31 +261,31 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 				{
 					return;
 				}
-				bool flag = CorrectVial(vial);
-				SeqObject[] array = null;
-				if (flag)
+				bool isVialPlaced = CorrectVial(vial);
+				SeqObject[] compiledSteps = null;
+				if (isVialPlaced)
 				{
-					array = CreateCompiler().CompileMethod(base._runningMethod as AS3DUMethod, vial, base.Config);
+					compiledSteps = CreateCompiler().CompileMethod(base._runningMethod as AS3DUMethod, vial, base.Config);
 				}
-				if (array == null)
+				if (compiledSteps == null)
 				{
 					LogInfo2File("ErrorVial: Компиляция виал не выполнена");
 					Log(Welnovel.Periphery.AS3DU2ThermoAux.Properties.Resources.ErrorVial_CompilingError, true);
 					return;
 				}
-				// With num 0 the array stays all null and an empty sequence is queued.
-				SeqObject[] array2 = new SeqObject[array.Length];
-				if (num > 0)
+				// With headOrdinal 0 remainingSteps stays all null and an empty sequence is queued.
+				SeqObject[] remainingSteps = new SeqObject[compiledSteps.Length];
+				if (headOrdinal > 0)
 				{
-					// Skips the steps already done: with 10 compiled steps and num 3, it copies
+					// Skips the steps already done: with 10 compiled steps and headOrdinal 3, it copies
 					// steps from index 2 into slots 0 to 7, and the nulls left after them are
 					// filtered out below.
-					Array.ConstrainedCopy(array, num - 1, array2, 0, array2.Length - num + 1);
-					array2 = (from seqObj in array2
+					Array.ConstrainedCopy(compiledSteps, headOrdinal - 1, remainingSteps, 0, remainingSteps.Length - headOrdinal + 1);
+					remainingSteps = (from seqObj in remainingSteps
 							  where seqObj != null
 							  select seqObj).ToArray();
 				}
-				base.Player.Enqueue(array2, true);
+				base.Player.Enqueue(remainingSteps, true);
 				base.Player.Play();
 			}
 		}
@@ -300,24 +300,24 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 			{
 				return false;
 			}
-			List<int> list = new List<int>();
+			List<int> freePositions = new List<int>();
 			foreach (int incubatorNumber in base.Config.UseThermostatPositions)
 			{
 				if (!vial.BlockThermo.Contains(incubatorNumber))
 				{
-					list.Add(incubatorNumber);
+					freePositions.Add(incubatorNumber);
 				}
 			}
-			if (list.Count == 0)
+			if (freePositions.Count == 0)
 			{
 				Log(Welnovel.Periphery.AS3DU2ThermoAux.Properties.Resources.PrepareVial_NoAvailableThermoPosition, true);
 				return false;
 			}
-			vial.IncubatorNumber = list.FirstOrDefault();
+			vial.IncubatorNumber = freePositions.FirstOrDefault();
 			AS3DUMethod aS3DUMethod = base._runningMethod as AS3DUMethod;
 			// With needle thermostating on, a single free position is logged as a warning, but the
 			// vial still goes ahead.
-			if (list.Count == 1 && (aS3DUMethod != null) && aS3DUMethod.NeedleThermostating.IsActive)
+			if (freePositions.Count == 1 && (aS3DUMethod != null) && aS3DUMethod.NeedleThermostating.IsActive)
 			{
 				Log(Welnovel.Periphery.AS3DU2ThermoAux.Properties.Resources.PrepareVial_NoAvailableNeedleThermoPosition, true);
 			}

@@ -19,8 +19,8 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 		}
 		protected override void SetModeState(string value)
 		{
-			string[] array = Parse(value, 1);
-			UpdateMethod(array[0]);
+			string[] values = Parse(value, 1);
+			UpdateMethod(values[0]);
 		}
 		/// <summary>
 		/// Format is "evaporator|incubation time|incubator"; the defaults are 1, 60 and 1 for
@@ -28,10 +28,10 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 		/// </summary>
 		protected override void SetAnalysisState(string value)
 		{
-			string[] array = Parse(value, 3);
-			EvaporatorNumber = ToInt(array[0], 1);
-			IncubationTime = ToInt(array[1], 60);
-			IncubatorNumber = ToInt(array[2], 1);
+			string[] values = Parse(value, 3);
+			EvaporatorNumber = ToInt(values[0], 1);
+			IncubationTime = ToInt(values[1], 60);
+			IncubatorNumber = ToInt(values[2], 1);
 		}
 		protected override string GetAnalysisState()
 		{
