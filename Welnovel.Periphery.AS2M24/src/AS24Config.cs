@@ -372,12 +372,12 @@ namespace Welnovel.Periphery.AS2M24
             // Names are rebuilt after the needle lengths change, before the entries are copied
             // into wrappers.
             syringes.RebuildNames();
-            Syringes syringes2 = Syringes.CreateEmpty();
-            foreach (Syringe item2 in syringes)
+            Syringes as24Syringes = Syringes.CreateEmpty();
+            foreach (Syringe syringe in syringes)
             {
-                syringes2.Add(new AS24Syringe(item2));
+                as24Syringes.Add(new AS24Syringe(syringe));
             }
-            return syringes2;
+            return as24Syringes;
         }
     }
 }

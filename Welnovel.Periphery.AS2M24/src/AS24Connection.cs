@@ -324,7 +324,7 @@ namespace Welnovel.Periphery.AS2M24
                         Player player = _player;
                         if (player != null)
                         {
-                            bool flag = true;
+                            bool stopPlayer = true;
                             if (el2 != null)
                             {
                                 // On a device error, the failing step can supply alternative
@@ -333,18 +333,18 @@ namespace Welnovel.Periphery.AS2M24
                                 ProgramElement[] altVariants = el2.GetAltVariants(AS24ErrorToError(Error));
                                 if (altVariants != null)
                                 {
-                                    flag = false;
-                                    List<ProgramElement> list = altVariants.ToList<ProgramElement>();
-                                    ProgramElement val = list.First<ProgramElement>();
-                                    list.Remove(val);
-                                    if (list.Any())
+                                    stopPlayer = false;
+                                    List<ProgramElement> alternatives = altVariants.ToList<ProgramElement>();
+                                    ProgramElement firstAlternative = alternatives.First<ProgramElement>();
+                                    alternatives.Remove(firstAlternative);
+                                    if (alternatives.Any())
                                     {
-                                        player.Enqueue(list.Cast<SeqObject>().ToArray(), false);
+                                        player.Enqueue(alternatives.Cast<SeqObject>().ToArray(), false);
                                     }
-                                    Send(val);
+                                    Send(firstAlternative);
                                 }
                             }
-                            if (flag)
+                            if (stopPlayer)
                             {
                                 player.Stop(false);
                                 _player = null;
@@ -433,8 +433,8 @@ namespace Welnovel.Periphery.AS2M24
         {
             lock (this)
             {
-                bool flag = IsStateSync();
-                if (flag)
+                bool isStateSync = IsStateSync();
+                if (isStateSync)
                 {
                     _sw.Restart();
                 }
@@ -446,7 +446,7 @@ namespace Welnovel.Periphery.AS2M24
                         return false;
                     }
                 }
-                return flag && Error == AS24StateError.None;
+                return isStateSync && Error == AS24StateError.None;
             }
         }
 

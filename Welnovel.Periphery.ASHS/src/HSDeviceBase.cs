@@ -164,20 +164,20 @@ namespace Welnovel.Periphery.ASHS
             if (enumInfo != null)
             {
                 int i = 0;
-                int num = (int)error.Value;
-                if (num > 6)
+                int code = (int)error.Value;
+                if (code > 6)
                 {
-                    i = num - 13;
+                    i = code - 13;
                 }
                 else
                 {
-                    i = num;
+                    i = code;
                 }
                 // Codes 7 to 12 give a negative index and fall through to the raw enum name.
                 if (i >= 0)
                 {
                     // The name is followed by the numeric code, for example "name (15)".
-                    return enumInfo.Names.ElementAt(i).Trim() + string.Format(" ({0})", num);
+                    return enumInfo.Names.ElementAt(i).Trim() + string.Format(" ({0})", code);
                 }
             }
             // Used when the param info is missing or the code has no entry in the list.

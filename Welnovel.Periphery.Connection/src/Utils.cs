@@ -37,9 +37,9 @@ namespace Welnovel.Periphery.Connection
             int i = 0;
             foreach (var n in numbers)
             {
-                byte val8;
-                byte.TryParse(n, out val8);
-                bytes[i++] = val8;
+                byte part;
+                byte.TryParse(n, out part);
+                bytes[i++] = part;
                 if (i == bytes.Length) break;
             }
 

@@ -135,16 +135,16 @@ namespace Welnovel.Periphery.SequencePlayer
         /// First call picks a random index, later calls step round-robin; e.g. 3 vials starting at
         /// 2 give 2, 0, 1. An empty array throws.
         /// </summary>
-        private int GetRandom(ushort[] ar, ref int num)
+        private int GetRandom(ushort[] ar, ref int curNumber)
         {
-            if (num < 0)
+            if (curNumber < 0)
             {
                 var random = new Random();
-                num = (int)Math.Round((ar.Length - 1) * random.NextDouble(), MidpointRounding.AwayFromZero);
+                curNumber = (int)Math.Round((ar.Length - 1) * random.NextDouble(), MidpointRounding.AwayFromZero);
             }
             else
-                num = (num + 1) % ar.Length;
-            return ar[num];
+                curNumber = (curNumber + 1) % ar.Length;
+            return ar[curNumber];
         }
 
         protected List<ProgramElement> ProgramElements { get; private set; }
@@ -396,19 +396,19 @@ namespace Welnovel.Periphery.SequencePlayer
                         poss.Remove((ushort)last.GetCassetePosition());
 
                         // Each fallback's carriage move gets the next fallback, forming a chain.
-                        var baka = pg;
-                        var list2 = new List<ProgramElement>();
+                        var carretMove = pg;
+                        var fallback = new List<ProgramElement>();
                         foreach (var po in poss)
                         {
-                            list2.Clear();
-                            list2.Add(new ProgramElement(ASCommands.MoveCassete, po)
+                            fallback.Clear();
+                            fallback.Add(new ProgramElement(ASCommands.MoveCassete, po)
                             {
                                 Stage = last.Stage
                             });
-                            var pe = new ProgramElement(ASCommands.MoveCarret, baka.Options);
-                            list2.Add(pe);
-                            baka.Alt[SeqenceErrors.VialAbsent] = list2.ToArray();
-                            baka = pe;
+                            var pe = new ProgramElement(ASCommands.MoveCarret, carretMove.Options);
+                            fallback.Add(pe);
+                            carretMove.Alt[SeqenceErrors.VialAbsent] = fallback.ToArray();
+                            carretMove = pe;
                         }
 
                     }
