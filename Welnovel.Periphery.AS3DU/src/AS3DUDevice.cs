@@ -249,8 +249,8 @@ namespace Welnovel.Periphery.AS3DU
             var isWarning = code > 127;
             
 
-            var num = code & 127;
-            var errorCode = (AS3DUError)num;
+            var errorNumber = code & 127;
+            var errorCode = (AS3DUError)errorNumber;
 
             const string errorText = "ОШИБКА '{0}'";
             string errorNumberStr;
@@ -262,7 +262,7 @@ namespace Welnovel.Periphery.AS3DU
             }
             else
             {
-                errorNumberStr = string.Format(errorText, data.ToHex()) + " (" + num + ")";
+                errorNumberStr = string.Format(errorText, data.ToHex()) + " (" + errorNumber + ")";
                 errorTextStr = errorCode.ToString();
             }
 

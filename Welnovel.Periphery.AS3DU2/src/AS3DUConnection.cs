@@ -88,10 +88,10 @@ namespace Welnovel.Periphery.AS3DU2
                     if (elem.Command == ASCommands.FinishStopwatch)
                     {
                         _stageTimeStopwatch.Stop();
-                        var num = (int) elem.Options;
+                        var stopwatchNumber = (int) elem.Options;
                         // Integer division discards part seconds, e.g. 2.9 s counts as 2 s.
                         var tm = _stageTimeStopwatch.ElapsedMilliseconds/1000;
-                        if (num == 3)
+                        if (stopwatchNumber == 3)
                         {
                             Log(string.Format("Корректировка измеренного времени: {0} * 2", tm));
                             // Stopwatch 3 times one evaporator move, and the doubling counts the

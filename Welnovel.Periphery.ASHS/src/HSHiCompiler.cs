@@ -123,11 +123,11 @@ namespace Welnovel.Periphery.ASHS {
 
       var r = Compile(CompiledResult, config, timeOffset);
 
-      var num = 0;
+      var ordinalNumber = 0;
       // This cast assumes every compiled element is an HSElement; the reset element is appended
       // only after numbering, so it never gets a number.
       foreach (HSElement e in r)
-        e.OrdinalNumber = num++;
+        e.OrdinalNumber = ordinalNumber++;
 
       r = r.Concat(new SeqObject[] { new ResetProgramElement() }).ToArray();
 
@@ -594,8 +594,8 @@ namespace Welnovel.Periphery.ASHS {
     }
 
     private void InfinityThermo(N vial, Thermostat thermostat) {
-      foreach (var num in vial.BlockThermo) {
-        thermostat.SetInfinityTime(num);
+      foreach (var incubatorNumber in vial.BlockThermo) {
+        thermostat.SetInfinityTime(incubatorNumber);
       }
     }
 

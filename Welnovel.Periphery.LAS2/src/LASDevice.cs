@@ -667,8 +667,8 @@ namespace Welnovel.Periphery.LAS2
             var serviceData = LasModel.Service;
             if (serviceData == null) return;
             // The byte order is service mode, motor test, valve test, light test.
-            byte[] array = {serviceData.ServiceMode, serviceData.MotorTest, serviceData.ValveTest, serviceData.LightTest};
-            CommandToManager(CommandId.RunTest, array);
+            byte[] testBytes = {serviceData.ServiceMode, serviceData.MotorTest, serviceData.ValveTest, serviceData.LightTest};
+            CommandToManager(CommandId.RunTest, testBytes);
         }
 
 
@@ -782,8 +782,8 @@ namespace Welnovel.Periphery.LAS2
         {
             var calibration = LasModel.Calibration;
             // The byte order is stage, direction, step number.
-            byte[] array = {calibration.CalibrationStage, calibration.MotionDirection, calibration.StepNumber};
-            CommandToManager(CommandId.Calibration, array);
+            byte[] calibrationBytes = {calibration.CalibrationStage, calibration.MotionDirection, calibration.StepNumber};
+            CommandToManager(CommandId.Calibration, calibrationBytes);
         }
 
 

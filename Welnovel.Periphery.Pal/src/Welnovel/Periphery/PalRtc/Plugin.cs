@@ -62,15 +62,15 @@ namespace Welnovel.Periphery.PalRtc
 			{
 				PalPspCommands palPspCommands = new PalPspCommands();
 				var receivedDoc = palPspCommands.ReceiveData(data);
-				string text = palPspCommands.CheckPspError(receivedDoc);
-				if (string.IsNullOrEmpty(text))
+				string errorText = palPspCommands.CheckPspError(receivedDoc);
+				if (string.IsNullOrEmpty(errorText))
 				{
 					ClientId = palPspCommands.GetClientId(receivedDoc);
 					return true;
 				}
 				// The error text is shown to the user, and false is returned without touching
 				// ClientId.
-				MessageBox.Show(text);
+				MessageBox.Show(errorText);
 				return false;
 			}
 			catch (Exception ex)
@@ -125,10 +125,10 @@ namespace Welnovel.Periphery.PalRtc
 		private void StorageSaving(IPeripheralStorage obj)
 		{
 			// Iterates over a snapshot, so the dictionary may change while this runs.
-			KeyValuePair<string, ASMethodStorage<PalMethod>>[] array = _methodStorage.ToArray();
-			for (int i = 0; i < array.Length; i++)
+			KeyValuePair<string, ASMethodStorage<PalMethod>>[] methodStorages = _methodStorage.ToArray();
+			for (int i = 0; i < methodStorages.Length; i++)
 			{
-				KeyValuePair<string, ASMethodStorage<PalMethod>> keyValuePair = array[i];
+				KeyValuePair<string, ASMethodStorage<PalMethod>> keyValuePair = methodStorages[i];
 				if (!string.IsNullOrEmpty(keyValuePair.Key))
 				{
 					keyValuePair.Value.Save();
