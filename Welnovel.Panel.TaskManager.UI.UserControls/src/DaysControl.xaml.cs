@@ -62,7 +62,7 @@ namespace Welnovel.Panel.TaskManager.UI.UserControls
 			System.Globalization.CultureInfo culture
 			)
 		{
-			var flag = value is bool ? (bool)value : false;
+			var isChecked = value is bool ? (bool)value : false;
 
 			var fe = parameter as FrameworkElement;
 			if (fe == null) return false;
@@ -72,7 +72,7 @@ namespace Welnovel.Panel.TaskManager.UI.UserControls
 
 			// XOR only clears the flag if it is already set in Tag; if it is not set, XOR sets it
 			// instead.
-			var dayMask = flag ? (tag | dataContext) : (tag ^ dataContext);
+			var dayMask = isChecked ? (tag | dataContext) : (tag ^ dataContext);
 			return dayMask;
 		}
 	}

@@ -93,7 +93,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.Others
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var flag = value is bool && (bool)value;
+            var isChecked = value is bool && (bool)value;
             var fe = parameter as FrameworkElement;
             if (fe == null)
                 return false;
@@ -102,7 +102,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.Others
             var valueFlag= (LedFlags)System.Convert.ToUInt16(fe.Tag);
             var dcFlag = (LedFlags)(fe.DataContext is LedFlags ? (LedFlags)fe.DataContext : 0);
 
-            return flag ? valueFlag | dcFlag : valueFlag ^ dcFlag;
+            return isChecked ? valueFlag | dcFlag : valueFlag ^ dcFlag;
         }
 
         #endregion

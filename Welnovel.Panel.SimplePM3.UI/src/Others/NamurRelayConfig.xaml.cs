@@ -80,7 +80,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.Others
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var flag = value is bool && (bool)value;
+            var isChecked = value is bool && (bool)value;
             var fe = parameter as FrameworkElement;
             if (fe == null)
                 return false;
@@ -89,7 +89,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.Others
             var valueFlag = (RelayFlags)System.Convert.ToUInt16(fe.Tag);
             var dcFlag = (RelayFlags)(fe.DataContext is RelayFlags ? (RelayFlags)fe.DataContext : 0);
 
-            return flag ? valueFlag | dcFlag : valueFlag ^ dcFlag;
+            return isChecked ? valueFlag | dcFlag : valueFlag ^ dcFlag;
         }
 
         #endregion

@@ -97,11 +97,11 @@ namespace Welnovel.Panel.UI.Helpers
             {
                 try
                 {
-                    var a = Assembly.GetEntryAssembly();
+                    var entryAssembly = Assembly.GetEntryAssembly();
 
                     // The viewer is expected beside the entry assembly; if the directory is null
                     // the bare file name is used instead.
-                    var viewer = Path.Combine(Path.GetDirectoryName(a.Location) ?? "", "Welnovel.LogViewer.exe");
+                    var viewer = Path.Combine(Path.GetDirectoryName(entryAssembly.Location) ?? "", "Welnovel.LogViewer.exe");
                     var p = new Process();
 
                     var psi = new ProcessStartInfo
@@ -110,8 +110,8 @@ namespace Welnovel.Panel.UI.Helpers
                         WindowStyle = ProcessWindowStyle.Normal,
                         FileName = viewer,
                         Arguments = onlyPanel
-                            ? string.Format("/Sources={0} /Suffix={1}", a.GetName().Name, suffix)
-                            : string.Format("/Sources={0}|Analytic3\\FullLog|MSD /Suffix={1}", a.GetName().Name, suffix)
+                            ? string.Format("/Sources={0} /Suffix={1}", entryAssembly.GetName().Name, suffix)
+                            : string.Format("/Sources={0}|Analytic3\\FullLog|MSD /Suffix={1}", entryAssembly.GetName().Name, suffix)
                     };
 
                     p.StartInfo = psi;
