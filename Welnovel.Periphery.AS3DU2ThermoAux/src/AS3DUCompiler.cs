@@ -52,12 +52,12 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
       // The incubation timer uses block 2; the TimerStart commands below (wait for that timer to
       // run out) refer to the same block, so both must change together.
       int incubatorBlock = 2;
-      this.GetProgramElements().Add((HSElement) new HSTimer((object) vial, incubatorBlock, vial.IncubationTime, 0));
+      this.GetProgramElements().Add(new HSTimer((object) vial, incubatorBlock, vial.IncubationTime, 0));
       // Run after every injection stage: stops the shaker and takes the vial back out of the
       // incubator.
       Action returnVial = (Action) (() =>
       {
-        this.GetProgramElements().Add((HSElement) new HSShaker());
+        this.GetProgramElements().Add(new HSShaker());
         this.Add(HSCommand.ExitVial, this.GetIncubatorPosition(vial), vial.VialNumber, 0);
       });
       bool thermoLoaded = false;
@@ -110,25 +110,25 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
           {
             // Kept so CompileInjectionBig can repeat the same sampling before each extra
             // injection.
-            this.samplingStage = (Action) (() => this.CompileSampling(method, vial));
+            this.samplingStage = () => this.CompileSampling(method, vial);
             this.samplingStage();
           }
           else if (stage is SamplingSandwichWithSolvent)
           {
             SamplingSandwichWithSolvent sandwichStage = (SamplingSandwichWithSolvent) stage;
-            this.samplingStage = (Action) (() => this.CompileSamplingSandwichWithSolvent(method, vial, sandwichStage));
+            this.samplingStage = () => this.CompileSamplingSandwichWithSolvent(method, vial, sandwichStage);
             this.samplingStage();
           }
           else if (stage is SamplingSandwichWithStandart)
           {
             SamplingSandwichWithStandart sandwichStage = (SamplingSandwichWithStandart) stage;
-            this.samplingStage = (Action) (() => this.CompileSamplingSandwichWithStandart(method, vial, sandwichStage));
+            this.samplingStage = () => this.CompileSamplingSandwichWithStandart(method, vial, sandwichStage);
             this.samplingStage();
           }
           else if (stage is SamplingSandwich)
           {
             SamplingSandwich sandwichStage = (SamplingSandwich) stage;
-            this.samplingStage = (Action) (() => this.CompileSamplingSandwich(method, vial, sandwichStage));
+            this.samplingStage = () => this.CompileSamplingSandwich(method, vial, sandwichStage);
             this.samplingStage();
           }
         }
@@ -151,7 +151,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
         return;
       this.CompileWorkflowCheckPoint(this.curVial, Resources.Stage_SolventWashing);
       foreach (SpecialVials washVial in solventWashing.WashVials)
-        this.MakeWashing(method, (Action) (() => this.CompileMoveToVial((int) this.GetVialCode(washVial))), this.GetSolventVialDepth(method), solventWashing.Volume, solventWashing.Speed, count);
+        this.MakeWashing(method, () => this.CompileMoveToVial((int) this.GetVialCode(washVial)), this.GetSolventVialDepth(method), solventWashing.Volume, solventWashing.Speed, count);
     }
 
     public void CompileSampleWashing(SampleWashing sampleWashing, AS3DUMethod method, IHSVial vial)
@@ -161,7 +161,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
       if (Utils.IsSame(volume, 0.0, double.Epsilon) || count == 0)
         return;
       this.CompileWorkflowCheckPoint(this.curVial, Resources.Stage_SampleWashing);
-      this.MakeWashing(method, (Action) (() => this.CompileMoveToIncubator(vial)), method.CommonParameters.VialDepth, sampleWashing.Volume, sampleWashing.Speed, count);
+      this.MakeWashing(method, () => this.CompileMoveToIncubator(vial), method.CommonParameters.VialDepth, sampleWashing.Volume, sampleWashing.Speed, count);
     }
 
     /// <summary>
@@ -277,7 +277,7 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 
     protected void CompileWorkflowCheckPoint(IHSVial vial, string info)
     {
-      this.GetProgramElements().Add((HSElement) new HSWorkflowCheckPointElement((object) vial, info));
+      this.GetProgramElements().Add(new HSWorkflowCheckPointElement((object) vial, info));
     }
 
     protected void NeedleThermostating(int thermoTimer, IHSVial vial)
@@ -373,21 +373,21 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 
     protected void CompileSamplingSandwich(AS3DUMethod method, IHSVial vial, SamplingSandwich sampling)
     {
-      this.MakeSamplingSandwich(vial, (Action) (() => this.CompileMoveToIncubator(vial)), sampling.Delay, method.CommonParameters.VialDepth, sampling.Speed, sampling.VolumeUp, sampling.Volume, sampling.VolumeDown, 0.0);
+      this.MakeSamplingSandwich(vial, () => this.CompileMoveToIncubator(vial), sampling.Delay, method.CommonParameters.VialDepth, sampling.Speed, sampling.VolumeUp, sampling.Volume, sampling.VolumeDown, 0.0);
     }
 
     protected void CompileSamplingSandwichWithSolvent(AS3DUMethod method, IHSVial vial, SamplingSandwichWithSolvent sampling)
     {
-      this.MakeSamplingSandwich(vial, (Action) (() => this.CompileMoveToVial((int) this.GetVialCode(sampling.SolventVial))), sampling.Delay, this.GetSolventVialDepth(method), sampling.Speed, sampling.VolumeUp, sampling.SolventVolume, sampling.VolumeMid, 0.0);
+      this.MakeSamplingSandwich(vial, () => this.CompileMoveToVial((int) this.GetVialCode(sampling.SolventVial)), sampling.Delay, this.GetSolventVialDepth(method), sampling.Speed, sampling.VolumeUp, sampling.SolventVolume, sampling.VolumeMid, 0.0);
       // The second pass starts from the volume already in the syringe, so the targets keep growing
       // instead of restarting at 0.
-      this.MakeSamplingSandwich(vial, (Action) (() => this.CompileMoveToIncubator(vial)), sampling.Delay, method.CommonParameters.VialDepth, sampling.Speed, 0.0, sampling.Volume, sampling.VolumeDown, sampling.VolumeUp + sampling.SolventVolume + sampling.VolumeMid);
+      this.MakeSamplingSandwich(vial, () => this.CompileMoveToIncubator(vial), sampling.Delay, method.CommonParameters.VialDepth, sampling.Speed, 0.0, sampling.Volume, sampling.VolumeDown, sampling.VolumeUp + sampling.SolventVolume + sampling.VolumeMid);
     }
 
     protected void CompileSamplingSandwichWithStandart(AS3DUMethod method, IHSVial vial, SamplingSandwichWithStandart sampling)
     {
-      this.MakeSamplingSandwich(vial, (Action) (() => this.CompileMoveToVial(sampling.StandartVial)), sampling.Delay, method.CommonParameters.VialDepth, sampling.Speed, sampling.VolumeUp, sampling.StandartVolume, sampling.VolumeMid, 0.0);
-      this.MakeSamplingSandwich(vial, (Action) (() => this.CompileMoveToIncubator(vial)), sampling.Delay, method.CommonParameters.VialDepth, sampling.Speed, 0.0, sampling.Volume, sampling.VolumeDown, sampling.VolumeUp + sampling.StandartVolume + sampling.VolumeMid);
+      this.MakeSamplingSandwich(vial, () => this.CompileMoveToVial(sampling.StandartVial), sampling.Delay, method.CommonParameters.VialDepth, sampling.Speed, sampling.VolumeUp, sampling.StandartVolume, sampling.VolumeMid, 0.0);
+      this.MakeSamplingSandwich(vial, () => this.CompileMoveToIncubator(vial), sampling.Delay, method.CommonParameters.VialDepth, sampling.Speed, 0.0, sampling.Volume, sampling.VolumeDown, sampling.VolumeUp + sampling.StandartVolume + sampling.VolumeMid);
     }
 
     protected void CompileInjection(AS3DUMethod method, IHSVial vial, Injection injection, int evaporatorNumber, bool repeatStart)
