@@ -73,19 +73,19 @@ namespace Welnovel.Periphery.AS2M18
                 return;
 
             const string errorStr = "ОШИБКА '{0}'";
-            byte b = (byte)error;
-            string str = null;
+            byte code = (byte)error;
+            string logText = null;
             string res = "";
 
             // Codes outside the enum are logged as raw hex plus the decimal code.
             if (Enum.IsDefined(typeof(AS18Error), error))
             {
-                str = string.Format(errorStr, error.ConvertToString());
+                logText = string.Format(errorStr, error.ConvertToString());
                 res = AS18Helper.ConvertToString(error);
             }
             else if (data != null)
             {
-                str = string.Format(errorStr, data.ToHex()) + " (" + b + ")";
+                logText = string.Format(errorStr, data.ToHex()) + " (" + code + ")";
                 res = error.ToString();
             }
 
@@ -100,11 +100,11 @@ namespace Welnovel.Periphery.AS2M18
             bool isFatal = errorCode == ErrorCode.FatalError;
             Error = errorCode;
             string msg = isFatal ? Resources.AS18Device_UpdateDeviceError__фатальная : string.Empty;
-            str = string.Format("({0}) ", (int)error) + str;
+            logText = string.Format("({0}) ", (int)error) + logText;
 
             ErrorStr = isFatal ? Welnovel.Periphery.AS2M.Properties.Resources.FatalError : Welnovel.Periphery.AS2M.Properties.Resources.Error;
             Log(ErrorStr, error != AS18Error.None, res, (int)error);
-            LogError2File(str, new object[] { msg });
+            LogError2File(logText, new object[] { msg });
         }
 
         protected override AS2M.CompileResult Compile(IPeripheralSettings settings, bool analyse)

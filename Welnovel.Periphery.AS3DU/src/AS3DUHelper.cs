@@ -49,9 +49,9 @@ namespace Welnovel.Periphery.AS3DU
         
         public static bool IsFatalError(this AS3DUError error)
         {
-            var num = (byte)error;
+            var code = (byte)error;
             // Besides the list, any error number from 1 to 19 counts as fatal.
-            return fatalErrors.Contains(error) || num > 0 && num < 20;
+            return fatalErrors.Contains(error) || code > 0 && code < 20;
         }
 
         public static bool IsNumberError(this AS3DUError error)

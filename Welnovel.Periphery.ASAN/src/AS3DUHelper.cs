@@ -59,10 +59,10 @@ namespace Welnovel.Periphery.ASAN
         {
             // Any code from 1 to 19 is fatal whether or not it is listed; 0 and 20 are not caught
             // by the range test.
-            var val = (byte)error;
+            var code = (byte)error;
             // An enum value wider than a byte is truncated by the cast, so the range test sees
             // only its low byte.
-            return fatalErrors.Contains(error) || (val > 0 && val < 20);
+            return fatalErrors.Contains(error) || (code > 0 && code < 20);
         }
 
         private static AS3DUError[] fatalErrors2 = new[]

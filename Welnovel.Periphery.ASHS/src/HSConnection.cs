@@ -562,25 +562,25 @@ namespace Welnovel.Periphery.ASHS
         {
             if (isFree)
             {
-                var obj = _lastObj as HSElement;
-                if (obj != null)
+                var lastElement = _lastObj as HSElement;
+                if (lastElement != null)
                 {
-                    if (obj.Command == HSCommand.MoveVialToIncubator)
+                    if (lastElement.Command == HSCommand.MoveVialToIncubator)
                     {
-                        var vial = obj.Vial as IHSVial;
+                        var vial = lastElement.Vial as IHSVial;
                         if (vial != null)
                         {
                             if (vial.Error.Contains(HSVialError.MissVial))
                             {
                                 vial.Stage = HSVialStage.Missed;
-                            } else if (!vial.BlockThermo.Contains(obj.Parameter2))
+                            } else if (!vial.BlockThermo.Contains(lastElement.Parameter2))
                             {
                                 vial.Stage = HSVialStage.Loaded;
                             }
                         }
-                    } else if (obj.Command == HSCommand.MoveIncubatorToVial)
+                    } else if (lastElement.Command == HSCommand.MoveIncubatorToVial)
                     {
-                        var vial = obj.Vial as IHSVial;
+                        var vial = lastElement.Vial as IHSVial;
                         if (vial != null)
                         {
                             if (vial.Stage == HSVialStage.Loaded)

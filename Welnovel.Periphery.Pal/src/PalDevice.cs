@@ -804,19 +804,19 @@ namespace Welnovel.Periphery.Pal
     /// </summary>
     public override void DataFromUI(String data)
     {
-      var obj = data.FromJSONString<PalUIData>();
-      switch (obj.Id)
+      var uiData = data.FromJSONString<PalUIData>();
+      switch (uiData.Id)
       {
         case PalUICommand.NewMode:
-          var modeName = (string)obj.Data;
+          var modeName = (string)uiData.Data;
           var mode = GetCurrentMode(modeName);
           if (mode == null) { return; }
           mode.CreateNewMethod(AvailableModules);
           break;
         case PalUICommand.LoadMode:
-          var ModeName = (string)obj.Data.ModeName;
+          var ModeName = (string)uiData.Data.ModeName;
           var current = GetCurrentMode(ModeName);
-          var method = (string)obj.Data.Method;
+          var method = (string)uiData.Data.Method;
           if (current == null || method == null) { return; }
           if (current.SelectedMethod is PalLiquidInjectionMode)
           {
@@ -834,7 +834,7 @@ namespace Welnovel.Periphery.Pal
               }
           break;
         case PalUICommand.SaveMode:
-          var SaveModeName = (string)obj.Data;
+          var SaveModeName = (string)uiData.Data;
           var injectionMode = GetCurrentMode(SaveModeName);
           if (injectionMode == null) { return; }
           if (injectionMode.SelectedMethod is PalLiquidInjectionMode)
@@ -853,7 +853,7 @@ namespace Welnovel.Periphery.Pal
               }
           break;
         case PalUICommand.CopyMode:
-          var CopyModeName = (string)obj.Data;
+          var CopyModeName = (string)uiData.Data;
           var Mode = GetCurrentMode(CopyModeName);
           if (Mode == null) { return; }
           Mode.CopyMethod(AvailableModules);
