@@ -88,18 +88,18 @@ namespace Welnovel.Periphery.Compilers
 
       // Splits on '\n' and strips '\r', so both LF and CRLF text load the same way.
       var lines = value.Split('\n');
-      foreach (var line1 in lines)
+      foreach (var rawLine in lines)
       {
-        var line = line1.Replace("\r", "");
+        var line = rawLine.Replace("\r", "");
         if (ProcessLine(line))
           continue;
 
-        var pathToLog = line.Split('|');
-        ushort a;
+        var parts = line.Split('|');
+        ushort address;
         // Only "address|name" lines with a valid ushort address are kept. Anything else is
         // ignored, and repeated addresses keep the last name.
-        if (pathToLog.Count() == 2 && ushort.TryParse(pathToLog[0], out a))
-          this[a] = pathToLog[1];
+        if (parts.Count() == 2 && ushort.TryParse(parts[0], out address))
+          this[address] = parts[1];
       }
     }
 
@@ -121,21 +121,20 @@ namespace Welnovel.Periphery.Compilers
       // Cleared first, so a missing file leaves an empty map.
       Clear();
 
-      var fn = fileName;
-      if (!File.Exists(fn))
+      if (!File.Exists(fileName))
         return;
 
-      using (var sr = new StreamReader(fn, Encoding.ASCII))
+      using (var sr = new StreamReader(fileName, Encoding.ASCII))
       {
         while (sr.Peek() >= 0)
         {
           var line = sr.ReadLine();
           if (ProcessLine(line))
             continue;
-          var pathToLog = line.Split('|');
-          ushort a;
-          if (pathToLog.Count() == 2 && ushort.TryParse(pathToLog[0], out a))
-            this[a] = pathToLog[1];
+          var parts = line.Split('|');
+          ushort address;
+          if (parts.Count() == 2 && ushort.TryParse(parts[0], out address))
+            this[address] = parts[1];
         }
       }
     }

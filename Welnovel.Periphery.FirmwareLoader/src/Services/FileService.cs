@@ -303,18 +303,18 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
                 firmware.Data = new byte[firmware.Info.FlashSize];
 
                 var upperAddressBin = 0;
-                foreach (var str in hexList)
+                foreach (var hexLine in hexList)
                 {
-                    var dataBin = new byte[str.Length / 2];
-                    if (str[0] != ':')
+                    var dataBin = new byte[hexLine.Length / 2];
+                    if (hexLine[0] != ':')
                     {
                         return false;
                     }
-                    var dataLen = ByteHelper.CharToByte(str[1], str[2]);
+                    var dataLen = ByteHelper.CharToByte(hexLine[1], hexLine[2]);
 
                     // A record holds the colon plus 2 digits each for length, address (2 bytes),
                     // type and checksum, 11 characters in all, plus 2 per data byte.
-                    if (str.Length != dataLen * 2 + 11)
+                    if (hexLine.Length != dataLen * 2 + 11)
                     {
                         return false;
                     }
@@ -326,7 +326,7 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
                     // sum wraps to zero.
                     for (i = 0; i <= dataLen + 4; i++)
                     {
-                        dataBin[i] = ByteHelper.CharToByte(str[i + i + 1], str[i + i + 2]);
+                        dataBin[i] = ByteHelper.CharToByte(hexLine[i + i + 1], hexLine[i + i + 2]);
                         bt += dataBin[i];
                     }
 
@@ -337,12 +337,12 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
 
                     int address;
 
-                    var cmd = ByteHelper.CharToByte(str[7], str[8]);
+                    var cmd = ByteHelper.CharToByte(hexLine[7], hexLine[8]);
                     switch (cmd)
                     {
                         case 0:
-                            address = ByteHelper.CharToByte(str[3], str[4]) * 256
-                                      + ByteHelper.CharToByte(str[5], str[6]) + upperAddressBin;
+                            address = ByteHelper.CharToByte(hexLine[3], hexLine[4]) * 256
+                                      + ByteHelper.CharToByte(hexLine[5], hexLine[6]) + upperAddressBin;
 
                             if (address + dataLen > firmware.Data.Length)
                             {
@@ -374,8 +374,8 @@ namespace Welnovel.Periphery.FirmwareLoader.Services
                         case 2:
                             // Type 2 gives a segment base, and the value is multiplied by 16 to
                             // form an address.
-                            upperAddressBin = (ByteHelper.CharToByte(str[9], str[10]) * 256 +
-                                               ByteHelper.CharToByte(str[11], str[12])) * 16;
+                            upperAddressBin = (ByteHelper.CharToByte(hexLine[9], hexLine[10]) * 256 +
+                                               ByteHelper.CharToByte(hexLine[11], hexLine[12])) * 16;
                             break;
 
                         case 4:
