@@ -79,9 +79,9 @@ namespace Welnovel.Periphery.AS2M24
                         }
                     case ASCommands.Valve:
                         {
-                            byte val = (byte)el2.Options;
-                            _compiler.Valve(val);
-                            Log("Клапан " + val);
+                            byte valveState = (byte)el2.Options;
+                            _compiler.Valve(valveState);
+                            Log("Клапан " + valveState);
                             break;
                         }
                     case ASCommands.Wait:

@@ -132,12 +132,12 @@ namespace Welnovel.Periphery.AS2M24
         /// </summary>
         public ushort SpeedTo(double volume, double pp3)
         {
-            ushort val = (ushort)Math.Round((ScaleLength * volume) / (pp3 * 60.0 * MaxVolume),
+            ushort speedHz = (ushort)Math.Round((ScaleLength * volume) / (pp3 * 60.0 * MaxVolume),
                 MidpointRounding.AwayFromZero);
-            if (val < 1) return 1;
-            if (IsAirSyringe && val > AirSyringeMaxSpeedInHz) return 185;
-            if (!IsAirSyringe && val > MaxSpeedInHz) return 3000;
-            return val;
+            if (speedHz < 1) return 1;
+            if (IsAirSyringe && speedHz > AirSyringeMaxSpeedInHz) return 185;
+            if (!IsAirSyringe && speedHz > MaxSpeedInHz) return 3000;
+            return speedHz;
         }
 
         /// <summary>
