@@ -168,11 +168,11 @@ namespace Welnovel.Panel.Scheduler.Model
 
         public static string GetInstrumentMode(AnalysisSampleInfo sampleInfo, AnalysisTask task)
         {
-            ChromatogramPackage method;
+            ChromatogramPackage method2;
             string methodXml;
             ChromatogramPackage instrumentMethod;
-            GetMethod(task, sampleInfo, out instrumentMethod, out method);
-            LastMethodHelper.Instance.LastMethod = MethodHelper.GetMode(method, out methodXml).Chromatogram.Provider;
+            GetMethod(task, sampleInfo, out instrumentMethod, out method2);
+            LastMethodHelper.Instance.LastMethod = MethodHelper.GetMode(method2, out methodXml).Chromatogram.Provider;
             return methodXml;
         }
 
