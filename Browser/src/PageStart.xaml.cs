@@ -40,7 +40,7 @@ namespace Browser
         /// fourth part). Components below it are listed as incompatible with the new storage
         /// format.
         /// </summary>
-        private const int СontrolVersion = 180829;
+        private const int ControlVersion = 180829;
         private bool _isLicensesChecked;
 
         private static readonly string DownloadPage = "https://updates.example/download/a3/analytic31-build-info.txt";
@@ -1386,7 +1386,7 @@ namespace Browser
             // adds its name on its own line to the warning text.
             foreach (var version in _versions.Where(v => v.IsCheckCompatibility))
             {
-                if (GetVersionInt(version.VersionValue) < СontrolVersion)
+                if (GetVersionInt(version.VersionValue) < ControlVersion)
                 {
                     message += version.Name + Environment.NewLine;
                 }
@@ -1416,7 +1416,7 @@ namespace Browser
                 return (fileText.Contains("ChrxType=NewType") || globalSettings.ChrxType == SaveFormatType.NewType) &&
                        _versions
                            .Where(v => v.Path == NavigatorHelper.PathAnalytic30 || v.Path == NavigatorHelper.PathAnalytic31)
-                           .Any(version => GetVersionInt(version.VersionValue) >= СontrolVersion);
+                           .Any(version => GetVersionInt(version.VersionValue) >= ControlVersion);
             }
             catch
             {
@@ -1430,7 +1430,7 @@ namespace Browser
             var result = 0;
             var versions = version.Split('.');
             // Versions with fewer than four dotted parts count as 0, so they are always below
-            // СontrolVersion and get listed as needing an update in CheckCompatibility.
+            // ControlVersion and get listed as needing an update in CheckCompatibility.
             if (versions.Length < 4)
             {
                 return result;
@@ -1439,7 +1439,7 @@ namespace Browser
             {
                 // Concatenates the third and fourth dotted parts as text rather than adding them,
                 // e.g. "3.1.18.0829" gives "18"+"0829" = 180829, which is compared with
-                // СontrolVersion. A zero-padded fourth part is needed for this ordering to hold.
+                // ControlVersion. A zero-padded fourth part is needed for this ordering to hold.
                 // An overflowing or non-numeric result falls back to 0.
                 result = Convert.ToInt32(versions[2] + versions[3]);
             }

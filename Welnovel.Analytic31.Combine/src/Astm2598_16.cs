@@ -578,12 +578,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
         /// The result order is liquid, gas, molar, mass. The caller unpacks it by index in that
         /// order.
         /// </summary>
-        private static List<double> SumUnsaturatedComponentsConcentrations(List<ResultPeaksLiqGasMolarMass> сomponents)
+        private static List<double> SumUnsaturatedComponentsConcentrations(List<ResultPeaksLiqGasMolarMass> components)
         {
-            var sumLiq = сomponents.Where(pc => pc.IsUnsaturated).Sum(pc => pc.LiqConcentrationDouble);
-            var sumGas = сomponents.Where(pc => pc.IsUnsaturated).Sum(pc => pc.GasConcentrationDouble);
-            var sumMass = сomponents.Where(pc => pc.IsUnsaturated).Sum(pc => pc.MassConcentrationDouble);
-            var sumMolar = сomponents.Where(pc => pc.IsUnsaturated).Sum(pc => pc.MolarConcentrationDouble);
+            var sumLiq = components.Where(pc => pc.IsUnsaturated).Sum(pc => pc.LiqConcentrationDouble);
+            var sumGas = components.Where(pc => pc.IsUnsaturated).Sum(pc => pc.GasConcentrationDouble);
+            var sumMass = components.Where(pc => pc.IsUnsaturated).Sum(pc => pc.MassConcentrationDouble);
+            var sumMolar = components.Where(pc => pc.IsUnsaturated).Sum(pc => pc.MolarConcentrationDouble);
 
             return new List<double>()
                 {

@@ -692,7 +692,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
         {
             // The fallback here is GradControl, while DefaultSettings stores
             // SulfurContainingComponents. Only a missing setting gets this fallback.
-            var tempСalculationType = CombineBase.GetValue(settings.Calculations, _calcName,
+            var tempCalculationType = CombineBase.GetValue(settings.Calculations, _calcName,
                 CommonCalculationConst, Gost34723CalculateType.GradControl);
 
             var tempTemperature = CombineBase.GetValue(settings.Calculations, _calcName,
@@ -726,12 +726,12 @@ namespace Welnovel.Analytic31.Combine.Calculations
             
             if (doGradControlNecessarily)
             {
-                tempСalculationType = Gost34723CalculateType.GradControl;
+                tempCalculationType = Gost34723CalculateType.GradControl;
             }
             
             // Accuracy control and resolution are read only in sulfur mode; in calibration-control
             // mode they keep their defaults.
-            if ((int)tempСalculationType == 0)
+            if ((int)tempCalculationType == 0)
             {
                 gostP53367Settings.CurrentCalcString = CurrentCalcSulfur;
                 gostP53367Settings.IsNeedCalcTry = CombineBase.GetValue(settings.Calculations, _calcName,

@@ -345,7 +345,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
         /// </summary>
         private void CalculateObservationalError(IEnumerable<Chromatogram.Model.Chromatogram> chromatograms)
         {
-            СalibrationСharacteristic calibr = new СalibrationСharacteristic();
+            CalibrationCharacteristic calibr = new CalibrationCharacteristic();
             List<Chromatogram.Model.PeakTuple> pt = new List<Chromatogram.Model.PeakTuple>();
 
             // Throws when the list is empty, since FirstOrDefault then returns null.

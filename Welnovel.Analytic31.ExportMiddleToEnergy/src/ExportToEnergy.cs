@@ -16,7 +16,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
     public static class ExportToEnergy
     {
         public static LiteDbConnection Connection = new LiteDbConnection();
-        private static readonly IFormatProvider Сulture = new CultureInfo("ru-RU", true);
+        private static readonly IFormatProvider Culture = new CultureInfo("ru-RU", true);
         public static Configuration _config;
         public static ClientSettingsSection _configSection;
 
@@ -160,10 +160,10 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
             Connection.Open(databaseFile);
 
             Analyse analyse = new Analyse {
-                AnalyseDate = settings.AnalyseDate.ToString(Сulture),
+                AnalyseDate = settings.AnalyseDate.ToString(Culture),
                 AnalyseOperator = "-",
                 ChromName = chromatogram.Name,
-                SamplingDate = string.IsNullOrEmpty(settings.SamplingDate.ToString(Сulture)) ? chromatogram.Sample.SamplingDate.ToString(Сulture) : settings.SamplingDate.ToString(Сulture),
+                SamplingDate = string.IsNullOrEmpty(settings.SamplingDate.ToString(Culture)) ? chromatogram.Sample.SamplingDate.ToString(Culture) : settings.SamplingDate.ToString(Culture),
                 SamplingOperator = string.IsNullOrEmpty(settings.SamplingOperator) ? chromatogram.User : settings.SamplingOperator,
                 OperatorAnalysis = string.IsNullOrEmpty(settings.OperatorAnalysis) ? chromatogram.User : settings.OperatorAnalysis,
                 Buble = false,
@@ -220,7 +220,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             // the placeholder "0+0+0" also follows.
                             analyse.H2 = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -243,7 +243,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.N2 = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' +(double.IsNaN(resultPeak.Calculation.Accuracy)? "0": resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' +(double.IsNaN(resultPeak.Calculation.Accuracy)? "0": resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -266,7 +266,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.O2 = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -289,7 +289,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.CO = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -313,7 +313,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.CO2 = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -336,7 +336,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.CH4 = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -359,7 +359,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.C2H2 = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -382,7 +382,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.C2H4 = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -405,7 +405,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.C2H6 = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -426,7 +426,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.H2O = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -447,7 +447,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
                             }
                             analyse.Ionol = new Element
                                 {
-                                    MeasuredValue = corConc.ToString("R", Сulture) + '+' + resultPeak.Calculation.Area.ToString("R", Сulture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Сulture)),
+                                    MeasuredValue = corConc.ToString("R", Culture) + '+' + resultPeak.Calculation.Area.ToString("R", Culture) + '+' + (double.IsNaN(resultPeak.Calculation.Accuracy) ? "0" : resultPeak.Calculation.Accuracy.ToString("R", Culture)),
                                     LimitValue = "",
                                     Color = "Black"
                                 };
@@ -490,7 +490,7 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
 
         /// <summary>
         /// Matches on transformer name only, not station or place, and compares the stored
-        /// AnalysDate text with the date formatted with Сulture, so both must use the same format.
+        /// AnalysDate text with the date formatted with Culture, so both must use the same format.
         /// Returns true even when no key is found, leaving keyAnalyse at 0.
         /// </summary>
         private static bool AnalyseExist(Analyse analyse,ExportMiddleToEnergySettings settings, out int keyAnalyse)

@@ -253,11 +253,11 @@ namespace Welnovel.Analytic31.Calculation.UI.ExtensionControls
         {
             var newItem = CreateNewHistoryItem(settings);
             if (newItem.Chromatograms == null || newItem.Chromatograms.Length == 0) return;
-            var сontain = Contains(newItem);
-            if (сontain != null)
+            var contain = Contains(newItem);
+            if (contain != null)
             {
-                сontain.DateTime = newItem.DateTime;
-                сontain.Name = newItem.Name;
+                contain.DateTime = newItem.DateTime;
+                contain.Name = newItem.Name;
                 return;
             }
             // The array grows in place and is not re-sorted, so the new item sits last in Items

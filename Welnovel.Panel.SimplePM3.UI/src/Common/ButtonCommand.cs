@@ -96,7 +96,7 @@ namespace Welnovel.Panel.SimplePM3.UI.ExternalEdits.Common
             param.Assigned = val;
         }
     }
-    public class WelnovelUvdЯукщ : ButtonCommand
+    public class WelnovelUvdZero : ButtonCommand
     {
         public override string Id { get { return "UVD_Zero"; } }
         protected override string Name { get { return "Zero"; } }

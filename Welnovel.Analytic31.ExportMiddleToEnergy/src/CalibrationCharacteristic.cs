@@ -5,9 +5,9 @@ namespace Welnovel.Analytic31.ExportMiddleToEnergy
     /// <summary>
     /// 组分标定值
     /// </summary>
-    public class СalibrationСharacteristic
+    public class CalibrationCharacteristic
     {
-        public СalibrationСharacteristic()
+        public CalibrationCharacteristic()
         {
             // Every gas starts with empty lists and level 0, so no property is null after
             // construction unless a setter replaces it.
