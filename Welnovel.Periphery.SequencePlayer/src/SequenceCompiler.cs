@@ -135,16 +135,16 @@ namespace Welnovel.Periphery.SequencePlayer
         /// First call picks a random index, later calls step round-robin; e.g. 3 vials starting at
         /// 2 give 2, 0, 1. An empty array throws.
         /// </summary>
-        private int GetRandom(ushort[] ar, ref int curNumber)
+        private int GetRandom(ushort[] ar, ref int num)
         {
-            if (curNumber < 0)
+            if (num < 0)
             {
                 var random = new Random();
-                curNumber = (int)Math.Round((ar.Length - 1) * random.NextDouble(), MidpointRounding.AwayFromZero);
+                num = (int)Math.Round((ar.Length - 1) * random.NextDouble(), MidpointRounding.AwayFromZero);
             }
             else
-                curNumber = (curNumber + 1) % ar.Length;
-            return ar[curNumber];
+                num = (num + 1) % ar.Length;
+            return ar[num];
         }
 
         protected List<ProgramElement> ProgramElements { get; private set; }
