@@ -1,29 +1,11 @@
-namespace Welnovel.Converter.Common.CommonControls {
-    using System;
-    using Welnovel.Converter.CommonTypes.Visual;
+using System;
+using Welnovel.Converter.CommonTypes;
 
-    public class TreeFileSystemEventArgs : EventArgs {
-
-        public string Path { get; private set; }
-
-        public Presenter Presenter {
-            get;
-            private set;
-        }
-
-        public string Id {
-            get;
-            private set;
-        }
-
-        /// <summary>
-        /// The values are set only here, so the arguments stay read-only to handlers; any of them
-        /// may be null.
-        /// </summary>
-        public TreeFileSystemEventArgs(string path, string id, Presenter presenter) {
-            Path = path;
-            Presenter = presenter;
-            Id = id;
-        }
-    }
+namespace Welnovel.Converter.Common.CommonControls
+{
+    /// <summary>
+    /// Handler signature for file-system tree events.
+    /// </summary>
+    public delegate void TreeFileSystemEventHandler(
+        object sender, TreeFileSystemEventArgs e);
 }
