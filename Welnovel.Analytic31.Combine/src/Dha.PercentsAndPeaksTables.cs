@@ -296,21 +296,20 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
 
 			// Keeps only the first peak per chromatogram number, so duplicates in one chromatogram
-			// never add extra columns. The OrderBy on ChromNum above makes the columns follow
-			// chromatogram order.
+			// never add extra columns.
 			List<PeaksForReport> peaksByGroups = tmpCountChromsPeak.GroupBy(x => x.ChromNum).Select(x => x.First()).ToList();
 
 			List<string> ms = new List<string>();
 			List<string> vs = new List<string>();
 			List<string> ns = new List<string>();
-			foreach (var p in peaksByGroups) { ms.Add(p.MassOutput); vs.Add(p.VolumeOutput); ns.Add(p.MolarOutput); }
-			// Pads each column list with "0.000" up to one entry per chromatogram in ReportChroms,
-			// so every row has the same number of cells. The padding is appended at the end, so if
-			// a middle chromatogram has no peak, later values shift left under the wrong
-			// chromatogram.
-			if (ms.Count < result.ReportChroms.Count) do ms.Add(0.ToString("F3")); while (ms.Count < result.ReportChroms.Count);
-			if (vs.Count < result.ReportChroms.Count) do vs.Add(0.ToString("F3")); while (vs.Count < result.ReportChroms.Count);
-			if (ns.Count < result.ReportChroms.Count) do ns.Add(0.ToString("F3")); while (ns.Count < result.ReportChroms.Count);
+			// One entry per chromatogram in ReportChroms, in the header's order, so every row has
+			// the same number of cells; a chromatogram without the peak gets "0.000" in its own
+			// column.
+			foreach (var c in result.ReportChroms)
+			{
+				var p = peaksByGroups.FirstOrDefault(x => x.ChromNum == c.ChromatogramNumber);
+				ms.Add(p == null ? 0.ToString("F3") : p.MassOutput); vs.Add(p == null ? 0.ToString("F3") : p.VolumeOutput); ns.Add(p == null ? 0.ToString("F3") : p.MolarOutput);
+			}
 
 			// The incoming groupp, time and component arguments are overwritten by the first
 			// matched peak, so the values passed in are never used.
