@@ -567,8 +567,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
                     // The content is built from detection flags, not from measured concentrations.
                     // Each detected component adds 32.065·nS/M. For M = 34.08 and nS = 1 that is ≈
-                    // 0.941.
-                    int peakresult = firstSulf.Height > noise ? 1 : 0; // исключаем пики соединений, которые не детектируются
+                    // 0.941. A placeholder of an absent component has no peak and counts as not
+                    // detected.
+                    int peakresult = firstSulf != null && firstSulf.Height > noise ? 1 : 0; // исключаем пики соединений, которые не детектируются
 
                     double molarMass = (sulfOb).MolarMassSulfar;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Welnovel.Analytic31.Combine;
@@ -192,6 +193,17 @@ namespace Welnovel.Combine.Tests
             Assert.All(messages, m => Assert.DoesNotMatch("[0-9]", m));
             // The self-check of a standard whose signed library is absent refuses its section.
             Assert.Contains(data.ReportSections.First(s => s.Name == "Gost34704_2020").SubSections.SelectMany(s => s.Messages), m => m.GetValue().StartsWith("HashIncorrect"));
+        }
+
+        [Fact]
+        public void Gost34723SulfurRecalculationPassesOverThePlaceholderOfAnAbsentComponent()
+        {
+            // Hydrogen sulfide is absent from the runs, so its row is a placeholder without peaks.
+            var components = Gost34723_2021ex.NoPeaksCreateCollection(new List<PeakObject>(), new List<string> { "Сероводород" });
+            var zeroSignal = new List<Welnovel.Chromatogram.Model.Chromatogram> { _folder.Gas(9, Tuple.Create("Сероводород", 0.0)) };
+
+            Assert.Equal(0.0, Gost34723_2021ex.RecalculationMercAndTotalSulfur(components, false, zeroSignal));
+            Assert.Equal("", components[0].noNoiseChromMessage);
         }
 
         [Fact]
