@@ -138,19 +138,18 @@ namespace Welnovel.Analytic31.Combine.Calculations
 							concsByChrom[c.ChromNumber].Add(c.ConcMolarNorm);
 						}
 					}
-					// Values of the group members in one chromatogram are collapsed to their mean
-					// before being copied into coeffGs.
-					foreach (KeyValuePair<double, List<double>> cij in concsByChrom)
+				}
+				// Values of the group members in one chromatogram are collapsed to their mean
+				// before being copied into coeffGs, one entry per chromatogram.
+				foreach (KeyValuePair<double, List<double>> cij in concsByChrom)
+				{
+					if (cij.Value.Count > 1)
 					{
-						if (cij.Value.Count > 1)
-						{
-							double dcCon = cij.Value.Sum() / cij.Value.Count;
-							cij.Value.Clear();
-							cij.Value.Add(dcCon);
-						}
-						coeffGs.Add(new CoeffGrad() { Name = pS.Name, ChromNumber = cij.Key, ConcMolarNorm = cij.Value.FirstOrDefault() });
+						double dcCon = cij.Value.Sum() / cij.Value.Count;
+						cij.Value.Clear();
+						cij.Value.Add(dcCon);
 					}
-
+					coeffGs.Add(new CoeffGrad() { Name = gr.Key, ChromNumber = cij.Key, ConcMolarNorm = cij.Value.FirstOrDefault() });
 				}
 				// With no positive values this is 0 / 0 = NaN, which the checks below reset to 0.
 				avConc = avConc / gr.Value.Where(m => m.MolarConc > 0).ToList().Count;
@@ -198,6 +197,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     MolarConcN = avConcN,
                     ExtendedUncertDelta = extDelta,
                     CoeffsAnalysis = coeffGs,
+                    PassportGradConcs = new List<double>(),
 
                     AcceptabilityNormSample = "",
                     ConcStandard = gr.Value.Last().ConcStandard,

@@ -207,6 +207,22 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void Mi665GroupTakesOneMeanOfItsMembersPerChromatogram()
+        {
+            PeakShape Member(string name, double conc1, double conc2) => new PeakShape
+            {
+                Name = name, PeaksCalc = new List<PeakWrapper> { new PeakWrapper { Name = name, Group = "C6+" } }, PassportGradConcs = new List<double>(),
+                CoeffsAnalysis = new List<CoeffGrad> { new CoeffGrad { ChromNumber = 1, ConcMolarNorm = conc1 }, new CoeffGrad { ChromNumber = 2, ConcMolarNorm = conc2 } }
+            };
+            var shapes = new List<PeakShape> { Member("н-Гексан", 1, 2), Member("2-Метилпентан", 2, 4), Member("3-Метилпентан", 6, 3) };
+
+            var group = MI_313939_31_665_2023.ShapesToGroups(shapes, new List<Welnovel.Chromatogram.Model.Chromatogram> { _folder.Gas(1) }, new ReferencePackage(), new List<string>(), new List<string>()).Single();
+
+            // One entry per run, the mean of the three members: (1 + 2 + 6) / 3 and (2 + 4 + 3) / 3.
+            Assert.Equal(new[] { 3.0, 3.0 }, group.CoeffsAnalysis.Select(c => c.ConcMolarNorm));
+        }
+
+        [Fact]
         public void PaidSectionsSkipTheHistoryExportWhileTheLicenceHookIsUnset()
         {
             var settings = new HandedCombineSettings { Project = _folder.Project };
