@@ -501,7 +501,7 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     new Cell(Convert.ToDouble(repUnit.MassPercents2), CellStyle.Normal, round),
                     new Cell(d, cellStyle, round),
                     new Cell(r, CellStyle.Normal, round),
-                    new Cell(Convert.ToDouble(repUnit.RMass), CellStyle.Normal, round),
+                    new Cell(repUnit.RMass == "-" ? double.NaN : Convert.ToDouble(repUnit.RMass), CellStyle.Normal, round),
                     new Cell(resultEq, cellStyle, "R"),
                 });
                 repeatability.Table.Add(unitCells);

@@ -78,11 +78,12 @@ namespace Welnovel.Combine.Tests
             Reference(dha, Hydrocarbon("н-пентан", "C5H12", 72.15, "Paraffins", "0.626"), Hydrocarbon("толуол", "C7H8", 92.14, "Aromatics", "0.867"), Hydrocarbon("гексен-1", "C6H12", 84.16, "Olefins", "0.673"));
             settings.Package = new ChromatogramPackage { Chromatogram = _folder.Gas(1, Tuple.Create("н-пентан", 30.0), Tuple.Create("толуол", 40.0), Tuple.Create("гексен-1", 30.0)) };
             settings.Package.AddChromatogram(_folder.Gas(2, Tuple.Create("н-пентан", 40.0), Tuple.Create("гексен-1", 60.0)));
-            settings.Package.AddChromatogram(_folder.Gas(3, Tuple.Create("н-пентан", 30.0), Tuple.Create("толуол", 30.0), Tuple.Create("гексен-1", 40.0)));
+            settings.Package.AddChromatogram(_folder.Gas(3, Tuple.Create("н-пентан", 20.0), Tuple.Create("толуол", 30.0), Tuple.Create("гексен-1", 50.0)));
 
             var section = Run(settings, Astm6729_20.Id);
 
-            // Toluene is absent from run #2: its mass percents read 40, 0, 30 under #1, #2, #3.
+            // Toluene is absent from run #2: its mass percents read 40, 0, 30 under #1, #2, #3. The
+            // olefins average above 45 % by mass, where the repeatability table has no R ("-").
             var toluene = section.SubSections.Single(s => s.Name == "DhaPeaksGroups").Table.Single(r => r[2].GetValue() == "толуол");
             Assert.Equal(new[] { "40.000", "0.000", "30.000" }, toluene.Skip(3).Take(3).Select(c => c.GetValue()));
         }
