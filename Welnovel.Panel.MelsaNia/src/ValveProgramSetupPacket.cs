@@ -32,15 +32,13 @@ namespace Welnovel.Panel.MelsaNia
         }
 
         /// <summary>
-        /// Layout: serial number, valve number, one skipped byte, 32-bit unscaled time, four
-        /// padding bytes.
+        /// Layout: serial number, valve number, action, 32-bit unscaled time, four padding bytes.
         /// </summary>
         public override void Serialize(Wrapper wrapper)
         {
             wrapper.AsByte(() => SerialNo, b => SerialNo = b);
             wrapper.AsByte(() => ValveNo, b => ValveNo = b);
-            // The skipped byte sits where Action would go. Action is not carried by Serialize.
-            wrapper.Skip(1);
+            wrapper.AsByte(() => Action, b => Action = b);
             wrapper.AsUInt32(() => Time, u => Time = u);
             wrapper.Skip(4);
 
