@@ -12,7 +12,8 @@ namespace Welnovel.Panel.MelsaNia.Helpers
 {
     /// <summary>
     /// Walks a device object graph by reflection and turns every simple property marked with
-    /// ParameterAttribute into a ParamPropertyWrapper registered on the instrument.
+    /// ParameterAttribute, but not IgnoreParameterAttribute, into a ParamPropertyWrapper registered
+    /// on the instrument.
     /// </summary>
     internal static class PropertyCollector
     {
@@ -97,7 +98,7 @@ namespace Welnovel.Panel.MelsaNia.Helpers
                     (property.PropertyType.IsGenericType && property.PropertyType.GetGenericArguments()[0].IsPrimitive))
                 {
                     var attributes = property.GetCustomAttributes(true);
-                    if (attributes.Any(typeof(ParameterAttribute).IsInstanceOfType))
+                    if (attributes.Any(typeof(ParameterAttribute).IsInstanceOfType) && !attributes.OfType<IgnoreParameterAttribute>().Any())
                     {
                         var getter = PropertyInfoExtensions.GetValueGetter<object>(property);
                         var setter = PropertyInfoExtensions.GetValueSetter<object>(property);
