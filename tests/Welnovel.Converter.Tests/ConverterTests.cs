@@ -44,13 +44,13 @@ namespace Welnovel.Converter.Tests
         /// A chromatogram of one FID channel with one named peak, written as .cdf by the NetCDF
         /// plugin.
         /// </summary>
-        private string WriteCdf(string folder, double? deadTime = 0)
+        private string WriteCdf(string folder, double? deadTime = 0, string comment = "")
         {
             var chromatogram = new NetCDFChromatogram();
             chromatogram.Passport.Date = new DateTime(2020, 3, 2, 14, 5, 9);
             chromatogram.Passport.Analyst = "Иванов";
             chromatogram.Passport.Sample = "Газ";
-            chromatogram.Passport.Comment.Text = "";
+            chromatogram.Passport.Comment.Text = comment;
             chromatogram.Passport.DeadTime = deadTime;
             chromatogram.Instrument.TextualMode.Text = "";
             var channel = (NetCDFChannel)chromatogram.Channels.AddItem();
@@ -288,6 +288,16 @@ namespace Welnovel.Converter.Tests
             Assert.Equal("Иванов", exported.Analyst);
             Assert.Equal(new[] { 1.0, 2.0, 5.0, 2.0, 1.0 }, ((ChannelBase)exported.Channels.Single()).Samples);
             project.Close();
+        }
+
+        [Fact]
+        public void ForeignCdfOpensWithItsOwnComment()
+        {
+            var cdf = WriteCdf(Folder("cdf"), comment: "Проба с линии 2");
+
+            var chrx = Opener.Convert(cdf, Folder("analytic"), Opener.ConvertionType.Chrx);
+
+            Assert.Equal("Проба с линии 2", ChromatogramPackageSerializer.Deserialize(chrx).Chromatogram.Comment);
         }
 
         [Fact]

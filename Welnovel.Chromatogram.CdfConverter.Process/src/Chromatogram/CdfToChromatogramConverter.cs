@@ -104,7 +104,7 @@ namespace Welnovel.Chromatogram.CdfConverter.Process.Chromatogram
                                                                     peak.Points.Top.Time) + peak.Calculation.Height;
                     peak.Calculation.Index = reader.GetFloatVariable("retention_index", i) ?? double.NaN;
                 }
-                chromatorgramPackage.Chromatogram.Comment = string.Format(Resources.Comment, Resources.Process_Name, Assembly.GetAssembly(typeof(MSD.CdfToMsdConverter)).GetName().Version);
+                chromatorgramPackage.Chromatogram.Comment = string.IsNullOrEmpty(chromatogram.Comment) ? string.Format(Resources.Comment, Resources.Process_Name, Assembly.GetAssembly(typeof(MSD.CdfToMsdConverter)).GetName().Version) : chromatogram.Comment;
                 //数据保存
                 chromatogramFileName = GetChromatogramFileName(chromatogram, projectFolder);
                 ChromatogramPackageSerializer.Serialize(chromatorgramPackage,
