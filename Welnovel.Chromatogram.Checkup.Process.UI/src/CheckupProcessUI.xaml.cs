@@ -120,6 +120,7 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
                 // being cleared, which Clear relies on. Components and detectors are refreshed
                 // only for a non-null package.
                 _chromatogramPackage = value;
+                _regimeParser = null;
                 this.Raise(PropertyChanged, p => p.ChromatogramPackage);
 
                 if (value == null)
@@ -139,8 +140,8 @@ namespace Welnovel.Chromatogram.Checkup.Process.UI
                 if (ChromatogramPackage == null)
                     return null;
 
-                // The parser is built once and then cached. Later package changes do not rebuild
-                // it.
+                // The parser is built once per package and then cached; setting a new package
+                // drops it.
                 return _regimeParser ?? (_regimeParser = new RegimeParser(ChromatogramPackage.Chromatogram));
             }
         }
