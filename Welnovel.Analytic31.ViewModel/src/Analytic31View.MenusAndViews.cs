@@ -132,19 +132,19 @@ namespace Welnovel.Analytic31.ViewModel
         {
           case SpecialMenuItem.RemoveStandartSample:
             if (pp.IsFake)
-              continue;
+              break;
             foreach (string id in pp.Standarts.ToArray())
               CreateMenuItem(mis, pp.GetShortName(id), RemoveStandartSample, id);
             break;
           case SpecialMenuItem.ApplyStandartSample:
             if (pp.IsFake)
-              continue;
+              break;
             foreach (string id in pp.Standarts.ToArray())
               CreateMenuItem(mis, pp.GetShortName(id), ApplyStandartSample, id);
             break;
           case SpecialMenuItem.OpenMethod:
             if (pp.IsFake)
-              continue;
+              break;
             CreateMethodMenu(mis, pp, Load);
             break;
           case SpecialMenuItem.ModeToPanel:
@@ -164,12 +164,12 @@ namespace Welnovel.Analytic31.ViewModel
             break;
           case SpecialMenuItem.ProcessByMethod:
             if (pp.IsFake)
-              continue;
+              break;
             CreateMethodMenu(mis, pp, ProcessByMethod);
             break;
           case SpecialMenuItem.AddMethodToFavorites:
             if (pp.IsFake)
-              continue;
+              break;
             var nms = pp.Methods.ToArray();
             var favMethods = FavoriteMethods;
             foreach (var nm in nms)
@@ -182,7 +182,7 @@ namespace Welnovel.Analytic31.ViewModel
             break;
           case SpecialMenuItem.RemoveMethodFromFavorites:
             if (pp.IsFake)
-              continue;
+              break;
             foreach (var nm in FavoriteMethods)
             {
               var name = pp.ConvertToDataProviderString(nm, true);
