@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
+using System.Runtime.Serialization;
 using Welnovel.Chromatogram.Manager;
 using Welnovel.Chromatogram.Model;
+using Welnovel.Chromatogram.Model.Helpers;
 using Xunit;
 
 namespace Welnovel.Chromatogram.Tests
@@ -80,6 +82,22 @@ namespace Welnovel.Chromatogram.Tests
 
             using (var package = Package.Open(path, FileMode.Open, FileAccess.Read))
                 Assert.False(package.Verify());
+        }
+
+        [Fact]
+        public void RawDataReadsBackOnlyTheTypeAskedFor()
+        {
+            using (var collection = new GlobalCollection("Tests" + Guid.NewGuid().ToString("N")))
+            {
+                collection["State"] = "Run";
+                Assert.Equal("Run", collection["State"]);
+            }
+            using (var stream = new MemoryStream())
+            {
+                Serializer.SerializeToRaw(new Version(1, 2), stream);
+                stream.Position = 0;
+                Assert.Throws<SerializationException>(() => Serializer.DeserializeFromRaw<object>(stream));
+            }
         }
     }
 }

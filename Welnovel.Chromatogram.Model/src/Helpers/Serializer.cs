@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization.Json;
@@ -333,7 +334,7 @@ namespace Welnovel.Chromatogram.Model.Helpers
 
         public static T DeserializeFromRaw<T>(Stream stream)
         {
-            BinaryFormatter serializer = new BinaryFormatter();
+            BinaryFormatter serializer = new BinaryFormatter { Binder = new RawBinder(typeof(T)) };
             return (T) serializer.Deserialize(stream);
         }
 
@@ -368,6 +369,43 @@ namespace Welnovel.Chromatogram.Model.Helpers
         private const byte Header = 0x1f;
 
         #endregion
+    }
+
+    /// <summary>
+    /// Lets raw data name only the type it is read as, the types that its serialized fields
+    /// declare and the default string comparer, which a sorted list holds in a field typed by
+    /// interface; any other type is refused.
+    /// </summary>
+    internal class RawBinder : SerializationBinder
+    {
+        private readonly HashSet<Type> _types = new HashSet<Type>();
+
+        public RawBinder(Type type)
+        {
+            Add(type);
+            _types.Add(Comparer<string>.Default.GetType());
+        }
+
+        private void Add(Type type)
+        {
+            if (type == null || !_types.Add(type))
+                return;
+            Add(type.GetElementType());
+            foreach (Type argument in type.GetGenericArguments())
+                Add(argument);
+            for (; type != null; type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!field.IsNotSerialized)
+                        Add(field.FieldType);
+        }
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            foreach (Type type in _types)
+                if (type.FullName == typeName && type.Assembly.GetName().Name == new AssemblyName(assemblyName).Name)
+                    return type;
+            throw new SerializationException("Type not allowed in raw data: " + typeName);
+        }
     }
 
     public class CloneFactory : IDisposable
