@@ -1,8 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
 using GasCalculator2;
+using GasCalculator2.Model;
 using Xunit;
 
 namespace Welnovel.Exports.Tests
@@ -52,6 +55,19 @@ namespace Welnovel.Exports.Tests
             Assert.Equal(expected, vapor.VaporVolume, 6);
             // 483 µl of vapour overflow the 250 µl liner.
             Assert.True(vapor.IsVaporVolumeColor);
+        }
+
+        [Fact]
+        public void RawDataReadsBackOnlyTheTypeAskedFor()
+        {
+            using (var stream = new MemoryStream())
+            {
+                Serializer.SerializeToRaw(new Liner { Name = "Split", Volume = 250 }, stream);
+                Serializer.SerializeToRaw(new Version(1, 2), stream);
+                stream.Position = 0;
+                Assert.Equal(250, Serializer.DeserializeFromRaw<Liner>(stream).Volume);
+                Assert.Throws<SerializationException>(() => Serializer.DeserializeFromRaw<object>(stream));
+            }
         }
     }
 }
