@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
 using PassivePeripheryCommon;
 using PassivePeripheryCommon.Helpers;
 using Welnovel.Panel.Common.Primitives;
@@ -56,6 +58,19 @@ namespace Welnovel.Panel.UI.Tests
             Assert.Equal(1, second.Number);
             Assert.True(second.IsBusy);
             PluginMaster.Current = null;
+        }
+
+        [Fact]
+        public void RawDataReadsBackOnlyTheTypeAskedFor()
+        {
+            using (var stream = new MemoryStream())
+            {
+                Serializer.SerializeToRaw(new ComponentInfo { Name = "CH4", Concentration = new ConcentrationInfo { Value = 2.5 } }, stream);
+                Serializer.SerializeToRaw(new Version(1, 2), stream);
+                stream.Position = 0;
+                Assert.Equal(2.5, Serializer.DeserializeFromRaw<ComponentInfo>(stream).Concentration.Value);
+                Assert.Throws<SerializationException>(() => Serializer.DeserializeFromRaw<object>(stream));
+            }
         }
 
         /// <summary>The sample part of the plugin master, as the Panel's task manager answers it.</summary>

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml;
@@ -54,7 +57,7 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
 
         public static T DeserializeFromRaw<T>(Stream stream)
         {
-            return (T)new BinaryFormatter().Deserialize(stream);
+            return (T)new BinaryFormatter { Binder = new RawBinder(typeof(T)) }.Deserialize(stream);
         }
 
         public static T DeepClone<T>(this T original)
@@ -69,5 +72,40 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
             }
         }
         #endregion
+    }
+
+    /// <summary>
+    /// Lets raw data name only the type it is read as and the types that its serialized fields
+    /// declare; any other type is refused.
+    /// </summary>
+    internal class RawBinder : SerializationBinder
+    {
+        private readonly HashSet<Type> _types = new HashSet<Type>();
+
+        public RawBinder(Type type)
+        {
+            Add(type);
+        }
+
+        private void Add(Type type)
+        {
+            if (type == null || !_types.Add(type))
+                return;
+            Add(type.GetElementType());
+            foreach (Type argument in type.GetGenericArguments())
+                Add(argument);
+            for (; type != null; type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!field.IsNotSerialized)
+                        Add(field.FieldType);
+        }
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            foreach (Type type in _types)
+                if (type.FullName == typeName && type.Assembly.GetName().Name == new AssemblyName(assemblyName).Name)
+                    return type;
+            throw new SerializationException("Type not allowed in raw data: " + typeName);
+        }
     }
 }
