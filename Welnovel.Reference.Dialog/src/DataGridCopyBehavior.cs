@@ -19,6 +19,12 @@ namespace Welnovel.Reference.Dialog
   /// </summary>
   public class DataGridCopyBehavior
   {
+    /// <summary>
+    /// The data object of the last copy, which this program put on the clipboard. Its items are
+    /// pasted only while it is still the clipboard's content; data that another process places
+    /// under the internal format is never read.
+    /// </summary>
+    private static DataObject _copiedData;
 
     /// <summary>
     /// Setting this to true on a DataGrid binds Copy and Paste to it. On any other element the
@@ -77,12 +83,12 @@ namespace Welnovel.Reference.Dialog
         return;
       }
 
-      if (!Clipboard.ContainsData("InternalFormat"))
+      if (_copiedData == null || !Clipboard.IsCurrent(_copiedData))
       {
         return;
       }
 
-      var copiedItems = Clipboard.GetData("InternalFormat") as IList<object>;
+      var copiedItems = _copiedData.GetData("InternalFormat") as IList<object>;
       if (copiedItems == null)
       {
         return;
@@ -126,9 +132,11 @@ namespace Welnovel.Reference.Dialog
         return;
       }
 
-      var clipBoardData = Clipboard.GetData("InternalFormat") as IList<object>;
-      // Items are pasted only when the first item's type matches the target element type.
-      // Otherwise the clipboard text is used, which needs a selected row.
+      var clipBoardData = _copiedData != null && Clipboard.IsCurrent(_copiedData)
+        ? _copiedData.GetData("InternalFormat") as IList<object> : null;
+      // Items are pasted only when the clipboard still holds this program's last copy and the
+      // first item's type matches the target element type. Otherwise the clipboard text is used,
+      // which needs a selected row.
       if (clipBoardData == null ||
         !clipBoardData.Any() ||
         clipBoardData.First().GetType() != CollectionExtension.GetElementType(addTarget))
@@ -328,7 +336,7 @@ namespace Welnovel.Reference.Dialog
       dataObject.TextData = GetTextForClipBoard(dataGrid);
 
       Clipboard.Clear();
-      Clipboard.SetDataObject(dataObject);
+      Clipboard.SetDataObject(_copiedData = new DataObject(dataObject));
     }
 
     /// <summary>
