@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.ServiceOperations;
+using Welnovel.Panel.ServiceOperations.Helpers;
 using Welnovel.Pm3.Device;
 using Xunit;
 
@@ -35,6 +37,12 @@ namespace Welnovel.Panel.Logic.Tests
                     instrument.Disconnect();
                 }
             }
+        }
+
+        [Fact]
+        public void FormulaTakesAWholeNumberVariableAsADouble()
+        {
+            Assert.Equal((object)37.5, FunctionExecutor.ExecuteFunction("x / 4", new[] { new KeyValuePair<string, double>("x", 150) }));
         }
     }
 }

@@ -78,7 +78,7 @@ namespace Welnovel.Panel.ServiceOperations.Helpers
                 variables = variables.Distinct(new VarComparer());
                 foreach (KeyValuePair<string, double> variable in variables)
                 {
-                    builder.AppendLine(string.Format("var {0} = {1};", variable.Key, variable.Value.ToString(CultureInfo.InvariantCulture)));    
+                    builder.AppendLine(string.Format("double {0} = {1};", variable.Key, variable.Value.ToString(CultureInfo.InvariantCulture)));    
                 }
             }
             builder.AppendLine(string.Format("return {0};", userFunction));
