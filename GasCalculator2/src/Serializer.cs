@@ -238,8 +238,6 @@ namespace GasCalculator2
 			if (type == null || !_types.Add(type))
 				return;
 			Add(type.GetElementType());
-			foreach (Type argument in type.GetGenericArguments())
-				Add(argument);
 			for (; type != null; type = type.BaseType)
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (!field.IsNotSerialized)
@@ -249,7 +247,7 @@ namespace GasCalculator2
 		public override Type BindToType(string assemblyName, string typeName)
 		{
 			foreach (Type type in _types)
-				if (type.FullName == typeName && type.Assembly.GetName().Name == new AssemblyName(assemblyName).Name)
+				if (type.FullName == typeName)
 					return type;
 			throw new SerializationException("Type not allowed in raw data: " + typeName);
 		}

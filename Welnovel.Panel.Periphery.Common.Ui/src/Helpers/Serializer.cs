@@ -92,8 +92,6 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
             if (type == null || !_types.Add(type))
                 return;
             Add(type.GetElementType());
-            foreach (Type argument in type.GetGenericArguments())
-                Add(argument);
             for (; type != null; type = type.BaseType)
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!field.IsNotSerialized)
@@ -103,7 +101,7 @@ namespace Welnovel.Panel.Periphery.Common.Ui.Helpers
         public override Type BindToType(string assemblyName, string typeName)
         {
             foreach (Type type in _types)
-                if (type.FullName == typeName && type.Assembly.GetName().Name == new AssemblyName(assemblyName).Name)
+                if (type.FullName == typeName)
                     return type;
             throw new SerializationException("Type not allowed in raw data: " + typeName);
         }
