@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Panel.Common;
 using Welnovel.Panel.ServiceOperations;
-using Welnovel.Panel.ServiceOperations.Helpers;
 using Welnovel.Pm3.Device;
 using Xunit;
 
@@ -24,12 +22,12 @@ namespace Welnovel.Panel.Logic.Tests
                     var operation = new ServiceOperation();
                     operation.Init(instrument);
                     var variables = new VariablesEvent();
-                    variables.Variables.Add(new Variable { Id = "x", Value = 27.5 });
+                    variables.Variables.Add(new Variable { Id = "x", Value = 150 });
                     operation.Events.Add(variables);
-                    operation.Events.Add(new SetParamEvent { ParamId = new ParamId { DeviceId = "T", DeviceNumber = 1, ParameterId = "Temp" }, Formula = "x * 2" });
+                    operation.Events.Add(new SetParamEvent { ParamId = new ParamId { DeviceId = "T", DeviceNumber = 1, ParameterId = "Temp" }, Formula = "x / 4" });
                     operation.Start();
 
-                    Pm3.WaitFor(() => device.Received.ToArray().Any(c => c.Device.Id == "T" && c.Param.Id == "Temp" && Equals(c.Data.Item, 55.0)), "temperature sent");
+                    Pm3.WaitFor(() => device.Received.ToArray().Any(c => c.Device.Id == "T" && c.Param.Id == "Temp" && Equals(c.Data.Item, 37.5)), "temperature sent");
                     Pm3.WaitFor(() => !operation.IsBusy, "operation finished");
                 }
                 finally
@@ -37,12 +35,6 @@ namespace Welnovel.Panel.Logic.Tests
                     instrument.Disconnect();
                 }
             }
-        }
-
-        [Fact]
-        public void FormulaTakesAWholeNumberVariableAsADouble()
-        {
-            Assert.Equal((object)37.5, FunctionExecutor.ExecuteFunction("x / 4", new[] { new KeyValuePair<string, double>("x", 150) }));
         }
     }
 }
