@@ -141,8 +141,8 @@ namespace Welnovel.PeripheryPlugin.Common
             // check; the file log is written even when the journal entry is suppressed.
             Log(formatMessage, isFatal, args);
 
-            if (isFatal) LogError2File(mess);
-            else LogInfo2File(mess);
+            if (isFatal) LogError2File("{0}", mess);
+            else LogInfo2File("{0}", mess);
         }
 
         protected void DataToUI(string data)
