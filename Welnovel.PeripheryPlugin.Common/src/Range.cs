@@ -61,12 +61,11 @@ namespace Welnovel.PeripheryPlugin.Common
         public override object MakeInRange(object value)
         {
             var realValue = value as IComparable;
-            // Non-comparable values, null included, pass through unchanged.
-            if (realValue == null)
+            // Non-comparable values, null included, and values InRange accepts (any value when
+            // the bounds are equal or Min exceeds Max) pass through unchanged.
+            if (realValue == null || InRange(value))
                 return value;
 
-            // Clamps even when Min exceeds Max, which InRange accepts as unlimited; then every
-            // value becomes Min or Max.
             if (realValue.CompareTo(Min) < 0)
             {
                 return Min;

@@ -16,5 +16,15 @@ namespace Welnovel.Autosamplers.Tests
             Assert.False(info == null);
             Assert.True((StateParameterInfo)null == null);
         }
+
+        // Welnovel.PeripheryPlugin.Common: a range with equal bounds (the default) or Min above Max is unlimited, so
+        // MakeInRange leaves the value as InRange accepts it; a real range clamps.
+        [Fact]
+        public void AnUnlimitedRangeLeavesTheValueAndARealRangeClamps()
+        {
+            Assert.Equal(7, new Range<int>().MakeInRange(7));
+            Assert.Equal(7, new Range<int>(5, 1).MakeInRange(7));
+            Assert.Equal(5, new Range<int>(1, 5).MakeInRange(7));
+        }
     }
 }
