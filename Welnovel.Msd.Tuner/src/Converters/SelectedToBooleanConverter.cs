@@ -15,9 +15,9 @@ namespace Welnovel.Msd.Tuner.Converters
 
         object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Reference comparison, so equal but separately boxed values such as two boxed enums
-            // compare false.
-            return value == parameter;
+            // Value comparison, so equal but separately boxed values such as two boxed enums
+            // compare true.
+            return Equals(value, parameter);
         }
 
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
