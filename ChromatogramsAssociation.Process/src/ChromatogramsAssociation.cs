@@ -72,11 +72,11 @@ namespace ChromatogramsAssociation
             // For "12 2020-01-02 03-04-05", the pattern is "12*".
             var number = fileName.Split(' ')[0];
 
-            var files = Directory.GetFiles(chromatogramsPath, number + "*");
-
-            // This pause runs after the file list has been taken, so files created during the wait
-            // are not included.
+            // This pause runs before the file list is taken, so a companion file that the other
+            // instrument is still writing is included.
             Thread.Sleep(2000);
+
+            var files = Directory.GetFiles(chromatogramsPath, number + "*");
 
             foreach (var file in files)
             {

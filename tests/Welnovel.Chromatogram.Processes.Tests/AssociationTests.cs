@@ -31,8 +31,9 @@ namespace Welnovel.Chromatogram.Processes.Tests
             Directory.CreateDirectory(Path.Combine(_folder, "Main"));
             var other = Signals.Chromatogram(Signals.Channel("TCD", scale: 0.5));
             other.InstrumentInfoXml = "<Instrument><SerialNumber>SN42</SerialNumber></Instrument>";
-            ChromatogramPackageSerializer.Serialize(new ChromatogramPackage { Chromatogram = other },
-                Path.Combine(secondary, ".chromatograms", "12 2020-01-02 03-04-07.chrx"), DataFormat.Xml);
+            // The companion run is still being written when the step starts.
+            var staged = Path.Combine(_folder, "staged.chrx");
+            ChromatogramPackageSerializer.Serialize(new ChromatogramPackage { Chromatogram = other }, staged, DataFormat.Xml);
             // A run of another time is not associated.
             ChromatogramPackageSerializer.Serialize(new ChromatogramPackage { Chromatogram = Signals.Chromatogram(Signals.Channel("UV")) },
                 Path.Combine(secondary, ".chromatograms", "12 2020-01-02 04-00-00.chrx"), DataFormat.Xml);
@@ -44,7 +45,10 @@ namespace Welnovel.Chromatogram.Processes.Tests
             process.Extras.Add(new Extra { Key = "Project", Value = secondary });
             var data = Signals.Data(current, process);
 
+            var late = System.Threading.Tasks.Task.Delay(500).ContinueWith(_ =>
+                File.Move(staged, Path.Combine(secondary, ".chromatograms", "12 2020-01-02 03-04-07.chrx")));
             Signals.Run(data);
+            late.Wait();
 
             Assert.Equal(new[] { "FID", "TCD" }, current.Channels.Select(c => c.Name).ToArray());
             var tcd = current.Channels["TCD"];
