@@ -53,7 +53,7 @@ namespace CalcExtraction
             // both Mg) this gives 1000*(1/1000)*1000/1000 = 1. A zero SampleVolume yields infinity
             // or NaN, since double division does not throw.
             data.Package.Chromatogram.Sample.Dilution=1000.0*(GetValue(data,"ExtractVolume",1.0)/GetValue(data,"SampleVolume",1000.0))*
-                                                      dAnalys/dCalib;
+                                                      dCalib/dAnalys;
         }
 
         public void InitSettings(PluginData data,Extras settings) {

@@ -110,8 +110,8 @@ namespace Welnovel.Calc.Tests
 
             Signals.Run(data);
 
-            // 1000 * (2 / 1000) * 1 (µg) / 1000 (mg)
-            Assert.Equal(0.002, data.Package.Chromatogram.Sample.Dilution, 12);
+            // 1000 * (2 / 1000), calibrated in mg and reported in µg: * 1000 (mg) / 1 (µg)
+            Assert.Equal(2000, data.Package.Chromatogram.Sample.Dilution, 9);
         }
 
         [Fact]
