@@ -92,5 +92,14 @@ namespace Welnovel.Reports.Tests
             Assert.StartsWith("2026-03-02 10-00-00 -- ", names[1]);
             if (!existed) File.Delete(ReportEngine.TempFileHtml);
         }
+
+        [Fact]
+        public void TheMvi1329TableShowsEachValueUnderItsOwnHeader()
+        {
+            var table = SpecialMVI1329.GetMainTable(new BioliquidResult { Convergence = 0.03, ConvergenceStandart = "ОК" });
+            var status = table.SimpleHeaders.IndexOf(Welnovel.Chromatogram.Report2.Properties.Resources.MVI1329ConvergenceStandart);
+            Assert.Equal("ОК", table.Table[0][status].GetValue());
+        }
+
     }
 }

@@ -341,8 +341,8 @@ namespace Welnovel.Chromatogram.Report2.Sections
                     Welnovel.Chromatogram.Report2.Properties.Resources.MVI1329BioliquidFactor,
                     Welnovel.Chromatogram.Report2.Properties.Resources.MVI1329ConcentrationPerMille,
                     Welnovel.Chromatogram.Report2.Properties.Resources.MVI1329ConcentrationAveragePerMille,
-                    Welnovel.Chromatogram.Report2.Properties.Resources.MVI1329ConvergenceStandart,
                     Welnovel.Chromatogram.Report2.Properties.Resources.MVI1329Convergence,
+                    Welnovel.Chromatogram.Report2.Properties.Resources.MVI1329ConvergenceStandart,
                 },
             };
 
