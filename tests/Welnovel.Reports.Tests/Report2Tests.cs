@@ -101,5 +101,23 @@ namespace Welnovel.Reports.Tests
             Assert.Equal("ОК", table.Table[0][status].GetValue());
         }
 
+        /// <summary>The retention temperature is the temperature channel's value at the peak top times the correction factor (1 by default).</summary>
+        [Fact]
+        public void TheRetentionTemperatureIsTheOvenValueAtThePeakTop()
+        {
+            var chromatogram = Runs.Chromatogram("Sample T");
+            var oven = new Channel { Name = "Oven" };
+            oven.Samples.Data = Enumerable.Repeat(120.0, 600).ToArray();
+            chromatogram.Channels.Add(oven);
+            chromatogram.Channels["FID"].Peaks["CH4"].Points = new PeakPoints();
+            var section = SpecialRetentionTemperature.Default();
+            section.Parameters.First(p => p.Name == "RetentionTemperatureTemperatureChannelName").Value = "Oven";
+            section.Parameters.First(p => p.Name == "RetentionTemperatureComponentName").Value = "CH4";
+            var data = new PluginData { Package = new ChromatogramPackage { Chromatogram = chromatogram } };
+
+            var line = SpecialRetentionTemperature.GetReportSection(data, section).SubSections[0].Messages[0].GetValue();
+
+            Assert.EndsWith("CH4 : 120", line);
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace Welnovel.Chromatogram.Report2.Sections
 		public double CorrectionFactor { get; set; }
 
 		/// <summary>
-		/// The channel's sample value at the peak top plus the configured correction. It stays 0
+		/// The channel's sample value at the peak top times the configured correction factor. It stays 0
 		/// when no peak matched or the channel was not found.
 		/// </summary>
 		public double Temperature { get; set; }

@@ -150,8 +150,8 @@ namespace Welnovel.Chromatogram.Report2.Sections
 					else
 					{
 						// The temperature is read at the peak-top retention time. For example, a
-						// sample value of 120.5 at that time with a correction of 1.0 gives 121.5.
-						result = channel.Samples.ItemByTime(peak.Points.Top.Time) + section.GetValue("RetentionTemperatureCorrectionFactor", 0.0);
+						// sample value of 120.5 at that time with a correction of 1.0 gives 120.5.
+						result = channel.Samples.ItemByTime(peak.Points.Top.Time) * correctionFactor;
 					}
 				}
 			}
