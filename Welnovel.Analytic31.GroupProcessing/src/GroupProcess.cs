@@ -133,8 +133,7 @@ namespace Welnovel.Analytic31.GroupProcessing
         if (type == GroupProcessingType.ProcessBySample || type == GroupProcessingType.SetupPassportFieldSample || type == GroupProcessingType.CreateMethod)
         {
           // The sample is always the first chromatogram of the second group; CheckSettings demands
-          // a non-empty second group for ProcessBySample and SetupPassportFieldSample but not for
-          // CreateMethod, so there First() throws when nothing is chosen.
+          // a non-empty second group for each of these three types.
           sample = ((SelectionInfo) settings).GroupsInfo[1].Chromatograms.First();
           State = String.Format(Resources.GroupProcess_Calculate_Загрузка_образца______0__, sample);
           // The progress arguments of -1 mark this load as outside the counted loop.
@@ -1212,7 +1211,7 @@ namespace Welnovel.Analytic31.GroupProcessing
         ret.Add(new GPError(GroupProcessSettingsErrors.NoSelectDestChroms, Resources.GroupProcessSettingsErrors_NoSelectDestChroms));
       }
 
-      if (type == GroupProcessingType.ProcessBySample || type == GroupProcessingType.SetupPassportFieldSample)
+      if (type == GroupProcessingType.ProcessBySample || type == GroupProcessingType.SetupPassportFieldSample || type == GroupProcessingType.CreateMethod)
       {
         if (!sampleChroms.Chromatograms.Any())
         {

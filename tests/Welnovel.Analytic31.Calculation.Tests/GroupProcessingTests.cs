@@ -56,5 +56,17 @@ namespace Welnovel.Analytic31.Calculation.Tests
 
             Assert.All(chromatograms, name => Assert.Equal("Иванов", DataHub.CreateStore(Program.Project("group")).DataProvider.Load(name, null).ChromatogramPackage.Chromatogram.User));
         }
+
+        [Fact]
+        public void CreatingAMethodWithNoSampleChosenIsASettingsError()
+        {
+            var calculation = Extensions.GetExtension("Welnovel.Analytic31.Calculation.GroupProcessing");
+            var extension = calculation is CacheCalculation ? ((CacheCalculation)calculation).Instance : calculation;
+            var settings = extension.GetSettings();
+            settings.GroupsInfo[0].Chromatograms = new[] { "a" }.ToList();
+            var typeProperty = settings.GetType().GetProperty("Type");
+            typeProperty.SetValue(settings, Enum.Parse(typeProperty.PropertyType, "CreateMethod"));
+            Assert.NotNull(extension.GetType().GetMethod("CheckSettingsStr").Invoke(null, new object[] { settings }));
+        }
     }
 }
