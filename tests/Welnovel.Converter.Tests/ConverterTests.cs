@@ -361,6 +361,19 @@ namespace Welnovel.Converter.Tests
             Analytic3DataPath.TmpRoot = null;
         }
 
+        [Fact]
+        public void AStoredHeightNormalizationCountsUnknownPeaksByHeight()
+        {
+            var processing = new Welnovel.Converter.Analytic3Plugin.DataClasses.Analytic3Processing();
+            processing.Processes.Text = "1";
+            processing.Calc.Text = "<q><Processes><p ID='{7F2F198E-5875-4254-82D7-D65813A8B859}'><v ID='Method'>5</v><v ID='All'>1</v></p>"
+                + "<p ID='{D9768510-C8A7-48A5-9FA3-86F5A097C76F}'/><p ID='{0FF03B00-34BE-4EF4-BFA2-57326BD71776}'/></Processes></q>";
+
+            var chromatogram = (Welnovel.Chromatogram.Model.Chromatogram)processing.ToNative(null, new Welnovel.Chromatogram.Model.Chromatogram());
+
+            Assert.Equal(Welnovel.Chromatogram.Model.DefaultResponse.Height, chromatogram.ProcessQuantitation.Unknowns);
+        }
+
         class Curve : ElementBase
         {
             protected override string ClassName => "curve";

@@ -81,8 +81,9 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                             default:
                             throw new ArgumentOutOfRangeException();
                     }
-                    //unknowns
-                    chromatogram.ProcessQuantitation.Unknowns = qp.All ? DefaultResponse.Area : DefaultResponse.None;
+                    //unknowns: all peaks keep the response the method chose above, else area
+                    if (!qp.All || chromatogram.ProcessQuantitation.Unknowns == DefaultResponse.None)
+                        chromatogram.ProcessQuantitation.Unknowns = qp.All ? DefaultResponse.Area : DefaultResponse.None;
                     chromatogram.ProcessQuantitation.Norm = qp.Norm;
 
                     //integration
