@@ -374,6 +374,14 @@ namespace Welnovel.Converter.Tests
             Assert.Equal(Welnovel.Chromatogram.Model.DefaultResponse.Height, chromatogram.ProcessQuantitation.Unknowns);
         }
 
+        [Fact]
+        public void AQuantitationNormSetOnItsProcessReadsBack()
+        {
+            var quantitation = new QuantitationProcessWrapper(new Processes { new Process { ID = "{7F2F198E-5875-4254-82D7-D65813A8B859}" } }) { Norm = 1.5 };
+
+            Assert.Equal(1.5, quantitation.Norm);
+        }
+
         class Curve : ElementBase
         {
             protected override string ClassName => "curve";

@@ -45,11 +45,14 @@ namespace Welnovel.Converter.CommonTypes.Utils
         }
 
         /// <summary>
-        /// Writes the value as text into the parameter with this ID.
+        /// Writes the value as text into the parameter with this ID, adding the parameter to the
+        /// process when it has none yet.
         /// </summary>
         protected void SetValue(string paramID, object value)
         {
-            var param = Process[paramID] ?? new Param {ID = paramID};
+            var param = Process[paramID];
+            if (param == null)
+                Process.Add(param = new Param {ID = paramID});
             if (value is bool)
             {
                 param.Value = (bool) value ? "1" : "0";
