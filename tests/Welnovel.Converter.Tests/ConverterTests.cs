@@ -375,11 +375,20 @@ namespace Welnovel.Converter.Tests
         }
 
         [Fact]
-        public void AQuantitationNormSetOnItsProcessReadsBack()
+        public void AQuantitationNormSetOnItsProcessReadsBackOnARussianMachine()
         {
-            var quantitation = new QuantitationProcessWrapper(new Processes { new Process { ID = "{7F2F198E-5875-4254-82D7-D65813A8B859}" } }) { Norm = 1.5 };
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+            try
+            {
+                var quantitation = new QuantitationProcessWrapper(new Processes { new Process { ID = "{7F2F198E-5875-4254-82D7-D65813A8B859}" } }) { Norm = 1.5 };
 
-            Assert.Equal(1.5, quantitation.Norm);
+                Assert.Equal(1.5, quantitation.Norm);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         class Curve : ElementBase

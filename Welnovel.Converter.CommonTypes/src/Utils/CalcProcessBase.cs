@@ -45,8 +45,8 @@ namespace Welnovel.Converter.CommonTypes.Utils
         }
 
         /// <summary>
-        /// Writes the value as text into the parameter with this ID, adding the parameter to the
-        /// process when it has none yet.
+        /// Writes the value as text with the invariant culture, as GetValue reads it, into the
+        /// parameter with this ID, adding the parameter to the process when it has none yet.
         /// </summary>
         protected void SetValue(string paramID, object value)
         {
@@ -58,7 +58,7 @@ namespace Welnovel.Converter.CommonTypes.Utils
                 param.Value = (bool) value ? "1" : "0";
             }
 
-            param.Value = value.ToString();
+            param.Value = Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         #endregion
