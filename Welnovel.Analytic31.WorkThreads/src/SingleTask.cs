@@ -125,13 +125,10 @@ namespace Welnovel.Analytic31.WorkThreads
             {
                 if (_action != null) _action(parameter);
 
-                // Stopping under the lock keeps InternalAbort from clearing the callback between
-                // the stop and the completion call.
-                lock (_stlockObject)
-                {
-                    if (_watchDog == null) return;
-                    _watchDog.Stop();
-                }
+                // Stopped outside the lock: Stop waits for a watchdog that may be inside
+                // InternalAbort, which needs the lock. Once it returns no timeout can clear the callback.
+                if (_watchDog == null) return;
+                _watchDog.Stop();
 
                 if (_actionCompleted != null) _actionCompleted(parameter);
             }

@@ -40,5 +40,17 @@ namespace Welnovel.Analytic31.Tests
             SpinWait.SpinUntil(() => !task.IsRunning, 5000);
             Assert.False(completed);
         }
+
+        [Fact]
+        public void TaskWhoseActionEndsAsItsTimeOutFiresStillEnds()
+        {
+            var task = new SingleTask("race");
+            Monitor.Enter(task.StlockObject);
+            task.Run("job", p => { }, p => { }, (sender, param, timeOut) => { }, 100);
+            // The action is done and the timeout has fired: both threads now wait for the lock.
+            Thread.Sleep(300);
+            Monitor.Exit(task.StlockObject);
+            Assert.True(SpinWait.SpinUntil(() => !task.IsRunning, 5000));
+        }
     }
 }
