@@ -415,10 +415,10 @@ namespace Welnovel.ReportHelper
         {
             if (peak.Points != null) return peak.Points;
             if (peak.Retention == null) return null;
-            // A positive Percent is read as a percentage, so 10 becomes 0.1. Otherwise the factor
-            // 5.0 is used. With top 4.0 and factor 0.1, the window is 3.6..4.4 before clamping to
-            // the sample range.
-            var segmentPercent = peak.Retention.Time.Percent > 0 ? (peak.Retention.Time.Percent * 0.01) : 5.0;
+            // A positive Percent is read as a percentage, so 10 becomes 0.1. Otherwise the default
+            // 5 percent, 0.05, is used. With top 4.0 and factor 0.1, the window is 3.6..4.4 before
+            // clamping to the sample range.
+            var segmentPercent = peak.Retention.Time.Percent > 0 ? (peak.Retention.Time.Percent * 0.01) : 0.05;
             var peakTop = peak.Retention.Time.Value ?? 0;
             if (peakTop < 0) return null;
             var peakBegin = peakTop * (1.0 - segmentPercent);

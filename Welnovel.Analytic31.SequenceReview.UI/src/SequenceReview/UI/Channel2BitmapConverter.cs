@@ -171,8 +171,7 @@ namespace Welnovel.Analytic31.SequenceReview.UI
         /// <summary>
         /// Builds begin, top and end points from the retention time and its tolerance. It returns
         /// null with no retention or a negative time. Percent 10 at time 4.0 gives the window 3.6
-        /// to 4.4. A zero or negative percent uses 5 as the fraction, which puts the begin time
-        /// below zero and the end time at six times the top before clamping.
+        /// to 4.4. A zero or negative percent uses the model's default of 5 percent, 3.8 to 4.2.
         /// </summary>
         private static PeakPoints CheckAndSetPeakPoints(Channel channel, Peak peak)
         {
@@ -182,7 +181,7 @@ namespace Welnovel.Analytic31.SequenceReview.UI
                 return null;
 
             double newMargin =
-                peak.Retention.Time.Percent > 0 ? peak.Retention.Time.Percent * 0.01 : 5;
+                peak.Retention.Time.Percent > 0 ? peak.Retention.Time.Percent * 0.01 : 0.05;
             double newTimeTop = peak.Retention.Time.Value.GetValueOrDefault();
 
             if(newTimeTop < 0)
