@@ -112,12 +112,12 @@ namespace Welnovel.Converter.CommonTypes {
 			LoadPercents = 0.0;
 			IsThreadWorks = false;
 
+			// Initialized is signaled before the completion event is dispatched, so a GUI thread
+			// waiting in ChromatogramsExt resumes and can run the handlers.
+			Initialized.Set();
 			InvokeOnFirstInitCompleted(this);
 			_newWorker.Work -= FirstInit;
 			_newWorker.WorkCompleted -= FirstInitCompleted;
-			// Initialized is signaled last, so waiters resume only after the completion event has
-			// been dispatched.
-			Initialized.Set();
 		}
 
 		public bool IsThreadWorks
