@@ -1116,21 +1116,19 @@ namespace Welnovel.Analytic31.GroupProcessing
       }
       if (copyParam.CopyPurpose)
       {
-        // From here AppendFormat treats the built text as a format string, so a brace in a copied
-        // value throws a FormatException.
-        sb.AppendFormat(BuildString(Resources.GroupProcess_SetPassportField_Назначение, Welnovel.Controls.Common.Enums.ConvertToString(copyParam.Purpose), ref comma));
+        sb.Append(BuildString(Resources.GroupProcess_SetPassportField_Назначение, Welnovel.Controls.Common.Enums.ConvertToString(copyParam.Purpose), ref comma));
       }
       if (copyParam.CopySampleName)
       {
-        sb.AppendFormat(BuildString(Resources.GroupProcess_SetPassportField_Название_пробы, copyParam.SampleName, ref comma));
+        sb.Append(BuildString(Resources.GroupProcess_SetPassportField_Название_пробы, copyParam.SampleName, ref comma));
       }
       if (copyParam.CopySamplingPlace)
       {
-        sb.AppendFormat(BuildString(Resources.GroupProcess_SetPassportField_Место_отбора, copyParam.SamplingPlace, ref comma));
+        sb.Append(BuildString(Resources.GroupProcess_SetPassportField_Место_отбора, copyParam.SamplingPlace, ref comma));
       }
       if (copyParam.CopyVolume)
       {
-        sb.AppendFormat(BuildString(Resources.GroupProcess_SetPassportField_Объём, copyParam.Volume.ToString(), ref comma));
+        sb.Append(BuildString(Resources.GroupProcess_SetPassportField_Объём, copyParam.Volume.ToString(), ref comma));
       }
     }
 

@@ -68,5 +68,19 @@ namespace Welnovel.Analytic31.Calculation.Tests
             typeProperty.SetValue(settings, Enum.Parse(typeProperty.PropertyType, "CreateMethod"));
             Assert.NotNull(extension.GetType().GetMethod("CheckSettingsStr").Invoke(null, new object[] { settings }));
         }
+
+        [Fact]
+        public void PassportReportTakesASampleNameWithBraces()
+        {
+            var calculation = Extensions.GetExtension("Welnovel.Analytic31.Calculation.GroupProcessing");
+            var extension = calculation is CacheCalculation ? ((CacheCalculation)calculation).Instance : calculation;
+            var copy = ((ICloneable)extension.GetSettings().GetType().GetProperty("PassportCopy").GetValue(extension.GetSettings())).Clone();
+            copy.GetType().GetProperty("CopySampleName").SetValue(copy, true);
+            copy.GetType().GetProperty("SampleName").SetValue(copy, "{A}");
+            var sb = new System.Text.StringBuilder();
+            extension.GetType().GetMethod("SetPassportField", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { sb.GetType(), copy.GetType() }, null)
+                .Invoke(extension, new[] { sb, copy });
+            Assert.Contains("{A}", sb.ToString());
+        }
     }
 }
