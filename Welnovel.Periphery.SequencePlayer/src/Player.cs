@@ -55,7 +55,7 @@ namespace Welnovel.Periphery.SequencePlayer
         }
 
         /// <summary>
-        /// Runs after the worker exits. If Stop already set the state, nothing changes; otherwise
+        /// Runs after the worker exits. If Stop already set the state, it stays; otherwise
         /// leftover items mean Stop, an empty queue means Done.
         /// </summary>
         private void _bg_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -64,9 +64,8 @@ namespace Welnovel.Periphery.SequencePlayer
             {
                 lock (_sequence)
                 {
-                    if (State == PlayerState.Stop)
-                        return;
-                    State = _sequence.Any() ? PlayerState.Stop : PlayerState.Done;
+                    if (State != PlayerState.Stop)
+                        State = _sequence.Any() ? PlayerState.Stop : PlayerState.Done;
 
                     // Both events are set so that WaitPause and WaitTrueFinish never hang after
                     // the worker ends.

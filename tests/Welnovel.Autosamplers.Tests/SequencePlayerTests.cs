@@ -39,6 +39,19 @@ namespace Welnovel.Autosamplers.Tests
                 Assert.Equal(program, sent.Cast<ProgramElement>().ToArray());
         }
 
+        // Welnovel.Periphery.SequencePlayer: after Stop(false) during playback, the worker's end is reported to WaitTrueFinish.
+        [Fact]
+        public void StopWithoutWaitReportsTheWorkersFinish()
+        {
+            var polled = new ManualResetEventSlim();
+            var player = new Player();
+            player.Init(o => { }, () => { polled.Set(); return false; });
+            player.Play();
+            Assert.True(polled.Wait(5000));
+            player.Stop(false);
+            Assert.True(player.WaitTrueFinish());
+        }
+
         // Welnovel.Periphery.SequencePlayer: a multi-vial move in a cycle nested in another takes the next vial of its set on
         // every repeat of the outer cycle, not the same vial each time.
         [Fact]
