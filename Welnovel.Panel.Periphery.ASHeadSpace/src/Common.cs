@@ -75,15 +75,16 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace {
 		}
 
 		/// <summary>
-		/// Re-searches from the start each time, so a replacement containing the search text would
-		/// loop forever.
+		/// Searches on after the inserted text, so text that a replacement brings in is not replaced
+		/// again and the loop ends.
 		/// </summary>
 		public static string ReplaceEx(this string source, string search, string replace) {
 			var result = source;
 			var n = result.IndexOf(search, 0, StringComparison.Ordinal);
 			while (n > -1) {
 				result = result.Substring(0, n) + replace + result.Substring(n + search.Length);
-				n = result.IndexOf(search, 0, StringComparison.Ordinal);
+				var next = n + (replace ?? String.Empty).Length + (search.Length == 0 ? 1 : 0);
+				n = next < result.Length ? result.IndexOf(search, next, StringComparison.Ordinal) : -1;
 			}
 			return result;
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.Periphery.ASHeadSpace;
 using Welnovel.Panel.Periphery.ASHeadSpaceClassic;
 using Welnovel.Panel.Periphery.Common;
 using Xunit;
@@ -33,6 +34,14 @@ namespace Welnovel.Headspace.Tests
             Assert.False(model.HaveError);
             model.Vials[3].SampleInfo = new SampleInfo { SampleVolume = model.Method.SyringeParam.SyringeVolume.Value + 0.5 };
             Assert.True(model.HaveError);
+        }
+
+        // Welnovel.Panel.Periphery.ASHeadSpace: a replacement that holds the search text, or an empty search, ends.
+        [Fact]
+        public void ReplaceExEndsWhenTheReplacementHoldsTheSearch()
+        {
+            Assert.Equal("a..b..", "a.b.".ReplaceEx(".", ".."));
+            Assert.Equal("-a-b", "ab".ReplaceEx("", "-"));
         }
 
         // ASCommon, through Welnovel.Panel.Periphery.ASHeadSpaceClassic's model as the Panel stores a sequence: the method saved into the
