@@ -1288,6 +1288,28 @@ namespace Welnovel.Periphery.Compilers
                     else
                         return ChoseString(type, "GetTempAddr", "Получить значние температуры BX=номер термостата");
                     break;
+                case _MovVialLoadPos:
+                    if (type == CommandToStringType.Size)
+                        return 0 + 1;
+                    if (type == CommandToStringType.Code)
+                    {
+                        s.AppendLine($"MovVialLoadPos({MemPattern(Reg.Ax)})");
+                        s.AppendLine($"{PCPattern(1)}");
+                    }
+                    else
+                        return ChoseString(type, "MovVialLoadPos", "Двигаться в позицию загрузки виалы AX = [номер виалы]");
+                    break;
+                case _CheckVialPos:
+                    if (type == CommandToStringType.Size)
+                        return 0 + 1;
+                    if (type == CommandToStringType.Code)
+                    {
+                        s.AppendLine($"CheckVialPos({MemPattern(Reg.Ax)})");
+                        s.AppendLine($"{PCPattern(1)}");
+                    }
+                    else
+                        return ChoseString(type, "CheckVialPos", "Проверить доступность позиции виалы AX = [номер виалы]");
+                    break;
                 case _StartAnalys:
                     if (type == CommandToStringType.Size)
                         return 0 + 1;

@@ -29,5 +29,16 @@ namespace Welnovel.Autosamplers.Tests
             expected.Valve((byte)ValveState.On);
             Assert.Equal(expected.Finish(), bytes);
         }
+
+        // Welnovel.Periphery.Compilers: the vial load-position and position-check commands have a size and interpreter code.
+        [Fact]
+        public void VialLoadAndCheckCommandsHaveSizeAndCode()
+        {
+            foreach (var command in new[] { CommandBuilder._MovVialLoadPos, CommandBuilder._CheckVialPos })
+            {
+                Assert.Equal(1, CommandBuilder.CommandTo(command, CommandToStringType.Size));
+                Assert.Contains(CommandBuilder.PCPattern(1), (string)CommandBuilder.CommandTo(command, CommandToStringType.Code));
+            }
+        }
     }
 }
