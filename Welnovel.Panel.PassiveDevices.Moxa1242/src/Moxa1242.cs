@@ -549,9 +549,10 @@ namespace Welnovel.Panel.PassiveDevices.Moxa1242
                     minI = 0;
                     maxI = 20;
                     break;
+                // The 0 to 1.55 V range.
                 case InputAnalogRange.Unknown3:
-                    minI = 4;
-                    maxI = 20;
+                    minI = 0;
+                    maxI = 1.55;
                     break;
                 default:
                     // Any other enum value throws, so adding a range to InputAnalogRange needs a
