@@ -81,8 +81,8 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                             default:
                             throw new ArgumentOutOfRangeException();
                     }
-                    //unknowns: all peaks keep the response the method chose above, else area
-                    if (!qp.All || chromatogram.ProcessQuantitation.Unknowns == DefaultResponse.None)
+                    //unknowns: with all peaks the zero-height method keeps its height response, others take area
+                    if (!qp.All || qp.Method != ProcessesCalculationMethod.HEIGHT_ZERO)
                         chromatogram.ProcessQuantitation.Unknowns = qp.All ? DefaultResponse.Area : DefaultResponse.None;
                     chromatogram.ProcessQuantitation.Norm = qp.Norm;
 
