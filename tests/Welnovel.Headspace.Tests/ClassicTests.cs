@@ -40,8 +40,9 @@ namespace Welnovel.Headspace.Tests
         [Fact]
         public void ReplaceExEndsWhenTheReplacementHoldsTheSearch()
         {
-            Assert.Equal("a..b..", "a.b.".ReplaceEx(".", ".."));
-            Assert.Equal("-a-b", "ab".ReplaceEx("", "-"));
+            var replaced = System.Threading.Tasks.Task.Run(() => "a.b.".ReplaceEx(".", "..") + "|" + "ab".ReplaceEx("", "-"));
+            Assert.True(replaced.Wait(5000));
+            Assert.Equal("a..b..|-a-b", replaced.Result);
         }
 
         // ASCommon, through Welnovel.Panel.Periphery.ASHeadSpaceClassic's model as the Panel stores a sequence: the method saved into the
