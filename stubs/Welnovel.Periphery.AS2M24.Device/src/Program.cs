@@ -123,7 +123,7 @@ namespace Welnovel.Periphery.AS2M24.Device
                     ax = BitConverter.ToInt32(frame, pc + 2);
                 else if (command == CommandBuilder._setState)
                     lock (States) States.Add(_state = ax & 0x7F);
-                // The commands that CommandTo gives no size for (vial load position, vial check) take no operand.
+                // A command that CommandTo gives no size for is stepped over as one byte.
                 pc += CommandBuilder.CommandTo(command, CommandToStringType.Size) is int size && size > 0 ? size : 1;
             }
         }
