@@ -37,10 +37,11 @@ namespace Welnovel.Panel.Periphery.ASCommon
     static void IsSpecialEditionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       var stg = (ASStageEx)d;
+      // A plain copy of the flag that can be read without going through the dependency property;
+      // it follows every change, also one that arrives before Init.
+      stg.IsSpecialEdition2MNoGui = (bool)e.NewValue;
       if (stg.IsInit)
       {
-        // A plain copy of the flag that can be read without going through the dependency property.
-        stg.IsSpecialEdition2MNoGui = (bool)e.NewValue;
         stg.IsSpecialEditionChanged();
       }
     }
