@@ -103,16 +103,16 @@ namespace AS2MOld
 
 		public string Result { get; set; }
 
-		public SettingsArmConfig Arm { get; set; }
+		public SettingsArmConfig Arm { get; set; } = new SettingsArmConfig();
 
-		public SettingsDosing Dosing { get; set; }
+		public SettingsDosing Dosing { get; set; } = new SettingsDosing();
 
 		/// <summary>
 		/// Czas próbkowania w Automation Managerze w minutach
 		/// </summary>
 		public int AMSampleCount { get; set; }
 
-		public SettingsWorkingMode WorkingMode { get; set; }
+		public SettingsWorkingMode WorkingMode { get; set; } = new SettingsWorkingMode();
 
 		#endregion
 

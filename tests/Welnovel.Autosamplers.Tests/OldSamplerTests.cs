@@ -110,5 +110,23 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Equal(1, master.Stops);
             lock (master.Data) Assert.Equal(2, master.Data.Count(a => a.SequenceEqual(new byte[] { 5, 3 })));
         }
+
+        // AS2MOld: on a first run the settings file does not exist yet; Load writes the defaults
+        // and reads them back onto the default instance.
+        [Fact]
+        public void As2MOldSettingsLoadOnFirstRunWritesAndReadsTheDefaults()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            try
+            {
+                AS2MOld.Settings.Instance.Load(file);
+                Assert.True(File.Exists(file));
+                Assert.Empty(AS2MOld.Settings.Instance.Arm.Positions);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
