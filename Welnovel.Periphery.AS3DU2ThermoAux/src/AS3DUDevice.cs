@@ -253,9 +253,9 @@ namespace Welnovel.Periphery.AS3DU2ThermoAux
 				LogInfo2File("Vial {0} error ({1})", vial.VialNumber, error);
 				if (error == HSVialError.ERR_IINCUB_BUSY)
 				{
-					// ToList makes a new list, so the number added here is not kept in
-					// BlockThermo.
-					vial.BlockThermo.ToList().Add(vial.IncubatorNumber);
+					// The busy position goes into the vial's own BlockThermo list, so CorrectVial
+					// passes it over.
+					((List<int>)vial.BlockThermo).Add(vial.IncubatorNumber);
 				}
 				else
 				{
