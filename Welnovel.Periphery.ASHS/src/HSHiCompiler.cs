@@ -40,16 +40,16 @@ namespace Welnovel.Periphery.ASHS {
     private readonly int[] ChDoubleInjectionTime;
 
     /// <summary>
-    /// The per-column arrays are sized by count and indexed by StartChannel directly, so a channel
-    /// number equal to count or above goes out of range.
+    /// The per-column arrays are indexed by StartChannel directly; columns are numbered from 1
+    /// (0 marks an extra vial), so they hold count + 1 entries.
     /// </summary>
     public HSHiCompiler(int count) {
       ASDefaultDeviceTime = DefaultDeviceTime;
       ASDefaultSyringeMoveTime = DefaultSyringeMoveTime;
       ASDefaultMoveTime = DefaultMoveTime;
       ChannelsCount = count;
-      ChEndTime = new int[ChannelsCount];
-      ChDoubleInjectionTime = new int[ChannelsCount];
+      ChEndTime = new int[ChannelsCount + 1];
+      ChDoubleInjectionTime = new int[ChannelsCount + 1];
     }
 
     /// <summary>
@@ -98,7 +98,7 @@ namespace Welnovel.Periphery.ASHS {
     }
 
     private void ResetAllTimes() {
-      for (int i = 0; i < ChannelsCount; i++) {
+      for (int i = 0; i <= ChannelsCount; i++) {
         ChEndTime[i] = 0;
         ChDoubleInjectionTime[i] = 0;
       }
