@@ -404,5 +404,13 @@ namespace Welnovel.Panel.Logic.Tests
             Assert.Null(analysis.Parent);
             Assert.Null(blowing.Parent);
         }
+
+        [Fact]
+        public void SchedulerOfAProfileWithNoInstrumentIsDisposed()
+        {
+            var manager = new SchedulerManager(null, null, null, "", null, "NoInstrument", new PeripheralStorage(), null);
+
+            Assert.Null(Record.Exception(manager.Dispose));
+        }
     }
 }

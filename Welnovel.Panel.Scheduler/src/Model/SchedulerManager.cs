@@ -110,8 +110,8 @@ namespace Welnovel.Panel.Scheduler.Model
                 _scheduler.Events.Add(new SchedulerEvent());
 
             // With no instrument the peripheral managers and the analysis preparer stay null.
-            // ConnectedDevices, Dispose and the instrument callbacks all use them, so they cannot
-            // be used in that case.
+            // ConnectedDevices and the instrument callbacks use them, so they cannot be used in
+            // that case.
             if (instrument == null)
                 return;
             _instrumentPeripheralManager = new InstrumentPeripheralManager(instrument, _deviceFactory);
@@ -272,15 +272,18 @@ namespace Welnovel.Panel.Scheduler.Model
 
         public void Dispose()
         {
-            // This assumes the constructor was given an instrument. Otherwise these fields are
-            // null.
-            _instrumentPeripheralManager.Dispose();
-            _instrumentPeripheralManager.DevicesCollectionChanged -= DevicesCollectionChanged;
-            _directPeripheralManager.Dispose();
-            _directPeripheralManager.DevicesCollectionChanged -= DevicesCollectionChanged;
-            _passivePeripheralManager.Dispose();
-            _instrument.Started -= InstrumentStarted;
-            _instrument.Stopped -= InstrumentStopped;
+            // Without an instrument the peripheral managers were never made; only the store and
+            // global handlers are removed.
+            if (_instrument != null)
+            {
+                _instrumentPeripheralManager.Dispose();
+                _instrumentPeripheralManager.DevicesCollectionChanged -= DevicesCollectionChanged;
+                _directPeripheralManager.Dispose();
+                _directPeripheralManager.DevicesCollectionChanged -= DevicesCollectionChanged;
+                _passivePeripheralManager.Dispose();
+                _instrument.Started -= InstrumentStarted;
+                _instrument.Stopped -= InstrumentStopped;
+            }
             StoreManager.SettingsStored -= StoreManagerSettingsStored;
             GlobalEvents.OnEvent -= OnGlobalEvent;
         }
