@@ -1045,8 +1045,8 @@ namespace Welnovel.Panel.Analysing
 
 		public void Recompose(double duration)
 		{
-			lock (_recomposeSync)
 			lock (_sync)
+			lock (_recomposeSync)
 			{
 				CallbackAllClients(c=>c.OnRecompose());
 			}

@@ -1,6 +1,9 @@
+using System;
 using System.IO.MemoryMappedFiles;
+using System.Threading;
 using Welnovel.Panel.Analysing;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.Common.Helpers;
 using Xunit;
 using ChannelDataFormat = Welnovel.Panel.IPC.ChannelDataFormat;
 
@@ -29,6 +32,20 @@ namespace Welnovel.Panel.Logic.Tests
                     accessor.ReadArray(0, samples, 0, samples.Length);
                 Assert.Equal(new[] { 1.5f, 2.5f, 3.5f }, samples);
             }
+        }
+
+        [Fact]
+        public void RecomposeWhileTheUpdateTimerReadsTheChannelsGoesOn()
+        {
+            var processor = new AnalysisProcessor("Test", null, new IndexedObservableCollection<string, ChromatographChannel>(), new Session.Session(), null, null, true);
+            var end = DateTime.Now.AddSeconds(2);
+            // As the update timer reads the channels while the channels processor recomposes.
+            var reader = new Thread(() => { while (DateTime.Now < end) processor.GetChannels(); }) { IsBackground = true };
+            var recomposer = new Thread(() => { while (DateTime.Now < end) processor.Recompose(1); }) { IsBackground = true };
+            reader.Start();
+            recomposer.Start();
+            Assert.True(reader.Join(5000) & recomposer.Join(5000), "GetChannels and Recompose deadlocked");
+            processor.Dispose();
         }
     }
 }
