@@ -624,16 +624,16 @@ namespace Welnovel.Panel.Profile
             {
                 EventsLogger.Info(this, "Выполнение команды ShutDown");
 
-                var rebootSupport = _instrument as IRebootSupport;
-                if (rebootSupport == null)
+                var powerSupport = _instrument as IPowerSupport;
+                if (powerSupport == null)
                 {
                     EventsLogger.Info(this, "Выключение не поддерживается");
                     return false;
                 }
 
-                // Performs the same Reboot call as the Reboot command; the instrument must
-                // implement IRebootSupport, otherwise false is returned.
-                rebootSupport.Reboot();
+                // Switches the instrument off as the scheduler's shutdown does; the instrument must
+                // implement IPowerSupport, otherwise false is returned.
+                powerSupport.SwitchOff(false);
 
                 EventsLogger.Info(this, "Команда ShutDown выполнена");
                 return true;

@@ -145,6 +145,14 @@ namespace Welnovel.Panel.Logic.Tests
         }
 
         [Fact]
+        public void ModBusShutDownSwitchesTheInstrumentOff()
+        {
+            var sent = _connected.Device.Received.Count;
+            Assert.True(_connected.Profile.ModBusEngine.ShutDown());
+            Pm3.WaitFor(() => _connected.ReceivedSince(sent).Any(c => c.Device.Id == "N" && c.Param.Id == "SD"), "switch-off sent");
+        }
+
+        [Fact]
         public void MaintenanceCountersAreKeptUnderTheSerialOfTheConnectedInstrument()
         {
             var maintenance = _connected.Profile.Maintenance;
