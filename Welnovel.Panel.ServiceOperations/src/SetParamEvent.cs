@@ -31,8 +31,7 @@ namespace Welnovel.Panel.ServiceOperations
             try
             {
                 var param = Instrument.Params[ParamId.ToId()];
-                // If no OnGetValues handler is attached this is null, ToArray throws, and the
-                // catch below ends the step silently.
+                // If no OnGetValues handler is attached this is null and ToArray throws.
                 var variables = RaiseOnGetValues().ToArray();
                 var value = FunctionExecutor.ExecuteFunction(
                     Formula,
@@ -85,6 +84,10 @@ namespace Welnovel.Panel.ServiceOperations
             }
             catch
             {
+                // An empty Formula leaves the parameter unchanged; any other failure ends the
+                // operation, as a failing step does.
+                if (!string.IsNullOrEmpty(Formula))
+                    throw;
             }
         }
 
