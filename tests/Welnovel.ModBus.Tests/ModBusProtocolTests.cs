@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Threading;
 using Welnovel.Converter.Logger;
@@ -107,6 +108,14 @@ namespace Welnovel.ModBus.Tests
             {
                 modBus.Close();
             }
+        }
+
+        [Fact]
+        public void TwoValuesOfOneBufferReadAtTheirOwnStartIndexes()
+        {
+            var buffer = ModBusBitConverter.GetBytes(0x11223344).Concat(ModBusBitConverter.GetBytes(0x55667788)).ToArray();
+            Assert.Equal(0x11223344, ModBusBitConverter.ToInt32(buffer, 0));
+            Assert.Equal(0x55667788, ModBusBitConverter.ToInt32(buffer, 4));
         }
     }
 }

@@ -16,8 +16,8 @@ namespace Welnovel.ModBus.Helpers
         }
 
         /// <summary>
-        /// The input array is swapped in place before conversion, so calling twice on the same
-        /// buffer gives a different result.
+        /// A swapped copy of the input is converted, so the caller's buffer stays as received and
+        /// values at other start indexes can still be read from it.
         /// </summary>
         public static int ToInt32(byte[] value, int startIndex = 0)
         {
@@ -87,8 +87,8 @@ namespace Welnovel.ModBus.Helpers
 
 
         /// <summary>
-        /// Swaps each adjacent byte pair in place and returns the same array, so callers' input
-        /// buffers are modified. On a little-endian host, BitConverter's order 0x11223344 → 44 33
+        /// Swaps each adjacent byte pair of a copy and returns the copy, so callers' input buffers
+        /// are left as they are. On a little-endian host, BitConverter's order 0x11223344 → 44 33
         /// 22 11 becomes 33 44 11 22: each 16-bit register comes out big-endian, with the low
         /// register first.
         /// </summary>
@@ -96,6 +96,7 @@ namespace Welnovel.ModBus.Helpers
         {
             // An odd-length array would make the final pair run past the end and throw, so lengths
             // must be even.
+            source = (byte[])source.Clone();
             for (int i = 0; i < source.Length; i += 2)
                 Array.Reverse(source, i, 2);
             return source;
