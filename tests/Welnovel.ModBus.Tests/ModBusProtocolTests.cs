@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -116,6 +117,20 @@ namespace Welnovel.ModBus.Tests
             var buffer = ModBusBitConverter.GetBytes(0x11223344).Concat(ModBusBitConverter.GetBytes(0x55667788)).ToArray();
             Assert.Equal(0x11223344, ModBusBitConverter.ToInt32(buffer, 0));
             Assert.Equal(0x55667788, ModBusBitConverter.ToInt32(buffer, 4));
+        }
+
+        [Fact]
+        public void StringOfSeveralByteCharactersReadsBackWithTheValueAfterIt()
+        {
+            var stream = new MemoryStream();
+            stream.WriteValue("Привет");
+            stream.WriteValue(7);
+            stream.Position = 0;
+            object text = "Привет", number = 0;
+            stream.ReadValue(ref text);
+            stream.ReadValue(ref number);
+            Assert.Equal("Привет", text);
+            Assert.Equal(7, number);
         }
     }
 }

@@ -95,7 +95,8 @@ namespace Welnovel.ModBus.Helpers
 
         /// <summary>
         /// The type of the value passed in selects the read, and the value is replaced by what is
-        /// read. The string branch uses the current length of the string as the byte count.
+        /// read. The string branch uses the UTF-8 byte count of the current string, as WriteValue
+        /// writes it.
         /// </summary>
         public static void ReadValue(this Stream stream, ref object value)
         {
@@ -123,7 +124,7 @@ namespace Welnovel.ModBus.Helpers
                 value = values[key];
             }
             if (value is string)
-                value = stream.ReadString(((string)(value)).Length);
+                value = stream.ReadString(Encoding.UTF8.GetByteCount((string)(value)));
         }
     }
 }
