@@ -132,5 +132,16 @@ namespace Welnovel.ModBus.Tests
             Assert.Equal("Привет", text);
             Assert.Equal(7, number);
         }
+
+        [Fact]
+        public void EnumReadsBackAsTheValueWritten()
+        {
+            var stream = new MemoryStream();
+            stream.WriteValue(FileAccess.Write);
+            stream.Position = 0;
+            object access = FileAccess.Read;
+            stream.ReadValue(ref access);
+            Assert.Equal(FileAccess.Write, access);
+        }
     }
 }

@@ -117,11 +117,9 @@ namespace Welnovel.ModBus.Helpers
                 value = DateTime.FromOADate(stream.ReadDouble());
             if (value is Enum)
             {
-                // The enum is read as an Int16 index into the declared values, not as its numeric
-                // value, so it only matches WriteValue when the enum values run 0, 1, 2….
+                // The enum is read as its numeric value in an Int16, as WriteValue writes it.
                 var key = stream.ReadInt16();
-                var values = (IList)Enum.GetValues(value.GetType());
-                value = values[key];
+                value = Enum.ToObject(value.GetType(), key);
             }
             if (value is string)
                 value = stream.ReadString(Encoding.UTF8.GetByteCount((string)(value)));
