@@ -265,6 +265,39 @@ namespace Welnovel.Converter.Tests
             }
         }
 
+        /// <summary>Needs the Firebird server, as the test above.</summary>
+        [Fact]
+        public void AnAnalytic2ComponentKeepsItsConcentrationRange()
+        {
+            var type = typeof(IbProvider).Assembly.GetType("Welnovel.Converter.Analytic2Plugin.DataClasses.Analytic2Chromatogram", true);
+            var saved = (ChromatogramBase)Activator.CreateInstance(type, true);
+            var cdf = new NetCDFProject(Folder("cdf"));
+            WriteCdf(cdf.Path);
+            saved.FromXml(Single(cdf).ToXml());
+            cdf.Close();
+            var specific = (ComponentSpecificBase)((ComponentBase)saved.Components.Single()).Specific;
+            specific.MinConcentration = 0.5;
+            specific.MaxConcentration = 80;
+            var database = Path.Combine(Path.GetTempPath(), "ConverterTests" + Guid.NewGuid().ToString("N") + ".ANP");
+            IbProvider.CreateDataBase(database);
+            try
+            {
+                saved.ToNative(new ProjectDataPack { ProjectPath = database });
+
+                var read = (ChromatogramBase)Activator.CreateInstance(type, true);
+                read.FromNative(new Analytic2ProjectDataPack(GuidPacker.Pack(saved.Passport.Id), new IbProvider(database)));
+                specific = (ComponentSpecificBase)((ComponentBase)read.Components.Single()).Specific;
+                Assert.Equal(0.5, specific.MinConcentration);
+                Assert.Equal(80, specific.MaxConcentration);
+                read.Close();
+            }
+            finally
+            {
+                FbConnection.ClearAllPools();
+                File.Delete(database);
+            }
+        }
+
         [Fact]
         public void ForeignCdfOpensAsAnalyticChromatogramAndExportsBack()
         {

@@ -59,7 +59,7 @@ namespace Welnovel.Converter.Analytic2Plugin.DataClasses
             {
                 EventsLogger.Current.ErrorMessage(this, ex, "{C574CEFC-C05C-407D-820C-8EB215C2F9CA}");
             }
-            return new Analytic2ProjectDataPack(Id, ((Analytic2ProjectDataPack)parentResult).Provider);
+            return new Analytic2ProjectDataPack(GuidPacker.Pack(Id), ((Analytic2ProjectDataPack)parentResult).Provider);
         }
 
         protected override object SelfFromNative(object source, object parentResult)
