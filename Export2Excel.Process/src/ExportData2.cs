@@ -217,9 +217,9 @@ namespace Export2Excel
                     if (peakFilter == PeakFilter.Permanent && !peak.IsPermanent) continue;
                     if (peakFilter == PeakFilter.PermanentConcNotZero && peak.Calculation.Concentration.Value <= 0) continue;
                     if (peakFilter == PeakFilter.AllPeaks && peak.Points == null) continue;
-                    // This rule skips a peak only when it has no points and also has zero or
-                    // negative concentration.
-                    if (peakFilter == PeakFilter.PeaksConcNotZero && peak.Points == null && peak.Calculation.Concentration.Value <= 0) continue;
+                    // This rule skips a peak that has no points or has zero or negative
+                    // concentration.
+                    if (peakFilter == PeakFilter.PeaksConcNotZero && (peak.Points == null || peak.Calculation.Concentration.Value <= 0)) continue;
 
                     // Retention time falls back from the peak top to the expected retention time,
                     // then to 0.
