@@ -215,7 +215,7 @@ namespace Export2Excel
                 foreach (var peak in c.Peaks)
                 {
                     if (peakFilter == PeakFilter.Permanent && !peak.IsPermanent) continue;
-                    if (peakFilter == PeakFilter.PermanentConcNotZero && peak.Calculation.Concentration.Value <= 0) continue;
+                    if (peakFilter == PeakFilter.PermanentConcNotZero && (!peak.IsPermanent || peak.Calculation.Concentration.Value <= 0)) continue;
                     if (peakFilter == PeakFilter.AllPeaks && peak.Points == null) continue;
                     // This rule skips a peak that has no points or has zero or negative
                     // concentration.
