@@ -60,10 +60,9 @@ namespace Welnovel.ReportHelper
         {
             // Convert Base64 String to byte[]
             byte[] imageBytes = Convert.FromBase64String(base64String);
-            using (var ms = new MemoryStream(imageBytes, 0, imageBytes.Length))
-            {
-                return System.Drawing.Image.FromStream(ms, true);
-            }
+            // The stream is left open: GDI+ reads it again while the image is saved or drawn.
+            var ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
+            return System.Drawing.Image.FromStream(ms, true);
         }
 
         public static double ConvertCm2Px(this double cm, byte dpi = 72)
