@@ -863,9 +863,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             foreach (PeakTuple calPoint in CalPoints)
             {
                 double concBeforeAliment = calPoint.Peak.Concentration.MaxLimit;
-                // Only calibration maxima above 10 in magnitude take part, while analysed peaks
-                // only need to be non-zero.
-                if (Math.Abs(concBeforeAliment) > 10)
+                // Calibration and analysed maxima take part when they are non-zero.
+                if (Math.Abs(concBeforeAliment) > 1e-9)
                 {
                     projectedMaxes.Add(concBeforeAliment);
                 }

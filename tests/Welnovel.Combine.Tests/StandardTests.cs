@@ -222,6 +222,53 @@ namespace Welnovel.Combine.Tests
             Assert.Equal(new[] { 3.0, 3.0 }, group.CoeffsAnalysis.Select(c => c.ConcMolarNorm));
         }
 
+        /// <summary>A natural-gas run with its signal: one Gaussian peak a minute apart per component, area 10 per mol %.</summary>
+        private Welnovel.Chromatogram.Model.Chromatogram GasRun(int number, params Tuple<string, double>[] concentrations)
+        {
+            var chromatogram = _folder.Gas(number, concentrations);
+            var channel = chromatogram.Channels[0];
+            channel.Samples.Frequency = 1;
+            var data = new double[300];
+            for (var i = 0; i < channel.Peaks.Count; i++)
+            {
+                var peak = channel.Peaks[i];
+                peak.Calculation.Height = concentrations[i].Item2;
+                peak.Points = new PeakPoints { Begin = new TimeResponse { Time = i + 0.75 }, Top = new TimeResponse { Time = i + 1, Response = peak.Calculation.Height }, End = new TimeResponse { Time = i + 1.25 } };
+                for (var j = 0; j < data.Length; j++)
+                    data[j] += peak.Calculation.Height * Math.Exp(-Math.Pow((j / 60.0 - i - 1) / 0.05, 2));
+            }
+            channel.Samples.Data = data;
+            return chromatogram;
+        }
+
+        [Fact]
+        public void Gost54484WorkingRangeEndsAtACalibrationMaximumBelowTen()
+        {
+            var gas = new[] { Tuple.Create("CH4", 95.0), Tuple.Create("C2H6", 4.0), Tuple.Create("N2", 1.0) };
+            var calibration = GasRun(7, gas);
+            calibration.Purpose = ChromatogramPurpose.Calibration;
+            foreach (var peak in calibration.Channels[0].Peaks)
+                peak.Concentration = new PeakConcentration { Value = peak.Calculation.Concentration.Value, Delta = peak.Calculation.Concentration.Value / 100 };
+            // The certified ethane may be used up to 5 mol %.
+            calibration.Channels[0].Peaks[1].Concentration.MaxLimit = 5;
+            calibration.Provider = Path.Combine(_folder.Project, ".chromatograms", "0007.chrx");
+            Directory.CreateDirectory(Path.GetDirectoryName(calibration.Provider));
+            Welnovel.Chromatogram.Manager.ChromatogramPackageSerializer.Serialize(new ChromatogramPackage { Chromatogram = calibration }, calibration.Provider, DataFormat.Xml);
+            var settings = new CombineSettings();
+            var gost54484 = Gost54484_2011.DefaultSettings();
+            gost54484.Parameters.First(p => p.Name == "CommonCalibrationChromatograms").Value = "7";
+            settings.Calculations.Add(gost54484);
+            var package = new ChromatogramPackage { Chromatogram = GasRun(1, gas) };
+            package.AddChromatogram(GasRun(2, gas));
+            var data = DataPreparation.PreparationProcess(new CombineData(package, _folder.Project), settings);
+
+            var section = Gost54484_2011.GetReportSection(data, settings, Gost54484_2011.Id);
+
+            // Ethane's band alone would allow up to twice the certified 4 mol %; its limit of 5 ends the range.
+            var range = section.SubSections.First(s => s.Id == "AddCalc").Table;
+            Assert.Equal("5", (string)range.First(r => (string)r[0].Value == "C2H6")[2].Value);
+        }
+
         [Fact]
         public void PaidSectionsSkipTheHistoryExportWhileTheLicenceHookIsUnset()
         {
