@@ -143,8 +143,11 @@ namespace Welnovel.Analytic31.Combine.Calculations
                         // Таблица пиков
                         var tableSectionOfPeaksInfo = DistillationBaseReportBuilder.GetTableSectionOfPeaksInfo(distillationCommonResult, false, false);
                         // Dictionary.Add throws on a duplicate key. Every key here is added at
-                        // most once per call.
-                        resultDict.Add(Resources.Distillation_Composition_SG + ". " + Resources.DistillationPeaks, tableSectionOfPeaksInfo.ToList());
+                        // most once per call. The peak table's key is no configured section, so
+                        // it joins them and the table follows the chosen ones.
+                        var peaksKey = Resources.Distillation_Composition_SG + ". " + Resources.DistillationPeaks;
+                        resultDict.Add(peaksKey, tableSectionOfPeaksInfo.ToList());
+                        commonSections = commonSections.Concat(new[] { peaksKey }).ToArray();
                     }
                 }
             }
@@ -155,8 +158,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
                 // Non-"all" mode: sections come out in the order they are listed in the config
                 // string, not in the order they were built. GroupJoin keeps the order of
                 // commonSections. Names with no built section produce a null value, and the Where
-                // drops them. The peak table is keyed by a localized caption that never matches a
-                // config line, so it only appears when "CommonReportShowAll" is present.
+                // drops them. The extended-mode peak table's key was added to commonSections, so
+                // it comes last.
                 resultList.AddRange(commonSections
                     .GroupJoin(resultDict
                         , DistillationCommonFunctions.IdentityFunction

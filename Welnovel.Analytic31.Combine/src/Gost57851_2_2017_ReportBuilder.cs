@@ -162,7 +162,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     {
                         var TableSection = DistillationBaseReportBuilder.GetTableSectionOfPeaksInfo(commonResult, false);
 
-                        subsections.Add(Resources.Distillation_Composition_DG + ". " + Resources.DistillationPeaks, TableSection.ToList());
+                        var peaksKey = Resources.Distillation_Composition_DG + ". " + Resources.DistillationPeaks;
+                        subsections.Add(peaksKey, TableSection.ToList());
+                        clientReportSections = clientReportSections.Concat(new[] { peaksKey }).ToArray();
                     }
                 }
             }
@@ -228,7 +230,9 @@ namespace Welnovel.Analytic31.Combine.Calculations
                     {
                         var TableSection = DistillationBaseReportBuilder.GetTableSectionOfPeaksInfo(commonResult, false);
 
-                        subsections.Add(Resources.Distillation_Composition_DC + ". " + Resources.DistillationPeaks, TableSection.ToList());
+                        var peaksKey = Resources.Distillation_Composition_DC + ". " + Resources.DistillationPeaks;
+                        subsections.Add(peaksKey, TableSection.ToList());
+                        clientReportSections = clientReportSections.Concat(new[] { peaksKey }).ToArray();
                     }
                 }
             }
@@ -257,8 +261,8 @@ namespace Welnovel.Analytic31.Combine.Calculations
             // Without "CommonReportShowAll", GroupJoin walks the configured keys in their own
             // order, so sections come out in the order the configuration lists them. Keys with no
             // built section are dropped by the null filter. A key listed twice emits its section
-            // twice. The extended-mode peak tables are stored under localized resource text, so in
-            // this mode they appear only when a configured line equals that text.
+            // twice. The extended-mode peak tables are stored under localized resource text, which
+            // is added to the configured keys, so they follow the chosen sections.
             if (!showAll)
                 errorMessageSubSections.AddRange(
                     clientReportSections.GroupJoin(subsections,

@@ -122,12 +122,14 @@ namespace Welnovel.Analytic31.Combine.Calculations
 
 					var distillationCommonResult = result?.Repeatability?.DistillationCommonResult;
 					// The peaks key is built from the short name and is not one of the configured
-					// ids. When not all sections are shown, the id filter below drops this table
-					// unless its exact text appears in the list.
+					// ids, so it joins them: when not all sections are shown, the extended-mode
+					// table follows the chosen ones.
 					if (IsExtendedMode && distillationCommonResult != null)
 					{
 						var tableSection = DistillationBaseReportBuilder.GetTableSectionOfPeaksInfo(distillationCommonResult, false);
-						keyToSubSection.Add($"{result.ShortName + ". " + Resources.DistillationPeaks}", tableSection.ToList());
+						var peaksKey = $"{result.ShortName + ". " + Resources.DistillationPeaks}";
+						keyToSubSection.Add(peaksKey, tableSection.ToList());
+						sectionsId = sectionsId.Concat(new[] { peaksKey }).ToArray();
 					}
 					
 					if (showAllSections || sectionsId.Contains("DistillationReportSections_UnstableGasCondensateDetailedComposition"))

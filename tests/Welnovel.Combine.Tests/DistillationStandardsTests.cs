@@ -210,6 +210,24 @@ namespace Welnovel.Combine.Tests
         }
 
         [Fact]
+        public void Gost57851_3ExtendedModeShowsThePeaksTableBesideTheChosenSections()
+        {
+            var settings = new CombineSettings();
+            Section(settings, Gost57851_3_2017.DefaultSettings(), "CommonSettings");
+            var config = new Gost57851_3_2017_Config(settings, Gost57851_3_2017.Id, Gost57851_3_2017.Id);
+            var result = new Gost57851_3_2017_CalculationResult
+            {
+                ShortName = Resources.Distillation_Composition_UGC,
+                Repeatability = new RepeatabilityResult { DistillationCommonResult = new DistillationCommonResult(new System.Collections.Generic.List<DistillationPackageResult>()) }
+            };
+
+            var subSections = new Gost57851_3_2017_ReportBuilder(config, true).MakeReportSubSections(Gost57851_3_2017.Id, Prepare(settings, SimDis(1, true, P("C5", 1, 10))), settings, result);
+
+            // Only the settings were chosen; the extended mode adds its peaks table after them.
+            Assert.Equal(new[] { "CalcSettings", "Peak" }, subSections.Select(s => s.Id));
+        }
+
+        [Fact]
         public void EveryStandardBroughtInRunsInThePlanner()
         {
             var ids = new[] { "Astm2598_16", "Astm2887_22", "Astm2887_24", "Astm7096_19", "Astm7096_25", "Astm7169_11", "Astm2421_2021", "En27941", "Astm7900_0_2018", "Astm7900_35_2018", "Astm7900_0_2025", "Astm7900_35_2025", "En15199_4_0_2015", "En15199_4_35_2015", "Gost57851_1_2017", "Gost57851_2_2017", "Gost57851_3_2017", "StoRaldeza55A", "StoRaldeza55B", "StoRaldeza56", "RRaldeza59_2010",
