@@ -70,7 +70,16 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
 			_comboBox = comboBox;
 			// Any text change, typed or bound, goes through UpdateItems; while the editor has
 			// focus it returns early, so partial input is not stored.
-			DependencyPropertyDescriptor.FromProperty(ComboBox.TextProperty, typeof(ComboBox)).AddValueChanged(_comboBox, ValueChanged);
+			var textDescriptor = DependencyPropertyDescriptor.FromProperty(ComboBox.TextProperty, typeof(ComboBox));
+			textDescriptor.AddValueChanged(_comboBox, ValueChanged);
+			// WPF keeps that handler in a static table, which would hold the box and this controller
+			// for good; it is taken off while the box is off screen and put back when it is shown.
+			_comboBox.Unloaded += (sender, e) => textDescriptor.RemoveValueChanged(_comboBox, ValueChanged);
+			_comboBox.Loaded += (sender, e) =>
+			{
+				textDescriptor.RemoveValueChanged(_comboBox, ValueChanged);
+				textDescriptor.AddValueChanged(_comboBox, ValueChanged);
+			};
 			Items = new ObservableCollection<string>();
 			ConnectEvents();
 			// The combo box list shows Items one-way; changes to Items show at once because it is
