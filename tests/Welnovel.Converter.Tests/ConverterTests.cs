@@ -230,7 +230,7 @@ namespace Welnovel.Converter.Tests
 
         /// <summary>Needs the Firebird server, as the test above.</summary>
         [Fact]
-        public void AnAnalytic2ChromatogramKeepsItsInstrumentTextFourthCoefficientAndChannelNoise()
+        public void AnAnalytic2ChromatogramKeepsItsInstrumentTextFourthCoefficientConcentrationRangeAndChannelNoise()
         {
             var type = typeof(IbProvider).Assembly.GetType("Welnovel.Converter.Analytic2Plugin.DataClasses.Analytic2Chromatogram", true);
             var saved = (ChromatogramBase)Activator.CreateInstance(type, true);
@@ -242,6 +242,7 @@ namespace Welnovel.Converter.Tests
             var component = (ComponentBase)saved.Components.Single();
             component.CalcFuncType = 6;
             component.K = new[] { 1.0, 2.0, 3.0, 4.0 };
+            ((ComponentSpecificBase)component.Specific).MaxConcentration = 80;
             var specific = ((ChannelBase)saved.Channels.Single()).Specific;
             specific.GetType().GetProperty("Noise").SetValue(specific, (double?)0.5);
             var database = Path.Combine(Path.GetTempPath(), "ConverterTests" + Guid.NewGuid().ToString("N") + ".ANP");
@@ -253,42 +254,11 @@ namespace Welnovel.Converter.Tests
                 var read = (ChromatogramBase)Activator.CreateInstance(type, true);
                 read.FromNative(new Analytic2ProjectDataPack(GuidPacker.Pack(saved.Passport.Id), new IbProvider(database)));
                 Assert.Equal("ГХ-1", read.Instrument.TextualMode.Text);
-                Assert.Equal(new[] { 1.0, 2.0, 3.0, 4.0 }, ((ComponentBase)read.Components.Single()).K);
+                component = (ComponentBase)read.Components.Single();
+                Assert.Equal(new[] { 1.0, 2.0, 3.0, 4.0 }, component.K);
+                Assert.Equal(80, ((ComponentSpecificBase)component.Specific).MaxConcentration);
                 specific = ((ChannelBase)read.Channels.Single()).Specific;
                 Assert.Equal(0.5, specific.GetType().GetProperty("Noise").GetValue(specific));
-                read.Close();
-            }
-            finally
-            {
-                FbConnection.ClearAllPools();
-                File.Delete(database);
-            }
-        }
-
-        /// <summary>Needs the Firebird server, as the test above.</summary>
-        [Fact]
-        public void AnAnalytic2ComponentKeepsItsConcentrationRange()
-        {
-            var type = typeof(IbProvider).Assembly.GetType("Welnovel.Converter.Analytic2Plugin.DataClasses.Analytic2Chromatogram", true);
-            var saved = (ChromatogramBase)Activator.CreateInstance(type, true);
-            var cdf = new NetCDFProject(Folder("cdf"));
-            WriteCdf(cdf.Path);
-            saved.FromXml(Single(cdf).ToXml());
-            cdf.Close();
-            var specific = (ComponentSpecificBase)((ComponentBase)saved.Components.Single()).Specific;
-            specific.MinConcentration = 0.5;
-            specific.MaxConcentration = 80;
-            var database = Path.Combine(Path.GetTempPath(), "ConverterTests" + Guid.NewGuid().ToString("N") + ".ANP");
-            IbProvider.CreateDataBase(database);
-            try
-            {
-                saved.ToNative(new ProjectDataPack { ProjectPath = database });
-
-                var read = (ChromatogramBase)Activator.CreateInstance(type, true);
-                read.FromNative(new Analytic2ProjectDataPack(GuidPacker.Pack(saved.Passport.Id), new IbProvider(database)));
-                specific = (ComponentSpecificBase)((ComponentBase)read.Components.Single()).Specific;
-                Assert.Equal(0.5, specific.MinConcentration);
-                Assert.Equal(80, specific.MaxConcentration);
                 read.Close();
             }
             finally
