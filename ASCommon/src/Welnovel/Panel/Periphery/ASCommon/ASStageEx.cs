@@ -123,8 +123,8 @@ namespace Welnovel.Panel.Periphery.ASCommon
     //------------------------------------------------------------------------
     protected ASStageEx()
     {
-      // Binds these properties to configuration keys. The callbacks above skip any change that
-      // arrives before Init.
+      // Binds these properties to configuration keys. The callbacks above pass no change that
+      // arrives before Init on to their hooks.
       ASStatic.AddConfigBinding("IsSpecialEdition2M", this, IsSpecialEdition2MProperty);
       ASStatic.AddConfigBinding("ASType", this, ASTypeProperty);
       ASStatic.AddConfigBinding("Syringe.MaxVolume", this, SyringeMaxVolumeProperty);
