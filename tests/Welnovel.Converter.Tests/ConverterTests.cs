@@ -394,6 +394,22 @@ namespace Welnovel.Converter.Tests
             }
         }
 
+        [Fact]
+        public void Analytic3ExtrasReadBackFromTheirXml()
+        {
+            var model = new Welnovel.Chromatogram.Model.Chromatogram();
+            model.Extras.Add(new Welnovel.Chromatogram.Model.Extra { Key = "Color", Group = "View", Value = 255 });
+            var extras = new Welnovel.Converter.Analytic3Plugin.DataClasses.Analytic3Extras();
+            extras.FromNative(null, model);
+            var xml = new System.Xml.Linq.XElement("chromatogram");
+            extras.ToXml(xml);
+
+            var loaded = new Welnovel.Converter.Analytic3Plugin.DataClasses.Analytic3Extras();
+            loaded.FromXml(xml.Element("extras"));
+
+            Assert.Equal(255, loaded.Extras["Color"].Value);
+        }
+
         class Curve : ElementBase
         {
             protected override string ClassName => "curve";

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -68,9 +69,16 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
                 XElement wpc = new XElement("extra");
                 GetAttribute("key", wpc, extra.Key);
                 GetAttribute("group", wpc, extra.Group);
-                // Each value is serialized with a serializer built for its runtime type.
+                // Each value is serialized with a serializer built for its runtime type, which is
+                // kept in the "type" attribute so FromXml can build the same serializer. The value
+                // goes through a document, as an element's writer refuses the serializer's
+                // start of document.
+                GetAttribute("type", wpc, extra.Value.GetType().AssemblyQualifiedName);
                 XmlSerializer serializer = new XmlSerializer(extra.Value.GetType());
-                serializer.Serialize(wpc.CreateWriter(), extra.Value);
+                var valueDocument = new XDocument();
+                using (var writer = valueDocument.CreateWriter())
+                    serializer.Serialize(writer, extra.Value);
+                wpc.Add(valueDocument.Root);
                 elem.Add(wpc);
             }
             // Returns the parent, which is null when no parent was given, and not the new element.
@@ -83,9 +91,9 @@ namespace Welnovel.Converter.Analytic3Plugin.DataClasses
             {
                 XAttribute keyAtr = eExtra.Attribute("key");
                 XAttribute groupAtr = eExtra.Attribute("group");
-                // The serializer is built for eExtra.Value, the element's text, which is a string.
-                XmlSerializer serializer = new XmlSerializer(eExtra.Value.GetType());
-                object value = serializer.Deserialize(eExtra.CreateReader());
+                // The serializer is built for the type ToXml recorded and reads the value's element.
+                XmlSerializer serializer = new XmlSerializer(Type.GetType(eExtra.Attribute("type").Value));
+                object value = serializer.Deserialize(eExtra.Elements().First().CreateReader());
                 // Entries missing key, group or a value are dropped.
                 if (keyAtr != null && value != null && groupAtr != null)
                 {
