@@ -20,12 +20,12 @@ namespace Welnovel.Converter.CommonTypes
 
 		public void Start()
 		{
+			// Reset happens before the thread starts, so a wait issued just after Start blocks
+			// until the work has run.
+			Finished.Reset();
 			_thread = ThreadHelper.StartThread
 				(() =>
 					{
-						// Reset happens on the worker thread itself. A wait issued just after
-						// Start can pass before this runs.
-						Finished.Reset();
 						// The handler receives the cancel flag by reference, so a later Cancel
 						// call becomes visible while the work is running.
 						OnWork(ref _isCancelled); 

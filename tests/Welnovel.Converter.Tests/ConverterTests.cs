@@ -410,6 +410,19 @@ namespace Welnovel.Converter.Tests
             Assert.Equal(255, loaded.Extras["Color"].Value);
         }
 
+        [Fact]
+        public void AWorkerWaitedOnRightAfterStartHasRunItsWork()
+        {
+            var worked = false;
+            var worker = new Worker();
+            worker.Work += (object sender, ref bool isCancelled) => { System.Threading.Thread.Sleep(100); worked = true; };
+
+            worker.Start();
+            worker.Finished.WaitOne();
+
+            Assert.True(worked);
+        }
+
         class Curve : ElementBase
         {
             protected override string ClassName => "curve";
