@@ -123,10 +123,12 @@ namespace Welnovel.Converter.Common.CommonControls
 
 			if (fits)
 			{
-				if (bounds.Height > settings.PlacementSize.Height)
+				if (bounds.Height > settings.PlacementSize.Height || Double.IsInfinity(settings.PlacementSize.Width) || Double.IsInfinity(settings.PlacementSize.Height))
 				{
 					// A successful pass grows the height to the tallest column bottom, so the
-					// children are never clipped.
+					// children are never clipped. An unbounded size, left when no ScrollViewer
+					// bounds the panel, shrinks to the children's bounds, as layout cannot return
+					// infinity.
 					settings.PlacementSize = bounds.Size;
 				}
 			}
@@ -144,8 +146,8 @@ namespace Welnovel.Converter.Common.CommonControls
 			var settings = new PlacementSettings
 			{
 				PlacementSize =
-					new Size(Double.IsInfinity(availableSize.Width) ? Math.Max(0, _scrollViewer.ViewportWidth - 2) : availableSize.Width,
-					Double.IsInfinity(availableSize.Height) ? Math.Max(0, _scrollViewer.ViewportHeight - 2) : availableSize.Height)
+					new Size(Double.IsInfinity(availableSize.Width) && _scrollViewer != null ? Math.Max(0, _scrollViewer.ViewportWidth - 2) : availableSize.Width,
+					Double.IsInfinity(availableSize.Height) && _scrollViewer != null ? Math.Max(0, _scrollViewer.ViewportHeight - 2) : availableSize.Height)
 			};
 
 			if (!Calculate(settings, isVirtual, true))

@@ -123,8 +123,9 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
             if (isSuccess)
             {
                 // Grows the height to what the content really needs, so the panel reports a size
-                // that holds it.
-                if (realBounds.Height > settings.PlacementSize.Height)
+                // that holds it; an unbounded size, left when no ScrollViewer bounds the panel,
+                // shrinks to the content's bounds.
+                if (realBounds.Height > settings.PlacementSize.Height || IsInfinity(settings.PlacementSize.Width) || IsInfinity(settings.PlacementSize.Height))
                 {
                     settings.PlacementSize = realBounds.Size;
                 }
@@ -134,7 +135,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
 
 
         /// <summary>
-        /// Throws if no ScrollViewer ancestor is found and a dimension is unbounded.
+        /// An unbounded dimension takes the ScrollViewer ancestor's viewport, or stays unbounded
+        /// when there is none.
         /// </summary>
         private Size PlaceChilds(Size availableSize, bool isVirtual)
         {
@@ -147,8 +149,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
                                {
                                    PlacementSize =
                                        new Size(
-                                       IsInfinity(availableSize.Width) ? Math.Max(0, _scrollViewer.ViewportWidth - 2) : availableSize.Width,
-                                       IsInfinity(availableSize.Height) ? Math.Max(0, _scrollViewer.ViewportHeight - 2) : availableSize.Height)
+                                       IsInfinity(availableSize.Width) && _scrollViewer != null ? Math.Max(0, _scrollViewer.ViewportWidth - 2) : availableSize.Width,
+                                       IsInfinity(availableSize.Height) && _scrollViewer != null ? Math.Max(0, _scrollViewer.ViewportHeight - 2) : availableSize.Height)
                                };
             //сначала попытка втиснуть в одну колонку.
             if (!(Calculate(settings, isVirtual, true, false)))
