@@ -341,8 +341,10 @@ namespace Welnovel.Converter.Common.CommonControls
                 ((CollectionPresenter) expandElem).IsExpanded = true;
             if (expandElem is ProjectPresenter)
             {
-                
-                ((ProjectPresenter) expandElem).IsSelected = true;
+                // The flag must match the one the XAML trigger binds for this screen.
+                if (ScreenIndex == 0)
+                    ((ProjectPresenter) expandElem).IsSelected = true;
+                else ((ProjectPresenter) expandElem).IsSelected1 = true;
                 // Forces container generation so ItemSelected has updated SelectedContainer before
                 // it is read.
                 Tree.UpdateLayout();
