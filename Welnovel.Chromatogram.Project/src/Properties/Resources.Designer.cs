@@ -75,7 +75,7 @@ namespace Welnovel.Chromatogram.Project.Properties {
     }
     
     /// <summary>
-    ///   Looks up a localized string similar to {0}: новый проект.
+    ///   Looks up a localized string similar to Create new project.
     /// </summary>
     public static string ProjectViewerWindow_CreateNew {
       get {
