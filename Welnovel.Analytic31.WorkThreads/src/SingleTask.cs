@@ -59,18 +59,18 @@ namespace Welnovel.Analytic31.WorkThreads
 
         public void Run(object param, Action<object> action, Action<object> actionCompleted, AbortDelegate aborted, long timeOut = long.MaxValue)
         {
-            // Unhooked before the wait so the previous run's timeout does not call into the new
-            // callbacks.
+            // Ожидать до освобождения, занять
+            _event.WaitOne();
+            _event.Reset();
+
+            // Taken over only after the wait, so a running action's timeout, abort and completion
+            // still reach its own callbacks.
             _watchDog.TimeIsPassed -= TimeIsPassed;
 
             // Инициализация параметров
             _action = action;
             _actionCompleted = actionCompleted;
             _taskAborted = aborted;
-
-            // Ожидать до освобождения, занять
-            _event.WaitOne();
-            _event.Reset();
             
             lock (_stlockObject)
             {

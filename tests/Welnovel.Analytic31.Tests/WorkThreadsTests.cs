@@ -42,6 +42,26 @@ namespace Welnovel.Analytic31.Tests
         }
 
         [Fact]
+        public void RunOnABusyTaskLeavesTheRunningActionItsOwnCompletion()
+        {
+            var task = new SingleTask("busy");
+            var release = new ManualResetEvent(false);
+            object firstCompletedWith = null, secondCompletedWith = null;
+            task.Run("first", p => release.WaitOne(5000), p => firstCompletedWith = p);
+
+            var second = new Thread(() => task.Run("second", p => { }, p => secondCompletedWith = p));
+            second.Start();
+            // The second caller now waits for the first action.
+            Thread.Sleep(200);
+            release.Set();
+            Assert.True(second.Join(5000));
+
+            Assert.Equal("first", firstCompletedWith);
+            Assert.True(SpinWait.SpinUntil(() => secondCompletedWith != null, 5000));
+            Assert.Equal("second", secondCompletedWith);
+        }
+
+        [Fact]
         public void TaskWhoseActionEndsAsItsTimeOutFiresStillEnds()
         {
             var task = new SingleTask("race");
