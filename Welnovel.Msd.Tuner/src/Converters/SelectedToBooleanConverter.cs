@@ -22,9 +22,9 @@ namespace Welnovel.Msd.Tuner.Converters
 
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Gives the parameter when checked; unchecked gives null, which clears the bound
-            // source.
-            return System.Convert.ToBoolean(value) ? parameter : null;
+            // Gives the parameter when checked; unchecking leaves the bound source as it is, since
+            // it already holds the newly selected value.
+            return System.Convert.ToBoolean(value) ? parameter : Binding.DoNothing;
         }
 
         public override object ProvideValue(IServiceProvider serviceProvider)
