@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Welnovel.Chromatogram.BaselineCorrection.Process.Classes;
 using Welnovel.Chromatogram.BaselineCorrection.Process.Helpers;
@@ -19,8 +20,13 @@ namespace Welnovel.Chromatogram.BaselineCorrection.Process
         {
             Model.Chromatogram chromatogram = package.Chromatogram;
             var settings = new BaseLineCorrectionSettings(extras);
-            // Actions run in sequence on the same channel data, so a later action sees what
-            // earlier ones wrote only where it reads Data rather than the backup.
+            // Each run starts again from the uncorrected signal of every corrected channel, then the
+            // actions run in sequence on Data, so a later action builds on what earlier ones wrote.
+            foreach (var channel in settings.Actions.Select(action => chromatogram.Channels[action.Detector]).Distinct())
+            {
+                if (channel != null && channel.Samples.BackupData.Count > 0)
+                    channel.Samples.Data = channel.Samples.BackupData.ToArray();
+            }
             foreach (var action in settings.Actions)
             {
                 ProcessAction(action, chromatogram);
@@ -60,8 +66,8 @@ namespace Welnovel.Chromatogram.BaselineCorrection.Process
             {
                 return;
             }
-            // The backup must be taken before any write, because both corrections read their input
-            // from the backup when it exists.
+            // The backup must be taken before any write, because each run restores Data from it
+            // before the first action.
             channel.Samples.BackupDataIfNeed();
             switch (action.CorrectionType)
             {
@@ -95,12 +101,12 @@ namespace Welnovel.Chromatogram.BaselineCorrection.Process
             return startIndex + 1 <= endIndex - 1;
         }
         /// <summary>
-        /// Reading from the backup makes repeated runs start from the uncorrected signal instead of
-        /// compounding earlier corrections.
+        /// Reads Data, which Run has restored from the backup, so repeated runs start from the
+        /// uncorrected signal and earlier actions of the same run are kept.
         /// </summary>
         private static IList<double> GetData(this Model.Channel channel)
         {
-            return channel.Samples.BackupData.Count > 0 ? channel.Samples.BackupData : channel.Samples.Data;
+            return channel.Samples.Data;
         }
         /// <summary>
         /// Replaces every sample strictly between the two ends with the straight line joining them;

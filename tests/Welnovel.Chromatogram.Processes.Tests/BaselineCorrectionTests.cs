@@ -31,5 +31,21 @@ namespace Welnovel.Chromatogram.Processes.Tests
             var other = channel.Samples.TimeToIndex(2.0);
             Assert.Equal(original[other], channel.Samples.Data[other]);
         }
+
+        [Fact]
+        public void KeepsTheCutPeakWhenALaterInversionShiftsTheSignalAfterIt()
+        {
+            var channel = Signals.Channel("FID");
+            var process = new Process("Rennodex.Chromatogram.BaselineCorrection.Process");
+            var actions = new BaseLineCorrectionSettings(process.Extras).Actions;
+            actions.Add(new CorrectionAction { Detector = "FID", CorrectionType = CorrectionType.CutPeaks, BeginInterval = 3.7, EndInterval = 4.3 });
+            actions.Add(new CorrectionAction { Detector = "FID", CorrectionType = CorrectionType.Inversion, BeginInterval = 0.5, EndInterval = 1.0 });
+
+            Signals.Run(Signals.Data(Signals.Chromatogram(channel), process));
+
+            // The inversion shifts the whole tail by one amount, so the cut peak stays on the baseline.
+            var rise = channel.Samples.Data[channel.Samples.TimeToIndex(4.0)] - channel.Samples.Data[channel.Samples.TimeToIndex(3.5)];
+            Assert.Equal(Signals.Baseline(4.0) - Signals.Baseline(3.5), rise, 2);
+        }
     }
 }
