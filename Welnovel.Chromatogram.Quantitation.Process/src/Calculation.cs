@@ -202,11 +202,10 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                 .Select(g => g.g)
             )
             {
-                // At most one channel of a group may already hold a coefficient; SingleOrDefault
-                // throws if two do. Groups are taken smallest first, so a group is used only when
-                // it links to a channel already scaled, or when nothing is scaled yet and it seeds
-                // the chain with coefficient 1.
-                var linkPair = peakPairs.SingleOrDefault(pair => result.ContainsKey(pair.Channel));
+                // Groups are taken smallest first, so a group is used only when it links to a
+                // channel already scaled, or when nothing is scaled yet and it seeds the chain with
+                // coefficient 1. Channels already scaled keep their coefficients.
+                var linkPair = peakPairs.FirstOrDefault(pair => result.ContainsKey(pair.Channel));
                 if (linkPair != null || !result.Any())
                 {
                     // Carries the scale across the link: a channel's coefficient is the linked
@@ -214,7 +213,7 @@ namespace Welnovel.Chromatogram.Quantitation.Process
                     // if the known channel holds 2 and its linked peak quantity is 4, coeff is
                     // 0.5, and a partner peak quantity of 6 gives 3.
                     var coeff = linkPair != null ? result[linkPair.Channel] / linkPair.Peak.CalculationQuantity().Value : 1;
-                    foreach (var pair in peakPairs.Where(pair => pair != linkPair))
+                    foreach (var pair in peakPairs.Where(pair => !result.ContainsKey(pair.Channel)))
                     {
                         result[pair.Channel] = pair.Peak.CalculationQuantity().Value * coeff;
                     }

@@ -71,5 +71,27 @@ namespace Welnovel.Chromatogram.Processes.Tests
 
             Assert.NotNull(analysis.Channels["FID"].Peaks["Benzene"].CalibrationFunc);
         }
+
+        [Fact]
+        public void TwoLinkPeaksInTheSameTwoChannelsScaleThemOnce()
+        {
+            var analysis = Signals.Chromatogram(new Channel { Name = "FID", IsIntegrable = true }, new Channel { Name = "TCD", IsIntegrable = true });
+            foreach (var channel in analysis.Channels)
+                foreach (var name in new[] { "Methane", "Ethane" })
+                {
+                    var peak = new Peak { Name = name, IsLink = true, Points = new PeakPoints() };
+                    peak.Calculation.Area = channel.Name == "FID" ? 200 : 100;
+                    channel.Peaks.Add(peak);
+                }
+            var data = Signals.Data(analysis, new Process("Rennodex.Chromatogram.Quantitation.Process"));
+            analysis.ProcessCalibration.Type = CalibrationType.ExternalStandard;
+            analysis.ProcessQuantitation.Norm = 0;
+            analysis.ProcessQuantitation.Basic = null;
+            analysis.ProcessQuantitation.Unknowns = DefaultResponse.None;
+
+            Signals.Run(data);
+
+            Assert.Equal(1, ((PeakCalculation2)analysis.Channels["TCD"].Peaks["Ethane"].Calculation2).Count);
+        }
     }
 }
