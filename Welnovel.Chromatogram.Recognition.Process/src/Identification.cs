@@ -184,8 +184,8 @@ namespace Welnovel.Chromatogram.Recognition.Process
                     var newPeak = variant.NewPeak;
                     // Only permanent peaks that are not yet matched are handled, so the first
                     // candidate in sort order wins, and a peak matched earlier in this loop keeps
-                    // its match.
-                    if (permanentPeak.Identification != PeakIdentification.Confirmative && permanentPeak.Points == null)
+                    // its match; a candidate whose new peak was already taken is skipped.
+                    if (permanentPeak.Identification != PeakIdentification.Confirmative && permanentPeak.Points == null && newPeak.Points != null)
                     {
                         var confirmativePeaks = channels.SelectMany(channel => channel.Peaks, (channel, peak) => new { channel, peak })
                                            .Where(c => c.peak.Identification == PeakIdentification.Confirmative

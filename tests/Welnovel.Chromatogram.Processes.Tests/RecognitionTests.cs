@@ -42,5 +42,29 @@ namespace Welnovel.Chromatogram.Processes.Tests
             var found = channel.Peaks.Where(p => p.Points != null).ToArray();
             Assert.Equal(6.0, found.Single().Points.Top.Time, 2);
         }
+
+        [Fact]
+        public void APeakInTheWindowsOfTwoNamedPeaksGoesToTheNearerOnly()
+        {
+            var channel = Signals.Channel("FID");
+            var benzene = new Peak { Name = "Benzene" };
+            benzene.Retention.Time.Value = 4.02;
+            benzene.Retention.Time.Percent = 5;
+            var toluene = new Peak { Name = "Toluene" };
+            toluene.Retention.Time.Value = 3.95;
+            toluene.Retention.Time.Percent = 5;
+            channel.Peaks.Add(benzene);
+            channel.Peaks.Add(toluene);
+
+            var chromatogram = Signals.Chromatogram(channel);
+            chromatogram.ProcessIdentification.DeadTime = 1;
+
+            Signals.Run(Signals.Data(chromatogram, new Process("Rennodex.Chromatogram.Recognition.Process")));
+
+            Assert.Equal(4.0, benzene.Points.Top.Time, 2);
+            Assert.Null(toluene.Points);
+            // The unmatched peak keeps the retention factor of its expected time: 3.95 / 1 - 1.
+            Assert.Equal(2.95, toluene.Calculation.RetentionFactor, 6);
+        }
     }
 }
