@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Welnovel.VirtualChromatograph.Welratra.Autosampler;
+using Welnovel.VirtualChromatograph.Welratra.Helpers;
 using Welnovel.VirtualChromatograph.Welratra.ModBus;
 using Welnovel.Welratra.Device;
 using Xunit;
@@ -105,6 +106,21 @@ namespace Welnovel.OtherPeriphery.Tests
             Assert.Equal(new byte[] { 0x12, 0x34, 0, 7 }, registers);
             Assert.Equal(ModBusFuncResult.Ok, master.WriteSingleRegister(12, 500));
             Assert.Equal(500, line.Registers[12]);
+        }
+
+        // The active program (input registers from 0x90) is the program number followed by the
+        // analysis program's registers, so the syringe speeds come back as the program wrote them.
+        [Fact]
+        public void ActiveProgramReadsTheSyringeSpeedsAsTheAnalysisProgramWritesThem()
+        {
+            var image = new MemoryStream();
+            image.Write(new byte[4], 0, 4);
+            new AutosamplerAnalysisProgram { SyringeSampleSpeed = 50, SyringeWashSpeed = 20 }.Serialize(new WriteWrapper(image));
+            image.Position = 0;
+            var active = new AutosamplerActiveAnalysisProgram();
+            active.Serialize(new ReadWrapper(image));
+            Assert.Equal(50, active.SyringeSpeedSample, 1);
+            Assert.Equal(20, active.SyringeSpeedWash, 1);
         }
     }
 }
