@@ -60,11 +60,8 @@ namespace Welnovel.Panel.Periphery.ASHeadSpace {
 			var i = 0;
 			foreach (var t in collection) {
 				i++;
-				// A null item counts as a match, so the 1-based position of the first null is
-				// returned; 0 means not found.
-				if (t.IsNull())
-					return i;
-				if (t.Equals(element))
+				// A null item matches only a null element; returns the 1-based position, 0 means not found.
+				if (t.IsNull() ? element.IsNull() : t.Equals(element))
 					return i;
 			}
 			return 0;

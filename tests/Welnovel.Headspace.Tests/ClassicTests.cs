@@ -45,6 +45,13 @@ namespace Welnovel.Headspace.Tests
             Assert.Equal("a..b..|-a-b", replaced.Result);
         }
 
+        // Welnovel.Panel.Periphery.ASHeadSpace: a null item before the element is not the element.
+        [Fact]
+        public void GetFirstPositionSkipsANullItem()
+        {
+            Assert.Equal(2, new[] { null, "b" }.GetFirstPosition("b"));
+        }
+
         // ASCommon, through Welnovel.Panel.Periphery.ASHeadSpaceClassic's model as the Panel stores a sequence: the method saved into the
         // sequence's dictionary is read back with its own id (the id by which vials name a method).
         [Fact]
