@@ -87,9 +87,8 @@ namespace Welnovel.Periphery.ASAN
             CompileBlowdown(method.BlowdownBefore, method.Sampling.Speed);
 
             SendStage(ANRunStage.Sampling);
-            // The pre-purge volume is passed even when the purge is inactive, so an inactive purge
-            // with a nonzero volume still causes a pre-draw.
-            CompileSampling(method.Sampling, method.BlowdownBefore.Volume);
+            // The pre-purge volume is passed only when the purge is active, as a pre-draw.
+            CompileSampling(method.Sampling, method.BlowdownBefore.IsActive ? method.BlowdownBefore.Volume : 0);
 
             SendStage(ANRunStage.Injection, evaporatorNumber, startChannel);
             CompileInjection(method.Injection, evaporatorNumber, startChannel);

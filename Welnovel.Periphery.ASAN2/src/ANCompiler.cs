@@ -46,9 +46,9 @@ namespace Welnovel.Periphery.ASAN2
             // Blowdown before sampling uses the sampling speed, not a speed of its own.
             CompileBlowdown(method.BlowdownBefore, method.Sampling.Speed);
 
-            // The pre-blowdown volume is passed on so the syringe first draws and discharges that
-            // same volume as sample preparation.
-            CompileSampling(method.Sampling, method.BlowdownBefore.Volume); // Если включен сброс ПЕРЕД - нужно выполнить пробоподготовку с этим же объемом 
+            // When the blowdown before is active its volume is passed on so the syringe first draws
+            // and discharges that same volume as sample preparation.
+            CompileSampling(method.Sampling, method.BlowdownBefore.IsActive ? method.BlowdownBefore.Volume : 0); // Если включен сброс ПЕРЕД - нужно выполнить пробоподготовку с этим же объемом 
 
             CompileInjection(method.Injection);
 
