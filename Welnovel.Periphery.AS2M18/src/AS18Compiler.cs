@@ -53,9 +53,8 @@ namespace Welnovel.Periphery.AS2M18
                 case SpecialVials.WashM: return 252;
                 case SpecialVials.WashC: return 251;
                 case SpecialVials.SliwASM:
-                    // The two drain codes are swapped relative to GetSlivVial: special edition
-                    // gives 247 here, not 250.
-                    return ((AS18Config)_config).IsSpecialEdition20 ? VialD : Special2MSliv;
+                    // The drain vial: code 250 on the special edition, as GetSlivVial, else vial D (247).
+                    return ((AS18Config)_config).IsSpecialEdition20 ? Special2MSliv : VialD;
 
                 default:
                     throw new PeripheryException(Resources.GetVialCode_UnacceptableVial) { Parameters = new[] { specialVials.ToString() }};
