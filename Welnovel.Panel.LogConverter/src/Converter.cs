@@ -81,14 +81,16 @@ namespace Welnovel.Panel.LogConverter
                     // Subscribe before connecting so params that appear during the connect are not
                     // missed.
                     _instrument.Params.CollectionChanged += ParamsCollectionChanged;
-                    var client = new StreamClient(innerStream);
-                    client.OnProgress += OnProgress;
-                    _instrument.Connect(client);
+                    // The disconnect handler too, because the watchdog may disconnect before Connect
+                    // returns.
                     _instrument.ConnectedStateChanged += delegate
                     {
                         if (!_instrument.IsConnected)
                             finish.Set();
                     };
+                    var client = new StreamClient(innerStream);
+                    client.OnProgress += OnProgress;
+                    _instrument.Connect(client);
                     // Blocks until the instrument reports a disconnect; the inner stream must stay
                     // open until then.
                     finish.WaitOne();
