@@ -155,8 +155,8 @@ namespace Welnovel.Panel.Analysing
                             }
                         }
                         // When a channel is full, all channels grow together so they keep the same
-                        // length. The shared duration grows by 3 for each channel, so with two
-                        // channels it goes from 10 to 16.
+                        // length. The shared duration grows by 3 once, so from 10 every channel
+                        // goes to 13.
                         if (insChan.Capacity <= insChan.Position)
                         {
                             EventsLogger.Debug(this, "Канал {0} переполнен. Запуск рекомпозиции.", insChan.Id);
@@ -165,9 +165,9 @@ namespace Welnovel.Panel.Analysing
                             // never blocks.
                             lock (this)
                             {
+                                _duration += 3;
                                 foreach (ChromatographChannel channel in _analysisCannels)
                                 {
-                                    _duration += 3;
                                     channel.Recompose(_duration, true);
                                 }
 

@@ -47,5 +47,27 @@ namespace Welnovel.Panel.Logic.Tests
             Assert.True(reader.Join(5000) & recomposer.Join(5000), "GetChannels and Recompose deadlocked");
             processor.Dispose();
         }
+
+        [Fact]
+        public void AChannelThatOverflowsGrowsEveryRecordedChannelToTheSameDuration()
+        {
+            var info = new ParamInfo("D", "S", new DeviceInfo("D", DeviceCategory.Detector, null)) { Name = "Signal, mV" };
+            var first = new Param("D", 1, "S", info);
+            var second = new Param("D", 2, "S", info);
+            var channels = new IndexedObservableCollection<string, ChromatographChannel>();
+            channels.Add(new ChromatographChannel { Id = first.Id.ToString(), Param = first });
+            channels.Add(new ChromatographChannel { Id = second.Id.ToString(), Param = second });
+            using (var processor = new AnalysisProcessor("Test", new Welnovel.Panel.SimplePM3.Instrument(), channels, new Session.Session { IsTimeSinchronized = false, Duration = 0.01 }, null, null, true))
+            using (var recorder = new ChannelsProcessor(processor, first.Id + ChromatographChannel.ChannelSeparator + second.Id, false, false, null))
+            {
+                recorder.Start();
+                // Both channels hold 100 samples at first; the 101st of the first makes room in both.
+                for (var i = 0; i <= 100; i++)
+                    first.Measured = (double)i;
+
+                Assert.True(recorder.AnalysisChannels[0].Capacity > 100);
+                Assert.Equal(recorder.AnalysisChannels[0].Capacity, recorder.AnalysisChannels[1].Capacity);
+            }
+        }
     }
 }
