@@ -258,10 +258,11 @@ namespace Welnovel.Panel.Profile
                 catch(Exception ex)
                 {
                     EventsLogger.Error(this, ex, "{B0E029C2-D4D4-434F-92F2-F2F2F4ABBAFA}");
+                    return;
                 }
             }
             // Writes the per-profile files before deleting the combined file. If deserialization
-            // failed, Profiles is left unchanged and the combined file is still removed.
+            // failed, the combined file is kept, as its profiles were not read.
             DiscreteSerialize();
             try
             {

@@ -126,6 +126,17 @@ namespace Welnovel.Panel.Logic.Tests
         }
 
         [Fact]
+        public void ACombinedProfilesFileThatCannotBeReadIsKept()
+        {
+            var file = Path.Combine(_connected.Folder, "PanelProfiles.xml");
+            File.WriteAllText(file, "<ArrayOfProfile><Profile");
+
+            ProfileManager.Instance.CommonDeserialize(file);
+
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
         public void MethodCheckComparesTheMethodValuesWithTheInstrument()
         {
             var instrument = _connected.Profile.Instrument;
