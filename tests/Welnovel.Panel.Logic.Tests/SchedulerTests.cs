@@ -63,6 +63,28 @@ namespace Welnovel.Panel.Logic.Tests
         }
 
         [Fact]
+        public void TaskStartedAgainBeforeItsStoppedWorkerEndsIsNotFinishedByThatWorker()
+        {
+            var task = new BlowingTask { Project = _connected.Project, Method = _connected.SaveMethod("Restarted", 40), Time = 1 };
+            _connected.Profile.SchedulerManager.Scheduler.Events[0].Tasks.Add(task);
+            try
+            {
+                task.Engine.Start();
+                Pm3.WaitFor(() => task.CurrentSyncPoint != null, "blowing");
+                task.Engine.Stop();
+                task.Engine.Start();
+
+                Assert.False(task.Engine.Finished.WaitOne(2000), "the new run was marked finished");
+            }
+            finally
+            {
+                task.Engine.Stop();
+                Assert.True(task.Engine.Finished.WaitOne(10000));
+                _connected.Profile.SchedulerManager.Scheduler.Events[0].Tasks.Remove(task);
+            }
+        }
+
+        [Fact]
         public void SchedulerStartedToContinueRunsOnlyTheEventsNotYetFinished()
         {
             var method = _connected.SaveMethod("Continued", 45);

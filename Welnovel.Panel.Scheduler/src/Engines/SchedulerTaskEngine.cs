@@ -126,18 +126,20 @@ namespace Welnovel.Panel.Scheduler.Engines
                     return;
                 }
 
+                // A thread left alive from a stopped run is aborted and waited for before the new
+                // one starts, so two workers never walk the same task's sync points at once and the
+                // old one's finally does not clear the busy flag and set Finished for the new run.
+                if ((this._engineThread != null) && (this._engineThread.IsAlive))
+                {
+                    this._engineThread.Abort();
+                    this._engineThread.Join();
+                }
+
                 // _isBusy is set under the lock so that two concurrent Start calls cannot both
                 // reach the thread launch below.
                 this._isBusy = true;
                 this.RaiseOnStart(this);
                 this._finished.Reset();
-            }
-
-            // A thread left alive from an earlier run is aborted before the new one starts, so two
-            // workers never walk the same task's sync points at once.
-            if ((this._engineThread != null) && (this._engineThread.IsAlive))
-            {
-                this._engineThread.Abort();
             }
 
             // _started must be reset before the thread is created; Work sets it, and a reset after
