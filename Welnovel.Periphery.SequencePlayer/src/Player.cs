@@ -231,6 +231,10 @@ namespace Welnovel.Periphery.SequencePlayer
             _lastCarretMove = null;
             _lastCasseteMove = null;
 
+            // A worker told to end by Stop(false) may still be in its loop; it ends before Work is
+            // set again, so a new worker can start.
+            if (!_backgroundObject.Work)
+                WaitTrueFinish();
             _backgroundObject.Pause = false;
             _backgroundObject.Work = true;
             _maxCount = 0;

@@ -52,6 +52,33 @@ namespace Welnovel.Autosamplers.Tests
             Assert.True(player.WaitTrueFinish());
         }
 
+        // Welnovel.Periphery.SequencePlayer: a new program played right after Stop(false), while the old worker is still in
+        // its loop (as AS24Device.Execute does), is played once that worker has ended instead of Play throwing.
+        [Fact]
+        public void PlayRightAfterStopWithoutWaitPlaysTheNewProgram()
+        {
+            var polled = new ManualResetEventSlim();
+            var released = new ManualResetEventSlim();
+            var go = new ManualResetEventSlim();
+            var sent = new List<SeqObject>();
+            var player = new Player();
+            player.Init(o => { }, () => { polled.Set(); released.Wait(5000); return false; });
+            player.Play();
+            Assert.True(polled.Wait(5000));
+            player.Stop(false);
+            // The old worker stays in its getFree for a moment after Stop.
+            ThreadPool.QueueUserWorkItem(_ => { Thread.Sleep(500); released.Set(); });
+            var element = new ResetErrorElement();
+            player.Enqueue(element);
+            player.Init(o => { lock (sent) sent.Add(o); }, () => go.IsSet);
+            player.Play();
+            go.Set();
+
+            Assert.True(SpinWait.SpinUntil(() => player.State == PlayerState.Done, 10000));
+            lock (sent)
+                Assert.Equal(new SeqObject[] { element }, sent.ToArray());
+        }
+
         // Welnovel.Periphery.SequencePlayer: a multi-vial move in a cycle nested in another takes the next vial of its set on
         // every repeat of the outer cycle, not the same vial each time.
         [Fact]
