@@ -98,7 +98,8 @@ namespace Welnovel.AnalogTransmitter
 
         public override void AsString(Func<string> get, Action<string> set, int length)
         {
-            StreamHelper.WriteString(Stream, length, get());
+            // Length counts registers, as ReadString reads it; WriteString takes bytes.
+            StreamHelper.WriteString(Stream, length*2, get());
         }
 
         public override void AsUInt16<T>(Func<T> get, Action<T> set)

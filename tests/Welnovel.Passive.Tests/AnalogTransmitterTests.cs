@@ -76,5 +76,25 @@ namespace Welnovel.Passive.Tests
                 }
             }
         }
+
+        // A string field of two registers written with WriteWrapper reads back with ReadWrapper, and the field after it
+        // stays in place.
+        [Fact]
+        public void StringFieldWrittenAndReadWithTheSameLengthKeepsTheNextField()
+        {
+            var stream = new System.IO.MemoryStream();
+            var writer = new WriteWrapper(stream);
+            writer.AsString(() => "ABCD", null, 2);
+            writer.AsUInt16(() => (ushort)1234, null);
+
+            string name = null;
+            ushort value = 0;
+            stream.Position = 0;
+            var reader = new ReadWrapper(stream);
+            reader.AsString(null, s => name = s, 2);
+            reader.AsUInt16<ushort>(null, v => value = v);
+            Assert.Equal("ABCD", name);
+            Assert.Equal(1234, value);
+        }
     }
 }
