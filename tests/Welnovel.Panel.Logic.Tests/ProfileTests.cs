@@ -9,6 +9,7 @@ using Welnovel.Chromatogram.Model;
 using Welnovel.Panel.Analysing;
 using Welnovel.Panel.Analysing.Helpers;
 using Welnovel.Panel.Common;
+using Welnovel.Panel.ModBus.ModBusParams;
 using Serializer = Welnovel.Panel.Common.Primitives.Helpers.Serializer;
 using Welnovel.Panel.CommonPM3;
 using Welnovel.Panel.Profile;
@@ -161,6 +162,18 @@ namespace Welnovel.Panel.Logic.Tests
             var sent = _connected.Device.Received.Count;
             Assert.True(_connected.Profile.ModBusEngine.ShutDown());
             Pm3.WaitFor(() => _connected.ReceivedSince(sent).Any(c => c.Device.Id == "N" && c.Param.Id == "SD"), "switch-off sent");
+        }
+
+        // A listener of the ModBus command register's Command notice reads the command just written.
+        [Fact]
+        public void ModBusCommandNoticeCarriesTheNewCommand()
+        {
+            var param = new ChromatographCommandParam();
+            var seen = new List<ChromatographCommand>();
+            param.PropertyChanged += (s, e) => { if (e.PropertyName == "Command") seen.Add(param.Command); };
+            // Connect only answers, whichever command executor is set.
+            param.Value = (ushort)ChromatographCommand.Connect;
+            Assert.Equal(ChromatographCommand.Connect, Assert.Single(seen));
         }
 
         [Fact]

@@ -22,11 +22,10 @@ namespace Welnovel.Panel.ModBus.ModBusParams
             SessionId = Guid.NewGuid().ToString("B");
             var modBusStatus = RunCommand((ChromatographCommand)value);
 
-            // Command is raised before base.SetValue stores the new value, so a listener that
-            // reads Command in its handler still sees the previous command.
-            RaisePropertyChanged("Command");
-
             base.SetValue(value);
+            // Command is raised after base.SetValue stores the new value, so a listener that
+            // reads Command in its handler sees the new command.
+            RaisePropertyChanged("Command");
             return modBusStatus;
         }
 
