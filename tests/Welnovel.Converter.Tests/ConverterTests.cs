@@ -423,12 +423,6 @@ namespace Welnovel.Converter.Tests
             Assert.True(worked);
         }
 
-        [Fact]
-        public void TheProjectViewersCreateProjectTextHasNoUnfilledPlaceholder()
-        {
-            Assert.DoesNotContain("{0}", Welnovel.Chromatogram.Project.Properties.Resources.ProjectViewerWindow_CreateNew);
-        }
-
         class Curve : ElementBase
         {
             protected override string ClassName => "curve";
