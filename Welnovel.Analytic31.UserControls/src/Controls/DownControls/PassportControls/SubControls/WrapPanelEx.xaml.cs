@@ -123,9 +123,8 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
             if (isSuccess)
             {
                 // Grows the height to what the content really needs, so the panel reports a size
-                // that holds it; an unbounded size, left when no ScrollViewer bounds the panel,
-                // shrinks to the content's bounds.
-                if (realBounds.Height > settings.PlacementSize.Height || IsInfinity(settings.PlacementSize.Width) || IsInfinity(settings.PlacementSize.Height))
+                // that holds it.
+                if (realBounds.Height > settings.PlacementSize.Height)
                 {
                     settings.PlacementSize = realBounds.Size;
                 }
@@ -136,7 +135,7 @@ namespace Welnovel.Analytic31.UserControls.Controls.DownControls.PassportControl
 
         /// <summary>
         /// An unbounded dimension takes the ScrollViewer ancestor's viewport, or stays unbounded
-        /// when there is none.
+        /// when there is none, and CheckCorrect then clamps the size returned to DoubleInfinity.
         /// </summary>
         private Size PlaceChilds(Size availableSize, bool isVirtual)
         {
