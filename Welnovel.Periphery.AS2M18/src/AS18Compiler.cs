@@ -53,8 +53,9 @@ namespace Welnovel.Periphery.AS2M18
                 case SpecialVials.WashM: return 252;
                 case SpecialVials.WashC: return 251;
                 case SpecialVials.SliwASM:
-                    // The drain vial: code 250 on the special edition, as GetSlivVial, else vial D (247).
-                    return ((AS18Config)_config).IsSpecialEdition20 ? Special2MSliv : VialD;
+                    // Not GetSlivVial's code: the special edition offers D as a wash vial, at 247,
+                    // whose washes drain to 250 (CompileSolventWashing).
+                    return ((AS18Config)_config).IsSpecialEdition20 ? VialD : Special2MSliv;
 
                 default:
                     throw new PeripheryException(Resources.GetVialCode_UnacceptableVial) { Parameters = new[] { specialVials.ToString() }};

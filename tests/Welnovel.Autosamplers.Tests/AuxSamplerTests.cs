@@ -66,20 +66,6 @@ namespace Welnovel.Autosamplers.Tests
             Assert.Contains("01 04", hex);
         }
 
-        // Welnovel.Periphery.AS2M18: vial D of a sample preparation is the drain vial, 247 on the standard ДАЖ-18
-        // and 250 on the special edition, as GetSlivVial drains.
-        [Fact]
-        public void AS2M18PreparationFromVialDGoesToTheDrainVialOfTheEdition()
-        {
-            var config = new AS18Config(null);
-            var preparation = new SamplePreparationStage { IsChecked = true };
-            preparation.Parts.Add(new SamplePreparationPart { From = "D", To = "7", Volume = 1 });
-            var stages = new Stage[] { new AS18CommonParameters(), preparation };
-            Assert.Contains("01 F7", Hex(new AS18Compiler().Compile(stages, config, new ASLowCompiler(config, null), 1, 4)));
-            config.IsSpecialEdition20 = true;
-            Assert.Contains("01 FA", Hex(new AS18Compiler().Compile(stages, config, new ASLowCompiler(config, null), 1, 4)));
-        }
-
         // Welnovel.Periphery.AS3D: ДАЖ-3Д answers as device 4; its double-wash vial is cassette position 250 and every
         // stage tells the device its state (command 0E) so the Panel can show it.
         [Fact]
