@@ -60,7 +60,8 @@ namespace Welnovel.Panel.Profile
             ModBusCommandExecutorProvider.CommandExecutor = new CommandExecutorDummy();
             AnalyticPathHelper.Init(new AnalyticPathConverter());
             // A single combined profiles file is converted into one file per profile and then
-            // deleted. The per-profile files are read only when that combined file is absent.
+            // deleted. The per-profile files are read when that combined file is absent or cannot
+            // be read (CommonDeserialize).
             if (File.Exists(ProfileFileNameHelper.ProfilesFileName))
             {
                 CommonDeserialize(ProfileFileNameHelper.ProfilesFileName);
@@ -258,6 +259,8 @@ namespace Welnovel.Panel.Profile
                 catch(Exception ex)
                 {
                     EventsLogger.Error(this, ex, "{B0E029C2-D4D4-434F-92F2-F2F2F4ABBAFA}");
+                    // The file is kept, and the per-profile files are read as when it is absent.
+                    DiscreteDeserialize();
                     return;
                 }
             }

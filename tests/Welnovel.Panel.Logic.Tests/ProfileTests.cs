@@ -127,14 +127,27 @@ namespace Welnovel.Panel.Logic.Tests
         }
 
         [Fact]
-        public void ACombinedProfilesFileThatCannotBeReadIsKept()
+        public void ACombinedProfilesFileThatCannotBeReadIsKeptAndTheProfileFilesAreRead()
         {
             var file = Path.Combine(_connected.Folder, "PanelProfiles.xml");
             File.WriteAllText(file, "<ArrayOfProfile><Profile");
+            var profiles = ProfileManager.Instance.Profiles.ToArray();
+            // As at start, no profile is read yet.
+            ProfileManager.Instance.Profiles.Clear();
+            try
+            {
+                ProfileManager.Instance.CommonDeserialize(file);
 
-            ProfileManager.Instance.CommonDeserialize(file);
-
-            Assert.True(File.Exists(file));
+                Assert.True(File.Exists(file));
+                Assert.Contains(ProfileManager.Instance.Profiles, p => p.ProfileId == _connected.Profile.ProfileId);
+            }
+            finally
+            {
+                // The shared manager gets back the profile objects the other tests use.
+                ProfileManager.Instance.Profiles.Clear();
+                foreach (var profile in profiles)
+                    ProfileManager.Instance.Profiles.Add(profile);
+            }
         }
 
         [Fact]
