@@ -39,8 +39,8 @@ namespace Welnovel.VirtualChromatograph.Welratra.Autosampler
             stream.AsFloat16(() => AnalysisTime, val => AnalysisTime = val, 10f);
             stream.AsFloat16(() => SampleRackTemperature, val => SampleRackTemperature = val, 10f);
             stream.AsUInt16(() => WashProgram, val => WashProgram = val);
-            stream.AsFloat16(() => SyringeSpeedSample, val => SyringeSpeedSample = val, 167.6f);
-            stream.AsFloat16(() => SyringeSpeedWash, val => SyringeSpeedWash = val, 167.6f);
+            stream.AsFloat16(() => SyringeSpeedSample, val => SyringeSpeedSample = val, Consts.PercentsCoeff);
+            stream.AsFloat16(() => SyringeSpeedWash, val => SyringeSpeedWash = val, Consts.PercentsCoeff);
         }
 
         [ModeParameter]
